@@ -1,0 +1,45 @@
+namespace CALBEREL.XPhone.Converters
+{
+    using CALBEREL.XPhone.Extensions;
+    using System;
+    using System.Globalization;
+    using System.Windows.Data;
+    using System.Windows;
+
+    /// <summary>
+    /// Represents ValidEmailStringToBoolConverter
+    /// </summary>
+    public sealed class ValidEmailStringToBoolConverter : IValueConverter
+    {
+        /// <summary>
+        /// Converts a value. 
+        /// </summary>
+        /// <param name="a_value">The value produced by the binding source.</param>
+        /// <param name="a_targetType">The type of the binding target property.</param>
+        /// <param name="a_parameter">The converter parameter to use.</param>
+        /// <param name="a_culture">The culture to use in the converter.</param>
+        /// <returns>
+        /// A converted value. If the method returns null, the valid null value is used.
+        /// </returns>
+        public object Convert(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
+        {
+            String emailAddress = a_value as String;
+            // Null, non-string and whitespace-only input is false before IsValidEmail is ever
+            // called.
+            return !String.IsNullOrWhiteSpace(emailAddress) && emailAddress.IsValidEmail();
+        }
+
+        /// <summary>
+        /// Converts a value. 
+        /// </summary>
+        /// <param name="a_value">The value that is produced by the binding target.</param>
+        /// <param name="a_targetType">The type to convert to.</param>
+        /// <param name="a_parameter">The converter parameter to use.</param>
+        /// <param name="a_culture">The culture to use in the converter.</param>
+        /// <returns>A converted value.If the method returns null, the valid null value is used.</returns>
+        public object ConvertBack(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
+        {
+            return DependencyProperty.UnsetValue;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Forms.Design;
+using CALBEREL.ATAPIX;
+using CALBEREL.XPhone.Model;
+
+namespace CALBEREL.XPhone.Interfaces;
+
+/// <summary>
+/// Callers get visibility, data context and disposal of a conversation control, and nothing else of
+/// it.
+/// </summary>
+public interface ICtrlConversation
+{
+    bool IsVisible { get; }
+
+    void DispatchDispose();
+
+    object DataContext { get; }
+}

@@ -1,0 +1,14 @@
+using CALBEREL.ATAPIX;
+using CALBEREL.UserPresence;
+using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.QueueDashboard;
+
+namespace CALBEREL.XPhone.Interfaces;
+
+/// <summary>
+/// TryCloseWindow returns nothing, so callers cannot tell whether the window actually closed.
+/// </summary>
+public interface IEndCallWindow
+{
+    void TryCloseWindow(XPConversation a_conversation);
+}

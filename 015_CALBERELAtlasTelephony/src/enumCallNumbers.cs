@@ -1,0 +1,22 @@
+namespace CALBEREL.Atlas.Telephony
+{
+   /// <summary>
+   /// Low byte holds number kinds; the second byte indexes transfer entries from FIRST to LAST.
+   /// </summary>
+   public enum enumCallNumbers
+   {
+      CN_UNKNOWN = 0x00000000,
+      CN_LINE = 0x00000001,
+      CN_PARTNER = 0x00000002,
+      CN_REDIRECTING = 0x00000004,
+      CN_REDIRECTION = 0x00000008,
+      CN_MASK = 0x000000FF,
+      CN_TRANSFER_FIRST = 0x00000100,
+      /// <summary>
+      /// 0xF000 lies inside CN_TRANSFER_MASK, which caps the transfer range.
+      /// </summary>
+      CN_TRANSFER_LAST = 0x0000F000,
+      CN_TRANSFER_MASK = 0x0000FF00,
+      CN_ALL_MASK = 0x0000FFFF,
+   }
+}

@@ -1,0 +1,21 @@
+namespace CALBEREL.Atlas.Telephony
+{
+   /// <summary>
+   /// States are single bits, so a mask of several states can be tested at once.
+   /// </summary>
+   public enum enumCallStates
+   {
+      CS_UNKNOWN = 0x00000000,
+      CS_IDLE = 0x00000001,
+      CS_SIGNALLING = 0x00000002,
+      CS_DIALTONE = 0x00000004,
+      CS_DIALING = 0x00000008,
+      CS_CONNECTED = 0x00000010,
+      CS_ONHOLD = 0x00000020,
+      CS_IDLEC = 0x00000040,
+      CS_BUSY = 0x00000080,
+      CS_IDLED = 0x00000100,
+      CS_NEW = 0x00000200,
+      CS_MASK = 0x000FFFFF,
+   }
+}

@@ -1,0 +1,37 @@
+namespace CALBEREL.Atlas.Telephony
+{
+   /// <summary>
+   /// Low 16 bits filter CTI events, 0xF0000 agent events, 0xF00000 change events.
+   /// </summary>
+   public enum enumEventFilter
+   {
+      EVTFLT_MISSING = 0x00000000,
+      EVTFLT_LINESTATE = 0x00000001,
+      EVTFLT_PHONESTATE = 0x00000002,
+      EVTFLT_CALLSTATE = 0x00000004,
+      EVTFLT_CALLTRANSFER = 0x00000008,
+      EVTFLT_CALLCOMPLETED = 0x00000010,
+      EVTFLT_CALLNUMBER = 0x00000020,
+      EVTFLT_DISPLAY = 0x00000040,
+      EVTFLT_FEATURES = 0x00000100,
+      EVTFLT_CALLINFOS = 0x00000200,
+      EVTFLT_CTI_MASK = 0x0000FFFF,
+      EVTFLT_AGENTSTATE = 0x00010000,
+      EVTFLT_AGENTACTIVITY = 0x00020000,
+      EVTFLT_AGENTGROUPS = 0x00040000,
+      EVTFLT_QUEUEINFO = 0x00080000,
+      EVTFLT_AGENT_MASK = 0x000F0000,
+      /// <summary>
+      /// Covers CTI and agent bits but not change, success or snapshot bits.
+      /// </summary>
+      EVTFLT_DEFAULT_MASK = 0x000FFFFF,
+      EVTFLT_LINECHANGE = 0x00100000,
+      EVTFLT_PHONECHANGE = 0x00200000,
+      EVTFLT_AGENTCHANGE = 0x00400000,
+      EVTFLT_CALLCHANGE = 0x00800000,
+      EVTFLT_CHANGE_MASK = 0x00F00000,
+      EVTFLT_SUCCESS = 0x01000000,
+      EVTFLT_SNAPSHOT_NEW = 0x10000000,
+      EVTFLT_SNAPSHOT_NEW_OLD = 0x20000000,
+   }
+}

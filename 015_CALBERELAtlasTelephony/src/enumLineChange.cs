@@ -1,0 +1,17 @@
+namespace CALBEREL.Atlas.Telephony
+{
+   /// <summary>
+   /// Change bits; LC_ALL_MASK at -1 covers every bit.
+   /// </summary>
+   public enum enumLineChange
+   {
+      LC_EMPTY = 0x00000000,
+      LC_ALL_MASK = -1,
+      LC_STATE = 0x00000001,
+      LC_ATTRIBUTES = 0x00000002,
+      LC_CAPS = 0x00000004,
+      LC_CHARGE = 0x00000008,
+      LC_LINECAPS = 0x00000010,
+      LC_FEATURES = 0x00000020,
+   }
+}

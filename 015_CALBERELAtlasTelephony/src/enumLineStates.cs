@@ -1,0 +1,42 @@
+namespace CALBEREL.Atlas.Telephony
+{
+   /// <summary>
+   /// Low nibble is a counted state value, not bits: LS_CONNECTED is 3, so mask with LS_MASK and
+   /// compare.
+   /// </summary>
+   public enum enumLineStates
+   {
+      LS_UNKNOWN = 0x00000000,
+      LS_ONHOOK = 0x00000001,
+      LS_OFFHOOK = 0x00000002,
+      LS_CONNECTED = 0x00000003,
+      LS_MASK = 0x0000000F,
+      LSA_CAMPEDON = 0x00000010,
+      LSA_CONSULTATION = 0x00000020,
+      LSA_CONFERENCE = 0x00000040,
+      LSA_INSERVICE = 0x00000080,
+      LSA_SIGNALLING = 0x00000100,
+      LSA_EXTERNAL = 0x00000200,
+      LSA_OUTOFSERVICE = 0x00000400,
+      LSA_ASSISTED = 0x00000800,
+      LSA_OUTOFSERVICE_CALLCONTROL = 0x00001000,
+      /// <summary>
+      /// Attribute bits sit between the state nibble and the capability bits.
+      /// </summary>
+      LSA_MASK = 0x000FFFF0,
+      LSC_MAKECALL = 0x00100000,
+      LSC_TRANSFER = 0x00400000,
+      LSC_UNPARK = 0x01000000,
+      LSC_LINEPICKUP = 0x02000000,
+      LSC_CAPSCHANGED = 0x04000000,
+      LSC_USERCAPSCHANGED = 0x08000000,
+      /// <summary>
+      /// unchecked because 0xFFF00000 overflows int.
+      /// </summary>
+      LSC_MASK = unchecked((int)0xFFF00000),
+      /// <summary>
+      /// Covers the two caps-changed bits only.
+      /// </summary>
+      LSC_SIG_MASK = 0x0C000000,
+   }
+}

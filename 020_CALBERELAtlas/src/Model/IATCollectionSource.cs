@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace CALBEREL.Atlas.Model
+{
+    public interface IATCollectionSource
+    {
+        IList GetList();
+    }
+}

@@ -1,0 +1,29 @@
+using Microsoft.Office.Interop.Outlook;
+using CALBEREL.Component.contracts.XpSendDotNet;
+
+namespace AddInOutlookApp.UM.Extensions
+{
+    internal static class Extensions4OlBodyFormat
+    {
+        /// <summary>
+        /// Unknown formats fall back to plain text, while an unspecified format keeps its own
+        /// value.
+        /// </summary>
+        public static XsDnBodyFormats ToXsDnBodyFormat(this OlBodyFormat a_olBodyFormat)
+        {
+            switch (a_olBodyFormat)
+            {
+                case OlBodyFormat.olFormatHTML:
+                    return XsDnBodyFormats.OLFORMAT_HTML;
+                case OlBodyFormat.olFormatPlain:
+                    return XsDnBodyFormats.OLFORMAT_PLAIN;
+                case OlBodyFormat.olFormatRichText:
+                    return XsDnBodyFormats.OLFORMAT_RICH_TEXT;
+                case OlBodyFormat.olFormatUnspecified:
+                    return XsDnBodyFormats.OLFORMAT_UNSPECIFIED;
+                default:
+                    return XsDnBodyFormats.OLFORMAT_PLAIN;
+            }
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System.Threading.Tasks;
+using System.Windows;
+using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.Model.Extensions;
+using CALBEREL.XPhone.Properties;
+using CALBEREL.XPhone.ViewControllerMessages;
+using GalaSoft.MvvmLight.Messaging;
+
+namespace CALBEREL.XPhone.ViewModel.Classes
+{
+    public static class CommandHelper
+	{
+        /// <summary>
+        /// Returns true when terminating may go ahead. Only a ConversationTerminate command on a
+        /// conversation that is neither closed nor scheduled can ask the user.
+        /// </summary>
+        public static async Task<bool> ConversationTerminate_NewContext(XPConversation a_conversation, XPCommandToolbar a_commandToolbar, XPCommand a_command, Window a_owner)
+        {
+            if (a_conversation == null) return true;
+            if ((XPCommandIdEnum)a_command.CommandId != XPCommandIdEnum.ConversationTerminate) return true;
+            if (a_conversation.Flags.IsClosedOrScheduled()) return true;
+
+            string captionPart = a_command.CommandText.ToString();
+            string message = Resource.Principal_ConversationTerminateConfirm;
+            string secondButtonText = null;
+            bool force = a_command.GetCommandData("force", false);
+            // CloseConversation and CancelConversation need no confirmation; any other result
+            // falls through to the dialog, using the generic text unless it is a meeting or chat.
+            XPCQueryClose close = await a_conversation.QueryCloseAsync(force);
+            switch (close)
+            {
+                case XPCQueryClose.CloseConversation:
+                case XPCQueryClose.CancelConversation:
+                    return true;
+                case XPCQueryClose.CancelMeeting:
+                    captionPart = Resource.Principal_ConversationTerminateMeetingCaption;
+                    message = Resource.Principal_ConversationTerminateMeeting;
+                    secondButtonText = Resource.Principal_ConversationTerminateMeetingConfirm;
+                    break;
+                case XPCQueryClose.CancelChat:
+                    captionPart = Resource.Principal_ConversationTerminateChatCaption;
+                    message = Resource.Principal_ConversationTerminateChat;
+                    secondButtonText = Resource.Principal_ConversationTerminateChatConfirm;
+                    break;
+            }
+            // The result is read straight after Send, so it only reflects the user's choice if the
+            // dialog handler runs the callback before Send returns. If the callback never runs,
+            // the result stays None and terminating goes ahead.
+            MessageBoxResult result = MessageBoxResult.None;
+            Messenger.Default.Send(new MessageDialogMessage(message, captionPart, MessageBoxButton.YesNo, a_owner, Resource.MessageDialog_Cancel, secondButtonText, null, p_result => result = p_result));
+            // Only an explicit No blocks termination; Yes, Cancel or None allow it.
+            return result != MessageBoxResult.No;
+        }
+    }
+}

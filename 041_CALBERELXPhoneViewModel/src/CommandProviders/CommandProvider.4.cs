@@ -1,0 +1,350 @@
+using CALBEREL.Atlas.Client;
+using CALBEREL.Atlas.ContactList;
+using CALBEREL.Atlas.ContactList.API;
+using CALBEREL.Atlas.Contacts;
+using CALBEREL.Atlas.Controls.WPF;
+using CALBEREL.Atlas.DatevIntegration;
+using CALBEREL.Atlas.Diagnostics;
+using CALBEREL.Atlas.ExternalIntegration.API;
+using CALBEREL.Atlas.FileExtensions;
+using CALBEREL.Atlas.Journal;
+using CALBEREL.Atlas.JournalExtensions;
+using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.ModelExtensions;
+using CALBEREL.Atlas.TelephonyAbstraction;
+using CALBEREL.Utilities;
+using CALBEREL.XPhone.Client;
+using CALBEREL.XPhone.Configuration;
+using CALBEREL.XPhone.CtiProvider;
+using CALBEREL.XPhone.DatevIntegration;
+using CALBEREL.XPhone.DesktopSharing;
+using CALBEREL.XPhone.FederationClient;
+using CALBEREL.XPhone.Messaging;
+using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.Model.API;
+using CALBEREL.XPhone.Model.Extensions;
+using CALBEREL.XPhone.Model.ExtensionsUI;
+using CALBEREL.XPhone.Resources;
+using CALBEREL.XPhone.Tools;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using XPhoneApi;
+#pragma warning disable CA2007
+namespace CALBEREL.XPhone.ViewModel.CommandProviders
+{
+	public partial class CommandProvider :
+		IXPCommandProvider<XPContact>,
+		IXPCommandProvider<XPJournalEntry>,
+		IXPCommandProvider<XPCMember>,
+		IXPCommandProvider<XPConversation>,
+		IXPCommandProvider<Tuple<XPContact, string>>,
+		IXPCommandProvider<string>,
+		IXPCommandProvider<CLSGroup>,
+		IXPCommandProvider<XPEmptyContext>,
+		IXPCommandProvider<XPJournalToast>,
+		IXPCommandProvider<XPFederationContactRequest>,
+		IXPCommandProvider<Label>,
+		IXPCommandProvider<XPCToast>,
+		IXPCommandProvider<IEnumerable<XPContact>>,
+		IDisposable
+	{
+		#region AddCommand
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		public void AddCommand(ATCommandId a_commandId, Label a_context, IXPCommandToolbar a_toolbar)
+		{
+			// Ids not listed here add nothing; every overload ignores unknown ids rather than
+			// failing.
+			switch(a_commandId)
+			{
+				// Delete is added without a mode, unlike rename and add, which are placed as Main
+				// commands.
+				case ATCommandId.XPhoneTeamPanelDeleteLabel:
+					a_toolbar.AddCommand(TeamPanelDeleteLabelCommand, a_context);
+					break;
+				case ATCommandId.XPhoneTeamPanelRenameLabel:
+					a_toolbar.AddCommand(TeamPanelRenameLabelCommand, a_context, ATCommandMode.Main);
+					break;
+				case ATCommandId.XPhoneTeamPanelAddLabel:
+					a_toolbar.AddCommand(TeamPanelAddLabelCommand, a_context, ATCommandMode.Main);
+					break;
+			}
+		}
+
+		/// <inheritdoc />
+		public void AddCommand(ATCommandId a_commandId, XPFederationContactRequest a_context, IXPCommandToolbar a_toolbar)
+		{
+			// Only this one id is handled for federation contact requests.
+			if(a_commandId == ATCommandId.FederationOpenContactRequest)
+			{
+				a_toolbar.AddCommand(FederationOpenContactRequestCommand, a_context, ATCommandMode.Main);
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, XPContact a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				case ATCommandId.XPhoneContactPresenceSetPresence:
+					// The observer on PresenceFlagsProperty lets the command refresh when the
+					// contact's presence changes after the toolbar was built.
+					a_toolbar.AddCommand(SetContactPresenceCommand, a_context, ATCommandMode.Main).AddContextObserver(XPContact.PresenceFlagsProperty);
+					break;
+				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				{
+					// Temporary contacts get no card command; the card is skipped rather than
+					// shown empty.
+					if(!a_context.IsTemporary()) //do not show command in case of conversation created by external integration API
+					{
+						a_toolbar.AddCommand(OpenContactCardWithXPContactCommand, a_context, ATCommandMode.Main);
+					}
+
+					break;
+				}
+				case ATCommandId.XPhoneUmSendFax:
+					AddUmSendFaxCommand(a_context, a_toolbar);
+					break;
+				case ATCommandId.XPhoneUmSendSms:
+					AddUmSendSmsCommand(a_context, a_toolbar);
+					break;
+				case ATCommandId.XPhoneUmSendFaxWithDropdown:
+					AddUmSendFaxDropDownCommand(a_context, a_toolbar);
+					break;
+				case ATCommandId.XPhoneUmSendFaxWithDropdownCommandSet:
+					AddUmSendFaxDropDownCommandSet(a_context, a_toolbar);
+					break;
+				case ATCommandId.XPhoneUmSendVcfFile:
+					AddSendContactAsVcfCommandIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneChatColleagueSendConfrontation:
+					a_toolbar.AddCommand(ContactDblClickSendCommand, a_context);
+					break;
+				case ATCommandId.XPhoneCallcenterQueueDetails:
+				// to check if cc function is enabled look if callcenter container has user
+				{
+					// The queue details command is offered only when the current user appears in
+					// the queue container's user list. Any missing link in the chain (no call
+					// center info, queue, container or users) gives null and no command.
+					var a_member = a_context.CallCenterInfo?.Queue?.Container?.User?.FirstOrDefault(a_x => a_x.IsSelf);
+					if(a_member != null)
+					{
+						a_toolbar.AddCommand(m_cmdShowQueueDetails, a_context);
+					}
+
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, CLSGroup a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				// colleagues
+				case ATCommandId.XPhoneContactCreateGroup:
+					// Group creation comes from the colleagues context.
+					a_toolbar.AddCommand(OpenCreateGroupCommand, a_context, ATCommandMode.Main);
+					break;
+				// team view main menue
+				case ATCommandId.XPhoneTeamPanelAddLabel:
+					// The group context uses a separate main-menu command for adding labels,
+					// distinct from the one used with a Label context.
+					a_toolbar.AddCommand(TeamPanelAddLabelMainCommand, a_context, ATCommandMode.Main);
+					break;
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		public void AddCommand(ATCommandId a_commandId, XPJournalEntry a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				{
+					//"aller" anrufenden ist es evtl. gar kein Partner
+					bool groupChat = a_context.BaseEntry.ComState.IsGroupChat();
+					// A journal entry need not have a partner, so a null or invalid
+					// PartnerComIdUri alone does not rule out the card.
+					bool partner = (a_context.BaseEntry.PartnerComIdUri != null) && a_context.BaseEntry.PartnerComIdUri.IsValid;
+					// Fax, SMS and visual voicemail entries still get the card without a valid
+					// partner URI; the check is on the entry's com type only.
+					bool selfClient = (a_context.BaseEntry.ComState.GetComType() == ATComType.Fax) || (a_context.BaseEntry.ComState.GetComType() == ATComType.Sms) || (a_context.BaseEntry.ComState.GetComType() == ATComType.VisualVoiceMail);
+					// Group chats never get a contact card here, even when a partner URI is
+					// present.
+					if(!groupChat && (partner || selfClient))
+					{
+						a_toolbar.AddCommand(OpenContactCardWithXPJournalEntryCommand, a_context, ATCommandMode.Main);
+					}
+
+					break;
+				}
+				// The IfPossible helpers decide themselves whether the entry qualifies; this
+				// switch only routes the id.
+				case ATCommandId.XPhoneOpenFax:
+					AddOpenFaxCommandIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneOpenVoiceFile:
+					AddOpenVoiceMailCommandIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneInfoCreateContact:
+					AddCreateContactCommandIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneUmSendVcfFile:
+					AddSendContactAsVcfCommandIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneCopyCallNumber:
+					AddCopyCallNumberIfPossible(a_toolbar, a_context);
+					break;
+				case ATCommandId.XPhoneJournalSubmitEntryToDatev:
+					// DATEV submission is offered for voice entries only; other com types silently
+					// add nothing.
+					if(a_context.BaseEntry.ComState.GetComType() == ATComType.Voice)
+					{
+						AddJournalSubmitEntryToDatevIfPossible(a_toolbar, a_context);
+					}
+
+					break;
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, XPJournalToast a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				case ATCommandId.XPhoneGlobalOpenVoiceMail:
+					// add command to play a voicemail
+					if(a_context.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.VisualVoiceMail)
+					{
+						a_toolbar.AddCommand(JournalAnswerToastVoiceMailCommand, a_context);
+					}
+
+					break;
+				case ATCommandId.XPhoneGlobalOpenFax:
+					// add command to open a fax
+					if(a_context.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax)
+					{
+						a_toolbar.AddCommand(JournalAnswerToastFaxCommand, a_context);
+					}
+
+					break;
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, XPCMember a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				case ATCommandId.XPhoneGlobalOpenCardByContact:
+					// Members always get the card command, with no temporary or partner check as
+					// for contacts and journal entries.
+					a_toolbar.AddCommand(OpenContactCardWithXPCMemberCommand, a_context, ATCommandMode.Main);
+					break;
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, XPConversation a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				case ATCommandId.XPhoneGlobalChatShowWindow:
+					a_toolbar.AddCommand(ChatShowCommand, a_context);
+					// The chat show command depends on state of both the conversation and its
+					// primary member, so both are watched. Weak references let the observer drop
+					// conversations that are otherwise released.
+					PropertyObserverForChatShow.TryAddSource(a_context, ATPropertyObserver.SourceReference.Weak);
+					PropertyObserverForChatShow.TryAddSource(a_context.PrimaryMember, ATPropertyObserver.SourceReference.Weak);
+					break;
+				case ATCommandId.XPhoneGlobalChatHideWindow:
+					a_toolbar.AddCommand(ChatHideCommand, a_context);
+					break;
+				case ATCommandId.XPhoneGlobalOpenCardByContact:
+					a_toolbar.AddCommand(OpenContactCardWithXPConversationCommand, a_context, ATCommandMode.Main);
+					// Same pattern as chat show, but on the shared PropertyObserver; a
+					// conversation added under both ids is registered with both observers.
+					PropertyObserver.TryAddSource(a_context, ATPropertyObserver.SourceReference.Weak);
+					PropertyObserver.TryAddSource(a_context.PrimaryMember, ATPropertyObserver.SourceReference.Weak);
+					break;
+				case ATCommandId.XPhoneGlobalDashboardOpenTile:
+					a_toolbar.AddCommand(DashboardOpenCommand, a_context);
+					break;
+				case ATCommandId.XPhoneGlobalDashboardCloseTile:
+					a_toolbar.AddCommand(DashboardCloseCommand, a_context);
+					break;
+				case ATCommandId.XPhoneConversationOpenDailpad:
+					a_toolbar.AddCommand(OpenDialPadCommand, a_context, ATCommandMode.Main);
+					break;
+				case ATCommandId.XPhoneConversationCopyCallNumber:
+					a_toolbar.AddCommand(ConversationCopyCallNumberCommand, a_context);
+					break;
+				case ATCommandId.XPhoneConversationSubmitToDatev:
+					a_toolbar.AddCommand(ConversationSubmitToDatevCommand, a_context);
+					break;
+			}
+		}
+
+		/// <summary>
+		///     Adds multiple Commands
+		/// </summary>
+		/// <param name="a_commandId"></param>
+		/// <param name="a_context"></param>
+		/// <param name="a_toolbar"></param>
+		public void AddCommand(ATCommandId a_commandId, Tuple<XPContact, string> a_context, IXPCommandToolbar a_toolbar)
+		{
+			switch(a_commandId)
+			{
+				// The tuple carries a contact with an extra string, routed to the fax overload
+				// that accepts it.
+				case ATCommandId.XPhoneUmSendFax:
+					AddUmSendFaxCommand(a_context, a_toolbar);
+					break;
+			}
+		}
+
+		public void AddCommand(ATCommandId a_commandId, string a_context, IXPCommandToolbar a_toolbar)
+		{
+			// The string context is passed unchanged to the help command.
+			if(a_commandId == ATCommandId.XPhoneGlobalHelp)
+			{
+				a_toolbar.AddCommand(HelpStringCommand, a_context);
+			}
+		}
+		#endregion
+	}
+}

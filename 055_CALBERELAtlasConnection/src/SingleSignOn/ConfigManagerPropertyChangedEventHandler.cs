@@ -1,0 +1,9 @@
+namespace CALBEREL.Atlas.Connection.SingleSignOn
+{
+    internal class ConfigManagerPropertyChangedEventHandler
+    {
+        public ConfigManagerPropertyChangedEventHandler()
+        {
+        }
+    }
+}

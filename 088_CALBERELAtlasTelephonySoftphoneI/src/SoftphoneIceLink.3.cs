@@ -1,0 +1,882 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.TPL;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Softphone;
+using CALBEREL.Atlas.Telephony.Softphone.IceLinkV3.Resources;
+using NAudio.CoreAudioApi;
+using NAudio.Wave;
+namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
+{
+	using CallState = ATTSoftphoneCallBase.CallState;
+
+	public sealed partial class SoftphoneIceLink : ATTSoftphoneBase<FMCall>, IATTSoftphoneClient, IATTSoftphoneBase, INotifyPropertyChanged
+	{
+	  /// <summary>
+	  /// Reduces the negotiation and busy entries to one tone state; the highest CallState seen
+	  /// wins, so a later, lower entry never downgrades it. Returns null on null or when no entry
+	  /// maps to a tone.
+	  /// </summary>
+	  private static CallState? FindRingbackState(IEnumerable<Tuple<enumCallStates, enumCallStateFlags>> a_states)
+	  {
+	    if (a_states == null)
+	    {
+	      return null;
+	    }
+
+	    CallState? ring = null;
+	    foreach (var t in a_states)
+	    {
+	      var stcs = t.Item1;
+	      var flags = t.Item2;
+	      switch (stcs)
+	      {
+	      case enumCallStates.enumCallStateNegotiationStarted:
+	        // Only the direction bits are compared, so other flags set on the same entry do not
+	        // hide an incoming call.
+	        var dir = flags & enumCallStateFlags.CSIR_Direction_Mask; // incoming vs. outgoing
+	        if (dir == enumCallStateFlags.CSIR_Direction_Incoming            || dir == enumCallStateFlags.CSIR_Direction_IncomingRequest)
+	        {
+	          if (ring.GetValueOrDefault() < CallState.Alerting)
+	            ring = CallState.Alerting;   // at least ringtone
+	        }
+	        // mute has priority
+	        if ((flags & enumCallStateFlags.CSIR_Mute) != 0)
+	        {
+	          // Muted negotiation maps to Ringback; since the checks only ever raise the value, a
+	          // muted entry can lift an incoming Alerting state up to Ringback.
+	          if (ring.GetValueOrDefault() < CallState.Ringback)
+	            ring = CallState.Ringback;
+	        }
+	        else if (ring.GetValueOrDefault() < CallState.Negotiating)
+	        {
+	          ring = CallState.Negotiating;
+	        }
+	        break;
+	      case enumCallStates.enumCallStateBusyAnnounce:
+	        // Busy announcement is applied with the same "only raise" rule, so its rank in
+	        // CallState decides whether it beats ringback.
+	        if (ring.GetValueOrDefault() < CallState.BusyAnnounce)
+	          ring = CallState.BusyAnnounce;
+	        break;
+	      }
+	    }
+	    return ring;
+	  }
+
+	  // Overload for arrays
+	  private static CallState? FindRingbackState(params CallState[] a_states)
+	  {
+	    // The array is passed as IEnumerable<CallState>, so this resolves to the CallState
+	    // overload below and not to the tuple overload. A null array returns null.
+	    return FindRingbackState(a_states as IEnumerable<CallState>);
+	  }
+
+	  // Additional overload for already extracted CallState (if the caller already mapped)
+
+	  private static CallState? FindRingbackState(IEnumerable<CallState> a_states)
+	  {
+	    if (a_states == null)
+	      return null;
+
+	    CallState? ring = null;
+	    foreach (var state in a_states)
+	    {
+	      // Only Ringing, Ringback and BusyAnnounce take part; every other state is ignored, and
+	      // the highest of these by enum order wins.
+	      switch (state)
+	      {
+	      case CallState.Ringing:
+	      case CallState.Ringback:
+		        case CallState.BusyAnnounce:
+	        if (ring.GetValueOrDefault() < state)
+	          ring = state;
+	        break;
+	      }
+	    }
+	    return ring;
+	  }
+
+	  internal bool IsRingback
+	  {
+	    get
+	    {
+	      return m_ringback != null;
+	    }
+	  }
+	  /// <summary>
+	  /// Starts, switches or stops the looping ringback or busy tone from the current call list.
+	  /// a_stop == true forces it off. Every path that does not reach the early return inside the
+	  /// lock falls through to the stop block at the end.
+	  /// </summary>
+	  internal void RefreshRingback(bool? a_stop = null)
+	  {
+	    if (m_disposed)
+	      return;
+	    if (!ConfigInternal.EnableAudioSignals)
+	      return;
+	    IDisposable oldRingback = null;
+	    try
+	    {
+	      IATTSoftphone connected = Connection;
+	      if (connected != null && IsInService)
+	      {
+	        // Null counts as "don't stop", so a call without an argument re-evaluates the tone.
+	        if (!a_stop ?? true)
+	        {
+	          IReadOnlyList<IATTCall> calls = connected.Line.CallList;
+	          // skip test calls
+	          if (calls.All(c => c.State != enumCallStates.enumCallStateTest))
+	          {
+	            // The selector returns a value tuple of (state tuple, call), which matches none of
+	            // the FindRingbackState parameter types as written.
+	            CallState? ringback = FindRingbackState(calls.Select(c => (Tuple.Create(c.State, c.Flags), GetCall(c.Guid, false))));
+	            if (ringback != null)
+	            {
+	              var sw1 = Stopwatch.StartNew();
+	              lock (m_ringbackLock)
+	              {
+	                sw1.Stop();
+	                NAHelpers.TraceSlow(Log, sw1, 250, () => "acquired m_ringbackLock");
+	                // The player is only rebuilt when the wanted state differs; calling again with
+	                // an unchanged state keeps the tone playing without restarting it.
+	                if (m_ringback == null || m_ringbackState != ringback)
+	                {
+	                  // don't ring, if there is no device
+	                  string deviceName = SelectedAudioRenderDevice ?? DefaultAudioRenderCommunicationDevice;
+	                  // These returns leave any current tone running, because they skip the stop
+	                  // block at the end of the method.
+	                  if (string.IsNullOrWhiteSpace(deviceName))
+	                    return;
+	                  // don't ring, if there is no unheld, needing an answer call
+	                  if (!HasActiveCalls(ringback == CallState.BusyAnnounce))
+	                    return;
+	                  // The old player is disposed inside the lock before its replacement is
+	                  // created, so two tones never overlap.
+	                  m_ringback.SafeDispose();
+	                  m_ringbackState = ringback.Value;
+	                  Stream ringbackSource = null;
+
+	                  switch (ringback)
+	                  {
+
+	                  case CallState.Ringing:
+	                    // Bits of AudioSignalFlags suppress single tones: 8 for Ringing, 2 for
+	                    // Ringback and 4 for BusyAnnounce. A set bit leaves ringbackSource null,
+	                    // so nothing plays, but m_ringbackState is still updated.
+	                    if (((int)ConfigInternal.AudioSignalFlags & 8) == 0)
+	                      ringbackSource = TelephonySoftphoneIceLinkV3.ringback_clean_1;
+	                    // Ringing uses the ringback sound and is stored as Ringback, so a later
+	                    // switch between Ringing and Ringback does not restart the tone.
+	                    m_ringbackState = CallState.Ringback;
+	                    break;
+	                  case CallState.Ringback:
+	                    if (((int)ConfigInternal.AudioSignalFlags & 2) == 0)
+	                      ringbackSource = TelephonySoftphoneIceLinkV3.ringback_clean_1;
+	                    break;
+	                  case CallState.BusyAnnounce:
+	                    if (((int)ConfigInternal.AudioSignalFlags & 4) == 0)
+	                      ringbackSource = TelephonySoftphoneIceLinkV3.busy_clean_1;
+	                    break;
+	                  }
+
+	                  if (ringbackSource != null)
+	                  {
+	                    var sw2 = Stopwatch.StartNew();
+
+	                    // The volume is read through a callback, so volume changes reach a tone
+	                    // that is already playing.
+	                    m_ringback = new NAPlaySound(ringbackSource, deviceName: deviceName, getVolume: () => { return ActiveSignalVolume(); }, loop: true, mixerHelper: AudioMixerHelpers, log: Log);
+	                    sw2.Stop();
+	                    NAHelpers.TraceSlow(Log, sw2, 250, () => "new NAPlaySound (ringback total)");
+	                    Log.TRACE("Ringback ON: state={0}", ringback);
+	                  }
+	                }
+	              }
+	              // Returning here skips the stop block below; every other path ends by stopping
+	              // the tone.
+	              return;
+	            }
+	          }
+	        }
+	      }
+	    }
+	    catch (Exception e)
+	    {
+	      Log.ERROR(e);
+	    }
+
+	    // The reference is taken and cleared under the lock, but disposed outside it, so a slow
+	    // dispose does not hold up other callers.
+	    lock (m_ringbackLock)
+	    {
+	      oldRingback = m_ringback; 
+	      m_ringback = null;
+	    }
+	    if (oldRingback != null)
+	    {
+	      oldRingback.SafeDispose();
+	      Log.TRACE("Ringback OFF");
+	    }
+	  }
+
+	  /// <summary>
+	  /// Plays the looping on-hook signal when the service is out or the line is dead and a call
+	  /// still needs it. Bit 32 of AudioSignalFlags turns this signal off.
+	  /// </summary>
+	  internal void SignalOnHook()
+	  {
+	    if (m_disposed)
+	      return;
+
+	    if (!ActiveEnableOnHookSignal)
+	      return;
+
+	    if (((int)ConfigInternal.AudioSignalFlags & 32) != 0)
+	      return;
+
+	    try
+	    {
+	      var phone = Connection;
+	      if (phone != null)
+	      {
+	        if (!IsInService || phone.Line.State == enumLineStates.LineDead)
+	        {
+	          lock (m_onHookLock)
+	          {
+	            // don't signal, if there is no device
+	            string deviceName = SelectedAudioRenderDevice ?? DefaultAudioRenderCommunicationDevice;
+	            if (string.IsNullOrWhiteSpace(deviceName))
+	              return;
+	            // don't signal if there is no active calls
+	            if (!HasActiveCalls(true))
+	              return;
+	            // Any earlier on-hook sound is disposed first, so repeated calls replace the
+	            // signal instead of stacking it.
+	            m_onHook.SafeDispose();
+	            m_onHook = new NAPlaySound(TelephonySoftphoneIceLinkV3.onhook_clean_1, deviceName: deviceName, getVolume: () => { return ActiveSignalVolume(); }, loop: true,
+	              deviceDelayMilliseconds: 1, mixerHelper: AudioMixerHelpers, limit: SignalOnHookDelay, log: Log);
+	            Log.TRACE("SignalOnHook started");
+
+	          }
+	        }
+	      }
+	    }
+	    catch (Exception e)
+	    {
+	      Log.ERROR(e);
+	    }
+	  }
+	  /// <summary>
+	  /// Builds the ring tone players. Returns null on failure unless a_throw is set. An empty
+	  /// ringtone name gives an empty ATMultiDispose, so callers can always dispose the result.
+	  /// </summary>
+	  private IDisposable DoPlayRingTone(string a_ringtone = null, string a_device = null, Func<float> a_getVolume = null, bool a_throw = false)
+	  {
+	    if (m_disposed)
+	      return null;
+	    try
+	    {
+
+	      bool autoDevice = false;
+	      if (a_ringtone == null)
+	      {
+	        // Order of choice: external selection, then internal selection, then the first
+	        // built-in ringtone.
+	        a_ringtone = SelectedRingToneExternal;
+	        if (string.IsNullOrEmpty(a_ringtone))
+	          a_ringtone = SelectedRingToneInternal;
+	        if (string.IsNullOrEmpty(a_ringtone))
+	          a_ringtone = m_ringtones.FirstOrDefault(); // we always add the first one
+	      }
+	      if (a_device == null)
+	      {
+	        if (ActiveEnableRingSignal)
+	          a_device = ActiveRenderDeviceName;
+	        if (a_device == null && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.CommunicationDevice))
+	          a_device = DefaultAudioRenderCommunicationDevice;
+	        // Set even when no device was found, so SelectedRingDevices and the console device are
+	        // still tried below.
+	        autoDevice = true;
+	      }
+	      Func<string, Func<float>> getVolume = deviceName =>
+	        {
+	          // The active call device rings at the signal volume without its device volume; every
+	          // other device uses RingVolume. An explicit a_getVolume overrides both.
+	          return a_getVolume ?? (string.Equals(deviceName, ActiveRenderDeviceName) ? (Func<float>)(() => ActiveSignalVolume(ignoreDeviceVolume: true)) : (() => RingVolume));
+	        };
+
+	      // Names in m_ringtones are resolved inside RingtoneFolder; any other name must be an
+	      // existing file path.
+	      if (m_ringtones.Contains(a_ringtone))
+	      {
+	        // internal ringtone
+	        a_ringtone = Path.Combine(RingtoneFolder, a_ringtone);
+	      }
+	      else if (string.IsNullOrEmpty(a_ringtone))
+	      {
+	        // no ringtone
+	        return new ATMultiDispose();
+	      }
+	      else if (!File.Exists(a_ringtone))
+	      {
+	        // no valid ringtone file
+	        throw new ATTSoftphoneException(new ArgumentException("a_ringtone"));
+	      }
+
+
+
+	      var renderDevices = new List<string>();
+	      if (autoDevice)
+	      {
+	        // render devices requested before
+	        renderDevices.AddRange(SelectedRingDevices);
+	        if (renderDevices.Count == 0 && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.ConsoleDevice) && !string.IsNullOrEmpty(DefaultAudioRenderConsoleDevice))
+	          renderDevices.Add(DefaultAudioRenderConsoleDevice);
+	      }
+	      // Prevents a second player on the same device when a_device is already listed.
+	      if (!string.IsNullOrEmpty(a_device) && !renderDevices.Contains(a_device))
+	        renderDevices.Add(a_device);
+
+	      // The delay is used only once: it is cleared before being checked, and dropped when its
+	      // start plus its duration is already in the past.
+	      var deviceDelay = m_delayNextRinging;
+	      m_delayNextRinging = null; // use once
+	      if (deviceDelay != null && (deviceDelay.Value.Item1 + deviceDelay.Value.Item2 < DateTime.Now))
+	        deviceDelay = null; // deviceDelay timeout reached
+
+	      // With zero devices this takes the multi branch and returns an empty ATMultiDispose.
+	      if (renderDevices.Count == 1)
+	      {
+	        // just one render device
+	        return new NAPlaySound(a_ringtone, renderDevices[0], getVolume(renderDevices[0]), true, null, AudioMixerHelpers, deviceDelay?.Item2, null, Log);
+
+	      }
+	      else
+	      {
+	        // Failure on one device is logged and the rest still ring; the first exception is
+	        // rethrown only if no device could be started.
+	        Exception e = null;
+	        // play ring tones on specified render devices
+	        var ret = new ATMultiDispose();
+
+	        foreach (var deviceName in renderDevices)
+	        {
+	          try
+	          {
+	            ret.Add(new NAPlaySound(a_ringtone, deviceName, getVolume(deviceName), true, null, AudioMixerHelpers, deviceDelay?.Item2, null, Log));
+	          }
+	          catch (Exception e2)
+	          {
+	            if (e == null)
+	              e = e2;
+	            Log.ERROR(e2);
+	          }
+	        }
+
+	        if (e != null && ret.Count == 0)
+	          throw e; // all render devices failed
+
+	        return ret;
+	      }
+	    }
+	    catch (Exception e)
+	    {
+	      Log.ERROR(e);
+	      if (a_throw)
+	        throw;
+	    }
+	    return null;
+	  }
+	  protected override async Task ConnectSignalling()
+	  {
+	    // A call from an STA thread is moved to the thread pool so that signalling starts on an
+	    // MTA thread.
+	    if (Thread.CurrentThread.GetApartmentState() == ApartmentState.STA)
+	      await Task.Run(() => base.ConnectSignalling()).ContinueWithThreadPool(); // start in MTA thread
+	    else
+	      await base.ConnectSignalling().ContinueWithThreadPool();
+	  }
+	  /// <summary>
+	  /// Re-reads the active audio devices and re-derives the default, console and communication
+	  /// devices, then reapplies the current selections. With a_delay set, it debounces: only the
+	  /// last delayed request that is still pending runs.
+	  /// </summary>
+	  private void RefreshDevices(bool a_delay = false)
+	  {
+	    if (a_delay)
+	    {
+	      var refreshDevicePending = Task.Delay(m_refreshDeviceDelay); 
+	      m_refreshDevicePending = refreshDevicePending;
+	      refreshDevicePending.ContinueWith(task =>
+	      {
+	        // avoid queing refreshes
+	        lock (m_refreshDeviceLock)
+	        {
+	          // A newer delayed call replaces m_refreshDevicePending, so older continuations see a
+	          // different task and do nothing.
+	          if (
+	            // no new refresh was scheduled during the delay
+	            ReferenceEquals(task, m_refreshDevicePending))
+	            RefreshDevices();
+	        }
+	      });
+	      return;
+	    }
+
+	    // When the lock cannot be taken within the timeout, the refresh is skipped and not
+	    // retried.
+	    if (!Monitor.TryEnter(m_refreshDeviceLock, m_refreshDeviceLockTimeout))
+	      return;
+	    bool needUpdate = false;
+	    try
+	    {
+	      var devices = NAHelpers.EnumerateAudioDevices(d => d.IsActive);
+	      NAHelpers.UpdateRenderDeviceIdCache(devices); // always refresh device ID cache
+
+	      // detect changes
+	      if (!devices.SequenceEqual(m_devicesAudio))
+	      {
+	        _ = m_devicesAudio.Swap(devices);
+	        Log.TRACE(() => NAHelpers.TraceDevices(devices));
+	      }
+	      else
+	      {
+	        Log.TRACE(() => $"{devices.Count} devices. Nothing has changed.");
+	      }
+
+	      // The sequence is lazy and is enumerated again at each later use; it works from the same
+	      // devices snapshot.
+	      var renderDevices = devices.Where(d => d.IsActive && (d.IsComposite || d.IsRender)).Select(d => d.RenderName);
+	      if (!renderDevices.SequenceEqual(m_devicesRender))
+	      {
+	        _ = m_devicesRender.Swap(renderDevices);
+	      }
+
+	      // detect TelephonyUI specific render devices
+	      var dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.AudConsoleDev));
+	      // The console device is kept only if it appears in the render list.
+	      if (dev != null && m_devicesRender.Contains(dev.RenderName))
+	        DefaultAudioRenderConsoleDevice = dev.RenderName;
+	      else
+	        DefaultAudioRenderConsoleDevice = null;
+
+	      if (!renderDevices.SequenceEqual(m_devicesAudioRender))
+	      {
+	        _ = m_devicesAudioRender.Swap(renderDevices);
+	      }
+
+	      // detect render communications device
+	      dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunications));
+	      if (dev != null && m_devicesAudioRender.Contains(dev.RenderName))
+	        DefaultAudioRenderCommunicationDevice = dev.RenderName;
+	      else
+	        DefaultAudioRenderCommunicationDevice = null;
+
+	      var captureDevices = devices.Where(d => d.IsActive && (d.IsComposite || d.IsCapture)).Select(d => d.CaptureName);
+	      if (!captureDevices.SequenceEqual(m_devicesAudioCapture))
+	      {
+	        var oldValue = m_devicesAudioCapture.Swap(captureDevices);
+	        // The server connection is updated only when capture availability flips between none
+	        // and some, and not on a plain change of device list.
+	        needUpdate = IsOpenEnabled && (oldValue.Count == 0) != (m_devicesAudioCapture.Count == 0);
+	      }
+
+	      // detect capture communications device
+	      dev = devices.FirstOrDefault(d => d.CaptureCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunications));
+	      if (dev != null && m_devicesAudioCapture.Contains(dev.CaptureName))
+	        DefaultAudioCaptureCommunicationDevice = dev.CaptureName;
+	      else
+	        DefaultAudioCaptureCommunicationDevice = null;
+
+	      // reselect devices according to new device list
+	      if (SelectedAudioDeviceConfig.Count > 0)
+	        SelectedAudioDeviceConfig = SelectedAudioDeviceConfig;
+	      else
+	      {
+	        // Assigning a property to itself runs its setter again, which reselects it against the
+	        // new list.
+	        SelectedAudioCaptureDevice = SelectedAudioCaptureDevice; // always reselect with fact flags
+	        SelectedAudioRenderDevice = SelectedAudioRenderDevice; // always reselect with fact flags
+	      }
+	    }
+	    catch (Exception e)
+	    {
+	      Log.ERROR(e);
+	    }
+	    finally
+	    {
+	      Monitor.Exit(m_refreshDeviceLock);
+	    }
+
+	    // This runs after the lock is released, so the connection update does not run while the
+	    // device lock is held.
+	    if (needUpdate)
+	      UpdateActiveServerConnection();
+	  }
+
+	  internal MMDevice ActiveCaptureDeviceObject
+	  {
+	    get
+	    {
+	      return m_activeCaptureDeviceObject;
+	    }
+	  }
+	  internal string ActiveCaptureDeviceName
+	  {
+	    get
+	    {
+	      return NAHelpers.GetDeviceName(ActiveCaptureDeviceObject);
+	    }
+	  }
+	  private Task RefreshActiveCaptureDeviceAsync()
+	  {
+	    // Runs on m_deviceUpdateQueue, so capture and render refreshes run one after the other.
+	    return m_deviceUpdateQueue.EnqueueFunc(async () =>
+	      {
+	        if (!IsOpenEnabled)
+	        {
+	          return;
+	        }
+
+	        if (!IsInService || !m_networkAvailable)
+	        {
+	          return;
+	        }
+
+	        var oldValue = m_activeCaptureDeviceObject;
+	        try
+	        {
+	          if (!ConfigInternal.EnableAudioCapture)
+	          {
+	            m_activeCaptureDeviceObject = null;
+	          }
+	          else if (string.IsNullOrEmpty(SelectedAudioCaptureDevice))
+	          {
+	            m_activeCaptureDeviceObject = null;
+	          }
+	          else
+	          {
+	            m_activeCaptureDeviceObject = SelectedAudioCaptureDevice != null ? NAHelpers.GetCapture(SelectedAudioCaptureDevice) : null;
+	          }
+	        }
+	        catch (Exception e)
+	        {
+	          Log.ERROR(e);
+	          m_activeCaptureDeviceObject = null;
+	        }
+	        // The conversation is rebuilt only when the device object reference changes.
+	        if (m_activeCaptureDeviceObject != oldValue)
+	        {
+	          Log.TRACE("m_activeCaptureDeviceObject = '{0}'", m_activeCaptureDeviceObject);
+	          await ReinitConversation("RefreshActiveCaptureDeviceAsync");
+
+	          AudioCaptureEnabled = AudioCaptureEnabled;
+	          UpdateActiveServerConnection();
+	        }
+	      });
+	  }
+
+	  internal Tuple<MMDevice, MMDevice, bool, bool> ActiveRenderDeviceObject
+	  {
+	    get
+	    {
+	      return m_activeRenderDeviceObject;
+	    }
+	  }
+	  internal string ActiveRenderDeviceName
+	  {
+	    get
+	    {
+	      var args = ActiveRenderDeviceObject;
+	      return args == null ? string.Empty : NAHelpers.GetDeviceName(args.Item1);
+	    }
+	  }
+	  /// <summary>
+	  /// Picks the render device in this order: console or communication default, then the
+	  /// LineState device, then a matching local configuration. It applies the Bluetooth
+	  /// preference, reports config changes, and reinitialises the conversation when the device
+	  /// changes.
+	  /// </summary>
+	  private Task RefreshActiveRenderDeviceAsync(bool a_deviceChanged = true)
+	  {
+	    return m_deviceUpdateQueue.EnqueueFunc(async () =>
+	      {
+	        if (!IsOpenEnabled)
+	        {
+	          return;
+	        }
+
+	        if (!IsInService || !m_networkAvailable)
+	        {
+	          return;
+	        }
+
+	        var olvValue = m_activeRenderDeviceObject;
+
+	        string deviceName;
+	        try
+	        {
+	          if (PreferConsoleDevice && DefaultAudioRenderConsoleDevice != null)
+	            deviceName = DefaultAudioRenderConsoleDevice;
+	          else
+	            deviceName = DefaultAudioRenderCommunicationDevice; // default communications device
+
+	          // use device from current LineState
+	          deviceName = LineState?.RenderDevices?.FirstOrDefault() ?? deviceName;
+
+	          // use local configuration, if it matches a filter
+	          deviceName = ConfigInternal.PreferredRenderDeviceConfiguration(DeviceFilters.Select(NAHelpers.ConvertFilter), deviceName, false, deviceFilter: NAHelpers.ConvertFilter) ?? deviceName;
+
+	          // Makes the selection follow the localized name, or clears a selection whose device
+	          // no longer resolves, so the code falls back to the default device.
+	          if (!m_flagPreferBluetooth && !string.IsNullOrEmpty(deviceName))
+	          {
+	            MMDevice d = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName, useCache: false) : NAHelpers.GetRender(deviceName, useCache: false);
+	            var deviceNameLocalized = NAHelpers.GetDeviceNameLocalized(d);
+
+	            if (string.Equals(deviceName, deviceNameLocalized, StringComparison.OrdinalIgnoreCase) || string.Equals(deviceName, NAHelpers.GetDeviceName(d), StringComparison.OrdinalIgnoreCase))
+	            {
+	              // deviceName is localized or unlocalized device name
+	              SelectedAudioRenderDevice = deviceNameLocalized;
+	            }
+	            else if (!string.IsNullOrEmpty(SelectedAudioRenderDevice))
+	            {
+	              d = !IsAudioRenderDuplex ? (PreferConsoleDevice ? NAHelpers.GetConsoleRender(SelectedAudioRenderDevice, useCache: false) : NAHelpers.GetRender(SelectedAudioRenderDevice, useCache: false)) : null;
+	              deviceNameLocalized = NAHelpers.GetDeviceNameLocalized(d);
+	              if (!string.Equals(SelectedAudioRenderDevice, deviceNameLocalized, StringComparison.OrdinalIgnoreCase))
+	              {
+	                // SelectedAudioRenderDevice or its localized name does not exist. Clear selection and fallback to default device.
+	                SelectedAudioRenderDevice = null;
+	              }
+	            }
+	          }
+	        }
+	        catch (Exception e)
+	        {
+	          Log.ERROR(e);
+	          m_activeRenderDeviceObject = null;
+	          // Returns before the change report and the AudioDeviceChanged event.
+	          return;
+	        }
+
+	        if (string.IsNullOrEmpty(deviceName))
+	        {
+	          m_activeRenderDeviceObject = null;
+	        }
+	        else if (m_flagPreferBluetooth)
+	        {
+	          // workaround for Microsoft Basic audio
+	          var isConsoleDevice = PreferConsoleDevice;
+	          m_activeRenderDeviceObject = null;
+	          // Loops through candidate devices while preferring Bluetooth. Each continue changes
+	          // deviceName or clears m_flagPreferBluetooth, and a cleared flag stops later passes
+	          // from reaching the Bluetooth search.
+	          while (true)
+	          {
+	            try
+	            {
+	              MMDevice d = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName) : NAHelpers.GetRender(deviceName);
+
+	              // d could be a USB headset, which is targeted to communication and media devices,
+	              // but we only want a communication device.
+	              if (d != null)
+	              {
+	                if (SelectedAudioRenderDevice != null && !SelectedAudioRenderDevice.Equals(deviceName))
+	                  SelectedAudioRenderDevice = null;
+
+	                bool isBluetooth = false;
+	                var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.RenderName == deviceName);
+	                // Wireless is only known when exactly one composite render device has this
+	                // name; otherwise it is treated as not wireless.
+	                if (devices.Count == 1)
+	                {
+	                  isBluetooth = devices[0].IsWireless;
+	                }
+	                m_activeRenderDeviceObject = Tuple.Create(d, d, isConsoleDevice, isBluetooth);
+	                break;
+	              }
+	              else
+	              {
+	                // m_flagPreferBluetooth is active and there is no bluetooth headset
+	                var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.IsWireless);
+	                if (devices.Count == 0)
+	                {
+	                  // can't find any bluetooth device -> deactivate m_flagPreferBluetooth
+	                  m_flagPreferBluetooth = false;
+	                  deviceName = LineState?.RenderDevices?.FirstOrDefault() // use device from current LineState
+	                    ?? (ConfigInternal.PreferConsoleDevice ? DefaultAudioRenderConsoleDevice : DefaultAudioRenderDevice) // use default console device
+	                    ?? SelectedAudioRenderDevice;
+	                  if (deviceName == null)
+	                    break;
+	                  continue;
+	                }
+	                else if (devices.Count == 1)
+	                {
+	                  // upgrade to next bluetooth device
+	                  if (deviceName.Equals(devices[0].RenderName))
+	                  {
+	                    // audio device is switching to console device
+	                    // -> break to console device
+	                    m_flagPreferBluetooth = false;
+	                    // The flag is cleared, so the next pass with a null device falls to the
+	                    // non-wireless search with the same name.
+	                    continue;
+	                  }
+	                  deviceName = devices[0].RenderName;
+	                  continue;
+	                }
+	                else
+	                {
+	                  Log.ERROR($"m_flagPreferBluetooth: Too many active bluetooth audio devices ({devices.Count})");
+	                  m_activeRenderDeviceObject = null;
+	                }
+	              }
+	            }
+	            catch (Exception e)
+	            {
+	              Log.ERROR(e);
+	              m_activeRenderDeviceObject = null;
+	            }
+	            break;
+	          }
+
+	          if (m_activeRenderDeviceObject != null)
+	          {
+	            Log.TRACE("m_activeRenderDeviceObject = '{0}' (PreferBluetooth)'", NAHelpers.GetDeviceName(m_activeRenderDeviceObject.Item1));
+	          }
+	        }
+	        else
+	        {
+	          try
+	          {
+	            MMDevice device = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName) : NAHelpers.GetRender(deviceName);
+	            bool isBluetooth = false;
+	            var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.RenderName == deviceName);
+	            if (devices.Count == 1)
+	            {
+	              isBluetooth = devices[0].IsWireless;
+	            }
+	            m_activeRenderDeviceObject = device != null ? Tuple.Create(device, device, PreferConsoleDevice, isBluetooth) : null;
+	            if (m_activeRenderDeviceObject != null && !m_flagPreferBluetooth)
+	            {
+	              // This enables the Bluetooth preference for the next refresh when a
+	              // configuration prefers devices whose friendly name begins with bluetoothPrefix.
+	              var preferredBluetooth = ConfigInternal.PreferredRenderDeviceConfiguration(new[] { new Func<MMDevice, bool>(d => d.FriendlyName.StartsWith(bluetoothPrefix)) }, null, false, null);
+	              m_flagPreferBluetooth = preferredBluetooth != null;
+	            }
+	            if (m_activeRenderDeviceObject != null)
+	            {
+	              Log.TRACE("m_activeRenderDeviceObject = '{0}'", NAHelpers.GetDeviceName(m_activeRenderDeviceObject.Item1));
+	            }
+	          }
+	          catch (Exception e)
+	          {
+	            Log.ERROR(e);
+	            m_activeRenderDeviceObject = null;
+	          }
+	        }
+
+	        var newValue = m_activeRenderDeviceObject;
+	        var rejectFile = (ATTAudioConfig)null;
+	        if (newValue != null)
+	        {
+	          // Config entries of the form "ExcludeFilename:x" match files that contain x. Other
+	          // filters use ".".
+	          var audioConfig = ConfigInternal.AudioConfig("FileFilter", " " + NAHelpers.GetDeviceName(newValue.Item1));
+	          rejectFile = ConfigInternal.PreferredRenderDeviceConfiguration(audioConfig, null, false, (file, filter) =>
+	            {
+	              var filterValue = ".";
+	              if (filter.Contains(":"))
+	              {
+	                var filterParts = filter.Split(new[] { ':' }, 2);
+	                if (filterParts[0].Equals("ExcludeFilename", StringComparison.OrdinalIgnoreCase))
+	                  filterValue = filterParts[1];
+	              }
+	              return file.Contains(filterValue);
+	            }
+	            );
+	        }
+	        // Counts as the same device if both IDs or both friendly names match, so a change of
+	        // ID alone does not trigger a reinit.
+	        var isSame = (olvValue != null) && (newValue != null) && ((olvValue.Item1.ID == newValue.Item1.ID && olvValue.Item2.ID == newValue.Item2.ID)
+	          || (olvValue.Item1.FriendlyName == newValue.Item1.FriendlyName && olvValue.Item2.FriendlyName == newValue.Item2.FriendlyName));
+
+	        // The report is sent only when the reject config changes in presence, ring file or
+	        // Occurred time. Two entries that both have empty ring files always count as changed.
+	        if ((m_rejectFile == null) != (rejectFile == null) || (rejectFile != null &&
+	            (string.IsNullOrEmpty(m_rejectFile.RingFile) != string.IsNullOrEmpty(rejectFile.RingFile) || (
+	              ((string.IsNullOrEmpty(m_rejectFile.RingFile) && string.IsNullOrEmpty(rejectFile.RingFile)) ||
+	                (!string.IsNullOrEmpty(m_rejectFile.RingFile) && !m_rejectFile.RingFile.Equals(rejectFile.RingFile, StringComparison.OrdinalIgnoreCase)) ||
+	                m_rejectFile.Occurred == null || rejectFile.Occurred == null || m_rejectFile.Occurred.Value.ToString() != rejectFile.Occurred.Value.ToString()
+	                )))))
+	        {
+	          m_rejectFile = rejectFile;
+	          try
+	          {
+	            // The event is only prepared when the queue was empty before, so a single
+	            // preparation drains several queued entries.
+	            var queueNetworkInformation = m_networkInformationEventsQueue.Count == 0;
+	            var rf = m_rejectFile == null ? null : (m_rejectFile.RingFile.Length == 0 ? " without ringfile" : ", Countdown = " + m_rejectFile.Countdown + "s, Ringfile='" + m_rejectFile.RingFile + "'");
+	            m_networkInformationEventsQueue.Enqueue("options/softphoneconfiguration", (deviceName ?? "") + ", A/V=" + AudioVideoScope + (m_rejectFile != null ? ", silent" : "") + rf + (PreferConsoleDevice ? ", preferConsole" : ""));
+
+	            if (queueNetworkInformation && NetworkInformationEvents)
+	              PrepareNetworkInformationEvent();
+	          }
+	          catch (Exception e)
+	          {
+	            Log.ERROR(e);
+	          }
+	        }
+
+	        if (!isSame)
+	        {
+	          // device changed
+	          await ReinitConversation("RefreshActiveRenderDeviceAsync");
+
+	          UpdateActiveServerConnection();
+	        }
+	        else if (a_deviceChanged && newValue != null)
+	        {
+	          // The device is the same, so only the ringback volume is refreshed instead of
+	          // rebuilding the conversation.
+	          var activeSignalVolume = ActiveSignalVolume();
+	          var ringback = m_ringback;
+	          if (ringback != null)
+	            ringback.Volume = activeSignalVolume;
+	        }
+
+	        AudioDeviceChanged?.Invoke(this, EventArgs.Empty);
+	      });
+	  }
+
+	  /// <summary>
+	  /// Returns an empty list, never null, when there is no local media or the call throws.
+	  /// </summary>
+	  internal List<FMAudioSource> GetActiveAudioSources()
+	  {
+	    var result = new List<FMAudioSource>();
+	    try
+	    {
+	      var localmedia = m_localMedia.FM();
+	      if (localmedia != null)
+	      {
+	        var audioSource = localmedia.GetAudioSource();
+	        if (audioSource != null)
+	          result.Add(audioSource);
+	      }
+	    }
+	    catch (Exception e) { Log.ERROR(e); }
+	    return result;
+	  }
+	}
+}

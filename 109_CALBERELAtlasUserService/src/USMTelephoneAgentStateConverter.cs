@@ -1,0 +1,31 @@
+using CALBEREL.Atlas.Telephony;
+
+namespace CALBEREL.Atlas.UserService
+{
+    /// <summary>
+    /// Usm telephone agent state converter.
+    /// </summary>
+	public class USMTelephoneAgentStateConverter
+    {
+
+        /// <summary>
+        /// Checks run in a fixed priority order, so when several flags are set the first match
+        /// wins: LoggedOff beats Ready, Ready beats WorkingAfterCall, then Busy, then NotReady.
+        /// </summary>
+        public static USMTelephoneAgentState Convert(enumAgentStates a_agentStates)
+        {
+            if (a_agentStates.HasFlag(enumAgentStates.LoggedOff)) { return USMTelephoneAgentState.LoggedOff; }
+            if (a_agentStates.HasFlag(enumAgentStates.Ready)) { return USMTelephoneAgentState.Ready; }
+            if (a_agentStates.HasFlag(enumAgentStates.WorkingAfterCall)) { return USMTelephoneAgentState.WorkingAfterCall; }
+            if (a_agentStates.HasFlag(enumAgentStates.Busy)) { return USMTelephoneAgentState.Busy; }
+            if (a_agentStates.HasFlag(enumAgentStates.NotReady)) { return USMTelephoneAgentState.NotReady; }
+
+            // Reached when none of the five flags is set, including a value of zero.
+            return USMTelephoneAgentState.Unknown;
+        }
+
+    
+    }
+
+ 
+}

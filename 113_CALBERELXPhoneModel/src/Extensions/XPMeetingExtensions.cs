@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.ATExtensions;
+using CALBEREL.Atlas.ATObjectExtensions;
+using CALBEREL.Atlas.ATReadExtensions;
+using CALBEREL.Atlas.ConferenceLib;
+using CALBEREL.Atlas.ConferenceLib.Client;
+using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.TPL;
+using CALBEREL.Atlas.User;
+using CALBEREL.XPhone.Model.Converter;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Conference;
+
+namespace CALBEREL.XPhone.Model.Extensions
+{
+    public static class XPMeetingExtensions
+    {
+        public static async Task<ATCMeetingMember.AddRequest> ToMeetingMemberRequestAsync(
+            this XPCMember a_member, bool a_internalModerator = false)
+        {
+            if (a_member == null)
+            {
+                throw new ArgumentNullException(nameof(a_member));
+            }
+
+            if (!a_member.IsSelf &&
+                !ATUri.IsUriValidAndNotEmpty(a_member.Uri, true, ATUri.UriKind.XmppXphoneDn, ATUri.UriKind.Email))
+            {
+                var uri = await a_member.TryGetUriAsync(ATUri.UriKind.XmppXphoneDn).ContinueWithThreadPool();
+                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XmppXphoneDn, true))
+                {
+                    return new ATCMeetingMember.AddRequest
+                    {
+                        UserId = a_member.Uri,
+                    };
+                }
+
+                return new ATCMeetingMember.AddRequest
+                {
+                    ContactInfo = new ATCMeetingMemberContactInfo(
+                        (string)XPCMediaToStringConverter.Instance.Convert(a_member.Description,
+                            XPCMediaToStringConverter.Parameter.Default),
+                        null,
+                        null,
+                        null,
+                        null,
+                        null)
+                };
+            }
+            
+
+            var xpPhoneUserUri = ATUserCltServices.TryParseXPhoneUserConstXmpp(a_member.Uri);
+
+
+            return new ATCMeetingMember.AddRequest
+            {
+                UserId = a_member.Uri,
+                Role = a_member.IsSelf ? ATCMeetingMemberRole.Initiator :
+                    a_internalModerator ? ATCMeetingMemberRole.InternOrganizer :
+                    xpPhoneUserUri?.Item2 == true ? ATCMeetingMemberRole.Organizer : ATCMeetingMemberRole.Guest,
+            };
+        }
+
+
+        internal static ATTSetupConference ConvertToConference(ATCMeetingContainer a_meeting,
+             ATCMeetingAppointment a_appointment)
+        {
+            if (a_meeting == null)
+            {
+                throw new ArgumentNullException(nameof(a_meeting));
+            }
+
+            if (a_appointment == null)
+            {
+                throw new ArgumentNullException(nameof(a_appointment));
+            }
+
+            if (!a_meeting.Appointments.Contains(a_appointment))
+            {
+                return null;
+            }
+
+            a_meeting.TryGetRoom(a_appointment.Id, out var room);
+
+            var settings = room?.Settings ?? a_appointment.Settings ?? a_meeting.Settings ?? a_meeting.DefaultSettings;
+
+            ATTConferenceDialInData dialInData = null;
+            if (a_meeting.AudioAccess?.DialInData?.Length > 0)
+            {
+                dialInData = new ATTConferenceDialInData(a_meeting.AudioAccess?.DialInData);
+            }
+
+            var attConference = new ATTSetupConference(ATTSetupConferenceSender.User, a_appointment.Id, room?.MediaIdAudioVideo)
+            {
+                ServerMsg = ATTSetupConferenceServerMsg.Setup
+            };
+            if (attConference.ServerMsg is ATTSetupConferenceServerMsg.Setup or ATTSetupConferenceServerMsg.Fault)
+            {
+                attConference.Started = room != null || a_appointment.State == ATCMeetingAppointmentState.Started;
+                attConference.IsActive = a_appointment.State == ATCMeetingAppointmentState.Running;
+                attConference.Culture = settings.Language;
+                attConference.StartTime = a_appointment.StartTime;
+                attConference.LastModifiedTime = DateTime.UtcNow;
+                attConference.ExpectedEndTime = a_appointment.EndTime ?? DateTime.MinValue;
+                attConference.Subject = a_meeting.Subject;
+                attConference.Password = a_meeting.Access?.CommonId;
+                attConference.ModeratorPassword = a_meeting.Access?.ModeratorId;
+                attConference.Sender = ATTSetupConferenceSender.MeetingManager;
+                attConference.SendMailFlags = ATTSetupConferenceSendMail.None;
+                attConference.Flags = a_appointment.Type == ATCMeetingAppointmentType.PlainMeeting
+                    ? ATTSetupConferenceFlags.ConfInitiated_1
+                    :
+                    a_appointment.Type == ATCMeetingAppointmentType.Webinar
+                        ? ATTSetupConferenceFlags.Webinar_2
+                        : ATTSetupConferenceFlags.None;
+            }
+
+            var overrideMembers = a_appointment.OverrideMembers;
+            var selfMemberFound = false;
+            foreach (var member in a_meeting.Members)
+            {
+                if (!member.Role.IsOrganizer() && overrideMembers is {Length: > 0} &&
+                    !overrideMembers.Contains(member.MemberId))
+                {
+                    continue;
+                }
+
+                var attMember = ConvertToConferenceMember(member, a_appointment, dialInData);
+                if (attMember == null)
+                {
+                    continue;
+                }
+
+                if (member.IsSelf)
+                {
+                    selfMemberFound = true;
+                }
+
+                attConference.Members.Add(attMember);
+            }
+
+            if (!selfMemberFound)
+            {
+                return null;
+            }
+
+            attConference.AddOrUpdateAppointment(a_appointment);
+            return attConference;
+        }
+
+        #region Conversion Atlas to Telephiny
+
+        internal static ATTSetupConferenceMember ConvertToConferenceMember(ATCMeetingMember a_member,
+            ATCMeetingAppointment a_appointment, ATTConferenceDialInData a_dialInData)
+        {
+            if (a_member == null)
+            {
+                throw new ArgumentNullException(nameof(a_member));
+            }
+
+            if (a_appointment == null)
+            {
+                throw new ArgumentNullException(nameof(a_appointment));
+            }
+
+            var attMember = new ATTSetupConferenceMember(a_member.MemberId);
+
+            switch (a_member.Role)
+            {
+                case ATCMeetingMemberRole.InternOrganizer:
+                    attMember.User = ATTSetupConferenceUser.InternOrganizer;
+                    break;
+                case ATCMeetingMemberRole.Organizer:
+                case ATCMeetingMemberRole.Guest:
+                    attMember.User = ATTSetupConferenceUser.User;
+                    break;
+                case ATCMeetingMemberRole.Admin:
+                    attMember.User = ATTSetupConferenceUser.Secretary;
+                    break;
+                case ATCMeetingMemberRole.Initiator:
+                    attMember.User = ATTSetupConferenceUser.InitiatorUser;
+                    break;
+                case ATCMeetingMemberRole.Invited:
+                case ATCMeetingMemberRole.PreInvited:
+                case ATCMeetingMemberRole.Requested:
+                    break;
+            }
+
+
+            var memberInfo = a_member.ContactInfo ?? ATCMeetingMemberContactInfo.Empty;
+
+            attMember.UserId = a_member.UserId;
+            attMember.XpXmppAddress = ATUri.IsUriValidAndNotEmpty(a_member.UserId, ATUri.UriKind.XmppXphoneDn, true)
+                ? a_member.UserId.Value
+                : null;
+            attMember.SetEmailAddresses(memberInfo?.EMailAddresses);
+            attMember.SendMailResult = ATTSetupConferenceSendMailResult.NoNeed;
+            attMember.DisplayName = memberInfo?.DisplayName;
+            attMember.DnReference = memberInfo?.ContactDN?.Value;
+
+            attMember.DialInData = a_dialInData;
+            attMember.SetPossibleFromNumbers(memberInfo?.TelephoneNumbers?.Select(x => ATTCallNumber.Construct(x.Number)));
+
+            attMember.DialInId = a_member.Access?.MemberPin;
+
+            return attMember;
+        }
+        
+        public static List<ATTSetupConference> ConvertToConference(this IEnumerable<(ATCMeetingContainer, ATCMeetingAppointment)> a_meetings)
+        {
+            if (a_meetings == null)
+            {
+                return null;
+            }
+
+            var attConferences = new List<ATTSetupConference>();
+            try
+            {
+                foreach (var item in a_meetings)
+                {
+                    var attConference = ConvertToConference(item.Item1, item.Item2);
+                    if(attConference != null)
+                    {
+                        attConferences.Add(attConference);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                XPLog.Meeting.ERROR(ex);
+            }
+
+            return attConferences;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,5 @@
+namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
+{
+    public delegate void 
+        SingleProcessAdapterNotificationDelegate(SingleProcessAdapterNotificationType a_what, object a_msg);
+}

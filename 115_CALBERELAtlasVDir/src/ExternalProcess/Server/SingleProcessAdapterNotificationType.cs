@@ -1,0 +1,9 @@
+namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
+{
+    public enum SingleProcessAdapterNotificationType
+    {
+        Undefined = 0,
+        CancelSearchWorker,
+        ConnectionStateChanged
+    }
+}

@@ -1,0 +1,9 @@
+namespace CALBEREL.Atlas.VDir.IndexRepository
+{
+    public interface IVDIndexRepositoryScanBase : IVDIndexRepositoryBase
+    {
+        void PrepareScan();
+        void FinishScan();
+        void AbortScan();
+    }
+}

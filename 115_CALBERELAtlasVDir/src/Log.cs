@@ -1,0 +1,48 @@
+using CALBEREL.Atlas.Log;
+
+namespace CALBEREL.Atlas.VDir
+{
+	public sealed class Log
+	{
+		private static readonly IATLoggingEx CltLogBridge = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateSharedLog("VDir", "", "VDirDirectorySearch", default(ATLogLevelCategory)));
+
+		/// <summary>
+		/// A boxed object used only as the lock for lazily creating the module log.
+		/// </summary>
+		private static object m_csModule = 1;
+		private static ATLoggingEx m_logModule;
+
+		/// <summary>
+		/// An external process and a client process get their own loggers; otherwise a single
+		/// shared module log is created once, using double-checked locking.
+		/// </summary>
+		public static IATLoggingEx Common
+		{
+			get
+			{
+				if (ExternalProcess.ATProcessInfo.IsInExternalProcess)
+				{
+					return ExternalProcess.Process.ATExternalProcessLogHelper.Log;
+				}
+
+				if (ExternalProcess.ATProcessInfo.IsClientProcess)
+				{
+					return CltLogBridge;
+				}
+
+				if (null == m_logModule)
+				{
+					lock (m_csModule)
+					{
+						if (null == m_logModule)
+						{
+							m_logModule = new ATLoggingEx("VDir", "General");
+						}
+					}
+				}
+
+				return m_logModule;
+			}
+		}
+	}
+}

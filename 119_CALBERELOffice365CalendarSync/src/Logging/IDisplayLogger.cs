@@ -1,0 +1,7 @@
+namespace CALBEREL.Office365.CalendarSync.Logging
+{
+    public interface IDisplayLogger
+    {
+        string ToDisplayString();
+    }
+}

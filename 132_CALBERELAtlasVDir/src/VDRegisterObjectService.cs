@@ -1,0 +1,4 @@
+namespace CALBEREL.Atlas.VDir {
+    public partial class VDRegisterObjectService : IVDRegisterObjectService {
+    }
+}

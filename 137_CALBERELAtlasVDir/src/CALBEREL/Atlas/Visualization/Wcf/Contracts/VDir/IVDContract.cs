@@ -1,0 +1,17 @@
+using CALBEREL.Atlas.Connection;
+using CALBEREL.Atlas.Moduleviews.Wcf.Contracts.Contact;
+using CALBEREL.Atlas.Visualization.VDir;
+using System;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+
+namespace CALBEREL.Atlas.Visualization.Wcf.Contracts.VDir
+{
+    [ServiceContract(CallbackContract = typeof(IATServiceBaseCallbackContract), SessionMode = SessionMode.Required)]
+    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    public interface IVDContract : IATServiceBaseContract, IVDResourceExplorerContract, IATVisualResourceExplorerContract, IATVisualResourceExplorerServerContract, IATVisualResourceExplorerUserContract
+    {
+        [OperationContract(Action = "*", ReplyAction = "*")]
+        Message ProcessUnknownMessage(Message requestMessage);
+    }
+}

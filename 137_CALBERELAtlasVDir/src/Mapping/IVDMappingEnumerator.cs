@@ -1,0 +1,14 @@
+using System.Collections;
+using System.Windows;
+using System.Xml.XPath;
+
+namespace CALBEREL.Atlas.VDir.Mapping
+{
+    public interface IVDMappingEnumerator : IEnumerator
+    {
+        new VDMappingEntry Current
+        {
+            get;
+        }
+    }
+}
