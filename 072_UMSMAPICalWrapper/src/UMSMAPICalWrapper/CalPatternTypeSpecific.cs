@@ -71,5 +71,10 @@ namespace UMSMAPICalWrapper
         {
             get { return occurrence; }
         }
+
+        public int N//only with CalRecurrenceMonthNth, same as Occurrence
+        {
+            get { return occurrence; }
+        }
     }//end of CalPatternTypeSpecific
 }

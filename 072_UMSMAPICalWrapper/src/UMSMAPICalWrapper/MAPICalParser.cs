@@ -2,7 +2,7 @@ using System;
 
 namespace UMSMAPICalWrapper
 {
-    public class MAPITZParser
+    public partial class MAPITZParser
     {
         /// <summary>
         /// Creates MAPITZParser instance
