@@ -29,6 +29,19 @@ namespace CALBEREL.Atlas.Telephony.SoftphoneXmlLib
         SLAVE,
 
         KEEPALIVE,
+
+        // Names of the later interface version, used by the softphone base (101).
+        AudioLocalMute,
+
+        VideoTransmission,
+
+        SupportedSoftphoneTypes,
+
+        DeviceSlave,
+
+        AudioLocalIce,
+
+        ServerAlive,
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
@@ -57,6 +70,31 @@ namespace CALBEREL.Atlas.Telephony.SoftphoneXmlLib
         SET_SPEAKER,
 
         EARLY_INITIAL_SDP,
+
+        // Names of the later interface version, used by the softphone base (101).
+        CreateCall,
+
+        SDPInitOffer,
+
+        SDPOffer,
+
+        SDPAnswer,
+
+        ICECandidates,
+
+        Connected,
+
+        Disconnected,
+
+        Cancel,
+
+        MuteCapture,
+
+        SecondAudioDevice,
+
+        StartMedia,
+
+        DisableMedia,
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
@@ -73,6 +111,13 @@ namespace CALBEREL.Atlas.Telephony.SoftphoneXmlLib
         BOOL,
 
         INTEGER,
+
+        // Names of the later interface version, used by the softphone base (101).
+        None,
+
+        Sdp,
+
+        Boolean,
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
@@ -85,6 +130,15 @@ namespace CALBEREL.Atlas.Telephony.SoftphoneXmlLib
         SUCCESS,
 
         ERROR,
+
+        // Names of the later interface version, used by the softphone base (101).
+        None,
+
+        OK,
+
+        Success,
+
+        Error,
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
@@ -97,6 +151,13 @@ namespace CALBEREL.Atlas.Telephony.SoftphoneXmlLib
         ON,
 
         OFF,
+
+        // Names of the later interface version, used by the softphone base (101).
+        ClientSupported,
+
+        ServerSupported,
+
+        Unsupported,
     }
 
     #endregion Enums

@@ -20,5 +20,22 @@ namespace Foundation.Tests
             Assert.Equal("b", got.Component1);
             Assert.Equal(3, got.Component2);
         }
+
+        [Fact]
+        public void Split_forges_one_input_into_both_ports_Output1_first()
+        {
+            var split = new Split<string, int, string>(x => x.Length, x => x.ToUpperInvariant());
+            var seen = new System.Collections.Generic.List<string>();
+            split.Output1 += n => seen.Add("1:" + n);
+            split.Output2 += s => seen.Add("2:" + s);
+            split.Input("ab");
+            Assert.Equal(new[] { "1:2", "2:AB" }, seen);
+
+            // The default factories cast; a mismatch fails at Input, not at construction.
+            var cast = new Split<object, string, int>();
+            cast.Output1 += _ => { };
+            cast.Output2 += _ => { };
+            Assert.Throws<System.InvalidCastException>(() => cast.Input("x"));
+        }
     }
 }
