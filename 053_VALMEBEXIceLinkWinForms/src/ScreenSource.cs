@@ -2,11 +2,12 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using WinForms = System.Windows.Forms;
 using System.Collections.Generic;
 
 namespace VALMEBEX.IceLink.WinForms
 {
+	using WinForms = System.Windows.Forms;
+
 	/// <summary>
 	/// The screen source API.
 	/// </summary>
