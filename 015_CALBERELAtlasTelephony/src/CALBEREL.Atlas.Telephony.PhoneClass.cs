@@ -14,7 +14,7 @@ namespace CALBEREL.Atlas.Telephony {
     [TypeLibType(TypeLibTypeFlags.FCanCreate)]
     [ClassInterface(ClassInterfaceType.None)]
     [ComSourceInterfaces("CALBEREL.Atlas.Telephony._IPhoneCmdEvents\0\0")]
-    public class PhoneCmdTapi2TelClass : IPhoneCmd3, PhoneCmdTapi2Tel, _IPhoneCmdEvents_Event, IObjLicenseSimple, IPhoneCmd, IPhoneCmd2 {
+    public partial class PhoneCmdTapi2TelClass : IPhoneCmd3, PhoneCmdTapi2Tel, _IPhoneCmdEvents_Event, IObjLicenseSimple, IPhoneCmd, IPhoneCmd2 {
 
         /// <summary>
         /// MarshalAs Struct sends the object as a VARIANT. From C#, an Optional object parameter

@@ -72,20 +72,18 @@ namespace CALBEREL.Atlas.Telephony {
 			[In, Optional, MarshalAs(UnmanagedType.Struct)] object Data);
 
 		/// <summary>
-		/// IndexerName exposes the indexer to COM as CallState instead of Item; hCall 0 is the
-		/// default passed when no call handle is given.
+		/// CallState takes the call handle, so like CallNumber it is a get_/set_ pair sharing one
+		/// DispId; hCall 0 is the default passed when no call handle is given.
 		/// </summary>
-		[IndexerName("CallState")]
-        [DispId(7)]
-        enumCallStates this[[In] int hCall = 0] {
-            [MethodImpl(MethodImplOptions.InternalCall)]
-            [DispId(7)]
-            get;
-            [MethodImpl(MethodImplOptions.InternalCall)]
-            [DispId(7)]
-            [param: In]
-            set;
-        }
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[SpecialName]
+		[DispId(7)]
+		enumCallStates get_CallState([In] int hCall = 0);
+
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[SpecialName]
+		[DispId(7)]
+		void set_CallState([In, Optional, DefaultParameterValue(0)] int hCall, [In] enumCallStates pVal);
         
         [DispId(8)]
         new enumLineStates LineState {

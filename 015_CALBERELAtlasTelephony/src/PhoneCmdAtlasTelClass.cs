@@ -12,7 +12,7 @@ namespace CALBEREL.Atlas.Telephony
     /// implements list, or event hookup will not find the sinks.
     /// </summary>
     [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("BB8F987F-849F-46E0-82D7-4BC251B63729"), ClassInterface(ClassInterfaceType.None), ComSourceInterfaces("CALBEREL.Atlas.Telephony._IPhoneCmdEvents\0CALBEREL.Atlas.Telephony._IPhoneAuxSrvEvents\0\0")]
-    public class PhoneCmdAtlasTelClass : IPhoneCmd3, PhoneCmdAtlasTel, _IPhoneCmdEvents_Event, IObjLicenseSimple, IPhoneCmd, IPhoneCmd2, IPhoneAuxSrv, _IPhoneAuxSrvEvents_Event
+    public partial class PhoneCmdAtlasTelClass : IPhoneCmd3, PhoneCmdAtlasTel, _IPhoneCmdEvents_Event, IObjLicenseSimple, IPhoneCmd, IPhoneCmd2, IPhoneAuxSrv, _IPhoneAuxSrvEvents_Event
     {
         /// <summary>
         /// Options parameters here and below are marshalled as VARIANT. When a caller omits one, C#

@@ -200,7 +200,7 @@ namespace CALBEREL.Atlas.Telephony {
 
 
 		public void Dispose() {
-			Finalize();
+			typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
 			// Suppressing finalization after the cleanup keeps the runtime from running it a
 			// second time.
 			GC.SuppressFinalize(this);
@@ -343,7 +343,7 @@ namespace CALBEREL.Atlas.Telephony {
 		}
 
 		public void Dispose() {
-			Finalize();
+			typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
 			GC.SuppressFinalize(this);
 		}
 	}
@@ -484,7 +484,7 @@ namespace CALBEREL.Atlas.Telephony {
 		}
 
 		public void Dispose() {
-			Finalize();
+			typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -942,8 +942,12 @@ namespace CALBEREL.XpGUI
 		/// </summary>
 		private void ResizeFlowLayoutPanel()
 		{
-			// for DPI scaling
-			double k = (double) this.DeviceDpi / 96;
+			// for DPI scaling (Graphics.DpiY: Mono's WinForms has no Control.DeviceDpi)
+			double k;
+			using (Graphics graphics = this.CreateGraphics())
+			{
+				k = (double) graphics.DpiY / 96;
+			}
 			if (this.handleResizeFlowLayoutPanel)
 			{
 				this.handleResizeFlowLayoutPanel = false;
