@@ -1,5 +1,4 @@
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Microsoft.Practices.EnterpriseLibrary.Logging.Suppression;
 
 
 namespace CALBEREL.Atlas

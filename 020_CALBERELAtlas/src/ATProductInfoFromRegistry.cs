@@ -8,7 +8,7 @@ namespace CALBEREL.Atlas
     /// </summary>
     public class ATProductInfoFromRegistry : IATProductInfoCALBEREL
     {
-        static ATProductCALBEREL		m_product = ATProductCALBEREL.NONE;
+        static ATProductCALBEREL		m_product = ATProductCALBEREL.None;
 
         /// <summary>
         /// Gibt die in der Registry hinterlegte Applikation zurück.
@@ -17,7 +17,7 @@ namespace CALBEREL.Atlas
         {
             lock(typeof(ATProductInfoFromRegistry))
             {
-                if(ATProductCALBEREL.NONE == m_product)
+                if(ATProductCALBEREL.None == m_product)
                 {
                     ReadFromRegistry();
                 }

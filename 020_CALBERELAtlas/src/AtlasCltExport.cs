@@ -304,11 +304,11 @@ namespace CALBEREL.Atlas.Connection {
     public interface IATServiceBaseCallbackContract {
 
         [OperationContractAttribute(IsOneWay=true, Name="IATServiceBaseCallbackContract.ConnectionClosingByServer")]
-        [ATDynamicCallbackInvokerOperationBehaviorAttribute()]
+        [ATDynamicCallbackInvokerOperationBehavior()]
         void ConnectionClosingByServer(ConnectionClosingByServerData a_disconnectInfo);
         
         [OperationContractAttribute(IsOneWay=true, Name="IATServiceBaseCallbackContract.UserLanguageChanged")]
-        [ATDynamicCallbackInvokerOperationBehaviorAttribute()]
+        [ATDynamicCallbackInvokerOperationBehavior()]
         void UserLanguageChanged(string a_newUserLanguage);
 
         [OperationContractAttribute(IsOneWay = true, Name = "IATServiceBaseCallbackContract.ServerInfoStateFlagsChanged")]
@@ -1068,7 +1068,7 @@ namespace CALBEREL.Atlas.Events.Wcf.Contracts {
         /// <summary>
         /// This is one-way, so the server does not wait for the client to process the event.
         /// </summary>
-        [ATDynamicCallbackInvokerOperationBehaviorAttribute()]
+        [ATDynamicCallbackInvokerOperationBehavior()]
         [OperationContractAttribute(IsOneWay=true, Name="IATEventsDistributorJournalCallbackContract.OnSignal")]
         void OnSignal(ATEventTypes eventType, string eventData);
     }

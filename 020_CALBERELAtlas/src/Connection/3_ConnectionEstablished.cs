@@ -5,7 +5,6 @@ using System.Security.Principal;
 using CALBEREL.Atlas.Log;
 using System;
 using System.Security.Cryptography;
-using AtlasCltExport.Log;
 
 namespace CALBEREL.Atlas.Connection
 {

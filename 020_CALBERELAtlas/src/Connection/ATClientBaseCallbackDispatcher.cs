@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Connection
 {

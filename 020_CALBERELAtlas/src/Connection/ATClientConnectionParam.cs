@@ -1,7 +1,7 @@
 using System;
 using CALBEREL.Atlas.CredentialStore;
 using CALBEREL.Atlas.Log;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Connection
 {

@@ -1,8 +1,7 @@
 using System;
 using System.ServiceModel.Channels;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity.Configuration;
 using CALBEREL.Atlas.Connection.DataTransfer;
 using System.ServiceModel;
 using System.Diagnostics;
@@ -13,9 +12,6 @@ using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Connection.UcSingleSignOn;
 using CALBEREL.Atlas.User;
-using CALBEREL.Atlas.Connection.ServerInformation;
-using CALBEREL.Atlas.License.VersionLicense;
-using CALBEREL.Atlas.Utilities;
 using System.Linq;
 using CALBEREL.Atlas.CredentialStore;
 

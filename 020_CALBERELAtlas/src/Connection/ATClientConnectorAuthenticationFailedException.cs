@@ -33,7 +33,7 @@ namespace CALBEREL.Atlas.Connection
 
       protected override int GetDefaultErrorCode()
       {
-         return (int)ErrorCode.ATClientConnectorAuthenticationFailedES;
+         return (int)ATHResultCodeSystem.ConnectionAuthenticationFailed;
       }
 
    }   

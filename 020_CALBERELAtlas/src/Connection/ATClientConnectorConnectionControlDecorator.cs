@@ -497,7 +497,7 @@ namespace CALBEREL.Atlas.Connection
 
             // Only a Disconnected state from the inner connector triggers the backoff timer. Other
             // non-connected states only raise the counter.
-            if (a_ucConnectionStateChangedEventArgs.State == ATConnectionState.Disconnected
+            if (a_ucConnectionStateChangedEventArgs.State == ATConnectionState.NotConnected
                 && this.ReconnectOption.HasFlag(ReconnectOptions.TryToReconnect))
             {
                 this.StartReconnectTimerIfRequired();
@@ -585,7 +585,7 @@ namespace CALBEREL.Atlas.Connection
 
         private bool GetAutoReconnectFlagForEvent(ATConnectionState a_connectionState)
         {
-            return a_connectionState == ATConnectionState.Disconnected && this.IsReconnectRequired();
+            return a_connectionState == ATConnectionState.NotConnected && this.IsReconnectRequired();
         }
 
         private bool IsReconnectRequired(bool a_ignoreIsReconnectCancelByUser = false)
@@ -611,7 +611,7 @@ namespace CALBEREL.Atlas.Connection
 
             // Reconnect only after Open and before Close (m_isStarted), only while disconnected,
             // and only if the user hasn't cancelled, unless the caller overrides that.
-            bool ret = this.m_isStarted && this.ConnectionState == ATConnectionState.Disconnected
+            bool ret = this.m_isStarted && this.ConnectionState == ATConnectionState.NotConnected
                 && (!isReconnectCanceledByUser || a_ignoreIsReconnectCancelByUser);
 
             return ret;

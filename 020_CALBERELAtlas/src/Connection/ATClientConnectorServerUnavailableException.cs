@@ -44,7 +44,7 @@ namespace CALBEREL.Atlas.Connection
         // --------------------------------------------------------------------
         protected override int GetDefaultErrorCode()
         {
-            return (int)ATConnectorErrorCode.ERROR_CONNECTOR_CLIENTSIDE;
+            return (int)ATHResultCodeSystem.ConnectionServerUnavailable;
         }
     }
 }

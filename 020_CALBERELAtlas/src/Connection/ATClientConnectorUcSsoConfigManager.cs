@@ -24,7 +24,7 @@ namespace CALBEREL.Atlas.Connection
         /// NoMethodAllowed here means "not derived yet"; the getter replaces it on first read with
         /// a value taken from IsConnectionAllowedByUser.
         /// </summary>
-        private ATAllowedConnectionMode m_allowConnectionModeFromClient = ATAllowedConnectionMode.NoMethodAllowed;
+        private ATAllowedConnectionMode m_allowConnectionModeFromClient = ATAllowedConnectionMode.Undefined;
         /// <summary>
         /// Last time the client did a try to reconnect. Initialized with DateTime.MinValue (so doing a try right in the beginning is fine).
         /// </summary>
@@ -113,7 +113,7 @@ namespace CALBEREL.Atlas.Connection
             get
             {
                 // Derives the mode from the flag the first time it is read while still unset.
-                if (m_allowConnectionModeFromClient == ATAllowedConnectionMode.NoMethodAllowed)
+                if (m_allowConnectionModeFromClient == ATAllowedConnectionMode.Undefined)
                 {
                     var isConnectionAllowed = IsConnectionAllowedByUser;
                     m_allowConnectionModeFromClient = isConnectionAllowed ? ATAllowedConnectionMode.Online : ATAllowedConnectionMode.Offline;

@@ -4,7 +4,7 @@ using System.Linq;
 
 //Ignore Spelling: rps
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Connection
 {

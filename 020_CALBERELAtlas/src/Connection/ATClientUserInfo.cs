@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using CALBEREL.Atlas.ExternalProcess.Shared;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Session;
 
 namespace CALBEREL.Atlas.Connection {
 

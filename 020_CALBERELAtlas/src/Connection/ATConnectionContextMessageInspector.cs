@@ -1,5 +1,5 @@
 using CALBEREL.Atlas.Log;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;

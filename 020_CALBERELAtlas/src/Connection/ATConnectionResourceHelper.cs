@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.LibraryInitialization;
 using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.Atlas.Connection

@@ -2,7 +2,7 @@ namespace CALBEREL.Atlas.Connection
 {
     using CALBEREL.Atlas.Log;
     using CALBEREL.Atlas.Resource;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.ComponentModel;
     using System.Linq;

@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Resolution;
 using System.Reflection;
 using CALBEREL.Atlas;
 

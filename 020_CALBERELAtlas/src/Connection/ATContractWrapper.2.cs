@@ -3,7 +3,7 @@ namespace CALBEREL.Atlas.Connection
 	using CALBEREL.Atlas.CredentialStore;
 	using CALBEREL.Atlas.Resource;
 	using CALBEREL.Atlas.User;
-	using Microsoft.Practices.Unity;
+	using Unity;
 	using System;
 	using System.Globalization;
 

@@ -1,6 +1,6 @@
 namespace CALBEREL.Atlas.Connection
 {
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     /// <summary>
     /// On construction, checks that TCallback is object when the contract has no callback, and
@@ -17,7 +17,7 @@ namespace CALBEREL.Atlas.Connection
         /// <param name="a_unity"></param>
         /// <param name="a_callback"></param>
         /// <returns></returns>
-        public static ATContractWrapper<TOperation, TCallback> Create(Microsoft.Practices.Unity.IUnityContainer a_unity, TCallback a_callback)
+        public static ATContractWrapper<TOperation, TCallback> Create(global::Unity.IUnityContainer a_unity, TCallback a_callback)
         {
             if (a_unity == null)
             {
@@ -26,7 +26,7 @@ namespace CALBEREL.Atlas.Connection
 
             // The callback is passed as a dependency override, so Unity injects this instance
             // instead of resolving one.
-            return a_unity.Resolve<ATContractWrapper<TOperation, TCallback>>(new Microsoft.Practices.Unity.DependencyOverride<TCallback>(a_callback));
+            return a_unity.Resolve<ATContractWrapper<TOperation, TCallback>>(new global::Unity.Resolution.DependencyOverride<TCallback>(a_callback));
         }
 
         public ATContractWrapper()

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.Remoting.Messaging;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Connection
 {
@@ -115,7 +115,7 @@ namespace CALBEREL.Atlas.Connection
 				}
 				m_currentState = e.State;
 			}
-			if(e.State == ATConnectionState.Disconnected)
+			if(e.State == ATConnectionState.NotConnected)
 			{
 				RaiseDisconnected(e.ErrorMessage);
 			}
@@ -155,7 +155,7 @@ namespace CALBEREL.Atlas.Connection
 					{
 						// Passing through the handler keeps the first-connect flag and the
 						// duplicate check consistent with real events.
-						m_iState_ConnectionStateChanged(this, new ATConnectionStateChangedEventArgs(m_iState?.ConnectionState ?? ATConnectionState.Disconnected, null, false, false, true));
+						m_iState_ConnectionStateChanged(this, new ATConnectionStateChangedEventArgs(m_iState?.ConnectionState ?? ATConnectionState.NotConnected, null, false, false, true));
 					}
 				}
 				return (m_currentState == ATConnectionState.Connected);

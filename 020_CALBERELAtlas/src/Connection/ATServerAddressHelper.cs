@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using CALBEREL.Atlas.Globalization;
 using CALBEREL.Atlas.Serialization;
 using System.Reflection;
 using System.IO;

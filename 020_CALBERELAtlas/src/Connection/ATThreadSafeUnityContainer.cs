@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Extension;
+using Unity.Injection;
+using Unity.Lifetime;
+using Unity.Resolution;
 using CALBEREL.Atlas.Resource;
 using System.Threading;
 using CALBEREL.Atlas;
@@ -264,7 +268,7 @@ namespace CALBEREL.Atlas.Connection
 			Type t,
 			string name,
 			object instance,
-			LifetimeManager lifetime)
+			IInstanceLifetimeManager lifetime)
 		{
 			if(m_disposed)
 				return this;
@@ -286,7 +290,7 @@ namespace CALBEREL.Atlas.Connection
 			Type from,
 			Type to,
 			string name,
-			LifetimeManager lifetimeManager,
+			ITypeLifetimeManager lifetimeManager,
 			params InjectionMember[] injectionMembers)
 		{
 			if(m_disposed)
@@ -305,7 +309,25 @@ namespace CALBEREL.Atlas.Connection
 			}
 		}
 
-		public IEnumerable<ContainerRegistration> Registrations
+		public IUnityContainer RegisterFactory(Type t, string name, Func<IUnityContainer, Type, string, object> factory, IFactoryLifetimeManager lifetimeManager)
+		{
+			if(m_disposed)
+				return this;
+
+			m_lock.EnterWriteLock();
+			try
+			{
+				Container.RegisterFactory(t, name, factory, lifetimeManager);
+
+				return this;
+			}
+			finally
+			{
+				m_lock.ExitWriteLock();
+			}
+		}
+
+		public IEnumerable<IContainerRegistration> Registrations
 		{
 			get
 			{
@@ -339,23 +361,6 @@ namespace CALBEREL.Atlas.Connection
 			}
 		}
 
-		public IUnityContainer RemoveAllExtensions()
-		{
-			if(m_disposed)
-				return this;
-			
-			m_lock.EnterWriteLock();
-			try
-			{
-				Container.RemoveAllExtensions();
-
-				return this;
-			}
-			finally
-			{
-				m_lock.ExitWriteLock();
-			}
-		}
 
 		public object Resolve(Type t, string name, params ResolverOverride[] resolverOverrides)
 		{
@@ -417,26 +422,6 @@ namespace CALBEREL.Atlas.Connection
 			}
 		}
 
-		public void Teardown(object o)
-		{
-			if(m_disposed)
-				return;
-			
-			if (!m_lock.TryEnterUpgradeableReadLock(m_timeout))
-			{
-				//timeout
-				return;
-			}
-
-			try
-			{
-				Container.Teardown(o);
-			}
-			finally
-			{
-				m_lock.ExitUpgradeableReadLock();
-			}
-		}
 		#endregion container functions
 
 		#region disposing

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 
 namespace CALBEREL.Atlas.Connection {
 	/// <summary>
@@ -409,6 +411,8 @@ namespace CALBEREL.Atlas.Connection {
 		/// <returns></returns>
 		public static object GetValueEx(this LifetimeManager lifetimeManager) {
 			object ret = lifetimeManager.GetValue();
+			if (ret == LifetimeManager.NoValue) // Unity 5 marks a missing value with NoValue instead of null
+				ret = null;
 			if (ret == null && lifetimeManager is SynchronizedLifetimeManager)
 				lifetimeManager.SetValue(null);
 			return ret;

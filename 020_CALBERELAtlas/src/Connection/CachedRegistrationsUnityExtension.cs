@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Events;
+using Unity.Extension;
 
 namespace CALBEREL.Atlas.Connection
 {

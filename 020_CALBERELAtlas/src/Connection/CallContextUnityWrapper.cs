@@ -7,7 +7,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using CALBEREL.Atlas.Resource;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Connection
 {
@@ -149,7 +149,7 @@ namespace CALBEREL.Atlas.Connection
                 var handle = (IntPtr)s_fieldHandle.GetValue(m_refUnity);
                 a_info.AddValue("handle", handle);
                 var instance = uc.GetUniqueID();
-                var culture = uc.GetUserCultureFromUnity();
+                var culture = CALBEREL.Atlas.Resource.ATClientResourceLanguageMultipleUnity.GetUserCultureFromUnity(uc);
                 a_info.AddValue("instance", instance);
                 a_info.AddValue("culture", culture);
             }

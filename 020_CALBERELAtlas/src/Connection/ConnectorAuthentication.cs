@@ -1,7 +1,5 @@
-using CALBEREL.Atlas.ClientSideInterfaces;
 using CALBEREL.Atlas.Connection.DataTransfer;
 using CALBEREL.Atlas.Connection.WcfExtensions;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Log;
 using System;
 using System.Security.Principal;
@@ -264,8 +262,8 @@ namespace CALBEREL.Atlas.Connection
             // fails on the user-info read.
             switch (m_loginData.LoginMode)
             {
-                case ATClientLoginMode.Windows:
-                case ATClientLoginMode.WindowsOrAtlas:
+                case ATClientLoginMode.WindowsIntegrated:
+                case ATClientLoginMode.AutomaticLogon:
                     TryToOpenWindowsEndpoint();
                     break;
 

@@ -1,14 +1,9 @@
 using System;
 using System.Threading;
-using CALBEREL.Atlas.Connection.Communication;
 using CALBEREL.Atlas.Connection.DataTransfer;
 using CALBEREL.Atlas.Connection.Discovery;
-using CALBEREL.Atlas.Connection.ServerCheck;
 using CALBEREL.Atlas.Connection.UcSingleSignOn;
-using CALBEREL.Atlas.Contracts;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Log.Utils;
-using CALBEREL.Atlas.Tools;
 
 namespace CALBEREL.Atlas.Connection
 {

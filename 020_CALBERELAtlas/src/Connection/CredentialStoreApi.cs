@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.ComponentModel;
 using Microsoft.Win32.SafeHandles;
-using AtlasCltExport.Log;
 
 namespace CALBEREL.Atlas.Connection
 {

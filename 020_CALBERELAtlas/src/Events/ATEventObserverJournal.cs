@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Events.Wcf.Contracts;
 

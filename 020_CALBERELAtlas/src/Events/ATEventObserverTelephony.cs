@@ -1,6 +1,6 @@
 using System;
 
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Events.Wcf.Contracts;
 

@@ -12,7 +12,7 @@ namespace CALBEREL.Atlas.Events
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ATEventObserverVoicemail"/> class.
 		/// </summary>
-		public ATEventObserverVoicemail(Microsoft.Practices.Unity.IUnityContainer unity)
+		public ATEventObserverVoicemail(global::Unity.IUnityContainer unity)
 		{
 			// The wrapper is created in the constructor because Initialize throws if it is
 			// missing.

@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.Diagnostics; 
 
 namespace CALBEREL.Atlas.License
 {

@@ -10,6 +10,18 @@ namespace CALBEREL.Atlas.Log
 {
     public abstract class ATClientLogManagerUserRegistryBase : ATLogManagerBase
     {
+        protected ATClientLogManagerUserRegistryBase()
+        {
+        }
+
+        /// <summary>
+        /// With a_autoInit false the derived class calls Init once its registry key is known.
+        /// </summary>
+        protected ATClientLogManagerUserRegistryBase(bool a_autoInit)
+            : base(a_autoInit)
+        {
+        }
+
         #region Save, Reload Categories
 
         /// <summary>

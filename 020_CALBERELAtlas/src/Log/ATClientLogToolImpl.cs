@@ -5,7 +5,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Log.TraceListenerExtensions;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Resource;

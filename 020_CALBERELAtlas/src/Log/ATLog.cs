@@ -67,5 +67,6 @@ namespace CALBEREL.Atlas.Log
     {
         Common = 0,
         ClientServerCommunication = 1,
+        Exceptions = 2,
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Connection;
 
 namespace CALBEREL.Atlas.Log {

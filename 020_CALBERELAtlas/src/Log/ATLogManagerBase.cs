@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Microsoft.Practices.EnterpriseLibrary.Logging.Configuration;
 using CALBEREL.Atlas.ExternalProcess;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Connection;
 

@@ -133,10 +133,10 @@ namespace CALBEREL.Atlas.Model
 
 		#region Unity-Container Implementierung
 
-		private static Microsoft.Practices.Unity.IUnityContainer  m_unity = null;
+		private static global::Unity.IUnityContainer  m_unity = null;
 		private static readonly object m_lockUnity = new object();
 
-		public static Microsoft.Practices.Unity.IUnityContainer Unity
+		public static global::Unity.IUnityContainer Unity
 		{
 			get {
 				if (m_unity == null)
@@ -144,7 +144,7 @@ namespace CALBEREL.Atlas.Model
 					// Double-checked creation makes all threads get the same container instance.
 					lock (m_lockUnity) {
 						if (m_unity == null) {
-							m_unity = new Microsoft.Practices.Unity.UnityContainer();
+							m_unity = new global::Unity.UnityContainer();
 							// A config load failure is swallowed, so the container may be returned
 							// empty or only partly configured.
 							try {

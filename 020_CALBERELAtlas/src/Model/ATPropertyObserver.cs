@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Remoting;
 using System.Threading;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Resources;
 
 namespace CALBEREL.Atlas.Model
 {

@@ -14,7 +14,9 @@ namespace CALBEREL.Atlas.Model
 			/// <summary><see cref="System.Windows.WeakEventManager{TEventSource,TEventArgs}"/></summary>
 			WPF,
 			/// <summary><see cref="ATWeakEventManager&lt;TEventSource, TEventArgs&gt;"/>t</summary>
-			Atlas
+			Atlas,
+			/// <summary>No handler registered</summary>
+			Disabled
 		}
 
 		/// <summary>

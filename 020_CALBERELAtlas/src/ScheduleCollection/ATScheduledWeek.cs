@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Text;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.OutlookAdapter.Common;
 
 namespace CALBEREL.Atlas.ScheduleCollection
 {
@@ -96,7 +95,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
 				return (res, id);
 			}
 		}
-		public (bool, ATScheduledExclusion) AreWorkingHoursNow(IATLog a_log = null)
+		public (bool isWorkingTimeNow, ATScheduledExclusion exclusion) AreWorkingHoursNow(IATLog a_log = null)
 		{
 			var now = TimeZoneInfo.ConvertTime(DateTime.UtcNow, TimeZoneInfo.Utc, ScheduledTimeZoneInfo);
 			return AreWorkingHours(now, a_log);

@@ -26,12 +26,12 @@ namespace CALBEREL.Atlas.ScheduleCollection
     private readonly ATTaskQueueEx _infoEventQueue = new ATTaskQueueEx();
     private readonly object _syncRoot = new object();
     private bool _disposed;
-    private event EventHandler<ATScheduledTimeChangedEventArgs> _onScheduleTimeChanged;
+    private event EventHandler<Public.ATScheduledTimeChangedEventArgs> _onScheduleTimeChanged;
     /// <summary>
     /// Handlers are kept in a list as well so Dispose can unsubscribe each one from the private
     /// event.
     /// </summary>
-    private readonly List<EventHandler<ATScheduledTimeChangedEventArgs>> _registeredEvents = new List<EventHandler<ATScheduledTimeChangedEventArgs>>();
+    private readonly List<EventHandler<Public.ATScheduledTimeChangedEventArgs>> _registeredEvents = new List<EventHandler<Public.ATScheduledTimeChangedEventArgs>>();
     private Timer _statusChangeTimer;
     /// <summary>
     /// DateTime.MinValue means no change time is armed; the timer callback treats that as
@@ -86,7 +86,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
 
     /************************************* events *****************************************************/
 
-    public event EventHandler<ATScheduledTimeChangedEventArgs> OnScheduleTimeChanged
+    public event EventHandler<Public.ATScheduledTimeChangedEventArgs> OnScheduleTimeChanged
     {
       add
       {
@@ -355,7 +355,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
       }
     }
 
-    private void FireEvent(ATScheduledTimeChangedEventArgs args)
+    private void FireEvent(Public.ATScheduledTimeChangedEventArgs args)
     {
       if(args == null) { return; }
       // Handlers run on the task queue, not on the timer thread, and outside the lock.
@@ -387,13 +387,13 @@ namespace CALBEREL.Atlas.ScheduleCollection
           _log.INFO($"[{_workerName}] Timer triggered at {now:T}. This was too early. Rescheduling timer to trigger after {statusChangeTimerTime:T}");
           return;
         }
-        ATScheduledTimeChangedEventArgs args = null;
+        Public.ATScheduledTimeChangedEventArgs args = null;
         (bool state, ATScheduledExclusionImpl exlusion) = GetStateAtTime(now);
-        if(state == true) { args = new ATScheduledTimeChangedToInScheduleEventArgs(_optionalSender ?? this); }
+        if(state == true) { args = new Public.ATScheduledTimeChangedToInScheduleEventArgs(_optionalSender ?? this); }
         else
         {
           // Guid.Empty in the event means closed by the weekly days, not by an exclusion.
-          args = new ATScheduledTimeChangedToOutOfScheduleEventArgs(_optionalSender ?? this, exlusion?.ID ?? Guid.Empty);
+          args = new Public.ATScheduledTimeChangedToOutOfScheduleEventArgs(_optionalSender ?? this, exlusion?.ID ?? Guid.Empty);
         }
         FireEvent(args);
         // The current time is read again after firing, so time spent in the callback is counted.

@@ -132,7 +132,7 @@ namespace CALBEREL.Atlas.Serialisation
         /// a_obj: Object to serialize
         /// Returns: binary serialized data in a base64 format.
         /// </summary>
-        public static string ToBinaryString(object a_obj, StreamingContext a_ctx)
+        public static string ToBinaryString(object a_obj, StreamingContext a_ctx = default(StreamingContext))
         {
             // ------------------- D E K L A R A T I O N S - P A R T -------------------
             // ------------------------- C O D E - P A R T -----------------------------
@@ -203,7 +203,7 @@ namespace CALBEREL.Atlas.Serialisation
         /// a_binaryString: binary serialized data in a base64  format.
         /// Returns: Deserialized object.
         /// </summary>
-        public static object FromBinaryString(string a_binaryString, StreamingContext a_ctx)
+        public static object FromBinaryString(string a_binaryString, StreamingContext a_ctx = default(StreamingContext))
         {
             // ------------------- D E K L A R A T I O N S - P A R T -------------------
             // ------------------------- C O D E - P A R T -----------------------------

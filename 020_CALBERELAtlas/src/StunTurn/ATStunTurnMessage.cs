@@ -20,7 +20,7 @@ namespace CALBEREL.Atlas.StunTurn
         /// <param name="a_responseTime">response time</param>
         public ATStunTurnMessage(IPEndPoint a_publicEP,
                                  string a_errorMessage,
-                                 TimeSpan? a_responseTime)
+                                 TimeSpan? a_responseTime = null)
         {
             PublicEndpoint = a_publicEP;
             // Success is derived only from the error text: null or empty means success, and an

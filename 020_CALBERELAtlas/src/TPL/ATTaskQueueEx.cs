@@ -193,14 +193,14 @@ namespace CALBEREL.Atlas.TPL
                         // Warns at every whole multiple of the limit while growing. With limit 10
                         // it warns at lengths 10, 20, 30 and so on.
                         if ((a_change.length / m_lengthLimit) > 0 && (a_change.length % m_lengthLimit) == 0)
-                            Log.WARNING($"{m_queueName} length over warning limit {m_lengthLimit}: {a_change.length}.", level: ATLogLevel.Debug);
+                            Log.WARNING($"{m_queueName} length over warning limit {m_lengthLimit}: {a_change.length}.", a_level: ATLogLevel.Debug);
                     }
                     else
                     {
                         // Warns once when the queue drops back to one below the limit. With limit
                         // 10 that is length 9.
                         if (a_change.length == (m_lengthLimit - 1))
-                            Log.WARNING($"{m_queueName} length below warning limit: {a_change.length}.", level: ATLogLevel.Debug);
+                            Log.WARNING($"{m_queueName} length below warning limit: {a_change.length}.", a_level: ATLogLevel.Debug);
                     }
                 }
             }
@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.TPL
                 // The duration passed in is the time from enqueue to start, so this compares
                 // waiting time against the limit.
                 if (a_duration >= m_taskTimingLimit)
-                    Log.WARNING($"{m_queueName} task duration over warning limit {m_taskTimingLimit.TotalSeconds} seconds: {a_duration.TotalSeconds} seconds.", level: ATLogLevel.Debug);
+                    Log.WARNING($"{m_queueName} task duration over warning limit {m_taskTimingLimit.TotalSeconds} seconds: {a_duration.TotalSeconds} seconds.", a_level: ATLogLevel.Debug);
             }
 
             public void Dispose()

@@ -3,7 +3,6 @@ using System.Collections.Specialized;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.User.Contract;
 
 namespace CALBEREL.Atlas.User
 {

@@ -127,7 +127,7 @@ namespace CALBEREL.Atlas.Visualization
 							}
 						}
 
-						if (item.OrderDirection == ATVisualPagingColumnSortingOrderDirection.ASC)
+						if (item.OrderDirection == ATVisualPagingColumnSortingInfo.EnumOrderDirection.Ascending)
 						{
 							sbXObject.Append(xProp);
 							sbXObject.Append(";");

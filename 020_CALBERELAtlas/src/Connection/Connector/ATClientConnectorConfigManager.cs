@@ -34,7 +34,7 @@ namespace CALBEREL.Atlas.Connection.Connector
         /// to Offline, while null or true leave it unchanged.
         /// </summary>
         bool? m_isConnectionAllowedByUserTemp = null;
-        ATAllowedConnectionMode m_allowConnectionModeFromClient = ATAllowedConnectionMode.Unknown;
+        ATAllowedConnectionMode m_allowConnectionModeFromClient = ATAllowedConnectionMode.Undefined;
         /// <summary>
         /// Guard flag for ConnectAsync: 0 means idle, 1 means a connect attempt is running. It is
         /// set with Interlocked.CompareExchange and reset in finally.
@@ -143,7 +143,7 @@ namespace CALBEREL.Atlas.Connection.Connector
             {
                 // Unknown is resolved lazily from IsConnectionAllowedByUser and cached. Once set,
                 // later changes to the flag reach the mode only through the setter.
-                if (m_allowConnectionModeFromClient == ATAllowedConnectionMode.Unknown)
+                if (m_allowConnectionModeFromClient == ATAllowedConnectionMode.Undefined)
                 {
                     bool IsConnectionAllowedByUser = this.IsConnectionAllowedByUser;
                     m_allowConnectionModeFromClient = (IsConnectionAllowedByUser) ? ATAllowedConnectionMode.Online : ATAllowedConnectionMode.Offline;

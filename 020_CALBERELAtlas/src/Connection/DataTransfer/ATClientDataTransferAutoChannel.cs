@@ -1,8 +1,6 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Service;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Utility;
 using System;
 using System.IO;
 using System.Threading;

@@ -4,7 +4,6 @@ using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Schedulers;
-using AtlasCltExport.Log;
 
 namespace CALBEREL.Atlas.Connection.DataTransfer
 {

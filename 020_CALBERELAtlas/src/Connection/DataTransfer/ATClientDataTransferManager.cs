@@ -1,5 +1,5 @@
 using CALBEREL.Atlas.Connection.WcfExtensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.ServiceModel;
 using System.Threading;
@@ -235,8 +235,8 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
         {
             switch (a_loginData.LoginMode)
             {
-                case ATClientLoginMode.Windows:
-                case ATClientLoginMode.WindowsAD:
+                case ATClientLoginMode.WindowsIntegrated:
+                case ATClientLoginMode.WindowsWithUserCredentials:
                     return CreateWindowsChannel(a_serverUri, a_loginData);
                 case ATClientLoginMode.Atlas:
                     return CreateUsernameChannel(a_serverUri, a_loginData);

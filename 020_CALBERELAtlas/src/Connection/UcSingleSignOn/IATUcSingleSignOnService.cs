@@ -5,22 +5,6 @@ using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.Connection.UcSingleSignOn
 {
-  #region interface IATUcSingleSignOnService
-
-  /// <summary>
-  /// Lets clients register handlers by method id and run a method on all connected clients.
-  /// </summary>
-  public interface IATUcSingleSignOnService
-  {
-    List<ATUcSingleSignOnMethodResult> ExecuteMethodOnAllClients(ATUcSingleSignOnMethodParam a_message);
-
-    void RegisterAndReplaceClientMethod(string a_methodId, Func<ATUcSingleSignOnMethodParam, ATUcSingleSignOnMethodResult> a_clientMethod);
-    void ClearRegisteredClientMethod(string a_methodId);
-
-    void ShowConnectionSettings();
-  }
-  #endregion
-
   #region class declaration
   /// <summary>
   /// Service which provides methods for UcSingleSignOn

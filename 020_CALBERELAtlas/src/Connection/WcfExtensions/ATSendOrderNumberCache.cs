@@ -91,7 +91,7 @@ namespace CALBEREL.Atlas.Connection.WcfExtensions
 
           // Clients older than the given version get V1 keys and newer ones get V2 keys, so the
           // counter keys match what that client expects.
-          if (a_clientVersion < ATClientVersionInfo.Version10_0_6)
+          if (a_clientVersion < ATClientVersionInfo.Version_100)
             dict = new Tuple<Func<string, string>, Dictionary<string, NumberContainer>>(SyncContextKeyGenerator_V1, new Dictionary<string, NumberContainer>());
           else
             dict = new Tuple<Func<string, string>, Dictionary<string, NumberContainer>>(SyncContextKeyGenerator_V2, new Dictionary<string, NumberContainer>());

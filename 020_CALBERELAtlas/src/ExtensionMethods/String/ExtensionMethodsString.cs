@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using CALBEREL.Atlas.ExtensionMethods.Object;
 
 namespace CALBEREL.Atlas.ExtensionMethods.String
 {

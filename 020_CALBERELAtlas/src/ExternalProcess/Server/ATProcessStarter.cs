@@ -6,6 +6,8 @@ using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.ExternalProcess.Server
 {
+  using Process = System.Diagnostics.Process;
+
   public class ATProcessStarter : IDisposable
   {
     /// <summary>

@@ -7,7 +7,7 @@ namespace CALBEREL.Atlas.ScheduleCollection.Public
     /// <summary>
     /// Any value outside the seven days maps to Unknown.
     /// </summary>
-    internal static ATScheduledDaysOfWeek GetAtDayOfWeek(DayOfWeek day)
+    internal static ATScheduledDaysOfWeek GetAtDayOfWeek(this DayOfWeek day)
     {
       switch(day)
       {

@@ -27,7 +27,7 @@ namespace CALBEREL.Atlas.ScheduleCollection.Public
         /// </summary>
         /// <param name="days"></param>
         /// <param name="times"></param>
-        void AddDays(ATScheduledDaysOfWeek days, List<(DateTime, DateTime)> times);
+        void AddDays(ATScheduledDaysOfWeek days, List<(DateTime Start, DateTime End)> times);
 
         /// <summary>
         /// Add a Exclusion

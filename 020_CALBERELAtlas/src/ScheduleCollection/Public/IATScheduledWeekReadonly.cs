@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.ScheduleCollection.Public
         /// returns table with regular business hours
         /// </summary>
         /// <returns></returns>
-        List<(string, string)> GetRegularBusinessHoursString();
+        List<(string DayStr, string TimeStr)> GetRegularBusinessHoursString();
 
         /// <summary>
         /// Returns the business hours for the current day
@@ -47,6 +47,6 @@ namespace CALBEREL.Atlas.ScheduleCollection.Public
         /// returns table with exclusions and implicit rules
         /// </summary>
         /// <returns></returns>
-        List<(string, string)> GetExclusionsString();
+        List<(string DayStr, string TimeStr)> GetExclusionsString();
     }
 }

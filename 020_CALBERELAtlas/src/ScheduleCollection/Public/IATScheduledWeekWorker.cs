@@ -33,7 +33,7 @@ namespace CALBEREL.Atlas.ScheduleCollection.Public
         /// Returns the current state an may the exclusion object which is causing this state
         /// </summary>
         /// <returns></returns>
-        (bool, IATScheduledExclusion) GetIsItNowWithinBusinessHours();
+        (bool state, IATScheduledExclusion exclusion) GetIsItNowWithinBusinessHours();
 
         /// <summary>
         /// Returns the days the worker evaluates, which need not be the same instance as the

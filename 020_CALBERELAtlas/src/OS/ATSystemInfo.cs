@@ -1,0 +1,48 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace CALBEREL.Atlas
+{
+    /// <summary>
+    /// Facts about the machine, the session and the running program, as the client reports them to the server.
+    /// </summary>
+    public static class ATSystemInfo
+    {
+        public static bool IsTerminalServerSession => SystemInformation.TerminalServerSession;
+
+        public static bool Is64BitProcess => Environment.Is64BitProcess;
+
+        public static bool Is64BitOperatingSystem => Environment.Is64BitOperatingSystem;
+
+        /// <summary>
+        /// Identifies the console of this client: machine, session and user ("MACHINE/1/DOMAIN\user").
+        /// </summary>
+        public static string GetConsoleIdentification()
+        {
+            int sessionId = 0;
+            try
+            {
+                using (Process process = Process.GetCurrentProcess())
+                    sessionId = process.SessionId;
+            }
+            catch (Exception)
+            {
+            }
+            return string.Format("{0}/{1}/{2}\\{3}", Environment.MachineName, sessionId, Environment.UserDomainName, Environment.UserName);
+        }
+
+        public static string GetApplicationName()
+        {
+            Assembly entry = Assembly.GetEntryAssembly();
+            return entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName;
+        }
+
+        public static string GetApplicationVersion()
+        {
+            Assembly entry = Assembly.GetEntryAssembly();
+            return entry != null ? entry.GetName().Version.ToString() : ATAssemblyInfo.AssemblyVersion;
+        }
+    }
+}
