@@ -1,7 +1,5 @@
 using System;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.Config;
-using CALBEREL.Atlas.Util;
 using CALBEREL.Atlas.Resource;
 
 using System.ServiceModel;

@@ -1,9 +1,6 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.Config;
-using CALBEREL.Atlas.Util;
 using System.ServiceModel;
 using CALBEREL.Atlas.UMS.Config.User;
-using CALBEREL.Atlas.UMS.Config.TimeSetting;
 using System.Resources;
 using CALBEREL.Atlas.Resource;
 

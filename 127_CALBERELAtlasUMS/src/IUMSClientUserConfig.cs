@@ -1,13 +1,10 @@
 using System;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.Config;
 using CALBEREL.Atlas.UMS.Config.User;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
-using CALBEREL.Atlas.Util;
 using CALBEREL.Atlas.Resource;
 using System.Collections.Generic;
-using CALBEREL.Atlas.Extensions;
 
 namespace CALBEREL.Atlas.UMS
 {

@@ -1,12 +1,8 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.Config;
-using CALBEREL.Atlas.Model.Config;
 using System.ServiceModel;
 using System.Runtime.Serialization;
 using System.Collections.Generic;
-using CALBEREL.Atlas.Util;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Database;
 
 namespace CALBEREL.Atlas.UMS
 {

@@ -1,6 +1,4 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.Config;
-using CALBEREL.Atlas.Util;
 using System.ServiceModel;
 
 namespace CALBEREL.Atlas.UMS

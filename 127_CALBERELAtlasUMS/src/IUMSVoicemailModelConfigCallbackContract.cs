@@ -1,8 +1,6 @@
 using System.Linq;
 using System.ServiceModel;
-using CALBEREL.Atlas.Connection.Config;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Model.Database;
 
 
 namespace CALBEREL.Atlas.UMS

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.SystemUtils;
 using CALBEREL.Atlas.Settings;
 
 namespace CALBEREL.Atlas.UMS

@@ -392,7 +392,7 @@ namespace CALBEREL.Atlas.UMS
         [ATSupportPropertyChanged(true)]
         public string MailboxAccessDisplayName
         {
-            get { return AutoGet<string>(null); }
+            get { return AutoGet<string>((string)null); }
             set { AutoSet(value); }
         }
         #endregion

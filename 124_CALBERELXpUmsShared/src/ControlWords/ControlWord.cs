@@ -5,6 +5,23 @@ namespace CALBEREL.XpUmsShared.ControlWords
 {
     public class ControlWord
     {
+        /// <summary>
+        /// Ids of the fax control words read from a fax group file. AttachmentName is the 100 that
+        /// the fax dialog applies as attachment; the forwarding words of a received fax follow
+        /// after the dialog's ids up to 110.
+        /// </summary>
+        public enum ControlWordId
+        {
+            AttachmentName = 100,
+            MessageBody = 111,
+            MessageSubject = 112,
+            NormalizedSubject = 113,
+            ReceiveTime = 114,
+            SenderFaxPage = 115,
+            SenderName = 116,
+            SenderFaxNumber = 117
+        }
+
         public ControlWord(int id, string value)
         {
             Id = id;

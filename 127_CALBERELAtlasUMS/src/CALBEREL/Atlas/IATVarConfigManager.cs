@@ -1,9 +1,5 @@
-using CALBEREL.Atlas.Memento;
 using CALBEREL.Atlas.Resource;
-using CALBEREL.Atlas.Extensions;
-using CALBEREL.Atlas.Util;
 
-using CALBEREL.Atlas.Connection.Config;
 
 namespace CALBEREL.Atlas
 {

@@ -1,6 +1,4 @@
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Database;
-using CALBEREL.Atlas.Util;
 using CALBEREL.Atlas.Resource;
 
 
