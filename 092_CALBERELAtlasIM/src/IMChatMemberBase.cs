@@ -98,7 +98,7 @@ namespace CALBEREL.Atlas.IM
             ret.SetUser(a_endpoint);
 
             a_session.Log.TRACE(() => { return string.Format("CreateChatMember({0}): {1}, tag={2}", IMChatSession.FormatSessionId(a_session.Id), ret, a_tag); },
-                        ATLogEventType.None, ATLogLevel.TRACE2, "Create");
+                        ATLogEventType.Auto, ATLogLevel.DebugHigh, "Create");
 
             return ret;
         }
@@ -123,7 +123,7 @@ namespace CALBEREL.Atlas.IM
         /// </summary>
         internal void SetEndpoint(ATUri a_endpoint, IReadOnlyList<ATUri> a_endpoints = null)
         {
-            bool isEndpoint = ATUri.IsUriValidAndNotEmpty(a_endpoint, ATUri.UriKind.Jid, true);
+            bool isEndpoint = ATUri.IsUriValidAndNotEmpty(a_endpoint, ATUri.UriKind.XMPP, true);
 
             if (isEndpoint == true)
             {
@@ -223,7 +223,7 @@ namespace CALBEREL.Atlas.IM
         {
             get
             {
-                return ATUri.IsUriValidAndNotEmpty(this.User, ATUri.UriKind.Jid, true);
+                return ATUri.IsUriValidAndNotEmpty(this.User, ATUri.UriKind.XMPP, true);
             }
         }
 

@@ -249,7 +249,7 @@ namespace CALBEREL.Atlas.IM
         public IMChatMemberBase FindMember(ATUri a_user, bool a_withRemoved = false)
         {
             // Lookups are normalized to the XMPP user form of the URI.
-            if (!ATUri.IsUriValidAndNotEmpty(a_user, ATUri.UriKind.EndpointWithPort, true))
+            if (!ATUri.IsUriValidAndNotEmpty(a_user, ATUri.UriKind.XMPP, true))
                 return null;
             ATUri user = a_user.ToXMPPUser();
             IMChatMemberBase member = m_members.FirstOrDefault(m => m.User == user);
@@ -1070,11 +1070,11 @@ namespace CALBEREL.Atlas.IM
                     if ((messages != null) && !IsMUC)
                     {
                         var partner = m_members.FirstOrDefault(m => !m.IsSelf);
-                        if ((partner != null) && !ATUri.IsUriValidAndNotEmpty(partner.User, ATUri.UriKind.EndpointWithPort, true))
+                        if ((partner != null) && !ATUri.IsUriValidAndNotEmpty(partner.User, ATUri.UriKind.XMPP, true))
                         {
                             // A partner without a valid endpoint takes its address from the first
                             // message sent by someone other than the local user.
-                            firstmsg = messages.FirstOrDefault(m => (m.Sender.ToXMPPUser() != Client.User) && ATUri.IsUriValidAndNotEmpty(m.Sender, ATUri.UriKind.EndpointWithPort, true));
+                            firstmsg = messages.FirstOrDefault(m => (m.Sender.ToXMPPUser() != Client.User) && ATUri.IsUriValidAndNotEmpty(m.Sender, ATUri.UriKind.XMPP, true));
                             if ((firstmsg != null) && (partner != null))
                                 partner.SetUser(firstmsg.Sender);
                         }
@@ -1415,7 +1415,7 @@ namespace CALBEREL.Atlas.IM
                 }
                 if (idxInsert != null)
                 {
-                    Log.TRACE(() => $"{ToString(false)}: {a_message} at index {idxInsert.Value}", ATLogEventType.Detail, level: ATLogLevel.TRACE_TOP);
+                    Log.TRACE(() => $"{ToString(false)}: {a_message} at index {idxInsert.Value}", ATLogEventType.Auto, a_level: ATLogLevel.DebugHigh);
                     m_messages.Insert(idxInsert.Value, a_message);
                     if (a_message.MessageId != 0)
                         m_messageId.Add(a_message.MessageId);
@@ -1992,7 +1992,7 @@ namespace CALBEREL.Atlas.IM
                 foreach (var it in a_members)
                 {
                     var hasTag = (tags != null) && tags.MoveNext();
-                    if ((it.Item2 != IMChatState.Gone) && ATUri.IsUriValidAndNotEmpty(it.Item1, ATUri.UriKind.EndpointWithPort, true))
+                    if ((it.Item2 != IMChatState.Gone) && ATUri.IsUriValidAndNotEmpty(it.Item1, ATUri.UriKind.XMPP, true))
                         m_members.TryAdd(IMChatMemberBase.Create(this, it.Item1, it.Item2, null, false, hasTag ? tags.Current : null), x => x.User == it.Item1);
                 }
             }
@@ -2141,7 +2141,7 @@ namespace CALBEREL.Atlas.IM
                 // by session id. Without a usable partner URI it returns nothing.
                 membermessages = IsOffline || IsClosePending;
                 var partner = m_members.FirstOrDefault(m => !m.IsSelf);
-                if ((partner != null) && ATUri.IsUriValidAndNotEmpty(partner.User, ATUri.UriKind.User, true))
+                if ((partner != null) && ATUri.IsUriValidAndNotEmpty(partner.User, ATUri.UriKind.XMPP, true))
                 {
                     memberuser = partner.User;
                     membermessages = true;
@@ -2225,7 +2225,7 @@ namespace CALBEREL.Atlas.IM
 
         void LogERROR(Exception ex, [System.Runtime.CompilerServices.CallerMemberName]string a_memberName = "", [System.Runtime.CompilerServices.CallerFilePath]string a_filePath = "", [System.Runtime.CompilerServices.CallerLineNumber]int a_lineNumber = 0)
         {
-            Log.ERROR("{0}: {1}", this, ex, a_memberName: a_memberName, a_filePath: a_filePath, a_lineNumber: a_lineNumber);
+            Log.ERROR("{0}: {1}", new object[] { this, ex }, a_memberName: a_memberName, a_filePath: a_filePath, a_lineNumber: a_lineNumber);
         }
 
         #endregion
@@ -2236,7 +2236,7 @@ namespace CALBEREL.Atlas.IM
         {
             if ((a_removedMembers == null) || (a_removedMembers.Count == 0) || Channel != IMChannels.Chat)
                 return;
-            Log.WARNING("{0}: Removed members: {1}", this, new ATUriTrace(a_removedMembers.Select(x => x.Item1), false), a_memberName: a_memberName, a_filePath: a_filePath, a_lineNumber: a_lineNumber);
+            Log.WARNING("{0}: Removed members: {1}", new object[] { this, new ATUriTrace(a_removedMembers.Select(x => x.Item1), false) }, a_memberName: a_memberName, a_filePath: a_filePath, a_lineNumber: a_lineNumber);
         }
 
         internal void InitOffline(IReadOnlyList<Tuple<ATUri, object>> a_removedMembers)

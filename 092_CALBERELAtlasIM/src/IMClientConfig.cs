@@ -190,9 +190,9 @@ namespace CALBEREL.Atlas.IM
             {
                 if (!a_isMUC)
                 {
-                    // Without ShowToastAndHideTarget the long toast-only timeout applies; with
+                    // Without ShowAndHideToast the long toast-only timeout applies; with
                     // defaults that is 20 seconds versus 10 hours.
-                    return a_behaviour.HasFlag(ATChatBehaviourEnum.ShowToastAndHideTarget) ? SessionTimeoutChat1To1ToastShowAndHide : SessionTimeoutChat1To1ToastShow;
+                    return a_behaviour.HasFlag(ATChatBehaviourEnum.ShowAndHideToast) ? SessionTimeoutChat1To1ToastShowAndHide : SessionTimeoutChat1To1ToastShow;
                 }
                 return SessionTimeoutChat1ToN;
             }
@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.IM
         public TimeSpan GetSessionStartingTimeout(bool a_isMUC, TimeSpan a_sessionTimeout, ATChatBehaviourEnum a_behaviour)
         {
             // Group chats share the show-and-hide branch, whatever the behaviour flags.
-            if (a_isMUC || a_behaviour.HasFlag(ATChatBehaviourEnum.ShowToastAndHideTarget))
+            if (a_isMUC || a_behaviour.HasFlag(ATChatBehaviourEnum.ShowAndHideToast))
             {
                 // Caps the starting timeout: with defaults, a 10 hour session timeout becomes 20
                 // seconds, and a zero session timeout also becomes 20 seconds.

@@ -309,6 +309,11 @@ namespace CALBEREL.Atlas.IM
       /// </summary>
       [EnumMemberAttribute]
       SendByWebApiClient = 0x40,
+
+      /// <summary>
+      /// Mask of the format flags (no flag of its own).
+      /// </summary>
+      MessageFormats = ResourceFormat | BinaryFormat,
    } // enum IMMessageFlags
    #endregion enum IMMessageFlags
    #region enum IMSessionFlags

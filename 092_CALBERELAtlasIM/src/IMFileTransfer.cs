@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Connection.DataTransfer;
 using CALBEREL.Atlas.TPL;
-using Microsoft.Practices.Unity;
+using Unity;
 using IConAtUnityMgr = CALBEREL.Atlas.Connection.DataTransfer.IATClientDataTransferManager;
 
 namespace CALBEREL.Atlas.IM

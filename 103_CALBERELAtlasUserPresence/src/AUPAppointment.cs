@@ -20,23 +20,23 @@ namespace CALBEREL.Atlas.UserPresence
     public class AUPAppointment
         : ATPropertyChangedBase, ICloneable, IATExtensibleObject<AUPAppointment>, IExtensibleObject<AUPAppointment>, IAUPAppointment, IExtensibleDataObject
     {
-        public static readonly ATPropertyInfo ValidityPeriodProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.ValidityPeriod, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo Priorityroperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Priority, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo ConfidentialityProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Confidentiality, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo ActiveProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Active, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo StatusGuidProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.StatusGuid, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo StatusProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Status, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo OriginNameProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginName, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo OriginItemIDProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginItemID, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo OriginModificationTimeUTCProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginModificationTimeUTC, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo AppointmentDataProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.AppointmentData, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo CompanyStatusTextProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CompanyStatusText, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo TeamStatusTextProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.TeamStatusText, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo AgentStateProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.AgentState, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo CallForwardingProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CallForwarding, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo ConferenceProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Conference, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo IsDirtyProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.IsDirty, raisePropertyChanged: true);
-        public static readonly ATPropertyInfo CanSetActiveProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CanSetActive, raisePropertyChanged: true);
+        public static readonly ATPropertyInfo ValidityPeriodProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.ValidityPeriod, true);
+        public static readonly ATPropertyInfo Priorityroperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Priority, true);
+        public static readonly ATPropertyInfo ConfidentialityProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Confidentiality, true);
+        public static readonly ATPropertyInfo ActiveProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Active, true);
+        public static readonly ATPropertyInfo StatusGuidProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.StatusGuid, true);
+        public static readonly ATPropertyInfo StatusProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Status, true);
+        public static readonly ATPropertyInfo OriginNameProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginName, true);
+        public static readonly ATPropertyInfo OriginItemIDProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginItemID, true);
+        public static readonly ATPropertyInfo OriginModificationTimeUTCProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.OriginModificationTimeUTC, true);
+        public static readonly ATPropertyInfo AppointmentDataProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.AppointmentData, true);
+        public static readonly ATPropertyInfo CompanyStatusTextProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CompanyStatusText, true);
+        public static readonly ATPropertyInfo TeamStatusTextProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.TeamStatusText, true);
+        public static readonly ATPropertyInfo AgentStateProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.AgentState, true);
+        public static readonly ATPropertyInfo CallForwardingProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CallForwarding, true);
+        public static readonly ATPropertyInfo ConferenceProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.Conference, true);
+        public static readonly ATPropertyInfo IsDirtyProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.IsDirty, true);
+        public static readonly ATPropertyInfo CanSetActiveProperty = ATPropertyInfo.Create<AUPAppointment>(c => c.CanSetActive, true);
 
 
 
@@ -267,7 +267,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.ValidityPeriod" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPPeriod ValidityPeriod
         {
             get { return m_validityPeriod; }
@@ -295,7 +295,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.Priority" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public AUPAppointmentPriority Priority
         {
             get { return m_priority; }
@@ -316,7 +316,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.Confidentiality" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public AUPAppointmentConfidentiality Confidentiality
         {
             get { return m_confidentiality; }
@@ -337,7 +337,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.Active" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public bool Active
         {
             get { return m_active; }
@@ -365,7 +365,7 @@ namespace CALBEREL.Atlas.UserPresence
             }
         }
 
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public bool CanSetActive
         {
             // An inactive appointment can always be activated. An active one reports false only
@@ -394,7 +394,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.StatusGuid" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATGuid StatusGuid
         {
             get { return m_statusGuid; }
@@ -418,7 +418,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.Status" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public AUPAppointmentStatus Status
         {
             // The result is looked up again on every read and may be null when the guid matches no
@@ -483,7 +483,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.IsDirty" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public bool IsDirty
         {
             get { return m_isDirty; }
@@ -522,7 +522,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.OriginName" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public string OriginName
         {
             get { return m_originName; }
@@ -543,7 +543,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.OriginItemID" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public string OriginItemID
         {
             get { return m_originItemID; }
@@ -564,7 +564,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.OriginModificationTimeUTC" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public DateTime OriginModificationTimeUTC
         {
             get { return m_originModificationTime; }
@@ -634,7 +634,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.AppointmentData" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IEnumerable<IAUPAppointmentData> AppointmentData
         {
             get { return m_dataCol.Cast<IAUPAppointmentData>(); }
@@ -643,7 +643,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.TeamStatusText" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPAppointmentData TeamStatusText
         {
             get { return GetData<AUPAppointmentData>(AUPAppointmentDataType.TeamStatusText); }
@@ -652,7 +652,7 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.CompanyStatusText" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPAppointmentData CompanyStatusText
         {
             get { return GetData<AUPAppointmentData>(AUPAppointmentDataType.CompanyStatusText); }
@@ -661,19 +661,19 @@ namespace CALBEREL.Atlas.UserPresence
         /// <summary>
         /// <see cref="IAUPAppointment.CallForwarding" />
         /// </summary>
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPAppointmentDataCallForwarding CallForwarding
         {
             get { return GetData<AUPCallForwarding>(AUPAppointmentDataType.CallForwarding); }
         }
 
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPAppointmentDataAgentState AgentState
         {
             get { return GetData<AUPAgentState>(AUPAppointmentDataType.AgentState); }
         }
 
-        [ATSupportPropertyChanged(raisePropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public IAUPAppointmentDataConference Conference
         {
             get { return GetData<AUPConference>(AUPAppointmentDataType.Conference); }

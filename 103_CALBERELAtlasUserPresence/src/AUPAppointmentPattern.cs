@@ -32,24 +32,24 @@ namespace CALBEREL.Atlas.UserPresence
         /// string. Each one must match a member of this class, and derived properties such as
         /// Status and the Is*Readonly flags are raised through them.
         /// </summary>
-        public static readonly ATPropertyInfo NameProperty                          = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Name                         , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo StatusGuidProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.StatusGuid                   , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo StatusProperty                        = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Status                       , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo ConfidentialityProperty               = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Confidentiality              , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo ActiveProperty                        = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Active                       , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo DefaultProperty                       = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Default                      , rsp:true, nrf:false);
+        public static readonly ATPropertyInfo NameProperty                          = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Name                         , true, false);
+        public static readonly ATPropertyInfo StatusGuidProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.StatusGuid                   , true, false);
+        public static readonly ATPropertyInfo StatusProperty                        = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Status                       , true, false);
+        public static readonly ATPropertyInfo ConfidentialityProperty               = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Confidentiality              , true, false);
+        public static readonly ATPropertyInfo ActiveProperty                        = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Active                       , true, false);
+        public static readonly ATPropertyInfo DefaultProperty                       = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Default                      , true, false);
         // DATA properties
-        public static readonly ATPropertyInfo AppointmentDataProperty               = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.AppointmentData              , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo CompanyStatusTextProperty             = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.CompanyStatusText            , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo TeamStatusTextProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.TeamStatusText               , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo AgentStateProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.AgentState                   , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo CallForwardingProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.CallForwarding               , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo ConferenceProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Conference                   , rsp:true, nrf:false);
+        public static readonly ATPropertyInfo AppointmentDataProperty               = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.AppointmentData              , true, false);
+        public static readonly ATPropertyInfo CompanyStatusTextProperty             = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.CompanyStatusText            , true, false);
+        public static readonly ATPropertyInfo TeamStatusTextProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.TeamStatusText               , true, false);
+        public static readonly ATPropertyInfo AgentStateProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.AgentState                   , true, false);
+        public static readonly ATPropertyInfo CallForwardingProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.CallForwarding               , true, false);
+        public static readonly ATPropertyInfo ConferenceProperty                    = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.Conference                   , true, false);
         // edit relevant properties
-        public static readonly ATPropertyInfo IsDirtyProperty                       = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsDirty                      , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo IsNameReadonlyProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsNameReadonly               , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo IsStatusReadonlyProperty              = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsStatusReadonly             , rsp:true, nrf:false);
-        public static readonly ATPropertyInfo IsActiveReadonlyProperty              = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsActiveReadonly             , rsp:true, nrf:false);
+        public static readonly ATPropertyInfo IsDirtyProperty                       = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsDirty                      , true, false);
+        public static readonly ATPropertyInfo IsNameReadonlyProperty                = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsNameReadonly               , true, false);
+        public static readonly ATPropertyInfo IsStatusReadonlyProperty              = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsStatusReadonly             , true, false);
+        public static readonly ATPropertyInfo IsActiveReadonlyProperty              = ATPropertyInfo.Create<AUPAppointmentPattern>(c => c.IsActiveReadonly             , true, false);
         
         #endregion
         
@@ -160,7 +160,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             // Resolved on every read, so it can be null when StatusGuid matches no known status.
             // ToString falls back to the guid in that case.
-            get { return this.FindStatus(); }
+            get { return AUPClientExtension.FindStatus(this); }
         }
         
         /// <summary>

@@ -10,7 +10,7 @@ namespace CALBEREL.Atlas.UserPresence
 
     using CALBEREL.Atlas.Connection;
     using CALBEREL.Atlas.TPL;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     using CALBEREL.Atlas.Resource;
     using CALBEREL.Atlas.UserPresence.CalendarSync;

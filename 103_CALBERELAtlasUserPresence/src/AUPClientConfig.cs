@@ -18,7 +18,7 @@ namespace CALBEREL.Atlas.UserPresence
     public static readonly ATPropertyInfo IsDirtyProperty = ATPropertyInfo.Create<AUPClientConfig> (
       c => c.IsDirty, true, false);
 
-    private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create (ATPropertyObserver.SourceReference.PublicStability);
+    private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create (ATPropertyObserver.SourceReference.Default);
     private readonly object             m_lock     = new object();
     private readonly AUPClient          m_client;
     private readonly IATLog             Log;

@@ -103,7 +103,7 @@ namespace CALBEREL.Atlas.UserPresence
 	    this.m_observer.RegisterObservableCollectionHandler<ATReadOnlyObservableCollection<IAUPAppointmentPattern>,AUPAppointmentPattern>(
 		null
 		, OnPatternsChanged
-		, ATPropertyObserver.SourceReference.Source
+		, ATPropertyObserver.SourceReference.Default
 		, patternObserver => patternObserver.RegisterPropertiesHandler<AUPAppointmentPattern>(OnPatternChanged)
 		);
 
@@ -130,7 +130,7 @@ namespace CALBEREL.Atlas.UserPresence
 		    m_observer.RemoveCollectionSource(p);
 		
 		if (value != null)
-		    m_observer.AddOrReplaceCollectionSource(value, ATPropertyObserver.SourceReference.Source);
+		    m_observer.AddOrReplaceCollectionSource(value, ATPropertyObserver.SourceReference.Default);
 
 		UpdatePatterns();
 	    }

@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.UserPresence
   /// liegt.</b>
   /// </para>
   /// </remarks>
-  public interface IAUPPeriod
+  public partial interface IAUPPeriod
   {
     /// <summary>
     /// Beginn des Gültigkeitszeitraums.
@@ -215,9 +215,6 @@ namespace CALBEREL.Atlas.UserPresence
 
         switch (a_durations)
         {
-          case AUPStatusDurations.Permanent:
-            result.EndTime = DateTime.MaxValue;
-            break;
           case AUPStatusDurations.Minutes_5:
             result.EndTime = RoundToMinutes(now.AddMinutes(5), 0);
             break;

@@ -118,10 +118,10 @@ namespace CALBEREL.Atlas.UserPresence
         public AUPAgentProvider AgentProvider { get; private set; }
 
         /// <summary>
-        /// With no explicit flags, the Default provider gives SignOn and any other provider gives
-        /// None.
+        /// With no explicit flags, the Default provider gives LoginWithAgentID and any other provider gives
+        /// Empty.
         /// </summary>
-        public AUPAgentFlags AgentFlags => this.m_agentFlags ?? (this.AgentProvider == AUPAgentProvider.Default ? AUPAgentFlags.SignOn : AUPAgentFlags.None);
+        public AUPAgentFlags AgentFlags => this.m_agentFlags ?? (this.AgentProvider == AUPAgentProvider.Default ? AUPAgentFlags.LoginWithAgentID : AUPAgentFlags.Empty);
 
         public IReadOnlyList<AUPAgentStateAction> AgentStateCaps
         {

@@ -17,7 +17,7 @@ namespace CALBEREL.Atlas.UserPresence
     {
         /// <summary>
         /// One descriptor per notifying property. Each setter passes its descriptor to
-        /// SetAndRaisePropertyChanged, so a renamed property keeps working only while the lambda
+        /// Set, so a renamed property keeps working only while the lambda
         /// here still points to it.
         /// </summary>
         public static readonly ATPropertyInfo GroupWareAutoEnabledProperty
@@ -120,7 +120,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareAutoEnabledProperty, ref this.m_groupWareAutoEnabled, value);
+                Set(ref this.m_groupWareAutoEnabled, value, GroupWareAutoEnabledProperty);
             }
 
             get
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareSyncMethodeByServerProperty, ref this.m_groupWareSyncMethodeByServer, value);
+                Set(ref this.m_groupWareSyncMethodeByServer, value, GroupWareSyncMethodeByServerProperty);
             }
 
             get
@@ -146,13 +146,13 @@ namespace CALBEREL.Atlas.UserPresence
         }
 
         [DataMember()]
-        AUPGroupWareLocalSyncType m_groupWareLocalSyncType = AUPGroupWareLocalSyncType.Calendar;
+        AUPGroupWareLocalSyncType m_groupWareLocalSyncType = AUPGroupWareLocalSyncType.SyncWithMapiOrNotes;
         [ATSupportPropertyChanged()]
         public AUPGroupWareLocalSyncType GroupWareLocalSyncType
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareLocalSyncTypeProperty, ref this.m_groupWareLocalSyncType, value);
+                Set(ref this.m_groupWareLocalSyncType, value, GroupWareLocalSyncTypeProperty);
             }
 
             get
@@ -162,7 +162,7 @@ namespace CALBEREL.Atlas.UserPresence
         }
 
         [DataMember()]
-        AUPGroupWareServerSyncType _groupWareServerSyncType = AUPGroupWareServerSyncType.Calendar;
+        AUPGroupWareServerSyncType _groupWareServerSyncType = AUPGroupWareServerSyncType.SyncWithOutlook365;
 
         [ATSupportPropertyChanged()]
         public AUPGroupWareServerSyncType GroupWareServerSyncType
@@ -188,7 +188,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareCalendarSyncGraphItemIdProperty, ref this._groupWareCalendarSyncGraphAppEntryId, value);
+                Set(ref this._groupWareCalendarSyncGraphAppEntryId, value, GroupWareCalendarSyncGraphItemIdProperty);
             }
 
             get
@@ -206,7 +206,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareOutlook365AppIdProperty, ref this.m_groupWareOutlook365AppId, value);
+                Set(ref this.m_groupWareOutlook365AppId, value, GroupWareOutlook365AppIdProperty);
             }
 
             get
@@ -223,7 +223,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareOutlook365AppNameProperty, ref this.m_groupWareOutlook365AppName, value);
+                Set(ref this.m_groupWareOutlook365AppName, value, GroupWareOutlook365AppNameProperty);
             }
 
             get
@@ -240,7 +240,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareOutlook365TenantProperty, ref this.m_groupWareOutlook365Tenant, value);
+                Set(ref this.m_groupWareOutlook365Tenant, value, GroupWareOutlook365TenantProperty);
             }
 
             get
@@ -267,7 +267,7 @@ namespace CALBEREL.Atlas.UserPresence
                 if (value <= 0 || value > 500)
                     throw new ArgumentOutOfRangeException();
 
-                SetAndRaisePropertyChanged(GroupWareSyncDaysProperty, ref this.m_groupWareSyncDays, value);
+                Set(ref this.m_groupWareSyncDays, value, GroupWareSyncDaysProperty);
             }
 
             get
@@ -285,10 +285,10 @@ namespace CALBEREL.Atlas.UserPresence
             {
                 // Notifications are suspended so that the pattern change and the dependent item
                 // change are delivered together. The item notification is raised only when the
-                // guid actually changed, as reported by SetAndRaisePropertyChanged.
+                // guid actually changed, as reported by Set.
                 using (SuspendPropertyChanged())
-                    if (SetAndRaisePropertyChanged(GroupWareDefaultPatternProperty, ref this.m_groupWareDefaultPattern, value))
-                        RaisePropertyChanged(GroupWareDefaultPatternItemProperty);
+                    if (Set(ref this.m_groupWareDefaultPattern, value, GroupWareDefaultPatternProperty))
+                        RaisePropertyChanged<IAUPAppointmentPattern>(GroupWareDefaultPatternItemProperty);
             }
 
             get
@@ -339,7 +339,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(GroupWareFlagsProperty, ref this.m_groupWareFlags, value);
+                Set(ref this.m_groupWareFlags, value, GroupWareFlagsProperty);
             }
 
             get
@@ -359,7 +359,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(AwayAutoEnabledProperty, ref this.m_awayAutoEnabled, value);
+                Set(ref this.m_awayAutoEnabled, value, AwayAutoEnabledProperty);
             }
 
             get
@@ -378,8 +378,8 @@ namespace CALBEREL.Atlas.UserPresence
                 // Same pairing as the groupware pattern. A changed AwayDefaultPattern also
                 // notifies AwayDefaultPatternItem, because the item is looked up from this guid.
                 using (SuspendPropertyChanged())
-                    if (SetAndRaisePropertyChanged(AwayDefaultPatternProperty, ref this.m_awayDefaultPattern, value))
-                        RaisePropertyChanged(AwayDefaultPatternItemProperty);
+                    if (Set(ref this.m_awayDefaultPattern, value, AwayDefaultPatternProperty))
+                        RaisePropertyChanged<IAUPAppointmentPattern>(AwayDefaultPatternItemProperty);
             }
 
             get
@@ -429,7 +429,7 @@ namespace CALBEREL.Atlas.UserPresence
                 // carries both the old and new flag states. Other flag changes that leave
                 // TerminalLockEnabled as it was raise only the AwayFlags notification.
                 using (SuspendPropertyChanged())
-                    if (SetAndRaisePropertyChanged(AwayFlagsProperty, ref this.m_awayFlags, value))
+                    if (Set(ref this.m_awayFlags, value, AwayFlagsProperty))
                         if (oldValue.HasFlag(AUPAwayFlags.TerminalLockEnabled) !=
                                 value.HasFlag(AUPAwayFlags.TerminalLockEnabled))
                             RaisePropertyChanged(AwayFlagTerminalLockProperty,
@@ -476,7 +476,7 @@ namespace CALBEREL.Atlas.UserPresence
                 if (value <= 0 || value > 120)
                     throw new ArgumentOutOfRangeException();
 
-                SetAndRaisePropertyChanged(AwayAutoMinutesProperty, ref this.m_awayAutoMinutes, value);
+                Set(ref this.m_awayAutoMinutes, value, AwayAutoMinutesProperty);
             }
 
             get
@@ -496,7 +496,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(SignedOnAutoEnabledProperty, ref this.m_signedOnAutoEnabled, value);
+                Set(ref this.m_signedOnAutoEnabled, value, SignedOnAutoEnabledProperty);
             }
 
             get
@@ -515,8 +515,8 @@ namespace CALBEREL.Atlas.UserPresence
                 // A changed SignedOnDefaultPattern also notifies SignedOnDefaultPatternItem. That
                 // notification is raised inside the same suspended block.
                 using (SuspendPropertyChanged())
-                    if (SetAndRaisePropertyChanged(SignedOnDefaultPatternProperty, ref this.m_signedOnDefaultPattern, value))
-                        RaisePropertyChanged(SignedOnDefaultPatternItemProperty);
+                    if (Set(ref this.m_signedOnDefaultPattern, value, SignedOnDefaultPatternProperty))
+                        RaisePropertyChanged<IAUPAppointmentPattern>(SignedOnDefaultPatternItemProperty);
             }
 
             get
@@ -565,7 +565,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(SignedOffAutoEnabledProperty, ref this.m_signedOffAutoEnabled, value);
+                Set(ref this.m_signedOffAutoEnabled, value, SignedOffAutoEnabledProperty);
             }
 
             get
@@ -584,8 +584,8 @@ namespace CALBEREL.Atlas.UserPresence
                 // A changed SignedOffDefaultPattern also notifies SignedOffDefaultPatternItem.
                 // That notification is raised inside the same suspended block.
                 using (SuspendPropertyChanged())
-                    if (SetAndRaisePropertyChanged(SignedOffDefaultPatternProperty, ref this.m_signedOffDefaultPattern, value))
-                        RaisePropertyChanged(SignedOffDefaultPatternItemProperty);
+                    if (Set(ref this.m_signedOffDefaultPattern, value, SignedOffDefaultPatternProperty))
+                        RaisePropertyChanged<IAUPAppointmentPattern>(SignedOffDefaultPatternItemProperty);
             }
 
             get
@@ -634,7 +634,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(AgentEnabledProperty, ref this.m_agentEnabled, value);
+                Set(ref this.m_agentEnabled, value, AgentEnabledProperty);
             }
             get
             {
@@ -655,7 +655,7 @@ namespace CALBEREL.Atlas.UserPresence
                 if (value == null)
                     throw new ArgumentOutOfRangeException();
 
-                SetAndRaisePropertyChanged(AgentIDProperty, ref this.m_agentID, value);
+                Set(ref this.m_agentID, value, AgentIDProperty);
             }
 
             get
@@ -677,7 +677,7 @@ namespace CALBEREL.Atlas.UserPresence
                 if (value == null)
                     throw new ArgumentOutOfRangeException();
 
-                SetAndRaisePropertyChanged(AgentPINProperty, ref this.m_agentPIN, value);
+                Set(ref this.m_agentPIN, value, AgentPINProperty);
             }
 
             get
@@ -689,13 +689,13 @@ namespace CALBEREL.Atlas.UserPresence
         public bool MsTeamsReadonly { get { return (this.m_readonlyMask & AUPUserConfigData.MsTeams) != 0; } }
 
         [DataMember()]
-        AUPMsTeamsSyncType m_msTeamsSyncType = AUPMsTeamsSyncType.Bidirectional;
+        AUPMsTeamsSyncType m_msTeamsSyncType = AUPMsTeamsSyncType.SyncTelephonyAndPresence;
         [ATSupportPropertyChanged()]
         public AUPMsTeamsSyncType MsTeamsSyncType
         {
             set
             {
-                SetAndRaisePropertyChanged(MsTeamsSyncTypeProperty, ref this.m_msTeamsSyncType, value);
+                Set(ref this.m_msTeamsSyncType, value, MsTeamsSyncTypeProperty);
             }
 
             get
@@ -711,7 +711,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(MsTeamsRememberAccountProperty, ref this.m_msTeamsRememberAccount, value);
+                Set(ref this.m_msTeamsRememberAccount, value, MsTeamsRememberAccountProperty);
             }
 
             get
@@ -727,7 +727,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(MicrophoneUsageSyncEnabledProperty, ref this.m_microphoneUsageSyncEnabled, value);
+                Set(ref this.m_microphoneUsageSyncEnabled, value, MicrophoneUsageSyncEnabledProperty);
             }
 
             get
@@ -745,7 +745,7 @@ namespace CALBEREL.Atlas.UserPresence
         {
             set
             {
-                SetAndRaisePropertyChanged(MicrophoneUsageSyncWhitelistProperty, ref this.m_microphoneUsageSyncWhitelist, value);
+                Set(ref this.m_microphoneUsageSyncWhitelist, value, MicrophoneUsageSyncWhitelistProperty);
             }
 
             get
@@ -788,7 +788,7 @@ namespace CALBEREL.Atlas.UserPresence
         }
 
         [DataMember()]
-        AUPUserConfigData m_readonlyMask = AUPUserConfigData.None;
+        AUPUserConfigData m_readonlyMask = AUPUserConfigData.Empty;
 
         public AUPUserConfigData ReadonlyMask
         {

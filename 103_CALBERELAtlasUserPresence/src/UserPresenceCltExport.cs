@@ -410,10 +410,8 @@ namespace CALBEREL.Atlas.UserPresence
 		IAUPAppointmentDataAgentState AgentState { get; }
 	}
 
-	public interface   IAUPPeriod
+	public partial interface   IAUPPeriod
 	{
-		DateTime EndTime { get; }
-		DateTime StartTime { get; }
 		int? ClientLocalUtcOffsetInMinutes { get; }
 		bool IsDateIncluded( DateTime a_utcDate );
 		bool IsMoreSpecificAs( IAUPPeriod a_period );

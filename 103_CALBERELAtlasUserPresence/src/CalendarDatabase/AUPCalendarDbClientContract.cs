@@ -22,7 +22,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
 	/************************************************************************************************/
 	[ServiceContract(SessionMode = SessionMode.Allowed, CallbackContract = typeof(IAUPCalendarDbClientCallbackContract))]
 	[ATContract(typeof(IAUPCalendarDbClientContract), CallbackContract = typeof(IAUPCalendarDbClientCallbackContract))]
-	[ATWcfShieldExceptionsAttribute(onlyPreferences: true, onlyRecommended: true)]
+	[ATWcfShieldExceptionsAttribute(true, true)]
 	public interface IAUPCalendarDbClientContract
 	{
 		/********************************************************************************************/
@@ -59,7 +59,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
 	/// </created>
 	/************************************************************************************************/
 	[ServiceContract(Namespace = "http://CALBEREL.XPhone.AUPCalendarDbServiceContract")]
-	[ATWcfShieldExceptions(onlyPreferences: true, onlyRecommended: true)]
+	[ATWcfShieldExceptions(true, true)]
 	public interface IAUPCalendarDbServiceCallbackContract : IATServiceBaseCallbackContract, IAUPCalendarDbClientCallbackContract
 	{
 		/// <summary>
@@ -81,7 +81,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
 	/************************************************************************************************/
 	/// <inheritdoc />
 	[ServiceContract(SessionMode = SessionMode.Allowed, CallbackContract = typeof(IAUPCalendarDbServiceCallbackContract), Namespace = "http://CALBEREL.XPhone.AUPCalendarDbServiceContract")]
-	[ATWcfShieldExceptions(onlyPreferences: true, onlyRecommended: true)]
+	[ATWcfShieldExceptions(true, true)]
 	public interface IAUPCalendarDbServiceContract : IATServiceBaseContract, IAUPCalendarDbClientContract
 	{
 		/// <summary>

@@ -175,7 +175,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
         {
             // Having no pattern at all counts as not recurring, the same as NoRecurrence.
             if (a_appointment.RecurrencePattern != null)
-                return a_appointment.RecurrencePattern.Value.RecurrenceType !=  RecurrenceType_t.NoRecurrence;
+                return a_appointment.RecurrencePattern.Value.RecurrenceType !=  RecurrenceType_t.No_Recurrence;
 
             return false;
         }
@@ -318,7 +318,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
                 
             // Now Create EffAppD (effective Apps) [passed in as appDef]
             // by copying from AppFromMasterData  + RecEx!
-            CalendarSourceAppointment cloned = appDef.Clone(includeRecipients: a_includeRecipients);
+            CalendarSourceAppointment cloned = appDef.Clone(a_includeRecipients: a_includeRecipients);
 
             // Use RecEx overrides if a_recEx exists:
             // (Changed Date is also used to modify the recurrence time. If only the changed time, 

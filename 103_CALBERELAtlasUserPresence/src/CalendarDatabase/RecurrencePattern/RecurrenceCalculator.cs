@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern
                     calc = new Repeat_every_workingday() 
                     { 
                         n = a_Blob.RecurrencePeriod,
-                        DaysOfWeek = ((DayOfWeekMask)DayOfWeekMask.WorkingDays).ToSystemDayOfWeekArray(a_Blob.FirstDayOfWeek)
+                        DaysOfWeek = ((DayOfWeekMask)DayOfWeekMask.Workday).ToSystemDayOfWeekArray(a_Blob.FirstDayOfWeek)
                     };
                     break;
 
