@@ -621,6 +621,32 @@ namespace CALBEREL.Atlas
             return dateTime; // original
         }
 
+        /// <summary>
+        /// Vergleicht den Inhalt zweier SecureStrings; zwei null-Werte gelten als gleich.
+        /// </summary>
+        public static Boolean SecureStringEquals(System.Security.SecureString a_first, System.Security.SecureString a_second) {
+            if(a_first == null || a_second == null) {
+                return a_first == a_second;
+            }
+            if(a_first.Length != a_second.Length) {
+                return false;
+            }
+            var first = System.Runtime.InteropServices.Marshal.SecureStringToBSTR(a_first);
+            var second = System.Runtime.InteropServices.Marshal.SecureStringToBSTR(a_second);
+            try {
+                for(int i = 0; i < a_first.Length; i++) {
+                    if(System.Runtime.InteropServices.Marshal.ReadInt16(first, i * 2) != System.Runtime.InteropServices.Marshal.ReadInt16(second, i * 2)) {
+                        return false;
+                    }
+                }
+                return true;
+            }
+            finally {
+                System.Runtime.InteropServices.Marshal.ZeroFreeBSTR(first);
+                System.Runtime.InteropServices.Marshal.ZeroFreeBSTR(second);
+            }
+        }
+
         #endregion
     }
 }

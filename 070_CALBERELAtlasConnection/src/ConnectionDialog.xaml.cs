@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CALBEREL.Atlas.Connection.Converter;
-using CALBEREL.Atlas.Foundation.Utils;
 
 namespace CALBEREL.Atlas.Connection {
     public partial class ConnectionDialog {

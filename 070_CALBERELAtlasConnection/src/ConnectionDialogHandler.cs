@@ -71,7 +71,7 @@ namespace CALBEREL.Atlas.Connection
             if (a_initData == null) throw new ArgumentNullException(nameof(a_initData));
 
             // With the offline button hidden, the cancel button gets the localized cancel text.
-            if (a_initData.UiOptions.HasFlag(ATConnectionDialogUiOptions.HideOfflineButton))
+            if (a_initData.UiOptions.HasFlag(ATConnectionDialogUiOptions.ButtonCancelText))
             {
                 a_initData.ButtonCancelText = ClientConnectorClt.ids_CredentialDlg_Cancel;
             }
@@ -213,10 +213,10 @@ namespace CALBEREL.Atlas.Connection
             ATConnectionDialogInit a_initData)
         {
             a_initData.AddMissingDataFromWindows();
-            // Auto-authentication forces Windows mode before the view model reads the login data.
+            // Auto-authentication forces the automatic-logon mode before the view model reads the login data.
             if (a_initData.LoginData.AutoAuthentication)
             {
-                a_initData.LoginData.LoginMode = ATClientLoginMode.Windows;
+                a_initData.LoginData.LoginMode = ATClientLoginMode.AutomaticLogon;
             }
 
             var viewModel = new ConnectionDialogViewModel(a_initData)
@@ -261,24 +261,24 @@ namespace CALBEREL.Atlas.Connection
             var clonedLoginData = a_viewModel.LoginData.Clone();
 
             ATConnectionDialogResultButton button;
-            // Only a true DialogResult counts as confirmed; null or false means Cancel. Any
-            // selection other than Ok maps to Offline.
+            // Only a true DialogResult counts as confirmed; null or false means cancel and work offline. Any
+            // selection other than Ok maps to try again later.
             if (a_dialogResult.GetValueOrDefault())
             {
                 button = a_viewModel.SelectedButton == ConnectionDialogViewModel.Result.Ok
-                    ? ATConnectionDialogResultButton.ButtonOk
-                    : ATConnectionDialogResultButton.ButtonOffline;
+                    ? ATConnectionDialogResultButton.Connect
+                    : ATConnectionDialogResultButton.CancelTryAgainLater;
             }
             else
             {
-                button = ATConnectionDialogResultButton.ButtonCancel;
+                button = ATConnectionDialogResultButton.CancelAndWorkOffline;
             }
 
-            // This reverses the earlier mapping. Windows comes back as UserPassword with
+            // This reverses the earlier mapping. AutomaticLogon comes back as Atlas with
             // AutoAuthentication true; any other mode comes back with AutoAuthentication false.
-            if (clonedLoginData.LoginMode == ATClientLoginMode.Windows)
+            if (clonedLoginData.LoginMode == ATClientLoginMode.AutomaticLogon)
             {
-                clonedLoginData.LoginMode = ATClientLoginMode.UserPassword;
+                clonedLoginData.LoginMode = ATClientLoginMode.Atlas;
                 clonedLoginData.AutoAuthentication = true;
             }
             else

@@ -70,13 +70,13 @@ namespace CALBEREL.Atlas.Connection
 
 		bool AllowAdvancedMode => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.AllowAdvancedMode);
 
-		bool ShowGetPassword => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.GetPassword);
+		bool ShowGetPassword => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowGetPassword);
 
-		bool ShowGetServerAddress => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.GetServerAddress);
+		bool ShowGetServerAddress => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowGetServerAddress);
 
 		public bool ShowButtonTryAgainLater => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowButtonTryAgainLater);
 
-		public bool ShowUsernamePasswordForAutoAuthentification => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowUsernameAndUsernameForAutoAuthentification);
+		public bool ShowUsernamePasswordForAutoAuthentification => m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowUsernamePasswordForAutoAuthentification);
 
 		/// <summary>
 		/// The advanced button shows while any section is still hidden. The reduced button shows
@@ -158,7 +158,7 @@ namespace CALBEREL.Atlas.Connection
 		public ATClientLoginMode LoginMode
 		{
 			// After Dispose, LoginData is null and integrated Windows is reported.
-			get { return LoginData?.LoginMode ?? ATClientLoginMode.LoginIntegratedWindows; }
+			get { return LoginData?.LoginMode ?? ATClientLoginMode.WindowsIntegrated; }
 			set
 			{
 				LoginData.LoginMode = value;
@@ -250,7 +250,7 @@ namespace CALBEREL.Atlas.Connection
 						case nameof(WindowsUsername):
 							// Windows username and domain are only checked for the explicit
 							// Windows login mode.
-							if (LoginMode != ATClientLoginMode.LoginWindows)
+							if (LoginMode != ATClientLoginMode.WindowsWithUserCredentials)
 							{
 								break;
 							}
@@ -273,7 +273,7 @@ namespace CALBEREL.Atlas.Connection
 							// shows username and password. The && binds tighter than ||.
 							if (
 								(IsReducedCredentialSettingsVisible || IsAdvancedCredentialSettingsVisible)
-								&& (LoginMode == ATClientLoginMode.LoginAtlasUsername || LoginMode == ATClientLoginMode.LoginAutoAuthentication 
+								&& (LoginMode == ATClientLoginMode.Atlas || LoginMode == ATClientLoginMode.AutomaticLogon 
 									&& ShowUsernamePasswordForAutoAuthentification)
 								&& string.IsNullOrWhiteSpace(UcUsername))
 							{
@@ -394,7 +394,7 @@ namespace CALBEREL.Atlas.Connection
 
 		private void InitShowMode()
 		{
-			if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.GetPassword))
+			if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowGetPassword))
 			{
 				// The reduced view throws away edits made in the advanced view. Auto
 				// authentication, the login mode notification and the server settings are all
@@ -406,14 +406,14 @@ namespace CALBEREL.Atlas.Connection
 				IsAdvancedCredentialSettingsVisible = false;
 				IsServerSettingsVisible = false;
 				if (m_originalLoginData != null
-					&& m_originalLoginData.LoginMode == ATClientLoginMode.LoginIntegratedWindows)
+					&& m_originalLoginData.LoginMode == ATClientLoginMode.WindowsIntegrated)
 				{
 					// With integrated Windows login, the advanced credential section stays visible
 					// even in the reduced view.
 					IsAdvancedCredentialSettingsVisible = true;
 				}
 			}
-			else if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.GetServerAddress))
+			else if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ShowGetServerAddress))
 			{
 				// In server-only mode the credentials are reset to the original data, dropping any
 				// edits made in the advanced view.
@@ -472,19 +472,19 @@ namespace CALBEREL.Atlas.Connection
 		private ObservableCollection<ClientLoginModeComboBoxItem> CreateClientLoginModeList(ATClientLoginMode[] a_loginModes)
 		{
 			ObservableCollection<ClientLoginModeComboBoxItem> result = new ObservableCollection<ClientLoginModeComboBoxItem>();
-			if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.GetLoginCredentialsAutomationSystem))
+			if (m_uiOptions.HasFlag(ATConnectionDialogUiOptions.AllowAutoAuthentification))
 			{
-				result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_AutoCredentialCheck, LoginMode = ATClientLoginMode.LoginAutoAuthentication });
+				result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_AutoCredentialCheck, LoginMode = ATClientLoginMode.AutomaticLogon });
 			}
 			foreach (var item in a_loginModes)
 			{
 				switch (item)
 				{
-					case ATClientLoginMode.LoginAtlasUsername:
-						result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginAtlas, LoginMode = ATClientLoginMode.LoginAtlasUsername });
+					case ATClientLoginMode.Atlas:
+						result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginAtlas, LoginMode = ATClientLoginMode.Atlas });
 						break;
-					case ATClientLoginMode.LoginIntegratedWindows:
-						result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginIntegratedWindows, LoginMode = ATClientLoginMode.LoginIntegratedWindows });
+					case ATClientLoginMode.WindowsIntegrated:
+						result.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginIntegratedWindows, LoginMode = ATClientLoginMode.WindowsIntegrated });
 						break;
 				}
 			}
@@ -565,7 +565,7 @@ namespace CALBEREL.Atlas.Connection
 		private void AddAutoDiscoveryEntry()
 		{
 			// The discovery entry is never listed when only server URIs may be used.
-			if (!m_uiOptions.HasFlag(ATConnectionDialogUiOptions.ListAutoDiscoveryHostAsServer) || UseServerUrisOnly)
+			if (!m_uiOptions.HasFlag(ATConnectionDialogUiOptions.AllowAutoGetServerAddress) || UseServerUrisOnly)
 			{
 				return;
 			}
@@ -696,15 +696,15 @@ namespace CALBEREL.Atlas.Connection
 		/// </summary>
 		public void AddHiddenLoginItems(ATClientLoginMode? a_loginMode = null)
 		{
-			if (AllLoginModes.Any(a_item => a_item.LoginMode == ATClientLoginMode.LoginWindows))
+			if (AllLoginModes.Any(a_item => a_item.LoginMode == ATClientLoginMode.WindowsWithUserCredentials))
 			{
 				return;
 			}
 
-			if (a_loginMode == ATClientLoginMode.LoginWindows
+			if (a_loginMode == ATClientLoginMode.WindowsWithUserCredentials
 				|| a_loginMode == null)
 			{
-				AllLoginModes.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginWindows, LoginMode = ATClientLoginMode.LoginWindows });
+				AllLoginModes.Add(new ClientLoginModeComboBoxItem() { DisplayText = ClientConnectorClt.ids_CredentialDlg_LoginWindows, LoginMode = ATClientLoginMode.WindowsWithUserCredentials });
 			}
 		}
 

@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.Connection
       if (a_unity == null)
         throw new ArgumentNullException("a_unity");
 
-      m_service = ATContractWrapper<IATServiceBaseContract>.Create(a_unity, new ATServiceBaseCallbackContractWrapper());
+      m_service = ATContractWrapper<IATServiceBaseContract, IATServiceBaseCallbackContract>.Create(a_unity, new ATServiceBaseCallbackContractWrapper());
       m_service.OnConnected += m_service_OnConnected;
     }
 

@@ -261,14 +261,14 @@ namespace CALBEREL.Atlas.Connection
 
         public TimeSpan? GetOperationTimeout()
         {
-            return m_connectorBase?.Connection?.OperationTimeout;
+            return ((IContextChannel)m_connectorBase?.Connection)?.OperationTimeout;
         }
 
         public void SetOperationTimeout(TimeSpan timeout)
         {
             if (m_connectorBase?.Connection != null)
             {
-                m_connectorBase.Connection.OperationTimeout = timeout;
+                ((IContextChannel)m_connectorBase.Connection).OperationTimeout = timeout;
             }
         }
 
@@ -292,7 +292,7 @@ namespace CALBEREL.Atlas.Connection
                         // A configured operation timeout is applied again after each open, because
                         // the open can create a new channel.
                         if (OperationTimeout.HasValue)
-                            m_connectorBase.Connection.OperationTimeout = OperationTimeout.Value;
+                            ((IContextChannel)m_connectorBase.Connection).OperationTimeout = OperationTimeout.Value;
                     }
                     else
                     {
@@ -524,7 +524,7 @@ namespace CALBEREL.Atlas.Connection
             {
                 // Let the connector figure out how the connection should be closed
                 if (m_connectorBase is ATClientConnectorConnectionControlDecorator closeControl)
-                    closeControl.CloseAndReconnectLater(a_e.DisconnectReason, reconnectTryInSeconds: a_e.ReconnectTryInSeconds);
+                    closeControl.CloseAndReconnectLater(a_e.DisconnectReason, false, a_e.ReconnectTryInSeconds);
                 else
                     m_connectorBase.Close(a_e.DisconnectReason, false);
             }

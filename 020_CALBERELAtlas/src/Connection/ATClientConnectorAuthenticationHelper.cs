@@ -269,7 +269,7 @@ namespace CALBEREL.Atlas.Connection
 						a_clientCredentialsToModify.Windows.ClientCredential.Domain = a_loginData.WindowsDomain;
 					}
 
-					if (!System.Security.ATCSServices.SecureStringEquals(a_clientCredentialsToModify.Windows.ClientCredential.SecurePassword, a_loginData.Password))
+					if (!ATCSServices.SecureStringEquals(a_clientCredentialsToModify.Windows.ClientCredential.SecurePassword, a_loginData.Password))
                     {
                         a_clientCredentialsToModify.Windows.ClientCredential.SecurePassword = a_loginData.Password;
 					}

@@ -138,13 +138,13 @@ namespace CALBEREL.Atlas.Connection
     {
       var serverClientVersion = ClientVersion;
       // Unknown is checked first, so an unknown version is never reported as too old or too new.
-      if (serverClientVersion == ATClientVersionInfo.UnknownClientVersion)
+      if (serverClientVersion == ATClientVersionInfo.Unknown)
         return ATClientVersionCompareResult.Unknown;
 
-      if (serverClientVersion > ATClientVersionInfo.MaxSupportedClientVersion)
+      if (serverClientVersion > ATClientVersionInfo.Version_Current)
         return ATClientVersionCompareResult.ServerIsTooNew;
 
-      if (serverClientVersion < ATClientVersionInfo.MinSupportedClientVersion)
+      if (serverClientVersion < ATClientVersionInfo.Version_Min)
         return ATClientVersionCompareResult.ServerIsTooOld;
 
       return ATClientVersionCompareResult.Ok;

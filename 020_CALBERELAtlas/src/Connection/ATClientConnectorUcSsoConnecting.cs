@@ -130,7 +130,7 @@ namespace CALBEREL.Atlas.Connection
 
             switch (dialogResult)
             {
-                case ATConnectionDialogResultButton.Cancel:
+                case ATConnectionDialogResultButton.CancelAndWorkOffline:
                     return ATUcSsoConnectingState.ExitWithWorkOffline;
                 case ATConnectionDialogResultButton.Connect:
                     if (!a_context.CurrentServerData.AutoServerDiscovery)
@@ -334,7 +334,7 @@ namespace CALBEREL.Atlas.Connection
         {
             switch (a_resultButton)
             {
-                case ATConnectionDialogResultButton.Cancel:
+                case ATConnectionDialogResultButton.CancelAndWorkOffline:
                     return ATUcSsoConnectingState.ExitWithWorkOffline;
                 case ATConnectionDialogResultButton.Connect:
                     // Case-insensitive: a change only in letter case is not treated as a new user.
@@ -392,7 +392,7 @@ namespace CALBEREL.Atlas.Connection
 
             switch (dialogResult)
             {
-                case ATConnectionDialogResultButton.Cancel:
+                case ATConnectionDialogResultButton.CancelAndWorkOffline:
                     return ATUcSsoConnectingState.ExitWithWorkOffline;
                 case ATConnectionDialogResultButton.Connect:
                     return a_context.CurrentServerData.AutoServerDiscovery ? ATUcSsoConnectingState.DoAutoStartGetServers : ATUcSsoConnectingState.DoManualCheckServer;
@@ -643,7 +643,7 @@ namespace CALBEREL.Atlas.Connection
 
             switch (dialogResult)
             {
-                case ATConnectionDialogResultButton.Cancel:
+                case ATConnectionDialogResultButton.CancelAndWorkOffline:
                     return ATUcSsoConnectingState.ExitWithWorkOffline;
                 case ATConnectionDialogResultButton.Connect:
                     if (a_context.CurrentServerData.AutoServerDiscovery)

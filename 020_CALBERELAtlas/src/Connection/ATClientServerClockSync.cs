@@ -23,7 +23,7 @@ namespace CALBEREL.Atlas.Connection
       if (a_unityContainer == null)
         throw new ArgumentNullException("a_unityContainer");
       
-      var serverWrapper = ATContractWrapper<IATServiceBaseContract>.Create(a_unityContainer, new ATServiceBaseCallbackContractWrapper());
+      var serverWrapper = ATContractWrapper<IATServiceBaseContract, IATServiceBaseCallbackContract>.Create(a_unityContainer, new ATServiceBaseCallbackContractWrapper());
 
       // Throws on servers below the required protocol version instead of returning a zero offset.
       if (serverWrapper.ClientVersion < ATClientProtocolVersions.SUPPORT_GET_SERVER_CLOCK)
@@ -38,7 +38,7 @@ namespace CALBEREL.Atlas.Connection
       for (var i = 0; i < rps; i++)
       {
         var beforeCall = DateTime.UtcNow;
-        var serverUtcTime = serverWrapper.Interface.GetServerTime();
+        var serverUtcTime = serverWrapper.Interface.GetServerTime(null);
         var afterCall = DateTime.UtcNow;
 
         // Because requests take a while, we ignore 1/3 of the request time in the calculation

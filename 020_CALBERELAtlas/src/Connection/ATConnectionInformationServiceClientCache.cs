@@ -34,11 +34,19 @@ namespace CALBEREL.Atlas
         }
 
         /// <summary>
-        /// The server's live state; throws when the server cannot be asked.
+        /// The server's live state; ServerUnavailable when the server cannot be asked.
         /// </summary>
         public ATServerLiveInfo GetServerLiveInfo(Uri a_serverUri)
         {
-            return Call(a_serverUri, a_service => a_service.GetServerLiveInfo());
+            try
+            {
+                return Call(a_serverUri, a_service => a_service.GetServerLiveInfo());
+            }
+            catch (Exception ex)
+            {
+                AtlasCltLog.Connection.TRACE(ex);
+                return new ATServerLiveInfo { LiveState = ATServerLiveState.ServerUnavailable };
+            }
         }
 
         public bool TryToGetConfiguration(Uri a_serverUri, string a_ucUsername, out ATClientConnectionConfigurationData a_configurationData)

@@ -85,10 +85,10 @@ namespace CALBEREL.Atlas.Connection {
             AtlasCltLog.Connection.TRACE("FindDnsUrisAndAddToList: " + a_hostname, null, ATLogEventType.Auto, ATLogLevel.Debug);
             var dnsLookup = new ATDnsLookup();
 
-            var result = dnsLookup.Lookup(a_hostname, ATDnsLookup.DNS_TYPE_SRV, (uint)0);
+            var result = dnsLookup.Lookup(a_hostname, ATDnsLookup.DNSTypes.DNS_TYPE_SRV, (uint)0);
             foreach (var o in result) {
                 var wrapper = (ATDnsLookup.DNS_WRAPPER)o;
-                if (wrapper.dnsType == ATDnsLookup.DNS_TYPE_SRV) {
+                if (wrapper.dnsType == ATDnsLookup.DNSTypes.DNS_TYPE_SRV) {
                     var srv = (ATDnsLookup.DNS_SRV_DATA)wrapper.dnsData;
                     AtlasCltLog.Connection.TRACE("SRV:  {0} {1} {2} {3}", new object[] { srv.pNameNext, srv.wPort, srv.wPriority, srv.wWeight }, ATLogEventType.Auto, ATLogLevel.Debug);
                     Uri uri = CreateUri("net.tcp", srv.pNameNext, srv.wPort);

@@ -388,7 +388,7 @@ namespace CALBEREL.Atlas.Mapi
         }
 
         /// <summary>
-        /// Fills a_protocol from one protocol element. Fails on null input, an UNKNOWN type or a
+        /// Fills a_protocol from one protocol element. Fails on null input, an Other type or a
         /// missing Server.
         /// </summary>
         private static bool loadProtocol(ATAutodiscoverProtocol a_protocol, AutodiscoverResponse.ProtocolXml a_xml)
@@ -401,7 +401,7 @@ namespace CALBEREL.Atlas.Mapi
             {
                 return false;
             }
-            if (ATAutodiscoverProtocolType.UNKNOWN == a_protocol.ProtocolType)
+            if (ATAutodiscoverProtocolType.Other == a_protocol.ProtocolType)
             {
                 return false;
             }

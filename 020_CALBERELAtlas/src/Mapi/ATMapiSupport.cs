@@ -34,8 +34,7 @@ namespace CALBEREL.Atlas.Mapi
 
     protected static ATMapiSupportType getSupportType(PEType peType)
       {
-      // Any PE type other than x64, i386 or Undefined maps to NotSupported, and that includes
-      // Unknown.
+      // Any PE type other than x64, i386 or Unknown maps to NotSupported.
       if(PEType.x64 == peType)
         {
         return ATMapiSupportType.OutlookX64;
@@ -44,7 +43,7 @@ namespace CALBEREL.Atlas.Mapi
         {
         return ATMapiSupportType.Outlook;
         }
-      else if(PEType.Undefined == peType)
+      else if(PEType.Unknown == peType)
         {
         return ATMapiSupportType.Undefined;
         }

@@ -64,7 +64,7 @@ namespace CALBEREL.Atlas.Model
 
 			if (a_manager == ATWeakEventManagerServices.ManagerType.WPF)
 			{
-				System.Windows.WeakEventManager<TEventSource, TEventArgs>.AddHandler(source, eventName, handler);
+				AddWpfHandler(source, eventName, handler);
 			}
 			else
 			{
@@ -79,12 +79,25 @@ namespace CALBEREL.Atlas.Model
 			// AutoForUIThread matches neither branch, so nothing is removed.
 			if (ATWeakEventManagerServices.UseWPFImplementation && (a_manager ?? ATWeakEventManagerServices.ManagerType.WPF) == ATWeakEventManagerServices.ManagerType.WPF)
 			{
-				System.Windows.WeakEventManager<TEventSource, TEventArgs>.RemoveHandler(source, eventName, handler);
+				RemoveWpfHandler(source, eventName, handler);
 			}
 			else if ((a_manager ?? ATWeakEventManagerServices.ManagerType.Atlas) == ATWeakEventManagerServices.ManagerType.Atlas)
 			{
 				ATWeakEventManager.RemoveHandler<TEventSource, TEventArgs>(source, eventName, handler);
 			}
+		}
+
+		// The WPF manager is only loaded when it is used: runtimes without it (Mono) still run the Atlas manager.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void AddWpfHandler(TEventSource source, string eventName, System.EventHandler<TEventArgs> handler)
+		{
+			System.Windows.WeakEventManager<TEventSource, TEventArgs>.AddHandler(source, eventName, handler);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void RemoveWpfHandler(TEventSource source, string eventName, System.EventHandler<TEventArgs> handler)
+		{
+			System.Windows.WeakEventManager<TEventSource, TEventArgs>.RemoveHandler(source, eventName, handler);
 		}
 	}
 }

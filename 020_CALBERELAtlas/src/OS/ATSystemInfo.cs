@@ -39,6 +39,14 @@ namespace CALBEREL.Atlas
             return entry != null ? entry.GetName().Name : AppDomain.CurrentDomain.FriendlyName;
         }
 
+        /// <summary>
+        /// True when the Windows taskbar uses the light theme (HKCU ...\Themes\Personalize, SystemUsesLightTheme = 1).
+        /// </summary>
+        public static bool SystemUsesLightTheme()
+        {
+            return ATRegistryHelper.ReadCurrentUser("Software\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize", "SystemUsesLightTheme", 0, Microsoft.Win32.RegistryView.Default) == 1;
+        }
+
         public static string GetApplicationVersion()
         {
             Assembly entry = Assembly.GetEntryAssembly();

@@ -87,7 +87,7 @@ namespace CALBEREL.Atlas.Resource
       catch (System.Exception e)
       {
         // On failure the entries read so far are returned, and that partial table stays cached.
-        Common.TRACE(e);
+        AtlasCltLog.Common.TRACE(e);
       }
       return table;
     }

@@ -41,10 +41,10 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
 		{
 			try
 			{
-				// A successful connection turns the once-per-day mode into permanent Allow.
-				if (a_newConnectionState == ATConnectionState.Connected && ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.AllowConnectionOncePerDay)
+				// A successful connection turns a mode not yet set into Online.
+				if (a_newConnectionState == ATConnectionState.Connected && ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.Undefined)
 				{
-					ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient = ATAllowedConnectionMode.Allow;
+					ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient = ATAllowedConnectionMode.Online;
 				}
 				RaiseUcConnectionStateChanged();
 			}
@@ -121,14 +121,14 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
 		{
 			m_lock.CheckIdAndThrowException(a_lockId);
 
-			// OfflineOnce leaves the stored mode unchanged and only clears
-			// IsConnectionAllowedByUser.
-			if (a_allowConnection == ATAllowedConnectionMode.OfflineOnce)
+			// ClientChangedToTemporaryOffline is not stored as such: it clears
+			// IsConnectionAllowedByUser, which sets the mode to Offline.
+			if (a_allowConnection == ATAllowedConnectionMode.ClientChangedToTemporaryOffline)
 			{
-				a_allowConnection = ATAllowedConnectionMode.Deactivated;
+				a_allowConnection = ATAllowedConnectionMode.Offline;
 				ATClientConnectorUcSsoConfigManager.Instance.IsConnectionAllowedByUser = false;
 			}
-			else if (a_allowConnection == ATAllowedConnectionMode.AllowConnectionOncePerDay)
+			else if (a_allowConnection == ATAllowedConnectionMode.Undefined)
 			{
 				// this mode nether set nor changed by client(lib)
 			}

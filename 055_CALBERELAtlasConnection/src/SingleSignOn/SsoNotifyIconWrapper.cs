@@ -357,11 +357,9 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
                 ServerAddress = a_serverData,
                 ServerDiscoveryUiSupport = new Discovery.ATServerDiscoveryService(typeof(IATConnectionInformationService), connectionInformationServiceClientCache),
                 ShowDummyPassword = (ATClientConnectorUcSsoConfigManager.ExistsPassword() && ATClientConnectorUcSsoConfigManager.Instance.ShouldSavePassword),
-                UiOptions = ATConnectionDialogUiOptions.UseLanguageSelection |
-                            ATConnectionDialogUiOptions.UseServerDiscovery |
-                            ATConnectionDialogUiOptions.UseWindowsLogon |
-                            ATConnectionDialogUiOptions.UseUcLogon |
-                            ATConnectionDialogUiOptions.HideUseDesktopPresence,
+                UiOptions = ATConnectionDialogUiOptions.AllowAutoGetServerAddress |
+                            ATConnectionDialogUiOptions.AllowAutoAuthentification |
+                            ATConnectionDialogUiOptions.ShowUsernamePasswordForAutoAuthentification,
                 ButtonCancelText = UCSingleSignOn.ids_ButtonCancel,
                 ButtonConnectText = UCSingleSignOn.ids_ButtonSave,
                 UseServerUrIsOnly = ATServerDiscoveryServiceBySetup.UseServerUrIsOnly()
@@ -376,7 +374,7 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
         private void SaveConfiguration(ATConnectionDialogResult a_result, string a_timestamp)
         {
             // Only the Save button persists anything; cancel leaves the settings untouched.
-            if (a_result.Button != ATConnectionDialogResultButton.Save)
+            if (a_result.Button != ATConnectionDialogResultButton.Connect)
                 return;
 
             /* Task Wegen Delay */
@@ -399,7 +397,7 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
                     {
                         // Without automatic authentication, directory logins have the UC username
                         // cleared before the second save.
-                        if (a_result.LoginData.LoginMode == ATClientLoginMode.ActiveDirectory || a_result.LoginData.LoginMode == ATClientLoginMode.AzureActiveDirectory)
+                        if (a_result.LoginData.LoginMode == ATClientLoginMode.WindowsIntegrated || a_result.LoginData.LoginMode == ATClientLoginMode.WindowsWithUserCredentials)
                         {
                             a_result.LoginData.UcUsername = String.Empty;
                         }
@@ -471,9 +469,8 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
             {
                 switch (a_e.PropertyName)
                 {
-                    // nameof yields only the member name, so these match "Language" and
-                    // "IsConnectionAllowedByUser".
-                    case nameof(ATClientConnectorUcSsoConfigManager.Instance.Language):
+                    // The config manager reports a change of LanguageName as "Language".
+                    case "Language":
                         SetLanguage();
                         break;
                     case nameof(ATClientConnectorUcSsoConfigManager.Instance.IsConnectionAllowedByUser):

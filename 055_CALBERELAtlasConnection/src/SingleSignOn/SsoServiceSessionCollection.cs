@@ -137,7 +137,7 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
 				// GetConnectionState takes m_sync again; Monitor locks are reentrant on the same
 				// thread, so this does not deadlock.
 				var connectionState = GetConnectionState();
-				if (ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.Deactivated)
+				if (ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.Offline)
 				{
 					return UCSingleSignOn.ids_menuGoOffline;
 				}

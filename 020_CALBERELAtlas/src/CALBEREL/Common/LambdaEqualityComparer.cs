@@ -8,7 +8,7 @@ namespace CALBEREL.Common
     /// </summary>
     /// <typeparam name="TSource"></typeparam>
     /// <typeparam name="TComparable"></typeparam>
-    internal class LambdaEqualityComparer1<TSource, TComparable> : IEqualityComparer<TSource>
+    public class LambdaEqualityComparer1<TSource, TComparable> : IEqualityComparer<TSource>
     {
         private readonly Func<TSource, TComparable> _keyGetter;
 
@@ -63,7 +63,7 @@ namespace CALBEREL.Common
     /// Comparer for nested IEnumerable
     /// </summary>
     /// <typeparam name="TSource"></typeparam>
-    internal class LambdaEqualityComparer2<TSource> : IEqualityComparer<TSource>
+    public class LambdaEqualityComparer2<TSource> : IEqualityComparer<TSource>
     {
         private readonly Func<TSource, TSource, bool> _equals;
         private readonly Func<TSource, Int32> _haschcode;

@@ -680,7 +680,7 @@ namespace CALBEREL.Atlas.Connection.Connector
         {
             get
             {
-                return ATClientConnector.ConnectionStateDescription(m_connector, withNewLine: true);
+                return ATClientConnector.ConnectionStateDescription(m_connector);
             }
         }
 
@@ -800,7 +800,7 @@ namespace CALBEREL.Atlas.Connection.Connector
                         // retry leaves the manager without any connection.
                         await DisconnectAsync();
 
-                        connector = ATClientConnector.CreateWithCustomLogin<TContract>(dlgResult.ServerAddress.ServerAddress, dlgResult.LoginData, raiseExceptionOnErrorResult: false, waitForInitialization: false);
+                        connector = ATClientConnector.CreateWithCustomLogin<TContract>(dlgResult.ServerAddress.ServerAddress, dlgResult.LoginData);
                         var ret = await connector.OpenAsync();
                         if (ret.State == ATConnectionState.Connected)
                         {

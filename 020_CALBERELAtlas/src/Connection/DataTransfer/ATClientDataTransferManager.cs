@@ -275,7 +275,7 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
 
             // Surrogate support is set before credentials; both must happen before the factory is
             // opened.
-            factory.Endpoint.DefineSurrogate(true);
+            ATWcfSerializationExtension.DefineSurrogate(factory.Endpoint, true);
             ATClientConnectorAuthenticationHelper.SetCredentials(factory.Credentials, a_loginData);
 
             return factory;

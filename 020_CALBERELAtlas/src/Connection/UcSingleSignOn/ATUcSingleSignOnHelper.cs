@@ -19,9 +19,25 @@ namespace CALBEREL.Atlas.Connection.UcSingleSignOn
         public static string CreateUcSingleSignOnAddressName()
         {
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
-            string addressName = string.Format("C4BUCSingleSignOn{0}_{1}", identity.Name.Replace("\\", "_").Replace("#", "_"), identity.User);
+            string addressName = string.Format("C4BUCSingleSignOn{0}_{1}", identity.Name.Replace("\\", "_").Replace("#", "_"), GetUserSid(identity));
             ATExternalProcessHelper.CreateAddress(addressName, string.Empty);
             return addressName;
+        }
+
+        /// <summary>
+        /// Mono has no Windows SIDs (WindowsIdentity.User is not implemented there); the account name in the
+        /// address then tells the users apart on its own.
+        /// </summary>
+        private static SecurityIdentifier GetUserSid(WindowsIdentity a_identity)
+        {
+            try
+            {
+                return a_identity.User;
+            }
+            catch (NotImplementedException)
+            {
+                return null;
+            }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System;
 using System.Collections.Generic;
+using CALBEREL.Atlas.ExternalProcess.Shared;
 
 namespace CALBEREL.Atlas.ExternalProcess.Process
 {

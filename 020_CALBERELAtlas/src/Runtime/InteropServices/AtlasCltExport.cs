@@ -367,6 +367,12 @@ namespace CALBEREL.Atlas.Remoting.SSPI
                 if (Pinned) return (uint)System.Runtime.InteropServices.Marshal.ReadInt32(m_arrayBase, m_arrayElementOffset + OFFSET_SIZE);
                 else return m_length;
             }
+            set
+            {
+                m_length = value;
+                if (Pinned)
+                    System.Runtime.InteropServices.Marshal.WriteInt32(m_arrayBase, m_arrayElementOffset + OFFSET_SIZE, (Int32)m_length);
+            }
         }
         public uint Type
         {
@@ -386,6 +392,11 @@ namespace CALBEREL.Atlas.Remoting.SSPI
         }
         private System.IntPtr PtrBuffer
         {
+            get
+            {
+                if (Pinned) return System.Runtime.InteropServices.Marshal.ReadIntPtr(m_arrayBase, m_arrayElementOffset + OFFSET_PTR);
+                else return m_buffer;
+            }
             set
             {
                 if (Pinned)

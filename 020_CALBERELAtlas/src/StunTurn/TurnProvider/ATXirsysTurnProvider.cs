@@ -138,12 +138,12 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
                 var credential = getValueSafe(jIceServers, "credential");
                 var urls = getStringValuesSafe(jIceServers, "urls");
 
-                if (string.IsNullOrEmpty(username)) { return new ATTurnResult(a_text: $"Err: no user provided, ({_strResponse})."); }
-                if (string.IsNullOrEmpty(credential)) { return new ATTurnResult(a_text: $"Err: no credential provided, ({_strResponse})."); }
+                if (string.IsNullOrEmpty(username)) { return new ATTurnResult(a_errorMessage: $"Err: no user provided, ({_strResponse})."); }
+                if (string.IsNullOrEmpty(credential)) { return new ATTurnResult(a_errorMessage: $"Err: no credential provided, ({_strResponse})."); }
                 // Missing or empty urls are both reported, and the error text includes the full
                 // reply.
-                if (urls == null) { return new ATTurnResult(a_text: $"Err: no server urls provided, ({_strResponse})."); }
-                if (urls.Count < 1) { return new ATTurnResult(a_text: $"Err: no server urls provided, ({_strResponse})."); }
+                if (urls == null) { return new ATTurnResult(a_errorMessage: $"Err: no server urls provided, ({_strResponse})."); }
+                if (urls.Count < 1) { return new ATTurnResult(a_errorMessage: $"Err: no server urls provided, ({_strResponse})."); }
 
 
                 var iceServerInfo = new ATIceServer()
@@ -153,7 +153,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
                     Urls = urls,
                 };
 
-                return new ATTurnResult(iceServerInfo, _strResponse);
+                return new ATTurnResult(iceServerInfo, _strResponse, null, null);
             }
             catch { }
 
