@@ -3,9 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.ATExceptions;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Model.Extensions;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.SoftphoneXmlLib;
@@ -64,16 +62,16 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     // cut off by a device change. Otherwise a line in Stimulus state blocks
                     // softphone calls even if the device is allowed.
                     if (!HasActiveCalls(false))
-                        CanHaveActiveSoftphoneCalls = (unselected == 0 || (unselected & SoftphoneTypes) != 0) ? (((Connection as IATTPhone)?.Line.State != enumLineStates.Stimulus)) : false;
+                        CanHaveActiveSoftphoneCalls = (unselected == 0 || (unselected & SoftphoneTypes) != 0) ? (((Connection as IATTPhone)?.Line.State != enumLineStates.LS_UNKNOWN)) : false;
                     else
                         CanHaveActiveSoftphoneCalls = true;
 
                     // Clients from 5.2.3 on get the full device type set. Older clients get only
                     // softclient, and only while the phone is in service.
-                    if (Connection?.ClientVersion >= ATTSoftphoneClientVersion.VERSION_5_2_3)
+                    if (Connection?.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                         Connection?.Messenger?.Send(a_fmcData.SoftphoneDeviceTypes, "phone.ActiveServerSoftphoneTypes");
                     else if ((Connection as IATTPhone)?.IsInService == true)
-                        Connection?.Messenger?.Send(Telephony.Fmc.ATTFmcDeviceTypes.softclient, "phone.ActiveServerSoftphoneTypes");
+                        Connection?.Messenger?.Send(Telephony.Fmc.ATTFmcDeviceTypes.SOFTPHONE, "phone.ActiveServerSoftphoneTypes");
                 }
                 else
                 {
@@ -81,7 +79,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     // active type is unknown.
                     IsSelectedSoftphone = false;
                     CanHaveActiveSoftphoneCalls = false;
-                    Connection?.Messenger?.Send(Telephony.Fmc.ATTFmcDeviceTypes.unknown, "phone.ActiveServerSoftphoneTypes");
+                    Connection?.Messenger?.Send(Telephony.Fmc.ATTFmcDeviceTypes.EMPTY, "phone.ActiveServerSoftphoneTypes");
                 }
             }
         }
@@ -194,7 +192,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             base.signalling_OnCallChange(a_call, a_nNewState, a_nOldState, a_nNewFlags, a_nOldFlags, a_nCallChange, a_nChangedNumbers, a_nChangedInfos);
 
             // OR-ing new and old state catches both entering and leaving Connected.
-            if (((a_nNewState | a_nOldState) & enumCallStates.Connected) != 0)
+            if (((a_nNewState | a_nOldState) & enumCallStates.CS_CONNECTED) != 0)
                 UpdateLocalAudioSourceEnabled();
         }
 

@@ -103,7 +103,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 					Log.TRACE("IsOpen={0}", value);
 					// Sent only on change. After CloseAsync, m_signalling is null and the None
 					// value is sent by CloseAsync itself.
-					m_signalling?.Messenger?.Send(value ? SoftphoneTypes : ATTFmcDeviceTypes.None, "phone.LocalSoftphoneTypes");
+					m_signalling?.Messenger?.Send(value ? SoftphoneTypes : ATTFmcDeviceTypes.EMPTY, "phone.LocalSoftphoneTypes");
 				}
 			}
 		}
@@ -122,7 +122,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 					// Reports SoftphoneTypes only when in service and either ConfigEnabled is
 					// true, or ConfigEnabled is null and the device is not a slave. Example:
 					// ConfigEnabled null and ConfigSlave true send None.
-					m_signalling?.Messenger?.Send(value && (ConfigEnabled ?? !ConfigSlave) ? SoftphoneTypes : ATTFmcDeviceTypes.None, "phone.ActiveLocalSoftphoneTypes");
+					m_signalling?.Messenger?.Send(value && (ConfigEnabled ?? !ConfigSlave) ? SoftphoneTypes : ATTFmcDeviceTypes.EMPTY, "phone.ActiveLocalSoftphoneTypes");
 				}
 			}
 		}
@@ -275,7 +275,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				Log.INFO("Softphone set config succeeded");
 				// Resent because ConfigEnabled may have changed while IsInService did not, and the
 				// IsInService setter only sends on change.
-				m_signalling?.Messenger?.Send(IsInService && (ConfigEnabled ?? !ConfigSlave) ? SoftphoneTypes : ATTFmcDeviceTypes.None, "phone.ActiveLocalSoftphoneTypes");
+				m_signalling?.Messenger?.Send(IsInService && (ConfigEnabled ?? !ConfigSlave) ? SoftphoneTypes : ATTFmcDeviceTypes.EMPTY, "phone.ActiveLocalSoftphoneTypes");
 			}
 			catch (Exception ex)
 			{
@@ -327,7 +327,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			{
 				if (m_disposed)
 				{
-					throw new ObjectDisposedException(nameof(TelephonySoftphoneIceLink));
+					throw new ObjectDisposedException("TelephonySoftphoneIceLink");
 				}
 				// Lock changes to init and open under the same lock
 				using (await m_lockInitAndOpen.LockAsync().ContinueWithThreadPool())
@@ -394,6 +394,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			return null;
 		}
 
+		public virtual Task<List<Exception>> SetConfigurationAsync(IReadOnlyDictionary<string, string> a_configuration, bool a_resetDefaults = false)
+		{
+			return Task.FromResult(new List<Exception>());
+		}
+
 		public virtual Task OpenAsync(IATTSoftphone a_connection)
 		{
 			return OpenAsync(a_connection, null, null, null, null, null);
@@ -409,7 +414,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			{
 				if (m_disposed)
 				{
-					throw new ObjectDisposedException(nameof(TelephonySoftphoneIceLink));
+					throw new ObjectDisposedException("TelephonySoftphoneIceLink");
 				}
 				// Lock changes to init and open under the same lock
 				using (await m_lockInitAndOpen.LockAsync().ContinueWithThreadPool())
@@ -527,9 +532,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				{
 					await signallingToClose.CloseSoftphoneAsync().ContinueWithThreadPool();
 				}
-				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.None, "phone.LocalSoftphoneTypes");
-				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.None, "phone.ActiveLocalSoftphoneTypes");
-				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.None, "phone.ActiveServerSoftphoneTypes");
+				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.EMPTY, "phone.LocalSoftphoneTypes");
+				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.EMPTY, "phone.ActiveLocalSoftphoneTypes");
+				signallingToClose?.Messenger?.Send(ATTFmcDeviceTypes.EMPTY, "phone.ActiveServerSoftphoneTypes");
 				Log.INFO("Softphone closed");
 			}
 			catch (Exception ex)
@@ -693,7 +698,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				AutoConnectSignalling();
 			}
 
-			if (e.ChangedAttributes.HasFlag(ATTPhoneAttributes.PropertyTreatment))
+			if (e.ChangedAttributes.HasFlag(enumPhoneStates.PSA_INSERVICE))
 			{
 				DoUpdateFmcData();
 			}
@@ -702,7 +707,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		protected virtual void signalling_OnLineChange(IATTLine a_line, enumLineStates a_nNewState, enumLineStates a_nOldState, enumLineChange a_nLineChange, enumFeatures a_nChangedFeatures)
 		{
 			// Server config changed
-			if ((a_nNewState.HasFlag(enumLineStates.WAIT) && !a_nOldState.HasFlag(enumLineStates.WAIT)) ||
+			if ((a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && !a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) ||
 				a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE))
 			{
 				var newServerConfig = GetServerConfig();
@@ -718,21 +723,21 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			// Holds the state flags that flipped between the old and new state.
 			var lineChanged = a_nNewState ^ a_nOldState;
 			// Server is in service
-			if (a_nNewState.HasFlag(enumLineStates.WAIT) && !a_nOldState.HasFlag(enumLineStates.WAIT))
+			if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && !a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL))
 			{
 				AutoConnectSignalling();
 			}
 			// Server network connect
-			else if (a_nNewState.HasFlag(enumLineStates.WAIT) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK))
+			else if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE))
 			{
 				AutoConnectSignalling();
 			}
 			// Server is out of service
-			else if (!a_nNewState.HasFlag(enumLineStates.WAIT) && a_nOldState.HasFlag(enumLineStates.WAIT))
+			else if (!a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL))
 			{
 				CancelAllCalls();
 			}
-			if (lineChanged.HasFlag(enumLineStates.WAIT) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK) || lineChanged.HasFlag(enumLineStates.INITIALIZED_ASYNC))
+			if (lineChanged.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE) || lineChanged.HasFlag(enumLineStates.LSC_CAPSCHANGED))
 			{
 				DoUpdateFmcData();
 			}
@@ -751,7 +756,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 
 		protected virtual void signalling_OnCallChange(IATTCall a_call, enumCallStates a_nNewState, enumCallStates a_nOldState, enumCallStateFlags a_nNewFlags, enumCallStateFlags a_nOldFlags, enumCallChange a_nCallChange, enumCallNumbers a_nChangedNumbers, enumCallInfo a_nChangedInfos)
 		{
-			if (a_nNewState == enumCallStates.IDLE)
+			if (a_nNewState == enumCallStates.CS_IDLE)
 			{
 				a_call.OnCallChange -= signalling_OnCallChange;
 			}

@@ -76,24 +76,24 @@ namespace CALBEREL.Atlas.Telephony.Softphone
         private void UpdateSignallingState(enumCallStates a_state, enumCallStateFlags a_flags, enumCallStateFlags2 a_flags2)
         {
             // Early media is only ever switched on here, never off.
-            if ((a_flags2 & enumCallStateFlags2.ServerMedia_CanDoEarlyMedia) != 0)
+            if ((a_flags2 & enumCallStateFlags2.CSA2_EARLY_MEDIA) != 0)
                 m_earyMediaEnabled = true;
 
             switch (a_state)
             {
-                case enumCallStates.CallOutRinging:
+                case enumCallStates.CS_SIGNALLING:
                     this.SetState(CallState.Ringing);
                     break;
 
-                case enumCallStates.CallOutDialling:
+                case enumCallStates.CS_DIALING:
                     this.SetState(CallState.Connecting);
                     break;
 
-                case enumCallStates.CallBusy:
+                case enumCallStates.CS_BUSY:
                     this.SetState(CallState.Busy);
                     break;
 
-                case enumCallStates.CallInReleased:
+                case enumCallStates.CS_IDLED:
                     // A release that arrives after early setup only ends the call as Idle and
                     // schedules removal. The return skips the flag checks, which SetState would
                     // reject after Idle anyway.
@@ -110,18 +110,18 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             // These run after the state switch, and SetState refuses backward moves. So once
             // Ringing (4) is set, ConnectingRingback (2) and ConnectingCampedon (3) have no
             // effect, while RingingCampedon (5) still applies.
-            if ((a_flags & enumCallStateFlags.CAMPED_ON) != 0)
+            if ((a_flags & enumCallStateFlags.CSA_CAMPEDON) != 0)
             {
-                if ((a_flags & enumCallStateFlags.CALLER_SIDE) != 0)
+                if ((a_flags & enumCallStateFlags.CSA_OUTCALL) != 0)
                     this.SetState(CallState.ConnectingCampedon);
-                else if ((a_flags & enumCallStateFlags.RINGBACK) != 0)
+                else if ((a_flags & enumCallStateFlags.CSA_RINGBACK) != 0)
                     this.SetState(CallState.ConnectingRingback);
             }
-            else if ((a_flags & enumCallStateFlags.RINGING) != 0 && (a_flags & enumCallStateFlags.CALLER_SIDE) != 0)
+            else if ((a_flags & enumCallStateFlags.CSA_INCALL) != 0 && (a_flags & enumCallStateFlags.CSA_OUTCALL) != 0)
                 this.SetState(CallState.RingingCampedon);
 
             // Idle from the phone system schedules removal but does not change State.
-            if (a_state == enumCallStates.CallIdle)
+            if (a_state == enumCallStates.CS_IDLE)
             {
                 this.TriggerCallIdle();
             }
@@ -145,14 +145,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             try
             {
                 await this.Root.FireRequest(new OperationData(
-                        Guid: this.Id.Guid,
-                        Type: DataType.Sdp,
-                        Data: a_sdp,
-                        Action: SoftphoneXmlLib.Action.StartMedia,
-                        PhoneGuid: this.Root.SoftphoneGuid.Guid,
-                        Status: SoftphoneXmlLib.Status.None,
-                        Message: null,
-                        MessageParams: null)
+                        this.Id.Guid,
+                        DataType.Sdp,
+                        a_sdp,
+                        SoftphoneXmlLib.Action.StartMedia,
+                        this.Root.SoftphoneGuid.Guid,
+                        SoftphoneXmlLib.Status.None,
+                        null,
+                        null)
                     )
                     .ContinueWithThreadPool();
             }
@@ -175,14 +175,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             try
             {
                 var r = await this.Root.ExecuteRequest(new OperationData(
-                            Guid: this.Id.Guid,
-                            Type: DataType.Sdp,
-                            Data: a_sdp,
-                            Action: SoftphoneXmlLib.Action.DisableMedia,
-                            PhoneGuid: this.Root.SoftphoneGuid.Guid,
-                            Status: SoftphoneXmlLib.Status.None,
-                            Message: null,
-                            MessageParams: null)
+                            this.Id.Guid,
+                            DataType.Sdp,
+                            a_sdp,
+                            SoftphoneXmlLib.Action.DisableMedia,
+                            this.Root.SoftphoneGuid.Guid,
+                            SoftphoneXmlLib.Status.None,
+                            null,
+                            null)
                         )
                     .ContinueWithThreadPool();
                 // Null when the request yields no result.
@@ -228,7 +228,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     try
                     {
                         var call = this.Root.Connection?.Line.Find(this.Id);
-                        if (call != null && (call.Flags2 & enumCallStateFlags2.ServerMedia_CanDoEarlyMedia) != 0)
+                        if (call != null && (call.Flags2 & enumCallStateFlags2.CSA2_EARLY_MEDIA) != 0)
                             m_earyMediaEnabled = true;
                     }
                     catch { }
@@ -283,7 +283,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             // True only while the local state is Connected and the signalling state still has a
             // dialling, ringing or released bit set. A missing signalling call counts as 0, giving
             // false.
-            return ((a_call.SignallingCall?.State ?? 0) & (enumCallStates.CallOutDialling | enumCallStates.CallOutRinging | enumCallStates.CallInReleased)) !=0;
+            return ((a_call.SignallingCall?.State ?? 0) & (enumCallStates.CS_DIALING | enumCallStates.CS_SIGNALLING | enumCallStates.CS_IDLED)) !=0;
         }
     }
 

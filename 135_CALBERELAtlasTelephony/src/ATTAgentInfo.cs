@@ -30,7 +30,7 @@ namespace CALBEREL.Atlas.Telephony
         /// Gets the agent guid.
         /// </summary>
         /// <value>The agent.</value>
-        public ATGuid AgentGuid { get; } = ATGuid.EmptyGuid;
+        public ATGuid AgentGuid { get; } = ATGuid.EmptyGuid();
 
         // ------------------------------------
         /// <summary>

@@ -1,6 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Set.Session;
-using CALBEREL.Atlas.Set.Session.Conferencing;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Softphone;
@@ -81,7 +79,7 @@ namespace CALBEREL.Atlas.Telephony
                                 {
                                     ATTCltRoot.SetSoftphoneThreadContext(ctxSoftphone);
                                     try { a_action?.Invoke(); }
-                                    finally { ATTCltRoot.SetSoftphoneThreadContext(null); }
+                                    finally { ATTCltRoot.SetSoftphoneThreadContext(a_context: null); }
                                 }
                             , TaskCreationOptions.PreferFairness)
                               , a_actionFailed
@@ -95,7 +93,7 @@ namespace CALBEREL.Atlas.Telephony
         {
             // Timeout completes with a localized timeout error, naming the function or "?" when
             // none is given.
-            SetAsCompleted(CreateTimeoutException(Function), isTimeout: true, processException: false);
+            SetAsCompleted(CreateTimeoutException(Function), false, true, false);
         }
 
         public static Exception CreateException(enumTelErrors a_nError, string a_sText)
@@ -108,7 +106,7 @@ namespace CALBEREL.Atlas.Telephony
         }
         public static Exception CreateTimeoutException(string a_source = null)
         {
-            return new ATTCommonException(enumTelErrors.TapiAsyncOperationTimeout, ResX.Ids_Ex_AsyncTimeoutObj(a_source ?? "?"))
+            return new ATTCommonException(enumTelErrors.TEL_ERROR_PENDING, ResX.Ids_Ex_AsyncTimeoutObj(a_source ?? "?"))
             {
                 IsLocalized = true,
             };
@@ -167,19 +165,19 @@ namespace CALBEREL.Atlas.Telephony
             var line = a_sender as IATTLineBase;
             if (line.HasServiceStatus)
             {
-                SetAsCompleted(/*error*/null);
+                SetAsCompleted(/*error*/null, false);
                 return;
             }
 
             var lineStatus = a_args.Data.Item1;
-            if ((lineStatus & (enumLineStates.Connected
-                               | enumLineStates.LocalHold | enumLineStates.LocalHoldConference
-                               | enumLineStates.Idle | enumLineStates.Ringing
-                               | enumLineStates.RemoteHold | enumLineStates.RemoteHoldConference
+            if ((lineStatus & (enumLineStates.LS_CONNECTED
+                               | enumLineStates.LS_CONNECTED | enumLineStates.LSA_CONFERENCE
+                               | enumLineStates.LS_ONHOOK | enumLineStates.LSA_SIGNALLING
+                               | enumLineStates.LS_CONNECTED | enumLineStates.LSA_CONFERENCE
                                )) != 0
                )
             {
-                SetAsCompleted(a_args.Data.Item2);
+                SetAsCompleted(a_args.Data.Item2, false);
                 return;
             }
         }

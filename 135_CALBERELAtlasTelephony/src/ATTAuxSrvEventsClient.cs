@@ -381,7 +381,7 @@ namespace CALBEREL.Atlas.Telephony
             // removal. Otherwise it is taken out of the list and not reported.
             if (!m_keys.Contains(data.Key))
             {
-              if ((data.Flags & enumAuxSrvFlags.RemoveKey) == 0 && m_keys.Contains(""))
+              if ((data.Flags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) == 0 && m_keys.Contains(""))
               {
                 m_keys[data.Key] = data;
               }
@@ -393,11 +393,11 @@ namespace CALBEREL.Atlas.Telephony
             }
             // A removal also drops the key from the table, so later changes for it are ignored
             // unless "" is registered.
-            if ((data.Flags & enumAuxSrvFlags.RemoveKey) != 0)
+            if ((data.Flags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) != 0)
             {
               m_keys.Remove(data.Key);
             }
-            else if ((data.Flags & (enumAuxSrvFlags.Actual | enumAuxSrvFlags.RefreshKey)) != 0)
+            else if ((data.Flags & (enumAuxSrvFlags.AUXSRVFLAGS_KEYS_CHANGE | enumAuxSrvFlags.AUXSRVFLAGS_KEYS_EVENT)) != 0)
             {
               m_keys[data.Key] = data;
             }

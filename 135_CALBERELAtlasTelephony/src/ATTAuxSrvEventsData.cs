@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.Telephony
       // RefreshKey and data "x", the clone holds "x" and this instance holds null.
       ATTAuxSrvEventsData clone = Clone();
 
-      if ((m_flags & enumAuxSrvFlags.RefreshKey) != 0)
+      if ((m_flags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_EVENT) != 0)
         m_data = null;
 
       return clone;

@@ -368,7 +368,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       // Reads need no lock on the synchronized table; an unknown key yields null.
       ATTAuxSrvEventsData dat = (ATTAuxSrvEventsData)m_keys[a_key];
-      if (dat != null && (dat.Flags & enumAuxSrvFlags.RemoveKey) != 0)
+      if (dat != null && (dat.Flags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) != 0)
         return null;
       return dat;
     }
@@ -385,7 +385,7 @@ namespace CALBEREL.Atlas.Telephony
         lock (m_keys.SyncRoot)
         {
           foreach (ATTAuxSrvEventsData dat in m_keys.Values)
-            if ((dat.Flags & enumAuxSrvFlags.RemoveKey) == 0)
+            if ((dat.Flags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) == 0)
               list.Add(dat);
         }
         return list;
@@ -476,7 +476,7 @@ namespace CALBEREL.Atlas.Telephony
           // Otherwise the change is dropped without sending.
           if (dat == null && m_keys.Contains(""))
           {
-            if ((a_nFlags & enumAuxSrvFlags.RemoveKey) != 0) 
+            if ((a_nFlags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) != 0) 
               return;
             dat = new ATTAuxSrvEventsData(a_key, a_nFlags, a_data);
             m_keys[a_key] = dat;
@@ -484,7 +484,7 @@ namespace CALBEREL.Atlas.Telephony
           else if (dat != null)
           {
             // The key leaves the table, but the change still goes out with RemoveKey set.
-            if ((a_nFlags & enumAuxSrvFlags.RemoveKey) != 0)
+            if ((a_nFlags & enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER) != 0)
               m_keys.Remove(a_key);
             dat.Update(a_nFlags, a_data);
           }

@@ -25,7 +25,7 @@ namespace CALBEREL.Atlas.Telephony
             TimeSpan a_timeSpanConnected, 
             (ATGuid guid, string disaplyName)? a_user = null, 
             ATGuid? a_journalGuid = null, 
-            enumCallStateFlags a_flags = enumCallStateFlags.None, 
+            enumCallStateFlags a_flags = enumCallStateFlags.CSF_EMPTY, 
             string a_callHistroy = null)
         {
             // An empty call guid is refused here because the list logic matches and replaces
@@ -54,7 +54,7 @@ namespace CALBEREL.Atlas.Telephony
         /// Gets the call guid
         /// </summary>
         /// <value>The call.</value>
-        public ATGuid CallGuid { get; } = ATGuid.EmptyGuid;
+        public ATGuid CallGuid { get; } = ATGuid.EmptyGuid();
 
         // ------------------------------------
         /// <summary>
@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.Telephony
         public TimeSpan TimeSpanConnected { get; } = TimeSpan.Zero;
 
         // ------------------------------------
-        public enumCallStateFlags Flags { get; } = enumCallStateFlags.None;
+        public enumCallStateFlags Flags { get; } = enumCallStateFlags.CSF_EMPTY;
 
         // ------------------------------------
         public string CallHistory { get; } = string.Empty;

@@ -7,7 +7,6 @@ using System.Linq;
 
 using CALBEREL.Atlas.Log;
 
-using XpTel3Net;
 
 
 namespace CALBEREL.Atlas.Telephony
@@ -525,7 +524,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     }
   public static ATTCallNumber CreateFromHashCode (string a_sHashCode)
     {
-    return CreateFromHashCode (a_sHashCode, enumCallNumbers.AUTO);
+    return CreateFromHashCode (a_sHashCode, enumCallNumbers.CN_UNKNOWN);
     }
   public static ATTCallNumber CreateFromHashCode (string a_sHashCode, enumCallNumbers a_cnoType)
     {
@@ -540,7 +539,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     // are marked as calculated so they are never recomputed.
     ATTCallNumber number = new ATTCallNumber ("+" + a_sHashCode);
     
-    number.m_cnoFormat = enumCallNumberFormat.FMT_E164;
+    number.m_cnoFormat = enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT;
 
     number.m_hashDialable = "00" + a_sHashCode;
     number.m_calculatedProperties |= ATTCallNumber.CalculatedProperties.HashDialable;
@@ -556,7 +555,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
 
   public static ATTCallNumber CreateFromInternationalMobile (string a_sNumber)
     {
-    return CreateFromInternationalMobile (a_sNumber, enumCallNumbers.AUTO);
+    return CreateFromInternationalMobile (a_sNumber, enumCallNumbers.CN_UNKNOWN);
     }
   public static ATTCallNumber CreateFromInternationalMobile (string a_sNumber, enumCallNumbers a_cnoType)
     {
@@ -567,7 +566,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     
     ATTCallNumber number = new ATTCallNumber (a_sNumber);
     
-    number.m_cnoFormat = enumCallNumberFormat.FMT_E164;
+    number.m_cnoFormat = enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT;
 
     // Example: "+49 361 1234567" gives dialable hash "0049 361 1234567" and hash "49 361 1234567".
     // Inner spaces are kept because only '+' is replaced and only outer whitespace is trimmed.
@@ -630,10 +629,10 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // the URI text when conversion fails.
       if (a_forceE164)
         {
-        return new ATUri (a_number.GetCallNumber(enumCallNumberFormat.FMT_E164), ATUri.UriKind.Tel);
+        return new ATUri (a_number.GetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT), ATUri.UriKind.Tel);
         }
 
-      return new ATUri (a_number.TryGetCallNumber(enumCallNumberFormat.FMT_E164).Item1, ATUri.UriKind.Tel);
+      return new ATUri (a_number.TryGetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT).Item1, ATUri.UriKind.Tel);
       }
     catch
       {
@@ -718,7 +717,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     m_cnoService = a_cnoService;
     m_number = a_sNumber;
 
-    m_cnoFormat = enumCallNumberFormat.FMT_NONE;
+    m_cnoFormat = enumCallNumberFormat.CNFMT_UNKNOWN;
     m_cnoType = a_cnoType;
     
     bool bUpdate = true;
@@ -737,14 +736,14 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           
           bUpdate = false;
           }
-        else if (m_cnoType == enumCallNumbers.LINE)
+        else if (m_cnoType == enumCallNumbers.CN_LINE)
           {
           // Intern mit - ohne +
-          SetCallNumber (m_cnoService.LineToDisplayFmt(a_sNumber, enumCallNumberFormat.FMT_NONE), null, a_cnoType, false);
+          SetCallNumber (m_cnoService.LineToDisplayFmt(a_sNumber, enumCallNumberFormat.CNFMT_UNKNOWN), null, a_cnoType, false);
           
           bUpdate = false;
           }
-        else if ((m_cnoType != enumCallNumbers.AUTO) && (m_cnoType != enumCallNumbers.AUTOBLIND))
+        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.CN_UNKNOWN))
           {
           // Telefonnummer (auto)
           SetCallNumber (m_cnoService.PhoneToDisplay(a_sNumber, a_bIncCall), null, a_cnoType, false);
@@ -811,7 +810,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         }
       else
         {
-        m_cnoServiceFormat = enumCallNumberFormat.FMT_NONE;
+        m_cnoServiceFormat = enumCallNumberFormat.CNFMT_UNKNOWN;
         m_cnoServiceCountryCode = 0;
         }
       }
@@ -820,8 +819,8 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       m_hash                  = String.Empty;
       m_hashDialable          = String.Empty;
       m_flags                 = Flags.Empty;
-      m_cnoFormat             = enumCallNumberFormat.FMT_NONE;
-      m_cnoType               = enumCallNumbers.AUTO;
+      m_cnoFormat             = enumCallNumberFormat.CNFMT_UNKNOWN;
+      m_cnoType               = enumCallNumbers.CN_UNKNOWN;
       m_mobile                = String.Empty;
       m_displayNumberInternal = String.Empty;
       }
@@ -849,7 +848,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // With no stored format, the number is written in the service default format so that a
       // receiver without the service gets a formatted value. Conversion errors keep the raw
       // number.
-      if ((cnoFormat == enumCallNumberFormat.FMT_NONE) && (CnoService != null))
+      if ((cnoFormat == enumCallNumberFormat.CNFMT_UNKNOWN) && (CnoService != null))
         {
         // Serialisiert: Das Zielobjekt hat keinen Cno-Service, aber wir haben einen der ggf. seine
         //  folgenden Einstellungen besitzt: Dann Format und Telefonnummer konvertieren.
@@ -894,8 +893,8 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     m_hash                  = String.Empty;
     m_hashDialable          = String.Empty;
     m_flags                 = Flags.Empty;
-    m_cnoFormat             = enumCallNumberFormat.FMT_NONE;
-    m_cnoType               = enumCallNumbers.AUTO;
+    m_cnoFormat             = enumCallNumberFormat.CNFMT_UNKNOWN;
+    m_cnoType               = enumCallNumbers.CN_UNKNOWN;
     m_mobile                = String.Empty;
     m_displayNumberInternal = String.Empty;
     }
@@ -909,7 +908,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
   /// </param>
   public void SetCallNumber (string a_sNumber)
     {
-    SetCallNumber (a_sNumber, null, enumCallNumbers.AUTO, false);
+    SetCallNumber (a_sNumber, null, enumCallNumbers.CN_UNKNOWN, false);
     }
   /// <summary>
   /// Setzt eine Rufnummer im aktuellen Format der Anlage.<br/>
@@ -927,7 +926,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
   /// <param name="a_resetCnoService">
   /// Gibt an ob der angegebene cnoService verwendet oder ob einer gesetzt oder entfernt werden soll.
   /// </param>
-  private void SetCallNumber (string a_sNumber, CnoServiceClass a_cnoService, enumCallNumbers a_cnoType = enumCallNumbers.AUTO, bool a_resetCnoService = true)
+  private void SetCallNumber (string a_sNumber, CnoServiceClass a_cnoService, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN, bool a_resetCnoService = true)
     {
     // Read-only instances such as Empty reject every mutation.
     if (IsReadOnly)
@@ -943,7 +942,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       }
     
     m_number     = a_sNumber;
-    m_cnoFormat  = enumCallNumberFormat.FMT_NONE;
+    m_cnoFormat  = enumCallNumberFormat.CNFMT_UNKNOWN;
     m_cnoType    = a_cnoType;
 
     bool bUpdate = true;
@@ -955,7 +954,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         // For LINE and explicit phone types, the stored number is immediately converted to the
         // Cno-Service default display format. UpdateData must run first so that the conversion
         // does not see hashes cached from the previous number.
-        if (m_cnoType == enumCallNumbers.LINE)
+        if (m_cnoType == enumCallNumbers.CN_LINE)
           {
           // Intern mit - ohne +
           var format = CnoService.DefaultLineToDisplayFmt;
@@ -967,7 +966,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           m_number   = DoGetCallNumber (format, null, null, true);
           m_cnoFormat = format;
           }
-        else if ((m_cnoType != enumCallNumbers.AUTO) && (m_cnoType != enumCallNumbers.AUTOBLIND))
+        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.CN_UNKNOWN))
           {
           // Telefonnummer (auto)
           var format = CnoService.DefaultPhoneToDisplayFmt;
@@ -980,11 +979,11 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         
         // If an E.164 format was recorded but the converted text has no leading "+", the original
         // input and FMT_NONE are restored.
-        if (((m_cnoFormat & enumCallNumberFormat.FMT_E164) != 0) && !m_number.StartsWith("+"))
+        if (((m_cnoFormat & enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT) != 0) && !m_number.StartsWith("+"))
           {
           // FAILSAVE: Kein internationaler Nummernstandard, aber die FORMAT-Flags sind gesetzt.
           m_number   = a_sNumber;
-          m_cnoFormat = enumCallNumberFormat.FMT_NONE;
+          m_cnoFormat = enumCallNumberFormat.CNFMT_UNKNOWN;
           }
         }
       catch
@@ -1070,7 +1069,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
   /// <param name="a_cnoType">
   /// Link-Typ Angabe bei der Rufnummer.
   /// </param>
-  public void SetCallNumber (string a_sNumber, CALBEREL.Atlas.Telephony.Conference.ATTConferenceRoom a_confRoom, enumCallNumbers a_cnoType = enumCallNumbers.AUTO)
+  public void SetCallNumber (string a_sNumber, CALBEREL.Atlas.Telephony.Conference.ATTConferenceRoom a_confRoom, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN)
     {
     if (a_confRoom != null)
       {
@@ -1114,7 +1113,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         
         if (CnoService != null)
           {
-          telnumber = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.FMT_FORMAT);
+          telnumber = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.CNFMT_DISPLAY);
 
           // The saved country code takes precedence, and the service's code is used only when it
           // is 0.
@@ -1151,7 +1150,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       {
       try
         {
-        return GetCallNumber (enumCallNumberFormat.FMT_NONE);
+        return GetCallNumber (enumCallNumberFormat.CNFMT_UNKNOWN);
         }
       catch
         {
@@ -1205,7 +1204,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       {
       try
         {
-        return GetCallNumber (enumCallNumberFormat.FMT_NAT | enumCallNumberFormat.FMT_FORMAT);
+        return GetCallNumber (enumCallNumberFormat.CNFMT_NATIONAL | enumCallNumberFormat.CNFMT_DISPLAY);
         }
       catch
         {
@@ -1222,7 +1221,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       {
       try
         {
-        return GetCallNumber (enumCallNumberFormat.FMT_E164 | enumCallNumberFormat.FMT_FORMAT);
+        return GetCallNumber (enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT | enumCallNumberFormat.CNFMT_DISPLAY);
         }
       catch
         {
@@ -1252,7 +1251,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
   /// </summary>
   public string GetDialableNumber ()
     {
-    return DoGetCallNumber (enumCallNumberFormat.FMT_TEL, null, null, true);
+    return DoGetCallNumber (enumCallNumberFormat.CNFMT_DIALABLE, null, null, true);
     }
   public Tuple<string/*number*/, bool/*ok*/> TryGetCallNumber (enumCallNumberFormat a_nFormat)
     {
@@ -1335,7 +1334,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       
       // FMT_NONE means "the default for this number's type". The stored format is passed as the
       // fallback for use when no Cno-Service is attached.
-      if (a_nFormat == enumCallNumberFormat.FMT_NONE)
+      if (a_nFormat == enumCallNumberFormat.CNFMT_UNKNOWN)
         {
         a_nFormat = CnoFormatDefault (a_overrideType, m_cnoFormat);
         }
@@ -1343,7 +1342,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // Shortcut: if the stored number is already in the requested format, it is returned
       // untouched. This skips the client display path (a_clientDisplayFormat != 0) because that
       // path must always ask the Cno-Service.
-      if ((m_cnoFormat != enumCallNumberFormat.FMT_NONE) && (m_cnoFormat == a_nFormat) && (a_clientDisplayFormat == 0))
+      if ((m_cnoFormat != enumCallNumberFormat.CNFMT_UNKNOWN) && (m_cnoFormat == a_nFormat) && (a_clientDisplayFormat == 0))
         {
         return m_number;
         }
@@ -1361,13 +1360,13 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // FMT_FORMAT takes precedence over FMT_SN when both bits are set, and either collapses the
       // request to a single switch case. a_nFormat keeps the original bits for the auto-format
       // decisions further down.
-      if ((fmt & enumCallNumberFormat.FMT_FORMAT) != 0)
+      if ((fmt & enumCallNumberFormat.CNFMT_DISPLAY) != 0)
         {
-        fmt = enumCallNumberFormat.FMT_FORMAT;
+        fmt = enumCallNumberFormat.CNFMT_DISPLAY;
         }
-      else if ((fmt & enumCallNumberFormat.FMT_SN) != 0)
+      else if ((fmt & enumCallNumberFormat.CNFMT_CANONICAL) != 0)
         {
-        fmt = enumCallNumberFormat.FMT_SN;
+        fmt = enumCallNumberFormat.CNFMT_CANONICAL;
         }
       
       // Numbers beginning with 'i' or 'I' are passed through unchanged for every display format.
@@ -1376,23 +1375,23 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         {
         switch (fmt)
           {
-          case enumCallNumberFormat.FMT_FORMAT:
-          case enumCallNumberFormat.FMT_SN:
-          case enumCallNumberFormat.FMT_EXT:
-          case enumCallNumberFormat.FMT_NAT:
-          case enumCallNumberFormat.FMT_E164:
-          case enumCallNumberFormat.FMT_NONE:
+          case enumCallNumberFormat.CNFMT_DISPLAY:
+          case enumCallNumberFormat.CNFMT_CANONICAL:
+          case enumCallNumberFormat.CNFMT_INTERNATIONAL:
+          case enumCallNumberFormat.CNFMT_NATIONAL:
+          case enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT:
+          case enumCallNumberFormat.CNFMT_UNKNOWN:
             return m_number;
           }
         }
       
       switch (fmt)
         {
-        case enumCallNumberFormat.FMT_RAW:
+        case enumCallNumberFormat.CNFMT_HASHCODE:
           result = GetCnoHash ();
           break;
         
-        case enumCallNumberFormat.FMT_TEL:
+        case enumCallNumberFormat.CNFMT_DIALABLE:
           if (CnoService == null)
             {
             if (a_throw)
@@ -1412,8 +1411,8 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
             }
           break;
         
-        case enumCallNumberFormat.FMT_NONE:
-        case enumCallNumberFormat.FMT_SN:
+        case enumCallNumberFormat.CNFMT_UNKNOWN:
+        case enumCallNumberFormat.CNFMT_CANONICAL:
           if (a_clientDisplayFormat > 0)
             {
             if (!HasFeatureClientDisplayFormat)
@@ -1438,7 +1437,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           
           // A: Automatische Googleformatierung für interne Rufnummern untersagen, da sie zu schweren Problemen beim Wählen führt
           //    -> Der Wunsch des Nutzers erfolgreich zu wählen ist wichtiger als perfekte GUI-Anzeige
-          if ((a_autoFormat ?? ((a_nFormat & enumCallNumberFormat.FMT_TEL) == 0)) && !IsInternal)
+          if ((a_autoFormat ?? ((a_nFormat & enumCallNumberFormat.CNFMT_DIALABLE) == 0)) && !IsInternal)
             {
             string num = result;
             
@@ -1459,7 +1458,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
             }
           break;
         
-        case enumCallNumberFormat.FMT_FORMAT:
+        case enumCallNumberFormat.CNFMT_DISPLAY:
           if (CnoService != null)
             {
             result = CnoService.DisplayToDisplayFmt (m_number, fmt);
@@ -1475,7 +1474,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
             result = ATUri.TrimTelephoneNumber (m_number);
             }
           
-          if (a_autoFormat ?? ((a_nFormat & enumCallNumberFormat.FMT_TEL) == 0))
+          if (a_autoFormat ?? ((a_nFormat & enumCallNumberFormat.CNFMT_DIALABLE) == 0))
             {
             // Unlike the FMT_NONE/FMT_SN branch, this applies the GoogleFormat string even when it
             // reports failure. That is harmless, because on failure the input is returned
@@ -1484,8 +1483,8 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
             }
           break;
         
-        case enumCallNumberFormat.FMT_NAT:
-        case enumCallNumberFormat.FMT_EXT:
+        case enumCallNumberFormat.CNFMT_NATIONAL:
+        case enumCallNumberFormat.CNFMT_INTERNATIONAL:
           if (CnoService == null)
             {
             if (a_throw)
@@ -1499,7 +1498,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           result = CnoService.DisplayToDisplayFmt (m_number, fmt);
           break;
 
-        case enumCallNumberFormat.FMT_E164:
+        case enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT:
           {
           // An empty number gives an empty E.164 result without needing a Cno-Service. The mobile
           // form is tried before the Cno-Service conversion.
@@ -1606,7 +1605,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       {
       if (a_format > 0)
         {
-        string num = DoGetCallNumber (enumCallNumberFormat.FMT_SN, false, null, true, a_format);
+        string num = DoGetCallNumber (enumCallNumberFormat.CNFMT_CANONICAL, false, null, true, a_format);
 
         if (num != null)
           {
@@ -1740,8 +1739,8 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     // service's own defaults now apply.
     if (CnoService != null)
       {
-      m_cnoServiceFormat = enumCallNumberFormat.FMT_NONE;
-      m_cnoFormat = enumCallNumberFormat.FMT_NONE;
+      m_cnoServiceFormat = enumCallNumberFormat.CNFMT_UNKNOWN;
+      m_cnoFormat = enumCallNumberFormat.CNFMT_UNKNOWN;
       
       if (a_updateData)
         {
@@ -1832,14 +1831,14 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     {
     var type = a_overrideType ?? m_cnoType;
     
-    if (type == enumCallNumbers.AUTO)
+    if (type == enumCallNumbers.CN_UNKNOWN)
       {
-      return enumCallNumberFormat.FMT_SN;
+      return enumCallNumberFormat.CNFMT_CANONICAL;
       }
     
     if (CnoService != null)
       {
-      if (type == enumCallNumbers.LINE)
+      if (type == enumCallNumbers.CN_LINE)
         {
         return CnoService.DefaultLineToDisplayFmt;
         }
@@ -1849,10 +1848,10 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     
     if (m_cnoType == type)
       {
-      return (a_fallbackForValidType.HasValue && (a_fallbackForValidType.Value != enumCallNumberFormat.FMT_NONE)) ? a_fallbackForValidType.Value : m_cnoServiceFormat;
+      return (a_fallbackForValidType.HasValue && (a_fallbackForValidType.Value != enumCallNumberFormat.CNFMT_UNKNOWN)) ? a_fallbackForValidType.Value : m_cnoServiceFormat;
       }
     
-    return enumCallNumberFormat.FMT_SN;
+    return enumCallNumberFormat.CNFMT_CANONICAL;
     }
   
   public enumCallNumbers CnoType
@@ -2566,14 +2565,14 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // without FMT_FORMAT is refused and returned unchanged.
       switch (a_format)
         {
-        case enumCallNumberFormat.FMT_NONE:
-        case enumCallNumberFormat.FMT_SN:
-        case enumCallNumberFormat.FMT_FORMAT:
+        case enumCallNumberFormat.CNFMT_UNKNOWN:
+        case enumCallNumberFormat.CNFMT_CANONICAL:
+        case enumCallNumberFormat.CNFMT_DISPLAY:
           // Immer national formatiert
-          a_format = enumCallNumberFormat.FMT_NAT | enumCallNumberFormat.FMT_FORMAT;
+          a_format = enumCallNumberFormat.CNFMT_NATIONAL | enumCallNumberFormat.CNFMT_DISPLAY;
           break;
         }
-      if ((a_format & enumCallNumberFormat.FMT_FORMAT) == 0)
+      if ((a_format & enumCallNumberFormat.CNFMT_DISPLAY) == 0)
         {
         return Tuple.Create(a_number, false);
         }
@@ -2585,7 +2584,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       if (!a_alreadyCanonical && (a_cnoSrv != null))
         {
         // Schauen ob Nummer nun schon Canonisch (fertig Strukturiert). CNO-Service kann nun mehr Features
-        num = a_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.FMT_FORMAT);
+        num = a_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CNFMT_DISPLAY);
         if (String.IsNullOrWhiteSpace(num))
           {
           return Tuple.Create (a_number, false);
@@ -2625,7 +2624,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
       // National format is chosen only when FMT_NAT is requested and the number belongs to the
       // region it was parsed with. Foreign numbers stay international even when national is
       // requested.
-      if(((a_format & enumCallNumberFormat.FMT_NAT) != 0)
+      if(((a_format & enumCallNumberFormat.CNFMT_NATIONAL) != 0)
           && String.Equals(region.Value, number.Item2))
         {
         fmt = PhoneNumbers.PhoneNumberFormat.NATIONAL;
@@ -2880,7 +2879,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           {
           try
             {
-            m_mobile = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.FMT_E164);
+            m_mobile = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT);
             }
           catch
             {
@@ -2912,7 +2911,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
             {
             if (IsInternal)
               {
-              m_displayNumberInternal = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.FMT_SN);
+              m_displayNumberInternal = CnoService.DisplayToDisplayFmt (m_number, enumCallNumberFormat.CNFMT_CANONICAL);
               }
             else if (IsTieLine)
               {

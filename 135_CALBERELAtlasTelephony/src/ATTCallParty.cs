@@ -1,5 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.BclServices;
 
 using System;
 using System.Text;
@@ -163,7 +162,7 @@ public class ATTCallParty : IComparable, ISerializable, ICloneable, IEquatable<A
   public static enumCallStateFlags GetReason(ATTCallParty a_party)
   {
     if (a_party == null)
-      return enumCallStateFlags.CALLSTATEFLAG_NONE;
+      return enumCallStateFlags.CSF_EMPTY;
     return a_party.Reason;
   }
 
@@ -247,10 +246,10 @@ public class ATTCallParty : IComparable, ISerializable, ICloneable, IEquatable<A
   {
     if (a_partyIndex < 0 || a_partyIndex > TransferPartyMaxIndex)
       throw new ArgumentOutOfRangeException("a_partyIndex");
-    if (a_partyType != enumCallNumbers.CALLNUMBER_NOTSET && (a_partyType & (enumCallNumbers)0xff) != a_partyType)
+    if (a_partyType != enumCallNumbers.CN_UNKNOWN && (a_partyType & (enumCallNumbers)0xff) != a_partyType)
       throw new ArgumentOutOfRangeException("a_partyType");
 
-    // Achtung, beachte Set.IndexOf(enumCallNumbers.CALLNUMBER_TRANSFER) !!
+    // Achtung, beachte Set.IndexOf(enumCallNumbers.CN_TRANSFER_MASK) !!
     return (enumCallNumbers)(0x100 * a_partyIndex + 0x100 + (int)a_partyType);
   }
   public static Tuple<enumCallNumbers, int> ParseTransferParty(enumCallNumbers a_party)
@@ -318,7 +317,7 @@ public class ATTCallParty : IComparable, ISerializable, ICloneable, IEquatable<A
       sb.AppendFormat(", {0}, {1}", m_name, m_number);
     else
       sb.AppendFormat(", {0}", m_number);
-    if (m_nReason != enumCallStateFlags.CALLSTATEFLAG_NONE)
+    if (m_nReason != enumCallStateFlags.CSF_EMPTY)
       sb.AppendFormat(", {0}", ATTCltRoot.EnumToString((int)m_nReason, "enumCallStateFlags"));
 
     if (IsTransferParty)

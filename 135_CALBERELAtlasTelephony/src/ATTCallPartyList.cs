@@ -19,7 +19,7 @@ public class ATTCallPartyList : List<ATTCallParty>, ICloneable, IEquatable<ATTCa
   {
     // Only the last entry is checked, because AddSorted places transfer parties, which have the
     // highest values, at the end.
-    if (a_nParty == enumCallNumbers.CALLNUMBER_TRANSFER)    // Speziell für transferierte Rufnummern, 
+    if (a_nParty == enumCallNumbers.CN_TRANSFER_MASK)    // Speziell für transferierte Rufnummern, 
     {                                                       // es reicht wenn an einem beliebigen Index eine transferierte Party vorhanden ist.
       int i = this.Count - 1;
       ATTCallParty party = i >= 0 ? this[i] : null;
@@ -44,7 +44,7 @@ public class ATTCallPartyList : List<ATTCallParty>, ICloneable, IEquatable<ATTCa
   /// </summary>
   public int RemoveAll(enumCallNumbers a_nParty, Predicate<ATTCallParty> a_filter = null)
   {
-    if (a_nParty == enumCallNumbers.CALLNUMBER_TRANSFER)    // Speziell für transferierte Rufnummern, 
+    if (a_nParty == enumCallNumbers.CN_TRANSFER_MASK)    // Speziell für transferierte Rufnummern, 
     {                                                       // es reicht wenn an einem beliebigen Index eine transferierte Party vorhanden ist.
       // At most one transfer party, the last entry, is removed per call.
       int i = IndexOf(a_nParty);

@@ -74,7 +74,7 @@ namespace CALBEREL.Atlas.Telephony {
 		/// Constructor.
 		/// </summary>
 		public ATTCallSerial() {
-			m_cnoFormat = Telephony.enumCallNumberFormat.ATAPI;
+			m_cnoFormat = Telephony.enumCallNumberFormat.CNFMT_UNKNOWN;
 		}
 
 		/// <summary>
@@ -284,14 +284,14 @@ namespace CALBEREL.Atlas.Telephony {
 			m_lineName = "";
 			m_lineAddress = "";
 			m_lineAddressNumber = null;
-			m_state = enumCallStates.None;
-			m_flags = enumCallStateFlags.None;
-			m_stateHistory = enumCallStates.None;
-			m_flagsHistory = enumCallStateFlags.None;
-			m_transferModes = enumTransferModes.None;
-			m_completeModes = enumCompleteModes.None;
-			m_infos = enumCallInfo.None;
-			m_infosRO = enumCallInfo.None;
+			m_state = enumCallStates.CS_UNKNOWN;
+			m_flags = enumCallStateFlags.CSF_EMPTY;
+			m_stateHistory = enumCallStates.CS_UNKNOWN;
+			m_flagsHistory = enumCallStateFlags.CSF_EMPTY;
+			m_transferModes = enumTransferModes.TRANSFER_UNKNOWN;
+			m_completeModes = enumCompleteModes.COMPLETE_UNKNOWN;
+			m_infos = enumCallInfo.CALLINFO_UNKNOWN;
+			m_infosRO = enumCallInfo.CALLINFO_UNKNOWN;
 			ClearCallPartys();
 			ClearFollowUp();
 			m_userUserInfo = "";
@@ -302,7 +302,7 @@ namespace CALBEREL.Atlas.Telephony {
 			m_timeSpanConnected = TimeSpan.Zero;
 			m_callData = null;
 			m_partnerCalls = null;
-			m_flags2 = enumCallStateFlags2.None;
+			m_flags2 = enumCallStateFlags2.CSA2_EMPTY;
 			m_assistedNumber = null;
 			m_trunkID = null;
 			m_lastError = enumTelErrors.TEL_ERROR_NONE;
@@ -470,7 +470,7 @@ namespace CALBEREL.Atlas.Telephony {
 					}
 				}
 
-				if (a_nParty == enumCallNumbers.PartyA || a_nParty == enumCallNumbers.PartyB || a_nParty == enumCallNumbers.PartyC || a_nParty == enumCallNumbers.PartyD) {
+				if (a_nParty == enumCallNumbers.CN_LINE || a_nParty == enumCallNumbers.CN_PARTNER || a_nParty == enumCallNumbers.CN_REDIRECTING || a_nParty == enumCallNumbers.CN_REDIRECTION) {
 					var cp = new ATTCallParty(a_nParty, ATTCallNumber.Empty, null, 0);
 					m_emptypartys.Value.AddSorted(cp);
 					return cp;
@@ -487,7 +487,7 @@ namespace CALBEREL.Atlas.Telephony {
 		/// <param name="a_filterTransfers">drop transfer parties</param>
 		/// <param name="a_filterEmptyNumbes">drop empty numbers</param>
 		/// <returns><see cref="ATTCallParty"/> with specific role or empty <see cref="ATTCallParty"/> if <see cref="ATTCallSerial"/> is not defined.</returns>
-		public ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.All, bool a_filterTransfers = false, bool a_filterEmptyNumbes = false) {
+		public ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.CN_ALL_MASK, bool a_filterTransfers = false, bool a_filterEmptyNumbes = false) {
 			var al = new ATTCallPartyList();
 			// Roles are tested with a bitwise AND, so a_nParty can combine several roles; the
 			// default All selects every party that is not null.
@@ -499,28 +499,28 @@ namespace CALBEREL.Atlas.Telephony {
 		/// Returns party that represents line in the specific call.
 		/// </summary>
 		public ATTCallParty LineParty {
-			get { return GetCallParty(enumCallNumbers.PartyA, false); }
+			get { return GetCallParty(enumCallNumbers.CN_LINE, false); }
 		}
 
 		/// <summary>
 		/// Returns party that represents call partner in the specific call.
 		/// </summary>
 		public ATTCallParty PartnerParty {
-			get { return GetCallParty(enumCallNumbers.PartyB, false); }
+			get { return GetCallParty(enumCallNumbers.CN_PARTNER, false); }
 		}
 
 		/// <summary>
 		/// Returns party that represents party redirecting call to line.
 		/// </summary>
 		public ATTCallParty RedirectingParty {
-			get { return GetCallParty(enumCallNumbers.PartyC, false); }
+			get { return GetCallParty(enumCallNumbers.CN_REDIRECTING, false); }
 		}
 
 		/// <summary>
 		/// Returns party that represents party redirecting call to line.
 		/// </summary>
 		public ATTCallParty RedirectionParty {
-			get { return GetCallParty(enumCallNumbers.PartyD, false); }
+			get { return GetCallParty(enumCallNumbers.CN_REDIRECTION, false); }
 		}
 
 		/// <summary>
@@ -610,7 +610,7 @@ namespace CALBEREL.Atlas.Telephony {
 		}
 
 		/// <summary>
-		/// Used with call states <see cref="enumCallStates.Parked"/> -ed.
+		/// Used with call states <see cref="enumCallStates.CS_ONHOLD"/> -ed.
 		/// </summary>
 		public string ParkAddress {
 			get { return m_parkAddress; }

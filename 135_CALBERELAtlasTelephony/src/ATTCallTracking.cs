@@ -204,8 +204,8 @@ namespace CALBEREL.Atlas.Telephony {
         Index = a_index;
         Guid = a_guid;
         LineNumber = null;
-        States = enumCallStates.None;
-        Flags = enumCallStateFlags.None;
+        States = enumCallStates.CS_UNKNOWN;
+        Flags = enumCallStateFlags.CSF_EMPTY;
       }
 
       public int Index { get; private set; }

@@ -1,9 +1,9 @@
+using static CALBEREL.Atlas.Telephony.Services;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.Atlas.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -403,7 +403,7 @@ namespace CALBEREL.Atlas.Telephony
         /// ConferenceLine.
         /// </summary>
         [ATSupportPropertyChanged(true)]
-        public ATTConferenceLine ConferenceLine { get => AutoGet<ATTConferenceLine>(null); private set => AutoSet(value); }
+        public ATTConferenceLine ConferenceLine { get => AutoGet<ATTConferenceLine>(); private set => AutoSet(value); }
 
         public static readonly ATPropertyInfo IsConnectedProperty = ATPropertyInfo.Create<ATTClient>(c => c.IsConnected, true);
 
@@ -433,7 +433,7 @@ namespace CALBEREL.Atlas.Telephony
                 List<IATTCall> calls = new List<IATTCall>();
                 foreach (IATTLine line in Lines)
                 {
-                    calls.AddRange(line.Calls(enumSortMode.eByCallStateAscending).ToList());
+                    calls.AddRange(line.Calls((enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED)).ToList());
                 }
                 return calls;
             }
@@ -447,7 +447,7 @@ namespace CALBEREL.Atlas.Telephony
         [ATSupportPropertyChanged(true)]
         public IATTLine MainLine
         {
-            get => AutoGet<IATTLine>(null);
+            get => AutoGet<IATTLine>();
             set
             {
                 // Null selects the virtual line with ChildIndex 0 as main line.
@@ -468,7 +468,7 @@ namespace CALBEREL.Atlas.Telephony
         /// SoftphoneConnection.
         /// </summary>
         [ATSupportPropertyChanged(true)]
-        public IATTSoftphone SoftphoneConnection { get => AutoGet<IATTSoftphone>(null); private set => AutoSet(value); }
+        public IATTSoftphone SoftphoneConnection { get => AutoGet<IATTSoftphone>(); private set => AutoSet(value); }
 
         /// <summary>
         /// Features.
@@ -485,7 +485,7 @@ namespace CALBEREL.Atlas.Telephony
         [ATSupportPropertyChanged(true)]
         public FmcDeviceSelection FmcDevice
         {
-            get => AutoGet<FmcDeviceSelection>(null);
+            get => AutoGet<FmcDeviceSelection>();
             set
             {
                 // A null selection or the EMPTY type disables the device.
@@ -539,7 +539,7 @@ namespace CALBEREL.Atlas.Telephony
         [ATSupportPropertyChanged(true)]
         public ATTFmcDeviceList FmcDevices
         {
-            get => AutoGet<ATTFmcDeviceList>(null);
+            get => AutoGet<ATTFmcDeviceList>();
             set => GetFmcConfig(true).SetDeviceList(value);
         }
 
@@ -573,7 +573,7 @@ namespace CALBEREL.Atlas.Telephony
         [ATSupportPropertyChanged(true)]
         public IATTAgent Agent
         {
-            get => AutoGet<IATTAgent>(null);
+            get => AutoGet<IATTAgent>();
             private set
             {
                 var old = Agent;
@@ -588,12 +588,12 @@ namespace CALBEREL.Atlas.Telephony
 
                         // Reading State or Activity may throw; the fallback is Empty or null
                         // rather than leaving the previous agent's values.
-                        try { AgentState = value.State; } catch { AgentState = enumAgentStates.Empty; }
+                        try { AgentState = value.State; } catch { AgentState = enumAgentStates.AGENTSTATE_UNKNOWN; }
                         try { AgentActivity = value.Activity; } catch { AgentActivity = null; }
                     }
                     else
                     {
-                        AgentState = enumAgentStates.Empty;
+                        AgentState = enumAgentStates.AGENTSTATE_UNKNOWN;
                         AgentActivity = null;
                     }
                 }
@@ -604,13 +604,13 @@ namespace CALBEREL.Atlas.Telephony
         /// AgentState.
         /// </summary>
         [ATSupportPropertyChanged(true)]
-        public enumAgentStates AgentState { get => AutoGet(enumAgentStates.Empty); private set => AutoSet(value); }
+        public enumAgentStates AgentState { get => AutoGet(enumAgentStates.AGENTSTATE_UNKNOWN); private set => AutoSet(value); }
 
         /// <summary>
         /// AgentActivity.
         /// </summary>
         [ATSupportPropertyChanged(true)]
-        public string AgentActivity { get => AutoGet<string>(null); private set => AutoSet(value); }
+        public string AgentActivity { get => AutoGet<string>(); private set => AutoSet(value); }
 
         /// <summary>
         /// FMC sip-softphone-configuration is available in fmc-line with ipphone supporting sip-softphone.
@@ -620,12 +620,12 @@ namespace CALBEREL.Atlas.Telephony
             get
             {
                 IATTLine line = Lines.FirstOrDefault(x => x.IsFmcLine());
-                if (line != null && line.LineFlags.HasFlag(enumLineFlags.eSIP_SOFTPHONE))
+                if (line != null && line.LineFlags.HasFlag(enumLineFlags.FLAG_SIPSOFTPHONE))
                 {
                     IntCltConnection conn = Connection as IntCltConnection;
                     // Connections of another type are treated as supporting it; IntCltConnection
                     // requires client version 30.0 or later.
-                    return conn == null || conn.ClientVersion >= ReleaseVersion.V30_0;
+                    return conn == null || conn.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
                 }
                 return false;
             }
@@ -637,7 +637,7 @@ namespace CALBEREL.Atlas.Telephony
         [ATSupportPropertyChanged(true)]
         public ATTFmcSipSoftphoneData FmcSipSoftphoneData
         {
-            get => AutoGet<ATTFmcSipSoftphoneData>(null);
+            get => AutoGet<ATTFmcSipSoftphoneData>();
             set => GetFmcSipSoftphoneConfig(true).SetData(value);
         }
         /// <summary>
@@ -670,7 +670,7 @@ namespace CALBEREL.Atlas.Telephony
             ATTFmcDeviceConfig config = m_fmcConfig;
             if (config == null)
             {
-                IATTVirtualLine vline = VLines.FirstOrDefault(x => x.Type == enumVirtualLineType.eFMC);
+                IATTVirtualLine vline = VLines.FirstOrDefault(x => x.Type == enumVirtualLineType.VLTYPE_REMOTE);
                 if (vline != null)
                 {
                     config = vline.FmcDeviceConfig;
@@ -751,7 +751,7 @@ namespace CALBEREL.Atlas.Telephony
             ATTFmcSipSoftphoneConfig config = m_fmcSipSoftphoneConfig;
             if (config == null)
             {
-                IATTVirtualLine vline = VLines.FirstOrDefault(x => x.Type == enumVirtualLineType.eFMC);
+                IATTVirtualLine vline = VLines.FirstOrDefault(x => x.Type == enumVirtualLineType.VLTYPE_REMOTE);
                 if (vline != null)
                 {
                     config = vline.FmcSipSoftphoneConfig;
@@ -840,7 +840,7 @@ namespace CALBEREL.Atlas.Telephony
             if (Features.HasFlag(Feature.FmcSetMainLine))
             {
                 IATTLine mainline = MainLine;
-                if (mainline != null && mainline.VirtualLine.Type == enumVirtualLineType.eFMC)
+                if (mainline != null && mainline.VirtualLine.Type == enumVirtualLineType.VLTYPE_REMOTE)
                 {
                     ATTFmcDeviceConfig config = GetFmcConfig(false);
                     if (config != null)
@@ -853,7 +853,7 @@ namespace CALBEREL.Atlas.Telephony
             }
 
             Log.TRACE("#DEVICE# Calling SetUserMainLine with new MainLine: {0}", vline);
-            vline.SetUserMainLine();
+            vline.SetUserMainLine(null);
         }
 
         private void UpdateLines()
@@ -866,7 +866,7 @@ namespace CALBEREL.Atlas.Telephony
 
                 List<IATTLine> allLines = new List<IATTLine>();
 
-                List<IATTVirtualLine> vlines = new List<IATTVirtualLine>(Connection.Query(a_defaultsOnly: true, a_available: false, a_nTypeFilter: enumVirtualLineType.eAll).Cast<IATTVirtualLine>());
+                List<IATTVirtualLine> vlines = new List<IATTVirtualLine>(Connection.Query(true, false, (enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_REMOTE | enumVirtualLineType.VLTYPE_SYSTEM)).Cast<IATTVirtualLine>());
 
                 // Only the first conference line found across all virtual lines is used; any
                 // further ones are ignored for this pass.
@@ -894,7 +894,7 @@ namespace CALBEREL.Atlas.Telephony
                     // the others from being listed.
                     if (!vline.IsInitialized)
                     {
-                        try { vline.Init(a_getLineStates: true, a_bPhoneLineOnly: true, a_noAgent: false, Lock); } catch { }
+                        try { vline.Init(true, true, false, Lock); } catch { }
                     }
 
                     // GetAt with index 0 is taken from each virtual line until one returns a
@@ -934,7 +934,7 @@ namespace CALBEREL.Atlas.Telephony
                         }
                         // Passing the line's own configs with forceMember=true clears the cached
                         // FMC config only if it belongs to this removed virtual line.
-                        if (Features.HasFlag(Feature.FmcEnabled) && vline.Type == enumVirtualLineType.eFMC)
+                        if (Features.HasFlag(Feature.FmcEnabled) && vline.Type == enumVirtualLineType.VLTYPE_REMOTE)
                         {
                             DeinitFmcConfig(vline.FmcDeviceConfig, true);
                             DeinitFmcSipSoftphoneConfig(vline.FmcSipSoftphoneConfig, true);
@@ -1110,11 +1110,11 @@ namespace CALBEREL.Atlas.Telephony
             // Any change flag other than eUSER can alter the set of lines, so the whole line list
             // is rebuilt; a pure eUSER change only moves the main line and is handled without
             // re-querying the server.
-            if ((a_nVirtualLineChange & (enumVirtualLineChange.eALL & ~enumVirtualLineChange.eUSER)) != 0)
+            if ((a_nVirtualLineChange & ((enumVirtualLineChange.VLC_NAME | enumVirtualLineChange.VLC_ACTIVE_OWNERS | enumVirtualLineChange.VLC_SECURITY_PUBLICLINE | enumVirtualLineChange.VLC_SECURITY_OWNER | enumVirtualLineChange.VLC_SECURITY_PARENT | enumVirtualLineChange.VLC_SECURITY_OTHER | enumVirtualLineChange.VLC_CHILDINDEX | enumVirtualLineChange.VLC_TYPE | enumVirtualLineChange.VLC_FLAGS | enumVirtualLineChange.VLC_MAINLINE) & ~enumVirtualLineChange.VLC_ACTIVE_OWNERS)) != 0)
             {
                 UpdateLines();
             }
-            else if (a_nVirtualLineChange.HasFlag(enumVirtualLineChange.eUSER))
+            else if (a_nVirtualLineChange.HasFlag(enumVirtualLineChange.VLC_ACTIVE_OWNERS))
             {
                 // A null result is only stored when the current MainLine is no longer in the list,
                 // so a temporary missing main-line flag does not clear a main line that is still
@@ -1130,7 +1130,7 @@ namespace CALBEREL.Atlas.Telephony
             // When states change, an OnLineChange is raised for every open line of this virtual
             // line that the client tracks; ePENDING_OPEN is added to the line's state and flags
             // for this event.
-            if (a_nVirtualLineChange.HasFlag(enumVirtualLineChange.eSTATES) && OnLineChange != null)
+            if (a_nVirtualLineChange.HasFlag(enumVirtualLineChange.VLC_FLAGS) && OnLineChange != null)
             {
                 for (int i = 0; i < a_virtualLine.Count; i++)
                 {
@@ -1140,7 +1140,7 @@ namespace CALBEREL.Atlas.Telephony
                     // lines it received through OnLineAdd.
                     if (line.IsOpen && m_lines.Contains(line))
                     {
-                        ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags | enumLineStates.ePENDING_OPEN));
+                        ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags | enumLineStates.LS_UNKNOWN));
                     }
                 }
             }
@@ -1221,10 +1221,10 @@ namespace CALBEREL.Atlas.Telephony
             Log.INFO("OnPhoneChange: {0}, {1}", sender, e);
             // Only state changes or changed properties are forwarded; other phone notifications
             // are logged only.
-            if ((e.Change & (enumPhoneChange.eNEW_STATE | enumPhoneChange.eOLD_STATE)) != 0 || e.ChangedProperties?.Count > 0)
+            if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.PC_STATE)) != 0 || e.ChangedProperties?.Count > 0)
             {
                 IATTLine line = e.Phone.Line;
-                ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags, null, enumLineChange.aNONE, enumFeatures.eNONE, false, e));
+                ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags, null, enumLineChange.LC_EMPTY, enumFeatures.FEATURE_UNKNOWN, false, e));
             }
         }
 
@@ -1237,7 +1237,7 @@ namespace CALBEREL.Atlas.Telephony
         private void line_OnLineClose(IATTLine a_line, enumTelErrors a_nError, string a_sText, enumServiceChangeReason a_nServiceChangeReason)
         {
             Log.INFO("OnLineClose: {0}, error={1}, text={2}, reason={3}", a_line, EnumTrace.Create(a_nError), a_sText, EnumTrace.Create(a_nServiceChangeReason));
-            ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(a_line, a_line.State | a_line.Flags, null, enumLineChange.aOPEN_PBX_LINE, enumFeatures.eNONE, true));
+            ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(a_line, a_line.State | a_line.Flags, null, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN, true));
         }
 
         private void line_OnLineChange(IATTLine a_line, enumLineStates a_nNewState, enumLineStates a_nOldState, enumLineChange a_nLineChange, enumFeatures a_nChangedFeatures)
@@ -1246,7 +1246,7 @@ namespace CALBEREL.Atlas.Telephony
             ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(a_line, a_nNewState, a_nOldState, a_nLineChange, a_nChangedFeatures));
             // Feature changes can enable or disable an agent on a line, so the active agent is
             // re-selected.
-            if (a_nLineChange.HasFlag(enumLineChange.aFEATURE)) UpdateAgent();
+            if (a_nLineChange.HasFlag(enumLineChange.LC_FEATURES)) UpdateAgent();
         }
 
         public event EventHandler<ATTClientLineEventArgs> OnLineAdd;
@@ -1272,7 +1272,7 @@ namespace CALBEREL.Atlas.Telephony
             // application through its changes.
             if (a_bAsyncCreatePending) return;
 
-            if (Log.IsLogEnabled(ATLogLevel.INFO))
+            if (Log.IsLogEnabled(ATLogLevel.Information))
             {
                 Log.INFO("OnCallNewEx: {0}, state={1}, flags={2}, tm={3}", a_call, EnumTrace.Create(a_call.State), EnumTrace.Create(a_call.Flags), EnumTrace.Create(a_call.TransferModes));
 
@@ -1280,7 +1280,7 @@ namespace CALBEREL.Atlas.Telephony
                                        {
                                            // eOTHERPARTY is always traced, even when empty; the
                                            // other numbers only when they hold a value.
-                                           if (n == enumCallNumbers.eOTHERPARTY || !ATTCallNumber.IsNullOrEmpty(a_call.CallNumber(n)))
+                                           if (n == enumCallNumbers.CN_PARTNER || !ATTCallNumber.IsNullOrEmpty(a_call.CallNumber(n)))
                                            {
                                                Log.INFO("{0}: {1}", n, ATTCallNumber.Trace(() => a_call.CallNumber(n)));
                                            }
@@ -1301,7 +1301,7 @@ namespace CALBEREL.Atlas.Telephony
 
         private void call_OnCallChange(IATTCall a_call, enumCallStates a_nNewState, enumCallStates a_nOldState, enumCallStateFlags a_nNewFlags, enumCallStateFlags a_nOldFlags, enumCallChange a_nCallChange, enumCallNumbers a_nChangedNumbers, enumCallInfo a_nChangedInfos)
         {
-            if (Log.IsLogEnabled(ATLogLevel.INFO))
+            if (Log.IsLogEnabled(ATLogLevel.Information))
             {
                 Log.INFO("OnCallChange: {0}, state={2}->{1}, flags={4}->{3}, change={5}, numbers={6}, infos={7}, tm={8}", a_call, EnumTrace.Create(a_nNewState), EnumTrace.Create(a_nOldState), EnumTrace.Create(a_nNewFlags), EnumTrace.Create(a_nOldFlags), EnumTrace.Create(a_nCallChange), EnumTrace.Create(a_nChangedNumbers), EnumTrace.Create(a_nChangedInfos), EnumTrace.Create(a_call.TransferModes));
 
@@ -1316,7 +1316,7 @@ namespace CALBEREL.Atlas.Telephony
 
             // eFREE is the last state of a call, so the handler is detached to release it; the
             // change itself is still forwarded below.
-            if (a_nNewState == enumCallStates.eFREE)
+            if (a_nNewState == enumCallStates.CS_IDLE)
             {
                 a_call.OnCallChange -= call_OnCallChange;
             }
@@ -1327,7 +1327,7 @@ namespace CALBEREL.Atlas.Telephony
                 ATCSServices.SaveInvoke(OnCallChange, this, cargs);
                 // HideEvents only detaches for non-free states because eFREE has already detached
                 // the handler above.
-                if (cargs.HideEvents && a_nNewState != enumCallStates.eFREE)
+                if (cargs.HideEvents && a_nNewState != enumCallStates.CS_IDLE)
                 {
                     a_call.OnCallChange -= call_OnCallChange;
                 }
@@ -1337,7 +1337,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <summary>
         /// Order of this list is the order in which numbers are traced.
         /// </summary>
-        private static readonly IReadOnlyList<enumCallNumbers> m_traceNumbers = new List<enumCallNumbers>() { enumCallNumbers.eOTHERPARTY, enumCallNumbers.eTRANSFER, enumCallNumbers.ePARK, enumCallNumbers.eEXTERNAL_OTHERPARTY }.AsReadOnly();
+        private static readonly IReadOnlyList<enumCallNumbers> m_traceNumbers = new List<enumCallNumbers>() { enumCallNumbers.CN_PARTNER, enumCallNumbers.CN_TRANSFER_FIRST, enumCallNumbers.CN_REDIRECTION, enumCallNumbers.CN_REDIRECTING }.AsReadOnly();
 
         private void AddEvents(ATTConferenceLine cline)
         {
@@ -1362,7 +1362,7 @@ namespace CALBEREL.Atlas.Telephony
         private void cline_OnLineClose(object sender, ATEventArg<enumServiceChangeReason> e)
         {
             Log.INFO("OnConferenceLineClose: {0}", EnumTrace.Create(e.Data));
-            ATCSServices.SaveInvoke(OnConferenceChange, this, () => new ATTConferenceLineEventArgs(sender as ATTConferenceLine, enumLineStates.eNO_STATE, enumLineStates.eOPEN, enumLineChange.aOPEN, enumFeatures.eNONE));
+            ATCSServices.SaveInvoke(OnConferenceChange, this, () => new ATTConferenceLineEventArgs(sender as ATTConferenceLine, enumLineStates.LS_UNKNOWN, enumLineStates.LS_ONHOOK, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN));
         }
 
         private void cline_OnRoomAdd(object sender, ATEventArg<ATTConferenceRoom> e)
@@ -1385,7 +1385,7 @@ namespace CALBEREL.Atlas.Telephony
                     {
                         // Activity is only re-read when the change carries aACTIVITY; a failed
                         // read clears it to null.
-                        if (a_nAgentChange.HasFlag(enumAgentChange.aACTIVITY)) AgentActivity = a_agent.Activity;
+                        if (a_nAgentChange.HasFlag(enumAgentChange.AC_ACTIVITY)) AgentActivity = a_agent.Activity;
                     }
                     catch
                     {

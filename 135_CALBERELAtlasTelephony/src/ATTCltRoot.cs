@@ -2,7 +2,7 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Telephony.Softphone;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.Telephony {
                 // which is created lazily on first use.
                 if (m_logSrv != null) return m_logSrv;
                 if (m_logClt == null) {
-                    IATLog logCltOld = ATLogFactory.GetOrCreateSharedLog("Telephony", "Telephony.LogCategory.Client", "Telephony.LogCategory.Client", ATLogLevelCategory.Default);
+                    IATLog logCltOld = ATLogFactory.GetOrCreateSharedLog("Telephony", "Telephony.LogCategory.Client", "Telephony.LogCategory.Client", ATLogLevelCategory.Common);
                     m_logClt = new ATLogBridgeToATLoggingEx(logCltOld);
                 }
                 return m_logClt;
@@ -251,10 +251,10 @@ namespace CALBEREL.Atlas.Telephony {
                 AddOptionInt(ref options, "Language", ATResourceServices.Culture_to_Win32LangID(a_culture));
                 if (a_uiFormat) AddOptionInt(ref options, "Format", 1);
                 // format string
-                var lineParty = a_call.CallParty(enumCallNumbers.CALLPARTYID_CALLED);
-                var partnerParty = a_call.CallParty(enumCallNumbers.CALLPARTYID_CALLING);
-                var redirectingParty = a_call.CallParty(enumCallNumbers.CALLPARTYID_REDIRECTING);
-                var redirectionParty = a_call.CallParty(enumCallNumbers.CALLPARTYID_REDIRECTION);
+                var lineParty = a_call.CallParty(enumCallNumbers.CN_LINE);
+                var partnerParty = a_call.CallParty(enumCallNumbers.CN_PARTNER);
+                var redirectingParty = a_call.CallParty(enumCallNumbers.CN_REDIRECTING);
+                var redirectionParty = a_call.CallParty(enumCallNumbers.CN_REDIRECTION);
                 return m_srv.CallHistory2Text4(
                     a_call.Line.AddressNumber.GetCnoServiceNumberHash(),
                     lineParty.GetCnoServiceNumberHash(),
@@ -287,27 +287,27 @@ namespace CALBEREL.Atlas.Telephony {
             // entry and callPartyCalled the first CALLING entry, while callPartyCalling is the
             // last CALLED entry; the later code relies on these exact selections, not on the
             // variable names.
-            var callPartyCaller            = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CALLPARTYID_CALLING          && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
-            var callPartyCalled            = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CALLPARTYID_CALLING          && !ATTCallNumber.IsNullOrEmpty(p.Number)).FirstOrDefault();
-            var callPartyCalling           = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CALLPARTYID_CALLED           && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
-            var callPartyRedirecting       = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CALLPARTYID_REDIRECTING      && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
-            var callPartyRedirection       = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CALLPARTYID_REDIRECTION      && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
+            var callPartyCaller            = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CN_PARTNER          && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
+            var callPartyCalled            = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CN_PARTNER          && !ATTCallNumber.IsNullOrEmpty(p.Number)).FirstOrDefault();
+            var callPartyCalling           = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CN_LINE           && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
+            var callPartyRedirecting       = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CN_REDIRECTING      && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
+            var callPartyRedirection       = a_callPartys.Where(p => p.PartyType == enumCallNumbers.CN_REDIRECTION      && !ATTCallNumber.IsNullOrEmpty(p.Number)).LastOrDefault();
 
             // callPartyCalled cannot be null here: it is the first match of the same filter whose
             // last match is callPartyCaller, so a non-null callPartyCaller implies a non-null
             // callPartyCalled. Because && binds tighter than ||, the bracket reads "no redirection
             // party, or (SET_CALLED_PARTY is set and the redirection number differs from the
             // caller)".
-            if (callPartyCaller != null && callPartyCaller != callPartyCalled && callPartyCalled.Number != callPartyCaller.Number && (callPartyRedirection == null || (a_callFlags & enumCallStateFlags.CALLSTATEFLAG_SET_CALLED_PARTY) != 0 && !Object.Equals(callPartyRedirection.Number, callPartyCaller.Number))) {
+            if (callPartyCaller != null && callPartyCaller != callPartyCalled && callPartyCalled.Number != callPartyCaller.Number && (callPartyRedirection == null || (a_callFlags & enumCallStateFlags.CSF_EMPTY) != 0 && !Object.Equals(callPartyRedirection.Number, callPartyCaller.Number))) {
                 // The real caller may be known, but has not yet been set as redirection party (i.e. the final destination of the call).
                 // If the final destination has not been set, use its number. Set its reason to "no reason" (for outgoing calls, nobody redirected it).
-                callPartyRedirection = new ATTCallParty(enumCallNumbers.CALLPARTYID_REDIRECTION, callPartyCaller.Number, callPartyCaller.Name, FindReasonTo(a_callFlags, enumCallStateFlags.CALLPARTYREASON_UNKNOWN)) {ExternalName = callPartyCaller.ExternalName};
+                callPartyRedirection = new ATTCallParty(enumCallNumbers.CN_REDIRECTION, callPartyCaller.Number, callPartyCaller.Name, FindReasonTo(a_callFlags, enumCallStateFlags.CSF_EMPTY)) {ExternalName = callPartyCaller.ExternalName};
             }
 
             // The third tuple item is 1 only for an inbound call that is still dialing or offering
             // and has a redirection party; every other result carries 0.
-            if ((a_callFlags & enumCallStateFlags.CALLSTATEFLAG_INBOUND) != 0) {
-                if ((a_callState & (enumCallStates.CALLSTATE_DIALING | enumCallStates.CALLSTATE_OFFERING)) != 0 && callPartyRedirection != null) {
+            if ((a_callFlags & enumCallStateFlags.CSA_INCALL) != 0) {
+                if ((a_callState & (enumCallStates.CS_DIALING | enumCallStates.CS_SIGNALLING)) != 0 && callPartyRedirection != null) {
                     // There may already be information for the destination, but the call has not yet been accepted. 
                     // In this case, callPartyRedirecting information cannot be fully retrieved and is thus discarded.
                     return Tuple.Create(callPartyRedirection, FindReasonTo(a_callFlags, callPartyRedirection.Reason), 1);
@@ -325,7 +325,7 @@ namespace CALBEREL.Atlas.Telephony {
                     // Source of the call is unknown, but redirecting/distribution information is available
                     return Tuple.Create(callPartyRedirecting, FindReasonFrom(a_callFlags, callPartyRedirecting.Reason), 0);
                 }
-            } else if ((a_callFlags & enumCallStateFlags.CALLSTATEFLAG_OUTBOUND) != 0 && callPartyRedirection != null) {
+            } else if ((a_callFlags & enumCallStateFlags.CSA_OUTCALL) != 0 && callPartyRedirection != null) {
                 // Outbound call: callPartyRedirection contains the resource that was used for the call (if available), as well as the destination.
                 return Tuple.Create(callPartyRedirection, FindReasonTo(a_callFlags, callPartyRedirection.Reason), 0);
             }
@@ -340,22 +340,22 @@ namespace CALBEREL.Atlas.Telephony {
         /// from the "from" side.
         /// </summary>
         private static enumCallStateFlags FindReasonFrom(enumCallStateFlags a_callFlags, enumCallStateFlags a_partyReason) {
-            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CALLSTATEFLAG_REASON_MASK_FROM ^ enumCallStateFlags.CALLSTATEFLAG_REASON_TO);
+            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CSA_REASON_MASK ^ enumCallStateFlags.CSF_EMPTY);
             if (reason == 0) {
-                reason = a_callFlags & (enumCallStateFlags.CALLSTATEFLAG_REASON_MASK_FROM ^ enumCallStateFlags.CALLSTATEFLAG_REASON_TO);
+                reason = a_callFlags & (enumCallStateFlags.CSA_REASON_MASK ^ enumCallStateFlags.CSF_EMPTY);
             }
-            return reason | enumCallStateFlags.CALLSTATEFLAG_SET_CALLING_PARTY;
+            return reason | enumCallStateFlags.CSF_EMPTY;
         }
         /// <summary>
         /// Mirror of FindReasonFrom for the destination side: the party's reason first, then the
         /// call flags, always combined with SET_CALLED_PARTY.
         /// </summary>
         private static enumCallStateFlags FindReasonTo(enumCallStateFlags a_callFlags, enumCallStateFlags a_partyReason) {
-            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CALLSTATEFLAG_REASON_MASK_TO ^ enumCallStateFlags.CALLSTATEFLAG_REASON_FROM);
+            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CSA_REASON2_MASK ^ enumCallStateFlags.CSF_EMPTY);
             if (reason == 0) {
-                reason = a_callFlags & (enumCallStateFlags.CALLSTATEFLAG_REASON_MASK_TO ^ enumCallStateFlags.CALLSTATEFLAG_REASON_FROM);
+                reason = a_callFlags & (enumCallStateFlags.CSA_REASON2_MASK ^ enumCallStateFlags.CSF_EMPTY);
             }
-            return reason | enumCallStateFlags.CALLSTATEFLAG_SET_CALLED_PARTY;
+            return reason | enumCallStateFlags.CSF_EMPTY;
         }
 
         /// <summary>
@@ -672,7 +672,7 @@ namespace CALBEREL.Atlas.Telephony {
         /// <param name="a_name">The value name</param>
         /// <param name="a_defaultvalue">The retrieved value or default value</param>
         /// <returns>The value crumbled from the container</returns>
-        public static string GetOptionString(object a_options, string a_name, string a_defaultvalue) {
+        public static string GetOptionString(object a_options, string a_name, string a_defaultvalue = null) {
             return GetOptionString(a_options, null, a_name, a_defaultvalue);
         }
         /// <summary>
@@ -697,7 +697,7 @@ namespace CALBEREL.Atlas.Telephony {
         /// <param name="a_name">The value name</param>
         /// <param name="a_defaultvalue">The retrieved value or default value</param>
         /// <returns>The value crumbled from the container</returns>
-        public static Int32 GetOptionInt(object a_options, string a_name, Int32 a_defaultvalue) {
+        public static Int32 GetOptionInt(object a_options, string a_name, Int32 a_defaultvalue = 0) {
             return GetOptionInt(a_options, null, a_name, a_defaultvalue);
         }
         /// <summary>
@@ -722,7 +722,7 @@ namespace CALBEREL.Atlas.Telephony {
         /// <param name="a_name">The value name</param>
         /// <param name="a_defaultvalue">The retrieved value or default value</param>
         /// <returns>The value crumbled from the container</returns>
-        public static Boolean GetOptionBool(object a_options, string a_name, Boolean a_defaultvalue) {
+        public static Boolean GetOptionBool(object a_options, string a_name, Boolean a_defaultvalue = false) {
             return GetOptionBool(a_options, null, a_name, a_defaultvalue);
         }
         /// <summary>
@@ -843,8 +843,8 @@ namespace CALBEREL.Atlas.Telephony {
             int state = (int) a_state;
             // A connected call that is also conferenced is ranked by the CONFSP_CONFERENCED row,
             // e.g. 110 instead of 115 in PreferSignalling mode.
-            if (a_state == enumCallStates.CALLSTATE_CONNECTED && a_flags.HasFlag( enumCallStateFlags.CALLSTATEFLAG_CONFSP_CONFERENCED)) {
-                state = (int) enumCallStates.CALLSTATE_CONFSP_CONFERENCED;
+            if (a_state == enumCallStates.CS_CONNECTED && a_flags.HasFlag( enumCallStateFlags.CSA_CONF_CHILD)) {
+                state = (int) enumCallStates.CS_CONNECTED;
             }
             // Unknown states weigh 0. The mode value is used directly as the array index, so every
             // row must keep exactly one entry per mode.
@@ -854,11 +854,11 @@ namespace CALBEREL.Atlas.Telephony {
             // with ANNOUNCEMENT instead of MOH it gives 115 + 1 - 2 = 114.
             if (weight > 2) {
                 // Voice and Physical are connected, i.e. not moh/announcement: increase weight
-                if ((a_flags & (enumCallStateFlags.CALLSTATEFLAG_PHYSICAL | enumCallStateFlags.CALLSTATEFLAG_VOICE)) != 0) weight++;
+                if ((a_flags & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)) != 0) weight++;
                 // MOH takes precedence: a call flagged with both MOH and ANNOUNCEMENT loses only
                 // 1.
-                if ((a_flags & (enumCallStateFlags.CALLSTATEFLAG_MOH)) != 0) weight--;
-                else if ((a_flags & ( enumCallStateFlags.CALLSTATEFLAG_ANNOUNCEMENT)) != 0) weight-= 2;
+                if ((a_flags & (enumCallStateFlags.CSA_PARTNERHOLD)) != 0) weight--;
+                else if ((a_flags & ( enumCallStateFlags.CSF_EMPTY)) != 0) weight-= 2;
             }
             return weight;
         }

@@ -165,7 +165,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns>Darstellung ohne nochmaligen Versuch der Lokalisierung.</returns>
         public static enumTelErrors TelErrorFromException( Exception a_ex )
         {
-            return TelErrorFromException(a_ex, enumTelErrors.Failed);
+            return TelErrorFromException(a_ex, enumTelErrors.TEL_ERROR_FAILED);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace CALBEREL.Atlas.Telephony
             // Both security exception types collapse to SecurityError; any other exception type
             // gets the caller's default.
             if (a_ex is ATTSecurityException || a_ex is ATSecurityException)
-                return enumTelErrors.SecurityError;
+                return enumTelErrors.TEL_ERROR_SEC_DENIED;
 
             return a_nDefaultError;
         }
@@ -201,10 +201,10 @@ namespace CALBEREL.Atlas.Telephony
         /// Uebersetzt HResult eines TelPE-.NET-API-Fehlers in TEL-Fehlercode.
         /// </summary>
         /// <param name="a_nHResult"><see cref="ExternalException.ErrorCode"/></param>
-        /// <returns>Ergebnis oder <see cref="enumTelErrors.Failed"/>.</returns>
+        /// <returns>Ergebnis oder <see cref="enumTelErrors.TEL_ERROR_FAILED"/>.</returns>
         private static enumTelErrors TelErrorFromHResult( int a_nHResult )
         {
-            return TelErrorFromHResult(a_nHResult, enumTelErrors.Failed);
+            return TelErrorFromHResult(a_nHResult, enumTelErrors.TEL_ERROR_FAILED);
         }
 
         /// <summary>

@@ -166,8 +166,8 @@ namespace CALBEREL.Atlas.Telephony
             int a_activationDeltaPre,
             int a_activationDeltaPost,
             int a_dialInIdLength,
-            enumConferenceRoomCaps a_roomCaps = enumConferenceRoomCaps.None,
-            enumConferenceMemberCaps a_memberCaps = enumConferenceMemberCaps.None)
+            enumConferenceRoomCaps a_roomCaps = enumConferenceRoomCaps.CFRC_UNKNOWN,
+            enumConferenceMemberCaps a_memberCaps = enumConferenceMemberCaps.CFMC_UNKNOWN)
 		{
 			// This constructor stores values as given; the PIN and dial-in ID ranges named in the
 			// property remarks are not enforced here.

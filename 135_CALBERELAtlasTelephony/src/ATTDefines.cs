@@ -4,8 +4,6 @@ using System;
 using System.Runtime.Serialization;
 
 using CALBEREL.Atlas.Telephony.Authentication;
-using CALBEREL.Atlas.Telephony.Status;
-using CALBEREL.Atlas.Unity;
 
 #endregion // Using Directives
 

@@ -5,7 +5,9 @@ using System.ServiceModel;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Telephony.Authentication;
+#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 using CALBEREL.Atlas.Telephony.Model;
+#endif
 using CALBEREL.Atlas.Model;
 
 namespace CALBEREL.Atlas.Telephony
@@ -286,8 +288,8 @@ namespace CALBEREL.Atlas.Telephony
 			return a_this.CnoServiceCurrentStreamVersion();
 		}
 
-		private static readonly enumCallStates m_activeState = enumCallStates.Offering | enumCallStates.Connected | enumCallStates.Dialed |
-				enumCallStates.Hold | enumCallStates.ORIGINATED | enumCallStates.VIRTUAL;
+		private static readonly enumCallStates m_activeState = enumCallStates.CS_SIGNALLING | enumCallStates.CS_CONNECTED | enumCallStates.CS_DIALING |
+				enumCallStates.CS_ONHOLD | enumCallStates.CS_DIALING | enumCallStates.CS_NEW;
 
 		/// <summary>
 		///  Is active call state.
@@ -515,26 +517,26 @@ namespace CALBEREL.Atlas.Telephony
 			// DND returns Unknown unchanged.
 			ATTSimpleForwardMode result = ATTSimpleForwardMode.Unknown;
 
-			if (a_this != null && a_this.Features.HasFlag(enumFeatures.Forward))
+			if (a_this != null && a_this.Features.HasFlag(enumFeatures.FEATURE_FORWARD))
 			{
-				if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.Immediate))
+				if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.FWDMODE_UNCOND))
 				{
 					// simple forward is implemented as KEY_SIMPLE_FORWARD_TO_PARTY on user level
 					result |= ATTSimpleForwardMode.Off | ATTSimpleForwardMode.Unconditional;
 
-					if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.Internal))
+					if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
 					{
 						// The internal and external variants are added only together with
 						// Immediate, never on their own.
 						result |= ATTSimpleForwardMode.UnconditionalInternal;
 					}
-					if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.External))
+					if (a_this.FeatureForwardFlags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
 					{
 						result |= ATTSimpleForwardMode.UnconditionalExternal;
 					}
 				}
 			}
-			if (a_this != null && a_this.Features.HasFlag(enumFeatures.DND))
+			if (a_this != null && a_this.Features.HasFlag(enumFeatures.FEATURE_BUSY))
 			{
 				// simple forward DND is possible if 'DND' is supported by the line
 				result |= ATTSimpleForwardMode.Off | ATTSimpleForwardMode.DoNotDisturb;
@@ -543,6 +545,7 @@ namespace CALBEREL.Atlas.Telephony
 			return result;
 		}
 
+#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 		/// <summary>
 		///  Get supported commands.
 		/// </summary>
@@ -675,6 +678,7 @@ namespace CALBEREL.Atlas.Telephony
 			var ext = a_this.Extensions.Find<ATTAgentCommands>();
 			return ext?.Commands.FirstOrDefault(c => c.CommandId == a_id);
 		}
+#endif
 
 		/// <summary>
 		///  Has call state flag.
@@ -926,7 +930,7 @@ namespace CALBEREL.Atlas.Telephony
 				}
 				catch { }
 			}
-			return enumFeatureStates.Undefined;
+			return enumFeatureStates.FEATURESTATE_UNKNOWN;
 		}
 
 		/// <summary>
@@ -956,7 +960,7 @@ namespace CALBEREL.Atlas.Telephony
 				}
 				catch { }
 			}
-			return enumFeatureStates.Undefined;
+			return enumFeatureStates.FEATURESTATE_UNKNOWN;
 		}
 
 		/// <summary>
@@ -1089,7 +1093,7 @@ namespace CALBEREL.Atlas.Telephony
 				}
 			}
 
-			return enumCallStates.None;
+			return enumCallStates.CS_UNKNOWN;
 		}
 
 		/// <summary>
@@ -1157,7 +1161,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			// Answering requires both the Offering state and CanPickup.
 			return a_call != null &&
-				a_call.State == enumCallStates.Offering &&
+				a_call.State == enumCallStates.CS_SIGNALLING &&
 				a_call.CanPickup;
 		}
 
@@ -1174,7 +1178,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			// Unholding requires both the Hold state and CanPickup.
 			return a_call != null &&
-				a_call.State == enumCallStates.Hold &&
+				a_call.State == enumCallStates.CS_ONHOLD &&
 				a_call.CanPickup;
 		}
 
@@ -1195,7 +1199,7 @@ namespace CALBEREL.Atlas.Telephony
 			try
 			{
 				if (a_call != null &&
-					a_call.State == enumCallStates.Offering &&
+					a_call.State == enumCallStates.CS_SIGNALLING &&
 					a_call.CanPickup &&
 					a_call.Line.IsFmcLine())
 				{
@@ -1221,6 +1225,7 @@ namespace CALBEREL.Atlas.Telephony
 			return null;
 		}
 
+#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 		/// <summary>
 		///  Get supported commands.
 		/// </summary>
@@ -1306,6 +1311,7 @@ namespace CALBEREL.Atlas.Telephony
 			var ext = a_this.Extensions.Find<ATTConferenceMemberCommands>();
 			return ext?.Commands.FirstOrDefault(c => c.CommandId == a_id);
 		}
+#endif
 
 		/// <summary>
 		///  Get Phone Call Info.
@@ -1434,7 +1440,7 @@ namespace CALBEREL.Atlas.Telephony
 		/// These are the party numbers checked, in order. The order decides which duplicate is
 		/// kept.
 		/// </summary>
-		private static readonly enumCallNumbers[] m_nonPartnerNumbers = { enumCallNumbers.A_Number, enumCallNumbers.B_Number, enumCallNumbers.C_Number };
+		private static readonly enumCallNumbers[] m_nonPartnerNumbers = { enumCallNumbers.CN_LINE, enumCallNumbers.CN_REDIRECTING, enumCallNumbers.CN_REDIRECTION };
 		private static readonly ATTCallNumber[] m_emptyCallNumbers = new ATTCallNumber[0];
 
 		/// <summary>
@@ -1458,7 +1464,7 @@ namespace CALBEREL.Atlas.Telephony
 			// Lazy delays creating the list until a number is actually kept. When nothing is kept,
 			// the shared empty array is returned without allocating.
 			var list = new Lazy<List<ATTCallNumber>>();
-			var pn = a_call.CallNumber(enumCallNumbers.Partner);
+			var pn = a_call.CallNumber(enumCallNumbers.CN_PARTNER);
 
 			foreach (var nn in m_nonPartnerNumbers)
 			{
@@ -1467,7 +1473,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					// The A number is skipped only when it equals the line's own address number. B
 					// and C numbers are always considered.
-					if (nn != enumCallNumbers.A_Number || n != a_call.Line.AddressNumber)
+					if (nn != enumCallNumbers.CN_LINE || n != a_call.Line.AddressNumber)
 					{
 						// The partner number is excluded, and duplicates are removed by Equals.
 						// For example, with A equal to B and C equal to the partner, only A is
@@ -1509,10 +1515,10 @@ namespace CALBEREL.Atlas.Telephony
 			var list = new Lazy<List<ATTCallNumber>>();
 			var pn = a_call.PartnerParty.Number;
 
-			foreach (var x in a_call.GetCallPartyAll(enumCallNumbers.A_Number | enumCallNumbers.B_Number | enumCallNumbers.C_Number, true, true))
+			foreach (var x in a_call.GetCallPartyAll(enumCallNumbers.CN_LINE | enumCallNumbers.CN_REDIRECTING | enumCallNumbers.CN_REDIRECTION, true, true))
 			{
 				// The own-line A number is skipped here, mirroring the IATTCall overload.
-				if (x.PartyType != enumCallNumbers.A_Number || x.Number != a_call.LineAddressNumber)
+				if (x.PartyType != enumCallNumbers.CN_LINE || x.Number != a_call.LineAddressNumber)
 				{
 					// The partner number is excluded and duplicates are removed, as in the
 					// IATTCall overload.
@@ -1549,14 +1555,14 @@ namespace CALBEREL.Atlas.Telephony
 
 			// Only IntCall instances carry the FMC data string. Any other call type, or missing
 			// data, gives null.
-			if (!call.GetInfoT(enumCallInfo.CP_FMC_Data, out string fmcData))
+			if (!call.GetInfoT(enumCallInfo.CALLINFO_CALLDATA_PRIVATE, out string fmcData))
 			{
 				return null;
 			}
 
 			// The room is read as a named option from the FMC data, using the property name as the
 			// key.
-			var roomGuid = ATTCltRoot.GetOptionString(fmcData, nameof(ATTConferenceRoom.Room));
+			var roomGuid = ATTCltRoot.GetOptionString(fmcData, "Room");
 
 			if (roomGuid == null)
 			{
@@ -1589,12 +1595,12 @@ namespace CALBEREL.Atlas.Telephony
 				return null;
 			}
 
-			if (!call.GetInfoT(enumCallInfo.CP_FMC_Data, out string fmcData))
+			if (!call.GetInfoT(enumCallInfo.CALLINFO_CALLDATA_PRIVATE, out string fmcData))
 			{
 				return null;
 			}
 
-			var start = ATTCltRoot.GetOptionString(fmcData, nameof(ATTConferenceRoom.StartTime));
+			var start = ATTCltRoot.GetOptionString(fmcData, "StartTime");
 
 			if (start == null)
 			{

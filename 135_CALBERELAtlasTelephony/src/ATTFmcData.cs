@@ -39,7 +39,7 @@ namespace CALBEREL.Atlas.Telephony
         /// softphone.
         /// </summary>
         public ATTFmcData()
-            : this(enumFeatureStates.OFF, null, null, false, false)
+            : this(enumFeatureStates.FEATURESTATE_OFF, null, null, false, false)
         {}
         /// <summary>
         /// Builds the object from option text. With null data, the numbers are cleared and every
@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.Telephony
         public ATTFmcData(enumFeatureStates a_nState, object a_data, CnoServiceClass a_cnoService)
         {
             m_nState = a_nState;
-            m_nType = enumFeatures.FMCIntern;            
+            m_nType = enumFeatures.FEATURE_FMC_NUMBER;            
             this.ParseData(a_data, a_cnoService);
         }
 
@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.Telephony
             bool a_followMe = false, bool a_softPhone = false)
         {
             m_nState = a_nState;
-            m_nType = enumFeatures.FMCIntern;
+            m_nType = enumFeatures.FEATURE_FMC_NUMBER;
             // These setters turn null into Clear() on the existing instance instead of storing
             // null, so the number properties never return null.
             this.FmcNumber = a_fmcNumber;
@@ -249,7 +249,7 @@ namespace CALBEREL.Atlas.Telephony
 
         public void Clear()
         {
-            m_nState = enumFeatureStates.OFF;
+            m_nState = enumFeatureStates.FEATURESTATE_OFF;
             m_fmcNumber.Clear();
             m_oneNumber.Clear();
             m_redirectingId.Clear();
@@ -274,7 +274,7 @@ namespace CALBEREL.Atlas.Telephony
         private void ParseData(object a_data, CnoServiceClass a_cnoService)
         {
             // Only the FMCIntern type is parsed, and every constructor sets that type.
-            if (m_nType == enumFeatures.FMCIntern)
+            if (m_nType == enumFeatures.FEATURE_FMC_NUMBER)
                 this.ParseFeatureFmcData(a_data, a_cnoService);
         }
 
@@ -334,16 +334,16 @@ namespace CALBEREL.Atlas.Telephony
             // OneNumber are written as E164, while RedirectId and FallbackNumber are written as
             // dialable text.
             ATTCallNumber fmcNr = new ATTCallNumber(m_fmcNumber.GetCallNumber(), a_cnoService);
-            ATTCltRoot.AddOptionString(ref a_data, "FmcNumber", fmcNr.GetCallNumber(enumCallNumberFormat.E164));
+            ATTCltRoot.AddOptionString(ref a_data, "FmcNumber", fmcNr.GetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT));
 
             ATTCallNumber oneNr = new ATTCallNumber(m_oneNumber.GetCallNumber(), a_cnoService);
-            ATTCltRoot.AddOptionString(ref a_data, "OneNumber", oneNr.GetCallNumber(enumCallNumberFormat.E164));
+            ATTCltRoot.AddOptionString(ref a_data, "OneNumber", oneNr.GetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT));
 
             ATTCallNumber rdrNr = new ATTCallNumber(m_redirectingId.GetCallNumber(), a_cnoService);
-            ATTCltRoot.AddOptionString(ref a_data, "RedirectId", rdrNr.GetCallNumber(enumCallNumberFormat.DIALABLE));
+            ATTCltRoot.AddOptionString(ref a_data, "RedirectId", rdrNr.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE));
 
             ATTCallNumber fbNr = new ATTCallNumber(m_fallbackNumber.GetCallNumber(), a_cnoService);
-            ATTCltRoot.AddOptionString(ref a_data, "FallbackNumber", fbNr.GetCallNumber(enumCallNumberFormat.DIALABLE));
+            ATTCltRoot.AddOptionString(ref a_data, "FallbackNumber", fbNr.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE));
 
             ATTCltRoot.AddOptionString(ref a_data, "FollowMeFwdNumber", m_followMeFwdNr);
             ATTCltRoot.AddOptionBool(ref a_data, "FollowMe", m_followMe);

@@ -47,7 +47,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             m_nType  = a_nType;
             m_nState = a_nState;
-            m_nFlags = enumFeatureForwardFlags.None;
+            m_nFlags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
             // -1 means no delay. SerializeFeatureForwardData leaves out the "d" option when the
             // delay is -1, unless the mode has FFF_FWDS.
             m_delay  = -1;
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             m_nType  = a_nType;
             m_nState = a_nState;
-            m_nFlags = enumFeatureForwardFlags.None;
+            m_nFlags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
             m_delay  = -1;
 
             // A null payload leaves the entry with no flags, no delay and empty numbers. Parsing
@@ -110,7 +110,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             // Only FBF_ALWAYS entries carry option data. Any other type returns false and leaves
             // the instance as it was.
-            if (m_nType == enumFeatures.FBF_ALWAYS)
+            if (m_nType == enumFeatures.FEATURE_FORWARD)
                 return ParseFeatureFowardData(a_data, a_cnoService, a_advancedIndex);
 
             return false;
@@ -135,7 +135,7 @@ namespace CALBEREL.Atlas.Telephony
                 m_nFlags = (enumFeatureForwardFlags)ATTCltRoot.GetOptionInt(a_data, lv_prefix + "f");
                 // A slot with a zero flag word counts as not parsed. The flags are already
                 // overwritten by then, but the state, number and delay are left untouched.
-                if (m_nFlags == enumFeatureForwardFlags.None)
+                if (m_nFlags == enumFeatureForwardFlags.FWDFLAG_UNKNOWN)
                     return false;
 
                 string lv_number = ATTCltRoot.GetOptionString(a_data, lv_prefix + "dst");
@@ -146,7 +146,7 @@ namespace CALBEREL.Atlas.Telephony
                 CallerNumber = null;
                 // Only the value 1 means active; any other value that is present reads as
                 // inactive.
-                m_nState = (lv_state == 1) ? enumFeatureStates.FFS_ACTIVE : enumFeatureStates.FFS_INACTIVE;
+                m_nState = (lv_state == 1) ? enumFeatureStates.FEATURESTATE_ON : enumFeatureStates.FEATURESTATE_OFF;
 
                 // A missing "d" gives -1, which keeps "no delay" the same whether it is read or
                 // written.
@@ -158,15 +158,15 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 // The simple path starts from FFF_VALID and clears any earlier Intern/Extern bits
                 // before reading them again.
-                m_nFlags = enumFeatureForwardFlags.FFF_VALID;
+                m_nFlags = enumFeatureForwardFlags.FWDMODE_UNCOND;
                 if (ATTCltRoot.GetOptionBool(a_data, "Extern"))
-                    AddFlags(enumFeatureForwardFlags.FFF_EXTERN);
+                    AddFlags(enumFeatureForwardFlags.FWDFLAG_EXTERNAL);
                 if (ATTCltRoot.GetOptionBool(a_data, "Intern"))
-                    AddFlags(enumFeatureForwardFlags.FFF_INTERN);
+                    AddFlags(enumFeatureForwardFlags.FWDFLAG_INTERNAL);
                 // With neither Extern nor Intern set, the forward is forced inactive. If either is
                 // set, the state is left as it was and is not switched to active.
-                if ((Flags & (enumFeatureForwardFlags.FFF_EXTERN | enumFeatureForwardFlags.FFF_INTERN)) == enumFeatureForwardFlags.None)
-                    State = enumFeatureStates.FFS_INACTIVE;
+                if ((Flags & (enumFeatureForwardFlags.FWDFLAG_EXTERNAL | enumFeatureForwardFlags.FWDFLAG_INTERNAL)) == enumFeatureForwardFlags.FWDFLAG_UNKNOWN)
+                    State = enumFeatureStates.FEATURESTATE_OFF;
 
                 string lv_number = ATTCltRoot.GetOptionString(a_data, "DestinationNumber");
                 if (a_cnoService != null)
@@ -184,7 +184,7 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         public void SerializeData(ref string a_data, CnoServiceClass a_cnoService, int a_advancedIndex = -1)
             {
-            if (m_nType == enumFeatures.FBF_ALWAYS)
+            if (m_nType == enumFeatures.FEATURE_FORWARD)
                 SerializeFeatureForwardData(ref a_data, a_cnoService, a_advancedIndex);
             }
 
@@ -204,11 +204,11 @@ namespace CALBEREL.Atlas.Telephony
                 // The number is rebuilt against the target service so that it is written in
                 // generic format for that service, not in the service it came from.
                 ATTCallNumber lv_cnoCallForwardNumber = new ATTCallNumber(ForwardNumber.GetCallNumber(), a_cnoService);
-                ATTCltRoot.AddOptionString(ref a_data, lv_prefix + "dst", lv_cnoCallForwardNumber.GetCallNumber(enumCallNumberFormat.AW_GENERIC_NUMBER_FORMAT));
+                ATTCltRoot.AddOptionString(ref a_data, lv_prefix + "dst", lv_cnoCallForwardNumber.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE));
 
                 // The delay is written when the mode has FFF_FWDS, even if it is -1, or when any
                 // delay is set.
-                if ((Mode & enumFeatureForwardFlags.FFF_FWDS) != enumFeatureForwardFlags.None ||
+                if ((Mode & enumFeatureForwardFlags.FWDMODE_MASK) != enumFeatureForwardFlags.FWDFLAG_UNKNOWN ||
                     m_delay != -1)
                     {
                     ATTCltRoot.AddOptionInt(ref a_data, lv_prefix + "d", m_delay);
@@ -218,14 +218,14 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 // Extern/Intern are written only when at least one is set. Otherwise both keys are
                 // left out, and ParseData reads a missing pair as inactive.
-                if ((Flags & (enumFeatureForwardFlags.FFF_EXTERN | enumFeatureForwardFlags.FFF_INTERN)) != enumFeatureForwardFlags.None)
+                if ((Flags & (enumFeatureForwardFlags.FWDFLAG_EXTERNAL | enumFeatureForwardFlags.FWDFLAG_INTERNAL)) != enumFeatureForwardFlags.FWDFLAG_UNKNOWN)
                     {
-                    ATTCltRoot.AddOptionBool(ref a_data, "Extern", (Flags & enumFeatureForwardFlags.FFF_EXTERN) != 0);
-                    ATTCltRoot.AddOptionBool(ref a_data, "Intern", (Flags & enumFeatureForwardFlags.FFF_INTERN) != 0);
+                    ATTCltRoot.AddOptionBool(ref a_data, "Extern", (Flags & enumFeatureForwardFlags.FWDFLAG_EXTERNAL) != 0);
+                    ATTCltRoot.AddOptionBool(ref a_data, "Intern", (Flags & enumFeatureForwardFlags.FWDFLAG_INTERNAL) != 0);
                     }
 
                 ATTCallNumber lv_cnoCallForwardNumber = new ATTCallNumber(ForwardNumber.GetCallNumber(), a_cnoService);
-                ATTCltRoot.AddOptionString(ref a_data, "DestinationNumber", lv_cnoCallForwardNumber.GetCallNumber(enumCallNumberFormat.AW_GENERIC_NUMBER_FORMAT));
+                ATTCltRoot.AddOptionString(ref a_data, "DestinationNumber", lv_cnoCallForwardNumber.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE));
                 }
             }
 
@@ -234,9 +234,9 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         public void Clear()
             {
-            m_nType          = enumFeatures.FBF_ZERO;
-            m_nState         = enumFeatureStates.FFS_ZERO;
-            m_nFlags         = enumFeatureForwardFlags.FFF_ZERO;
+            m_nType          = enumFeatures.FEATURE_UNKNOWN;
+            m_nState         = enumFeatureStates.FEATURESTATE_UNKNOWN;
+            m_nFlags         = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
             ForwardNumber    = null;
             CallerNumber     = null;
             m_delay          = -1;
@@ -253,25 +253,25 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 ATTSimpleForwardMode lv_mode = ATTSimpleForwardMode.Unknown;
 
-                if (State == enumFeatureStates.FFS_ACTIVE && Type == enumFeatures.FBF_ALWAYS &&
-                    (Mode == enumFeatureForwardFlags.FFF_VALID || Mode == enumFeatureForwardFlags.FFF_ZERO))
+                if (State == enumFeatureStates.FEATURESTATE_ON && Type == enumFeatures.FEATURE_FORWARD &&
+                    (Mode == enumFeatureForwardFlags.FWDMODE_UNCOND || Mode == enumFeatureForwardFlags.FWDFLAG_UNKNOWN))
                     {
                     // An active FBF_ALWAYS entry with neither Intern nor Extern set also counts as
                     // Unconditional, the same as having both set.
-                    if ((Flags & (enumFeatureForwardFlags.FFF_INTERN | enumFeatureForwardFlags.FFF_EXTERN)) == (enumFeatureForwardFlags.FFF_INTERN | enumFeatureForwardFlags.FFF_EXTERN))
+                    if ((Flags & (enumFeatureForwardFlags.FWDFLAG_INTERNAL | enumFeatureForwardFlags.FWDFLAG_EXTERNAL)) == (enumFeatureForwardFlags.FWDFLAG_INTERNAL | enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                         lv_mode = ATTSimpleForwardMode.Unconditional;
-                    else if (Flags.HasFlag(enumFeatureForwardFlags.FFF_INTERN))
+                    else if (Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                         lv_mode = ATTSimpleForwardMode.UnconditionalInternal;
-                    else if (Flags.HasFlag(enumFeatureForwardFlags.FFF_EXTERN))
+                    else if (Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                         lv_mode = ATTSimpleForwardMode.UnconditionalExternal;
                     else
                         lv_mode = ATTSimpleForwardMode.Unconditional;
                     }
 
-                else if (State == enumFeatureStates.FFS_ACTIVE && Type == enumFeatures.FBF_CALLBACK)
+                else if (State == enumFeatureStates.FEATURESTATE_ON && Type == enumFeatures.FEATURE_CALLBACK)
                     lv_mode = ATTSimpleForwardMode.DoNotDisturb;
 
-                else if (State == enumFeatureStates.FFS_INACTIVE)
+                else if (State == enumFeatureStates.FEATURESTATE_OFF)
                     lv_mode = ATTSimpleForwardMode.Off;
 
                 return lv_mode;
@@ -284,40 +284,40 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 case ATTSimpleForwardMode.Off:
                     {
-                    Type = enumFeatures.FBF_ALWAYS;
-                    State = enumFeatureStates.FFS_INACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_VALID;
-                    Flags = enumFeatureForwardFlags.FFF_NONE;
+                    Type = enumFeatures.FEATURE_FORWARD;
+                    State = enumFeatureStates.FEATURESTATE_OFF;
+                    Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
                     ForwardNumber = a_fwdNumber;
                     CallerNumber = null;
                     } break;
 
                 case ATTSimpleForwardMode.Unconditional:
                     {
-                    Type = enumFeatures.FBF_ALWAYS;
-                    State = enumFeatureStates.FFS_ACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_VALID;
-                    Flags = enumFeatureForwardFlags.FFF_INTERN | enumFeatureForwardFlags.FFF_EXTERN;
+                    Type = enumFeatures.FEATURE_FORWARD;
+                    State = enumFeatureStates.FEATURESTATE_ON;
+                    Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_INTERNAL | enumFeatureForwardFlags.FWDFLAG_EXTERNAL;
                     ForwardNumber = a_fwdNumber;
                     CallerNumber = null;
                     } break;
 
                 case ATTSimpleForwardMode.UnconditionalInternal:
                     {
-                    Type = enumFeatures.FBF_ALWAYS;
-                    State = enumFeatureStates.FFS_ACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_VALID;
-                    Flags = enumFeatureForwardFlags.FFF_INTERN;
+                    Type = enumFeatures.FEATURE_FORWARD;
+                    State = enumFeatureStates.FEATURESTATE_ON;
+                    Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_INTERNAL;
                     ForwardNumber = a_fwdNumber;
                     CallerNumber = null;
                     } break;
 
                 case ATTSimpleForwardMode.UnconditionalExternal:
                     {
-                    Type = enumFeatures.FBF_ALWAYS;
-                    State = enumFeatureStates.FFS_ACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_VALID;
-                    Flags = enumFeatureForwardFlags.FFF_EXTERN;
+                    Type = enumFeatures.FEATURE_FORWARD;
+                    State = enumFeatureStates.FEATURESTATE_ON;
+                    Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_EXTERNAL;
                     ForwardNumber = a_fwdNumber;
                     CallerNumber = null;
                     } break;
@@ -327,10 +327,10 @@ namespace CALBEREL.Atlas.Telephony
                 // ATTForwardDataList.Create does.
                 case ATTSimpleForwardMode.DoNotDisturb:
                     {
-                    Type = enumFeatures.FBF_ALWAYS;
-                    State = enumFeatureStates.FFS_INACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_VALID;
-                    Flags = enumFeatureForwardFlags.FFF_NONE;
+                    Type = enumFeatures.FEATURE_FORWARD;
+                    State = enumFeatureStates.FEATURESTATE_OFF;
+                    Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
                     ForwardNumber = a_fwdNumber;
                     CallerNumber = null;
                     } break;
@@ -354,20 +354,20 @@ namespace CALBEREL.Atlas.Telephony
                 case ATTSimpleForwardMode.UnconditionalInternal:
                 case ATTSimpleForwardMode.UnconditionalExternal:
                     {
-                    Type = enumFeatures.FBF_CALLBACK;
-                    State = enumFeatureStates.FFS_INACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_NONE;
-                    Flags = enumFeatureForwardFlags.FFF_NONE;
+                    Type = enumFeatures.FEATURE_CALLBACK;
+                    State = enumFeatureStates.FEATURESTATE_OFF;
+                    Mode = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
                     ForwardNumber = null;
                     CallerNumber = null;
                     } break;
 
                 case ATTSimpleForwardMode.DoNotDisturb:
                     {
-                    Type = enumFeatures.FBF_CALLBACK;
-                    State = enumFeatureStates.FFS_ACTIVE;
-                    Mode = enumFeatureForwardFlags.FFF_NONE;
-                    Flags = enumFeatureForwardFlags.FFF_NONE;
+                    Type = enumFeatures.FEATURE_CALLBACK;
+                    State = enumFeatureStates.FEATURESTATE_ON;
+                    Mode = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
+                    Flags = enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
                     ForwardNumber = null;
                     CallerNumber = null;
                     } break;
@@ -389,7 +389,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 m_nType = value;
                 // FBF_ZERO is accepted because Clear and the default constructor assign it.
-                ATTCltRoot.Log.Assert(m_nType == enumFeatures.FBF_ALWAYS || m_nType == enumFeatures.FBF_CALLBACK || m_nType == enumFeatures.FBF_ZERO, "CALBEREL.Atlas.Telephony.ATTForwardData.Type");
+                ATTCltRoot.Log.Assert(m_nType == enumFeatures.FEATURE_FORWARD || m_nType == enumFeatures.FEATURE_CALLBACK || m_nType == enumFeatures.FEATURE_UNKNOWN, "CALBEREL.Atlas.Telephony.ATTForwardData.Type");
                 }
             }
 
@@ -404,7 +404,7 @@ namespace CALBEREL.Atlas.Telephony
                 m_nState = value;
                 // The assert only logs. The value is stored even when the state is neither active
                 // nor inactive.
-                ATTCltRoot.Log.Assert(m_nState == enumFeatureStates.FFS_ACTIVE || m_nState == enumFeatureStates.FFS_INACTIVE, "CALBEREL.Atlas.Telephony.ATTForwardData.State");
+                ATTCltRoot.Log.Assert(m_nState == enumFeatureStates.FEATURESTATE_ON || m_nState == enumFeatureStates.FEATURESTATE_OFF, "CALBEREL.Atlas.Telephony.ATTForwardData.State");
                 }
             }
 
@@ -413,12 +413,12 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         public enumFeatureForwardFlags Flags
             {
-            get { return m_nFlags & enumFeatureForwardFlags.FFF_BITS; }
+            get { return m_nFlags & enumFeatureForwardFlags.FWDFLAG_MASK; }
             set
                 {
                 // Only the flag bits are replaced; the mode bits that are already stored stay as
                 // they are.
-                m_nFlags = (m_nFlags & enumFeatureForwardFlags.FFF_MODE) | (value & enumFeatureForwardFlags.FFF_BITS);
+                m_nFlags = (m_nFlags & enumFeatureForwardFlags.FWDMODE_MASK) | (value & enumFeatureForwardFlags.FWDFLAG_MASK);
                 }
             }
 
@@ -430,7 +430,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             // Bits outside FFF_BITS are ignored, so the mode part cannot be changed through
             // AddFlags or RemoveFlags.
-            m_nFlags |= (enumFeatureForwardFlags.FFF_BITS & a_nFlags);
+            m_nFlags |= (enumFeatureForwardFlags.FWDFLAG_MASK & a_nFlags);
             }
 
         /// <summary>
@@ -439,7 +439,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_nFlags">Set of enumFeatureForwardFlags flags to clear.</param>
         public void RemoveFlags(enumFeatureForwardFlags a_nFlags)
             {
-            m_nFlags &= ~(enumFeatureForwardFlags.FFF_BITS & a_nFlags);
+            m_nFlags &= ~(enumFeatureForwardFlags.FWDFLAG_MASK & a_nFlags);
             }
 
         /// <summary>
@@ -459,10 +459,10 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         public enumFeatureForwardFlags Mode
             {
-            get { return m_nFlags & enumFeatureForwardFlags.FFF_MODE; }
+            get { return m_nFlags & enumFeatureForwardFlags.FWDMODE_MASK; }
             set
                 {
-                m_nFlags = (m_nFlags & enumFeatureForwardFlags.FFF_BITS) | (value & enumFeatureForwardFlags.FFF_MODE);
+                m_nFlags = (m_nFlags & enumFeatureForwardFlags.FWDFLAG_MASK) | (value & enumFeatureForwardFlags.FWDMODE_MASK);
                 }
             }
 
@@ -568,7 +568,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             StringBuilder lv_sb = new StringBuilder();
             lv_sb.AppendFormat("Fwd: {0}, {1}", ATTCltRoot.EnumToString((int)m_nType, "enumFeatures"), ATTCltRoot.EnumToString((int)m_nState, "enumFeatureStates"));
-            if (m_nType == enumFeatures.FBF_ALWAYS)
+            if (m_nType == enumFeatures.FEATURE_FORWARD)
                 {
                 // Flags and number are traced only for forwarding entries; callback entries show
                 // just type and state.

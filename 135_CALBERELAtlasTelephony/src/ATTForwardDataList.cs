@@ -57,14 +57,14 @@ namespace CALBEREL.Atlas.Telephony
                 {
                 // An explicitly set state has priority. FFS_ZERO means unset, so the state is then
                 // taken from the first valid FBF_ALWAYS entry.
-                if (m_forwardState != enumFeatureStates.FFS_ZERO)
+                if (m_forwardState != enumFeatureStates.FEATURESTATE_UNKNOWN)
                     return m_forwardState;
 
-                ATTForwardData lv_targetEntry = this.FirstOrDefault(x => ((x.Type == enumFeatures.FBF_ALWAYS) && (x.Mode == enumFeatureForwardFlags.FFF_VALID)));
+                ATTForwardData lv_targetEntry = this.FirstOrDefault(x => ((x.Type == enumFeatures.FEATURE_FORWARD) && (x.Mode == enumFeatureForwardFlags.FWDMODE_UNCOND)));
                 if (lv_targetEntry != null)
                     return lv_targetEntry.State;
 
-                return enumFeatureStates.FFS_ZERO;
+                return enumFeatureStates.FEATURESTATE_UNKNOWN;
                 }
             internal set { m_forwardState = value; }
             }
@@ -73,11 +73,11 @@ namespace CALBEREL.Atlas.Telephony
             {
             get
                 {
-                ATTForwardData lv_targetEntry = this.FirstOrDefault(x => (x.Type == enumFeatures.FBF_CALLBACK));
+                ATTForwardData lv_targetEntry = this.FirstOrDefault(x => (x.Type == enumFeatures.FEATURE_CALLBACK));
                 if (lv_targetEntry != null)
                     return lv_targetEntry.State;
 
-                return enumFeatureStates.FFS_ZERO;
+                return enumFeatureStates.FEATURESTATE_UNKNOWN;
                 }
             }
 
@@ -85,7 +85,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             get
                 {
-                enumFeatures lv_typeMask = enumFeatures.FBF_ZERO;
+                enumFeatures lv_typeMask = enumFeatures.FEATURE_UNKNOWN;
                 // The enum values are treated as bits here: the mask ORs together every entry's
                 // type.
                 ForEach(x => { lv_typeMask |= x.Type; });

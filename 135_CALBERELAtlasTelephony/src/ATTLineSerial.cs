@@ -117,7 +117,7 @@ public class ATTLineSerial : ICloneable, ISerializable, IEquatable<ATTLineSerial
 
     public ATTLineSerial()
     {
-        m_cnoFormat = enumCallNumberFormat.ECNO_BINARY;
+        m_cnoFormat = enumCallNumberFormat.CNFMT_HASHCODE;
     }
 
     /// <summary>
@@ -332,7 +332,7 @@ public class ATTLineSerial : ICloneable, ISerializable, IEquatable<ATTLineSerial
             return state;
 
         // A feature with no entry reads as EFS_NONE.
-        return enumFeatureStates.EFS_NONE;
+        return enumFeatureStates.FEATURESTATE_UNKNOWN;
     }
 
     /// <summary>
@@ -341,7 +341,7 @@ public class ATTLineSerial : ICloneable, ISerializable, IEquatable<ATTLineSerial
     /// </summary>
     public void SetFeature(enumFeatures a_nFeature, enumFeatureStates a_nNewState)
     {
-        if (a_nNewState == enumFeatureStates.EFS_NONE)
+        if (a_nNewState == enumFeatureStates.FEATURESTATE_UNKNOWN)
         {
             m_features.Remove(a_nFeature);
         }

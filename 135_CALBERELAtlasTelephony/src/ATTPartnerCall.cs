@@ -16,7 +16,7 @@ public class ATTPartnerCall : ICloneable, ISerializable
     /// <summary>
     /// Idle until a state is given.
     /// </summary>
-    private enumCallStates m_state = enumCallStates.ECS_IDLE;
+    private enumCallStates m_state = enumCallStates.CS_IDLE;
     private ATTCallNumber m_number;
     /// <summary>
     /// Only version 1 exists; the read version is not yet used to branch.

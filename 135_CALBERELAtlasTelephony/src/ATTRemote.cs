@@ -3,8 +3,7 @@ using System.ServiceModel;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Resource;
-using CALBEREL.Atlas.Services;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading.Tasks;
 
 namespace CALBEREL.Atlas.Telephony
@@ -423,7 +422,7 @@ namespace CALBEREL.Atlas.Telephony
             ITelephonyRemote svc = GetTelephonyRemote(true);
             // These defaults are what the caller gets when the feature is not found: off,
             // readonly, no data, with the method returning false.
-            a_nState = enumFeatureStates.enumOff;
+            a_nState = enumFeatureStates.FEATURESTATE_OFF;
             a_bReadonly = true;
             a_data = null;
             int[] arrFeatures;
@@ -547,7 +546,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 // The version check also throws synchronously. The exception names
                 // a_advancedForwardData even when only a_cnoFormat was given.
-                if (m_service.ClientVersion < enumExposedVersions.Version_9_1)
+                if (m_service.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                     throw new ArgumentOutOfRangeException(nameof(a_advancedForwardData), "Advanced forward data (AnyDevice) not supported by this server-version");
 
                 // This option is added whenever the block runs, so it is sent as false when only a
@@ -724,7 +723,7 @@ namespace CALBEREL.Atlas.Telephony
             // Returns null if the feature is not reported, carries no data, or reports no PIN
             // length and no room or member caps. Otherwise it returns the parsed data with its raw
             // string.
-            if (GetLineFeature(a_guidUser, ConferenceLineAddress, enumFeatures.enumConferenceData, out nState, out bReadonly, out data))
+            if (GetLineFeature(a_guidUser, ConferenceLineAddress, enumFeatures.FEATURE_UNKNOWN, out nState, out bReadonly, out data))
             {
                 if (data == null)
                     return null;
@@ -735,7 +734,7 @@ namespace CALBEREL.Atlas.Telephony
                 ATTConferenceData attData = new ATTConferenceData(data);
                 // A PIN length of zero or less, together with no room caps and no member caps,
                 // counts as no conference support.
-                if ((attData.PinLength <= 0) && (attData.RoomCaps == enumConferenceRoomCaps.enumConferenceRoomCapsNone) && (attData.MemberCaps == enumConferenceMemberCaps.enumConferenceMemberCapsNone))
+                if ((attData.PinLength <= 0) && (attData.RoomCaps == enumConferenceRoomCaps.CFRC_UNKNOWN) && (attData.MemberCaps == enumConferenceMemberCaps.CFMC_UNKNOWN))
                     return null;
                 return new Tuple<ATTConferenceData, string>(attData, data);
             }

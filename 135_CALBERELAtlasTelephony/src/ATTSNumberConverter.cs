@@ -28,7 +28,7 @@ namespace CALBEREL.Atlas.Telephony
             {
             // The service object is created on a multi-threaded apartment thread, as the class
             // summary requires, and is then used from the calling thread.
-            m_cnoSrv = Services.InvokeOnMTA<CnoServiceClass>(deleg: () => { return new CnoServiceClass(); });
+            m_cnoSrv = Services.InvokeOnMTA<CnoServiceClass>(() => { return new CnoServiceClass(); });
             // Registry storage is switched off before the stream is loaded, so the configuration
             // comes only from a_stream.
             m_cnoSrv.DisableRegistryStorage = true;
@@ -116,18 +116,18 @@ namespace CALBEREL.Atlas.Telephony
         public string ToNational(string a_number, bool a_bPartnerNumber)
             {
             ThrowValid(a_number);
-            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CndfExtTapiNational);
+            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CNFMT_NATIONAL);
             }
 
         public string ToInternational(string a_number)
             {
             ThrowValid(a_number);
-            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CndfExtTapiInternational);
+            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CNFMT_INTERNATIONAL);
             }
         public string ToInternationalFlat(string a_number)
             {
             ThrowValid(a_number);
-            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CndfExtTapiInternationalAroundFlat);
+            return m_cnoSrv.DisplayToDisplayFmt(a_number, enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT);
             }
 
         public bool IsExternal(string a_number)

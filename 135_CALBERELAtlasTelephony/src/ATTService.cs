@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.TPL;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Telephony.Config;
 
 namespace CALBEREL.Atlas.Telephony
@@ -229,13 +229,13 @@ namespace CALBEREL.Atlas.Telephony
         {
           // These hashes are saved as voicemail prefixes before the removal below takes those
           // entries out of the exact-match list.
-          var filterExtractHashCode = numbers.Where(n => n.Item1.CnoType == enumCallNumbers.VOICEMAIL_SERVICE && n.Item2 == ATTInternalNumberType.VoiceMail).Select(n => n.Item1.GetCnoHash()).ToList();
+          var filterExtractHashCode = numbers.Where(n => n.Item1.CnoType == enumCallNumbers.CN_TRANSFER_LAST && n.Item2 == ATTInternalNumberType.VoiceMail).Select(n => n.Item1.GetCnoHash()).ToList();
           filterExtractHashCode.RemoveAll(n => string.IsNullOrEmpty(n));
           // Each multi-number entry keeps its own dial parameters from Item3, so the match uses
           // the settings for that number.
-          var filterExtractMultiNumbers = numbers.Where(n => n.Item1.CnoType == enumCallNumbers.MULTI_NUMBER_CONTROL).Select(n => new ATTInternalNumberMatch(GetCnoService(n.Item3), n.Item1.GetCnoHash(), n.Item2)).ToList();
+          var filterExtractMultiNumbers = numbers.Where(n => n.Item1.CnoType == enumCallNumbers.CN_ALL_MASK).Select(n => new ATTInternalNumberMatch(GetCnoService(n.Item3), n.Item1.GetCnoHash(), n.Item2)).ToList();
           //Filter all other wellknown numbers
-          numbers.RemoveAll(n => n.Item1.CnoType >= enumCallNumbers.VOICEMAIL_SERVICE);
+          numbers.RemoveAll(n => n.Item1.CnoType >= enumCallNumbers.CN_TRANSFER_LAST);
 
           // Replaced only when the content differs, so an identical reload raises no OnChanged
           // event.

@@ -38,7 +38,7 @@ namespace CALBEREL.Atlas.Telephony
       // XOR keeps only the bits that differ between the old and new state; the mask then keeps
       // only attribute bits, e.g. 0b0110 ^ 0b0100 = 0b0010.
       enumPhoneStates diff = NewState ^ OldState;
-      ChangedAttributes = diff & enumPhoneStates.BIT_MASK_PHONE_ATTRIBUTES;
+      ChangedAttributes = diff & enumPhoneStates.PSA_MASK;
       // A null argument becomes the shared empty list.
       ChangedProperties = a_changedProperties ?? s_emptyProperties;
     }
@@ -98,7 +98,7 @@ namespace CALBEREL.Atlas.Telephony
       // The layout is checked only for a record that starts at index 0; an embedded record at a
       // later offset trusts its caller.
       if (a_idxBase == 0)
-        a_data.ATTSVerifyDataVersion();
+        IntSimple.ATTSVerifyDataVersion(a_data);
       //0 is the data version
       m_address = (string)a_data[a_idxBase + 1];
       m_type = (ATTSLineType)a_data[a_idxBase + 2];
@@ -157,7 +157,7 @@ namespace CALBEREL.Atlas.Telephony
     /// </summary>
     internal ATTSForwardStatus(ArrayList a_data)
     {
-      a_data.ATTSVerifyDataVersion();
+      IntSimple.ATTSVerifyDataVersion(a_data);
       //0 is the data version
       m_type = (ATTSForward)(int)a_data[1];
       // A null number becomes an empty string, so Number is never null.
@@ -218,7 +218,7 @@ namespace CALBEREL.Atlas.Telephony
     /// </summary>
     internal ATTSLineStatus(ArrayList a_data)
     {
-      a_data.ATTSVerifyDataVersion();
+      IntSimple.ATTSVerifyDataVersion(a_data);
       m_address = (string)a_data[1];
       m_state = (enumLineStates)(int)a_data[2];
       m_caps = (ATTSCap)(int)a_data[3];
@@ -301,7 +301,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       // As with line info, only a record that starts at index 0 checks the data version.
       if (a_idxBase == 0)
-        a_data.ATTSVerifyDataVersion();
+        IntSimple.ATTSVerifyDataVersion(a_data);
       m_callID = (string)a_data[a_idxBase + 1];
       m_state = (enumCallStates)(int)a_data[a_idxBase + 2];
       m_flags = (enumCallStateFlags)(int)a_data[a_idxBase + 3];
@@ -393,7 +393,7 @@ namespace CALBEREL.Atlas.Telephony
     /// </summary>
     public bool Inbound
     {
-      get { return (m_flags & enumCallStateFlags.CALL_F_INBOUND) != 0; }
+      get { return (m_flags & enumCallStateFlags.CSA_INCALL) != 0; }
     }
 
     /// <summary>
@@ -402,7 +402,7 @@ namespace CALBEREL.Atlas.Telephony
     public bool Internal
     {
       // A call counts as internal only when the external flag is clear.
-      get { return (m_flags & enumCallStateFlags.CALL_F_EXTERNAL) == 0; }
+      get { return (m_flags & enumCallStateFlags.CSA_EXTERNAL) == 0; }
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Authentication;
 using CALBEREL.Atlas.TPL;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.Telephony
         /// Authentication calls are only made when the connected client version is at least the
         /// Auth feature level; below it the list stays empty.
         /// </summary>
-        public bool IsFeatureAuthenticationSupported => (m_service.ClientVersion >= (int)enumClientFeatures.Auth);
+        public bool IsFeatureAuthenticationSupported => (m_service.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min);
 
         [ATSupportPropertyChanged(true)]
         public bool IsStarted
@@ -94,7 +94,7 @@ namespace CALBEREL.Atlas.Telephony
             try
             {
                 if (m_service.IsConnected && IsFeatureAuthenticationSupported)
-                    m_service.Interface.EnableAuthenticationEvents(false);
+                    m_service.Interface.EnableAuthenticationEvents(false, null);
             }
             catch
             {
@@ -115,7 +115,7 @@ namespace CALBEREL.Atlas.Telephony
                 throw new ArgumentNullException(/*dbg*/nameof(a_authentication));
             // An account not in the current list is rejected unless the options carry a non-zero
             // "Simulate" value.
-            if (!m_authentications.Contains(a_authentication) && a_options.GetOptionInt("Simulate", 0) == 0)
+            if (!m_authentications.Contains(a_authentication) && ATTCltRoot.GetOptionInt(a_options, "Simulate", 0) == 0)
                 throw new ArgumentOutOfRangeException(/*dbg*/nameof(a_authentication));
 
             try
@@ -168,8 +168,8 @@ namespace CALBEREL.Atlas.Telephony
             {
                 if (m_service.IsConnected)
                 {
-                    m_service.Interface.EnableAuthenticationEvents(true);
-                    a_authentications = await m_service.Interface.GetAuthenticationsAsync(true).ContinueWithThreadPool();
+                    m_service.Interface.EnableAuthenticationEvents(true, null);
+                    a_authentications = await m_service.Interface.GetAuthenticationsAsync(true, null).ContinueWithThreadPool();
                 }
             }
             else

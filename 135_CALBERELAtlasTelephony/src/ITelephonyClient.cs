@@ -919,7 +919,7 @@ namespace CALBEREL.Atlas.Telephony
       System.String[] a_arrPropName,
       System.String[] a_arrPropValue,
       System.String a_method,
-      object[] a_arguments );
+      params object[] a_arguments );
     #endregion
   }
 

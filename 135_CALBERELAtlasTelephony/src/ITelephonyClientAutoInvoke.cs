@@ -595,7 +595,7 @@ namespace CALBEREL.Atlas.Telephony
         {
             throw new NotImplementedException();
         }
-        public int GetSoftphoneDiagnostics(ATGuid a_guidPhone, string a_guidVirtualLine, string a_guidLine, string a_guidCall, string a_sOptions, out (DateTime timestamp, string description)[] a_diagnostics)
+        public int GetSoftphoneDiagnostics(ATGuid a_guidPhone, string a_guidVirtualLine, string a_guidLine, string a_guidCall, string a_sOptions, out (DateTime timeStamp, string json)[] a_diagnostics)
         {
             throw new NotImplementedException();
         }

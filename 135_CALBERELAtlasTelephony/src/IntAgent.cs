@@ -102,9 +102,9 @@ namespace CALBEREL.Atlas.Telephony
                 m_root.ACOwner(m_line.VirtualLine.Guid, true);
                 // Agent states only count when EnableAgent is set in the line config; otherwise
                 // Unknown is returned even if states are configured.
-                if (m_activeSnapShot.GetLineProperty<bool>(nameof(ATTLineConfig.EnableAgent), false))
-                    { return m_activeSnapShot.GetLineProperty<enumAgentStates>(nameof(ATTLineConfig.AgentStates), enumAgentStates.Unknown); }
-                return enumAgentStates.Unknown;
+                if (m_activeSnapShot.GetLineProperty<bool>("EnableAgent", false))
+                    { return m_activeSnapShot.GetLineProperty<enumAgentStates>("AgentStates", enumAgentStates.AGENTSTATE_UNKNOWN); }
+                return enumAgentStates.AGENTSTATE_UNKNOWN;
                 }
             }
 
@@ -127,7 +127,7 @@ namespace CALBEREL.Atlas.Telephony
                     return validNewStates;
                     }
                 catch { }
-                return enumAgentStates.Unknown;
+                return enumAgentStates.AGENTSTATE_UNKNOWN;
                 }
             }
 
@@ -159,7 +159,7 @@ namespace CALBEREL.Atlas.Telephony
                 // Uses ACMonitor with false here, while the state getters use ACOwner with true;
                 // these properties only need the line to be monitored.
                 return m_root.ACMonitor(m_line.VirtualLine.Guid, false)
-                    && m_activeSnapShot.GetLineProperty<bool>(nameof(ATTLineConfig.EnableAgent), false);
+                    && m_activeSnapShot.GetLineProperty<bool>("EnableAgent", false);
                 }
             }
 
@@ -176,7 +176,7 @@ namespace CALBEREL.Atlas.Telephony
                 // the agent enabled.
                 return m_root.ACMonitor(m_line.VirtualLine.Guid, false)
                     && ((int)m_activeSnapShot.LineState & c_lineStateInService) != 0
-                    && m_activeSnapShot.GetLineProperty<bool>(nameof(ATTLineConfig.EnableAgent), false);
+                    && m_activeSnapShot.GetLineProperty<bool>("EnableAgent", false);
                 }
             }
 
@@ -231,7 +231,7 @@ namespace CALBEREL.Atlas.Telephony
                     return state;
                     }
                 catch { }
-                return enumAgentStates.Unknown;
+                return enumAgentStates.AGENTSTATE_UNKNOWN;
                 }
             set
                 {
@@ -358,19 +358,19 @@ namespace CALBEREL.Atlas.Telephony
             {
             // Only the Logged bits are compared: login is possible only when they equal LoggedOff
             // and the agent is in service.
-            get { return this.IsInService && (State & enumAgentStates.Logged) == enumAgentStates.LoggedOff; }
+            get { return this.IsInService && (State & enumAgentStates.AGENTSTATE_MASK) == enumAgentStates.AGENTSTATE_LOGGEDOFF; }
             }
 
         public bool CanLogoff
             {
             // Any Logged value above LoggedOff counts as logged in; CanSetState uses the same
             // test.
-            get { return this.IsInService && (State & enumAgentStates.Logged) > enumAgentStates.LoggedOff; }
+            get { return this.IsInService && (State & enumAgentStates.AGENTSTATE_MASK) > enumAgentStates.AGENTSTATE_LOGGEDOFF; }
             }
 
         public bool CanSetState
             {
-            get { return this.IsInService && (State & enumAgentStates.Logged) > enumAgentStates.LoggedOff; }
+            get { return this.IsInService && (State & enumAgentStates.AGENTSTATE_MASK) > enumAgentStates.AGENTSTATE_LOGGEDOFF; }
             }
         #endregion
 

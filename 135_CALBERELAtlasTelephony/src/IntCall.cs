@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Phone;
-using CALBEREL.Atlas.SharedServices.PhoneService;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.TPL;
 
@@ -50,10 +48,10 @@ namespace CALBEREL.Atlas.Telephony
 
 		private static readonly enumCallNumbers[] m_partys = new enumCallNumbers[]
 		{
-			enumCallNumbers.ddcCallNumberCallOpposition,
-			enumCallNumbers.ddcCallNumberPartner,
-			enumCallNumbers.ddcCallNumberTeam,
-			enumCallNumbers.ddcCallNumberGroup
+			enumCallNumbers.CN_LINE,
+			enumCallNumbers.CN_PARTNER,
+			enumCallNumbers.CN_REDIRECTING,
+			enumCallNumbers.CN_REDIRECTION
 		};
 
 		#region Old Call.OnChange/Phone.OnError - Kompatibilität bleibt erhalten
@@ -296,7 +294,7 @@ namespace CALBEREL.Atlas.Telephony
 		/// </summary>
 		/// <param name="a_cnoFormat">Gewünschtes Rufnummernformat</param>
 		/// <returns>Ein Snapshot des Anrufs.</returns>
-		public ATTCallSerial SnapShot(enumCallNumberFormat a_cnoFormat = enumCallNumberFormat.Standard)
+		public ATTCallSerial SnapShot(enumCallNumberFormat a_cnoFormat = enumCallNumberFormat.CNFMT_UNKNOWN)
 		{
 			// Rights check before reading; the final true presumably makes it throw when access is
 			// denied, and a denied snapshot then fails as a whole.
@@ -343,7 +341,7 @@ namespace CALBEREL.Atlas.Telephony
 
 			try
 			{
-				if (HasInfo(enumCallInfo.ddcCallInfo16_Conf_Number_Of_Calls))
+				if (HasInfo(enumCallInfo.CALLINFO_TRANSFERS_NUMBER))
 				{
 					foreach (ATTCallParty lTransferParty in CallTransfers)
 					{
@@ -351,7 +349,7 @@ namespace CALBEREL.Atlas.Telephony
 					}
 				}
 
-				if (!m_line.CapsPartnerNumberHistory && HasNumber(enumCallNumbers.ddcCallNumberPartner))
+				if (!m_line.CapsPartnerNumberHistory && HasNumber(enumCallNumbers.CN_PARTNER))
 				{
 					ATTCallNumber[] lPartnerHist = this.PartnerNumberHistory;
 					// Extra partner relations are only added when the history holds more than one
@@ -365,14 +363,14 @@ namespace CALBEREL.Atlas.Telephony
 							ATTCallParty lParty = GetPartnerPartyFromHistory(lNumber);
 							if (lParty != null)
 							{
-								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.ddcCallNumberPartner, tByteOffset), lNumber, lParty.Name, lParty.Reason)
+								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.CN_PARTNER, tByteOffset), lNumber, lParty.Name, lParty.Reason)
 								{
 									ExternalName = lParty.ExternalName
 								};
 							}
 							else
 							{
-								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.ddcCallNumberPartner, tByteOffset), lNumber, null, (GetFlags(false) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable)));
+								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.CN_PARTNER, tByteOffset), lNumber, null, (GetFlags(false) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)));
 							}
 							lSnap.SetCallParty(lParty);
 							// Checked before the increment, so index 239 is the last one written.
@@ -393,9 +391,9 @@ namespace CALBEREL.Atlas.Telephony
 
 			try
 			{
-				if (HasInfo(enumCallInfo.ddcCallInfo3_UserUserInfo))
+				if (HasInfo(enumCallInfo.CALLINFO_USERUSER))
 				{
-					GetInfo(enumCallInfo.ddcCallInfo3_UserUserInfo, out lValue);
+					GetInfo(enumCallInfo.CALLINFO_USERUSER, out lValue);
 					lSnap.UserUserInfo = (string)lValue;
 				}
 			}
@@ -416,24 +414,24 @@ namespace CALBEREL.Atlas.Telephony
 
 			// The blocks without try can throw out of SnapShot, while the guarded ones are skipped
 			// silently.
-			if (HasInfo(enumCallInfo.ddcCallInfo20_Call_Data))
+			if (HasInfo(enumCallInfo.CALLINFO_CALLDATA))
 			{
 				lSnap.CallData = CallData;
 			}
 
-			if (HasInfo(enumCallInfo.ddcCallInfo1_CallID))
+			if (HasInfo(enumCallInfo.CALLINFO_CALLID))
 			{
 				lSnap.CallID = CallID;
 			}
 
-			if (HasInfo(enumCallInfo.ddcCallInfo22_CO_Trunk_CSTA_CallRef))
+			if (HasInfo(enumCallInfo.CALLINFO_TRUNKID))
 			{
 				lSnap.TrunkID = TrunkID;
 			}
 
 			try
 			{
-				if (HasInfo(enumCallInfo.ddcCallInfo19_Conference_Call_ID))
+				if (HasInfo(enumCallInfo.CALLINFO_CONFERENCE))
 				{
 					lSnap.PartnerCalls = this.PartnerCalls;
 				}
@@ -442,23 +440,23 @@ namespace CALBEREL.Atlas.Telephony
 			{
 			}
 
-			if (HasInfo(enumCallInfo.ddcCallInfo24_CallAssistNumber))
+			if (HasInfo(enumCallInfo.CALLINFO_ASSISTED_NUMBER))
 			{
 				// The assisted number is converted to the requested number format, like the other
 				// numbers in the snapshot.
 				lSnap.AssistedNumber = ATTCallNumber.AutoUpdate(AssistedNumber, a_cnoFormat, true);
 			}
 
-			if (HasInfo(enumCallInfo.ddcCallInfo23_CallFlags2))
+			if (HasInfo(enumCallInfo.CALLINFO_CSA2))
 			{
 				lSnap.Flags2 = Flags2;
 			}
 
 			try
 			{
-				if (HasInfo(enumCallInfo.ddcCallInfo25_CallStateCause))
+				if (HasInfo(enumCallInfo.CALLINFO_LAST_ERROR))
 				{
-					GetInfo(enumCallInfo.ddcCallInfo25_CallStateCause, out lValue);
+					GetInfo(enumCallInfo.CALLINFO_LAST_ERROR, out lValue);
 					lSnap.LastError = (enumTelErrors)lValue;
 				}
 			}
@@ -516,16 +514,16 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					if (m_activeSnapShot == null)
-						return enumCallStates.ddcCallState_Unknown;
+						return enumCallStates.CS_UNKNOWN;
 					// An idle call always reports Idle, even when the cloned snapshot says
 					// otherwise.
-					return IsIdle ? enumCallStates.ddcCallState_Idle : m_activeSnapShot.CallState[m_hCall];
+					return IsIdle ? enumCallStates.CS_IDLE : m_activeSnapShot.CallState[m_hCall];
 				}
 				catch (Exception lEx)
 				{
 					// After the call goes idle a failed read still gives Idle instead of throwing.
 					if (IsIdle)
-						return enumCallStates.ddcCallState_Idle;
+						return enumCallStates.CS_IDLE;
 
 					throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 				}
@@ -543,7 +541,7 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					if (m_activeSnapShot == null)
-						return enumCallStateFlags.ddcCallStateFlags_Empty;
+						return enumCallStateFlags.CSF_EMPTY;
 					// Raw flags are masked by the client's rights for the virtual line before they
 					// are returned.
 					return m_root.ACMaskCallFlags(m_line.VirtualLine.Guid, m_activeSnapShot.CallFlags[m_hCall]);
@@ -571,7 +569,7 @@ namespace CALBEREL.Atlas.Telephony
 					{
 						// Flags2 defaults to 0 when the info is missing or unreadable; the mask is
 						// still applied afterwards.
-						lFlags2 = lSnap.GetCallInfo<enumCallStateFlags2>(m_hCall, enumCallInfo.ddcCallInfo23_CallFlags2, 0);
+						lFlags2 = lSnap.GetCallInfo<enumCallStateFlags2>(m_hCall, enumCallInfo.CALLINFO_CSA2, 0);
 					}
 				}
 				catch
@@ -600,7 +598,7 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					if (m_activeSnapShot == null)
-						return enumCallStates.ddcCallState_Unknown;
+						return enumCallStates.CS_UNKNOWN;
 					return m_activeSnapShot.CallStateHistory[m_hCall];
 				}
 				catch (Exception lEx)
@@ -621,7 +619,7 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					if (m_activeSnapShot == null)
-						return enumCallStateFlags.ddcCallStateFlags_Empty;
+						return enumCallStateFlags.CSF_EMPTY;
 					return m_root.ACMaskCallFlags(m_line.VirtualLine.Guid, m_activeSnapShot.CallFlagsHistory[m_hCall]);
 				}
 				catch (Exception lEx)
@@ -664,7 +662,7 @@ namespace CALBEREL.Atlas.Telephony
 						return 0;
 					// Complete modes apply only while the call carries CanComplete; the modes
 					// themselves are a property of the line.
-					if ((m_activeSnapShot.CallFlags[m_hCall] & enumCallStateFlags.ddcCallStateFlag_CanComplete) == 0)
+					if ((m_activeSnapShot.CallFlags[m_hCall] & enumCallStateFlags.CSC_COMPLETE) == 0)
 						return 0;
 					return m_root.ACMaskCompleteModes(m_line.VirtualLine.Guid, m_activeSnapShot.GetLineProperty<enumCompleteModes>("CompleteModes", 0));
 				}
@@ -683,7 +681,7 @@ namespace CALBEREL.Atlas.Telephony
 			try
 			{
 				if (m_activeSnapShot == null)
-					return enumCallStates.ddcCallState_Unknown;
+					return enumCallStates.CS_UNKNOWN;
 				return m_activeSnapShot.CallState[m_hCall];
 			}
 			catch (Exception lEx)
@@ -695,7 +693,7 @@ namespace CALBEREL.Atlas.Telephony
 			}
 			// Empty (not Unknown) means the read failed, while Unknown means there is no snapshot
 			// at all.
-			return enumCallStates.ddcCallState_Empty;
+			return enumCallStates.CS_UNKNOWN;
 		}
 
 		/// <summary>
@@ -706,7 +704,7 @@ namespace CALBEREL.Atlas.Telephony
 			try
 			{
 				if (m_activeSnapShot == null)
-					return enumCallStates.ddcCallState_Unknown;
+					return enumCallStates.CS_UNKNOWN;
 				return m_activeSnapShot.CallStateHistory[m_hCall];
 			}
 			catch (Exception lEx)
@@ -716,7 +714,7 @@ namespace CALBEREL.Atlas.Telephony
 					throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 				}
 			}
-			return enumCallStates.ddcCallState_Empty;
+			return enumCallStates.CS_UNKNOWN;
 		}
 
 		/// <summary>
@@ -727,7 +725,7 @@ namespace CALBEREL.Atlas.Telephony
 			try
 			{
 				if (m_activeSnapShot == null)
-					return enumCallStateFlags.ddcCallStateFlags_Empty;
+					return enumCallStateFlags.CSF_EMPTY;
 				return m_activeSnapShot.CallFlags[m_hCall];
 			}
 			catch (Exception lEx)
@@ -737,7 +735,7 @@ namespace CALBEREL.Atlas.Telephony
 					throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 				}
 			}
-			return enumCallStateFlags.ddcCallStateFlags_Empty;
+			return enumCallStateFlags.CSF_EMPTY;
 		}
 
 		/// <summary>
@@ -746,14 +744,14 @@ namespace CALBEREL.Atlas.Telephony
 		internal ATTCallNumber GetCallNumberPartner(bool a_bThrow, bool a_bThrowNull)
 		{
 			string tCallNumber = null;
-			enumCallStateFlags tFlags = enumCallStateFlags.ddcCallStateFlags_Empty;
+			enumCallStateFlags tFlags = enumCallStateFlags.CSF_EMPTY;
 
 			try
 			{
 				if (m_activeSnapShot != null)
 				{
 					tFlags = m_activeSnapShot.CallFlags[m_hCall];
-					tCallNumber = m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.ddcCallNumberPartner];
+					tCallNumber = m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_PARTNER];
 				}
 			}
 			catch(Exception lEx)
@@ -774,7 +772,7 @@ namespace CALBEREL.Atlas.Telephony
 				return ATTCallNumber.Empty;
 			}
 
-			return new ATTCallNumber(tCallNumber, m_line.CnoService, enumCallNumbers.ddcCallNumberPartner, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
+			return new ATTCallNumber(tCallNumber, m_line.CnoService, enumCallNumbers.CN_PARTNER, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
 		}
 
 		/// <summary>
@@ -791,13 +789,13 @@ namespace CALBEREL.Atlas.Telephony
 					enumCallStateFlags tFlags = m_activeSnapShot.CallFlags[m_hCall];
 					ATTCallNumber lNumber;
 
-					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.ddcCallNumberCallOpposition], m_line.CnoService, enumCallNumbers.ddcCallNumberCallOpposition, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
+					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_LINE], m_line.CnoService, enumCallNumbers.CN_LINE, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
 					// The opposition number is skipped when it is this line's own address.
 					if (lNumber.GetCallNumber().Length > 0 && lNumber != m_line.AddressNumber)
 					{
 						lNumbers.Add(lNumber);
 					}
-					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.ddcCallNumberTeam], m_line.CnoService, enumCallNumbers.ddcCallNumberTeam, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
+					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_REDIRECTING], m_line.CnoService, enumCallNumbers.CN_REDIRECTING, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
 					if (lNumber.GetCallNumber().Length > 0)
 					{
 						lNumbers.Add(lNumber);
@@ -833,7 +831,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				// The owner check comes after CallNumber, so a non-owner still gets the current
 				// partner number, as a one-element read-only array.
-				ATTCallNumber tNumber = this.CallNumber(enumCallNumbers.ddcCallNumberPartner);
+				ATTCallNumber tNumber = this.CallNumber(enumCallNumbers.CN_PARTNER);
 				if (!m_root.ACOwner(m_line.VirtualLine.Guid, false))
 				{
 					if (tNumber == null)
@@ -874,7 +872,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					return ATTCallNumberFilter.FallbackOrDefault(
 						a_filter,
-						await ATTCallNumberFilter.ValidOrDefault(a_filter, CallNumber(enumCallNumbers.ddcCallNumberPartner)).ContinueWithThreadPool(false));
+						await ATTCallNumberFilter.ValidOrDefault(a_filter, CallNumber(enumCallNumbers.CN_PARTNER)).ContinueWithThreadPool(false));
 				}
 
 				// if we have a filter, we take the first or the last part of the list without any caching allowed
@@ -1053,20 +1051,20 @@ namespace CALBEREL.Atlas.Telephony
 
 			// An established call that has never been connected searches the oldest entries first,
 			// since digits are still being dialled; every other call searches newest first.
-			return ((Flags & enumCallStateFlags.ddcCallStateFlag_Established) != 0) &&
-				   ((StateHistory & enumCallStates.ddcCallState_Connected) == 0)
+			return ((Flags & enumCallStateFlags.CSA_CONSULTATION) != 0) &&
+				   ((StateHistory & enumCallStates.CS_CONNECTED) == 0)
 				? FilterForwardSearchHistory(m_partnerNumberHistory.ToList())
 				: m_partnerNumberHistory.Reverse().ToList();
 		}
 
-		// otherwise: returns current partner as a party if exact 'a_number == this.GetCallParty(enumCallNumbers.ddcCallNumberPartner).Number'
+		// otherwise: returns current partner as a party if exact 'a_number == this.GetCallParty(enumCallNumbers.CN_PARTNER).Number'
 		public ATTCallParty GetPartnerPartyFromHistory(ATTCallNumber a_number)
 		{
 			// A non-owner, or an empty number, always gets the current partner party, whatever
 			// number was asked for.
 			if (!m_root.ACOwner(m_line.VirtualLine.Guid, false) || ATTCallNumber.IsNullOrEmpty(a_number))
 			{
-				return CallParty(enumCallNumbers.ddcCallNumberPartner);
+				return CallParty(enumCallNumbers.CN_PARTNER);
 			}
 
 			ATTCallParty lParty = null;
@@ -1074,12 +1072,12 @@ namespace CALBEREL.Atlas.Telephony
 			if (m_line.CapsPartnerNumberHistory)
 			{
 				lParty = CallTransfers.FirstOrDefault(p =>
-					p.PartyType == enumCallNumbers.ddcCallNumberPartner &&
+					p.PartyType == enumCallNumbers.CN_PARTNER &&
 					p.Number.Equals(a_number));
 
 				if (lParty == null)
 				{
-					lParty = CallParty(enumCallNumbers.ddcCallNumberPartner);
+					lParty = CallParty(enumCallNumbers.CN_PARTNER);
 					if (lParty != null && !a_number.Equals(lParty.Number))
 					{
 						lParty = null;
@@ -1088,7 +1086,7 @@ namespace CALBEREL.Atlas.Telephony
 
 				// This assignment overwrites the results of the transfer list and current partner
 				// lookups above, so only the all-parties search decides the outcome.
-				lParty = GetCallPartyAll(enumCallNumbers.ddcCallNumberPartner).FirstOrDefault(p => p.Number.Equals(a_number));
+				lParty = GetCallPartyAll(enumCallNumbers.CN_PARTNER).FirstOrDefault(p => p.Number.Equals(a_number));
 			}
 			else
 			{
@@ -1102,7 +1100,7 @@ namespace CALBEREL.Atlas.Telephony
 				Tuple<ATTCallNumber, bool?> lTuple = m_partnerNumberHistory.FirstOrDefault(n => n.Item1.Equals(a_number));
 				if (lTuple != null)
 				{
-					lParty = new ATTCallParty(enumCallNumbers.ddcCallNumberPartner, lTuple.Item1, null, (GetFlags(false) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable)));
+					lParty = new ATTCallParty(enumCallNumbers.CN_PARTNER, lTuple.Item1, null, (GetFlags(false) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)));
 				}
 			}
 
@@ -1123,7 +1121,7 @@ namespace CALBEREL.Atlas.Telephony
 
 			// The partner number is returned here without reading it a second time; it is null
 			// only when the read failed.
-			if (a_nType == enumCallNumbers.ddcCallNumberPartner && lPartnerNumber != null)
+			if (a_nType == enumCallNumbers.CN_PARTNER && lPartnerNumber != null)
 			{
 				return lPartnerNumber;
 			}
@@ -1142,7 +1140,7 @@ namespace CALBEREL.Atlas.Telephony
 				throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 			}
 
-			return new ATTCallNumber(lrawCallNumber, m_line.CnoService, a_nType, (GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_International) != 0);
+			return new ATTCallNumber(lrawCallNumber, m_line.CnoService, a_nType, (GetFlags(true) & enumCallStateFlags.CSF_EMPTY) != 0);
 		}
 
 		/// <summary>
@@ -1210,7 +1208,7 @@ namespace CALBEREL.Atlas.Telephony
 			}
 
 			string lName = null;
-			enumCallStateFlags lReason = enumCallStateFlags.ddcCallStateFlags_Empty;
+			enumCallStateFlags lReason = enumCallStateFlags.CSF_EMPTY;
 
 			// A transfer party code splits into a base party and an index; for a plain party lSet
 			// is null and the base party is the party itself.
@@ -1228,28 +1226,28 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					switch (a_nParty)
 					{
-						case enumCallNumbers.ddcCallNumberCallOpposition:
-							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.ddcCallInfo5_Name_Of_Call_OPposition);
+						case enumCallNumbers.CN_LINE:
+							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.CALLINFO_LINE_NAME);
 							break;
-						case enumCallNumbers.ddcCallNumberPartner:
-							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.ddcCallInfo6_Name_Of_Partner);
+						case enumCallNumbers.CN_PARTNER:
+							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.CALLINFO_PARTNER_NAME);
 							break;
-						case enumCallNumbers.ddcCallNumberTeam:
-							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.ddcCallInfo7_Name_Of_Team_Caller);
+						case enumCallNumbers.CN_REDIRECTING:
+							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.CALLINFO_REDIRECTING_NAME);
 							break;
-						case enumCallNumbers.ddcCallNumberGroup:
-							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.ddcCallInfo8_Name_Of_Group_Caller);
+						case enumCallNumbers.CN_REDIRECTION:
+							lName = m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.CALLINFO_REDIRECTION_NAME);
 							break;
 						default:
 							if (lSet != null)
 							{
-								string[] names = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.ddcCallInfo17_Conf_Name_Of_Calls);
+								string[] names = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_NAME);
 								if (names != null)
 								{
 									// The generic transfer code selects the last array element,
 									// while an indexed transfer selects its offset from the
 									// array's lower bound.
-									if (a_nParty == enumCallNumbers.ddcCallNumberTransfer)
+									if (a_nParty == enumCallNumbers.CN_TRANSFER_MASK)
 									{
 										lName = names[names.GetUpperBound(0)];
 									}
@@ -1270,24 +1268,24 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					switch (a_nParty)
 					{
-						case enumCallNumbers.ddcCallNumberPartner:
-							lReason = GetFlags(true) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable);
+						case enumCallNumbers.CN_PARTNER:
+							lReason = GetFlags(true) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY);
 							break;
-						case enumCallNumbers.ddcCallNumberTeam:
-							lReason = m_activeSnapShot.GetCallInfo<enumCallStateFlags>(m_hCall, enumCallInfo.ddcCallInfo9_Reason_Of_Team_Name);
+						case enumCallNumbers.CN_REDIRECTING:
+							lReason = m_activeSnapShot.GetCallInfo<enumCallStateFlags>(m_hCall, enumCallInfo.CALLINFO_REDIRECTING_REASON);
 							break;
-						case enumCallNumbers.ddcCallNumberGroup:
-							lReason = m_activeSnapShot.GetCallInfo<enumCallStateFlags>(m_hCall, enumCallInfo.ddcCallInfo10_Reason_Of_Group_Name);
+						case enumCallNumbers.CN_REDIRECTION:
+							lReason = m_activeSnapShot.GetCallInfo<enumCallStateFlags>(m_hCall, enumCallInfo.CALLINFO_REDIRECTION_REASON);
 							break;
-						case enumCallNumbers.ddcCallNumberCallOpposition:
+						case enumCallNumbers.CN_LINE:
 							break;
 						default:
 							if (lSet != null)
 							{
-								int[] cause = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.ddcCallInfo18_Conf_Reason_Of_Call);
+								int[] cause = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_REASON);
 								if (cause != null)
 								{
-									if (a_nParty == enumCallNumbers.ddcCallNumberTransfer)
+									if (a_nParty == enumCallNumbers.CN_TRANSFER_MASK)
 									{
 										lReason = (enumCallStateFlags)cause[cause.GetUpperBound(0)];
 									}
@@ -1306,12 +1304,12 @@ namespace CALBEREL.Atlas.Telephony
 
 				try
 				{
-					if (lSet != null && HasInfo(enumCallInfo.ddcCallInfo27_Conf_Party_Of_Calls))
+					if (lSet != null && HasInfo(enumCallInfo.CALLINFO_TRANSFERS_TYPE))
 					{
-						int[] parties = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.ddcCallInfo27_Conf_Party_Of_Calls);
+						int[] parties = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_TYPE);
 						if (parties != null)
 						{
-							if (a_nParty == enumCallNumbers.ddcCallNumberTransfer)
+							if (a_nParty == enumCallNumbers.CN_TRANSFER_MASK)
 							{
 								tBaseParty = (enumCallNumbers)parties[parties.GetUpperBound(0)];
 								// The resulting party code is rebuilt from the server's party
@@ -1333,7 +1331,7 @@ namespace CALBEREL.Atlas.Telephony
 			}
 
 			// Numbers are marked read-only so callers cannot change the party they got back.
-			ATTCallNumber lNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumber, m_line.CnoService, tBaseParty, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0));
+			ATTCallNumber lNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumber, m_line.CnoService, tBaseParty, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0));
 			return new ATTCallParty(tResultParty, lNumber, lName, lReason);
 		}
 
@@ -1346,14 +1344,14 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				if (m_activeSnapShot == null)
 				{
-					return enumCallInfo.ddcCallInfos_Empty;
+					return enumCallInfo.CALLINFO_UNKNOWN;
 				}
 
 				try
 				{
 					// Asks for all infos in a single read first; the loop below is the slower way
 					// used when that fails.
-					object infos = m_activeSnapShot.CallInfo[m_hCall, enumCallInfo.ddcCallInfos_FULL];
+					object infos = m_activeSnapShot.CallInfo[m_hCall, enumCallInfo.CALLINFO_MASK];
 					if (infos != null)
 					{
 						return (enumCallInfo)infos;
@@ -1395,7 +1393,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 				}
 
-				return enumCallInfo.ddcCallInfos_Empty;
+				return enumCallInfo.CALLINFO_UNKNOWN;
 			}
 		}
 
@@ -1413,7 +1411,7 @@ namespace CALBEREL.Atlas.Telephony
 				catch
 				{
 				}
-				return enumCallInfo.ddcCallInfos_Empty;
+				return enumCallInfo.CALLINFO_UNKNOWN;
 			}
 		}
 
@@ -1519,7 +1517,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					string tDeserializeHelp;
 
-					if (!GetInfoT<string>(enumCallInfo.ddcCallInfo20_Call_Data, out tDeserializeHelp))
+					if (!GetInfoT<string>(enumCallInfo.CALLINFO_CALLDATA, out tDeserializeHelp))
 					{
 						return null;
 					}
@@ -1540,7 +1538,7 @@ namespace CALBEREL.Atlas.Telephony
 					value.SerializeData(ref tSerializeHelp, m_line.CnoService);
 				}
 
-				SetInfo(enumCallInfo.ddcCallInfo20_Call_Data, tSerializeHelp);
+				SetInfo(enumCallInfo.CALLINFO_CALLDATA, tSerializeHelp);
 			}
 		}
 
@@ -1555,7 +1553,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					string tDeserializeHelp;
 
-					if (!GetInfoT<string>(enumCallInfo.ddcCallInfo21_CallTrackingInfo, out tDeserializeHelp))
+					if (!GetInfoT<string>(enumCallInfo.CALLINFO_CALLTRACKING, out tDeserializeHelp))
 					{
 						return null;
 					}
@@ -1575,7 +1573,7 @@ namespace CALBEREL.Atlas.Telephony
 					value.SerializeData(ref tSerializeHelp);
 				}
 
-				SetInfo(enumCallInfo.ddcCallInfo21_CallTrackingInfo, tSerializeHelp);
+				SetInfo(enumCallInfo.CALLINFO_CALLTRACKING, tSerializeHelp);
 			}
 		}
 
@@ -1590,7 +1588,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					try
 					{
-						object lDdcId = m_activeSnapShot.GetCallInfo<object>(m_hCall, enumCallInfo.ddcCallInfo1_CallID);
+						object lDdcId = m_activeSnapShot.GetCallInfo<object>(m_hCall, enumCallInfo.CALLINFO_CALLID);
 
 						// The ID can arrive as int or string; 0 and the empty string both mean no
 						// ID.
@@ -1629,7 +1627,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					try
 					{
-						object lDdcId = m_activeSnapShot.GetCallInfo<object>(m_hCall, enumCallInfo.ddcCallInfo2_Incoming_CallID);
+						object lDdcId = m_activeSnapShot.GetCallInfo<object>(m_hCall, enumCallInfo.CALLINFO_RELATEDCALLID);
 
 						if (lDdcId is int)
 						{
@@ -1666,7 +1664,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					try
 					{
-						return m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.ddcCallInfo22_CO_Trunk_CSTA_CallRef);
+						return m_activeSnapShot.GetCallInfo<string>(m_hCall, enumCallInfo.CALLINFO_TRUNKID);
 					}
 					catch
 					{
@@ -1689,7 +1687,7 @@ namespace CALBEREL.Atlas.Telephony
 			get
 			{
 				object lCallsArray;
-				GetInfo(enumCallInfo.ddcCallInfo19_Conference_Call_ID, out lCallsArray);
+				GetInfo(enumCallInfo.CALLINFO_CONFERENCE, out lCallsArray);
 
 				ATTPartnerCallList lPartnerCalls = null;
 
@@ -1709,7 +1707,7 @@ namespace CALBEREL.Atlas.Telephony
 								enumCallStates lState = (enumCallStates)lCallList.GetValue(i, lCdx);
 								ATTCallNumber lParty = new ATTCallNumber((string)lCallList.GetValue(i, lCdx + 1),
 																	m_line.CnoService,
-																	enumCallNumbers.ddcCallNumberPartner,
+																	enumCallNumbers.CN_PARTNER,
 																	true);
 
 								if (lPartnerCalls == null)
@@ -1738,7 +1736,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			get
 			{
-				if (m_hCall == 0 || !HasInfo(enumCallInfo.ddcCallInfo11_Start_DateTime))
+				if (m_hCall == 0 || !HasInfo(enumCallInfo.CALLINFO_TIME_STARTED))
 				{
 					// A missing start time falls back to today's local midnight converted to UTC,
 					// not to DateTime.MinValue.
@@ -1747,7 +1745,7 @@ namespace CALBEREL.Atlas.Telephony
 
 				DateTime tReady;
 
-				if (!GetInfoT<DateTime>(enumCallInfo.ddcCallInfo11_Start_DateTime, out tReady))
+				if (!GetInfoT<DateTime>(enumCallInfo.CALLINFO_TIME_STARTED, out tReady))
 				{
 					return DateTime.Today.ToUniversalTime();
 				}
@@ -1765,14 +1763,14 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			get
 			{
-				if (m_hCall == 0 || !HasInfo(enumCallInfo.ddcCallInfo12_Finish_DateTime))
+				if (m_hCall == 0 || !HasInfo(enumCallInfo.CALLINFO_TIME_FINISHED))
 				{
 					return DateTime.MinValue;
 				}
 
 				DateTime tReady;
 
-				if (!GetInfoT<DateTime>(enumCallInfo.ddcCallInfo12_Finish_DateTime, out tReady))
+				if (!GetInfoT<DateTime>(enumCallInfo.CALLINFO_TIME_FINISHED, out tReady))
 				{
 					return DateTime.MinValue;
 				}
@@ -1804,7 +1802,7 @@ namespace CALBEREL.Atlas.Telephony
 				DateTime lResult;
 				// A connect time supplied by the server takes precedence over the time recorded
 				// locally.
-				if (HasInfo(enumCallInfo.ddcCallInfo28_ApproxConnectTime) && GetInfoT<DateTime>(enumCallInfo.ddcCallInfo28_ApproxConnectTime, out lResult))
+				if (HasInfo(enumCallInfo.CALLINFO_DATETIME_CONNECTED) && GetInfoT<DateTime>(enumCallInfo.CALLINFO_DATETIME_CONNECTED, out lResult))
 				{
 					return DateTime.SpecifyKind(lResult, DateTimeKind.Utc);
 				}
@@ -1823,13 +1821,13 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			get
 			{
-				if (m_hCall == 0 || !HasInfo(enumCallInfo.ddcCallInfo13_Call_Duration))
+				if (m_hCall == 0 || !HasInfo(enumCallInfo.CALLINFO_TIME_CONNECTED))
 				{
 					return TimeSpan.Zero;
 				}
 
 				int tSeconds;
-				if (!GetInfoT<int>(enumCallInfo.ddcCallInfo13_Call_Duration, out tSeconds))
+				if (!GetInfoT<int>(enumCallInfo.CALLINFO_TIME_CONNECTED, out tSeconds))
 				{
 					return TimeSpan.Zero;
 				}
@@ -1848,14 +1846,14 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATTCallNumber lPartnerNumber = GetCallNumberPartner(false, true);
 				enumCallStateFlags lFlags = GetFlags(true);
-				m_root.ACGetCallNumber(m_line.VirtualLine.Guid, enumCallNumbers.ddcCallNumberPartner, GetState(true), GetStateHistory(true), lFlags, lPartnerNumber, GetCallNumberTeamRelations(false, true), true);
+				m_root.ACGetCallNumber(m_line.VirtualLine.Guid, enumCallNumbers.CN_PARTNER, GetState(true), GetStateHistory(true), lFlags, lPartnerNumber, GetCallNumberTeamRelations(false, true), true);
 
 				ATTCallPartyList lTransferParties = new ATTCallPartyList();
 				if (m_activeSnapShot != null)
 				{
 					try
 					{
-						string[] lCallNumberArray = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.ddcCallInfo16_Conf_Number_Of_Calls);
+						string[] lCallNumberArray = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_NUMBER);
 						if (lCallNumberArray == null)
 						{
 							return lTransferParties;
@@ -1866,21 +1864,21 @@ namespace CALBEREL.Atlas.Telephony
 						int[] lCallPartyConstArray = null;
 						try
 						{
-							lCallNameArray = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.ddcCallInfo17_Conf_Name_Of_Calls);
+							lCallNameArray = m_activeSnapShot.GetCallInfo<string[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_NAME);
 						}
 						catch
 						{
 						}
 						try
 						{
-							lCallReasonArray = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.ddcCallInfo18_Conf_Reason_Of_Call);
+							lCallReasonArray = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_REASON);
 						}
 						catch
 						{
 						}
 						try
 						{
-							lCallPartyConstArray = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.ddcCallInfo27_Conf_Party_Of_Calls);
+							lCallPartyConstArray = m_activeSnapShot.GetCallInfo<int[]>(m_hCall, enumCallInfo.CALLINFO_TRANSFERS_TYPE);
 						}
 						catch
 						{
@@ -1896,7 +1894,7 @@ namespace CALBEREL.Atlas.Telephony
 							{
 								lTransferName = lCallNameArray[i];
 							}
-							enumCallStateFlags lTransferReason = enumCallStateFlags.ddcCallStateFlags_Empty;
+							enumCallStateFlags lTransferReason = enumCallStateFlags.CSF_EMPTY;
 							if (lCallReasonArray != null)
 							{
 								lTransferReason = (enumCallStateFlags)lCallReasonArray[i];
@@ -1910,7 +1908,7 @@ namespace CALBEREL.Atlas.Telephony
 							// The transfer index is zero based, measured from the lower bound of
 							// the number array.
 							enumCallNumbers lTransferParty = ATTCallParty.MakeTransferParty(lPartyType, (i - lCallNumberArray.GetLowerBound(0)));
-							ATTCallNumber lTransferNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumberArray[i], m_line.CnoService, lPartyType, (lFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0));
+							ATTCallNumber lTransferNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumberArray[i], m_line.CnoService, lPartyType, (lFlags & enumCallStateFlags.CSF_EMPTY) != 0));
 
 							lTransferParties.AddSorted(new ATTCallParty(lTransferParty, lTransferNumber, lTransferName, lTransferReason));
 						}
@@ -1953,7 +1951,7 @@ namespace CALBEREL.Atlas.Telephony
 		/// </summary>
 		/// <param name="a_nParty">Kombination von Parteiflags.</param>
 		/// <returns>Eine Liste aller Partner.</returns>
-		public ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.ddcCallNumberAllParties)
+		public ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.CN_ALL_MASK)
 		{
 			var lAllParties = new ATTCallPartyList();
 			lAllParties.AddRange(this.CallPartyList.Where(x => x != null && (a_nParty & x.PartyType) != 0 && !ATTCallNumber.IsNullOrEmpty(x.Number)));
@@ -1972,12 +1970,12 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 
 			m_root.ACGetCallState(m_line.VirtualLine.Guid, true);
-			if ((GetFlags(false) & (enumCallStateFlags.ddcCallStateFlag_ConferenceMaster | enumCallStateFlags.ddcCallStateFlag_ConferenceChild)) != 0)
+			if ((GetFlags(false) & (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD)) != 0)
 			{
-				return m_line.Calls(enumSortMode.ddcSortModeByConference, true);
+				return m_line.Calls(enumSortMode.SORTEMODE_CONFERENCE, true);
 			}
 
-			return new ATTCallList(enumSortMode.ddcSortModeByConference);
+			return new ATTCallList(enumSortMode.SORTEMODE_CONFERENCE);
 		}
 
 		#endregion
@@ -2039,31 +2037,31 @@ namespace CALBEREL.Atlas.Telephony
 		/// <summary>
 		/// Gibt an, dass ein neuer Rufaufbau auf dem Anruf derzeit möglich ist.
 		/// </summary>
-		public bool CanDial { get { return (Flags & enumCallStateFlags.ddcCallStateFlag_IsFree) != 0; } }
+		public bool CanDial { get { return (Flags & enumCallStateFlags.CSC_DIAL) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein Anruf abgeworfen werden kann.
 		/// </summary>
-		public bool CanDrop { get { return (Flags & enumCallStateFlags.ddcCallStateFlag_CanDrop) != 0; } }
+		public bool CanDrop { get { return (Flags & enumCallStateFlags.CSC_DROP) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein Anruf abgehoben werden kann.
 		/// </summary>
-		public bool CanPickup { get { return (Flags & enumCallStateFlags.ddcCallStateFlag_IsRinging) != 0; } }
+		public bool CanPickup { get { return (Flags & enumCallStateFlags.CSC_PICKUP) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein verbundener Anruf in seinem derzeitigen Zustand gehalten werden kann.
 		/// </summary>
-		public bool CanHold { get { return (TransferModes & enumTransferModes.ddcTransferModeHold) != 0; } }
+		public bool CanHold { get { return (TransferModes & enumTransferModes.TRANSFER_HOLD) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein verbundener Ruf in seinem derzeitigen Zustand vertauscht werden kann.
 		/// </summary>
-		public bool CanSwapHold { get { return (TransferModes & enumTransferModes.ddcTransferModeSwapHold) != 0; } }
+		public bool CanSwapHold { get { return (TransferModes & enumTransferModes.TRANSFER_SWAPHOLD) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein verbundener Anruf in seinem derzeitigen Zustand direkt weitergeleitet werden kann.
 		/// </summary>
-		public bool CanTransferBlind { get { return (TransferModes & enumTransferModes.ddcTransferModeBlindTransfer) != 0; } }
+		public bool CanTransferBlind { get { return (TransferModes & enumTransferModes.TRANSFER_BLIND) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein verbundener Anruf in seinem derzeitigen Zustand auf einem externen Ziel geparkt werden kann.
 		/// </summary>
-		public bool CanRedirect { get { return (TransferModes & enumTransferModes.ddcTransferModeRedirect) != 0; } }
+		public bool CanRedirect { get { return (TransferModes & enumTransferModes.TRANSFER_REDIRECT) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein verbundener Anruf in seinem derzeitigen Zustand für einen zweiten Anruf gehalten werden kann.
 		/// </summary>
@@ -2077,17 +2075,17 @@ namespace CALBEREL.Atlas.Telephony
 
 				switch (State)
 				{
-					case enumCallStates.ddcCallState_Connected:
-						return (lTransferModes.Value & enumTransferModes.ddcTransferModeConsultationSetup) != 0;
-					case enumCallStates.ddcCallState_OnHold:
+					case enumCallStates.CS_CONNECTED:
+						return (lTransferModes.Value & enumTransferModes.TRANSFER_CONSULTATION) != 0;
+					case enumCallStates.CS_ONHOLD:
 						// With a hidden dialtone call present, a held call may start a
 						// consultation unless it is in a conference, whatever the transfer modes
 						// say.
 						if (m_line.HideDialtoneCalls && m_line.FindHiddenDialtoneCall() != null)
 						{
-							return (lFlags.Value & (enumCallStateFlags.ddcCallStateFlag_ConferenceMaster | enumCallStateFlags.ddcCallStateFlag_ConferenceChild)) == 0;
+							return (lFlags.Value & (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD)) == 0;
 						}
-						return ((lTransferModes.Value & enumTransferModes.ddcTransferModeConsultationSetup) != 0) && (lFlags.Value & (enumCallStateFlags.ddcCallStateFlag_ConsultationMaster | enumCallStateFlags.ddcCallStateFlag_ConferenceMaster | enumCallStateFlags.ddcCallStateFlag_ConferenceChild)) == 0;
+						return ((lTransferModes.Value & enumTransferModes.TRANSFER_CONSULTATION) != 0) && (lFlags.Value & (enumCallStateFlags.CSA_CONSULTATION | enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD)) == 0;
 				}
 
 				return false;
@@ -2096,19 +2094,19 @@ namespace CALBEREL.Atlas.Telephony
 		/// <summary>
 		/// Gibt an, das zwei verbundene Anrufe verbunden werden können.
 		/// </summary>
-		public bool CanConsultationTransfer { get { return (TransferModes & enumTransferModes.ddcTransferModeConsultationSetup) != 0 && (Flags & (enumCallStateFlags.ddcCallStateFlag_ConsultationMaster | enumCallStateFlags.ddcCallStateFlag_ConsultationChild)) != 0; } }
+		public bool CanConsultationTransfer { get { return (TransferModes & enumTransferModes.TRANSFER_CONSULTATION) != 0 && (Flags & (enumCallStateFlags.CSA_CONSULTATION | enumCallStateFlags.CSA_CONSULTED)) != 0; } }
 		/// <summary>
 		/// Gibt an, dass ein neuer Anruf zu diesem Anruf aufgebaut werden kann.
 		/// </summary>
-		public bool CanConferenceSetup { get { return (TransferModes & enumTransferModes.ddcTransferModeConferenceSetup) != 0; } }
+		public bool CanConferenceSetup { get { return (TransferModes & enumTransferModes.TRANSFER_CONFERENCE) != 0; } }
 		/// <summary>
 		/// Gibt an, dass zwei verbundene Anrufe verbunden werden können.
 		/// </summary>
-		public bool CanConferenceConnect { get { return (TransferModes & enumTransferModes.ddcTransferModeConferenceSetup) != 0 && (((IATTLineBase)Line).State & enumLineStates.ddcLineStateHandset) != 0 && ((Flags & (enumCallStateFlags.ddcCallStateFlag_ConferenceMaster | enumCallStateFlags.ddcCallStateFlag_ConferenceChild)) == 0 || ((Flags & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)); } }
+		public bool CanConferenceConnect { get { return (TransferModes & enumTransferModes.TRANSFER_CONFERENCE) != 0 && (((IATTLineBase)Line).State & enumLineStates.LS_OFFHOOK) != 0 && ((Flags & (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD)) == 0 || ((Flags & enumCallStateFlags.CSA_CONF_MASTER) != 0)); } }
 		/// <summary>
 		/// Gibt an, das der Anruf an das Leitungssystem übergeben werden kann.
 		/// </summary>
-		public bool CanPhoneHandover { get { return (TransferModes & enumTransferModes.ddcTransferModePhoneHandover) != 0; } }
+		public bool CanPhoneHandover { get { return (TransferModes & enumTransferModes.TRANSFER_HANDOVER) != 0; } }
 		#endregion
 		//---------------------------------------------------------------------
 		#region Methoden zur Steuerung des Anrufs - synchron/asynchron/async+await
@@ -2124,7 +2122,7 @@ namespace CALBEREL.Atlas.Telephony
 			// same number that is dialled.
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
 			m_root.ACDial(m_line.VirtualLine.Guid, a_number, true);
-			m_root.TelephonyClient.Dial(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, a_number.GetCallNumber(enumCallNumberFormat.Instance), AsyncCallKey);
+			m_root.TelephonyClient.Dial(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE), AsyncCallKey);
 		}
 
 		/// <summary>
@@ -2145,7 +2143,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				// lOp.AsyncKey replaces AsyncCallKey so the server's result can be matched to this
 				// operation.
-				lOp.StartAsync(() => m_root.TelephonyClient.Dial(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, a_number.GetCallNumber(enumCallNumberFormat.Instance), lOp.AsyncKey));
+				lOp.StartAsync(() => m_root.TelephonyClient.Dial(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE), lOp.AsyncKey));
 			}
 			catch
 			{
@@ -2277,7 +2275,7 @@ namespace CALBEREL.Atlas.Telephony
 
 						// Fires Idle with the current state as old state and the same flags on
 						// both sides; after this m_bIdle is set and further events are muted.
-						FireOnCallChange(enumCallStates.ddcCallState_Idle, this.State, this.Flags, this.Flags, enumCallChange.ddcCallChangeFlags_ExternalClients, 0, 0);
+						FireOnCallChange(enumCallStates.CS_IDLE, this.State, this.Flags, this.Flags, enumCallChange.CC_STATE, 0, 0);
 
 						m_line.RemoveCall(this, false);
 					}
@@ -2416,7 +2414,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				// Only an offering call on an FMC line with a softphone in service tells the
 				// softphone about the answer.
-				if (State == enumCallStates.ddcCallState_Offering && Line.IsFmcLine())
+				if (State == enumCallStates.CS_SIGNALLING && Line.IsFmcLine())
 				{
 					IATTSoftphone lSoftphone = Line.Phone as IATTSoftphone;
 					if (lSoftphone != null && lSoftphone.IsInService)
@@ -2458,8 +2456,8 @@ namespace CALBEREL.Atlas.Telephony
 		public void TransferHold()
 		{
 			ThrowIdle();
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeHold, GetState(false), GetStateHistory(false), GetFlags(false), true);
-			m_root.TelephonyClient.Transfer(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.ddcTransferModeHold, null, AsyncCallKey);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_HOLD, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.TelephonyClient.Transfer(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.TRANSFER_HOLD, null, AsyncCallKey);
 		}
 
 		/// <summary>
@@ -2471,12 +2469,12 @@ namespace CALBEREL.Atlas.Telephony
 		internal IAsyncResult BeginHold(AsyncCallback a_callback, object a_state)
 		{
 			ThrowIdle();
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeHold, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_HOLD, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncOperation lOp = new AsyncOperation("Hold", a_callback, a_state);
 			try
 			{
-				lOp.StartAsync(() => m_root.TelephonyClient.Transfer(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.ddcTransferModeHold, null, lOp.AsyncKey));
+				lOp.StartAsync(() => m_root.TelephonyClient.Transfer(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.TRANSFER_HOLD, null, lOp.AsyncKey));
 			}
 			catch
 			{
@@ -2524,16 +2522,16 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeSwapHold, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_SWAPHOLD, GetState(false), GetStateHistory(false), GetFlags(false), true);
 			// The held call is passed as the source and the other call as the target; if neither
 			// call is on hold, nothing is sent and an exception is thrown.
-			if (State == enumCallStates.ddcCallState_OnHold)
+			if (State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeSwapHold, GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_SWAPHOLD, GuidStr, null, null, AsyncCallKey);
 			}
-			else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+			else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeSwapHold, lOtherCall.GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_SWAPHOLD, lOtherCall.GuidStr, null, null, AsyncCallKey);
 			}
 			else
 			{
@@ -2559,7 +2557,7 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeSwapHold, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_SWAPHOLD, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncOperation lOp = new AsyncOperation("SwapHold", a_callback, a_state);
 			try
@@ -2568,13 +2566,13 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					// The hold state is read again when the async work runs, which can be later
 					// than this check.
-					if (State == enumCallStates.ddcCallState_OnHold)
+					if (State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeSwapHold, GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_SWAPHOLD, GuidStr, null, null, lOp.AsyncKey);
 					}
-					else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+					else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeSwapHold, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_SWAPHOLD, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
 					}
 					else
 					{
@@ -2632,15 +2630,15 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeBlindTransfer, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_BLIND, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 			m_root.TelephonyClient.TransferToNumber(
 				m_line.GuidStrVirtualLine,
 				m_line.GuidStr,
 				GuidStr,
 				null, // newCallGuid not allowed, because of the transfer -> result of create conference and transfer is independend of cti impact (we don't have to check it even)
 				null,
-				(int)enumTransferModes.ddcTransferModeBlindTransfer,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				(int)enumTransferModes.TRANSFER_BLIND,
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2660,7 +2658,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeBlindTransfer, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_BLIND, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			AsyncOperation lOp = new AsyncOperation("TransferBlind", a_callback, a_state);
 			try
@@ -2671,8 +2669,8 @@ namespace CALBEREL.Atlas.Telephony
 										GuidStr,
 										null, // newCallGuid not allowed, because of the transfer -> result of create conference and transfer is independend of cti impact (we don't have to check it even)
 										null,
-										(int)enumTransferModes.ddcTransferModeBlindTransfer,
-										a_number.GetCallNumber(enumCallNumberFormat.Instance),
+										(int)enumTransferModes.TRANSFER_BLIND,
+										a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 										a_makeCallParams.Incognito(),
 										a_makeCallParams.UserUserInfo(),
 										a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2719,15 +2717,15 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeRedirect, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_REDIRECT, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 			m_root.TelephonyClient.TransferToNumber(
 				m_line.GuidStrVirtualLine,
 				m_line.GuidStr,
 				GuidStr,
 				null, // newCallGuid not allowed, because of the transfer -> result of create conference and transfer is independend of cti impact (we don't have to check it even)
 				null,
-				(int)enumTransferModes.ddcTransferModeRedirect,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				(int)enumTransferModes.TRANSFER_REDIRECT,
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2747,7 +2745,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeRedirect, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_REDIRECT, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			AsyncOperation lOp = new AsyncOperation("Redirect", a_callback, a_state);
 			try
@@ -2758,8 +2756,8 @@ namespace CALBEREL.Atlas.Telephony
 										GuidStr,
 										null, // newCallGuid not allowed, because of the transfer -> result of create conference and transfer is independend of cti impact (we don't have to check it even)
 										null,
-										(int)enumTransferModes.ddcTransferModeRedirect,
-										a_number.GetCallNumber(enumCallNumberFormat.Instance),
+										(int)enumTransferModes.TRANSFER_REDIRECT,
+										a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 										a_makeCallParams.Incognito(),
 										a_makeCallParams.UserUserInfo(),
 										a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2813,15 +2811,15 @@ namespace CALBEREL.Atlas.Telephony
 			ATTCltRoot.AddOptionString(ref lCallInfo, "NewCallerAddress", a_sNewCallerAddress);
 
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeRedirect, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_REDIRECT, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 			m_root.TelephonyClient.TransferToNumber(
 				m_line.GuidStrVirtualLine,
 				m_line.GuidStr,
 				GuidStr,
 				null, // newCallGuid not allowed, because of the transfer -> result of create conference and transfer is independend of cti impact (we don't have to check it even)
 				null,
-				(int)enumTransferModes.ddcTransferModeRedirect,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				(int)enumTransferModes.TRANSFER_REDIRECT,
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2843,7 +2841,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConsultationSetup, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONSULTATION, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			// here it seems like we have to check on (hidden!) dialtone, because of the grandstream which deletes their dialtone stub after digit input!
 			// become hidden dialtone call, if present
@@ -2869,8 +2867,8 @@ namespace CALBEREL.Atlas.Telephony
 				GuidStr,
 				a_newCallGuid.ToString(),
 				null,
-				(int)enumTransferModes.ddcTransferModeConsultationSetup,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				(int)enumTransferModes.TRANSFER_CONSULTATION,
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -2890,7 +2888,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConsultationSetup, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONSULTATION, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			AsyncNewCallOperation lOp = new AsyncNewCallOperation("ConsultationSetup", a_callback, a_state, 1, a_makeCallParams);
 
@@ -2932,8 +2930,8 @@ namespace CALBEREL.Atlas.Telephony
 										GuidStr,
 										lOp.CallGuids[0].ToString(),
 										null,
-										(int)enumTransferModes.ddcTransferModeConsultationSetup,
-										a_number.GetCallNumber(enumCallNumberFormat.Instance),
+										(int)enumTransferModes.TRANSFER_CONSULTATION,
+										a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 										a_makeCallParams.Incognito(),
 										a_makeCallParams.UserUserInfo(),
 										a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -3006,14 +3004,14 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConsultationSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
-			if (State == enumCallStates.ddcCallState_OnHold)
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONSULTATION, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			if (State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConsultationSetup, lOtherCall.GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONSULTATION, lOtherCall.GuidStr, null, null, AsyncCallKey);
 			}
-			else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+			else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConsultationSetup, GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONSULTATION, GuidStr, null, null, AsyncCallKey);
 			}
 			else
 			{
@@ -3039,20 +3037,20 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConsultationSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONSULTATION, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncOperation lOp = new AsyncOperation("ConsultationTransfer", a_callback, a_state);
 			try
 			{
 				lOp.StartAsync(() =>
 				{
-					if (State == enumCallStates.ddcCallState_OnHold)
+					if (State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConsultationSetup, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONSULTATION, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
 					}
-					else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+					else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConsultationSetup, GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONSULTATION, GuidStr, null, null, lOp.AsyncKey);
 					}
 					else
 					{
@@ -3105,7 +3103,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.ddcTransferModeConferenceConnect : enumTransferModes.ddcTransferModeConferenceSetup;
+			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.TRANSFER_CONFERENCE_AUTO : enumTransferModes.TRANSFER_CONFERENCE;
 			m_root.ACTransfer(m_line.VirtualLine.Guid, lMode, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			// creates unpublished call object
@@ -3119,7 +3117,7 @@ namespace CALBEREL.Atlas.Telephony
 				a_newCallGuidConfChild.ToString(),
 				a_newCallGuidConfMaster.ToString(),
 				(int)lMode,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -3146,7 +3144,7 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConferenceSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONFERENCE, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			// An empty master Guid is replaced with a fresh one, so the server always gets a
 			// master Guid.
@@ -3155,13 +3153,13 @@ namespace CALBEREL.Atlas.Telephony
 				a_newCallGuidConfMaster = ATGuid.NewGuid();
 			}
 
-			if (State == enumCallStates.ddcCallState_OnHold)
+			if (State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, a_newCallGuidConfMaster.ToString(), (int)enumTransferModes.ddcTransferModeConferenceSetup, lOtherCall.GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, a_newCallGuidConfMaster.ToString(), (int)enumTransferModes.TRANSFER_CONFERENCE, lOtherCall.GuidStr, null, null, AsyncCallKey);
 			}
-			else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+			else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, a_newCallGuidConfMaster.ToString(), (int)enumTransferModes.ddcTransferModeConferenceSetup, GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, a_newCallGuidConfMaster.ToString(), (int)enumTransferModes.TRANSFER_CONFERENCE, GuidStr, null, null, AsyncCallKey);
 			}
 			else
 			{
@@ -3183,7 +3181,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.ddcTransferModeConferenceConnect : enumTransferModes.ddcTransferModeConferenceSetup;
+			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.TRANSFER_CONFERENCE_AUTO : enumTransferModes.TRANSFER_CONFERENCE;
 			m_root.ACTransfer(m_line.VirtualLine.Guid, lMode, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			// creates unpublished call object
@@ -3196,7 +3194,7 @@ namespace CALBEREL.Atlas.Telephony
 				a_newCall.ToString(),
 				null,
 				(int)lMode,
-				a_number.GetCallNumber(enumCallNumberFormat.Instance),
+				a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 				a_makeCallParams.Incognito(),
 				a_makeCallParams.UserUserInfo(),
 				a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -3221,15 +3219,15 @@ namespace CALBEREL.Atlas.Telephony
 
 			// No idle check here, unlike the other two-call methods; the conference master of the
 			// two calls is sent as the target.
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConferenceSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONFERENCE, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
-			if ((GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)
+			if ((GetFlags(true) & enumCallStateFlags.CSA_CONF_MASTER) != 0)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConferenceSetup, GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONFERENCE, GuidStr, null, null, AsyncCallKey);
 			}
-			else if ((lOtherCall.GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)
+			else if ((lOtherCall.GetFlags(true) & enumCallStateFlags.CSA_CONF_MASTER) != 0)
 			{
-				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConferenceSetup, lOtherCall.GuidStr, null, null, AsyncCallKey);
+				m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONFERENCE, lOtherCall.GuidStr, null, null, AsyncCallKey);
 			}
 			else
 			{
@@ -3250,13 +3248,13 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			ThrowIdle();
 			a_number = ATTCallNumber.AutoUpdate(a_number, m_line.CnoService);
-			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.ddcTransferModeConferenceConnect : enumTransferModes.ddcTransferModeConferenceSetup;
+			enumTransferModes lMode = a_bAutoConnect ? enumTransferModes.TRANSFER_CONFERENCE_AUTO : enumTransferModes.TRANSFER_CONFERENCE;
 			m_root.ACTransfer(m_line.VirtualLine.Guid, lMode, GetState(false), GetStateHistory(false), GetFlags(false), a_number, true);
 
 			AsyncNewCallOperation lOp = null;
 			// If this call is already the conference master, only a child call is created;
 			// otherwise a master and a child are created.
-			if ((GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)
+			if ((GetFlags(true) & enumCallStateFlags.CSA_CONF_MASTER) != 0)
 			{
 				lOp = new AsyncNewCallOperation("ConferenceSetup", a_callback, a_state, 1, a_makeCallParams);
 				lOp.ConfChildIndex = 0;
@@ -3294,7 +3292,7 @@ namespace CALBEREL.Atlas.Telephony
 										lOp.ConfChildGuidString,
 										lOp.ConfMasterGuidString,
 										(int)lMode,
-										a_number.GetCallNumber(enumCallNumberFormat.Instance),
+										a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
 										a_makeCallParams.Incognito(),
 										a_makeCallParams.UserUserInfo(),
 										a_makeCallParams.CallDataSerialize(m_line.CnoService),
@@ -3334,7 +3332,7 @@ namespace CALBEREL.Atlas.Telephony
 			ThrowIdle();
 			lOtherCall.ThrowIdle();
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConferenceSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONFERENCE, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncNewCallOperation lOp = new AsyncNewCallOperation("ConferenceSetup", a_callback, a_state, 1, a_makeCallParams);
 
@@ -3350,13 +3348,13 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				lOp.StartAsync(() =>
 				{
-					if (State == enumCallStates.ddcCallState_OnHold)
+					if (State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, lOp.ConfMasterGuidString, (int)enumTransferModes.ddcTransferModeConferenceSetup, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, lOp.ConfMasterGuidString, (int)enumTransferModes.TRANSFER_CONFERENCE, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
 					}
-					else if (lOtherCall.State == enumCallStates.ddcCallState_OnHold)
+					else if (lOtherCall.State == enumCallStates.CS_ONHOLD)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, lOp.ConfMasterGuidString, (int)enumTransferModes.ddcTransferModeConferenceSetup, GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, lOp.ConfMasterGuidString, (int)enumTransferModes.TRANSFER_CONFERENCE, GuidStr, null, null, lOp.AsyncKey);
 					}
 					else
 					{
@@ -3468,20 +3466,20 @@ namespace CALBEREL.Atlas.Telephony
 				throw new ArgumentNullException("a_otherCall", "IntCall.BeginConferenceConnect");
 			}
 
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeConferenceSetup, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_CONFERENCE, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncOperation lOp = new AsyncOperation("ConferenceConnect", a_callback, a_state);
 			try
 			{
 				lOp.StartAsync(() =>
 				{
-					if ((GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)
+					if ((GetFlags(true) & enumCallStateFlags.CSA_CONF_MASTER) != 0)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConferenceSetup, GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, lOtherCall.GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONFERENCE, GuidStr, null, null, lOp.AsyncKey);
 					}
-					else if ((lOtherCall.GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_ConferenceMaster) != 0)
+					else if ((lOtherCall.GetFlags(true) & enumCallStateFlags.CSA_CONF_MASTER) != 0)
 					{
-						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.ddcTransferModeConferenceSetup, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
+						m_root.TelephonyClient.TransferToCall(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, null, null, (int)enumTransferModes.TRANSFER_CONFERENCE, lOtherCall.GuidStr, null, null, lOp.AsyncKey);
 					}
 					else
 					{
@@ -3528,12 +3526,12 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			// The rights check uses the blind transfer mode, but the request is sent as a phone
 			// handover.
-			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.ddcTransferModeBlindTransfer, GetState(false), GetStateHistory(false), GetFlags(false), true);
+			m_root.ACTransfer(m_line.VirtualLine.Guid, enumTransferModes.TRANSFER_BLIND, GetState(false), GetStateHistory(false), GetFlags(false), true);
 
 			AsyncOperation lOp = new AsyncOperation("PhoneHandover", a_callback, a_state);
 			try
 			{
-				lOp.StartAsync(() => m_root.TelephonyClient.TransferToTarget(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.ddcTransferModePhoneHandover, a_destination, null, lOp.AsyncKey));
+				lOp.StartAsync(() => m_root.TelephonyClient.TransferToTarget(m_line.GuidStrVirtualLine, m_line.GuidStr, GuidStr, (int)enumTransferModes.TRANSFER_HANDOVER, a_destination, null, lOp.AsyncKey));
 			}
 			catch
 			{
@@ -3579,7 +3577,7 @@ namespace CALBEREL.Atlas.Telephony
 		#endregion
 
 		//---------------------------------------------------------------------
-		internal void UpdateHistory(enumCallNumbers a_nChangedNumbers = enumCallNumbers.ddcCallNumberAllParties, enumCallInfo a_nChangedInfos = enumCallInfo.ddcCallInfos_FULL)
+		internal void UpdateHistory(enumCallNumbers a_nChangedNumbers = enumCallNumbers.CN_ALL_MASK, enumCallInfo a_nChangedInfos = enumCallInfo.CALLINFO_MASK)
 		{
 			try
 			{
@@ -3590,17 +3588,17 @@ namespace CALBEREL.Atlas.Telephony
 					var lActNumber = GetCallNumberPartner(false, true);
 					// With the capability flag, the current partner seeds the history only while
 					// it is empty; later entries come from the transfer list.
-					if ((a_nChangedNumbers & enumCallNumbers.ddcCallNumberPartner) != 0 &&
+					if ((a_nChangedNumbers & enumCallNumbers.CN_PARTNER) != 0 &&
 						m_partnerNumberHistory.Count == 0 &&
 						!ATTCallNumber.IsNullOrEmpty(lActNumber))
 					{
 						m_partnerNumberHistory.Add(Tuple.Create(ATTCallNumber.ReadOnly(lActNumber), (bool?)null));
 					}
 
-					if ((a_nChangedInfos & enumCallInfo.ddcCallInfo16_Conf_Number_Of_Calls) != 0)
+					if ((a_nChangedInfos & enumCallInfo.CALLINFO_TRANSFERS_NUMBER) != 0)
 					{
 						var tTransfers = CallTransfers.Where(p =>
-							p.PartyType == enumCallNumbers.ddcCallNumberPartner &&
+							p.PartyType == enumCallNumbers.CN_PARTNER &&
 							!ATTCallNumber.IsNullOrEmpty(p.Number));
 
 						var lResultList = new List<Tuple<ATTCallNumber, bool?>>();
@@ -3641,7 +3639,7 @@ namespace CALBEREL.Atlas.Telephony
 				}
 				else
 				{
-					if ((a_nChangedNumbers & enumCallNumbers.ddcCallNumberPartner) != 0)
+					if ((a_nChangedNumbers & enumCallNumbers.CN_PARTNER) != 0)
 					{
 						var lActNumber = GetCallNumberPartner(false, true);
 						if (lActNumber != null)
@@ -3658,9 +3656,9 @@ namespace CALBEREL.Atlas.Telephony
 						}
 					}
 
-					if ((a_nChangedInfos & enumCallInfo.ddcCallInfo6_Name_Of_Partner) != 0)
+					if ((a_nChangedInfos & enumCallInfo.CALLINFO_PARTNER_NAME) != 0)
 					{
-						var lActParty = GetCallParty(enumCallNumbers.ddcCallNumberPartner, true);
+						var lActParty = GetCallParty(enumCallNumbers.CN_PARTNER, true);
 						if (lActParty != null && !ATTCallNumber.IsNullOrEmpty(lActParty.Number) && !string.IsNullOrWhiteSpace(lActParty.Name))
 						{
 							// The party history is searched by number, but a changed name is
@@ -3695,7 +3693,7 @@ namespace CALBEREL.Atlas.Telephony
 
 				if (a_nNewState != null)
 				{
-					if (a_nNewState.Value != enumCallStates.ddcCallState_Connected)
+					if (a_nNewState.Value != enumCallStates.CS_CONNECTED)
 					{
 						return;
 					}
@@ -3708,7 +3706,7 @@ namespace CALBEREL.Atlas.Telephony
 					// roundtrip from this client)
 
 					if (m_activeSnapShot != null &&
-						(m_activeSnapShot.CallStateHistory[m_hCall] & enumCallStates.ddcCallState_Connected) != 0)
+						(m_activeSnapShot.CallStateHistory[m_hCall] & enumCallStates.CS_CONNECTED) != 0)
 					{
 						m_dtConnected = TimeStarted;
 					}
@@ -3736,7 +3734,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				// NO destructing order here: if OnCallChange handler reads informations it expectes given data (handover for example in delete event)
 
-				if (a_nNewState == enumCallStates.ddcCallState_Idle)
+				if (a_nNewState == enumCallStates.CS_IDLE)
 				{
 					// The idle flag is set before handlers run, so handlers see IsIdle, while
 					// State still resolves to Idle through IsIdle.
@@ -3815,7 +3813,7 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					enumTelErrors lErrorInfo;
-					if (GetInfoT<enumTelErrors>(enumCallInfo.ddcCallInfo25_CallStateCause, out lErrorInfo))
+					if (GetInfoT<enumTelErrors>(enumCallInfo.CALLINFO_LAST_ERROR, out lErrorInfo))
 					{
 						return lErrorInfo;
 					}
@@ -3837,9 +3835,9 @@ namespace CALBEREL.Atlas.Telephony
 				try
 				{
 					string lValue;
-					if (GetInfoT<string>(enumCallInfo.ddcCallInfo24_CallAssistNumber, out lValue))
+					if (GetInfoT<string>(enumCallInfo.CALLINFO_ASSISTED_NUMBER, out lValue))
 					{
-						return new ATTCallNumber(lValue, m_line.CnoService, enumCallNumbers.ddcCallNumberPartner, false);
+						return new ATTCallNumber(lValue, m_line.CnoService, enumCallNumbers.CN_PARTNER, false);
 					}
 				}
 				catch

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.ComponentModel;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Resource;
@@ -436,7 +436,7 @@ namespace CALBEREL.Atlas.Telephony
         private void m_service_OnDisconnected(object sender, ATEventArg<string> e)
         {
             Log.INFO("TELEPHONY disconnected");
-            InternalDisconnect(true/*autoReconnect*/, enumServiceChangeReason.ConnectionLost);
+            InternalDisconnect(true/*autoReconnect*/, enumServiceChangeReason.SCR_CLT_TCPCONNECTION_CLOSED);
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace CALBEREL.Atlas.Telephony
                 catch { }
                 // With no service or on error the oldest version is assumed, so version-gated
                 // calls take their older path.
-                return ATClientVersionInfo.ServerVersion600;
+                return CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
             }
         }
         internal ATClientUserInfo ClientUserInfo
@@ -577,7 +577,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 if (!IsCltConnection)
                     return TimeSpan.Zero;
-                if (ClientVersion < ATClientVersionInfo.ServerVersion910)
+                if (ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                     return null;
 
                 lock (m_clientToServerClockDifferenceLock)
@@ -668,7 +668,7 @@ namespace CALBEREL.Atlas.Telephony
                         int tModifyTime;
                         // From ServerVersion630 on, the server also gets the known ModifyTime (0
                         // when nothing is cached) and the stream version as an option.
-                        if (ClientVersion >= ATClientVersionInfo.ServerVersion630)
+                        if (ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                         {
                             string strOpt = null;
                             if (cnoService.CnoServiceCurrentStreamVersion() > 0)
@@ -925,7 +925,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 try
                 {
-                    l.InternalDeinit(enumTelErrors.OK, "", a_nReason);
+                    l.InternalDeinit(enumTelErrors.TEL_ERROR_NONE, "", a_nReason);
                 }
                 catch { }
             }
@@ -984,7 +984,7 @@ namespace CALBEREL.Atlas.Telephony
             if (!IsCltConnection)
                 return;
 
-            List<IntVirtualLine> needPrimaryLine = VirtualLines.Where(x => x.Type != enumVirtualLineType.System && x.GetPrimaryLine == null).ToList();
+            List<IntVirtualLine> needPrimaryLine = VirtualLines.Where(x => x.Type != enumVirtualLineType.VLTYPE_SYSTEM && x.GetPrimaryLine == null).ToList();
             try
             {
                 int[] numberOfPrimaryLines;
@@ -1254,11 +1254,11 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns></returns>
         public bool TryAccess(ATTIAccess a_access, string a_accessCode)
         {
-            // ATTIAccess.None always passes. An area without a stored code is open, and every
+            // ATTIAccess.Empty always passes. An area without a stored code is open, and every
             // requested area that has a code must match the same a_accessCode. Example: with
             // Connection locked with "A" and VirtualLine open, TryAccess(Connection | VirtualLine,
             // "A") is true and with "B" false.
-            if (a_access == ATTIAccess.None)
+            if (a_access == ATTIAccess.Empty)
                 return true;
 
             if ((a_access & ATTIAccess.Connection) != 0 && m_accessCode_Connection != null
@@ -1481,7 +1481,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns></returns>
         public ArrayList Query(string a_LineAddress, enumVirtualLineType a_typeMask)
         {
-            if ((a_typeMask & enumVirtualLineType.Conference) != 0)
+            if ((a_typeMask & enumVirtualLineType.VLTYPE_DYNAMIC) != 0)
                 throw new NotSupportedException();
 
             // Refreshed first so that lines without a primary line so far can still match. The
@@ -1514,7 +1514,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns></returns>
         public ArrayList Query(ATTCallNumber a_number, bool a_bCompareEnd, enumVirtualLineType a_typeMask)
         {
-            if ((a_typeMask & enumVirtualLineType.Conference) != 0)
+            if ((a_typeMask & enumVirtualLineType.VLTYPE_DYNAMIC) != 0)
                 throw new NotSupportedException();
 
             // Refreshed first for the same reason as the address query. One ATTCallNumber is
@@ -1601,19 +1601,19 @@ namespace CALBEREL.Atlas.Telephony
             {
                 switch (a_virtualLine.Type)
                 {
-                    case enumVirtualLineType.VirtualLine:
+                    case enumVirtualLineType.VLTYPE_STATIC:
                         return a_virtualLine.PrimaryLine.IsConfernceLine() ?
-                                        (a_filter & ATTQueryFilter.Conference) != ATTQueryFilter.None :
-                                        (a_filter & ATTQueryFilter.CTI) != ATTQueryFilter.None;
-                    case enumVirtualLineType.Conference:
-                        return (a_filter & ATTQueryFilter.CTI_Dynamic) != ATTQueryFilter.None;
-                    case enumVirtualLineType.PhoneDevice:
-                        if ((a_virtualLine.Flags & enumVirtualLineFlags.Remote) != 0)
-                            return (a_filter & (((a_virtualLine.Flags & enumVirtualLineFlags.Dedicated) == 0) ? ATTQueryFilter.AnyDevice : ATTQueryFilter.AnyDeviceStandalone)) != ATTQueryFilter.None;
+                                        (a_filter & ATTQueryFilter.Conference) != ATTQueryFilter.Empty :
+                                        (a_filter & ATTQueryFilter.CTI) != ATTQueryFilter.Empty;
+                    case enumVirtualLineType.VLTYPE_DYNAMIC:
+                        return (a_filter & ATTQueryFilter.CTI_Dynamic) != ATTQueryFilter.Empty;
+                    case enumVirtualLineType.VLTYPE_REMOTE:
+                        if ((a_virtualLine.Flags & enumVirtualLineFlags.VLFLAGS_ANYDEVICE) != 0)
+                            return (a_filter & (((a_virtualLine.Flags & enumVirtualLineFlags.VLFLAGS_ANYDEVICE_STANDALONE) == 0) ? ATTQueryFilter.AnyDevice : ATTQueryFilter.AnyDeviceStandalone)) != ATTQueryFilter.Empty;
                         break;
-                    case enumVirtualLineType.System:
+                    case enumVirtualLineType.VLTYPE_SYSTEM:
                         // not for external use
-                        return (a_filter & ATTQueryFilter.System) != ATTQueryFilter.None;
+                        return (a_filter & ATTQueryFilter.System) != ATTQueryFilter.Empty;
                 }
             }
             catch { }
@@ -2077,14 +2077,14 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         private void EvtOnAuxSrvEventsInfo(TelephonyEventOnAuxSrvEventsInfo a_event)
         {
-            if (((int)a_event.Flags & (/*enumAuxSrvFlags.RegisterEvents*/4 | /*enumAuxSrvFlags.RegisterKeys*/8)) != 0)
+            if (((int)a_event.Flags & (/*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_REGISTER*/4 | /*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER*/8)) != 0)
             {
                 IntAuxSrvEventsKeyTable table = new IntAuxSrvEventsKeyTable();
                 table.CmdRange(IntAuxSrvEventsKeyTable.CmdEnum.Add, a_event.EventIds, a_event.Keys);
 
                 if (ATTCltRoot.Log.IsDebugEnabled)
                 {
-                    if (((int)a_event.Flags & /*enumAuxSrvFlags.RegisterEvents*/4) != 0)
+                    if (((int)a_event.Flags & /*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_REGISTER*/4) != 0)
                         ATTCltRoot.Log.LOG_DEBUGHIGH("CALBEREL.Atlas.Telephony.IntCltConnection.EvtOnAuxSrvEventsInfo", "register: {0}", table.Trace());
                     else
                         ATTCltRoot.Log.LOG_DEBUGHIGH("CALBEREL.Atlas.Telephony.IntCltConnection.EvtOnAuxSrvEventsInfo", "unregister: {0}", table.Trace());
@@ -2099,15 +2099,15 @@ namespace CALBEREL.Atlas.Telephony
                         ATTAuxSrvEventsServer auxSrvEventsServer = AuxSrv_FindEventsServer((int)iterEventId.Key);
                         if (auxSrvEventsServer != null)
                             auxSrvEventsServer.FireOnRegister((ArrayList)iterEventId.Value,
-                                                 ((int)a_event.Flags & /*enumAuxSrvFlags.RegisterEvents*/4) != 0);
+                                                 ((int)a_event.Flags & /*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_REGISTER*/4) != 0);
                     }
                 }
             }
-            if (((int)a_event.Flags & (/*enumAuxSrvFlags.ActiveEvents,*/1 | /*enumAuxSrvFlags.InactiveEvents*/2)) != 0)
+            if (((int)a_event.Flags & (/*enumAuxSrvFlags.AUXSRVFLAGS_ACTIVE,*/1 | /*enumAuxSrvFlags.AUXSRVFLAGS_INACTIVE*/2)) != 0)
             {
                 if (ATTCltRoot.Log.IsDebugEnabled)
                 {
-                    if (((int)a_event.Flags & (/*enumAuxSrvFlags.ActiveEvents,*/1)) != 0)
+                    if (((int)a_event.Flags & (/*enumAuxSrvFlags.AUXSRVFLAGS_ACTIVE,*/1)) != 0)
                         ATTCltRoot.Log.LOG_DEBUGHIGH("CALBEREL.Atlas.Telephony.IntCltConnection.EvtOnAuxSrvEventsInfo",
                                                      "active: {0}", a_event.EventIds);
                     else
@@ -2121,7 +2121,7 @@ namespace CALBEREL.Atlas.Telephony
                     {
                         ATTAuxSrvEventsClient auxSrvEventsClient = AuxSrv_FindEventsClient(nEventId);
                         if (auxSrvEventsClient != null)
-                            auxSrvEventsClient.FireOnActive(((int)a_event.Flags & (/*enumAuxSrvFlags.ActiveEvents,*/1)) != 0);
+                            auxSrvEventsClient.FireOnActive(((int)a_event.Flags & (/*enumAuxSrvFlags.AUXSRVFLAGS_ACTIVE,*/1)) != 0);
                     }
                 }
             }
@@ -2161,20 +2161,20 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACOwner(ATGuid a_guidVirtualLine, bool a_bThrow) { return true; }
+        protected internal virtual bool ACOwner(ATGuid a_guidVirtualLine, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACMonitor(ATGuid a_guidVirtualLine, bool a_bThrow) { return true; }
+        protected internal virtual bool ACMonitor(ATGuid a_guidVirtualLine, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_number"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACDial(ATGuid a_guidVirtualLine, ATTCallNumber a_number, bool a_bThrow) { return true; }
+        protected internal virtual bool ACDial(ATGuid a_guidVirtualLine, ATTCallNumber a_number, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
@@ -2230,26 +2230,26 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_pickupGroupID"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACLinePickupGroup(ATGuid a_guidVirtualLine, string a_pickupGroupID, bool a_bThrow) { return true; }
+        protected internal virtual bool ACLinePickupGroup(ATGuid a_guidVirtualLine, string a_pickupGroupID, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_target"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACLinePickupDirected(ATGuid a_guidVirtualLine, ATTCallNumber a_target, bool a_bThrow) { return true; }
+        protected internal virtual bool ACLinePickupDirected(ATGuid a_guidVirtualLine, ATTCallNumber a_target, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACGetLineState(ATGuid a_guidVirtualLine, bool a_bThrow) { return true; }
+        protected internal virtual bool ACGetLineState(ATGuid a_guidVirtualLine, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACGetCallState(ATGuid a_guidVirtualLine, bool a_bThrow) { return true; }
+        protected internal virtual bool ACGetCallState(ATGuid a_guidVirtualLine, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
@@ -2278,14 +2278,14 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_nFeature"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACGetFeatureForward(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, bool a_bThrow) { return true; }
+        protected internal virtual bool ACGetFeatureForward(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
         /// <param name="a_nFeature"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACGetFeatureForwardNumber(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, bool a_bThrow) { return true; }
+        protected internal virtual bool ACGetFeatureForwardNumber(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
@@ -2293,7 +2293,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_target"></param>
         /// <param name="a_bThrow"></param>
         /// <returns></returns>
-        protected internal virtual bool ACSetFeatureForward(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, ATTCallNumber a_target, bool a_bThrow) { return true; }
+        protected internal virtual bool ACSetFeatureForward(ATGuid a_guidVirtualLine, enumFeatures a_nFeature, ATTCallNumber a_target = null, bool a_bThrow = true) { return true; }
         /// <summary>
         /// </summary>
         /// <param name="a_guidVirtualLine"></param>
@@ -2492,12 +2492,12 @@ namespace CALBEREL.Atlas.Telephony
                 //
                 a_table.Export(IntAuxSrvEventsKeyTable.CmdEnum.Remove, out eventIds, out strKeys);
                 if (eventIds.Length != 0)
-                    TelephonyClient.AuxSrvUpdateEventsClient(eventIds, strKeys, (int)(/*enumAuxSrvFlags.RegisterKeys*/8 | a_nFlags));
+                    TelephonyClient.AuxSrvUpdateEventsClient(eventIds, strKeys, (int)(/*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_UNREGISTER*/8 | a_nFlags));
 
                 // register
                 a_table.Export(IntAuxSrvEventsKeyTable.CmdEnum.Add, out eventIds, out strKeys);
                 if (eventIds.Length != 0)
-                    TelephonyClient.AuxSrvUpdateEventsClient(eventIds, strKeys, (int)(/*enumAuxSrvFlags.RegisterEvents*/4 | a_nFlags));
+                    TelephonyClient.AuxSrvUpdateEventsClient(eventIds, strKeys, (int)(/*enumAuxSrvFlags.AUXSRVFLAGS_KEYS_REGISTER*/4 | a_nFlags));
                 //
                 a_table.Clear();
             }
@@ -2668,12 +2668,12 @@ namespace CALBEREL.Atlas.Telephony
                 //
                 a_table.Export(IntAuxSrvEventsKeyTable.CmdEnum.Remove, out eventIds);
                 if (eventIds.Length != 0)
-                    TelephonyClient.AuxSrvUpdateEventsServer(eventIds, (int)/*enumAuxSrvFlags.InactiveEvents*/2);
+                    TelephonyClient.AuxSrvUpdateEventsServer(eventIds, (int)/*enumAuxSrvFlags.AUXSRVFLAGS_INACTIVE*/2);
 
                 // active
                 a_table.Export(IntAuxSrvEventsKeyTable.CmdEnum.Add, out eventIds);
                 if (eventIds.Length != 0)
-                    TelephonyClient.AuxSrvUpdateEventsServer(eventIds, (int)/*enumAuxSrvFlags.ActiveEvents*/1);
+                    TelephonyClient.AuxSrvUpdateEventsServer(eventIds, (int)/*enumAuxSrvFlags.AUXSRVFLAGS_ACTIVE*/1);
 
                 // clear
                 a_table.Clear();

@@ -126,7 +126,7 @@ namespace CALBEREL.Atlas.Telephony
             m_sAddress = a_sAddress;
             m_sProvider = a_sProvider;
             // Lines of a dialog-plan virtual line are never primary, whatever the caller passes.
-            m_bPimaryLine = a_bPimaryLine && (m_virtualLine.Type != enumVirtualLineType.DialogPlan);
+            m_bPimaryLine = a_bPimaryLine && (m_virtualLine.Type != enumVirtualLineType.VLTYPE_SYSTEM);
 
             // Dialtone and Alerting calls stay unpublished by default; see CanPublishCall.
             HideDialtoneCalls = true;
@@ -165,7 +165,7 @@ namespace CALBEREL.Atlas.Telephony
         {
             get
             {
-                return (CallInfos & enumCallInfo.PartnerNumberHistory) != 0;
+                return (CallInfos & enumCallInfo.CALLINFO_PARTNER_CALLS) != 0;
             }
         }
         internal string GuidStr
@@ -239,15 +239,15 @@ namespace CALBEREL.Atlas.Telephony
             ATTEventFilter ef = new ATTEventFilter();
             if (m_agent != null)
             {
-                ef.AgentChangeFilter |= enumAgentChange.NewState;
-                ef.EventFilter |= enumEventFilter.AgentChange;
+                ef.AgentChangeFilter |= enumAgentChange.AC_STATE;
+                ef.EventFilter |= enumEventFilter.EVTFLT_AGENTCHANGE;
             }
             if (m_phones.Count > 0)
             {
                 // ~0 sets every phone change bit.
                 ef.PhoneChangeFilter = (enumPhoneChange)(~0);
-                ef.EventFilter |= enumEventFilter.PhoneChange | enumEventFilter.Feature;
-                ef.FeatureFilter |= enumFeatures.All;
+                ef.EventFilter |= enumEventFilter.EVTFLT_PHONECHANGE | enumEventFilter.EVTFLT_FEATURES;
+                ef.FeatureFilter |= enumFeatures.FEATURE_MASK;
             }
             return ef;
         }
@@ -289,10 +289,10 @@ namespace CALBEREL.Atlas.Telephony
                             ss.ModifyCallCaps((enumCallStateFlags)0, (enumTransferModes)0, false);
                             // Every call in the snapshot, unfiltered, is set to Idle so listeners
                             // see each call end.
-                            var calls = (int[])ss.get_Calls(enumSortMode.DialogPlan, enumFilterCalls.NotSet, (enumCallChange)0);
+                            var calls = (int[])ss.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, (enumCallChange)0);
                             foreach (int hCall in calls)
                             {
-                                ss.set_CallState(hCall, enumCallStates.Idle);
+                                ss.set_CallState(hCall, enumCallStates.CS_IDLE);
                             }
 
                             InitSnapShotSinks();
@@ -346,7 +346,7 @@ namespace CALBEREL.Atlas.Telephony
             foreach (IntCall c in list)
             {
                 c.FireOnCallChange(
-                    enumCallStates.Idle,
+                    enumCallStates.CS_IDLE,
                     (enumCallStates)0,
                     (enumCallStateFlags)0,
                     (enumCallStateFlags)0,
@@ -357,7 +357,7 @@ namespace CALBEREL.Atlas.Telephony
 
             // OnLineClose is raised only for a real reason. FireOnLineClose passes NotSet when the
             // line was already closed, so the application is not told twice.
-            if (a_nReason != enumServiceChangeReason.NotSet)
+            if (a_nReason != enumServiceChangeReason.SCR_NONE)
             {
                 try
                 {
@@ -481,7 +481,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
 
                 // Built through CnoService, which re-enters m_capsLock for reading.
-                m_cnoAddress = new ATTCallNumber(m_sAddress, CnoService, enumCallNumbers.Caller);
+                m_cnoAddress = new ATTCallNumber(m_sAddress, CnoService, enumCallNumbers.CN_LINE);
             }
             finally { m_capsLock.ExitWriteLock(); }
         }
@@ -552,7 +552,7 @@ namespace CALBEREL.Atlas.Telephony
             }
 
             m_listNewCalls.Remove(a_call);
-            if (a_newOnly && (a_call.State != enumCallStates.Disconnected))
+            if (a_newOnly && (a_call.State != enumCallStates.CS_IDLED))
             {
                 return;
             }
@@ -599,7 +599,7 @@ namespace CALBEREL.Atlas.Telephony
             }
             // Consecutive indexes are only checked when the event filter is None and neither index
             // is -1, with a few exempt values; a gap is only logged.
-            ATTCltRoot.Log.Assert((m_eventFilter.EventFilter != enumEventFilter.None) || (a_nEventIdx == 6669) || (a_nEventIdx == -1) || (m_nEventIdx == -1) || (a_nEventIdx == (m_nEventIdx + 1)),
+            ATTCltRoot.Log.Assert((m_eventFilter.EventFilter != enumEventFilter.EVTFLT_MISSING) || (a_nEventIdx == 6669) || (a_nEventIdx == -1) || (m_nEventIdx == -1) || (a_nEventIdx == (m_nEventIdx + 1)),
                 "CALBEREL.Atlas.Telephony.IntLine.FireOnPhoneSnapshot", "invalid event-index: current={0}, event={1}", m_nEventIdx, a_nEventIdx);
             // The snapshot COM object is used from the MTA; a wrong apartment is only logged.
             ATTCltRoot.Log.Assert(Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA, "CALBEREL.Atlas.Telephony.IntLine.FireOnPhoneSnapshot", "No MTA");
@@ -627,7 +627,7 @@ namespace CALBEREL.Atlas.Telephony
                         }
                         // With no filter the data is used as received. Otherwise ModifyData
                         // applies the line's filter before any event is derived.
-                        if (m_eventFilter.EventFilter != enumEventFilter.None)
+                        if (m_eventFilter.EventFilter != enumEventFilter.EVTFLT_MISSING)
                         {
                             ActiveSnapShot.ModifyData(
                                 m_eventFilter.EventFilter,
@@ -688,10 +688,10 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         void ILineConnection.FireOnLineError(enumTelErrors a_nError, string a_sText, string a_sAsyncData)
         {
-            if (a_nError == enumTelErrors.InternalError)
+            if (a_nError == enumTelErrors.TEL_ERROR_EXCEPTION)
             {
                 ATCSServices.SaveInvoke(OnPreLineChange, this, () => new ATEventArg<Tuple<enumLineStates, Exception>>(new Tuple<enumLineStates, Exception>(
-                    enumLineStates.Closed, AsyncOperation.CreateException(a_nError, a_sText))), true);
+                    enumLineStates.LS_UNKNOWN, AsyncOperation.CreateException(a_nError, a_sText))), true);
             }
 
             if (!IsOpen)
@@ -732,7 +732,7 @@ namespace CALBEREL.Atlas.Telephony
                     var asyncOp = ATTCltRoot.PopAsyncOperation(a_sAsyncData);
                     asyncOp?.SetAsCompleted(AsyncOperation.CreateException(a_nError, a_sText), false, false);
                 }
-                else if (a_nError == enumTelErrors.InternalError)
+                else if (a_nError == enumTelErrors.TEL_ERROR_EXCEPTION)
                 {
                     // InternalError without a known key is still shown as a line error.
                     if (OnLineError != null)
@@ -838,12 +838,12 @@ namespace CALBEREL.Atlas.Telephony
         void ILineConnection.FireOnLineClose(enumTelErrors a_nError, string a_sText, enumServiceChangeReason a_nReason)
         {
             ATCSServices.SaveInvoke(OnPreLineChange, this, () => new ATEventArg<Tuple<enumLineStates, Exception>>(new Tuple<enumLineStates, Exception>(
-                enumLineStates.Closed, AsyncOperation.CreateException(a_nError, a_sText))), true);
+                enumLineStates.LS_UNKNOWN, AsyncOperation.CreateException(a_nError, a_sText))), true);
 
             if (!IsOpen)
             {
                 // already disconnected
-                a_nReason = enumServiceChangeReason.NotSet;
+                a_nReason = enumServiceChangeReason.SCR_NONE;
             }
             ((ILineConnection)this).InternalClose(a_nError, a_sText, a_nReason);
         }
@@ -897,7 +897,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     if (OnLineClose != null)
                     {
-                        OnLineClose(this, enumTelErrors.InternalError, ex.Message, a_nReason);
+                        OnLineClose(this, enumTelErrors.TEL_ERROR_EXCEPTION, ex.Message, a_nReason);
                     }
                 }
                 catch (Exception ex2)
@@ -958,7 +958,7 @@ namespace CALBEREL.Atlas.Telephony
         /// </summary>
         internal IntCall FindHiddenDialtoneCall()
         {
-            return m_listCalls.Where(c => (c.State == enumCallStates.Dialtone) && c.AutoPublish && !c.IsPublished).FirstOrDefault();
+            return m_listCalls.Where(c => (c.State == enumCallStates.CS_DIALTONE) && c.AutoPublish && !c.IsPublished).FirstOrDefault();
         }
         /// <summary>
         /// Adopts every concrete call of the snapshot as an IntCall and announces the ones that may
@@ -970,13 +970,13 @@ namespace CALBEREL.Atlas.Telephony
             {
                 var activeSnapShot = ActiveSnapShot;
 
-                var hCalls = (int[])activeSnapShot.get_Calls(enumSortMode.DialogPlan, enumFilterCalls.Concrete, (enumCallChange)0);
+                var hCalls = (int[])activeSnapShot.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, (enumCallChange)0);
                 ArrayList newPublished = null;
                 foreach (int hCall in hCalls)
                 {
                     try
                     {
-                        string guid = activeSnapShot.GetCallInfo<string>(hCall, enumCallInfo.CallGuid);
+                        string guid = activeSnapShot.GetCallInfo<string>(hCall, enumCallInfo.CALLINFO_GUID);
                         var callGuid = new ATGuid(guid);
                         // A call without a guid is still tracked under a fresh guid after logging.
                         if (callGuid.IsEmptyGuid)
@@ -996,7 +996,7 @@ namespace CALBEREL.Atlas.Telephony
                                 // the server handle here.
                                 if (call.hCall == 0)
                                 {
-                                    ATTCltRoot.Log.Assert(call.StateHistory == enumCallStates.Disconnected, "CALBEREL.Atlas.Telephony.IntLine.CreateNewCalls");
+                                    ATTCltRoot.Log.Assert(call.StateHistory == enumCallStates.CS_IDLED, "CALBEREL.Atlas.Telephony.IntLine.CreateNewCalls");
                                     IntCall.SetHandle(call, activeSnapShot, hCall);
                                 }
                                 else
@@ -1080,7 +1080,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 return true;
             }
-            if (HideDialtoneCalls && ((a_call.State == enumCallStates.Dialtone) || (a_call.State == enumCallStates.Alerting)))
+            if (HideDialtoneCalls && ((a_call.State == enumCallStates.CS_DIALTONE) || (a_call.State == enumCallStates.CS_DIALTONE)))
             {
                 return false; // do not create dialtone and alerting-out calls in public mode
             }
@@ -1093,7 +1093,7 @@ namespace CALBEREL.Atlas.Telephony
         }
         public ATTLineSerial SnapShot()
         {
-            return SnapShot(enumCallNumberFormat.Raw);
+            return SnapShot(enumCallNumberFormat.CNFMT_HASHCODE);
         }
         /// <summary>
         /// Builds a serializable copy of the line's caps and feature states, after checking
@@ -1136,7 +1136,7 @@ namespace CALBEREL.Atlas.Telephony
                     try
                     {
                         // Forward and busy forward are read together below as a forward list.
-                        if ((ft & (enumFeatures.Forward | enumFeatures.ForwardBusy)) == 0)
+                        if ((ft & (enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY)) == 0)
                         {
                             ls.SetFeature(ft, GetFeature(ft));
                         }
@@ -1147,9 +1147,9 @@ namespace CALBEREL.Atlas.Telephony
             }
             try
             {
-                if ((ls.Features & (enumFeatures.Forward | enumFeatures.ForwardBusy)) != 0)
+                if ((ls.Features & (enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY)) != 0)
                 {
-                    ls.SetFeatureForward(GetFeatureForward(ls.Features & (enumFeatures.Forward | enumFeatures.ForwardBusy)));
+                    ls.SetFeatureForward(GetFeatureForward(ls.Features & (enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY)));
                 }
             }
             catch { }
@@ -1203,7 +1203,7 @@ namespace CALBEREL.Atlas.Telephony
                     {
                         return m_cnoAddress;
                     }
-                    return new ATTCallNumber(Address, CnoService, enumCallNumbers.Caller);
+                    return new ATTCallNumber(Address, CnoService, enumCallNumbers.CN_LINE);
                 }
                 finally { m_capsLock.ExitReadLock(); }
             }
@@ -1242,9 +1242,9 @@ namespace CALBEREL.Atlas.Telephony
                 ThrowCapsValid();
                 try
                 {
-                    return m_root.ACMaskCallInfos(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CallInfos", enumCallInfo.None));
+                    return m_root.ACMaskCallInfos(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CallInfos", enumCallInfo.CALLINFO_UNKNOWN));
                 }
-                catch { return enumCallInfo.None; }
+                catch { return enumCallInfo.CALLINFO_UNKNOWN; }
                 finally { }
             }
         }
@@ -1263,9 +1263,9 @@ namespace CALBEREL.Atlas.Telephony
                     {
                         return CallInfos;
                     }
-                    return m_root.ACMaskCallInfos(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CallInfosReadonly", enumCallInfo.None));
+                    return m_root.ACMaskCallInfos(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CallInfosReadonly", enumCallInfo.CALLINFO_UNKNOWN));
                 }
-                catch { return enumCallInfo.None; }
+                catch { return enumCallInfo.CALLINFO_UNKNOWN; }
                 finally { }
             }
         }
@@ -1276,9 +1276,9 @@ namespace CALBEREL.Atlas.Telephony
                 ThrowCapsValid();
                 try
                 {
-                    return m_root.ACMaskTransferModes(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("TransferModes", enumTransferModes.None));
+                    return m_root.ACMaskTransferModes(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("TransferModes", enumTransferModes.TRANSFER_UNKNOWN));
                 }
-                catch { return enumTransferModes.None; }
+                catch { return enumTransferModes.TRANSFER_UNKNOWN; }
                 finally { }
             }
         }
@@ -1289,9 +1289,9 @@ namespace CALBEREL.Atlas.Telephony
                 ThrowCapsValid();
                 try
                 {
-                    return m_root.ACMaskCompleteModes(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CompleteModes", enumCompleteModes.None));
+                    return m_root.ACMaskCompleteModes(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("CompleteModes", enumCompleteModes.COMPLETE_UNKNOWN));
                 }
-                catch { return enumCompleteModes.None; }
+                catch { return enumCompleteModes.COMPLETE_UNKNOWN; }
                 finally { }
             }
         }
@@ -1302,9 +1302,9 @@ namespace CALBEREL.Atlas.Telephony
                 ThrowCapsValid();
                 try
                 {
-                    return m_root.ACMaskLinePickupFlags(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("LinePickupFlags", enumLinePickupFlags.None));
+                    return m_root.ACMaskLinePickupFlags(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("LinePickupFlags", enumLinePickupFlags.PICKUPFLAG_UNKNOWN));
                 }
-                catch { return enumLinePickupFlags.None; }
+                catch { return enumLinePickupFlags.PICKUPFLAG_UNKNOWN; }
                 finally { }
             }
         }
@@ -1360,7 +1360,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
                 else if (a_item == 200)
                 { // QueueFeatures
-                    try { return m_root.ACMaskFeatures(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("Features", enumFeatures.None)).ToString(); }
+                    try { return m_root.ACMaskFeatures(m_virtualLine.Guid, ActiveSnapShot.GetLineProperty("Features", enumFeatures.FEATURE_UNKNOWN)).ToString(); }
                     catch (Exception ex) { return ex.ToString(); }
                 }
             }
@@ -1717,7 +1717,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     throw new ATTCltException(ResX.Ids_Ex_InternalErrorFunctionObj("AddSoftphone"));
                 }
-                else if (!currPhone.IsSoftphoneEnabled || currPhone.ClientVersion < enumClientVersion.Live2020_06)
+                else if (!currPhone.IsSoftphoneEnabled || currPhone.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                 {
                     throw new ATTCltException(ResX.Ids_Ex_InvalidStateFunctionObj("AddSoftphone"));
                 }
@@ -1758,8 +1758,8 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     ATTEventFilter newFilter = EventFilter;
                     newFilter.PhoneChangeFilter = (enumPhoneChange)(~0);
-                    newFilter.EventFilter |= enumEventFilter.PhoneChange | enumEventFilter.Feature;
-                    newFilter.FeatureFilter |= enumFeatures.All;
+                    newFilter.EventFilter |= enumEventFilter.EVTFLT_PHONECHANGE | enumEventFilter.EVTFLT_FEATURES;
+                    newFilter.FeatureFilter |= enumFeatures.FEATURE_MASK;
                     if (!ReferenceEquals(newFilter, m_eventFilter))
                     {
                         try { UpdateEventFilter(newFilter); }
@@ -1823,8 +1823,8 @@ namespace CALBEREL.Atlas.Telephony
                     if (bNewAgent)
                     {
                         ATTEventFilter newFilter = EventFilter;
-                        newFilter.AgentChangeFilter |= enumAgentChange.NewState | enumAgentChange.Capabilities;
-                        newFilter.EventFilter |= enumEventFilter.AgentChange;
+                        newFilter.AgentChangeFilter |= enumAgentChange.AC_STATE | enumAgentChange.AC_STATE;
+                        newFilter.EventFilter |= enumEventFilter.EVTFLT_AGENTCHANGE;
                         if (!ReferenceEquals(newFilter, m_eventFilter))
                         {
                             try { UpdateEventFilter(newFilter); }
@@ -1844,7 +1844,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     return 0;
                 }
-                return (enumLineStates)(ActiveSnapShot.LineState & enumLineStates.LineStateMask);
+                return (enumLineStates)(ActiveSnapShot.LineState & enumLineStates.LS_MASK);
             }
         }
         public enumLineStates Flags
@@ -1863,7 +1863,7 @@ namespace CALBEREL.Atlas.Telephony
             get
             {
                 ThrowCapsValid();
-                return ActiveSnapShot.GetLineProperty("LineFlags", enumLineFlags.None);
+                return ActiveSnapShot.GetLineProperty("LineFlags", default(enumLineFlags));
             }
         }
         public bool IsInService
@@ -1877,7 +1877,7 @@ namespace CALBEREL.Atlas.Telephony
                         return false;
                     }
                     // Busy also counts as in service.
-                    return (ActiveSnapShot.LineState & (enumLineStates.InService | enumLineStates.Busy)) != 0;
+                    return (ActiveSnapShot.LineState & (enumLineStates.LSA_INSERVICE | enumLineStates.LS_CONNECTED)) != 0;
                 }
                 catch { }
                 finally { }
@@ -1890,7 +1890,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 try
                 {
-                    return (ActiveSnapShot.LineState & (enumLineStates.InService | enumLineStates.Busy)) != 0;
+                    return (ActiveSnapShot.LineState & (enumLineStates.LSA_INSERVICE | enumLineStates.LS_CONNECTED)) != 0;
                 }
                 catch { }
                 finally { }
@@ -1903,7 +1903,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 try
                 {
-                    return (ActiveSnapShot.LineState & (enumLineStates.ServiceStatus | enumLineStates.StatusAvailabilityInformation)) != 0;
+                    return (ActiveSnapShot.LineState & (enumLineStates.LSA_OUTOFSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0;
                 }
                 catch { }
                 finally { }
@@ -1918,9 +1918,9 @@ namespace CALBEREL.Atlas.Telephony
                 try
                 {
                     return m_root.ACMaskFeatures(m_virtualLine.Guid,
-                        ActiveSnapShot.GetLineProperty("Features", enumFeatures.None));
+                        ActiveSnapShot.GetLineProperty("Features", enumFeatures.FEATURE_UNKNOWN));
                 }
-                catch { return enumFeatures.None; }
+                catch { return enumFeatures.FEATURE_UNKNOWN; }
                 finally { }
             }
         }
@@ -1944,20 +1944,20 @@ namespace CALBEREL.Atlas.Telephony
                     {
                         // Feature locally forbidden
                         enumFeatures ft = Features;
-                        if ((ft & enumFeatures.ForwardBusy) != 0 && m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.ForwardBusy, null, false))
+                        if ((ft & enumFeatures.FEATURE_BUSY) != 0 && m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_BUSY, null, false))
                         {
-                            ft &= ~enumFeatures.ForwardBusy;
+                            ft &= ~enumFeatures.FEATURE_BUSY;
                         }
-                        if ((ft & enumFeatures.Forward) != 0 && m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.Forward, null, false))
+                        if ((ft & enumFeatures.FEATURE_FORWARD) != 0 && m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD, null, false))
                         {
-                            ft &= ~enumFeatures.Forward;
+                            ft &= ~enumFeatures.FEATURE_FORWARD;
                         }
                         return ft;
                     }
                     return m_root.ACMaskFeatures(m_virtualLine.Guid,
-                        ActiveSnapShot.GetLineProperty("FeaturesReadonly", enumFeatures.None));
+                        ActiveSnapShot.GetLineProperty("FeaturesReadonly", enumFeatures.FEATURE_UNKNOWN));
                 }
-                catch { return enumFeatures.None; }
+                catch { return enumFeatures.FEATURE_UNKNOWN; }
                 finally { }
             }
         }
@@ -1969,13 +1969,13 @@ namespace CALBEREL.Atlas.Telephony
                 try
                 {
                     // None when access masks out both forward features.
-                    if (0 == (m_root.ACMaskFeatures(m_virtualLine.Guid, enumFeatures.Forward | enumFeatures.ForwardBusy)))
+                    if (0 == (m_root.ACMaskFeatures(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY)))
                     {
-                        return enumFeatureForwardFlags.None;
+                        return enumFeatureForwardFlags.FWDFLAG_UNKNOWN;
                     }
-                    return ActiveSnapShot.GetLineProperty("FeatureForwardFlags", enumFeatureForwardFlags.None);
+                    return ActiveSnapShot.GetLineProperty("FeatureForwardFlags", enumFeatureForwardFlags.FWDFLAG_UNKNOWN);
                 }
-                catch { return enumFeatureForwardFlags.None; }
+                catch { return enumFeatureForwardFlags.FWDFLAG_UNKNOWN; }
                 finally { }
             }
         }
@@ -1995,7 +1995,7 @@ namespace CALBEREL.Atlas.Telephony
         public enumFeatureStates GetFeatureData<T>(enumFeatures a_nFeature, out T a_data)
         {
             a_data = default(T);
-            if ((a_nFeature == enumFeatures.Forward) || (a_nFeature == enumFeatures.ForwardBusy))
+            if ((a_nFeature == enumFeatures.FEATURE_FORWARD) || (a_nFeature == enumFeatures.FEATURE_BUSY))
             {
                 m_root.ACGetFeatureForward(m_virtualLine.Guid, a_nFeature);
             }
@@ -2027,7 +2027,7 @@ namespace CALBEREL.Atlas.Telephony
         public void SetFeatureData(enumFeatures a_nFeature, enumFeatureStates a_nNewState, string a_data)
         {
             ThrowOpen();
-            if ((a_nFeature == enumFeatures.Forward) || (a_nFeature == enumFeatures.ForwardBusy))
+            if ((a_nFeature == enumFeatures.FEATURE_FORWARD) || (a_nFeature == enumFeatures.FEATURE_BUSY))
             {
                 m_root.ACSetFeatureForward(m_virtualLine.Guid, a_nFeature, null);
             }
@@ -2049,8 +2049,8 @@ namespace CALBEREL.Atlas.Telephony
             ThrowOpen();
             switch (a_nFeature)
             {
-                case enumFeatures.Forward:
-                case enumFeatures.ForwardBusy:
+                case enumFeatures.FEATURE_FORWARD:
+                case enumFeatures.FEATURE_BUSY:
                     m_root.ACSetFeatureForward(m_virtualLine.Guid, a_nFeature, null);
                     break;
                 default:
@@ -2089,7 +2089,7 @@ namespace CALBEREL.Atlas.Telephony
         public Task SetFeatureFmcAsync(ATTFmcData a_fmcData)
         {
             string data = null;
-            enumFeatureStates state = enumFeatureStates.off;
+            enumFeatureStates state = enumFeatureStates.FEATURESTATE_OFF;
             if (a_fmcData != null)
             {
                 if ((a_fmcData.OneNumber == null) || a_fmcData.OneNumber.IsEmpty)
@@ -2100,7 +2100,7 @@ namespace CALBEREL.Atlas.Telephony
                 a_fmcData.SerializeData(ref data, CnoService);
             }
 
-            return SetFeatureAsync(enumFeatures.FMC, state, data);
+            return SetFeatureAsync(enumFeatures.FEATURE_FMC_NUMBER, state, data);
         }
         void UpdateFeatureFmc()
         {
@@ -2127,15 +2127,15 @@ namespace CALBEREL.Atlas.Telephony
                 enumFeatureStates state;
                 try
                 {
-                    ActiveSnapShot.GetFeature(enumFeatures.FMC, out state, out data);
+                    ActiveSnapShot.GetFeature(enumFeatures.FEATURE_FMC_NUMBER, out state, out data);
                     if ((state == 0) && (data == null))
                     {
-                        state = enumFeatureStates.off;
+                        state = enumFeatureStates.FEATURESTATE_OFF;
                     }
                 }
                 catch
                 {
-                    state = enumFeatureStates.off;
+                    state = enumFeatureStates.FEATURESTATE_OFF;
                     data = null;
                 }
 
@@ -2178,34 +2178,34 @@ namespace CALBEREL.Atlas.Telephony
             object data;
             enumFeatureStates state;
 
-            if (((a_nFeatures) & Features & enumFeatures.Forward) != 0)
+            if (((a_nFeatures) & Features & enumFeatures.FEATURE_FORWARD) != 0)
             {
-                m_root.ACGetFeatureForward(m_virtualLine.Guid, enumFeatures.Forward);
+                m_root.ACGetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD);
                 try
                 {
-                    ActiveSnapShot.GetFeature(enumFeatures.Forward, out state, out data);
+                    ActiveSnapShot.GetFeature(enumFeatures.FEATURE_FORWARD, out state, out data);
                     // ForwardState keeps the raw state, before 0 is mapped to off.
                     list.ForwardState = state;
                     if ((state == 0) && (data == null))
                     {
-                        state = enumFeatureStates.off;
+                        state = enumFeatureStates.FEATURESTATE_OFF;
                     }
                 }
                 catch
                 {
-                    state = enumFeatureStates.off;
+                    state = enumFeatureStates.FEATURESTATE_OFF;
                     data = null;
                 }
                 finally { }
 
                 // Without the number right, forward and caller numbers are blanked.
-                bool bShowNumbers = m_root.ACGetFeatureForwardNumber(m_virtualLine.Guid, enumFeatures.Forward, false);
+                bool bShowNumbers = m_root.ACGetFeatureForwardNumber(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD, false);
                 if (a_advancedForwardData)
                 {
                     int iFwd = 0;
                     while (true)
                     {
-                        ATTForwardData newForwardData = new ATTForwardData(enumFeatures.Forward, enumFeatureStates.off);
+                        ATTForwardData newForwardData = new ATTForwardData(enumFeatures.FEATURE_FORWARD, enumFeatureStates.FEATURESTATE_OFF);
                         if (!newForwardData.ParseData(data, CnoService, iFwd++))
                         {
                             break;
@@ -2220,7 +2220,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
                 else
                 {
-                    ATTForwardData newForwardData = new ATTForwardData(enumFeatures.Forward, state, data, CnoService);
+                    ATTForwardData newForwardData = new ATTForwardData(enumFeatures.FEATURE_FORWARD, state, data, CnoService);
                     if (!bShowNumbers)
                     {
                         newForwardData.ForwardNumber = ATTCallNumber.Empty;
@@ -2229,24 +2229,24 @@ namespace CALBEREL.Atlas.Telephony
                     list.Add(newForwardData);
                 }
             }
-            if (((a_nFeatures) & Features & enumFeatures.ForwardBusy) != 0)
+            if (((a_nFeatures) & Features & enumFeatures.FEATURE_BUSY) != 0)
             {
-                m_root.ACGetFeatureForward(m_virtualLine.Guid, enumFeatures.ForwardBusy);
+                m_root.ACGetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_BUSY);
                 try
                 {
-                    ActiveSnapShot.GetFeature(enumFeatures.ForwardBusy, out state, out data);
+                    ActiveSnapShot.GetFeature(enumFeatures.FEATURE_BUSY, out state, out data);
                     if ((state == 0) && (data == null))
                     {
-                        state = enumFeatureStates.off;
+                        state = enumFeatureStates.FEATURESTATE_OFF;
                     }
                 }
                 catch
                 {
-                    state = enumFeatureStates.off;
+                    state = enumFeatureStates.FEATURESTATE_OFF;
                     data = null;
                 }
                 finally { }
-                ATTForwardData newForwardData = new ATTForwardData(enumFeatures.ForwardBusy, state, data, CnoService);
+                ATTForwardData newForwardData = new ATTForwardData(enumFeatures.FEATURE_BUSY, state, data, CnoService);
                 list.Add(newForwardData);
             }
             return list;
@@ -2265,9 +2265,9 @@ namespace CALBEREL.Atlas.Telephony
             var nFt = a_nFeatures;
             ThrowOpen();
             dataFeaturesForward = null;
-            nStateFeaturesForward = enumFeatureStates.off;
+            nStateFeaturesForward = enumFeatureStates.FEATURESTATE_OFF;
             dataFeaturesBusy = null;
-            nStateFeaturesBusy = enumFeatureStates.off;
+            nStateFeaturesBusy = enumFeatureStates.FEATURESTATE_OFF;
 
             int iFwd = -1;
             if (a_listForwardData != null)
@@ -2282,7 +2282,7 @@ namespace CALBEREL.Atlas.Telephony
                     if (((a_nFeatures & Features & fwdData.Type) != 0) &&
                         ((fwdData.Type & FeaturesReadonly) == 0))
                     {
-                        if (fwdData.Type == enumFeatures.Forward)
+                        if (fwdData.Type == enumFeatures.FEATURE_FORWARD)
                         {
                             if (fwdData.Reset)
                             {
@@ -2292,14 +2292,14 @@ namespace CALBEREL.Atlas.Telephony
                             }
                             if ((a_fwdReset & fwdData.Mode) == 0)
                             {
-                                if ((fwdData.State == enumFeatureStates.on) || (iFwd >= 0))
+                                if ((fwdData.State == enumFeatureStates.FEATURESTATE_ON) || (iFwd >= 0))
                                 {
                                     fwdData.SerializeData(ref dataFeaturesForward, CnoService, iFwd);
-                                    if (fwdData.State == enumFeatureStates.on)
+                                    if (fwdData.State == enumFeatureStates.FEATURESTATE_ON)
                                     {
-                                        nStateFeaturesForward = enumFeatureStates.on;
+                                        nStateFeaturesForward = enumFeatureStates.FEATURESTATE_ON;
                                     }
-                                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.Forward,
+                                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD,
                                         new ATTCallNumber(fwdData.ForwardNumber.GetCallNumber(), CnoService)); // workaround for ActiveX: change access mode
                                 }
                                 // The index moves on for every non-reset entry in advanced mode,
@@ -2310,13 +2310,13 @@ namespace CALBEREL.Atlas.Telephony
                                 }
                             }
                         }
-                        else if (fwdData.Type == enumFeatures.ForwardBusy)
+                        else if (fwdData.Type == enumFeatures.FEATURE_BUSY)
                         {
-                            if (fwdData.State == enumFeatureStates.on)
+                            if (fwdData.State == enumFeatureStates.FEATURESTATE_ON)
                             {
                                 fwdData.SerializeData(ref dataFeaturesBusy, CnoService, -1);
-                                nStateFeaturesBusy = enumFeatureStates.on;
-                                m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.ForwardBusy, null); // workaround for ActiveX: change access mode
+                                nStateFeaturesBusy = enumFeatureStates.FEATURESTATE_ON;
+                                m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_BUSY, null); // workaround for ActiveX: change access mode
                             }
                         }
                     }
@@ -2325,50 +2325,50 @@ namespace CALBEREL.Atlas.Telephony
             // When forward ends up off, no forward data is sent. If it is already off, which is
             // only checked without advanced data and without resets, no forward request is made at
             // all.
-            if ((a_nFeatures & Features & enumFeatures.Forward) != 0 &&
-                ((enumFeatures.Forward & FeaturesReadonly) == 0) &&
-                (nStateFeaturesForward == enumFeatureStates.off))
+            if ((a_nFeatures & Features & enumFeatures.FEATURE_FORWARD) != 0 &&
+                ((enumFeatures.FEATURE_FORWARD & FeaturesReadonly) == 0) &&
+                (nStateFeaturesForward == enumFeatureStates.FEATURESTATE_OFF))
             {
                 dataFeaturesForward = null; // do not overwrite previously prepared data
                 // FEATURESTATE_OFF
 
                 ATTForwardData data = null;
-                if ((iFwd == -1) && ((a_fwdReset & ATTForwardData.All) == 0))
+                if ((iFwd == -1) && ((a_fwdReset & enumFeatureForwardFlags.FWDMODE_MASK) == 0))
                 {
-                    data = GetFeatureForward(enumFeatures.Forward).FirstOrDefault(enumFeatures.Forward);
+                    data = GetFeatureForward(enumFeatures.FEATURE_FORWARD).FirstOrDefault(enumFeatures.FEATURE_FORWARD);
                 }
-                if ((data != null) && (data.State == enumFeatureStates.off))
+                if ((data != null) && (data.State == enumFeatureStates.FEATURESTATE_OFF))
                 {
-                    nFt &= ~enumFeatures.Forward;
+                    nFt &= ~enumFeatures.FEATURE_FORWARD;
                     // when using TAPI_PBX_TAS this will also disable busy-forward!
                     // Important: disable with nFlags = 0
                 }
                 else
                 {
-                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.Forward, null); // workaround for ActiveX: change access mode
+                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_FORWARD, null); // workaround for ActiveX: change access mode
                 }
             }
             // Same for busy forward: no data, and no request if it is already off.
-            if ((a_nFeatures & Features & enumFeatures.ForwardBusy) != 0 &&
-                (((enumFeatures.ForwardBusy) & FeaturesReadonly) == 0) &&
-                (nStateFeaturesBusy == enumFeatureStates.off))
+            if ((a_nFeatures & Features & enumFeatures.FEATURE_BUSY) != 0 &&
+                (((enumFeatures.FEATURE_BUSY) & FeaturesReadonly) == 0) &&
+                (nStateFeaturesBusy == enumFeatureStates.FEATURESTATE_OFF))
             {
                 dataFeaturesBusy = null; // do not overwrite previously prepared data
                 // FEATURESTATE_OFF
-                ATTForwardData data = GetFeatureForward(enumFeatures.ForwardBusy).FirstOrDefault(enumFeatures.ForwardBusy);
-                if ((data != null) && (data.State == enumFeatureStates.off))
+                ATTForwardData data = GetFeatureForward(enumFeatures.FEATURE_BUSY).FirstOrDefault(enumFeatures.FEATURE_BUSY);
+                if ((data != null) && (data.State == enumFeatureStates.FEATURESTATE_OFF))
                 {
-                    nFt &= ~enumFeatures.ForwardBusy;
+                    nFt &= ~enumFeatures.FEATURE_BUSY;
                     // when using TAPI_PBX_TAS this will also disable normal forward!
                     // Important: disable with nFlags = 0
                 }
                 else
                 {
-                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.ForwardBusy, null); // workaround for ActiveX: change access mode
+                    m_root.ACSetFeatureForward(m_virtualLine.Guid, enumFeatures.FEATURE_BUSY, null); // workaround for ActiveX: change access mode
                 }
             }
             // The reset modes travel as a "Reset" option in the forward data.
-            if ((a_fwdReset & (ATTForwardData.All)) != 0)
+            if ((a_fwdReset & (enumFeatureForwardFlags.FWDMODE_MASK)) != 0)
             {
                 ATTCltRoot.AddOptionInt(ref dataFeaturesForward, "Reset", (int)a_fwdReset);
             }
@@ -2384,30 +2384,30 @@ namespace CALBEREL.Atlas.Telephony
             // forward switches off, and busy goes first when only busy switches off. When both
             // switch on, forward goes first. For example, forward on and busy off gives
             // [ForwardBusy, Forward].
-            if (((nFt) & enumFeatures.Forward) != 0 && ((nFt) & enumFeatures.ForwardBusy) == 0)
+            if (((nFt) & enumFeatures.FEATURE_FORWARD) != 0 && ((nFt) & enumFeatures.FEATURE_BUSY) == 0)
             {
-                order.Add(enumFeatures.Forward);
+                order.Add(enumFeatures.FEATURE_FORWARD);
             }
-            else if (((nFt) & enumFeatures.Forward) == 0 && ((nFt) & enumFeatures.ForwardBusy) != 0)
+            else if (((nFt) & enumFeatures.FEATURE_FORWARD) == 0 && ((nFt) & enumFeatures.FEATURE_BUSY) != 0)
             {
-                order.Add(enumFeatures.ForwardBusy);
+                order.Add(enumFeatures.FEATURE_BUSY);
             }
-            else if (((nFt) & enumFeatures.Forward) != 0 && ((nFt) & enumFeatures.ForwardBusy) != 0)
+            else if (((nFt) & enumFeatures.FEATURE_FORWARD) != 0 && ((nFt) & enumFeatures.FEATURE_BUSY) != 0)
             {
-                if (nStateFeaturesForward == enumFeatureStates.off)
+                if (nStateFeaturesForward == enumFeatureStates.FEATURESTATE_OFF)
                 {
-                    order.Add(enumFeatures.Forward);
-                    order.Add(enumFeatures.ForwardBusy);
+                    order.Add(enumFeatures.FEATURE_FORWARD);
+                    order.Add(enumFeatures.FEATURE_BUSY);
                 }
-                else if (nStateFeaturesBusy == enumFeatureStates.off)
+                else if (nStateFeaturesBusy == enumFeatureStates.FEATURESTATE_OFF)
                 {
-                    order.Add(enumFeatures.ForwardBusy);
-                    order.Add(enumFeatures.Forward);
+                    order.Add(enumFeatures.FEATURE_BUSY);
+                    order.Add(enumFeatures.FEATURE_FORWARD);
                 }
                 else
                 {
-                    order.Add(enumFeatures.Forward);
-                    order.Add(enumFeatures.ForwardBusy);
+                    order.Add(enumFeatures.FEATURE_FORWARD);
+                    order.Add(enumFeatures.FEATURE_BUSY);
                 }
             }
             return (nFt, order.ToArray());
@@ -2422,22 +2422,22 @@ namespace CALBEREL.Atlas.Telephony
             enumFeatures[] order;
             enumFeatureStates nStateFeaturesForward, nStateFeaturesBusy;
             string dataFeaturesForward, dataFeaturesBusy;
-            (nFt, order) = InitFeatureForwardData(a_nFeatures, a_listForwardData, enumFeatureForwardFlags.None,
+            (nFt, order) = InitFeatureForwardData(a_nFeatures, a_listForwardData, enumFeatureForwardFlags.FWDFLAG_UNKNOWN,
                 out nStateFeaturesForward, out dataFeaturesForward,
                 out nStateFeaturesBusy, out dataFeaturesBusy);
             a_nFeatures = nFt;
 
             foreach (var nFt2 in order)
             {
-                if (((nFt2) & Features & enumFeatures.Forward) != 0 &&
-                    ((enumFeatures.Forward & FeaturesReadonly) == 0))
+                if (((nFt2) & Features & enumFeatures.FEATURE_FORWARD) != 0 &&
+                    ((enumFeatures.FEATURE_FORWARD & FeaturesReadonly) == 0))
                 {
-                    m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.Forward, (int)nStateFeaturesForward, dataFeaturesForward, ATTCltRoot.AsyncLineKey);
+                    m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.FEATURE_FORWARD, (int)nStateFeaturesForward, dataFeaturesForward, ATTCltRoot.AsyncLineKey);
                 }
-                if (((nFt2) & Features & enumFeatures.ForwardBusy) != 0 &&
-                    ((enumFeatures.ForwardBusy & FeaturesReadonly) == 0))
+                if (((nFt2) & Features & enumFeatures.FEATURE_BUSY) != 0 &&
+                    ((enumFeatures.FEATURE_BUSY & FeaturesReadonly) == 0))
                 {
-                    m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.ForwardBusy, (int)nStateFeaturesBusy, dataFeaturesBusy, ATTCltRoot.AsyncLineKey);
+                    m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.FEATURE_BUSY, (int)nStateFeaturesBusy, dataFeaturesBusy, ATTCltRoot.AsyncLineKey);
                 }
             }
         }
@@ -2455,10 +2455,10 @@ namespace CALBEREL.Atlas.Telephony
             // One request per writable feature; the count is handed to AsyncOperation together
             // with its key.
             int cntOperations = 0;
-            bool ftFwd = (((a_nFeatures) & Features & enumFeatures.Forward) != 0) &&
-                    ((enumFeatures.Forward & FeaturesReadonly) == 0);
-            bool ftBusy = (((a_nFeatures) & Features & enumFeatures.ForwardBusy) != 0) &&
-                    ((enumFeatures.ForwardBusy & FeaturesReadonly) == 0);
+            bool ftFwd = (((a_nFeatures) & Features & enumFeatures.FEATURE_FORWARD) != 0) &&
+                    ((enumFeatures.FEATURE_FORWARD & FeaturesReadonly) == 0);
+            bool ftBusy = (((a_nFeatures) & Features & enumFeatures.FEATURE_BUSY) != 0) &&
+                    ((enumFeatures.FEATURE_BUSY & FeaturesReadonly) == 0);
             if (ftFwd)
             {
                 cntOperations += 1;
@@ -2482,15 +2482,15 @@ namespace CALBEREL.Atlas.Telephony
                     foreach (var nFt2 in order)
                     {
                         if (ftFwd &&
-                            ((nFt2) & enumFeatures.Forward) != 0)
+                            ((nFt2) & enumFeatures.FEATURE_FORWARD) != 0)
                         {
-                            m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.Forward, (int)nStateFeaturesForward, dataFeaturesForward, asyncOp.AsyncKey);
+                            m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.FEATURE_FORWARD, (int)nStateFeaturesForward, dataFeaturesForward, asyncOp.AsyncKey);
                         }
 
                         if (ftBusy &&
-                            ((nFt2) & enumFeatures.ForwardBusy) != 0)
+                            ((nFt2) & enumFeatures.FEATURE_BUSY) != 0)
                         {
-                            m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.ForwardBusy, (int)nStateFeaturesBusy, dataFeaturesBusy, asyncOp.AsyncKey);
+                            m_root.TelephonyClient.SetFeature(GuidStrVirtualLine, GuidStr, (int)enumFeatures.FEATURE_BUSY, (int)nStateFeaturesBusy, dataFeaturesBusy, asyncOp.AsyncKey);
                         }
                     }
                 });
@@ -2506,7 +2506,7 @@ namespace CALBEREL.Atlas.Telephony
         {
             AsyncOperation.ValidateEndFunction("SetFeatureForward", a_result).EndInvoke();
         }
-        public Task SetFeatureForwardAsync(enumFeatures a_nFeatures, ATTForwardDataList a_listForwardData, enumFeatureForwardFlags a_reset = enumFeatureForwardFlags.None)
+        public Task SetFeatureForwardAsync(enumFeatures a_nFeatures, ATTForwardDataList a_listForwardData, enumFeatureForwardFlags a_reset = enumFeatureForwardFlags.FWDFLAG_UNKNOWN)
         {
             return Task.Factory.FromAsync(
                 (cb, o) => BeginSetFeatureForward(a_nFeatures, a_listForwardData, a_reset, cb, o),
@@ -2538,7 +2538,7 @@ namespace CALBEREL.Atlas.Telephony
                     m_root.TelephonyClient.MakeCall(
                         GuidStrVirtualLine, GuidStr,
                         a_newCallGuid.ToString(),
-                        a_number.GetCallNumber(enumCallNumberFormat.Canonicalized),
+                        a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
                         a_makeCallParams.Incognito(), a_makeCallParams.UserUserInfo(),
                         a_makeCallParams.CallDataSerialize(CnoService), ATTCltRoot.AsyncLineKey);
                 }
@@ -2570,7 +2570,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
                 if (OnCallNewFailed != null)
                 {
-                    try { OnCallNewFailed(this, al, enumTelErrors.AssignError, ex.Message); }
+                    try { OnCallNewFailed(this, al, enumTelErrors.TEL_ERROR_LINEID, ex.Message); }
                     catch { }
                     finally { }
                 }
@@ -2598,7 +2598,7 @@ namespace CALBEREL.Atlas.Telephony
                 asyncOp.Calls[0] = hc;
                 // AutoPublish follows the parameters while dialing and returns to true on failure,
                 // so later snapshot events can publish the call.
-                hc.AutoPublish = a_makeCallParams.GetAutoPublish();
+                hc.AutoPublish = a_makeCallParams.GetAutoPublish(false);
                 a_makeCallParams.FireOnPreCallPublish(hc, 0);
                 try
                 {
@@ -2614,7 +2614,7 @@ namespace CALBEREL.Atlas.Telephony
 
             if (a_makeCallParams.GetCreateAsyncCalls(true))
             {
-                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish());
+                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish(false));
                 a_makeCallParams.FireOnPreCallPublish(asyncOp.Calls[0], 0);
             }
 
@@ -2626,7 +2626,7 @@ namespace CALBEREL.Atlas.Telephony
                     m_root.TelephonyClient.MakeCall(
                         GuidStrVirtualLine, GuidStr,
                         asyncOp.CallGuids[0].ToString(),
-                        a_number.GetCallNumber(enumCallNumberFormat.Canonicalized),
+                        a_number.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
                         a_makeCallParams.Incognito(), a_makeCallParams.UserUserInfo(),
                         a_makeCallParams.CallDataSerialize(CnoService),
                         asyncOp.AsyncKey);
@@ -2727,8 +2727,8 @@ namespace CALBEREL.Atlas.Telephony
                 m_root.TelephonyClient.MakePredictiveCall(
                     GuidStrVirtualLine, GuidStr,
                     a_newCallGuid.ToString(),
-                    a_numberA.GetCallNumber(enumCallNumberFormat.Canonicalized),
-                    a_numberB.GetCallNumber(enumCallNumberFormat.Canonicalized),
+                    a_numberA.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
+                    a_numberB.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
                     a_makeCallParams.Incognito(), a_makeCallParams.UserUserInfo(),
                     a_makeCallParams.CallDataSerialize(CnoService), ATTCltRoot.AsyncLineKey);
             }
@@ -2763,8 +2763,8 @@ namespace CALBEREL.Atlas.Telephony
                 m_root.TelephonyClient.MakeAssistedCall(
                     GuidStrVirtualLine, GuidStr,
                     a_newCallGuid.ToString(),
-                    a_numberA.GetCallNumber(enumCallNumberFormat.Canonicalized),
-                    a_numberB.GetCallNumber(enumCallNumberFormat.Canonicalized),
+                    a_numberA.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
+                    a_numberB.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
                     null, 0, 0,
                     a_makeCallParams.UserUserInfo(),
                     a_makeCallParams.CallDataSerialize(CnoService), ATTCltRoot.AsyncLineKey);
@@ -2790,7 +2790,7 @@ namespace CALBEREL.Atlas.Telephony
 
             if (a_makeCallParams.GetCreateAsyncCalls(true))
             {
-                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish());
+                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish(false));
                 a_makeCallParams.FireOnPreCallPublish(asyncOp.Calls[0], 0);
             }
 
@@ -2801,8 +2801,8 @@ namespace CALBEREL.Atlas.Telephony
                     m_root.TelephonyClient.MakeAssistedCall(
                         GuidStrVirtualLine, GuidStr,
                         asyncOp.CallGuids[0].ToString(),
-                        a_numberA.GetCallNumber(enumCallNumberFormat.Canonicalized),
-                        a_numberB.GetCallNumber(enumCallNumberFormat.Canonicalized),
+                        a_numberA.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
+                        a_numberB.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE),
                         null, 0, 0,
                         a_makeCallParams.UserUserInfo(),
                         a_makeCallParams.CallDataSerialize(CnoService),
@@ -2861,7 +2861,7 @@ namespace CALBEREL.Atlas.Telephony
                 a_newCallGuid = ATGuid.NewGuid();
             }
             m_root.ACLinePickupGroup(m_virtualLine.Guid, a_sPickupGroupID);
-            m_root.TelephonyClient.LinePickup(GuidStrVirtualLine, GuidStr, a_newCallGuid.ToString(), (int)enumLinePickupFlags.Group, a_sPickupGroupID, null, null, ATTCltRoot.AsyncLineKey);
+            m_root.TelephonyClient.LinePickup(GuidStrVirtualLine, GuidStr, a_newCallGuid.ToString(), (int)enumLinePickupFlags.PICKUPFLAG_GROUP, a_sPickupGroupID, null, null, ATTCltRoot.AsyncLineKey);
         }
         public void PickupLine(ATGuid a_newCallGuid, string a_sAddress)
         {
@@ -2871,17 +2871,17 @@ namespace CALBEREL.Atlas.Telephony
                 a_newCallGuid = ATGuid.NewGuid();
             }
             m_root.ACLinePickupDirected(m_virtualLine.Guid, new ATTCallNumber(a_sAddress, CnoService));
-            m_root.TelephonyClient.LinePickup(GuidStrVirtualLine, GuidStr, a_newCallGuid.ToString(), (int)enumLinePickupFlags.Directed, a_sAddress, null, null, ATTCltRoot.AsyncLineKey);
+            m_root.TelephonyClient.LinePickup(GuidStrVirtualLine, GuidStr, a_newCallGuid.ToString(), (int)enumLinePickupFlags.PICKUPFLAG_DIRECTED, a_sAddress, null, null, ATTCltRoot.AsyncLineKey);
         }
         internal IAsyncResult BeginPickupLineOrGroup(string a_sAddressOrGroupID, ATTMakeCallParams a_makeCallParams, enumLinePickupFlags a_pickupFlags, AsyncCallback a_callback, object a_state)
         {
             ThrowOpen();
             // Only Directed and Group are accepted; anything else throws before a request is made.
-            if (a_pickupFlags == enumLinePickupFlags.Directed)
+            if (a_pickupFlags == enumLinePickupFlags.PICKUPFLAG_DIRECTED)
             {
                 m_root.ACLinePickupDirected(m_virtualLine.Guid, new ATTCallNumber(a_sAddressOrGroupID, CnoService));
             }
-            else if (a_pickupFlags == enumLinePickupFlags.Group)
+            else if (a_pickupFlags == enumLinePickupFlags.PICKUPFLAG_GROUP)
             {
                 m_root.ACLinePickupGroup(m_virtualLine.Guid, a_sAddressOrGroupID);
             }
@@ -2894,7 +2894,7 @@ namespace CALBEREL.Atlas.Telephony
 
             if (a_makeCallParams.GetCreateAsyncCalls(true))
             {
-                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish());
+                asyncOp.Calls[0] = CreateNewCall(asyncOp.CallGuids[0], a_makeCallParams.GetAutoPublish(false));
                 a_makeCallParams.FireOnPreCallPublish(asyncOp.Calls[0], 0);
             }
 
@@ -2950,13 +2950,13 @@ namespace CALBEREL.Atlas.Telephony
         public Task<IATTCall> PickupGroupAsync(string a_sPickupGroupID, ATTMakeCallParams a_makeCallParams = null)
         {
             return Task.Factory.FromAsync(
-                (cb, o) => BeginPickupLineOrGroup(a_sPickupGroupID, a_makeCallParams, enumLinePickupFlags.Group, cb, o),
+                (cb, o) => BeginPickupLineOrGroup(a_sPickupGroupID, a_makeCallParams, enumLinePickupFlags.PICKUPFLAG_GROUP, cb, o),
                 EndPickupLineOrGroup, null);
         }
         public Task<IATTCall> PickupLineAsync(string a_sAddress, ATTMakeCallParams a_makeCallParams = null)
         {
             return Task.Factory.FromAsync(
-                (cb, o) => BeginPickupLineOrGroup(a_sAddress, a_makeCallParams, enumLinePickupFlags.Directed, cb, o),
+                (cb, o) => BeginPickupLineOrGroup(a_sAddress, a_makeCallParams, enumLinePickupFlags.PICKUPFLAG_DIRECTED, cb, o),
                 EndPickupLineOrGroup, null);
         }
         public void Unpark(ATGuid a_newCallGuid, string a_sAddress)
@@ -2976,10 +2976,10 @@ namespace CALBEREL.Atlas.Telephony
         /// Order follows the snapshot's sort mode, and handles without a tracked IntCall are
         /// skipped.
         /// </summary>
-        public ATTCallList Calls(enumSortMode a_nSortMode = enumSortMode.DialogPlan, bool a_onlyPublished = true)
+        public ATTCallList Calls(enumSortMode a_nSortMode = enumSortMode.SORTEMODE_NONE, bool a_onlyPublished = true)
         {
             m_root.ACGetCallState(m_virtualLine.Guid);
-            object array = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.NotSet, (enumCallChange)0);
+            object array = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.FC_NONE, (enumCallChange)0);
             ATTCallList list = new ATTCallList(a_nSortMode);
             foreach (int hCall in (int[])array)
             {
@@ -3064,8 +3064,14 @@ namespace CALBEREL.Atlas.Telephony
                     return;
                 }
 
+                var ss = ActiveSnapShot;
                 Services.InvokeOnMTA(() =>
                 {
+                    if ((sinkNew & SinkMask.CallChange) != 0) ss.OnCallChange += EvtOnCallChange;
+                    if ((sinkNew & SinkMask.LineChange) != 0) ss.OnLineChange += EvtOnLineChange;
+                    if ((sinkNew & SinkMask.AgentChange) != 0) ss.OnAgentChange += EvtOnAgentChange;
+                    if ((sinkNew & SinkMask.PhoneChange) != 0) ss.OnPhoneChange += EvtOnPhoneChange;
+                    m_activeSnapShotSinks |= sinkNew;
                     return true;
                 });
             }
@@ -3082,6 +3088,11 @@ namespace CALBEREL.Atlas.Telephony
                 }
                 Services.InvokeOnMTA(() =>
                 {
+                    a_activeSnapShot.OnCallChange -= EvtOnCallChange;
+                    a_activeSnapShot.OnLineChange -= EvtOnLineChange;
+                    a_activeSnapShot.OnAgentChange -= EvtOnAgentChange;
+                    a_activeSnapShot.OnPhoneChange -= EvtOnPhoneChange;
+                    m_activeSnapShotSinks = default;
                     return true;
                 });
             }
@@ -3108,11 +3119,11 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     return;
                 }
-                if (newState == enumCallStates.Disconnected)
+                if (newState == enumCallStates.CS_IDLED)
                 {
                     // Disconnected copies all numbers and every info bit into the history, so the
                     // history keeps the final data.
-                    call.UpdateHistory(enumCallNumbers.All, (enumCallInfo)(-1));
+                    call.UpdateHistory(enumCallNumbers.CN_ALL_MASK, (enumCallInfo)(-1));
                     call.UpdateTimeConnected();
                 }
                 else
@@ -3122,7 +3133,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
                 if (!call.IsPublished)
                 {
-                    if (newState == enumCallStates.Idle)
+                    if (newState == enumCallStates.CS_IDLE)
                     {
                         // hidden call in public mode
                         call.FireOnCallChange(newState, oldState, newFlags, oldFlags, change, changedNumbers, changedInfos);
@@ -3190,7 +3201,7 @@ namespace CALBEREL.Atlas.Telephony
 
                 // The wait handles follow the state bits, so WaitServiceStatus and WaitInService
                 // wake on the same change.
-                if ((newState & (enumLineStates.ServiceStatus | enumLineStates.StatusAvailabilityInformation)) != 0)
+                if ((newState & (enumLineStates.LSA_OUTOFSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0)
                 {
                     m_ServiceStatusEvent.Set();
                 }
@@ -3198,7 +3209,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     m_ServiceStatusEvent.Reset();
                 }
-                if ((newState & (enumLineStates.InService | enumLineStates.Busy)) != 0)
+                if ((newState & (enumLineStates.LSA_INSERVICE | enumLineStates.LS_CONNECTED)) != 0)
                 {
                     m_InServiceEvent.Set();
                 }
@@ -3210,15 +3221,15 @@ namespace CALBEREL.Atlas.Telephony
                 // Caps are reloaded when a service status is present before and after the change
                 // and the working hours bit flipped; errors are only logged.
                 if ((oldState & newState &
-                    (enumLineStates.ServiceStatus | enumLineStates.StatusAvailabilityInformation)) != 0 &&
-                    (((newState ^ oldState) & enumLineStates.LineWorkingHoursChange) != 0))
+                    (enumLineStates.LSA_OUTOFSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0 &&
+                    (((newState ^ oldState) & enumLineStates.LSC_USERCAPSCHANGED) != 0))
                 {
                     try { ((ILineConnection)this).UpdateCaps(); }
                     catch (Exception ex) { ATTCltRoot.Log.WARNING(ex); }
                     finally { }
                 }
 
-                if ((changedFeatures & enumFeatures.FMC) != 0)
+                if ((changedFeatures & enumFeatures.FEATURE_FMC_NUMBER) != 0)
                 {
                     UpdateFeatureFmc();
                 }
@@ -3278,15 +3289,15 @@ namespace CALBEREL.Atlas.Telephony
         public bool CanMakeCall
         {
             // Possible with the dialtone flag or with a hidden dialtone call ready to reuse.
-            get { return ((Flags & enumLineStates.Dialtone) != 0) || (HideDialtoneCalls && FindHiddenDialtoneCall() != null); }
+            get { return ((Flags & enumLineStates.LS_OFFHOOK) != 0) || (HideDialtoneCalls && FindHiddenDialtoneCall() != null); }
         }
         public bool CanSetFeatureForward
         {
             // Busy forward alone is enough; forward needs at least one mode in
             // FeatureForwardFlags.
-            get { var ft = Features; return ((ft & enumFeatures.ForwardBusy) != 0) || ((ft & enumFeatures.Forward) != 0 && (FeatureForwardFlags & ATTForwardData.All) != 0); }
+            get { var ft = Features; return ((ft & enumFeatures.FEATURE_BUSY) != 0) || ((ft & enumFeatures.FEATURE_FORWARD) != 0 && (FeatureForwardFlags & enumFeatureForwardFlags.FWDMODE_MASK) != 0); }
         }
-        public bool CanSetFeatureFmc { get { return (Features & enumFeatures.FMC) != 0; } }
+        public bool CanSetFeatureFmc { get { return (Features & enumFeatures.FEATURE_FMC_NUMBER) != 0; } }
         #endregion
 
         #region IExtensibleObject<ChildClass>

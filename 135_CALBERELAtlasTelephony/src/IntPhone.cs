@@ -7,16 +7,12 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.ATCSServicesImpl;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Pst;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Volume;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.Atlas.Telephony.TAPIService;
 
 
 namespace CALBEREL.Atlas.Telephony
@@ -79,7 +75,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 ReadOnlyCollection<PropertyChangedEventArgs> props = a_changes.Value.AsReadOnly();
                 Log.TRACE(() => $"{this}: {props.Count} properties changed: {string.Join("| ", props.Select(x => x.ToString()))}");
-                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PHONE_CHANGE_STATE, 0, props));
+                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PC_STATE, 0, props));
             }
             base.OnFiredPropertyChanged(a_changes);
         }
@@ -96,13 +92,13 @@ namespace CALBEREL.Atlas.Telephony
         {
             // Close the softphone flag only on the edge from in service to out of service, and
             // raise PHONE_CHANGE_CLOSE once for that edge.
-            if (IsSoftphoneOpen && (oldState & enumLineStates.LINE_INSERVICE) != 0 && (newState & enumLineStates.LINE_INSERVICE) == 0)
+            if (IsSoftphoneOpen && (oldState & enumLineStates.LSA_INSERVICE) != 0 && (newState & enumLineStates.LSA_INSERVICE) == 0)
             {
                 Log.TRACE(() => $"{this}: Setting IsSoftphoneOpen=false");
 
                 IsSoftphoneOpen = false;
 
-                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PHONE_CHANGE_CLOSE, 0, null));
+                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PC_STATE, 0, null));
             }
         }
 
@@ -117,7 +113,7 @@ namespace CALBEREL.Atlas.Telephony
                 // Keep a local copy so the event branch below sees the state as it was after this
                 // change, not a value that another thread may have flipped in the meantime.
                 bool isSoftphoneOpen = IsSoftphoneOpen;
-                if (isSoftphoneOpen && (a_nOldState & enumPhoneStates.PHONE_STATE_INSERVICE) != 0 && (a_nNewState & enumPhoneStates.PHONE_STATE_INSERVICE) == 0)
+                if (isSoftphoneOpen && (a_nOldState & enumPhoneStates.PSA_INSERVICE) != 0 && (a_nNewState & enumPhoneStates.PSA_INSERVICE) == 0)
                 {
                     Log.TRACE(() => $"{this}: Setting IsSoftphoneOpen=false");
                     IsSoftphoneOpen = false;
@@ -144,7 +140,7 @@ namespace CALBEREL.Atlas.Telephony
                             m_messenger.Send(eventId, "phone.PhoneEvent");
 
                             // A disabled feature or an ID of zero carries no event to fetch.
-                            if (state == enumFeatureStates.FEATURE_ENABLE && eventId != 0)
+                            if (state == enumFeatureStates.FEATURESTATE_ON && eventId != 0)
                             {
                                 long lastEventId;
                                 lock (m_lastSoftphoneEventIdLock)
@@ -302,7 +298,7 @@ namespace CALBEREL.Atlas.Telephony
                     return 0;
 
                 // State holds only the bits under the state mask. Flags returns the full value.
-                return ActiveSnapShot.PhoneState & (enumPhoneStates.PHONE_STATE_STATE_MASK);
+                return ActiveSnapShot.PhoneState & (enumPhoneStates.PS_MASK);
             }
         }
 
@@ -324,7 +320,7 @@ namespace CALBEREL.Atlas.Telephony
                 try
                 {
                     if (IsValid && m_root.ACMonitor(m_line.VirtualLine.Guid))
-                        return (ActiveSnapShot.PhoneState & enumPhoneStates.PHONE_STATE_INSERVICE) != 0;
+                        return (ActiveSnapShot.PhoneState & enumPhoneStates.PSA_INSERVICE) != 0;
                 }
                 catch { /*no exception*/ }
                 return false;
@@ -372,10 +368,10 @@ namespace CALBEREL.Atlas.Telephony
         /// <summary>
         /// Only the phone feature bits and the phone event bit of the line are exposed.
         /// </summary>
-        public enumFeatures Features => IsValid ? (enumFeatures)(m_line.Features & (enumFeatures.FEATURE_PHONE_FEATURES | enumFeatures.FEATURE_PHONE_EVENT)) : 0;
+        public enumFeatures Features => IsValid ? (enumFeatures)(m_line.Features & (enumFeatures.FEATURE_MASK_PHONE | enumFeatures.FEATURE_PHONE_EVENT)) : 0;
 
 
-        public enumFeatures FeaturesReadonly => IsValid ? (enumFeatures)(m_line.FeaturesReadonly & (enumFeatures.FEATURE_PHONE_FEATURES | enumFeatures.FEATURE_PHONE_EVENT)) : 0;
+        public enumFeatures FeaturesReadonly => IsValid ? (enumFeatures)(m_line.FeaturesReadonly & (enumFeatures.FEATURE_MASK_PHONE | enumFeatures.FEATURE_PHONE_EVENT)) : 0;
 
 
         public enumFeatureStates GetFeature(enumFeatures a_nFeature) => IsValid ? m_line.GetFeature(a_nFeature) : 0;
@@ -448,14 +444,14 @@ namespace CALBEREL.Atlas.Telephony
                 return false;
             
             /// call is not incoming
-            if (a_call.State != enumCallStates.CALL_OFFERING || (a_call.Flags & enumCallStates.CALL_FLAG_OUTGOING) != 0)
+            if (a_call.State != enumCallStates.CS_SIGNALLING || (a_call.Flags & enumCallStateFlags.CSA_OUTCALL) != 0)
                 return false;
 
             if (!CanHaveActiveSoftphoneCalls)
                 return false;
 
             /// call can be answered by another local softphone
-            return (a_call.Flags & (enumCallStates.CALL_FLAG_SOFTPHONE_HANDSET | enumCallStates.CALL_FLAG_SOFTPHONE_HEADSET | enumCallStates.CALL_FLAG_SOFTPHONE_SPEAKER)) == 0 || IsSelectedSoftphoneType;
+            return (a_call.Flags & enumCallStateFlags.CSF_EMPTY) == 0 || IsSelectedSoftphoneType;
         }
 
         public bool IsSoftphoneEnabled
@@ -487,10 +483,10 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     // Needs the line in service and the phone in service, either as a plain phone
                     // or as owner. It also needs FMC data that is enabled and marked as softphone.
-                    if (IsValid && IsSoftphone && m_line.IsInService && (ActiveSnapShot.PhoneState & (enumPhoneStates.PHONE_STATE_INSERVICE | enumPhoneStates.PHONE_STATE_INSERVICE_OWNER)) != 0)
+                    if (IsValid && IsSoftphone && m_line.IsInService && (ActiveSnapShot.PhoneState & (enumPhoneStates.PSA_INSERVICE | enumPhoneStates.PSA_INSERVICE)) != 0)
                     {
                         ATTFmcData fmcData = m_line.GetFeatureFmc();
-                        return fmcData != null && fmcData.State == enumFeatureStates.FEATURE_ENABLE && fmcData.Softphone;
+                        return fmcData != null && fmcData.State == enumFeatureStates.FEATURESTATE_ON && fmcData.Softphone;
                     }
                 }
                 catch { /*no exception*/ }
@@ -506,7 +502,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     // Needs a server version of at least NET_UC_VERSION_50. Any exception counts
                     // as not a softphone.
-                    return IsValid && m_line.IsFmcLine() && (m_line.LineFlags & enumLineFlags.LINE_FLAG_SUPPORTSSOFTPHONE) != 0 && m_root.ClientVersion >= ATTInternal.NET_UC_VERSION_50;
+                    return IsValid && m_line.IsFmcLine() && (m_line.LineFlags & enumLineFlags.FLAG_SOFTPHONE) != 0 && m_root.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
                 }
                 catch { /*no exception*/ }
                 return false;
@@ -570,7 +566,7 @@ namespace CALBEREL.Atlas.Telephony
             finally
             {
                 // The softphone thread context is cleared whether the start succeeds or throws.
-                ATTCltRoot.SetSoftphoneThreadContext(null);
+                ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
             }
 
             return result;
@@ -604,7 +600,7 @@ namespace CALBEREL.Atlas.Telephony
             // validity check.
             if (!IsSoftphoneOpen)
             {
-                result.SetAsCompleted();
+                result.SetAsCompleted(null, true);
                 return result;
             }
 
@@ -623,7 +619,7 @@ namespace CALBEREL.Atlas.Telephony
                         m_root.TelephonyClient.CloseSoftphoneX(SoftphoneGuid, m_line.GuidStrVirtualLine, m_line.GuidStr, a_options);
                     // Close, like Get, completes right after the server call returns. Open, Set
                     // data and Set config are given the async key instead.
-                    result.SetAsCompleted();
+                    result.SetAsCompleted(null, false);
                 });
             }
             catch
@@ -668,7 +664,7 @@ namespace CALBEREL.Atlas.Telephony
                     else
                         m_root.TelephonyClient.GetSoftphoneDataX(SoftphoneGuid, m_line.GuidStrVirtualLine, m_line.GuidStr, a_dataClass, a_dataId, null, out data);
                     result.Result = data;
-                    result.SetAsCompleted();
+                    result.SetAsCompleted(null, false);
                 });
             }
             catch
@@ -774,13 +770,13 @@ namespace CALBEREL.Atlas.Telephony
         #endregion Set
 
 
-        public (DateTime timestamp, string data)[] GetServerDiagnostic(ATGuid a_guidCall, string a_options = null)
+        public (DateTime time, string diag)[] GetServerDiagnostic(ATGuid a_guidCall, string a_options = null)
         {
             try
             {
                 // Needs a server version of at least NET_UC_VERSION_88. Returns null on older
                 // servers and on any failure.
-                if (IsValid && ClientVersion >= ATTInternal.NET_UC_VERSION_88)
+                if (IsValid && ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_88)
                 {
                     (DateTime timestamp, string data)[] serverDiagnostics;
                     m_root.TelephonyClient.GetSoftphoneDiagnostics(SoftphoneGuid, m_line.GuidStrVirtualLine, m_line.GuidStr, a_guidCall.ToString(), a_options, out serverDiagnostics);
@@ -806,7 +802,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 // Keep-alive is sent only to servers of at least NET_UC_VERSION_90. Failures are
                 // swallowed.
-                if (IsValid && ClientVersion >= ATTInternal.NET_UC_VERSION_90)
+                if (IsValid && ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_90)
                     m_root.TelephonyClient.SoftphoneKeepAlive(SoftphoneGuid, m_line.GuidStrVirtualLine, m_line.GuidStr, a_options);
             }
             catch

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
-using Microsoft.Practices.Unity;
-using XpTelecommunications.NET;
+using Unity;
 
 namespace CALBEREL.Atlas.Telephony
 {
@@ -96,7 +95,7 @@ namespace CALBEREL.Atlas.Telephony
 			// line is refused.
 			if ( !line.ParentUser && ( a_sLineAddress == null ) ) throw new ATTCallException( ResX.Ids_Ex_call_NoLineForUserObj );	// empty line ID is only valid for parent user
 			// Lines must be initialised before their child lines can be enumerated.
-			if ( !line.IsInitialized ) line.Init( line.RightInitOwner, true );
+			if ( !line.IsInitialized ) line.Init( line.RightInitOwner, true, false );
 			return line;
 		}
 
@@ -287,7 +286,7 @@ namespace CALBEREL.Atlas.Telephony
 				VerifyConnection();
 				vline = m_connection.Find( guids[0] );
 				if ( vline == null ) throw new ATTCallException( ResX.Ids_Ex_LineInvalidObj );
-				if ( !vline.IsInitialized ) vline.Init( vline.RightInitOwner, true );
+				if ( !vline.IsInitialized ) vline.Init( vline.RightInitOwner, true, false );
 				line = vline.Find( guids[1] );
 				if ( line == null ) throw new ATTCallException( ResX.Ids_Ex_LineInvalidObj );
 			}
@@ -358,13 +357,13 @@ namespace CALBEREL.Atlas.Telephony
 			ATTSCap caps = ATTSCap.Empty;
 			if ( a_line.IsInService )
 			{
-				if ( ( a_call == null ) && ( ( a_line.State & enumLineStates.NewCallConnected ) != 0 ) ) caps |= ATTSCap.Dial;
-				ATTCallList calls = a_line.Calls( enumSortMode.SortByTime, true );
+				if ( ( a_call == null ) && ( ( a_line.State & enumLineStates.LSC_MAKECALL ) != 0 ) ) caps |= ATTSCap.Dial;
+				ATTCallList calls = a_line.Calls( enumSortMode.SORTEMODE_TIME, true );
 				int nConferenceCount = 0;
 				// Counts recall and conference calls so that adding another conference party is
 				// offered only below MaxConferenceCalls.
-				if ( ( a_line.Flags & enumLineFlags.IsConferenced ) != 0 ) nConferenceCount = calls.Filter( enumCallStateFlags.IsRecall | enumCallStateFlags.IsConference, true ).Count;
-				if ( ( calls.Count == 0 ) && ( ( a_line.State & enumLineStates.NewCallConnected ) != 0 ) && ( ( a_line.LineFlags & enumLineFlags.AssistedTelephony ) != 0 ) ) caps |= ATTSCap.AssistedDial;
+				if ( ( a_line.Flags & enumLineStates.LSA_CONFERENCE ) != 0 ) nConferenceCount = calls.Filter( enumCallStateFlags.CSA_CONSULTED | (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true ).Count;
+				if ( ( calls.Count == 0 ) && ( ( a_line.State & enumLineStates.LSC_MAKECALL ) != 0 ) && ( ( a_line.LineFlags & enumLineFlags.FLAG_ASSISTEDCALL ) != 0 ) ) caps |= ATTSCap.AssistedDial;
 
 				// With a call given, only that call's capabilities are collected; with null, the
 				// union over all calls on the line.
@@ -374,42 +373,42 @@ namespace CALBEREL.Atlas.Telephony
 					enumCallStateFlags fs = call.Flags;
 					switch ( call.State )
 					{
-						case enumCallStates.CallIDActive:
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Drop;
-							else if ( ( fs & enumCallStateFlags.IsConference ) != 0 && ( ( fsT & enumTransferModes.ConferenceSetup ) != 0 ) ) caps |= ATTSCap.Drop;
-							else if ( ( fs & enumCallStateFlags.IsInbound ) != 0 ) caps |= ATTSCap.Drop;
-							if ( ( ( fs & enumCallStateFlags.IsRecall ) == 0 ) && ( ( fsT & enumTransferModes.Consult ) != 0 ) ) caps |= ATTSCap.Dial;
-							else if ( ( ( fs & enumCallStateFlags.IsRecall ) != 0 ) && ( ( fsT & enumTransferModes.ConferenceAddNew ) != 0 ) && ( nConferenceCount < a_line.MaxConferenceCalls ) ) caps |= ATTSCap.Dial;
-							if ( ( fsT & enumTransferModes.Hold ) != 0 ) caps |= ATTSCap.Hold;
-							if ( ( fsT & enumTransferModes.Blind ) != 0 ) caps |= ATTSCap.BlindTransfer;
-							if ( ( ( fs & enumCallStateFlags.IsInbound ) != 0 ) && ( ( fsT & enumTransferModes.ConferenceAddNew ) != 0 ) ) caps |= ATTSCap.Conference;
-							if ( ( ( fs & enumCallStateFlags.IsInbound ) != 0 ) && ( ( fsT & enumTransferModes.Consult ) != 0 ) ) caps |= ATTSCap.Transfer;
+						case enumCallStates.CS_CONNECTED:
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
+							else if ( ( fs & (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD) ) != 0 && ( ( fsT & enumTransferModes.TRANSFER_CONFERENCE ) != 0 ) ) caps |= ATTSCap.Drop;
+							else if ( ( fs & enumCallStateFlags.CSA_INCALL ) != 0 ) caps |= ATTSCap.Drop;
+							if ( ( ( fs & enumCallStateFlags.CSA_CONSULTED ) == 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONSULTATION ) != 0 ) ) caps |= ATTSCap.Dial;
+							else if ( ( ( fs & enumCallStateFlags.CSA_CONSULTED ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONFERENCE ) != 0 ) && ( nConferenceCount < a_line.MaxConferenceCalls ) ) caps |= ATTSCap.Dial;
+							if ( ( fsT & enumTransferModes.TRANSFER_HOLD ) != 0 ) caps |= ATTSCap.Hold;
+							if ( ( fsT & enumTransferModes.TRANSFER_BLIND ) != 0 ) caps |= ATTSCap.BlindTransfer;
+							if ( ( ( fs & enumCallStateFlags.CSA_INCALL ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONFERENCE ) != 0 ) ) caps |= ATTSCap.Conference;
+							if ( ( ( fs & enumCallStateFlags.CSA_INCALL ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONSULTATION ) != 0 ) ) caps |= ATTSCap.Transfer;
 							break;
-						case enumCallStates.CallIDHeld:
-							if ( ( fs & enumCallStateFlags.IsPickupRequested ) != 0 ) caps |= ATTSCap.Pickup;
-							else if ( ( fsT & enumTransferModes.Unhold ) != 0 ) caps |= ATTSCap.Pickup;
-							if ( ( ( fs & ( enumCallStateFlags.IsSessionRequested | enumCallStateFlags.IsRecall ) ) != 0 ) && ( ( fsT & enumTransferModes.ConferenceAddNew ) != 0 ) ) caps |= ATTSCap.Conference;
-							if ( ( ( fs & enumCallStateFlags.IsSessionRequested ) != 0 ) && ( ( fsT & enumTransferModes.Consult ) != 0 ) ) caps |= ATTSCap.Transfer;
+						case enumCallStates.CS_ONHOLD:
+							if ( ( fs & enumCallStateFlags.CSC_PICKUP ) != 0 ) caps |= ATTSCap.Pickup;
+							else if ( ( fsT & enumTransferModes.TRANSFER_HOLD ) != 0 ) caps |= ATTSCap.Pickup;
+							if ( ( ( fs & ( enumCallStateFlags.CSA_CONSULTATION | enumCallStateFlags.CSA_CONSULTED ) ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONFERENCE ) != 0 ) ) caps |= ATTSCap.Conference;
+							if ( ( ( fs & enumCallStateFlags.CSA_CONSULTATION ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONSULTATION ) != 0 ) ) caps |= ATTSCap.Transfer;
 							break;
-						case enumCallStates.OfferIdle:
-							if ( ( fs & enumCallStateFlags.IsPickupRequested ) != 0 ) caps |= ATTSCap.Pickup;
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Reject;
-							if ( ( fsT & enumTransferModes.Redirect ) != 0 ) caps |= ATTSCap.Redirect;
+						case enumCallStates.CS_SIGNALLING:
+							if ( ( fs & enumCallStateFlags.CSC_PICKUP ) != 0 ) caps |= ATTSCap.Pickup;
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Reject;
+							if ( ( fsT & enumTransferModes.TRANSFER_REDIRECT ) != 0 ) caps |= ATTSCap.Redirect;
 							break;
-						case enumCallStates.QueueActive:
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Drop;
-							if ( ( call.CompleteModes & enumCompleteModes.Callback ) != 0 ) caps |= ATTSCap.RequestCallbackOnBusy;
+						case enumCallStates.CS_UNKNOWN:
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
+							if ( ( call.CompleteModes & enumCompleteModes.COMPLETE_BUSY_CALLBACK ) != 0 ) caps |= ATTSCap.RequestCallbackOnBusy;
 							break;
-						case enumCallStates.NewCallIdle:
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Drop;
-							if ( ( fs & enumCallStateFlags.IsCallbackOffer ) != 0 ) caps |= ATTSCap.Dial;
+						case enumCallStates.CS_DIALTONE:
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
+							if ( ( fs & enumCallStateFlags.CSC_COMPLETE ) != 0 ) caps |= ATTSCap.Dial;
 							break;
-						case enumCallStates.Disconnected:
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Drop;
-							if ( ( ( fs & enumCallStateFlags.IsInbound ) != 0 ) && ( ( fsT & enumTransferModes.Consult ) != 0 ) ) caps |= ATTSCap.Transfer;
+						case enumCallStates.CS_IDLED:
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
+							if ( ( ( fs & enumCallStateFlags.CSA_INCALL ) != 0 ) && ( ( fsT & enumTransferModes.TRANSFER_CONSULTATION ) != 0 ) ) caps |= ATTSCap.Transfer;
 							break;
 						default:
-							if ( ( fs & enumCallStateFlags.IsOutbound ) != 0 ) caps |= ATTSCap.Drop;
+							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
 							break;
 					}
 				}
@@ -479,17 +478,17 @@ namespace CALBEREL.Atlas.Telephony
 				IATTLine line = FindLine( a_lineID, null, true );
 				// An unconferenced active call already exists: the new number is added to the
 				// conference when that call is a recall, otherwise it starts a consultation call.
-				ATTCallList calls = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive ).Filter( 0, enumCallStateFlags.IsConference, true );
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true );
 				if ( calls.Count > 0 )
 				{
-					if ( ( calls[0].Flags & enumCallStateFlags.IsRecall ) != 0 ) calls[0].TransferConferenceAddNew( guid, new ATTCallNumber( a_dialNumber ), null, false );
+					if ( ( calls[0].Flags & enumCallStateFlags.CSA_CONSULTED ) != 0 ) calls[0].TransferConferenceAddNew( guid, new ATTCallNumber( a_dialNumber ), null, false );
 					else calls[0].TransferConsultationSetup( guid, new ATTCallNumber( a_dialNumber ), null );
 				}
 				else
 				{
 					// A call waiting in NewCallIdle is reused for dialing and its own guid is
 					// returned instead of the fresh one.
-					calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.NewCallIdle );
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_DIALTONE );
 					if ( calls.Count > 0 )
 					{
 						calls[0].Dial( new ATTCallNumber( a_dialNumber ) );
@@ -548,21 +547,21 @@ namespace CALBEREL.Atlas.Telephony
 				ATTCallList calls;
 				if ( call == null ) // when no call ID is given we drop the newest dialing, active, queued or disconnected call
 				{
-					calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.NewCallIdle | enumCallStates.Disconnected | enumCallStates.CallIDActive | enumCallStates.QueueActive );
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.CS_UNKNOWN );
 					if ( calls.Count > 0 ) call = calls[0];
 				}
 				if ( call != null )
 				{
-					if ( 0 == ( call.State & ( enumCallStates.NewCallIdle | enumCallStates.Disconnected | enumCallStates.CallIDActive | enumCallStates.QueueActive | enumCallStates.Connected ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
+					if ( 0 == ( call.State & ( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.CS_UNKNOWN | enumCallStates.CS_CONNECTED ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
 					callDropped = call.Guid;
 					// Recall or conference calls are dropped directly; for an inbound or dialing
 					// call a held call is picked up instead, preferring one that requested a
 					// session or is a recall when several are held.
-					if ( ( call.Flags & ( enumCallStateFlags.IsRecall | enumCallStateFlags.IsConference ) ) != 0 ) call.Drop();
-					else if ( ( ( call.Flags & enumCallStateFlags.IsInbound ) != 0 ) || ( call.State == enumCallStates.NewCallIdle ) ) // when inbound call is active and a held call is available: pickup this
+					if ( ( call.Flags & ( enumCallStateFlags.CSA_CONSULTED | (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD) ) ) != 0 ) call.Drop();
+					else if ( ( ( call.Flags & enumCallStateFlags.CSA_INCALL ) != 0 ) || ( call.State == enumCallStates.CS_DIALTONE ) ) // when inbound call is active and a held call is available: pickup this
 					{
-						calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.CallIDHeld );
-						if ( calls.Count > 1 ) calls = calls.Filter( enumCallStateFlags.IsSessionRequested | enumCallStateFlags.IsRecall, true );
+						calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_ONHOLD );
+						if ( calls.Count > 1 ) calls = calls.Filter( enumCallStateFlags.CSA_CONSULTATION | enumCallStateFlags.CSA_CONSULTED, true );
 						if ( calls.Count > 0 ) calls[0].Pickup();
 						else call.Drop();
 					}
@@ -572,7 +571,7 @@ namespace CALBEREL.Atlas.Telephony
 				{
 					// Fallback when nothing droppable by the rule above exists: drop the newest
 					// call that is not idle, offered, held or connected.
-					calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( 0, enumCallStates.Idle | enumCallStates.OfferIdle | enumCallStates.CallIDHeld | enumCallStates.Connected );
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( 0, enumCallStates.CS_IDLE | enumCallStates.CS_SIGNALLING | enumCallStates.CS_ONHOLD | enumCallStates.CS_CONNECTED );
 					if ( calls.Count > 0 )
 					{
 						callDropped = calls[0].Guid;
@@ -594,7 +593,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callHeld = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive ).Filter( 0, enumCallStateFlags.IsConference, true ); // all unconferenced active calls in decreasing chronological order
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true ); // all unconferenced active calls in decreasing chronological order
 				if ( calls.Count > 0 )
 				{
 					callHeld = calls[0].Guid;
@@ -615,7 +614,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callRejected = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.OfferIdle );
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_SIGNALLING );
 				if ( calls.Count > 0 )
 				{
 					callRejected = calls[0].Guid;
@@ -636,11 +635,11 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callHeld = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.QueueActive );
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_UNKNOWN );
 				if ( calls.Count > 0 )
 				{
 					callHeld = calls[0].Guid;
-					calls[0].Complete( enumCompleteModes.Callback );
+					calls[0].Complete( enumCompleteModes.COMPLETE_BUSY_CALLBACK );
 				}
 				else throw new ATTCallException( ResX.Ids_Ex_call_NoCallFoundObj );
 				return callHeld.ToString();
@@ -662,26 +661,26 @@ namespace CALBEREL.Atlas.Telephony
 				ATTCallList calls;
 				if ( call1 == null )
 				{
-					calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.CallIDHeld ).Filter( 0, enumCallStateFlags.IsConference, true ); // all unconferenced held calls in decreasing chronological order
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_ONHOLD ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true ); // all unconferenced held calls in decreasing chronological order
 					if ( calls.Count > 0 ) call1 = calls[0];
 				}
 				if ( call1 == null ) throw new ATTCallException( ResX.Ids_Ex_call_NoCallFoundObj );
-				if ( call1.State != enumCallStates.CallIDHeld ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
+				if ( call1.State != enumCallStates.CS_ONHOLD ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
 
 				// For a held conference, its first member call is used as the partner.
-				if ( ( call1.Flags & enumCallStateFlags.IsConference ) != 0 )
+				if ( ( call1.Flags & (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD) ) != 0 )
 				{
 					calls = call1.ConferenceCalls();
 					if ( calls.Count == 0 ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
 					call1 = calls[0];
 				}
 
-				calls = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive );
+				calls = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED );
 				// A conference needs exactly one active call; with none or several only a held
 				// recall can be picked up.
 				if ( calls.Count == 1 ) // when only one active call is available: conference with this
 				{
-					if ( ( call1.Flags & enumCallStateFlags.IsRecall ) != 0 )
+					if ( ( call1.Flags & enumCallStateFlags.CSA_CONSULTED ) != 0 )
 					{
 						callID = call1.Guid;
 						call1.TransferConferenceConnect( calls[0] );
@@ -692,7 +691,7 @@ namespace CALBEREL.Atlas.Telephony
 						call1.TransferConferenceSetup( callID, calls[0] );
 					}
 				}
-				else if ( ( call1.Flags & enumCallStateFlags.IsRecall ) != 0 )
+				else if ( ( call1.Flags & enumCallStateFlags.CSA_CONSULTED ) != 0 )
 				{
 					callID = call1.Guid;
 					call1.Pickup();
@@ -716,24 +715,24 @@ namespace CALBEREL.Atlas.Telephony
 				ATTCallList calls;
 				if ( call == null ) // when no call ID is given we pickup the call with the longest time in pickup state
 				{
-					calls = line.Calls( enumSortMode.SortByTime, true ).Filter( enumCallStates.OfferIdle );
+					calls = line.Calls( enumSortMode.SORTEMODE_TIME, true ).Filter( enumCallStates.CS_SIGNALLING );
 					if ( calls.Count > 0 ) call = calls[0];
 				}
 				if ( call == null ) // when no call ID is given we pickup the call with the most recent transfer request, which has not been conferenced
 				{
-					calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.CallIDHeld ).Filter( 0, enumCallStateFlags.IsConference, true );
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_ONHOLD ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true );
 					if ( calls.Count > 0 ) call = calls[0];
 				}
 				if ( call == null ) throw new ATTCallException( ResX.Ids_Ex_call_NoCallFoundObj );
-				if ( 0 == ( call.State & ( enumCallStates.CallIDHeld | enumCallStates.OfferIdle ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
+				if ( 0 == ( call.State & ( enumCallStates.CS_ONHOLD | enumCallStates.CS_SIGNALLING ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
 
 				callPicked = call.Guid;
 				// An offered call is picked up; a held call is swapped with an active
 				// unconferenced call when there is one, otherwise just picked up.
-				if ( call.State == enumCallStates.OfferIdle ) call.Pickup();
+				if ( call.State == enumCallStates.CS_SIGNALLING ) call.Pickup();
 				else
 				{
-					calls = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive ).Filter( 0, enumCallStateFlags.IsConference, true );
+					calls = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true );
 					if ( calls.Count > 0 ) calls[0].TransferSwapHold( call );
 					else call.Pickup();
 				}
@@ -753,8 +752,8 @@ namespace CALBEREL.Atlas.Telephony
 				IATTLine line = FindLine( a_lineID, null, true );
 				// Transfer joins the newest held call that requested a session and is not
 				// conferenced with the active inbound call.
-				ATTCallList calls = line.Calls( enumSortMode.SortByTimeAndState, true ).Filter( enumCallStates.CallIDHeld ).Filter( enumCallStateFlags.IsSessionRequested, enumCallStateFlags.IsConference, true );
-				ATTCallList calls2 = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive ).Filter( enumCallStateFlags.IsInbound, true );
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_ONHOLD ).Filter( enumCallStateFlags.CSA_CONSULTATION, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true );
+				ATTCallList calls2 = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED ).Filter( enumCallStateFlags.CSA_INCALL, true );
 				if ( ( calls.Count > 0 ) && ( calls2.Count > 0 ) )
 				{
 					callIDs[0] = calls2[0].Guid.ToString();
@@ -776,7 +775,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callBlindTransfer = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByState, true ).Filter( enumCallStates.CallIDActive ).Filter( 0, enumCallStateFlags.IsConference, true ); // all unconferenced active calls in decreasing chronological order
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_CONNECTED ).Filter( 0, (enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD), true ); // all unconferenced active calls in decreasing chronological order
 				if ( calls.Count > 0 )
 				{
 					callBlindTransfer = calls[0].Guid;
@@ -797,7 +796,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callRedirect = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByTime, true ).Filter( enumCallStates.OfferIdle );
+				ATTCallList calls = line.Calls( enumSortMode.SORTEMODE_TIME, true ).Filter( enumCallStates.CS_SIGNALLING );
 				if ( calls.Count > 0 )
 				{
 					callRedirect = calls[0].Guid;
@@ -824,28 +823,28 @@ namespace CALBEREL.Atlas.Telephony
 
 				// Only forward types that the line has and that are not read-only may be changed;
 				// requesting any other type throws.
-				enumFeatures features = line.Features & ~line.FeaturesReadonly & ( enumFeatures.ForwardAlways | enumFeatures.ForwardBusy ); // only editable features
+				enumFeatures features = line.Features & ~line.FeaturesReadonly & ( enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY ); // only editable features
 
 				ATTForwardDataList attfwdl = new ATTForwardDataList();
 
 				if ( ( attsFwdType & ATTSForward.Busy ) != 0 )
 				{
-					if ( ( features & enumFeatures.ForwardBusy ) == 0 ) throw new ATTCltException(); // not editable
-					ATTForwardData attfwd = new ATTForwardData( enumFeatures.ForwardBusy, enumFeatureStates.ForwardStateOn );
+					if ( ( features & enumFeatures.FEATURE_BUSY ) == 0 ) throw new ATTCltException(); // not editable
+					ATTForwardData attfwd = new ATTForwardData( enumFeatures.FEATURE_BUSY, enumFeatureStates.FEATURESTATE_ON );
 					attfwdl.Add( attfwd );
 				}
 				if ( ( attsFwdType & ( ATTSForward.FwdExt | ATTSForward.FwdInt | ATTSForward.FwdBoth ) ) != 0 )
 				{
-					if ( ( features & enumFeatures.ForwardAlways ) == 0 ) throw new ATTCltException(); // not editable
-					ATTForwardData attfwd = new ATTForwardData( enumFeatures.ForwardAlways, enumFeatureStates.ForwardStateOn );
+					if ( ( features & enumFeatures.FEATURE_FORWARD ) == 0 ) throw new ATTCltException(); // not editable
+					ATTForwardData attfwd = new ATTForwardData( enumFeatures.FEATURE_FORWARD, enumFeatureStates.FEATURESTATE_ON );
 					attfwd.ForwardNumber = new ATTCallNumber( attsNumber );
-					attfwd.Mode = enumFeatureForwardFlags.forwardFilterAnycall;
+					attfwd.Mode = enumFeatureForwardFlags.FWDMODE_UNCOND;
 					attfwd.Flags = 0;
 					// FwdBoth, or FwdExt and FwdInt together, request external and internal
 					// filtering.
-					if ( ( ( attsFwdType & ATTSForward.FwdBoth ) != 0 ) || ( ( attsFwdType & ( ATTSForward.FwdExt | ATTSForward.FwdInt ) ) == ( ATTSForward.FwdExt | ATTSForward.FwdInt ) ) ) attfwd.Flags = enumFeatureForwardFlags.forwardFilterExternal | enumFeatureForwardFlags.forwardFilterInternal;
-					else if ( ( attsFwdType & ATTSForward.FwdExt ) != 0 ) attfwd.Flags = enumFeatureForwardFlags.forwardFilterExternal;
-					else if ( ( attsFwdType & ATTSForward.FwdInt ) != 0 ) attfwd.Flags = enumFeatureForwardFlags.forwardFilterInternal;
+					if ( ( ( attsFwdType & ATTSForward.FwdBoth ) != 0 ) || ( ( attsFwdType & ( ATTSForward.FwdExt | ATTSForward.FwdInt ) ) == ( ATTSForward.FwdExt | ATTSForward.FwdInt ) ) ) attfwd.Flags = enumFeatureForwardFlags.FWDFLAG_EXTERNAL | enumFeatureForwardFlags.FWDFLAG_INTERNAL;
+					else if ( ( attsFwdType & ATTSForward.FwdExt ) != 0 ) attfwd.Flags = enumFeatureForwardFlags.FWDFLAG_EXTERNAL;
+					else if ( ( attsFwdType & ATTSForward.FwdInt ) != 0 ) attfwd.Flags = enumFeatureForwardFlags.FWDFLAG_INTERNAL;
 					if ( ( line.FeatureForwardFlags & ( attfwd.Mode | attfwd.Flags ) ) == 0 ) throw new ATTCltException(); // combination not supported
 					attfwdl.Add( attfwd );
 				}
@@ -866,26 +865,26 @@ namespace CALBEREL.Atlas.Telephony
 				IATTLine line = FindLine( a_lineID, null, true );
 				ArrayList alist = new ArrayList();
 				alist.Add( m_dataVersion );
-				enumFeatures features = line.Features & ( enumFeatures.ForwardAlways | enumFeatures.ForwardBusy ); // only possible and active features
-				ATTForwardDataList attfwdl = line.GetFeatureForward( enumFeatures.ForwardAlways | enumFeatures.ForwardBusy );
+				enumFeatures features = line.Features & ( enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY ); // only possible and active features
+				ATTForwardDataList attfwdl = line.GetFeatureForward( enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY );
 				ATTSForward attsFwd = ATTSForward.Off;
 				string attsNumber = null;
 				foreach ( ATTForwardData attfwd in attfwdl ) switch ( attfwd.Type )
 					{
-						case enumFeatures.ForwardAlways:
+						case enumFeatures.FEATURE_FORWARD:
 							// Only the first active always-forward entry supplies the number and
 							// filter; an entry without filter flags counts as forwarding both.
-							if ( ( attsNumber == null ) && ( attfwd.State == enumFeatureStates.ForwardStateOn ) )
+							if ( ( attsNumber == null ) && ( attfwd.State == enumFeatureStates.FEATURESTATE_ON ) )
 							{
 								attsNumber = attfwd.ForwardNumber.GetCallNumber();
-								if ( ( attfwd.Flags & enumFeatureForwardFlags.forwardFilterExternal ) != 0 && ( attfwd.Flags & enumFeatureForwardFlags.forwardFilterInternal ) != 0 ) attsFwd |= ATTSForward.FwdBoth;
-								else if ( ( attfwd.Flags & enumFeatureForwardFlags.forwardFilterExternal ) != 0 ) attsFwd |= ATTSForward.FwdExt;
-								else if ( ( attfwd.Flags & enumFeatureForwardFlags.forwardFilterInternal ) != 0 ) attsFwd |= ATTSForward.FwdInt;
+								if ( ( attfwd.Flags & enumFeatureForwardFlags.FWDFLAG_EXTERNAL ) != 0 && ( attfwd.Flags & enumFeatureForwardFlags.FWDFLAG_INTERNAL ) != 0 ) attsFwd |= ATTSForward.FwdBoth;
+								else if ( ( attfwd.Flags & enumFeatureForwardFlags.FWDFLAG_EXTERNAL ) != 0 ) attsFwd |= ATTSForward.FwdExt;
+								else if ( ( attfwd.Flags & enumFeatureForwardFlags.FWDFLAG_INTERNAL ) != 0 ) attsFwd |= ATTSForward.FwdInt;
 								else attsFwd |= ATTSForward.FwdBoth;
 							}
 							break;
-						case enumFeatures.ForwardBusy:
-							if ( ( attfwd.State == enumFeatureStates.ForwardStateOn ) ) attsFwd |= ATTSForward.Busy;
+						case enumFeatures.FEATURE_BUSY:
+							if ( ( attfwd.State == enumFeatureStates.FEATURESTATE_ON ) ) attsFwd |= ATTSForward.Busy;
 							break;
 					}
 				alist.Add( (int)attsFwd );
@@ -946,12 +945,12 @@ namespace CALBEREL.Atlas.Telephony
 				if ( line.IsInService )
 				{
 					enumFeatures editableFeatures = line.Features & ~line.FeaturesReadonly;
-					if ( ( editableFeatures & enumFeatures.ForwardBusy ) != 0 ) attsFwdSigs |= ATTSForward.Busy;
-					if ( ( editableFeatures & enumFeatures.ForwardAlways ) != 0 )
+					if ( ( editableFeatures & enumFeatures.FEATURE_BUSY ) != 0 ) attsFwdSigs |= ATTSForward.Busy;
+					if ( ( editableFeatures & enumFeatures.FEATURE_FORWARD ) != 0 )
 					{
 						attsFwdSigs |= ATTSForward.FwdBoth;
-						if ( ( line.FeatureForwardFlags & enumFeatureForwardFlags.forwardFilterInternal ) != 0 ) attsFwdSigs |= ATTSForward.FwdInt;
-						if ( ( line.FeatureForwardFlags & enumFeatureForwardFlags.forwardFilterExternal ) != 0 ) attsFwdSigs |= ATTSForward.FwdExt;
+						if ( ( line.FeatureForwardFlags & enumFeatureForwardFlags.FWDFLAG_INTERNAL ) != 0 ) attsFwdSigs |= ATTSForward.FwdInt;
+						if ( ( line.FeatureForwardFlags & enumFeatureForwardFlags.FWDFLAG_EXTERNAL ) != 0 ) attsFwdSigs |= ATTSForward.FwdExt;
 					}
 				}
 				alist.Add( (int)FindATTSCaps( line, null ) );
@@ -974,7 +973,7 @@ namespace CALBEREL.Atlas.Telephony
 				ATTCallList calls;
 				if ( call == null ) // take the newest call
 				{
-					calls = line.Calls( enumSortMode.SortByTime, true );
+					calls = line.Calls( enumSortMode.SORTEMODE_TIME, true );
 					if ( calls.Count > 0 ) call = calls[0];
 				}
 				if ( call == null ) throw new ATTCallException( ResX.Ids_Ex_call_NoCallFoundObj );
@@ -986,8 +985,8 @@ namespace CALBEREL.Atlas.Telephony
 				// Only the low 20 bits of the call flags are passed to the client.
 				alist.Add( (int)call.Flags & 0x000FFFFF );
 				alist.Add( (int)FindATTSCaps( line, call ) );
-				alist.Add( call.CallNumber( enumCallNumbers.LocalNumber ).GetCallNumber() );
-				ATTCallParty party = call.CallParty( enumCallNumbers.RemoteNumber );
+				alist.Add( call.CallNumber( enumCallNumbers.CN_LINE ).GetCallNumber() );
+				ATTCallParty party = call.CallParty( enumCallNumbers.CN_PARTNER );
 				alist.Add( party.Number.GetCallNumber() );
 				alist.Add( party.Name );
 				alist.Add( (int)call.Flags2 );
@@ -1005,7 +1004,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				const int numFixedEntries = 3;
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( enumSortMode.SortByTime, true );
+				ATTCallList calls = line.Calls( enumSortMode.SORTEMODE_TIME, true );
 
 				ArrayList alist = new ArrayList();
 				alist.Add( m_dataVersion );
@@ -1019,8 +1018,8 @@ namespace CALBEREL.Atlas.Telephony
 					alist.Add( (int)call.State );
 					alist.Add( (int)call.Flags & 0x000FFFFF );
 					alist.Add( (int)FindATTSCaps( line, call ) );
-					alist.Add( call.CallNumber( enumCallNumbers.LocalNumber ).GetCallNumber() );
-					ATTCallParty party = call.CallParty( enumCallNumbers.RemoteNumber );
+					alist.Add( call.CallNumber( enumCallNumbers.CN_LINE ).GetCallNumber() );
+					ATTCallParty party = call.CallParty( enumCallNumbers.CN_PARTNER );
 					alist.Add( party.Number.GetCallNumber() );
 					alist.Add( party.Name );
 					alist.Add( (int)call.Flags2 );
@@ -1380,7 +1379,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			if ( m_enableEvents )
 			{
-				if ( ( a_nLineChange & ( enumLineChange.NewStateFlag | enumLineChange.ActivityFlag | enumLineChange.FlagsFlag ) ) != 0 )
+				if ( ( a_nLineChange & ( enumLineChange.LC_STATE | enumLineChange.LC_ATTRIBUTES | enumLineChange.LC_ATTRIBUTES ) ) != 0 )
 				{
 					try
 					{
@@ -1390,7 +1389,7 @@ namespace CALBEREL.Atlas.Telephony
 					{
 					}
 				}
-				if ( ( a_nChangedFeatures & ( enumFeatures.ForwardAlways | enumFeatures.ForwardBusy ) ) != 0 )
+				if ( ( a_nChangedFeatures & ( enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_BUSY ) ) != 0 )
 				{
 					try
 					{
@@ -1407,8 +1406,8 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			if ( m_enableEvents )
 			{
-				if ( ( a_nCallChange & ( enumCallChange.NewStateFlag | enumCallChange.NewFlagsFlag | enumCallChange.NewCalledPartyFlag | enumCallChange.NewConnectedPartyFlag | enumCallChange.NewRedirectingPartyFlag | enumCallChange.NewOriginalCalledPartyFlag | enumCallChange.NewRedirectionPartyFlag ) ) != 0
-				     || ( ( a_nChangedInfos & ( enumCallInfo.CalledPartyCategoryFlag | enumCallInfo.CalledPartySubaddressFlag | enumCallInfo.CalledPartyNumberFlag | enumCallInfo.CalledPartyTypeFlag | enumCallInfo.CalledPartyNameFlag | enumCallInfo.ConnectedPartyCategoryFlag | enumCallInfo.ConnectedPartySubaddressFlag | enumCallInfo.ConnectedPartyNumberFlag | enumCallInfo.ConnectedPartyTypeFlag | enumCallInfo.ConnectedPartyNameFlag ) ) != 0 ) )
+				if ( ( a_nCallChange & ( enumCallChange.CC_STATE | enumCallChange.CC_ATTRIBUTES | enumCallChange.CC_CN_LINE | enumCallChange.CC_CN_PARTNER | enumCallChange.CC_CN_TRANSFERS | enumCallChange.CC_CN_TRANSFERS | enumCallChange.CC_CN_TRANSFERS ) ) != 0
+				     || ( ( a_nChangedInfos & ( enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME ) ) != 0 ) )
 				{
 					try
 					{
@@ -1420,7 +1419,7 @@ namespace CALBEREL.Atlas.Telephony
 				}
 				// Handlers added in EvtOnCallNew are removed once the call turns idle, so finished
 				// calls are not kept subscribed.
-				if ( ( a_call != null ) && ( a_call.State == enumCallStates.Idle ) )
+				if ( ( a_call != null ) && ( a_call.State == enumCallStates.CS_IDLE ) )
 				{
 					a_call.OnCallChange -= new ATTOnCallChangeEventHandler( EvtOnCallChange );
 					a_call.OnCallError -= new ATTOnCallErrorEventHandler( EvtOnCallError );

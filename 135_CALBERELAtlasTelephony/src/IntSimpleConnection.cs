@@ -1,7 +1,7 @@
 using System.Collections;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Telephony
 {
@@ -163,7 +163,7 @@ namespace CALBEREL.Atlas.Telephony
         if (!a_vline.IsInitialized) a_vline.Init(a_vline.RightInitOwner,true,false,null);
 
         // MOnitoring use, if not line for monitoring is not assigned
-        if ((a_vline.Type & (enumATTLineType.atlMonitor|enumATTLineType.atlObserver))==0) return null;
+        if ((a_vline.Type & (enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC))==0) return null;
         ATTLineInfoList l_lines=a_vline.ActiveLines;
         // A line with no active line info gets no wrapper, and callers treat null as skip or
         // error.

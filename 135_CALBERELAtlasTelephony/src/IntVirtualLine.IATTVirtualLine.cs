@@ -76,12 +76,12 @@ namespace CALBEREL.Atlas.Telephony
     /// <summary>
     /// Gets a value indicating whether the parent object represent a user.
     /// </summary>
-    public bool ParentUser { get { return (m_nFlags & enumVirtualLineFlags.ParentUser) != 0; } }
+    public bool ParentUser { get { return (m_nFlags & enumVirtualLineFlags.VLFLAGS_PARENT_IS_USER) != 0; } }
 
     /// <summary>
     /// Gets a value indicating whether the virtual line is public and the current <see cref="Atlas.User"/> is the owner of this virtual line.
     /// </summary>
-    public bool RightInitOwner { get { return (m_nFlags & enumVirtualLineFlags.PublicLine) != 0 && m_root.ACOwner(Guid, false); } }
+    public bool RightInitOwner { get { return (m_nFlags & enumVirtualLineFlags.VLFLAGS_RIGHT_INIT_OWNER) != 0 && m_root.ACOwner(Guid, false); } }
 
     /// <summary>
     /// Gets a value indicating whether the current <see cref="Atlas.User"/> is the owner of this virtual line.
@@ -97,14 +97,14 @@ namespace CALBEREL.Atlas.Telephony
     /// Gets the index of the virtual line in the parent.
     /// </summary>
     /// <remarks>
-    /// Only valid for Type == <see cref="enumVirtualLineType.Group"/>.
+    /// Only valid for Type == <see cref="enumVirtualLineType.VLTYPE_DYNAMIC"/>.
     /// </remarks>
     public int ChildIndex { get { return m_nChildIndex; } }
 
     /// <summary>
     /// Gets or sets a value indicating whether the current virtual line is the main virtual line of the <see cref="Atlas.User"/> or not.
     /// </summary>
-    public bool UserMainLine { get { return (m_nFlags & enumVirtualLineFlags.MainLine) != 0; } set { if (!value) throw new InvalidOperationException("You can not switch UserMainLine off. Switch UserMainLine on for a other line."); SetUserMainLine(null); } }
+    public bool UserMainLine { get { return (m_nFlags & enumVirtualLineFlags.VLFLAGS_MAINLINE) != 0; } set { if (!value) throw new InvalidOperationException("You can not switch UserMainLine off. Switch UserMainLine on for a other line."); SetUserMainLine(null); } }
 
     /// <summary>
     /// Make this line as a user primary line and defines the main line when the user is auto deinited.
@@ -116,10 +116,10 @@ namespace CALBEREL.Atlas.Telephony
       // Child virtual lines take their main-line state from their parent, so the call is refused
       // for them.
       ThrowValid();
-      if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
+      if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
         throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("SetUserMainLine"));
 
-      m_root.ACSetFeatureForward(Guid, enumFeatures.SetMainLine);
+      m_root.ACSetFeatureForward(Guid, enumFeatures.FEATURE_UNKNOWN);
 
       // The template stays null when no auto-reset index is given, so the server gets no
       // AutoMainLine option.
@@ -145,15 +145,15 @@ namespace CALBEREL.Atlas.Telephony
           return;
 
         // try to update the main line flags directly
-        ArrayList listChildVlines = m_root.Query(Parent, enumVirtualLineType.Basic | enumVirtualLineType.ChildLinesUser | enumVirtualLineType.ChildLinesAggregate);
+        ArrayList listChildVlines = m_root.Query(Parent, enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC);
         foreach (var cvline in listChildVlines)
         {
           var vline = cvline as IntVirtualLine;
 
           if (vline.Guid == a_guidVirtualMainLine)
-            vline.m_nFlags |= enumVirtualLineFlags.MainLine;
+            vline.m_nFlags |= enumVirtualLineFlags.VLFLAGS_MAINLINE;
           else
-            vline.m_nFlags &= ~enumVirtualLineFlags.MainLine;
+            vline.m_nFlags &= ~enumVirtualLineFlags.VLFLAGS_MAINLINE;
         }
       }
       catch
@@ -168,7 +168,7 @@ namespace CALBEREL.Atlas.Telephony
     public void SetName(string a_newName)
     {
       ThrowValid();
-      if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
+      if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
         throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("SetName"));
 
       m_root.ACOwner(m_guid, true);
@@ -183,10 +183,10 @@ namespace CALBEREL.Atlas.Telephony
       get
       {
         // Child virtual lines skip the monitor access check here, as they do in ActiveLines.
-        if ((Flags & enumVirtualLineFlags.ChildVLine) == 0)
+        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) == 0)
           m_root.ACMonitor(m_guid, true);
 
-        if (Type == enumVirtualLineType.Group)
+        if (Type == enumVirtualLineType.VLTYPE_DYNAMIC)
           return null;
 
         lock (m_lines)
@@ -268,8 +268,8 @@ namespace CALBEREL.Atlas.Telephony
             throw new ATTSecurityException(ResX.Ids_Ex_sec_FailedObj);
         }
 
-        enumVirtualLineType nValidTypes = enumVirtualLineType.Basic | enumVirtualLineType.Group | enumVirtualLineType.Family;
-        enumVirtualLineType nUserFamily = enumVirtualLineType.ChildLinesUser | enumVirtualLineType.ChildLinesAggregate;
+        enumVirtualLineType nValidTypes = enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC;
+        enumVirtualLineType nUserFamily = enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC;
         // Types other than Basic, Group and Family are rejected. ChildLinesUser and
         // ChildLinesAggregate are checked below but never pass this test.
         if ((m_nType & ~nValidTypes) != 0)
@@ -285,7 +285,7 @@ namespace CALBEREL.Atlas.Telephony
         // Basic user line or of a user or aggregate family line.
         if (mutex != null)
         {
-          if (a_bOwner && m_nType == enumVirtualLineType.Basic && (m_nFlags & enumVirtualLineFlags.UserLine) != 0)
+          if (a_bOwner && m_nType == enumVirtualLineType.VLTYPE_STATIC && (m_nFlags & enumVirtualLineFlags.VLFLAGS_PARENT_IS_USER) != 0)
             bQueryConfig = true;
 
           if (a_bOwner && (m_nType & nUserFamily) != 0)
@@ -294,12 +294,12 @@ namespace CALBEREL.Atlas.Telephony
 
         string sSelectedLine = null;
         string sConfigKey = null;
-        enumConfigChangeMode nConfigChangeMode = enumConfigChangeMode.Ask;
+        enumConfigChangeMode nConfigChangeMode = enumConfigChangeMode.CCM_DEFAULT;
         if (bQueryConfig)
         {
           // When the DefaultLine flag is set, no PBX lines are fetched and the user is not asked
           // to choose one.
-          if (a_bQueryConfigSelect && (m_nFlags & enumVirtualLineFlags.DefaultLine) == 0)
+          if (a_bQueryConfigSelect && (m_nFlags & enumVirtualLineFlags.VLFLAGS_CONFIG_NO_SELECT) == 0)
             m_root.TelephonyClient.GetPBXLines(GuidStr, out lineGuids, out lineNames, out lineAdds, out lineProviderTypes);
 
           if (lineGuids != null && lineGuids.Length > 0)
@@ -316,7 +316,7 @@ namespace CALBEREL.Atlas.Telephony
               {
                 if (OnQueryConfigSelect != null)
                 {
-                  OnQueryConfigSelect(this, enumConfigChangeReason.InitLine, lines, out nConfigChangeMode, out ATGuid defaultLine);
+                  OnQueryConfigSelect(this, enumConfigChangeReason.CCR_UNKNOWN, lines, out nConfigChangeMode, out ATGuid defaultLine);
                   // An empty guid from the handler means the user made no choice, so the code
                   // falls back to OnQueryConfig below.
                   if (!defaultLine.IsEmptyGuid)
@@ -330,12 +330,12 @@ namespace CALBEREL.Atlas.Telephony
             }
           }
 
-          if (sSelectedLine == null && (m_nFlags & enumVirtualLineFlags.DontQueryConfig) == 0)
+          if (sSelectedLine == null && (m_nFlags & enumVirtualLineFlags.VLFLAGS_CONFIG_NO_QUERY) == 0)
           {
             try
             {
               if (OnQueryConfig != null)
-                OnQueryConfig(this, enumConfigChangeReason.InitLine, out nConfigChangeMode, out sConfigKey);
+                OnQueryConfig(this, enumConfigChangeReason.CCR_UNKNOWN, out nConfigChangeMode, out sConfigKey);
             }
             catch (Exception e)
             {
@@ -345,7 +345,7 @@ namespace CALBEREL.Atlas.Telephony
 
           // A Basic line cannot start without a selected line or a configuration key. Other types
           // may go on with neither.
-          if (sConfigKey == null && sSelectedLine == null && m_nType == enumVirtualLineType.Basic)
+          if (sConfigKey == null && sSelectedLine == null && m_nType == enumVirtualLineType.VLTYPE_STATIC)
             throw new ATTCltException(ResX.Ids_Ex_QueryConfigObj);
         }
 
@@ -370,7 +370,7 @@ namespace CALBEREL.Atlas.Telephony
                 AddLine(line);
             }
 
-            if (m_lines.Count > 0 && Type != enumVirtualLineType.Group && m_lines[0] as IATTLine != null)
+            if (m_lines.Count > 0 && Type != enumVirtualLineType.VLTYPE_DYNAMIC && m_lines[0] as IATTLine != null)
             {
               // the current primary line
               // => only alive during the life of this instance
@@ -419,7 +419,7 @@ namespace CALBEREL.Atlas.Telephony
       }
 
       if (a_sProvider == "fs;conference")
-        line = new ATTConferenceLine(m_root, this, a_guid, a_sName, a_sProvider);
+        line = new CALBEREL.Atlas.Telephony.Conference.ATTConferenceLine(m_root, this, a_guid, a_sName, a_sProvider);
       else if (line == null)
         line = new IntLine(m_root, this, a_guid, a_sName, a_sAddress, a_sProvider, a_bPimaryLine);
 
@@ -464,7 +464,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       get
       {
-        if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
+        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
           throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("ActiveClients"));
 
         m_root.ACMonitor(m_guid, true);
@@ -484,7 +484,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       get
       {
-        if ((Flags & enumVirtualLineFlags.ChildVLine) == 0)
+        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) == 0)
           m_root.ACMonitor(m_guid, true);
 
         m_root.TelephonyClient.GetActiveLines(GuidStr, out string[] lineGuids, out string[] lineNames, out string[] lineAdds, out string[] lineProviderTypes);
@@ -674,13 +674,13 @@ namespace CALBEREL.Atlas.Telephony
       {
         // Only user-owned ChildLinesUser lines have device and softphone configuration. All other
         // lines return null.
-        if (Type != enumVirtualLineType.ChildLinesUser || !ParentUser)
+        if (Type != enumVirtualLineType.VLTYPE_DYNAMIC || !ParentUser)
           return null;
 
         if (m_fmcConfig == null)
         {
           // check service capacities
-          if (m_root.ClientVersion < enumTelephonySvrVersion.Version_2008_21)
+          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
             return null;
 
           // create config object
@@ -695,13 +695,13 @@ namespace CALBEREL.Atlas.Telephony
     {
       get
       {
-        if (Type != enumVirtualLineType.ChildLinesUser || !ParentUser)
+        if (Type != enumVirtualLineType.VLTYPE_DYNAMIC || !ParentUser)
           return null;
 
         if (m_fmcSipSoftphoneConfig == null)
         {
           // check service capacities
-          if (m_root.ClientVersion < enumTelephonySvrVersion.Version_2209_36)
+          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
             return null;
 
           // create config object

@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.Telephony
     /// </summary>
     internal void InternalDeinit()
     {
-      InternalDeinit(enumTelErrors.NoError, "", enumServiceChangeReason.INVALID);
+      InternalDeinit(enumTelErrors.TEL_ERROR_NONE, "", enumServiceChangeReason.SCR_CLT_UNKNOWN);
     }
 
     internal void InternalDeinit(enumTelErrors a_nError, string a_sText, enumServiceChangeReason a_nReason)
@@ -160,7 +160,7 @@ namespace CALBEREL.Atlas.Telephony
       }
       ClearLines();
 
-      if (a_nReason != enumServiceChangeReason.INVALID)
+      if (a_nReason != enumServiceChangeReason.SCR_CLT_UNKNOWN)
       {
         try
         {
@@ -261,7 +261,7 @@ namespace CALBEREL.Atlas.Telephony
       // Removed from the collections before the close and remove events are raised, so handlers no
       // longer find it through Find or Count.
       RemoveLine(line);
-      line.FireOnLineClose(enumTelErrors.NoError, "", a_nReason);
+      line.FireOnLineClose(enumTelErrors.TEL_ERROR_NONE, "", a_nReason);
 
       // OnLineRemoveEx gets every line, while OnLineRemove gets only lines that implement
       // IATTLine, such as non-conference lines.
@@ -328,7 +328,7 @@ namespace CALBEREL.Atlas.Telephony
       if (!m_bInitialized)
         return;
 
-      InternalDeinit(enumTelErrors.NoError, "", a_nReason);
+      InternalDeinit(enumTelErrors.TEL_ERROR_NONE, "", a_nReason);
     }
 
     internal void FireOnVirtualLineChange(enumVirtualLineChange a_nVirtualLineChange)
@@ -361,16 +361,16 @@ namespace CALBEREL.Atlas.Telephony
     {
       // A flags change replaces all flags. A main-line change toggles only the MainLine bit and
       // keeps the rest. Any other change is ignored and raises no event.
-      if ((a_nVirtualLineChange & enumVirtualLineChange.kFlagsChanged) != 0)
+      if ((a_nVirtualLineChange & enumVirtualLineChange.VLC_FLAGS) != 0)
       {
         m_nFlags = a_flags;
       }
-      else if ((a_nVirtualLineChange & enumVirtualLineChange.kMainLineChanged) != 0)
+      else if ((a_nVirtualLineChange & enumVirtualLineChange.VLC_MAINLINE) != 0)
       {
-        if ((a_flags & enumVirtualLineFlags.MainLine) != 0)
-          m_nFlags |= enumVirtualLineFlags.MainLine;
+        if ((a_flags & enumVirtualLineFlags.VLFLAGS_MAINLINE) != 0)
+          m_nFlags |= enumVirtualLineFlags.VLFLAGS_MAINLINE;
         else
-          m_nFlags &= ~enumVirtualLineFlags.MainLine;
+          m_nFlags &= ~enumVirtualLineFlags.VLFLAGS_MAINLINE;
       }
       else
         return;
@@ -414,7 +414,7 @@ namespace CALBEREL.Atlas.Telephony
 
       lock (m_lines)
       {
-        if (Type != enumVirtualLineType.Group && IsInitialized && m_lines.Count > 0 && m_lines[0] as IATTLine != null)
+        if (Type != enumVirtualLineType.VLTYPE_DYNAMIC && IsInitialized && m_lines.Count > 0 && m_lines[0] as IATTLine != null)
         {
           // Example: if line 0 is a conference line (not IATTLine), m_activePrimaryLine becomes
           // null and PrimaryLine will ask the server again.

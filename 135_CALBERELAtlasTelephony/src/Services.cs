@@ -7,10 +7,6 @@ using System.Threading;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Telephony.Config;
-using MIDL_Std_telephony;
-using MIDL_CnoServ;
-using MIDL_MessSrv;
-using MIDL_UserDataServer;
 
 namespace CALBEREL.Atlas.Telephony
 {
@@ -72,31 +68,31 @@ namespace CALBEREL.Atlas.Telephony
 
             switch (a_code)
             {
-                case enumTelErrors.TAPI_ERROR_NOTRUNK: fromCode = ResX.Ids_Err_NOTRUNK; break;
+                case enumTelErrors.TEL_ERROR_NOTRUNK: fromCode = ResX.Ids_Err_NOTRUNK; break;
 
-                case enumTelErrors.TAPI_ERROR_ASSISTED_FAILED: fromCode = ResX.Ids_Err_ASSISTED_FAILED; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_VERIFY: fromCode = ResX.Ids_Err_ASSISTED_VERIFY; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_BUSY: fromCode = ResX.Ids_Err_ASSISTED_BUSY; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_FORWARD: fromCode = ResX.Ids_Err_ASSISTED_FORWARD; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_PICKUP: fromCode = ResX.Ids_Err_ASSISTED_PICKUP; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_DROP: fromCode = ResX.Ids_Err_ASSISTED_DROP; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_TIMOUT: fromCode = ResX.Ids_Err_ASSISTED_TIMOUT; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_DEST_FAILED: fromCode = ResX.Ids_Err_ASSISTED_DEST_FAILED; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_DEST_BUSY: fromCode = ResX.Ids_Err_ASSISTED_DEST_BUSY; break;
-                case enumTelErrors.TAPI_ERROR_ASSISTED_CONNECT_FAILED: fromCode = ResX.Ids_Err_ASSISTED_CONNECT_FAILED; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_FAILED: fromCode = ResX.Ids_Err_ASSISTED_FAILED; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_VERIFY: fromCode = ResX.Ids_Err_ASSISTED_VERIFY; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_BUSY: fromCode = ResX.Ids_Err_ASSISTED_BUSY; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_FORWARD: fromCode = ResX.Ids_Err_ASSISTED_FORWARD; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_PICKUP: fromCode = ResX.Ids_Err_ASSISTED_PICKUP; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_DROP: fromCode = ResX.Ids_Err_ASSISTED_DROP; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_TIMOUT: fromCode = ResX.Ids_Err_ASSISTED_TIMOUT; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_DEST_FAILED: fromCode = ResX.Ids_Err_ASSISTED_DEST_FAILED; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_DEST_BUSY: fromCode = ResX.Ids_Err_ASSISTED_DEST_BUSY; break;
+                case enumTelErrors.TEL_ERROR_ASSISTED_CONNECT_FAILED: fromCode = ResX.Ids_Err_ASSISTED_CONNECT_FAILED; break;
 
-                case enumTelErrors.TAPI_ERROR_LINEUNAVAIL: fromCode = ResX.Ids_Err_OUTOFSERVICE; break;
-                case enumTelErrors.TAPI_ERROR_INVALPOINTER: fromCode = ResX.Ids_Err_INVALIDARG; break;
+                case enumTelErrors.TEL_ERROR_OUTOFSERVICE: fromCode = ResX.Ids_Err_OUTOFSERVICE; break;
+                case enumTelErrors.TEL_ERROR_INVALIDARG: fromCode = ResX.Ids_Err_INVALIDARG; break;
 
-                case enumTelErrors.TAPI_ERROR_LINECLOSE: fromCode = ResX.Ids_Err_LINECLOSE; break;
+                case enumTelErrors.TEL_ERROR_LINECLOSE: fromCode = ResX.Ids_Err_LINECLOSE; break;
 
                 // These codes share no localized text; listed so they fall through to the raw
                 // message like any unlisted code.
-                case enumTelErrors.TAPI_ERROR_NODRIVER:
-                case enumTelErrors.TAPI_ERROR_NOREQUEST:
-                case enumTelErrors.TAPI_ERROR_NOTIMPL:
-                case enumTelErrors.TAPI_ERROR_OPERFAIL:
-                case enumTelErrors.TAPI_ERROR_INVALCALLHANDLE:
+                case enumTelErrors.TEL_ERROR_CREATEOBJECT:
+                case enumTelErrors.TEL_ERROR_START:
+                case enumTelErrors.TEL_ERROR_NOTIMPL:
+                case enumTelErrors.TEL_ERROR_FAILED:
+                case enumTelErrors.TEL_ERROR_CALLHANDLE:
                     break;
             }
 
@@ -106,7 +102,7 @@ namespace CALBEREL.Atlas.Telephony
             bool localized = (fromCode != null);
 
             // parse the default string assuming "Message\n[Line Info]"
-            if (a_code != enumTelErrors.TAPI_OK && !string.IsNullOrWhiteSpace(a_default))
+            if (a_code != enumTelErrors.TEL_ERROR_NONE && !string.IsNullOrWhiteSpace(a_default))
             {
                 int multilineSep = a_default.IndexOf("\n");
 
@@ -309,7 +305,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <param name="a_defaultvalue">The default value, that is given to the caller, if the specified
         /// item does not exist.</param>
         /// <returns>The value of the string. If the string does not exist, the default value is given.</returns>
-        internal static string ReadProfileString(string a_data, string a_section, string a_name, string a_defaultvalue)
+        internal static string ReadProfileString(string a_data, string a_section, string a_name, string a_defaultvalue = null)
         {
             int posSection, posValue, countBuffer;
             string value = FindProfileString(a_data, a_section, a_name, out posSection, out posValue, out countBuffer);

@@ -169,7 +169,7 @@ namespace CALBEREL.Atlas.Telephony
     /// <summary>
     /// Agent Interface.
     /// </summary>
-    public interface IATTAgent : Model.IATExtensibleObject<IATTAgent>
+    public interface IATTAgent : CALBEREL.Atlas.Model.IATExtensibleObject<IATTAgent>
     {
         /// <summary>Agent Zustand geändert.</summary>
         event ATTOnAgentChangeEventHandler OnAgentChange;
@@ -252,7 +252,7 @@ namespace CALBEREL.Atlas.Telephony
     /// <summary>
     /// Call Interface.
     /// </summary>
-    public interface IATTCall : Model.IATExtensibleObject<IATTCall>
+    public interface IATTCall : CALBEREL.Atlas.Model.IATExtensibleObject<IATTCall>
     {
         /// <summary>Call geändert.</summary>
         event ATTOnCallChangeEventHandler OnCallChange;
@@ -373,7 +373,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <summary>Alle Teilnehmer.</summary>
         /// <param name="a_nParty">Teilnehmer Typ.</param>
         /// <returns>Teilnehmerliste.</returns>
-        ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.All);
+        ATTCallPartyList GetCallPartyAll(enumCallNumbers a_nParty = enumCallNumbers.CN_ALL_MASK);
 
         /// <summary>Call ID.</summary>
         string CallID { get; }
@@ -721,7 +721,7 @@ namespace CALBEREL.Atlas.Telephony
     /// <summary>
     /// Line Interface.
     /// </summary>
-    public interface IATTLine : IATTLineBase, IATTLineInfo, Model.IATExtensibleObject<IATTLine>
+    public interface IATTLine : IATTLineBase, IATTLineInfo, CALBEREL.Atlas.Model.IATExtensibleObject<IATTLine>
     {
         /// <summary>Line geändert.</summary>
         event ATTOnLineChangeEventHandler OnLineChange;

@@ -2,8 +2,8 @@ using System;
 
 namespace CALBEREL.Atlas.Telephony {
   public class ATTClientLineEventArgs : EventArgs {
-    internal ATTClientLineEventArgs( IATTLine a_line ) : this( a_line, enumLineStates.None, enumLineStates.None, enumLineChange.None, enumFeatures.None, false ) { }
-    internal ATTClientLineEventArgs( IATTLine a_line, enumLineStates a_nNewState, enumLineStates? a_nOldState, enumLineChange a_nLineChange, enumFeatures a_nChangedFeatures, bool a_closed, ATTPhoneEventArgs a_phoneState = null ) {
+    internal ATTClientLineEventArgs( IATTLine a_line ) : this( a_line, enumLineStates.LS_UNKNOWN, enumLineStates.LS_UNKNOWN, enumLineChange.LC_EMPTY, enumFeatures.FEATURE_UNKNOWN, false ) { }
+    internal ATTClientLineEventArgs( IATTLine a_line, enumLineStates a_nNewState, enumLineStates? a_nOldState = null, enumLineChange a_nLineChange = enumLineChange.LC_EMPTY, enumFeatures a_nChangedFeatures = enumFeatures.FEATURE_UNKNOWN, bool a_closed = false, ATTPhoneEventArgs a_phoneState = null ) {
       Line = a_line;
       Change = a_nLineChange;
       // If no old state is given, it defaults to the new one, so ChangedStateFlags comes out
@@ -11,10 +11,10 @@ namespace CALBEREL.Atlas.Telephony {
       if( !a_nOldState.HasValue ) a_nOldState = a_nNewState;
       // One value carries both the state and the flags; the masks split it so the state and flag
       // parts can be compared on their own.
-      NewState = a_nNewState & enumLineStates.StateMask;
-      OldState = a_nOldState.Value & enumLineStates.StateMask;
-      NewStateFlags = a_nNewState & enumLineStates.FlagMask;
-      OldStateFlags = a_nOldState.Value & enumLineStates.FlagMask;
+      NewState = a_nNewState & enumLineStates.LS_MASK;
+      OldState = a_nOldState.Value & enumLineStates.LS_MASK;
+      NewStateFlags = a_nNewState & enumLineStates.LSA_MASK;
+      OldStateFlags = a_nOldState.Value & enumLineStates.LSA_MASK;
       ChangedFeatures = a_nChangedFeatures;
       IsClosed = a_closed;
       // XOR keeps the flag bits that differ. For example, old 0b0110 and new 0b0011 give changed
@@ -32,7 +32,7 @@ namespace CALBEREL.Atlas.Telephony {
       return new ATTClientLineEventArgs(
         a_line,
         a_line.Flags,
-        enumLineStates.None,
+        enumLineStates.LS_UNKNOWN,
         (enumLineChange)( -1 ),
         (enumFeatures)0x0F0F0FF0,
         false
@@ -103,9 +103,9 @@ namespace CALBEREL.Atlas.Telephony {
       return new ATTClientCallEventArgs(
         a_call,
         a_call.State,
-        enumCallStates.None,
+        enumCallStates.CS_UNKNOWN,
         a_call.Flags,
-        enumCallStateFlags.None,
+        enumCallStateFlags.CSF_EMPTY,
         (enumCallChange)( -1 ),
         (enumCallNumbers)0xFFFF,
         (enumCallInfo)( -1 )

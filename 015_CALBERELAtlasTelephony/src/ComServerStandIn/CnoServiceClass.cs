@@ -1,6 +1,8 @@
 // Stand-in for the telephony COM server's call number service (a host; on Mono there is no COM to
-// create the registered class). It keeps every value given to it and converts no numbers: the
-// dialling rules live in the COM server, so numbers come back as they went in.
+// create the registered class). It keeps every value given to it. Dialable and hash numbers are
+// made with the match/replace rules handed over in RegExpDisplayToDialable/RegExpDisplayToHashCode
+// (string arrays: pattern, replacement, ...; the first matching rule applies); all other
+// conversions live in the COM server, so those numbers come back as they went in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,11 +80,22 @@ namespace CALBEREL.Atlas.Telephony
         public string DisplayToDialable(string inCno, bool bTranslateDID, out string extDialPrefix, out string natCno)
         {
             extDialPrefix = string.Empty;
-            natCno = inCno;
-            return inCno;
+            natCno = ApplyRules(RegExpDisplayToDialable, inCno);
+            return natCno;
         }
         public string DialableToDisplay(string inCno) => inCno;
-        public string DisplayToHashCode(string inCno) => inCno;
+        public string DisplayToHashCode(string inCno) => ApplyRules(RegExpDisplayToHashCode, inCno);
+
+        static string ApplyRules(object rules, string cno)
+        {
+            var list = rules as string[] ?? new string[0];
+            for (int i = 0; i + 1 < list.Length && cno != null; i += 2)
+            {
+                if (Regex.IsMatch(cno, list[i]))
+                    return Regex.Replace(cno, list[i], list[i + 1]);
+            }
+            return cno;
+        }
         public string PhoneToDisplayFmt(string inCno, bool bInCall, enumCallNumberFormat outFmt) => inCno;
         public string DisplayToDisplayFmt(string inCno, enumCallNumberFormat outFmt) => inCno;
         public string LineToDisplayFmt(string inCno, enumCallNumberFormat outFmt) => inCno;

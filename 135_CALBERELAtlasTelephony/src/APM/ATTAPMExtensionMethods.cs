@@ -1,4 +1,3 @@
-using Atlas.Telephony.Model.Interfaces;
 using System;
 
 namespace CALBEREL.Atlas.Telephony.APM

@@ -8,7 +8,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.User;
-using CALBEREL.Atlas.User.Ext;
 using JetBrains.Annotations;
 using System.ServiceModel;
 using System.Runtime.CompilerServices;
@@ -49,22 +48,22 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Gets whether the participant has moderation rights.
             /// </summary>
-            public bool IsModerator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.Moderator); } }
+            public bool IsModerator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MODERATOR); } }
 
             /// <summary>
             /// Gets whether the participant is the organizer of the room.
             /// </summary>
-            public bool IsOrganizer { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.Organizer); } }
+            public bool IsOrganizer { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_ORGANIZER); } }
             
             /// <summary>
             /// Creator is the moderator of the conference.
             /// </summary>
-            public bool IsCreator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.Creator); } }
+            public bool IsCreator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_CREATOR); } }
 
             /// <summary>
             /// Gets whether the participant has initiated the conference
             /// </summary>
-            public bool IsActivator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.IsActivator); } }
+            public bool IsActivator { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_ACTIVATOR); } }
 
             /// <summary>
             /// Gets or sets whether the participant is idle.
@@ -114,7 +113,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         {
                               if (StateInvalid) return 0;
 
-                              return ActiveSnapShot.CallState[Handle];
+                              return (enumConferenceMemberStates)ActiveSnapShot.get_CallState(Handle);
                         } catch (Exception e)
                         {
                               // Read errors are wrapped as ATTCallException. StateFlags, by
@@ -138,7 +137,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         {
                               if (StateInvalid) return 0;
 
-                              return ActiveSnapShot.CallStateHistory[Handle];
+                              return (enumConferenceMemberStates)ActiveSnapShot.get_CallStateHistory(Handle);
                         } catch (Exception e)
                         {
                               throw new ATTCallException(Services.CreateFormatString(e.Message), e);
@@ -162,7 +161,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         enumConferenceMemberStateFlags flags = 0;
                         try
                         {
-                              if (StateValid) flags = ActiveSnapShot.GetCallInfo(Handle, enumCallInfo.CALLINFO_MEMBER_FLAGS, enumConferenceMemberStateFlags.None);
+                              if (StateValid) flags = ActiveSnapShot.GetCallInfo(Handle, enumCallInfo.CALLINFO_CONFERENCE, enumConferenceMemberStateFlags.CFMA_EMPTY);
                         } catch
                         {
                               // ignored
@@ -173,9 +172,9 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         var overrideHidden = this.OverrideHidden;
                         if (overrideHidden != null)
                               if (overrideHidden.Value)
-                                    flags |= enumConferenceMemberStateFlags.IsHidden;
+                                    flags |= enumConferenceMemberStateFlags.CFMA_HIDDEN;
                               else
-                                    flags &= ~enumConferenceMemberStateFlags.IsHidden;
+                                    flags &= ~enumConferenceMemberStateFlags.CFMA_HIDDEN;
                         return flags;
                   }
             }
@@ -195,7 +194,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                               // The capabilities come from the server mask applied to this
                               // member's transfer modes. Any failure gives no capabilities, so
                               // every Can* property then reports false.
-                              return Root.ACMaskConferenceCaps(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, ActiveSnapShot.TransferModes[Handle]);
+                              return (enumConferenceMemberCaps)Root.ACMaskConferenceCaps(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, ActiveSnapShot.get_TransferModes(Handle));
                         } catch
                         {
                               return 0;   
@@ -215,7 +214,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// </example>
             public bool IsHidden
             {
-                  get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.IsHidden); }
+                  get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_HIDDEN); }
             }
             
             /// <summary>
@@ -231,7 +230,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   enumConferenceMemberStateFlags oldFlags = StateFlags;
                   m_hidden = value;
                   enumConferenceMemberStateFlags newFlags = StateFlags;
-                  if ((newFlags ^ oldFlags).HasFlag(enumConferenceMemberStateFlags.IsHidden))
+                  if ((newFlags ^ oldFlags).HasFlag(enumConferenceMemberStateFlags.CFMA_HIDDEN))
                   {
                         // The state is unchanged by a hide override, so the current state is
                         // passed as both the new and the old state.
@@ -243,7 +242,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// Gets a value indicating whether the participant is visible to the local client. 
             /// The client must be member of the conference to see the particpant.
             /// </summary>
-            public bool IsVisible { get { return Root.ACConference(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, enumTransferModes.NONE, false); } }
+            public bool IsVisible { get { return Root.ACConference(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, enumTransferModes.TRANSFER_UNKNOWN, false); } }
 
             /// <summary>
             /// Gets a value indicating whether the participant is the current speaker (talkative participant) of the room.
@@ -263,7 +262,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                               if (StateValid)
                               {
                                     // A missing value gives a zero-second duration.
-                                    object oSecs = ActiveSnapShot.GetCallInfo<object>(Handle, enumCallInfo.CALLINFO_OPPORTUNIT, null);
+                                    object oSecs = ActiveSnapShot.GetCallInfo<object>(Handle, enumCallInfo.CALLINFO_TIME_CONNECTED, null);
                                     if (oSecs != null) lSecs = (int)oSecs;
                               }
                         } catch
@@ -401,7 +400,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Gets the XMPP identifier of the member or #unregistered if not available
             /// </summary>
-            public ATUri UserXmpp { get { return GetConferenceInfoInitOnce("UserXmpp", ATUri.Empty, x => ATUri.TryParse(x, ATUri.UriKind.RelativeOrAbsolute, out var a) ? a : ATUri.Empty); } }
+            public ATUri UserXmpp { get { return GetConferenceInfoInitOnce("UserXmpp", ATUri.Empty, x => ATUri.TryParse(x, ATUri.UriKind.XMPP, out var a) ? a : ATUri.Empty); } }
             
             /// <summary>
             /// Gets whether  the participant is a user of XPhone.
@@ -500,7 +499,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Gets the number the participant has called in from.
             /// </summary>
-            public ATTCallNumber CallerFromNumber { get { return GetConferenceInfo<ATTCallNumber>("CallerFromNumber", ATTCallNumber.Empty, x => !string.IsNullOrEmpty(x) && !IsComputerAudioCallerFromNumber(x) ? ATTCallNumber.ReadOnly(new ATTCallNumber(x, Room.CnoService, enumCallNumbers.CALLNUMBER_CALLING, true)) : ATTCallNumber.Empty); } }
+            public ATTCallNumber CallerFromNumber { get { return GetConferenceInfo<ATTCallNumber>("CallerFromNumber", ATTCallNumber.Empty, x => !string.IsNullOrEmpty(x) && !IsComputerAudioCallerFromNumber(x) ? ATTCallNumber.ReadOnly(new ATTCallNumber(x, Room.CnoService, enumCallNumbers.CN_PARTNER, true)) : ATTCallNumber.Empty); } }
 
             /// <summary>
             /// Treats the value as computer audio when its last 36 characters parse as a Guid. For
@@ -541,7 +540,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                               // Each entry must be an absolute URI. A malformed entry can make the
                               // constructor throw, in which case GetConferenceInfoInitOnce logs
                               // and returns the empty list without caching.
-                              return x.Split('|').Select((Func<string, ATUri>)(n => new ATUri(n, ATUri.UriKind.Absolute))).ToList().AsReadOnly();
+                              return x.Split('|').Select((Func<string, ATUri>)(n => new ATUri(n, ATUri.UriKind.Mailto))).ToList().AsReadOnly();
                         });
                   }
             }
@@ -563,7 +562,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         {
                               if (StateValid)
                               {
-                                    var utcCallStart = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_UTCCALLSTART);
+                                    var utcCallStart = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_TIME_STARTED);
                                     // If no start time is reported, midnight of the local date
                                     // converted to UTC is returned. The same fallback is used when
                                     // the snapshot is invalid.
@@ -586,16 +585,16 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// </summary>
             private IAsyncResult BeginOperation(enumConferenceMemberCaps a_operation, string a_target)
             {
-                  Root.ACConference(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, a_operation, true);
+                  Root.ACConference(Room.Line.VirtualLine.Guid, Room.Line.Guid, Guid, (enumTransferModes)a_operation, true);
 
-                  var nCallState = enumCallStates.StateUnset;
-                  var nPrevCallState = enumCallStates.StateUnset;
+                  var nCallState = enumCallStates.CS_UNKNOWN;
+                  var nPrevCallState = enumCallStates.CS_UNKNOWN;
                   enumCallStateFlags ncallStateFlags = 0;
                   if (ActiveSnapShot != null)
                   {
-                        nCallState = ActiveSnapShot.CallState[Handle];
-                        nPrevCallState = ActiveSnapShot.CallStateHistory[Handle];
-                        ncallStateFlags = ActiveSnapShot.CallFlags[Handle];
+                        nCallState = ActiveSnapShot.get_CallState(Handle);
+                        nPrevCallState = ActiveSnapShot.get_CallStateHistory(Handle);
+                        ncallStateFlags = ActiveSnapShot.get_CallFlags(Handle);
                   }
 
                   var asyncOp = new AsyncOperation(a_operation.ToString(), null, a_operation.ToString());
@@ -641,7 +640,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// Gets whether the local client can mute another conference member 
             /// </summary>
             public bool CanSetModeratorMute { get {
-                  if (!Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE)) return false;
+                  if (!Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10)) return false;
                   if (!IsSelf && Room.Self?.IsModerator == true) return true;
                   return false;
             } }
@@ -649,34 +648,34 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Mute/Unmute another conference member
             /// </summary>
-            public Task SetModeratorMuteAsync(enumConferenceMuteActions a_action = enumConferenceMuteActions.MODERATOR_MUTE, ATTConferenceMember a_calledFrom = null)
+            public Task SetModeratorMuteAsync(enumConferenceMuteActions a_action = enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE, ATTConferenceMember a_calledFrom = null)
             {
-                  if (!Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE))
+                  if (!Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10))
                         throw new InvalidOperationException("Feature MUTE_V10 not enabled");
                   // Besides the moderator actions, SUPPORT_MUTE is also accepted here. CLEAR is
                   // rejected when the target is itself a moderator.
-                  if (!a_action.ValidateModeratorAction() && a_action != enumConferenceMuteActions.SUPPORT_MUTE || IsModerator && a_action == enumConferenceMuteActions.CLEAR)
+                  if (!a_action.ValidateModeratorAction() && a_action != enumConferenceMuteActions.CFMT_ACTION_MEMBER_MUTE || IsModerator && a_action == enumConferenceMuteActions.CFMT_ACTION_MODERATOR_UNLOCK)
                         throw new ArgumentOutOfRangeException("a_action");
                   if (a_calledFrom != null)
                   {
                         if (a_calledFrom.Room != Room) throw new ArgumentOutOfRangeException("a_calledFrom");
                         // A caller other than a moderator may only request SUPPORT_MUTE.
-                        if (!a_calledFrom.IsModerator && a_action != enumConferenceMuteActions.SUPPORT_MUTE)
+                        if (!a_calledFrom.IsModerator && a_action != enumConferenceMuteActions.CFMT_ACTION_MEMBER_MUTE)
                               throw new ATTSecurityException(ResX.Ids_Ex_sec_AuthenticationObj);
                   }
 
                   // The target is "<action>|<caller guid>". The caller defaults to the local
                   // member, and an empty guid is sent if Room.Self is null.
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE, $"{(int)a_action}|{(a_calledFrom ?? Room.Self)?.Guid}"), EndOperation,
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_MUTE_V10, $"{(int)a_action}|{(a_calledFrom ?? Room.Self)?.Guid}"), EndOperation,
                         TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Toggle Local Suppress Mute
             /// </summary>
-            public Task SetMemberMuteAsync(enumConferenceMuteActions a_action = enumConferenceMuteActions.SUPPORT_MUTE, ATTConferenceMember a_calledFrom = null)
+            public Task SetMemberMuteAsync(enumConferenceMuteActions a_action = enumConferenceMuteActions.CFMT_ACTION_MEMBER_MUTE, ATTConferenceMember a_calledFrom = null)
             {
-                  if (!Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE))
+                  if (!Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10))
                         throw new InvalidOperationException("Feature MUTE_V10 not enabled");
                   // Members who are not moderators are limited to member actions.
                   if (!IsModerator && !a_action.ValidateMemberAction())
@@ -688,7 +687,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         if (a_calledFrom != this) throw new ATTSecurityException(ResX.Ids_Ex_sec_AuthenticationObj);
                   }
 
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE, $"{(int)a_action}|{(a_calledFrom ?? Room.Self)?.Guid}"), EndOperation,
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_MUTE_V10, $"{(int)a_action}|{(a_calledFrom ?? Room.Self)?.Guid}"), EndOperation,
                         TaskCreationOptions.None);
             }
 
@@ -699,9 +698,9 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   // With moderator mute support, only the local member may toggle, and only while
                   // a moderator has not muted it. The older TOGGLEMUTE path lets a moderator
                   // toggle other members who are not moderators.
-                  if (Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE))
-                        return IsSelf && !StateFlags.HasFlag(enumConferenceMemberStateFlags.ModeratorMuted);
-                  if (Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_TOGGLEMUTE)
+                  if (Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10))
+                        return IsSelf && !StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED_BY_MODERATOR);
+                  if (Caps.HasFlag(enumConferenceMemberCaps.CFMC_TOGGLE_MUTE)
                       && !IsSelf
                       && !IsModerator
                       && Room.Self?.IsModerator==true)
@@ -716,9 +715,9 @@ namespace CALBEREL.Atlas.Telephony.Conference
             {
                   // This prefers the moderator-mute protocol when offered, and otherwise falls
                   // back to the TOGGLEMUTE target "#1".
-                  return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE)
-                              ? Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE, $"{(int)enumConferenceMuteActions.SUPPORT_MUTE}|{Room.Self?.Guid}"), EndOperation, TaskCreationOptions.None)
-                              : Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEMUTE, "#1"), EndOperation, TaskCreationOptions.None);
+                  return Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10)
+                              ? Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_MUTE_V10, $"{(int)enumConferenceMuteActions.CFMT_ACTION_MEMBER_MUTE}|{Room.Self?.Guid}"), EndOperation, TaskCreationOptions.None)
+                              : Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_MUTE, "#1"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -726,21 +725,21 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// </summary>
             public Task UnmuteAsync()
             {
-                  return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE)
-                              ? Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETMODERATORMUTE, $"{(int)enumConferenceMuteActions.SUPPORT_UNMUTE}|{Room.Self?.Guid}"), EndOperation, TaskCreationOptions.None)
-                              : Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEMUTE, "#0"), EndOperation, TaskCreationOptions.None);
+                  return Caps.HasFlag(enumConferenceMemberCaps.CFMC_MUTE_V10)
+                              ? Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_MUTE_V10, $"{(int)enumConferenceMuteActions.CFMT_ACTION_MEMBER_UNMUTE}|{Room.Self?.Guid}"), EndOperation, TaskCreationOptions.None)
+                              : Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_MUTE, "#0"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the talking devices of the particpant should have been muted after dialling.
             /// </summary>
-            public bool IsMuteOnJoinActive { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.MuteOnJoinActive); } }
+            public bool IsMuteOnJoinActive { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTE_ONJOIN_ACTIVE); } }
             
             /// <summary>
             /// Gets whether the local client is allowed to initiate the mute on join protocol.
             /// </summary>
             public bool CanSetMuteOnJoin { get {
-                  return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETMUTEONJOIN) && IsSelf;
+                  return Caps.HasFlag(enumConferenceMemberCaps.CFMC_SET_MUTE_ONJOIN) && IsSelf;
             } }
 
             /// <summary>
@@ -749,20 +748,20 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <param name="a_muteOnJoin">Pass <see langword="true"/> to activate mute on join and <see langword="false"/> to deactivate.</param>
             public Task SetMuteOnJoinAsync(bool a_muteOnJoin)
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETMUTEONJOIN, a_muteOnJoin ? "#1" : "#0"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_SET_MUTE_ONJOIN, a_muteOnJoin ? "#1" : "#0"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to toggle the deaf status of the participant.
             /// </summary>
-            public bool CanToggleDeaf { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_TOGGLEDEAF); } }
+            public bool CanToggleDeaf { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_TOGGLE_DEAF); } }
 
             /// <summary>
             /// Deaf the participant.
             /// </summary>
             public Task DeafAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEDEAF, "#1"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_DEAF, "#1"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -770,13 +769,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// </summary>
             public Task UndeafAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEDEAF, "#0"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_DEAF, "#0"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to toggle the hide status of the participant.
             /// </summary>
-            public bool CanToggleHide { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_TOGGLEHIDE); } }
+            public bool CanToggleHide { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_TOGGLE_HIDE); } }
 
             private bool? m_hidden;
 
@@ -796,7 +795,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   else
                         OverrideHidden = null;
 
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEHIDE, "#1"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_HIDE, "#1"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -814,13 +813,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   else
                         OverrideHidden = null;
 
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TOGGLEHIDE, "#0"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_TOGGLE_HIDE, "#0"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to start a volume change request for the participant.
             /// </summary>
-            public bool CanChangeVolume { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_CHANGEVOLUME); } }
+            public bool CanChangeVolume { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_CHANGE_VOLUME); } }
 
            
             /// <summary>
@@ -829,19 +828,19 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <remarks>
             /// Only participants with the member state "Created (3)" are allowed to accept the local member.
             /// </remarks>
-            public bool IsAccepted { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.Accepted); } }
+            public bool IsAccepted { get { return StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_ACCEPTED); } }
 
             /// <summary>
             /// Gets whether the local client can accept on member after a conference room has been created
             /// </summary>
-            public bool CanAccept { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_ACCEPT); } }
+            public bool CanAccept { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_ACCEPT); } }
 
             /// <summary>
             /// Accepts to start the conference
             /// </summary>
             public Task AcceptAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_ACCEPT, null), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_ACCEPT, null), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -859,7 +858,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         // state.
                         if (m_noticed) return true;
                         // ReSharper disable once InconsistentNaming
-                        bool result = StateFlags.HasFlag(enumConferenceMemberStateFlags.IsNoticed);
+                        bool result = StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_NOTICED);
                         if (result)
                               m_noticed = true; // to avoid unnecessary callstate event handling for consequent calls
                         return result;
@@ -869,7 +868,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Gets whether the local client is allowed to take notice on the local member in a conference room.
             /// </summary>
-            public bool CanTakeNotice { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_TAKENOTICE); } }
+            public bool CanTakeNotice { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_NOTICE); } }
             
             private long m_lastTakeNoticeCall;
             private static readonly TimeSpan TakeNoticeMinFrequency = TimeSpan.FromSeconds(2);
@@ -893,7 +892,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   // The timestamp is stored before the request is sent, so a failing request still
                   // counts toward the throttle.
                   m_lastTakeNoticeCall = lNow.ToBinary();
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_TAKENOTICE, null), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_NOTICE, null), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -935,7 +934,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// <summary>
             /// Gets whether the local client is allowed to set the client state of the participant.
             /// </summary>
-            public bool CanSetClientState { get { return this.Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_SETCLIENTSTATE); } }
+            public bool CanSetClientState { get { return this.Caps.HasFlag(enumConferenceMemberCaps.CFMC_SET_CLIENT_TAG); } }
 
             /// <summary>
             /// Sets the client state of the participant.
@@ -951,7 +950,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// </remarks>
             public Task SetClientStateAsync(int a_state)
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_SETCLIENTSTATE, $"#{a_state}"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_SET_CLIENT_TAG, $"#{a_state}"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
@@ -1000,54 +999,54 @@ namespace CALBEREL.Atlas.Telephony.Conference
             {
                   // The target is "in|<volume>", e.g. "in|50". ChangeVolumeOutAsync uses
                   // "out|<volume>".
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_CHANGEVOLUME, $"in|{a_volume}"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_CHANGE_VOLUME, $"in|{a_volume}"), EndOperation, TaskCreationOptions.None);
             }
 
             public Task ChangeVolumeOutAsync(int a_volume)
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_CHANGEVOLUME, $"out|{a_volume}"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_CHANGE_VOLUME, $"out|{a_volume}"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to start an energy change request for the participant.
             /// </summary>
-            public bool CanChangeEnergy { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_CHANGEENERGY); } }
+            public bool CanChangeEnergy { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_CHANGE_ENERGY); } }
             
             public Task ChangeEnergyAsync(int a_energy)
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_CHANGEENERGY, $"#{a_energy}"), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_CHANGE_ENERGY, $"#{a_energy}"), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to hang up the participant.
             /// </summary>
-            public bool CanHangup { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_HANGUP); } }
+            public bool CanHangup { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_HANGUP); } }
 
             /// <summary>
             /// Hang up the participant.
             /// </summary>
             public Task HangupAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_HANGUP, null), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_HANGUP, null), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to kick the participant.
             /// </summary>
-            public bool CanKick { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_KICK) && !StateFlags.HasFlag(enumConferenceMemberStateFlags.Organizer); } }
+            public bool CanKick { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_KICK) && !StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_ORGANIZER); } }
 
             /// <summary>
             /// Kicks the participant.
             /// </summary>
             public Task KickAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_KICK, null), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_KICK, null), EndOperation, TaskCreationOptions.None);
             }
             
             /// <summary>
             /// Gets whether the local client is allowed to initiate a call transfer from the conference.
             /// </summary>
-            public bool CanOutcall { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_OUTCALLEXT); } }
+            public bool CanOutcall { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_OUTCALL); } }
 
             /// <summary>
             /// Starts a call transfer from the conference to an external destination.
@@ -1060,13 +1059,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
                   if (a_destination == null) throw new ArgumentNullException();
                   a_destination = ATTCallNumber.AutoUpdate(a_destination, Room.CnoService);
 
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_OUTCALLEXT, a_destination.GetCallNumber(enumCallNumberFormat.GCT_NGP_VALID)), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_OUTCALL, a_destination.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE)), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to change the role of the participant.
             /// </summary>
-            public bool CanChangeRole { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_CHANGEROLE); } }
+            public bool CanChangeRole { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_CHANGE_ROLE); } }
 
             /// <summary>
             /// Initiate a role change assignment for the participant.
@@ -1076,20 +1075,20 @@ namespace CALBEREL.Atlas.Telephony.Conference
             /// e.g.: &lt;MODERATOR/&gt;</param>
             public Task ChangeRoleAsync(string a_role)
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_CHANGEROLE, a_role), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_CHANGE_ROLE, a_role), EndOperation, TaskCreationOptions.None);
             }
 
             /// <summary>
             /// Gets whether the local client is allowed to drop the connecting conference channel of the participant.
             /// </summary>
-            public bool CanDropChannel { get { return Caps.HasFlag(enumConferenceMemberCaps.CALLCAPS_DROPCHANNEL); } }
+            public bool CanDropChannel { get { return Caps.HasFlag(enumConferenceMemberCaps.CFMC_DROP_CHANNEL); } }
 
             /// <summary>
             /// Drop the participant's connection channel to the conference.
             /// </summary>
             public Task DropChannelAsync()
             {
-                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CALLCAPS_DROPCHANNEL, null), EndOperation, TaskCreationOptions.None);
+                  return Task.Factory.FromAsync(BeginOperation(enumConferenceMemberCaps.CFMC_DROP_CHANNEL, null), EndOperation, TaskCreationOptions.None);
             }
 
 
@@ -1217,7 +1216,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
                   try
                   {
-                        if (a_nNewState == enumCallStates.Disconnected)
+                        if (a_nNewState == enumCallStates.CS_IDLED)
                         {
                               // Once the member is Disconnected it goes idle for good. No shown
                               // code sets IsIdle back to false, and FireOnCallChange then ignores
@@ -1228,7 +1227,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                               // The member keeps its own clone of the snapshot, selected by
                               // "hCall=<Handle>". State, flags and profile data stay readable
                               // after the live call is gone, e.g. "hCall=17" for Handle 17.
-                              ActiveSnapShot = ActiveSnapShot.Clone[s];
+                              ActiveSnapShot = ActiveSnapShot.get_Clone(s);
 
                               // A member that has left cannot stay the current speaker. The room
                               // re-evaluates the speaker only when this member held that role.
@@ -1262,29 +1261,29 @@ namespace CALBEREL.Atlas.Telephony.Conference
                         // notification.
                         oldFlags = newFlags;
 
-                        if (a_nChangedInfos.HasFlag(enumCallInfo.CALLINFO_MEMBER_FLAGS))
+                        if (a_nChangedInfos.HasFlag(enumCallInfo.CALLINFO_CONFERENCE))
                         {
                               try
                               {
                                     // The previous snapshot is only trusted when a prior state
                                     // existed. On the first notification (old state StateUnset)
                                     // oldFlags stays equal to newFlags.
-                                    if (ActiveSnapShot != null && ActiveSnapShot.Old != null && a_nOldState != enumCallStates.StateUnset)
+                                    if (ActiveSnapShot != null && ActiveSnapShot.Old != null && a_nOldState != enumCallStates.CS_UNKNOWN)
                                           // ReSharper disable once PossibleInvalidOperationException
-                                          oldFlags = ActiveSnapShot.Old.GetCallInfo(Handle, enumCallInfo.CALLINFO_MEMBER_FLAGS, enumConferenceMemberStateFlags.None);
+                                          oldFlags = ActiveSnapShot.Old.GetCallInfo(Handle, enumCallInfo.CALLINFO_CONFERENCE, enumConferenceMemberStateFlags.CFMA_EMPTY);
                               }
                               catch
                               {
                                     // If the old snapshot cannot be read, oldFlags becomes None.
                                     // Every currently set flag then appears as newly set.
-                                    oldFlags = enumConferenceMemberStateFlags.None;
+                                    oldFlags = enumConferenceMemberStateFlags.CFMA_EMPTY;
                               }
                         }
                   }
 
                   // The args are built lazily inside SaveInvoke. newFlags and oldFlags are
                   // captured as they stand at this point.
-                  ATCSServices.SaveInvoke(OnMemberChange, this, () => new ATTConferenceMemberEventArgs(this, a_nNewState, a_nOldState, newFlags, oldFlags, oldIsXPhoneUserGuid, oldUserId, oldUserXmpp));
+                  ATCSServices.SaveInvoke(OnMemberChange, this, () => new ATTConferenceMemberEventArgs(this, (enumConferenceMemberStates)a_nNewState, (enumConferenceMemberStates)a_nOldState, newFlags, oldFlags, oldIsXPhoneUserGuid, oldUserId, oldUserXmpp));
             }
       }
 }

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Linq;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Resource;
@@ -121,18 +120,18 @@ namespace CALBEREL.Atlas.Telephony.Conference
                     // The speaker itself raises a change with unchanged state, so member-bound
                     // views can redraw the speaker highlight.
                     if (prevCurrentSpeaker == null)
-                        currentSpeaker.FireOnCallChange(currentSpeaker.State, currentSpeaker.State, currentSpeaker.StateFlags, currentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+                        currentSpeaker.FireOnCallChange((enumCallStates)currentSpeaker.State, (enumCallStates)currentSpeaker.State, (enumCallStateFlags)currentSpeaker.StateFlags, (enumCallStateFlags)currentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
                     else if (currentSpeaker != prevCurrentSpeaker)
                     {
-                        currentSpeaker.FireOnCallChange(currentSpeaker.State, currentSpeaker.State, currentSpeaker.StateFlags, currentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+                        currentSpeaker.FireOnCallChange((enumCallStates)currentSpeaker.State, (enumCallStates)currentSpeaker.State, (enumCallStateFlags)currentSpeaker.StateFlags, (enumCallStateFlags)currentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
 
                         // A previous speaker who has already been removed gets no event.
                         if (Members.Contains(prevCurrentSpeaker))
-                            prevCurrentSpeaker.FireOnCallChange(prevCurrentSpeaker.State, prevCurrentSpeaker.State, prevCurrentSpeaker.StateFlags, prevCurrentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+                            prevCurrentSpeaker.FireOnCallChange((enumCallStates)prevCurrentSpeaker.State, (enumCallStates)prevCurrentSpeaker.State, (enumCallStateFlags)prevCurrentSpeaker.StateFlags, (enumCallStateFlags)prevCurrentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
                     }
                 }
                 else if (prevCurrentSpeaker != null && Members.Contains(prevCurrentSpeaker))
-                    prevCurrentSpeaker.FireOnCallChange(prevCurrentSpeaker.State, prevCurrentSpeaker.State, prevCurrentSpeaker.StateFlags, prevCurrentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+                    prevCurrentSpeaker.FireOnCallChange((enumCallStates)prevCurrentSpeaker.State, (enumCallStates)prevCurrentSpeaker.State, (enumCallStateFlags)prevCurrentSpeaker.StateFlags, (enumCallStateFlags)prevCurrentSpeaker.StateFlags, default(enumCallChange), enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
             }
             catch (Exception ex)
             {
@@ -154,7 +153,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             try
             {
                 // Just to make sure the call has been cached...
-				if (a_nNewState == enumCallStates.CALLSTATE_CLOSED)
+				if (a_nNewState == enumCallStates.CS_IDLE)
 				{
 					// ToBinary keeps the DateTime kind. TimeClosed uses 0 to mean not closed.
 					m_timeClosed = DateTime.UtcNow.ToBinary();
@@ -181,10 +180,10 @@ namespace CALBEREL.Atlas.Telephony.Conference
 			if (a_nNewState != a_nOldState)
 				RaisePropertyChanged(StateProperty, (enumConferenceRoomStates)a_nOldState, (enumConferenceRoomStates)a_nNewState);
 
-			if ((a_nChangedInfos & enumCallInfo.CALLINFO_STATEFLAGS) != 0)
+			if ((a_nChangedInfos & enumCallInfo.CALLINFO_CONFERENCE) != 0)
 				RaisePropertyChanged<enumConferenceRoomStateFlags>(StateFlagsProperty, 0, StateFlags);
 
-			ATCSServices.SaveInvoke(OnRoomChange, this, () => new ATTConferenceRoomEventArgs(this, a_nNewState, a_nOldState));
+			ATCSServices.SaveInvoke(OnRoomChange, this, () => new ATTConferenceRoomEventArgs(this, (enumConferenceRoomStates)a_nNewState, (enumConferenceRoomStates)a_nOldState));
 		}
 		//-----------------------------------------------------------------------
 		public ATTConferenceLine Line { get; private set; }
@@ -260,7 +259,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				try
 				{
 					if (StateInvalid)
-						return enumConferenceRoomStates.CONFSTATE_NULL;
+						return enumConferenceRoomStates.CFRS_UNKNOWN;
 
 					return (enumConferenceRoomStates)ActiveSnapShot.get_CallState(Handle);
 				}
@@ -279,7 +278,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				try
 				{
 					if (StateInvalid)
-						return enumConferenceRoomStates.CONFSTATE_NULL;
+						return enumConferenceRoomStates.CFRS_UNKNOWN;
 
 					return (enumConferenceRoomStates)ActiveSnapShot.get_CallStateHistory(Handle);
 				}
@@ -302,7 +301,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 					// Any failure reading the flags yields 0, so ToString and the event code never
 					// throw from here.
 					if (StateValid)
-						result = ActiveSnapShot.GetCallInfo<enumConferenceRoomStateFlags>(Handle, enumCallInfo.CALLINFO_STATEFLAGS, 0);
+						result = ActiveSnapShot.GetCallInfo<enumConferenceRoomStateFlags>(Handle, enumCallInfo.CALLINFO_CONFERENCE, 0);
 				}
 				catch {}
 				
@@ -317,22 +316,22 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				try
 				{
 					if (StateInvalid)
-						return enumConferenceRoomCaps.CONFCAP_NONE;
+						return enumConferenceRoomCaps.CFRC_UNKNOWN;
 
 					// The server masks the transfer modes into room caps. Any failure means no
 					// caps, which disables every Can* check.
-					return Root.ACMaskConferenceCaps(Line.VirtualLine.Guid, Line.Guid, Guid, ActiveSnapShot.get_TransferModes(Handle));
+					return (enumConferenceRoomCaps)Root.ACMaskConferenceCaps(Line.VirtualLine.Guid, Line.Guid, Guid, ActiveSnapShot.get_TransferModes(Handle));
 				}
 				catch
 				{
-					return enumConferenceRoomCaps.CONFCAP_NONE;
+					return enumConferenceRoomCaps.CFRC_UNKNOWN;
 				}
 			}
 		}
 		//-----------------------------------------------------------------------
 		public Boolean IsVisible
 		{
-			get { return Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TFMODE_NORMAL, false); }
+			get { return Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TRANSFER_DEFAULT, false); }
 		}
         //-----------------------------------------------------------------------
         public bool IsSelfModerator
@@ -656,7 +655,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				{
 					if (StateValid)
 					{
-                        var info = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_CREATIONTIMEUTC);
+                        var info = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_TIME_STARTED);
 						// A missing creation time falls back to today's midnight in UTC, not to
 						// the current time.
 						return info.HasValue ? DateTime.SpecifyKind(info.Value, DateTimeKind.Utc) : DateTime.Today.ToUniversalTime();
@@ -676,7 +675,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				{
 					if (StateValid)
 					{
-                        var info = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_CLOSETIMEUTC);
+                        var info = ActiveSnapShot.TryGetCallInfo<DateTime>(Handle, enumCallInfo.CALLINFO_TIME_FINISHED);
 						return info.HasValue ? DateTime.SpecifyKind(info.Value, DateTimeKind.Utc) : DateTime.Today.ToUniversalTime();
 					}
 				}
@@ -693,7 +692,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
     
             return m_membersHandleCache.GetOrAdd(a_hCall, hCall =>
             {
-                var info = (string)ActiveSnapShot.get_CallInfo(a_hCall, enumCallInfo.CALLINFO_CONNECTEDPARTY_ID);
+                var info = (string)ActiveSnapShot.get_CallInfo(a_hCall, enumCallInfo.CALLINFO_RELATEDCALLID);
                 ATGuid result;
                 // A throw inside the GetOrAdd factory leaves nothing cached, so the next call
                 // tries again.
@@ -732,7 +731,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             // A member first created without a handle takes the handle when it later arrives.
             if (result.Handle == 0 && a_hCall != 0)
             {
-                ATTCltRoot.Log.ASSERT(result.State.ToString(), null, result.StateHistory == enumConferenceMemberStates.CONFMEMSTATE_NULL);
+                ATTCltRoot.Log.ASSERT(result.State.ToString(), null, result.StateHistory == enumConferenceMemberStates.CFMS_UNKNOWN);
                 ATTConferenceMember.SetHandle(result, a_activeSnapShot, a_hCall);
             }
 
@@ -820,7 +819,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
             if ((a_member == null) || (Moderator != null))
                 return;
 
-            if ((a_member.StateFlags & enumConferenceMemberStateFlags.CONFMEMFLAG_MODERATOR) != 0)
+            if ((a_member.StateFlags & enumConferenceMemberStateFlags.CFMA_MODERATOR) != 0)
                 Moderator = a_member;
         }
         //----------------------------------------------------------------------
@@ -860,7 +859,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 		//-----------------------------------------------------------------------
 		public Boolean CanAddMembers
 		{
-			get { return 0 != (Caps & enumConferenceRoomCaps.CONFCAP_INVITE); }
+			get { return 0 != (Caps & enumConferenceRoomCaps.CFRC_ADD_MEMBER); }
 		}
 		//-----------------------------------------------------------------------
 		/// <summary>
@@ -875,7 +874,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				throw new ArgumentNullException();
 
 			// The invite check result is not used here.
-			Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TFMODE_INVITE, true);
+			Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TRANSFER_CONFERENCE, true);
 
 			var conference = new ATTSetupConference(Guid, a_newMembers);
 			var options = string.Empty;
@@ -911,12 +910,12 @@ namespace CALBEREL.Atlas.Telephony.Conference
 			conference.Members.Add(a_newMember);
 
 			// We "don't have to" depend on good caps. But since the caps and operation are both masks, we can just as well add it. The other implementations could possibly do the same.
-			Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TFMODE_INVITE, true);
+			Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, enumTransferModes.TRANSFER_CONFERENCE, true);
 
 			// The number is converted to the CSPHONES format against the room's CNO service before
 			// it is passed as an option.
 			a_destination = ATTCallNumber.AutoUpdate(a_destination, CnoService);
-			ATTCltRoot.AddOptionString(ref options, "SetupConferenceOutcall", a_destination.GetCallNumber(enumCallNumberFormat.CALLNUMBER_CSPHONES));
+			ATTCltRoot.AddOptionString(ref options, "SetupConferenceOutcall", a_destination.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE));
 
 			return Task.Factory.FromAsync<ATTSetupConference, ATGuid?, string, ATTConferenceMember>(Line.BeginSetupConference, Line.EndSetupConferenceMember, conference, a_newMember.Guid, options, null);
 		}
@@ -924,12 +923,12 @@ namespace CALBEREL.Atlas.Telephony.Conference
         private IAsyncResult BeginOperation(enumConferenceRoomCaps a_operation, String a_target)
 		{
             // The operation is checked against the caps before the snapshot state is read.
-            Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, a_operation, true);
+            Root.ACConference(Line.VirtualLine.Guid, Line.Guid, Guid, (enumTransferModes)a_operation, true);
 
             // These state values are only read and are not used further in this method.
-            var stCallState   = (int)enumCallStates.CALLSTATE_CLEARED;
-            var stCallHistory = (int)enumCallStates.CALLSTATE_CLEARED;
-            var stCallFlags   = enumCallStateFlags.STATEFLAGS_NONE;
+            var stCallState   = (int)enumCallStates.CS_IDLEC;
+            var stCallHistory = (int)enumCallStates.CS_IDLEC;
+            var stCallFlags   = enumCallStateFlags.CSF_EMPTY;
 
             if (StateValid)
             {
@@ -949,7 +948,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
                 {
                     Root.TelephonyClient.TransferToTarget(Line.VirtualLine.Guid.ToString(), Line.Guid.ToString(), Guid.ToString(),
                                                             (int) a_operation, a_target, null, async.AsyncKey);
-                }, (object)null);
+                }, (Action)null);
             }
             catch (Exception ex)
             {	// No exception thrown here on UC4 server side, so we can safely reset...
@@ -988,7 +987,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 		{
 			get
 			{
-				if ((Caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) == 0)
+				if ((Caps & enumConferenceRoomCaps.CFRC_MUTE_V10) == 0)
 					return false;
 
 				return Self?.IsModerator == true;
@@ -997,11 +996,11 @@ namespace CALBEREL.Atlas.Telephony.Conference
 		//-----------------------------------------------------------------------
 		public Task SetModeratorMuteAsync(enumConferenceMuteActions? a_actionModerator = null, enumConferenceMuteActions? a_actionInternal = null, enumConferenceMuteActions? a_actionExternal = null, enumConferenceMuteActions? a_actionUnknown = null, ValueTuple<enumConferenceMuteActions, ATTConferenceMember>[] a_actionMembers = null, enumConferenceMuteOnJoinFlags? a_onJoin = null, ATTConferenceMember a_calledFrom = null)
 		{
-			if ((Caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) == 0)
+			if ((Caps & enumConferenceRoomCaps.CFRC_MUTE_V10) == 0)
 				throw new InvalidOperationException("Feature MUTE_V10 not enabled");
             // The moderator action may be left out, but it may never be MUTE. Moderators cannot be
             // muted through this call.
-            if (!a_actionModerator.ValidateModeratorAction(true) || a_actionModerator.GetValueOrDefault() == enumConferenceMuteActions.MUTEACTION_MUTE)
+            if (!a_actionModerator.ValidateModeratorAction(true) || a_actionModerator.GetValueOrDefault() == enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE)
 				throw new ArgumentOutOfRangeException(nameof(a_actionModerator));
             if (!a_actionInternal.ValidateModeratorAction(true))
 				throw new ArgumentOutOfRangeException(nameof(a_actionInternal));
@@ -1027,7 +1026,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 							if ((self == null)||(self != m.Item2))
 								throw new ArgumentNullException(nameof(a_actionMembers));
 						}
-						if (m.Item2.IsModerator && (m.Item1 == enumConferenceMuteActions.MUTEACTION_MUTE))
+						if (m.Item2.IsModerator && (m.Item1 == enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE))
 							throw new ArgumentNullException(nameof(a_actionMembers));
 					});
 			}
@@ -1043,7 +1042,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				if (!a_calledFrom.IsModerator)
 				{
 					// check federated moderator in flags
-					if (!a_calledFrom.IsInternalUser || ((StateFlags & enumConferenceRoomStateFlags.CONFFLAG_FEDERATED_MODERATOR) == 0))
+					if (!a_calledFrom.IsInternalUser || ((StateFlags & enumConferenceRoomStateFlags.CFRA_MODERATOR_CONNECTED) == 0))
 						throw new ATTSecurityException(ResX.Ids_Ex_sec_AuthenticationObj);
 				}
 			}
@@ -1065,7 +1064,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				ATTCltRoot.AddOptionString(ref options, "mA"     , String.Join("|", a_actionMembers.Select(m => string.Format("{0}", (int)m.Item1))));
 			}
 
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_MUTE_V10, options), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_MUTE_V10, options), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanMuteAll
@@ -1076,13 +1075,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
                 // With MUTE_V10 the moderator rule decides. The older path needs CHGSINGLEMUTE and
                 // at least one member whose state allows the change.
-                if ((caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) != 0)
+                if ((caps & enumConferenceRoomCaps.CFRC_MUTE_V10) != 0)
                     return CanSetModeratorMute;
 
-				if ((caps & enumConferenceRoomCaps.CONFCAP_CHGSINGLEMUTE) == 0)
+				if ((caps & enumConferenceRoomCaps.CFRC_TOGGLE_MUTE_ALL) == 0)
 					return false;
 
-				return Members.Any((member) => !member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CONFMEMSTATE_MUTE) && !member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CONFMEMSTATE_DISABLEMUTE));
+				return Members.Any((member) => !member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) && !member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED_LOCKED_BY_MODERATOR));
 			}
 		}
 		//-----------------------------------------------------------------------
@@ -1092,13 +1091,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
 			{ 
 				var caps = Caps;
 
-                if ((caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) != 0)
+                if ((caps & enumConferenceRoomCaps.CFRC_MUTE_V10) != 0)
                     return CanSetModeratorMute;
 
-				if ((caps & enumConferenceRoomCaps.CONFCAP_CHGSINGLEMUTE) == 0)
+				if ((caps & enumConferenceRoomCaps.CFRC_TOGGLE_MUTE_ALL) == 0)
 					return false;
 
-                return Members.Any((member) => member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CONFMEMSTATE_MUTE) && !(member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CONFMEMSTATE_DISABLEMUTE)));
+                return Members.Any((member) => member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) && !(member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED_LOCKED_BY_MODERATOR)));
 			}
 		}
 		//-----------------------------------------------------------------------
@@ -1106,105 +1105,105 @@ namespace CALBEREL.Atlas.Telephony.Conference
 		{
 			// The V10 path mutes all classes and also mutes new joiners. The legacy path sends
 			// "#1" to the single-mute cap.
-			if ((Caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) != 0)
-				return SetModeratorMuteAsync(null, enumConferenceMuteActions.MUTEACTION_MUTE, enumConferenceMuteActions.MUTEACTION_MUTE, enumConferenceMuteActions.MUTEACTION_MUTE, null, enumConferenceMuteOnJoinFlags.ON_JOIN_MUTE_INTERNAL | enumConferenceMuteOnJoinFlags.ON_JOIN_MUTE_EXTERNAL | enumConferenceMuteOnJoinFlags.ON_JOIN_MUTE_UNKNOWN, Self);
+			if ((Caps & enumConferenceRoomCaps.CFRC_MUTE_V10) != 0)
+				return SetModeratorMuteAsync(null, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE, null, enumConferenceMuteOnJoinFlags.CFMT_ONJOIN_INTERNAL_MUTE | enumConferenceMuteOnJoinFlags.CFMT_ONJOIN_EXTERNAL_MUTE | enumConferenceMuteOnJoinFlags.CFMT_ONJOIN_UNKNOWN_MUTE, Self);
 
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGSINGLEMUTE, "#1"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_MUTE_ALL, "#1"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task UnmuteAllAsync()
 		{
 			// The V10 unmute also clears the mute-on-join flags.
-			if ((Caps & enumConferenceRoomCaps.CONFCAP_MUTE_V10) != 0)
-				return SetModeratorMuteAsync(null, enumConferenceMuteActions.MUTEACTION_UNMUTE, enumConferenceMuteActions.MUTEACTION_UNMUTE, enumConferenceMuteActions.MUTEACTION_UNMUTE, null, enumConferenceMuteOnJoinFlags.ON_JOIN_NONE, Self);
+			if ((Caps & enumConferenceRoomCaps.CFRC_MUTE_V10) != 0)
+				return SetModeratorMuteAsync(null, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_UNLOCK, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_UNLOCK, enumConferenceMuteActions.CFMT_ACTION_MODERATOR_UNLOCK, null, enumConferenceMuteOnJoinFlags.CFMT_ONJOIN_NONE, Self);
 
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGSINGLEMUTE, "#0"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_MUTE_ALL, "#0"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task DeafAllAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_DEAF, "#1"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_DEAF_ALL, "#1"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task UndeafAllAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_DEAF, "#0"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_DEAF_ALL, "#0"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanChangeVolumeAll
 		{
-			get { return (Caps & enumConferenceRoomCaps.CONFCAP_CHGVOLUME) != 0 && (State & enumConferenceRoomStates.CONFSTATE_INVOKEABLE) != 0; }
+			get { return (Caps & enumConferenceRoomCaps.CFRC_CHANGE_VOLUME_ALL) != 0 && (State & (enumConferenceRoomStates.CFRS_ACTIVE | enumConferenceRoomStates.CFRS_IDLE)) != 0; }
 		}
 		//-----------------------------------------------------------------------
 		public Task ChangeVolumeInAllAsync(Int32 a_volume)
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGVOLUME, string.Format("in|{0}", a_volume)), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_VOLUME_ALL, string.Format("in|{0}", a_volume)), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task ChangeVolumeOutAllAsync(Int32 a_volume)
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGVOLUME, string.Format("out|{0}", a_volume)), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_VOLUME_ALL, string.Format("out|{0}", a_volume)), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanChangeEnergyAll
 		{
-			get { return (Caps & enumConferenceRoomCaps.CONFCAP_CHGENERGY) != 0 && (State & enumConferenceRoomStates.CONFSTATE_INVOKEABLE) != 0; }
+			get { return (Caps & enumConferenceRoomCaps.CFRC_CHANGE_ENERGY_ALL) != 0 && (State & (enumConferenceRoomStates.CFRS_ACTIVE | enumConferenceRoomStates.CFRS_IDLE)) != 0; }
 		}
 		//-----------------------------------------------------------------------
 		public Task ChangeEnergyAllAsync(Int32 a_energy)
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGENERGY, string.Format("#{0}", a_energy)), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_ENERGY_ALL, string.Format("#{0}", a_energy)), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanToggleLock
 		{
-			get { return (Caps & enumConferenceRoomCaps.CONFCAP_CHGLOCK) != 0 && (State & enumConferenceRoomStates.CONFSTATE_INVOKEABLE) != 0; }
+			get { return (Caps & enumConferenceRoomCaps.CFRC_TOGGLE_LOCK) != 0 && (State & (enumConferenceRoomStates.CFRS_ACTIVE | enumConferenceRoomStates.CFRS_IDLE)) != 0; }
 		}
 		//-----------------------------------------------------------------------
 		public Task LockAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGLOCK, "#1"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_LOCK, "#1"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task UnlockAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGLOCK, "#0"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_TOGGLE_LOCK, "#0"), EndOperation, TaskCreationOptions.None);
 		}
         //----------------------------------------------------------------------
         public Boolean CanChangeRecord
 		{
-			get { return (Caps & enumConferenceRoomCaps.CONFCAP_CHGRECORD) != 0 && (State & enumConferenceRoomStates.CONFSTATE_INVOKEABLE) != 0; }
+			get { return (Caps & enumConferenceRoomCaps.CFRC_CHANGE_RECORD) != 0 && (State & (enumConferenceRoomStates.CFRS_ACTIVE | enumConferenceRoomStates.CFRS_IDLE)) != 0; }
 		}
 		//-----------------------------------------------------------------------
 		public Task StartRecordAsync()
 		{
 			// The recording targets are "#0" start, "#1" pause, "#2" resume and "#3" stop.
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGRECORD, "#0"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_RECORD, "#0"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task StopRecordAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGRECORD, "#3"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_RECORD, "#3"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task ResumeRecordAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGRECORD, "#2"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_RECORD, "#2"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Task PauseRecordAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CHGRECORD, "#1"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CHANGE_RECORD, "#1"), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanClose
 		{
-			get { return 0 != (Caps & enumConferenceRoomCaps.CONFCAP_CLOSE); }
+			get { return 0 != (Caps & enumConferenceRoomCaps.CFRC_CLOSE); }
 		}
 		//-----------------------------------------------------------------------
 		public Task CloseAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_CLOSE, null), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_CLOSE, null), EndOperation, TaskCreationOptions.None);
 		}
 		//-----------------------------------------------------------------------
 		public async Task ClearAsync()
@@ -1219,22 +1218,22 @@ namespace CALBEREL.Atlas.Telephony.Conference
 				// A copy is taken because member handlers may change Members. The members close
 				// before the room does, and this runs even if CloseAsync fails.
 				foreach (var member in Members.ToList())
-					member.FireOnCallChange(enumCallStates.CALLSTATE_CLOSED, default(enumCallStates), enumCallStateFlags.STATEFLAGS_NONE, enumCallStateFlags.STATEFLAGS_NONE, enumCallChange.CALL_CLOSED, enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+					member.FireOnCallChange(enumCallStates.CS_IDLE, default(enumCallStates), enumCallStateFlags.CSF_EMPTY, enumCallStateFlags.CSF_EMPTY, enumCallChange.CC_STATE, enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
 
 				// The old state is passed as the default, so StateProperty fires unless the
 				// default equals CLOSED.
-				FireOnCallChange(enumCallStates.CALLSTATE_CLOSED, default(enumCallStates), enumCallStateFlags.STATEFLAGS_NONE, enumCallStateFlags.STATEFLAGS_NONE, enumCallChange.CALL_CLOSED, enumCallNumbers.NUMBERS_NONE, enumCallInfo.CALLINFO_NONE);
+				FireOnCallChange(enumCallStates.CS_IDLE, default(enumCallStates), enumCallStateFlags.CSF_EMPTY, enumCallStateFlags.CSF_EMPTY, enumCallChange.CC_STATE, enumCallNumbers.CN_UNKNOWN, enumCallInfo.CALLINFO_UNKNOWN);
 			}
 		}
 		//-----------------------------------------------------------------------
 		public Boolean CanUnhide
 		{
-			get { return 0 != (Caps & enumConferenceRoomCaps.CONFCAP_HIDE); }
+			get { return 0 != (Caps & enumConferenceRoomCaps.CFRC_UNHIDE); }
 		}
 		//-----------------------------------------------------------------------
 		public Task UnhideAsync()
 		{
-			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CONFCAP_HIDE, "#0"), EndOperation, TaskCreationOptions.None);
+			return Task.Factory.FromAsync(BeginOperation(enumConferenceRoomCaps.CFRC_UNHIDE, "#0"), EndOperation, TaskCreationOptions.None);
 		}
         //--------------------------------------------------------------
         private static readonly System.Collections.Generic.IReadOnlyList<(String, System.Globalization.CultureInfo, Boolean)> m_emptyAddresses = new System.Collections.Generic.List<(String, System.Globalization.CultureInfo, Boolean)>().AsReadOnly();

@@ -142,7 +142,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
     {
       // Only valid email URIs are accepted; duplicates are rejected, and the return value tells
       // whether the address was added.
-      if (!ATUri.IsUriValidAndNotEmpty(a_email, ATUri.UriKind.Email)) return false;
+      if (!ATUri.IsUriValidAndNotEmpty(a_email, ATUri.UriKind.Mailto)) return false;
       if (EmailAddresses != null && EmailAddresses.Contains(a_email)) return false;
       // The list may be null after deserialization, because EmailAddresses is restored only as it
       // was sent.
@@ -378,7 +378,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
       if (RoomCallingNumber != null)
       {
         if (RoomCallingNumber.CnoService != null)
-          m_RoomCallingNumber = RoomCallingNumber.GetCallNumber(enumCallNumberFormat.RawNumber | enumCallNumberFormat.CnoService);
+          m_RoomCallingNumber = RoomCallingNumber.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE);
         else
           m_RoomCallingNumber = RoomCallingNumber.GetCallNumber();
       }
@@ -392,7 +392,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
         foreach (var pf in PossibleFromNumbers)
         {
           if (pn == null) pn = new List<string>();
-          var ss = pf.CnoService != null ? pf.GetCallNumber(enumCallNumberFormat.RawNumber | enumCallNumberFormat.CnoService) : pf.GetCallNumber();
+          var ss = pf.CnoService != null ? pf.GetCallNumber(enumCallNumberFormat.CNFMT_HASHCODE) : pf.GetCallNumber();
           if (!string.IsNullOrEmpty(ss)) pn.Add(ss);
         }
       }

@@ -16,8 +16,8 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// </summary>
         static readonly HashSet<enumConferenceRoomStates> m_audioConferenceStates = new HashSet<enumConferenceRoomStates>
         {
-            enumConferenceRoomStates.Active,
-            enumConferenceRoomStates.AudioConference
+            enumConferenceRoomStates.CFRS_ACTIVE,
+            enumConferenceRoomStates.CFRS_IDLE
         };
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
         /// <summary>
         /// Returns <c>true</c> if the specified <see cref="ATTConferenceRoom"/>
-        /// is in or about to change to the state <see cref="enumConferenceRoomStates.Closed"/>.
+        /// is in or about to change to the state <see cref="enumConferenceRoomStates.CFRS_CLOSED"/>.
         /// </summary>
         public static bool IsClosing(this ATTConferenceRoom a_room)
         {
@@ -46,11 +46,11 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
             // Covers both a room that is already closed and one in the Closing state, so callers
             // can stop using it before the close completes.
-            return a_room.IsClosed || (a_room.State == enumConferenceRoomStates.Closing);
+            return a_room.IsClosed || (a_room.State == enumConferenceRoomStates.CFRS_CLOSING);
         }
 
         /// <summary>
-        /// Validates a moderator action. <see cref="enumConferenceMuteActions.None"/>
+        /// Validates a moderator action. <see cref="enumConferenceMuteActions.CFMT_ACTION_NONE"/>
         /// is treated according to the value of <paramref name="a_validateNone"/>.
         /// </summary>
         internal static bool ValidateModeratorAction(this enumConferenceMuteActions? a_action, bool a_validateNone = true)
@@ -63,25 +63,25 @@ namespace CALBEREL.Atlas.Telephony.Conference
         }
 
         /// <summary>
-        /// Validates a moderator action. <see cref="enumConferenceMuteActions.None"/>
+        /// Validates a moderator action. <see cref="enumConferenceMuteActions.CFMT_ACTION_NONE"/>
         /// is treated according to the value of <paramref name="a_validateNone"/>.
         /// </summary>
         internal static bool ValidateModeratorAction(this enumConferenceMuteActions a_action, bool a_validateNone = true)
         {
             // None is not tested against the mask; the caller decides through a_validateNone
             // whether "no action" counts as valid.
-            if (a_action == enumConferenceMuteActions.None)
+            if (a_action == enumConferenceMuteActions.CFMT_ACTION_NONE)
                 return a_validateNone;
             // Exactly one bit must be set
             if (!Services.IsOnlyOneBitSet((int) a_action))
                 return false;
             // Checked after the single-bit test, so a value with two moderator bits set is
             // rejected even though it overlaps the mask.
-            return ((int) a_action & (int) enumConferenceMuteActions.ModeratorMask) != 0;
+            return ((int) a_action & (int) (enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE | enumConferenceMuteActions.CFMT_ACTION_MODERATOR_MUTE_LOCK | enumConferenceMuteActions.CFMT_ACTION_MODERATOR_UNLOCK)) != 0;
         }
 
         /// <summary>
-        /// Validates a member action. <see cref="enumConferenceMuteActions.None"/>
+        /// Validates a member action. <see cref="enumConferenceMuteActions.CFMT_ACTION_NONE"/>
         /// is treated according to the value of <paramref name="a_validateNone"/>.
         /// </summary>
         internal static bool ValidateMemberAction(this enumConferenceMuteActions? a_action, bool a_validateNone = true)
@@ -94,19 +94,19 @@ namespace CALBEREL.Atlas.Telephony.Conference
         }
 
         /// <summary>
-        /// Validates a member action. <see cref="enumConferenceMuteActions.None"/>
+        /// Validates a member action. <see cref="enumConferenceMuteActions.CFMT_ACTION_NONE"/>
         /// is treated according to the value of <paramref name="a_validateNone"/>.
         /// </summary>
         internal static bool ValidateMemberAction(this enumConferenceMuteActions a_action, bool a_validateNone = true)
         {
-            if (a_action == enumConferenceMuteActions.None)
+            if (a_action == enumConferenceMuteActions.CFMT_ACTION_NONE)
                 return a_validateNone;
             // Exactly one bit must be set
             if (!Services.IsOnlyOneBitSet((int) a_action))
                 return false;
             // Checked after the single-bit test, so a value with two member bits set is rejected
             // even though it overlaps the mask.
-            return ((int) a_action & (int) enumConferenceMuteActions.MemberMask) != 0;
+            return ((int) a_action & (int) (enumConferenceMuteActions.CFMT_ACTION_MEMBER_MUTE | enumConferenceMuteActions.CFMT_ACTION_MEMBER_UNMUTE | enumConferenceMuteActions.CFMT_ACTION_MEMBER_UNMUTE_LOCKED)) != 0;
         }
     }
 

@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Telephony.Config
 		private bool m_disposed;
 		private bool m_bEvents;
 
-		public ATTAdmin(Microsoft.Practices.Unity.IUnityContainer a_unity)
+		public ATTAdmin(Unity.IUnityContainer a_unity)
 		{
 			if (a_unity != null)
 				m_service = ATContractWrapper<ITelephonyAdmin>.Create(a_unity);

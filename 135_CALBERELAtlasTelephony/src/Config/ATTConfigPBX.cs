@@ -1,5 +1,4 @@
 using CALBEREL.Atlas;
-using ResX = Resources.Strings;
 
 using System;
 using System.Collections;
@@ -4547,9 +4546,9 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     // A user stored as a SIP URI in the DLAN domain is shown without its domain.
                     // Any other value is returned as stored.
-                    string sUser = GetVarString(VarKey.BSAuthenticationName, "");
+                    string sUser = GetVarString(BroadWorks.VarKey.BSAuthenticationName, "");
                     /// build user uri
-                    ATUri userUri = new ATUri(sUser, ATUri.UriKind.SipUri);
+                    ATUri userUri = new ATUri(sUser, ATUri.UriKind.Sip);
                     if (userUri.IsValid && ("deutschland-lan.de").Equals(userUri.Host, StringComparison.InvariantCultureIgnoreCase))
                     {
                         return userUri.UserInfo;
@@ -4559,7 +4558,7 @@ namespace CALBEREL.Atlas.Telephony.Config
                 set
                 {
                     /// build user uri
-                    ATUri userUri = new ATUri(value, ATUri.UriKind.SipUri);
+                    ATUri userUri = new ATUri(value, ATUri.UriKind.Sip);
                     /// if the user is not valid set it for dlan domain
                     if (!userUri.IsValid ||
                          string.IsNullOrWhiteSpace(userUri.Host) ||
@@ -4567,20 +4566,20 @@ namespace CALBEREL.Atlas.Telephony.Config
                     {
                         // A bare user name gets the DLAN domain appended. For example, "max" is
                         // stored as "max@deutschland-lan.de".
-                        userUri = new ATUri(value + "@deutschland-lan.de", ATUri.UriKind.SipUri);
+                        userUri = new ATUri(value + "@deutschland-lan.de", ATUri.UriKind.Sip);
                     }
                     /// if it is valid use only uri string, else old user string
                     if (userUri.IsValid)
                     {
-                        SetVarString(VarKey.BSAuthenticationName, userUri.Value);
+                        SetVarString(BroadWorks.VarKey.BSAuthenticationName, userUri.Value);
                         // The enterprise user is always set to the same value as the
                         // authentication name.
-                        SetVarString(VarKey.BSEnterpriseUserName, userUri.Value);
+                        SetVarString(BroadWorks.VarKey.BSEnterpriseUserName, userUri.Value);
                     }
                     else
                     {
-                        SetVarString(VarKey.BSAuthenticationName, value);
-                        SetVarString(VarKey.BSEnterpriseUserName, value);
+                        SetVarString(BroadWorks.VarKey.BSAuthenticationName, value);
+                        SetVarString(BroadWorks.VarKey.BSEnterpriseUserName, value);
                     }
                 }
             }
@@ -4592,11 +4591,11 @@ namespace CALBEREL.Atlas.Telephony.Config
             {
                 get
                 {
-                    return GetVarString(VarKey.BSAuthenticationPwd, "");
+                    return GetVarString(BroadWorks.VarKey.BSAuthenticationPwd, "");
                 }
                 set
                 {
-                    SetVarString(VarKey.BSAuthenticationPwd, value);
+                    SetVarString(BroadWorks.VarKey.BSAuthenticationPwd, value);
                 }
             }
 
@@ -4610,8 +4609,8 @@ namespace CALBEREL.Atlas.Telephony.Config
                     // values are ignored.
                     Container.HostIPAddress = "client.deutschland-lan.de";
                     Container.Port = BroadWorks.Default.HttpsPort;
-                    SetVarString(VarKey.BSConnectionType, "https");
-                    SetVarBool(VarKey.BSCallControlUserAuthentication, true);
+                    SetVarString(BroadWorks.VarKey.BSConnectionType, "https");
+                    SetVarBool(BroadWorks.VarKey.BSCallControlUserAuthentication, true);
                 };
                 Action finalAction = delegate {
                     ///  not overwrite the UserInfo that maybe set in configuration

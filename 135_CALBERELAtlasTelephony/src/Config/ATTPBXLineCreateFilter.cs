@@ -39,12 +39,12 @@ namespace CALBEREL.Atlas.Telephony.Config
                 if (this.FirstNumber != "*")
                 {
                     ATTCallNumber firstNumber = new ATTCallNumber(this.FirstNumber, m_cnoSrv);
-                    this.FirstNumber = firstNumber.GetCallNumber(enumCallNumberFormat.eCnfATTNormalizedDial);
+                    this.FirstNumber = firstNumber.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE);
                 }
                 if (this.LastNumber != "*")
                 {
                     ATTCallNumber lastNumber = new ATTCallNumber(this.LastNumber, m_cnoSrv);
-                    this.LastNumber = lastNumber.GetCallNumber(enumCallNumberFormat.eCnfATTNormalizedDial);
+                    this.LastNumber = lastNumber.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE);
                 }
             }
         }
@@ -107,26 +107,26 @@ namespace CALBEREL.Atlas.Telephony.Config
                 // reduced to an extension and must be internal for the dialing parameter.
                 if(this.DialParam.LineAddressTrk.Length == 0)
                 {
-                    address = callAddress.GetCallNumber(enumCallNumberFormat.eCnfATTNormalizedDial);
+                    address = callAddress.GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE);
                     if (address.Length == 0)
                     { //invalid Number
                         if (a_log != null)
-                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.eALEvTypeDEV, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (empty after convert with dialing parameter)");
+                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.Information, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (empty after convert with dialing parameter)");
                         return false;
                     }
                 } else
                 {
-                    address = callAddress.GetCallNumber(enumCallNumberFormat.eCnfExt);
+                    address = callAddress.GetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL);
                     if (address.Length == 0)
                     { //invalid Number
                         if (a_log != null)
-                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.eALEvTypeDEV, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (empty after convert with dialing parameter)");
+                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.Information, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (empty after convert with dialing parameter)");
                         return false;
                     }
                     if (!callAddress.IsInternal)
                     { //invalid Number
                         if (a_log != null)
-                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.eALEvTypeDEV, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (not internal related to dialing parameter");
+                            a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.Information, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: invlid address (not internal related to dialing parameter");
                         return false;
                     }
                 }
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.Telephony.Config
                 if (!this.AllowEmpty)
                 {
                     if (a_log != null)
-                        a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.eALEvTypeDEV, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: empty address");
+                        a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.Information, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: empty address");
                     return false;
                 }
             }
@@ -148,7 +148,7 @@ namespace CALBEREL.Atlas.Telephony.Config
                 if (!this.AllowUnknown || this.FirstNumber != "*" || this.LastNumber != "*")
                 {//but a range is provided and unknown numbers are not allowed
                     if (a_log != null)
-                        a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.eALEvTypeDEV, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: unknown address");
+                        a_log.LOG_DEBUG(CALBEREL.Atlas.Log.ATLogEventType.Information, "ATTPBXLineCreateFilter.IsValidAddress", sAddress + " not verified: unknown address");
                     return false;
                 }
             } else

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.Collections;
 using CALBEREL.Atlas.Model;
 using System;
 using System.Collections.Specialized;
@@ -66,7 +65,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam {
 					// and removals raise GroupItemsChanged. Property edits on those dial params
 					// come through DialParamChanged only when the same objects are also in the
 					// config's DialParams.
-					observerGroup.RegisterAutoObservableCollectionHandler( ATTDPGroup.DialParamsProperty, null, ( s,o,c ) => OnGroupItemsChanged( s, c ), ATPropertyObserver.SourceReference.Weak, ATPropertyObserver.SourceReference.None );
+					observerGroup.RegisterAutoObservableCollectionHandler( ATTDPGroup.DialParamsProperty, null, ( s,o,c ) => OnGroupItemsChanged( s, c ), ATPropertyObserver.SourceReference.Weak, ATPropertyObserver.SourceReference.Off );
 				}
 			);
 			m_observer.RegisterAutoObservableCollectionHandler( ATTDPConfig.ReplaceTablesProperty, a_collectionChanged: ( s,o,c ) => OnReplaceTablesCollectionChanged( s, c ),
@@ -74,7 +73,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam {
 					observerReplaceTable.RegisterPropertiesHandler<ATTDPReplaceTable>( OnReplaceTableChanged );
 					// As with groups, only additions and removals in a replace table's rows are
 					// reported; row contents are not observed.
-					observerReplaceTable.RegisterAutoObservableCollectionHandler( ATTDPReplaceTable.TableProperty, null, ( s,o,c ) => OnReplaceTableItemsChanged( s, c ), ATPropertyObserver.SourceReference.Weak, ATPropertyObserver.SourceReference.None );
+					observerReplaceTable.RegisterAutoObservableCollectionHandler( ATTDPReplaceTable.TableProperty, null, ( s,o,c ) => OnReplaceTableItemsChanged( s, c ), ATPropertyObserver.SourceReference.Weak, ATPropertyObserver.SourceReference.Off );
 				}
 			);
 

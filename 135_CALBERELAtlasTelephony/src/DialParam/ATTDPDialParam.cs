@@ -559,7 +559,7 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
                     RaisePropertyChanged<string>(InternalRegExpMatchProperty);
             }
         }
-        internal string InternalRegExpMatchUnprotected { get { return AutoGet(InternalRegExpMatchProperty, (string)null); } }
+        internal string InternalRegExpMatchUnprotected { get { return AutoGet<string>(InternalRegExpMatchProperty, (string)null); } }
         /// <summary>
         /// Specific internal regular expression
         /// </summary>
@@ -705,7 +705,7 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
         /// Gets or Sets more settings via flags
         /// </summary>
         [ATSupportPropertyChanged]
-        public enumCnoFlags Flags { get { return AutoGet(enumCnoFlags.None); } set { AutoSet(value); } }
+        public enumCnoFlags Flags { get { return AutoGet(default(enumCnoFlags)); } set { AutoSet(value); } }
         #endregion
 
         #region Template
@@ -1186,7 +1186,7 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
                 ret.Add("DefaultLineToDisplayFmt", ((int)ATTDPExtensionMethods.ConvertToNativeFormat(DefaultLineToDisplayFormat)).ToString());
             if (DefaultPhoneToDisplayFormat != 0 && !ret.ContainsKey("DefaultPhoneToDisplayFmt"))
                 ret.Add("DefaultPhoneToDisplayFmt", ((int)ATTDPExtensionMethods.ConvertToNativeFormat(DefaultPhoneToDisplayFormat)).ToString());
-            if (Flags != enumCnoFlags.None)
+            if (Flags != default(enumCnoFlags))
                 ret.Add("Flags", ((int)Flags).ToString());
             if (!string.IsNullOrWhiteSpace(NodeID))
                 ret.Add("NodeID", NodeID);
@@ -1203,7 +1203,7 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
         {
             if (a_config == null)
                 throw new ArgumentNullException(nameof(a_config));
-            if (a_config.ObjectType != ATTSerialObjectType.DialParam)
+            if (a_config.ObjectType != ATTDialParamObjectType.DialParam)
                 throw new ArgumentOutOfRangeException(nameof(a_config), "ObjectType should be DialParam");
 
             if (!string.IsNullOrWhiteSpace(a_config.XMLConfig))
@@ -1304,7 +1304,7 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
                 throw new ArgumentOutOfRangeException(nameof(a_config), "Guid should be equal");
             else
                 a_config.Clear();
-            if (a_config.ObjectType != ATTSerialObjectType.DialParam)
+            if (a_config.ObjectType != ATTDialParamObjectType.DialParam)
                 throw new ArgumentOutOfRangeException(nameof(a_config), "ObjectType should be DialParam");
 
             // Only version 3 and later carry the full XML. Older targets get an empty string and

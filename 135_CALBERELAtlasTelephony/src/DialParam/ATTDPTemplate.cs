@@ -143,7 +143,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam
                 // The template is added before its name is validated; if validation or adding
                 // throws, it is removed again so the root never keeps a half-created entry.
                 a_root.Add(ret);
-                a_root.ValidateName(ret, a_name, noCurrTemplateCall: true);
+                a_root.ValidateName(ret, a_name, true);
             }
             catch
             {
@@ -226,7 +226,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam
 
                 // The name is checked against the root before storing, so a duplicate or invalid
                 // name throws and leaves the old name in place.
-                Root.ValidateName(this, value, noCurrTemplateCall: true);
+                Root.ValidateName(this, value, true);
                 AutoSet(value);
             }
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Immutable;
 using System.Linq.Expressions;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 using CSScriptLibrary;

@@ -1,5 +1,3 @@
-using XMSG = XpTel3Net.XMessageGenerator;
-using XpTel3Net.DocumentModel;
 
 
 namespace CALBEREL.Atlas.Telephony.Fmc
@@ -29,31 +27,31 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             // Starts from Unknown and ORs in each matching mode, so input with none of the listed
             // flags comes back as Unknown.
             ATTFmcForwardModes m = ATTFmcForwardModes.Unknown;
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_BUSY) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_BUSY) != 0)
             {
                 m |= ATTFmcForwardModes.Busy;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_BUSY_SOFTPHONE_DESKTOP) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_BUSY_2) != 0)
             {
                 m |= ATTFmcForwardModes.BusySoftphoneDesktop;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_BUSY_SOFTPHONE_MOBILE) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_BUSY_3) != 0)
             {
                 m |= ATTFmcForwardModes.BusySoftphoneMobile;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_NO_ANSWER) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_NOANSWER) != 0)
             {
                 m |= ATTFmcForwardModes.NoAnswer;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_UNAVAILABLE_SOFTPHONE_DESKTOP) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_UNAVAILABLE) != 0)
             {
                 m |= ATTFmcForwardModes.UnavailableSoftphoneDesktop;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_UNAVAILABLE_SOFTPHONE_MOBILE) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_UNAVAILABLE_2) != 0)
             {
                 m |= ATTFmcForwardModes.UnavailableSoftphoneMobile;
             }
-            if ((a_forwardMode & enumFeatureForwardFlags.AFR_ON_UNCONDITIONAL) != 0)
+            if ((a_forwardMode & enumFeatureForwardFlags.FWDMODE_UNCOND) != 0)
             {
                 m |= ATTFmcForwardModes.Unconditional;
             }
@@ -84,31 +82,31 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             enumFeatureForwardFlags enumFeatureForwardFlags = (enumFeatureForwardFlags)0;
             if ((a_forwardMode & ATTFmcForwardModes.Busy) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_BUSY;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_BUSY;
             }
             if ((a_forwardMode & ATTFmcForwardModes.BusySoftphoneDesktop) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_BUSY_SOFTPHONE_DESKTOP;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_BUSY_2;
             }
             if ((a_forwardMode & ATTFmcForwardModes.BusySoftphoneMobile) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_BUSY_SOFTPHONE_MOBILE;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_BUSY_3;
             }
             if ((a_forwardMode & ATTFmcForwardModes.NoAnswer) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_NO_ANSWER;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_NOANSWER;
             }
             if ((a_forwardMode & ATTFmcForwardModes.UnavailableSoftphoneDesktop) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_UNAVAILABLE_SOFTPHONE_DESKTOP;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_UNAVAILABLE;
             }
             if ((a_forwardMode & ATTFmcForwardModes.UnavailableSoftphoneMobile) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_UNAVAILABLE_SOFTPHONE_MOBILE;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_UNAVAILABLE_2;
             }
             if ((a_forwardMode & ATTFmcForwardModes.Unconditional) != 0)
             {
-                enumFeatureForwardFlags |= enumFeatureForwardFlags.AFR_ON_UNCONDITIONAL;
+                enumFeatureForwardFlags |= enumFeatureForwardFlags.FWDMODE_UNCOND;
             }
             return enumFeatureForwardFlags;
         }

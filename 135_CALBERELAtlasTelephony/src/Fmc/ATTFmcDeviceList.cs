@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Xml;
 using PhoneNumbers;
-using CALBEREL.Atlas.Services.Server.Common.Contracts.Model.Telephony;
 
 
 namespace CALBEREL.Atlas.Telephony.Fmc {

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using XMSG = XpTel3Net.XMessageGenerator;
-using XpTel3Net.DocumentModel;
 
 
 namespace CALBEREL.Atlas.Telephony.Fmc

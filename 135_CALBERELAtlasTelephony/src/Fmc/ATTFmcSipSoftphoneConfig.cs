@@ -3,7 +3,6 @@ using System;
 using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
-using XpTel3Net.DocumentModel;
 
 
 namespace CALBEREL.Atlas.Telephony.Fmc

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using AtrLib;
 using CALBEREL.Atlas.TPL;
 
 namespace CALBEREL.Atlas.Telephony.Fmc
@@ -132,14 +131,14 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             {
                 // Once DeviceChange is on, the current device is fetched and cached so later
                 // changes are compared against it.
-                Root.TelephonyClient.EnableFmcConfigEvents(newVal);
+                Root.TelephonyClient.EnableFmcConfigEvents(newVal, null);
                 ResetEventData(newVal);
                 if (newVal.HasFlag(ATTFmcConfigEvents.DeviceChange))
                 {
                     ATTFmcDeviceSelection activeDevice = null;
                     // Older servers return a type and follow-me tuple, which is converted to a
                     // selection.
-                    if (Root.ClientVersion < ATClientVersion.AST_7_7)
+                    if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
                     {
                         Tuple<ATTFmcDeviceTypes, bool> device;
                         Root.TelephonyClient.GetFmcDevice(m_virtualLine.GuidStr, out device);
@@ -181,7 +180,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             if (activeDevice != null)
                 return activeDevice;
 
-            if (Root.ClientVersion < ATClientVersion.AST_7_7)
+            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
             {
                 return ATTFmcDeviceSelection.Convert(GetDevice());
             }
@@ -209,7 +208,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
 
             ATTFmcDeviceSelection activeDevice;
             ATGuid? newUserMainLine;
-            if (Root.ClientVersion < ATClientVersion.AST_7_7)
+            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
             {
                 Tuple<ATTFmcDeviceTypes, bool> device;
                 Root.TelephonyClient.SetFmcDevice(m_virtualLine.GuidStr, a_fmcDevice, a_followMe, opts, null, out device, out newUserMainLine, null);
@@ -278,7 +277,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
 
             if (a_deviceList == null)
                 throw new ArgumentNullException(nameof(a_deviceList));
-            Root.TelephonyClient.SetFmcDeviceList(m_virtualLine.GuidStr, a_deviceList);
+            Root.TelephonyClient.SetFmcDeviceList(m_virtualLine.GuidStr, a_deviceList, null, null);
         }
 
         /// <summary>
@@ -315,12 +314,12 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             var tcs = new TaskCompletionSource<bool>();
             ATTOnLineChangeEventHandler lineHandler = (a_line, a_nNewState, a_nOldState, a_nLineChange, a_nChangedFeatures) =>
             {
-                if (a_nChangedFeatures.HasFlag(enumFeatures.Fmc))
+                if (a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_FMC_NUMBER))
                     checkDevice();
             };
             EventHandler<ATTPhoneEventArgs> phoneHandler = (sender, e) =>
             {
-                if (e.Change.HasFlag(enumPhoneChange.State))
+                if (e.Change.HasFlag(enumPhoneChange.PC_STATE))
                     checkDevice();
             };
 
@@ -335,11 +334,11 @@ namespace CALBEREL.Atlas.Telephony.Fmc
                     // For EMPTY, success means the feature became Inactive.
                     if (device.Item1 == ATTFmcDeviceTypes.EMPTY)
                     {
-                        if (fmc.State == enumFeatureStates.Inactive)
+                        if (fmc.State == enumFeatureStates.FEATURESTATE_OFF)
                             tcs.TrySetResult(true);
                         return;
                     }
-                    if (fmc.State != enumFeatureStates.Active)
+                    if (fmc.State != enumFeatureStates.FEATURESTATE_ON)
                         return;
                     if (device.Item2 != fmc.FollowMe)
                         return;

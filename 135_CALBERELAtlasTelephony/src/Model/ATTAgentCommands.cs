@@ -66,10 +66,10 @@ namespace CALBEREL.Atlas.Telephony.Model
             // Each state command is visible only when the owner lists the state in ValidStates.
             // Its checked state follows the agent's current state.
             this.CmdSetReady = new ATCommand(ATCommandId.AgentReady
-                , (cd) => this.SetStateAsync(enumAgentStates.Ready)
-                , (cd) => CanSetState(enumAgentStates.Ready)
-                , (cd) => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.Ready) != 0; }
-                , (cd) => { return AgentState == enumAgentStates.Ready; }
+                , (cd) => this.SetStateAsync(enumAgentStates.AGENTSTATE_READY)
+                , (cd) => CanSetState(enumAgentStates.AGENTSTATE_READY)
+                , (cd) => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.AGENTSTATE_READY) != 0; }
+                , (cd) => { return AgentState == enumAgentStates.AGENTSTATE_READY; }
                 , (cd) => ResX.Ids_Cmd_AgentReadyObj
                 , (cd) => ResX.Ids_Cmd_AgentReadyTTObj
                 , (cd) => this.GetOrder(this.CmdSetReady)
@@ -77,10 +77,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , ATCommand.Feature.All
                 );
             this.CmdSetWorkingAftgerCall = new ATCommand(ATCommandId.AgentWorking
-                , cd => SetStateAsync(enumAgentStates.WorkingAftgerCall)
-                , cd => CanSetState(enumAgentStates.WorkingAftgerCall)
-                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.WorkingAftgerCall) != 0; }
-                , cd => { return AgentState == enumAgentStates.WorkingAftgerCall; }
+                , cd => SetStateAsync(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL)
+                , cd => CanSetState(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL)
+                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.AGENTSTATE_WORKINGAFTERCALL) != 0; }
+                , cd => { return AgentState == enumAgentStates.AGENTSTATE_WORKINGAFTERCALL; }
                 , cd => ResX.Ids_Cmd_AgentWorkingObj
                 , cd => ResX.Ids_Cmd_AgentWorkingTTObj
                 , cd => this.GetOrder(this.CmdSetWorkingAftgerCall)
@@ -88,10 +88,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , ATCommand.Feature.All
                 );
             this.CmdSetBusy = new ATCommand(ATCommandId.AgentBusy
-                , cd => SetStateAsync(enumAgentStates.Busy)
-                , cd => CanSetState(enumAgentStates.Busy)
-                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.Busy) != 0 && AgentState == enumAgentStates.Busy; }
-                , cd => { return AgentState == enumAgentStates.Busy; }
+                , cd => SetStateAsync(enumAgentStates.AGENTSTATE_BUSY)
+                , cd => CanSetState(enumAgentStates.AGENTSTATE_BUSY)
+                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.AGENTSTATE_BUSY) != 0 && AgentState == enumAgentStates.AGENTSTATE_BUSY; }
+                , cd => { return AgentState == enumAgentStates.AGENTSTATE_BUSY; }
                 , cd => ResX.Ids_Cmd_AgentBusyObj
                 , cd => ResX.Ids_Cmd_AgentBusyTTObj
                 , cd => this.GetOrder(this.CmdSetBusy)
@@ -99,10 +99,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , ATCommand.Feature.All
                 );
             this.CmdSetNotReady = new ATCommand(ATCommandId.AgentNotReady
-                , cd => SetStateAsync(enumAgentStates.NotReady)
-                , cd => CanSetState(enumAgentStates.NotReady)
-                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.NotReady) != 0; }
-                , cd => { return AgentState == enumAgentStates.NotReady; }
+                , cd => SetStateAsync(enumAgentStates.AGENTSTATE_NOTREADY)
+                , cd => CanSetState(enumAgentStates.AGENTSTATE_NOTREADY)
+                , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.AGENTSTATE_NOTREADY) != 0; }
+                , cd => { return AgentState == enumAgentStates.AGENTSTATE_NOTREADY; }
                 , cd => ResX.Ids_Cmd_AgentNotReadyObj
                 , cd => ResX.Ids_Cmd_AgentNotReadyTTObj
                 , cd => this.GetOrder(this.CmdSetNotReady)

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Telephony.Model.Properties;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,15 +23,15 @@ namespace CALBEREL.Atlas.Telephony.Model
         /// </summary>
         private static readonly Dictionary<enumCallStates, List<ATCommandId>> m_order = new Dictionary<enumCallStates, List<ATCommandId>>
         {
-            {enumCallStates.Idle , new List<ATCommandId>()
+            {enumCallStates.CS_IDLE , new List<ATCommandId>()
             },
-            {enumCallStates.Alerting , new List<ATCommandId>
+            {enumCallStates.CS_DIALTONE , new List<ATCommandId>
                 {
                     ATCommandId.Dial,
                     ATCommandId.Drop
                 }
             },
-            {enumCallStates.RemoteAlerting , new List<ATCommandId>
+            {enumCallStates.CS_DIALING , new List<ATCommandId>
                 {
                     ATCommandId.Drop,
                     ATCommandId.ConsultationRelease,
@@ -40,37 +39,37 @@ namespace CALBEREL.Atlas.Telephony.Model
                     ATCommandId.Dial,
                 }
             },
-            {enumCallStates.Failed ,
+            {enumCallStates.CS_BUSY ,
                 new List<ATCommandId>
                 {
                     ATCommandId.Drop
                 }
             },
-            {enumCallStates.OnHold ,  new List<ATCommandId>
+            {enumCallStates.CS_ONHOLD ,  new List<ATCommandId>
                 {
                     ATCommandId.Drop,
                     ATCommandId.SwapHold,
                     ATCommandId.Unhold
                 }
             },
-            {enumCallStates.Offered , new List<ATCommandId>
+            {enumCallStates.CS_SIGNALLING , new List<ATCommandId>
                 {
                     ATCommandId.Answer,
                     ATCommandId.Drop,
                     ATCommandId.Redirect
                 }
             },
-            {enumCallStates.Queued ,  new List<ATCommandId>
+            {enumCallStates.CS_UNKNOWN ,  new List<ATCommandId>
                 {
                     ATCommandId.Drop
                 }
             },
-            {enumCallStates.Ringing , new List<ATCommandId>
+            {enumCallStates.CS_NEW , new List<ATCommandId>
                 {
                     ATCommandId.Drop
                 }
             },
-            {enumCallStates.Connected ,  new List<ATCommandId>
+            {enumCallStates.CS_CONNECTED ,  new List<ATCommandId>
                 {
                     ATCommandId.Drop,
                     ATCommandId.ConferenceMemberRemove,
@@ -116,7 +115,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) =>
                 { return Owner.DialAsync(c); },
                 (c, cd) => !ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext(),
-                (c, cd) => Owner != null && Owner.AnyState(enumCallStates.Alerting, enumCallStates.RemoteAlerting) && Owner.CanDial,
+                (c, cd) => Owner != null && Owner.AnyState(enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING) && Owner.CanDial,
                 null,
                 ht: (c, cd) => ATTCallNumber.IsNullOrEmpty(c) ? ResX.Ids_Cmd_DialOrMakeCall : c.DisplayNumber,
                 httt: (c, cd) => ResX.Ids_Cmd_DialOrMakeCallTTObj,
@@ -128,7 +127,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) =>
                 { Owner.DialDigits(c); return null; },
                 (c, cd) => !string.IsNullOrWhiteSpace(c) || cd.IsNewContext(),
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && !this.IsConference() && Owner.CanDial,
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference() && Owner.CanDial,
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_DialDigitsObj,
                 httt: (c, cd) => ResX.Ids_Cmd_DialDigitsTTObj,
@@ -139,7 +138,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdAnswer = new ATCommand(ATCommandId.Answer,
                 cd => Owner.PickupAsync(),
                 cd => Owner.CanPickup,
-                cd => Owner != null && Owner.State == enumCallStates.Offered,
+                cd => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
                 ht: cd => ResX.Ids_Cmd_AnswerObj,
                 httt: cd => ResX.Ids_Cmd_AnswerTTObj,
@@ -152,10 +151,10 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdDrop = new ATCommand(ATCommandId.Drop,
                 cd => Owner.DropAsync(),
                 cd => Owner.CanDrop,
-                cd => Owner != null && Owner.AnyState(enumCallStates.OnHold, enumCallStates.Failed, enumCallStates.Connected, enumCallStates.Alerting, enumCallStates.RemoteAlerting, enumCallStates.Queued, enumCallStates.Ringing) && !CmdConferenceMemberRemove.IsVisible(null, cd),
+                cd => Owner != null && Owner.AnyState(enumCallStates.CS_ONHOLD, enumCallStates.CS_BUSY, enumCallStates.CS_CONNECTED, enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING, enumCallStates.CS_UNKNOWN, enumCallStates.CS_NEW) && !CmdConferenceMemberRemove.IsVisible(null, cd),
                 null,
                 ht: cd => ResX.Ids_Cmd_DropObj,
-                httt: cd => Owner?.State == enumCallStates.OnHold && Owner?.CanDrop == false ? ResX.Ids_Cmd_DropHoldTTObj : ResX.Ids_Cmd_DropTTObj,
+                httt: cd => Owner?.State == enumCallStates.CS_ONHOLD && Owner?.CanDrop == false ? ResX.Ids_Cmd_DropHoldTTObj : ResX.Ids_Cmd_DropTTObj,
                 a_order: (cd) => this.GetOrder(CmdDrop),
                 ATCommand.Feature.HeaderText,
                 ATCommand.Feature.All);
@@ -165,7 +164,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdDropSignalling = new ATCommand(ATCommandId.DropSignalling,
                 cd => Owner.DropAsync(),
                 cd => Owner.CanDrop,
-                cd => Owner != null && Owner.State == enumCallStates.Offered,
+                cd => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
                 ht: cd => ResX.Ids_Cmd_DropSignallingObj,
                 httt: cd => ResX.Ids_Cmd_DropSignallingTTObj,
@@ -177,7 +176,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) =>
                 { return Owner.RedirectAsync(c); },
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanRedirect,
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Offered,
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_RedirectObj,
                 httt: (c, cd) => ResX.Ids_Cmd_RedirectTTObj,
@@ -192,7 +191,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) =>
                 { return Owner.TransferBlindAsync(c); },
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanTransferBlind,
-                (c, cd) => Owner != null && !this.IsConference() && ((Owner.State == enumCallStates.Connected && FindConsultationCall(null) != Owner) || (Owner.State == enumCallStates.OnHold && FindConsultationCall(null) == null && Owner.CanTransferBlind)),
+                (c, cd) => Owner != null && !this.IsConference() && ((Owner.State == enumCallStates.CS_CONNECTED && FindConsultationCall(null) != Owner) || (Owner.State == enumCallStates.CS_ONHOLD && FindConsultationCall(null) == null && Owner.CanTransferBlind)),
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_BlindTransferObj,
                 httt: (c, cd) => ResX.Ids_Cmd_BlindTransferTTObj,
@@ -214,7 +213,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                         });
                 },
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConsultationSetup,
-                (c, cd) => Owner != null && (Owner.State == enumCallStates.Connected && !this.IsConference() || Owner.CanConsultationSetup),
+                (c, cd) => Owner != null && (Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference() || Owner.CanConsultationSetup),
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_ConsultationObj,
                 httt: (c, cd) => ResX.Ids_Cmd_ConsultationTTObj,
@@ -227,7 +226,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             // drop label. Execution picks up the held call in both cases.
             CmdConsultationRelease = new ATCommand<IATTCall>(ATCommandId.ConsultationRelease,
                 (c, cd) => FindConsultedOrConfAddHeldCall(c, true).PickupAsync(),
-                (c, cd) => FindConsultedOrConfAddHeldCall(c).HasFlags(enumCallStateFlags.Held),
+                (c, cd) => FindConsultedOrConfAddHeldCall(c).HasFlags(enumCallStateFlags.CSA_CONSULTED),
                 (c, cd) => Owner != null && ((cd?.GetCommandData("ConsultationPickup", true) ?? true) ? FindConsultedOrConfAddHeldCall(c) == Owner : FindConsultationOrConfAddCall(c) == Owner),
                 null,
                 ht: (c, cd) => (cd?.GetCommandData("ConsultationPickup", true) ?? true) ? ResX.Ids_Cmd_ConsultationReleaseObj : ResX.Ids_Cmd_ConsultationReleaseDropObj,
@@ -240,7 +239,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             // consultation call has gone Idle in the meantime.
             CmdConsultationTransfer = new ATCommand<IATTCall>(ATCommandId.ConsultationTransfer,
                 (c, cd) => FindConsultationCall(c, true).ConsultationTransferAsync(FindConsultedCall(c)),
-                (c, cd) => FindConsultationCall(c) != null && FindConsultedCall(c).CanTransfers(enumTransferModes.Transfer),
+                (c, cd) => FindConsultationCall(c) != null && FindConsultedCall(c).CanTransfers(enumTransferModes.TRANSFER_CONSULTATION),
                 (c, cd) => Owner != null && FindConsultationCall(c) == Owner,
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_ConsultationTransferObj,
@@ -263,8 +262,8 @@ namespace CALBEREL.Atlas.Telephony.Model
                             CreateAsyncConfMasterCall = cd.GetCommandData<bool?>("CreateAsyncConfMasterCall")
                         });
                 },
-                (c, cd) => FindConsultationCall(c).CanTransfers(enumTransferModes.Conference) && FindConsultedCall(c).CanTransfers(enumTransferModes.Conference),
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && FindConsultationCall(c) == Owner,
+                (c, cd) => FindConsultationCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE) && FindConsultedCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE),
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && FindConsultationCall(c) == Owner,
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceObj,
                 httt: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceTTObj,
@@ -277,7 +276,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdHold = new ATCommand(ATCommandId.Hold,
                 cd => Owner.HoldAsync(),
                 cd => Owner.CanHold,
-                cd => Owner != null && Owner.State == enumCallStates.Connected && !this.IsConference(false),
+                cd => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(false),
                 null,
                 ht: cd => ResX.Ids_Cmd_HoldObj,
                 httt: cd => ResX.Ids_Cmd_HoldTTObj,
@@ -290,7 +289,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdUnhold = new ATCommand(ATCommandId.Unhold,
                 cd => Owner.PickupAsync(),
                 cd => Owner.CanPickup,
-                cd => Owner != null && Owner.State == enumCallStates.OnHold && this.FindConsultationCall(null) == null && this.FindConfAddCall(null, true) == null,
+                cd => Owner != null && Owner.State == enumCallStates.CS_ONHOLD && this.FindConsultationCall(null) == null && this.FindConfAddCall(null, true) == null,
                 null,
                 ht: cd => ResX.Ids_Cmd_UnholdObj,
                 httt: cd => ResX.Ids_Cmd_UnholdTTObj,
@@ -313,10 +312,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                     {
                         switch (Owner.State)
                         {
-                            case enumCallStates.Connected:
+                            case enumCallStates.CS_CONNECTED:
                                 return ResX.Ids_Cmd_SwapHoldObj;
 
-                            case enumCallStates.OnHold:
+                            case enumCallStates.CS_ONHOLD:
                                 return ResX.Ids_Cmd_SwapHoldHeldObj;
 
                             default:
@@ -332,10 +331,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                     {
                         switch (Owner.State)
                         {
-                            case enumCallStates.Connected:
+                            case enumCallStates.CS_CONNECTED:
                                 return ResX.Ids_Cmd_SwapHoldTTObj;
 
-                            case enumCallStates.OnHold:
+                            case enumCallStates.CS_ONHOLD:
                                 return ResX.Ids_Cmd_SwapHoldHeldTTObj;
                         }
                     }
@@ -349,8 +348,8 @@ namespace CALBEREL.Atlas.Telephony.Model
             // replaces Drop when visible.
             CmdConferenceMemberRemove = new ATCommand(ATCommandId.ConferenceMemberRemove,
                 cd => Owner.DropAsync(),
-                cd => Owner.CanTransfers(enumTransferModes.DropCF),
-                cd => Owner != null && Owner.State == enumCallStates.Connected && Owner.HasFlags(enumCallStateFlags.ConfChild),
+                cd => Owner.CanTransfers(enumTransferModes.TRANSFER_CONFERENCE_REM),
+                cd => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && Owner.HasFlags(enumCallStateFlags.CSA_CONF_CHILD),
                 null,
                 ht: cd => ResX.Ids_Cmd_ConferenceMemberRemoveObj,
                 httt: cd => ResX.Ids_Cmd_ConferenceMemberRemoveTTObj,
@@ -362,8 +361,8 @@ namespace CALBEREL.Atlas.Telephony.Model
             // on the line.
             CmdConferenceMemberAdd = new ATCommand<IATTCall>(ATCommandId.ConferenceMemberAdd,
                 (c, cd) => FindConfMasterCall(c, true).ConferenceConnectAsync(FindConfAddCall(c, true)),
-                (c, cd) => FindConfMasterCall(c).CanTransfers(enumTransferModes.Conference) && FindConfAddCall(c, true).CanTransfers(enumTransferModes.Conference),
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && IsConfAddCall(Owner, true) && FindConfMasterCall(c) != null,
+                (c, cd) => FindConfMasterCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE) && FindConfAddCall(c, true).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE),
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && IsConfAddCall(Owner, true) && FindConfMasterCall(c) != null,
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddObj,
                 httt: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddTTObj,
@@ -382,7 +381,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                         CreateAsyncCalls = cd.GetCommandData<bool?>("CreateAsyncCalls")
                     }, false),
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConferenceSetup,
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && this.IsConference(true, false),
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && this.IsConference(true, false),
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddObj,
                 httt: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddTTObj,
@@ -402,7 +401,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                         CreateAsyncConfMasterCall = cd.GetCommandData<bool?>("CreateAsyncConfMasterCall")
                     }, false),
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConferenceSetup,
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && !this.IsConference(),
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(),
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
                 httt: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
@@ -414,7 +413,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdPhoneHandover = new ATCommand<string>(ATCommandId.PhoneHandover,
                 (c, cd) => Owner.PhoneHandoverAsync(c),
                 (c, cd) => Owner.CanPhoneHandover,
-                (c, cd) => Owner != null && Owner.State == enumCallStates.Connected && !this.IsConference(false),
+                (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(false),
                 null,
                 ht: (c, cd) => ResX.Ids_Cmd_PhoneHandoverObj,
                 httt: (c, cd) => ResX.Ids_Cmd_PhoneHandoverTTObj,
@@ -506,21 +505,21 @@ namespace CALBEREL.Atlas.Telephony.Model
         {
             if (Owner is null)
                 return false;
-            if (Owner.HasFlags(enumCallStateFlags.IsConsulted))
+            if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTED))
             {
                 var call = FindConsultationCall(a_call);
                 if (call is not null)
                 {
-                    return !a_connected || call.State == enumCallStates.Connected;
+                    return !a_connected || call.State == enumCallStates.CS_CONNECTED;
                 }
             }
-            else if (Owner.HasFlags(enumCallStateFlags.IsConsultation)
+            else if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTATION)
                 )
             {
                 var call = FindConsultedCall(a_call);
                 if (call is not null)
                 {
-                    return !a_connected || Owner.State == enumCallStates.Connected;
+                    return !a_connected || Owner.State == enumCallStates.CS_CONNECTED;
                 }
             }
 
@@ -544,7 +543,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 return m_IsConferenceMemberAddEx_false;
 
             IATTCall other = null;
-            if (Owner.HasFlags(enumCallStateFlags.ConfMaster))
+            if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER))
                 other = FindConfAddCall(a_call);
             else
             if (IsConfAddCall(Owner))
@@ -555,12 +554,12 @@ namespace CALBEREL.Atlas.Telephony.Model
 
             if (a_anyconnected)
             {
-                if (other.State != enumCallStates.Connected && Owner.State != enumCallStates.Connected)
+                if (other.State != enumCallStates.CS_CONNECTED && Owner.State != enumCallStates.CS_CONNECTED)
                     return m_IsConferenceMemberAddEx_false;
             }
 
             IATTCall onhold = null;
-            if (other.State == enumCallStates.OnHold)
+            if (other.State == enumCallStates.CS_ONHOLD)
             {
                 onhold = other;
                 // The swap moves the owner into the "other" slot, so Item2 is the call that is not
@@ -569,7 +568,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                     (onhold, other) = (other, Owner);
             }
             else
-            if (Owner.State == enumCallStates.OnHold)
+            if (Owner.State == enumCallStates.CS_ONHOLD)
             {
                 onhold = Owner;
             }
@@ -580,7 +579,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 return Tuple.Create(true, other, onhold);
             }
 
-            if (Owner.HasFlags(enumCallStateFlags.ConfMaster))
+            if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER))
             {
                 return Tuple.Create(true, Owner, other);
             }
@@ -603,27 +602,27 @@ namespace CALBEREL.Atlas.Telephony.Model
             IATTCall result = null;
             if (a_call is null) // Related to the Owner.
             {
-                if (Owner.HasFlags(enumCallStateFlags.IsConsultation))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTATION))
                 {
                     result = Owner;
                 }
                 else
-                if (Owner.HasFlags(enumCallStateFlags.IsConsulted))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTED))
                 {
-                    result = Owner.Line.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.IsConsultation) && c.IsPublished);
+                    result = Owner.Line.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.CSA_CONSULTATION) && c.IsPublished);
                 }
             }
             else // Related to a calls third-party
             {
-                if (Owner.HasFlags(enumCallStateFlags.IsConsultation)
-                    && a_call.HasFlags(enumCallStateFlags.IsConsulted)
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTATION)
+                    && a_call.HasFlags(enumCallStateFlags.CSA_CONSULTED)
                     )
                 {
                     result = Owner;
                 }
                 else
-                if (a_call.HasFlags(enumCallStateFlags.IsConsultation)
-                    && Owner.HasFlags(enumCallStateFlags.IsConsulted)
+                if (a_call.HasFlags(enumCallStateFlags.CSA_CONSULTATION)
+                    && Owner.HasFlags(enumCallStateFlags.CSA_CONSULTED)
                     )
                 {
                     result = a_call;
@@ -631,7 +630,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             }
 
             // An Idle call counts as gone, so ended calls never satisfy a lookup.
-            if (result is not null && result.State == enumCallStates.Idle)
+            if (result is not null && result.State == enumCallStates.CS_IDLE)
                 result = null;
 
             if (result is null && a_throw)
@@ -690,37 +689,37 @@ namespace CALBEREL.Atlas.Telephony.Model
             IATTCall result = null;
             if (a_call is null) // Related to the Owner.
             {
-                if (Owner.HasFlags(enumCallStateFlags.IsConsulted))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTED))
                 {
                     result = Owner;
                 }
                 else
-                if (Owner.HasFlags(enumCallStateFlags.IsConsultation))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTATION))
                 {
                     // When several consulted calls exist, the most recently started published one
                     // wins.
                     result = Owner.Line.CallList.OrderByDescending(c => c.TimeStarted)
-                        .FirstOrDefault(c => c.HasFlags(enumCallStateFlags.IsConsulted) && c.IsPublished);
+                        .FirstOrDefault(c => c.HasFlags(enumCallStateFlags.CSA_CONSULTED) && c.IsPublished);
                 }
             }
             else // Related to a calls third-party
             {
-                if (Owner.HasFlags(enumCallStateFlags.IsConsultation)
-                    && a_call.HasFlags(enumCallStateFlags.IsConsulted)
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONSULTATION)
+                    && a_call.HasFlags(enumCallStateFlags.CSA_CONSULTED)
                     )
                 {
                     result = a_call;
                 }
                 else
-                if (a_call.HasFlags(enumCallStateFlags.IsConsultation)
-                    && Owner.HasFlags(enumCallStateFlags.IsConsulted)
+                if (a_call.HasFlags(enumCallStateFlags.CSA_CONSULTATION)
+                    && Owner.HasFlags(enumCallStateFlags.CSA_CONSULTED)
                     )
                 {
                     result = Owner;
                 }
             }
 
-            if (result is not null && result.State == enumCallStates.Idle)
+            if (result is not null && result.State == enumCallStates.CS_IDLE)
                 result = null;
 
             if (result is null && a_throw)
@@ -740,14 +739,14 @@ namespace CALBEREL.Atlas.Telephony.Model
 
             if (!a_child && !a_master)
             {
-                return Owner.Line.Flags.HasFlag(enumLineStates.IsConfCFInitgOrCFActive);
+                return Owner.Line.Flags.HasFlag(enumLineStates.LSA_CONFERENCE);
             }
 
             enumCallStateFlags flags = 0;
             if (a_master)
-                flags |= enumCallStateFlags.ConfMaster;
+                flags |= enumCallStateFlags.CSA_CONF_MASTER;
             if (a_child)
-                flags |= enumCallStateFlags.ConfChild;
+                flags |= enumCallStateFlags.CSA_CONF_CHILD;
 
             // True if the owner has either of the requested conference flags.
             return Owner.HasFlags(flags);
@@ -761,35 +760,35 @@ namespace CALBEREL.Atlas.Telephony.Model
             IATTCall result = null;
             if (a_call is null) // Related to the Owner.
             {
-                if (Owner.HasFlags(enumCallStateFlags.ConfMaster))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER))
                 {
                     result = Owner;
                 }
                 else
-                if (Owner.HasFlags(enumCallStateFlags.ConfChild)
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_CHILD)
                     || IsConfAddCall(Owner))
                 {
-                    result = Owner.Line.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.ConfMaster));
+                    result = Owner.Line.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.CSA_CONF_MASTER));
                 }
             }
             else // Related to a calls third-party
             {
                 // These two checks are not exclusive. If both match, the second one decides.
-                if (Owner.HasFlags(enumCallStateFlags.ConfMaster)
-                    && (a_call.HasFlags(enumCallStateFlags.ConfChild) || IsConfAddCall(a_call))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER)
+                    && (a_call.HasFlags(enumCallStateFlags.CSA_CONF_CHILD) || IsConfAddCall(a_call))
                     )
                 {
                     result = Owner;
                 }
-                if (a_call.HasFlags(enumCallStateFlags.ConfMaster)
-                    && (Owner.HasFlags(enumCallStateFlags.ConfChild) || IsConfAddCall(Owner))
+                if (a_call.HasFlags(enumCallStateFlags.CSA_CONF_MASTER)
+                    && (Owner.HasFlags(enumCallStateFlags.CSA_CONF_CHILD) || IsConfAddCall(Owner))
                     )
                 {
                     result = a_call;
                 }
             }
 
-            if (result is not null && result.State == enumCallStates.Idle)
+            if (result is not null && result.State == enumCallStates.CS_IDLE)
                 result = null;
 
             if (result is null && a_throw)
@@ -808,15 +807,15 @@ namespace CALBEREL.Atlas.Telephony.Model
             if (a_call is null)
                 return false;
 
-            if (!a_call.Line.Flags.HasFlag(enumLineStates.IsConfCFInitgOrCFActive))
+            if (!a_call.Line.Flags.HasFlag(enumLineStates.LSA_CONFERENCE))
                 return false;
-            if (a_call.State != enumCallStates.Idle && a_call.HasFlags(enumCallStateFlags.IsConsultation))
+            if (a_call.State != enumCallStates.CS_IDLE && a_call.HasFlags(enumCallStateFlags.CSA_CONSULTATION))
                 return true;
-            if (a_call.HasFlags(enumCallStateFlags.ConfMaster | enumCallStateFlags.ConfChild))
+            if (a_call.HasFlags(enumCallStateFlags.CSA_CONF_MASTER | enumCallStateFlags.CSA_CONF_CHILD))
                 return false;
             if (a_connected)
-                return a_call.State == enumCallStates.Connected;
-            return a_call.AnyState(enumCallStates.Connected, enumCallStates.RemoteAlerting, enumCallStates.RemoteAlerting, enumCallStates.Failed, enumCallStates.OnHold);
+                return a_call.State == enumCallStates.CS_CONNECTED;
+            return a_call.AnyState(enumCallStates.CS_CONNECTED, enumCallStates.CS_DIALING, enumCallStates.CS_DIALING, enumCallStates.CS_BUSY, enumCallStates.CS_ONHOLD);
         }
 
         private bool CanSwapHold(IATTCall a_call)
@@ -825,7 +824,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 return false;
 
             // A call qualifies if it is Connected, or if it can transfer a held call.
-            return a_call.CanTransfers(enumTransferModes.XferHeldCall) || a_call.State == enumCallStates.Connected;
+            return a_call.CanTransfers(enumTransferModes.TRANSFER_CONSULTATION) || a_call.State == enumCallStates.CS_CONNECTED;
         }
 
         private IATTCall FindConfAddCall(IATTCall a_call, bool a_connected = false, bool a_throw = false)
@@ -841,7 +840,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                     result = Owner;
                 }
                 else
-                if (Owner.HasFlags(enumCallStateFlags.ConfMaster))
+                if (Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER))
                 {
                     // Picks the first published call on the line that qualifies as a
                     // conference-add call.
@@ -851,21 +850,21 @@ namespace CALBEREL.Atlas.Telephony.Model
             else // Related to a calls third-party
             {
                 if (IsConfAddCall(Owner, a_connected)
-                    && a_call.HasFlags(enumCallStateFlags.ConfMaster)
+                    && a_call.HasFlags(enumCallStateFlags.CSA_CONF_MASTER)
                     )
                 {
                     result = Owner;
                 }
                 else
                 if (IsConfAddCall(a_call, a_connected)
-                    && Owner.HasFlags(enumCallStateFlags.ConfMaster)
+                    && Owner.HasFlags(enumCallStateFlags.CSA_CONF_MASTER)
                     )
                 {
                     result = a_call;
                 }
             }
 
-            if (result is not null && result.State == enumCallStates.Idle)
+            if (result is not null && result.State == enumCallStates.CS_IDLE)
                 result = null;
 
             if (result is null && a_throw)
@@ -898,7 +897,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             FireUpdateRelated();
 
             // Once the call is Idle, no further changes are expected and the handler is released.
-            if (a_nNewState == enumCallStates.Idle)
+            if (a_nNewState == enumCallStates.CS_IDLE)
                 a_call.OnCallChange -= OnCallChange;
         }
 

@@ -38,12 +38,12 @@ namespace CALBEREL.Atlas.Telephony.Model {
 
             this.CmdMute = new ATCommand(
                 ATCommandId.ConferenceMemberToggleMute,
-                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.Muted) != false ? Owner.UnmuteAsync() : Owner.MuteAsync(),
+                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) != false ? Owner.UnmuteAsync() : Owner.MuteAsync(),
                 null,
-                (c) => Owner != null && Owner.State == enumConferenceMemberStates.Connected && Owner.CanToggleMute,
-                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.Muted),
-                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.Muted) ? ResX.Ids_Cmd_ConferenceMemberUnmuteObj : ResX.Ids_Cmd_ConferenceMemberMuteObj,
-                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.Muted) ? ResX.Ids_Cmd_ConferenceMemberUnmuteTTObj : ResX.Ids_Cmd_ConferenceMemberMuteTTObj,
+                (c) => Owner != null && Owner.State == enumConferenceMemberStates.CFMS_CONNECTED && Owner.CanToggleMute,
+                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED),
+                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) ? ResX.Ids_Cmd_ConferenceMemberUnmuteObj : ResX.Ids_Cmd_ConferenceMemberMuteObj,
+                (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) ? ResX.Ids_Cmd_ConferenceMemberUnmuteTTObj : ResX.Ids_Cmd_ConferenceMemberMuteTTObj,
                 (c) => 1,
                 ATCommand.Feature.SearchPanel,
                 ATCommand.Feature.AllMask
@@ -55,7 +55,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 ATCommandId.ConferenceMemberToggleHide,
                 (c) => Owner.IsHidden != false ? Owner.UnhideAsync() : Owner.HideAsync(),
                 null,
-                (c) => Owner != null && Owner.State == enumConferenceMemberStates.Active && Owner.CanToggleHide,
+                (c) => Owner != null && Owner.State == enumConferenceMemberStates.CFMS_CONNECTED && Owner.CanToggleHide,
                 (c) => Owner.IsHidden,
                 (c) => Owner.IsHidden ? ResX.Ids_Cmd_ConferenceMemberUnhideObj : ResX.Ids_Cmd_ConferenceMemberHideObj,
                 (c) => Owner.IsHidden ? ResX.Ids_Cmd_ConferenceMemberUnhideTTObj : ResX.Ids_Cmd_ConferenceMemberHideTTObj,
@@ -120,7 +120,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
             FireUpdateRelated(e);
             // A dropped member raises no more useful changes, so the handler unsubscribes itself;
             // the event sender's member is used, not Owner.
-            if (e != null && e.NewState == enumConferenceMemberStates.Dropped) {
+            if (e != null && e.NewState == enumConferenceMemberStates.CFMS_DELETED) {
                 e.Member.OnMemberChange -= OnMemberChange;
             }
         }

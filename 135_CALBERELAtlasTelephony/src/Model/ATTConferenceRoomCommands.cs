@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AtrLib;
 using System.Linq;
 using System.Threading;
 using System.ServiceModel;
@@ -29,7 +28,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdMuteAll = new ATCommand(Ids.ATCmdId.ConferenceRoomMuteAll
                 , async c => await Owner.MuteAllAsync()
                 , c => Owner.CanMuteAll
-                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.Active
+                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE
                 , null
                 , c => ResX.Ids_Cmd_ConferenceRoomMuteAllObj
                 , c => ResX.Ids_Cmd_ConferenceRoomMuteAllTTObj
@@ -41,7 +40,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdUnmuteAll= new ATCommand(Ids.ATCmdId.ConferenceRoomUnmuteAll
                 , async c => await Owner.UnmuteAllAsync()
                 , c => Owner.CanUnmuteAll
-                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.Active
+                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE
                 , null
                 , c => ResX.Ids_Cmd_ConferenceRoomUnmuteAllObj
                 , c => ResX.Ids_Cmd_ConferenceRoomUnmuteAllTTObj
@@ -53,12 +52,12 @@ namespace CALBEREL.Atlas.Telephony.Model
             // One command both locks and unlocks: the current Locked flag picks the action, the
             // checked state and the text shown.
             CmdLock = new ATCommand(Ids.ATCmdId.ConferenceRoomLockStateToggle
-                , async c => await (Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.Locked) ? Owner.UnlockAsync() : Owner.LockAsync())
+                , async c => await (Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.CFRA_LOCKED) ? Owner.UnlockAsync() : Owner.LockAsync())
                 , c => Owner.CanToggleLock
-                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.Active
-                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.Locked)
-                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.Locked) ? ResX.Ids_Cmd_ConferenceRoomUnlockObj : ResX.Ids_Cmd_ConferenceRoomLockObj
-                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.Locked) ? ResX.Ids_Cmd_ConferenceRoomUnlockTTObj : ResX.Ids_Cmd_ConferenceRoomLockTTObj
+                , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE
+                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.CFRA_LOCKED)
+                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.CFRA_LOCKED) ? ResX.Ids_Cmd_ConferenceRoomUnlockObj : ResX.Ids_Cmd_ConferenceRoomLockObj
+                , c => Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.CFRA_LOCKED) ? ResX.Ids_Cmd_ConferenceRoomUnlockTTObj : ResX.Ids_Cmd_ConferenceRoomLockTTObj
                 , c => 3
                 , ATCommand.Feature.Order
                 , ATCommand.Feature.All
@@ -95,7 +94,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             if (e == null)
                 return;
 
-            if (e.ChangedStateFlags.HasFlag(enumConferenceMemberStateFlags.Moderator) || e.Member.IsSelf || e.Member.IsModerator)
+            if (e.ChangedStateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MODERATOR) || e.Member.IsSelf || e.Member.IsModerator)
             {
                 Update();
             }
@@ -107,7 +106,7 @@ namespace CALBEREL.Atlas.Telephony.Model
         private void OnRoomChange(object sender, ATTConferenceRoomEventArgs e)
         {
             Update();
-            if (e?.NewState == enumConferenceRoomStates.Deleted)
+            if (e?.NewState == enumConferenceRoomStates.CFRS_HIDDEN)
             {
                 e.Room.OnRoomChange -= OnRoomChange;
                 e.Room.OnMemberAdd -= OnMemberAdd;

@@ -50,7 +50,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                             ConferenceRoom = cd.GetCommandData<ATGuid?>("ConferenceRoom")
                         }),
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanMakeCall,
-                (c, cd) => Owner != null && Owner.AnyState(enumLineStates.Idle, enumLineStates.Active),
+                (c, cd) => Owner != null && Owner.AnyState(enumLineStates.LS_ONHOOK, enumLineStates.LS_OFFHOOK),
                 null,
                 (c, cd) => ATTCallNumber.IsNullOrEmpty(c) ? ResX.Ids_Cmd_DialOrMakeCall : c.DisplayNumber,
                 (c, cd) => ResX.Ids_Cmd_DialOrMakeCallTTObj,
@@ -78,12 +78,12 @@ namespace CALBEREL.Atlas.Telephony.Model {
             // ----------------------------------------------------------------------
             this.CmdMute = new ATCommand(
                 ATCommandId.Mute,
-                (c) => Phone.SetFeatureAsync(enumFeatures.Mute, enumFeatureStates.Toggle),
+                (c) => Phone.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_TOGGLE),
                 null,
-                (c) => Phone.GetFeatureState(enumFeatures.Mute) != enumFeatureStates.NA,
-                (c) => Phone.GetFeatureState(enumFeatures.Mute) == enumFeatureStates.Active,
-                (c) => Phone.GetFeatureState(enumFeatures.Mute) == enumFeatureStates.Active ? ResX.Ids_Cmd_UnmuteObj : ResX.Ids_Cmd_MuteObj,
-                (c) => Phone.GetFeatureState(enumFeatures.Mute) == enumFeatureStates.Active ? ResX.Ids_Cmd_UnmuteTTObj : ResX.Ids_Cmd_MuteTTObj,
+                (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) != enumFeatureStates.FEATURESTATE_UNKNOWN,
+                (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) == enumFeatureStates.FEATURESTATE_ON,
+                (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) == enumFeatureStates.FEATURESTATE_ON ? ResX.Ids_Cmd_UnmuteObj : ResX.Ids_Cmd_MuteObj,
+                (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) == enumFeatureStates.FEATURESTATE_ON ? ResX.Ids_Cmd_UnmuteTTObj : ResX.Ids_Cmd_MuteTTObj,
                 (c) => 1,
                 ATCommand.Feature.SearchPanel,
                 ATCommand.Feature.AllMask
@@ -109,11 +109,11 @@ namespace CALBEREL.Atlas.Telephony.Model {
             // reports false.
             if (Owner != null) {
                 // auto conference or consultation
-                if (Owner.State == enumLineStates.Busy && (a_data == null || a_data.GetCommandData("AutoConsultation", true))) {
+                if (Owner.State == enumLineStates.LS_CONNECTED && (a_data == null || a_data.GetCommandData("AutoConsultation", true))) {
                     // Targetable lines add the number to an existing conference; other busy lines
                     // start a consultation on the first call.
                     if ((Owner.Flags & ATTLineFlags.CallsTargetable) != 0) {
-                        var conferenceMember = Owner.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.ConferenceMember));
+                        var conferenceMember = Owner.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.CSA_CONF_CHILD));
                         if (conferenceMember != null) {
                             var conferenceCommands = conferenceMember.Extensions.Find<ATTCallCommands>();
                             if (conferenceCommands != null) {
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 }
 
                 // additional call
-                var activeCall = Owner.CallList.FirstOrDefault(c => c.State == enumCallStates.Connected);
+                var activeCall = Owner.CallList.FirstOrDefault(c => c.State == enumCallStates.CS_CONNECTED);
                 if (activeCall != null) {
                     var activeCommands = activeCall.Extensions.Find<ATTCallCommands>();
                     if (activeCommands != null) {
@@ -158,7 +158,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
         void OnPhoneChange(object sender, ATTPhoneEventArgs e) {
             // Refreshes mute only when the mute feature changed or any mute state bit flipped; XOR
             // of old and new state isolates the bits that changed.
-            if ((e.ChangedFeatures & enumFeatures.Mute) != 0 || (((e.NewState ^ e.OldState) & enumPhoneState.AllMuteStates) != 0)) {
+            if ((e.ChangedFeatures & enumFeatures.FEATURE_VOL_MIC) != 0 || (((e.NewState ^ e.OldState) & enumPhoneState.AllMuteStates) != 0)) {
                 CmdMute.RaiseFeaturesChanged();
             }
         }

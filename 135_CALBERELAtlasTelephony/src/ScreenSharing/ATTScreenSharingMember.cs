@@ -170,7 +170,7 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
         {
             // A member id that is invalid or empty throws ArgumentNullException, even when the
             // value is not null.
-            if (!ATUri.IsUriValidAndNotEmpty(a_memberId, ATUri.UriKind.AppId))
+            if (!ATUri.IsUriValidAndNotEmpty(a_memberId, ATUri.UriKind.Unknown))
                 throw new ArgumentNullException(nameof(a_memberId));
 
             // The member id is set before connections are checked, but the object is not returned

@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       {
         // Clearing in finally resets the thread context even when the action throws, so a later
         // call on this thread does not inherit this softphone.
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
     }
     /// <summary>
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
       return l_out;
     }
@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
     }
     /// <summary>
@@ -105,7 +105,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
       return l_out;
     }
@@ -132,7 +132,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
     }
     /// <summary>
@@ -153,7 +153,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
       return l_out;
     }
@@ -177,7 +177,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
     }
     /// <summary>
@@ -199,7 +199,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
       }
       finally
       {
-        ATTCltRoot.SetSoftphoneThreadContext(null);
+        ATTCltRoot.SetSoftphoneThreadContext(a_context: null);
       }
       return l_out;
     }

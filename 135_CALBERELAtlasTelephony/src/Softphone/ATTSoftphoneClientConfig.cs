@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Telephony.SoftphoneIceLinkV3;
 using CSScriptLibrary;
 using Microsoft.Win32;
 using System;
@@ -525,9 +524,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			// The constructor with the extra bool is only requested when emulation is wanted, so
 			// plug-ins with just the (log) constructor still load.
 			if (a_emulateDevices)
-				return assembly.CreateInstance(implType.FullName, s_clientLog ?? a_log, a_emulateDevices) as IATTSoftphoneClient;
+				return Activator.CreateInstance(implType, s_clientLog ?? a_log, a_emulateDevices) as IATTSoftphoneClient;
 			else
-			return assembly.CreateInstance(implType.FullName, s_clientLog ?? a_log) as IATTSoftphoneClient;
+			return Activator.CreateInstance(implType, s_clientLog ?? a_log) as IATTSoftphoneClient;
 		}
 
 		/// <summary>
@@ -881,6 +880,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		static char[] m_seperator = new char[] { '|' };
 
 		/// <summary>
+		/// One URI per entry; null gives null.
+		/// </summary>
+		public static ATUri[] IceServerListFromString(IEnumerable<string> a_iceServerList)
+		{
+			return a_iceServerList?.Select(x => new ATUri(x)).ToArray();
+		}
+
+		/// <summary>
 		/// Converts a collection of Atlas URI to a '|' delimited string.
 		/// </summary>
 		/// <param name="a_iceServerList">Collection of Atlas URI.</param>
@@ -895,7 +902,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			// Only valid, non-empty STUN or TURN URIs in either case are kept; others are silently
 			// dropped.
 			return string.Join("|",
-				a_iceServerList.Where(x => ATUri.IsUriValidAndNotEmpty(x, ATUri.UriKind.WebRTC_STUN | ATUri.UriKind.WebRTC_turn | ATUri.UriKind.WebRTC_TURN | ATUri.UriKind.WebRTC_stun)).Select(x => x.Uri));
+				a_iceServerList.Where(x => ATUri.IsUriValidAndNotEmpty(x, true, ATUri.UriKind.Stun, ATUri.UriKind.Turn, ATUri.UriKind.Turn_Secure, ATUri.UriKind.Stun_Secure)).Select(x => x.Uri));
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		[ATSupportPropertyChangedAttribute(true)]
 		public enumCallStates State
 		{
-			get { return AutoGet(enumCallStates.None); }
+			get { return AutoGet(enumCallStates.CS_UNKNOWN); }
 			private set { AutoSet(value); }
 		}
 
@@ -49,10 +49,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			var lastState = State;
 			// Unsubscribe first so the drop below cannot push a new state back into this wrapper.
 			BaseCall.OnCallChange -= BaseCall_OnCallChange;
-			State = enumCallStates.None;
+			State = enumCallStates.CS_UNKNOWN;
 			// A call that never left None is not dropped; only a call that reached some state and
 			// still allows dropping is ended.
-			if (BaseCall.CanDrop && lastState != enumCallStates.None)
+			if (BaseCall.CanDrop && lastState != enumCallStates.CS_UNKNOWN)
 			{
 				// The drop waits at most 100 ms and any failure is swallowed, so disposal never
 				// blocks long or throws.

@@ -9,7 +9,7 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
-using Microsoft.Practices.Unity;
+using Unity;
 
 
 namespace CALBEREL.Atlas.Telephony.WebRTC

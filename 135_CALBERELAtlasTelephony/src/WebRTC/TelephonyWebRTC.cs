@@ -216,7 +216,7 @@ namespace CALBEREL.Atlas.Telephony.WebRTC
         /// Changing the service state to connected or disconnected from server. 
         /// </summary>
         [OperationContract(IsOneWay = true, Name = "ITelephonyWebRTCServiceCallback.OnServiceChanged")]
-        [ATDynamicCallbackInvokerOperationBehaviorAttribute()]
+        [ATDynamicCallbackInvokerOperationBehavior()]
         void OnServiceChanged(
             bool    a_inService,
             string  a_diagnostic);
