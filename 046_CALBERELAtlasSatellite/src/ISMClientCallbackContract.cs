@@ -9,7 +9,7 @@ namespace CALBEREL.Atlas.Satellite
     /// carried in the callback.
     /// </summary>
     [ATContract(typeof(ISMClientContract), IsCallback = true), ServiceContract,
-    ServiceKnownType(typeof(States)), ATWcfShieldExceptions(shieldFaults: true, shieldCommunicationExceptions: true)]
+    ServiceKnownType(typeof(States)), ATWcfShieldExceptions(true, true)]
     public interface ISMClientCallbackContract
     {
         #region Events

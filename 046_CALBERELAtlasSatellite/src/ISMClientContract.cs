@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Satellite
     [ATContract(typeof(ISMClientContract), CallbackContract = typeof(ISMClientCallbackContract)),
     ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(ISMClientCallbackContract)),
     ServiceKnownType(typeof(List<SMFileInfo>)),
-    ATWcfShieldExceptions(shieldFaults: true, shieldCommunicationExceptions: true)]
+    ATWcfShieldExceptions(true, true)]
     public interface ISMClientContract
     {
         #region General

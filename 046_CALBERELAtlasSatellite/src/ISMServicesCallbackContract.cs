@@ -9,7 +9,7 @@ namespace CALBEREL.Atlas.Satellite
     /// Service contract implementing the callback functions used to update informations about the external satellites.
     /// </summary>
     [ServiceContract(Namespace = "http://CALBEREL.XPhone.ISMServicesContract"),
-    ATWcfShieldExceptions(shieldFaults: true, shieldCommunicationExceptions: true)]
+    ATWcfShieldExceptions(true, true)]
     public interface ISMServicesCallbackContract : IATServiceBaseCallbackContract, ISMClientCallbackContract
     {
         /// <summary>

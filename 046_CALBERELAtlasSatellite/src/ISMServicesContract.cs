@@ -9,7 +9,7 @@ namespace CALBEREL.Atlas.Satellite
     /// Service contract for interactions with the external satellites.
     /// </summary>
     [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(ISMServicesCallbackContract), Namespace = "http://CALBEREL.XPhone.ISMServicesContract"),
-    ATWcfShieldExceptions(shieldFaults: true, shieldCommunicationExceptions: true)]
+    ATWcfShieldExceptions(true, true)]
     public interface ISMServicesContract : IATServiceBaseContract, ISMClientContract
     {
         /// <summary>

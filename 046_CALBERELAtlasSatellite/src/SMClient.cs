@@ -5,7 +5,7 @@ namespace CALBEREL.Atlas.Satellite
     using System.Globalization;
     using CALBEREL.Atlas.Connection;
     using CALBEREL.Atlas.Satellite.StateMachine;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System.Threading.Tasks;
 
     /// <summary>

@@ -57,11 +57,11 @@ namespace CALBEREL.Atlas.Satellite
         }
 
         /// <summary>
-        /// Starting info for a newly added satellite: state Connecting, versions "unknown", an
+        /// Starting info for a newly added satellite: state ConnectionPending, versions "unknown", an
         /// empty NTP server, no interfaces, both disk values -1 and monitoring off.
         /// </summary>
         public SMSatelliteInfoXcc(string a_satelliteName, string a_satelliteDescription, string a_satelliteHost, int a_satellitePort)
-            : base(a_satelliteName, a_satelliteDescription, a_satelliteHost, a_satellitePort, ATConnectionState.Connecting)
+            : base(a_satelliteName, a_satelliteDescription, a_satelliteHost, a_satellitePort, ATConnectionState.ConnectionPending)
         {
             NtpServer = string.Empty;
             BridgeVersion = "unknown";

@@ -4,7 +4,6 @@ using System.ServiceModel.Channels;
 using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.CallCenter.Info;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.API;
 using CALBEREL.Atlas.ScheduleCollection.Public;
 using CALBEREL.Atlas.ScheduleCollection.Public.DTOs;
 

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Telephony;
-using CALBEREL.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

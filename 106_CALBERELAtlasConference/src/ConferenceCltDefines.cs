@@ -1,4 +1,3 @@
-using CALBEREL.XPhone.Model;
 
 
 namespace CALBEREL.Atlas.Conference

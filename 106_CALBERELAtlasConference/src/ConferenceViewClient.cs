@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Conference
 {

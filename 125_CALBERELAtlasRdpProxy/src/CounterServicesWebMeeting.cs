@@ -85,7 +85,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 Log.Common.ERROR(() =>
                 {
                     return string.Format("CounterServicesWebMeeting.CreateInstance: Exception\n[{0}]", e);
-                }, ATLogLevel.ERROR);
+                }, ATLogLevel.Error);
             }
 
             return false;
@@ -118,7 +118,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 Log.Common.ERROR(() =>
                 {
                     return string.Format("CounterServicesWebMeeting.DestroyInstance: Exception\n[{0}]", e);
-                }, ATLogLevel.ERROR);
+                }, ATLogLevel.Error);
             }
         }
 
@@ -226,7 +226,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 Log.Common.ERROR(() =>
                 {
                     return string.Format("CounterServicesWebMeeting.DestroyAllInstances: Exception\n[{0}]", e);
-                }, ATLogLevel.ERROR);
+                }, ATLogLevel.Error);
             }
         }
         #endregion
@@ -1191,7 +1191,7 @@ namespace CALBEREL.Atlas.RdpProxy
                     Log.Common.ERROR(() =>
                     {
                         return string.Format("CounterServicesWebMeeting.PerfCounters.DestroyCounters: Exception\n[{0}]", e);
-                    }, ATLogLevel.ERROR);
+                    }, ATLogLevel.Error);
                 }
             }
         }

@@ -127,7 +127,7 @@ namespace CALBEREL.Atlas.RdpProxy
             Log.Common.INFO(() =>
             {
                 return String.Format("SetFullFrameDirty, reason:'{0}'.\n{1}", a_reason, GetInfo());
-            }, Log.ATLogLevel.DEBUGINFO);
+            }, Atlas.Log.ATLogLevel.Debug);
 
             lock (Sync)
             {
@@ -178,7 +178,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 Log.Common.INFO(() =>
                 {
                     return String.Format("SetFullFrameDirty, reason:'{0}'.\n{1}", "dirty tiles count", GetInfo());
-                }, Log.ATLogLevel.DEBUGINFO);
+                }, Atlas.Log.ATLogLevel.Debug);
             }
         }        
 
@@ -253,7 +253,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 // standard .NET converter. The handle is released in finally even if GetTotalFrame
                 // throws.
                 IntPtr turboCompressor = a_dispatcher.InitJpegTurboCompressor();
-                Snapshot.EnJpegConverter jpegConverter = ((turboCompressor == IntPtr.Zero) ? Snapshot.EnJpegConverter.StandardDotnet : Snapshot.EnJpegConverter.LibJpegTurbo);
+                Snapshot.EnJpegConverter jpegConverter = ((turboCompressor == IntPtr.Zero) ? Snapshot.EnJpegConverter.WindowsLib : Snapshot.EnJpegConverter.JpegTurboLib);
 
                 try
                 {
@@ -310,7 +310,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 CounterServicesWebMeeting.Instance.Snapshot_SetValue(a_perfCountInstanceName, snapshot);
 
                 // The forced-frame timer is restarted only when no fast JPEG quality was chosen.
-                if (doFastJpegQuality == SnapshotQuality.EnQuality.Unset)
+                if (doFastJpegQuality == SnapshotQuality.EnQuality.Final)
                     this.SnapshotQuality.ResetNextForceSendFrame();
 
                 return snapshot;
@@ -381,7 +381,7 @@ namespace CALBEREL.Atlas.RdpProxy
             };
 
             IntPtr turboCompressor = a_dispatcher.InitJpegTurboCompressor();
-            snapshot.JpegConverter = ((turboCompressor == IntPtr.Zero) ? Snapshot.EnJpegConverter.StandardDotnet : Snapshot.EnJpegConverter.LibJpegTurbo);
+            snapshot.JpegConverter = ((turboCompressor == IntPtr.Zero) ? Snapshot.EnJpegConverter.WindowsLib : Snapshot.EnJpegConverter.JpegTurboLib);
             try
             {
                 byte[] jpg;

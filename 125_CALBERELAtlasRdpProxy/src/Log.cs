@@ -24,7 +24,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 // shared instance.
                 if (m_log == null)
                 {
-                    m_log = Atlas.Log.ATLogFactory.GetOrCreateSharedLog(RdpProxyCltDefines.Logging.LogModule, RdpProxyCltDefines.Logging.LogCategoryCommon, RdpProxyCltDefines.Logging.LogCategoryCommon,  Atlas.Log.ATLogLevelCategory.Inherit);
+                    m_log = Atlas.Log.ATLogFactory.GetOrCreateSharedLog(RdpProxyCltDefines.Logging.LogModule, RdpProxyCltDefines.Logging.LogCategoryCommon, RdpProxyCltDefines.Logging.LogCategoryCommon,  Atlas.Log.ATLogLevelCategory.Common);
                 } 
 
                 return m_log;

@@ -1,5 +1,3 @@
-using CALBEREL.Atlas.Platform.Resource;
-using CALBEREL.Atlas.RESTCmp;
 using RdpProxyUtils;
 using System;
 using System.Drawing.Imaging;

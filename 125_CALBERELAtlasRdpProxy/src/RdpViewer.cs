@@ -1,7 +1,7 @@
 using RdpProxyUtils;
 using System;
 using System.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.TPL;

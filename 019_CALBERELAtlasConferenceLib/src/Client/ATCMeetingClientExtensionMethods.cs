@@ -4,11 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using CALBEREL.Atlas.ComponentModel;
 using CALBEREL.Atlas.ConferenceLib.Connection;
-using CALBEREL.Atlas.Logging;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.PBXLib;
 using CALBEREL.Atlas.Telephony.Conference;
 using WCF = System.ServiceModel;
 

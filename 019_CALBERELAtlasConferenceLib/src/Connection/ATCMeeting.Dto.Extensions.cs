@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace CALBEREL.Atlas.ConferenceLib.Connection;
 
 public static class ATCMeetingOptionsDtoExtensions {

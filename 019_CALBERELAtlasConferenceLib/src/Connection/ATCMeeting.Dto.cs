@@ -2,6 +2,7 @@ using CALBEREL.Atlas.ConferenceLib.Client;
 
 namespace CALBEREL.Atlas.ConferenceLib.Connection;
 
+using System;
 using System.Runtime.Serialization;
 
 [DataContract]

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using CALBEREL.Atlas.Constants;
-using CALBEREL.Atlas.Extensions;
 
 namespace CALBEREL.Atlas.ConferenceLib.Connection
 {

@@ -1,14 +1,10 @@
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
-using CALBEREL.Atlas.ConferenceLib.Server.Core;
 using CALBEREL.Atlas.ConferenceLib.Server.Interfaces;
+using CALBEREL.Atlas.ConferenceLib.Services;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Log.Common;
 using CALBEREL.Atlas.Settings;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.XPhone.Contracts.Common.Helpers;
-using CALBEREL.Atlas.XPhone.Contracts.Common.TPL;
-using CALBEREL.Atlas.XPhone.Interfaces.TPL;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,7 +14,7 @@ using System.Threading.Tasks;
 namespace CALBEREL.Atlas.ConferenceLib.Server
 {
     public class ATCMeetingClientImpl
-        : IATCMeetingClientContract, IDisposable
+        : IATCMeetingClientContract, IATCUserIdentification, IDisposable
     {
         #region class
 

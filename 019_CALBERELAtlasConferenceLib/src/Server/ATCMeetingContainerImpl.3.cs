@@ -7,9 +7,6 @@ using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Server.Interfaces;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.Core;
-using CALBEREL.Atlas.Core.Services;
-using CALBEREL.Atlas.DirectoryService;
 using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.ConferenceLib.Server

@@ -20,7 +20,7 @@ public partial class ATCMeetingContainerImpl
 	(
 		ATCMeetingClientImpl client,
 		ATGuid? calledFromMemberId = null,
-		ExecutionMode exeMode = ExecutionMode.Synchronized,
+		ExecutionMode exeMode = ExecutionMode.NoQueue,
 		Func<long>? getChangeCounter = null
 	)
 	{

@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using CALBEREL.Atlas.ComponentModel;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.Exceptions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Security;
+using JetBrains.Annotations;
 
 
 namespace CALBEREL.Atlas.ConferenceLib.Server

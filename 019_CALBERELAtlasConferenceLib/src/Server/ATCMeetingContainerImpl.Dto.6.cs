@@ -2,7 +2,6 @@ using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Server;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.Logging;
 using CALBEREL.Atlas.Security;
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,8 @@
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.HistoryLogServerClt;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.ServerClt;
-using CALBEREL.Atlas.ServerClt.Internal;
-using CALBEREL.Atlas.TelephonyClt;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

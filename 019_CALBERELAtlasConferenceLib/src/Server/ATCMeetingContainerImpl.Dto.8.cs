@@ -6,12 +6,9 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Server;
-using CALBEREL.Atlas.ConferenceLib.Server.Connection;
 using CALBEREL.Atlas.ConferenceLib.Services;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Phoenix.BusinessServices.Telephony.Conference;
-using CALBEREL.Phoenix.Services;
 
 namespace CALBEREL.Atlas.ConferenceLib.Server
 {

@@ -1,11 +1,8 @@
-using CALBEREL.Atlas.Communication;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
-using CALBEREL.Atlas.ConferenceLib.Connection.Variants;
 using CALBEREL.Atlas.ConferenceLib.Services;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.Utilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

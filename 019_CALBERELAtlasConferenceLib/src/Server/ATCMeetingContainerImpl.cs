@@ -9,13 +9,11 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.ConferenceLib.Client;
-using CALBEREL.Atlas.ConferenceLib.Client.DataAccessLayer;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Services;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Threading;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Utilities;
 
 #endregion
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Server.Interfaces;
-using CALBEREL.Atlas.DirectoryService;
 
 namespace CALBEREL.Atlas.ConferenceLib.Server
 {
@@ -32,7 +31,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             if (client == null) {
                 throw new ArgumentNullException(nameof(client));
             }
-            if (client.OwnerType == ATCMeetingClient.Type.External || Change.Items == null) {
+            if (client.OwnerType == ATCMeetingClientImpl.ClientOwnerType.ExternalUser || Change.Items == null) {
                 // no change for external client
                 // or empty meeting data change
                 return Change;

@@ -4,12 +4,8 @@ using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Server.Interfaces;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.DirApi8.CltExport;
-using CALBEREL.Atlas.LibExtensions;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Telephony.Library.CltExport;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Utilities;
 
 // ReSharper disable once CheckNamespace
 // we don't want to change this namesapce for backward compatibility

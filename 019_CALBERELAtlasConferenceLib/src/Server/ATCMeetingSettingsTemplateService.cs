@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 // ReSharper disable once RedundantUsingDirective
 using CALBEREL.Atlas.ConferenceLib.Client;
-using CALBEREL.Atlas.DirApi8.CltExport;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 

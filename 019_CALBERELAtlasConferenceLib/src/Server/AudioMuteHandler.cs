@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ConferenceLib.Services;
-using CALBEREL.Atlas.DirApi8.CltExport;
 using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.ConferenceLib.Server

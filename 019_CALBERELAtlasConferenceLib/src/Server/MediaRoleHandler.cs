@@ -109,7 +109,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 				var mediaToSet = _setRoleModeratorAudioVideoExecution.Select(x => (ATCMeetingMediaType.Audio, (object)x, ATCMeetingMediaState.Idle)).ToArray();
 
 				Log.TRACE(() => $"{nameof(MediaRoleHandler)}({GetHashCode()}) action {action} with {mediaToSet.Length} members");
-				await _services.SetMemberMediaAsync(_roomId, (ATCMeetingMediaType.Audio, _mediaIdAudioVideo.Value), mediaToSet, action, _calledFromUserId).ConfigureAwait(false);
+				await _services.SetMemberMediaAsync(_roomId, new[] { (ATCMeetingMediaType.Audio, (object)_mediaIdAudioVideo.Value) }, mediaToSet, action, _calledFromUserId).ConfigureAwait(false);
 			}
 			catch (Exception ex)
 			{

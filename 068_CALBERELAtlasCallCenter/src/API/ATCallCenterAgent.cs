@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// <summary>
         /// Allowed caps
         /// </summary>
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATCallCenterAgentCaps Caps
         {
             get { return this.AutoGet(ATCallCenterAgentCaps.Unknown); }
@@ -25,7 +25,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// <summary>
         /// User max caps
         /// </summary>
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATCallCenterAgentCaps MaxCaps
         {
             get { return this.AutoGet(ATCallCenterAgentCaps.Unknown); }
@@ -37,7 +37,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// <summary>
         /// agent state
         /// </summary>
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATCallCenterAgentSimpleState State
         {
             get { return this.AutoGet(ATCallCenterAgentSimpleState.Unknown); }
@@ -47,7 +47,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// <summary>
         /// contact of the agent
         /// </summary>
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public string Availability
         {
             get { return this.AutoGet<string>(); }
@@ -57,7 +57,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// <summary>
         /// current processed call, if any
         /// </summary>
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATCallCenterCall Call
         {
             get { return this.AutoGet<ATCallCenterCall>(); }
@@ -197,8 +197,8 @@ namespace CALBEREL.Atlas.CallCenter.API
         public static readonly ATPropertyInfo AvailabilityProperty = ATPropertyInfo.Create<ATCallCenterAgent>(cc => cc.Availability, true, false);
         public static readonly ATPropertyInfo CallProperty = ATPropertyInfo.Create<ATCallCenterAgent>(cc => cc.Call, true, false);
         public static readonly ATPropertyInfo QueuesProperty = ATPropertyInfo.Create<ATCallCenterAgent>(cc => cc.Queues, false, false);
-        private readonly ATObservableCollection<ATCallCenterQueue> m_queues = new ATObservableCollection<ATCallCenterQueue>(ownsDisposableCollectionElements: true);
-        private readonly ATObservableCollection<ATCallCenterQueueAgent> m_queueAgents = new ATObservableCollection<ATCallCenterQueueAgent>(ownsDisposableCollectionElements: true);
+        private readonly ATObservableCollection<ATCallCenterQueue> m_queues = new ATObservableCollection<ATCallCenterQueue>(true);
+        private readonly ATObservableCollection<ATCallCenterQueueAgent> m_queueAgents = new ATObservableCollection<ATCallCenterQueueAgent>(true);
 
         public ATCallCenterUser User { get; private set; }
         public ATReadOnlyObservableCollection<ATCallCenterQueue> Queues { get; private set; }

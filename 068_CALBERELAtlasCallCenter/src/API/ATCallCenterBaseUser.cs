@@ -12,7 +12,7 @@ namespace CALBEREL.Atlas.CallCenter.API
             : base(a_objectState, a_log, a_readonly)
         {
             // Requires a valid, non-empty XMPP address; the address is fixed after construction.
-            if (!ATUri.IsUriValidAndNotEmpty(a_xmppAddress, ATUri.UriKind.Xmpp, true))
+            if (!ATUri.IsUriValidAndNotEmpty(a_xmppAddress, ATUri.UriKind.XMPP, true))
                 throw new ArgumentException("'a_xmppAddress' is invalid or empty!");
 
             this.XmppAddress = a_xmppAddress;

@@ -13,14 +13,14 @@ namespace CALBEREL.Atlas.CallCenter.API
     /// </summary>
     public class ATCallCenterCall : ATCallCenterObservableBase, IATExtensibleObject<ATCallCenterCall>
     {
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public string Name
         {
             get { return this.AutoGet<string>(); }
             internal set { this.AutoSet(value); }
         }
 
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public string Number
         {
             get { return this.AutoGet<string>(); }
@@ -34,7 +34,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 
         public ATCallCenterQueue Queue { get; private set; }
 
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public DateTime JoinedTime
         {
             get
@@ -48,14 +48,14 @@ namespace CALBEREL.Atlas.CallCenter.API
             }
         }
 
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public DateTime LeavingTime
         {
             get { return this.AutoGet(DateTime.MinValue); }
             internal set { this.AutoSet(value); }
         }
 
-        [ATSupportPropertyChanged(propagateHasChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public ATCallCenterAgent Agent
         {
             get { return this.AutoGet<ATCallCenterAgent>(); }

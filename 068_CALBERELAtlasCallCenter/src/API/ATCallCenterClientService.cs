@@ -6,10 +6,9 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TeamDesk;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.ScheduleCollection.Public;
-using CALBEREL.Atlas.CallCenter.Properties;
 
 namespace CALBEREL.Atlas.CallCenter.API
 {
@@ -87,7 +86,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// </summary>
         public ATCallCenterQueue FindQueue(ATUri a_xmppAddress)
         {
-            if (!ATUri.IsUriValidAndNotEmpty(a_xmppAddress, ATUri.UriKind.Xmpp, true))
+            if (!ATUri.IsUriValidAndNotEmpty(a_xmppAddress, ATUri.UriKind.XMPP, true))
                 return null;
             foreach (var cont in Container)
             {
@@ -723,7 +722,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                                     container.AddProspectiveAgent(user);
                                 // user.Role is read after the role lists have been updated above,
                                 // so Unknown here means the self user has lost every role.
-                                if (user.Role == ATCallCenterUserRole.Unknown && user.IsSelf)
+                                if (user.Role == ATCallCCenterUserType.Unknown && user.IsSelf)
                                 {// I'm removed
                                     container.Close();
                                     m_container.Remove(container);
@@ -818,13 +817,13 @@ namespace CALBEREL.Atlas.CallCenter.API
                         var memberStart = a_evtArgs as ATCallCenterQueueMemberStartEventArgs;
                         if (memberStart == null)
                             throw new ArgumentException("a_evtArgs");
-                        queue.AddOrUpdateCaller(memberStart.MemberID, memberStart.MemberName, memberStart.MemberNumber, memberStart.MemberJoinedTime);
+                        queue.AddOrUpdateCaller(memberStart.MemberID, memberStart.MemberName, memberStart.MemberNumber, memberStart.MemberJoinedTime, DateTime.MinValue);
                         break;
                     case ATCallCenterQueueEventType.MemberUpdate:
                         var memberUpdate = a_evtArgs as ATCallCenterQueueMemberUpdateEventArgs;
                         if (memberUpdate == null)
                             throw new ArgumentException("a_evtArgs");
-                        queue.UpdateCaller(memberUpdate.MemberID, memberUpdate.MemberName, memberUpdate.MemberNumber);
+                        queue.UpdateCaller(memberUpdate.MemberID, memberUpdate.MemberName, memberUpdate.MemberNumber, DateTime.MinValue);
                         break;
                     case ATCallCenterQueueEventType.MemberEnd:
                         var memberEnd = a_evtArgs as ATCallCenterQueueMemberEndEventArgs;

@@ -325,7 +325,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // The supervisor flag is cleared even if the supervisor was not in the list. A
                 // user left with no role other than User is closed and dropped from the container.
                 l_user.SetSuperVisor(false);
-                if (l_user.Role == ATCallCenterRole.User)
+                if (l_user.Role == ATCallCCenterUserType.Unknown)
                 {
                     l_user.Close();
                     RemoveUserInternal(l_user);
@@ -346,7 +346,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 
             // a_user is dereferenced without a null check, so a null argument fails here with a
             // NullReferenceException. The address must be a valid, non-empty bare URI.
-            if (!ATUri.IsUriValidAndNotEmpty(a_user.XmppAddress, ATUri.UriKind.Bare))
+            if (!ATUri.IsUriValidAndNotEmpty(a_user.XmppAddress, ATUri.UriKind.XMPP))
             {
                 throw new ArgumentException("'a_xmppAddress' is invalid or empty!");
             }
@@ -407,7 +407,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 l_user.SetProspectiveAgent(false);
                 // A user left with no role is removed from the container's collections before it
                 // is closed.
-                if (l_user.Role == ATCallCenterRole.User)
+                if (l_user.Role == ATCallCCenterUserType.Unknown)
                 {
                     RemoveUserInternal(l_user);
                     l_user.Close();

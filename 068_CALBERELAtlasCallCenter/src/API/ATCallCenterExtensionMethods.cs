@@ -26,7 +26,7 @@ public static class ATCallCenterExtensionMethods
             return false;
         }
 
-        return l_agent.ObjectState == ATCallCenterObjectState.Online && ((l_agent.Caps & a_caps) != ATCallCenterAgentCaps.None);
+        return l_agent.ObjectState == ATCallCenterObjectState.Online && ((l_agent.Caps & a_caps) != ATCallCenterAgentCaps.Unknown);
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ public static class ATCallCenterExtensionMethods
     /// </summary>
     public static bool HasAllAgentCapsOnline(this ATCallCenterUser a_user, ATCallCenterAgentCaps a_caps, bool a_onlySelf = true)
     {
-        if (a_user == null || (a_onlySelf && !a_user.IsSelf) || a_caps == ATCallCenterAgentCaps.None)
+        if (a_user == null || (a_onlySelf && !a_user.IsSelf) || a_caps == ATCallCenterAgentCaps.Unknown)
         {
             return false;
         }
@@ -67,7 +67,7 @@ public static class ATCallCenterExtensionMethods
             return false;
         }
 
-        return (l_agent.MaxCaps & a_caps) != ATCallCenterAgentCaps.None;
+        return (l_agent.MaxCaps & a_caps) != ATCallCenterAgentCaps.Unknown;
     }
 
     /// <summary>
@@ -75,7 +75,7 @@ public static class ATCallCenterExtensionMethods
     /// </summary>
     public static bool HasAllAgentMaxCaps(this ATCallCenterUser a_user, ATCallCenterAgentCaps a_caps, bool a_onlySelf = true)
     {
-        if (a_user == null || (a_onlySelf && !a_user.IsSelf) || a_caps == ATCallCenterAgentCaps.None)
+        if (a_user == null || (a_onlySelf && !a_user.IsSelf) || a_caps == ATCallCenterAgentCaps.Unknown)
         {
             return false;
         }
@@ -303,8 +303,8 @@ public static class ATCallCenterExtensionMethods
     {
         switch (a_strategy)
         {
-            case ATCallCenterQueueStrategy.AllAgents:
-            case ATCallCenterQueueStrategy.AllAgentsSimultaneously:
+            case ATCallCenterQueueStrategy.SequentiallyByAgentOrder:
+            case ATCallCenterQueueStrategy.RingAll:
                 return true;
         }
 
@@ -341,7 +341,7 @@ public static class ATCallCenterExtensionMethods
 
         // Each string becomes an XMPP-kind ATUri; null input stays null rather than an empty
         // array.
-        return a_xmpp.Select(x => new ATUri(x, ATUri.UriKind.Xmpp)).ToArray();
+        return a_xmpp.Select(x => new ATUri(x, ATUri.UriKind.XMPP)).ToArray();
     }
 
     internal static string[] SerializeXmpp(this ATUri[] a_xmpp)

@@ -96,7 +96,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		[ATSupportPropertyChanged]
 		public string Name
 		{
-			get { return AutoGet<string>(null, nameof(Name)); }
+			get { return AutoGet<string>(default(string), nameof(Name)); }
 			private set { AutoSet(value, nameof(Name)); }
 		}
 		
@@ -147,7 +147,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		[ATSupportPropertyChanged]
 		public ATCallCenterCall LongestWaitingCall
 		{
-			get { return AutoGet<ATCallCenterCall>(null, nameof(LongestWaitingCall)); }
+			get { return AutoGet<ATCallCenterCall>(default(ATCallCenterCall), nameof(LongestWaitingCall)); }
 			private set { AutoSet(value, nameof(LongestWaitingCall)); }
 		}
 
@@ -191,7 +191,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		[ATSupportPropertyChanged]
 		public IATScheduledWeekReadonly ScheduledWeek
 		{
-			get { return AutoGet<IATScheduledWeekReadonly>(null, nameof(ScheduledWeek)); }
+			get { return AutoGet<IATScheduledWeekReadonly>(default(IATScheduledWeekReadonly), nameof(ScheduledWeek)); }
 			private set { AutoSet(value, nameof(ScheduledWeek)); }
 		}
 
@@ -219,7 +219,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		[ATSupportPropertyChanged]
 		public List<ATCallCenterQueueCallingData> CallingData
 		{
-			get { return AutoGet<List<ATCallCenterQueueCallingData>>(null, nameof(CallingData)); }
+			get { return AutoGet<List<ATCallCenterQueueCallingData>>(default(List<ATCallCenterQueueCallingData>), nameof(CallingData)); }
 			private set { AutoSet(value, nameof(CallingData)); }
 		}
 
@@ -256,7 +256,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		/// the ID is empty.
 		/// </summary>
 		internal ATCallCenterQueue(ATCallCenterQueueDTO a_queue, ATCallCenterContainer a_container, ATCallCenterObjectState a_objectState = ATCallCenterObjectState.Unknown, IATLog a_log = null)
-			: base(a_queue.XmppAddress, string.Empty, a_objectState, a_log, isReadonly: false)
+			: base(a_queue.XmppAddress, string.Empty, a_objectState, a_log, false)
 		{
 			Container = a_container ?? throw new ArgumentNullException("a_container");
 
@@ -351,7 +351,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 		/// Builds a read-only placeholder queue with no calls and no agents. An empty ID throws.
 		/// </summary>
 		private ATCallCenterQueue(ATUri a_xmppAddress, Guid a_id, string a_name, ATCallCenterContainer a_container, ATCallCenterObjectState a_objectState = ATCallCenterObjectState.Unknown)
-			: base(a_xmppAddress, null, a_objectState, null, isReadonly: true)
+			: base(a_xmppAddress, null, a_objectState, null, true)
 		{
 			Container = a_container ?? throw new ArgumentNullException("a_container");
 
@@ -361,7 +361,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 			}
 
 			ID = a_id;
-			Strategy = ATCallCenterQueueStrategy.CircularOrdered;
+			Strategy = ATCallCenterQueueStrategy.RoundRobin;
 			Name = a_name;
 			Agents = new ATReadOnlyObservableCollection<ATCallCenterAgent>(m_agents, true, null, this);
 			Calls = new ATReadOnlyObservableCollection<ATCallCenterCall>(m_calls, true, null, this);
@@ -613,7 +613,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 			if(user.IsAgent)
 			{
 				var agent = user.Agent;
-				var queueAgent = new ATCallCenterQueueAgent(XmppAddress, string.Empty, ATCallCenterObjectState.Unknown, null, isReadonly: false)
+				var queueAgent = new ATCallCenterQueueAgent(XmppAddress, string.Empty, ATCallCenterObjectState.Unknown, null, false)
 				{
 					Queue = this,
 					Level = data?.Item2 ?? default(int)
@@ -628,7 +628,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 					call = new ATCallCenterCall(a_agent.Call, this, ATCallCenterObjectState.Online);
 				}
 				user.SetAgent(new ATCallCenterAgent(user,
-					new List<ATCallCenterQueueAgent>(){new ATCallCenterQueueAgent(XmppAddress, string.Empty, ATCallCenterObjectState.Unknown, null, isReadonly: false)
+					new List<ATCallCenterQueueAgent>(){new ATCallCenterQueueAgent(XmppAddress, string.Empty, ATCallCenterObjectState.Unknown, null, false)
 					{
 						Queue = this,
 						Level = data?.Item2 ?? default(int)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Common;
 using System.Linq;
 
 namespace CALBEREL.Atlas.CallCenter.API
@@ -19,7 +18,7 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// Initially held weakly. The user's agent and the self user are added later with strong
         /// references.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakReference, null, true, true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, true, true);
 
         public ATCallCenterUserCommands(ATCallCenterUser a_user)
         {
@@ -50,7 +49,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 }
                 else
                 {
-                    m_observer.AddOrReplaceSource(s.Agent, ATPropertyObserver.SourceReference.StrongReference);
+                    m_observer.AddOrReplaceSource(s.Agent, ATPropertyObserver.SourceReference.Strong);
                 }
 
                 //callcenter user commands we update always
@@ -109,7 +108,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // The current local agent is on available
                 //
                 CmdSetReady = new ATCommand(
-                    ATCommandId.AgentSetReady,
+                    ATCommandId.AgentReady,
                     (cd) => Owner.Agent.ChangeState(ATCallCenterAgentSimpleState.Available),
                     (cd) => Owner.IsAgentOnline(true) && Owner.GetAgentStateOnline(true) != ATCallCenterAgentSimpleState.InAQueueCall,
                     (cd) => Owner.HasAnyAgentMaxCaps(ATCallCenterAgentCaps.CanSetStateAvailable, true) && Owner.GetAgentStateOnline(true).IsLoggedIn(),
@@ -121,7 +120,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // The current local user set his status to WorkingAfterCall
                 //
                 CmdSetWorkingAftgerCall = new ATCommand(
-                    ATCommandId.AgentSetWorkingAfterCall,
+                    ATCommandId.AgentWorkingAfterCall,
                     (cd) => ChangeAgentState(Owner.Agent, ATCallCenterAgentSimpleState.WrapUp, cd),
                     (cd) => Owner.IsAgentOnline(true) && Owner.GetAgentStateOnline(true) != ATCallCenterAgentSimpleState.InAQueueCall,
                     (cd) => Owner.HasAnyAgentMaxCaps(ATCallCenterAgentCaps.CanSetStateWrapUp, true),
@@ -133,7 +132,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // The current local user set his status to Busy
                 //
                 CmdSetBusy = new ATCommand(
-                    ATCommandId.AgentSetBusy,
+                    ATCommandId.AgentBusy,
                     (cd) => Task.FromResult(false), // this is done by adding the user to a queue automatically at hotline side
                     (cd) => Owner.IsAgentOnline(true),
                     (cd) => Owner.GetAgentStateOnline(true) == ATCallCenterAgentSimpleState.InAQueueCall,
@@ -145,7 +144,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // The current local user set his status to NotReady
                 //
                 CmdSetNotReady = new ATCommand(
-                    ATCommandId.AgentSetNotReady,
+                    ATCommandId.AgentNotReady,
                     (cd) => Owner.Agent.ChangeState(ATCallCenterAgentSimpleState.OnBreak),
                     (cd) => Owner.IsAgentOnline(true) && Owner.GetAgentStateOnline(true) != ATCallCenterAgentSimpleState.InAQueueCall,
                     (cd) => Owner.HasAnyAgentMaxCaps(ATCallCenterAgentCaps.CanSetStateOnBreak, true),
@@ -319,9 +318,9 @@ namespace CALBEREL.Atlas.CallCenter.API
                 // Command data is looked up first, then toolbar data, under the same
                 // "CallCenterUser" key.
                 l_user = a_commandData.GetCommandData<ATCallCenterUser>("CallCenterUser",
-                    null, false) ??
+                    default(ATCallCenterUser), false) ??
                          a_commandData.GetToolbarData<ATCallCenterUser>("CallCenterUser",
-                             null, false, true);
+                             default(ATCallCenterUser), false, true);
             }
 
             // With nothing passed in, the command acts on the owning user.
@@ -351,9 +350,9 @@ namespace CALBEREL.Atlas.CallCenter.API
             if (l_queue == null && a_commandData != null)
             {
                 l_queue = a_commandData.GetCommandData<ATCallCenterQueue>(
-                    "CallCenterQueue", null, false) ??
+                    "CallCenterQueue", default(ATCallCenterQueue), false) ??
                           a_commandData.GetToolbarData<ATCallCenterQueue>(
-                              "CallCenterQueue", null, false, true);
+                              "CallCenterQueue", default(ATCallCenterQueue), false, true);
             }
 
             return l_queue;
@@ -549,11 +548,11 @@ namespace CALBEREL.Atlas.CallCenter.API
 
             // Self and the own agent are held strongly, so they stay observed as long as this
             // extension is attached.
-            m_observer.TryAddSource(Self, ATPropertyObserver.SourceReference.StrongReference);
+            m_observer.TryAddSource(Self, ATPropertyObserver.SourceReference.Strong);
 
             if (Owner.IsSelf)
             {
-                m_observer.TryAddSource(Owner.Agent, ATPropertyObserver.SourceReference.StrongReference);
+                m_observer.TryAddSource(Owner.Agent, ATPropertyObserver.SourceReference.Strong);
             }
 
             // Detach removes this handler again through the same container.
@@ -586,11 +585,11 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// </summary>
         private static readonly IReadOnlyDictionary<ATCommandId, int> m_agentCommandOrder = new Dictionary<ATCommandId, int>()
         {
-            {  ATCommandId.AgentSetBusy, 1},
+            {  ATCommandId.AgentBusy, 1},
             {  ATCommandId.AgentLogin, 2},
-            {  ATCommandId.AgentSetReady, 3},
-            {  ATCommandId.AgentSetWorkingAfterCall, 4},
-            {  ATCommandId.AgentSetNotReady, 5},
+            {  ATCommandId.AgentReady, 3},
+            {  ATCommandId.AgentWorkingAfterCall, 4},
+            {  ATCommandId.AgentNotReady, 5},
             {  ATCommandId.AgentLogoff, 6},
         };
     }

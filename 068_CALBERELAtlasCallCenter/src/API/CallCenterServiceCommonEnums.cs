@@ -124,4 +124,31 @@ namespace CALBEREL.Atlas.CallCenter.API
         NoNumberConfigured,
     }
     #endregion ATCallCenterQueueState
+
+    #region ATCallCenterAgentSimpleState
+    /// <summary>
+    /// Agent state as the service reports it: logged out, ready (available, also with wrap-up,
+    /// or receiving an offered call), on break, in wrap-up (after-call work) or in a queue call.
+    /// </summary>
+    [DataContract]
+    public enum ATCallCenterAgentSimpleState
+    {
+        [EnumMember]
+        Unknown,
+        [EnumMember]
+        LoggedOut,
+        [EnumMember]
+        Available,
+        [EnumMember]
+        AvailableWithWrapUp,
+        [EnumMember]
+        Receiving,
+        [EnumMember]
+        OnBreak,
+        [EnumMember]
+        WrapUp,
+        [EnumMember]
+        InAQueueCall,
+    }
+    #endregion ATCallCenterAgentSimpleState
 }

@@ -11,6 +11,7 @@ namespace CALBEREL.Atlas.Meeting.CltMapping
             // Every destination member is listed. MapperFactory's AssertConfigurationIsValid fails
             // if a new view model property is left unmapped.
             CreateMap<OccurrenceData, OccurrenceViewModel>()
+                .ConstructUsing(a_src => new OccurrenceViewModel(a_src.Guid))
                 .ForMember(a_dst => a_dst.Guid, (a_opt) => a_opt.MapFrom(a_src => a_src.Guid))
                 .ForMember(a_dst => a_dst.Start, (a_opt) => a_opt.MapFrom(a_src => a_src.Start))
                 .ForMember(a_dst => a_dst.Organizer, (a_opt) => a_opt.MapFrom(a_src => a_src.Organizer))

@@ -4,7 +4,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Meeting.Network.Contracts;
 using CALBEREL.Atlas.Meeting.Network.Dtos.CallbackArgs;
 using CALBEREL.Atlas.Meeting.Network.Dtos.Data;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Meeting.Network
 {

@@ -33,7 +33,7 @@ namespace CALBEREL.Atlas.Meeting.ViewModels
 
             m_mapper = a_mapper ?? throw new ArgumentNullException(nameof(a_mapper));
 
-            ActiveOccurrences = new ATObservableCollection<OccurrenceViewModel>(autoDispose: true);
+            ActiveOccurrences = new ATObservableCollection<OccurrenceViewModel>(true);
 
             a_client.OccurrenceActivated += ClientOnOccurrenceActivated;
         }

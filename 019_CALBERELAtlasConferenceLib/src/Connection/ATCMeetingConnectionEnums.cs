@@ -1,0 +1,50 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace CALBEREL.Atlas.ConferenceLib.Connection
+{
+    /// <summary>
+    /// What changed or is requested: for meetings, members and rooms each "all", "selected",
+    /// "changed" and "deleted". 0x40 (MembersChanged) is an older bit that older clients still
+    /// know.
+    /// </summary>
+    [DataContract, Flags]
+    public enum ATCMeetingDataChange
+    {
+        [EnumMember] Empty = 0,
+        [EnumMember] Unknown = 0,
+        [EnumMember] MeetingsAll = 0x0001,
+        [EnumMember] MeetingsSelected = 0x0002,
+        [EnumMember] MeetingChanged = 0x0004,
+        [EnumMember] MeetingDeleted = 0x0008,
+        [EnumMember] MembersAll = 0x0010,
+        [EnumMember] MembersSelected = 0x0020,
+        [EnumMember] MembersChanged = 0x0040,
+        [EnumMember] MemberChanged = 0x0080,
+        [EnumMember] MemberDeleted = 0x0100,
+        [EnumMember] RoomsAll = 0x0200,
+        [EnumMember] RoomsSelected = 0x0400,
+        [EnumMember] RoomChanged = 0x0800,
+        [EnumMember] RoomDeleted = 0x1000,
+    }
+
+    /// <summary>
+    /// What an option (ATCMeetingOptionsDto) applies to.
+    /// </summary>
+    [DataContract]
+    public enum ATCMeetingOptionType
+    {
+        [EnumMember] Unknown = 0,
+        [EnumMember] Room,
+        [EnumMember] Member,
+    }
+
+    [DataContract]
+    public enum ATCMeetingDataResultState
+    {
+        [EnumMember] Success = 0,
+        [EnumMember] Deleted,
+        [EnumMember] AccessDenied,
+        [EnumMember] Failed,
+    }
+}
