@@ -13,3 +13,6 @@ using System.Reflection;
 [assembly: AssemblyTrademark("")]
 [assembly: AssemblyCulture("")]
 [assembly: System.Runtime.InteropServices.ComVisible(false)]
+
+// The resource table "DirectoryConnectorCltExport": DCCltExport.resx, embedded as CALBEREL.Atlas.DirectoryConnector.DCCltExport.resources.
+[assembly: CALBEREL.Atlas.Resource.ATResource(CALBEREL.Atlas.DirectoryConnector.DCCltDefines.SystemResourceIdentifierDC, CALBEREL.Atlas.DirectoryConnector.DCCltDefines.SystemSatelliteAssemblyBaseNameDC, CALBEREL.Atlas.DirectoryConnector.DCCltDefines.SystemRecourceBaseNameDC)]

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.ComUtils;
 using CALBEREL.Atlas.Resource;
 using System;
 using System.Collections;

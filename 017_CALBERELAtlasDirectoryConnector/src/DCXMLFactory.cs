@@ -1,4 +1,3 @@
-using digishuttle.XML;
 using System;
 using System.Xml;
 using System.IO;

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.DBInterface;
 
 namespace CALBEREL.Atlas.DirectoryConnector
 {

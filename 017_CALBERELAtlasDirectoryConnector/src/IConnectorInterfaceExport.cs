@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Threading;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.DBInterface;
-using CALBEREL.Atlas.Export;
 using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.Atlas.DirectoryConnector

@@ -1,5 +1,3 @@
-using CALBEREL.Atlas.Boot;
-using CALBEREL.Atlas.Logging;
 using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.Atlas.ClientConfig

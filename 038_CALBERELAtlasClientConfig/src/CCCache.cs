@@ -30,6 +30,12 @@ namespace CALBEREL.Atlas.ClientConfig
       // carry that name or reading runs past it.
       while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.LocalName != GetType().Name))
       {
+        // Mono's settings reader hands on the indentation of user.config as whitespace nodes.
+        if (reader.NodeType == XmlNodeType.Whitespace)
+        {
+          continue;
+        }
+
         var k = reader["K"];
         if (k == null)
         {

@@ -1,5 +1,3 @@
-using CALBEREL.Atlas.Communication;
-using CALBEREL.Atlas.TeamList;
 using CALBEREL.Atlas.User;
 using System;
 using System.Collections.Generic;
@@ -331,8 +329,8 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATUserTeamPanelStartMode StartTeamPanelWithXPhoneClient
         {
             // It is stored under the key "StartTeamPanelWithXPhoneClient". Renaming the key would
-            // drop existing user values back to OFF.
-            get { return Get<ATUserTeamPanelStartMode>("StartTeamPanelWithXPhoneClient", ATUserTeamPanelStartMode.OFF); }
+            // drop existing user values back to StartByRequest.
+            get { return Get<ATUserTeamPanelStartMode>("StartTeamPanelWithXPhoneClient", ATUserTeamPanelStartMode.StartByRequest); }
             set { Set("StartTeamPanelWithXPhoneClient", value); }
         }
 

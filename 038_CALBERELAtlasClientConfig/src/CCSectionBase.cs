@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.ClientConfig
       try
       {
         CCUserSettings.CltLog.TRACE("Read section {0} {1} from config file, flags {2}",
-                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Statistic);
+                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Information);
         // Server-only sections have no local file, so reloading does nothing for them.
         if (UserSettings.Flags.HasFlag(CCUserSettings.InitFlag.SaveOnlyOnServer) == true)
         {
@@ -113,7 +113,7 @@ namespace CALBEREL.Atlas.ClientConfig
       try
       {
         CCUserSettings.CltLog.TRACE("Save section {0} {1} in config file, flags {2}",
-                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Statistic);
+                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Information);
 
         // Server-only sections skip the file save entirely. Their data lives only in CacheWeb.
         if (UserSettings.Flags.HasFlag(CCUserSettings.InitFlag.SaveOnlyOnServer) == true)
@@ -131,7 +131,7 @@ namespace CALBEREL.Atlas.ClientConfig
         TryGetFullControlAccess();
 
         CCUserSettings.CltLog.TRACE("Save section {0} {1} in config file (2nd try due to UnauthorizedAccessException), flags {2}",
-                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Statistic);
+                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Information);
         SaveBase();
       }
       catch (System.Exception ex)
@@ -194,7 +194,7 @@ namespace CALBEREL.Atlas.ClientConfig
       try
       {
         CCUserSettings.CltLog.TRACE("Upgrade section {0} {1} in config file, flags {2}",
-                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Statistic);
+                                    new object[] { GetType().Name, SettingsKey, UserSettings.Flags }, ATLogEventType.Information);
 
         // Server-only sections have no local file to upgrade.
         if (UserSettings.Flags.HasFlag(CCUserSettings.InitFlag.SaveOnlyOnServer) == true)
@@ -306,7 +306,7 @@ namespace CALBEREL.Atlas.ClientConfig
     public override void Save()
     {
       CCUserSettings.CltLog.TRACE("Save section {0} in config file, ReadOnly {1}",
-        new object[] { GetType().Name, IsReadOnly }, ATLogEventType.Statistic);
+        new object[] { GetType().Name, IsReadOnly }, ATLogEventType.Information);
 
       throw new CCException(ResX.Ids_CannotSaveConfigObj, new NotSupportedException());
     }
@@ -319,7 +319,7 @@ namespace CALBEREL.Atlas.ClientConfig
     private new void Reload()
     {
       CCUserSettings.CltLog.TRACE("Reload section {0} from config file",
-        new object[] { GetType().Name }, ATLogEventType.Statistic);
+        new object[] { GetType().Name }, ATLogEventType.Information);
 
       // Calling this throws. Use ReloadLocal.
       throw new CCException(ResX.Ids_CannotSaveConfigObj, new NotSupportedException());
@@ -332,7 +332,7 @@ namespace CALBEREL.Atlas.ClientConfig
     private new void Upgrade()
     {
       CCUserSettings.CltLog.TRACE("Upgrade section {0} in config file",
-        new object[] { GetType().Name }, ATLogEventType.Statistic);
+        new object[] { GetType().Name }, ATLogEventType.Information);
 
       // Calling this throws. Use UpgradeLocal.
       throw new CCException(ResX.Ids_CannotSaveConfigObj, new NotSupportedException());
@@ -345,7 +345,7 @@ namespace CALBEREL.Atlas.ClientConfig
     private new void Reset()
     {
       CCUserSettings.CltLog.TRACE("Reset section {0} in config file",
-        new object[] { GetType().Name }, ATLogEventType.Statistic);
+        new object[] { GetType().Name }, ATLogEventType.Information);
 
       // Calling this throws. No reset path is provided.
       throw new CCException(ResX.Ids_CannotSaveConfigObj, new NotSupportedException());
@@ -372,7 +372,7 @@ namespace CALBEREL.Atlas.ClientConfig
       try
       {
         CCUserSettings.CltLog.TRACE("CommitChangesAsync base section {0}, ReadOnly={1}, TaskRun={2}",
-                                    new object[] { GetType().Name, IsReadOnly, a_bTaskRun }, ATLogEventType.Statistic);
+                                    new object[] { GetType().Name, IsReadOnly, a_bTaskRun }, ATLogEventType.Information);
         // A read-only section is shared, so a commit has to be made on a writable copy.
         if (IsReadOnly)
         {
@@ -389,7 +389,7 @@ namespace CALBEREL.Atlas.ClientConfig
         // When nothing changed, OnCacheChanged is not raised and ReplaceSection is not called.
         if (UserSettings.IsSectionChanged(this) == false)
         {
-          CCUserSettings.CltLog.TRACE("Section data of {0} not changed", new object[] { GetType().Name }, ATLogEventType.Statistic);
+          CCUserSettings.CltLog.TRACE("Section data of {0} not changed", new object[] { GetType().Name }, ATLogEventType.Information);
           // Return before raising changed event
           return Task.FromResult(false);
         }

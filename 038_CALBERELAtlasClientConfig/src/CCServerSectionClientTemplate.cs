@@ -1,7 +1,6 @@
 namespace CALBEREL.Atlas.ClientConfig
 {
     using CALBEREL.Atlas.Log;
-    using CALBEREL.Atlas.Utils;
     using Microsoft.Win32;
     using System;
     using System.Collections.Generic;
@@ -188,13 +187,13 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATChatBehaviourEnum ChatBehaviour { get { 
 				try
                 {
-					// The default is a flag combination: AlwaysBeginNewChat and LoadIfNoActiveChat
+					// The default is a flag combination: ShowConversation and ShowToast
 					// ORed together.
-					return (ATChatBehaviourEnum)GetInt("Commander/ChatBehaviour", (int)ATChatBehaviourEnum.AlwaysBeginNewChat | (int)ATChatBehaviourEnum.LoadIfNoActiveChat); 
+					return (ATChatBehaviourEnum)GetInt("Commander/ChatBehaviour", (int)ATChatBehaviourEnum.ShowConversation | (int)ATChatBehaviourEnum.ShowToast); 
 				}
                 catch
                 {
-					return (ATChatBehaviourEnum)((int)ATChatBehaviourEnum.AlwaysBeginNewChat | (int)ATChatBehaviourEnum.LoadIfNoActiveChat);
+					return (ATChatBehaviourEnum)((int)ATChatBehaviourEnum.ShowConversation | (int)ATChatBehaviourEnum.ShowToast);
                 }
             } 
 				set { if (this.IsReadOnly) throw new InvalidOperationException("Section is read only."); Set("Commander/ChatBehaviour", (int)value); }

@@ -1,7 +1,6 @@
 namespace CALBEREL.Atlas.ClientConfig
 {
     using CALBEREL.Atlas.Log;
-    using CALBEREL.Atlas.Utils;
     using System.Configuration;
 
 	/// <summary>

@@ -6,7 +6,6 @@ namespace CALBEREL.Atlas.ClientConfig
 	using System.Linq;
     using CALBEREL.Atlas.Log;
     using CALBEREL.Atlas.User;
-    using CALBEREL.Atlas.Utils;
 
 	/// <summary>
 	/// Section for Contact List.
@@ -69,8 +68,8 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATUserRelationshipType DefaultRelationshipForOwnBranch { get { return (ATUserRelationshipType)GetInt("DefaultRelationshipForOwnBranch", (int)ATUserRelationshipType.None); } }
         public ATUserRelationshipType DefaultRelationshipForExternal { get { return (ATUserRelationshipType)GetInt("DefaultRelationshipForExternal", (int)ATUserRelationshipType.None); } }
         /// <summary>
-        /// Defaults to UserSetOnly when the key is absent.
+        /// Defaults to Unknown when the key is absent.
         /// </summary>
-        public ATUserRelationshipMode DefaultRelationshipMode { get { return (ATUserRelationshipMode)GetInt("DefaultRelationshipMode", (int)ATUserRelationshipMode.UserSetOnly); } }
+        public ATUserRelationshipMode DefaultRelationshipMode { get { return (ATUserRelationshipMode)GetInt("DefaultRelationshipMode", (int)ATUserRelationshipMode.Unknown); } }
 	}
 }

@@ -220,7 +220,7 @@ namespace CALBEREL.Atlas.ClientConfig
         {
             // The stored int is cast straight to the enum. A value with no named member still
             // passes unchanged.
-            get { return (ATUserUmsCallingNumberSource)GetInt("FaxCallingNumberSource", (int)ATUserUmsCallingNumberSource.Default); }
+            get { return (ATUserUmsCallingNumberSource)GetInt("FaxCallingNumberSource", (int)ATUserUmsCallingNumberSource.UserMasterData); }
         }
 
 
@@ -296,7 +296,7 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATGuid ActiveCoverPage
         {
             // When nothing is stored, falls back to the value defined for "no cover page".
-            get { return GetGuid("ActiveCoverPage", UMSClientDefines.FaxCoverPageDefines.NoFaxCoverPageGuid); }
+            get { return GetGuid("ActiveCoverPage", UMS.UMSClientDefines.FaxCoverPageDefines.NoFaxCoverPageGuid); }
             set
             {
                 if (IsReadOnly)
@@ -425,8 +425,8 @@ namespace CALBEREL.Atlas.ClientConfig
         /// </summary>
         public ATUserUmsMailForwardingSource FaxReceiptSource
         {
-            // With no stored value, defaults to the user's own and the manager's mail address.
-            get { return (ATUserUmsMailForwardingSource)GetInt("FaxReceiptSource", (int)ATUserUmsMailForwardingSource.OwnAndManagerMailAddress); }
+            // With no stored value, defaults to the address from the user's master data.
+            get { return (ATUserUmsMailForwardingSource)GetInt("FaxReceiptSource", (int)ATUserUmsMailForwardingSource.UserMasterData); }
             set
             {
                 if (IsReadOnly)

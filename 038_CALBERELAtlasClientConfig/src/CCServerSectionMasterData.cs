@@ -277,17 +277,17 @@ namespace CALBEREL.Atlas.ClientConfig
 
         public ATUserRelationshipRoleEnum RelationshipRole
         {
-            get { return (ATUserRelationshipRoleEnum)GetInt("RelationshipRole", (int)ATUserRelationshipRoleEnum.None); }
+            get { return (ATUserRelationshipRoleEnum)GetInt("RelationshipRole", (int)ATUserRelationshipRoleEnum.Normal); }
         }
 
         public ATUserSecurityMode SecurityMode
         {
-            get { return (ATUserSecurityMode)GetInt("SecurityMode", (int)ATUserSecurityMode.NotQualified); }
+            get { return (ATUserSecurityMode)GetInt("SecurityMode", (int)ATUserSecurityMode.None); }
         }
 
         public ATUserLoginMode LoginMode
         {
-            get { return (ATUserLoginMode)GetInt("LoginMode", (int)ATUserLoginMode.MixedLogin); }
+            get { return (ATUserLoginMode)GetInt("LoginMode", (int)(ATUserLoginMode.Atlas | ATUserLoginMode.Windows)); }
         }
 
         public string UserDefined1

@@ -149,7 +149,7 @@ namespace CALBEREL.Atlas.ClientConfig
         {
             // The stored int is cast straight to the enum without checking it against the named
             // members.
-            get { return (ATUserUmsCallingNumberSource)GetInt("SmsSenderCallingNumberSource", (int)ATUserUmsCallingNumberSource.Default); }
+            get { return (ATUserUmsCallingNumberSource)GetInt("SmsSenderCallingNumberSource", (int)ATUserUmsCallingNumberSource.UserMasterData); }
             set
             {
                 if (IsReadOnly)
@@ -184,7 +184,7 @@ namespace CALBEREL.Atlas.ClientConfig
         /// </summary>
         public ATUserUmsCallingNumberSource SmsNotificationCallingNumberSource
         {
-            get { return (ATUserUmsCallingNumberSource)GetInt("SmsNotificationCallingNumberSource", (int)ATUserUmsCallingNumberSource.Default); }
+            get { return (ATUserUmsCallingNumberSource)GetInt("SmsNotificationCallingNumberSource", (int)ATUserUmsCallingNumberSource.UserMasterData); }
             set
             {
                 if (IsReadOnly)

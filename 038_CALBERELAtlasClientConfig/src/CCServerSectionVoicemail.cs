@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.ClientConfig
         /// <summary>
         /// A missing value reads as External. The stored int is cast without a range check.
         /// </summary>
-        public ATUserUmsCallingNumberSource VoiceMailCallingNumberSource { get { return (ATUserUmsCallingNumberSource)GetInt("VoiceMailCallingNumberSource", (int)ATUserUmsCallingNumberSource.External); } }
+        public ATUserUmsCallingNumberSource VoiceMailCallingNumberSource { get { return (ATUserUmsCallingNumberSource)GetInt("VoiceMailCallingNumberSource", (int)ATUserUmsCallingNumberSource.Other); } }
 
         public bool AllowSmsNotification { get { return GetBool("AllowSmsNotification", false); } }
         /// <summary>
@@ -100,9 +100,9 @@ namespace CALBEREL.Atlas.ClientConfig
         public bool AllowForwardToOtherMail { get { return GetBool("AllowForwardToOtherMail", false); } }
         public string MailForwardingAdress { get { return GetString("MailForwardingAdress", string.Empty); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("MailForwardingAdress", value); } }
         /// <summary>
-        /// A missing value reads as NoIncoming. The enum is stored as its int value.
+        /// A missing value reads as None. The enum is stored as its int value.
         /// </summary>
-        public ATUserUmsMailForwardingSource MailForwardingSource { get { return (ATUserUmsMailForwardingSource)GetInt("MailForwardingSource", (int)ATUserUmsMailForwardingSource.NoIncoming); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("MailForwardingSource", (int)value); } }
+        public ATUserUmsMailForwardingSource MailForwardingSource { get { return (ATUserUmsMailForwardingSource)GetInt("MailForwardingSource", (int)ATUserUmsMailForwardingSource.None); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("MailForwardingSource", (int)value); } }
 
         public bool AllowUserToModifyRemoteAccess { get { return GetBool("AllowUserToModifyRemoteAccess", false); } }
         public bool AllowRemoteAccess { get { return GetBool("AllowRemoteAccess", false); } }
@@ -113,16 +113,16 @@ namespace CALBEREL.Atlas.ClientConfig
         /// </summary>
         public bool PinEnforceTemplateSetting { get { return GetBool("PinEnforceTemplateSetting", true); } }
         public string RemoteAccessCallingNumber { get { return GetString("RemoteAccessCallingNumber", string.Empty); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("RemoteAccessCallingNumber", value); } }
-        public ATUserUmsCallingNumberSource RemoteAccessCallingNumberSource { get { return (ATUserUmsCallingNumberSource)GetInt("RemoteAccessCallingNumberSource", (int)ATUserUmsCallingNumberSource.External); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("RemoteAccessCallingNumberSource", (int)value); } }
+        public ATUserUmsCallingNumberSource RemoteAccessCallingNumberSource { get { return (ATUserUmsCallingNumberSource)GetInt("RemoteAccessCallingNumberSource", (int)ATUserUmsCallingNumberSource.Other); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("RemoteAccessCallingNumberSource", (int)value); } }
 
         public bool AllowUserToActivateRouting { get { return GetBool("AllowUserToActivateRouting", false); } }
         public bool RoutingActive { get { return GetBool("RoutingActive", false); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("RoutingActive", value); } }
 
         public string ActiveAnnouncement { get { return GetString("ActiveAnnouncement", string.Empty); } set { if (IsReadOnly) { throw new System.InvalidOperationException("Section is read only."); } Set("ActiveAnnouncement", value); } }
         /// <summary>
-        /// A missing value reads as _711. There is no setter, so only the server can change it.
+        /// A missing value reads as Alaw (G.711). There is no setter, so only the server can change it.
         /// </summary>
-        public ATUserUmsAudioFormat AudioFormat { get { return (ATUserUmsAudioFormat)GetInt("AudioFormat", (int)(ATUserUmsAudioFormat._711)); } }
+        public ATUserUmsAudioFormat AudioFormat { get { return (ATUserUmsAudioFormat)GetInt("AudioFormat", (int)(ATUserUmsAudioFormat.Alaw)); } }
 
 
         #endregion --- accessors ---

@@ -141,13 +141,13 @@ namespace CALBEREL.Atlas.ClientConfig
         }
 
         /// <summary>
-        /// A missing value reads as Undefined. The same applies to the other integration types
+        /// A missing value reads as None. The same applies to the other integration types
         /// below.
         /// </summary>
-        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeFax { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeFax", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.Undefined)); } }
-        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeSms { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeSms", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.Undefined)); } }
-        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeVoicemail { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeVoicemail", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.Undefined)); } }
-        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeTelephony { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeTelephony", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.Undefined)); } }
+        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeFax { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeFax", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.None)); } }
+        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeSms { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeSms", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.None)); } }
+        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeVoicemail { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeVoicemail", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.None)); } }
+        public CALBEREL.Atlas.Template.ATTemplateIntegrationTypes IntegrationTypeTelephony { get { return (CALBEREL.Atlas.Template.ATTemplateIntegrationTypes)this.GetInt("IntegrationTypeTelephony", ((int)CALBEREL.Atlas.Template.ATTemplateIntegrationTypes.None)); } }
         #endregion --- accessors ---
 
     }

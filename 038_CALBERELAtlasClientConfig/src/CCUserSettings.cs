@@ -1,13 +1,11 @@
 using CALBEREL.Atlas.ClientConfig.Wcf;
-using CALBEREL.Atlas.ComponentModel;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Events;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Template;
-using CALBEREL.Atlas.UCCore;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -43,7 +41,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionWorkplace Workplace
     {
-      get { return AutoGet<CCServerSectionWorkplace>(null); }
+      get { return AutoGet<CCServerSectionWorkplace>(); }
       private set { AutoSet(value); }
     }
 
@@ -62,7 +60,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionLicense License
     {
-      get { return AutoGet<CCServerSectionLicense>(null); }
+      get { return AutoGet<CCServerSectionLicense>(); }
       private set { AutoSet(value); }
     }
 
@@ -77,7 +75,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionMasterData MasterData
     {
-      get { return AutoGet<CCServerSectionMasterData>(null); }
+      get { return AutoGet<CCServerSectionMasterData>(); }
       private set { AutoSet(value); }
     }
 
@@ -92,7 +90,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionClientData ClientData
     {
-      get { return AutoGet<CCServerSectionClientData>(null); }
+      get { return AutoGet<CCServerSectionClientData>(); }
       private set { AutoSet(value); }
     }
 
@@ -107,7 +105,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionFax Fax
     {
-      get { return AutoGet<CCServerSectionFax>(null); }
+      get { return AutoGet<CCServerSectionFax>(); }
       private set { AutoSet(value); }
     }
 
@@ -122,7 +120,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionSms Sms
     {
-      get { return AutoGet<CCServerSectionSms>(null); }
+      get { return AutoGet<CCServerSectionSms>(); }
       private set { AutoSet(value); }
     }
 
@@ -137,7 +135,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionVoicemail Voicemail
     {
-      get { return AutoGet<CCServerSectionVoicemail>(null); }
+      get { return AutoGet<CCServerSectionVoicemail>(); }
       private set { AutoSet(value); }
     }
 
@@ -152,7 +150,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionUms Ums
     {
-      get { return AutoGet<CCServerSectionUms>(null); }
+      get { return AutoGet<CCServerSectionUms>(); }
       private set { AutoSet(value); }
     }
 
@@ -167,7 +165,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionContactList ContactList
     {
-      get { return AutoGet<CCServerSectionContactList>(null); }
+      get { return AutoGet<CCServerSectionContactList>(); }
       private set { AutoSet(value); }
     }
 
@@ -182,7 +180,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionCommonServer CommonServer
     {
-      get { return AutoGet<CCServerSectionCommonServer>(null); }
+      get { return AutoGet<CCServerSectionCommonServer>(); }
       private set { AutoSet(value); }
     }
 
@@ -197,7 +195,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionClientTemplate ClientTemplate
     {
-      get { return AutoGet<CCServerSectionClientTemplate>(null); }
+      get { return AutoGet<CCServerSectionClientTemplate>(); }
       private set { AutoSet(value); }
     }
 
@@ -212,7 +210,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionTelephonyTemplate TelephonyTemplate
     {
-      get { return AutoGet<CCServerSectionTelephonyTemplate>(null); }
+      get { return AutoGet<CCServerSectionTelephonyTemplate>(); }
       private set { AutoSet(value); }
     }
 
@@ -227,7 +225,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionIMTemplate IMTemplate
     {
-      get { return AutoGet<CCServerSectionIMTemplate>(null); }
+      get { return AutoGet<CCServerSectionIMTemplate>(); }
       private set { AutoSet(value); }
     }
 
@@ -242,7 +240,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCServerSectionCollaborationTemplate CollaborationTemplate
     {
-      get { return AutoGet<CCServerSectionCollaborationTemplate>(null); }
+      get { return AutoGet<CCServerSectionCollaborationTemplate>(); }
       private set { AutoSet(value); }
     }
 
@@ -254,7 +252,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionAppDataLocal AppDataLocal
     {
-      get { return AutoGet<CCSectionAppDataLocal>(null); }
+      get { return AutoGet<CCSectionAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -266,7 +264,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionAppDataRoaming AppDataRoaming
     {
-      get { return AutoGet<CCSectionAppDataRoaming>(null); }
+      get { return AutoGet<CCSectionAppDataRoaming>(); }
       private set { AutoSet(value); }
     }
 
@@ -278,7 +276,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionAppDataSoftphone AppDataSoftphone
     {
-      get { return AutoGet<CCSectionAppDataSoftphone>(null); }
+      get { return AutoGet<CCSectionAppDataSoftphone>(); }
       private set { AutoSet(value); }
     }
 
@@ -288,7 +286,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionJournalAppDataLocal JournalAppDataLocal
     {
-      get { return AutoGet<CCSectionJournalAppDataLocal>(null); }
+      get { return AutoGet<CCSectionJournalAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -297,7 +295,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionIntegrationAppDataLocal IntegrationAppDataLocal
     {
-      get { return AutoGet<CCSectionIntegrationAppDataLocal>(null); }
+      get { return AutoGet<CCSectionIntegrationAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -306,7 +304,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionContactListAppDataLocal ContactListAppDataLocal
     {
-      get { return AutoGet<CCSectionContactListAppDataLocal>(null); }
+      get { return AutoGet<CCSectionContactListAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -317,7 +315,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionReminderAppDataLocal ReminderAppDataLocal
     {
-      get { return AutoGet<CCSectionReminderAppDataLocal>(null); }
+      get { return AutoGet<CCSectionReminderAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -326,7 +324,7 @@ namespace CALBEREL.Atlas.ClientConfig
     [ATSupportPropertyChanged(true)]
     public CCSectionAppointmentAppDataLocal AppointmentAppDataLocal
     {
-      get { return AutoGet<CCSectionAppointmentAppDataLocal>(null); }
+      get { return AutoGet<CCSectionAppointmentAppDataLocal>(); }
       private set { AutoSet(value); }
     }
 
@@ -408,7 +406,7 @@ namespace CALBEREL.Atlas.ClientConfig
       CltLog = ATLogFactory.GetOrCreateSharedLog("ClientConfig",
                        "ClientConfig.LogCategory.Client",
                        "ClientConfig.LogCategory.Client",
-                       ATLogLevelCategory.Application);
+                       ATLogLevelCategory.Common);
     }
 
     public void Dispose()
@@ -539,7 +537,7 @@ namespace CALBEREL.Atlas.ClientConfig
 
             // The system info query uses WMI and can be slow, so it runs on a worker task and only
             // when TRACE output is enabled.
-            if (CltLog.IsLogEnabled(ATLogLevel.TRACE))
+            if (CltLog.IsLogEnabled(ATLogLevel.DebugHigh))
             {
               Task.Run(() =>
               {
@@ -1372,7 +1370,7 @@ namespace CALBEREL.Atlas.ClientConfig
       // Trace
       CltLog.TRACE("{0} settings from server arrived for {1}", aSettings.Count, aSectionSettingsKey);
 
-      if (CltLog.IsLogEnabled(ATLogLevel.TRACE) || CltLog.IsLogEnabled(ATLogLevel.DEBUG))
+      if (CltLog.IsLogEnabled(ATLogLevel.DebugHigh) || CltLog.IsLogEnabled(ATLogLevel.Debug))
       {
         // Trace
         CltLog.TRACE(string.Format("Setting size={0} bytes", ATLogHelper.GetObjectSize(aSettings)));
@@ -1731,7 +1729,7 @@ namespace CALBEREL.Atlas.ClientConfig
       try
       {
         // XPhone_Fax, Outlook_Fax, Notes_Fax
-        if (this.Workplace.IntegrationTypeFax == ATTemplateIntegrationTypes.none)
+        if (this.Workplace.IntegrationTypeFax == ATTemplateIntegrationTypes.None)
         {
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Fax", "0");
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Fax", "0");
@@ -1739,13 +1737,13 @@ namespace CALBEREL.Atlas.ClientConfig
         }
         else
         {
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.standalone) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.Commander) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_Fax", this.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
         }
 
         // XPhone_SMS, Outlook_SMS, Notes_SMS
-        if (this.Workplace.IntegrationTypeSms == ATTemplateIntegrationTypes.none)
+        if (this.Workplace.IntegrationTypeSms == ATTemplateIntegrationTypes.None)
         {
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_SMS", "0");
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_SMS", "0");
@@ -1753,13 +1751,13 @@ namespace CALBEREL.Atlas.ClientConfig
         }
         else
         {
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.standalone) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.Commander) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_SMS", this.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
         }
 
         // XPhone_Voice, Outlook_Voice, Notes_Voice
-        if (this.Workplace.IntegrationTypeVoicemail == ATTemplateIntegrationTypes.none)
+        if (this.Workplace.IntegrationTypeVoicemail == ATTemplateIntegrationTypes.None)
         {
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Voice", "0");
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Voice", "0");
@@ -1767,13 +1765,13 @@ namespace CALBEREL.Atlas.ClientConfig
         }
         else
         {
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.standalone) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.Commander) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_Voice", this.Workplace.IntegrationTypeVoicemail.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
         }
 
         // XPhone_CTI, Outlook_CTI, Notes_CTI
-        if (this.Workplace.IntegrationTypeTelephony == ATTemplateIntegrationTypes.none)
+        if (this.Workplace.IntegrationTypeTelephony == ATTemplateIntegrationTypes.None)
         {
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_CTI", "0");
           ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_CTI", "0");
@@ -1781,9 +1779,9 @@ namespace CALBEREL.Atlas.ClientConfig
         }
         else
         {
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.standalone) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
-          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.mso) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"XPhone_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.Commander) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Outlook_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
+          ATRegistryHelper.WriteCurrentUser(@"Software\CALBEREL\XPhone50\Workplace", @"Notes_CTI", this.Workplace.IntegrationTypeTelephony.HasFlag(ATTemplateIntegrationTypes.Groupware) ? "1" : "0");
         }
 
         // Features

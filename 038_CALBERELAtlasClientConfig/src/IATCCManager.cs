@@ -1,16 +1,8 @@
 using System.ServiceModel;
-using CALBEREL.Atlas.Boot;
-using CALBEREL.Atlas.Configuration;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.DataConfig;
-using CALBEREL.Atlas.DB;
 using CALBEREL.Atlas.Document;
-using CALBEREL.Atlas.ExceptionHandling;
-using CALBEREL.Atlas.Extension;
 using CALBEREL.Atlas.License;
-using CALBEREL.Atlas.Logging;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.TypeProvider;
 using CALBEREL.Atlas.User;
 
 namespace CALBEREL.Atlas.ClientConfig

@@ -325,7 +325,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 		private static String _moduleName = "CALBEREL.GetUMSettings.Atlas.ClientConnection";
 
 		private static ATClientConnector _clientConnector = null;
-		private static ATClientVersionInfo _clientVersion = ATClientVersionInfo.All;
+		private static ATClientVersionInfo _clientVersion = ATClientVersionInfo.Version_Current;
 
 		public static event Action<string> Out_Log_Error;
 		public static event Action<string> Out_Log_Debug;
@@ -338,7 +338,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 		{
 			try
 			{
-				// A live connector is reused; one in the Disposed state is closed, disposed and
+				// A live connector is reused; one in the NotConnected state is closed, disposed and
 				// then replaced.
 				if (ClientConnected())
 				{
@@ -349,7 +349,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 					ATClientConnector.CreateWithUcSingleSignOn<IXPhoneContract>(
 						ConnectionDialogHandler.CreateWithNoParent(), true);
 				_clientConnector.SetClientInfo(
-				  new ATClientInfo(ATClientType.UmsOutlookAddon, ATAssemblyInfo.InformationalVersion));
+				  new ATClientInfo(ATClientType.DesktopOutlook, ATAssemblyInfo.InformationalVersion));
 
 				// Each handler is removed before it is added, so it stays attached only once.
 				// Out_ConnectionStateChanged is passed as its current delegate, so handlers
@@ -395,7 +395,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 				{
 					return false;
 				}
-				if (_clientConnector.State == ATConnectionState.Disposed)
+				if (_clientConnector.State == ATConnectionState.NotConnected)
 				{
 					_clientConnector.Close("");
 					_clientConnector.Dispose();
@@ -675,7 +675,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 				ATContractWrapper<IUMSOutlookClient> uCOutlook = null;
 				// Servers at version 5.0 or below get a separate services connection just for this
 				// call, closed afterwards. Newer ones reuse the shared ClientConnection.
-				if (ClientConnection.ClientVersion <= ATClientVersionInfo.XPhone50) // 5.0
+				if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_Min) // 5.0
 				{
 					Out_Log_Debug?.Invoke($@"{LogPrefix}.{System.Reflection.MethodBase.GetCurrentMethod().Name} {"Using the multiple connection implementation for MWI"}");
 					useExtraConnection = true;
@@ -742,9 +742,9 @@ namespace CALBEREL.GetUMSettings.Atlas
 				{
 					return false;
 				}
-				// A disposed connector is only reported as not connected; the caller then replaces
-				// it.
-				if (m_clientConnector.State == ATConnectionState.Disposed)
+				// A connector that is not connected is only reported as such; the caller then
+				// replaces it.
+				if (m_clientConnector.State == ATConnectionState.NotConnected)
 				{
 					return false;
 				}
@@ -783,7 +783,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 		/// </summary>
 		~SetMWI()
 		{
-			if (ClientConnection.ClientVersion <= ATClientVersionInfo.XPhone50) // 5.0
+			if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_Min) // 5.0
 				CloseConnection();
 		}
 	}

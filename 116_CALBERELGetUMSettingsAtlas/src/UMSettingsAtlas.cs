@@ -1,4 +1,5 @@
 using System;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Component.contracts;
 using CALBEREL.Component.contracts.GetUMSettings;

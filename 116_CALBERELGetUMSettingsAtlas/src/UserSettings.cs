@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Collections;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Model;
@@ -164,25 +163,25 @@ namespace CALBEREL.GetUMSettings.Atlas
 
         private GeneralSettings CreateSettingsGeneral()
         {
-            // Each channel needs a license, the feature on the workplace and the Collaboration
+            // Each channel needs a license, the feature on the workplace and the Groupware
             // integration flag; conferencing additionally needs an e-mail address and meetings
             // enabled.
             return new GeneralSettings
             {
-                AllowCTIUsage = IsLicenseAvailable(ATFeature.Telephony) && IsFeatureAvailable(ATFeature.Telephony) && IsGroupware(m_settings.Workplace.IntegrationTypeTelephony),
-                AllowFaxUsage = IsLicenseAvailable(ATFeature.ATFax) && IsFeatureAvailable(ATFeature.ATFax) && IsGroupware(m_settings.Workplace.IntegrationTypeFax),
-                AllowSMSUsage = IsLicenseAvailable(ATFeature.ATSms) && IsFeatureAvailable(ATFeature.ATSms) && IsGroupware(m_settings.Workplace.IntegrationTypeSms),
-                AllowVoiceUsage = IsLicenseAvailable(ATFeature.ATVmp) && IsFeatureAvailable(ATFeature.ATVmp) && IsGroupware(m_settings.Workplace.IntegrationTypeVoicemail),
-                AllowConferenceUsage = IsLicenseAvailable(ATFeature.Conferencing) && IsFeatureAvailable(ATFeature.Conferencing) && m_settings.TelephonyTemplate.ConferencingEnabled && (!string.IsNullOrEmpty(m_settings.MasterData.Email) && m_settings.CollaborationTemplate.MeetingEnabled),
-                AllowConferenceAddInUsage = m_settings.ClientTemplate.Get<int>("OutlookAddinMeeting.Disable") == 0,
-                AllowCalendarSyncUsage = IsLicenseAvailable(ATFeature.Calendar) && IsFeatureAvailable(ATFeature.Calendar),
+                AllowCTIUsage = IsLicenseAvailable(ATFeature.CtiAndTeamPanel) && IsFeatureAvailable(ATFeature.CtiAndTeamPanel) && IsGroupware(m_settings.Workplace.IntegrationTypeTelephony),
+                AllowFaxUsage = IsLicenseAvailable(ATFeature.Fax) && IsFeatureAvailable(ATFeature.Fax) && IsGroupware(m_settings.Workplace.IntegrationTypeFax),
+                AllowSMSUsage = IsLicenseAvailable(ATFeature.Sms) && IsFeatureAvailable(ATFeature.Sms) && IsGroupware(m_settings.Workplace.IntegrationTypeSms),
+                AllowVoiceUsage = IsLicenseAvailable(ATFeature.VoiceMail) && IsFeatureAvailable(ATFeature.VoiceMail) && IsGroupware(m_settings.Workplace.IntegrationTypeVoicemail),
+                AllowConferenceUsage = IsLicenseAvailable(ATFeature.Conference) && IsFeatureAvailable(ATFeature.Conference) && m_settings.TelephonyTemplate.ConferencingEnabled && (!string.IsNullOrEmpty(m_settings.MasterData.Email) && m_settings.CollaborationTemplate.MeetingEnabled),
+                AllowConferenceAddInUsage = m_settings.ClientTemplate.Get<int>("OutlookAddinMeeting.Disable", 0) == 0,
+                AllowCalendarSyncUsage = IsLicenseAvailable(ATFeature.OutlookPresenceIntegration) && IsFeatureAvailable(ATFeature.OutlookPresenceIntegration),
                 ClientSendMailMethod = m_settings.Ums.ClientSendMailMethod,
                 StartAndQuitCommanderWithGroupware = m_settings.ClientTemplate.CommanderAutoStartAndQuitWithGroupwareClient,
                 ExternalMailServerType = m_settings.Ums.ExternalMailServerType,
                 InternalMailServer = m_settings.Ums.InternalMailServer,
                 UrlWebMeeting = m_settings.CommonServer.UrlWebMeeting,
                 UrlClientApi = m_settings.CommonServer.UrlClientApi,
-                WebMeetingEnabled = m_settings.CommonServer.EnableWebMeeting && m_settings.CollaborationTemplate.EnableWebMeeting && m_settings.Workplace.HasFeature(ATFeature.ATMeeting)
+                WebMeetingEnabled = m_settings.CommonServer.EnableWebMeeting && m_settings.CollaborationTemplate.EnableWebMeeting && m_settings.Workplace.HasFeature(ATFeature.WebMeetings)
             };
         }
 
@@ -205,9 +204,9 @@ namespace CALBEREL.GetUMSettings.Atlas
 
         private bool IsGroupware(ATTemplateIntegrationTypes a_integrationType)
         {
-            // The flag test passes when the Collaboration bit is set, whatever other bits are
+            // The flag test passes when the Groupware bit is set, whatever other bits are
             // present.
-            return (a_integrationType & ATTemplateIntegrationTypes.Collaboration) == ATTemplateIntegrationTypes.Collaboration;
+            return (a_integrationType & ATTemplateIntegrationTypes.Groupware) == ATTemplateIntegrationTypes.Groupware;
         }
 
         private bool IsCommander(ATTemplateIntegrationTypes a_integrationType)
@@ -334,9 +333,9 @@ namespace CALBEREL.GetUMSettings.Atlas
             {
                 Out_Log_Debug?.Invoke("CreateSettings");
 
-                // The access info, template and license parts are initialised, and the license
-                // part is read by IsLicenseAvailable.
-                m_settings.Init(a_serverConnection.Unity, CCUserSettings.InitFlag.AccessInfo | CCUserSettings.InitFlag.Template | CCUserSettings.InitFlag.License);
+                // Online and synchronous: Start loads all sections from the server before the first
+                // build, and the license section is read by IsLicenseAvailable.
+                m_settings.Init(a_serverConnection.Unity, CCUserSettings.InitFlag.Online | CCUserSettings.InitFlag.Synchronous);
                 m_settings.Start();
                 Out_Log_Debug?.Invoke("GetUMSettings.Atlas => Settings Initialized and started");
 

@@ -48,7 +48,7 @@ namespace CALBEREL.Component.contracts.Conference
             // docs say a lookup needs at least the ID.
             this.MeetingId = ATGuid.EmptyGuid();
             this.OwnerGuid = ATGuid.EmptyGuid();
-            this.Sender = ATTSetupConferenceSender.Qnet;
+            this.Sender = ATTSetupConferenceSender.Other;
             // StartTime and ExpectedEndTime start as DateTime.MinValue. Callers must set real
             // times before creating a conference.
             this.StartTime = new DateTime();

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using CALBEREL.Atlas.Telephony.Voicemail;
 
 namespace CALBEREL.Component.contracts.GetUMSettings
 {

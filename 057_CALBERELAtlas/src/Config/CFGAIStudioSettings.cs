@@ -4,8 +4,6 @@ using System.Resources;
 using System.Runtime.Serialization;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.Config;
 

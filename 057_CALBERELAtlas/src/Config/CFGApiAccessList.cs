@@ -4,10 +4,8 @@ using System.Resources;
 using System.Runtime.Serialization;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Data;
 
 //-----------------------------------------------------------------------
 namespace CALBEREL.Atlas.Config

@@ -1,6 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Visualization;
 using System;
 using System.Resources;

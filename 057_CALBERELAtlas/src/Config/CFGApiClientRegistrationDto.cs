@@ -3,8 +3,6 @@ using System.Resources;
 using System.Runtime.Serialization;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Config;
 

@@ -1,7 +1,5 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Visualization;
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@ using System;
 using System.Resources;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
-using CALBEREL.Atlas.Data;
 using CALBEREL.Atlas.Visualization;
 
 namespace CALBEREL.Atlas.Config

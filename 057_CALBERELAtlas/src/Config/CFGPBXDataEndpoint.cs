@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using CALBEREL.Atlas.Visualization.Config;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ClientBase;
 using CALBEREL.Atlas.Visualization;
 
 namespace CALBEREL.Atlas.Config

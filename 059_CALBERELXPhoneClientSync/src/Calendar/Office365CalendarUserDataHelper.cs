@@ -4,9 +4,6 @@ using System.Runtime.Serialization;
 using CALBEREL.Atlas;
 using System.IO.IsolatedStorage;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Options;
-using CALBEREL.Atlas.Observable;
-using CALBEREL.Atlas.XSystem;
 
 namespace CALBEREL.XPhone.ClientSync.Calendar
 {

@@ -101,9 +101,6 @@ namespace CALBEREL.Atlas.ExternalProcess.Server
 
     private void VDProcess_Exited(object a_sender, EventArgs a_e)
     {
-      // The flag is set before the check below, so a ProcessAborted event is never queued from
-      // this handler.
-      IsProcessAborted = true;
       var filename = ProxyFullFilename;
       Logger.TRACE("Process '" + filename + "' reported exited.");
 
@@ -113,6 +110,7 @@ namespace CALBEREL.Atlas.ExternalProcess.Server
 
         return;
       }
+      IsProcessAborted = true;
 
       try
       {

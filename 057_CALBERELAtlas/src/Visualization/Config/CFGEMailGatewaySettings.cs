@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.Visualization.Config
     /// <summary>
     /// Changes to the DataSet are reported in table form instead of as a single value.
     /// </summary>
-    [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.Table)]
+    [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.DataSet)]
     [DataMember]
     public DataSet ExtendedSettings { get; set; }
 
@@ -189,7 +189,7 @@ namespace CALBEREL.Atlas.Visualization.Config
     public void AddChangeListener()
     {
       AddChangeListener(new ATVisualParamChangeListener("CFGEMailGatewaySettings",
-        ParamExternalMailServerAddress, 
+        new[] {ParamExternalMailServerAddress, 
         ParamExternalMailServerPort, 
         ParamSenderId,
         ParamMeetingSenderEmail,
@@ -201,7 +201,7 @@ namespace CALBEREL.Atlas.Visualization.Config
         ParamUsesSMTPAuthentication, 
         ParamUsesSMTPEncryption,
         "ExtendedSettings"
-        ));
+         }));
     }
 
     /// <summary>

@@ -106,7 +106,7 @@ namespace CALBEREL.Atlas.Visualization.Config
             get
             {
                 // Always OK; this result type never reports a failure.
-                return ATVisualServices.EnActionResult.OK;
+                return ATVisualServices.EnActionResult.Ok;
             }
         }
         #endregion

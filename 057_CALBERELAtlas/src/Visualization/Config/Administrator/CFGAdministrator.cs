@@ -464,7 +464,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Administrator
             // This list names the parameters whose changes are reported under
             // "CFGAdministratorChanged". A new editable parameter must also be added here, or its
             // edits go unreported. Id, IsDefaultAdmin and PasswordComplexity are not included.
-            this.AddChangeListener(new ATVisualParamChangeListener("CFGAdministratorChanged", ParamAccountname, ParamDescription, ParamEMail, ParamFirstname, ParamLastname, ParamListBranches, ParamLockDescription, ParamLocked, ParamPassword, ParamRoleConfigConnector, ParamRoleConfigVoicemail, ParamRoleConfigWorkgroups, ParamRoleDashboardDesigner, ParamRoleDataProtectionOfficer, ParamRoleTeamDeskEditor, ParamRoleSuperadmin));
+            this.AddChangeListener(new ATVisualParamChangeListener("CFGAdministratorChanged", new[] {ParamAccountname, ParamDescription, ParamEMail, ParamFirstname, ParamLastname, ParamListBranches, ParamLockDescription, ParamLocked, ParamPassword, ParamRoleConfigConnector, ParamRoleConfigVoicemail, ParamRoleConfigWorkgroups, ParamRoleDashboardDesigner, ParamRoleDataProtectionOfficer, ParamRoleTeamDeskEditor, ParamRoleSuperadmin }));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using CALBEREL.Atlas.Visualization.Config.ConfigGroup;
 
 namespace CALBEREL.Atlas.Visualization.Config.Branch
 {

@@ -90,22 +90,22 @@ namespace CALBEREL.Atlas.Visualization.Config.ConfigGroup
       // These go through the normalizing setters: Description and Name become "", and Id becomes
       // the empty-guid string.
       Description = null;
-      // Every feature switch defaults to Template. FunctionFederation is not set and keeps the
+      // Every feature switch defaults to ConfigGroupInherit. FunctionFederation is not set and keeps the
       // enum's default value.
-      FunctionAnnouncement = ATTemplateFunctionTypes.Template;
-      FunctionClient = ATTemplateFunctionTypes.Template;
-      FunctionCollaboration = ATTemplateFunctionTypes.Template;
-      FunctionContactList = ATTemplateFunctionTypes.Template;
-      FunctionFax = ATTemplateFunctionTypes.Template;
-      FunctionInstantMessaging = ATTemplateFunctionTypes.Template;
-      FunctionLanguage = ATTemplateFunctionTypes.Template;
-      FunctionMailbox = ATTemplateFunctionTypes.Template;
-      FunctionMobileControl = ATTemplateFunctionTypes.Template;
-      FunctionPasswordComplexity = ATTemplateFunctionTypes.Template;
-      FunctionPresence = ATTemplateFunctionTypes.Template;
-      FunctionSms = ATTemplateFunctionTypes.Template;
-      FunctionTelephony = ATTemplateFunctionTypes.Template;
-      FunctionVoicemail = ATTemplateFunctionTypes.Template;
+      FunctionAnnouncement = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionClient = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionCollaboration = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionContactList = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionFax = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionInstantMessaging = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionLanguage = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionMailbox = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionMobileControl = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionPasswordComplexity = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionPresence = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionSms = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionTelephony = ATTemplateFunctionTypes.ConfigGroupInherit;
+      FunctionVoicemail = ATTemplateFunctionTypes.ConfigGroupInherit;
       Name = null;
       Id = null;
     }
@@ -284,11 +284,11 @@ namespace CALBEREL.Atlas.Visualization.Config.ConfigGroup
     {
       // Registers every Param name under the listener key "CFGBranchConfigGroupBaseChanged". A new
       // property is tracked only if its Param constant is added to this list.
-      AddChangeListener(new ATVisualParamChangeListener("CFGBranchConfigGroupBaseChanged", ParamDescription,
+      AddChangeListener(new ATVisualParamChangeListener("CFGBranchConfigGroupBaseChanged", new[] {ParamDescription,
         ParamFunctionAnnouncement, ParamFunctionClient, ParamFunctionCollaboration, ParamFunctionContactList,
         ParamFunctionFax, ParamFunctionInstantMessaging, ParamFunctionLanguage, ParamFunctionMailbox,
         ParamFunctionMobileControl, ParamFunctionPasswordComplexity, ParamFunctionPresence, ParamFunctionSms,
-        ParamFunctionTelephony, ParamFunctionVoicemail, ParamFunctionFederation, ParamName));
+        ParamFunctionTelephony, ParamFunctionVoicemail, ParamFunctionFederation, ParamName }));
     }
 
     /// <summary>

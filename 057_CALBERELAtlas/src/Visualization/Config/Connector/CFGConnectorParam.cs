@@ -125,7 +125,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
         public void AddChangeListener()
         {
             base.AddChangeListener(new ATVisualParamChangeListener(nameof(CFGConnectorParam),
-                                                                   ParamActivationAtDaysOfWeek,
+                                                                   new[] {ParamActivationAtDaysOfWeek,
                                                                    ParamActivationEndTime,
                                                                    ParamActivationInterval,
                                                                    ParamActivationStartTime,
@@ -138,7 +138,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
                                                                    nameof(Destination),
                                                                    nameof(File),
                                                                    nameof(Options),
-                                                                   nameof(OptionsLineCreation)));
+                                                                   nameof(OptionsLineCreation) }));
         }
 
         public override string ToString()

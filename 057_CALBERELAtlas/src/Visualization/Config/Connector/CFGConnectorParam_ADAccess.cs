@@ -2,8 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.AD;
-using CALBEREL.Atlas.Diagnostics;
-using CALBEREL.Atlas.IO;
 
 namespace CALBEREL.Atlas.Visualization.Config.Connector
 {
@@ -32,7 +30,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
 		public CFGConnectorParam_ADAccess(string domainName)
 		{
 			Binding = domainName;
-			AccessType = ATADAccessTypes.Domain;
+			AccessType = ATADAccessTypes.SpecificDomain;
             DomainName = domainName;
 			// Null is stored as an empty string; unlike the other strings the password is not
 			// trimmed, so leading or trailing spaces stay in it.
@@ -108,15 +106,15 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
             {
                 switch (this.AccessType)
                 {
-                    case ATADAccessTypes.Domain:
-                    case ATADAccessTypes.DomainController:
-                    case ATADAccessTypes.Forest:
+                    case ATADAccessTypes.SpecificDomain:
+                    case ATADAccessTypes.SpecificDomainController:
+                    case ATADAccessTypes.AutomaticDomain:
                         return "LDAP://" + this.Binding;
 
-                    case ATADAccessTypes.GlobalCatalog:
+                    case ATADAccessTypes.AutomaticGlobalCatalogServer:
                         return "GC://";
 
-                    case ATADAccessTypes.GlobalCatalogOfForest:
+                    case ATADAccessTypes.SpecificGlobalCatalogServer:
                         return "GC://" + this.Binding;
 
                     default:

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using CALBEREL.Atlas.Configuration.CommonTypes;
 using Telerik.Web.UI;
 using Telerik.Web.UI.Widgets;
 

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using CALBEREL.Atlas.Configuration.CommonTypes;
 
 namespace CALBEREL.Atlas.Visualization.Config.FileSystem
 {

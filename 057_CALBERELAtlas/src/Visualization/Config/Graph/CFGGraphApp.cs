@@ -187,7 +187,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Graph
         public void AddChangeListener()
         {
             base.AddChangeListener(new ATVisualParamChangeListener("CFGGraphAppChanged",
-                                                                   nameof(AppId),
+                                                                   new[] {nameof(AppId),
                                                                    nameof(AuthorizationRedirectUri),
                                                                    nameof(ClientSecret),
                                                                    nameof(Description),
@@ -200,7 +200,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Graph
                                                                    nameof(NotificationsListener),
                                                                    nameof(NotificationsUrl),
                                                                    nameof(NotificationsListenerHost),
-                                                                   nameof(NotificationsListenerPort)));
+                                                                   nameof(NotificationsListenerPort) }));
         }
 
         public override string ToString()

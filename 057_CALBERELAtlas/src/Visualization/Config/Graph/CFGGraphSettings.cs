@@ -184,10 +184,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Graph
 			// Names all four parameters, so a change to any of them raises the same
 			// "CFGGraphSettingsChanged" notification.
 			AddChangeListener(new ATVisualParamChangeListener("CFGGraphSettingsChanged",
-				ParamDomain,
+				new[] {ParamDomain,
 				ParamNotificationsActivated,
 				ParamNotificationsListener,
-				ParamNotificationsUrl));
+				ParamNotificationsUrl }));
 		} // AddChangeListener
 
 		#endregion // Visual Config Functions

@@ -51,7 +51,7 @@ namespace CALBEREL.Atlas.Visualization.Config.License
     /// </summary>
     public void AddChangeListener()
     {
-      base.AddChangeListener(new ATVisualParamChangeListener("CFGLicenseContingentsParam", ParamContingentConfiguration, ParamIsEnabled)); 
+      base.AddChangeListener(new ATVisualParamChangeListener("CFGLicenseContingentsParam", new[] {ParamContingentConfiguration, ParamIsEnabled })); 
     }
 
     public override string ToString()

@@ -49,7 +49,7 @@ namespace CALBEREL.Atlas.Visualization.Config.License
       LicensePackageInfoText = null;
       LicensePackageWarningText = null;
 
-      Up2DateValidity = Up2DateOptions.Valid;
+      Up2DateValidity = Up2DateOptions.Available;
       Up2DateValidityDate = null;
 
       // The setter turns this null into an empty dictionary.

@@ -230,7 +230,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Log
             // are not tracked.
             AddChangeListener(new ATVisualParamChangeListener(
                 "CFGLogParam",
-                ParamLogHandlerClass, ParamLogLevel, ParamLogParameter));
+                new[] {ParamLogHandlerClass, ParamLogLevel, ParamLogParameter }));
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.UserManagement;
 using CALBEREL.Atlas.HealthManagement;
 
 
@@ -23,7 +22,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
       // superadmin with an e-mail exists yet.
       AdminPasswortIsDefault = true;
       ComputerIdentifier = null;
-      ControlMode = ATInstallationControlModes.ATvisual;
+      ControlMode = ATInstallationControlModes.Uc;
       HasFeatureAnalytics = false;
       HasFeatureConference_AnyDevice = false;
       SuperadminWithEMailExists = false;

@@ -360,7 +360,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
     public void AddChangeListener()
     {
       base.AddChangeListener(new ATVisualParamChangeListener("CFGAtlasServerSettings",
-                                                             ParamAllowAutoLogon,
+                                                             new[] {ParamAllowAutoLogon,
                                                              ParamEnablePushNotifications,
                                                              ParamProxyForPushNotificationsEnabled,
                                                              ParamProxyAuthentication,
@@ -379,7 +379,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
                                                              ParamUrlAuthorizationServerWebApi,
                                                              ParamUrlLicenseServer,
                                                              ParamXmppDomain,
-                                                             "ProxyAuthenticationMode")
+                                                             "ProxyAuthenticationMode" })
                                                             );
     }
 

@@ -62,7 +62,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
     #region methods
     public void AddChangeListener()
     {
-      base.AddChangeListener(new ATVisualParamChangeListener("CFGCTISettings", ParamDefaultPatternMainLine, ParamDefaultPatternOtherLines)); 
+      base.AddChangeListener(new ATVisualParamChangeListener("CFGCTISettings", new[] {ParamDefaultPatternMainLine, ParamDefaultPatternOtherLines })); 
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.UserManagement;
 
 
 namespace CALBEREL.Atlas.Visualization.Config.Server

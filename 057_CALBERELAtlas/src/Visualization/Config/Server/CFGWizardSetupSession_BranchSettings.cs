@@ -4,15 +4,10 @@ using System.Runtime.Serialization;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.ContactList.Contact;
-using CALBEREL.Atlas.Directory;
-using CALBEREL.Atlas.Exceptions;
 using CALBEREL.Atlas.MessageStore;
-using CALBEREL.Atlas.Statuses;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.UMS;
-using CALBEREL.Atlas.Visualization.Config.Utillities;
 
 namespace CALBEREL.Atlas.Visualization.Config.Server {
 	/// <summary>

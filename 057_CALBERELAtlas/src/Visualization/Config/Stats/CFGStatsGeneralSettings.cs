@@ -101,8 +101,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Stats
         {
             AddChangeListener(new ATVisualParamChangeListener(
                 "CFGStatsGeneralSettingsChanged",
-                ParamDataProtectionLevel, ParamDeleteAfterDays, ParamDeleteTime, 
-				ParamRecordingActivated, ParamWebPortalActivated, ParamWebPortalUrl));
+                new[] {ParamDataProtectionLevel, ParamDeleteAfterDays, ParamDeleteTime, 
+				ParamRecordingActivated, ParamWebPortalActivated, ParamWebPortalUrl }));
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Stats
             // "Groups" is a literal because there is no constant for it; Id is not watched.
             AddChangeListener(new ATVisualParamChangeListener(
                 "CFGStatsGroupChanged",
-                ParamDescription, ParamName, "Groups"));
+                new[] {ParamDescription, ParamName, "Groups" }));
         }
 
         /// <summary>

@@ -109,8 +109,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             base.AddChangeListener(
                 new ATVisualParamChangeListener(
                     "CFGCTILogParam",
-                    ParamLogMode
-                    )
+                    new[] {ParamLogMode
+                     })
                 );
         }
 

@@ -107,9 +107,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             base.AddChangeListener(
                 new ATVisualParamChangeListener(
                     "CFGCTILogsGeneralSettings",
-                    ParamPBXLogAutoDeleteAfterDays,
+                    new[] {ParamPBXLogAutoDeleteAfterDays,
                     ParamPBXLogFolder
-                    )
+                     })
                 );
         }
 

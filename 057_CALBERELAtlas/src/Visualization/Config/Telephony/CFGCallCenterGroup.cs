@@ -143,9 +143,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             // ATCallCenterForwardingTargetType, not its numeric value.
             this.ForwardingTargetTypes = new Dictionary<string, string>
             {
-                { ATCallCenterForwardingTargetType.ExternalNumber.ToString(), ResX.Ids_CFGCallCenterGroup_ForwardingToPhoneNumber },
-                { ATCallCenterForwardingTargetType.Voicemail.ToString(),      ResX.Ids_CFGCallCenterGroup_ForwardingToVoiceMail   },
-                { ATCallCenterForwardingTargetType.FastAnnounceQueue.ToString(),       ResX.Ids_CFGCallCenterGroup_ForwardingToHotLine       }
+                { ATCallCenterForwardingTargetType.PhoneNumber.ToString(), ResX.Ids_CFGCallCenterGroup_ForwardingToPhoneNumber },
+                { ATCallCenterForwardingTargetType.VoiceMail.ToString(),      ResX.Ids_CFGCallCenterGroup_ForwardingToVoiceMail   },
+                { ATCallCenterForwardingTargetType.OtherCallCenterLine.ToString(),       ResX.Ids_CFGCallCenterGroup_ForwardingToHotLine       }
             };
         }
 
@@ -551,7 +551,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         /// at the dictionary reference.
         /// </summary>
         [DataMember]
-        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.Recursive)] // [Q]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ListOfExtendedSettings)] // [Q]
         public Dictionary<string, DataSet> QueuesExtendedSettings { get; set; } = new Dictionary<string, DataSet>();
 
         #endregion
@@ -643,7 +643,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             base.AddChangeListener(
                 new ATVisualParamChangeListener(
                     "CFGCallCenterGroupChanged",
-                    ParamDataProtectionLevel,
+                    new[] {ParamDataProtectionLevel,
                     ParamDescription,
                     ParamDiscardExistingData,
                     ParamIsActive,
@@ -653,7 +653,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     ParamUsers,
                     nameof(Queues),
                     nameof(QueuesExtendedSettings)
-                    )
+                     })
                 );
         }
 

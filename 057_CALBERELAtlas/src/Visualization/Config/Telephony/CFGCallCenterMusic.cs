@@ -26,7 +26,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             Description = null;
             FileName = null;
             SoundID = System.Guid.Empty;
-            SoundUsage = ATCallCenterSoundUsage.Background;
+            SoundUsage = ATCallCenterSoundUsage.Waiting;
         }
         
         [DataMember] public byte[] Content { get; set; }

@@ -145,9 +145,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         private System.Data.DataSet _extendedSettings;
 
         /// <summary>
-        /// Changes to this DataSet are formatted as NONbinary.
+        /// Changes to this DataSet are formatted as extended settings.
         /// </summary>
-        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.NONbinary)]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
         [DataMember]
         public DataSet ExtendedSettings
         {

@@ -133,7 +133,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 
         public ATGuid Guid => m_guid;
 
-        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.Default)]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
         [DataMember]
         public DataSet ExtendedSettings { get; set; }
 

@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 
 using CALBEREL.Atlas.StunTurn;
-using CALBEREL.Atlas.Telephony.FMC;
 
 using Newtonsoft.Json;
 

@@ -168,7 +168,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         }
         #endregion
 
-        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.Default)]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
         [DataMember]
         public DataSet ExtendedSettings { get; set; }
 

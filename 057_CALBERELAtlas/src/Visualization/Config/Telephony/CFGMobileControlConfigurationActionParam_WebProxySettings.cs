@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 		public CFGMobileControlConfigurationActionParam_WebProxySettings()
 		{
 			AuthenticationEnabled = false;
-			AuthenticationMode = ATCltDefines.ProxyAuthenticationModes.SystemDefault;
+			AuthenticationMode = ATCltDefines.ProxyAuthenticationModes.IntegratedWindowsAuthentication;
 			AuthenticationPassword = string.Empty;
 			AuthenticationUsername = string.Empty;
 			Host = string.Empty;

@@ -45,7 +45,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         /// </summary>
         public void AddChangeListener()
         {
-            base.AddChangeListener(new ATVisualParamChangeListener(nameof(CFGNetworkSettings), PStunServers, PTurnServers));
+            base.AddChangeListener(new ATVisualParamChangeListener(nameof(CFGNetworkSettings), new[] {PStunServers, PTurnServers }));
 
             StunServers?.ForEach(a_serv => a_serv.AddChangeListener());
             TurnServers?.ForEach(a_serv => a_serv.AddChangeListener());

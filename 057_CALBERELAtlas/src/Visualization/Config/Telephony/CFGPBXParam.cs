@@ -1291,7 +1291,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         [DataMember]
         public bool QueryLineVarConfig { get; set; }
         [DataMember]
-        [ATVisualParamChangeFormatter]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
         public DataSet ExtendedSettings { get; set; }
         [DataMember]
         public bool ExtendedSettingsModified { get; set; }
@@ -1692,7 +1692,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 			}
             // This listener takes the full list for the type and always applies, whatever the
             // type.
-            this.AddChangeListener(new ATVisualParamChangeListener("CFGPBXParam", v_paramList));
+            this.AddChangeListener(new ATVisualParamChangeListener("CFGPBXParam", new[] {v_paramList }));
 
             // A second listener tracks only Inactive, with logging switched off. It is registered
             // in addition to the main list, which also contains Inactive.

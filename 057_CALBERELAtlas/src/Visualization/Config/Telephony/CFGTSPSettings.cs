@@ -34,7 +34,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 			Deactivated = false;
 			Password = null;
 			PasswordConfirm = null;
-			RequiredPasswordComplexity = ATUserPasswordComplexity.SpecialPasswordComplexityOff;
+			RequiredPasswordComplexity = ATUserPasswordComplexity.None;
 			Username = null;
 		}
 

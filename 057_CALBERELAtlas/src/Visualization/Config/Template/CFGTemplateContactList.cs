@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using CALBEREL.Atlas.Configuration.CommonTypes;
 using CALBEREL.Atlas.User;
 
 namespace CALBEREL.Atlas.Visualization.Config.Template
@@ -47,7 +46,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
             DefaultRelationshipForExternal = string.Empty;
             DefaultRelationshipForOtherBranches = string.Empty;
             DefaultRelationshipForOwnBranch = string.Empty;
-            DefaultRelationshipMode = ATUserRelationshipMode.NoMode;
+            DefaultRelationshipMode = ATUserRelationshipMode.Unknown;
 		    MonitorNumbersAfterPickup = false;
             RelationshipsForExternal = relationshipsForExternal;
             RelationshipsForOtherBranches = relationshipsForOtherBranches;

@@ -17,8 +17,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
 
         protected CFGTemplateIntegration()
         {
-            // New integration templates start as CTI unless a derived template changes it.
-            IntegrationType = ATTemplateIntegrationTypes.CTI;
+            // New integration templates start as Commander (CTI) unless a derived template changes it.
+            IntegrationType = ATTemplateIntegrationTypes.Commander;
         }
 
         [DataMemberAttribute]

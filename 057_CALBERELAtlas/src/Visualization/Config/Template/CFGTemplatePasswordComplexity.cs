@@ -35,20 +35,20 @@ namespace CALBEREL.Atlas.Visualization.Config.Template {
 
 		/// <summary>
 		/// Reads the flags from highest to lowest, so if deserialized data sets several, the
-		/// highest wins; with none set it yields ComplexityNone.
+		/// highest wins; with none set it yields None.
 		/// </summary>
 		public ATUserPasswordComplexity Complexity {
 			get {
 				if (ComplexityHigh) {
-					return ATUserPasswordComplexity.ComplexityHigh;
+					return ATUserPasswordComplexity.High;
 				}
 				if (ComplexityMiddle) {
-					return ATUserPasswordComplexity.ComplexityMiddle;
+					return ATUserPasswordComplexity.Middle;
 				}
 				if (ComplexityLow) {
-					return ATUserPasswordComplexity.ComplexityLow;
+					return ATUserPasswordComplexity.Low;
 				}
-				return ATUserPasswordComplexity.ComplexityNone;
+				return ATUserPasswordComplexity.None;
 			}
 			// Clears all four flags first so that only the chosen one stays true; any value
 			// outside Low, Middle and High maps to None.
@@ -58,13 +58,13 @@ namespace CALBEREL.Atlas.Visualization.Config.Template {
 				ComplexityLow = false;
 				ComplexityNone = false;
 				switch (value) {
-					case ATUserPasswordComplexity.ComplexityLow:
+					case ATUserPasswordComplexity.Low:
 						ComplexityLow = true;
 						break;
-					case ATUserPasswordComplexity.ComplexityMiddle:
+					case ATUserPasswordComplexity.Middle:
 						ComplexityMiddle = true;
 						break;
-					case ATUserPasswordComplexity.ComplexityHigh:
+					case ATUserPasswordComplexity.High:
 						ComplexityHigh = true;
 						break;
 					default:

@@ -1196,13 +1196,13 @@ using System.Text;
                 // selections are "", which never equals a real Id.
                 if (((adminPattern.Id.Equals(this.DefaultProfileTemplate) || adminPattern.Id.Equals(this.PresenceProfileOnAppQuit)) || (adminPattern.Id.Equals(this.PresenceProfileOnAppStart) || adminPattern.Id.Equals(this.PresenceProfileOnUserInactivity))))
                 {
-                    paramInfo.VisualInfo = ATVisualServices.EnVisualInfo.Hidden;
-                    info2.VisualInfo = ATVisualServices.EnVisualInfo.Hidden;
+                    paramInfo.VisualInfo = ATVisualServices.EnVisualInfo.Invisible;
+                    info2.VisualInfo = ATVisualServices.EnVisualInfo.Invisible;
                 }
                 else
                 {
-                    paramInfo.VisualInfo = ATVisualServices.EnVisualInfo.None;
-                    info2.VisualInfo = ATVisualServices.EnVisualInfo.None;
+                    paramInfo.VisualInfo = ATVisualServices.EnVisualInfo.Normal;
+                    info2.VisualInfo = ATVisualServices.EnVisualInfo.Normal;
                 }
             }
         }

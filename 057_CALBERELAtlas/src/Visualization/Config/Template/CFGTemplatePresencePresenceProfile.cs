@@ -3,9 +3,7 @@ using System.CodeDom;
 using System.Runtime.Serialization;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Presence;
 using System.Collections.Specialized;
-using UMSCltExport;
 
 namespace CALBEREL.Atlas.Visualization.Config.Template
 {

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Visualization.DirectoryConnector;
 using CALBEREL.Atlas.UMS.UMSClientDefines;
 
 namespace CALBEREL.Atlas.Visualization.Config.Template
@@ -559,7 +558,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
         {
             // The type name comes from typeof, so renaming the class changes the key the listener
             // is registered under.
-            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateUMSVoiceMail).Name, ParamDescription, ParamExternalMailserverIMAP,
+            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateUMSVoiceMail).Name, new[] {ParamDescription, ParamExternalMailserverIMAP,
                 ParamExternalMailserverIMAPEncryptionMode, ParamExternalMailserverIMAPUsesEncryption, ParamExternalMailserverMAPI, ParamMailboxServerAddress, ParamMailboxServerAddressSource,
                 ParamMailboxServerPort, ParamMailboxInboxFolder, ParamName, ParamVoiceMailAllowConnectToCaller,
                 ParamVoiceMailAllowRemoteAccessOnlyUserNumber, ParamVoiceMailAllowUserToChangeMailNotification,
@@ -569,14 +568,14 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
                 ParamVoiceMailMWIOnIfNotification, ParamVoiceMailNotificationOnMail, ParamVoiceMailNotificationOnMailIfNoMessage, ParamVoiceMailNotificationOnMailIfRecordSupressed, ParamVoiceMailNotificationOnMailIfTransfer, ParamVoiceMailNotificationOnMailNoMessage,
                 ParamVoiceMailSmsNotificationOff, ParamVoiceMailSmsNotificationAlways, ParamVoiceMailSmsNotificationIfMessage, ParamVoiceMailPort,
                 ParamVoiceMailReceiptUserSourceGenericMail, ParamVoiceMailReceiptUserSourceNo_Receipt,
-                ParamVoiceMailRemoteInquiryAllowed, ParamVoiceMailRequestPinOnDirectAccessNumber, ParamVoiceMailUserCanModifyDirectAccessNumber, ParamVoiceMailUserCanModifySMSNotification, ParamVoiceMailTranscriptionEnabled, ParamVoiceMailTranscriptionAgent));
+                ParamVoiceMailRemoteInquiryAllowed, ParamVoiceMailRequestPinOnDirectAccessNumber, ParamVoiceMailUserCanModifyDirectAccessNumber, ParamVoiceMailUserCanModifySMSNotification, ParamVoiceMailTranscriptionEnabled, ParamVoiceMailTranscriptionAgent }));
 
             // The Function parameter is registered under CFGTemplateBase's name, not under this
             // class.
-            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateBase).Name, ParamFunction));
+            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateBase).Name, new[] {ParamFunction }));
 
             // The IntegrationType parameter is registered under CFGTemplateIntegration's name.
-            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateIntegration).Name, ParamIntegrationType));
+            base.AddChangeListener(new ATVisualParamChangeListener(typeof(CFGTemplateIntegration).Name, new[] {ParamIntegrationType }));
         }
 
         /// <summary>

@@ -667,10 +667,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
         #endregion
 
         /// <summary>
-        /// The DataSet is wrapped in a CDATA tag when the change is reported, so its XML content is
-        /// passed on as text and not parsed as part of the change entry.
+        /// Changes to the DataSet are reported by the extended-settings formatter.
         /// </summary>
-        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.WrapInCdataTag)]
+        [ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
         [DataMember]
         public DataSet ExtendedSettings
         {

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Visualization.Config.Data;
 
 namespace CALBEREL.Atlas.Visualization.Config.Template
 {

@@ -109,7 +109,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 		/// <summary>
 		/// Liste mit Zusatzeinstellungen
 		/// </summary>
-		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.COMMA)]
+		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.ExtendedSettings)]
 		[DataMember]
 		public DataSet ExtendedSettings {get; set;}
 

@@ -345,10 +345,10 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 		}
 
 		/// <summary>
-		/// Marked with ATVisualParamChangeFormatterTypes.NONE and listed by name in
+		/// Marked with ATVisualParamChangeFormatterTypes.None and listed by name in
 		/// AddChangeListener, so its changes are tracked.
 		/// </summary>
-		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.NONE)]
+		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.None)]
 		public DataSet ExtendedSettings { get; set; }
 
 		// Signal from client that ExtendedSettings should be updated

@@ -17,7 +17,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS {
         public CFGUMSFaxQueueInfo() {
             NumberOfActiveJobs = 0;
             NumberOfAllJobs = 0;
-            Result = UMSFaxQueueResult.NONE;
+            Result = UMSFaxQueueResult.Success;
         }
 
         [DataMember]

@@ -55,7 +55,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS {
             RecipientFaxNumber = null;
             RecipientName = null;
             ReportPrinterName = null;
-            Result = UMSFaxQueueResult.NONE;
+            Result = UMSFaxQueueResult.Success;
             SenderCompany = null;
             SenderDepartment = null;
             SenderEmailAddress = null;
@@ -63,7 +63,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS {
             SenderName = null;
             SenderSubject = null;
             SendTime = DateTime.MinValue;
-            Status = UMSFaxQueueJobStatus.NONE;
+            Status = UMSFaxQueueJobStatus.Unknown;
             SuspendedTimeSpan = TimeSpan.Zero;
             User = null;
             UserGuid = ATGuid.Empty;

@@ -258,7 +258,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 			set { m_allVoicemailPlayerChannels = value; }
 		}
 
-		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.NONE)]
+		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.None)]
 		public DataSet ExtendedSettings { get; set; }
 		
 		// Signal from client that ExtendedSettings should be updated

@@ -200,7 +200,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 		[DataMember]
 		public ArrayList VoiceMailPINMinLengths { get; set; }
 
-		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.NONE)]
+		[DataMember, ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.None)]
 		public DataSet ExtendedSettings { get; set; }
 		
 		// Signal from client that ExtendedSettings should be updated

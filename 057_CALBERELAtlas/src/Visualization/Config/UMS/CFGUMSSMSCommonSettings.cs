@@ -148,7 +148,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 		}
 
 		[DataMember]
-		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.DataSetTable)]
+		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.DataSet)]
 		public DataSet ExtendedSettings
 		{
 			get;

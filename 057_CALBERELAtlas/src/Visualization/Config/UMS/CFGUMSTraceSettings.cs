@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
 		/// The DataSetTable formatter attribute controls how changes to this DataSet are formatted.
 		/// </summary>
 		[DataMember]
-		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.DataSetTable)]
+		[ATVisualParamChangeFormatter(ATVisualParamChangeFormatterTypes.DataSet)]
 		public DataSet ExtendedSettings
 		{
 			get;

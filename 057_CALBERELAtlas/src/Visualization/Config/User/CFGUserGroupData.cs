@@ -180,7 +180,7 @@ namespace CALBEREL.Atlas.Visualization.Config.User
 				// A null x is reported as equal to this instance.
 				return 0;
 			}
-			if (sortingInfos[0].OrderDirection == ATVisualPagingColumnSortingInfo.EnumOrderDirection.ASC) 
+			if (sortingInfos[0].OrderDirection == ATVisualPagingColumnSortingInfo.EnumOrderDirection.Ascending) 
 			{
 				// String.CompareTo is culture-sensitive, so the order depends on the current
 				// culture.

@@ -2,25 +2,17 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ServiceModel;
-using TapiManagedCSLib;
-using CALBEREL.Atlas.ACD;
 using CALBEREL.Atlas.AD;
-using CALBEREL.Atlas.ATCltDefines;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Database;
 using CALBEREL.Atlas.Events;
-using CALBEREL.Atlas.Exceptions;
-using CALBEREL.Atlas.Mobile.OliveApplication.Contracts;
-using CALBEREL.Atlas.Tools;
 using CALBEREL.Atlas.UMS;
-using CALBEREL.Atlas.Utils;
 using CALBEREL.Atlas.Visualization.Config.AD;
 using CALBEREL.Atlas.Visualization.Config.Administrator;
 using CALBEREL.Atlas.Visualization.Config.FileSystem;
 using CALBEREL.Atlas.Visualization.Config.Server;
-using CALBEREL.Atlas.Visualization.Wcf.Contracts.FileSystem;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Config;
+using static CALBEREL.Atlas.ATCltDefines;
 
 namespace CALBEREL.Atlas.Visualization.Wcf.Contracts.Config {
   /// <summary>

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using CALBEREL.Atlas.ClientConfig;
+using CALBEREL.Atlas.Template;
+using CALBEREL.Component.contracts.GetClientSettings;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Settings.Tests
+{
+    [Collection("Registry")]
+    public class ClientConfigTests
+    {
+        [Fact]
+        public void LocalSectionIsSavedReadBackAndChangeIsNotified()
+        {
+            var user = "JDoe";
+            var unity = TestConnectionState.Container(user, "Srv01");
+
+            var settings = new CCUserSettings();
+            settings.Init(unity, CCUserSettings.InitFlag.Offline);
+            Assert.Equal("jdoe[srv01]", settings.SettingsKey);
+            Assert.Equal("", settings.AppDataLocal.DesktopWallPaper);
+
+            var changed = new List<string>();
+            settings.PropertiesChanged += (s, e) => { foreach (var p in e.Properties) if (p.PropertyName == "AppDataLocal") changed.Add(p.PropertyName); };
+
+            Assert.Throws<CCException>(() => settings.AppDataLocal.CommitChangesAsync(false).Wait());
+            var snapshot = settings.AppDataLocal.GetSnapshot();
+            snapshot.DesktopWallPaper = @"C:\wall.png";
+            snapshot.CommitChangesAsync(false).Wait();
+
+            Assert.Single(changed);
+            Assert.Equal(@"C:\wall.png", settings.AppDataLocal.DesktopWallPaper);
+
+            // An unchanged commit raises nothing.
+            changed.Clear();
+            settings.AppDataLocal.GetSnapshot().CommitChangesAsync(false).Wait();
+            Assert.Empty(changed);
+
+            var again = new CCUserSettings();
+            again.Init(TestConnectionState.Container(user, "Srv01"), CCUserSettings.InitFlag.Offline);
+            Assert.Equal(@"C:\wall.png", again.AppDataLocal.DesktopWallPaper);
+        }
+
+        [Fact]
+        public void InitRejectsFlagsWithoutAMode()
+        {
+            var unity = TestConnectionState.Container("u", "s");
+            Assert.Equal("ids_CannotReadConfig", Assert.Throws<CCException>(() => new CCUserSettings().Init(unity, CCUserSettings.InitFlag.None)).Message);
+            Assert.Throws<CCException>(() => new CCUserSettings().Init(unity, CCUserSettings.InitFlag.Online));
+            Assert.Throws<CCException>(() => new CCUserSettings().Init(unity, CCUserSettings.InitFlag.Offline | CCUserSettings.InitFlag.Synchronous));
+        }
+
+        [Fact]
+        public void ServerSectionsArriveAndTheClientSettingsAnswerFromTheWorkplace()
+        {
+            var server = new TestConfigServer();
+            server.Settings["wp/IntegrationTypeFax"] = "3";
+            server.Settings["wp/IntegrationTypeSms"] = "1";
+            server.Settings["wp/IntegrationTypeTelephony"] = "2";
+            server.Settings["fax/SmtpDomain"] = "fax.example";
+
+            using (new UserRegistryKeys(@"Software\CALBEREL\XPhone50", @"Software\CALBEREL\XPhone50\Workplace", @"Software\CALBEREL\XPhone50\VoiceMailPlayer", @"Software\CALBEREL\XPhone50\Localization"))
+            {
+                var settings = new CCUserSettings();
+                settings.Init(server.Container(), CCUserSettings.InitFlag.Online | CCUserSettings.InitFlag.Synchronous | CCUserSettings.InitFlag.WriteToRegistry);
+                settings.Start();
+
+                Assert.Equal(ATTemplateIntegrationTypes.Commander | ATTemplateIntegrationTypes.Groupware, settings.Workplace.IntegrationTypeFax);
+                Assert.Equal("fax.example", settings.Fax.SmtpDomain);
+                Assert.True(settings.Fax.IsReadOnly);
+
+                var clientSettings = new CALBEREL.GetClientSettings.Atlas.GetClientSettings();
+                var answer = new Dictionary<WorkplaceInfos, bool>();
+                clientSettings.Out_GetWorkplaceInformations += a_list => { foreach (var pair in a_list) answer.Add(pair.Key, pair.Value); };
+                clientSettings.In_GetWorkplaceInformations(new[] { WorkplaceInfos.XPhone_Fax, WorkplaceInfos.Outlook_Fax, WorkplaceInfos.XPhone_SMS, WorkplaceInfos.Notes_SMS,
+                    WorkplaceInfos.XPhone_Voice, WorkplaceInfos.Outlook_CTI, WorkplaceInfos.XPhone_CTI, WorkplaceInfos.Workplace });
+                Assert.Equal(new[] { true, true, true, false, false, true, false, false }, answer.Values);
+
+                CultureInfo language = null;
+                clientSettings.Out_GetClientLanguage += a_culture => language = a_culture;
+                clientSettings.In_GetClientLanguage();
+                Assert.Equal(CultureInfo.CurrentUICulture, language);
+                Registry.CurrentUser.CreateSubKey(@"Software\CALBEREL\XPhone50\Localization\LangID").SetValue("LangID", 1031);
+                clientSettings.In_GetClientLanguage();
+                Assert.Equal("de-DE", language.Name);
+            }
+        }
+    }
+}
