@@ -5,7 +5,7 @@ namespace CALBEREL.Atlas.VDir
     /// </summary>
     public sealed class Log
     {
-        private static CALBEREL.Atlas.Log.ATLoggingEx m_logCommon;
+        private static CALBEREL.Atlas.Log.IATLoggingEx m_logCommon;
 
         public static CALBEREL.Atlas.Log.IATLoggingEx Common
         {
@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.VDir
                 if ((m_logCommon == null)) {
                     lock (m_csCommon) {
                         if ((m_logCommon == null)) {
-                            m_logCommon = new CALBEREL.Atlas.Log.ATLoggingEx("VDir", "General");
+                            m_logCommon = new CALBEREL.Atlas.Log.ATLogBridgeToATLoggingEx(CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateServerLog("VDir", "General"));
                         }
                     }
                 }

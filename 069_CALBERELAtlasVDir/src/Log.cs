@@ -8,7 +8,7 @@ namespace CALBEREL.Atlas.VDir
         #region Private fields
 
         private static object m_csCommon = new object();
-        private static CALBEREL.Atlas.Log.ATLoggingEx m_logCommon = null;
+        private static CALBEREL.Atlas.Log.IATLoggingEx m_logCommon = null;
 
         #endregion
 
@@ -30,7 +30,7 @@ namespace CALBEREL.Atlas.VDir
                     {
                         if (m_logCommon == null)
                         {
-                            m_logCommon = new CALBEREL.Atlas.Log.ATLoggingEx("VDir", "General");
+                            m_logCommon = new CALBEREL.Atlas.Log.ATLogBridgeToATLoggingEx(CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateServerLog("VDir", "General"));
                         }
                     }
                 }

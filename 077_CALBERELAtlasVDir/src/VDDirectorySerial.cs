@@ -24,7 +24,7 @@ namespace CALBEREL.Atlas.VDir
 				{
 					continue;
 				}
-				string[] splitted = s.Split(new char[] { ':' });
+				string[] splitted = s.Split(new char[] { ':' }, 2);
 				string key = splitted[0].Substring(1, splitted[0].Length - 2); //erase '<' and '>'
 				string val = splitted[1].Substring(1, splitted[1].Length - 2); //erase '<' and '>'
 				if ((String.IsNullOrEmpty(key)) || (String.IsNullOrEmpty(val)))

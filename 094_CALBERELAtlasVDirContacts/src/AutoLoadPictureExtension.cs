@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 

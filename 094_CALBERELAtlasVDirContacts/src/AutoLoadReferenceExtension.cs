@@ -1,3 +1,5 @@
+using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts.Reference;
 using System;
 using System.Collections.Generic;
@@ -120,7 +122,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     else if(rc.GetData("distinguishedName") is var dn && dn != null)
                     {
                         ads = dnadapters.Value;
-                        uri = new ATUri(dn.Value, ATUri.UriKind.LdapDn);
+                        uri = new ATUri(dn.Value, ATUri.UriKind.VDir);
                     }
 
                     if(uri != null)
@@ -132,7 +134,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                         {
                             // Any state other than Done marks the whole pass as failed, yet a
                             // partial first contact is still attached.
-                            if(respone.State != VDCSearchState.Done) failed = true;
+                            if(respone.State != VDCSearchState.Success) failed = true;
 
                             if(respone.Contacts.FirstOrDefault() is VDCContact rcfull)
                                 r.AddOrUpdateReferenceData(rc, rcfull, false);

@@ -401,7 +401,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                         contacts.ForEach(c => AddContactExtensions(c, m_contactExtensions));
                         
                         int insertPosition = 0;
-                        if (!m_contacts.AddRange(contacts, ref insertPosition))
+                        if (!m_contacts.AddRange(contacts, out insertPosition))
                         {
                             insertPosition = -1;
                             Log.WARNING(() => string.Format("AddRange failed: contacts={0}, autoSort={1}, sortIndex0={2}", m_contacts.Count, autoSort.Count, m_sortIndex0));
@@ -628,7 +628,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 {
                     // Reached when no position was given or the positioned insert failed. The
                     // value AddRange leaves in a_insertPosition is the Index reported by OnAdd.
-                    if (!m_contacts.AddRange(a_contacts, ref a_insertPosition))
+                    if (!m_contacts.AddRange(a_contacts, out a_insertPosition))
                     {
                         // A failed add detaches the extensions again and fires no event.
                         a_contacts.ForEach(c => RemoveContactExtensions(c, m_contactExtensions));

@@ -3,7 +3,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Common;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -340,7 +340,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         /// <param name="a_editCaps">Benötigte Schreibberichtigungen</param>
         /// <param name="a_resetCache">Cache leeren?</param>
         /// <returns>Liste der Adapters</returns>
-        public async Task<List<IVDCAdapter>> GetAdaptersAsync(VDCEditCaps a_editCaps = VDCEditCaps.None, bool a_resetCache = false)
+        public async Task<List<IVDCAdapter>> GetAdaptersAsync(VDCEditCaps a_editCaps = VDCEditCaps.Empty, bool a_resetCache = false)
         {
             if (a_resetCache)
             {
@@ -370,7 +370,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
 
             // Every requested capability bit must be present. A search offering only some of them
             // is dropped together with all of its adapters.
-            if (a_editCaps != VDCEditCaps.None)
+            if (a_editCaps != VDCEditCaps.Empty)
             {
                 return a_task.Result
                     .Where(x => (x.Key.EditCapabilities & a_editCaps) == a_editCaps)
@@ -446,7 +446,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         /// <param name="a_editCaps">Benötigte Schreibberechtigungen</param>
         /// <param name="a_withoutCache">Caching verhindern</param>
         /// <returns>Aufgabe</returns>
-        internal Task<IReadOnlyDictionary<IVDCSearch, IReadOnlyList<IVDCAdapter>>> GetAdaptersInternalAsync(VDCEditCaps a_editCaps = VDCEditCaps.None, bool a_withoutCache = false)
+        internal Task<IReadOnlyDictionary<IVDCSearch, IReadOnlyList<IVDCAdapter>>> GetAdaptersInternalAsync(VDCEditCaps a_editCaps = VDCEditCaps.Empty, bool a_withoutCache = false)
         {
             if (!IsInitialized || m_disposed)
             {
@@ -822,7 +822,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         /// <summary>
         /// Zulässige Adapterless-Fälle für Guessable Adressen-Matching
         /// </summary>
-        private static readonly IReadOnlyList<ATUri.UriKind> m_kindsForMatchModesIMAddress = new List<ATUri.UriKind> { ATUri.UriKind.GlobalScopeUri, ATUri.UriKind.LocalScopeUri, ATUri.UriKind.UriWithAms, ATUri.UriKind.UriWithPlusPrefix }.AsReadOnly();
+        private static readonly IReadOnlyList<ATUri.UriKind> m_kindsForMatchModesIMAddress = new List<ATUri.UriKind> { ATUri.UriKind.Sip, ATUri.UriKind.Sip_Secure, ATUri.UriKind.XMPP }.AsReadOnly();
 
         /// <summary>
         /// Beschleunigtes Suche (die Task muss in scheduled "SearchTask"-threads laufen)
@@ -958,7 +958,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 // Optimistic phone-number matching is switched on only for the address kinds in
                 // m_kindsForMatchModesIMAddress and is cleared for all others, whatever the caller
                 // set.
-                if ((a_request.SchedulerMatchMode & (SearchSchedulerMatchMode.IMAddressAuto | SearchSchedulerMatchMode.IMAddressAutoWithFallback)) != SearchSchedulerMatchMode.None)
+                if ((a_request.SchedulerMatchMode & (SearchSchedulerMatchMode.IMAddressAuto | SearchSchedulerMatchMode.IMAddressAutoWithFallback)) != SearchSchedulerMatchMode.Default)
                 {
                     a_request.MatchMode &= ~VDCMatchMode.UsePhoneNumbersOptimistic;
                     ATUri uri = (ATUri)a_searchValue;
@@ -996,7 +996,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                         // nothing, and IMAddressAutoWithFallback is set, the search runs once more
                         // without optimistic matching. The request is the clone made above, so the
                         // flag change does not reach the caller.
-                        if (ret.State == VDCSearchState.Success && ret.Contacts.Count == 0 && (a_request.MatchMode & VDCMatchMode.UsePhoneNumbersOptimistic) != VDCMatchMode.None && (a_request.SchedulerMatchMode & SearchSchedulerMatchMode.IMAddressAutoWithFallback) != SearchSchedulerMatchMode.None)
+                        if (ret.State == VDCSearchState.Success && ret.Contacts.Count == 0 && (a_request.MatchMode & VDCMatchMode.UsePhoneNumbersOptimistic) != VDCMatchMode.Default && (a_request.SchedulerMatchMode & SearchSchedulerMatchMode.IMAddressAutoWithFallback) != SearchSchedulerMatchMode.Default)
                         {
                             a_request.MatchMode &= ~VDCMatchMode.UsePhoneNumbersOptimistic;
                             ret = await factory
@@ -1009,7 +1009,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
 
                     var ret2 = await Search(a_searchValue, a_request, a_adaptersToSearch, a_category, a_cancellationToken, a_progress, a_reason, true).ContinueWithThreadPool();
 
-                    if (ret2.State == VDCSearchState.Success && ret2.Contacts.Count == 0 && (a_request.MatchMode & VDCMatchMode.UsePhoneNumbersOptimistic) != VDCMatchMode.None && (a_request.SchedulerMatchMode & SearchSchedulerMatchMode.IMAddressAutoWithFallback) != SearchSchedulerMatchMode.None)
+                    if (ret2.State == VDCSearchState.Success && ret2.Contacts.Count == 0 && (a_request.MatchMode & VDCMatchMode.UsePhoneNumbersOptimistic) != VDCMatchMode.Default && (a_request.SchedulerMatchMode & SearchSchedulerMatchMode.IMAddressAutoWithFallback) != SearchSchedulerMatchMode.Default)
                     {
                         a_request.MatchMode &= ~VDCMatchMode.UsePhoneNumbersOptimistic;
                         ret2 = await Search(a_searchValue, a_request, a_adaptersToSearch, a_category, a_cancellationToken, a_progress, a_reason, true).ContinueWithThreadPool();
@@ -1203,7 +1203,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             {
                 await Task.WhenAll(a_tasks.Select(x => x.Value)).WithCancellation(a_cancellationToken).ContinueWithThreadPool();
             }
-            catch (OperationCanceledException) { state = VDCSearchState.Canceled; }
+            catch (OperationCanceledException) { state = VDCSearchState.Cancel; }
 
             List<VDCContact> contacts = new List<VDCContact>();
             Dictionary<IVDCAdapter, IReadOnlyList<string>> adapterMessages = new Dictionary<IVDCAdapter, IReadOnlyList<string>>();
@@ -1245,7 +1245,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     // takes only the contacts of its own adapters. For example, with [S1:{A1,A2}],
                     // [S2:{B1}], [S1:{A3}] the result is the S1 contacts of A1 and A2, then B1,
                     // then the S1 contacts of A3.
-                    if ((a_request.MatchMode & VDCMatchMode.SearchFulltext) != VDCMatchMode.None)
+                    if ((a_request.MatchMode & VDCMatchMode.SearchFulltext) != VDCMatchMode.Default)
                     {
                         // Providermatching (hier ist kein Serverseitige umsetzung möglich ohne aufwendige Filter)
                         var adapterids = o.Value.Select(a => a.Id);
@@ -1414,7 +1414,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 a_finished = Task.FromResult(true);
 
                 // ImmediateProgress bypasses ordering, and reports are forwarded as they come.
-                if (a_request != null && (a_request.MatchMode & VDCMatchMode.ImmediateProgress) != VDCMatchMode.None)
+                if (a_request != null && (a_request.MatchMode & VDCMatchMode.ImmediateProgress) != VDCMatchMode.Default)
                 {
                     return a_target;
                 }

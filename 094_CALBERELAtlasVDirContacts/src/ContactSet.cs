@@ -10,10 +10,8 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts.Edit;
 using CALBEREL.Atlas.VDir.Contacts.Internal;
-using CALBEREL.Atlas.VDir.Contacts.Schedulers;
 using CALBEREL.Atlas.VDir.Contacts.Telephony;
-using Microsoft.Practices.Unity;
-using CALBEREL.Atlas.VDir.Contacts.Features;
+using Unity;
 
 namespace CALBEREL.Atlas.VDir.Contacts
 {
@@ -491,7 +489,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
 							new SearchRequest { SchedulerPrio = SearchSchedulerPrio.Low }, 
 							adapterList, 
 							a_cancellationToken,
-							reason: "LoadReferenceUG")));
+							a_reason: "LoadReferenceUG")));
 				// On cancellation the method returns before awaiting the queries already started,
 				// so their results are not applied.
 				if (a_cancellationToken.IsCancellationRequested()) { return; }
@@ -507,7 +505,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
 					VDCContact c = t.Item2.Result.Contacts.FirstOrDefault();
 					if (c != null)
 					{
-						AddReferenceContact(c);
+						AddReferenceContact(c, false);
 						continue;
 					}
 					// When the lookup found no contact, every owner of the key is given null
@@ -548,11 +546,11 @@ namespace CALBEREL.Atlas.VDir.Contacts
 					Tuple.Create(
 						(VDCField)f.Key,
 						m_search.SearchAsync(
-							new ATUri(f.Key.Value, ATUri.UriKind.TypeDN),
+							new ATUri(f.Key.Value, ATUri.UriKind.VDir),
 							new SearchRequest {SchedulerPrio = SearchSchedulerPrio.Low},
 							adapterList,
 							a_cancellationToken,
-							reason: "LoadReferenceDN")));
+							a_reason: "LoadReferenceDN")));
 				if (a_cancellationToken.IsCancellationRequested()) { return; }
 			}
 
@@ -565,7 +563,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
 					VDCContact c = t.Item2.Result.Contacts.FirstOrDefault();
 					if (c != null)
 					{
-						AddReferenceContact(c);
+						AddReferenceContact(c, false);
 						continue;
 					}
 

@@ -12,6 +12,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         Default = 0,
         IMAddressAuto = 1,
         IMAddressAutoWithFallback = 2,
+        ReferenceUri = 4,
     }
 
     public enum SearchSchedulerPrio

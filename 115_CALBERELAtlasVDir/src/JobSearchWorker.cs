@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.JobService;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Adapter;
@@ -179,7 +178,7 @@ namespace CALBEREL.Atlas.VDir
                     {
                         switch (l_request.scope)
                         {
-                            case LDAPSearchRequest.SCOPE_BASE:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_BASE:
                             default:
                                 break;
                             case LDAPSearchRequest.SCOPE_ONE:
@@ -204,7 +203,7 @@ namespace CALBEREL.Atlas.VDir
                     // A base-scope lookup can be answered from the per-user DB cache without
                     // starting any worker. The worker then completes straight away with that
                     // single entry.
-                    if (l_request.scope == LDAPSearchRequest.SCOPE_BASE &&
+                    if (l_request.scope == Novell.Directory.Ldap.LdapConnection.SCOPE_BASE &&
                         m_adapter.TryGetFromDBCache(RequestUserID, l_request.attributesArray, GetDBCacheElementKey(l_request.baseObject), out l_dbCacheResult))
                     {
                         Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.JobSearchWorker.Execute", "Entry '{0}' for '{1}' found in cache.", l_dbCacheResult.objectName.stringValue(), m_jobIdentity);
@@ -228,7 +227,7 @@ namespace CALBEREL.Atlas.VDir
                         // search. Every other request completes with no results.
                         switch (l_request.scope)
                         {
-                            case LDAPSearchRequest.SCOPE_BASE:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_BASE:
                                 if (l_request.getRequestDN().IsDescant(m_adapter.DN))
                                     { l_searchAdapter = true; }
                                 break;
@@ -413,7 +412,7 @@ namespace CALBEREL.Atlas.VDir
                 // collected from the non-base adapter results. The Completed handler then stores
                 // these copies as this request's index cache list, so a repeated search can take
                 // the cache path.
-                if (m_indexSearchWorker == null && Request.scope != LDAPSearchRequest.SCOPE_BASE)
+                if (m_indexSearchWorker == null && Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_BASE)
                 {
                     RfcSearchResultEntry l_resultEntry = new RfcSearchResultEntry(a_resultEntry.objectName);
                     IVDValue l_val;
@@ -451,7 +450,7 @@ namespace CALBEREL.Atlas.VDir
                 case VDSearchWorker_State.Completed:
                     // The same conditions as the collection step in OnNewAdapterResult, plus the
                     // 1000-entry limit on stored lists.
-                    if (m_indexSearchWorker == null && Request.scope != LDAPSearchRequest.SCOPE_BASE && Request.AddToCache && m_indexResultDict.Count <= 1000)
+                    if (m_indexSearchWorker == null && Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_BASE && Request.AddToCache && m_indexResultDict.Count <= 1000)
                     {
                         m_adapter.AddIndexCacheElement(RequestUserID, GetIndexCacheElementKey(Request), m_indexResultDict.Values.ToList());
                     }
@@ -659,7 +658,7 @@ namespace CALBEREL.Atlas.VDir
             // Each index hit is fetched again as a base-scope read of its own DN. The request
             // keeps the original time limit, attributes, principal and dial parameter, and has no
             // size limit.
-            return new RfcSearchRequest(a_indexResult.objectName.stringValue(), RfcSearchRequest.SCOPE_BASE, Request.derefAliases, 0 /* no sizelimit */, Request.timeLimit, Request.typesOnly, new RfcFilter(""),
+            return new RfcSearchRequest(a_indexResult.objectName.stringValue(), Novell.Directory.Ldap.LdapConnection.SCOPE_BASE, Request.derefAliases, 0 /* no sizelimit */, Request.timeLimit, Request.typesOnly, new RfcFilter(""),
                                         Request.attributesArray, Request.Principal, Request.DialParamGuid);
         }
         #endregion

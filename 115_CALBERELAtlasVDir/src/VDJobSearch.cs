@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
-using CALBEREL.Atlas.LDAP.Filter;
-using CALBEREL.Atlas.LDAP.SPI;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Endpoint;

@@ -1,6 +1,5 @@
 #nullable enable
 using CALBEREL.Atlas.ExternalProcess;
-using CALBEREL.Atlas.Performance;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CALBEREL.Atlas.VDir.TelephonyService;
 
 namespace CALBEREL.Atlas.VDir
 {

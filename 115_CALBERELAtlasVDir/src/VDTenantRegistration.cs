@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using CALBEREL.Nephele.ContactsByXPhone.Proto;
 
 namespace CALBEREL.Atlas.VDir
 {

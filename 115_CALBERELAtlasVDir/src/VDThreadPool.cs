@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using CALBEREL.Atlas.Collections.Generic;
-using CALBEREL.Atlas.Collections.Specialized;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Security;
 

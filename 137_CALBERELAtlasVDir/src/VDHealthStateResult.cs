@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.VDir
             {
                 // Every state other than Success counts as an error, including any state that is
                 // not a failure as such.
-                return Kind != VDHealthState.Success;
+                return Kind != VDHealthState.Ok;
             }
         }
 

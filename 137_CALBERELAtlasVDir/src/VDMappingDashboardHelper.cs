@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.Enum;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Mapping;
 
@@ -101,7 +100,7 @@ namespace CALBEREL.Atlas.VDir
 
         public static VDMappingEntry CreateDefaultApplicationIdMappingEntry(string a_applicationId = "")
         {
-            return new VDMappingEntry(new IVDColumn[0], "dbApplication", new VDEditTransferStrategySettings(new IVDEditOperation[] { new VDConstantOperation(a_applicationId) }));
+            return new VDMappingEntry(new IVDColumn[0], "dbApplication", new VDEditTransferStrategySettings(new IVDEditOperation[] { new VDConstantOperation(a_applicationId) }), VDMappingEntryFlags.None);
         }
 
 

@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using CALBEREL.Atlas.Cryptography;
+using CALBEREL.Atlas.Serialisation;
 
 namespace CALBEREL.Atlas.VDir
 {

@@ -25,8 +25,7 @@ namespace WinFormsTools.Tests
             try
             {
                 using (var sso = Registry.CurrentUser.CreateSubKey(@"Software\CALBEREL\UCSingleSignOn"))
-                    if (sso.GetValue("Language") == null)
-                        sso.SetValue("Language", "en-US");
+                    sso.SetValue("Language", "en-US");
                 using (var xphone = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\CALBEREL\XPhone50"))
                     xphone.SetValue("InstallPath", "xphone");
 

@@ -3,7 +3,7 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.Loader;
-using CALBEREL.Atlas.VDir.Log;
+
 
 
 namespace CALBEREL.Atlas.VDir.Adapter
@@ -270,7 +270,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             }
             catch (Exception ex)
             {
-                Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.VDAdapterProxyBase.EngineServices", ex);
+                Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.VDAdapterProxyBase.EngineServices", ex);
                 m_engine = null;
             }
         }

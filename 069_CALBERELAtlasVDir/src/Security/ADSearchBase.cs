@@ -11,9 +11,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Runtime.InteropServices;
-using CALBEREL.Atlas.VDir.Config;
 using CALBEREL.Atlas.VDir.Extensions;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 
 namespace CALBEREL.Atlas.VDir.Security {
   public class ADSearchBase : ADDefines {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.DirectoryServices;
-using CALBEREL.Atlas.Directory;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Query;
 

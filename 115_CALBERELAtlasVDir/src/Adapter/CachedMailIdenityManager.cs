@@ -2,7 +2,6 @@ using System;
 using System.DirectoryServices.AccountManagement;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir;
-using CALBEREL.Atlas.VDir.Log;
 using CALBEREL.Atlas.VDir.Security;
 
 namespace CALBEREL.Atlas.VDir.Adapter

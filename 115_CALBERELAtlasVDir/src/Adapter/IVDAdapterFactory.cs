@@ -9,7 +9,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
     /// </summary>
     public interface IVDAdapterFactory
     {
-        ArrayList GetAdapterTypesEx(ATProductCALBEREL a_product, Log.IATLog a_logger);
+        ArrayList GetAdapterTypesEx(ATProductCALBEREL a_product, Atlas.Log.IATLog a_logger);
         ArrayList GetAdapterTypes(ATProductCALBEREL a_product);
         VDAdapterConfigBase CreateAdapterConfig(string a_type, IVDVirtualDirectory a_vdir);
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using CALBEREL.Atlas.ATKernel.Utils;
 
 namespace CALBEREL.Atlas.VDir.Adapter
 {

@@ -9,7 +9,6 @@ namespace CALBEREL.Atlas.VDir.Adapter
     using System.Xml.Linq;
 
     using CALBEREL.Atlas;
-    using CALBEREL.Atlas.Data;
     using CALBEREL.Atlas.Resource;
     using CALBEREL.Atlas.Security;
     using CALBEREL.Atlas.Telephony.Config;

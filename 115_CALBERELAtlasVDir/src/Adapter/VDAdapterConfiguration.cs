@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using CALBEREL.Atlas.ErrorHandling;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.Filter;
 using System.Xml.Serialization;
 using CALBEREL.Atlas.VDir.Security;
-using CALBEREL.Atlas.VDir.Attributes;
-using CALBEREL.Atlas.VDir.Parser;
-using CALBEREL.Atlas.VDir.Module;
-using CALBEREL.Atlas.VDir.Serialize;
-using CALBEREL.Atlas.XmlSerializer;
 
 namespace CALBEREL.Atlas.VDir.Adapter
 {

@@ -10,7 +10,6 @@ namespace CALBEREL.Atlas.VDir.Mapping
     using Adapter;
     using LDAP.Rfc2251;
     using Document;
-    using Log;
     using Resource;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.ATSession;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.User;

@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.VDir.Endpoint;
 using System;
-using CALBEREL.Atlas.ATSession;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.User;
     

@@ -8,7 +8,6 @@ using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.VDir.Extensions;
-using CALBEREL.Atlas.VDir.Services;
 
 namespace CALBEREL.Atlas.VDir.Security
 {    

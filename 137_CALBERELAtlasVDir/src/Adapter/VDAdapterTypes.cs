@@ -352,7 +352,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             var peType = CALBEREL.Atlas.Mapi.ATMapiSupport.GetOutlookBinaryTypeInstalled(logger);
             // Any binary type other than 32-bit is rejected before the version is checked,
             // including the case where none is detected.
-            if (CALBEREL.Atlas.OS.PEType._32Bit != peType) { 
+            if (CALBEREL.Atlas.OS.PEType.i386 != peType) { 
                 logger.WARNING($"isOutlookVersionInstalledAtLeast(16) No mapi support - invalid peType = {peType}.");
                 return false;
             }

@@ -306,7 +306,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             // checked again by the guid overload, which throws if it is empty.
             if (!ATUri.IsUriValidAndNotEmpty(
                     a_userUri,
-                    ATUri.UriKind.Telephone,
+                    ATUri.UriKind.Tel,
                     true))
             {
                 throw new ArgumentException(@"Invalid user URI", @"a_userGuid");

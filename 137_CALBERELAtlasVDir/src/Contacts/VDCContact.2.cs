@@ -1,7 +1,6 @@
 namespace CALBEREL.Atlas.VDir.Contacts
 {
     using CALBEREL.Atlas.Connection;
-    using CALBEREL.Atlas.Connection.ATInternal;
     using System;
     using System.Collections.Concurrent;
     using System.DirectoryServices;
@@ -32,7 +31,21 @@ namespace CALBEREL.Atlas.VDir.Contacts
         [EnumMember]
         OrUriCombination = 64,
         [EnumMember]
-        IMAddress = 2048
+        EqualsValue = 128,
+        [EnumMember]
+        StartsWithValue = 256,
+        [EnumMember]
+        EndsWithValue = 512,
+        [EnumMember]
+        WildcardValue = 1024,
+        [EnumMember]
+        IMAddress = 2048,
+        [EnumMember]
+        UsePhoneNumbersOptimistic = 4096,
+        [EnumMember]
+        ImmediateProgress = 8192,
+        [EnumMember]
+        SearchFulltext = 16384
     }
 
     [DataContract]
@@ -53,7 +66,17 @@ namespace CALBEREL.Atlas.VDir.Contacts
         [EnumMember]
         VDirClient = 6,
         [EnumMember]
-        Temporary = 7
+        Temporary = 7,
+        [EnumMember]
+        ATOS = 8,
+        [EnumMember]
+        ATConnect = 9,
+        [EnumMember]
+        Masterdata = 10,
+        [EnumMember]
+        MyProfile = 11,
+        [EnumMember]
+        Telephony = 12
     }
 
     [DataContract]

@@ -1,7 +1,5 @@
-using CALBEREL.Atlas.JetBrains;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.VDir.Contacts.Edit;
-using CALBEREL.Atlas.VDir.Contacts.Populating;
 using CALBEREL.Atlas.VDir.Contacts.Reference;
 using System;
 using System.Collections.Concurrent;
@@ -28,99 +26,99 @@ namespace CALBEREL.Atlas.VDir.Contacts
     [KnownType("GetKnownTypes")]
     public class VDCContact : ATPropertyChangedBase, IExtensibleDataObject, IATExtensibleObject<VDCContact>, ICloneable
     {
-        public static readonly ATPropertyInfo XmppAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.XmppAddress, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo XmppAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.XmppAddress);
 
-        public static readonly ATPropertyInfo UserGuidProperty = ATPropertyInfo.Create<VDCContact>(c => c.UserGuid, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo UserGuidProperty = ATPropertyInfo.Create<VDCContact>(c => c.UserGuid);
 
-        public static readonly ATPropertyInfo SipAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.SipAddress, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo SipAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.SipAddress);
 
-        public static readonly ATPropertyInfo XmppAccountProperty = ATPropertyInfo.Create<VDCContact>(c => c.XmppAccount, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo XmppAccountProperty = ATPropertyInfo.Create<VDCContact>(c => c.XmppAccount);
 
-        public static readonly ATPropertyInfo IMAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.IMAddress, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo IMAddressProperty = ATPropertyInfo.Create<VDCContact>(c => c.IMAddress);
 
-        public static readonly ATPropertyInfo PictureProperty = ATPropertyInfo.Create<VDCContact>(c => c.Picture, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo PictureProperty = ATPropertyInfo.Create<VDCContact>(c => c.Picture);
 
-        public static readonly ATPropertyInfo HasPictureProperty = ATPropertyInfo.Create<VDCContact>(c => c.HasPicture, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo HasPictureProperty = ATPropertyInfo.Create<VDCContact>(c => c.HasPicture);
 
-        public static readonly ATPropertyInfo DisplayNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.DisplayName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo DisplayNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.DisplayName);
 
-        public static readonly ATPropertyInfo FirstNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.FirstName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo FirstNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.FirstName);
 
-        public static readonly ATPropertyInfo NameProperty = ATPropertyInfo.Create<VDCContact>(c => c.Name, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo NameProperty = ATPropertyInfo.Create<VDCContact>(c => c.Name);
 
-        public static readonly ATPropertyInfo TitleProperty = ATPropertyInfo.Create<VDCContact>(c => c.Title, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo TitleProperty = ATPropertyInfo.Create<VDCContact>(c => c.Title);
 
-        public static readonly ATPropertyInfo PositionProperty = ATPropertyInfo.Create<VDCContact>(c => c.Position, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo PositionProperty = ATPropertyInfo.Create<VDCContact>(c => c.Position);
 
-        public static readonly ATPropertyInfo SalutationProperty = ATPropertyInfo.Create<VDCContact>(c => c.Salutation, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo SalutationProperty = ATPropertyInfo.Create<VDCContact>(c => c.Salutation);
 
-        public static readonly ATPropertyInfo CompanyProperty = ATPropertyInfo.Create<VDCContact>(c => c.Company, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CompanyProperty = ATPropertyInfo.Create<VDCContact>(c => c.Company);
 
-        public static readonly ATPropertyInfo DepartmentProperty = ATPropertyInfo.Create<VDCContact>(c => c.Department, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo DepartmentProperty = ATPropertyInfo.Create<VDCContact>(c => c.Department);
 
-        public static readonly ATPropertyInfo CnoCompanyProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoCompany, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoCompanyProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoCompany);
 
-        public static readonly ATPropertyInfo CnoMobileProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoMobile, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoMobileProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoMobile);
 
-        public static readonly ATPropertyInfo CnoPrivateProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoPrivate, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoPrivateProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoPrivate);
 
-        public static readonly ATPropertyInfo CnoOtherProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoOther, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoOtherProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoOther);
 
-        public static readonly ATPropertyInfo CnoOther2Property = ATPropertyInfo.Create<VDCContact>(c => c.CnoOther2, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoOther2Property = ATPropertyInfo.Create<VDCContact>(c => c.CnoOther2);
 
-        public static readonly ATPropertyInfo CnoFaxProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoFax, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoFaxProperty = ATPropertyInfo.Create<VDCContact>(c => c.CnoFax);
 
-        public static readonly ATPropertyInfo CnoFax2Property = ATPropertyInfo.Create<VDCContact>(c => c.CnoFax2, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CnoFax2Property = ATPropertyInfo.Create<VDCContact>(c => c.CnoFax2);
 
-        public static readonly ATPropertyInfo EMail1Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail1, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo EMail1Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail1);
 
-        public static readonly ATPropertyInfo EMail2Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail2, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo EMail2Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail2);
 
-        public static readonly ATPropertyInfo EMail3Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail3, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo EMail3Property = ATPropertyInfo.Create<VDCContact>(c => c.EMail3);
 
-        public static readonly ATPropertyInfo WebProperty = ATPropertyInfo.Create<VDCContact>(c => c.Web, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo WebProperty = ATPropertyInfo.Create<VDCContact>(c => c.Web);
 
-        public static readonly ATPropertyInfo BirthdayProperty = ATPropertyInfo.Create<VDCContact>(c => c.Birthday, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo BirthdayProperty = ATPropertyInfo.Create<VDCContact>(c => c.Birthday);
 
-        public static readonly ATPropertyInfo NoteProperty = ATPropertyInfo.Create<VDCContact>(c => c.Note, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo NoteProperty = ATPropertyInfo.Create<VDCContact>(c => c.Note);
 
-        public static readonly ATPropertyInfo EntryIdProperty = ATPropertyInfo.Create<VDCContact>(c => c.EntryId, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo EntryIdProperty = ATPropertyInfo.Create<VDCContact>(c => c.EntryId);
 
-        public static readonly ATPropertyInfo DistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.DistinguishedName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo DistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.DistinguishedName);
 
-        public static readonly ATPropertyInfo EditInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.EditInfo, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo EditInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.EditInfo);
 
-        public static readonly ATPropertyInfo RecordInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.RecordInfo, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo RecordInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.RecordInfo);
 
-        public static readonly ATPropertyInfo DataSourceProperty = ATPropertyInfo.Create<VDCContact>(c => c.DataSource, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo DataSourceProperty = ATPropertyInfo.Create<VDCContact>(c => c.DataSource);
 
-        public static readonly ATPropertyInfo DocRefProperty = ATPropertyInfo.Create<VDCContact>(c => c.DocRef, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo DocRefProperty = ATPropertyInfo.Create<VDCContact>(c => c.DocRef);
 
-        public static readonly ATPropertyInfo ModificationTimeProperty = ATPropertyInfo.Create<VDCContact>(c => c.ModificationTime, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo ModificationTimeProperty = ATPropertyInfo.Create<VDCContact>(c => c.ModificationTime);
 
-        public static readonly ATPropertyInfo FuzzyMatchProperty = ATPropertyInfo.Create<VDCContact>(c => c.FuzzyMatch, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo FuzzyMatchProperty = ATPropertyInfo.Create<VDCContact>(c => c.FuzzyMatch);
 
-        public static readonly ATPropertyInfo StreetProperty = ATPropertyInfo.Create<VDCContact>(c => c.Street, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo StreetProperty = ATPropertyInfo.Create<VDCContact>(c => c.Street);
 
-        public static readonly ATPropertyInfo PostalCodeProperty = ATPropertyInfo.Create<VDCContact>(c => c.PostalCode, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo PostalCodeProperty = ATPropertyInfo.Create<VDCContact>(c => c.PostalCode);
 
-        public static readonly ATPropertyInfo CityProperty = ATPropertyInfo.Create<VDCContact>(c => c.City, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CityProperty = ATPropertyInfo.Create<VDCContact>(c => c.City);
 
-        public static readonly ATPropertyInfo CountryProperty = ATPropertyInfo.Create<VDCContact>(c => c.Country, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo CountryProperty = ATPropertyInfo.Create<VDCContact>(c => c.Country);
 
-        public static readonly ATPropertyInfo OriginalAdapterRefProperty = ATPropertyInfo.Create<VDCContact>(c => c.OriginalAdapterRef, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo OriginalAdapterRefProperty = ATPropertyInfo.Create<VDCContact>(c => c.OriginalAdapterRef);
 
-        public static readonly ATPropertyInfo OriginalDistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.OriginalDistinguishedName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo OriginalDistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.OriginalDistinguishedName);
 
-        public static readonly ATPropertyInfo VDirOriginalDistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.VDirOriginalDistinguishedName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo VDirOriginalDistinguishedNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.VDirOriginalDistinguishedName);
 
-        public static readonly ATPropertyInfo AdapterTypeProperty = ATPropertyInfo.Create<VDCContact>(c => c.AdapterType, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo AdapterTypeProperty = ATPropertyInfo.Create<VDCContact>(c => c.AdapterType);
 
-        public static readonly ATPropertyInfo AdapterDisplayNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.AdapterDisplayName, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo AdapterDisplayNameProperty = ATPropertyInfo.Create<VDCContact>(c => c.AdapterDisplayName);
 
-        public static readonly ATPropertyInfo SortPrefixProperty = ATPropertyInfo.Create<VDCContact>(c => c.SortPrefix, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo SortPrefixProperty = ATPropertyInfo.Create<VDCContact>(c => c.SortPrefix);
 
-        public static readonly ATPropertyInfo ProviderInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.ProviderInfo, supportPropertyChanged: true, warnOnMissingRegistration: false);
+        public static readonly ATPropertyInfo ProviderInfoProperty = ATPropertyInfo.Create<VDCContact>(c => c.ProviderInfo);
 
         protected IVDCAdapter m_adapter;
 
@@ -1122,15 +1120,15 @@ namespace CALBEREL.Atlas.VDir.Contacts
             // stale value.
             foreach (var fieldName in VDCFields.IMFieldNames)
             {
-                var uri = GetData(fieldName).TryGetValueOrDefault<ATUri>(null);
-                if (ATUri.IsUriValidAndNotEmpty(uri, true, ATUri.UriKind.sip))
+                var uri = GetData(fieldName).TryGetValueOrDefault<ATUri>((ATUri)null);
+                if (ATUri.IsUriValidAndNotEmpty(uri, true, ATUri.UriKind.Sip))
                 {
                     DoAssignData("imAddress", uri, a_changed, true);
                     return;
                 }
                 else if (uri != null)
                 {
-                    var test = uri.TryConvert(ATUri.UriKind.sip);
+                    var test = uri.TryConvert(ATUri.UriKind.Sip);
                     if (test?.Item1 == true)
                     {
                         DoAssignData("imAddress", test.Item2, a_changed, true);

@@ -287,7 +287,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             if (string.IsNullOrWhiteSpace(distinguishedName))
                 return ATUri.Empty;
 
-            return new ATUri(distinguishedName, ATUri.UriKind.PhonebookPath);
+            return new ATUri(distinguishedName, ATUri.UriKind.VDir);
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             if (string.IsNullOrWhiteSpace(orginalDistinguishedName))
                 return ATUri.Empty;
 
-            return new ATUri(orginalDistinguishedName, ATUri.UriKind.PhonebookPath);
+            return new ATUri(orginalDistinguishedName, ATUri.UriKind.VDir);
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             if (a_adapter == null)
                 return ATUri.Empty;
 
-            return new ATUri(a_adapter.AdapterDN, ATUri.UriKind.PhonebookPath);
+            return new ATUri(a_adapter.AdapterDN, ATUri.UriKind.VDir);
         }
         #endregion
     }

@@ -20,7 +20,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
     }
 
     public VDCFieldUri(string a_name, string a_rawvalue, ATUri a_value, bool a_tryParse = true)
-      : base(a_name, a_rawvalue, a_value, true)
+      : base(a_name, a_rawvalue, a_value, a_tryParse)
     {
       Extensions.Add(VDCFieldComparerUri.Instance);
       VerifyGenericData();
@@ -143,26 +143,26 @@ namespace CALBEREL.Atlas.VDir.Contacts
     public VDCFieldEMail(string a_name, string a_rawvalue = null)
       : base(a_name, a_rawvalue, null, false)
     {
-      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.EMail);
+      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.Mailto);
     }
 
     public VDCFieldEMail(string a_name, string a_rawvalue, ATUri a_value, bool a_tryParse = true)
       : base(a_name, a_rawvalue, a_value, false)
     {
-      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.EMail);
+      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.Mailto);
     }
 
     public static bool TryParse(string a_name, string a_rawvalue, out VDCFieldEMail a_field)
     {
       a_field = new VDCFieldEMail(a_name);
-      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.EMail);
+      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.Mailto);
     }
 
     protected override bool DoAssignData(string a_rawvalue, ATUri a_value, bool a_tryParse)
     {
       // The non-short-circuit | makes the e-mail check run even when the base assignment already
       // returned true.
-      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.EMail);
+      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.Mailto);
     }
     public override VDCField Clone() => new VDCFieldEMail(Name, RawValue, Value, false);
   }
@@ -203,24 +203,24 @@ namespace CALBEREL.Atlas.VDir.Contacts
     public VDCFieldUserGuid(string a_name, string a_rawvalue = null)
       : base(a_name, a_rawvalue, null, false)
     {
-      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.Guid);
+      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.UserGuid);
     }
 
     public VDCFieldUserGuid(string a_name, string a_rawvalue, ATUri a_value, bool a_tryParse = true)
       : base(a_name, a_rawvalue, a_value, false)
     {
-      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.Guid);
+      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.UserGuid);
     }
     public static bool TryParse(string a_name, string a_rawvalue, out VDCFieldUserGuid a_field)
     {
       a_field = new VDCFieldUserGuid(a_name);
-      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.Guid);
+      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.UserGuid);
     }
 
     protected override bool DoAssignData(string a_rawvalue, ATUri a_value, bool a_tryParse)
     {
       // | rather than || so the Guid check always runs after the base assignment.
-      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.Guid);
+      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.UserGuid);
     }
     public override VDCField Clone() => new VDCFieldUserGuid(Name, RawValue, Value, false);
   }
@@ -231,25 +231,25 @@ namespace CALBEREL.Atlas.VDir.Contacts
     public VDCFieldXmppAddress(string a_name, string a_rawvalue = null)
       : base(a_name, a_rawvalue, null, false)
     {
-      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.XmppAddress);
+      VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.XMPP);
     }
 
     public VDCFieldXmppAddress(string a_name, string a_rawvalue, ATUri a_value, bool a_tryParse = true)
       : base(a_name, a_rawvalue, a_value, false)
     {
-      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.XmppAddress);
+      VerifyAndParseData(a_rawvalue, a_tryParse, null, ATUri.UriKind.XMPP);
     }
 
     public static bool TryParse(string a_name, string a_rawvalue, out VDCFieldXmppAddress a_field)
     {
       a_field = new VDCFieldXmppAddress(a_name);
-      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.XmppAddress);
+      return a_field.VerifyAndParseData(a_rawvalue, true, null, ATUri.UriKind.XMPP);
     }
 
     protected override bool DoAssignData(string a_rawvalue, ATUri a_value, bool a_tryParse)
     {
       // | rather than || so the XMPP check always runs after the base assignment.
-      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.XmppAddress);
+      return base.DoAssignData(a_rawvalue, a_value, a_tryParse) | VerifyAndParseData(a_rawvalue, a_tryParse, GetComparer(), ATUri.UriKind.XMPP);
     }
     public override VDCField Clone() => new VDCFieldXmppAddress(Name, RawValue, Value, false);
   }
@@ -288,7 +288,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
     /// <summary>
     /// Both plain SIP and the SipOcbt kind are accepted as SIP addresses.
     /// </summary>
-    private static readonly ATUri.UriKind[] m_sipKinds = new[] { ATUri.UriKind.Sip, ATUri.UriKind.SipOcbt };
+    private static readonly ATUri.UriKind[] m_sipKinds = new[] { ATUri.UriKind.Sip, ATUri.UriKind.Sip_Secure };
   }
 
   internal static class VDCFieldTypeConverter
@@ -384,11 +384,11 @@ namespace CALBEREL.Atlas.VDir.Contacts
     {
       var uri1 = a_field.GenericValue as ATUri;
       var uri2 = a_value as ATUri;
-      if (uri1 == null && !ATUri.TryParse(a_field.RawValue, ref uri1))
+      if (uri1 == null && !ATUri.TryParse(a_field.RawValue, out uri1))
       {
         return false;
       }
-      if (uri2 == null && !ATUri.TryParse(a_rawValue, ref uri2))
+      if (uri2 == null && !ATUri.TryParse(a_rawValue, out uri2))
       {
         return false;
       }

@@ -25,7 +25,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
             // wurde diese als "TreeEntryType" also DN erkannt, 
             // wird die Zeichenkette weiter untersucht.
             // Das TreeEntryType prefix ist als "entryid=" anzusehen.
-            if (a_uri.Kind != ATUri.UriKind.TreeEntryType) return false;
+            if (a_uri.Kind != ATUri.UriKind.VDir) return false;
 
             try
             {
@@ -62,7 +62,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
                 // check decides.
                 if (_prevType != null && _prevType != uri.Kind) return true;
 
-                if (uri.Kind != ATUri.UriKind.TelNo)
+                if (uri.Kind != ATUri.UriKind.Tel)
                     return true;
 
                 _prevType = uri.Kind;

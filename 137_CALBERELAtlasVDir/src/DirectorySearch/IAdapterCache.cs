@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.ATInternal;
 using CALBEREL.Atlas.VDir.Contacts;
 using System.Threading.Tasks;
 

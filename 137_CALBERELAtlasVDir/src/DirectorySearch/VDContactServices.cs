@@ -25,7 +25,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
     {
       // Any field kind is accepted here; a value that is not a directory entry reference makes the
       // ATUri constructor fail, and a null field throws before that.
-      return new ATUri(a_distinguishedName.Value, ATUri.UriKind.DirectoryEntry);
+      return new ATUri(a_distinguishedName.Value, ATUri.UriKind.VDir);
     }
 
     /// <summary>

@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
             // "vdir:" prefix is removed from the first component.
             string[] components = a_uri.OriginalString.Split(',');
             string vdirName = components[0].Replace("vdir:", "");
-            return new ATUri(vdirName + "," + adapter.AdapterDN, ATUri.UriKind.DirectoryEntry);
+            return new ATUri(vdirName + "," + adapter.AdapterDN, ATUri.UriKind.VDir);
           }
 
           return a_uri;
@@ -224,7 +224,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
             return a_uri;
           // Example: "atguid:X" becomes "entryID=X,<user adapter DN>".
           string guidWithPrefix = a_uri.OriginalString.Replace("atguid:", "");
-          return new ATUri($"entryID={guidWithPrefix}" + "," + adapter.AdapterDN, ATUri.UriKind.DirectoryEntry);
+          return new ATUri($"entryID={guidWithPrefix}" + "," + adapter.AdapterDN, ATUri.UriKind.VDir);
         });
       }
       return a_uri;
@@ -239,12 +239,12 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
     }
     private bool IsVDirUriFromXPhoneServerUser(ATUri a_uri)
     {
-      return (a_uri.Kind == ATUri.UriKind.DirectoryEntry) && (a_uri.OriginalString.Contains(VDCAdapter.WellKnownXPhoneServer.AdapterDN));
+      return (a_uri.Kind == ATUri.UriKind.VDir) && (a_uri.OriginalString.Contains(VDCAdapter.WellKnownXPhoneServer.AdapterDN));
     }
 
     private bool IsXPhoneServerUserId(ATUri a_uri)
     {
-      return (a_uri.Kind == ATUri.UriKind.GUID);
+      return (a_uri.Kind == ATUri.UriKind.UserGuid);
     }
 
     public void SetAdapterPrio(ATGuid a_adapterId, int a_currentAdapterPrio)

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.Atlas.VDir.Contacts.xTel;
 
 namespace CALBEREL.Atlas.VDir.DirectorySearch
 {

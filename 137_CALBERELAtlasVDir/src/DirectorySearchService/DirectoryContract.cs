@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connection.ATInternal;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.DirectorySearch;
 using System;
@@ -11,7 +10,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearchService
 {
     [ServiceContract]
     [ATContract(typeof(IVDSearchServiceContract), IsCallback = true)]
-    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    [ATWcfShieldExceptions(true, true)]
     [ServiceKnownType(typeof(VDCProvider))]
     [ServiceKnownType(typeof(VDCCategory))]
     [ServiceKnownType(typeof(ATGuid))]
@@ -23,7 +22,7 @@ namespace CALBEREL.Atlas.VDir.DirectorySearchService
     }
 
     [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IVDSearchServiceCallbackContract))]
-    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    [ATWcfShieldExceptions(true, true)]
     [ATContract(typeof(IVDSearchServiceContract), CallbackContract = typeof(IVDSearchServiceCallbackContract))]
     [ServiceKnownType(typeof(VDSAdapterInfo))]
     [ServiceKnownType(typeof(VDCContact))]

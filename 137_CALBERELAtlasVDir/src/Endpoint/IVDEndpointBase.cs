@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 
     [ServiceContract(SessionMode = SessionMode.Required)]
     [ATContract(typeof(IVDEndpointAdmin))]
-    [ATWcfShieldExceptions(hideServerInfo:true, hidePermanentFaults:true)]
+    [ATWcfShieldExceptions(true, true)]
     public interface IVDEndpointAdmin
     {
         [OperationContract(Name = "IVDEndpointAdmin.Init")]
@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 
     [ServiceContract(SessionMode = SessionMode.Required)]
     [ATContract(typeof(IVDEndpointAdminConfig))]
-    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    [ATWcfShieldExceptions(true, true)]
     public interface IVDEndpointAdminConfig
     {
         [OperationContract(Name = "IVDEndpointAdminConfig.Init")]

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.VDir.Security.Endpoint;
 using System;
 using System.Diagnostics.Contracts;
 using System.Security.Principal;

@@ -3,13 +3,9 @@ using CALBEREL.Atlas.ExternalProcess.Process;
 using CALBEREL.Atlas.ExternalProcess.Shared;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
-using CALBEREL.Atlas.Telephony.CltExport.Interface;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.ExternalProcess.Shared;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Module.SettingsControl;
-using CALBEREL.Atlas.VDir.Module.Shared;
-using CALBEREL.Atlas.VDir.MVP;
 using System;
 using System.ServiceModel;
 

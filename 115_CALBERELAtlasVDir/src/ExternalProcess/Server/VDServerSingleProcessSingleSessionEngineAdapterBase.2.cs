@@ -9,13 +9,11 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.ExternalProcess.Server;
 using CALBEREL.Atlas.ExternalProcess.Shared;
 using CALBEREL.Atlas.Telephony.Config;
-using CALBEREL.Atlas.Telephony.Interfaces;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.Security;
-using CALBEREL.Atlas.VDir.TelephonyService;
 using CALBEREL.Atlas.VDir.ExternalProcess.Shared;
 
 namespace CALBEREL.Atlas.VDir.ExternalProcess.Server

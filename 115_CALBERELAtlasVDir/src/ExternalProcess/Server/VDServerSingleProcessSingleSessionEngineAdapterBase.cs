@@ -1,8 +1,6 @@
 namespace CALBEREL.Atlas.VDir.ExternalProcess.Server;
 
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Process;
-using CALBEREL.Atlas.VDir.ExternalProcess.Client;
 using CALBEREL.Atlas.VDir.ExternalProcess.Shared;
 using CALBEREL.Atlas.VDir.Security;
 

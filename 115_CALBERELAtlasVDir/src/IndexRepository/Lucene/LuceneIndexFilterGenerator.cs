@@ -18,6 +18,7 @@ using Lucene.Net.Util;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Query = global::Lucene.Net.Search.Query;
 	/// <summary>
 	/// Builds one Lucene query from a directory filter by keeping partial queries on a stack; each
 	/// operand is pushed, then folded into the boolean query below it.

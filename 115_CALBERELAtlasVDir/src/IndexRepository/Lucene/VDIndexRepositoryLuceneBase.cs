@@ -20,6 +20,7 @@ using Lucene.Net.Util;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
     /// <summary>
     /// Base repository class for Lucene-Index
     /// </summary>

@@ -1,11 +1,7 @@
 using System;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.Global;
 using CALBEREL.Atlas.Resource;
-using Log = CALBEREL.Atlas.Logging.Logging;
-using CALBEREL.Atlas.ServiceLibrary.Threading;
-using Lucene.Net.Analysis.Custom;
 using Lucene.Net.Analysis.Reverse;
 using Lucene.Net.Analysis.Synonym;
 using Lucene.Net.Analysis.Util;
@@ -14,7 +10,6 @@ using Lucene.Net.Index;
 using Lucene.Net.Search;
 using Lucene.Net.Search.Spans;
 using Lucene.Net.Store;
-using Lucene.Net.Util.Cache;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
@@ -175,20 +170,20 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             {
                 switch (request.scope)
                 {
-                    case LDAP.Rfc2251.Scope.Base:
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_BASE:
                         if (baseObjectRDNs.Count == 1)
                         {
                             queryIsValid = true;
                         }
                         break;
-                    case LDAP.Rfc2251.Scope.OneLevel:
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_ONE:
                         // Special case: as in the ContactServer base class the one level scope is used in queries with an empty backend DN
                         if (request.getRequestDN() == m_adapter.DN)
                         {
                             queryIsValid = true;
                         }
                         break;
-                    case LDAP.Rfc2251.Scope.Subtree:
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_SUB:
                         queryIsValid = true;
                         break;
                     default: break;

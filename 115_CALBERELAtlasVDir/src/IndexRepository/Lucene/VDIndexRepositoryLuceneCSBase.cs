@@ -12,6 +12,7 @@ using System.Collections.Generic;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
     /// <summary>
     /// Base for Lucene index repositories that rebuild the whole index on each scan: PrepareScan,
     /// then one FillLuceneIndex per entry, then FinishScan or AbortScan.

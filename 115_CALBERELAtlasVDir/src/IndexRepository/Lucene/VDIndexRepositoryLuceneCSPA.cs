@@ -1,10 +1,6 @@
 using System;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.Global;
-using Log = CALBEREL.Atlas.Logging.Logging;
-using CALBEREL.Atlas.ServiceLibrary.Threading;
-using Lucene.Net.Analysis.Custom;
 using Lucene.Net.Analysis.Reverse;
 using Lucene.Net.Analysis.Synonym;
 using Lucene.Net.Analysis.Util;
@@ -14,7 +10,6 @@ using Lucene.Net.Search;
 using Lucene.Net.Search.Spans;
 using Lucene.Net.Store;
 using Lucene.Net.Util;
-using Lucene.Net.Util.Cache;
 using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene

@@ -1,9 +1,5 @@
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.Global;
-using Log = CALBEREL.Atlas.Logging.Logging;
-using CALBEREL.Atlas.ServiceLibrary.Threading;
-using Lucene.Net.Analysis.Custom;
 using Lucene.Net.Analysis.Reverse;
 using Lucene.Net.Analysis.Synonym;
 using Lucene.Net.Analysis.Util;
@@ -13,7 +9,6 @@ using Lucene.Net.Search;
 using Lucene.Net.Search.Spans;
 using Lucene.Net.Store;
 using Lucene.Net.Util;
-using Lucene.Net.Util.Cache;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {

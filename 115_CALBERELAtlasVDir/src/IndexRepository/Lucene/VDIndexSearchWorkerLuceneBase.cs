@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.IO;
-using C1.XmlQuery;
-using CALBEREL.Atlas.Interfaces;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.LogMessages;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Adapter;
-using CALBEREL.Atlas.VDir.LDAP.AccessControl;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Nephele.Contacts.XPhone.Api;
 using CommonCore;
 using Lucene.Net.Analysis.Core;
 using Lucene.Net.Documents;
@@ -19,12 +14,12 @@ using Lucene.Net.Search;
 using Lucene.Net.Util;
 using Novell.Directory.Ldap.Asn1;
 using Novell.Directory.Ldap.Utilclass;
-using VDirSrv.SupportClasses.Handler.Search;
 using Term = Lucene.Net.Index.Term;
 using VDSearchModifierFilterHelper = CALBEREL.Atlas.VDir.Filter.VDSearchModifierFilterHelper;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
     /// <summary>
     /// Search worker over a Lucene contact index for one adapter. Each instance runs a single
     /// request once: Execute returns early unless the state is still Initialized.

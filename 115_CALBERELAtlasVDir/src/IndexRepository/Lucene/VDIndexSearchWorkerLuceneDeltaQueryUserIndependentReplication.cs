@@ -1,12 +1,9 @@
-using C1.XmlQuery;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.VDir.Adapter;
-using CALBEREL.Atlas.VDir.LDAP.AccessControl;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Nephele.Contacts.XPhone.Api;
 using Novell.Directory.Ldap;
 using System;
 using System.Collections.Generic;

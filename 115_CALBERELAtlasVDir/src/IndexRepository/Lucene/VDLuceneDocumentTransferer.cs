@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Nephele.Contacts.XPhone.Api;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Core;
 using Lucene.Net.Analysis.Standard;
@@ -15,6 +14,7 @@ using System.Linq;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
     public class VDLuceneDocumentTransferer : VDTransferer
     {
         protected List<IVDRecord> m_resultList = new List<IVDRecord>();

@@ -11,7 +11,6 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
     using CALBEREL.Atlas.VDir.Extensions;
     using CALBEREL.Atlas.VDir.Filter;
     using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-    using CALBEREL.Atlas.VDir.VD.Telephony;
 
     /// <summary>
     /// Builds a SQL WHERE clause from an RFC filter tree using a stack: Open* pushes a null marker,

@@ -7,8 +7,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using CALBEREL.Atlas.Data;
-using CALBEREL.Atlas.Data.MSSQL;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.XPath;
-using CALBEREL.Atlas.Data;
-using CALBEREL.Atlas.Data.MSSQL;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Mapping;

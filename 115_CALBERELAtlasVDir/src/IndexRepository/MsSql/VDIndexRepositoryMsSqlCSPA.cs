@@ -6,8 +6,6 @@ using System.Data.SqlClient;
 
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.Data;
-using CALBEREL.Atlas.Data.MSSQL;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 {

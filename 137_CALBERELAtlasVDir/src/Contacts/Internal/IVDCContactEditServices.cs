@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.Connection.ATInternal;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 

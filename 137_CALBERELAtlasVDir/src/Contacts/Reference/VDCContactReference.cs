@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
+using CALBEREL.Atlas.Model;
 
 namespace CALBEREL.Atlas.VDir.Contacts.Reference
 {

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.Connection.ATInternal;
 using System.ServiceModel;
 using System.Windows.Interop;
 

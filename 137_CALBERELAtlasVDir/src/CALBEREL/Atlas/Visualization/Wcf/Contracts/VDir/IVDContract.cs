@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Moduleviews.Wcf.Contracts.Contact;
 using CALBEREL.Atlas.Visualization.VDir;
 using System;
 using System.ServiceModel;
@@ -8,7 +7,7 @@ using System.ServiceModel.Channels;
 namespace CALBEREL.Atlas.Visualization.Wcf.Contracts.VDir
 {
     [ServiceContract(CallbackContract = typeof(IATServiceBaseCallbackContract), SessionMode = SessionMode.Required)]
-    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    [ATWcfShieldExceptions(true, true)]
     public interface IVDContract : IATServiceBaseContract, IVDResourceExplorerContract, IATVisualResourceExplorerContract, IATVisualResourceExplorerServerContract, IATVisualResourceExplorerUserContract
     {
         [OperationContract(Action = "*", ReplyAction = "*")]

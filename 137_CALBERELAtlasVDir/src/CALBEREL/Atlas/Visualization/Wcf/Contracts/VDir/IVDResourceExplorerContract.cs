@@ -12,7 +12,7 @@ namespace CALBEREL.Atlas.Visualization.Wcf.Contracts.VDir
     [ServiceContract(SessionMode = SessionMode.Required)]
     [ServiceKnownType("GetKnownTypes", typeof(ATVisualKnownTypesProvider))]
     [ATContract(typeof(IVDResourceExplorerContract))]
-    [ATWcfShieldExceptions(hideServerInfo: true, hidePermanentFaults: true)]
+    [ATWcfShieldExceptions(true, true)]
     public interface IVDResourceExplorerContract : IATVisualResourceExplorerContract, IATVisualResourceExplorerServerContract, IATVisualResourceExplorerUserContract
     {
         [OperationContract(Name = "IVDResourceExplorerContract.GetAuthenticationType")]
