@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.VDir
                 if (sValue is VDCFieldCallNumber callNumber)
                     sResult = callNumber.Value.Number;
                 else
-                    sResult = sValue.TryGetValueOrDefault<string>(null);
+                    sResult = sValue.TryGetValueOrDefault<string>((string)null);
 
                 // return the result - use it
                 return sResult;

@@ -22,10 +22,10 @@ namespace CALBEREL.Atlas.VDir
         private readonly IVDCSearch _decoratedSearch;
         private readonly ActionFactory _actionFactory;
         private readonly VDCConfig _config;
-        private readonly Microsoft.Practices.Unity.IUnityContainer _unityContainer;
+        private readonly Unity.IUnityContainer _unityContainer;
         private readonly bool _isCreatedByProvider;
 
-        public VDServerSearchClient(VDCConfig a_config, Microsoft.Practices.Unity.IUnityContainer a_unityContainer,
+        public VDServerSearchClient(VDCConfig a_config, Unity.IUnityContainer a_unityContainer,
             IVDCSearch a_decoratedSearch, IVDCFactory a_decoratedFactory,
             bool a_isCreatedByProvider = false)
         {
@@ -110,7 +110,7 @@ namespace CALBEREL.Atlas.VDir
                 a_progress);
         }
 
-        public VDCEditCaps EditCapabilities => VDCEditCaps.AddNew;
+        public VDCEditCaps EditCapabilities => VDCEditCaps.Add;
 
         public Task<IVDCEdit> CreateEditAsync()
         {
@@ -288,7 +288,7 @@ namespace CALBEREL.Atlas.VDir
 
         public VDCEditCaps GetEditCapabilities(VDCContact a_contact)
         {
-            return VDCEditCaps.AddNew;
+            return VDCEditCaps.Add;
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.VDir
 {

@@ -11,6 +11,6 @@ namespace CALBEREL.Dashboard
         /// <summary>
         /// Looks the client log up again on each read, so the answer follows the current log level.
         /// </summary>
-        public static bool IsDebugLevelEnabled => ATLogFactory.GetOrCreateClientLog("Dashboard").IsLogEnabled(ATLogLevel.DEBUG);
+        public static bool IsDebugLevelEnabled => ATLogFactory.GetOrCreateClientLog("Dashboard").IsLogEnabled(ATLogLevel.Debug);
     }
 }

@@ -19,11 +19,11 @@ namespace CALBEREL.Dashboard
             // A null or empty type is logged as an assertion.
             if (string.IsNullOrEmpty(type)) { Log.Common.ASSERT(txt, null, null, a_memberName, a_filePath, a_lineNumber); return; }
 
-            if (type == "INF") { Log.Common.INFO(txt, null, ATLogLevel.INFORMATION, a_memberName, a_filePath, a_lineNumber); return; }
-            if (type == "WARN") { Log.Common.WARNING(txt, null, ATLogLevel.WARNING, a_memberName, a_filePath, a_lineNumber); return; }
-            if (type == "ERR") { Log.Common.ERROR(txt, null, ATLogLevel.ERROR, a_memberName, a_filePath, a_lineNumber); return; }
+            if (type == "INF") { Log.Common.INFO(txt, null, ATLogLevel.Information, a_memberName, a_filePath, a_lineNumber); return; }
+            if (type == "WARN") { Log.Common.WARNING(txt, null, ATLogLevel.Warning, a_memberName, a_filePath, a_lineNumber); return; }
+            if (type == "ERR") { Log.Common.ERROR(txt, null, ATLogLevel.Error, a_memberName, a_filePath, a_lineNumber); return; }
             // Any tag other than INF, WARN or ERR ends here with DEBUG level.
-            Log.Common.ERROR(txt, null, ATLogLevel.DEBUG, a_memberName, a_filePath, a_lineNumber);
+            Log.Common.ERROR(txt, null, ATLogLevel.Debug, a_memberName, a_filePath, a_lineNumber);
         }
 
         /// <summary>

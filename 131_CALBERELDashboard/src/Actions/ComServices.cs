@@ -92,7 +92,7 @@ namespace CALBEREL.Dashboard.Actions
         /// <param name="attribute">The database attribute.</param>
         /// <param name="pos">The position of the database attribute in a list.</param>
         /// <param name="isRequired">The value which indicates whether the element is required or not.</param>
-        public DbAttributeInfo(DbAttribute attribute, Int32 pos, Boolean isRequired)
+        public DbAttributeInfo(DbAttribute attribute, Int32 pos, Boolean isRequired = false)
         {
             this.Attribute = attribute;
             this.Pos = pos;

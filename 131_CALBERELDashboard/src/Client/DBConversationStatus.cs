@@ -12,7 +12,7 @@ namespace CALBEREL.Dashboard.Client
         /// <summary>
         /// Every argument is optional, so a call with no arguments builds a status equal to Empty.
         /// </summary>
-        public DBConversationStatus(DBConversationState a_state = DBConversationState.Unkonwn, DBOrigin a_origin = DBOrigin.Unknown, DBMedia a_media = DBMedia.Empty, DateTime? a_audioStarted = null, DateTime? a_audioFinished = null, ATUri a_partnerUri = null, bool a_isConference = false)
+        public DBConversationStatus(DBConversationState a_state = DBConversationState.Unkonwn, DBOrigin a_origin = DBOrigin.Unknown, DBMedia a_media = DBMedia.None, DateTime? a_audioStarted = null, DateTime? a_audioFinished = null, ATUri a_partnerUri = null, bool a_isConference = false)
         {
             State = a_state;
             Origin = a_origin;
