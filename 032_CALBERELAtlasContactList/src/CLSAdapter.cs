@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.ContactList {
     
@@ -34,9 +34,9 @@ namespace CALBEREL.Atlas.ContactList {
         /// above.
         /// </summary>
         internal class CLSGroupAdapter : IVDCAdapter {
-            public VDCProvider Provider { get { return VDCProvider.WellKnownRoster; } }
+            public VDCProvider Provider { get { return VDCProvider.Roster; } }
             public ATGuid Id { get; internal set; }
-            public VDCCategory Category { get { return VDCCategory.Local; } }
+            public VDCCategory Category { get { return VDCCategory.Private; } }
             public string Name { get; internal set; }
             public int IconIndex { get; internal set; }
             public string AdapterDN { get { return string.Empty; } }
@@ -102,7 +102,7 @@ namespace CALBEREL.Atlas.ContactList {
         private static Dictionary<Tuple<VDCProvider, IVDCAdapter>, object> CreateSearchFilter(CLSSearchFilter a_searchFilter) {
             // The key always uses the well-known roster adapter Instance, not RosterOnlyOneGroup
             // or RosterSomeGroups, so the group restriction is carried only by the filter value.
-            var searchFilterItem = new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.WellKnownRoster, CLSAdapter.Instance);
+            var searchFilterItem = new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.Roster, CLSAdapter.Instance);
             // Returns a single entry that maps the roster provider and adapter to the
             // CLSSearchFilter holding the chosen group Ids.
             var searchFilterArgs = new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>

@@ -1,6 +1,5 @@
 namespace CALBEREL.Atlas.ContactList
 {
-    using CALBEREL.Atlas.Common;
     using CALBEREL.Atlas.Log;
     using CALBEREL.Atlas.VDir.Contacts;
     using System;
@@ -408,7 +407,7 @@ namespace CALBEREL.Atlas.ContactList
                         }
                         else
                         {
-                            CLSContactList.CltLog.TRACE("Fields not equal: {0} != {1}", new object[] { f1, f2 }, ATLogEventType.WriteIgnored, ATLogLevel.DETAIL);
+                            CLSContactList.CltLog.TRACE("Fields not equal: {0} != {1}", new object[] { f1, f2 }, ATLogEventType.Auto, ATLogLevel.DebugHigh);
                             return false;
                         }
                     }
@@ -416,7 +415,7 @@ namespace CALBEREL.Atlas.ContactList
                     {
                         if (f2 != null || !string.IsNullOrEmpty(f1.RawValue))
                         {
-                            CLSContactList.CltLog.TRACE("Fields not equal (null): {0} != {1}", new object[] { f1, f2 }, ATLogEventType.WriteIgnored, ATLogLevel.DETAIL);
+                            CLSContactList.CltLog.TRACE("Fields not equal (null): {0} != {1}", new object[] { f1, f2 }, ATLogEventType.Auto, ATLogLevel.DebugHigh);
 
                             return false;
                         }
@@ -494,7 +493,7 @@ namespace CALBEREL.Atlas.ContactList
         /// may cause problems in case of multiple callnumber entries or when querying.
         /// At least one call number with different dialling-params causes an empty result.
         /// </remarks>
-        internal IEnumerable<(string fieldName, string callNumberHash)> CreateCallNumberHashcodes(IEnumerable<string> a_callNumberFields, Func<string, Tuple<string, long>> a_funcGetCallNumberHash, long a_diallingParam, IATLog a_cltLog)
+        internal IEnumerable<(string PhoneType, string PhoneHashcode)> CreateCallNumberHashcodes(IEnumerable<string> a_callNumberFields, Func<string, Tuple<string, long>> a_funcGetCallNumberHash, long a_diallingParam, IATLog a_cltLog)
         {
             if (a_callNumberFields == null || a_funcGetCallNumberHash == null)
             {

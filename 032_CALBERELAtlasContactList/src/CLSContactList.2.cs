@@ -1,18 +1,15 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.ContactList.Lang;
 using CALBEREL.Atlas.ContactList.Wcf;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Lib;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using static CALBEREL.Atlas.ContactList.CLSExportClasses;
 
 namespace CALBEREL.Atlas.ContactList
 {
@@ -30,7 +27,7 @@ namespace CALBEREL.Atlas.ContactList
         private async Task<CLSFullSyncData> GetAllData(bool a_bFireEventToClients)
         {
             CLSFullSyncData fullData;
-            if (ServerAccess.ClientVersion >= ATEndPointVersion.V2130)
+            if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
             {
                 var requestId = Guid.NewGuid().ToString();
                 // Endpoints from V2130 on send the full list in pages tied to one request id;
@@ -73,7 +70,7 @@ namespace CALBEREL.Atlas.ContactList
         {
             try
             {
-                CltLog.TRACE("Remove contact list on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(RemoveContactListAsync));
+                CltLog.TRACE("Remove contact list on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(RemoveContactListAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     // Every server call in this class is refused up front when there is no
@@ -89,7 +86,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(RemoveContactListAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(RemoveContactListAsync));
                 throw;
             }
         }
@@ -106,7 +103,7 @@ namespace CALBEREL.Atlas.ContactList
         {
             try
             {
-                CltLog.TRACE(@"Search for contact '{0}'", new object[] { a_originalDistinguishedName }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(GetGroupsOfContact));
+                CltLog.TRACE(@"Search for contact '{0}'", new object[] { a_originalDistinguishedName }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(GetGroupsOfContact));
                 // A null or empty DN gives null, the same result as an unknown contact or a
                 // contact without groups; callers cannot tell these cases apart.
                 if (string.IsNullOrEmpty(a_originalDistinguishedName))
@@ -133,7 +130,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(GetGroupsOfContact));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(GetGroupsOfContact));
                 throw;
             }
         }
@@ -218,7 +215,7 @@ namespace CALBEREL.Atlas.ContactList
             CLSGroup addedGroup;
             try
             {
-                CltLog.TRACE("Add group on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(AddGroupAsync));
+                CltLog.TRACE("Add group on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(AddGroupAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -236,7 +233,7 @@ namespace CALBEREL.Atlas.ContactList
                 {
                     throw new CLSException(ResX.Ids_GroupExistsObj(groupName)); // Group name '{0}' exists already!
                 }
-                if (ServerAccess.ClientVersion >= ATEndPointVersion.V2130)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
                 {
                     // V2130 and later take the team index; older endpoints only know the normal
                     // position, so a_teamIndex is dropped on that path.
@@ -257,7 +254,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(AddGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(AddGroupAsync));
                 throw;
             }
             // addedGroup is assigned on both branches before any exit without an exception, so it
@@ -281,12 +278,12 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Remove group with contacts on server for {0} / {1}, group {2} / {3}", new object[] { UserId, ServerId, a_group.Id, a_group.Name }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(RemoveGroupAsync));
+                CltLog.TRACE("Remove group with contacts on server for {0} / {1}, group {2} / {3}", new object[] { UserId, ServerId, a_group.Id, a_group.Name }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(RemoveGroupAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
                 }
-                if (ServerAccess.ClientVersion >= ATEndPointVersion.V2130)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
                 {
                     var removeResult = await ServerAccess.Interface.RemoveGroup2(a_group.Id).ContinueWithThreadPool();
                     await DoRemoveGroup(removeResult).ContinueWithThreadPool();
@@ -301,7 +298,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(RemoveGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(RemoveGroupAsync));
                 throw;
             }
         }
@@ -322,14 +319,14 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Change server group visibility on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(ChangeServerGroupsVisibilityAsync));
+                CltLog.TRACE("Change server group visibility on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(ChangeServerGroupsVisibilityAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
                 }
                 // Endpoints older than V2130 do not have this call; on them the method finishes
                 // without error and without changing anything.
-                if (ServerAccess.ClientVersion >= ATEndPointVersion.V2130)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
                 {
                     var result = await ServerAccess.Interface.ChangeServerGroupsVisibility(a_changeServerGroupsVisibility).ContinueWithThreadPool();
                     await DoChangeServerGroupVisibility(result).ContinueWithThreadPool();
@@ -337,7 +334,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(ChangeServerGroupsVisibilityAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(ChangeServerGroupsVisibilityAsync));
                 throw;
             }
         }
@@ -366,7 +363,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Rename group on server for {0} / {1}, group {2} to {3}", new object[] { UserId, ServerId, a_group.Id, a_newName }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(RenameGroupAsync));
+                CltLog.TRACE("Rename group on server for {0} / {1}, group {2} to {3}", new object[] { UserId, ServerId, a_group.Id, a_newName }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(RenameGroupAsync));
                 // This line only starts the update. An exception thrown later inside the awaited
                 // update is not seen by this catch, so it is not logged a second time here; it
                 // surfaces through the returned task and is logged by UpdateGroupAsync.
@@ -374,7 +371,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(RenameGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(RenameGroupAsync));
                 throw;
             }
         }
@@ -396,7 +393,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Update group on server for {0} / {1}, group {2}", new object[] { UserId, ServerId, a_group.Id }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(UpdateGroupAsync));
+                CltLog.TRACE("Update group on server for {0} / {1}, group {2}", new object[] { UserId, ServerId, a_group.Id }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(UpdateGroupAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -439,7 +436,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(UpdateGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(UpdateGroupAsync));
                 throw;
             }
         }
@@ -461,7 +458,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Move group on server for {0} / {1}, group {2} / {3} to position {4}", new object[] { UserId, ServerId, a_group.Id, a_group.Name, a_newIndex }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(MoveGroupAsync));
+                CltLog.TRACE("Move group on server for {0} / {1}, group {2} / {3} to position {4}", new object[] { UserId, ServerId, a_group.Id, a_group.Name, a_newIndex }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(MoveGroupAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -473,7 +470,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(MoveGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(MoveGroupAsync));
                 throw;
             }
         }
@@ -489,7 +486,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Move team group on server for {0} / {1}, group {2} / {3} to position {4}", new object[] { UserId, ServerId, a_group.Id, a_group.Name, a_newIndex }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(MoveTeamGroupAsync));
+                CltLog.TRACE("Move team group on server for {0} / {1}, group {2} / {3} to position {4}", new object[] { UserId, ServerId, a_group.Id, a_group.Name, a_newIndex }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(MoveTeamGroupAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -498,7 +495,7 @@ namespace CALBEREL.Atlas.ContactList
                 // Endpoints older than V2130 have no separate team move, so the normal MoveGroup
                 // call is used. Its result is still handled as a team order because true is passed
                 // below.
-                var teamGroupOrder = ServerAccess.ClientVersion >= ATEndPointVersion.V2130 ?
+                var teamGroupOrder = ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min ?
                     await ServerAccess.Interface.MoveTeamGroup(a_group.Id, a_newIndex).ContinueWithThreadPool()
                     :
                     await ServerAccess.Interface.MoveGroup(a_group.Id, a_newIndex).ContinueWithThreadPool();
@@ -506,7 +503,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(MoveTeamGroupAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(MoveTeamGroupAsync));
                 throw;
             }
         }
@@ -525,7 +522,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Set new group order on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(SeGroupOrderAsync));
+                CltLog.TRACE("Set new group order on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(SeGroupOrderAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -535,7 +532,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(SeGroupOrderAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(SeGroupOrderAsync));
                 throw;
             }
         }
@@ -552,7 +549,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Set new team group order on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(SetTeamGroupOrderAsync));
+                CltLog.TRACE("Set new team group order on server for {0} / {1}", new object[] { UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(SetTeamGroupOrderAsync));
                 if (!ServerAccess.IsConnected)
                 {
                     throw ATConnectionException.ServerNotAvailable();
@@ -562,7 +559,7 @@ namespace CALBEREL.Atlas.ContactList
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(SetTeamGroupOrderAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(SetTeamGroupOrderAsync));
                 throw;
             }
         }
@@ -584,12 +581,12 @@ namespace CALBEREL.Atlas.ContactList
             }
             try
             {
-                CltLog.TRACE("Check and update contact '{0}' / {1} on server for {2} / {3}", new object[] { (a_contactNew.Name.GetValueOrDefault() + a_contactNew.FirstName.GetValueOrDefault()), a_clsId, UserId, ServerId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                CltLog.TRACE("Check and update contact '{0}' / {1} on server for {2} / {3}", new object[] { (a_contactNew.Name.GetValueOrDefault() + a_contactNew.FirstName.GetValueOrDefault()), a_clsId, UserId, ServerId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                 // An empty id cannot match a cached contact, so the method leaves early without
                 // any server call.
                 if (a_clsId == Guid.Empty)
                 {
-                    CltLog.TRACE("Empty contact guid -> end", null, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                    CltLog.TRACE("Empty contact guid -> end", null, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                     return;
                 }
                 CLSContact c;
@@ -604,34 +601,34 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 if (c == null)
                 {
-                    CltLog.TRACE("Contact '{0}' not found in the local contact list cache -> end", new object[] { a_clsId }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                    CltLog.TRACE("Contact '{0}' not found in the local contact list cache -> end", new object[] { a_clsId }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                     return;
                 }
-                CltLog.TRACE("Compare local contact old {0}", new object[] { c }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
-                CltLog.TRACE("with contact new {0}", new object[] { a_contactNew }, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                CltLog.TRACE("Compare local contact old {0}", new object[] { c }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
+                CltLog.TRACE("with contact new {0}", new object[] { a_contactNew }, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                 // Only directory-based contacts are refreshed: user contacts, deleted user
                 // contacts and contacts with no original DN are skipped. The incoming DN must also
                 // match exactly, so data from a different directory entry never overwrites this
                 // contact.
                 if (c.IsUserContact || c.IsDeletedUserContact || string.IsNullOrEmpty(c.OrigDistinguishedName) || c.OrigDistinguishedName != a_contactNew.DistinguishedName.GetValueOrDefault())
                 {
-                    CltLog.TRACE("Invalid contact to update -> end", null, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                    CltLog.TRACE("Invalid contact to update -> end", null, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                     return;
                 }
                 // When CompareData reports no change, no server call is made, which avoids a round
                 // trip and a change event sent to all clients when nothing differs.
                 if (c.CompareData(a_contactNew))
                 {
-                    CltLog.TRACE("Contact fields not changed -> end", null, ATLogEventType.All, ATLogLevel.MIDDLE, nameof(CheckAndUpdateContactAsync));
+                    CltLog.TRACE("Contact fields not changed -> end", null, ATLogEventType.Auto, ATLogLevel.Debug, nameof(CheckAndUpdateContactAsync));
                     return;
                 }
                 // The update goes through the server under the same CLS id, so the change is
                 // stored on the server and not just in the local cache.
-                await AddOrUpdateContactAsync(a_clsId, a_contactNew).ContinueWithThreadPool();
+                await AddOrUpdateContactAsync(a_clsId, a_contactNew, Guid.Empty).ContinueWithThreadPool();
             }
             catch (Exception ex)
             {
-                CltLog.ERROR(ex, null, ATLogLevel.ERROR, nameof(CheckAndUpdateContactAsync));
+                CltLog.ERROR(ex, null, ATLogLevel.Error, nameof(CheckAndUpdateContactAsync));
                 throw;
             }
         }

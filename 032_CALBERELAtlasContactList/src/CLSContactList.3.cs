@@ -571,7 +571,7 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 // An older server is reported the same way as an unreachable one, so callers
                 // cannot tell the two apart by exception type.
-                if (ServerAccess.ClientVersion < ATClientVersionInfo.Ver5_1_0)
+                if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_51)
                 {
                     throw ATConnectionException.ServerNotAvailable();
                 }
@@ -613,14 +613,14 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 // Below Ver5_1_0 neither the V6 nor the V7 call exists, which is reported as
                 // server not available.
-                if (ServerAccess.ClientVersion < ATClientVersionInfo.Ver5_1_0)
+                if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_51)
                 {
                     throw ATConnectionException.ServerNotAvailable();
                 }
                 // Between Ver5_1_0 and Ver6_4_0 the V6 call is used and its result is widened to
                 // the V7 shape. The V6 third value is kept as Item3, and Item4 is always false for
                 // these servers.
-                if (ServerAccess.ClientVersion < ATClientVersionInfo.Ver6_4_0)
+                if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_64)
                 {
                     // V6
                     var res = await ServerAccess.Interface.GetRelationshipV6(a_contactId).ContinueWithThreadPool();

@@ -92,7 +92,7 @@ namespace CALBEREL.Atlas.ContactList
 					throw ATConnectionException.ServerNotAvailable();
 				// Clients older than this version report the server as not available, even when it
 				// is connected.
-				if (ServerAccess.ClientVersion < ATClientVersionInfo.V400_CLIENT_XPHONE_35)
+				if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_Min)
 					throw ATConnectionException.ServerNotAvailable();
 
 				return await ServerAccess.Interface.RelationshipDiagnostic(a_user1, a_user2).ContinueWithThreadPool();
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.ContactList
 
 				// Older clients get nothing sent to the server. The merged set is still built and
 				// logged, but it is never stored.
-				if (ServerAccess.ClientVersion >= ATClientVersionInfo.V380_CLIENT_XPHONE_32_53_F5)
+				if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
 				{
 					CLSKnownServerGroupsChangedResult result = await ServerAccess.Interface.SetKnownServerGroupsChanged(kgString).ContinueWithThreadPool();
 					await DoChangeKnownServerGroupsChanged(result).ContinueWithThreadPool();
@@ -328,7 +328,7 @@ namespace CALBEREL.Atlas.ContactList
                     CltLog.ERROR(e);
 
                     // if client is null get the minimalist client version
-                    return ATClientVersionInfo.V150_CTI_LINK;
+                    return ATClientVersionInfo.Version_1;
                 }
                 
 			}
@@ -499,7 +499,7 @@ namespace CALBEREL.Atlas.ContactList
 				{
 					foreach (var field in a_cacheFields)
 					{
-						var value = contact.GetData(field).TryGetValueOrDefault<ATUri>(null);
+						var value = contact.GetData(field).TryGetValueOrDefault<ATUri>((ATUri)null);
 						// Invalid or empty values are left out of the index, so they can never be
 						// matched.
 						if (!ATUri.IsUriValidAndNotEmpty(value, default(ATUri.UriKind), true))
@@ -542,14 +542,14 @@ namespace CALBEREL.Atlas.ContactList
 						: new List<CLSContact>(CacheSortedContacts.Where(contact => contact.MatchGroup(a_searchOnlyInThisGroups)));
 				}
 
-				if (a_request?.MatchMode.HasFlag(VDCMatchMode.IMUp) == true)
+				if (a_request?.MatchMode.HasFlag(VDCMatchMode.IMAddress) == true)
 				{
 					switch (a_uri.SchemeKind)
 					{
-						case ATUri.UriKind.MAILTO:
+						case ATUri.UriKind.Mailto:
 						case ATUri.UriKind.XMPP:
-						case ATUri.UriKind.SIP:
-						case ATUri.UriKind.SIPS:
+						case ATUri.UriKind.Sip:
+						case ATUri.UriKind.Sip_Secure:
 							// In IM matching mode, mail, SIP and XMPP addresses are all looked up
 							// in the IM index under their XMPP form. If the conversion gives no
 							// result, the URI is used as it stands.
@@ -562,24 +562,24 @@ namespace CALBEREL.Atlas.ContactList
 
 				switch (a_uri.SchemeKind)
 				{
-					case ATUri.UriKind.TEL:
+					case ATUri.UriKind.Tel:
 						return SearchTelValue(a_uri.Value, a_request, a_searchOnlyInThisGroups);
-					case ATUri.UriKind.CONTACTKEY:
+					case ATUri.UriKind.VDir:
 						// Only contact keys that contain this adapter's DN are searched; any other
 						// key returns the empty result without scanning.
 						return !string.IsNullOrEmpty(a_uri.Value) && a_uri.Value.Contains(CLSAdapter.Instance.AdapterDN)
 							? CacheSortedContacts.Where(contact => contact.MatchGroup(a_searchOnlyInThisGroups) && contact.MatchDN(a_uri.Value)).ToList()
 							: m_emptySearchResult;
-					case ATUri.UriKind.MAILTO:
+					case ATUri.UriKind.Mailto:
 						// The index narrows the candidates by address. The second MatchEmail call
 						// then restricts the hits to the request's search fields.
 						return SearchWithCache(a_uri, ref m_searchCacheMailto, (contact, uri) => contact.MatchEmail(uri.Value, null), VDCFields.EMailFieldNames).Where(contact => contact.MatchGroup(a_searchOnlyInThisGroups) && contact.MatchEmail(a_uri.Value, a_request?.SearchFields)).ToList();
 					case ATUri.UriKind.XMPP:
 						return SearchWithCache(a_uri, ref m_searchCacheXmpp, (contact, uri) => contact.MatchXMPP(uri.Value), "xmppAccount", "xmppAddress").Where(contact => contact.MatchGroup(a_searchOnlyInThisGroups)).ToList();
-					case ATUri.UriKind.SIP:
-					case ATUri.UriKind.SIPS:
+					case ATUri.UriKind.Sip:
+					case ATUri.UriKind.Sip_Secure:
 						return SearchWithCache(a_uri, ref m_searchCacheSip, (contact, uri) => contact.MatchSIP(uri.Value), "sipAddress").Where(contact => contact.MatchGroup(a_searchOnlyInThisGroups)).ToList();
-					case ATUri.UriKind.ADUPN:
+					case ATUri.UriKind.UserGuid:
 						{
 							var guid = a_uri.ToUserGuid();
 							// A user GUID maps directly onto the contact dictionary key, so no
@@ -594,7 +594,7 @@ namespace CALBEREL.Atlas.ContactList
 			}
 		}
 		
-		public CLSContact FindFirst(ATUri a_uri, VDCMatchMode a_matchMode = VDCMatchMode.Unspecified)
+		public CLSContact FindFirst(ATUri a_uri, VDCMatchMode a_matchMode = VDCMatchMode.Default)
 		{
 			return SearchValue(a_uri, new VDCRequest { SizeLimit = 1, MatchMode = a_matchMode}, null).FirstOrDefault();
 		}

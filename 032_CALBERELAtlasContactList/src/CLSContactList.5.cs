@@ -12,7 +12,7 @@ using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.ContactList
 {
@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.ContactList
 				{
 					// A null payload means the server wants the client to fetch everything itself;
 					// older client versions skip this and the event is ignored.
-					if(ServerAccess.ClientVersion >= ATClientVersion.V13)
+					if(ServerAccess.ClientVersion >= ATClientVersionInfo.Version_13)
 					{
 						// Get new full sync result if full sync data is null.
 						CltLog.TRACE("Event \'OnGetAll\' from server for {0} / {1}. Start task to get all.", new object[] { UserId, ServerId });

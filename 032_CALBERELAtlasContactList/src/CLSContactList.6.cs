@@ -1,14 +1,12 @@
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ContactList.Wcf;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.Events;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Serialization;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.VDir.Avatars;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -456,7 +454,7 @@ namespace CALBEREL.Atlas.ContactList
                 // The key is stored before the cache is applied. If PutOfflineCacheToContactList
                 // throws, a later call with the same pair is still skipped.
                 m_readFromConfigFileLastRead = newReadFromConfigFileLastRead;
-                PutOfflineCacheToContactList(localCache);
+                PutOfflineCacheToContactList(localCache, false);
             }
             catch (Exception ex)
             {
@@ -548,7 +546,7 @@ namespace CALBEREL.Atlas.ContactList
 
         #endregion
 
-        public VDCProvider Provider { get { return VDCProvider.ContactList; }}
+        public VDCProvider Provider { get { return VDCProvider.Roster; }}
         public int Priority { get { return 10; } }
 
         #endregion

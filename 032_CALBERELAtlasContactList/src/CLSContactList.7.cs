@@ -6,12 +6,9 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.ContactList.Wcf;
-using CALBEREL.Atlas.Exceptions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.Atlas.VDir.Contacts.Filter;
-using CALBEREL.Atlas.VDir.Contacts.ForeignKey;
 using CALBEREL.Atlas.VDir.Contacts.Reference;
 
 namespace CALBEREL.Atlas.ContactList
@@ -20,7 +17,7 @@ namespace CALBEREL.Atlas.ContactList
     {
         private void PutOfflineCacheToContactList(CLSFullSyncData a_cache, bool a_bPreserveExpanded)
         {
-            CltLog.TRACE("PutOfflineCacheToContactList for {0} / {1}", new object[] { this.UserId, this.ServerId }, ATLogEventType.TEMPORARY);
+            CltLog.TRACE("PutOfflineCacheToContactList for {0} / {1}", new object[] { this.UserId, this.ServerId }, ATLogEventType.Auto);
             int contacts = 0;
             int groups = 0;
             int hiddenSGinCL = 0;
@@ -129,7 +126,7 @@ namespace CALBEREL.Atlas.ContactList
             }
 
             CltLog.TRACE("PutOfflineCacheToContactList: Fire CacheChanged for {0} / {1}, {2} contacts {3} groups in cache, hidden {4}",
-                                  new object[] { this.UserId, this.ServerId, contacts, groups, hiddenSGinCL }, ATLogEventType.TEMPORARY);
+                                  new object[] { this.UserId, this.ServerId, contacts, groups, hiddenSGinCL }, ATLogEventType.Auto);
             // Both notifications fire outside the lock, also after ClearCache when a_cache is
             // null.
             this.RaiseCacheChanged();
@@ -215,7 +212,7 @@ namespace CALBEREL.Atlas.ContactList
 
         private void ClearCache()
         {
-            CltLog.TRACE("ClearCache for {0} / {1}", new object[] { this.UserId, this.ServerId }, ATLogEventType.TEMPORARY);
+            CltLog.TRACE("ClearCache for {0} / {1}", new object[] { this.UserId, this.ServerId }, ATLogEventType.Auto);
             lock (this.m_syncRoot)
             {
                 this.Groups.Clear();
@@ -233,8 +230,8 @@ namespace CALBEREL.Atlas.ContactList
                 CltLog.TRACE("AddOrUpdateOrigReference: contact {0} '{1}', hasPicture={2}", new object[]
                 {
                     a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault(), a_contact.HasPicture.GetValueOrDefault()
-                }, ATLogEventType.TEMPORARY);
-                CltLog.TRACE("origDistinguishedName='{0}', origAdapterId='{1}'", new object[] { a_contact.OrigDistinguishedName, a_contact.OrigAdapterId }, ATLogEventType.TEMPORARY);
+                }, ATLogEventType.Auto);
+                CltLog.TRACE("origDistinguishedName='{0}', origAdapterId='{1}'", new object[] { a_contact.OrigDistinguishedName, a_contact.OrigAdapterId }, ATLogEventType.Auto);
 
 
                 Dictionary<string, object> props;
@@ -246,8 +243,8 @@ namespace CALBEREL.Atlas.ContactList
                     if (a_contact.IsDeletedUserContact)
                     {
                         // auf manuell angelegt umstellen ==> Referenzen löschen
-                        CltLog.TRACE("-> Deleted user contact (change to manual entered contact) {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.TEMPORARY);
-                        CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.DistinguishedName.GetValueOrDefault(), a_contact.AdapterRef.Id }, ATLogEventType.TEMPORARY);
+                        CltLog.TRACE("-> Deleted user contact (change to manual entered contact) {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.Auto);
+                        CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.DistinguishedName.GetValueOrDefault(), a_contact.AdapterRef.Id }, ATLogEventType.Auto);
                         a_contact.AddOrUpdateReferences(null);
                         return;
                     }
@@ -256,8 +253,8 @@ namespace CALBEREL.Atlas.ContactList
                         ATGuid userGuid = new ATGuid(a_contact.Id);
                         string dnUnified = VDCAdapter.BuildWellKnownXPhoneServerDistinguishedName(userGuid);
                         ATGuid adapterId = VDCAdapter.WellKnownXPhoneServer.Id;
-                        CltLog.TRACE("-> User contact {0} '{1}'", new object[] { a_contact.Id, a_contact.DisplayName.GetValueOrDefault() }, ATLogEventType.TEMPORARY);
-                        CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { dnUnified, adapterId }, ATLogEventType.TEMPORARY);
+                        CltLog.TRACE("-> User contact {0} '{1}'", new object[] { a_contact.Id, a_contact.DisplayName.GetValueOrDefault() }, ATLogEventType.Auto);
+                        CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { dnUnified, adapterId }, ATLogEventType.Auto);
 
                         // A user contact's reference always points to the well-known server
                         // adapter, using a distinguished name built from its own id. Any stored
@@ -278,8 +275,8 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 else if (!string.IsNullOrEmpty(a_contact.OrigDistinguishedName) && a_contact.OrigAdapterId != Guid.Empty)
                 {
-                    CltLog.TRACE("-> VDir contact {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.TEMPORARY);
-                    CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.OrigDistinguishedName, a_contact.OrigAdapterId }, ATLogEventType.TEMPORARY);
+                    CltLog.TRACE("-> VDir contact {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.Auto);
+                    CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.OrigDistinguishedName, a_contact.OrigAdapterId }, ATLogEventType.Auto);
 
                     props = new Dictionary<string, object>()
                     {
@@ -293,8 +290,8 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 else
                 {
-                    CltLog.TRACE("-> Manual entered contact {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.TEMPORARY);
-                    CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.DistinguishedName.GetValueOrDefault(), a_contact.AdapterRef.Id }, ATLogEventType.TEMPORARY);
+                    CltLog.TRACE("-> Manual entered contact {0} '{1}'", new object[] { a_contact.Id, a_contact.Name.GetValueOrDefault() + a_contact.FirstName.GetValueOrDefault() }, ATLogEventType.Auto);
+                    CltLog.TRACE("dn='{0}', adapterId='{1}'", new object[] { a_contact.DistinguishedName.GetValueOrDefault(), a_contact.AdapterRef.Id }, ATLogEventType.Auto);
                     return;
                 }
 
@@ -310,9 +307,9 @@ namespace CALBEREL.Atlas.ContactList
         private void TraceCacheToCltLog(CLSFullSyncData a_cache, string a_source, out string a_log)
         {
             a_log = string.Empty;
-            // Building the log is skipped unless TEMPORARY or HIGHLIGHT is enabled. In that case
+            // Building the log is skipped unless Debug or Information is enabled. In that case
             // a_log stays empty.
-            if (!CltLog.IsLogEnabled(ATLogLevel.TEMPORARY) && !CltLog.IsLogEnabled(ATLogLevel.HIGHLIGHT))
+            if (!CltLog.IsLogEnabled(ATLogLevel.Debug) && !CltLog.IsLogEnabled(ATLogLevel.Information))
             {
                 return;
             }
@@ -322,7 +319,7 @@ namespace CALBEREL.Atlas.ContactList
                 if (a_cache == null)
                 {
                     a_log = "Cache is null";
-                    CltLog.TRACE("{0}. Cache is null", new object[] { a_source }, ATLogEventType.TEMPORARY);
+                    CltLog.TRACE("{0}. Cache is null", new object[] { a_source }, ATLogEventType.Auto);
                     return;
                 }
 
@@ -332,19 +329,19 @@ namespace CALBEREL.Atlas.ContactList
                     a_cache.Groups != null ? a_cache.Groups.Count : -1,
                     a_cache.HiddenServerGroupsInContactList != null ? a_cache.HiddenServerGroupsInContactList.Count : -1,
                     a_cache.Contacts != null ? a_cache.Contacts.Count : -1);
-                CltLog.TRACE("{0}. {1}", new object[] { a_source, a_log }, ATLogEventType.TEMPORARY);
+                CltLog.TRACE("{0}. {1}", new object[] { a_source, a_log }, ATLogEventType.Auto);
 
                 if (a_cache.Groups != null)
                 {
-                    CltLog.TRACE(string.Format("{0}. BEGIN {1} groups.", a_source, a_cache.Groups.Count), null, ATLogEventType.TEMPORARY);
+                    CltLog.TRACE(string.Format("{0}. BEGIN {1} groups.", a_source, a_cache.Groups.Count), null, ATLogEventType.Auto);
                     int groupCount = 0;
                     foreach (var item in a_cache.Groups)
                     {
                         groupCount++;
-                        CltLog.TRACE(string.Format("{0}. group: {1}\n", groupCount, item.Value), null, ATLogEventType.TEMPORARY);
+                        CltLog.TRACE(string.Format("{0}. group: {1}\n", groupCount, item.Value), null, ATLogEventType.Auto);
                         a_log += string.Format("\n {0}. group: {1}", groupCount, item.Value);
                     }
-                    CltLog.TRACE(string.Format("{0}. END {1} groups", a_source, a_cache.Groups.Count), null, ATLogEventType.TEMPORARY);
+                    CltLog.TRACE(string.Format("{0}. END {1} groups", a_source, a_cache.Groups.Count), null, ATLogEventType.Auto);
                 }
             }
             catch { }
@@ -434,11 +431,7 @@ namespace CALBEREL.Atlas.ContactList
                 // awaited.
                 Task.Run(async () =>
                 {
-                    if (addedGroups.Any() || removedViews.Any())
-                    {
-                        var args = new CLAppCommandEventArgs("SGsChanged", new CLSGroupsChangedAppCommandEventArgs(addedGroups, removedViews));
-                        ATCSServices.SaveInvoke(AppCommand, this, args);
-                    }
+                    await new ConbineBroadcastHistory { contactList = this, addedGroups = addedGroups, removed = removedViews }.CheckForRaiseGroupsChanged();
                 });
             }
             catch (Exception ex)

@@ -1,11 +1,9 @@
-using CALBEREL.Atlas.Access;
-using CALBEREL.Atlas.Contact;
 using CALBEREL.Atlas.ContactList.Wcf;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -239,7 +237,7 @@ namespace CALBEREL.Atlas.ContactList
 
 		private async Task InitBeforeFirstUseAsync()
 		{
-			await GetAllAsync().ContinueWithThreadPool();
+			await GetAllAsync(false).ContinueWithThreadPool();
 		}
 
 		#endregion
@@ -285,6 +283,7 @@ namespace CALBEREL.Atlas.ContactList
 		#endregion
 
 
+#if false // another version of InitFlag; CLSContactList.cs holds the one built
 		/// <summary>
 		/// CLSContactList class 使用時的選項
 		/// </summary>
@@ -311,6 +310,7 @@ namespace CALBEREL.Atlas.ContactList
 			/// <summary>網路連線</summary>
 			Web = 0x00000010 | 0x00000002,
 		}
+#endif
 	}
 
 

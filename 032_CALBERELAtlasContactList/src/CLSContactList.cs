@@ -5,9 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.Api;
 using CALBEREL.Atlas.ClientConfig;
-using CALBEREL.Atlas.CLS;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ContactList.Wcf;
 using CALBEREL.Atlas.Events;
@@ -15,7 +13,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.ContactList {
     public partial class CLSContactList : ATPropertyChangedBase, IDisposable, ICLContactListManagerCallbackContract, IVDCFactory, IVDCFactoryInfo {
@@ -108,7 +106,7 @@ namespace CALBEREL.Atlas.ContactList {
         public readonly ATThreadSafeList<CLSGroup> Groups;
 
         internal static readonly IATLog CltLog = ATLogFactory.GetOrCreateSharedLog("ContactList", "ContactList.LogCategory.Client",
-            "ContactList.LogCategory.Client", ATLogLevelCategory.Inherited);
+            "ContactList.LogCategory.Client", ATLogLevelCategory.Common);
 
 		#endregion
 
@@ -372,7 +370,7 @@ namespace CALBEREL.Atlas.ContactList {
             CLSFullSyncData fullSyncData;
             // Older servers only know the single-call Synchronize, which returns the whole result
             // at once.
-            if(ServerAccess.ClientVersion < ATClientVersionInfo.SyncerVersion) {
+            if(ServerAccess.ClientVersion < ATClientVersionInfo.Version_Min) {
                 fullSyncData = await ServerAccess.Interface.Synchronize(a_clientTimestamp).ContinueWithThreadPool(false);
             } else {
                 // Synchronize2 is different from Synchronize, because the result can be splitted into more than one chunk, 
@@ -480,7 +478,7 @@ namespace CALBEREL.Atlas.ContactList {
         private static readonly IEnumerable<string> m_telSearchFields = VDCFields.CallNumberFields.Select(x => x.Name).Concat(VDCFields.FaxNumberFields.Select(x => x.Name)).ToList().AsReadOnly();
 
         private static readonly IReadOnlyList<CLSContact> m_emptySearchResult = new List<CLSContact>().AsReadOnly();
-        private Dictionary<long, (DateTime, Dictionary<string, ATThreadSafeList<CLSContact>>, Dictionary<CLSContact, IEnumerable<(string, string)>>)> m_searchCacheTel;
+        private Dictionary<long, (DateTime CacheTimeout, Dictionary<string, ATThreadSafeList<CLSContact>> HashSingleValueSearch, Dictionary<CLSContact, IEnumerable<(string PhoneType, string PhoneHashcode)>> DictionarySingleContactSearch)> m_searchCacheTel;
         #endregion
 
 

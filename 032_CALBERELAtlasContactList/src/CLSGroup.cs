@@ -92,7 +92,7 @@ namespace CALBEREL.Atlas.ContactList
         [DataMember]
         public Guid Id { get; private set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public string Name { get; internal set; }
 
@@ -105,7 +105,7 @@ namespace CALBEREL.Atlas.ContactList
         [DataMember]
         public int TeamPosition { get; set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public Tuple<string, Guid, string> ProviderInfo { get; internal set; }
 
@@ -117,25 +117,25 @@ namespace CALBEREL.Atlas.ContactList
         [DataMember]
         public CLSContactSortOrder TeamContactSortOrder { get; set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public CLSContactDisplayNameType TeamContactDisplayName { get; set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public CLSContactInfoTextType TeamContactInfoTextType { get; set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public CLSDisplayOptions TeamDisplayOptions { get; set; }
 
         /// <summary>
         /// Has no DataMember, so it is not persisted and reads false after loading.
         /// </summary>
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         public bool DisplayTeamItemsCustomized { get; set; }
 
-        [ATSupportPropertyChangedAttribute(syncChangesNow: true)]
+        [ATSupportPropertyChangedAttribute(true)]
         [DataMember]
         public Guid ViewReference { get; set; }
 
@@ -208,11 +208,10 @@ namespace CALBEREL.Atlas.ContactList
             {
                 case CLSContactDisplayNameType.LastNameLongFirstNameLong:
                 case CLSContactDisplayNameType.LastNameShortFirstNameLong:
-                case CLSContactDisplayNameType.LastNameShortFirstNameShort:
                 case CLSContactDisplayNameType.LastNameLongFirstNameShort:
                     return TeamContactDisplayName;
             }
-            // Any stored value outside the four recognised name formats, including one with no
+            // Any stored value outside the three recognised name formats, including one with no
             // enum member, falls back to LastNameLongFirstNameLong, so the result is always one of
             // the cases above.
             return CLSContactDisplayNameType.LastNameLongFirstNameLong;

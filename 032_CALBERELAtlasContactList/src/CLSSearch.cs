@@ -111,7 +111,7 @@ namespace CALBEREL.Atlas.ContactList
 
 
             // Invalid category => return nothing
-            if (a_category != null && a_category != VDCCategory.Contacts)
+            if (a_category != null && a_category != VDCCategory.Private)
             {
                 return VDCSearchResponse.Empty;
             }
@@ -220,7 +220,7 @@ namespace CALBEREL.Atlas.ContactList
             {
                 // MatchMode is a flag set, so ExactMatch may be combined with other modes and
                 // still select strict combining.
-                bool lv_searchStrict = (a_request?.MatchMode ?? VDCMatchMode.None).HasFlag(VDCMatchMode.ExactMatch);
+                bool lv_searchStrict = (a_request?.MatchMode ?? VDCMatchMode.Default).HasFlag(VDCMatchMode.EqualsValue);
                 CLSContactList.CltLog.TRACE("CLSSearch.SearchAsync 3 begin");
                 //Get the list if is equal, if not will return null:
                 TryGetSearchFilter(a_request, out CLSSearchFilter l_SearchFilter);//check group filter
@@ -293,7 +293,7 @@ namespace CALBEREL.Atlas.ContactList
             {
                 // A flag test, as in the category overload; any MatchMode containing ExactMatch
                 // intersects the per-value results.
-                bool lv_searchStrict = (a_request?.MatchMode ?? VDCMatchMode.None).HasFlag(VDCMatchMode.ExactMatch);
+                bool lv_searchStrict = (a_request?.MatchMode ?? VDCMatchMode.Default).HasFlag(VDCMatchMode.EqualsValue);
                 CLSContactList.CltLog.TRACE("CLSSearch.SearchAsync 4 begin");
                 //Get the list if is equal, if not will return null:
                 TryGetSearchFilter(a_request, out CLSSearchFilter l_SearchFilter);//check group filter
@@ -472,7 +472,7 @@ namespace CALBEREL.Atlas.ContactList
             }
 
             //Return a valid response:
-            return new VDCSearchResponse(VDCSearchState.Complete, a_contacts);
+            return new VDCSearchResponse(VDCSearchState.Success, a_contacts);
         }
 
 
@@ -497,13 +497,13 @@ namespace CALBEREL.Atlas.ContactList
         /// These are the capabilities of the list as a whole. GetEditCapabilities narrows them per
         /// contact.
         /// </summary>
-        public VDCEditCaps EditCapabilities => VDCEditCaps.CanModifyOrDeleteContacts | VDCEditCaps.CanModifyContacts;
+        public VDCEditCaps EditCapabilities => VDCEditCaps.Delete | VDCEditCaps.Update;
 
         public VDCEditCaps GetEditCapabilities(VDCContact a_contact)
         {
             if (a_contact == null)
             {
-                return VDCEditCaps.None;
+                return VDCEditCaps.Empty;
             }
 
             // Contacts not created by this list only allow personal changes. Contacts from the
@@ -512,26 +512,26 @@ namespace CALBEREL.Atlas.ContactList
             {
                 if (a_contact != null && a_contact.AdapterRef.Provider == VDCProvider.ATOS)
                 {
-                    return VDCEditCaps.CanModifyPersonal | VDCEditCaps.CanModifyContacts;
+                    return VDCEditCaps.Add | VDCEditCaps.Update;
                 }
 
-                return VDCEditCaps.CanModifyPersonal;
+                return VDCEditCaps.Add;
             }
 
             // A contact without an original distinguished name belongs to the list itself, so it
             // gets the same capabilities as a deleted user contact.
             if (String.IsNullOrEmpty(l_clsContact.OrigDistinguishedName))
             {
-                return VDCEditCaps.CanModifyOrDeleteContacts | VDCEditCaps.CanModifyContacts;
+                return VDCEditCaps.Delete | VDCEditCaps.Update;
             }
             else if (l_clsContact.IsUserContact && l_clsContact.IsDeletedUserContact)
             {
-                return VDCEditCaps.CanModifyOrDeleteContacts | VDCEditCaps.CanModifyContacts;
+                return VDCEditCaps.Delete | VDCEditCaps.Update;
             }
 
             // All other contacts that carry an origin get CanModifyOrDeleteContacts without
             // CanModifyContacts.
-            return VDCEditCaps.CanModifyOrDeleteContacts;
+            return VDCEditCaps.Delete;
         }
 
         public Task DeleteAsync(VDCContact a_contact)
@@ -585,9 +585,9 @@ namespace CALBEREL.Atlas.ContactList
                 // ContinueWithThreadPool is applied to the awaited call before the trace and the
                 // return run.
                 l_result = await m_contactList.AddOrUpdateContactAsync(
-                       oldContactId: l_oldContactId.Value,
-                       newContact: l_mergedContact,
-                       targetGroupId: l_selectedTargetGroup).ContinueWithThreadPool();
+                       l_oldContactId.Value,
+                       l_mergedContact,
+                       l_selectedTargetGroup).ContinueWithThreadPool();
             }
             else
             {
@@ -602,9 +602,9 @@ namespace CALBEREL.Atlas.ContactList
 
                 // Guid.Empty as the old id marks this call as an add.
                 l_result = await m_contactList.AddOrUpdateContactAsync(
-                    oldContactId: Guid.Empty,
-                    newContact: a_contact,
-                    targetGroupId: l_Group.Id).ContinueWithThreadPool();
+                    Guid.Empty,
+                    a_contact,
+                    l_Group.Id).ContinueWithThreadPool();
             }
             CLSContactList.CltLog.TRACE("CLSSearch.AddOrUpdateAsync end, contact '{0}'", new object[] { l_result != null ? l_result.ToString() : "null" });
             return l_result;

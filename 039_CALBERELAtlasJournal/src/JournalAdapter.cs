@@ -11,14 +11,14 @@ namespace CALBEREL.Atlas.Journal
         public static readonly IVDCAdapter Instance = new JournalAdapter();
         public VDCProvider Provider
         {
-            get { return VDCProvider.UNKNOWN; }
+            get { return VDCProvider.Unknown; }
         }
 
         public ATGuid Id { get; private set; }
 
         public VDCCategory Category
         {
-            get { return VDCCategory.UNKNOWN; }
+            get { return VDCCategory.Unknown; }
         }
 
         public string Name

@@ -6,7 +6,7 @@ using CALBEREL.Atlas.AIStudio;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Contacts;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Journal
 {
@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.Journal
             // through the IJournalClientCallbackContract methods below.
             m_service = ATContractWrapper<IJournalClientContract, IJournalClientCallbackContract>.Create(
                             a_unity: a_unity,
-                            a_callbackInstance: this
+                            a_callback: this
                         );
         }
 

@@ -79,7 +79,7 @@ namespace CALBEREL.Atlas.Journal
             // name twice.
             Dictionary<string, object> contactData = a_contact.Data
                                               .Where((a_field, a_i) => s_relevantFieldsSet.Contains(a_field.Name))
-                                              .ToDictionary(a_field => a_field.Name, a_field => a_field.Value);
+                                              .ToDictionary(a_field => a_field.Name, a_field => (object)a_field.Value);
             // Neither name is in the whitelist, so these Adds cannot collide with a copied field;
             // they record where the contact came from.
             contactData.Add("distinguishedName", a_contact.OriginalDistinguishedName);

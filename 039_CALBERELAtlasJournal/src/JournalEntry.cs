@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Runtime.Serialization;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Prototyper;
 using CALBEREL.Atlas.Telephony;
 using File = System.IO.File;
 

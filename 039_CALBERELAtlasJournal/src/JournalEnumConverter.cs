@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Prototyper;
 using CALBEREL.Atlas.VDir.Contacts;
 
 namespace CALBEREL.Atlas.Journal

@@ -76,7 +76,7 @@ namespace CALBEREL.Atlas.UserService
             Data = a_dataArray;
             // Only this constructor sets the external-user flag; the URI constructors leave it
             // false.
-            ObservedUser = new ATUri[] { new ATUri(a_observedUser.ToString(), ATUri.UriKind.User) };
+            ObservedUser = new ATUri[] { new ATUri(a_observedUser.ToString(), ATUri.UriKind.UserGuid) };
             SetObservingUser(a_observingUser);
             IsObservingExternalUser = a_isObservingExternalUser;
         }

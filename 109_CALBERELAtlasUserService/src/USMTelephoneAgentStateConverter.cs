@@ -14,11 +14,11 @@ namespace CALBEREL.Atlas.UserService
         /// </summary>
         public static USMTelephoneAgentState Convert(enumAgentStates a_agentStates)
         {
-            if (a_agentStates.HasFlag(enumAgentStates.LoggedOff)) { return USMTelephoneAgentState.LoggedOff; }
-            if (a_agentStates.HasFlag(enumAgentStates.Ready)) { return USMTelephoneAgentState.Ready; }
-            if (a_agentStates.HasFlag(enumAgentStates.WorkingAfterCall)) { return USMTelephoneAgentState.WorkingAfterCall; }
-            if (a_agentStates.HasFlag(enumAgentStates.Busy)) { return USMTelephoneAgentState.Busy; }
-            if (a_agentStates.HasFlag(enumAgentStates.NotReady)) { return USMTelephoneAgentState.NotReady; }
+            if (a_agentStates.HasFlag(enumAgentStates.AGENTSTATE_LOGGEDOFF)) { return USMTelephoneAgentState.LoggedOff; }
+            if (a_agentStates.HasFlag(enumAgentStates.AGENTSTATE_READY)) { return USMTelephoneAgentState.Ready; }
+            if (a_agentStates.HasFlag(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL)) { return USMTelephoneAgentState.WorkingAfterCall; }
+            if (a_agentStates.HasFlag(enumAgentStates.AGENTSTATE_BUSY)) { return USMTelephoneAgentState.Busy; }
+            if (a_agentStates.HasFlag(enumAgentStates.AGENTSTATE_NOTREADY)) { return USMTelephoneAgentState.NotReady; }
 
             // Reached when none of the five flags is set, including a value of zero.
             return USMTelephoneAgentState.Unknown;

@@ -171,6 +171,23 @@ namespace CALBEREL.Atlas.Connection
             }
         }
 
+        private readonly System.Threading.Tasks.TaskCompletionSource<bool> m_clientVersionChecked = new System.Threading.Tasks.TaskCompletionSource<bool>();
+
+        /// <summary>
+        /// Completes once the client version of the connection is known (checked when connecting).
+        /// </summary>
+        public System.Threading.Tasks.Task ClientVersionChecked
+        {
+            get
+            {
+                if (ClientVersion != ATClientVersionInfo.Unknown)
+                {
+                    m_clientVersionChecked.TrySetResult(true);
+                }
+                return m_clientVersionChecked.Task;
+            }
+        }
+
         /// <summary>
         /// The reason is stored before the event is raised, so handlers calling InterfaceError
         /// already see it.
@@ -190,6 +207,7 @@ namespace CALBEREL.Atlas.Connection
         {
             // A successful connect clears the stored reason.
             m_lastDiconnectReason = null;
+            m_clientVersionChecked.TrySetResult(true);
             ATCSServices.SaveInvoke(OnConnected, this, new ATEventArg<Boolean>(a_firstConnect));
         }
 

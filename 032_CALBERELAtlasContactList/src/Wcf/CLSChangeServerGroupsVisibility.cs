@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.NotSerializable;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.ClientInterface;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.User;

@@ -5,8 +5,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Serialization;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Utils;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -141,7 +140,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 						{
 							ReadFromConfigFile(a_userSettings.AppointmentAppDataLocal, a_userSettings.UserId, a_userSettings.ServerId);
 							CltLog.TRACE(() => "Initialize: Register property observer...") ;
-							PropertyObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakReference);
+							PropertyObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
 							PropertyObserver.RegisterHandler<CCUserSettings>(CCUserSettings.AppointmentAppDataLocalProperty, OnLocalConfigSectionChanged);
 							PropertyObserver.CompleteRegistration();
 							PropertyObserver.AddSource(a_userSettings);
@@ -160,7 +159,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				// With Offline, ServerAccess stays null, so InterfaceVersion falls back to
 				// V90_00007 and this branch logs the version message. The cache then holds only
 				// what was read locally.
-				if (InterfaceVersion >= ATClientVersionInfo.V92_10769)
+				if (InterfaceVersion >= ATClientVersionInfo.Version_92)
 				{
 					if (Flags.HasFlag(InitFlag.Online) && ServerAccess.IsConnected)
 					{
@@ -182,7 +181,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				else
 				{
 					watch.Stop();
-					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled (elapsed {1} ms)", ATClientVersionInfo.V92_10769, watch.ElapsedMilliseconds)) ;
+					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled (elapsed {1} ms)", ATClientVersionInfo.Version_92, watch.ElapsedMilliseconds)) ;
 				}
 			}
 			catch (Exception ex)
@@ -270,7 +269,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				catch (Exception exception)
 				{
 					CltLog.ERROR(exception);
-					return ATClientVersionInfo.V90_00007;
+					return ATClientVersionInfo.Version_90;
 				}
 			}
 		}
@@ -308,9 +307,9 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				{
 					throw new USMException(CALBEREL.Atlas.Connection.ATConnectionException.ServerNotAvailable().OriginalResourceString);
 				}
-				if (InterfaceVersion < ATClientVersionInfo.V92_10769)
+				if (InterfaceVersion < ATClientVersionInfo.Version_92)
 				{
-					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled", ATClientVersionInfo.V92_10769)) ;
+					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled", ATClientVersionInfo.Version_92)) ;
 					throw new USMException(ResX.Ids_ServerVersionCheck_ServerIsTooOldObj);
 				}
 				USMAppointmentFullSyncData usmAppointmentFullSyncData = await ServerAccess.Interface.GetAppointmentListAsync().ContinueWithThreadPool();
@@ -339,9 +338,9 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				{
 					throw new USMException(CALBEREL.Atlas.Connection.ATConnectionException.ServerNotAvailable().OriginalResourceString);
 				}
-				if (InterfaceVersion < ATClientVersionInfo.V92_10769)
+				if (InterfaceVersion < ATClientVersionInfo.Version_92)
 				{
-					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled", ATClientVersionInfo.V92_10769)) ;
+					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled", ATClientVersionInfo.Version_92)) ;
 					throw new USMException(ResX.Ids_ServerVersionCheck_ServerIsTooOldObj);
 				}
 				USMAppointmentFullSyncData a_data = await ServerAccess.Interface.SynchronizeAsync(a_clientTimestamp).ContinueWithThreadPool();
@@ -400,7 +399,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		{
 			try
 			{
-				if (CltLog.IsLogEnabled(ATLogLevel.TRACE))
+				if (CltLog.IsLogEnabled(ATLogLevel.Debug))
 				{
 					CltLog.TRACE(() => global::System.String.Format("Event 'UpdateAppointments' from server for {0} / {1}. Appointments: {2}", UserId, ServerId, a_syncData)) ;
 				}
@@ -492,7 +491,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					}
 					UpdateCache_FullSync(null);
 				}
-				if (InterfaceVersion >= ATClientVersionInfo.V92_10769)
+				if (InterfaceVersion >= ATClientVersionInfo.Version_92)
 				{
 					if (Flags.HasFlag(InitFlag.Online))
 					{
@@ -513,7 +512,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				else
 				{
 					watch.Stop();
-					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled (elapsed {1} ms)", ATClientVersionInfo.V92_10769, watch.ElapsedMilliseconds)) ;
+					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled (elapsed {1} ms)", ATClientVersionInfo.Version_92, watch.ElapsedMilliseconds)) ;
 				}
 			}
 			catch (Exception ex)
@@ -600,7 +599,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 						a_serializedOfflineCache = Serialize(Cache);
 					}
 					SaveConfigSection(a_localSection, a_serializedOfflineCache, a_log);
-					if (CltLog.IsLogEnabled(ATLogLevel.TRACE))
+					if (CltLog.IsLogEnabled(ATLogLevel.Debug))
 					{
 						CltLog.TRACE(() => "Appointment list successfully saved. " + a_log) ;
 					}
@@ -637,7 +636,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				}
 				string text = a_data.ToString();
 				a_log = text;
-				if (CltLog.IsLogEnabled(ATLogLevel.TRACE))
+				if (CltLog.IsLogEnabled(ATLogLevel.Debug))
 				{
 					CltLog.TRACE(() => a_source + ". " + text) ;
 				}

@@ -21,7 +21,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		public string Subject
 		{
 			get { return AutoGet<string>(); }
-			set { AutoSet<string>(value: value); }
+			set { AutoSet<string>(value); }
 		}
 
 		[ATSupportPropertyChanged(true)]
@@ -29,7 +29,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		public DateTime? StartTime
 		{
 			get { return AutoGet<DateTime?>(); }
-			set { AutoSet<DateTime?>(value: value); }
+			set { AutoSet<DateTime?>(value); }
 		}
 
 		[ATSupportPropertyChanged(true)]
@@ -37,7 +37,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		public DateTime? EndTime
 		{
 			get { return AutoGet<DateTime?>(); }
-			set { AutoSet<DateTime?>(value: value); }
+			set { AutoSet<DateTime?>(value); }
 		}
 
 		[ATSupportPropertyChanged(true)]
@@ -45,7 +45,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		public string Location
 		{
 			get { return AutoGet<string>(); }
-			set { AutoSet<string>(value: value); }
+			set { AutoSet<string>(value); }
 		}
 
 		[ATSupportPropertyChanged(true)]
@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		public string Organizer
 		{
 			get { return AutoGet<string>(); }
-			set { AutoSet<string>(value: value); }
+			set { AutoSet<string>(value); }
 		}
 
 		[ATSupportPropertyChanged(true)]
@@ -62,7 +62,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		{
 			// Reads false when the value was never set.
 			get { return AutoGet<bool>(false); }
-			set { AutoSet<bool>(value: value); }
+			set { AutoSet<bool>(value); }
 		}
 
 		[DataMember]

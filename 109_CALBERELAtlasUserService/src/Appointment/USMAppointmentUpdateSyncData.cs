@@ -46,7 +46,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			// its own time.
 			UtcSaved = DateTime.UtcNow;
 			IsSynchronized = false;
-			OriginType = CalendarSyncSource.None;
+			OriginType = CalendarSyncSource.Unknown;
 			UserName = string.Empty;
 		}
 

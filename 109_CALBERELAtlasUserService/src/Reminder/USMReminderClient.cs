@@ -10,7 +10,7 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas.Serialization;
 using System.IO;
 
@@ -125,13 +125,13 @@ namespace CALBEREL.Atlas.UserService.Reminder
 							this.CltLog.TRACE(()=>"Initialize: Register property observer...");
 							// The observer holds this client weakly, while the settings object is
 							// added by strong reference below.
-							this.PropertyObserver = ATPropertyObserver.Create( ATPropertyObserver.SourceReference.WeakReference, null, true, true );
+							this.PropertyObserver = ATPropertyObserver.Create( ATPropertyObserver.SourceReference.Weak, null, true, true );
 							this.PropertyObserver.RegisterHandler<CCUserSettings>(
 								CCUserSettings.ReminderAppDataLocalProperty,
 								this.OnLocalConfigSectionChanged );
 							this.PropertyObserver.CompleteRegistration();
 							this.PropertyObserver.AddSource<CCUserSettings>(
-								a_userSettings, ATPropertyObserver.SourceReference.Reference );
+								a_userSettings, ATPropertyObserver.SourceReference.Strong );
 							this.CltLog.TRACE(()=>"Initialize: Property observer registered");
 						}
 
@@ -154,11 +154,11 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				//-------------------------------------
 				//  sync with server
 				//-------------------------------------
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					watch.Stop();
 					this.CltLog.TRACE(
-						()=> $"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled (elapsed {watch.ElapsedMilliseconds} ms)" );
+						()=> $"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled (elapsed {watch.ElapsedMilliseconds} ms)" );
 					return;
 				}
 
@@ -357,13 +357,13 @@ namespace CALBEREL.Atlas.UserService.Reminder
 					return;
 				}
 
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					//-------------------------------------
 					//  check server version
 					//-------------------------------------
 					CltLog.TRACE( ()=>
-						$"Wrong server version < {ATClientVersionInfo.V09} -> cannot start push reminders on server" );
+						$"Wrong server version < {ATClientVersionInfo.Version_9} -> cannot start push reminders on server" );
 					return;
 				}
 
@@ -468,7 +468,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
 			USMReminderFullSyncData fullSyncData;
 			// Servers older than V08 return everything in one call; newer ones page the result and
 			// report whether more is pending.
-			if( ServerAccess.ClientVersion < ATClientVersionInfo.V08 )
+			if( ServerAccess.ClientVersion < ATClientVersionInfo.Version_8 )
 			{
 				var data = await ServerAccess.Interface.SynchronizeAsync(a_clientTimestamp).ContinueWithThreadPool();
 				fullSyncData = data;
@@ -555,10 +555,10 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				{
 					throw new USMException( ATConnectionException.ServerNotAvailable().OriginalResourceString );
 				}
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					CltLog.TRACE( ()=>
-						$"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled" );
+						$"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled" );
 					throw new USMException( ResX.Ids_ServerVersionCheck_ServerIsTooOldObj );
 				}
 
@@ -606,10 +606,10 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				{
 					throw new USMException( ATConnectionException.ServerNotAvailable().OriginalResourceString );
 				}
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					CltLog.TRACE( ()=>
-						$"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled" );
+						$"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled" );
 					throw new USMException( ResX.Ids_ServerVersionCheck_ServerIsTooOldObj );
 				}
 
@@ -652,10 +652,10 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				{
 					throw new USMException( ATConnectionException.ServerNotAvailable().OriginalResourceString );
 				}
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					CltLog.TRACE( ()=>
-						$"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled" );
+						$"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled" );
 					throw new USMException( ResX.Ids_ServerVersionCheck_ServerIsTooOldObj );
 				}
 
@@ -693,10 +693,10 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				{
 					throw new USMException( ATConnectionException.ServerNotAvailable().OriginalResourceString );
 				}
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					CltLog.TRACE( ()=>
-						$"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled" );
+						$"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled" );
 					throw new USMException( ResX.Ids_ServerVersionCheck_ServerIsTooOldObj );
 				}
 
@@ -895,11 +895,11 @@ namespace CALBEREL.Atlas.UserService.Reminder
 					this.UpdateCache_FullSync( null );
 				}
 
-				if( this.InterfaceVersion < ATClientVersionInfo.V09 )
+				if( this.InterfaceVersion < ATClientVersionInfo.Version_9 )
 				{
 					watch.Stop();
 					this.CltLog.TRACE(
-						()=> $"Wrong server version < {ATClientVersionInfo.V09} -> reminder list disabled (elapsed {watch.ElapsedMilliseconds} ms)" );
+						()=> $"Wrong server version < {ATClientVersionInfo.Version_9} -> reminder list disabled (elapsed {watch.ElapsedMilliseconds} ms)" );
 					return;
 				}
 

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace CALBEREL.Atlas.IM
+namespace CALBEREL.Atlas
 {
     /// <summary>
     /// Trace form of a list of URIs (with a value each): "[uri, uri]" or "[uri=value, ...]".
     /// With privacy set, each URI or value keeps only its first 3 characters, as IM message traces do.
     /// </summary>
-    internal sealed class ATUriTrace
+    public sealed class ATUriTrace
     {
         readonly List<ATUri> m_uris;
         readonly List<object> m_values;
