@@ -41,7 +41,7 @@ namespace CALBEREL.Atlas.EWS
                 if (l_input.ComplexAppointments == null)
                 {
 
-                    _logger.WARNING("Property ComplexAppointments must not be null input.", null, ATLogLevel.WARNING, "ConvertComplexAppointmentsToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSAppointmentFormatConverter.cs", 34);
+                    _logger.WARNING("Property ComplexAppointments must not be null input.", null, ATLogLevel.Warning, "ConvertComplexAppointmentsToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSAppointmentFormatConverter.cs", 34);
                     if (l_input.Appointments != null)
                     {
                         return l_input;
@@ -68,14 +68,14 @@ namespace CALBEREL.Atlas.EWS
                     SyncDays = Convert.ToInt32((l_endTime - l_startTime).TotalDays),
                     HasAttachment = l_input.HasAttachment,
                     Appointments = CalendarSourceAppointmentSplitter.TrySplit(
-                        source: l_input.ComplexAppointments,
-                        syncStartTime: l_startTime,
-                        syncEndTime: l_endTime,
-                        m_respectFloatingTimeInformation: true,
-                        hasSpecificTimeZoneInformation: true,
-                        hourOfDayDownloadChange: 99,
-                        timeZonesLookup: null,
-                        calendarLookup: null),
+                        l_input.ComplexAppointments,
+                        l_startTime,
+                        l_endTime,
+                        true,
+                        true,
+                        99,
+                        null,
+                        null),
                     ComplexAppointments = null,      // Make sure we set this, even if empty, we should not send a complex appointment if server doesn't understand it!
 
                 };
@@ -85,7 +85,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                _logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertComplexAppointmentsToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSAppointmentFormatConverter.cs", 71);
+                _logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertComplexAppointmentsToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSAppointmentFormatConverter.cs", 71);
             }
             // Reached only after an exception, so any failure while splitting yields null rather
             // than a partial list.

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Xml.Serialization;
 using CALBEREL.Atlas.Log;
 
@@ -71,7 +71,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertUTC", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 54);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertUTC", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 54);
             }
             return null;
         }
@@ -115,7 +115,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertUtc", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 88);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertUtc", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 88);
             }
             return null;
         }
@@ -146,7 +146,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertUtc", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 112);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertUtc", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 112);
             }
             return null;
         }
@@ -204,7 +204,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 156);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 156);
             }
             return null;
         }
@@ -249,7 +249,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 194);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 194);
             }
             return null;
         }
@@ -280,7 +280,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 218);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertLocalTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 218);
             }
             return null;
         }
@@ -345,7 +345,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "GetTimeZoneInfo", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 251);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "GetTimeZoneInfo", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 251);
             }
             return null;
         }
@@ -410,7 +410,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertToDateTimeUTC", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 296);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertToDateTimeUTC", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 296);
             }
             // On failure the result is DateTime.MinValue with Kind Unspecified, not null; callers
             // must tell it apart from a real time.
@@ -468,7 +468,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_ogger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertSysTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 327);
+                l_ogger.WARNING(ex, null, ATLogLevel.Warning, "ConvertSysTime", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSConverterFunctions.cs", 327);
             }
             return null;
         }
@@ -494,15 +494,15 @@ namespace CALBEREL.Atlas.EWS
             // A missing flag counts as not cancelled.
             if (!refIsCancelled.HasValue)
             {
-                return (int)CALBEREL_IsCancelled.NOTCANCELLED;
+                return 0;
             }
             if (refIsCancelled.Value)
             {
-                return (int)CALBEREL_IsCancelled.CANCELLED;
+                return (int)Atlas.UserPresence.CalendarSync.eAppointmentStateFlags.asfCancelled;
             }
             else
             {
-                return (int)CALBEREL_IsCancelled.NOTCANCELLED;
+                return 0;
             }
         }
 
@@ -515,11 +515,11 @@ namespace CALBEREL.Atlas.EWS
         {
             if (isCancelled)
             {
-                return (int)CALBEREL_IsCancelled.CANCELLED;
+                return (int)Atlas.UserPresence.CalendarSync.eAppointmentStateFlags.asfCancelled;
             }
             else
             {
-                return (int)CALBEREL_IsCancelled.NOTCANCELLED;
+                return 0;
             }
         }
     }

@@ -204,7 +204,7 @@ namespace CALBEREL.Atlas.EWS
             }
             catch (Exception ex)
             {
-                l_logger.WARNING(ex, null, ATLogLevel.WARNING, "ConvertComplexToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSExtensionFunctions.cs", 135);
+                l_logger.WARNING(ex, null, ATLogLevel.Warning, "ConvertComplexToSimple", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\AtlasModule\\common\\AtlasEWSLibrary\\EWSExtensionFunctions.cs", 135);
             }
             return null;
         }

@@ -2,7 +2,6 @@ using System;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.UserPresence.DbAccess;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 
 using Microsoft.Exchange.WebServices.Autodiscover;

@@ -1,6 +1,5 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.UserPresence.DbAccess;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 
 using Microsoft.Exchange.WebServices.Autodiscover;

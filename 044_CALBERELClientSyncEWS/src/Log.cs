@@ -1,7 +1,6 @@
 namespace CALBEREL.ClientSync.EWS
 {
     using CALBEREL.Atlas.Log;
-    using CALBEREL.Atlas.Serialize;
 
     internal static class Log
     {

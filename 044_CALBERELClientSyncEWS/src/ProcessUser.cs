@@ -1,7 +1,5 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.UserPresence.AppointmentStatus;
-using CALBEREL.Atlas.UserPresence.DbAccess;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 
 namespace CALBEREL.ClientSync.EWS

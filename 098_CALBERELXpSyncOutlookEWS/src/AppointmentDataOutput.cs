@@ -62,7 +62,7 @@ namespace CALBEREL.XpSyncOutlookEWS
                                 // Servers reporting a protocol version below 83 also receive the
                                 // legacy appointment list split from the complex appointments
                                 // within the sync window.
-                                if (83 > userPresence.m_connector.ConnectionStateInfo.ClientVersion)
+                                if (CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_83 > userPresence.m_connector.ConnectionStateInfo.ClientVersion)
                                 {
                                     Log.EWSOutlookSync.INFO(@"Protocol version is " + userPresence.m_connector.ConnectionStateInfo.ClientVersion.ToString() + @". Include legacy appointment format.");
 

@@ -56,7 +56,7 @@ namespace CALBEREL.XpSyncOutlookEWS
 
                 AppointmentLoaderBase appointmentLoader = new AppointmentLoader(output, userData, logger);
                 {
-                    appointmentLoader.DebugMode = debugTestMode;
+                    appointmentLoader.DebugLog = debugTestMode;
                     appointmentLoader.Convert2Simple = convert2Simple;
 
                     return appointmentLoader;

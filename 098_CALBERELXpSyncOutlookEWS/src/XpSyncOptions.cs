@@ -165,7 +165,7 @@ namespace CALBEREL.XpSyncOutlookEWS
         /// Sending to the server is the default; the outfile, outdir and outboth options switch to
         /// file output or both.
         /// </summary>
-        protected XpSyncOutputOptions _outputOptions = XpSyncOutputOptions.SendAppointments;
+        protected XpSyncOutputOptions _outputOptions = XpSyncOutputOptions.ServerSend;
         protected string _syncResultOutputDir = null;
 
         // Options for User Config
@@ -173,7 +173,7 @@ namespace CALBEREL.XpSyncOutlookEWS
 
         // Options for EWS
         protected string _authTypeArgument = null;
-        protected EWSAuthType _authType = EWSAuthType.Default;
+        protected EWSAuthType _authType = EWSAuthType.DefaultCredentials;
         protected CalendarSync.EWSClientAppointmentOption _appointmentOption = CalendarSync.EWSClientAppointmentOption.Default;
         /// <summary>
         /// This option holds the last output argument, but nothing reads it here.
@@ -424,7 +424,7 @@ namespace CALBEREL.XpSyncOutlookEWS
             // An empty argument, or numbers other than 1 and 2, give Default.
             if(string.IsNullOrWhiteSpace(sAuthType))
             {
-                return EWSAuthType.Default;
+                return EWSAuthType.DefaultCredentials;
             }
             // try as number
 
@@ -435,12 +435,12 @@ namespace CALBEREL.XpSyncOutlookEWS
                 switch (nAuthType)
                 {
                     case 1:
-                        return EWSAuthType.NTLM;
+                        return EWSAuthType.NetworkCredentials;
                     case 2:
-                        return EWSAuthType.OAUTH;
+                        return EWSAuthType.O365;
 
                     default:
-                        return EWSAuthType.Default;
+                        return EWSAuthType.DefaultCredentials;
                 }
             }
             // try as string
@@ -451,17 +451,17 @@ namespace CALBEREL.XpSyncOutlookEWS
             compareValue = string.Compare(sAuthType, @"o365", true);
             if(compareValue == 0)
             {
-                return EWSAuthType.OAUTH;
+                return EWSAuthType.O365;
             }
 
             // NTLM
             compareValue = string.Compare(sAuthType, @"net", true);
             if (compareValue == 0)
             {
-                return EWSAuthType.NTLM;
+                return EWSAuthType.NetworkCredentials;
             }
 
-            return EWSAuthType.Default;
+            return EWSAuthType.DefaultCredentials;
         }
     }
 }

@@ -82,7 +82,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 int flags = 0;
                 if((string.IsNullOrWhiteSpace(organizerEmail) == false) &&
                     string.Compare(emailAddress, organizerEmail, true) == 0)
-                    flags = (int)RecipientFlags.Organizer;
+                    flags = (int)CalendarMessageRecipientFlags.Organizer;
 
                 return new CalendarMessageRecipient
                 {

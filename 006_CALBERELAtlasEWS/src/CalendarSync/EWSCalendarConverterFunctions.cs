@@ -69,10 +69,10 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         public static eCalendarBusyState ConvertBusyState(LegacyFreeBusyStatus? a_freeBusyStatus)
         {
             if (a_freeBusyStatus == null)
-                return eCalendarBusyState.None;
+                return eCalendarBusyState.Free;
 
             if (a_freeBusyStatus == null)
-                return eCalendarBusyState.None;
+                return eCalendarBusyState.Free;
 
             return ConvertBusyState((LegacyFreeBusyStatus)a_freeBusyStatus);
         }
@@ -89,11 +89,11 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 case LegacyFreeBusyStatus.Busy:
                     return eCalendarBusyState.Busy;
                 case LegacyFreeBusyStatus.OOF:
-                    return eCalendarBusyState.OOF;
+                    return eCalendarBusyState.OutOfOffice;
                 case LegacyFreeBusyStatus.WorkingElsewhere:
                     return eCalendarBusyState.WorkingElsewhere;
                 default:
-                    return eCalendarBusyState.None;
+                    return eCalendarBusyState.Free;
             }
         }
 
@@ -141,7 +141,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return ATGuid.EmptyGuid();
 
             string value;
-            ATGuid id = null;
+            ATGuid id = ATGuid.EmptyGuid();
             try
             {
                 value = EWSExtendedPropertyConverter.GetExtendedStringPropertyTemplate(a_msAppointment, a_id);
@@ -222,24 +222,24 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         /// Maps an Exchange day to one mask bit. Values without a single-day equivalent return
         /// a_default.
         /// </summary>
-        public static DayOfWeekMask ConvertToDayOfWeekMask(DayOfTheWeek a_ewsDayOfWeek, DayOfWeekMask a_default = DayOfWeekMask.NONE)
+        public static DayOfWeekMask ConvertToDayOfWeekMask(DayOfTheWeek a_ewsDayOfWeek, DayOfWeekMask a_default = DayOfWeekMask.None)
         {
             switch (a_ewsDayOfWeek)
             {
                 case DayOfTheWeek.Sunday:
-                    return DayOfWeekMask.SUNDAY;
+                    return DayOfWeekMask.Sunday;
                 case DayOfTheWeek.Monday:
-                    return DayOfWeekMask.MONDAY;
+                    return DayOfWeekMask.Monday;
                 case DayOfTheWeek.Tuesday:
-                    return DayOfWeekMask.TUESDAY;
+                    return DayOfWeekMask.Tuesday;
                 case DayOfTheWeek.Wednesday:
-                    return DayOfWeekMask.WEDNESDAY;
+                    return DayOfWeekMask.Wednesday;
                 case DayOfTheWeek.Thursday:
-                    return DayOfWeekMask.THURSDAY;
+                    return DayOfWeekMask.Thursday;
                 case DayOfTheWeek.Friday:
-                    return DayOfWeekMask.FRIDAY;
+                    return DayOfWeekMask.Friday;
                 case DayOfTheWeek.Saturday:
-                    return DayOfWeekMask.SATURDAY;
+                    return DayOfWeekMask.Saturday;
             }
 
             return a_default;
@@ -251,7 +251,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         /// </summary>
         public static DayOfWeekMask ConvertToDayOfWeekMask(DayOfTheWeekCollection a_ewsDaysOfWeek)
         {
-            DayOfWeekMask mask = DayOfWeekMask.NONE;
+            DayOfWeekMask mask = DayOfWeekMask.None;
             if (a_ewsDaysOfWeek != null)
             {
                 foreach (DayOfTheWeek day in a_ewsDaysOfWeek)
@@ -266,22 +266,22 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         /// <summary>
         /// Maps a recurrence week position. A null index returns a_default.
         /// </summary>
-        public static DayOfWeekInMonthOccurrence_t ConvertWeekIndex(DayOfTheWeekIndex? a_index, DayOfWeekInMonthOccurrence_t a_default = DayOfWeekInMonthOccurrence_t.NONE)
+        public static DayOfWeekInMonthOccurrence_t ConvertWeekIndex(DayOfTheWeekIndex? a_index, DayOfWeekInMonthOccurrence_t a_default = DayOfWeekInMonthOccurrence_t.Undefined)
         {
             if (a_index != null)
             {
                 switch (a_index.Value)
                 {
                     case DayOfTheWeekIndex.First:
-                        return DayOfWeekInMonthOccurrence_t.FIRST;
+                        return DayOfWeekInMonthOccurrence_t.First;
                     case DayOfTheWeekIndex.Second:
-                        return DayOfWeekInMonthOccurrence_t.SECOND;
+                        return DayOfWeekInMonthOccurrence_t.Second;
                     case DayOfTheWeekIndex.Third:
-                        return DayOfWeekInMonthOccurrence_t.THIRD;
+                        return DayOfWeekInMonthOccurrence_t.Third;
                     case DayOfTheWeekIndex.Fourth:
-                        return DayOfWeekInMonthOccurrence_t.FOURTH;
+                        return DayOfWeekInMonthOccurrence_t.Fourth;
                     case DayOfTheWeekIndex.Last:
-                        return DayOfWeekInMonthOccurrence_t.LAST;
+                        return DayOfWeekInMonthOccurrence_t.Last;
                 }
             }
             return a_default;

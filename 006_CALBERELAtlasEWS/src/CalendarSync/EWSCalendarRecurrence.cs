@@ -44,7 +44,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
 			calendarAppointment.RecurrenceExceptions = ex;
 
-			if (!dataConverter.ConvertPatternSafe(EWSCalendarRecConverterType.Local, calendarAppointment, RecurringMaster, this))
+			if (!dataConverter.ConvertPatternSafe(EWSCalendarRecConverterType.Pattern, calendarAppointment, RecurringMaster, this))
 				{ Logger.INFO("IEWSUMSMapiCalConverter.ConvertPatternSave failed."); }
 
 			return calendarAppointment;
@@ -71,7 +71,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
             calendarAppointment.RecurrenceExceptions = ex;
 
-			if (!dataConverter.ConvertPatternSafe(EWSCalendarRecConverterType.Local, calendarAppointment, RecurringMaster, (Object)this))
+			if (!dataConverter.ConvertPatternSafe(EWSCalendarRecConverterType.Pattern, calendarAppointment, RecurringMaster, (Object)this))
 				{ Logger.INFO("IEWSUMSMapiCalConverter.ConvertPatternSave failed."); }
 
 			return calendarAppointment;

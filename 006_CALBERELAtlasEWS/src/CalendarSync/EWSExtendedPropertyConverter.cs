@@ -26,11 +26,11 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         /// </summary>
         static public ExtendedPropertyDefinition CreateExtendedPropertyConferenceId()
         {
-            return CreateStringPropertyDefinition(UserPresence.CalendarSync.CalendarSyncProperties.NamedTagsCALBERELConferenceGuid, CALBERELConferenceGuid);
+            return CreateStringPropertyDefinition(NamedTagsCALBERELConferenceGuid, CALBERELConferenceGuid);
         }
         static public ExtendedPropertyDefinition CreateExtendedPropertyConferenceOwnerId()
         {
-            return CreateStringPropertyDefinition(UserPresence.CalendarSync.CalendarSyncProperties.NamedTagsCALBERELConferenceGuid, CALBERELConferenceOwnerGuid);
+            return CreateStringPropertyDefinition(NamedTagsCALBERELConferenceGuid, CALBERELConferenceOwnerGuid);
         }
 
         /// <summary>
@@ -79,6 +79,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         {
             return new ExtendedPropertyDefinition(propertySetId, propertyName, MapiPropertyType.SystemTime);
         }
+        public static readonly Guid NamedTagsCALBERELConferenceGuid = new Guid("{00020329-0000-0000-C000-000000000046}");
         /// <summary>
         /// Static readonly fields initialize in textual order, so these two run before the Guid
         /// fields declared further down. Any definition built here from a field declared below
@@ -418,7 +419,6 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         /// meaningful together with this set.
         /// </summary>
         public static readonly Guid NamedTagsStandardGuid                  = new Guid("{00062002-0000-0000-C000-000000000046}");
-        public static readonly Guid NamedTagsCALBERELConferenceGuid             = new Guid("{00020329-0000-0000-C000-000000000046}");
         /// <summary>
         /// Name-based ids are matched exactly, as written here, by the string lookups.
         /// </summary>

@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
             // This is the default when the recurrence has no end. The two branches below override
             // it.
-            result.RecurrenceEndKind = RecurrenceEndKind_t.NEVER;
+            result.RecurrenceEndKind = RecurrenceEndKind_t.NoEndDate;
 
             // With HasEnd set, a missing EndDate is read as a count-limited series. If the count
             // is also missing, the stored count becomes 0.
@@ -67,12 +67,12 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 {
                     var tmpDate = endDate.Value;
 
-                    result.RecurrenceEndKind = RecurrenceEndKind_t.DATE_TIME;
+                    result.RecurrenceEndKind = RecurrenceEndKind_t.EndByDate;
                     result.EndAfterDate = ConvertDate(tmpDate);
                 }
                 else
                 {
-                    result.RecurrenceEndKind = RecurrenceEndKind_t.OCCURENCE_COUNT;
+                    result.RecurrenceEndKind = RecurrenceEndKind_t.EndAfterOccurrences;
                     result.EndAfterNumberOfOccurrences = a_range.NumberOfOccurrences.GetValueOrDefault();
                 }
             }
@@ -155,7 +155,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.DAILY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_every_nth_day;
             // An interval of zero or below is stored as 1, so the period never drops under one.
             // For example, Interval 0 gives period 1, and Interval 3 gives every third day.
             pattern.RecurrencePeriod = (a_pattern.Interval > 0) ? a_pattern.Interval : 1;
@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.DAILY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_every_nth_day;
             pattern.RecurrencePeriod = (a_pattern.Interval > 0) ? a_pattern.Interval : 1;
 
             return pattern;
@@ -190,7 +190,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             }
 
 
-            pattern.RecurrenceType = RecurrenceType_t.WEEKLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
             // For weekly patterns, the selected weekdays are packed into a bit mask in parameter
             // 1.
             pattern.RecurrenceTypeSpecificParameter1 = (int)ConvertToDayOfWeekMask(a_pattern.DaysOfTheWeek);
@@ -208,7 +208,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             }
 
 
-            pattern.RecurrenceType = RecurrenceType_t.WEEKLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
             // Regeneration patterns carry no weekday list, so parameter 1 holds 0 instead of a
             // mask.
             pattern.RecurrenceTypeSpecificParameter1 = 0;
@@ -227,7 +227,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             }
 
 
-            pattern.RecurrenceType = RecurrenceType_t.MONTHLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month;
             // A day of month of zero or below is stored as day 1.
             pattern.RecurrenceTypeSpecificParameter1 = (a_pattern.DayOfMonth > 0) ? a_pattern.DayOfMonth : 1;
             pattern.RecurrencePeriod = (a_pattern.Interval > 0) ? a_pattern.Interval : 1;
@@ -244,7 +244,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             }
 
 
-            pattern.RecurrenceType = RecurrenceType_t.MONTHLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month;
             pattern.RecurrenceTypeSpecificParameter1 = 0;
             pattern.RecurrencePeriod = (a_pattern.Interval > 0) ? a_pattern.Interval : 1;
 
@@ -259,7 +259,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.MONTHLY_RELATIVE;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month;
             // Relative monthly patterns keep the week index in parameter 1 and the weekday mask in
             // parameter 2. For example, "second Tuesday" becomes the converted index for Second
             // plus the mask for Tuesday.
@@ -279,7 +279,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.YEARLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year;
             // Yearly patterns keep the day in parameter 1 and the month number from the Month enum
             // in parameter 2.
             pattern.RecurrenceTypeSpecificParameter1 = (a_pattern.DayOfMonth > 0) ? a_pattern.DayOfMonth : 1;
@@ -297,7 +297,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.YEARLY;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year;
             pattern.RecurrenceTypeSpecificParameter1 = 0;
             // Regeneration patterns have no fixed month, so parameter 2 holds the interval, with
             // values below 1 raised to 1.
@@ -317,7 +317,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                 return pattern;
             }
 
-            pattern.RecurrenceType = RecurrenceType_t.YEARLY_RELATIVE;
+            pattern.RecurrenceType = RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year;
             // Relative yearly patterns keep the week index in parameter 1, the weekday mask in
             // parameter 2 and the month in parameter 3.
             pattern.RecurrenceTypeSpecificParameter1 = (int)ConvertWeekIndex(a_pattern.DayOfTheWeekIndex);

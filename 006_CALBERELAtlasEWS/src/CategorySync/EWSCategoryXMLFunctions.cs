@@ -84,7 +84,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return false;
@@ -135,7 +135,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return false;
@@ -204,7 +204,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return false;
@@ -237,7 +237,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return (false, false);
@@ -278,7 +278,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return (false, false);
@@ -392,7 +392,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             return false;
@@ -414,7 +414,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
             }
             catch (Exception ex)
             {
-                logger.WARNING(ex, null, ATLogLevel.MINOR);
+                logger.WARNING(ex, null, ATLogLevel.Information);
             }
 
             // 0 means the attribute is missing or not an integer.

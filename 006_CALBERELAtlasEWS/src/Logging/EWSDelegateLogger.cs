@@ -168,7 +168,7 @@ EWSDelegateLogger
     public void
     ERROR(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogLevel a_level = ATLogLevel.ERROR,
+        ATLogLevel a_level = ATLogLevel.Error,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -185,7 +185,7 @@ EWSDelegateLogger
      */
     public void
     ERROR(Func<object> a_msgFunc,
-        ATLogLevel a_level = ATLogLevel.ERROR,
+        ATLogLevel a_level = ATLogLevel.Error,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -203,7 +203,7 @@ EWSDelegateLogger
     public void
     INFO(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogLevel a_level = ATLogLevel.INFO,
+        ATLogLevel a_level = ATLogLevel.Information,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -220,7 +220,7 @@ EWSDelegateLogger
      */
     public void
     INFO(Func<object> a_msgFunc,
-        ATLogLevel a_level = ATLogLevel.INFO,
+        ATLogLevel a_level = ATLogLevel.Information,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -247,7 +247,7 @@ EWSDelegateLogger
     /** <summary>Start a new activity scope.</summary>
      *  <returns>Return an older scope, or a new one if GUID is null.</returns>
      */
-    public TraceListenerExtensions.IATActivityTracer
+    public Log.TraceListenerExtensions.IATActivityTracer
     StartTraceActivity(string a_activityName, Guid? a_guid = default)
     {
         return Logger.StartTraceActivity(a_activityName, a_guid);
@@ -258,8 +258,8 @@ EWSDelegateLogger
     public void
     TRACE(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogEventType a_type = ATLogEventType.Verbose,
-        ATLogLevel a_level = ATLogLevel.ALL,
+        ATLogEventType a_type = ATLogEventType.Auto,
+        ATLogLevel a_level = ATLogLevel.DebugHigh,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -276,8 +276,8 @@ EWSDelegateLogger
      */
     public void
     TRACE(Func<object> a_msgFunc,
-        ATLogEventType a_type = ATLogEventType.Verbose,
-        ATLogLevel a_level = ATLogLevel.ALL,
+        ATLogEventType a_type = ATLogEventType.Auto,
+        ATLogLevel a_level = ATLogLevel.DebugHigh,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -293,7 +293,7 @@ EWSDelegateLogger
     /** <summary>Reuse a traced activty.</summary>
      *  <returns>Return activity instance.</returns>
      */
-    public TraceListenerExtensions.IATActivityTracer
+    public Log.TraceListenerExtensions.IATActivityTracer
     UseTraceActivity(Guid a_guid)
     {
         return Logger.UseTraceActivity(a_guid);
@@ -304,7 +304,7 @@ EWSDelegateLogger
     public void
     WARNING(object a_msg,
           IEnumerable<object> a_params = null,
-          ATLogLevel a_level = ATLogLevel.WARN,
+          ATLogLevel a_level = ATLogLevel.Warning,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)
@@ -321,7 +321,7 @@ EWSDelegateLogger
      */
     public void
     WARNING(Func<object> a_msgFunc,
-          ATLogLevel a_level = ATLogLevel.WARN,
+          ATLogLevel a_level = ATLogLevel.Warning,
        [CallerMemberName] string a_memberName = "",
        [CallerFilePath] string a_filePath = "",
        [CallerLineNumber] int a_lineNumber = 0)

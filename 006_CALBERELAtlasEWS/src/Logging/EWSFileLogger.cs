@@ -37,7 +37,7 @@ EWSFileLogger
      */
     public 
     EWSFileLogger(IATLog a_logger)
-    : base(CreateTextfile(a_logger), ATLogLevel.ALL)
+    : base(CreateTextfile(a_logger), ATLogLevel.DebugHigh)
     {
         _logger = ATLogVerifier.Verify(a_logger);
     }

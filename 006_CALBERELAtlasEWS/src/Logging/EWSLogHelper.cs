@@ -49,7 +49,7 @@ EWSLogHelper
         }
         catch(Exception ex)
         {
-            logger.ERROR(ex, null, ATLogLevel.ERROR);
+            logger.ERROR(ex, null, ATLogLevel.Error);
         }
 
         return null;
@@ -98,7 +98,7 @@ EWSLogHelper
         }
         catch(Exception ex)
         {
-            logger.ERROR(ex, null, ATLogLevel.ERROR);
+            logger.ERROR(ex, null, ATLogLevel.Error);
         }
 
         return null;

@@ -47,7 +47,7 @@ EWSStreamLogger
      */
     public
     EWSStreamLogger(TextWriter a_outStream)
-    : this(a_outStream, ATLogLevel.ALL)
+    : this(a_outStream, ATLogLevel.DebugHigh)
     {
         // Use default log-level
     }
@@ -82,7 +82,7 @@ EWSStreamLogger
     {
         // The condition, params and caller info are ignored. The message is written at level ALL,
         // so it appears only when the configured level lets ALL through.
-        Writeln(ATLogLevel.ALL, a_msg);
+        Writeln(ATLogLevel.DebugHigh, a_msg);
     }
 
     /** <summary>Write line to output.</summary>
@@ -90,7 +90,7 @@ EWSStreamLogger
     public void
     ERROR(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogLevel a_level = ATLogLevel.ERROR,
+        ATLogLevel a_level = ATLogLevel.Error,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -103,7 +103,7 @@ EWSStreamLogger
      */
     public void
     ERROR(Func<object> a_msgFunc,
-        ATLogLevel a_level = ATLogLevel.ERROR,
+        ATLogLevel a_level = ATLogLevel.Error,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -116,7 +116,7 @@ EWSStreamLogger
     public void
     INFO(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogLevel a_level = ATLogLevel.INFO,
+        ATLogLevel a_level = ATLogLevel.Information,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -128,7 +128,7 @@ EWSStreamLogger
      */
     public void
     INFO(Func<object> a_msgFunc,
-        ATLogLevel a_level = ATLogLevel.INFO,
+        ATLogLevel a_level = ATLogLevel.Information,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -165,8 +165,8 @@ EWSStreamLogger
     public void
     TRACE(object a_msg,
         IEnumerable<object> a_params = null,
-        ATLogEventType a_type = ATLogEventType.Verbose,
-        ATLogLevel a_level = ATLogLevel.ALL,
+        ATLogEventType a_type = ATLogEventType.Auto,
+        ATLogLevel a_level = ATLogLevel.DebugHigh,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -178,8 +178,8 @@ EWSStreamLogger
      */
     public void
     TRACE(Func<object> a_msgFunc,
-        ATLogEventType a_type = ATLogEventType.Verbose,
-        ATLogLevel a_level = ATLogLevel.ALL,
+        ATLogEventType a_type = ATLogEventType.Auto,
+        ATLogLevel a_level = ATLogLevel.DebugHigh,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -201,7 +201,7 @@ EWSStreamLogger
     public void
     WARNING(object a_msg,
           IEnumerable<object> a_params = null,
-          ATLogLevel a_level = ATLogLevel.WARN,
+          ATLogLevel a_level = ATLogLevel.Warning,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -213,7 +213,7 @@ EWSStreamLogger
      */
     public void
     WARNING(Func<object> a_msgFunc,
-          ATLogLevel a_level = ATLogLevel.WARN,
+          ATLogLevel a_level = ATLogLevel.Warning,
        [System.Runtime.CompilerServices.CallerMemberName] string a_memberName = "",
        [System.Runtime.CompilerServices.CallerFilePath] string a_filePath = "",
        [System.Runtime.CompilerServices.CallerLineNumber] int a_lineNumber = 0)
@@ -333,13 +333,13 @@ EWSStreamLogger
         // and everything above, including ALL, maps to "INFO". This order relies on ERROR having a
         // lower value than WARN.
         int logLevel = (int)a_logLevel;
-        int errorLevel = (int)ATLogLevel.ERROR;
+        int errorLevel = (int)ATLogLevel.Error;
         if (logLevel <= errorLevel)
         {
             return ErrMessage;
         }
 
-        int warnLevel = (int)ATLogLevel.WARN;
+        int warnLevel = (int)ATLogLevel.Warning;
         if (logLevel <= warnLevel)
         {
             return WarnMessage;

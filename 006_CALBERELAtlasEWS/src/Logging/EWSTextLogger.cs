@@ -21,7 +21,7 @@ EWSTextLogger
      */
     public 
     EWSTextLogger()
-    : base(new StringWriter(), CALBEREL.Atlas.Log.ATLogLevel.ALL)
+    : base(new StringWriter(), CALBEREL.Atlas.Log.ATLogLevel.DebugHigh)
     {
         // Use default level
     }

@@ -49,7 +49,7 @@ namespace CALBEREL.Atlas.EWS.UserPresence
 
                 ATConnectionState state = m_connector.OpenInstantly(true, true).State;
                 // Only Disconnected is treated as failure; any other state counts as success.
-                if (state == ATConnectionState.Disconnected)
+                if (state == ATConnectionState.NotConnected)
                 {
                     Logger.WARNING("Open connector " + state);
                     return false;
@@ -125,7 +125,7 @@ namespace CALBEREL.Atlas.EWS.UserPresence
                 {
                     // The update is bracketed by Attach and Detach on the same wrapper; an
                     // exception in between skips Detach but still disposes the wrapper.
-                    wrapper.Interface.Attach();
+                    wrapper.Interface.Attach(null, false, false);
                     wrapper.Interface.UpdateAppointments2(a_data);
                     wrapper.Interface.Detach();
                 }

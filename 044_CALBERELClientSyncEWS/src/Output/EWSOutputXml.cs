@@ -4,7 +4,6 @@ using System.Security.Policy;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.UserPresence.DbAccess;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 
 namespace CALBEREL.ClientSync.EWS.Output

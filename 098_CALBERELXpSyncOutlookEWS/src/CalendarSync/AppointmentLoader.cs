@@ -54,14 +54,14 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 if (_output == null)
                 {
-                    Logger.WARNING("InvalidReference: output == null.", null, ATLogLevel.WARN);
+                    Logger.WARNING("InvalidReference: output == null.", null, ATLogLevel.Warning);
                     return false;
                 }
 
                 _exchangeServiceProvider = CreateServiceProvider(_calendarUserData);
                 if (_exchangeServiceProvider == null)
                 {
-                    Logger.WARNING("Failed to create exchangeServiceProvider. Exiting...", null, ATLogLevel.WARN);
+                    Logger.WARNING("Failed to create exchangeServiceProvider. Exiting...", null, ATLogLevel.Warning);
                     return false;
                 }
 
@@ -69,7 +69,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             }
             catch (Exception e)
             {
-                Logger.WARNING(e, null, ATLogLevel.WARN);
+                Logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return false;
         }
@@ -135,8 +135,8 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 var result = new CalendarAppointmentListData()
                 {
                     SourceOrigin = "Outlook",
-                    SyncMethod = CalendarSyncMethod.Output,
-                    SyncSource = CalendarSyncSource.Online,
+                    SyncMethod = CalendarSyncMethod.Client,
+                    SyncSource = CalendarSyncSource.ExchangeEWS,
                     Version = 1,
                     SyncStartTime = searchStarted,
                     SyncDays = a_syncDays,
@@ -144,9 +144,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                     ComplexAppointments = new()
                 };
 
-                // The search is given a fixed 30 rather than a_syncDays, so SyncDays in the result
-                // can differ from what was searched.
-                var appointments = EWSCalendarView.DebugSearchCalendarAppointments(new AppointmentLoaderClientFactory(Logger) { ServiceClient = GetService() }, 30, Logger);
+                var appointments = EWSCalendarView.DebugSearchCalendarAppointments(new AppointmentLoaderClientFactory(Logger) { ServiceClient = GetService() }, a_syncDays, Logger);
 
                 result.ComplexAppointments = appointments;
                 return result;
@@ -155,7 +153,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 // Returns null instead of throwing so LoadAppointments reports failure instead of
                 // sending partial data.
-                Logger.WARNING(e, null, ATLogLevel.WARN);
+                Logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return null;
         }

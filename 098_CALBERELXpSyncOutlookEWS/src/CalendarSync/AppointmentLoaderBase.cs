@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.ClientSync.EWS;
 using CALBEREL.ClientSync.EWS.ExchangeAccess;
 using CALBEREL.ClientSync.EWS.Output;
@@ -100,14 +101,14 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 logger.INFO("Get Mailbox address: ");
                 if (EWSClientConfig.GetCurrentProcessUserMailbox(out string? sMailbox))
                 {
-                    logger.TRACE($"Current user mailbox is {sMailbox}.", null, ATLogEventType.Trace, ATLogLevel.DEBUG);
+                    logger.TRACE($"Current user mailbox is {sMailbox}.", null, ATLogEventType.Auto, ATLogLevel.Debug);
                     return sMailbox;
                 }
-                logger.WARNING("Current user mailbox not found.", null, ATLogLevel.WARN);
+                logger.WARNING("Current user mailbox not found.", null, ATLogLevel.Warning);
             }
             catch (Exception e)
             {
-                logger.WARNING(e, null, ATLogLevel.WARN);
+                logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return null;
         }
@@ -137,7 +138,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             }
             catch (Exception e)
             {
-                logger.WARNING(e, null, ATLogLevel.WARN);
+                logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return null;
         }
@@ -173,7 +174,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             }
             catch (Exception e)
             {
-                logger.WARNING(e, null, ATLogLevel.WARN);
+                logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return null;
         }
@@ -186,7 +187,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
         {
             return new EWSCalendarUserData()
             {
-                AuthType = (int)EWSAuthType.Default,
+                AuthType = (int)EWSAuthType.DefaultCredentials,
                 Email = GetEmailAddress(a_logger)
             };
         }
@@ -216,14 +217,14 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 userData = userData.Deserialize(sUserData, logger);
                 if (userData == null)
                 {
-                    logger.WARNING("Failed to read user data from cmdline arg. Unable to continue.", null, ATLogLevel.WARN);
+                    logger.WARNING("Failed to read user data from cmdline arg. Unable to continue.", null, ATLogLevel.Warning);
                     return null;
                 }
                 return userData;
             }
             catch (Exception e)
             {
-                logger.WARNING(e, null, ATLogLevel.WARN);
+                logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return null;
         }
@@ -259,7 +260,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             }
             catch (Exception e)
             {
-                logger.WARNING(e, null, ATLogLevel.WARN);
+                logger.WARNING(e, null, ATLogLevel.Warning);
             }
             return false;
         }

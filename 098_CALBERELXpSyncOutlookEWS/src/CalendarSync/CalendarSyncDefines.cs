@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.EWS.CalendarSync;
-using CALBEREL.Atlas.EWS.DistrSettings;
 using CALBEREL.Atlas.Log;
 using Microsoft.Exchange.WebServices.Data;
 

@@ -5,8 +5,6 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
     using System.Diagnostics.CodeAnalysis;
     using CALBEREL.Atlas.EWS;
     using CALBEREL.Atlas.Log;
-    using CALBEREL.Atlas.Schedule;
-    using CALBEREL.Atlas.TimeZone;
     using CALBEREL.Atlas.UserPresence.CalendarDatabase;
     using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
     using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -75,7 +73,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     e,
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ChangeUtcToUnspecified");
             }
 
@@ -197,7 +195,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     e,
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ChangeUtcToUnspecified");
             }
 

@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.EWS;
 using CALBEREL.Atlas.EWS.CalendarSync;
 using CALBEREL.Atlas.Log;

@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.EWS.CalendarSync;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -37,12 +38,12 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
 
                     switch (recConverterType) 
                     {
-                        case EWSCalendarRecConverterType.UtcTimeZonesInVTIMEZONE:
+                        case EWSCalendarRecConverterType.Occurence:
                             {
                                 recConverter = new EWSCalendarRecUtcConverter(recPattern, tzDef, logger);
                             }
                             break;
-                        case EWSCalendarRecConverterType.UtcFloatingAllDayWithoutTZInformation:
+                        case EWSCalendarRecConverterType.AllDay:
                             {
                                 recConverter = new EWSCalendarRecAllDayConverter(recPattern, tzDef, additionalArg, logger);
                             }

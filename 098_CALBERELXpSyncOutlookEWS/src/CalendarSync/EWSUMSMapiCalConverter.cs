@@ -6,9 +6,6 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
     using CALBEREL.Atlas.EWS;
     using CALBEREL.Atlas.EWS.CalendarSync;
     using CALBEREL.Atlas.Log;
-    using CALBEREL.Atlas.Messaging.MAPI;
-    using CALBEREL.Atlas.Messaging.MAPI.MAPIProperties;
-    using CALBEREL.Atlas.Schedule;
     using CALBEREL.Atlas.UserPresence.CalendarDatabase;
     using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
     using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -56,7 +53,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     "InvalidParameter: objCalendarAppointment == null.",
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ConvertAppointment");
                 return false;
             }
@@ -67,7 +64,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     "InvalidParameter: objCalendarAppointment has invalid type.",
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ConvertAppointment");
                 return false;
             }
@@ -77,7 +74,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.INFO(
                     "SeriesMaster not provided. Nothing to do.",
-                    ATLogLevel.FULL,
+                    null, ATLogLevel.Debug,
                     "ConvertAppointment");
                 return false;
             }
@@ -92,7 +89,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.ERROR(
                     e,
-                    ATLogLevel.BASIC,
+                    null, ATLogLevel.Error,
                     "ConvertAppointment");
             }
             return false;
@@ -112,7 +109,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     "InvalidParameter: objCalendarAppointment == null.",
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ConvertPattern");
                 return false;
             }
@@ -121,7 +118,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.WARNING(
                     "InvalidParameter: objCalendarAppointment has invalid type.",
-                    ATLogLevel.NORMAL,
+                    null, ATLogLevel.Warning,
                     "ConvertPattern");
                 return false;
             }
@@ -130,21 +127,21 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.INFO(
                     "SeriesMaster not provided. Nothing to do.",
-                    ATLogLevel.FULL,
+                    null, ATLogLevel.Debug,
                     "ConvertPattern");
                 return false;
             }
 
             try
             {
-                byte[] calAppointmentRecurrencePattern = seriesMaster.GetExtendedBinaryPropertySafe((int)UserPresenceMAPIProperty.PidLidAppointmentRecur, Logger); // PidLidAppointmentRecur
+                byte[] calAppointmentRecurrencePattern = seriesMaster.GetExtendedBinaryPropertySafe(PidLidAppointmentRecur, Logger); // PidLidAppointmentRecur
                 // A master without a recurrence blob is treated as success with no pattern set,
                 // unlike a blob that fails to parse.
                 if (null == calAppointmentRecurrencePattern)
                 {
                     Logger.INFO(
                         "SeriesMaster lacks property PidLidAppointmentRecur.",
-                        ATLogLevel.FULL,
+                        null, ATLogLevel.Debug,
                         "ConvertPattern");
                     return true;
                 }
@@ -155,7 +152,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 {
                     Logger.WARNING(
                         "O365CalendarRecLoader() Parse of pattern bytes failed.",
-                        ATLogLevel.NORMAL,
+                        null, ATLogLevel.Warning,
                         "ConvertPattern");
                     return false;
                 }
@@ -163,7 +160,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 // The time zone stays null when the property is absent or cannot be parsed;
                 // conversion still goes on with it null.
                 UMSMAPICalWrapper.CalTimeZoneDefinition tz = null;
-                byte[] tzBytes = seriesMaster.GetExtendedBinaryPropertySafe((int)UserPresenceMAPIProperty.PidLidAppointmentTimeZoneDefinitionRecur, Logger); // PidLidAppointmentTimeZoneDefinitionRecur
+                byte[] tzBytes = seriesMaster.GetExtendedBinaryPropertySafe(PidLidAppointmentTimeZoneRecur, Logger); // PidLidAppointmentTimeZoneDefinitionRecur
 
                 if (null != tzBytes)
                 {
@@ -180,7 +177,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                     Logger.WARNING(
                         string.Format("Unable to create pattern blob from calAppointmentPattern for Appoinment({0}).",
                                        calAppointment),
-                        ATLogLevel.NORMAL,
+                        null, ATLogLevel.Warning,
                         "ConvertPattern");
                     return false;
                 }
@@ -200,7 +197,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.ERROR(
                     e,
-                    ATLogLevel.BASIC,
+                    null, ATLogLevel.Error,
                     "ConvertPattern");
             }
             return false;
@@ -219,7 +216,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.INFO(
                     "SingleInstance not provided. Nothing to do.",
-                    ATLogLevel.FULL,
+                    null, ATLogLevel.Debug,
                     "GetTimeZoneId");
                 return null;
             }
@@ -244,7 +241,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 Logger.ERROR(
                     e,
-                    ATLogLevel.BASIC,
+                    null, ATLogLevel.Error,
                     "GetTimeZoneId");
             }
             return null;

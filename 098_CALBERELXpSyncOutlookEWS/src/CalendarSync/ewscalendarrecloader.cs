@@ -139,16 +139,16 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 switch (a_pattern.RecurFrequency)
                 {
-                    case CalRecurFrequency.calRecurFrequency_daily: return CalendarRecurrenceFrequency.DAILY;
-                    case CalRecurFrequency.calRecurFrequency_weekly: return CalendarRecurrenceFrequency.WEEKLY;
-                    case CalRecurFrequency.calRecurFrequency_monthly: return CalendarRecurrenceFrequency.MONTHLY;
-                    case CalRecurFrequency.calRecurFrequency_yearly: return CalendarRecurrenceFrequency.YEARLY;
+                    case CalRecurFrequency.calRecurFrequency_daily: return CalendarRecurrenceFrequency.Daily;
+                    case CalRecurFrequency.calRecurFrequency_weekly: return CalendarRecurrenceFrequency.Weekly;
+                    case CalRecurFrequency.calRecurFrequency_monthly: return CalendarRecurrenceFrequency.Monthly;
+                    case CalRecurFrequency.calRecurFrequency_yearly: return CalendarRecurrenceFrequency.Yearly;
                 }
             }
             catch { }
             // An unmapped or unreadable frequency maps to UNKNOWN. In contrast, the pattern type
             // falls back to DAILY and the first day of the week falls back to SUNDAY.
-            return CalendarRecurrenceFrequency.UNKNOWN;
+            return CalendarRecurrenceFrequency.Undefined;
         }
         private static CalendarRecurrencePatternType getPatternType(CalRecurrencePattern a_pattern)
         {
@@ -156,18 +156,18 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 switch (a_pattern.PatternType)
                 {
-                    case CalPatternType.calPatternType_day: return CalendarRecurrencePatternType.DAILY;
-                    case CalPatternType.calPatternType_week: return CalendarRecurrencePatternType.WEEKLY;
-                    case CalPatternType.calPatternType_month: return CalendarRecurrencePatternType.MONTHLY;
-                    case CalPatternType.calPatternType_monthNth: return CalendarRecurrencePatternType.MONTH_NTH;
-                    case CalPatternType.calPatternType_monthEnd: return CalendarRecurrencePatternType.MONTH_END;
-                    case CalPatternType.calPatternType_HjMonth: return CalendarRecurrencePatternType.HJ_MONTH;
-                    case CalPatternType.calPatternType_HjMonthNth: return CalendarRecurrencePatternType.HJ_MONTH_NTH;
-                    case CalPatternType.calPatternType_yearly: return CalendarRecurrencePatternType.YEARLY;
+                    case CalPatternType.calPatternType_day: return CalendarRecurrencePatternType.Day;
+                    case CalPatternType.calPatternType_week: return CalendarRecurrencePatternType.Week;
+                    case CalPatternType.calPatternType_month: return CalendarRecurrencePatternType.Month;
+                    case CalPatternType.calPatternType_monthNth: return CalendarRecurrencePatternType.MonthNth;
+                    case CalPatternType.calPatternType_monthEnd: return CalendarRecurrencePatternType.MonthEnd;
+                    case CalPatternType.calPatternType_HjMonth: return CalendarRecurrencePatternType.HjMonth;
+                    case CalPatternType.calPatternType_HjMonthNth: return CalendarRecurrencePatternType.HjMonthNth;
+                    case CalPatternType.calPatternType_yearly: return CalendarRecurrencePatternType.Month;
                 }
             }
             catch { }
-            return CalendarRecurrencePatternType.DAILY;
+            return CalendarRecurrencePatternType.Day;
         }
         private static Tuple<int, int> getPatternTypeSpecific(CalRecurrencePattern a_pattern)
         {
@@ -200,28 +200,28 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
 
                 switch (a_pattern.FirstDOW)
                 {
-                    case CalFirstDOW.DOW_SUNDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.SUNDAY;
-                    case CalFirstDOW.DOW_MONDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.MONDAY;
-                    case CalFirstDOW.DOW_TUESDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.TUESDAY;
-                    case CalFirstDOW.DOW_WEDNESDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.WEDNESDAY;
-                    case CalFirstDOW.DOW_THURSDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.THURSDAY;
-                    case CalFirstDOW.DOW_FRIDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.FRIDAY;
-                    case CalFirstDOW.DOW_SATURDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.SATURDAY;
+                    case CalFirstDOW.DOW_SUNDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Sunday;
+                    case CalFirstDOW.DOW_MONDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Monday;
+                    case CalFirstDOW.DOW_TUESDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Tuesday;
+                    case CalFirstDOW.DOW_WEDNESDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Wednesday;
+                    case CalFirstDOW.DOW_THURSDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Thursday;
+                    case CalFirstDOW.DOW_FRIDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Friday;
+                    case CalFirstDOW.DOW_SATURDAY: return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarFirstDayOfWeek.Saturday;
                 }
             }
             catch { }
-            return CalendarFirstDayOfWeek.SUNDAY;
+            return CalendarFirstDayOfWeek.Sunday;
         }
         private static CalendarRecurrenceEndType getRecurrenceEndType(Int32 a_endType)
         {
             switch (a_endType)
             {
-                case (Int32)CalEndType.endtype_count: return CalendarRecurrenceEndType.AFTER_OCCURENCES;
-                case (Int32)CalEndType.endtype_enddate: return CalendarRecurrenceEndType.AT_DATE;
+                case (Int32)CalEndType.endtype_count: return CalendarRecurrenceEndType.EndAfterOccurrences;
+                case (Int32)CalEndType.endtype_enddate: return CalendarRecurrenceEndType.EndAfterDate;
             }
             // Every value other than count and end date, including unexpected ones, is treated as
             // never ending.
-            return CalendarRecurrenceEndType.NEVER_ENDS;//any other
+            return CalendarRecurrenceEndType.NoEndDate;//any other
         }
         private static CALBEREL.Atlas.UserPresence.CalendarSync.CalendarType getCalendarType(Int32 nCalendarType, IATLog a_logger)
         {
@@ -239,7 +239,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 logger.WARNING(excp);
             }
-            return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarType.CAL_DEFAULT;
+            return CALBEREL.Atlas.UserPresence.CalendarSync.CalendarType.Default;
         }
         private static DateTime getNormalized(DateTime a_src)
         {
@@ -558,7 +558,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 RecurrenceEndKind_t endKind = recPattern.Value.RecurrenceEndKind;
                 // The end-time comparison matters only for patterns that end by date. Every other
                 // end kind returns true at this point.
-                if(RecurrenceEndKind_t.end_by_date != endKind)
+                if(RecurrenceEndKind_t.EndByDate != endKind)
                 {
                     return true;
                 }

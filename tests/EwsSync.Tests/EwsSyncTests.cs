@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.EWS.Logging;
+using CALBEREL.ClientSync.EWS;
+using CALBEREL.ClientSync.EWS.ExchangeAccess;
+using CALBEREL.XpSyncOutlookEWS;
+using Xunit;
+
+namespace EwsSync.Tests
+{
+    /// <summary>
+    /// XpSyncOutlookEWS and its libraries against the EWS stand-in, which serves the calendar file that
+    /// EWS_STANDIN_URL names (built here: a single, an all-day and a daily meeting whose third instance moved, and one 10 days ahead).
+    /// </summary>
+    public class EwsSyncTests
+    {
+        static readonly DateTime Day1 = DateTime.UtcNow.Date.AddDays(1);
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "EwsSync.Tests." + Guid.NewGuid().ToString("N"));
+        static readonly string CalendarFile = WriteCalendar();
+
+        static string Z(DateTime value) => value.ToString("yyyy-MM-ddTHH:mm:ssZ");
+
+        static int R(DateTime value) => (int)(value - new DateTime(1601, 1, 1)).TotalMinutes;
+
+        /// <summary>[MS-OXOCAL] AppointmentRecurrencePattern: daily 08:00-08:15, 5 times, the 3rd moved to 13:00.</summary>
+        static byte[] RecurBlob(DateTime original, DateTime moved)
+        {
+            var stream = new MemoryStream();
+            var w = new BinaryWriter(stream);
+            foreach (int v in new[] { 0x3004, 0x3004, 0x200A, 0, 0 }) w.Write((ushort)v);
+            foreach (int v in new[] { 0, 1440, 0, 0x2022, 5, 1, 1, R(original.Date), 1, R(moved.Date), R(Day1), R(Day1.AddDays(4)), 0x3006, 0x3009, 480, 495 }) w.Write(v);
+            w.Write((ushort)1);
+            foreach (int v in new[] { R(moved), R(moved.AddMinutes(15)), R(original) }) w.Write(v);
+            w.Write((ushort)0);
+            foreach (int v in new[] { 0, 4, 0, 0, 0 }) w.Write(v); // ReservedBlock1, ChangeHighlight, ReservedBlockEE1, ReservedBlock2
+            return stream.ToArray();
+        }
+
+        /// <summary>[MS-OXOCAL] TimeZoneDefinition of the zone UTC.</summary>
+        static byte[] UtcZoneBlob()
+        {
+            var stream = new MemoryStream();
+            var w = new BinaryWriter(stream);
+            w.Write((byte)2); w.Write((byte)1); w.Write((ushort)12); w.Write((ushort)2); w.Write((ushort)3); w.Write(Encoding.Unicode.GetBytes("UTC"));
+            w.Write((ushort)1); w.Write((byte)2); w.Write((byte)1); w.Write((ushort)0x3E); w.Write((ushort)2); w.Write((ushort)2007);
+            w.Write(new byte[14 + 12 + 32]);
+            return stream.ToArray();
+        }
+
+        static string WriteCalendar()
+        {
+            Directory.CreateDirectory(Dir);
+            DateTime original = Day1.AddDays(2).AddHours(8), moved = Day1.AddDays(2).AddHours(13);
+            const string set = "PropertySetId=\"00062002-0000-0000-c000-000000000046\"";
+            string path = Path.Combine(Dir, "calendar.xml");
+            File.WriteAllText(path, $@"<Calendar>
+  <Appointment Id=""single1"" Subject=""Review"" Start=""{Z(Day1.AddHours(9))}"" End=""{Z(Day1.AddHours(10))}"" StartTimeZone=""UTC"">
+    <Organizer Name=""Ann"" Address=""ann@example.test""/>
+  </Appointment>
+  <Appointment Id=""later1"" Subject=""Later"" Start=""{Z(Day1.AddDays(9))}"" End=""{Z(Day1.AddDays(9).AddHours(1))}"" StartTimeZone=""UTC""/>
+  <Appointment Id=""allday1"" Subject=""Holiday"" Start=""{Z(Day1.AddDays(1))}"" End=""{Z(Day1.AddDays(2))}"" StartTimeZone=""UTC"" IsAllDayEvent=""true""/>
+  <Appointment Id=""series1"" Subject=""Standup"" Start=""{Z(Day1.AddHours(8))}"" End=""{Z(Day1.AddHours(8).AddMinutes(15))}"" StartTimeZone=""UTC"">
+    <DailyPattern Interval=""1"" NumberOfOccurrences=""5""/>
+    <Exception OriginalStart=""{Z(original)}"" Start=""{Z(moved)}"" End=""{Z(moved.AddMinutes(15))}""/>
+    <ExtendedProperty {set} Id=""0x8216"" Type=""Binary"" Value=""{Convert.ToBase64String(RecurBlob(original, moved))}""/>
+    <ExtendedProperty {set} Id=""0x8260"" Type=""Binary"" Value=""{Convert.ToBase64String(UtcZoneBlob())}""/>
+  </Appointment>
+</Calendar>");
+            Environment.SetEnvironmentVariable("EWS_STANDIN_URL", path);
+            return path;
+        }
+
+        /// <summary>Runs XpSyncOutlookEWS.exe's Main and returns the one file it wrote.</summary>
+        static string RunSync(params string[] options)
+        {
+            Assert.True(File.Exists(CalendarFile));
+            string outDir = Directory.CreateDirectory(Path.Combine(Dir, Guid.NewGuid().ToString("N"))).FullName;
+            typeof(XpSyncOptions).Assembly.EntryPoint.Invoke(null, new object[] { options.Concat(new[] { "-of", "-od=" + outDir }).ToArray() });
+            return File.ReadAllText(Assert.Single(Directory.GetFiles(outDir)));
+        }
+
+        [Fact]
+        public void SyncWritesTheCalendarOfTheNextDaysToTheOutputDirectory()
+        {
+            string written = RunSync("-sd=7");
+            Assert.Contains("SyncDays: 7", written);
+            Assert.Contains("3. Appointments received.", written); // single, all-day, one series; not the one in 10 days
+        }
+
+        [Fact]
+        public void RecurringMeetingWithExceptionComesOutExpanded()
+        {
+            string written = RunSync("-sd=7", "-vb", "-c2s");
+            string[] standups = written.Split(new[] { "CalendarSourceAppointment" }, StringSplitOptions.None).Where(a => a.Contains("Subject(Standup)"))
+                .Select(a => Regex.Match(a, @"StartTime\(([^)]*) Utc\)").Groups[1].Value).ToArray();
+            string[] expected = new[] { 0, 1, 2, 3, 4 }.Select(d => Day1.AddDays(d).AddHours(d == 2 ? 13 : 8).ToString()).ToArray();
+            Assert.Equal(expected, standups);
+            Assert.Contains("Subject(Review)", written);
+            Assert.Matches(@"Subject\(Holiday\)(.|\n)*?AllDayEvent\(true\)", written);
+        }
+
+        [Fact]
+        public void UnknownOptionIsLeftOutAndAMalformedOneFailsTheParseWithAWarning()
+        {
+            var log = new EWSTextLogger();
+            XpSyncOptions options = XpSyncOptions.Match(new[] { "-sd=7", "-of", "-bogus" }, log);
+            Assert.Equal(7, options.SyncDays);
+            Assert.Equal(XpSyncOutputOptions.WriteFile, options.OutputOptions);
+            Assert.Equal("", log.ToDisplayString());
+
+            Assert.Null(XpSyncOptions.Match(new[] { "-sd=abc", "-of" }, log));
+            Assert.Contains("WARN: XpSyncOptions.ParseArgs failed. Args passed(2).", log.ToDisplayString());
+            Assert.Equal(0, XpSyncOptions.Match(new[] { "-sd=20000" }, log).SyncDays); // out of range: the run ends
+        }
+
+        [Fact]
+        public void ServiceProviderFollowsTheAuthTypeOfTheUserData()
+        {
+            Assert.True(File.Exists(CalendarFile));
+            var log = new EWSTextLogger();
+            EWSCalendarUserData Data(EWSAuthType type, string tenant) =>
+                new EWSCalendarUserData { AuthType = (int)type, Email = "ann@example.test", TenantId = tenant, AppId = new ATGuid(Guid.NewGuid()) };
+
+            using (IEWSExchangeServiceProvider windows = EWSServiceCreator.CreateServiceProvider(Data(EWSAuthType.DefaultCredentials, null), log))
+            {
+                Assert.IsType<EWSDefaultServiceProvider>(windows);
+                var service = windows.GetService();
+                Assert.True(service.UseDefaultCredentials);
+                Assert.Equal(new Uri(CalendarFile), service.Url);
+            }
+            Assert.Null(EWSServiceCreator.CreateServiceProvider(Data(EWSAuthType.NetworkCredentials, null), log));
+            Assert.Contains("AuthType.NetworkCredentials not supported yet.", log.ToDisplayString());
+            Assert.IsType<EWSO365ServiceProvider>(EWSServiceCreator.CreateServiceProvider(Data(EWSAuthType.O365, "tenant.example"), log));
+            Assert.Null(EWSServiceCreator.CreateServiceProvider(Data(EWSAuthType.O365, null), log));
+        }
+    }
+}
