@@ -53,7 +53,7 @@ namespace CALBEREL.Dashboard.Client
 		int									m_modalityFlags				= 0;
 
 		static readonly Tuple<ModalityState, ChannelState> m_invalidAudioState = Tuple.Create<ModalityState, ChannelState> (
-				(ModalityState) - 1, (ChannelState) - 1);
+				(ModalityState) (-1), (ChannelState) (-1));
 		static readonly Tuple<ModalityState, ChannelState> m_disconnectedAudioState = Tuple.Create<ModalityState, ChannelState> (
 				ModalityState.Disconnected, ChannelState.None);
 
@@ -147,14 +147,14 @@ namespace CALBEREL.Dashboard.Client
 					partner = new ATUri (PrimaryAudioUri.Item1);
 				}
 				else if (CnoServices.IsNumber (PrimaryAudioUri.Item2)) {
-					partner = new ATUri (PrimaryAudioUri.Item2, ATUri.UriKind.E164);
+					partner = new ATUri (PrimaryAudioUri.Item2, ATUri.UriKind.Tel_E164);
 				}
 			}
 			if (partner == null && PrimaryContact != null && !String.IsNullOrWhiteSpace (PrimaryContact.EMAIL1)) {
-				partner = new ATUri (PrimaryContact.EMAIL1, ATUri.UriKind.Email);
+				partner = new ATUri (PrimaryContact.EMAIL1, ATUri.UriKind.Mailto);
 			}
-			return new DBConversationStatus (state: state, origin: origin, media: media, connected: AudioStarted, disconnected: AudioFinished,
-					partner: partner, conference: IsConference);
+			return new DBConversationStatus (state, origin, media, AudioStarted, AudioFinished,
+					partner, IsConference);
 		}
 
 		internal int BeginUpdate ()
@@ -397,7 +397,7 @@ namespace CALBEREL.Dashboard.Client
 				catch (Exception ex) {
 					// Any failure inside the lock is logged; the flags gathered up to that point
 					// are still returned.
-					LyncAdapter.Log.ERROR (ex);
+					Log.Common.ERROR (ex);
 				}
 			}
 

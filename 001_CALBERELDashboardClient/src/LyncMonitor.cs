@@ -277,7 +277,7 @@ namespace CALBEREL.Dashboard.Client
 				// re-subscribes cleanly instead of attaching every handler twice.
 				Stop(false);
 
-				LyncAdapter.Log.INFO(string.Format("LyncMonitor.Start"));
+				Log.Common.INFO(string.Format("LyncMonitor.Start"));
 
 				var lync = LyncClient.GetClient(false);
 
@@ -316,7 +316,7 @@ namespace CALBEREL.Dashboard.Client
 				// while signed in. They are marked as already existing.
 				UpdateConversations();
 
-				LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Start: LYNC CONNECTED success, state={0}", lync.State));
+				Log.Common.INFO(() => string.Format("LyncMonitor.Start: LYNC CONNECTED success, state={0}", lync.State));
 
 				return;
 			}
@@ -324,19 +324,19 @@ namespace CALBEREL.Dashboard.Client
 			{
 				Stop(false);
 
-				LyncAdapter.Log.TRACE(ex);
+				Log.Common.TRACE(ex);
 			}
 			catch (NotStartedByUserException ex)
 			{
 				Stop(false);
 
-				LyncAdapter.Log.TRACE(ex);
+				Log.Common.TRACE(ex);
 			}
 			catch (Exception ex)
 			{
 				Stop(false);
 
-				LyncAdapter.Log.ERROR(() => string.Format("LyncMonitor.Start: {0}", ex));
+				Log.Common.ERROR(() => string.Format("LyncMonitor.Start: {0}", ex));
 			}
 			finally
 			{
@@ -371,7 +371,7 @@ namespace CALBEREL.Dashboard.Client
 				if (lync == null) // already stopped?
 					return;
 
-				LyncAdapter.Log.INFO("LyncMonitor.Stop, LYNC DISCONNECTED");
+				Log.Common.INFO("LyncMonitor.Stop, LYNC DISCONNECTED");
 
 				lync.StateChanged -= Lync_StateChanged;
 				lync.ClientDisconnected -= Lync_ClientDisconnected;
@@ -393,7 +393,7 @@ namespace CALBEREL.Dashboard.Client
 			}
 			catch (Exception ex)
 			{
-				LyncAdapter.Log.TRACE(ex);
+				Log.Common.TRACE(ex);
 			}
 			finally
 			{
@@ -409,7 +409,7 @@ namespace CALBEREL.Dashboard.Client
 				// keeps a failing tick from surfacing on the timer thread.
 				if (AutoStart && !IsStarted)
 				{
-					LyncAdapter.Log.INFO("LyncMonitor.AutoStart: pending...");
+					Log.Common.INFO("LyncMonitor.AutoStart: pending...");
 					Start();
 				}
 			}
@@ -419,11 +419,11 @@ namespace CALBEREL.Dashboard.Client
 		}
 		private void Lync_SignInDelayed(object sender, SignInDelayedEventArgs e)
 		{
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Lync_SignInDelayed: EstimatedStartDelay={0}, StatusCode={1}", e.EstimatedStartDelay, e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Lync_SignInDelayed: EstimatedStartDelay={0}, StatusCode={1}", e.EstimatedStartDelay, e.StatusCode));
 		}
 		private void Lync_ClientDisconnected(object sender, EventArgs e)
 		{
-			LyncAdapter.Log.INFO("LyncMonitor.Lync_ClientDisconnected");
+			Log.Common.INFO("LyncMonitor.Lync_ClientDisconnected");
 
 			var oldState = m_lastState;
 			Stop(false);
@@ -438,7 +438,7 @@ namespace CALBEREL.Dashboard.Client
 
 		private void Lync_StateChanged(object sender, ClientStateChangedEventArgs e)
 		{
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Lync_StateChanged: {0}->{1}, StatusCode={2}", e.OldState, e.NewState, e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Lync_StateChanged: {0}->{1}, StatusCode={2}", e.OldState, e.NewState, e.StatusCode));
 
 			var oldState = m_lastState;
 			var newState = e.NewState;
@@ -467,7 +467,7 @@ namespace CALBEREL.Dashboard.Client
 
 		private void ConversationManager_ConversationRemoved(object sender, ConversationManagerEventArgs e)
 		{
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.ConversationManager_ConversationRemoved: {0}", e.Conversation.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.ConversationManager_ConversationRemoved: {0}", e.Conversation.TraceObject()));
 
 			// Removal runs on the task queue, in the same order as adds and delayed change checks,
 			// instead of on the SDK event thread.
@@ -517,7 +517,7 @@ namespace CALBEREL.Dashboard.Client
 					ATCSServices.SaveInvoke(OnConversationChange, this, new LyncConversationEventArgs(lc, changed.Value));
 			}
 
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.RemoveConversation: changed={0}, {1}", changed, lc));
+			Log.Common.INFO(() => string.Format("LyncMonitor.RemoveConversation: changed={0}, {1}", changed, lc));
 
 			if (a_fireEvent)
 				ATCSServices.SaveInvoke(OnConversationRemove, this, new LyncConversationEventArgs(lc, LyncConversation.Changed.Empty));
@@ -525,7 +525,7 @@ namespace CALBEREL.Dashboard.Client
 
 		private void ConversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
 		{
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.ConversationManager_ConversationAdded: {0}", e.Conversation.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.ConversationManager_ConversationAdded: {0}", e.Conversation.TraceObject()));
 
 			m_queue.EnqueueAction(
 				() =>
@@ -544,7 +544,7 @@ namespace CALBEREL.Dashboard.Client
 			// handler twice.
 			if (m_conversations.ContainsKey(a_conv))
 			{
-				LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AddConversation: existing conversation ignored {0}", a_conv.TraceObject()));
+				Log.Common.INFO(() => string.Format("LyncMonitor.AddConversation: existing conversation ignored {0}", a_conv.TraceObject()));
 				return;
 			}
 
@@ -564,7 +564,7 @@ namespace CALBEREL.Dashboard.Client
 			var lc = new LyncConversation(this, a_conv, InitAudioVideo, DeinitAudioVideo, InitWindow, DeinitWindow, a_alreadyExisting);
 			m_conversations[a_conv] = lc;
 
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AddConversation: {0}", lc));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AddConversation: {0}", lc));
 
 			ATCSServices.SaveInvoke(OnConversationAdd, this, new LyncConversationEventArgs(lc, LyncConversation.Changed.Empty));
 		}
@@ -626,21 +626,21 @@ namespace CALBEREL.Dashboard.Client
 		private void Conversation_StateChanged(object sender, ConversationStateChangedEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_StateChanged({0}): {1}->{2}, StatusCode={3}", conv.TraceObject(), e.OldState, e.NewState, e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_StateChanged({0}): {1}->{2}, StatusCode={3}", conv.TraceObject(), e.OldState, e.NewState, e.StatusCode));
 
             FireConversationChange(conv);
 		}
 		private void Conversation_PropertyChanged(object sender, ConversationPropertyChangedEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_PropertyChanged({0}): {1}={2}", conv.TraceObject(), e.Property, e.Value??"<null>"));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_PropertyChanged({0}): {1}={2}", conv.TraceObject(), e.Property, e.Value??"<null>"));
 
             FireConversationChange(conv);
 		}
 		private void Conversation_ParticipantRemoved(object sender, ParticipantCollectionChangedEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ParticipantRemoved({0}): {1}: {2}", conv.TraceObject(), e.Participant.TraceObject(), e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ParticipantRemoved({0}): {1}: {2}", conv.TraceObject(), e.Participant.TraceObject(), e.StatusCode));
 
 			// Participant handlers are detached here, and attached in ParticipantAdded. Nothing
 			// detaches them when a whole conversation is removed.
@@ -653,7 +653,7 @@ namespace CALBEREL.Dashboard.Client
 		private void Conversation_ParticipantAdded(object sender, ParticipantCollectionChangedEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ParticipantAdded({0}): {1}: {2}", conv.TraceObject(), e.Participant.TraceObject(), e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ParticipantAdded({0}): {1}: {2}", conv.TraceObject(), e.Participant.TraceObject(), e.StatusCode));
 
 			e.Participant.ActionAvailabilityChanged			+= Participant_ActionAvailabilityChanged;
 			e.Participant.IsMutedChanged					+= Participant_IsMutedChanged;
@@ -664,42 +664,42 @@ namespace CALBEREL.Dashboard.Client
 		private void Conversation_InitialContextSent(object sender, InitialContextEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_InitialContextSent({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_InitialContextSent({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
 
             FireConversationChange(conv);
         }
 		private void Conversation_InitialContextReceived(object sender, InitialContextEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_InitialContextReceived({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_InitialContextReceived({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
 
             FireConversationChange(conv);
         }
 		private void Conversation_ConversationContextLinkClicked(object sender, InitialContextEventArgs e)
 		{
 			var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ConversationContextLinkClicked({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ConversationContextLinkClicked({0}): Id={1}: {2}", conv.TraceObject(), e.ApplicationId??"0", e.ApplicationData??""));
 
 			FireConversationChange(conv);
 		}
 		private void Conversation_ContextDataSent(object sender, ContextEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ContextDataSent({0}): Id={1}: {2}/{3}", conv.TraceObject(), e.ApplicationId??"0", e.ContextDataType??"?", e.ContextData??""));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ContextDataSent({0}): Id={1}: {2}/{3}", conv.TraceObject(), e.ApplicationId??"0", e.ContextDataType??"?", e.ContextData??""));
 
             FireConversationChange(conv);
         }
 		private void Conversation_ContextDataReceived(object sender, ContextEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ContextDataReceived({0}): Id={1}: {2}/{3}", conv.TraceObject(), e.ApplicationId??"0", e.ContextDataType??"?", e.ContextData??""));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ContextDataReceived({0}): Id={1}: {2}/{3}", conv.TraceObject(), e.ApplicationId??"0", e.ContextDataType??"?", e.ContextData??""));
 
             FireConversationChange(conv);
         }
 		private void Conversation_ActionAvailabilityChanged(object sender, ConversationActionAvailabilityEventArgs e)
 		{
 		    var conv = sender as Microsoft.Lync.Model.Conversation.Conversation;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", conv.TraceObject(), e.Action, e.IsAvailable));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", conv.TraceObject(), e.Action, e.IsAvailable));
 
             FireConversationChange(conv);
         }
@@ -709,21 +709,21 @@ namespace CALBEREL.Dashboard.Client
 		private void Participant_PropertyChanged(object sender, ParticipantPropertyChangedEventArgs e)
 		{
 			var part = sender as Participant;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Participant_PropertyChanged({0}): {1}", part.TraceObject(), e.Property));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Participant_PropertyChanged({0}): {1}", part.TraceObject(), e.Property));
 
             FireConversationChange(part);
         }
 		private void Participant_IsMutedChanged(object sender, MutedChangedEventArgs e)
 		{
 			var part = sender as Participant;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Participant_IsMutedChanged({0}): muted={1}", part.TraceObject(), e.IsMuted));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Participant_IsMutedChanged({0}): muted={1}", part.TraceObject(), e.IsMuted));
 
             FireConversationChange(part);
 		}
 		private void Participant_ActionAvailabilityChanged(object sender, ParticipantActionAvailabilityChangedEventArgs e)
 		{
 		    var part = sender as Participant;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", part.TraceObject(), e.Action, e.IsAvailable));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", part.TraceObject(), e.Action, e.IsAvailable));
 
             FireConversationChange(part);
         }
@@ -733,42 +733,42 @@ namespace CALBEREL.Dashboard.Client
 		private void AudioVideo_StreamStateChanged(object sender, StreamStateChangedEventArgs e)
 		{
 			var av = sender as AVModality;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AudioVideo_StreamStateChanged({0}): direction={1}, active={2}", av.TraceObject(), e.Direction, e.IsActive));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AudioVideo_StreamStateChanged({0}): direction={1}, active={2}", av.TraceObject(), e.Direction, e.IsActive));
 
             FireConversationChange(av);
         }
 		private void AudioVideo_ModalityStateChanged(object sender, ModalityStateChangedEventArgs e)
 		{
 			var av = sender as AVModality;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AudioVideo_ModalityStateChanged({0}): {1}->{2}, StatusCode={3}", av.TraceObject(), e.OldState, e.NewState, e.StatusCode));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AudioVideo_ModalityStateChanged({0}): {1}->{2}, StatusCode={3}", av.TraceObject(), e.OldState, e.NewState, e.StatusCode));
 
             FireConversationChange(av);
 		}
 		private void AudioVideo_IsContributingChanged(object sender, IsContributingChangedEventArgs e)
 		{
 			var av = sender as AVModality;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AudioVideo_ModalityStateChanged({0}): contributing={1}", av.TraceObject(), e.IsContributing));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AudioVideo_ModalityStateChanged({0}): contributing={1}", av.TraceObject(), e.IsContributing));
 
             FireConversationChange(av);
 		}
 		private void AudioVideo_AVModalityPropertyChanged(object sender, ModalityPropertyChangedEventArgs e)
 		{
 			var av = sender as AVModality;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AudioVideo_AVModalityPropertyChanged({0}): {1}", av.TraceObject(), e.Property));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AudioVideo_AVModalityPropertyChanged({0}): {1}", av.TraceObject(), e.Property));
 
             FireConversationChange(av);
         }
 		private void AudioVideo_ActionAvailabilityChanged(object sender, ModalityActionAvailabilityChangedEventArgs e)
 		{
 		    var av = sender as AVModality;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", av.TraceObject(), e.Action, e.IsAvailable));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Conversation_ActionAvailabilityChanged({0}): {1}={2}", av.TraceObject(), e.Action, e.IsAvailable));
 
             FireConversationChange(av);
         }
 		private void AudioVideo_AudioChannelStateChanged(object sender, ChannelStateChangedEventArgs e)
 		{
 		    var ac = sender as Microsoft.Lync.Model.Conversation.AudioVideo.AudioChannel;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.AudioVideo_AudioChannelStateChanged({0}): {1}->{2}", ac.TraceObject(), e.OldState, e.NewState));
+			Log.Common.INFO(() => string.Format("LyncMonitor.AudioVideo_AudioChannelStateChanged({0}): {1}->{2}", ac.TraceObject(), e.OldState, e.NewState));
 
             FireConversationChange(ac);
         }
@@ -778,7 +778,7 @@ namespace CALBEREL.Dashboard.Client
 		private void Window_NeedsSizeChange(object sender, ConversationWindowNeedsSizeChangeEventArgs e)
 		{
 			var wnd = sender as ConversationWindow;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Window_NeedsSizeChange({0})", wnd.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Window_NeedsSizeChange({0})", wnd.TraceObject()));
 
 			try
 			{
@@ -799,7 +799,7 @@ namespace CALBEREL.Dashboard.Client
 		private void Window_NeedsAttention(object sender, ConversationWindowNeedsAttentionEventArgs e)
 		{
 			var wnd = sender as ConversationWindow;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Window_NeedsSizeChange({0})", wnd.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Window_NeedsSizeChange({0})", wnd.TraceObject()));
 
 			try
 			{
@@ -816,14 +816,14 @@ namespace CALBEREL.Dashboard.Client
 		private void Window_ActionAvailabilityChanged(object sender, ConversationWindowActionAvailabilityChangedEventArgs e)
 		{
 			var wnd = sender as ConversationWindow;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Window_ActionAvailabilityChanged({0})", wnd.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Window_ActionAvailabilityChanged({0})", wnd.TraceObject()));
 
 			FireConversationChange(wnd);
 		}
 		private void Window_InformationChanged(object sender, ConversationWindowInformationChangedEventArgs e)
 		{
 			var wnd = sender as ConversationWindow;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Window_InformationChanged({0})", wnd.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Window_InformationChanged({0})", wnd.TraceObject()));
 
 			FireConversationChange(wnd);
 		}
@@ -831,7 +831,7 @@ namespace CALBEREL.Dashboard.Client
 		private void Window_StateChanged(object sender, ConversationWindowStateChangedEventArgs e)
 		{
 			var wnd = sender as ConversationWindow;
-			LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Window_StateChanged({0})", wnd.TraceObject()));
+			Log.Common.INFO(() => string.Format("LyncMonitor.Window_StateChanged({0})", wnd.TraceObject()));
 
 			FireConversationChange(wnd);
 		}
@@ -906,7 +906,7 @@ namespace CALBEREL.Dashboard.Client
 								var changed = lc.EndUpdate(beginUpdate);
 								if (changed != LyncConversation.Changed.Empty)
 								{
-									LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.FireConversationChange: changed={0}, {1}", changed, lc));
+									Log.Common.INFO(() => string.Format("LyncMonitor.FireConversationChange: changed={0}, {1}", changed, lc));
 									ATCSServices.SaveInvoke(OnConversationChange, this, new LyncConversationEventArgs(lc, changed));
 								}
 							}
@@ -928,7 +928,7 @@ namespace CALBEREL.Dashboard.Client
 				{
 					if (FindConversation(conv) == null)
 					{
-						LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.UpdateCalls: UpdateConversations {0}", conv.TraceObject()));
+						Log.Common.INFO(() => string.Format("LyncMonitor.UpdateCalls: UpdateConversations {0}", conv.TraceObject()));
 						AddConversation(conv, true);
 					}
 				}
@@ -942,16 +942,16 @@ namespace CALBEREL.Dashboard.Client
 		{
 			try
 			{
-				LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Poll: count={0}", m_conversations.Count));
+				Log.Common.INFO(() => string.Format("LyncMonitor.Poll: count={0}", m_conversations.Count));
 
 				foreach (var conv in m_conversations.Values)
 				{
-					LyncAdapter.Log.INFO(() => string.Format("LyncMonitor.Poll: {0}", conv));
+					Log.Common.INFO(() => string.Format("LyncMonitor.Poll: {0}", conv));
 				}
 			}
 			catch (Exception ex)
 			{
-				LyncAdapter.Log.ERROR(() => string.Format("LyncMonitor.Poll: {0}", ex));
+				Log.Common.ERROR(() => string.Format("LyncMonitor.Poll: {0}", ex));
 			}
 		}
 	} // LyncMonitor

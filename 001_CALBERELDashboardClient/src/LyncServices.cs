@@ -198,7 +198,7 @@ namespace CALBEREL.Dashboard.Client
                         ProcessStartInfo psi = new ProcessStartInfo(sLyncPath);
                         psi.WindowStyle = ProcessWindowStyle.Normal;
                         psi.UseShellExecute = true;
-                        LyncAdapter.Log.INFO(() => string.Format("StartLyncAndWaitSignedIn: starting Lync: path={0}, show window={1}, existing window={2}", sLyncPath, a_showWindow, process != null ? PInvoke.GetWindowClassName(process.MainWindowHandle) : null));
+                        Log.Common.INFO(() => string.Format("StartLyncAndWaitSignedIn: starting Lync: path={0}, show window={1}, existing window={2}", sLyncPath, a_showWindow, process != null ? PInvoke.GetWindowClassName(process.MainWindowHandle) : null));
                         process = Process.Start(psi);
                     }
                 }
@@ -216,7 +216,7 @@ namespace CALBEREL.Dashboard.Client
                         IntPtr hWndMain = process.MainWindowHandle;
                         string sWndClass = PInvoke.GetWindowClassName(hWndMain);
                         int iProcessID = PInvoke.FindWindowProcessID(CommunicatorMainWindowClass);
-                        LyncAdapter.Log.INFO(() => string.Format("StartLyncAndWaitSignedIn: found PID={0}, hWnd={1}, hWnd-Class={2}, Class-PID={3}", process.Id, hWndMain, sWndClass, iProcessID));
+                        Log.Common.INFO(() => string.Format("StartLyncAndWaitSignedIn: found PID={0}, hWnd={1}, hWnd-Class={2}, Class-PID={3}", process.Id, hWndMain, sWndClass, iProcessID));
 
                         // The window is present if the process main window has the Lync class, or
                         // if any window of that class belongs to this process ID.
@@ -231,7 +231,7 @@ namespace CALBEREL.Dashboard.Client
                             // SignedIn-State prüfen:
                             LyncClient lyncC = LyncClient.GetClient(false);
                             ClientState lyncState = lyncC.State;
-                            LyncAdapter.Log.INFO(() => string.Format("StartLyncAndWaitSignedIn: state={0}", lyncState));
+                            Log.Common.INFO(() => string.Format("StartLyncAndWaitSignedIn: state={0}", lyncState));
                             switch (lyncState)
                             {
                                 // These are passing states, so polling goes on. Any other state
@@ -259,11 +259,11 @@ namespace CALBEREL.Dashboard.Client
                     }
                 }
 
-                LyncAdapter.Log.WARNING("StartLyncAndWaitSignedIn: timeout");
+                Log.Common.WARNING("StartLyncAndWaitSignedIn: timeout");
             }
             catch (Exception ex)
             {
-                LyncAdapter.Log.ERROR(() => string.Format("StartLyncAndWaitSignedIn: {0}", ex));
+                Log.Common.ERROR(() => string.Format("StartLyncAndWaitSignedIn: {0}", ex));
             }
 
             return false;

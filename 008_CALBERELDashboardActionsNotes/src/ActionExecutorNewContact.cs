@@ -4,8 +4,9 @@ namespace CALBEREL.Dashboard.Actions.Notes
     using System.Linq;
     using System.Threading;
     using CALBEREL.Dashboard;
-    using CALBEREL.Dashboard.Log;
+    using static CALBEREL.Dashboard.Log;
     using CALBEREL.DashboardLibrary;
+    using CALBEREL.Atlas;
 
     /// <summary>
     /// Opens a new Notes contact form and fills in its phone fields. The form location comes from

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using CALBEREL.Atlas;
-using CALBEREL.Dashboard.Common;
-using CALBEREL.Dashboard.Log;
 using CALBEREL.DashboardLibrary;
 
 namespace CALBEREL.Dashboard.Actions.Notes
 {
+    using static CALBEREL.Dashboard.Log;
     /// <summary>
     /// Dashboard executor that opens a Notes contact document by building a Notes link and handing
     /// it to the installed Notes client.

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using CALBEREL.Dashboard.Log;
 using Microsoft.Win32;
 
 namespace CALBEREL.Dashboard.Actions.Notes
 {
+    using static CALBEREL.Dashboard.Log;
     /// <summary>
     /// Locates the Notes client through the machine registry and starts it with a Notes link.
     /// </summary>

@@ -70,8 +70,8 @@ namespace CALBEREL.Dashboard.Actions.SalesForce
             // position 1 and the record id at position 2.
             var parseResult = ActionString.Parse(actionString, new List<DbAttributeInfo>()
              {
-                 new DbAttributeInfo(DbAttribute.server, 1, true),
-                 new DbAttributeInfo(DbAttribute.dbnativeid, 2, true)
+                 new DbAttributeInfo(DbAttribute.DbServer, 1, true),
+                 new DbAttributeInfo(DbAttribute.DbNativeId, 2, true)
              }, "_", ApplicationID);
             // Unparseable input is both logged and thrown, so the dashboard sees the rejection,
             // unlike failures while opening.

@@ -1,5 +1,4 @@
 using CALBEREL.Dashboard.Client;
-using DashboardCommon.Models.Entities.OrganizationalStructure;
 
 namespace CALBEREL.Dashboard.Client
 {

@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Dashboard.Actions;
 using CALBEREL.DashboardLibrary;
@@ -24,6 +25,7 @@ namespace CALBEREL.Dashboard.Client
   /// </summary>
   public partial class DashboardExtendedCtrl : UserControl, IWindowExternalSupport
   {
+    private static readonly IATLog Log = CALBEREL.Dashboard.Log.Common;
     private bool m_isConfigured = false;
     private bool m_disposed = false;
     private Task<bool> m_initTask;
@@ -306,7 +308,7 @@ namespace CALBEREL.Dashboard.Client
             var l_requestType = l_message.Type;
             l_message.Data = null;
             l_message.Type = CALBEREL.Dashboard.Client.ClientMessage.CommandType.Response;
-            l_message.State = l_handled ? (l_requestType == CALBEREL.Dashboard.Client.ClientMessage.CommandType.AsyncRequest ? CALBEREL.Dashboard.Client.ClientMessage.CommandState.Delayed : CALBEREL.Dashboard.Client.ClientMessage.CommandState.Completed) : CALBEREL.Dashboard.Client.ClientMessage.CommandState.Rejected;
+            l_message.State = l_handled ? (l_requestType == CALBEREL.Dashboard.Client.ClientMessage.CommandType.AsyncRequest ? CALBEREL.Dashboard.Client.ClientMessage.CommandState.Pending : CALBEREL.Dashboard.Client.ClientMessage.CommandState.Success) : CALBEREL.Dashboard.Client.ClientMessage.CommandState.Failed;
             l_message.TrySerialize(out l_response);
           }
           break;
@@ -775,7 +777,7 @@ namespace CALBEREL.Dashboard.Client
 
     private static void LogLastDashboardUrl(string a_url)
     {
-      if (!Log.IsDebugLevelEnabled)
+      if (!CALBEREL.Dashboard.Log.IsDebugLevelEnabled)
         return;
 
       try
@@ -885,14 +887,14 @@ namespace CALBEREL.Dashboard.Client
 
           await l_task;
 
-          if(l_task.IsCompleted && l_task.Result.State == DashboardActionExecutorResult.StateKind.Success)
+          if(l_task.IsCompleted && l_task.Result.State == DashboardActionExecutorResult.StateKind.Ok)
           {
             if(!string.IsNullOrEmpty(a_successHandlerName))
               WebView.CoreWebView2.PostWebMessageAsJson("{ \"ExecAction\": { \"success\": { \"handler\": \"" + a_successHandlerName + "\", \"resultBase64\": \"" + Convert.ToBase64String(Encoding.Default.GetBytes(l_task.Result.Response)) + "\" }}}");
 
             Log.INFO("Successfully executed  APPLICATIONID: " + a_applicationId + ", ACTIONID: " + a_actionId);
           }
-          else if(!l_task.IsCompleted || l_task.Result.State == DashboardActionExecutorResult.StateKind.Timeout)
+          else if(!l_task.IsCompleted || l_task.Result.State == DashboardActionExecutorResult.StateKind.TimeOut)
           {
             if(!string.IsNullOrEmpty(a_errorHandlerName))
               WebView.CoreWebView2.PostWebMessageAsJson("{ \"ExecAction\": { \"error\": { \"handler\": \"" + a_errorHandlerName + "\", \"resultBase64\": \"" + Convert.ToBase64String(Encoding.Default.GetBytes(string.Format("Timeout exceeded! ({0}ms)\n{1}",l_requestTimeout, l_task.Result.Response))) + "\" }}}");

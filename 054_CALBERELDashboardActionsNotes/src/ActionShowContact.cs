@@ -91,10 +91,10 @@ namespace CALBEREL.Dashboard.Actions.Notes
         public string GetActionString(IDashboardContext context)
         {
             IDashboardContact c = context.Contacts[0];
-            // Parts are joined with the "!!@@!!" separator in a fixed order: id, database,
-            // version, server. A value that itself contains the separator would shift the later
-            // parts. Relies on IsValid having passed.
-            return c.DBNATIVEID + "!!@@!!" + c.DBDATABASE + "!!@@!!" + c.DBAPPVERSION + "!!@@!!" + c.DBSERVER;
+            // Parts are joined with the "!!@@!!" separator in the order the executor reads them:
+            // id, server, database, version. A value that itself contains the separator would
+            // shift the later parts. Relies on IsValid having passed.
+            return c.DBNATIVEID + "!!@@!!" + c.DBSERVER + "!!@@!!" + c.DBDATABASE + "!!@@!!" + c.DBAPPVERSION;
         }
 
         public string GetActionText(IDashboardContext context)

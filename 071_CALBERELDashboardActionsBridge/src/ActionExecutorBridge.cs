@@ -1,12 +1,12 @@
 using System;
 using CALBEREL.Dashboard;
-using CALBEREL.Dashboard.Log;
 using CALBEREL.DashboardLibrary;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Dashboard.Actions.Bridge
 {
+    using static CALBEREL.Dashboard.Log;
     public class ActionExecutorBridge : IDashboardActionExecutor
     {
         public string ApplicationID { get { return "BRIDGE"; } }
@@ -30,7 +30,7 @@ namespace CALBEREL.Dashboard.Actions.Bridge
                 {
                     // Parse failures are logged and swallowed; no COM object is created in that
                     // case.
-                    Common.ERROR(operationResult.GetConcatenatedMessages, ATLogLevel.NORMAL);
+                    Common.ERROR(operationResult.GetConcatenatedMessages, ATLogLevel.Error);
                     return;
                 }
 

@@ -1,6 +1,6 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Dashboard.Log;
+using static CALBEREL.Dashboard.Log;
 using CALBEREL.DashboardLibrary;
 
 using System;
@@ -51,12 +51,12 @@ namespace CALBEREL.Dashboard.Actions.Mscrm
         {
             var list = new List<DbAttributeInfo>
             {
-                new DbAttributeInfo(DbAttribute.Server, (int) DbParseParam.Server),
-                new DbAttributeInfo(DbAttribute.DataBase, (int) DbParseParam.DataBase),
-                new DbAttributeInfo(DbAttribute.EntityType, (int) DbParseParam.EntityType),
-                new DbAttributeInfo(DbAttribute.NativeId, (int) DbParseParam.NativeId),
+                new DbAttributeInfo(DbAttribute.DbServer, (int) DbParseParam.Server),
+                new DbAttributeInfo(DbAttribute.DbDatabase, (int) DbParseParam.DataBase),
+                new DbAttributeInfo(DbAttribute.DbEntityType, (int) DbParseParam.EntityType),
+                new DbAttributeInfo(DbAttribute.DbNativeId, (int) DbParseParam.NativeId),
                 new DbAttributeInfo(DbAttribute.PhoneNumber, (int) DbParseParam.PhoneNumber),
-                new DbAttributeInfo(DbAttribute.AppVersion, (int) DbParseParam.AppVersion)
+                new DbAttributeInfo(DbAttribute.DbAppVersion, (int) DbParseParam.AppVersion)
             };
 
             // The attribute list fixes which fields the parser reads and at which positions;
@@ -87,11 +87,11 @@ namespace CALBEREL.Dashboard.Actions.Mscrm
                 // stored), so it is logged at info level rather than as an error.
                 if (urlResult.Failed)
                 {
-                    Log.Common.INFO(urlResult.GetConcatenatedMessages, ATLogLevel.Info);
+                    Log.Common.INFO(urlResult.GetConcatenatedMessages, ATLogLevel.Information);
                     return;
                 }
 
-                Log.Common.INFO("Mscrm ActionExecutor open url: {0}", new List<object> {urlResult.Data}, ATLogLevel.Info);
+                Log.Common.INFO("Mscrm ActionExecutor open url: {0}", new List<object> {urlResult.Data}, ATLogLevel.Information);
                 m_optionalConfigFile.OpenUrl(urlResult.Data);
             }
             catch (Exception e)

@@ -342,6 +342,9 @@ namespace CALBEREL.Dashboard.Actions.Batch
                 // running, and the result becomes Pending unless an error line or exit code says
                 // otherwise.
                 bool isExited = process.WaitForExit(timeoutInMilliseconds);
+                // After an exit within the timeout, the parameterless wait lets the output handlers
+                // receive the last lines before they are cut off below.
+                if (isExited) { process.WaitForExit(); }
                 lock (_sync)
                 {
                     // Once this flag is set under the lock, any late output or error lines from
@@ -361,15 +364,15 @@ namespace CALBEREL.Dashboard.Actions.Batch
 
                 // This checks stderr text first, then a non-zero exit code, then whether the
                 // process exited; a timed-out run with neither reports Pending.
-                if (_isError) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Failed, _receivedErrorData); }
-                if (exitCode != 0) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Failed, _receivedErrorData + " ExitCode: " + exitCode.ToString()); }
-                if (isExited) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Succeeded, _receivedOutputData); }
-                return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Pending, _receivedOutputData);
+                if (_isError) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Error, _receivedErrorData); }
+                if (exitCode != 0) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Error, _receivedErrorData + " ExitCode: " + exitCode.ToString()); }
+                if (isExited) { return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Ok, _receivedOutputData); }
+                return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.TimeOut, _receivedOutputData);
             }
             catch (Exception ex)
             {
                 Log.Common.ERROR(ex);
-                return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Failed, ex.Message);
+                return new DashboardActionExecutorResult(DashboardActionExecutorResult.StateKind.Error, ex.Message);
             }
             finally
             {

@@ -170,7 +170,7 @@ namespace Microsoft.Office.Interop.Outlook
     /// A folder: its items, its hidden (associated) items, which hold the forms registry and configuration
     /// messages, and its subfolders.
     /// </summary>
-    public class MAPIFolder
+    public class MAPIFolder : System.Dynamic.DynamicObject
     {
         internal MAPIFolder(NameSpace a_session, Store a_store, MAPIFolder a_parent, string a_name, OlItemType a_defaultItemType)
         {
@@ -230,6 +230,13 @@ namespace Microsoft.Office.Interop.Outlook
 
         /// <summary>Outlook answers an IDispatch method call for Items as for the property (late-bound callers invoke it).</summary>
         public new Items Items() => base.Items;
+
+        /// <summary>Late-bound callers that read Items as a property (C# dynamic) get the items too.</summary>
+        public override bool TryGetMember(System.Dynamic.GetMemberBinder a_binder, out object a_result)
+        {
+            a_result = base.Items;
+            return a_binder.Name == nameof(Items);
+        }
     }
 
     public class Folders : StandInCollection<MAPIFolder>

@@ -1,11 +1,11 @@
 using System;
 using System.Timers;
-using CALBEREL.Dashboard.Log;
 using CALBEREL.Dashboard.SkypeClientSync;
 using Microsoft.Lync.Model;
 
 namespace CALBEREL.Dashboard.Client.SkypeClientSync
 {
+    using static CALBEREL.Dashboard.Log;
     public class LyncClientHandler : ILyncClientHandler
     {
         private Timer m_lyncClientRestartListener;

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.Log;
-using CALBEREL.Dashboard.Log;
 using CALBEREL.Dashboard.SkypeClientSync;
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Conversation;
@@ -9,6 +8,7 @@ using System.Threading.Tasks;
 
 namespace CALBEREL.Dashboard.Client.SkypeClientSync
 {
+  using static CALBEREL.Dashboard.Log;
   // Synchronizes the XPhone State to the Lync Client by setting the Presence State in Lync. 
   public class LyncPresenceSynchronizer : ILyncPresenceSynchronizer
   {
@@ -24,8 +24,8 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
     readonly object m_modalitiesSync = new object();
 
 
-    PhoneTransitionState m_currentSkypeCallState = PhoneTransitionState.NONE;
-    PhoneTransitionState m_currentSkypeScreenSharingState = PhoneTransitionState.NONE;
+    PhoneTransitionState m_currentSkypeCallState = PhoneTransitionState.None;
+    PhoneTransitionState m_currentSkypeScreenSharingState = PhoneTransitionState.None;
     Conversation m_conversation;
     bool m_changedSkypeStateInSkypeCall = false;
     TransitionState m_lastReceivedSkypeState = new TransitionState();
@@ -135,7 +135,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
       return false;
     }
@@ -178,7 +178,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
     }
 
-    public PhoneTransitionState CurrentXPhoneCallState { get; set; } = PhoneTransitionState.NONE;
+    public PhoneTransitionState CurrentXPhoneCallState { get; set; } = PhoneTransitionState.None;
 
     public bool IsSkypeIdle { get; set; } = false;
 
@@ -228,7 +228,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
         return false;
       }
       return false;
@@ -293,7 +293,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       var lyncSelf = lyncClient.Self;
       // Skip states that were received from Skype, checking queued next states as well, so XPhone
       // does not write Skype's own state back into Skype.
-      if (!LyncSyncCycleRecognition.IsStateFromSkype(a_transitionState, a_checkNextStates: true))
+      if (!LyncSyncCycleRecognition.IsStateFromSkype(a_transitionState, a_removeState: true))
       {
         if (!IsSkypeUpdateAllowed(a_transitionState, a_availability, a_activity, lyncSelf.Contact, a_isXPhoneTelephoneStateUpdate))
         {
@@ -305,13 +305,13 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
         CacheSkypePresenceBeforeXPhoneCall(a_transitionState, lyncSelf);
 
         var settings = CurrentSkypeSyncSettings;
-        if (a_transitionState.PhoneTS == PhoneTransitionState.CALL_END)
+        if (a_transitionState.PhoneTS == PhoneTransitionState.QuitCall)
         {
           // Reset Skype presence to whatever it was before the XPhone call if that is currently configured.
-          a_transitionState.PhoneTS = PhoneTransitionState.NONE;
+          a_transitionState.PhoneTS = PhoneTransitionState.None;
           // Restore the pre-call presence only when Skype presence flows to XPhone and telephony
           // state does not; otherwise the converted call-end state is published as is.
-          if (settings.HasFlag(SkypeSyncSettings.SkypeToXPhone) && !settings.HasFlag(SkypeSyncSettings.TelephonyStateToXPhone))
+          if (settings.HasFlag(SkypeSyncSettings.ClientToServer) && !settings.HasFlag(SkypeSyncSettings.TelephonyStateToXPhone))
           {
             (a_availability, a_activity) = m_skypePresenceBeforeXPhoneCall;
 
@@ -346,21 +346,21 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       var currentSyncFlag = CurrentSkypeSyncSettings;
       // HasFlag with a combined mask is true only when both SkypeToXPhone and
       // TelephonyStateToXPhone are set; with both set every update is allowed.
-      if (currentSyncFlag.HasFlag(SkypeSyncSettings.SkypeToXPhone | SkypeSyncSettings.TelephonyStateToXPhone))
+      if (currentSyncFlag.HasFlag(SkypeSyncSettings.ClientToServer | SkypeSyncSettings.TelephonyStateToXPhone))
       {
         isAllowedBasedOnSettings = true;
       }
-      else if (currentSyncFlag.HasFlag(SkypeSyncSettings.SkypeToXPhone))
+      else if (currentSyncFlag.HasFlag(SkypeSyncSettings.ClientToServer))
       {
         // With only SkypeToXPhone, XPhone telephone updates are always allowed, and other updates
         // only once the Skype call has ended.
-        isAllowedBasedOnSettings = a_isXPhoneTelephoneStateUpdate || m_currentSkypeCallState == PhoneTransitionState.CALL_END;
+        isAllowedBasedOnSettings = a_isXPhoneTelephoneStateUpdate || m_currentSkypeCallState == PhoneTransitionState.QuitCall;
       }
       else if (currentSyncFlag.HasFlag(SkypeSyncSettings.TelephonyStateToXPhone))
       {
         // With only TelephonyStateToXPhone, non-telephone updates are always allowed, and
         // telephone updates only while no Skype call is tracked.
-        isAllowedBasedOnSettings = !a_isXPhoneTelephoneStateUpdate || m_currentSkypeCallState == PhoneTransitionState.NONE;
+        isAllowedBasedOnSettings = !a_isXPhoneTelephoneStateUpdate || m_currentSkypeCallState == PhoneTransitionState.None;
       }
       else
       {
@@ -372,7 +372,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
     }
     void CacheSkypePresenceBeforeXPhoneCall(TransitionState a_transitionState, Self a_self)
     {
-      if (a_transitionState.PhoneTS == PhoneTransitionState.CALL_START)
+      if (a_transitionState.PhoneTS == PhoneTransitionState.IncomingOrOutgoingCall)
       {
         m_skypePresenceBeforeXPhoneCall = GetCurrentSkypePresence(a_self.Contact);
       }
@@ -382,7 +382,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
     {
       bool isSkypePresenceStateDifferent = IsSkypePresenceStateDifferent(a_newAvailability, a_newActivity, a_selfContact);
       // Offline states are never pushed into Skype.
-      bool isNewStateNotOffline = !(a_newTransitionState.PresenceTS == PresenceTransitionState.OFF);
+      bool isNewStateNotOffline = !(a_newTransitionState.PresenceTS == PresenceTransitionState.Offline);
       bool isAllowedBasedOnSettings = IsAllowedBasedOnSettingsAsync(a_isXPhoneTelephoneStateUpdate);
 
       bool allowed = isSkypePresenceStateDifferent && isNewStateNotOffline && isAllowedBasedOnSettings;
@@ -429,14 +429,14 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
 
       // This is an edge case where a Skype call was ended after the user changed presence during the Skype call. This call will not trigger a calledEnded event from lync.
-      if (m_currentSkypeCallState == PhoneTransitionState.CALL_START && transitionState.PhoneTS != PhoneTransitionState.CALL_START && !transitionState.IsIdleState && !m_lastReceivedSkypeState.IsIdleState && !TransitionStateConverter.IsPresentationActivity(a_currentActivity))
+      if (m_currentSkypeCallState == PhoneTransitionState.IncomingOrOutgoingCall && transitionState.PhoneTS != PhoneTransitionState.IncomingOrOutgoingCall && !transitionState.IsIdleState && !m_lastReceivedSkypeState.IsIdleState && !TransitionStateConverter.IsPresentationActivity(a_currentActivity))
       {
         m_changedSkypeStateInSkypeCall = true;
       }
 
       // States that this synchronizer published to Skype itself come back through this event;
       // dropping them here keeps a Skype to XPhone to Skype echo loop from forming.
-      if (!m_lyncSyncCycleRecognition.IsStateFromXPhone(transitionState, a_checkNextStates: true))
+      if (!m_lyncSyncCycleRecognition.IsStateFromXPhone(transitionState, a_removeState: true))
       {
         // Repeating the last state sent to XPhone is suppressed, so identical Lync events do not
         // enqueue twice.
@@ -448,17 +448,17 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
 
       // The END states are one-shot: they are consumed by the conversion above and then cleared,
       // so later presence events no longer carry them.
-      if (m_currentSkypeCallState == PhoneTransitionState.CALL_END)
+      if (m_currentSkypeCallState == PhoneTransitionState.QuitCall)
       {
-        m_currentSkypeCallState = PhoneTransitionState.NONE;
+        m_currentSkypeCallState = PhoneTransitionState.None;
       }
       if (m_currentSkypeScreenSharingState == PhoneTransitionState.SCREEN_SHARING_END)
       {
-        m_currentSkypeScreenSharingState = PhoneTransitionState.NONE;
+        m_currentSkypeScreenSharingState = PhoneTransitionState.None;
       }
-      if (CurrentXPhoneCallState == PhoneTransitionState.CALL_END)
+      if (CurrentXPhoneCallState == PhoneTransitionState.QuitCall)
       {
-        CurrentXPhoneCallState = PhoneTransitionState.NONE;
+        CurrentXPhoneCallState = PhoneTransitionState.None;
       }
       // These are written after every event, including filtered ones, because the duplicate and
       // idle rules compare against the last state Skype actually reported.
@@ -484,9 +484,9 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
     {
       SkypeSyncSettings currentSyncSettings = CurrentSkypeSyncSettings;
 
-      bool hasSkypeToXPhoneFlag = a_transitionState.PhoneTS != PhoneTransitionState.NONE
-                                  && currentSyncSettings.HasFlag(SkypeSyncSettings.SkypeToXPhone);
-      bool hasTelephonyXPhoneFlag = (a_transitionState.PhoneTS == PhoneTransitionState.NONE || a_transitionState.PhoneTS == PhoneTransitionState.CALL_END)
+      bool hasSkypeToXPhoneFlag = a_transitionState.PhoneTS != PhoneTransitionState.None
+                                  && currentSyncSettings.HasFlag(SkypeSyncSettings.ClientToServer);
+      bool hasTelephonyXPhoneFlag = (a_transitionState.PhoneTS == PhoneTransitionState.None || a_transitionState.PhoneTS == PhoneTransitionState.QuitCall)
                                     && currentSyncSettings.HasFlag(SkypeSyncSettings.TelephonyStateToXPhone);
 
       bool isUpdateAllowedBasedOnSyncFlag = hasSkypeToXPhoneFlag || hasTelephonyXPhoneFlag;
@@ -497,8 +497,8 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
 
     bool IsPresenceTransitionStateNoneOrOff(TransitionState a_transitionState, List<string> a_ruleLogMessages)
     {
-      bool isPresenceTransitionStateNoneOrOff = a_transitionState.PresenceTS == PresenceTransitionState.NONE
-                                            || a_transitionState.PresenceTS == PresenceTransitionState.OFF;
+      bool isPresenceTransitionStateNoneOrOff = a_transitionState.PresenceTS == PresenceTransitionState.None
+                                            || a_transitionState.PresenceTS == PresenceTransitionState.Offline;
       a_ruleLogMessages.Add($"IsPresenceTransitionStateNoneOrOff = {isPresenceTransitionStateNoneOrOff} ");
 
       return isPresenceTransitionStateNoneOrOff;
@@ -506,16 +506,16 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
 
     bool IsDuplicateOnThePhoneState(PhoneTransitionState a_phoneTransitionState, List<string> a_ruleLogMessages)
     {
-      bool xPhoneCallInProgress = CurrentXPhoneCallState == PhoneTransitionState.CALL_START;
+      bool xPhoneCallInProgress = CurrentXPhoneCallState == PhoneTransitionState.IncomingOrOutgoingCall;
 
       // A CALL_START counts as a duplicate when an XPhone call is already in progress, or when
       // Skype is not in a fresh call, that is, Skype's call state is not CALL_START or the last
       // state sent already carried CALL_START. Only the first CALL_START of a new Skype call
       // outside an XPhone call gets through.
-      bool isDuplicateOnThePhoneState = (!(m_currentSkypeCallState == PhoneTransitionState.CALL_START
-                                        && !(m_lastReceivedSkypeState.PhoneTS == PhoneTransitionState.CALL_START))
+      bool isDuplicateOnThePhoneState = (!(m_currentSkypeCallState == PhoneTransitionState.IncomingOrOutgoingCall
+                                        && !(m_lastReceivedSkypeState.PhoneTS == PhoneTransitionState.IncomingOrOutgoingCall))
                                         || xPhoneCallInProgress)
-                                        && a_phoneTransitionState == PhoneTransitionState.CALL_START; // needed if xphone dialed a number in a xphone conference call
+                                        && a_phoneTransitionState == PhoneTransitionState.IncomingOrOutgoingCall; // needed if xphone dialed a number in a xphone conference call
 
       a_ruleLogMessages.Add($"IsDuplicateOnThePhoneState = {isDuplicateOnThePhoneState}: phoneTransitionState = {a_phoneTransitionState}, lastReceivedSkypePhoneTransitionState = {m_lastReceivedSkypeState.PhoneTS}, currentSkypeCallState = {m_currentSkypeCallState}, currentXPhoneCallState = {CurrentXPhoneCallState}");
       return isDuplicateOnThePhoneState;
@@ -523,7 +523,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
 
     bool IsAwayOrIdleOnDroppedXPhoneCall(ContactAvailability a_currentAvailabilty, List<string> a_ruleLogMessages)
     {
-      bool xPhoneCallDroppped = CurrentXPhoneCallState == PhoneTransitionState.CALL_END;
+      bool xPhoneCallDroppped = CurrentXPhoneCallState == PhoneTransitionState.QuitCall;
       // After an XPhone call drop, idle or away presence is not forwarded to XPhone.
       bool isAwayOrIdleOnDroppedXPhoneCall = xPhoneCallDroppped && (IsIdleAvailability(a_currentAvailabilty) || a_currentAvailabilty == c_awayAvailability);
       a_ruleLogMessages.Add($"IsIdleOnDroppedXPhoneCall = {isAwayOrIdleOnDroppedXPhoneCall}: currentAvailabilty = {a_currentAvailabilty}, droppedXPhoneCall {xPhoneCallDroppped}");
@@ -585,7 +585,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
       return false;
     }
@@ -666,7 +666,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
     }
 
@@ -678,7 +678,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
     }
 
@@ -688,17 +688,17 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       {
         // A disconnect matters only while a Skype call is tracked as started; other disconnects
         // leave the state unchanged.
-        if (a_e.NewState == ModalityState.Disconnected && m_currentSkypeCallState == PhoneTransitionState.CALL_START)
+        if (a_e.NewState == ModalityState.Disconnected && m_currentSkypeCallState == PhoneTransitionState.IncomingOrOutgoingCall)
         {
           if (m_changedSkypeStateInSkypeCall)
           {
             m_changedSkypeStateInSkypeCall = false;
-            m_currentSkypeCallState = PhoneTransitionState.NONE;
+            m_currentSkypeCallState = PhoneTransitionState.None;
             Common.TRACE($"Dropped call after user changed presence while in skype call.");
           }
           else
           {
-            m_currentSkypeCallState = PhoneTransitionState.CALL_END;
+            m_currentSkypeCallState = PhoneTransitionState.QuitCall;
             Common.TRACE($"Dropped Skype Call.");
           }
         }
@@ -713,18 +713,18 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
               || currentSkpyeAvailability == c_temporarilyAwayAvailability
               || currentSkpyeAvailability == c_doNotDisturbAvailability && !TransitionStateConverter.IsPresentationActivity(currentSkypeActivity))
             {
-              m_currentSkypeCallState = PhoneTransitionState.NONE;
+              m_currentSkypeCallState = PhoneTransitionState.None;
               Common.TRACE($"Started Skype Call that will not trigger a presence event.");
               return;
             }
           }
-          m_currentSkypeCallState = PhoneTransitionState.CALL_START;
+          m_currentSkypeCallState = PhoneTransitionState.IncomingOrOutgoingCall;
           Common.TRACE($"Started Skype Call.");
         }
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
     }
 
@@ -734,20 +734,20 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       {
         // The end is recorded only after a tracked start; UpdateXPhoneState clears it back to NONE
         // after one use.
-        if (a_e.NewState == ModalityState.Disconnected && m_currentSkypeScreenSharingState == PhoneTransitionState.SCREEN_SHARING_START)
+        if (a_e.NewState == ModalityState.Disconnected && m_currentSkypeScreenSharingState == PhoneTransitionState.ScreenSharing)
         {
           m_currentSkypeScreenSharingState = PhoneTransitionState.SCREEN_SHARING_END;
           Common.TRACE($"Stopped Screen Sharing.");
         }
         else if (a_e.NewState == ModalityState.Connected)
         {
-          m_currentSkypeScreenSharingState = PhoneTransitionState.SCREEN_SHARING_START;
+          m_currentSkypeScreenSharingState = PhoneTransitionState.ScreenSharing;
           Common.TRACE($"Started Screen Sharing.");
         }
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
     }
 
@@ -782,7 +782,7 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
       }
       catch (Exception e)
       {
-        Common.ERROR(e, a_logLevel: ATLogLevel.Error);
+        Common.ERROR(e, a_level: ATLogLevel.Error);
       }
     }
 

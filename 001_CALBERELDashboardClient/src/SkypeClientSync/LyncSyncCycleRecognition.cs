@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using CALBEREL.Dashboard.SkypeClientSync;
-using CALBEREL.Dashboard.Log;
 
 namespace CALBEREL.Dashboard.Client.SkypeClientSync
 {
+  using static CALBEREL.Dashboard.Log;
   /// <summary>
   /// Remembers states that came in from either side so that the echo of a state this adapter
   /// published can be recognised and not sent back.

@@ -20,22 +20,22 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
         return (contactAvailability, activityId);
 
       switch( a_transitionState.PresenceTS ) {
-        case PresenceTransitionState.offline:
+        case PresenceTransitionState.Offline:
           contactAvailability = ContactAvailability.Offline;
           break;
-        case PresenceTransitionState.away:
+        case PresenceTransitionState.Away:
           contactAvailability = ContactAvailability.Away;
           break;
-        case PresenceTransitionState.busy:
+        case PresenceTransitionState.Busy:
           contactAvailability = ContactAvailability.Busy;
           break;
-        case PresenceTransitionState.dnd:
+        case PresenceTransitionState.DND:
           contactAvailability = ContactAvailability.DoNotDisturb;
           break;
-        case PresenceTransitionState.available:
+        case PresenceTransitionState.Available:
           contactAvailability = ContactAvailability.Free;
           break;
-        case PresenceTransitionState.idle:
+        case PresenceTransitionState.Idle:
           contactAvailability = ContactAvailability.None;
           break;
         default:
@@ -71,34 +71,34 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
 
       switch( a_contactAvailability ) {
         case ContactAvailability.Free:
-          ts.PresenceTS = PresenceTransitionState.available;
+          ts.PresenceTS = PresenceTransitionState.Available;
           break;
         // An idle free state is reported to the dashboard as away.
         case ContactAvailability.FreeIdle:
-          ts.PresenceTS = PresenceTransitionState.away;
+          ts.PresenceTS = PresenceTransitionState.Away;
           break;
         case ContactAvailability.Busy:
         case ContactAvailability.BusyIdle:
-          ts.PresenceTS = PresenceTransitionState.busy;
+          ts.PresenceTS = PresenceTransitionState.Busy;
           break;
         case ContactAvailability.DoNotDisturb:
-          ts.PresenceTS = PresenceTransitionState.dnd;
+          ts.PresenceTS = PresenceTransitionState.DND;
           break;
         case ContactAvailability.TemporarilyAway:
         case ContactAvailability.Away:
-          ts.PresenceTS = PresenceTransitionState.away;
+          ts.PresenceTS = PresenceTransitionState.Away;
           break;
         case ContactAvailability.Offline:
-          ts.PresenceTS = PresenceTransitionState.offline;
+          ts.PresenceTS = PresenceTransitionState.Offline;
           break;
         case ContactAvailability.None:
         default:
-          ts.PresenceTS = PresenceTransitionState.idle;
+          ts.PresenceTS = PresenceTransitionState.Idle;
           break;
       }
 
-      if( a_currentPhoneState == PhoneTransitionState.OnTheLine )
-        ts.PhoneTS = PhoneTransitionState.OnTheLine;
+      if( a_currentPhoneState == PhoneTransitionState.IncomingOrOutgoingCall )
+        ts.PhoneTS = PhoneTransitionState.IncomingOrOutgoingCall;
 
       if( IsCallActivity( a_activityId ) )
         ts.PhoneTS = PhoneTransitionState.OnThePhone;

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
-using CALBEREL.Dashboard.Log;
 using CALBEREL.Dashboard.SkypeClientSync;
 
 namespace CALBEREL.Dashboard.Client.SkypeClientSync
 {
+  using static CALBEREL.Dashboard.Log;
   /// <summary>
   /// Sends one transition state at a time and waits up to m_waitTime for its echo from the client
   /// before sending the next.

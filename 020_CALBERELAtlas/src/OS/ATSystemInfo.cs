@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -11,6 +12,21 @@ namespace CALBEREL.Atlas
     public static class ATSystemInfo
     {
         public static bool IsTerminalServerSession => SystemInformation.TerminalServerSession;
+
+        /// <summary>
+        /// True when the client runs as a RemoteApp: a terminal server session whose shell is the RemoteApp
+        /// host (rdpinit) rather than a desktop.
+        /// </summary>
+        public static bool IsRemoteApp
+        {
+            get
+            {
+                if (!IsTerminalServerSession)
+                    return false;
+                using (Process current = Process.GetCurrentProcess())
+                    return Process.GetProcessesByName("rdpinit").Any(p => p.SessionId == current.SessionId);
+            }
+        }
 
         public static bool Is64BitProcess => Environment.Is64BitProcess;
 

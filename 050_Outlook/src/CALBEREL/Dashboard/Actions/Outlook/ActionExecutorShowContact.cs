@@ -4,18 +4,13 @@ using System.Collections.Generic;
 using CALBEREL.Atlas.Threading;
 using CALBEREL.Atlas;
 
-using CALBEREL.Atlas.PackagePlugin;
-using CALBEREL.Atlas.Controls;
 
 using Microsoft.Office.Interop.Outlook;
 using CALBEREL.DashboardLibrary;
-using DashboardLib;
-using CALBEREL.Dashboard.Log;
-using CALBEREL.Atlas.DbIntegration.Reflection;
-using CALBEREL.Atlas.DbCommon;
 
 namespace CALBEREL.Dashboard.Actions.Outlook
 {
+  using static CALBEREL.Dashboard.Log;
   public class ActionExecutorShowContact : IDashboardActionExecutor
   {    
     public string ApplicationID
