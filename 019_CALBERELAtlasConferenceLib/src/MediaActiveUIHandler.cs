@@ -46,7 +46,7 @@ namespace CALBEREL.Atlas.ConferenceLib
 			// currently only supports with state of audio
 			if (mediaIdAudioVideo is null || mediaIdAudioVideo.GetValueOrDefault().IsEmptyGuid)
 			{
-				return ATCMeetingDataResult.ObjectReferenceNotFound;
+				return ATCMeetingDataResult.Failed;
 			}
 
 			// Keyed by media id, so a repeated call for the same id overwrites the earlier flag

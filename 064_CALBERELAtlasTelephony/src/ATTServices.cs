@@ -2,7 +2,6 @@ using System;
 using System.Security;
 using System.Threading;
 
-using CALBEREL.Atlas.Container;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.User;
 

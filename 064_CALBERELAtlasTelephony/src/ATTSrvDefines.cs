@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.Container;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Security;
 using System.Reflection;

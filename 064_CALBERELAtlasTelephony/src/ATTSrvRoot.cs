@@ -6,13 +6,9 @@ using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Loader;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
-using CALBEREL.Atlas.Xml;
-using CALBEREL.Atlas.XML.Soap;
-using CALBEREL.Atlas.Exceptions;
-using CALBEREL.Atlas.Utils;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Security;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.Telephony
 {

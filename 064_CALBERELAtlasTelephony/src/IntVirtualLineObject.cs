@@ -5,8 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Container;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.Directory;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Config;

@@ -8,7 +8,7 @@ namespace CALBEREL.Atlas.Telephony {
     internal sealed class Log {
         #region client
 
-        private static ATLoggingEx m_logClient = null;
+        private static IATLoggingEx m_logClient = null;
         /// <summary>
         /// Boxed value used only as the lock target, so the lock is private to this class and never
         /// shared.
@@ -22,7 +22,7 @@ namespace CALBEREL.Atlas.Telephony {
                 if (m_logClient == null) {
                     lock (m_csClient) {
                         if (m_logClient == null) {
-                            m_logClient = new ATLoggingEx(
+                            m_logClient = ATServerLogManagerAccess.CreateServerLog(
                                 "Telephony", "Telephony.LogCategory.Client"
                             );
                         }

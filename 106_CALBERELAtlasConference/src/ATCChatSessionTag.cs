@@ -45,7 +45,7 @@ namespace CALBEREL.Atlas.Conference
 		/// </summary>
 		public ATCChatSessionTag()
 		{
-			ClientVersion = ATClientVersionInfo.XPhone4_6;
+			ClientVersion = ATClientVersionInfo.Version_49;
 		}
 		/// <summary>
 		/// Ctor for call conference chat.
@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.Conference
 		public ATCChatSessionTag(Guid? a_clientKey)
 		{
 			ClientKey = a_clientKey;
-			ClientVersion = ATClientVersionInfo.XPhone4_6;
+			ClientVersion = ATClientVersionInfo.Version_49;
 		}
 
 		public ATClientVersionInfo ClientVersion
@@ -113,7 +113,7 @@ namespace CALBEREL.Atlas.Conference
 			{
 				// The organizer can be set only once; later assignments and invalid or empty URIs
 				// are silently ignored. The accepted organizer also becomes a moderator.
-				if (ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.PBX, true) && (m_organizer == null))
+				if (ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.XMPP, true) && (m_organizer == null))
 				{
 					m_organizer = value;
 					AddModerator(value);
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.Conference
 		{
 			// An invalid URI and a missing dictionary both return false, so callers need no null
 			// check.
-			if ((m_moderatorMembers != null) && (ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.PBX, true)))
+			if ((m_moderatorMembers != null) && (ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.XMPP, true)))
 			{
 				return m_moderatorMembers.ContainsKey(a_member);
 			}
@@ -148,7 +148,7 @@ namespace CALBEREL.Atlas.Conference
 		/// <returns>True if moderator role has been added by request.</returns>
 		public bool AddModerator(ATUri a_moderator)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_moderator, ATUri.UriKind.PBX, true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_moderator, ATUri.UriKind.XMPP, true))
 			{
 				return false;
 			}
@@ -168,7 +168,7 @@ namespace CALBEREL.Atlas.Conference
 		/// <returns>True if moderator role has been removed by request.</returns>
 		public bool RemoveModerator(ATUri a_moderator)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_moderator, ATUri.UriKind.PBX, true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_moderator, ATUri.UriKind.XMPP, true))
 			{
 				return false;
 			}
@@ -198,7 +198,7 @@ namespace CALBEREL.Atlas.Conference
 		/// <returns>True if this member wants to see role modifications in UI.</returns>
 		public bool IsCollapsedMember(ATUri a_member)
 		{
-			if ((m_collapsedMembers != null) && (ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.PBX, true)))
+			if ((m_collapsedMembers != null) && (ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.XMPP, true)))
 			{
 				return m_collapsedMembers.ContainsKey(a_member);
 			}
@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.Conference
 		/// <param name="a_collapsed">Collapse = suppress/prevent.</param>
 		public bool SetCollapsedMember(ATUri a_member, bool a_collapsed)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.PBX, true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_member, ATUri.UriKind.XMPP, true))
 			{
 				return false;
 			}

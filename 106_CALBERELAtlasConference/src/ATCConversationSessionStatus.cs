@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.Conference
             UtcTime = DateTime.UtcNow;
             // Each new status carries the running client's version id, stored as an int on the
             // wire.
-            ClientVersion = ATClientVersionInfo.Id;
+            ClientVersion = ATClientVersionInfo.Version_Current;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.Conference
             // Same as the default constructor, plus the sender key, which may be null.
             UtcTime = DateTime.UtcNow;
             ClientKey = a_clientKey;
-            ClientVersion = ATClientVersionInfo.Id;
+            ClientVersion = ATClientVersionInfo.Version_Current;
         }
         #endregion
 

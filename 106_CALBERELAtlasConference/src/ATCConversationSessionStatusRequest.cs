@@ -38,7 +38,7 @@ namespace CALBEREL.Atlas.Conference
         {
             // Every request carries the running client's version; ClientKey stays null with this
             // constructor.
-            ClientVersion = ATClientVersionInfo.Id;
+            ClientVersion = ATClientVersionInfo.Version_Current;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.Conference
         public ATCConversationSessionStatusRequest(Guid? a_clientKey)
         {
             ClientKey = a_clientKey;
-            ClientVersion = ATClientVersionInfo.Id;
+            ClientVersion = ATClientVersionInfo.Version_Current;
         }
         #endregion
 

@@ -93,7 +93,7 @@ namespace CALBEREL.Atlas.Conference
                     SetDirty(m_xmppAddress != null);
                     m_xmppAddress = null;
                 }
-                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.Xmpp))
+                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.XMPP))
                     throw new ArgumentOutOfRangeException();
 
                 if (m_xmppAddress != null && m_xmppAddress == value)
@@ -149,7 +149,7 @@ namespace CALBEREL.Atlas.Conference
                     SetDirty(m_userGuid != null);
                     m_userGuid = null;
                 }
-                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.Guid))
+                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.UserGuid))
                     throw new ArgumentOutOfRangeException();
 
                 if (m_userGuid != null && m_userGuid == value)
@@ -220,7 +220,7 @@ namespace CALBEREL.Atlas.Conference
             // Invalid addresses are dropped silently, and Distinct keeps the first occurrence in
             // order. For example, [a, bad, a, b] becomes [a, b].
             if (a_emailAddresses != null && a_emailAddresses.Length > 0)
-                addresses = a_emailAddresses.Where(x => ATUri.IsUriValidAndNotEmpty(x, ATUri.UriKind.EMail)).Distinct().ToList();
+                addresses = a_emailAddresses.Where(x => ATUri.IsUriValidAndNotEmpty(x, ATUri.UriKind.Mailto)).Distinct().ToList();
 
             // If nothing valid is left, the list is cleared to null rather than kept as an empty
             // list, so the getter falls back to the shared empty instance.
@@ -289,7 +289,7 @@ namespace CALBEREL.Atlas.Conference
             // Numbers that are not valid phone-number URIs are dropped without an error, and
             // duplicates keep their first position.
             if (a_numbers != null && a_numbers.Length > 0)
-                numbers = a_numbers.Where(x => ATUri.IsUriValidAndNotEmpty(x, ATUri.UriKind.PhoneNumber)).Distinct().ToList();
+                numbers = a_numbers.Where(x => ATUri.IsUriValidAndNotEmpty(x, ATUri.UriKind.Tel, false)).Distinct().ToList();
 
             if (numbers == null || numbers.Count == 0)
             {
@@ -404,7 +404,7 @@ namespace CALBEREL.Atlas.Conference
                     SetDirty(m_contactDN != null);
                     m_contactDN = null;
                 }
-                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.LdapPath))
+                else if (!ATUri.IsUriValidAndNotEmpty(value, ATUri.UriKind.VDir))
                     throw new ArgumentOutOfRangeException();
 
                 if (m_contactDN != null && m_contactDN == value)

@@ -5,6 +5,9 @@ using CALBEREL.Atlas.Telephony.Conference;
 
 namespace CALBEREL.Atlas.Conference
 {
+    // Another copy of ConferenceEntriesResultActions: the data contract one in AudioConferenceImplementations.cs
+    // (GetAll, Add, Delete, Change, Unknown) is built; these members are used nowhere.
+#if false
     /// <summary>
     /// enum of actions that happend to this conference resource.
     /// Informs a client what needs additionally to happen with this resource.
@@ -36,6 +39,7 @@ namespace CALBEREL.Atlas.Conference
         /// </summary>
         RedialWithChangedNumber
     }
+#endif
 
     /// <summary>
     /// the results of 'loadConferenceEntries' request which are used to restore an ongoing conference session
@@ -79,8 +83,7 @@ namespace CALBEREL.Atlas.Conference
             // null check. A deserialized result can still arrive with null, because the data
             // contract serializer does not run this constructor.
             ConferenceEntries = new List<ATTSetupConference>();
-            // Unknown is the first enum member, so it is also what a missing value deserializes
-            // to. It marks a result whose action was never set, as opposed to NoAction.
+            // Unknown marks a result whose action was never set.
             Action = ConferenceEntriesResultActions.Unknown;
         }
 

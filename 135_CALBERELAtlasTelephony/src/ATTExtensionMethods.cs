@@ -5,9 +5,7 @@ using System.ServiceModel;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Telephony.Authentication;
-#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 using CALBEREL.Atlas.Telephony.Model;
-#endif
 using CALBEREL.Atlas.Model;
 
 namespace CALBEREL.Atlas.Telephony
@@ -545,7 +543,6 @@ namespace CALBEREL.Atlas.Telephony
 			return result;
 		}
 
-#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 		/// <summary>
 		///  Get supported commands.
 		/// </summary>
@@ -678,7 +675,6 @@ namespace CALBEREL.Atlas.Telephony
 			var ext = a_this.Extensions.Find<ATTAgentCommands>();
 			return ext?.Commands.FirstOrDefault(c => c.CommandId == a_id);
 		}
-#endif
 
 		/// <summary>
 		///  Has call state flag.
@@ -1225,7 +1221,6 @@ namespace CALBEREL.Atlas.Telephony
 			return null;
 		}
 
-#if ATCOMMAND_GENERIC // not yet compiling: the command models (Model/*Commands.cs) need the generic ATCommand<T> of 020
 		/// <summary>
 		///  Get supported commands.
 		/// </summary>
@@ -1311,7 +1306,6 @@ namespace CALBEREL.Atlas.Telephony
 			var ext = a_this.Extensions.Find<ATTConferenceMemberCommands>();
 			return ext?.Commands.FirstOrDefault(c => c.CommandId == a_id);
 		}
-#endif
 
 		/// <summary>
 		///  Get Phone Call Info.

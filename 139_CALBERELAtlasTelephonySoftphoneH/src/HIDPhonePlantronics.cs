@@ -107,9 +107,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
 		/// <param name="a_raiseLogMessage">Raise log message (in).</param>
 		/// <returns>TRUE on success, FALSE on error.</returns>
 		public bool Open(
-			Action<(uint? HidButtonLamps, ulong[] HidInputReport)> a_raiseInputReport,
+			Action<(uint?, ulong[])> a_raiseInputReport,
 			Action a_raiseClosed,
-			Action<(uint type, Func<string> msg, string memberName, string filePath, int lineNumber)> a_raiseLogMessage)
+			Action<(uint, Func<string>, string, string, int)> a_raiseLogMessage)
 		{
 			// All COM objects are created and used on one dedicated MTA thread; every later call
 			// goes through the same scheduler.
@@ -289,7 +289,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
 		public void RaiseOutputReport(
 			uint? a_hidButtonLamps = default(uint?),
 			uint? a_hidButtonLampsMask = default(uint?),
-			(Guid CallId, uint CallState)[] a_calls = default((Guid, uint)[]) )
+			(Guid, uint)[] a_calls = default((Guid, uint)[]) )
 		{
 			SwitchToThread(false, () =>
 			{
@@ -304,7 +304,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
 					if (a_hidButtonLampsMask.HasValue)
 						hidButtonLampsMask = (HidButtonLamp)a_hidButtonLampsMask.Value;
 					if (a_calls != null)
-						calls = a_calls.Select(eh => (eh.CallId, (HidCallState)eh.CallState)).ToArray();
+						calls = a_calls.Select(eh => (eh.Item1, (HidCallState)eh.Item2)).ToArray();
 
 					if ((m_ptCallCommand != null) && (calls != null))
 					{
@@ -796,8 +796,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
 				{
 					// Mute sets mute off and vice versa
 					var a_command = m_ptDeviceListener.mute ?
-						HidButtonCommand.MuteOn :
-						HidButtonCommand.MuteOff;
+						HidButtonCommand.Mute :
+						HidButtonCommand.Unmute;
 					RaiseInputReport(a_command);
 				}
 			}

@@ -270,7 +270,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 
             void CheckNonEmptyFilterValidAndAdd(ATUri uri)
             {
-                if (ATUri.IsUriValidAndNotEmpty(uri, filter: filter)) uris.Value.Add(uri);
+                if (ATUri.IsUriValidAndNotEmpty(uri, true, filter)) uris.Value.Add(uri);
             }
 
             CheckNonEmptyFilterValidAndAdd(contact.ContactDN);
@@ -284,7 +284,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         /// </summary>
         /// <param name="contact"></param>
         /// <param name="defaultUri">Optional default URI to retrieve instead of <see langword="null"/>.</param>
-        /// <param name="filter">Filter for the <see cref="ATUri.Kind"/> only (<see cref="ATUri.UriKind.Email"/> etc.)</param>
+        /// <param name="filter">Filter for the <see cref="ATUri.Kind"/> only (<see cref="ATUri.UriKind.Mailto"/> etc.)</param>
         /// <returns><see cref="ATUri"/> or <see langword="null"/></returns>
         [ExcludeFromCodeCoverage]
         public static ATUri FirstOrDefaultUri(this ATCMeetingMemberContactInfo contact, ATUri defaultUri = null, params ATUri.UriKind[] filter)
@@ -293,21 +293,21 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 return defaultUri;
 
             // The priority order is: contact DN, IM address, e-mail addresses, telephone numbers.
-            if (ATUri.IsUriValidAndNotEmpty(contact.ContactDN, filter: filter))
+            if (ATUri.IsUriValidAndNotEmpty(contact.ContactDN, true, filter))
                 return contact.ContactDN;
 
-            if (ATUri.IsUriValidAndNotEmpty(contact.IMAddress, filter: filter))
+            if (ATUri.IsUriValidAndNotEmpty(contact.IMAddress, true, filter))
                 return contact.IMAddress;
 
             foreach (var uri in contact.EMailAddresses)
             {
-                if (ATUri.IsUriValidAndNotEmpty(uri, filter: filter))
+                if (ATUri.IsUriValidAndNotEmpty(uri, true, filter))
                     return uri;
             }
 
             foreach (var uri in contact.TelephoneNumbers)
             {
-                if (ATUri.IsUriValidAndNotEmpty(uri, filter: filter))
+                if (ATUri.IsUriValidAndNotEmpty(uri, true, filter))
                     return uri;
             }
 
@@ -515,7 +515,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                     {
                         // A member matching several given mails is yielded once per match, so
                         // duplicates are possible.
-                        if (ATUri.IsUriValidAndNotEmpty(mail, ATUri.UriKind.Email) &&
+                        if (ATUri.IsUriValidAndNotEmpty(mail, ATUri.UriKind.Mailto) &&
                             member.ContactInfo.EMailAddresses.Contains(mail))
                         {
                             yield return member;
@@ -1243,7 +1243,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         {
             // With a null appointment the extension is removed first. This happens before the null
             // check on conference, so a null conference still throws below.
-            if (appointment == null && conference?.HasExtensions == true)
+            if (appointment == null && conference?.Extensions.Count > 0)
             {
                 conference.Extensions.TryRemoveExtension(typeof(ATCMeetingAppointment));
             }
@@ -1262,7 +1262,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         /// <param name="conference">The conference setup model.</param>
         public static ATCMeetingAppointment TryGetAppointment(this ATTSetupConference conference)
         {
-            return conference?.HasExtensions == true ? conference.Extensions.OfType<ATCMeetingAppointment>().FirstOrDefault() : null;
+            return conference?.Extensions.Count > 0 ? conference.Extensions.OfType<ATCMeetingAppointment>().FirstOrDefault() : null;
         }
 
         #endregion

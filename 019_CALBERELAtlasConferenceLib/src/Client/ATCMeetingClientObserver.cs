@@ -19,7 +19,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
             // The observer holds its sources strongly, so added clients stay alive until they are
             // removed or this object is disposed. Handlers are posted through the given context;
             // with null, the behaviour depends on the observer's default.
-            _observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.KeepStrong, context, true, true);
+            _observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, context, true, true);
 
             _observer.RegisterPropertiesHandler<ATCMeetingClient>(OnClientChanged);
             // Nested registrations form a tree: client → meetings → members, rooms (→ room

@@ -123,9 +123,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         [EnumMember] CanShareScreen = 0x20000,
         [EnumMember] CanSetSignalsSupported = 0x40000,
         /// <summary>
-        /// What every member may do with itself.
+        /// Adding, removing and attaching members.
         /// </summary>
-        [EnumMember] Member = CanSetMemberAudioMute,
+        [EnumMember] Member = CanAddMember | CanRemoveMember | CanAttachDetachMember,
     }
 
     /// <summary>

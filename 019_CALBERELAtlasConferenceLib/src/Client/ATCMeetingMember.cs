@@ -132,7 +132,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 				var result = await Client.Service.SetMemberDataAsync(Container.MeetingId, ctx.ToArray(), roomIds, calledFromMember?.MemberId).ContinueWithThreadPool();
 				// Validates only the first returned member against this member before local state
 				// is refreshed from the result.
-				result.ValidateMember0(checkData: true);
+				result.ValidateMember0(throws: true);
 				await (this.Client.UpdateDataAsync(result)).ContinueWithThreadPool();
 			}
 			catch (Exception exc)
@@ -180,7 +180,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 				};
 				// No room ids are sent; only this member's contact info changes.
 				var result = await Client.Service.SetMemberDataAsync(Container.MeetingId, ctx.ToArray(), null, calledFromMember?.MemberId).ContinueWithThreadPool();
-				result.ValidateMember0(checkData: true);
+				result.ValidateMember0(throws: true);
 				await (this.Client.UpdateDataAsync(result)).ContinueWithThreadPool();
 			}
 			catch (Exception exc)

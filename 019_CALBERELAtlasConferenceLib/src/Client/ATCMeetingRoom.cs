@@ -91,7 +91,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             // The read-only views wrap the inner collections; only this class changes them.
             this.Members = new ATReadOnlyObservableCollection<ATCMeetingRoomMember>(_members, true, null, this);
             this.MembersRemoved = new ATReadOnlyObservableCollection<ATCMeetingRoomMember>(_membersRemoved, true, null, this);
-            this.SignalsHandActive = new ATReadOnlyObservableCollection<ATCMeetingRoomMember>(_signalsHandActive, true, x => x.Item1, this);
+            this.SignalsHandActive = new ATReadOnlyObservableCollection<ATCMeetingRoomMember>(_signalsHandActive, true, x => ((Tuple<ATCMeetingRoomMember, long>)x).Item1, this);
             this._sortType = sortType;
 
             // Observe Container
@@ -177,7 +177,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
@@ -312,7 +312,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
@@ -475,12 +475,12 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
 
-        public Task AddMediaAsync(ATCMeetingMediaType media, ATCMeetingMember calledFromMember = null) => AddMediaAsync(new() { MediaToAdd = media }, calledFromMember);
+        public Task AddMediaAsync(ATCMeetingMediaType media, ATCMeetingMember calledFromMember = null) => AddMediaAsync(new AddMediaRequest { MediaToAdd = media }, calledFromMember);
 
         public async System.Threading.Tasks.Task RemoveMediaAsync(ATCMeetingMediaType media, ATCMeetingMember calledFromMember = null)
         {
@@ -512,7 +512,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
@@ -555,7 +555,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
@@ -582,7 +582,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
         public Task SetScreenSharingPresenterAsync(ATCMeetingRoomMember member, string connectionKey = null, ATCMeetingMember calledFromMember = null)
         {
             AccessCheck(calledFromMember, ATCMeetingCaps.CanShareScreen, c => member.CanShareScreen);
-            return AddMediaAsync(new()
+            return AddMediaAsync(new AddMediaRequest
             {
                 MediaToAdd = ATCMeetingMediaType.ScreenSharing,
                 ScreenSharingPresenter = (member, connectionKey)
@@ -727,7 +727,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
                 throw;
             }
         }
@@ -974,7 +974,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
                     {
                         switch (it.Item2)
                         {
-                            case ATCMeetingDataResult.Added:
+                            case ATCMeetingDataResult.Success:
                                 // Changed or Added
                                 if (!_membersById.TryGetValue(it.Item1.Id, out var roomMember) || removeAllMembers || removeMembers?.Contains(it.Item1.Id) == true)
                                 {
@@ -997,7 +997,6 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
                                 }
 
                                 break;
-                            case ATCMeetingDataResult.Removed:
                             case ATCMeetingDataResult.Deleted:
                                 if (_membersById.TryGetValue(it.Item1.Id, out roomMember))
                                 {
@@ -1303,7 +1302,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
             }
         }
 
@@ -1350,7 +1349,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             }
             catch (Exception ex)
             {
-                Log.ERROR(ex, level: ATLogLevel.MIN);
+                Log.ERROR(ex, a_level: ATLogLevel.Alert);
             }
         }
 

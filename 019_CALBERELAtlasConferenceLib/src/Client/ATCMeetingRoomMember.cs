@@ -317,7 +317,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
             {
                 ThrowValid();
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
-                Room.AccessCheck(calledFromMember, userId: UserId);
+                Room.AccessCheck(calledFromMember, allowUser: UserId);
                 var result = await Client.Service.SetMemberDataAsync(Room.MeetingId,
                     new[]
                     {
@@ -442,7 +442,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 }
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
                 Room.ThrowValid(moreMembers);
-                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanRemoveMember, delegateCheck: c => CanRemoveMember);
+                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanRemoveMember, fallback: c => CanRemoveMember);
                 var members = new List<ATGuid>() { MemberId };
                 members.AddRange(moreMembers.Where(m => m.MemberId != MemberId).Select(m => m.MemberId));
 
@@ -503,7 +503,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                     throw new InvalidOperationException("Member is not removed");
                 }
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
-                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanAddMember, delegateCheck: c => CanAddMember);
+                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanAddMember, fallback: c => CanAddMember);
                 var member = new List<ATGuid>() { MemberId };
                 var options = new Lazy<List<ATCMeetingOptionsDto>>();
 
@@ -559,7 +559,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 Container.ThrowValid(member);
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
                 Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanAttachDetachMember,
-                    delegateCheck: c => Container.Self.HasAnyCaps(c));
+                    fallback: c => Container.Self.HasAnyCaps(c));
                 var result = await Client.Service.SetMemberDataAsync(Room.MeetingId,
                     new[]
                     {
@@ -589,7 +589,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 ThrowValid();
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
                 Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanAttachDetachMember,
-                    delegateCheck: c => Container.Self.HasAnyCaps(c));
+                    fallback: c => Container.Self.HasAnyCaps(c));
                 var result = await Client.Service.SetMemberDataAsync(Room.MeetingId,
                     new[]
                     {
@@ -645,7 +645,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 ThrowValid();
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
                 Room.ThrowValid(moreMembers);
-                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanSetRole, delegateCheck: c => CanSetRole);
+                Room.AccessCheck(calledFromMember, caps: ATCMeetingCaps.CanSetRole, fallback: c => CanSetRole);
 
                 var members = new List<ATCMeetingMemberDto> { new ATCMeetingMemberDto { Id = MemberId, Role = role } };
                 members.AddRange(moreMembers.Where(m => m.MemberId != MemberId)
@@ -716,7 +716,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         public ATUri MediaIdChat => AutoGet((ATUri)null);
 
         [ATSupportPropertyChanged]
-        public (ATUri meetingId, string[] allowedMediaIds)? MediaIdScreenSharing => AutoGet(default((ATUri meetingId, string[] allowedMediaIds)?));
+        public (ATUri MediaId, string[] ConnectionKeys)? MediaIdScreenSharing => AutoGet(default((ATUri MediaId, string[] ConnectionKeys)?));
 
         #region ScreenSharingState / CanShareScreen  
         /// <summary>
@@ -771,7 +771,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 }
                 ThrowValid();
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
-                Room.AccessCheck(calledFromMember, userId: UserId);
+                Room.AccessCheck(calledFromMember, allowUser: UserId);
                 var signals = new List<(ATCMeetingMemberSignal signal, long value)>();
                 foreach (ATCMeetingMemberSignal signalFlag in Enum.GetValues(typeof(ATCMeetingMemberSignal)))
                 {
@@ -836,7 +836,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 ThrowValid();
 
                 Room.AutoSelectCalledFromMember(ref calledFromMember);
-                Container.AccessCheckModerator(calledFromMember, delegateCheck: () => CanSetAudioMute);
+                Container.AccessCheckModerator(calledFromMember, userEnabled: () => CanSetAudioMute);
 
                 var result = await Client.Service.SetMemberDataAsync(Room.MeetingId,
                     new[]
@@ -922,7 +922,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 bool changeRaiseRoomline = false;
                 bool anyIsUpdated = false;
                 bool hasDefault;
-                if (data.UserId != null)
+                if (data.UserId.HasValue)
                 {
                     hasDefault = false;
                     AutoSet(data.UserId.GetOptionalValueNotNullOrDefault(() => { hasDefault = true; return Member.UserId; }), UserIdProperty);
@@ -943,7 +943,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                         _dataUnset.Role = hasDefault ? ATOptionalExtensions.OptionalUnsetNullable(ATCMeetingMemberRole.None) : null;
                     }
                 }
-                if (data.DisplayName != null)
+                if (data.DisplayName.HasValue)
                 {
                     hasDefault = false;
                     if (AutoSet(data.DisplayName.GetOptionalValueNotNullOrDefault(() => { hasDefault = true; return Member.DisplayName; }),

@@ -3,6 +3,7 @@ using CALBEREL.Atlas.ConferenceLib.Client;
 namespace CALBEREL.Atlas.ConferenceLib.Connection;
 
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 [DataContract]

@@ -312,7 +312,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
                         {
                             // A member that is not found gives the default tuple, so a null member
                             // means a new entry.
-                            var (member, meetingmemberresult) = meetingroom.Members.FirstOrDefault(m => m.member.Id == newMember.Id);
+                            var (member, meetingmemberresult) = meetingroom.Members.FirstOrDefault(m => m.Member.Id == newMember.Id);
                             if (member == null)
                                 meetingroom.Members.Add((newMember, mr));
                             else if (mr == ATCMeetingDataResult.Success)

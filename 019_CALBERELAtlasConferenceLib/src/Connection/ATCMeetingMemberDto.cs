@@ -206,13 +206,13 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
             var changeF = new Lazy<ATCMeetingMemberDto>(() => FromId(Id));
             
             // optional fields
-            if (update.UserId is {} userId && (updateOptionalUnset || userId.IsSet) && userId != UserId)
+            if (update.UserId is {} userId && (updateOptionalUnset || userId.IsSet) && !UserId.Equals(userId))
             {
                 UserId = update.UserId;
                 changeF.Value.UserId = update.UserId;
             }
 
-            if (update.DisplayName is { } displayName && (updateOptionalUnset || displayName.IsSet) && displayName != DisplayName)
+            if (update.DisplayName is { } displayName && (updateOptionalUnset || displayName.IsSet) && !DisplayName.Equals(displayName))
             {
                 DisplayName = update.DisplayName;
                 changeF.Value.DisplayName = update.DisplayName;
@@ -250,7 +250,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
                 changeF.Value.ContactInfo = update.ContactInfo;
             }
 
-            if (update.Access is { } access && (updateOptionalUnset || access.IsSet) && access != Access)
+            if (update.Access is { } access && (updateOptionalUnset || access.IsSet) && !Access.Equals(access))
             {
                 Access = update.Access;
                 changeF.Value.Access = update.Access;

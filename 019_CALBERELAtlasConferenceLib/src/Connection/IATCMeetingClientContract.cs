@@ -10,7 +10,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
     /// IATCMeetingClientCallbackContract.OnMeetingDataChanged; the client then reads what it needs
     /// with GetMeetingDataAsync.
     /// </summary>
-    [ServiceContract(CallbackContract = typeof(IATCMeetingClientCallbackContract))]
+    [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IATCMeetingClientCallbackContract))]
+    [ATContract(typeof(IATCMeetingClientContract), CallbackContract = typeof(IATCMeetingClientCallbackContract))]
     [ATWcfShieldExceptions()]
     public interface IATCMeetingClientContract
     {
@@ -30,31 +31,31 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
         Task<ATCMeetingDataResultDto> SetMeetingDataAsync(ATCMeetingContainerDto container, ATGuid? calledFromMemberId, ATCMeetingOptionsDto options);
 
         [OperationContract(Name = "IATCMeetingClientContract.SetMemberDataAsync")]
-        Task<ATCMeetingDataResultDto> SetMemberDataAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> SetMemberDataAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.CreateMeetingAsync")]
-        Task<ATCMeetingDataResultDto> CreateMeetingAsync(ATCMeetingContainerDto container, ATCMeetingMemberDto[] members, ATUri calledFromUserId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> CreateMeetingAsync(ATCMeetingContainerDto container, ATCMeetingMemberDto[] members, ATUri calledFromUserId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.RemoveMeetingAsync")]
         Task<ATCMeetingDataResultDto> RemoveMeetingAsync(ATGuid meetingId, ATGuid? calledFromMemberId, ATCMeetingOptionsDto options);
 
         [OperationContract(Name = "IATCMeetingClientContract.AddMembersAsync")]
-        Task<ATCMeetingDataResultDto> AddMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> AddMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.ReplaceMembersAsync")]
-        Task<ATCMeetingDataResultDto> ReplaceMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid[] appointmentIds, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> ReplaceMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid[] appointmentIds, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.RemoveMembersAsync")]
-        Task<ATCMeetingDataResultDto> RemoveMembersAsync(ATGuid meetingId, ATGuid[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> RemoveMembersAsync(ATGuid meetingId, ATGuid[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.SetAppointmentsAsync")]
-        Task<ATCMeetingDataResultDto> SetAppointmentsAsync(ATGuid meetingId, ATCMeetingAppointmentDto[] appointmentsAddOrUpdate, ATGuid[] appointmentsRemove, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> SetAppointmentsAsync(ATGuid meetingId, ATCMeetingAppointmentDto[] appointmentsAddOrUpdate, ATGuid[] appointmentsRemove, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.SetRoomDataAsync")]
-        Task<ATCMeetingDataResultDto> SetRoomDataAsync(ATGuid meetingId, ATCMeetingRoomDto[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> SetRoomDataAsync(ATGuid meetingId, ATCMeetingRoomDto[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.SetRoomMemberDataAsync")]
-        Task<ATCMeetingDataResultDto> SetRoomMemberDataAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options);
+        Task<ATCMeetingDataResultDto> SetRoomMemberDataAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null);
 
         [OperationContract(Name = "IATCMeetingClientContract.GetMeetingSettingsTemplatesAsync")]
         Task<(ATCMeetingSettingsTemplate[] Templates, bool IsHostedModeActive)> GetMeetingSettingsTemplatesAsync(ATUri calledFromUserId, ATCMeetingOptionsDto options);
@@ -67,6 +68,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
     /// Change notices of the meeting server to a client.
     /// </summary>
     [ServiceContract]
+    [ATContract(typeof(IATCMeetingClientContract), IsCallback = true)]
     [ATWcfShieldExceptions()]
     public interface IATCMeetingClientCallbackContract
     {

@@ -65,7 +65,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             Owner = owner ?? ATUri.Empty;
             // An owner given explicitly must be a valid SIP or PN URI; an empty owner is allowed
             // and means a server client.
-            if (!Owner.IsEmpty && !ATUri.IsUriValidAndNotEmpty(Owner, true, ATUri.UriKind.SIP, ATUri.UriKind.PN))
+            if (!Owner.IsEmpty && !ATUri.IsUriValidAndNotEmpty(Owner, true, ATUri.UriKind.Sip, ATUri.UriKind.Tel))
                 throw new ArgumentOutOfRangeException(nameof(owner));
             _clientInfo = clientInfo ?? string.Empty;
             // Interlocked keeps instance ids unique when sessions are created on several threads;

@@ -15,7 +15,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 		/// </summary>
 		private async Task SchedulerStartAsync(bool skipReadFromStorage, bool skipAdHocAppointments)
 		{
-			if (this.IsDeleted) { this.Log.TRACE(() => "Skip scheduling for deleted meeting container.", ATLogEventType.ServerEvent, ATLogLevel.Status, "ScheduleContainerAsync", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\ConferenceModule\\common\\ConferenceLib\\Server\\ATCMeetingContainerImpl.Media.cs", 21); }
+			if (this.IsDeleted) { this.Log.TRACE(() => "Skip scheduling for deleted meeting container.", ATLogEventType.Information, ATLogLevel.Information, "ScheduleContainerAsync", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Server\\ConferenceModule\\common\\ConferenceLib\\Server\\ATCMeetingContainerImpl.Media.cs", 21); }
 			else {
 				// Storage is read without acquiring the lock and flagged as scheduling, so callers
 				// that already hold fresh data can pass skipReadFromStorage to avoid the reload.

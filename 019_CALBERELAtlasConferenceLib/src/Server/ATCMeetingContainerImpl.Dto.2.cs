@@ -21,8 +21,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             ATCMeetingMemberDto organizer,
             IDictionary<ATGuid, ATCMeetingMemberDto> membersDictionary,
             ATGuid? calledFromMemberId,
-            ATCMeetingContainerCreateOptions options,
-            bool? getChangeCounter)
+            ATCMeetingOptionsDto[] options,
+            Func<long> getChangeCounter)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 // creation still goes ahead.
                 if (createMeetingError.Contains(Id) || createMeetingError.Contains(organizer.Id))
                 {
-                    return ATCMeetingDataResultDto.New.Single(Id, ATCMeetingDataResult.FailedNoChanges);
+                    return ATCMeetingDataResultDto.New.Single(Id, ATCMeetingDataResult.Failed);
                 }
 
                 // Only members that were both accepted here and written to storage are added to
@@ -215,12 +215,12 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 {
                     if (createMeetingError.Contains(member.Id))
                     {
-                        memberList.Add((ATCMeetingMemberDto.FromId(member.Id), ATCMeetingDataResult.FailedNoChanges));
+                        memberList.Add((ATCMeetingMemberDto.FromId(member.Id), ATCMeetingDataResult.Failed));
                     }
                     else
                     {
                         AddOrUpdateMember(member);
-                        memberList.Add((member.Member, ATCMeetingDataResult.Done));
+                        memberList.Add((member.Member, ATCMeetingDataResult.Success));
                     }
                 }
 
@@ -229,7 +229,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 IsNew = false;
 
                 ATCMeetingDataChangeDto pendingChange = ATCMeetingDataChangeDto.New.Single(Id, ATCMeetingDataChange.MembersAll | ATCMeetingDataChange.MemberChanged);
-                ATCMeetingDataResultDto createMeetingAsyncResult = ATCMeetingDataResultDto.New.Single(Container, ATCMeetingDataResult.Done, memberList);
+                ATCMeetingDataResultDto createMeetingAsyncResult = ATCMeetingDataResultDto.New.Single(Container, ATCMeetingDataResult.Success, memberList);
 
                 InitPendingChange(getChangeCounter, pendingChange, createMeetingAsyncResult.Items[0]);
                 Server.RaiseMeetingChanged(pendingChange);

@@ -61,13 +61,13 @@ public partial class ATCMeetingContainerImpl
 			await Server.MeetingAppointmentScheduler.UnscheduleAppointments(Id);
 
 			var change = ATCMeetingDataChangeDto.New.Single(Id, ATCMeetingDataChange.MeetingDeleted);
-			ATCMeetingDataResultDto result = ATCMeetingDataResultDto.New.Single(Id, ATCMeetingDataResult.OkWithChange);
+			ATCMeetingDataResultDto result = ATCMeetingDataResultDto.New.Single(Id, ATCMeetingDataResult.Success);
 			// The room change and room result are added only when clearing the media produced a
 			// non-empty change.
 			if (changeRoomStatus?.IsEmpty == false)
 			{
 				change = change.AddRoom(changeRoomStatus, false);
-				result = result.AddRoom(dto!.Id, ATCMeetingDataResult.Ok, null, false);
+				result = result.AddRoom(dto!.Id, ATCMeetingDataResult.Success, null, false);
 			}
 
 			if ((exeMode & ExecutionMode.NoEvent) == 0)

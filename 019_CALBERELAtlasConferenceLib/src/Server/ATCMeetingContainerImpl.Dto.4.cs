@@ -76,14 +76,14 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                         }
                         else
                         {
-                            addMemberDtoResult.Add(ATCMeetingDataResult.NoSuccess);
+                            addMemberDtoResult.Add(ATCMeetingDataResult.Failed);
                         }
                     }
                     else if (ATUri.IsUriValidAndNotEmpty(member.UserId) == true &&
                              userIdsUris.Contains(member.UserId) == true)
                     {
                         this.Log.ERROR($"Duplicate member found. UserId: '{member?.UserId}'. Did not add member.");
-                        addMemberDtoResult.Add(ATCMeetingDataResult.NoSuccess);
+                        addMemberDtoResult.Add(ATCMeetingDataResult.Failed);
                         continue;
                     }
                     else
@@ -101,7 +101,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                         {
                             this.Log.ERROR($"Failed to generate member access for UserId '{member?.UserId}'. " +
                                             "Did not add member.");
-                            addMemberDtoResult.Add(ATCMeetingDataResult.NoSuccess);
+                            addMemberDtoResult.Add(ATCMeetingDataResult.Failed);
                             continue;
                         }
 
@@ -150,7 +150,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                             {
                                 membersStorageResult.Add(new ValueTuple<ATCMeetingMemberDto, ATCMeetingDataResult>(
                                                              ATCMeetingMemberDto.FromId(member.Id), 
-                                                             ATCMeetingDataResult.NoSuccess));
+                                                             ATCMeetingDataResult.Failed));
                                 continue;
                             }
 

@@ -81,13 +81,13 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                                     }
                                     else
                                     {
-                                        results.Add(ATCMeetingDataResult.Ok);
+                                        results.Add(ATCMeetingDataResult.Success);
                                         continue;
                                     }
                                 }
                             }
 
-                            results.Add(ATCMeetingDataResult.IdDoesNotExist);
+                            results.Add(ATCMeetingDataResult.Failed);
                         }
 
                         ATCMeetingDataResultDto resultDto = ATCMeetingDataResultDto.Empty();
@@ -96,7 +96,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                         if (membersToStopMedia.Count == 0)
                         {
                             // Nothing to do
-                            resultDto = ATCMeetingDataResultDto.New.Single(Id, null).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Ok, memberChanges);
+                            resultDto = ATCMeetingDataResultDto.New.Single(Id, null).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Success, memberChanges);
                             if (!resultDto.SyncRoom0Members(membersIdDictionary.Keys, results))
                             {
                                 Log.ERROR(() => $"Failed to synchronize room '{Room.Id}'.");
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                                 // which holds the updated state once Update succeeds.
                                 if (roomMemberToUpdate.Update(roomMemberUpdated, out ATCMeetingMemberDto updatedMember))
                                 {
-                                    memberChanges.Add((updatedMember, ATCMeetingDataResult.Ok));
+                                    memberChanges.Add((updatedMember, ATCMeetingDataResult.Success));
                                     roomMemberStorage.Add(new ATCMeetingRoomMemberStorageDto(member.Id, Room.Id, ATCMeetingStorageDataOperation.Update)
                                     {
                                         RoomMember = roomMemberToUpdate,
@@ -161,7 +161,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
                             dataChangeDto = dataChangeDto.GetOrAddSingle(Id).AddRoom(Room.Id, ATCMeetingDataChange.MembersSelected,
                                 memberChanges.Select(m => (m.member.Id, ATCMeetingDataChange.MemberChanged)).ToList(), true);
-                            resultDto = resultDto.GetOrAddSingle(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Ok, memberChanges, true);
+                            resultDto = resultDto.GetOrAddSingle(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Success, memberChanges, true);
                         }
 
                         if ((exeMode & ExecutionMode.NoEvent) == 0)

@@ -30,7 +30,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 // already detached, because Room is then null.
                 if (Room?.Id != room.Id) // 161756 2019-dec-23
                 {
-                    return (ATCMeetingDataResultDto.New.Single(Id).AddRoom(room.Id, ATCMeetingDataResult.InvalidRoomId), ATCMeetingDataChangeDto.Empty());
+                    return (ATCMeetingDataResultDto.New.Single(Id).AddRoom(room.Id, ATCMeetingDataResult.Failed), ATCMeetingDataChangeDto.Empty());
                 }
 
                 var addingScreensharing = (options != null) && options.Any(x => x.IsUsedByMedia(ATCMeetingMediaType.ScreenSharing));
@@ -251,7 +251,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                         {
                             if (rmcache.Update(rm, out var cacheChanged))
                             {
-                                roomMemberDataChanged.Add((cacheChanged, ATCMeetingDataResult.OK));
+                                roomMemberDataChanged.Add((cacheChanged, ATCMeetingDataResult.Success));
                                 memberChanges.Add((rm.Id, ATCMeetingDataChange.MemberChanged));
                             }
                         }
@@ -322,9 +322,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 if (!roomDataChange.IsEmpty())
                 {
                     if (resultDto.IsEmpty)
-                        resultDto = ATCMeetingDataResultDto.New.Single(Id).AddRoom(roomUpdateChangedToStore ?? ATCMeetingRoomDto.FromId(roomChanged.Id), ATCMeetingDataResult.OK, roomMemberDataChanged, true);
+                        resultDto = ATCMeetingDataResultDto.New.Single(Id).AddRoom(roomUpdateChangedToStore ?? ATCMeetingRoomDto.FromId(roomChanged.Id), ATCMeetingDataResult.Success, roomMemberDataChanged, true);
                     else
-                        resultDto = resultDto.AddRoom(roomUpdateChangedToStore ?? ATCMeetingRoomDto.FromId(roomChanged.Id), ATCMeetingDataResult.OK, roomMemberDataChanged, true);
+                        resultDto = resultDto.AddRoom(roomUpdateChangedToStore ?? ATCMeetingRoomDto.FromId(roomChanged.Id), ATCMeetingDataResult.Success, roomMemberDataChanged, true);
 
                     if (changeDto.IsEmpty)
                         changeDto = ATCMeetingDataChangeDto.New.Single(Id).AddRoom(room.Id, roomDataChange, memberChanges, true);

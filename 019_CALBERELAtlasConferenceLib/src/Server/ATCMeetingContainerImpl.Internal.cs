@@ -54,7 +54,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
                 // A member with all active media and not flagged removed needs nothing, so it gets
                 // NoAction and is left out of the change set.
                 if (roomMbr.HasMissingMedia(roomActiveMedia) == 0 && !roomMbr.Flags.IsRemovedFromRoom()) {
-                  membersResult.Add(ATCMeetingDataResult.NoAction);
+                  membersResult.Add(ATCMeetingDataResult.Success);
                  continue;
                 }
                 // Work on a clone so the stored room member stays unchanged until AddOrUpdate
@@ -76,11 +76,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
               membersResult.Add(null);
             }
             else {
-              membersResult.Add(ATCMeetingDataResult.MemberAlreadyInRoom);
+              membersResult.Add(ATCMeetingDataResult.Failed);
             }
           }
           else {
-            membersResult.Add(ATCMeetingDataResult.InvalidMember);
+            membersResult.Add(ATCMeetingDataResult.Failed);
           }
         }
 
@@ -88,7 +88,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
         // Nothing to add: return a Processed room result synced with the per-member results,
         // without events or storage writes.
         if (roomMembers.Count == 0) {
-          dataResultDto = ATCMeetingDataResultDto.New.Single(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Processed, roomMembersResult, false);
+          dataResultDto = ATCMeetingDataResultDto.New.Single(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Success, roomMembersResult, false);
           if (!dataResultDto.SyncRoom0Members(membersDictionary.Select(x => x.Key), membersResult)) {
             Log.ERROR(() => $"Syncing room member results ({membersDictionary.Count} members) failed.");
           }
@@ -168,7 +168,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
           //notify listeners
           dataChangeDto = dataChangeDto.GetOrAddSingle(Id).AddRoom(Room.Id, ATCMeetingDataChange.MembersSelected, roomMembersResult.Select(m => (m.roomMember.Id, ATCMeetingDataChange.MemberChanged)).ToList(), true);
 
-          dataResultDto = dataResultDto.GetOrAddSingle(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Processed, roomMembersResult, true);
+          dataResultDto = dataResultDto.GetOrAddSingle(Id).AddRoom(ATCMeetingRoomDto.FromId(Room.Id), ATCMeetingDataResult.Success, roomMembersResult, true);
         }
 
         // Listeners are notified only without NoEvent; the pending change is registered first

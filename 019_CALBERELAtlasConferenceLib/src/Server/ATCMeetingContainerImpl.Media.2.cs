@@ -33,13 +33,13 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
                 if (this.Room != null)
                 {
-                    Log.TRACE(() => $"Meeting '{this.Id}'. Starting room skipped. Room already exists.", ATLogEventType.Flow);
+                    Log.TRACE(() => $"Meeting '{this.Id}'. Starting room skipped. Room already exists.", ATLogEventType.Information);
                     return;
                 }
 
                 if (appointment == null)
                 {
-                    Log.TRACE(() => "Starting room skipped. Appointment is null", ATLogEventType.Flow);
+                    Log.TRACE(() => "Starting room skipped. Appointment is null", ATLogEventType.Information);
                     return;
                 }
 
@@ -137,7 +137,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 this.Room.ModeratorAudioMuteOnJoin = settings.TryCreateModeratorAudioMuteOnJoin();
                 this.Server.AddRoom(this, this.Room.Id);  // After call addRoom, the container instance is visible under its Room.Id
 
-                Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room starting. Client '{this.Server.Client?.ClientId}'.", ATLogEventType.Flow);
+                Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room starting. Client '{this.Server.Client?.ClientId}'.", ATLogEventType.Information);
 
                 // *** Prepare all data first! This allows reverting everything even with handled exception
                 var roomMembers = ResolveMeetingRoomMembers(appointment);
@@ -189,7 +189,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 if (unavailableMedia != ATCMeetingMediaType.Empty)
                 {
                     this.Room.ServerUnavailableMedia = unavailableMedia;
-                    Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Set server unavailable media to '{unavailableMedia}'.", ATLogEventType.Flow);
+                    Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Set server unavailable media to '{unavailableMedia}'.", ATLogEventType.Information);
                 }
 
                 // Room and members are built before the appointment state changes and the write,
@@ -227,7 +227,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 // An existing room is updated, while a new one is created, depending on
                 // roomExists.
                 await this.Server.Storage.WriteMeetingAsync(storageDto).ConfigureAwait(false);
-                Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room has been successfully stored to database.", ATLogEventType.Flow);
+                Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room has been successfully stored to database.", ATLogEventType.Information);
 
                 // Listeners are only notified when at least one media type started; the
                 // appointment state change alone raises nothing.
@@ -236,7 +236,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                     ATCMeetingDataChangeDto change = appointmentStatusChanges.Item2
                         .GetOrAddSingle(this.Id)
                         .AddRoom(this.Room.Id, ATCMeetingDataChange.MembersAll | ATCMeetingDataChange.MemberChanged | ATCMeetingDataChange.RoomChanged);
-                    Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room has been successfully started. Sending change: '{change}'", ATLogEventType.Flow);
+                    Log.TRACE(() => $"Meeting '{this.Id}' Room '{this.Room.Id}'. Meeting room has been successfully started. Sending change: '{change}'", ATLogEventType.Information);
                     this.Server.RaiseMeetingChanged(change);
                 }
 

@@ -41,7 +41,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 									// Remove active conference media from meeting room
 									var close = (state.Item1 & Container.FindSettings(Room.Appointment).InitialMedia) != 0;
 
-									Log.TRACE(() => new { close }, ATLogEventType.Server, ATLogLevel.Trace);
+									Log.TRACE(() => new { close }, ATLogEventType.Information, ATLogLevel.DebugHigh);
 									// A room object built from the id alone, so only ActiveMedia
 									// is sent.
 									var room = ATCMeetingRoomDto.FromId(Room.Id);
@@ -51,7 +51,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 									// ending leaves Audio.
 									room.ActiveMedia = (close) ? ATCMeetingMediaType.Empty : (Room.ActiveMedia & ~state.Item1);
 									await SetRoomDataAsync(null, [room], null, null, null, ExecutionMode.NoQueueNoAccessCheck).ConfigureAwait(false);
-									Log.TRACE(() => new { close }, ATLogEventType.Server, ATLogLevel.Trace);
+									Log.TRACE(() => new { close }, ATLogEventType.Information, ATLogLevel.DebugHigh);
 
 									// The room may have been replaced while the write was awaited.
 									if (Room == null || Room.Id != roomId) return;
@@ -73,7 +73,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 						if (Room.ActiveMedia != null && (Room.ActiveMedia & state.Item1) != 0 &&
 							Room.MediaLayoutTiles == null)
 						{
-							Log.TRACE(() => new { aa = "Media both in roomStates and ActiveMedia" }, ATLogEventType.Server, ATLogLevel.Trace);
+							Log.TRACE(() => new { aa = "Media both in roomStates and ActiveMedia" }, ATLogEventType.Information, ATLogLevel.DebugHigh);
 						}
 						roomCurrent.MediaLayoutSetContent(state, ShareStateMediaHandler.CreateContentUpdate(roomCurrent, state.Item2, state.Item3), out string error);
 						changed = true;

@@ -644,6 +644,23 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             return member.TryResolveMember(meetingServices);
         }
 
+        /// <summary>
+        /// Completes a member for adding: a member that brings its user data (display name or
+        /// contact information) is taken as it is, one without is completed from its role.
+        /// </summary>
+        /// <param name="member">The member</param>
+        /// <param name="meetingServices">The services</param>
+        /// <returns>The results of the operation.</returns>
+        public static ATOperationResult TryResolveMember(this ATCMeetingMemberDto member, IATCMeetingServices meetingServices)
+        {
+            if (member.DisplayName.IsSet() || member.ContactInfo.IsSet())
+            {
+                return ATOperationResult.CreateSucceeded();
+            }
+
+            return member.TryUpdateValidMemberWithoutMemberUserData();
+        }
+
         private static ATOperationResult TryUpdateValidMemberWithoutMemberUserData(this ATCMeetingMemberDto member)
         {
             if (member.Role == null)
@@ -658,7 +675,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 ATUri userId = member.UserId.HasValue ? (ATUri)member.UserId.Value : null;
                 // A member with no role keeps its user id only when it is a valid e-mail uri.
                 // Otherwise the id is cleared, and the result is still success.
-                if (ATUri.IsUriValidAndNotEmpty(userId, true, ATUri.UriKind.Email))
+                if (ATUri.IsUriValidAndNotEmpty(userId, true, ATUri.UriKind.Mailto))
                 {
                     return ATOperationResult.CreateSucceeded();
                 }
@@ -1598,8 +1615,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
             // Validate member audio mute options
             if (options.SetModeratorAudioMute != null &&
-                options.SetModeratorAudioMute.Value.state?.Any(
-                    x => !x.role.ValidateModeratorAudioMuteRole(x.muteLock)) == true)
+                options.SetModeratorAudioMute.Value.atmute?.Any(
+                    x => !x.role.ValidateModeratorAudioMuteRole(x.muted)) == true)
             {
                 if (throws)
                 {
@@ -1612,8 +1629,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
             // Validate member audio mute on join options
             if (options.SetModeratorAudioMute != null &&
-                options.SetModeratorAudioMute.Value.stateOnJoin?.Any(x =>
-                    !x.role.ValidateModeratorAudioMuteRole(x.muteLock)) == true)
+                options.SetModeratorAudioMute.Value.telmute?.Any(x =>
+                    !x.role.ValidateModeratorAudioMuteRole(x.muted)) == true)
             {
                 if (throws)
                 {
@@ -2467,12 +2484,12 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
             for (var i = 0; i < room.ModeratorAudioMuteOnJoin.Length; i++)
             {
-                if (room.ModeratorAudioMuteOnJoin[i].role == role)
+                if (room.ModeratorAudioMuteOnJoin[i].Role == role)
                 {
                     // isMuted is left null, since only the moderator mute state is preset and not
                     // the live media state.
                     return (null,
-                        room.ModeratorAudioMuteOnJoin[i].state
+                        room.ModeratorAudioMuteOnJoin[i].MuteOnJoin
                             ? ATCMeetingAudioMuteMemberState.MutedAndLockedByModerator
                             : ATCMeetingAudioMuteMemberState.MutedByModerator);
                 }

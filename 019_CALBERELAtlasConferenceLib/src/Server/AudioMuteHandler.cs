@@ -233,7 +233,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 {
                     if (room.ModeratorAudioMuteOnJoin != null)
                     {
-                        index = Array.FindIndex(room.ModeratorAudioMuteOnJoin, x => x.role == role);
+                        index = Array.FindIndex(room.ModeratorAudioMuteOnJoin, x => x.Role == role);
                         if (index >= 0)
                         {
                             audioMuteOnJoin.Add(room.ModeratorAudioMuteOnJoin[index]);

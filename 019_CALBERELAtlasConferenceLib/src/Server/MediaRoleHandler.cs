@@ -58,7 +58,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 			if (memberId.IsEmptyGuid || (mediaIdAudioVideo?.IsEmptyGuid ?? true) || (getMemberRole == null))
 			{
 				// cannot execute if no memberId or Audio/Video id or GetMember method is set
-				return ATCMeetingDataResult.InvalidParameter;
+				return ATCMeetingDataResult.Failed;
 			}
 
 			// check calledFrom member properties
@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 				{
 					// The caller's role is looked up only once per handler. After a refusal the
 					// cached role stays set, so later calls skip the check.
-					return ATCMeetingDataResult.NoPermission;
+					return ATCMeetingDataResult.AccessDenied;
 				}
 			}
 
@@ -82,7 +82,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 			if (!memberRole.HasValue || !memberRole.IsInternal(true))
 			{
 				// non existing role is handled in SetMemberMediaAsync. invalid role must not be promoted to moderator
-				return ATCMeetingDataResult.InvalidParameter;
+				return ATCMeetingDataResult.Failed;
 			}
 
 			// enqueue member to change the role with member media

@@ -32,7 +32,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Services
 		[DataMember] public ATGuid MemberId { get; }
 		[DataMember] public ATGuid RoomId { get; }
 		[DataMember] public ATCMeetingStorageDataOperation Action { get; }
-		[DataMember] public ATCMeetingStorageDataFilter Filter { get; set; } = null;
+		[DataMember] public ATCMeetingStorageDataFilter Filter { get; set; }
 
 		public ATCMeetingMemberDto RoomMember
 		{

@@ -32,7 +32,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Services
 
 		[DataMember] public ATGuid Id { get; }
 		[DataMember] public ATCMeetingStorageDataOperation Action { get; }
-		[DataMember] public ATCMeetingStorageDataFilter Filter { get; set; } = null;
+		[DataMember] public ATCMeetingStorageDataFilter Filter { get; set; }
 
 		public ATCMeetingContainerDto Container
 		{

@@ -16,7 +16,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Services
         Task<List<ATGuid>> GetContainerWithFutureAppointments(DateTime appointmentStartTimeEqualsOrNewerThan);
         Task<ATCMeetingSettingsTemplate[]> GetSettingsTemplatesAsync(ATUri user = null);
         void InitDefaultSettingsTemplates(ATCMeetingSettingsTemplate[] settingsTemplates);
-        Task<(ATGuid meetingId, ATCMeetingAccess meetingAccess, List<ATCMeetingMemberAccess> invitations)[]> GetAllMeetingAccessAsync();
+        Task<(ATGuid containerId, ATCMeetingAccess access, List<ATCMeetingMemberAccess> members)[]> GetAllMeetingAccessAsync();
         Task<bool> ClearStorage();
         Task<bool> MeetingExistsAsync(ATGuid meetingId);
         Task<bool> MeetingRoomExistsAsync(ATGuid meetingId);

@@ -52,7 +52,12 @@ namespace CALBEREL.Atlas.Model
             ConvertParameter = 0x800,
 
             /// <summary>All features.</summary>
-            All = 0xfff
+            All = 0xfff,
+
+            /// <summary>Places a command may be offered in (context menu, search panel, member list of a conference room); outside <see cref="All"/>.</summary>
+            Context = 0x1000,
+            SearchPanel = 0x2000,
+            ConferenceRoomMemberList = 0x4000
         }
 
         #endregion
@@ -331,7 +336,7 @@ namespace CALBEREL.Atlas.Model
 
                 if (ATWeakFunc.VerifyCanExecute(m_canExecute))
                 {
-                    return m_canExecute.AutoExecute(ConvertParameter(a_parameter, Feature.CanExecute), a_cmdData);
+                    return m_canExecute.AutoExecute(ConvertParameter(a_parameter, Feature.CanExecute), a_cmdData, true);
                 }
             }
             catch
@@ -359,7 +364,7 @@ namespace CALBEREL.Atlas.Model
 
                 if (ATWeakFunc.VerifyCanExecute(m_isVisible))
                 {
-                    return m_isVisible.AutoExecute(ConvertParameter(a_parameter, Feature.IsVisible), a_cmdData);
+                    return m_isVisible.AutoExecute(ConvertParameter(a_parameter, Feature.IsVisible), a_cmdData, true);
                 }
             }
             catch
@@ -383,7 +388,7 @@ namespace CALBEREL.Atlas.Model
                 // reports unchecked.
                 if (ATWeakFunc.VerifyCanExecute(m_isChecked))
                 {
-                    return m_isChecked.AutoExecute(ConvertParameter(a_parameter, Feature.IsChecked), a_cmdData);
+                    return m_isChecked.AutoExecute(ConvertParameter(a_parameter, Feature.IsChecked), a_cmdData, true);
                 }
             }
             catch
@@ -427,7 +432,7 @@ namespace CALBEREL.Atlas.Model
             // thrown here or by the execute delegate are not caught in this method.
             if (CanExecute(a_parameter, a_cmdData) && ATWeakFunc.VerifyCanExecute(m_execute))
             {
-                return m_execute.AutoExecute(ConvertParameter(a_parameter, Feature.Execute), a_cmdData);
+                return m_execute.AutoExecute(ConvertParameter(a_parameter, Feature.Execute), a_cmdData, true);
             }
 
             return null;
@@ -443,7 +448,7 @@ namespace CALBEREL.Atlas.Model
             {
                 if (ATWeakFunc.VerifyCanExecute(m_commandText))
                 {
-                    return m_commandText.AutoExecute(ConvertParameter(a_parameter, Feature.CommandText), a_cmdData);
+                    return m_commandText.AutoExecute(ConvertParameter(a_parameter, Feature.CommandText), a_cmdData, true);
                 }
             }
             catch
@@ -464,7 +469,7 @@ namespace CALBEREL.Atlas.Model
             {
                 if (ATWeakFunc.VerifyCanExecute(m_toolTipText))
                 {
-                    return m_toolTipText.AutoExecute(ConvertParameter(a_parameter, Feature.ToolTipText), a_cmdData);
+                    return m_toolTipText.AutoExecute(ConvertParameter(a_parameter, Feature.ToolTipText), a_cmdData, true);
                 }
             }
             catch
@@ -492,7 +497,7 @@ namespace CALBEREL.Atlas.Model
                 if (ATWeakFunc.VerifyCanExecute(m_order))
                 {
                     // The order comes from the delegate only for visible commands.
-                    return m_order.AutoExecute(ConvertParameter(a_parameter, Feature.Order), a_cmdData);
+                    return m_order.AutoExecute(ConvertParameter(a_parameter, Feature.Order), a_cmdData, true);
                 }
             }
             catch

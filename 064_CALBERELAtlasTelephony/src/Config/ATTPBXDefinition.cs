@@ -1,7 +1,6 @@
 using System;
 using CALBEREL.Atlas.Telephony.Config.Serialization;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Diagnostics;
 
 namespace CALBEREL.Atlas.Telephony.Config
 {

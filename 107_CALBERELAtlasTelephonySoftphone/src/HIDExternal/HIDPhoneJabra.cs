@@ -67,7 +67,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
     public string ProductName { get; }
     public int Version => 1;
 
-    public bool Open(Action<(uint? type, ulong[] raw)> a_raiseInputReport, Action a_raiseClosed, Action<(uint type, Func<string> message, string memberName, string filePath, int lineNumber)> a_raiseLogMessage)
+    public bool Open(Action<(uint?, ulong[])> a_raiseInputReport, Action a_raiseClosed, Action<(uint, Func<string>, string, string, int)> a_raiseLogMessage)
     {
       // The log callback may be null, but the input and closed callbacks are required.
       m_raiseInputReport = a_raiseInputReport ?? throw new ArgumentNullException(nameof(a_raiseInputReport));
@@ -248,7 +248,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
               // A Value means the headset reports an absolute mute state. Without one, a toggle
               // command is sent.
               if (e.Value != null)
-                RaiseInputReport(HidButtonState.MicrophoneMute | (e.Value == true ? HidButtonState.On : HidButtonState.Off));
+                RaiseInputReport(HidButtonState.Mute | (e.Value == true ? HidButtonState.On : HidButtonState.Off));
               else
                 RaiseInputReport(HidButtonCommand.Mute);
               break;
@@ -335,7 +335,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
       }
     }
 
-    public void RaiseOutputReport(uint? a_hidButtonLamps = default, uint? a_hidButtonLampsMask = default, (Guid clientId, uint callStates)[] a_calls = null)
+    public void RaiseOutputReport(uint? a_hidButtonLamps = default, uint? a_hidButtonLampsMask = default, (Guid, uint)[] a_calls = null)
     {
       SwitchToThread(a_wait: false, () =>
       {
@@ -352,7 +352,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
             lampsMask = (HidButtonLamp)a_hidButtonLampsMask;
 
           if (a_calls != null)
-            a_calls.Select(c => (c.clientId, (HidCallState)c.callStates)).ToArray();
+            a_calls.Select(c => (c.Item1, (HidCallState)c.Item2)).ToArray();
 
           if (m_jabDevice != null && lamps != null)
           {
@@ -407,11 +407,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
               switch (buttonId)
               {
                 case ButtonId.OffHook:
-                  success(HidButtonLamp.Line, $"{nameof(IDevice.SetHookState)}", () => m_jabDevice.IsOffHook, val => m_jabDevice.SetHookState(val));
+                  success(HidButtonLamp.OffHook, $"{nameof(IDevice.SetHookState)}", () => m_jabDevice.IsOffHook, val => m_jabDevice.SetHookState(val));
                   break;
 
                 case ButtonId.Ring:
-                  success(HidButtonLamp.Ringer, $"{nameof(IDevice.SetRinger)}", () => m_jabDevice.IsRinging, val => m_jabDevice.SetRinger(val));
+                  success(HidButtonLamp.Ringing, $"{nameof(IDevice.SetRinger)}", () => m_jabDevice.IsRinging, val => m_jabDevice.SetRinger(val));
                   break;
 
                 case ButtonId.Flash:

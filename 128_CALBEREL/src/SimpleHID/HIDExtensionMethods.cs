@@ -420,7 +420,7 @@ namespace SimpleHID
                 return null;
             // The base button flag is combined with Absolute_On, Absolute_Off or Toggle depending
             // on IsAbsolute and On.
-            return state | (a_button.IsAbsolute ? (a_button.On ? HidButtonState.Absolute_On : HidButtonState.Absolute_Off) : HidButtonState.Toggle);
+            return state | (a_button.IsAbsolute ? (a_button.On ? HidButtonState.On : HidButtonState.Off) : HidButtonState.Toggle);
         }
 
         /// <summary>

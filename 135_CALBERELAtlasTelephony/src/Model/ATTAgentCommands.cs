@@ -49,7 +49,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , (c, cd) => ResX.Ids_Cmd_AgentLoginObj
                 , (c, cd) => ResX.Ids_Cmd_AgentLoginTTObj
                 , (c, cd) => this.GetOrder(this.CmdLogin)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
             this.CmdLogoff = new ATCommand(ATCommandId.AgentLogoff
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , cd => ResX.Ids_Cmd_AgentLogoffObj
                 , cd => ResX.Ids_Cmd_AgentLogoffTTObj
                 , cd => this.GetOrder(this.CmdLogoff)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
             // Each state command is visible only when the owner lists the state in ValidStates.
@@ -73,10 +73,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , (cd) => ResX.Ids_Cmd_AgentReadyObj
                 , (cd) => ResX.Ids_Cmd_AgentReadyTTObj
                 , (cd) => this.GetOrder(this.CmdSetReady)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
-            this.CmdSetWorkingAftgerCall = new ATCommand(ATCommandId.AgentWorking
+            this.CmdSetWorkingAftgerCall = new ATCommand(ATCommandId.AgentWorkingAfterCall
                 , cd => SetStateAsync(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL)
                 , cd => CanSetState(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL)
                 , cd => { return Owner != null && this.Owner.IsEnabled && this.Owner.CanLogin == false && (this.Owner.ValidStates & enumAgentStates.AGENTSTATE_WORKINGAFTERCALL) != 0; }
@@ -84,7 +84,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , cd => ResX.Ids_Cmd_AgentWorkingObj
                 , cd => ResX.Ids_Cmd_AgentWorkingTTObj
                 , cd => this.GetOrder(this.CmdSetWorkingAftgerCall)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
             this.CmdSetBusy = new ATCommand(ATCommandId.AgentBusy
@@ -95,7 +95,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , cd => ResX.Ids_Cmd_AgentBusyObj
                 , cd => ResX.Ids_Cmd_AgentBusyTTObj
                 , cd => this.GetOrder(this.CmdSetBusy)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
             this.CmdSetNotReady = new ATCommand(ATCommandId.AgentNotReady
@@ -106,7 +106,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , cd => ResX.Ids_Cmd_AgentNotReadyObj
                 , cd => ResX.Ids_Cmd_AgentNotReadyTTObj
                 , cd => this.GetOrder(this.CmdSetNotReady)
-                , ATCommand.Feature.Enabled | ATCommand.Feature.Visible
+                , ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible
                 , ATCommand.Feature.All
                 );
             this.m_commands = new List<ATCommand>
@@ -294,7 +294,7 @@ namespace CALBEREL.Atlas.Telephony.Model
               { ATCommandId.AgentLogin, 5 }
             , { ATCommandId.AgentLogoff, 6 }
             , { ATCommandId.AgentReady, 2 }
-            , { ATCommandId.AgentWorking, 3 }
+            , { ATCommandId.AgentWorkingAfterCall, 3 }
             , { ATCommandId.AgentBusy, 1 }
             , { ATCommandId.AgentNotReady, 4 }
         };

@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             {enumCallStates.CS_ONHOLD ,  new List<ATCommandId>
                 {
                     ATCommandId.Drop,
-                    ATCommandId.SwapHold,
+                    ATCommandId.Swaphold,
                     ATCommandId.Unhold
                 }
             },
@@ -77,9 +77,9 @@ namespace CALBEREL.Atlas.Telephony.Model
                     ATCommandId.ConferenceMemberAdd,
                     ATCommandId.ConsultationConference,
                     ATCommandId.ConsultationTransfer,
-                    ATCommandId.SwapHold,
+                    ATCommandId.Swaphold,
                     ATCommandId.Hold,
-                    ATCommandId.ConferenceSetup,
+                    ATCommandId.SetupConference,
                     ATCommandId.Consultation,
                     ATCommandId.BlindTransfer,
                     ATCommandId.DialDigits,
@@ -117,10 +117,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => !ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext(),
                 (c, cd) => Owner != null && Owner.AnyState(enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING) && Owner.CanDial,
                 null,
-                ht: (c, cd) => ATTCallNumber.IsNullOrEmpty(c) ? ResX.Ids_Cmd_DialOrMakeCall : c.DisplayNumber,
-                httt: (c, cd) => ResX.Ids_Cmd_DialOrMakeCallTTObj,
+                a_commandText: (c, cd) => ATTCallNumber.IsNullOrEmpty(c) ? ResX.Ids_Cmd_DialOrMakeCall : c.DisplayNumber,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_DialOrMakeCallTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdDial),
-                ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             CmdDialDigits = new ATCommand<string>(ATCommandId.DialDigits,
@@ -129,10 +129,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => !string.IsNullOrWhiteSpace(c) || cd.IsNewContext(),
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference() && Owner.CanDial,
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_DialDigitsObj,
-                httt: (c, cd) => ResX.Ids_Cmd_DialDigitsTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_DialDigitsObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_DialDigitsTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdDialDigits),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             CmdAnswer = new ATCommand(ATCommandId.Answer,
@@ -140,10 +140,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanPickup,
                 cd => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
-                ht: cd => ResX.Ids_Cmd_AnswerObj,
-                httt: cd => ResX.Ids_Cmd_AnswerTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_AnswerObj,
+                a_toolTipText: cd => ResX.Ids_Cmd_AnswerTTObj,
                 a_order: cd => this.GetOrder(CmdAnswer),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Drop is hidden whenever ConferenceMemberRemove is visible, so a conference child
@@ -153,10 +153,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanDrop,
                 cd => Owner != null && Owner.AnyState(enumCallStates.CS_ONHOLD, enumCallStates.CS_BUSY, enumCallStates.CS_CONNECTED, enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING, enumCallStates.CS_UNKNOWN, enumCallStates.CS_NEW) && !CmdConferenceMemberRemove.IsVisible(null, cd),
                 null,
-                ht: cd => ResX.Ids_Cmd_DropObj,
-                httt: cd => Owner?.State == enumCallStates.CS_ONHOLD && Owner?.CanDrop == false ? ResX.Ids_Cmd_DropHoldTTObj : ResX.Ids_Cmd_DropTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_DropObj,
+                a_toolTipText: cd => Owner?.State == enumCallStates.CS_ONHOLD && Owner?.CanDrop == false ? ResX.Ids_Cmd_DropHoldTTObj : ResX.Ids_Cmd_DropTTObj,
                 a_order: (cd) => this.GetOrder(CmdDrop),
-                ATCommand.Feature.HeaderText,
+                ATCommand.Feature.CommandText,
                 ATCommand.Feature.All);
 
             // Used for Offered calls. It borrows Drop's menu position, which is index 1 in the
@@ -166,10 +166,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanDrop,
                 cd => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
-                ht: cd => ResX.Ids_Cmd_DropSignallingObj,
-                httt: cd => ResX.Ids_Cmd_DropSignallingTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_DropSignallingObj,
+                a_toolTipText: cd => ResX.Ids_Cmd_DropSignallingTTObj,
                 a_order: (cd) => this.GetOrder(CmdDrop),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             CmdRedirect = new ATCommand<ATTCallNumber>(ATCommandId.Redirect,
@@ -178,10 +178,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanRedirect,
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_SIGNALLING,
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_RedirectObj,
-                httt: (c, cd) => ResX.Ids_Cmd_RedirectTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_RedirectObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_RedirectTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdRedirect),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Blind transfer applies to a connected call that is not itself the consultation call,
@@ -193,10 +193,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanTransferBlind,
                 (c, cd) => Owner != null && !this.IsConference() && ((Owner.State == enumCallStates.CS_CONNECTED && FindConsultationCall(null) != Owner) || (Owner.State == enumCallStates.CS_ONHOLD && FindConsultationCall(null) == null && Owner.CanTransferBlind)),
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_BlindTransferObj,
-                httt: (c, cd) => ResX.Ids_Cmd_BlindTransferTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_BlindTransferObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_BlindTransferTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdBlindTransfer),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // The make-call options come from command data. Auto publish defaults to true when the
@@ -215,10 +215,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConsultationSetup,
                 (c, cd) => Owner != null && (Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference() || Owner.CanConsultationSetup),
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_ConsultationObj,
-                httt: (c, cd) => ResX.Ids_Cmd_ConsultationTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_ConsultationObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConsultationTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdConsultation),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // With "ConsultationPickup" absent or true, this shows on the held party and retrieves
@@ -229,10 +229,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => FindConsultedOrConfAddHeldCall(c).HasFlags(enumCallStateFlags.CSA_CONSULTED),
                 (c, cd) => Owner != null && ((cd?.GetCommandData("ConsultationPickup", true) ?? true) ? FindConsultedOrConfAddHeldCall(c) == Owner : FindConsultationOrConfAddCall(c) == Owner),
                 null,
-                ht: (c, cd) => (cd?.GetCommandData("ConsultationPickup", true) ?? true) ? ResX.Ids_Cmd_ConsultationReleaseObj : ResX.Ids_Cmd_ConsultationReleaseDropObj,
-                httt: (c, cd) => ResX.Ids_Cmd_ConsultationReleaseTTObj,
+                a_commandText: (c, cd) => (cd?.GetCommandData("ConsultationPickup", true) ?? true) ? ResX.Ids_Cmd_ConsultationReleaseObj : ResX.Ids_Cmd_ConsultationReleaseDropObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConsultationReleaseTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdConsultationRelease),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Shown only on the consultation call itself. Execution throws ATTCallException if the
@@ -242,10 +242,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => FindConsultationCall(c) != null && FindConsultedCall(c).CanTransfers(enumTransferModes.TRANSFER_CONSULTATION),
                 (c, cd) => Owner != null && FindConsultationCall(c) == Owner,
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_ConsultationTransferObj,
-                httt: (c, cd) => ResX.Ids_Cmd_ConsultationTransferTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_ConsultationTransferObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConsultationTransferTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdConsultationTransfer),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Both the consultation call and the consulted call must allow conference transfer for
@@ -265,10 +265,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => FindConsultationCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE) && FindConsultedCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE),
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && FindConsultationCall(c) == Owner,
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceObj,
-                httt: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConsultationConferenceTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdConsultationConference),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Passing false checks only the ConfChild flag, so a conference master can still be
@@ -278,10 +278,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanHold,
                 cd => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(false),
                 null,
-                ht: cd => ResX.Ids_Cmd_HoldObj,
-                httt: cd => ResX.Ids_Cmd_HoldTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_HoldObj,
+                a_toolTipText: cd => ResX.Ids_Cmd_HoldTTObj,
                 a_order: (cd) => this.GetOrder(CmdHold),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Unhold is suppressed while a consultation or connected conference-add call exists.
@@ -291,20 +291,20 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanPickup,
                 cd => Owner != null && Owner.State == enumCallStates.CS_ONHOLD && this.FindConsultationCall(null) == null && this.FindConfAddCall(null, true) == null,
                 null,
-                ht: cd => ResX.Ids_Cmd_UnholdObj,
-                httt: cd => ResX.Ids_Cmd_UnholdTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_UnholdObj,
+                a_toolTipText: cd => ResX.Ids_Cmd_UnholdTTObj,
                 a_order: (cd) => this.GetOrder(CmdUnhold),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // In a conference-add pair, the swap runs from the master call. Otherwise it runs from
             // the consulted call. Both calls in the pair must pass CanSwapHold.
-            CmdSwapHold = new ATCommand<IATTCall>(ATCommandId.SwapHold,
+            CmdSwapHold = new ATCommand<IATTCall>(ATCommandId.Swaphold,
                 (c, cd) => this.IsConferenceMemberAdd(c, true) ? this.FindConfMasterCall(c, true).SwapHoldAsync(this.FindConfAddCall(c)) : this.FindConsultedCall(c, true).SwapHoldAsync(this.FindConsultationCall(c)),
                 (c, cd) => this.IsConferenceMemberAdd(c, true) ? this.CanSwapHold(this.FindConfMasterCall(c)) && this.CanSwapHold(this.FindConfAddCall(c)) : this.CanSwapHold(this.FindConsultedCall(c)) && this.CanSwapHold(this.FindConsultationCall(c)),
                 (c, cd) => this.IsConsultation(c, true) || this.IsConferenceMemberAdd(c, true),
                 null,
-                ht: (c, cd) =>
+                a_commandText: (c, cd) =>
                 {
                     // The state-specific label is used only when command data sets
                     // "SwapHoldDefaultCommandtext" to false. Absent data keeps the generic label.
@@ -325,7 +325,7 @@ namespace CALBEREL.Atlas.Telephony.Model
 
                     return ResX.Ids_Cmd_SwapHoldUnknownObj;
                 },
-                httt: (c, cd) =>
+                a_toolTipText: (c, cd) =>
                 {
                     if (Owner != null)
                     {
@@ -341,7 +341,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                     return ResX.Ids_Cmd_SwapHoldUnknownTTObj;
                 },
                 a_order: (c, cd) => this.GetOrder(CmdSwapHold),
-                ATCommand.Feature.None,
+                ATCommand.Feature.Empty,
                 ATCommand.Feature.All);
 
             // Removing a member drops only this child call. It reuses Drop's menu slot because it
@@ -351,10 +351,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 cd => Owner.CanTransfers(enumTransferModes.TRANSFER_CONFERENCE_REM),
                 cd => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && Owner.HasFlags(enumCallStateFlags.CSA_CONF_CHILD),
                 null,
-                ht: cd => ResX.Ids_Cmd_ConferenceMemberRemoveObj,
-                httt: cd => ResX.Ids_Cmd_ConferenceMemberRemoveTTObj,
+                a_commandText: cd => ResX.Ids_Cmd_ConferenceMemberRemoveObj,
+                a_toolTipText: cd => ResX.Ids_Cmd_ConferenceMemberRemoveTTObj,
                 a_order: (cd) => this.GetOrder(CmdDrop),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Shown on the connected call being added, and only while a conference master exists
@@ -364,10 +364,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => FindConfMasterCall(c).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE) && FindConfAddCall(c, true).CanTransfers(enumTransferModes.TRANSFER_CONFERENCE),
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && IsConfAddCall(Owner, true) && FindConfMasterCall(c) != null,
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddObj,
-                httt: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConferenceMemberAddTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdConferenceMemberAdd),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Passing (true, false) requires the ConfMaster flag, so members are added only from
@@ -383,15 +383,15 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConferenceSetup,
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && this.IsConference(true, false),
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddObj,
-                httt: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupConferenceMemberAddTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdSetupConferenceMemberAdd),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // The conference setup command is offered only on a connected call that is neither
             // master nor child.
-            CmdSetupConference = new ATCommand<ATTCallNumber>(ATCommandId.ConferenceSetup,
+            CmdSetupConference = new ATCommand<ATTCallNumber>(ATCommandId.SetupConference,
                 (c, cd) => Owner.ConferenceSetupAsync(c,
                     new ATTMakeCallParams()
                     {
@@ -403,10 +403,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => (!ATTCallNumber.IsNullOrEmpty(c) || cd.IsNewContext()) && Owner.CanConferenceSetup,
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(),
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
-                httt: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdSetupConference),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // Handover is offered only when the call is not a conference child.
@@ -415,10 +415,10 @@ namespace CALBEREL.Atlas.Telephony.Model
                 (c, cd) => Owner.CanPhoneHandover,
                 (c, cd) => Owner != null && Owner.State == enumCallStates.CS_CONNECTED && !this.IsConference(false),
                 null,
-                ht: (c, cd) => ResX.Ids_Cmd_PhoneHandoverObj,
-                httt: (c, cd) => ResX.Ids_Cmd_PhoneHandoverTTObj,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_PhoneHandoverObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_PhoneHandoverTTObj,
                 a_order: (c, cd) => this.GetOrder(CmdPhoneHandover),
-                ATCommand.Feature.HeaderText | ATCommand.Feature.HeaderToolTip,
+                ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText,
                 ATCommand.Feature.All);
 
             // This list is the published command set. Update refreshes every command in it.

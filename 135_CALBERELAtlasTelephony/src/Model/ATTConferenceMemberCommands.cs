@@ -37,7 +37,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
             if (a_member == null) { throw new ArgumentNullException(nameof(a_member)); }
 
             this.CmdMute = new ATCommand(
-                ATCommandId.ConferenceMemberToggleMute,
+                ATCommandId.ConferenceMemberMute,
                 (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) != false ? Owner.UnmuteAsync() : Owner.MuteAsync(),
                 null,
                 (c) => Owner != null && Owner.State == enumConferenceMemberStates.CFMS_CONNECTED && Owner.CanToggleMute,
@@ -46,13 +46,13 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c) => Owner.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED) ? ResX.Ids_Cmd_ConferenceMemberUnmuteTTObj : ResX.Ids_Cmd_ConferenceMemberMuteTTObj,
                 (c) => 1,
                 ATCommand.Feature.SearchPanel,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // Visible only for Active members, while mute needs Connected; the two toggles are
             // offered in different member states.
             this.CmdHide = new ATCommand(
-                ATCommandId.ConferenceMemberToggleHide,
+                ATCommandId.ConferenceMemberHide,
                 (c) => Owner.IsHidden != false ? Owner.UnhideAsync() : Owner.HideAsync(),
                 null,
                 (c) => Owner != null && Owner.State == enumConferenceMemberStates.CFMS_CONNECTED && Owner.CanToggleHide,
@@ -61,13 +61,13 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c) => Owner.IsHidden ? ResX.Ids_Cmd_ConferenceMemberUnhideTTObj : ResX.Ids_Cmd_ConferenceMemberHideTTObj,
                 (c) => 1,
                 ATCommand.Feature.SearchPanel,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // Visibility depends only on having an owner; enabling is governed separately by
             // CanKick.
             this.CmdKick = new ATCommand(
-                ATCommandId.ConferenceMemberKick,
+                ATCommandId.ConferenceMemberRemove,
                 (c) => Owner.KickAsync(),
                 (c) => Owner.CanKick,
                 (c) => Owner != null,
@@ -76,13 +76,13 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c) => ResX.Ids_Cmd_ConferenceMemberRemoveTTObj,
                 (c) => 2,
                 ATCommand.Feature.Context | ATCommand.Feature.SearchPanel | ATCommand.Feature.ConferenceRoomMemberList,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // Kick and hangup share order 2 and also appear in the room member list and context
             // menus, unlike the toggles.
             this.CmdDrop = new ATCommand(
-                ATCommandId.ConferenceMemberHangup,
+                ATCommandId.Drop,
                 (c) => Owner.HangupAsync(),
                 null,
                 (c) => Owner != null && Owner.CanHangup,
@@ -91,7 +91,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c) => ResX.Ids_Cmd_ConferenceMemberDropTTObj,
                 (c) => 2,
                 ATCommand.Feature.Context | ATCommand.Feature.SearchPanel | ATCommand.Feature.ConferenceRoomMemberList,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             m_commands = new List<ATCommand> {

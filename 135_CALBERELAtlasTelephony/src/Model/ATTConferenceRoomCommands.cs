@@ -25,7 +25,7 @@ namespace CALBEREL.Atlas.Telephony.Model
 
             // All three commands are enabled only while the local user moderates and the room is
             // Active. The order values 1 to 3 put the commands in sequence.
-            CmdMuteAll = new ATCommand(Ids.ATCmdId.ConferenceRoomMuteAll
+            CmdMuteAll = new ATCommand(ATCommandId.ConferenceRoomMuteAll
                 , async c => await Owner.MuteAllAsync()
                 , c => Owner.CanMuteAll
                 , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE
@@ -33,11 +33,11 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , c => ResX.Ids_Cmd_ConferenceRoomMuteAllObj
                 , c => ResX.Ids_Cmd_ConferenceRoomMuteAllTTObj
                 , c => 1
-                , ATCommand.Feature.Text | ATCommand.Feature.ToolTip | ATCommand.Feature.Order
+                , ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText | ATCommand.Feature.Order
                 , ATCommand.Feature.All
                 );
 
-            CmdUnmuteAll= new ATCommand(Ids.ATCmdId.ConferenceRoomUnmuteAll
+            CmdUnmuteAll= new ATCommand(ATCommandId.ConferenceRoomUnmuteAll
                 , async c => await Owner.UnmuteAllAsync()
                 , c => Owner.CanUnmuteAll
                 , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE
@@ -45,13 +45,13 @@ namespace CALBEREL.Atlas.Telephony.Model
                 , c => ResX.Ids_Cmd_ConferenceRoomUnmuteAllObj
                 , c => ResX.Ids_Cmd_ConferenceRoomUnmuteAllTTObj
                 , c => 2
-                , ATCommand.Feature.Text | ATCommand.Feature.ToolTip | ATCommand.Feature.Order
+                , ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText | ATCommand.Feature.Order
                 , ATCommand.Feature.All
                 );
 
             // One command both locks and unlocks: the current Locked flag picks the action, the
             // checked state and the text shown.
-            CmdLock = new ATCommand(Ids.ATCmdId.ConferenceRoomLockStateToggle
+            CmdLock = new ATCommand(ATCommandId.ConferenceRoomLock
                 , async c => await (Owner.StateFlags.HasFlag(enumConferenceRoomStateFlags.CFRA_LOCKED) ? Owner.UnlockAsync() : Owner.LockAsync())
                 , c => Owner.CanToggleLock
                 , c => Owner?.IsSelfModerator == true && Owner.State == enumConferenceRoomStates.CFRS_ACTIVE

@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c, cd) => ResX.Ids_Cmd_DialOrMakeCallTTObj,
                 (c, cd) => 0,
                 ATCommand.Feature.Context | ATCommand.Feature.SearchPanel,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // Delegates every aspect to whichever command GetDialCommand picks at that moment, so
@@ -72,12 +72,12 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c, cd) => GetDialCommand(cd).GetToolTipText(c, cd),
                 (c, cd) => 0,
                 ATCommand.Feature.SearchPanel,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // ----------------------------------------------------------------------
             this.CmdMute = new ATCommand(
-                ATCommandId.Mute,
+                ATCommandId.PhoneMute,
                 (c) => Phone.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_TOGGLE),
                 null,
                 (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) != enumFeatureStates.FEATURESTATE_UNKNOWN,
@@ -86,7 +86,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 (c) => Phone.GetFeatureState(enumFeatures.FEATURE_VOL_MIC) == enumFeatureStates.FEATURESTATE_ON ? ResX.Ids_Cmd_UnmuteTTObj : ResX.Ids_Cmd_MuteTTObj,
                 (c) => 1,
                 ATCommand.Feature.SearchPanel,
-                ATCommand.Feature.AllMask
+                ATCommand.Feature.All
             );
 
             // ----------------------------------------------------------------------
@@ -112,7 +112,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
                 if (Owner.State == enumLineStates.LS_CONNECTED && (a_data == null || a_data.GetCommandData("AutoConsultation", true))) {
                     // Targetable lines add the number to an existing conference; other busy lines
                     // start a consultation on the first call.
-                    if ((Owner.Flags & ATTLineFlags.CallsTargetable) != 0) {
+                    if ((Owner.Flags & enumLineStates.LSA_CONFERENCE) != 0) {
                         var conferenceMember = Owner.CallList.FirstOrDefault(c => c.HasFlags(enumCallStateFlags.CSA_CONF_CHILD));
                         if (conferenceMember != null) {
                             var conferenceCommands = conferenceMember.Extensions.Find<ATTCallCommands>();
@@ -158,7 +158,7 @@ namespace CALBEREL.Atlas.Telephony.Model {
         void OnPhoneChange(object sender, ATTPhoneEventArgs e) {
             // Refreshes mute only when the mute feature changed or any mute state bit flipped; XOR
             // of old and new state isolates the bits that changed.
-            if ((e.ChangedFeatures & enumFeatures.FEATURE_VOL_MIC) != 0 || (((e.NewState ^ e.OldState) & enumPhoneState.AllMuteStates) != 0)) {
+            if ((e.ChangedFeatures & enumFeatures.FEATURE_VOL_MIC) != 0 || (((e.NewState ^ e.OldState) & enumPhoneStates.PS_MASK) != 0)) {
                 CmdMute.RaiseFeaturesChanged();
             }
         }

@@ -46,7 +46,7 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
             // GUID; with "Main" it becomes "<ServiceId>/Main".
             m_instanceName = string.Format("{0}/{1}", ServiceId, a_instanceName).TrimEnd('/');
             m_logSource = "ATTScreenSharingService(" + m_instanceName + ")";
-            Log = new ATLogSourceHelper(a_log, () => m_logSource, true);
+            Log = new ATLogSourceHelper(a_log, () => m_logSource);
 
             Sessions = new ATReadOnlyObservableCollection<ATTScreenSharingSession>(m_sessions);
 

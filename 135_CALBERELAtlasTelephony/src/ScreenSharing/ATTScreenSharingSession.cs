@@ -19,8 +19,8 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 	{
 		#region Fields ------------------------------------------------------------------------------
 
-		public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<ATTScreenSharingSession>(c => c.State, asObsolete: true);
-		public static readonly ATPropertyInfo PresenterProperty = ATPropertyInfo.Create<ATTScreenSharingSession>(c => c.Presenter, asObsolete: true);
+		public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<ATTScreenSharingSession>(c => c.State);
+		public static readonly ATPropertyInfo PresenterProperty = ATPropertyInfo.Create<ATTScreenSharingSession>(c => c.Presenter);
 		public static readonly ATPropertyInfo MembersProperty = ATPropertyInfo.Create<ATTScreenSharingSession>(c => c.Members);
 
 		private readonly ATTScreenSharingService Service;
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 			// modify the list.
 			Members = new(m_members);
 
-			Log.TRACE(() => $"Created session with flags={Flags}", default(ATLogEventType), ATLogLevel.LOWLEVEL);
+			Log.TRACE(() => $"Created session with flags={Flags}", default(ATLogEventType), ATLogLevel.DebugHigh);
 		}
 
 		#region Methods -----------------------------------------------------------------------------
@@ -289,7 +289,7 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 				// New keys get fresh connection ids, and existing connections keep their ids. The
 				// full list is sent because the server receives the whole member.
 				var connections = a_connectionKeys.Select(key => (ATGuid.NewGuid(), key)).ToList();
-				connections.AddRange(member.Connections.Select(x => (x.ConnectionId, x.Key)));
+				connections.AddRange(member.Connections.Select(x => (x.ConnectionId, x.ConnectionKey)));
 
 				var members = new[] { member.UpdateConnections(connections) };
 
@@ -312,11 +312,11 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 			if (!TryGetMember(a_memberId, out var member)) { throw new ArgumentOutOfRangeException(nameof(a_memberId)); }
 			try
 			{
-				var connections = member.Connections.Select(x => (x.ConnectionId, x.Key)).ToList();
+				var connections = member.Connections.Select(x => (x.ConnectionId, x.ConnectionKey)).ToList();
 				if (connections.Count == 0) { return; }
 				var lastCount = connections.Count;
 				if (a_connectionIds != null) { connections.RemoveAll(x => a_connectionIds.Contains(x.ConnectionId)); }
-				if (a_connectionKeys != null) { connections.RemoveAll(x => a_connectionKeys.Contains(x.Key)); }
+				if (a_connectionKeys != null) { connections.RemoveAll(x => a_connectionKeys.Contains(x.ConnectionKey)); }
 				// If no id or key matched, nothing is sent to the server.
 				if (connections.Count == lastCount) { return; }
 

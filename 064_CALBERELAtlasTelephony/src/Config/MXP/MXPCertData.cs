@@ -33,7 +33,7 @@ namespace CALBEREL.Atlas.Telephony.Config.MXP {
 		/// Initialise the class
 		/// </summary>
 		protected override void Init() {
-			this.Registration.iRegistrationIndicator = 0;
+			Registration.iRegistrationIndicator = 0;
 			// FilterFlags starts from the schema default "0", and its valid flag starts true
 			// because the attribute has a default.
 			this.m_FilterFlags = Conversions.i4FromString("0", WhitespaceUtils.WhitespaceRule.WS_Collapse);

@@ -1,7 +1,6 @@
 using System;
 using LiquidTechnologies.Runtime.Net35;
 using CALBEREL.Atlas;
-using CALBEREL.Telephony.MXPProvider;
 
 namespace CALBEREL.Atlas.Telephony.Config.MXP
 {

@@ -1,6 +1,5 @@
 using System;
 using CALBEREL.Atlas;
-using CALBEREL.Telephony.MXPProvider;
 
 
 using LiquidTechnologies.Runtime.Net35;

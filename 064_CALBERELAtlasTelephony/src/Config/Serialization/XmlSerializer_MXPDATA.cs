@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.IO.Compression;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.Connection.Serialization;
 
 namespace CALBEREL.Atlas.Telephony.Config.Serialization

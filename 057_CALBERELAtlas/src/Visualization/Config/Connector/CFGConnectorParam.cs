@@ -461,7 +461,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
         {
             DialParams = dialParams;
             PBX = pbx;
-            PBXAutoConfig = ATTPBXAutoConfig.Online;
+            PBXAutoConfig = ATTPBXAutoConfig.Verify_Device;
             PBXAutoConfigExt = 0;
         }
 

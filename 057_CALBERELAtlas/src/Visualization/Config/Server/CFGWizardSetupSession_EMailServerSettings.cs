@@ -89,7 +89,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server {
             ExternalEMailserverPort = null;
             SMTPAuthenticate = false;
             SMTPEncryption = false;
-            SMTPEncryptionMode = MessageStoreCltDefines.SMTPEncryptionModes.DONOTUSE;
+            SMTPEncryptionMode = MessageStoreCltDefines.SMTPEncryptionModes.None;
             SMTPPassword = null;
             SMTPUserName = null;
             UseExternalEMailserver = false;

@@ -177,23 +177,23 @@ namespace CALBEREL.Atlas.Visualization.Config.Server {
 
         /// <summary>
         /// Looks up the mapped value for a PBX type and parses it by its numeric text into
-        /// ATTPBXConfig. A missing key or a failed parse gives GENERIC. Enum.Parse accepts numbers
+        /// ATTPBXConfig. A missing key or a failed parse gives Unknown. Enum.Parse accepts numbers
         /// that are not defined in the enum, so such a value comes back as is.
         /// </summary>
         public ATTPBXConfig GetPBXTypeMapping(int pbxType) {
-            ATTPBXConfig result = ATTPBXConfig.GENERIC;
+            ATTPBXConfig result = ATTPBXConfig.Unknown;
             try {
                 result = (ATTPBXConfig)Enum.Parse(typeof(ATTPBXConfig), Convert.ToString(PBXTypeMappingList[pbxType]));
             }
             catch {
-                result = ATTPBXConfig.GENERIC;
+                result = ATTPBXConfig.Unknown;
             }
             return result;
         }
 
 		public ATTPBXConfig GetPBXTypeMapping(String pbxType) {
             // int.Parse is outside the try in the overload it calls, so non-numeric or null text
-            // throws here instead of falling back to GENERIC.
+            // throws here instead of falling back to Unknown.
             return GetPBXTypeMapping(int.Parse(pbxType));
         }
 

@@ -47,14 +47,14 @@ namespace CALBEREL.Atlas.Visualization.Config.Teams {
             ObjectGuid = Guid.Empty;
             ObserverGroup = null;
             // Roles are kept as enum names in text form, so the default is the name of NONE.
-            RoleFirst = Enum.GetName(typeof(ATUserRelationshipType), ATUserRelationshipType.NONE);
-            RoleSecond = Enum.GetName(typeof(ATUserRelationshipType), ATUserRelationshipType.NONE);
+            RoleFirst = Enum.GetName(typeof(ATUserRelationshipType), ATUserRelationshipType.None);
+            RoleSecond = Enum.GetName(typeof(ATUserRelationshipType), ATUserRelationshipType.None);
             // The role option lists are fixed after construction, since their setters are private.
             // Null becomes an empty list.
             RolesFirst = rolesFirst != null ? rolesFirst : new List<ATVisualListItem>();
             RolesSecond = rolesSecond != null ? rolesSecond : new List<ATVisualListItem>();
-            TeamType = CLTeamType.DEFAULT;
-            ViewOption = CLTeamViewOption.DEFAULT;
+            TeamType = CLTeamType.Workgroup;
+            ViewOption = CLTeamViewOption.NoView;
         }
 
 		public String CurrentWarning {
@@ -151,10 +151,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Teams {
 		[DataMember]
         public Boolean ViewOptionDefaultView {
             get {
-                return ViewOption == CLTeamViewOption.DEFAULTVIEW;
+                return ViewOption == CLTeamViewOption.DefaultView;
             }
             set {
-                ViewOption = value ? CLTeamViewOption.DEFAULTVIEW : CLTeamViewOption.DEFAULT;
+                ViewOption = value ? CLTeamViewOption.DefaultView : CLTeamViewOption.NoView;
             }
         }
 

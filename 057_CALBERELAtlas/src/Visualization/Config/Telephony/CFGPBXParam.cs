@@ -188,7 +188,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 		    // A SIP connection keeps its address in HostSIPURI, so the host and port fields stay
 		    // empty for it. Every other configuration keeps the address in host and port and
 		    // leaves HostSIPURI empty. AddChangeListener tracks HostSIPURI only for SIP.
-		    if (a_pbxConfig == ATTPBXConfig.SIP)
+		    if (a_pbxConfig == ATTPBXConfig.TR87)
 		    {
 			    this.HostIPAddress = string.Empty;
 			    this.Port = 0;
@@ -226,7 +226,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 		    this.FreeSwitchGatewayGlobalFmcExt = string.Empty;
 		    this.FreeSwitchGatewaySipProtocol = 0;
 		    this.FreeSwitchGatewaySipProtocolList = a_sipProtocolList;
-		    this.FreeSwitchGatewayType = ATTSipGwType.Cisco;
+		    this.FreeSwitchGatewayType = ATTSipGwType.CiscoCallManager;
 		    this.FreeSwitchGatewayTypeList = a_sipGatewayTypeList;
 		    this.FreeSwitchGatewayUseRedirectingId = true;
 		    
@@ -1631,10 +1631,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 
             switch (pbxConfig)
 			{
-				case ATTPBXConfig.CtiOpenScapeBusiness:
+				case ATTPBXConfig.AlcatelOXE:
                     v_paramList = new string[] { ParamAlcatelBindingHost, ParamAlcatelBindingTerminalHost, ParamAlcatelTerminalPwd, ParamAlcatelTerminalUser, ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, "ExtendedSettings", "LineParameters" };
                     break;
-				case ATTPBXConfig.Galdevia:
+				case ATTPBXConfig.GaldeviaDMCC:
                     v_paramList = new string[] { ParamGaldeviaBindingHost, ParamGaldeviaPwd, ParamGaldeviaSwitchName, ParamGaldeviaUser, ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, "ExtendedSettings", "LineParameters" };
                     break;
 				case ATTPBXConfig.Cisco:
@@ -1667,23 +1667,23 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                             ParamFreeSwitchGatewayJitterBufferMinSizeLimit, ParamFreeSwitchGatewayJitterBufferMaxSizeLimit,
                             "ExtendedSettings", "LineParameters"};
                     break;
-				case ATTPBXConfig.Mxp:
+				case ATTPBXConfig.MXP:
                     v_paramList = new string[] { ParamDescription, ParamDialParam, ParamInactive, ParamMXPBindingPBXToProxy, ParamMXPBindingProxy, ParamMXPCertClientDownload, ParamMXPCertClientDownloadType, ParamMXPCertCryptoVersion, ParamMXPCertExpirationDays, ParamMXPCertProviderInfo, ParamMXPCertUMTSBinding, ParamMXPCertWLANBinding, ParamMXPConnectionOverProxy, ParamMXPConnectionOverServer, ParamMXPMinCryptoVersion, ParamMXPUCWebSmartphoneURL, ParamName, ParamPBXType, "ExtendedSettings", "LineParameters" };
                     break;
-				case ATTPBXConfig.NoCti:
+				case ATTPBXConfig.Unknown:
                     v_paramList = new string[] { ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, "ExtendedSettings", "LineParameters" };
                     break;
 				case ATTPBXConfig.TCPUserPwd:
                     v_paramList = new string[] { ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, ParamTCPUserPwdBindingHost, ParamTCPUserPwdPwd, ParamTCPUserPwdUser, "ExtendedSettings", "LineParameters" };
                     break;
-				case ATTPBXConfig.TCPUserPwdSSL:
+				case ATTPBXConfig.TCP:
 					// This list is the same as TCPUserPwd, with ConnectionType added.
 					v_paramList = new string[] { ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, ParamTCPUserPwdBindingHost, ParamTCPUserPwdPwd, ParamTCPUserPwdUser, ParamConnectionType, "ExtendedSettings", "LineParameters" };
 					break;
 				case ATTPBXConfig.TelesC5:
                     v_paramList = new string[] { ParamDescription, ParamDialParam, ParamInactive, ParamName, ParamPBXType, ParamTelesC5BindingSIPLocal, ParamTelesC5BindingSIPProxy, ParamTelesC5SIPAuthenticatePwd, ParamTelesC5SIPAuthenticateUser, ParamTelesC5SIPLocalCustom, ParamTelesC5SIPProxyCustom, ParamTelesC5SIPProxySecure, "ExtendedSettings", "LineParameters" };
                     break;
-				case ATTPBXConfig.SIP:
+				case ATTPBXConfig.TR87:
                     v_paramList = new string[] { ParamDescription, ParamDialParam, ParamHostSIPURI, ParamInactive, ParamName, ParamPBXType, "ExtendedSettings", "LineParameters" };
                     break;
 				default:
@@ -1692,7 +1692,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 			}
             // This listener takes the full list for the type and always applies, whatever the
             // type.
-            this.AddChangeListener(new ATVisualParamChangeListener("CFGPBXParam", new[] {v_paramList }));
+            this.AddChangeListener(new ATVisualParamChangeListener("CFGPBXParam", v_paramList));
 
             // A second listener tracks only Inactive, with logging switched off. It is registered
             // in addition to the main list, which also contains Inactive.

@@ -5,7 +5,6 @@ using System.Linq;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Log;
 
-using XpTel3Net;
 
 namespace CALBEREL.Atlas.Telephony.Softphone {
 	/// <summary>
@@ -59,11 +58,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone {
 		/// to hold.
 		/// </summary>
 		private static readonly IReadOnlyDictionary<HidButtonLamp, ATTHIDPhoneCaps> m_convertLampToCaps = new Dictionary<HidButtonLamp, ATTHIDPhoneCaps>() {
-			{ HidButtonLamp.Connected,	ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONLAMPS_CONNECTED },	// 16384
-			{ HidButtonLamp.Hold,		ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONLAMPS_HOLD },			// 32768
-			{ HidButtonLamp.Mute,		ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONLAMPS_MUTE },			// 65536
-			{ HidButtonLamp.OffHook,	ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONLAMPS_OFFHOOK },		//  4096
-			{ HidButtonLamp.Ringing,	ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONLAMPS_RINGING },		//  8192
+			{ HidButtonLamp.Connected,	ATTHIDPhoneCaps.LampConnected },	// 16384
+			{ HidButtonLamp.Hold,		ATTHIDPhoneCaps.LampHold },			// 32768
+			{ HidButtonLamp.Mute,		ATTHIDPhoneCaps.LampPhoneMute },			// 65536
+			{ HidButtonLamp.OffHook,	ATTHIDPhoneCaps.LampOffHook },		//  4096
+			{ HidButtonLamp.Ringing,	ATTHIDPhoneCaps.LampRinging },		//  8192
 		};
 		/// <summary>
 		/// Several commands share one cap, so ToCommands returns every command whose cap overlaps.
@@ -71,33 +70,33 @@ namespace CALBEREL.Atlas.Telephony.Softphone {
 		/// 0, so it never adds a cap and is never returned.
 		/// </summary>
 		private static readonly IReadOnlyDictionary<HidButtonCommand, ATTHIDPhoneCaps> m_convertCommandToCaps = new Dictionary<HidButtonCommand, ATTHIDPhoneCaps>() {
-			{ HidButtonCommand.DropDialing,						ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_DROPDIALING },		// 1
-			{ HidButtonCommand.DropConnected,					ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_DROPCONNECTED },		// 1
-			{ HidButtonCommand.DropWhenCampedOn,				ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_DROPCAMPEDON },		// 1
+			{ HidButtonCommand.DropDialing,						ATTHIDPhoneCaps.CallHookSwitch },		// 1
+			{ HidButtonCommand.DropConnected,					ATTHIDPhoneCaps.CallHookSwitch },		// 1
+			{ HidButtonCommand.DropWhenCampedOn,				ATTHIDPhoneCaps.CallHookSwitch },		// 1
 			{ HidButtonCommand.DropAndPickupSignallingCampedOn, 0 },														// no matching ATTHIDPhoneCaps
-			{ HidButtonCommand.PickupSignalling,				ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_DROP },				// 1
-			{ HidButtonCommand.PickupSignallingCampedOn,		ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_DROP },				// 1
-			{ HidButtonCommand.PickupCampedOn,					ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_PICKUPANDHOLD },		// 2
-			{ HidButtonCommand.Reject,							ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_REJECT },				// 8
-			{ HidButtonCommand.Hold,							ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_HOLD },					// 3 = PP_PHONECAPS_HIDBUTTONCOMMANDS_DROP | PP_PHONECAPS_HIDBUTTONCOMMANDS_PICKUP
-			{ HidButtonCommand.Unhold,							ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_PICKUP },				// 2
-			{ HidButtonCommand.SwapHold,						ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_PICKUP },				// 2
-			{ HidButtonCommand.Mute,							ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_MUTE },					// 4
-			{ HidButtonCommand.Unmute,							ATTHIDPhoneCaps.PP_PHONECAPS_HIDBUTTONCOMMANDS_MUTE },					// 4
+			{ HidButtonCommand.PickupSignalling,				ATTHIDPhoneCaps.CallHookSwitch },				// 1
+			{ HidButtonCommand.PickupSignallingCampedOn,		ATTHIDPhoneCaps.CallHookSwitch },				// 1
+			{ HidButtonCommand.PickupCampedOn,					ATTHIDPhoneCaps.CallFlash },		// 2
+			{ HidButtonCommand.Reject,							ATTHIDPhoneCaps.CallDrop },				// 8
+			{ HidButtonCommand.Hold,							ATTHIDPhoneCaps.CallHookSwitch | ATTHIDPhoneCaps.CallFlash },					// 3 = PP_PHONECAPS_HIDBUTTONCOMMANDS_DROP | PP_PHONECAPS_HIDBUTTONCOMMANDS_PICKUP
+			{ HidButtonCommand.Unhold,							ATTHIDPhoneCaps.CallFlash },				// 2
+			{ HidButtonCommand.SwapHold,						ATTHIDPhoneCaps.CallFlash },				// 2
+			{ HidButtonCommand.Mute,							ATTHIDPhoneCaps.PhoneMuteUnmute },					// 4
+			{ HidButtonCommand.Unmute,							ATTHIDPhoneCaps.PhoneMuteUnmute },					// 4
 		};
 		/// <summary>
 		/// States missing from this table become Idle. Only the zero value becomes Failed.
 		/// </summary>
 		private static readonly IReadOnlyDictionary<enumCallStates, HidCallState> m_convertCallState = new Dictionary<enumCallStates, HidCallState>() {
-			{ enumCallStates.PS_CALLSTATE_BUSY,				HidCallState.Busy},					//	128
-			{ enumCallStates.PS_CALLSTATE_CONNECTED,		HidCallState.Connected},			//	16
-			{ enumCallStates.PS_CALLSTATE_DIALING,			HidCallState.Dialing},				//	8
-			{ enumCallStates.PS_CALLSTATE_DIALTONE,			HidCallState.Dialtone},				//	4
-			{ enumCallStates.PS_CALLSTATE_IDLE,				HidCallState.Idle},					//	1
-			{ enumCallStates.PS_CALLSTATE_MONITOR,			HidCallState.Idle},					//	64
-			{ enumCallStates.PS_CALLSTATE_UNKNOWN,			HidCallState.Idle},					//	256
-			{ enumCallStates.PS_CALLSTATE_ONHOLD,			HidCallState.Hold},					//	32
-			{ enumCallStates.PS_CALLSTATE_SIGNALLING,		HidCallState.Signalling},			//	2
+			{ enumCallStates.CS_BUSY,				HidCallState.Busy},					//	128
+			{ enumCallStates.CS_CONNECTED,		HidCallState.Connected},			//	16
+			{ enumCallStates.CS_DIALING,			HidCallState.Dialing},				//	8
+			{ enumCallStates.CS_DIALTONE,			HidCallState.Dialtone},				//	4
+			{ enumCallStates.CS_IDLE,				HidCallState.Idle},					//	1
+			{ enumCallStates.CS_IDLEC,			HidCallState.Idle},					//	64
+			{ enumCallStates.CS_IDLED,			HidCallState.Idle},					//	256
+			{ enumCallStates.CS_ONHOLD,			HidCallState.Hold},					//	32
+			{ enumCallStates.CS_SIGNALLING,		HidCallState.Signalling},			//	2
 			{ default(enumCallStates),						HidCallState.Failed},				//	0
 
 		};
@@ -107,9 +106,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone {
 		private static readonly (Guid, HidCallState)[] m_emptyCalls = new (Guid, HidCallState)[0];
 
 		private static readonly IReadOnlyDictionary<HidLogType, ATLogEventType> m_convertLogType = new Dictionary<HidLogType, ATLogEventType>() {
-			{ HidLogType.Info,		ATLogEventType.INFO },
-			{ HidLogType.Warning,	ATLogEventType.WARNING },
-			{ HidLogType.Error,		ATLogEventType.ERROR },
+			{ HidLogType.Info,		ATLogEventType.Information },
+			{ HidLogType.Warning,	ATLogEventType.Warning },
+			{ HidLogType.Error,		ATLogEventType.Error },
 		};
 
 		#region TelephonyHID specific
@@ -171,15 +170,15 @@ namespace CALBEREL.Atlas.Telephony.Softphone {
 		public static HidCallState ToCallState(this enumCallStates a_state, enumCallStateFlags? a_flags = null) {
 			if (!m_convertCallState.TryGetValue(a_state, out var s))
 				return HidCallState.Idle;
-			if ((a_flags.GetValueOrDefault() & enumCallStateFlags.PS_CALLSTATEFLAG_CONFERENCED) != 0) {
+			if ((a_flags.GetValueOrDefault() & enumCallStateFlags.CSA_CONF_MASTER) != 0) {
 				switch (s) {
 				case HidCallState.Connected:	return HidCallState.ConferenceConnected;
 				case HidCallState.Hold:			return HidCallState.ConferenceHold;
 				}
-			} else if ((a_flags.GetValueOrDefault() & enumCallStateFlags.PS_CALLSTATEFLAG_MEMBEROFCONFERENCE) != 0) {
+			} else if ((a_flags.GetValueOrDefault() & enumCallStateFlags.CSA_CONF_CHILD) != 0) {
 				return HidCallState.ConferenceMember;
 			}
-			if ((a_flags.GetValueOrDefault() & enumCallStateFlags.PS_CALLSTATEFLAG_CAMPEDON) != 0 &&
+			if ((a_flags.GetValueOrDefault() & enumCallStateFlags.CSA_CAMPEDON) != 0 &&
 				s == HidCallState.Signalling)
 				return HidCallState.SignallingCampedOn;
 			return s;
@@ -188,7 +187,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone {
 
 		#region SimpleHID.CSharp
 		public static ATLogEventType ToLogEventType(this HidLogType a_logType) {
-			return m_convertLogType.TryGetValue(a_logType, out var t) ? t : ATLogEventType.NONE;
+			return m_convertLogType.TryGetValue(a_logType, out var t) ? t : ATLogEventType.Auto;
 		}
 		/// <summary>
 		/// Only the state bits of the arguments count, because Mask_State strips the rest, while

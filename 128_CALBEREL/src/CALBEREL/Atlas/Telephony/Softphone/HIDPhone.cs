@@ -6,7 +6,6 @@ using CALBEREL.Atlas.Log;
 using SimpleHID;
 using SimpleHID.Report;
 
-using XpTel3Net;
 
 namespace CALBEREL.Atlas.Telephony.Softphone {
 	/// <summary>

@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
     /// </summary>
     internal sealed class HIDPhoneExternal : HIDPhone
 	{
-		public HIDPhoneExternal(ATTHIDPhoneFlags a_phoneFlags = 0, Log.IATLog a_log = null, RegLog.RegistryLog a_regLog = null) : base(a_phoneFlags, a_log, a_regLog)
+		public HIDPhoneExternal(ATTHIDPhoneFlags a_phoneFlags = 0, Log.IATLog a_log = null, RegistryLog a_regLog = null) : base(a_phoneFlags, a_log, a_regLog)
 		{
 			if (m_currentDirectory == null)
 			{
@@ -121,7 +121,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				{
 					// Vendors with a table entry log at NORMAL when no DLL is found; unknown
 					// vendors log at IGNORE, since most plain HID devices have no helper.
-					Log.TRACE(() => $"No external Dll found: {a_info}, dll={ExternalDllName}", !string.IsNullOrEmpty(dllInfo.name) ? Log.ATLogEventType.NORMAL : Log.ATLogEventType.IGNORE, Log.ATLogLevel.HIGH);
+					Log.TRACE(() => $"No external Dll found: {a_info}, dll={ExternalDllName}", !string.IsNullOrEmpty(dllInfo.name) ? CALBEREL.Atlas.Log.ATLogEventType.Information : CALBEREL.Atlas.Log.ATLogEventType.Auto, CALBEREL.Atlas.Log.ATLogLevel.DebugHigh);
 					return false;
 				}
 
@@ -225,16 +225,16 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		}
 
 		// ログメッセージ受信
-		private void RaiseLogMessage((uint type, Func<string> getMessage, string file, string func, int line) a_message)
+		private void RaiseLogMessage((uint type, Func<string> getMessage, string func, string file, int line) a_message)
 		{
-			Log.TRACE(() => ExternalDllName + ": " + a_message.getMessage?.Invoke(), ((HidLogType)a_message.type).ToLogEventType(), Log.ATLogLevel.NORMAL,
-					  file: a_message.file, func: a_message.func, line: a_message.line);
+			Log.TRACE(() => ExternalDllName + ": " + a_message.getMessage?.Invoke(), ((HidLogType)a_message.type).ToLogEventType(), CALBEREL.Atlas.Log.ATLogLevel.Debug,
+					  a_memberName: a_message.func, a_filePath: a_message.file, a_lineNumber: a_message.line);
 		}
 
 		private HIDPhoneConfig GetConfiguration(SimpleHID.HIDInfoSet a_info, string a_serverConfig)
 		{
 			var result = new HIDPhoneConfig(null, (a_info.Vid, a_info.Pid), PhoneFlags, a_serverConfig, Log);
-			var caps = ATTHIDPhoneCaps.ALL;
+			var caps = ATTHIDPhoneCaps.Mask_All;
 			result.InitCaps(caps);
 			return result;
 		}

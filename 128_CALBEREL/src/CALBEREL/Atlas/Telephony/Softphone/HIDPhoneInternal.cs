@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Nullable;
 using CALBEREL.Atlas.TPL;
 
 using SimpleHID;
@@ -56,7 +55,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		#endregion Fields
 		#region Constructor
 
-		public HIDPhoneInternal(ATTHIDPhoneFlags a_phoneFlags = ATTHIDPhoneFlags.None, Log.IATLog a_log = null, RegistryLog a_regLog = null)
+		public HIDPhoneInternal(ATTHIDPhoneFlags a_phoneFlags = ATTHIDPhoneFlags.Empty, Log.IATLog a_log = null, RegistryLog a_regLog = null)
 			: base(a_phoneFlags, a_log, a_regLog)
 		{
 		}
@@ -182,7 +181,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		}
 		private ATTHIDPhoneCaps EvaluateCaps(HIDDevice a_device, HIDPhoneConfig a_config = null)
 		{
-			var caps = ATTHIDPhoneCaps.None;
+			var caps = ATTHIDPhoneCaps.Empty;
 			if (a_device.UsagePage != UsagePageTelephony)
 			{
 				return caps;
@@ -197,36 +196,36 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			// never becomes a capability.
 			if ((button = buttonsIn.FindButton(UsagePageTelephony, UsageTelHookSwitch)) != null)
 			{
-				caps |= ATTHIDPhoneCaps.IN_Offhook;
+				caps |= ATTHIDPhoneCaps.CallHookSwitch;
 				if (buttonsOut.FindButton(UsagePageLed, UsageLedOffHook) != null)
 				{
-					caps |= ATTHIDPhoneCaps.Lamp_Connected | ATTHIDPhoneCaps.Lamp_OffHook;
+					caps |= ATTHIDPhoneCaps.LampConnected | ATTHIDPhoneCaps.LampOffHook;
 				}
 				// Ringing counts as supported through either the ring LED or the telephony ringer
 				// usage.
 				if (buttonsOut.FindButton(UsagePageLed, UsageLedRing) != null || buttonsOut.FindButton(UsagePageTelephony, UsageTelRinger) != null)
 				{
-					caps |= ATTHIDPhoneCaps.Lamp_Ringing;
+					caps |= ATTHIDPhoneCaps.LampRinging;
 				}
 			}
 			if ((button = buttonsIn.FindButton(UsagePageTelephony, UsageTelDrop)) != null)
 			{
-				caps |= ATTHIDPhoneCaps.IN_Hangup;
+				caps |= ATTHIDPhoneCaps.CallDrop;
 			}
 			if ((button = buttonsIn.FindButton(UsagePageTelephony, UsageTelFlash)) != null)
 			{
-				caps |= ATTHIDPhoneCaps.IN_Hold;
+				caps |= ATTHIDPhoneCaps.CallFlash;
 				if (buttonsOut.FindButton(UsagePageLed, UsageLedHold) != null)
 				{
-					caps |= ATTHIDPhoneCaps.Lamp_Hold;
+					caps |= ATTHIDPhoneCaps.LampHold;
 				}
 			}
 			if ((button = buttonsIn.FindButton(UsagePageTelephony, UsageTelPhoneMute)) != null)
 			{
-				caps |= ATTHIDPhoneCaps.IN_Mute;
+				caps |= ATTHIDPhoneCaps.PhoneMuteUnmute;
 				if (buttonsOut.FindButton(UsagePageLed, UsageLedMute) != null)
 				{
-					caps |= ATTHIDPhoneCaps.Lamp_Mute;
+					caps |= ATTHIDPhoneCaps.LampPhoneMute;
 				}
 			}
 			return caps;
@@ -414,7 +413,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 					return;
 				}
 				// The combined id uses the higher of the two report ids.
-				var reportId = ReportId.MaxInput(a_report1.Item1, a_report2?.Item1).SetCommandType(nameof(HidCommand.TOG));
+				var reportId = ReportId.MaxInput(a_report1.Item1, a_report2?.Item1).SetCommandType("TOG");
 
 				Log.TRACE(() => $"{a_report1.Item1}/{a_report2.Item1}: Handling {report.Count} of {a_report1.Item2.Count}/{a_report2.Item2?.Count} toggle-buttons:{Environment.NewLine}{string.Join(Environment.NewLine, report)}");
 				report.ForEach(bt => RaiseInputReport(reportId, bt as ButtonItem));
@@ -444,7 +443,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				// Records the latest state per button; a later report replacing an entry before
 				// the delayed raise below makes Contains fail, which cancels the earlier press.
 				report.ForEach(bt => m_absoluteInputState.AddOrReplace(bt, x => x.IsButton(bt), false));
-				var reportId = ReportId.MaxInput(a_report.Item1, a_report1?.Item1).SetCommandType(nameof(HidCommand.ABS));
+				var reportId = ReportId.MaxInput(a_report.Item1, a_report1?.Item1).SetCommandType("ABS");
 
 				Log.TRACE(() => $"{reportId}: Handling {report.Count} absolute-buttons:{Environment.NewLine}{string.Join(Environment.NewLine, report)}");
 				if (report.Count == 0)

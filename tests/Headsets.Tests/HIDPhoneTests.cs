@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Softphone;
+using Interop.Plantronics;
+using JabraSDK;
+using Moq;
+using Xunit;
+
+namespace Headsets.Tests
+{
+    [Collection("Headsets")]
+    public class HIDPhoneTests
+    {
+        private readonly Mock<IATTCall> m_call = new Mock<IATTCall>();
+        private readonly Mock<IATTPhone> m_phone = new Mock<IATTPhone>();
+        private readonly Mock<IATTLine> m_line = new Mock<IATTLine>();
+
+        public HIDPhoneTests()
+        {
+            m_call.Setup(c => c.Guid).Returns(ATGuid.NewGuid());
+            m_call.Setup(c => c.State).Returns(enumCallStates.CS_SIGNALLING);
+            m_call.Setup(c => c.PickupAsync()).Returns(Task.FromResult(0));
+            m_call.Setup(c => c.DropAsync(It.IsAny<string>())).Returns(Task.FromResult(0));
+            m_phone.Setup(p => p.SetFeatureAsync(It.IsAny<enumFeatures>(), It.IsAny<enumFeatureStates>(), It.IsAny<string>())).Returns(Task.FromResult(0));
+            m_line.Setup(l => l.CallList).Returns(new[] { m_call.Object });
+            m_line.Setup(l => l.Phone).Returns(m_phone.Object);
+        }
+
+        private static Dictionary<string, string> Device(string a_vid, string a_pid, int a_flags = 0) => new Dictionary<string, string>
+        {
+            { ATTHIDPhoneDefines.DevicePath, $@"\\?\hid#vid_{a_vid}&pid_{a_pid}#test" },
+            { ATTHIDPhoneDefines.VendorID, a_vid },
+            { ATTHIDPhoneDefines.ProductID, a_pid },
+            { ATTHIDPhoneDefines.PhoneFlags, a_flags.ToString() },
+        };
+
+        private static void Eventually(Action a_verify)
+        {
+            for (int i = 0; ; i++)
+            {
+                try { a_verify(); return; }
+                catch when (i < 50) { Thread.Sleep(100); }
+            }
+        }
+
+        [Fact]
+        public async Task Jabra_headset_is_driven_by_its_plugin_and_its_buttons_reject_the_call_and_mute()
+        {
+            ServiceFactory.Devices.Clear();
+            ServiceFactory.Devices.Add(new JabraSDK.Device { DeviceId = 7, ProductId = 0x2456, IsHookStateSupported = true, IsMicrophoneMuteSupported = true });
+            using (var hid = new ATTHIDPhone())
+            {
+                Assert.True(await hid.OpenAsync(m_line.Object, Device("0B0E", "2456", 2)));
+                DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.Mute, null));
+                Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null)));
+                DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.RejectCall, null));
+                Eventually(() => m_call.Verify(c => c.DropAsync(null)));
+                // The ringing call reached the headset as its ringer.
+                Assert.True(ServiceFactory.Devices[0].IsRinging);
+            }
+        }
+
+        [Fact]
+        public async Task Plantronics_headset_answers_the_signalling_call_once()
+        {
+            COMSessionManager.ActiveDevice = new COMDevice { ProductId = 0xAC27 };
+            using (var hid = new ATTHIDPhone())
+            {
+                Assert.True(await hid.OpenAsync(m_line.Object, Device("047F", "AC27", 2)));
+                var sent = COMSessionManager.LastSession.CallCommand.Sent;
+                Eventually(() => Assert.Equal("IncomingCall", sent[0].Command));
+                COMSessionManager.LastSession.RaiseCallStateChanged(new COMCallEventArgs { call = sent[0].Call, CallState = CallState.CallState_AcceptCall });
+                Eventually(() => m_call.Verify(c => c.PickupAsync(), Times.Once()));
+            }
+        }
+
+        [Fact]
+        public async Task A_vendor_without_plugin_opens_no_external_phone()
+        {
+            using (var hid = new ATTHIDPhone())
+            {
+                Assert.False(await hid.OpenAsync(m_line.Object, Device("1395", "0001", 2)));
+                Assert.False(hid.IsOpen);
+            }
+        }
+    }
+}
