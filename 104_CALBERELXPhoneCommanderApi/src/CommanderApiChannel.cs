@@ -316,7 +316,7 @@ namespace CALBEREL.XPhone.Commander.Api
             return await channel.StartIMSessionAsync(a_members).ConfigureAwait(false);
         }
 
-        public async Task<bool> NewConversationAsync(IEnumerable<ATUri> a_members, CommanderApiConversationFlags a_flags = CommanderApiConversationFlags.Empty)
+        public async Task<bool> NewConversationAsync(IEnumerable<ATUri> a_members, CommanderApiConversationFlags a_flags = CommanderApiConversationFlags.None)
         {
             var channel = await GetChannel().ConfigureAwait(false);
             return await channel.NewConversationAsync(a_members, a_flags).ConfigureAwait(false);

@@ -12,50 +12,6 @@ using System.Threading.Tasks;
 namespace CALBEREL.XPhone.Commander.Api
 {
     /// <summary>
-    /// Identifies one server-side observer. Equality and hash use only the Guid, so a copy received
-    /// over the pipe compares equal to the local instance.
-    /// </summary>
-    [System.Runtime.Serialization.DataContract]
-    public class CommanderContactObserverId
-    {
-        public CommanderContactObserverId()
-        {
-           Id = Guid.NewGuid();
-        }
-
-        [System.Runtime.Serialization.DataMember]
-        public Guid Id { get; private set; }
-
-        public bool IsEmpty { get { return Id == Guid.Empty; } }
-
-        public override bool Equals(object obj)
-        {
-            if (this == obj)
-            {
-                return true;
-            }
-
-            CommanderContactObserverId rhs = obj as CommanderContactObserverId;
-            if (rhs == null)
-            {
-                return false;
-            }
-
-            return this.Id.Equals(rhs.Id);
-        }
-
-        public override int GetHashCode()
-        {
-            return Id.GetHashCode();
-        }
-
-        /// <summary>
-        /// Guid.Empty is the "not created" marker that IsCreated and Close test.
-        /// </summary>
-        public static readonly CommanderContactObserverId Empty = new CommanderContactObserverId { Id = Guid.Empty };
-    }
-    
-    /// <summary>
     /// Keeps a local contact list in sync with server notifications for one observer id. With
     /// a_apiOwner true, disposing the observer also disposes the channel.
     /// </summary>
@@ -171,13 +127,13 @@ namespace CALBEREL.XPhone.Commander.Api
 
         public async Task<Tuple<VDCContact, CommanderContactObserverFlags>> SearchAsync(ATUri a_searchValue, CancellationToken? a_cancellationToken = null)
         {
-            // A found contact is added locally. If the server reports it as not yet Initialized,
+            // A found contact is added locally. If the server reports it as not yet in the observer,
             // InitContactObserver is sent for its distinguished name.
             var result = await m_iapi.SearchForContactObserverAsync(Id, a_searchValue, a_cancellationToken).ConfigureAwait(false);
             if (result.Item1 != null)
             {
                 m_contacts.Add(result.Item1);
-                if (result.Item2.HasFlag(CommanderContactObserverFlags.Initialized) == false)
+                if (result.Item2.HasFlag(CommanderContactObserverFlags.ExistsInObserver) == false)
                 {
                     m_iapi.InitContactObserver(Id, result.Item1.DistinguishedName.GetValueOrDefault());
                 }

@@ -1,4 +1,3 @@
-using DotNetCommunity.Windows.Forms;
 using XpDotNet.Util;
 
 namespace XpMessenger;

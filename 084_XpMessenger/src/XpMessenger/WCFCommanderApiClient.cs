@@ -606,7 +606,7 @@ namespace XpMessenger
             ATUri uri = null;
             try
             {
-                uri = new ATUri(refId, ATUri.UriKind.Unknown);
+                uri = new ATUri(refId);
             }
             catch (Exception e)
             {
@@ -615,7 +615,7 @@ namespace XpMessenger
             }
             // An id the ATUri parser rejects, or one that parses to an Invalid kind, is refused
             // before any call goes out.
-            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Invalid))
+            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Unknown))
             {
                 WCFLogger.Log(WCFLogLevel.Error, "(WCFApiClient) Unable to get Uri for {0}", refId);
             GC.KeepAlive(this);
@@ -741,7 +741,7 @@ namespace XpMessenger
                 uri = null;
                 WCFLogger.Log(e);
             }
-            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Invalid))
+            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Unknown))
             {
                 WCFLogger.Log(WCFLogLevel.Critical, "(WCFApiClient) Unable to get Uri for addContact(self).");
             GC.KeepAlive(this);
@@ -851,14 +851,14 @@ namespace XpMessenger
             String sGenKey = null;
             try
             {
-                uri = new ATUri(refId, ATUri.UriKind.Unknown);
+                uri = new ATUri(refId);
             }
             catch (Exception e)
             {
                 uri = null;
                 WCFLogger.Log(e);
             }
-            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Invalid))
+            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Unknown))
             {
             GC.KeepAlive(this);
             return (null);
@@ -928,7 +928,7 @@ namespace XpMessenger
                 uri = null;
                 WCFLogger.Log(e);
             }
-            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Invalid))
+            if ((null == (Object)(uri)) || (uri.Kind == ATUri.UriKind.Unknown))
             {
             GC.KeepAlive(this);
             return (null);
@@ -1203,24 +1203,24 @@ namespace XpMessenger
             {
                 return;
             }
-        CommanderFeatureFlags ff = CommanderFeatureFlags.Undefined;
+        CommanderFeatureFlags ff = CommanderFeatureFlags.None;
             try
             {
                 ff = tsk.Result;
             }
             catch (AggregateException)
             {
-                ff = CommanderFeatureFlags.Undefined;
+                ff = CommanderFeatureFlags.None;
             }
             catch (Exception)
             {
-                ff = CommanderFeatureFlags.Undefined;
+                ff = CommanderFeatureFlags.None;
             }
             // The connection is treated as usable only while the XphonePresence bit is set. A
             // failed or faulted query yields Undefined, which lacks the bit, so any failure here
             // also reports a connection shutdown to the session.
-            CommanderFeatureFlags bitAlign = ff & CommanderFeatureFlags.XphonePresence;
-            if (CommanderFeatureFlags.XphonePresence == bitAlign)
+            CommanderFeatureFlags bitAlign = ff & CommanderFeatureFlags.OfficePresenceIntegration;
+            if (CommanderFeatureFlags.OfficePresenceIntegration == bitAlign)
             {
             GC.KeepAlive(this);
             return;
@@ -1370,7 +1370,7 @@ namespace XpMessenger
             }
             Boolean bVal;
             // True for any non-null uri whose kind is not Invalid.
-            bVal = ((uri.Kind != ATUri.UriKind.Invalid) ? 1 : 0) != 0;
+            bVal = ((uri.Kind != ATUri.UriKind.Unknown) ? 1 : 0) != 0;
             return (bVal);
         }
         /// <summary>
@@ -1760,7 +1760,7 @@ namespace XpMessenger
             int nRetVal = -1;
             try
             {
-                CommanderApiConversationFlags flags = CommanderApiConversationFlags.Unspecified;
+                CommanderApiConversationFlags flags = CommanderApiConversationFlags.None;
                 // EmailAllowed replaces Unspecified, so every conversation opened here allows
                 // email.
                 flags = CommanderApiConversationFlags.EmailAllowed;
@@ -1823,7 +1823,7 @@ namespace XpMessenger
             // Only an exact match with CurrentClient selects the self lookup. Any other
             // combination of flags, including CurrentClient together with other bits, goes to the
             // directory search by refId.
-            if (((int)(WCFClientPropertyFlags.CurrentClient)) == nFlags)
+            if (WCFContact.ContactFlagSelf == nFlags)
             {
                 wcont = addContactSelf(refId, nIdType);
             }
@@ -1836,7 +1836,7 @@ namespace XpMessenger
         public WCFContact AddContactAsync(string refId, int nIdType, int nFlags)
         {
         WCFContact wcont;
-            if (((int)(WCFClientPropertyFlags.CurrentClient)) == nFlags)
+            if (WCFContact.ContactFlagSelf == nFlags)
             {
                 wcont = addContactSelfAsync(refId, nIdType);
             }
@@ -2041,14 +2041,14 @@ namespace XpMessenger
                 s = addr.DN;
                 {
                     if (!String.IsNullOrEmpty(s)) {
-                        uri = new ATUri(s, ATUri.UriKind.Hcl);
+                        uri = new ATUri(s, ATUri.UriKind.VDir);
                     return (uri);
                     }
                 }
                 s = addr.Email;
                 {
                     if (!String.IsNullOrEmpty(s)) {
-                        uri = new ATUri(s, ATUri.UriKind.Unknown);
+                        uri = new ATUri(s, ATUri.UriKind.Mailto);
                     return (uri);
                     }
                 }
@@ -2113,7 +2113,7 @@ namespace XpMessenger
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         private bool tryGetIconId(int nIconId, ref CALBEREL.Atlas.UserPresence.AUPStatusIcon asi) {
-            asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.unknown;
+            asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.Offline;
             if (nIconId < 0) {
                 return (false);
             }
@@ -2129,7 +2129,7 @@ namespace XpMessenger
                 }
             } catch (Exception) {
                 bRet = false;
-                asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.unknown;
+                asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.Offline;
             }
         GC.KeepAlive(this);
         return (bRet);
@@ -2408,7 +2408,7 @@ namespace XpMessenger
             capReason = eargs.Data;
             // Only feature-flag property changes are forwarded to the session, and other property
             // changes are ignored.
-            if (CommanderApiProperties.FeatureFlags != capReason) {
+            if (CommanderApiProperties.ClientConfigIntegration != capReason) {
                 GC.KeepAlive(this);
                 return;
             }

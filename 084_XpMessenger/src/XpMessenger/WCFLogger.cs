@@ -1,6 +1,5 @@
 using System;
 using XpMessenger;
-using XpDotNet.Exceptions;
 using XpDotNet.Util;
 using XpDotNet.Diagnostics;
 

@@ -471,7 +471,7 @@ namespace XpMessenger
 					result = onContactEvent(message);
                     break;
 
-                case WCFMessageType.ClientProperies:
+                case WCFMessageType.PropertiesChanged:
                     result = onClientPropertiesChangedEvent(message);
                     break;
 
@@ -1376,7 +1376,7 @@ namespace XpMessenger
 
 		public int OpenUIDialOrSearch(string args)
 		{
-			return OpenUIAutomation(CommanderUIElements.CTRI_XPhone, args);
+			return OpenUIAutomation(CommanderUIElements.ActivateMainWindow, args);
 		}
 
         public static void LogEx(Exception ex)

@@ -44,7 +44,7 @@ namespace XPDatevIntegration
             {
                 // Exceptions, including those from null call data, are logged here and never
                 // returned to the COM caller.
-                Logger.ERROR(ex);
+                XPDatevIntegration.Logger.ERROR(ex);
             }
         }
 
@@ -58,7 +58,7 @@ namespace XPDatevIntegration
             }
             catch (Exception ex)
             {
-                Logger.ERROR(ex);
+                XPDatevIntegration.Logger.ERROR(ex);
             }
         }
 
