@@ -1,13 +1,10 @@
 using System;
 using System.ServiceModel;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Account;
 using CALBEREL.Atlas.ClientConfig.Wcf;
-using CALBEREL.Atlas.Config.ClientConfig;
 using CALBEREL.Atlas.Conference; 
 using CALBEREL.Atlas.ConferenceLib.Connection;
 using CALBEREL.Atlas.ContactList.Wcf;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.Federation;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Journal;
@@ -23,7 +20,6 @@ using CALBEREL.Atlas.UserService.Reminder;
 using CALBEREL.Atlas.UserService.Search; 
 using CALBEREL.Atlas.Visualization.Wcf.Contracts;
 using CALBEREL.Atlas.VDir.DirectorySearchService;  
-using CALBEREL.Clients.ClientConnectorClt; 
  
 namespace CALBEREL.Atlas.Connection
 {
@@ -80,13 +76,13 @@ namespace CALBEREL.Atlas.Connection
             String a_password = "admin",
             Boolean a_commandLineOverwrite = true,
             Boolean a_automaticReconnect = true,
-            ATClientVersionInfo a_minVersion = ATClientVersionInfo.Alpha,
-            ATClientVersionInfo a_maxVersion = ATClientVersionInfo.Snapshot,
+            ATClientVersionInfo a_minVersion = ATClientVersionInfo.Version_Min,
+            ATClientVersionInfo a_maxVersion = ATClientVersionInfo.Version_Current,
             Int32 a_serverPort = 2230) 
         {
             // Every optional argument is passed on unchanged, so a caller giving no arguments
             // connects to "localhost" port 2230 as "admin" and accepts any server version from
-            // Alpha to Snapshot. Changing a default here does not change the defaults of
+            // Version_Min to Version_Current. Changing a default here does not change the defaults of
             // CreateCustomLoginParam.
             return ATClientConnector.CreateWithCustomLogin<IXPhoneContract>(
                                                                     a_serverHost, 
@@ -119,15 +115,15 @@ namespace CALBEREL.Atlas.Connection
         {
             // The connector's own defaults apply only when a value is left unset here; these five
             // are fixed to match the optional arguments of the multi-argument
-            // CreateWithCustomLogin (port 2230, versions Alpha to Snapshot), so both paths behave
+            // CreateWithCustomLogin (port 2230, versions Version_Min to Version_Current), so both paths behave
             // alike. Host, user and password stay unset, unlike that overload's
             // "localhost"/"admin" defaults.
             return new ATClientConnectorWithCustomLoginParam( typeof( IXPhoneContract ) )
                    {
                        CommandLineOverwrite = true,
                        AutomaticReconnect = true,
-                       MinVersion = ATClientVersionInfo.Alpha,
-                       MaxVersion = ATClientVersionInfo.Snapshot,
+                       MinVersion = ATClientVersionInfo.Version_Min,
+                       MaxVersion = ATClientVersionInfo.Version_Current,
                        ServerPort = 2230
                    };
         }

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Account;
 using CALBEREL.Atlas.CallCenter;
 using CALBEREL.Atlas.ClientConfig.Wcf;
 using CALBEREL.Atlas.Conference;
@@ -24,8 +23,6 @@ using CALBEREL.Atlas.UserService.Search;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.DirectorySearchService;
 using CALBEREL.Atlas.Visualization.Wcf.Contracts;
-using CALBEREL.Clients.ClientConnectorClt;
-using CALBEREL.Clients.CallCenterClt;
  
 namespace CALBEREL.Atlas.Connection
 {

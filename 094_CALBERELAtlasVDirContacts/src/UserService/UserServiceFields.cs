@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -33,8 +34,7 @@ namespace CALBEREL.Atlas.VDir.Contacts.UserService
 
         /// <summary>
         /// Keyed by field name, so each name can appear only once; a duplicate key makes the type
-        /// initializer throw. us_telStateDetail is typed as USMDataPickupCalls here, while
-        /// USMDataTelephoneDetail is only registered as a known type.
+        /// initializer throw.
         /// </summary>
         static readonly IReadOnlyDictionary<string, VDCField> m_lookup = new Dictionary<string, VDCField>()
         {
@@ -50,7 +50,7 @@ namespace CALBEREL.Atlas.VDir.Contacts.UserService
             {us_telState, new VDCField<USMDataTelephoneState>(us_telState)},
             {us_imState, new VDCField<CALBEREL.Atlas.IM.IMState>(us_imState)},
             {us_pickupState, new VDCField<USMDataPickupCalls>(us_pickupState)},
-            {us_telStateDetail, new VDCField<USMDataPickupCalls>(us_telStateDetail)},
+            {us_telStateDetail, new VDCField<USMDataTelephoneDetail>(us_telStateDetail)},
             {us_callCenterState, new VDCField<USMDataCallCenterState>(us_callCenterState)},
             {us_roleAndRights, new VDCField<USMDataRoleAndRights>(us_roleAndRights)},
             { us_webRTC, new VDCField<USMDataWebRTC>(us_webRTC)},
@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.VDir.Contacts.UserService
             m_fields.ToList().ForEach(x => x.MakeExtensionsReadonly());
 
             //Register types for generic Json serialization
-            VDCContact.AddKnownTypes(
+            VDCContact.AddKnownTypes(new Type[]{
                 typeof(AUPAppointmentStatus),
                 typeof(USMPresenceState),
                 typeof(AUPPeriod),
@@ -86,7 +86,7 @@ namespace CALBEREL.Atlas.VDir.Contacts.UserService
                 typeof(VDCField<USMDataTelephoneState>),
                 typeof(VDCField<USMDataTelephoneDetail>),
                 typeof(VDCField<CALBEREL.Atlas.IM.IMState>),
-                typeof(VDCField<USMDataPickupCalls>));
+                typeof(VDCField<USMDataPickupCalls>)});
         }
 
         /// <summary>
