@@ -4,6 +4,7 @@ using CALBEREL.Office365.CalendarSync.Graph;
 using Microsoft.Graph;
 using System;
 using UMSMAPICalWrapper;
+using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 
 namespace CALBEREL.Office365.ClientSync.Calendar
 {

@@ -151,16 +151,16 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 			{
 				switch (a_pattern.RecurFrequency)
 				{
-					case CalRecurFrequency.rfNone: return CalendarRecurrenceFrequency.None;
-					case CalRecurFrequency.rfDaily: return CalendarRecurrenceFrequency.Day;
-					case CalRecurFrequency.rfWeekly: return CalendarRecurrenceFrequency.Week;
-					case CalRecurFrequency.rfMonthly: return CalendarRecurrenceFrequency.Month;
-					case CalRecurFrequency.rfYearly: return CalendarRecurrenceFrequency.Year;
+					case CalRecurFrequency.rfNone: return CalendarRecurrenceFrequency.Undefined;
+					case CalRecurFrequency.rfDaily: return CalendarRecurrenceFrequency.Daily;
+					case CalRecurFrequency.rfWeekly: return CalendarRecurrenceFrequency.Weekly;
+					case CalRecurFrequency.rfMonthly: return CalendarRecurrenceFrequency.Monthly;
+					case CalRecurFrequency.rfYearly: return CalendarRecurrenceFrequency.Yearly;
 				}
 			}
 			catch { }
 			// Unknown frequencies, and a null pattern, map to None.
-			return CalendarRecurrenceFrequency.None;
+			return CalendarRecurrenceFrequency.Undefined;
 		}
 
 
@@ -175,9 +175,9 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 					case CalPatternType.ptMonth: return CalendarRecurrencePatternType.Month;
 					case CalPatternType.ptMonthNth: return CalendarRecurrencePatternType.MonthNth;
 					case CalPatternType.ptMonthEnd: return CalendarRecurrencePatternType.MonthEnd;
-					case CalPatternType.ptYear: return CalendarRecurrencePatternType.Year;
-					case CalPatternType.ptYearNth: return CalendarRecurrencePatternType.YearNth;
-					case CalPatternType.ptYearEnd: return CalendarRecurrencePatternType.YearEnd;
+					case CalPatternType.ptYear: return CalendarRecurrencePatternType.Month;
+					case CalPatternType.ptYearNth: return CalendarRecurrencePatternType.MonthNth;
+					case CalPatternType.ptYearEnd: return CalendarRecurrencePatternType.MonthEnd;
 				}
 			}
 			catch { }
@@ -237,12 +237,12 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 		{
 			switch (a_endType)
 			{
-				case 8225: return CalendarRecurrenceEndType.EndBy;
-				case 8226: return CalendarRecurrenceEndType.EndAfter;
+				case 8225: return CalendarRecurrenceEndType.EndAfterDate;
+				case 8226: return CalendarRecurrenceEndType.EndAfterOccurrences;
 			}
 			// Only these two raw values mark a bounded series. Any other value, including 0, means
 			// NoEnd.
-			return CalendarRecurrenceEndType.NoEnd;
+			return CalendarRecurrenceEndType.NoEndDate;
 		}
 
 
@@ -262,7 +262,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 			{
 				logger.WARNING(ex);
 			}
-			return CalendarType.DEFAULT;
+			return CalendarType.Default;
 		}
 
 		static DateTime getNormalized(DateTime a_src)
@@ -608,7 +608,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 				var endKind = r.RecurrenceEndKind;
 				// The end time is checked only for series that end on a date. Only the time of day
 				// is compared, because the pattern end lies on the last occurrence's day.
-				if (RecurrenceEndKind_t.RECUR_END_DATE != endKind)
+				if (RecurrenceEndKind_t.EndByDate != endKind)
 				{
 					return true;
 				}

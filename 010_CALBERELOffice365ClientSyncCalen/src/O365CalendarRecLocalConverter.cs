@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -95,12 +96,12 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 
             try
             {
-                var recurrenceStartDateTime = recurrenceStartDate.Value.ConvertLocalTime(tzName);
+                var recurrenceStartDateTime = recurrenceStartDate.Value.ConvertLocalTimeSafe(tzName, logger);
                 if (!recurrenceStartDateTime.HasValue)
                 {
                     return (null, null);
                 }
-                var recurrenceEndDateTime = recurrenceEndDate.Value.ConvertLocalTime(tzName);
+                var recurrenceEndDateTime = recurrenceEndDate.Value.ConvertLocalTimeSafe(tzName, logger);
                 if (!recurrenceEndDateTime.HasValue)
                 {
                     return (null, null);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -76,12 +77,12 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 
             try
             {
-                var recurrenceStartDateTime = recurrenceStartDate.Value.ConvertUTC(tzName);
+                var recurrenceStartDateTime = recurrenceStartDate.Value.ConvertUTCSafe(tzName, logger);
                 if (!recurrenceStartDateTime.HasValue)
                 {
                     return (null, null);
                 }
-                var recurrenceEndDateTime = recurrenceEndDate.Value.ConvertUTC(tzName);
+                var recurrenceEndDateTime = recurrenceEndDate.Value.ConvertUTCSafe(tzName, logger);
                 if (!recurrenceEndDateTime.HasValue)
                 {
                     return (null, null);

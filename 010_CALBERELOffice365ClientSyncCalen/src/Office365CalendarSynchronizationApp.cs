@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
-using CALBEREL.Atlas.ComObjectHelpers;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 

@@ -7,11 +7,9 @@ using System.Windows.Forms;
 using System.Runtime.CompilerServices;
 using Microsoft.Graph;
 using GraphCalendar = Microsoft.Graph.Calendar;
-using CALBEREL.Atlas.Cfg;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPGraphAPILibrary.Authorization;
 using CALBEREL.Office365.CalendarSync.Config;
-using CALBEREL.Office365.CalendarSync.Sync;
 using CALBEREL.Office365.ClientSync.Calendar.Output;
 using CALBEREL.XPhone.ClientSync.Calendar;
 
@@ -57,7 +55,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 
                 CalendarSyncConfig config = null;
 
-                var options = O365SyncOptions.Match(args, null);
+                var options = O365SyncOptions.Match(args);
                 if (options != null)
                 {
                     m_syncDays = options.SyncDays;

@@ -5,7 +5,6 @@ using System.Text;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.ClientSync;
 using System.Reflection;
-using CALBEREL.Atlas.UserPresence.Conference;
 using System.IO;
 using CALBEREL.XPGraphAPILibrary.Authorization;
 using CALBEREL.XPGraphAPILibrary.Graph;
@@ -15,14 +14,13 @@ using CALBEREL.XPhone.ClientSync.Calendar;
 using CALBEREL.Office365.CalendarSync.Config;
 using CALBEREL.Office365.ClientSync.Calendar.Output;
 using CALBEREL.Office365.ClientSync.Calendar;
-using CALBEREL.Office365.Exchange;
 
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.Office365.MailboxSettings;
 using System.Windows.Forms;
-using CALBEREL.Office365.ClientSync.Calendar.Input;
+using File = System.IO.File;
+using Directory = System.IO.Directory;
 
 namespace CALBEREL.Office365.ClientSync.Calendar
 {
@@ -44,7 +42,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 return;
             try
             {
-                s_debugLogger?.INFO(msg, null, ATLogLevel.DEBUG);
+                s_debugLogger?.INFO(msg, null, ATLogLevel.Debug);
             }
             catch { }
         }
@@ -165,7 +163,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
 
             return null;
@@ -218,7 +216,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
 
             return null;
@@ -325,7 +323,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
 
             // The result is always the empty string; the collected text is not returned.
@@ -382,7 +380,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
         }
 
@@ -416,13 +414,13 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                     }
                     catch (Exception p_ex)
                     {
-                        logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                        logger.ERROR(p_ex, null, ATLogLevel.Error);
                     }
                 }
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
 
             }
         }
@@ -452,7 +450,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             IATLog logger = ATLogVerifier.Verify(a_log);
             if (0 != string.Compare(a_mailConfigured, a_mailLoggedIn, true))
             {
-                logger.INFO("Mail configured " + a_mailConfigured + " does not match mail of logged in user " + a_mailLoggedIn + ". Will proceed with mail of logged in user...", null, ATLogLevel.DEBUG);
+                logger.INFO("Mail configured " + a_mailConfigured + " does not match mail of logged in user " + a_mailLoggedIn + ". Will proceed with mail of logged in user...", null, ATLogLevel.Debug);
                 return false;
             }
 
@@ -471,7 +469,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 {
                     return "Invalid argument(ClientSyncCalendarUserData == null).";
                 }
-                , ATLogLevel.WARNING);
+                , ATLogLevel.Warning);
                 return false;
             }
 
@@ -484,7 +482,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 {
                     return "Invalid userGuid == EmptyGuid.";
                 }
-                , ATLogLevel.WARNING);
+                , ATLogLevel.Warning);
                 return false;
 
             }
@@ -495,7 +493,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 {
                     return "Invalid Email == null or empty.";
                 }
-                , ATLogLevel.WARNING);
+                , ATLogLevel.Warning);
                 return false;
             }
 
@@ -529,7 +527,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 string fileFullPath = Path.Combine(userDir, a_fileName);
                 if (!File.Exists(fileFullPath))
                 {
-                    logger.WARNING("Settings file " + fileFullPath + " not found. Cannot read user data.", null, ATLogLevel.WARNING);
+                    logger.WARNING("Settings file " + fileFullPath + " not found. Cannot read user data.", null, ATLogLevel.Warning);
                     return null;
                 }
 
@@ -537,7 +535,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 //Datei lesen
                 if (!ReadFile(fileFullPath, out xmlData))
                 {
-                    logger.WARNING("Read settings file " + fileFullPath + " failed. Cannot read user data.", null, ATLogLevel.WARNING);
+                    logger.WARNING("Read settings file " + fileFullPath + " failed. Cannot read user data.", null, ATLogLevel.Warning);
                     return null;
                 }
 
@@ -546,7 +544,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 ClientSyncCalendarUserData c_clientSyncUser = ClientSyncCalendarUserData.FromXml(xmlData);
                 if (null == c_clientSyncUser)
                 {
-                    logger.WARNING("Convert settings file " + fileFullPath + " failed. Xml data is invalid.", null, ATLogLevel.WARNING);
+                    logger.WARNING("Convert settings file " + fileFullPath + " failed. Xml data is invalid.", null, ATLogLevel.Warning);
                     return null;
                 }
 
@@ -554,7 +552,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.WARNING(p_ex, null, ATLogLevel.WARNING);
+                logger.WARNING(p_ex, null, ATLogLevel.Warning);
             }
             return null;
 
@@ -584,14 +582,14 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 if (!WriteText(fileFullPath, xmlData))
                 {
 
-                    logger.WARNING("Write settings file " + fileFullPath + " failed.", null, ATLogLevel.WARNING);
+                    logger.WARNING("Write settings file " + fileFullPath + " failed.", null, ATLogLevel.Warning);
                     return false;
                 }
                 return true;
             }
             catch (Exception p_ex)
             {
-                logger.WARNING(p_ex, null, ATLogLevel.WARNING);
+                logger.WARNING(p_ex, null, ATLogLevel.Warning);
             }
             return false;
         }
@@ -611,14 +609,14 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                     bool bRet = sender.SendAppointments(calendarAppointmentListData);
                     // A null stopwatch is logged as 0ms and does not fail.
                     long ms = null == sw ? 0 : sw.ElapsedMilliseconds;
-                    logger.INFO(string.Format("Loaded {0} appointments in {1}ms", calendarAppointmentListData.GetCountSafe(), ms), null, ATLogLevel.DEBUG);
+                    logger.INFO(string.Format("Loaded {0} appointments in {1}ms", calendarAppointmentListData.GetCountSafe(), ms), null, ATLogLevel.Debug);
                     return bRet;
                 }
                 return false;
             }
             catch (Exception p_ex)
             {
-                logger.WARNING(p_ex, null, ATLogLevel.WARNING);
+                logger.WARNING(p_ex, null, ATLogLevel.Warning);
             }
             return false;
         }
@@ -647,13 +645,13 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             switch(outputOptions)
             {
                 case O365OutputOptions.WriteFile:
-                    return CalendarSyncOutputType.File;
+                    return CalendarSyncOutputType.XMLFile;
                 case O365OutputOptions.ServerSend:
-                    return CalendarSyncOutputType.Server;
+                    return CalendarSyncOutputType.UserPresence;
                 case O365OutputOptions.Both:
-                    return CalendarSyncOutputType.FileAndServer;
+                    return CalendarSyncOutputType.UserPresence | CalendarSyncOutputType.XMLFile;
                 default:
-                    return CalendarSyncOutputType.None;
+                    return CalendarSyncOutputType.Disabled;
             }
         }
 
@@ -689,7 +687,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
 
 
@@ -725,7 +723,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
 
             return null;
@@ -750,7 +748,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             catch (Exception p_ex)
             {
-                logger.ERROR(p_ex, null, ATLogLevel.ERROR);
+                logger.ERROR(p_ex, null, ATLogLevel.Error);
             }
             return false;
         }

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPGraphAPILibrary.Graph;
 using CALBEREL.XPGraphAPILibrary.Office365;

@@ -62,7 +62,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                     a_data.ComplexAppointments.Count, a_data.SyncStartTime, a_data.SyncDays));
                 // The attach, update and detach calls must happen in that order within one proxy;
                 // if the update throws, Detach is skipped and only the proxy is disposed.
-                proxy.Interface.Attach();
+                proxy.Interface.Attach(null, false, false);
                 proxy.Interface.UpdateAppointments2(a_data);
                 proxy.Interface.Detach();
             }

@@ -1,3 +1,5 @@
+using System;
+
 namespace CALBEREL.XPGraphAPILibrary
 {
     internal static class GraphAPIConstants
@@ -20,7 +22,11 @@ namespace CALBEREL.XPGraphAPILibrary
         /// </summary>
         public const string AuthorizationHeaderValue_clientCredentials = "client_credentials";
 
-        public const string GraphApiBaseUrl = "https://graph.microsoft.com/";
+        /// <summary>
+        /// Base address of Microsoft Graph. The environment variable XPHONE_GRAPH_URL replaces it,
+        /// e.g. by a local stand-in ("http://127.0.0.1:18230/").
+        /// </summary>
+        public static readonly string GraphApiBaseUrl = Environment.GetEnvironmentVariable("XPHONE_GRAPH_URL") ?? "https://graph.microsoft.com/";
         public const string GraphApiVersionBeta = "beta";
         public const string GraphApiVersion1_0 = "v1.0";
         public const string GraphBatchEndpoint = "/$batch";

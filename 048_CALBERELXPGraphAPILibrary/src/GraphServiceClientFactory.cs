@@ -17,7 +17,7 @@ namespace CALBEREL.XPGraphAPILibrary
         /// <returns>The URL of the Microsoft Graph service.</returns>
         public static Uri GetGraphServiceUrl(GraphApiVersion a_version)
         {
-            var baseUri = new Uri("https://graph.microsoft.com/");
+            var baseUri = new Uri(GraphAPIConstants.GraphApiBaseUrl);
             
             switch (a_version)
             {

@@ -14,12 +14,12 @@ namespace CALBEREL.Atlas.MsTeams
       /// A null presence means none is known yet.
       /// </summary>
       event EventHandler<ATEventArg<TeamsPresence?>> PresenceStateChanged;
-      event EventHandler<ATEventArg<(byte[] rawImage, string accountInfo)>> UserInformationChanged;
+      event EventHandler<ATEventArg<(byte[] userToken, string userName)>> UserInformationChanged;
 
       ATConnectionState ConnectionState { get; }
       TeamsPresence? PresenceState { get; }
       DateTime? LastNetworkErrorTime { get; }
-      (byte[] rawImage, string accountInfo) UserInformation { get; }
+      (byte[] userToken, string userName) UserInformation { get; }
 
       void Start();
       /// <summary>
@@ -30,10 +30,10 @@ namespace CALBEREL.Atlas.MsTeams
       /// <summary>
       /// The bool results report whether the service accepted the request.
       /// </summary>
-      Task<bool> SetEndpointPresenceAsync((TeamsConnection.Availabilities availability, TeamsConnection.Activities activity) a_presenceState);
+      Task<bool> SetEndpointPresenceAsync((TeamsConnection.Availabilities Availability, TeamsConnection.Activities Activity) a_presenceState);
       Task DeleteEndpointAsync();
       Task<bool> ResetPresenceAsync();
-      Task<bool> SetPresenceAsync((TeamsConnection.Availabilities availability, TeamsConnection.Activities activity) a_presenceState);
+      Task<bool> SetPresenceAsync((TeamsConnection.Availabilities Availability, TeamsConnection.Activities Activity) a_presenceState);
       Task<TeamsCalendarEntry> GetCurrentLastStartedCalenderEntry();
       Task<bool> GetConversations();
    }

@@ -50,8 +50,8 @@ namespace CALBEREL.Atlas.MsTeams
                 m_signalWorkIsDone = new ManualResetEvent(initialState: true),
                 m_worksCount = 0,
                 SyncFlags = XP4TeamsSyncModel.SyncFlags.SyncAll,
-                CurrentTeamsConnectionState = ATConnectionState.Connecting,
-                CurrentXPhoneConnectionState = ATConnectionState.Connecting,
+                CurrentTeamsConnectionState = ATConnectionState.ConnectionPending,
+                CurrentXPhoneConnectionState = ATConnectionState.ConnectionPending,
                 CurrentTeamsPresence = null
             };
             sync.SetAllCurrentValuesAndClearPendings(a_initialCurrentValues);
@@ -114,8 +114,8 @@ namespace CALBEREL.Atlas.MsTeams
             // A fresh non-signalled event per start, so StopAsync waits for this run's
             // StoppedSyncState and not for an earlier one.
             m_syncStopStateEntered = new ManualResetEvent(initialState: false);
-            CurrentTeamsConnectionState = ATConnectionState.Connecting;
-            CurrentXPhoneConnectionState = ATConnectionState.Connecting;
+            CurrentTeamsConnectionState = ATConnectionState.ConnectionPending;
+            CurrentXPhoneConnectionState = ATConnectionState.ConnectionPending;
             CurrentTeamsPresence = null;
             // Blocks until the initial state has been entered, so the handlers subscribed next
             // never see a null m_syncState.

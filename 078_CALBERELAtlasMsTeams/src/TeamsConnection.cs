@@ -15,7 +15,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using TeamsRestModel;
+using static CALBEREL.Atlas.MsTeams.TeamsRestModel;
 
 #endregion
 
@@ -76,7 +76,7 @@ namespace CALBEREL.Atlas.MsTeams
         public TeamsConnection(ILog a_log)
         {
             Log = a_log;
-            ConnectionState = ATConnectionState.DISCONNECTED;
+            ConnectionState = ATConnectionState.NotConnected;
             m_startTaskCompleted = new TaskCompletionSource<bool>();
             // The start task starts out already completed with false, so a StopAsync before any
             // Start can await it without hanging.
@@ -224,7 +224,7 @@ namespace CALBEREL.Atlas.MsTeams
             m_parentWindow = a_parentWindow;
             m_userName = null;
             m_userToken = a_userToken;
-            ConnectionState = ATConnectionState.CONNECTING;
+            ConnectionState = ATConnectionState.ConnectionPending;
             PresenceState = null;
             m_teamsServices = null;
             m_teamsInformation = null;
@@ -314,7 +314,7 @@ namespace CALBEREL.Atlas.MsTeams
                     m_stopTokenSource.Cancel();
                 }
 
-                ConnectionState = ATConnectionState.DISCONNECTING;
+                ConnectionState = ATConnectionState.Disconnecting;
 
                 // Holding the authentication lock keeps any authentication from running during
                 // teardown. That is why the endpoint delete below passes
@@ -358,7 +358,7 @@ namespace CALBEREL.Atlas.MsTeams
             }
 
             Log.LogInfo("Connection to Microsoft Teams closed");
-            ConnectionState = ATConnectionState.DISCONNECTED;
+            ConnectionState = ATConnectionState.NotConnected;
         }
 
         #endregion
@@ -785,7 +785,7 @@ namespace CALBEREL.Atlas.MsTeams
             Task.Run(async () =>
             {
                 await StopAsync();
-                ConnectionState = ATConnectionState.CONNECTING;
+                ConnectionState = ATConnectionState.ConnectionPending;
 
                 lock (m_startStopLock)
                 {
@@ -1253,7 +1253,7 @@ namespace CALBEREL.Atlas.MsTeams
                             // do not raise connection events.
                             if (a_isConnect)
                             {
-                                ConnectionState = ATConnectionState.CONNECTED;
+                                ConnectionState = ATConnectionState.Connected;
                             }
                             return true;
                         }
@@ -1526,9 +1526,9 @@ namespace CALBEREL.Atlas.MsTeams
 
         private void AddHeaderToRequest(HttpRequestMessage a_request, Authenticate a_authenticate)
         {
-            // Authenticate.None_ sends the MSAL bearer token. Every other mode sends the skype
+            // Authenticate.TeamsToken sends the MSAL bearer token. Every other mode sends the skype
             // token, and without Teams information no authentication header is added at all.
-            if (a_authenticate == Authenticate.None_)
+            if (a_authenticate == Authenticate.TeamsToken)
             {
                 a_request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", AccessToken);
             }

@@ -27,7 +27,7 @@ namespace CALBEREL.Office365.CalendarSync
         public CalendarModifiedNotification(
                 TimeSpan a_delay,
                 string a_subscriptionId,
-                GraphTaskReasonForIssuing a_reason = GraphTaskReasonForIssuing.Undefined)
+                GraphTaskReasonForIssuing a_reason = GraphTaskReasonForIssuing.Udef)
         {
             // Example: with a delay of 30 s created at 10:00:00 UTC, LastModified is 10:00:30, so
             // IsLastModifiedBefore(10:00:10) is false until that time.
@@ -40,7 +40,7 @@ namespace CALBEREL.Office365.CalendarSync
         public CalendarModifiedNotification(
                 DateTime a_created,
                 string a_subscriptionId,
-                GraphTaskReasonForIssuing a_reason = GraphTaskReasonForIssuing.Undefined)
+                GraphTaskReasonForIssuing a_reason = GraphTaskReasonForIssuing.Udef)
         {
             Created = a_created;
             LastModified = a_created;

@@ -330,7 +330,7 @@ namespace CALBEREL.Office365.CalendarSync
 
       if (doCalenderSync)
       {
-        AddCalenderSyncTask(serviceClientFactory, transactionTask, a_userData, GraphTaskReasonForIssuing.SyncSettingsChanged);
+        AddCalenderSyncTask(serviceClientFactory, transactionTask, a_userData, GraphTaskReasonForIssuing.ForceUpdate);
       }
 
       // Returns true even when neither sync was needed and nothing was added.

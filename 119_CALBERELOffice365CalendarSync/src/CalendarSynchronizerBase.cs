@@ -185,7 +185,7 @@ namespace CALBEREL.Office365.CalendarSync
                 notificationStarter.SetCalendarModifiedNotification(
                         notificationId,
                         notificationValue,
-                        GraphTaskReasonForIssuing.GraphNotification);
+                        GraphTaskReasonForIssuing.NotificationEvent);
 
                 setSynchronizationTimerActive(true);
 
@@ -256,7 +256,7 @@ namespace CALBEREL.Office365.CalendarSync
         {
             return CalendarSyncOutput.IsOutputTypeEnabled(
                                         a_outputTypeSet,
-                                        CalendarSyncOutputType.XmlFile);
+                                        CalendarSyncOutputType.XMLFile);
         }
 
         protected static bool IsOutputDisabled(CalendarSyncOutputType a_outputTypeSet)

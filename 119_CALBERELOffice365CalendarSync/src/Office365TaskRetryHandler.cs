@@ -28,7 +28,7 @@ namespace CALBEREL.Office365.CalendarSync
                     // Attempts counts up before execution so that failures build up; more than 5
                     // attempts stops further tries.
                     a_office365Task.Attempts++;
-                    a_office365Task.Execute(a_serviceClientFactory);
+                    a_office365Task.Execute(a_serviceClientFactory, null, null);
                     a_office365Task.Attempts = 0; // success!!
                     // Success resets both the counter and the wait time, so later failures start
                     // from a fresh budget.
@@ -71,7 +71,7 @@ namespace CALBEREL.Office365.CalendarSync
             {
                 Log.Office365CalendarSync.TRACE(
                     () => { return ResX.Ids_Log_Office365TaskRetryHandler_MaxRetriesReached(a_office365Task.TaskType.ToString()); },
-                    ATLogLevel.TOPIC);
+                    a_level: ATLogLevel.Information);
                 a_office365Task.Attempts = 0; // no retry!! (reset inidcator)
             }
         }
@@ -83,7 +83,7 @@ namespace CALBEREL.Office365.CalendarSync
             {
                 Log.Office365CalendarSync.TRACE(
                     () => { return ResX.Ids_Log_Office365TaskRetryHandler_RetryPossible(a_office365Task.TaskType.ToString()); },
-                    ATLogLevel.TOPIC);
+                    a_level: ATLogLevel.Information);
                 DateTime now = DateTime.UtcNow;
                 // If the response gave no Retry-After value, the task's own default interval is
                 // used. Example: with a default of 60, the next try waits until now plus 60 s.
@@ -96,7 +96,7 @@ namespace CALBEREL.Office365.CalendarSync
 
             Log.Office365CalendarSync.TRACE(
                     () => { return ResX.Ids_Log_Office365TaskRetryHandler_RetryNotPossible(a_office365Task.TaskType.ToString(), a_serviceException.StatusCode); },
-                    ATLogLevel.TOPIC);
+                    a_level: ATLogLevel.Information);
             // A failure that cannot be retried resets the counter so the task starts from zero the
             // next time it is issued.
             a_office365Task.Attempts = 0; // no retry!! (reset inidcator)

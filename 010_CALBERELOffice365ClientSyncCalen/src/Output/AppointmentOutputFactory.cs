@@ -32,7 +32,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar.Output
                     {
                         outputter = new XpSyncOutputXml(a_outdir, (CalendarAppointmentListData listData) =>
                         {
-                            return (listData != null) ? listData.ToDisplayString() : "";
+                            return (listData != null) ? listData.ToDisplayString(false) : "";
                         });  // debug output ToDisplayString()
                     }
                     else

@@ -3,6 +3,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.XPGraphAPILibrary.Access;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
+using Prompt = Microsoft.Identity.Client.Prompt;
 using Microsoft.Identity.Client.Extensibility;
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Application = System.Windows.Application;
 
 namespace CALBEREL.XPGraphAPILibrary.Access
 {
@@ -108,6 +110,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                         .WithAuthority(Instance + TenantId, true)
                         .WithDefaultRedirectUri()
                         .WithLogging(MsalLogging, null, logAdditionalPersonalData)
+                        .WithHttpClientFactory(GraphLoginHttpClientFactory.Create())
                         .Build();
 
                 // Serialization is attached to the user token cache right after building, so
@@ -138,6 +141,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                         .WithAuthority(Instance + TenantId, true)
                         .WithRedirectUri($"http://localhost:{_redirectUrlPort}")
                         .WithLogging(MsalLogging, null, logAdditionalPersonalData)
+                        .WithHttpClientFactory(GraphLoginHttpClientFactory.Create())
                         .Build();
 
                 TokenCacheHelper.EnableSerialization(m_clientApp.UserTokenCache);
@@ -229,6 +233,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
             try
             {
                 m_graphServiceClient = new GraphServiceClient(
+                    GraphServiceClientFactory.GetGraphServiceUrl(GraphApiVersion.V1_0).AbsoluteUri,
                     new DelegateAuthenticationProvider(
                         (requestMessage) =>
                         {

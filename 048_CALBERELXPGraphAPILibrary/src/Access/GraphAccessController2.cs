@@ -2,6 +2,7 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using Microsoft.Graph;
 using Microsoft.Identity.Client;
+using Prompt = Microsoft.Identity.Client.Prompt;
 using Microsoft.Identity.Client.Extensibility;
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,6 @@ using System.Security.Principal;
 using System.Security;
 using System.Threading.Tasks;
 using System.Threading;
-using CALBEREL.Atlas.Windows;
 
 namespace CALBEREL.XPGraphAPILibrary.Access
 {
@@ -106,6 +106,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                     .WithAuthority(Instance + TenantId, true) // true: validate authority
                     .WithDefaultRedirectUri()
                     .WithLogging(MsalLogging, null, logAdditionalPersonalData)
+                    .WithHttpClientFactory(GraphLoginHttpClientFactory.Create())
                     .Build();
 
                 // Enabling cache serialization right after Build lets accounts stored by earlier
@@ -131,6 +132,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                     .WithAuthority(Instance + TenantId, true) // true: validate authority
                     .WithRedirectUri($"http://localhost:{_redirectUrlPort}")
                     .WithLogging(MsalLogging, null, logAdditionalPersonalData)
+                    .WithHttpClientFactory(GraphLoginHttpClientFactory.Create())
                     .Build();
                 
                 TokenCacheHelper.EnableSerialization(m_clientApp.UserTokenCache);
@@ -352,7 +354,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                     try
                     {
                         m_authResult = m_clientApp.AcquireTokenInteractive(Scopes)
-                            .WithCustomWebUi(new EmbeddedBrowserWebUi(height: 600, width: 800))
+                            .WithCustomWebUi(new EmbeddedBrowserWebUi(windowHeight: 600, windowWidth: 800))
                             .ExecuteAsync().Result;
                     }
                     catch (Exception ex)
@@ -450,7 +452,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                     return Task.CompletedTask;
                 });
 
-                m_graphServiceClient = new GraphServiceClient(oAuthProvider);
+                m_graphServiceClient = new GraphServiceClient(GraphServiceClientFactory.GetGraphServiceUrl(GraphApiVersion.V1_0).AbsoluteUri, oAuthProvider);
             }
             catch (Exception ex)
             {

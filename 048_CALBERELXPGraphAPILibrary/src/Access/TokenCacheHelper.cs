@@ -57,7 +57,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
             }
             catch (Exception e)
             {
-                log.ERROR(e, SeverityLevel: ATLogLevel.Mid);
+                log.ERROR(e, a_level: ATLogLevel.Debug);
             }
 
             return false;
@@ -85,7 +85,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                 }
                 catch (Exception e)
                 {
-                    Logger.ERROR(e, SeverityLevel: ATLogLevel.Mid);
+                    Logger.ERROR(e, a_level: ATLogLevel.Debug);
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                     }
                     catch (Exception e)
                     {
-                        Logger.ERROR(e, SeverityLevel: ATLogLevel.Mid);
+                        Logger.ERROR(e, a_level: ATLogLevel.Debug);
                     }
                 }
             }

@@ -19,7 +19,7 @@ namespace CALBEREL.XPGraphAPILibrary.AppId
         /// deserialized instance can carry an empty Id or blank name.
         /// </summary>
         [DataMember]
-        public ATGuid Id { get; private set; } = null;
+        public ATGuid Id { get; private set; }
         [DataMember]
         public string DisplayName
         {

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http;
-using Atlas.CS.Services.CloudServices;
-using Atlas.CS.Utilities.Base;
-using Atlas.CS.Utilities.Base.DataConvertion;
 using CALBEREL.XPGraphAPILibrary.Access;
 using Newtonsoft.Json;
 namespace CALBEREL.XPGraphAPILibrary.Authorization

@@ -1,6 +1,3 @@
-using Atlas.CS.Services.CloudServices;
-using Atlas.CS.Utilities.Base;
-using Atlas.CS.Utilities.Base.DataConvertion;
 using CALBEREL.XPGraphAPILibrary.Access;
 using Microsoft.Graph;
 using System;

@@ -1,4 +1,3 @@
-using Atlas.CS.Services.CloudServices;
 using CALBEREL.XPGraphAPILibrary.Authorization;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,3 @@
-using Atlas.CS.Services.CloudServices;
 using CALBEREL.XPGraphAPILibrary.Access;
 using System;
 using System.Collections.Generic;

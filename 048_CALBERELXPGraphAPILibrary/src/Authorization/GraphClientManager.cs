@@ -1,4 +1,3 @@
-using Atlas.CS.Services.CloudServices;
 using CALBEREL.XPGraphAPILibrary;
 using CALBEREL.XPGraphAPILibrary.Access;
 using Microsoft.Graph;

@@ -34,7 +34,7 @@ namespace CALBEREL.XPGraphAPILibrary.Tasks
 			// Falls back to the library's GraphAPI log, so Logger never returns null from here.
 			if (m_logger == null)
             {
-				m_logger = CALBEREL.XPGraphAPILibrary.Tracing.Log.GraphAPI;
+				m_logger = CALBEREL.XPGraphAPILibrary.Log.GraphAPI;
             }
 			m_serviceClientFactory = a_serviceClientFactory;
             RetryNotBefore = default(DateTime);
@@ -239,7 +239,7 @@ namespace CALBEREL.XPGraphAPILibrary.Tasks
 		{
 			get
 			{
-				return m_logger ?? CALBEREL.XPGraphAPILibrary.Tracing.Log.GraphAPI;
+				return m_logger ?? CALBEREL.XPGraphAPILibrary.Log.GraphAPI;
 			}
 		}
         protected CancellationToken CancelToken

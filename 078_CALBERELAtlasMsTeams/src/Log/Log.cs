@@ -76,7 +76,7 @@ namespace CALBEREL.Atlas.MsTeams.Log
          }
          // One client log per source, named like "XP4Teams-TeamsConnection", so the three sources
          // land in separate logs.
-         m_logger = CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateClientLog($"XP4Teams-{a_source}", CALBEREL.Atlas.Log.ATLogLevelCategory.Defaults);
+         m_logger = CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateClientLog($"XP4Teams-{a_source}", CALBEREL.Atlas.Log.ATLogLevelCategory.Common);
 
          m_source = a_source;
       }
@@ -135,7 +135,7 @@ namespace CALBEREL.Atlas.MsTeams.Log
          // Errors are written at Normal level and information at Debug level, so info lines only
          // appear when debug logging is on.
          if (a_severity == XP4TeamsLogEntry.Severities.Error)
-            m_logger.ERROR(smartLog, null, CALBEREL.Atlas.Log.ATLogLevel.Normal, a_member, a_path, a_lineNumber);
+            m_logger.ERROR(smartLog, null, CALBEREL.Atlas.Log.ATLogLevel.Information, a_member, a_path, a_lineNumber);
          else
             m_logger.INFO(smartLog, null, CALBEREL.Atlas.Log.ATLogLevel.Debug, a_member, a_path, a_lineNumber);
 #pragma warning restore CS0618 // Do not call obsolete methods

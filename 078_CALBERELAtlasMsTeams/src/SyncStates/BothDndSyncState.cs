@@ -1,4 +1,3 @@
-using CALBEREL.WinUx.Model;
 using System;
 using System.Threading.Tasks;
 using static CALBEREL.Atlas.MsTeams.SyncStates.XPhoneCallSyncedSyncState;

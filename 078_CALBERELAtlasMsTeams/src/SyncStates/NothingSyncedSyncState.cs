@@ -117,8 +117,8 @@ namespace CALBEREL.Atlas.MsTeams.SyncStates
             if (SwitchToStateXPhoneDndSynced(a_context, a_suppressXPhoneDnd) || SwitchToStateTeamsDndSynced(a_context, a_suppressXPhoneDnd))
                 return false;
 
-            // Active is tested as a flag, so combined telephone states still count.
-            return a_context.CurrentXPhoneTelephoneState.HasFlag(USMDataTelephoneState.Active);
+            // Busy is tested as a flag, so combined telephone states still count.
+            return a_context.CurrentXPhoneTelephoneState.HasFlag(USMDataTelephoneState.Busy);
         }
 
         internal static bool SwitchToStateTeamsDndSynced(ISyncContext a_context, bool a_suppressXPhoneDnd)

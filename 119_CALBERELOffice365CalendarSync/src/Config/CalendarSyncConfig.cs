@@ -180,7 +180,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
         {
             lock (m_lock)
             {
-                m_outputTypes = CalendarSyncOutputType.Udef;
+                m_outputTypes = CalendarSyncOutputType.Disabled;
             }
         }
 
@@ -230,7 +230,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
         /// </summary>
         public static CalendarSyncOutputType AddOutputType(CalendarSyncOutputType a_outputTypesSet, CalendarSyncOutputType a_outputTypeToAdd)
         {
-            if ((int)a_outputTypeToAdd == (int)CalendarSyncOutputType.Udef)
+            if ((int)a_outputTypeToAdd == (int)CalendarSyncOutputType.Disabled)
             {
                 return a_outputTypesSet;
             }
@@ -240,7 +240,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
 
         public static CalendarSyncOutputType ClearOutputType(CalendarSyncOutputType a_outputTypesSet, CalendarSyncOutputType a_outputTypeToClear)
         {
-            if ((int)a_outputTypeToClear == (int)CalendarSyncOutputType.Udef)
+            if ((int)a_outputTypeToClear == (int)CalendarSyncOutputType.Disabled)
             {
                 return a_outputTypesSet;
             }
@@ -310,7 +310,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
         {
             base.clear();
             m_outputEnabled = true;
-            m_outputTypes = CalendarSyncOutputType.Udef;
+            m_outputTypes = CalendarSyncOutputType.Disabled;
             m_syncTimeoutAllMailboxes = null;
         }
 
@@ -365,7 +365,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
                     getAttribute(subNav, AttrCalendarSyncEnable, out enable);
                 }
                 m_outputEnabled = enable;
-                m_outputTypes = CalendarSyncOutputType.Udef;
+                m_outputTypes = CalendarSyncOutputType.Disabled;
 
                 sSubnode = String.Format(FormatCalendarSyncOutputNode, NodeCalendarSyncOutputUserPresence);
                 subNav = a_navigator.SelectSingleNode(sSubnode);
@@ -386,7 +386,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
                 }
                 if (enable)
                 {
-                    this.AddOutputType(CalendarSyncOutputType.XmlFile);
+                    this.AddOutputType(CalendarSyncOutputType.XMLFile);
                 }
             }
             catch

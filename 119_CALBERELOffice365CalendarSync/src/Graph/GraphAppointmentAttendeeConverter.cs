@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 using Microsoft.Graph;

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using CALBEREL.Atlas.ATCommonClasses;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.CloudConnect.UCServer.UserCluster.GraphClient.Converter;
 using CALBEREL.XPGraphAPILibrary;
 using CALBEREL.XPGraphAPILibrary.Graph;
 using Microsoft.Graph;

@@ -47,7 +47,7 @@ namespace CALBEREL.Office365.CalendarSync.Graph
 
             switch (responseType)
             {
-                case ResponseType.Organizer: return CALBEREL.Atlas.UserPresence.CalendarSync.eCalendarResponseState.Organizer;
+                case ResponseType.Organizer: return CALBEREL.Atlas.UserPresence.CalendarSync.eCalendarResponseState.Organized;
                 case ResponseType.TentativelyAccepted: return CALBEREL.Atlas.UserPresence.CalendarSync.eCalendarResponseState.Tentative;
                 case ResponseType.Accepted: return CALBEREL.Atlas.UserPresence.CalendarSync.eCalendarResponseState.Accepted;
                 case ResponseType.Declined: return CALBEREL.Atlas.UserPresence.CalendarSync.eCalendarResponseState.Declined;
@@ -387,7 +387,7 @@ namespace CALBEREL.Office365.CalendarSync.Graph
             return a_default;
         }
 
-        public static DayOfWeekMask ConvertToDayOfWeekMask(Microsoft.Graph.DayOfWeek a_graphDayOfWeek, DayOfWeekMask a_default = DayOfWeekMask.Null)
+        public static DayOfWeekMask ConvertToDayOfWeekMask(Microsoft.Graph.DayOfWeek a_graphDayOfWeek, DayOfWeekMask a_default = DayOfWeekMask.None)
         {
             switch (a_graphDayOfWeek)
             {
@@ -410,7 +410,7 @@ namespace CALBEREL.Office365.CalendarSync.Graph
         /// </summary>
         public static DayOfWeekMask ConvertToDayOfWeekMask(IEnumerable<Microsoft.Graph.DayOfWeek> a_graphDaysOfWeek)
         {
-            DayOfWeekMask mask = DayOfWeekMask.Null;
+            DayOfWeekMask mask = DayOfWeekMask.None;
             if (a_graphDaysOfWeek != null)
             {
                 foreach (Microsoft.Graph.DayOfWeek day in a_graphDaysOfWeek)
@@ -425,7 +425,7 @@ namespace CALBEREL.Office365.CalendarSync.Graph
         /// <summary>
         /// A missing index or one outside First through Last returns a_default.
         /// </summary>
-        public static DayOfWeekInMonthOccurrence_t ConvertWeekIndex(WeekIndex? a_index, DayOfWeekInMonthOccurrence_t a_default = DayOfWeekInMonthOccurrence_t.Null)
+        public static DayOfWeekInMonthOccurrence_t ConvertWeekIndex(WeekIndex? a_index, DayOfWeekInMonthOccurrence_t a_default = DayOfWeekInMonthOccurrence_t.Undefined)
         {
             if (a_index.HasValue)
             {

@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Graph;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using static CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
+using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using static CALBEREL.Atlas.UserPresence.CalendarSync.CalendarSyncProperties;
 
 namespace CALBEREL.Office365.CalendarSync.Graph

@@ -17,7 +17,7 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         }
 
         public O365ConsoleLogger()
-            : base(Console.Out, ATLogLevel.TRACE)
+            : base(Console.Out, ATLogLevel.DebugHigh)
         {
         }
     }
@@ -39,7 +39,7 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         }
 
         public O365TSConsoleLogger()
-            : base(Console.Out, ATLogLevel.TRACE)
+            : base(Console.Out, ATLogLevel.DebugHigh)
         {
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Log.TraceListenerExtensions;
-using CALBEREL.Office365.CalendarSync.Utils;
 using CALBEREL.XPGraphAPILibrary.Tasks;
 
 namespace CALBEREL.Office365.CalendarSync.Logging
@@ -135,28 +134,28 @@ namespace CALBEREL.Office365.CalendarSync.Logging
                 Logger.ASSERT(a_msg, a_params, a_condition, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "",
+        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "",
             [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
                 Logger.ERROR(a_msg, a_params, a_level, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
+        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
             [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
                 Logger.ERROR(a_msgFunc, a_level, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.INFO, [CallerMemberName] string a_memberName = "",
+        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "",
             [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
                 Logger.INFO(a_msg, a_params, a_level, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.INFO, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
+        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
             [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
@@ -173,14 +172,14 @@ namespace CALBEREL.Office365.CalendarSync.Logging
             return Logger.StartTraceActivity(a_activityName, a_guid);
         }
 
-        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.INFORMATION, ATLogLevel a_level = ATLogLevel.TRACE,
+        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.Information, ATLogLevel a_level = ATLogLevel.DebugHigh,
             [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
                 Logger.TRACE(a_msg, a_params, a_type, a_level, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.INFORMATION, ATLogLevel a_level = ATLogLevel.TRACE,
+        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.Information, ATLogLevel a_level = ATLogLevel.DebugHigh,
             [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
@@ -192,14 +191,14 @@ namespace CALBEREL.Office365.CalendarSync.Logging
             return Logger.UseTraceActivity(a_guid);
         }
 
-        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "",
+        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "",
             [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>
                 Logger.WARNING(a_msg, a_params, a_level, a_memberName, a_filePath, a_lineNumber));
         }
 
-        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
+        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "",
             [CallerLineNumber] int a_lineNumber = 0)
         {
             ForEach((Logger) =>

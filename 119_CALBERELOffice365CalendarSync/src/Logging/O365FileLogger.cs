@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Office365.CalendarSync.Utils;
 
 namespace CALBEREL.Office365.CalendarSync.Logging
 {
@@ -23,7 +22,7 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         }
 
         public O365FileLogger()
-            : base(CreateTextfile(),ATLogLevel.TRACE)
+            : base(CreateTextfile(),ATLogLevel.DebugHigh)
         {
         }
 

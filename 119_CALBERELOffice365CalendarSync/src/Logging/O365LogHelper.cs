@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Office365.CalendarSync.Logging

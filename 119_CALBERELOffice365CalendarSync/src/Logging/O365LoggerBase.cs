@@ -20,6 +20,11 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         public const string WarnMessage = "WARN";
         public const string InfoMessage = "INFO";
 
+        /// <summary>
+        /// Level of the loggers created without one: everything up to trace messages is written.
+        /// </summary>
+        public const ATLogLevel DefaultLogLevel = ATLogLevel.DebugHigh;
+
         protected ATLogLevel m_logLevel;
 
         protected abstract void Writeln(ATLogLevel a_level, object a_msg);
@@ -47,25 +52,25 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         /// </summary>
         public void ASSERT(object a_msg, IEnumerable<object> a_params = null, bool? a_condition = default(bool?), [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
-            Writeln(ATLogLevel.TRACE,a_msg);
+            Writeln(ATLogLevel.DebugHigh,a_msg);
         }
 
-        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
-        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
 
-        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.INFO, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
-        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.INFO, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
@@ -97,12 +102,12 @@ namespace CALBEREL.Office365.CalendarSync.Logging
             return null;
         }
 
-        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.INFORMATION, ATLogLevel a_level = ATLogLevel.TRACE, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.Information, ATLogLevel a_level = ATLogLevel.DebugHigh, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
-        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.INFORMATION, ATLogLevel a_level = ATLogLevel.TRACE, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.Information, ATLogLevel a_level = ATLogLevel.DebugHigh, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
@@ -112,12 +117,12 @@ namespace CALBEREL.Office365.CalendarSync.Logging
             return null;
         }
 
-        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
-        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
@@ -131,12 +136,12 @@ namespace CALBEREL.Office365.CalendarSync.Logging
         protected static string GetLogMessage(ATLogLevel a_logLevel)
         {
             var iLevel = (int)a_logLevel;
-            if (iLevel <= (int)ATLogLevel.ERROR)
+            if (iLevel <= (int)ATLogLevel.Error)
             {
                 return ErrMessage;
             }
 
-            if (iLevel <= (int)ATLogLevel.WARNING)
+            if (iLevel <= (int)ATLogLevel.Warning)
             {
                 return WarnMessage;
             }

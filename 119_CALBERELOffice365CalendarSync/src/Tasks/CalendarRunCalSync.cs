@@ -12,9 +12,6 @@ using CALBEREL.Atlas.UserPresence.CalendarSync;
 using CALBEREL.Office365.CalendarSync.Graph;
 using CALBEREL.XPGraphAPILibrary.Delta;
 using CALBEREL.XPGraphAPILibrary.Graph;
-using CALBEREL.XPGraphAPILibrary.Logging;
-using CALBEREL.XPGraphAPILibrary.Serialization.DataBlob;
-using CALBEREL.XPGraphAPILibrary.Serialization.Queries;
 using CALBEREL.XPGraphAPILibrary.Subscriptions;
 using CALBEREL.XPGraphAPILibrary.Tasks;
 
@@ -46,7 +43,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
     {
       get
       {
-        return GraphTaskType.SynchronizeCalendar;
+        return GraphTaskType.CalendarSync;
       }
     }
 
@@ -64,7 +61,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
       try
       {
         if (a_calendarService != null)
-          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.InProcessing);
+          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.QueryPending);
 
         // The window must be set before the calendar view is read, because the view uses
         // StartDateTime and EndDateTime.
@@ -75,7 +72,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         SendSyncResult(result);
 
         if (a_calendarService != null)
-          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.Succeeded);
+          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.QueryExecuted);
 
         return true;
       }

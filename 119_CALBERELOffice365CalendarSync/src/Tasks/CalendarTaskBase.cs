@@ -49,7 +49,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_NONE;
+                return GraphTaskType.Base;
             }
         }
 

@@ -11,7 +11,6 @@ using CALBEREL.Atlas.UserPresence.CalendarSync;
 using CALBEREL.Office365.CalendarSync.Graph;
 using CALBEREL.XPGraphAPILibrary.Delta;
 using CALBEREL.XPGraphAPILibrary.Graph;
-using CALBEREL.XPGraphAPILibrary.Logging;
 using CALBEREL.XPGraphAPILibrary.Subscriptions;
 using CALBEREL.XPGraphAPILibrary.Tasks;
 
@@ -69,7 +68,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
     {
       get
       {
-        return GraphTaskType.SynchronizeCalendar;
+        return GraphTaskType.CalendarSync;
       }
     }
     // --------------------------------------------------------------------------------
@@ -122,8 +121,8 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
           UserGuid = this.UserGuid,
           ComplexAppointments = a_syncResult,
           SourceOrigin = "Office365",
-          SyncSource = CalendarSyncSource.RunningApplication,
-          SyncMethod = CalendarSyncMethod.Polling,
+          SyncSource = CalendarSyncSource.Office365,
+          SyncMethod = CalendarSyncMethod.Client,
           SyncStartTime = StartDateTime,
           SyncDays = this.GroupWareSyncDays,
           UserMailbox = this.Mailbox
@@ -152,8 +151,8 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
           UserGuid = this.UserGuid,
           ComplexAppointments = a_syncResult,
           SourceOrigin = "Office365",
-          SyncSource = CalendarSyncSource.RunningApplication,
-          SyncMethod = CalendarSyncMethod.Polling,
+          SyncSource = CalendarSyncSource.Office365,
+          SyncMethod = CalendarSyncMethod.Client,
           SyncStartTime = StartDateTime,
           SyncDays = this.GroupWareSyncDays,
           UserMailbox = this.Mailbox

@@ -35,9 +35,9 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
 
         public CalendarTaskCategorySync(IGraphServiceClientFactory a_serviceClientFactory,
             GraphUser a_userData,
-            bool a_syncRequired,
-            List<string> a_categoriesToAdd,
-            List<string> a_categoriesToRemove,
+            bool a_syncRequired = true,
+            List<string> a_categoriesToAdd = null,
+            List<string> a_categoriesToRemove = null,
             IATLog a_log= null)
             : base(a_serviceClientFactory, a_userData, a_log)
         {

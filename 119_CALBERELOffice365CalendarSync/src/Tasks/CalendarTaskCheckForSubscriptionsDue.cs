@@ -26,12 +26,12 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         public List<ATGuid> UsersDueForSubscriptionUpdate { get; protected set; }
 
         public CalendarTaskCheckForSubscriptionsDue(IGraphServiceClientFactory a_serviceClientFactory, IATLog a_log = null) 
-                : base(a_serviceClientFactory, null, a_log)
+                : base(a_serviceClientFactory, a_log)
         {
             IntervalCheckSubscriptions = DefaultIntervalCheckSubscriptions;
         }
 
-        public override GraphTaskType TaskType { get => GraphTaskType.CheckForSubscriptionsDue; }
+        public override GraphTaskType TaskType { get => GraphTaskType.CheckSubscriptionsDue; }
 
         public override bool Execute(IGraphServiceClientFactory a_serviceClientFactory, CalendarSubscriptionCollection a_subscriptionCollection, ICalendarSynchronizerCallback a_calndarSyncCallback)
         {

@@ -15,7 +15,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_RELEASE_ALL_SUBSCRIPTIONS_NO_RECONFIGURE;
+                return GraphTaskType.CloseAll;
             }
         }
 

@@ -41,7 +41,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                 {
                     var subscriptionId = SubscriptionId ?? "subscriptionId == null";
                     return $"{nameof(CalendarTaskCloseMailbox)} Mailbox({subscriptionId}) not found. graph delete result: {lret}.";
-                }, ATLogLevel.INFO);
+                }, ATLogLevel.Information);
                 return lret;
             }
 
@@ -51,7 +51,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
             {
                 var subscriptionId = mboxId ?? "subscriptionId == null";
                 return $"{nameof(CalendarTaskCloseMailbox)} Mailbox({subscriptionId}) found and released. graph delete result: {lret2}.";
-            }, ATLogLevel.INFO);
+            }, ATLogLevel.Information);
             return lret2;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPGraphAPILibrary.Graph;
@@ -14,7 +15,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
     /// </summary>
     class CalendarTaskSubscribeMailbox : CalendarTaskBaseSubscription
     {
-        private SubscribeMailboxType m_subscribeType = SubscribeMailboxType.AutoSelect;
+        private SubscribeMailboxType m_subscribeType = SubscribeMailboxType.Udef;
 
         /// <summary>
         /// Used for adding a new mailbox: guid, account kind and mail are all needed because no
@@ -119,7 +120,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             switch(SubscribeType)
             {
-                case SubscribeMailboxType.AutoSelect: // auto select operation
+                case SubscribeMailboxType.Udef: // auto select operation
                     return subscribeUserByAutoSelect(a_subscriptionCollection, a_cancelToken);
                 default:
                     return subscribeUserBySubscribeType(a_subscriptionCollection, a_cancelToken, SubscribeType);
@@ -141,7 +142,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
             m_subscriptionId = a_subscriptionId;
         }
 
-        public override GraphTaskType TaskType { get => GraphTaskType.SubscribeCalendarMailbox; }
+        public override GraphTaskType TaskType { get => GraphTaskType.Subscribe; }
 
         /// <summary>
         /// Order matters: a known subscription id means renewal, then an existing mailbox for the

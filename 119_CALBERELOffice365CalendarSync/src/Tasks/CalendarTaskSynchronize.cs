@@ -30,7 +30,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_SYNCHRONIZE_CALENDAR;
+                return GraphTaskType.CalendarSync;
             }
         }
         
@@ -45,7 +45,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                 {
                     // Suspends delta processing for this user so change notifications do not race
                     // with the full fetch.
-                    a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.DELTA_SUSPEND);
+                    a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.QueryPending);
                 }
 
                 // The date window must be set before GetCalendarViewEx uses it.
@@ -60,7 +60,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                 {
                     // Reached only on success. If an exception is thrown, delta stays suspended
                     // for this user.
-                    a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.DELTA_INITIALIZE);
+                    a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.Initialized);
                 }
 
                 return true;

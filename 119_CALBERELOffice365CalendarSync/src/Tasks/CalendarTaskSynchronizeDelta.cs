@@ -5,12 +5,8 @@ using Microsoft.Graph;
 
 using CALBEREL.XPGraphAPILibrary.Delta;
 using CALBEREL.XPGraphAPILibrary.Graph;
-using CALBEREL.XPGraphAPILibrary.Logging;
 using CALBEREL.XPGraphAPILibrary.Subscriptions;
 using CALBEREL.XPGraphAPILibrary.Tasks;
-using CALBEREL.XPGraphAPILibrary.Query;
-using CALBEREL.XPGraphAPILibrary.Serialization.DataBlob;
-using CALBEREL.XPGraphAPILibrary.Serialization.Queries;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -52,7 +48,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
     {
       get
       {
-        return GraphTaskType.SynchronizeCalendar;
+        return GraphTaskType.CalendarSync;
       }
     }
     // --------------------------------------------------------------------------------
@@ -85,19 +81,19 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
           if (currentDeltaState != null)
           {
-            if (GraphDeltaQueryState.InProcessing == currentDeltaState.QueryState)
+            if (GraphDeltaQueryState.QueryPending == currentDeltaState.QueryState)
             {
               isQueryPending = true;
               return currentDeltaState;
             }
-            currentDeltaState.SetQueryState(GraphDeltaQueryState.InProcessing);
+            currentDeltaState.SetQueryState(GraphDeltaQueryState.QueryPending);
             deltaState = currentDeltaState;
             return currentDeltaState;
           }
           // A mailbox without state gets a fresh state that is stored already marked as in
           // processing.
           deltaState = new GraphDeltaState(true);
-          deltaState.SetQueryState(GraphDeltaQueryState.InProcessing);
+          deltaState.SetQueryState(GraphDeltaQueryState.QueryPending);
           return deltaState;
         });
 
@@ -132,7 +128,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                   if (deltaStateUpdate != null)
                   {
                     deltaStateUpdate.LastModifiedUtc = DateTime.UtcNow;
-                    deltaStateUpdate.SetQueryState(GraphDeltaQueryState.Succeeded);
+                    deltaStateUpdate.SetQueryState(GraphDeltaQueryState.QueryExecuted);
                   }
                   return deltaStateUpdate;
                 });

@@ -4,12 +4,8 @@ using Microsoft.Graph;
 
 using CALBEREL.XPGraphAPILibrary.Delta;
 using CALBEREL.XPGraphAPILibrary.Graph;
-using CALBEREL.XPGraphAPILibrary.Logging;
 using CALBEREL.XPGraphAPILibrary.Subscriptions;
 using CALBEREL.XPGraphAPILibrary.Tasks;
-using CALBEREL.XPGraphAPILibrary.Query;
-using CALBEREL.XPGraphAPILibrary.Serialization.DataBlob;
-using CALBEREL.XPGraphAPILibrary.Serialization.Queries;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
@@ -51,7 +47,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
     {
       get
       {
-        return GraphTaskType.SynchronizeCalendar;
+        return GraphTaskType.CalendarSync;
       }
     }
     // --------------------------------------------------------------------------------
@@ -70,7 +66,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
       try
       {
         if (a_calendarService != null)
-          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.InProcessing);
+          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.QueryPending);
 
         // The window is set before reading, because the view uses it.
         InitStartAndEndDateTime();
@@ -81,7 +77,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         SendSyncResult(result);
 
         if (a_calendarService != null)
-          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.Succeeded);
+          a_calendarService.SetDeltaQueryState(UserGuid, GraphDeltaQueryState.QueryExecuted);
 
         return true;
       }

@@ -148,7 +148,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_TRANSACTION;
+                return GraphTaskType.Transaction;
             }
         }
 

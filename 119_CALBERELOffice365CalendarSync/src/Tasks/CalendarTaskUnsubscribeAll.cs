@@ -28,7 +28,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_RELEASE_ALL_SUBSCRIPTIONS;
+                return GraphTaskType.UnsubscribeAll;
             }
         }
 

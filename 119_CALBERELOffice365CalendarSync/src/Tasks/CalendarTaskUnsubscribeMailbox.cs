@@ -25,7 +25,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         {
             get
             {
-                return GraphTaskType.TASK_RELEASE_SUBSCRIPTION;
+                return GraphTaskType.UnsubscribeMailbox;
             }
         }
 

@@ -4,10 +4,8 @@ using Microsoft.Graph;
 
 using CALBEREL.XPGraphAPILibrary.Delta;
 using CALBEREL.XPGraphAPILibrary.Graph;
-using CALBEREL.XPGraphAPILibrary.Logging;
 using CALBEREL.Office365.CalendarSync.Graph;
 using CALBEREL.XPGraphAPILibrary.Subscriptions;
-using CALBEREL.XPGraphAPILibrary.Subscriptions.Lifecycle;
 using CALBEREL.XPGraphAPILibrary.Tasks;
 
 using CALBEREL.Atlas;

@@ -2,7 +2,6 @@ namespace CALBEREL.Office365.CalendarSync.Threading
 {
     using CALBEREL.Atlas.Log;
     using CALBEREL.Office365.CalendarSync.Config;
-    using CALBEREL.Office365.CalendarSync.Subscriptions;
     using CALBEREL.Office365.CalendarSync.Tasks;
     using CALBEREL.XPGraphAPILibrary.Graph;
     using CALBEREL.XPGraphAPILibrary.Tasks;
@@ -335,7 +334,7 @@ namespace CALBEREL.Office365.CalendarSync.Threading
 
                     int tasksRemaining = 0;
 
-                    bool doInfoVerboseLogWhenSearchingTask = Logger.IsLogEnabled(ATLogLevel.INFO);
+                    bool doInfoVerboseLogWhenSearchingTask = Logger.IsLogEnabled(ATLogLevel.Information);
 
                     lock (m_lock)
                     {
@@ -533,7 +532,7 @@ namespace CALBEREL.Office365.CalendarSync.Threading
                 return false;
             }
 
-            if (GraphTaskType.GIMT_CalendarSync != a_nextTask.TaskType)
+            if (GraphTaskType.CalendarSync != a_nextTask.TaskType)
             {
                 return false;
             }
@@ -555,7 +554,7 @@ namespace CALBEREL.Office365.CalendarSync.Threading
                     continue;
                 }
 
-                if (GraphTaskType.GIMT_CalendarSync != taskInList.TaskType)
+                if (GraphTaskType.CalendarSync != taskInList.TaskType)
                 {
                     continue;
                 }
@@ -591,7 +590,7 @@ namespace CALBEREL.Office365.CalendarSync.Threading
 
             var user = a_task.UserGuid;
 
-            if (GraphTaskType.GIMT_CalendarSync == taskType)
+            if (GraphTaskType.CalendarSync == taskType)
             {
                 if (m_calendarSyncTaskIndex.ContainsKey(user))
                 {

@@ -53,7 +53,7 @@ namespace CALBEREL.Office365.CalendarSync.UserPresence
                                                 ConnectionDialogHandler.CreateWithNoParent(), true);
                 // Any state other than Closed counts as success.
                 var state = m_connector.OpenInstantly(true, true).State;
-                if (state == ATConnectionState.Closed)
+                if (state == ATConnectionState.NotConnected)
                 {
                     Logger.WARNING($"Open connector {state}");
                     return false;
@@ -134,7 +134,7 @@ namespace CALBEREL.Office365.CalendarSync.UserPresence
                 // Attach and Detach wrap each transfer, so no attachment is kept between calls.
                 using (var a = ATContractWrapper<IAUPClientContract, IAUPClientCallbackContract>.Create(m_connector.Unity, this))
                 {
-                    a.Interface.Attach();
+                    a.Interface.Attach(null, false, false);
                     a.Interface.UpdateAppointments2(a_data);
                     a.Interface.Detach();
                 }

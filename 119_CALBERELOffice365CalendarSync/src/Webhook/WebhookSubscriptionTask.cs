@@ -18,7 +18,7 @@ namespace CALBEREL.Office365.CalendarSync.Webhook
         private readonly ConcurrentDictionary<string, SubscriptionResult> m_subscriptions;
         private readonly ConcurrentDictionary<Atlas.ATGuid, Tuple<string, DateTime>> m_subscriptionSave;
 
-        public override GraphTaskType TaskType => GraphTaskType.AddSubscription;
+        public override GraphTaskType TaskType => GraphTaskType.Subscribe;
 
         private SubscriptionResult Result { get; set; }
 
@@ -204,7 +204,7 @@ namespace CALBEREL.Office365.CalendarSync.Webhook
         {
         }
 
-        public override GraphTaskType TaskType => GraphTaskType.CleanupSubscription;
+        public override GraphTaskType TaskType => GraphTaskType.UnsubscribeAll;
 
         public override bool Execute(IGraphServiceClientFactory a_serviceClientFactory, CalendarSubscriptionCollection a_calendarService, ICalendarSynchronizerCallback a_calndarSyncCallback)
         {
@@ -245,7 +245,7 @@ namespace CALBEREL.Office365.CalendarSync.Webhook
     {
         private Subscription SubscriptionToDelete { get; set; }
 
-        public override GraphTaskType TaskType => GraphTaskType.DeleteSubscription;
+        public override GraphTaskType TaskType => GraphTaskType.UnsubscribeMailbox;
 
         public SubscriptionTaskDelete(IGraphServiceClientFactory a_serviceClientFactory, GraphUser a_userData,
             Subscription a_subscriptionToDelete) : base(a_serviceClientFactory, a_userData)
