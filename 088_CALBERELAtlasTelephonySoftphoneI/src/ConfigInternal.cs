@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.LanguageExtensions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.OS;
 using static CALBEREL.Atlas.OS.WTSessionInfo;
@@ -30,8 +29,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       // array, so the array must already exist.
       s_remoteAudioSessions = new List<WTSSessionType>
       {
-        WTSSessionType.ConsoleConnected,
-        WTSSessionType.RemoteConnected
+        WTSSessionType.Console,
+        WTSSessionType.RDP
       }.AsReadOnly();
       m_lastServerConfig = null;
       m_lastLog = null;

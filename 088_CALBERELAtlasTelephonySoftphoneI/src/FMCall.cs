@@ -6,8 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.ATCS.Model;
-using CALBEREL.Atlas.Collections;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
@@ -22,9 +20,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
     private readonly int m_streamEncryptionPolicy = 0;
 
-    private FM.IceLink.Connection m_baseCall = null;
-    private FM.IceLink.RemoteMedia m_remoteMedia = null;
-    private Tuple<FM.IceLink.LocalMedia, Task> m_localMedia;
+    private VALMEBEX.IceLink.Connection m_baseCall = null;
+    private VALMEBEX.IceLink.RemoteMedia m_remoteMedia = null;
+    private Tuple<VALMEBEX.IceLink.LocalMedia, Task> m_localMedia;
     private DateTime m_rtpTraceEnd = DateTime.Now;
     private bool m_rtpTraceEnabled = false;
     private ATTSoftphoneClientVideoModel m_videoModel;
@@ -33,7 +31,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     internal readonly bool? EnableStreamDump = null;
     internal readonly bool IsTestCall = false;
 
-    private FM.IceLink.ConnectionStats m_previousStats;
+    private VALMEBEX.IceLink.ConnectionStats m_previousStats;
     private readonly ATTQoSSnapshot[] m_previousQoS;
     private Tuple<long, long, long, long, long, long, int> m_previousStatsSource;
     private Tuple<long, long> m_previousStatsSink;
@@ -88,7 +86,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       }
     }
 
-    private void AudioStream_OnReceiveFrame(FM.IceLink.AudioFrame p)
+    private void AudioStream_OnReceiveFrame(VALMEBEX.IceLink.AudioFrame p)
     {
       if (!m_firstAudioFrameReceived)
       {
@@ -100,23 +98,23 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         }
       }
     }
-    private void AudioStream_OnProcessedFrame(FM.IceLink.AudioFrame p)
+    private void AudioStream_OnProcessedFrame(VALMEBEX.IceLink.AudioFrame p)
     {
       if (m_rtpTraceEnabled)
       {
         Log.TRACE(() => $"FMCall({this.Id}): RtpSequenceNumber={p.RtpSequenceNumber}, RtpTimestamp={p.RtpTimestamp}, Synchronized={p.Synchronized}");
-        if (m_rtpTraceEnd > DateTime.Now)
+        if (m_rtpTraceEnd < DateTime.Now)
         {
           m_rtpTraceEnabled = false;
         }
       }
     }
-    private void AudioStream_OnRaiseFrame(FM.IceLink.AudioFrame p)
+    private void AudioStream_OnRaiseFrame(VALMEBEX.IceLink.AudioFrame p)
     {
       if (m_rtpTraceEnabled)
       {
         Log.TRACE(() => $"FMCall({this.Id}): RtpSequenceNumber={p.RtpSequenceNumber}, RtpTimestamp={p.RtpTimestamp}, Synchronized={p.Synchronized}");
-        if (m_rtpTraceEnd > DateTime.Now)
+        if (m_rtpTraceEnd < DateTime.Now)
         {
           m_rtpTraceEnabled = false;
         }
@@ -139,13 +137,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         m_videoModelObserver = ATPropertyObserver.Create();
         // Both properties lead to the same update, where muted means local off and deaf means
         // remote off. The returned task is not awaited.
-        m_videoModelObserver.RegisterHandler(ATTSoftphoneClientVideoModel.IsLocalStreamEnabledProperty, (s, c) => this.UpdateVideoStreamAsync(!s.IsLocalStreamEnabled, !s.IsRemoteStreamEnabled).Forget());
-        m_videoModelObserver.RegisterHandler(ATTSoftphoneClientVideoModel.IsRemoteStreamEnabledProperty, (s, c) => this.UpdateVideoStreamAsync(!s.IsLocalStreamEnabled, !s.IsRemoteStreamEnabled).Forget());
+        m_videoModelObserver.RegisterHandler<ATTSoftphoneClientVideoModel>(ATTSoftphoneClientVideoModel.IsLocalStreamEnabledProperty, (s, c) => this.UpdateVideoStreamAsync(!s.IsLocalStreamEnabled, !s.IsRemoteStreamEnabled).Forget());
+        m_videoModelObserver.RegisterHandler<ATTSoftphoneClientVideoModel>(ATTSoftphoneClientVideoModel.IsRemoteStreamEnabledProperty, (s, c) => this.UpdateVideoStreamAsync(!s.IsLocalStreamEnabled, !s.IsRemoteStreamEnabled).Forget());
         m_videoModelObserver.AddSource(videoModel);
         var remoteMedia = RemoteMedia;
-        var videoStream = new FM.IceLink.VideoStream(localMedia, remoteMedia)
+        var videoStream = new VALMEBEX.IceLink.VideoStream(localMedia, remoteMedia)
         {
-          LocalDirection = FM.IceLink.StreamDirection.Inactive
+          LocalDirection = VALMEBEX.IceLink.StreamDirection.Inactive
         };
         // The first available camera is selected. With no inputs, the current source is kept.
         var sources = await localMedia.GetVideoSourceInputs().ToTask().ContinueWithThreadPool();
@@ -155,22 +153,22 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         }
         if (videoModel.IsLocalStreamEnabled && videoModel.IsRemoteStreamEnabled)
         {
-          videoStream.LocalDirection = FM.IceLink.StreamDirection.SendReceive;
+          videoStream.LocalDirection = VALMEBEX.IceLink.StreamDirection.SendReceive;
         }
         else if (videoModel.IsRemoteStreamEnabled)
         {
-          videoStream.LocalDirection = FM.IceLink.StreamDirection.ReceiveOnly;
+          videoStream.LocalDirection = VALMEBEX.IceLink.StreamDirection.ReceiveOnly;
           // In receive-only mode the local camera is also muted, so no frames are captured even
           // though a stream exists.
           localMedia.VideoMuted = true;
         }
         else if (videoModel.IsLocalStreamEnabled)
         {
-          videoStream.LocalDirection = FM.IceLink.StreamDirection.SendOnly;
+          videoStream.LocalDirection = VALMEBEX.IceLink.StreamDirection.SendOnly;
         }
         await videoModel.OpenAsync().ContinueWithThreadPool();
-        videoModel.SetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.ViewLocal, localMedia.FM()?.View);
-        videoModel.SetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.ViewRemote, (remoteMedia?.Id, remoteMedia.FM()?.View));
+        videoModel.SetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.IceLink_SetLocalView, localMedia.FM()?.View);
+        videoModel.SetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.IceLink_SetRemoteView, (remoteMedia?.Id, remoteMedia.FM()?.View));
         return videoStream;
       }
       catch (Exception ex)
@@ -188,15 +186,15 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       }
     }
 
-    private FM.IceLink.Connection BaseCall => m_baseCall ?? throw new System.InvalidOperationException("Call not initialized");
+    private VALMEBEX.IceLink.Connection BaseCall => m_baseCall ?? throw new System.InvalidOperationException("Call not initialized");
 
-    internal FM.IceLink.RemoteMedia RemoteMedia => m_remoteMedia;
+    internal VALMEBEX.IceLink.RemoteMedia RemoteMedia => m_remoteMedia;
 
-    private void BaseCall_OnSignallingStateChange(Connection p)
+    private void BaseCall_OnSignallingStateChange(VALMEBEX.IceLink.Connection p)
     {
       Log.TRACE(this);
     }
-    private FM.IceLink.CandidateStats SetActiveLocalCandidate(FM.IceLink.Connection p)
+    private VALMEBEX.IceLink.CandidateStats SetActiveLocalCandidate(VALMEBEX.IceLink.Connection p)
     {
       // The local candidate cache is used only when no ICE server is configured.
       if (BaseCall.IceServer != null)
@@ -206,7 +204,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       var active = LocalCandidateCache.Instance.SetActiveLocalCandidate(p);
       return active;
     }
-    private void BaseCall_OnStateChange(Connection p)
+    private void BaseCall_OnStateChange(VALMEBEX.IceLink.Connection p)
     {
       Log.TRACE(this);
       try
@@ -225,7 +223,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
             if (m_callType == FMCallType.Incoming)
             {
-              if ((ConfigInternal.FMAudioFlags & (int)ConfigAudioFlags.DelayStart) != 0)
+              if ((ConfigInternal.FMAudioFlags & (int)FMAudioFlags.DelayStart) != 0)
               {
                 // With delayed start on incoming calls, Connected is held back until the
                 // microphone task has finished. Otherwise the call would report Connected without
@@ -243,7 +241,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       }
       catch
       { }
-      AddDiagnosticMesssage($"ConnectionState {p.State}", false, null, p.State == FM.IceLink.ConnectionState.Connected);
+      AddDiagnosticMesssage($"ConnectionState {p.State}", false, null, p.State == VALMEBEX.IceLink.ConnectionState.Connected);
       try
       {
         // Remote media is destroyed as soon as closing or failing starts, not only when the final
@@ -261,15 +259,15 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           // QoS polling starts on every transition to Connected. Streams are then brought in line
           // with the current mute and video settings, which may trigger a renegotiation.
-          case FM.IceLink.ConnectionState.Connected:
+          case VALMEBEX.IceLink.ConnectionState.Connected:
             StartQoSTrace();
             SetActiveLocalCandidate(p);
             TryUpdateStreamsAsync().Forget();
             break;
-          case FM.IceLink.ConnectionState.Closed:
+          case VALMEBEX.IceLink.ConnectionState.Closed:
             TriggerCallIdle();
             break;
-          case FM.IceLink.ConnectionState.Connecting:
+          case VALMEBEX.IceLink.ConnectionState.Connecting:
           default:
             break;
         }
@@ -278,30 +276,30 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       { }
     }
 
-    private static readonly IReadOnlyDictionary<FM.IceLink.ConnectionState, ATTSoftphoneCallBase.CallState> m_convertState = new Dictionary<FM.IceLink.ConnectionState, ATTSoftphoneCallBase.CallState>()
+    private static readonly IReadOnlyDictionary<VALMEBEX.IceLink.ConnectionState, ATTSoftphoneCallBase.CallState> m_convertState = new Dictionary<VALMEBEX.IceLink.ConnectionState, ATTSoftphoneCallBase.CallState>()
     {
-      { FM.IceLink.ConnectionState.New, ATTSoftphoneCallBase.CallState.Offered },
-      { FM.IceLink.ConnectionState.Closed, ATTSoftphoneCallBase.CallState.Idle },
-      { FM.IceLink.ConnectionState.Connected, ATTSoftphoneCallBase.CallState.Connected },
-      { FM.IceLink.ConnectionState.Failed, ATTSoftphoneCallBase.CallState.FailedCall }
+      { VALMEBEX.IceLink.ConnectionState.New, ATTSoftphoneCallBase.CallState.New },
+      { VALMEBEX.IceLink.ConnectionState.Closed, ATTSoftphoneCallBase.CallState.Idle },
+      { VALMEBEX.IceLink.ConnectionState.Connected, ATTSoftphoneCallBase.CallState.Connected },
+      { VALMEBEX.IceLink.ConnectionState.Failed, ATTSoftphoneCallBase.CallState.Failed }
     };
 
-    private static readonly HashSet<FM.IceLink.ConnectionState> m_destroyMediaStates = new HashSet<FM.IceLink.ConnectionState>()
+    private static readonly HashSet<VALMEBEX.IceLink.ConnectionState> m_destroyMediaStates = new HashSet<VALMEBEX.IceLink.ConnectionState>()
     {
-      FM.IceLink.ConnectionState.Closing,
-      FM.IceLink.ConnectionState.Closed,
-      FM.IceLink.ConnectionState.Failing,
-      FM.IceLink.ConnectionState.Failed
+      VALMEBEX.IceLink.ConnectionState.Closing,
+      VALMEBEX.IceLink.ConnectionState.Closed,
+      VALMEBEX.IceLink.ConnectionState.Failing,
+      VALMEBEX.IceLink.ConnectionState.Failed
     };
 
-    private void BaseCall_OnGatheringStateChange(FM.IceLink.Connection p)
+    private void BaseCall_OnGatheringStateChange(VALMEBEX.IceLink.Connection p)
     {
       AddDiagnosticMesssage($"GatheringState {p.GatheringState}");
     }
-    private void BaseCall_OnRemoteCandidate(FM.IceLink.Connection p1, FM.IceLink.Candidate p2)
+    private void BaseCall_OnRemoteCandidate(VALMEBEX.IceLink.Connection p1, VALMEBEX.IceLink.Candidate p2)
     {
     }
-    private async void BaseCall_OnLocalCandidate(FM.IceLink.Connection p1, FM.IceLink.Candidate p2)
+    private async void BaseCall_OnLocalCandidate(VALMEBEX.IceLink.Connection p1, VALMEBEX.IceLink.Candidate p2)
     {
       try
       {
@@ -312,7 +310,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         Log.ERROR($"{this}: {ex}");
       }
     }
-    private void BaseCall_OnLocalDescription(FM.IceLink.Connection p1, FM.IceLink.SessionDescription p2)
+    private void BaseCall_OnLocalDescription(VALMEBEX.IceLink.Connection p1, VALMEBEX.IceLink.SessionDescription p2)
     {
     }
 
@@ -334,7 +332,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
           {
             // Close on an already closed connection is skipped. Any failure while closing is
             // swallowed, so the rest of the teardown still runs.
-            if (basecall.State != FM.IceLink.ConnectionState.Closed)
+            if (basecall.State != VALMEBEX.IceLink.ConnectionState.Closed)
             {
               basecall.Close();
             }
@@ -389,7 +387,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       }
     }
 
-    private bool ReorderLocalCandidates(FM.IceLink.SessionDescription a_sd)
+    private bool ReorderLocalCandidates(VALMEBEX.IceLink.SessionDescription a_sd)
     {
       // With an ICE server, or with reordering turned off, candidates are not reordered. Local
       // candidates are removed only if the test setting asks for it.
@@ -410,7 +408,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       sdp.Message sdpMessage;
       try
       {
-        sdpMessage = FM.IceLink.Sdp.Message.Parse(a_sdp);
+        sdpMessage = VALMEBEX.IceLink.Sdp.Message.Parse(a_sdp);
         FMExtensions.AddMediaStreamIds(sdpMessage);
       }
       catch (Exception ex)
@@ -429,7 +427,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         AddDiagnosticMesssage($"EarlyInitIncomingAsync: initialized, trickleIce={BaseCall.TrickleIcePolicy}");
         try
         {
-          await BaseCall.SetRemoteDescriptionWithIceRole(new FM.IceLink.SessionDescription() { Type = FM.IceLink.SessionDescriptionType.Offer, SdpMessage = sdpMessage }).ContinueWithThreadPool();
+          await BaseCall.SetRemoteDescriptionWithIceRole(new VALMEBEX.IceLink.SessionDescription() { Type = VALMEBEX.IceLink.SessionDescriptionType.Offer, SdpMessage = sdpMessage }).ContinueWithThreadPool();
           AddDiagnosticMesssage("EarlyInitIncomingAsync: SetRemoteDescription done");
           var response = await BaseCall.CreateAnswer().ToTask().ContinueWithThreadPool();
           AddDiagnosticMesssage("EarlyInitIncomingAsync: CreateAnswer done");
@@ -449,7 +447,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
     private readonly CALBEREL.Atlas.TPL.ATAsyncLock m_lockReceiveSDP = new CALBEREL.Atlas.TPL.ATAsyncLock();
 
-    private FM.IceLink.SessionDescription m_earlyIncomingLocalSDP = null;
+    private VALMEBEX.IceLink.SessionDescription m_earlyIncomingLocalSDP = null;
 
     public override async Task<(string, Func<Exception, Task>)> InitIncomingAsync(string a_sdp)
     {
@@ -458,7 +456,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       sdp.Message sdpMessage;
       try
       {
-        sdpMessage = FM.IceLink.Sdp.Message.Parse(a_sdp);
+        sdpMessage = VALMEBEX.IceLink.Sdp.Message.Parse(a_sdp);
         FMExtensions.AddMediaStreamIds(sdpMessage);
       }
       catch (Exception ex)
@@ -489,7 +487,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
             // Waits for the microphone only when neither async-mic nor delayed-start is
             // configured. Otherwise a failure of the media task does not surface here.
-            if ((ConfigInternal.FMAudioFlags & ((int)ConfigAudioFlags.AsyncMicReady | (int)ConfigAudioFlags.DelayStart)) == 0)
+            if ((ConfigInternal.FMAudioFlags & ((int)FMAudioFlags.AsyncMicReady | (int)FMAudioFlags.DelayStart)) == 0)
             {
               await m_localMedia.Item2.ContinueWithThreadPool();
               AddDiagnosticMesssage("LocalMedia: started sync");
@@ -509,10 +507,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         base.InitIncomingAsync(a_sdp).Wait();
         try
         {
-          FM.IceLink.SessionDescription response = m_earlyIncomingLocalSDP;
+          VALMEBEX.IceLink.SessionDescription response = m_earlyIncomingLocalSDP;
           if (!earlyInit)
           {
-            await BaseCall.SetRemoteDescriptionWithIceRole(new FM.IceLink.SessionDescription() { Type = FM.IceLink.SessionDescriptionType.Offer, SdpMessage = sdpMessage }).ContinueWithThreadPool();
+            await BaseCall.SetRemoteDescriptionWithIceRole(new VALMEBEX.IceLink.SessionDescription() { Type = VALMEBEX.IceLink.SessionDescriptionType.Offer, SdpMessage = sdpMessage }).ContinueWithThreadPool();
             AddDiagnosticMesssage("InitIncomingAsync: SetRemoteDescription done");
             response = await BaseCall.CreateAnswer().ToTask().ContinueWithThreadPool();
             AddDiagnosticMesssage("InitIncomingAsync: CreateAnswer done");
@@ -604,7 +602,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       Tuple<IDisposable, bool> lck = null;
       try
       {
-        var sdp = FM.IceLink.Sdp.Message.Parse(a_sdp);
+        var sdp = VALMEBEX.IceLink.Sdp.Message.Parse(a_sdp);
         FMExtensions.AddMediaStreamIds(sdp);
         if (ConfigInternal.TestFMRemoveLocalIceCandidates)
         {
@@ -643,7 +641,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             Log.TRACE($"{this}: {sdp}");
             // Before any offer or answer exchange, the incoming SDP is the answer to the outgoing
             // offer.
-            await BaseCall.SetRemoteDescriptionWithIceRole(new FM.IceLink.SessionDescription() { Type = FM.IceLink.SessionDescriptionType.Answer, SdpMessage = sdp}).ContinueWithThreadPool();
+            await BaseCall.SetRemoteDescriptionWithIceRole(new VALMEBEX.IceLink.SessionDescription() { Type = VALMEBEX.IceLink.SessionDescriptionType.Answer, SdpMessage = sdp}).ContinueWithThreadPool();
             OfferAnswerReceived = true;
           }
         }
@@ -694,11 +692,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       // Stops polling once the call leaves Connected. It also stops when nobody consumes the data:
       // no QoS snapshots, no test call and no trace logging. The END marker and an empty snapshot
       // are emitted only if at least one sample was taken, so consumers can close an open series.
-      if (State != ATTSoftphoneCallBase.CallState.Connected || !Root.EnableQoSSnapshot && !IsTestCall && !Log.IsLogEnabled(ATLogLevel.TRACE))
+      if (State != ATTSoftphoneCallBase.CallState.Connected || !Root.EnableQoSSnapshot && !IsTestCall && !Log.IsLogEnabled(ATLogLevel.Debug))
       {
         if (m_cntStats > 0)
         {
-          Log.TRACE(() => $"{this}: TraceLogFilter: {FMLogProvider.TraceLogFilter(FM.IceLink.Log.Provider, true)}");
+          Log.TRACE(() => $"{this}: TraceLogFilter: {FMLogProvider.TraceLogFilter(VALMEBEX.IceLink.Log.Provider, true)}");
           Log.TRACE(() => $"{this}: #STATS#{ShortId}#END#");
           Root.RaiseQoSSnapshot(this, true, () => ATTQoSSnapshot.Empty);
         }
@@ -928,10 +926,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           return false;
         }
-        Connection call;
+        VALMEBEX.IceLink.Connection call;
         if ((call = m_baseCall) != null)
         {
-          if (call.State == FM.IceLink.ConnectionState.Connected)
+          if (call.State == VALMEBEX.IceLink.ConnectionState.Connected)
           {
             foreach (var a in call.AudioStreams)
             {
@@ -1024,10 +1022,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           m_localMedia.Item1.VideoMuted = false;
         }
-        Connection call;
+        VALMEBEX.IceLink.Connection call;
         if ((call = m_baseCall) != null)
         {
-          if (call.State == FM.IceLink.ConnectionState.Connected)
+          if (call.State == VALMEBEX.IceLink.ConnectionState.Connected)
           {
             foreach (var a in call.VideoStreams)
             {
@@ -1070,7 +1068,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           return;
         }
-        if (call.State != FM.IceLink.ConnectionState.Connected)
+        if (call.State != VALMEBEX.IceLink.ConnectionState.Connected)
         {
           return;
         }
@@ -1106,7 +1104,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           return;
         }
-        if (call.State != FM.IceLink.ConnectionState.Connected)
+        if (call.State != VALMEBEX.IceLink.ConnectionState.Connected)
         {
           return;
         }
@@ -1121,9 +1119,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         if (!string.IsNullOrEmpty(sdp))
         {
           Log.TRACE(() => $"{this}({a_caller}): Response: {sdp}");
-          var response = FM.IceLink.Sdp.Message.Parse(sdp);
+          var response = VALMEBEX.IceLink.Sdp.Message.Parse(sdp);
           FMExtensions.AddMediaStreamIds(response);
-          await BaseCall.SetRemoteDescriptionWithIceRole(new FM.IceLink.SessionDescription() { Type = FM.IceLink.SessionDescriptionType.Answer, SdpMessage = response }).ContinueWithThreadPool();
+          await BaseCall.SetRemoteDescriptionWithIceRole(new VALMEBEX.IceLink.SessionDescription() { Type = VALMEBEX.IceLink.SessionDescriptionType.Answer, SdpMessage = response }).ContinueWithThreadPool();
         }
       }
       catch (Exception ex)
@@ -1140,7 +1138,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         {
           return false;
         }
-        if (call.State != FM.IceLink.ConnectionState.Connected)
+        if (call.State != VALMEBEX.IceLink.ConnectionState.Connected)
         {
           return false;
         }

@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// <summary>
         /// Replaces and/or appends parts of the audio transport protocol (e.g. “RTP/SAVPF”).
         /// </summary>
-        public static void ChangeTransportProtocol(this FM.IceLink.Sdp.Message a_sdp,
+        public static void ChangeTransportProtocol(this VALMEBEX.IceLink.Sdp.Message a_sdp,
             IEnumerable<Tuple<string, string>> a_replace = null,
             IEnumerable<string> a_add = null)
         {
@@ -102,7 +102,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             catch {}
         }
 
-        public static void AddMediaStreamIds(this FM.IceLink.Sdp.Message a_sdp)
+        public static void AddMediaStreamIds(this VALMEBEX.IceLink.Sdp.Message a_sdp)
         {
             try
             {
@@ -118,7 +118,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     if (mdescr.GetMediaStreamIdentifierAttribute() == null)
                     {
                         mdescr.AddMediaAttribute(
-                            new FM.IceLink.Sdp.MediaStreamIdAttribute(i.ToString())
+                            new VALMEBEX.IceLink.Sdp.MediaStreamIdAttribute(i.ToString())
                         );
                     }
                     ++i;
@@ -128,7 +128,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         }
 
         public static void AddOpusFormat(
-            this FM.IceLink.Sdp.Message a_sdp,
+            this VALMEBEX.IceLink.Sdp.Message a_sdp,
             int a_useInbandFec,
             int a_stereo
         ) {
@@ -153,7 +153,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     {
                         if (attr == null) continue;
 
-                        if (attr.AttributeType == global::FM.IceLink.Sdp.AttributeType.RtpMap &&
+                        if (attr.AttributeType == global::VALMEBEX.IceLink.Sdp.AttributeType.RtpMap &&
                             opusMapAttr == null)
                         {
                             var mapAttr = (MapAttribute)attr;
@@ -162,9 +162,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                                 opusMapAttr = mapAttr;
                             }
                         }
-                        else if (attr.AttributeType == global::FM.IceLink.Sdp.AttributeType.FormatParameters 
+                        else if (attr.AttributeType == global::VALMEBEX.IceLink.Sdp.AttributeType.FormatParameters 
                             && opusMapAttr != null
-                            && ((FM.IceLink.Sdp.FormatParametersAttribute)attr).Format == opusMapAttr.PayloadType)
+                            && ((VALMEBEX.IceLink.Sdp.FormatParametersAttribute)attr).Format == opusMapAttr.PayloadType)
                         {
                             // This returns from the whole method, not just this description. Later
                             // audio descriptions get no opus parameters once one existing opus
@@ -176,7 +176,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     if (opusMapAttr != null)
                     {
                         mdescr.AddMediaAttribute(
-                            new FM.IceLink.Sdp.FormatParametersAttribute(opusMapAttr.PayloadType,
+                            new VALMEBEX.IceLink.Sdp.FormatParametersAttribute(opusMapAttr.PayloadType,
                             string.Format("useinbandfec={0};stereo={1}",
                             a_useInbandFec, a_stereo))
                         );
@@ -185,7 +185,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             } catch { }
         }
 
-        public static bool HasVideo(this FM.IceLink.Sdp.Message a_sdp)
+        public static bool HasVideo(this VALMEBEX.IceLink.Sdp.Message a_sdp)
         {
             try
             {
@@ -528,7 +528,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if ((ConfigInternal.TestFlags & 2) != 0)
             {
                 // Simulate buffer/network gaps by the count of logged audio gaps
-                packRateTx = FMLogProvider.GetLogFilterCount(global::FM.IceLink.Log.Provider, "SoundReframer/AudioGap");
+                packRateTx = FMLogProvider.GetLogFilterCount(global::VALMEBEX.IceLink.Log.Provider, "SoundReframer/AudioGap");
             }
             
             return new ATTQoSSnapshot(
@@ -614,7 +614,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         public static Type GetViewType(this ATTSoftphoneClientVideoModel a_videoModel)
         {
             // If no view type is registered, or the model is null, typeof(object) is returned.
-            return (Type)a_videoModel?.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.ViewType, null)
+            return (Type)a_videoModel?.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.IceLink_GetViewType, null)
                    ?? typeof(object);
         }
 
@@ -627,21 +627,21 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if (a_config == null) throw new ArgumentNullException(nameof(a_config));
 
             return (VideoSource)a_videoModel.GetCustomViewData(
-                ATTSoftphoneClientVideoModel.CustomViewData.ScreenVideoSource, ValueTuple.Create((int)a_config.FrameRate));
+                ATTSoftphoneClientVideoModel.CustomViewData.IceLink_GetScreenVideoSource, ValueTuple.Create((int)a_config.FrameRate));
         }
         
         public static object CreateLocalViewSink(this ATTSoftphoneClientVideoModel a_videoModel)
         {
             if (a_videoModel == null) return null;
 
-            return a_videoModel.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.LocalViewFactory, null);
+            return a_videoModel.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.IceLink_GetLocalViewSink, null);
         }
         
         public static object CreateRemoteViewSink(this ATTSoftphoneClientVideoModel a_videoModel)
         {
             if (a_videoModel == null) return null;
 
-            return a_videoModel.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.RemoteViewFactory, null);
+            return a_videoModel.GetCustomViewData(ATTSoftphoneClientVideoModel.CustomViewData.IceLink_GetRemoteViewSink, null);
         }
         
         /// <summary>
@@ -670,7 +670,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         }
         
         internal static Task<SessionDescription> SetRemoteDescriptionWithIceRole(
-            this Connection a_connection, 
+            this VALMEBEX.IceLink.Connection a_connection, 
             SessionDescription a_description)
         {
             // The remote description is applied first and the role is forced afterwards. A role
@@ -688,7 +688,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// even when it is not public. The write is skipped when the role already matches, so a
         /// repeated call leaves the connection untouched.
         /// </summary>
-        internal static void SetIceRole(this Connection a_connection, IceRole a_role)
+        internal static void SetIceRole(this VALMEBEX.IceLink.Connection a_connection, IceRole a_role)
         {
             var ir = a_connection.GetType().GetProperty("IceRole");
             var tb = (IceRole)ir.GetValue(a_connection);
@@ -704,7 +704,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// field is read as an unsigned 64-bit value. If the field is renamed, GetField returns
         /// null and SetValue throws a NullReferenceException.
         /// </summary>
-        internal static void SetUnbeatableTieBreaker(this Connection a_connection)
+        internal static void SetUnbeatableTieBreaker(this VALMEBEX.IceLink.Connection a_connection)
         {
             if (!ConfigInternal.EnableUnbeatableTieBreaker) return;
             var tb = a_connection.GetType().GetField("_IceTieBreaker",

@@ -1,5 +1,4 @@
 using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.XirSys;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -48,7 +47,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
         }
 
-        internal void Update(Connection a_connection)
+        internal void Update(VALMEBEX.IceLink.Connection a_connection)
         {
             // The stream is bound once; later connections are ignored while a stream is held.
             if (m_audioStream == null)

@@ -77,17 +77,17 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 if (!a_mute.HasValue)
                 {
                     a_mute = false;
-                    var audioSate = Root.Connection.GetFeatureState(CALBEREL.Atlas.Telephony.enumFeatures.Audio);
-                    if (audioSate != CALBEREL.Atlas.Telephony.enumFeatureStates.Unavailable)
+                    var audioSate = Root.Connection.GetFeatureState(CALBEREL.Atlas.Telephony.enumFeatures.FEATURE_VOL_MIC);
+                    if (audioSate != CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_UNKNOWN)
                     {
-                        if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.Allow) != 0)
+                        if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_TOGGLE) != 0)
                         {
-                            if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.On) != 0)
+                            if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_ON) != 0)
                                 a_mute = true;
                         }
                         else
                         {
-                            if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.On) == 0)
+                            if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_ON) == 0)
                                 a_mute = true;
                         }
                     }

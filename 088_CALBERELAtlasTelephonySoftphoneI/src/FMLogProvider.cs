@@ -32,7 +32,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if (a_log == null)
                 throw new ArgumentNullException(nameof(a_log));
 
-            m_log = new CALBEREL.Atlas.Log.ATLogSourceHelper(a_log, () => ".FM", true);
+            m_log = new CALBEREL.Atlas.Log.ATLogSourceHelper(a_log, () => ".FM");
             // Debug logging raises the level to Verbose and opens a timestamped per-session file.
             // The file path is fixed at construction, so enabling debug logging later changes only
             // the level.
@@ -102,18 +102,18 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             switch (a_level)
             {
                 case VALMEBEX.IceLink.LogLevel.Debug:
-                    return CALBEREL.Atlas.Log.ATLogLevel.Trace;
+                    return CALBEREL.Atlas.Log.ATLogLevel.Debug;
                 case VALMEBEX.IceLink.LogLevel.Error:
                     return CALBEREL.Atlas.Log.ATLogLevel.Error;
                 case VALMEBEX.IceLink.LogLevel.Fatal:
-                    return CALBEREL.Atlas.Log.ATLogLevel.Critical;
+                    return CALBEREL.Atlas.Log.ATLogLevel.Alert;
                 case VALMEBEX.IceLink.LogLevel.Info:
                 case VALMEBEX.IceLink.LogLevel.None:
-                    return CALBEREL.Atlas.Log.ATLogLevel.Info;
+                    return CALBEREL.Atlas.Log.ATLogLevel.Information;
                 case VALMEBEX.IceLink.LogLevel.Warn:
                     return CALBEREL.Atlas.Log.ATLogLevel.Warning;
                 default:
-                    return CALBEREL.Atlas.Log.ATLogLevel.Trace;
+                    return CALBEREL.Atlas.Log.ATLogLevel.Debug;
             }
         }
 

@@ -16,6 +16,19 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         readonly List<NASink> m_sinks = new List<NASink>();
         readonly List<VideoSink> m_recordersVideo = new List<VideoSink>();
         readonly List<AudioSink> m_recordersAudio = new List<AudioSink>();
+
+        /// <summary>
+        /// Audio always, video only with an enabled video model; the pipes are built at once.
+        /// </summary>
+        public FMRemoteMedia(SoftphoneIceLink a_root, FMCall a_call, FMAecContext a_aec = null, ATTSoftphoneClientVideoModel a_videoModel = null, string a_streamDumpFolder = null)
+            : base(false, a_videoModel?.IsEnabled != true, a_aec)
+        {
+            Root = a_root ?? throw new ArgumentNullException(nameof(a_root));
+            Call = a_call;
+            m_videoModel = a_videoModel;
+            m_streamDumpFolder = a_streamDumpFolder;
+            Initialize();
+        }
         public override void Destroy()
         {
             base.Destroy();

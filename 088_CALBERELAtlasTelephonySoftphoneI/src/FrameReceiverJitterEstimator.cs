@@ -1,5 +1,4 @@
 using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.Rtp;
 
 namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 {
@@ -15,7 +14,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         int[] m_minJitter;  
         int[] m_maxJitter;
 
-        readonly JitterEstimator m_jitterEstimator = new JitterEstimator(nameof(FrameReceiverJitterEstimator));
+        readonly FMJitterEstimator m_jitterEstimator = new FMJitterEstimator();
         
         int m_frameTime;
         long m_firstFrameTime;

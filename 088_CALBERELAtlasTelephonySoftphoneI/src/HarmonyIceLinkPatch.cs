@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.Log;
 using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.Ice;
 using VALMEBEX.IceLink.Stun;
 using HarmonyLib;
 using System;
@@ -82,7 +81,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
         }
 
-        [HarmonyPatch("FM.IceLink.Ice.DatagramSocketManager", "TryDispatchStunMessage")]
+        [HarmonyPatch("VALMEBEX.IceLink.Ice.DatagramSocketManager", "TryDispatchStunMessage")]
         public class Patch_DatagramSocketManager_TryDispatchStunMessage
         {
             static IDataBufferPool _DataBufferPool;
@@ -230,7 +229,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
         }
 
-        [HarmonyPatch("FM.IceLink.Ice.DatagramSocketManager", "SendStunMessage")]
+        [HarmonyPatch("VALMEBEX.IceLink.Ice.DatagramSocketManager", "SendStunMessage")]
         public class Patch_DatagramSocketManager_SendStunMessage
         {
             static VALMEBEX.IceLink.ILog _Log;
@@ -264,7 +263,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     _Log.Debug($"Unable to send request: {error.GetDescription()}");
                 }
                 else {
-                    var type = AccessTools.TypeByName("FM.IceLink.Ice.SendRequestFailureArgs");
+                    var type = AccessTools.TypeByName("VALMEBEX.IceLink.Ice.SendRequestFailureArgs");
                     var ctor = AccessTools.Constructor(type, null);
                     var failureArgs = ctor.Invoke(null);
 

@@ -181,7 +181,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     /// It returns null when nothing changed, when the connection has no active local candidate, or
     /// when an exception is thrown.
     /// </summary>
-    public CandidateStats SetActiveLocalCandidate(Connection a_connection)
+    public CandidateStats SetActiveLocalCandidate(VALMEBEX.IceLink.Connection a_connection)
     {
       try
       {
@@ -247,7 +247,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       return removeLocalCandidates(a_sdp, m_disableIpV6);
     }
 
-    public static CandidateStats GetActiveLocalCandidate(Connection a_connection)
+    public static CandidateStats GetActiveLocalCandidate(VALMEBEX.IceLink.Connection a_connection)
     {
       try
       {
@@ -807,7 +807,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     /// The result is whatever the GetStats callback stored before this method returns. If the
     /// callback has not run by then, null is returned.
     /// </summary>
-    private static CandidateStats getActiveLocalCandidate(Connection a_connection)
+    private static CandidateStats getActiveLocalCandidate(VALMEBEX.IceLink.Connection a_connection)
     {
       if (a_connection == null)
       {
@@ -870,7 +870,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     /// Follows the same callback pattern as getActiveLocalCandidate. Either element of the tuple
     /// may be null, while the tuple itself is null only for a null connection.
     /// </summary>
-    private static Tuple<CandidateStats, CandidateStats> getActiveCandidates(Connection a_connection)
+    private static Tuple<CandidateStats, CandidateStats> getActiveCandidates(VALMEBEX.IceLink.Connection a_connection)
     {
       if (a_connection == null)
       {

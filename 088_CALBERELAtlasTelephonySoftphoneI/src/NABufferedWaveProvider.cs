@@ -17,10 +17,22 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     // - (byte[]) tapAudioSessionCaptureBufferCallback ... Read() ... byte[]
     // - (RawSourceWaveStream) WaveChannel.Channel (SampleProvider) .. IWaveProvider.Read()
 
-    internal interface INABufferedWaveprovider
+    internal interface INABufferedWaveprovider : IWaveProvider
     {
         int NetworkJitter { set; }
         Action<bool> SilenceChanged { set; }
+        bool DiscardOnBufferOverflow { get; set; }
+        TimeSpan BufferDuration { get; set; }
+        TimeSpan BufferedDuration { get; }
+        TimeSpan MinDuration { get; set; }
+        TimeSpan SilenceStretchDuration { get; set; }
+        TimeSpan SilenceCompressDuration { get; set; }
+        float[] JitterWeight { get; set; }
+        float MinAudioShrinkFraction { get; set; }
+        float MaxAudioShrinkFraction { get; set; }
+        int AudioShrinkFlags { get; set; }
+        Tuple<long, long, int, int, int> SnapshotStats { get; }
+        void AddSamples(byte[] buffer, int offset, int count, AudioFrame frame);
     }
 
     /// <summary>

@@ -21,6 +21,12 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
     {
         #region Fields
 
+        /// <summary>
+        /// AUDCLNT_STREAMFLAGS_AUTOCONVERTPCM and AUDCLNT_STREAMFLAGS_SRC_DEFAULT_QUALITY, which NAudio 1.10 does not name.
+        /// </summary>
+        internal const AudioClientStreamFlags AUTOCONVERTPCM = (AudioClientStreamFlags)unchecked((int)0x80000000);
+        internal const AudioClientStreamFlags SRC_DEFAULT_QUALITY = (AudioClientStreamFlags)0x08000000;
+
         private static readonly PropertyKey PKEY_AudioEndpoint_FormFactor =
             new PropertyKey(new Guid(0x1da5d803u, 0xd492, 0x4edd, 0x8c, 0x23, 0xe0, 0xc0, 0xff, 0xee, 0x7f, 0x0E), 0);
 
@@ -242,8 +248,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                             ? $"NA-TIMING({elapsedMs} ms)"
                             : $"NA-TIMING({elapsedMs} ms): {extra}";
                     },
-                    ATLogEventType.TM,
-                    ATLogLevel.Extensive,
+                    ATLogEventType.Auto,
+                    ATLogLevel.DebugHigh,
                     a_memberName,
                     a_filePath,
                     a_lineNumber);
@@ -268,7 +274,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                         return cached;
                     }
 
-                    var result = ATTAudioDeviceInfo.DeviceFormFactor.None;
+                    var result = ATTAudioDeviceInfo.DeviceFormFactor.Unknown;
                     var deviceFormFactor = EndpointFormFactor.UnknownFormFactor;
                     if (a_this.Properties.Contains(PropertyKeys.PKEY_AudioEndpoint_FormFactor))
                     {
@@ -281,12 +287,12 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     switch (deviceFormFactor)
                     {
                         case EndpointFormFactor.RemoteNetworkDevice:
-                            result = ATTAudioDeviceInfo.DeviceFormFactor.RemoteNetworkDevice;
+                            result = ATTAudioDeviceInfo.DeviceFormFactor.RemoteDevice;
                             break;
 
                         case EndpointFormFactor.Speakers:
                         case EndpointFormFactor.Headphones:
-                            result = ATTAudioDeviceInfo.DeviceFormFactor.Speakers;
+                            result = ATTAudioDeviceInfo.DeviceFormFactor.Speaker;
                             break;
 
                         case EndpointFormFactor.Microphone:
@@ -294,7 +300,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                             break;
 
                         case EndpointFormFactor.Headset:
-                            result = ATTAudioDeviceInfo.DeviceFormFactor.HeadSet;
+                            result = ATTAudioDeviceInfo.DeviceFormFactor.Headset;
                             break;
 
                         case EndpointFormFactor.Handset:
@@ -302,7 +308,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                             break;
 
                         case EndpointFormFactor.DigitalAudioDisplayDevice:
-                            result = ATTAudioDeviceInfo.DeviceFormFactor.DigitalDisplayDevice;
+                            result = ATTAudioDeviceInfo.DeviceFormFactor.HDMI;
                             break;
                     }
 
@@ -318,7 +324,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             {
             }
 
-            return ATTAudioDeviceInfo.DeviceFormFactor.None;
+            return ATTAudioDeviceInfo.DeviceFormFactor.Unknown;
         }
 
         public static string GetDeviceFriendlyName(this MMDevice a_this)
@@ -644,7 +650,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                         // IMPORTANT !!!
                         // The caller of this method is responsible for disposing as audio processing could be running  - bad things can happen.
                         var fFactor = a_device.GetFormFactor();
-                        if (fFactor == ATTAudioDeviceInfo.DeviceFormFactor.RemoteNetworkDevice)
+                        if (fFactor == ATTAudioDeviceInfo.DeviceFormFactor.RemoteDevice)
                         {
                             // IMPORTANT !!!
                             // The caller of this method is responsible for disposing as audio processing could be running  - bad things can happen.
@@ -895,7 +901,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// </summary>
         private static ATTAudioDeviceInfo.DeviceCaps EvaluateDeviceCaps(this MMDevice? a_device, MMDevice? a_default, MMDevice? a_defaultCom)
         {
-            var result = ATTAudioDeviceInfo.DeviceCaps.None;
+            var result = ATTAudioDeviceInfo.DeviceCaps.Empty;
             // IMPORTANT !!!
             // to get this information, the device has to me in the ACTIVE state - otherwise a COM exception is thrown
             var sw = Stopwatch.StartNew();
@@ -921,14 +927,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     // The caller of this method is responsible for disposing as audio processing could be running  - bad things can happen.
                     if (a_device.DeviceEquals(a_default))
                     {
-                        result |= ATTAudioDeviceInfo.DeviceCaps.ConsoleDefault;
+                        result |= ATTAudioDeviceInfo.DeviceCaps.DefaultConsole;
                     }
 
                     // IMPORTANT !!!
                     // The caller of this method is responsible for disposing as audio processing could be running  - bad things can happen.
                     if (a_device.DeviceEquals(a_defaultCom))
                     {
-                        result |= ATTAudioDeviceInfo.DeviceCaps.CommunicationDefault;
+                        result |= ATTAudioDeviceInfo.DeviceCaps.DefaultCommunication;
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 // reports.
                 if (device == null) return;
 
-                m_capture = new NAWasapiCapture(device);
+                m_capture = new NAWasapiCapture(device, false);
                 m_capture.DataAvailable += m_capture_DataAvailable;
                 m_capture.RecordingStopped += m_capture_RecordingStopped;
 

@@ -84,7 +84,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// <param name="a_config">Audio config</param>
         /// <param name="a_enableAudioDucking">Enable Audio Ducking</param>
         public NASink(SoftphoneIceLink a_root, AudioConfig a_config, bool a_enableAudioDucking) :
-            base(new Pcm.Format(a_config))
+            base(new VALMEBEX.IceLink.Pcm.Format(a_config))
         {
             if (a_root == null)
             {
@@ -413,7 +413,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 SilenceChanged?.Invoke(silence);
             };
 
-            if (Root.EnableStreamDump && (Root.StreamDumpFlags & StreamDumpFlags.NARender) != 0)
+            if (Root.EnableStreamDump && (Root.StreamDumpFlags & ConnectionStreamDumpFlags.NARender) != 0)
             {
                 m_streamDump = new List<byte>();
             }

@@ -74,7 +74,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         private readonly bool m_enableLatencyLogging;
         /// <summary>Internal latency estimator</summary>
         private readonly FrameReceiverJitterEstimator m_jitterEstimator =
-            new FrameReceiverJitterEstimator(depth: 20, stepMs: 2, thresholdJitterMs: 1000, "SourceIn");
+            new FrameReceiverJitterEstimator(20, 2, 1000, "SourceIn");
         /// <summary>Time between log statements</summary>
         private long m_latencyLogTime;
         /// <summary>Log cycle interval</summary>
@@ -89,7 +89,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// <param name="a_root">Root object</param>
         /// <param name="a_config">Audio config object</param>
         public NASource(SoftphoneIceLink a_root, AudioConfig a_config)
-            : base(new Pcm.Format(a_config))
+            : base(new VALMEBEX.IceLink.Pcm.Format(a_config))
         {
             // The root supplies the log, the volume and the active device, so it is required.
             if (a_root == null)
@@ -153,7 +153,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     // StartWasapi returns immediately when the source is not started.
                     m_queue.EnqueueAction(() => StartWasapi(a_force: true)).Wait();
                     sw.Stop();
-                    NAHelpers.TraceSlow(Log, sw, slowLimitMillisec: 250, () => "StartWasapi (queued+wait)");
+                    NAHelpers.TraceSlow(Log, sw, a_thresholdMs: 250, () => "StartWasapi (queued+wait)");
 
                     Log.TRACE(() => $"NASource({GetHashCode()}): Audio capture started");
                 }
@@ -258,7 +258,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 if (waveFormat != null)
                     bytesOut = (m_statsOutDataBytes * 1000) / waveFormat.AverageBytesPerSecond;
 
-                return Tuple.Create(m_statsInEvents, bytesIn, m_statsInEventsLost, bytesInLost, m_statsOutEvents, bytesOut, m_jitterEstimator.GetStats(1, true).estimate);
+                return Tuple.Create(m_statsInEvents, bytesIn, m_statsInEventsLost, bytesInLost, m_statsOutEvents, bytesOut, m_jitterEstimator.GetStats(1, true).Item2);
             }
         }
 
@@ -344,8 +344,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 return;
             }
 
+            // NAudio 1.10 gives no capture time with the data: the arrival time stands in.
+            var systemTimestamp = ManagedStopwatch.GetTimestamp();
+
             // ms monotonic clock time to help during playback synchronization
-            if (e.SystemTimestamp <= 0 && !m_ignoreInputTimestamp)
+            if (systemTimestamp <= 0 && !m_ignoreInputTimestamp)
             {
                 // some device have no time stamp
                 Interlocked.Increment(ref m_statsInEventsLost);
@@ -406,7 +409,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
                     var audframe = new AudioFrame(CalculateDuration(buffer.Length), audbuffer)
                     {
-                        SystemTimestamp = e.SystemTimestamp
+                        SystemTimestamp = systemTimestamp
                     };
 
                     RaiseFrame(audframe);
@@ -445,7 +448,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
                             var audframe = new AudioFrame(CalculateDuration(data.Length), audbuffer)
                             {
-                                SystemTimestamp = e.SystemTimestamp
+                                SystemTimestamp = systemTimestamp
                             };
 
                             RaiseFrame(audframe);
@@ -573,7 +576,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
                             var jitter = m_jitterEstimator.GetStats(0, true);
 
-                            Func<string> trace = () => $"NASource.RaiseFrame: jitter={jitter.min}...{jitter.estimate} ms";
+                            Func<string> trace = () => $"NASource.RaiseFrame: jitter={jitter.Item1}...{jitter.Item2} ms";
                             Log.TRACE(trace);
                         }
                     }
@@ -730,7 +733,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             else
                 wasapi.DataAvailable += WasapiIn_DataAvailable;
 
-            NAHelpers.TryStartRecording(wasapi, throws: true);
+            NAHelpers.TryStartRecording(wasapi, a_throw: true);
 
             Func<string, string> log = (s) => $"NASource({GetHashCode()}){s}: Using device {NAHelpers.GetDeviceName(device)}, " +
                 $"wave={NAHelpers.Trace(wasapi.WaveFormat)}, waveMix={NAHelpers.TraceMixFormat(device)}";

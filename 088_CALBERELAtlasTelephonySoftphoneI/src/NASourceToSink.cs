@@ -17,7 +17,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         bool m_autoStart;
 
         public NASourceToSink(SoftphoneIceLink a_root, AudioConfig a_config, bool a_autoStart = false) : base(a_root, a_config) {
-            m_sink = new(a_root, a_config);
+            m_sink = new(a_root, a_config, false);
             m_autoStart = a_autoStart;
             // Each device change re-targets only the affected side, then tries to start again; the
             // handlers run in the order shown.
@@ -49,7 +49,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 if (m_autoStart && !IsStarted && Root.ActiveCaptureDeviceObject is not null && Root.ActiveRenderDeviceObject is not null)
                     await Start().ToTask().ContinueWithThreadPool(false);
             } catch (Exception ex) {
-                Log.ERROR(ex, level: ATLogLevel.NORMAL);
+                Log.ERROR(ex, a_level: ATLogLevel.Information);
             }
         }
 

@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 				if (AudioFlags.HasFlag(NAAudioFlags.EnableCaptureAutoConvert))
 					if (Device is null || !DisableAutoConvertDevices.Contains(Device.ID))
 						if (Environment.OSVersion.Version is var version && (version.Major > 6 || (version.Major == 6 && version.Minor >= 1)))
-							flags |= AudioClientStreamFlags.AUTOCONVERTPCM | AudioClientStreamFlags.SRC_DEFAULT_QUALITY;
+							flags |= AUTOCONVERTPCM | SRC_DEFAULT_QUALITY;
 				return flags;
 			} catch { }
 			// Reached only when computing the flags throws; it falls back to no flags at all.
@@ -66,7 +66,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 				return true;
 			} catch (Exception ex) {
 				/// not all Windows versions support AUTOCONVERTPCM/SRC_DEFAULT_QUALITY, disable for the current audio device and possibly retry immediately
-				if (GetAudioClientStreamFlags().HasFlag(AudioClientStreamFlags.AUTOCONVERTPCM) && Device is not null && DisableAutoConvertDevices.TryAdd(GetDeviceID(Device)) || WaveFormat != DefaultWaveFormat) {
+				if (GetAudioClientStreamFlags().HasFlag(AUTOCONVERTPCM) && Device is not null && DisableAutoConvertDevices.TryAdd(Device.GetDeviceID()) || WaveFormat != DefaultWaveFormat) {
 					try {
 						/// sometimes switching sample rates fails, workaround: call StopRecording and sleep
 						try {
@@ -91,12 +91,12 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 						StartRecording();
 						return true;
 					} catch (Exception ex2) {
-						Log.ERROR(ex2, level: ATLogLevel.NORMAL);
+						Log.ERROR(ex2, a_level: ATLogLevel.Information);
 						if (a_throw)
 							throw;
 					}
 				} else {
-					Log.ERROR(ex, level: ATLogLevel.NORMAL);
+					Log.ERROR(ex, a_level: ATLogLevel.Information);
 					if (a_throw)
 						throw;
 				}

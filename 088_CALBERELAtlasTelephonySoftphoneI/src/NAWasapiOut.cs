@@ -25,17 +25,19 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3 {
 			Log = a_log.Verify();
 			AudioFlags = ConfigInternal.NAudioFlags;
 			Device = device;
+			Latency = latency;
 			m_mixFormat = OutputWaveFormat;
 		}
 
-		protected override AudioClientStreamFlags GetAudioClientStreamFlags() {
+		// NAudio 1.10's WasapiOut takes no stream flags of its own; these decide the retry in TryInit.
+		protected AudioClientStreamFlags GetAudioClientStreamFlags() {
 			try {
-				AudioClientStreamFlags flags = base.GetAudioClientStreamFlags();
+				AudioClientStreamFlags flags = AudioClientStreamFlags.None;
 				/// enable auto convert feature
 				if (AudioFlags.HasFlag(NAAudioFlags.EnableRenderAutoConvert))
 					if (Device is null || !DisableAutoConvertDevices.Contains(Device.ID))
 						if (Environment.OSVersion.Version is var version && (version.Major > 6 || (version.Major == 6 && version.Minor >= 1)))
-							flags |= AudioClientStreamFlags.AUTOCONVERTPCM | AudioClientStreamFlags.SRC_DEFAULT_QUALITY;
+							flags |= AUTOCONVERTPCM | SRC_DEFAULT_QUALITY;
 				return flags;
 			} catch { }
 			return AudioClientStreamFlags.None;
@@ -45,16 +47,27 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3 {
 
 		public MMDevice Device { get; private set; }
 
+		// NAudio 1.10 keeps these to itself: the latency asked for, and whether (and how) the wave
+		// given to Init must be resampled to the output format.
+		public int Latency { get; private set; }
+
+		public bool ResamplerNeeded => m_waveInFormat != null && !m_waveInFormat.Equals(OutputWaveFormat);
+
+		public string ResamplerInfo => ResamplerNeeded ? $"{NAHelpers.Trace(m_waveInFormat)} -> {NAHelpers.Trace(OutputWaveFormat)}" : null;
+
+		private WaveFormat m_waveInFormat;
+
 		/// Initializes a render audio device, but gracefully fails if autoConvert is not supported on specific Windows version
 		public bool TryInit(IWaveProvider waveProvider, bool a_throw = true) {
 			var success = false;
+			m_waveInFormat = waveProvider.WaveFormat;
 			try {
 				Log.TRACE(() => $"Initializing... (waveIn={NAHelpers.Trace(waveProvider.WaveFormat)}, mixFormat={NAHelpers.Trace(m_mixFormat)}");
 				base.Init(waveProvider);
 				success = true;
 			} catch (Exception ex) {
 				/// not all Windows versions support AUTOCONVERTPCM/SRC_DEFAULT_QUALITY, disable for the current audio device and possibly retry immediately
-				if (GetAudioClientStreamFlags().HasFlag(AudioClientStreamFlags.AUTOCONVERTPCM) && Device is not null && DisableAutoConvertDevices.TryAdd(GetDeviceID(Device))) {
+				if (GetAudioClientStreamFlags().HasFlag(AUTOCONVERTPCM) && Device is not null && DisableAutoConvertDevices.TryAdd(Device.GetDeviceID())) {
 					try {
 						Log.WARNING(() => $"Retry after exception: waveOut={NAHelpers.Trace(base.OutputWaveFormat)}, resamplerInfo={ResamplerInfo}: {ex}");
 						base.Init(waveProvider);
@@ -62,17 +75,17 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3 {
 					} catch (Exception) {
 						// Logs the first exception, not the retry's, and a_throw rethrows the
 						// retry's exception.
-						Log.ERROR(ex, level: ATLogLevel.NORMAL);
+						Log.ERROR(ex, a_level: ATLogLevel.Information);
 						if (a_throw)
 							throw;
 					}
 				} else {
-					Log.ERROR(ex, level: ATLogLevel.NORMAL);
+					Log.ERROR(ex, a_level: ATLogLevel.Information);
 					if (!success && a_throw)
 						throw;
 				}
 			} finally {
-				Log.TRACE(() => $"Initialized: success={success}, waveIn={NAHelpers.Trace(waveProvider.WaveFormat)}, waveOut={NAHelpers.Trace(base.OutputWaveFormat)}, resamplerNeeded={base.ResamplerNeeded}, latency={base.Latency} ms, resamplerInfo={base.ResamplerInfo}");
+				Log.TRACE(() => $"Initialized: success={success}, waveIn={NAHelpers.Trace(waveProvider.WaveFormat)}, waveOut={NAHelpers.Trace(base.OutputWaveFormat)}, resamplerNeeded={ResamplerNeeded}, latency={Latency} ms, resamplerInfo={ResamplerInfo}");
 			}
 			return success;
 		}

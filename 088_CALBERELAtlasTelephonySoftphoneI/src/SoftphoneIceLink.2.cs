@@ -7,19 +7,16 @@ using System.Threading;
 using System.Threading.Tasks;
 using VALMEBEX.IceLink;
 using VALMEBEX.IceLink.AForge;
-using VALMEBEX.IceLink.XirSys;
 using NAudio.CoreAudioApi;
 using NAudio.CoreAudioApi.Interfaces;
 using NAudio.Wave;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Utility;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.Atlas.Telephony.Softphone.UserMedia;
-using CALBEREL.Atlas.Telephony.SoftphoneXmlLib.Defines;
+using static CALBEREL.Atlas.Telephony.SoftphoneXmlLib.Defines;
 
 namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 {
@@ -70,7 +67,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       //
       // SDK/framework initialization
       //
-      License.SetKey("YOUR-ICELINK-LICENSE-KEY");
+      VALMEBEX.IceLink.License.SetKey("YOUR-ICELINK-LICENSE-KEY");
       EnableOpusCodec = true;
 
       //

@@ -40,33 +40,34 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      var flags = t.Item2;
 	      switch (stcs)
 	      {
-	      case enumCallStates.enumCallStateNegotiationStarted:
+	      case enumCallStates.CS_SIGNALLING:
+	      case enumCallStates.CS_DIALING:
 	        // Only the direction bits are compared, so other flags set on the same entry do not
 	        // hide an incoming call.
-	        var dir = flags & enumCallStateFlags.CSIR_Direction_Mask; // incoming vs. outgoing
-	        if (dir == enumCallStateFlags.CSIR_Direction_Incoming            || dir == enumCallStateFlags.CSIR_Direction_IncomingRequest)
+	        var dir = flags & (enumCallStateFlags.CSA_INCALL | enumCallStateFlags.CSA_OUTCALL); // incoming vs. outgoing
+	        if (dir == enumCallStateFlags.CSA_INCALL)
 	        {
-	          if (ring.GetValueOrDefault() < CallState.Alerting)
-	            ring = CallState.Alerting;   // at least ringtone
+	          if (ring.GetValueOrDefault() < CallState.Connecting)
+	            ring = CallState.Connecting;   // at least ringtone
 	        }
 	        // mute has priority
-	        if ((flags & enumCallStateFlags.CSIR_Mute) != 0)
+	        if ((flags & enumCallStateFlags.CSA_RINGBACK) != 0)
 	        {
 	          // Muted negotiation maps to Ringback; since the checks only ever raise the value, a
 	          // muted entry can lift an incoming Alerting state up to Ringback.
-	          if (ring.GetValueOrDefault() < CallState.Ringback)
-	            ring = CallState.Ringback;
+	          if (ring.GetValueOrDefault() < CallState.ConnectingRingback)
+	            ring = CallState.ConnectingRingback;
 	        }
-	        else if (ring.GetValueOrDefault() < CallState.Negotiating)
+	        else if (ring.GetValueOrDefault() < CallState.Connecting)
 	        {
-	          ring = CallState.Negotiating;
+	          ring = CallState.Connecting;
 	        }
 	        break;
-	      case enumCallStates.enumCallStateBusyAnnounce:
+	      case enumCallStates.CS_BUSY:
 	        // Busy announcement is applied with the same "only raise" rule, so its rank in
 	        // CallState decides whether it beats ringback.
-	        if (ring.GetValueOrDefault() < CallState.BusyAnnounce)
-	          ring = CallState.BusyAnnounce;
+	        if (ring.GetValueOrDefault() < CallState.Busy)
+	          ring = CallState.Busy;
 	        break;
 	      }
 	    }
@@ -96,8 +97,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      switch (state)
 	      {
 	      case CallState.Ringing:
-	      case CallState.Ringback:
-		        case CallState.BusyAnnounce:
+	      case CallState.ConnectingRingback:
+		        case CallState.Busy:
 	        if (ring.GetValueOrDefault() < state)
 	          ring = state;
 	        break;
@@ -135,11 +136,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	        {
 	          IReadOnlyList<IATTCall> calls = connected.Line.CallList;
 	          // skip test calls
-	          if (calls.All(c => c.State != enumCallStates.enumCallStateTest))
+	          if (calls.All(c => FindTestCall(c.Guid) == null))
 	          {
-	            // The selector returns a value tuple of (state tuple, call), which matches none of
-	            // the FindRingbackState parameter types as written.
-	            CallState? ringback = FindRingbackState(calls.Select(c => (Tuple.Create(c.State, c.Flags), GetCall(c.Guid, false))));
+	            CallState? ringback = FindRingbackState(calls.Select(c => Tuple.Create(c.State, c.Flags)));
 	            if (ringback != null)
 	            {
 	              var sw1 = Stopwatch.StartNew();
@@ -158,7 +157,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	                  if (string.IsNullOrWhiteSpace(deviceName))
 	                    return;
 	                  // don't ring, if there is no unheld, needing an answer call
-	                  if (!HasActiveCalls(ringback == CallState.BusyAnnounce))
+	                  if (!HasActiveCalls(ringback == CallState.Busy))
 	                    return;
 	                  // The old player is disposed inside the lock before its replacement is
 	                  // created, so two tones never overlap.
@@ -177,13 +176,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	                      ringbackSource = TelephonySoftphoneIceLinkV3.ringback_clean_1;
 	                    // Ringing uses the ringback sound and is stored as Ringback, so a later
 	                    // switch between Ringing and Ringback does not restart the tone.
-	                    m_ringbackState = CallState.Ringback;
+	                    m_ringbackState = CallState.ConnectingRingback;
 	                    break;
-	                  case CallState.Ringback:
+	                  case CallState.ConnectingRingback:
 	                    if (((int)ConfigInternal.AudioSignalFlags & 2) == 0)
 	                      ringbackSource = TelephonySoftphoneIceLinkV3.ringback_clean_1;
 	                    break;
-	                  case CallState.BusyAnnounce:
+	                  case CallState.Busy:
 	                    if (((int)ConfigInternal.AudioSignalFlags & 4) == 0)
 	                      ringbackSource = TelephonySoftphoneIceLinkV3.busy_clean_1;
 	                    break;
@@ -195,7 +194,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
 	                    // The volume is read through a callback, so volume changes reach a tone
 	                    // that is already playing.
-	                    m_ringback = new NAPlaySound(ringbackSource, deviceName: deviceName, getVolume: () => { return ActiveSignalVolume(); }, loop: true, mixerHelper: AudioMixerHelpers, log: Log);
+	                    m_ringback = new NAPlaySound(ringbackSource, a_device: deviceName, a_getVolume: () => { return ActiveSignalVolume(); }, a_loop: true, a_audioMixerHelpers: AudioMixerHelpers, a_log: Log);
 	                    sw2.Stop();
 	                    NAHelpers.TraceSlow(Log, sw2, 250, () => "new NAPlaySound (ringback total)");
 	                    Log.TRACE("Ringback ON: state={0}", ringback);
@@ -249,7 +248,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      var phone = Connection;
 	      if (phone != null)
 	      {
-	        if (!IsInService || phone.Line.State == enumLineStates.LineDead)
+	        if (!IsInService || phone.Line.State == enumLineStates.LS_UNKNOWN)
 	        {
 	          lock (m_onHookLock)
 	          {
@@ -263,8 +262,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	            // Any earlier on-hook sound is disposed first, so repeated calls replace the
 	            // signal instead of stacking it.
 	            m_onHook.SafeDispose();
-	            m_onHook = new NAPlaySound(TelephonySoftphoneIceLinkV3.onhook_clean_1, deviceName: deviceName, getVolume: () => { return ActiveSignalVolume(); }, loop: true,
-	              deviceDelayMilliseconds: 1, mixerHelper: AudioMixerHelpers, limit: SignalOnHookDelay, log: Log);
+	            m_onHook = new NAPlaySound(TelephonySoftphoneIceLinkV3.onhook_clean_1, a_device: deviceName, a_getVolume: () => { return ActiveSignalVolume(); }, a_loop: true,
+	              a_audioMixerHelpers: AudioMixerHelpers, a_delay: SignalOnHookDelay, a_log: Log);
 	            Log.TRACE("SignalOnHook started");
 
 	          }
@@ -302,7 +301,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      {
 	        if (ActiveEnableRingSignal)
 	          a_device = ActiveRenderDeviceName;
-	        if (a_device == null && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.CommunicationDevice))
+	        if (a_device == null && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.DefaultCommunicationDevice))
 	          a_device = DefaultAudioRenderCommunicationDevice;
 	        // Set even when no device was found, so SelectedRingDevices and the console device are
 	        // still tried below.
@@ -312,7 +311,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	        {
 	          // The active call device rings at the signal volume without its device volume; every
 	          // other device uses RingVolume. An explicit a_getVolume overrides both.
-	          return a_getVolume ?? (string.Equals(deviceName, ActiveRenderDeviceName) ? (Func<float>)(() => ActiveSignalVolume(ignoreDeviceVolume: true)) : (() => RingVolume));
+	          return a_getVolume ?? (string.Equals(deviceName, ActiveRenderDeviceName) ? (Func<float>)(() => ActiveSignalVolume(a_ring: true)) : (() => RingVolume));
 	        };
 
 	      // Names in m_ringtones are resolved inside RingtoneFolder; any other name must be an
@@ -340,7 +339,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      {
 	        // render devices requested before
 	        renderDevices.AddRange(SelectedRingDevices);
-	        if (renderDevices.Count == 0 && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.ConsoleDevice) && !string.IsNullOrEmpty(DefaultAudioRenderConsoleDevice))
+	        if (renderDevices.Count == 0 && AutoSelectRingDeviceFlags.HasFlag(ATTAutoSelectRingDeviceFlags.DefaultConsoleDevice) && !string.IsNullOrEmpty(DefaultAudioRenderConsoleDevice))
 	          renderDevices.Add(DefaultAudioRenderConsoleDevice);
 	      }
 	      // Prevents a second player on the same device when a_device is already listed.
@@ -463,7 +462,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      }
 
 	      // detect TelephonyUI specific render devices
-	      var dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.AudConsoleDev));
+	      var dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultConsole));
 	      // The console device is kept only if it appears in the render list.
 	      if (dev != null && m_devicesRender.Contains(dev.RenderName))
 	        DefaultAudioRenderConsoleDevice = dev.RenderName;
@@ -476,7 +475,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      }
 
 	      // detect render communications device
-	      dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunications));
+	      dev = devices.FirstOrDefault(d => d.RenderCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunication));
 	      if (dev != null && m_devicesAudioRender.Contains(dev.RenderName))
 	        DefaultAudioRenderCommunicationDevice = dev.RenderName;
 	      else
@@ -492,7 +491,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      }
 
 	      // detect capture communications device
-	      dev = devices.FirstOrDefault(d => d.CaptureCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunications));
+	      dev = devices.FirstOrDefault(d => d.CaptureCaps.HasFlag(ATTAudioDeviceInfo.DeviceCaps.DefaultCommunication));
 	      if (dev != null && m_devicesAudioCapture.Contains(dev.CaptureName))
 	        DefaultAudioCaptureCommunicationDevice = dev.CaptureName;
 	      else
@@ -538,54 +537,6 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      return NAHelpers.GetDeviceName(ActiveCaptureDeviceObject);
 	    }
 	  }
-	  private Task RefreshActiveCaptureDeviceAsync()
-	  {
-	    // Runs on m_deviceUpdateQueue, so capture and render refreshes run one after the other.
-	    return m_deviceUpdateQueue.EnqueueFunc(async () =>
-	      {
-	        if (!IsOpenEnabled)
-	        {
-	          return;
-	        }
-
-	        if (!IsInService || !m_networkAvailable)
-	        {
-	          return;
-	        }
-
-	        var oldValue = m_activeCaptureDeviceObject;
-	        try
-	        {
-	          if (!ConfigInternal.EnableAudioCapture)
-	          {
-	            m_activeCaptureDeviceObject = null;
-	          }
-	          else if (string.IsNullOrEmpty(SelectedAudioCaptureDevice))
-	          {
-	            m_activeCaptureDeviceObject = null;
-	          }
-	          else
-	          {
-	            m_activeCaptureDeviceObject = SelectedAudioCaptureDevice != null ? NAHelpers.GetCapture(SelectedAudioCaptureDevice) : null;
-	          }
-	        }
-	        catch (Exception e)
-	        {
-	          Log.ERROR(e);
-	          m_activeCaptureDeviceObject = null;
-	        }
-	        // The conversation is rebuilt only when the device object reference changes.
-	        if (m_activeCaptureDeviceObject != oldValue)
-	        {
-	          Log.TRACE("m_activeCaptureDeviceObject = '{0}'", m_activeCaptureDeviceObject);
-	          await ReinitConversation("RefreshActiveCaptureDeviceAsync");
-
-	          AudioCaptureEnabled = AudioCaptureEnabled;
-	          UpdateActiveServerConnection();
-	        }
-	      });
-	  }
-
 	  internal Tuple<MMDevice, MMDevice, bool, bool> ActiveRenderDeviceObject
 	  {
 	    get
@@ -601,264 +552,6 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	      return args == null ? string.Empty : NAHelpers.GetDeviceName(args.Item1);
 	    }
 	  }
-	  /// <summary>
-	  /// Picks the render device in this order: console or communication default, then the
-	  /// LineState device, then a matching local configuration. It applies the Bluetooth
-	  /// preference, reports config changes, and reinitialises the conversation when the device
-	  /// changes.
-	  /// </summary>
-	  private Task RefreshActiveRenderDeviceAsync(bool a_deviceChanged = true)
-	  {
-	    return m_deviceUpdateQueue.EnqueueFunc(async () =>
-	      {
-	        if (!IsOpenEnabled)
-	        {
-	          return;
-	        }
-
-	        if (!IsInService || !m_networkAvailable)
-	        {
-	          return;
-	        }
-
-	        var olvValue = m_activeRenderDeviceObject;
-
-	        string deviceName;
-	        try
-	        {
-	          if (PreferConsoleDevice && DefaultAudioRenderConsoleDevice != null)
-	            deviceName = DefaultAudioRenderConsoleDevice;
-	          else
-	            deviceName = DefaultAudioRenderCommunicationDevice; // default communications device
-
-	          // use device from current LineState
-	          deviceName = LineState?.RenderDevices?.FirstOrDefault() ?? deviceName;
-
-	          // use local configuration, if it matches a filter
-	          deviceName = ConfigInternal.PreferredRenderDeviceConfiguration(DeviceFilters.Select(NAHelpers.ConvertFilter), deviceName, false, deviceFilter: NAHelpers.ConvertFilter) ?? deviceName;
-
-	          // Makes the selection follow the localized name, or clears a selection whose device
-	          // no longer resolves, so the code falls back to the default device.
-	          if (!m_flagPreferBluetooth && !string.IsNullOrEmpty(deviceName))
-	          {
-	            MMDevice d = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName, useCache: false) : NAHelpers.GetRender(deviceName, useCache: false);
-	            var deviceNameLocalized = NAHelpers.GetDeviceNameLocalized(d);
-
-	            if (string.Equals(deviceName, deviceNameLocalized, StringComparison.OrdinalIgnoreCase) || string.Equals(deviceName, NAHelpers.GetDeviceName(d), StringComparison.OrdinalIgnoreCase))
-	            {
-	              // deviceName is localized or unlocalized device name
-	              SelectedAudioRenderDevice = deviceNameLocalized;
-	            }
-	            else if (!string.IsNullOrEmpty(SelectedAudioRenderDevice))
-	            {
-	              d = !IsAudioRenderDuplex ? (PreferConsoleDevice ? NAHelpers.GetConsoleRender(SelectedAudioRenderDevice, useCache: false) : NAHelpers.GetRender(SelectedAudioRenderDevice, useCache: false)) : null;
-	              deviceNameLocalized = NAHelpers.GetDeviceNameLocalized(d);
-	              if (!string.Equals(SelectedAudioRenderDevice, deviceNameLocalized, StringComparison.OrdinalIgnoreCase))
-	              {
-	                // SelectedAudioRenderDevice or its localized name does not exist. Clear selection and fallback to default device.
-	                SelectedAudioRenderDevice = null;
-	              }
-	            }
-	          }
-	        }
-	        catch (Exception e)
-	        {
-	          Log.ERROR(e);
-	          m_activeRenderDeviceObject = null;
-	          // Returns before the change report and the AudioDeviceChanged event.
-	          return;
-	        }
-
-	        if (string.IsNullOrEmpty(deviceName))
-	        {
-	          m_activeRenderDeviceObject = null;
-	        }
-	        else if (m_flagPreferBluetooth)
-	        {
-	          // workaround for Microsoft Basic audio
-	          var isConsoleDevice = PreferConsoleDevice;
-	          m_activeRenderDeviceObject = null;
-	          // Loops through candidate devices while preferring Bluetooth. Each continue changes
-	          // deviceName or clears m_flagPreferBluetooth, and a cleared flag stops later passes
-	          // from reaching the Bluetooth search.
-	          while (true)
-	          {
-	            try
-	            {
-	              MMDevice d = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName) : NAHelpers.GetRender(deviceName);
-
-	              // d could be a USB headset, which is targeted to communication and media devices,
-	              // but we only want a communication device.
-	              if (d != null)
-	              {
-	                if (SelectedAudioRenderDevice != null && !SelectedAudioRenderDevice.Equals(deviceName))
-	                  SelectedAudioRenderDevice = null;
-
-	                bool isBluetooth = false;
-	                var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.RenderName == deviceName);
-	                // Wireless is only known when exactly one composite render device has this
-	                // name; otherwise it is treated as not wireless.
-	                if (devices.Count == 1)
-	                {
-	                  isBluetooth = devices[0].IsWireless;
-	                }
-	                m_activeRenderDeviceObject = Tuple.Create(d, d, isConsoleDevice, isBluetooth);
-	                break;
-	              }
-	              else
-	              {
-	                // m_flagPreferBluetooth is active and there is no bluetooth headset
-	                var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.IsWireless);
-	                if (devices.Count == 0)
-	                {
-	                  // can't find any bluetooth device -> deactivate m_flagPreferBluetooth
-	                  m_flagPreferBluetooth = false;
-	                  deviceName = LineState?.RenderDevices?.FirstOrDefault() // use device from current LineState
-	                    ?? (ConfigInternal.PreferConsoleDevice ? DefaultAudioRenderConsoleDevice : DefaultAudioRenderDevice) // use default console device
-	                    ?? SelectedAudioRenderDevice;
-	                  if (deviceName == null)
-	                    break;
-	                  continue;
-	                }
-	                else if (devices.Count == 1)
-	                {
-	                  // upgrade to next bluetooth device
-	                  if (deviceName.Equals(devices[0].RenderName))
-	                  {
-	                    // audio device is switching to console device
-	                    // -> break to console device
-	                    m_flagPreferBluetooth = false;
-	                    // The flag is cleared, so the next pass with a null device falls to the
-	                    // non-wireless search with the same name.
-	                    continue;
-	                  }
-	                  deviceName = devices[0].RenderName;
-	                  continue;
-	                }
-	                else
-	                {
-	                  Log.ERROR($"m_flagPreferBluetooth: Too many active bluetooth audio devices ({devices.Count})");
-	                  m_activeRenderDeviceObject = null;
-	                }
-	              }
-	            }
-	            catch (Exception e)
-	            {
-	              Log.ERROR(e);
-	              m_activeRenderDeviceObject = null;
-	            }
-	            break;
-	          }
-
-	          if (m_activeRenderDeviceObject != null)
-	          {
-	            Log.TRACE("m_activeRenderDeviceObject = '{0}' (PreferBluetooth)'", NAHelpers.GetDeviceName(m_activeRenderDeviceObject.Item1));
-	          }
-	        }
-	        else
-	        {
-	          try
-	          {
-	            MMDevice device = PreferConsoleDevice ? NAHelpers.GetConsoleRender(deviceName) : NAHelpers.GetRender(deviceName);
-	            bool isBluetooth = false;
-	            var devices = NAHelpers.EnumerateAudioDevices(dev => dev.IsActive && dev.IsRender && dev.IsComposite && dev.RenderName == deviceName);
-	            if (devices.Count == 1)
-	            {
-	              isBluetooth = devices[0].IsWireless;
-	            }
-	            m_activeRenderDeviceObject = device != null ? Tuple.Create(device, device, PreferConsoleDevice, isBluetooth) : null;
-	            if (m_activeRenderDeviceObject != null && !m_flagPreferBluetooth)
-	            {
-	              // This enables the Bluetooth preference for the next refresh when a
-	              // configuration prefers devices whose friendly name begins with bluetoothPrefix.
-	              var preferredBluetooth = ConfigInternal.PreferredRenderDeviceConfiguration(new[] { new Func<MMDevice, bool>(d => d.FriendlyName.StartsWith(bluetoothPrefix)) }, null, false, null);
-	              m_flagPreferBluetooth = preferredBluetooth != null;
-	            }
-	            if (m_activeRenderDeviceObject != null)
-	            {
-	              Log.TRACE("m_activeRenderDeviceObject = '{0}'", NAHelpers.GetDeviceName(m_activeRenderDeviceObject.Item1));
-	            }
-	          }
-	          catch (Exception e)
-	          {
-	            Log.ERROR(e);
-	            m_activeRenderDeviceObject = null;
-	          }
-	        }
-
-	        var newValue = m_activeRenderDeviceObject;
-	        var rejectFile = (ATTAudioConfig)null;
-	        if (newValue != null)
-	        {
-	          // Config entries of the form "ExcludeFilename:x" match files that contain x. Other
-	          // filters use ".".
-	          var audioConfig = ConfigInternal.AudioConfig("FileFilter", " " + NAHelpers.GetDeviceName(newValue.Item1));
-	          rejectFile = ConfigInternal.PreferredRenderDeviceConfiguration(audioConfig, null, false, (file, filter) =>
-	            {
-	              var filterValue = ".";
-	              if (filter.Contains(":"))
-	              {
-	                var filterParts = filter.Split(new[] { ':' }, 2);
-	                if (filterParts[0].Equals("ExcludeFilename", StringComparison.OrdinalIgnoreCase))
-	                  filterValue = filterParts[1];
-	              }
-	              return file.Contains(filterValue);
-	            }
-	            );
-	        }
-	        // Counts as the same device if both IDs or both friendly names match, so a change of
-	        // ID alone does not trigger a reinit.
-	        var isSame = (olvValue != null) && (newValue != null) && ((olvValue.Item1.ID == newValue.Item1.ID && olvValue.Item2.ID == newValue.Item2.ID)
-	          || (olvValue.Item1.FriendlyName == newValue.Item1.FriendlyName && olvValue.Item2.FriendlyName == newValue.Item2.FriendlyName));
-
-	        // The report is sent only when the reject config changes in presence, ring file or
-	        // Occurred time. Two entries that both have empty ring files always count as changed.
-	        if ((m_rejectFile == null) != (rejectFile == null) || (rejectFile != null &&
-	            (string.IsNullOrEmpty(m_rejectFile.RingFile) != string.IsNullOrEmpty(rejectFile.RingFile) || (
-	              ((string.IsNullOrEmpty(m_rejectFile.RingFile) && string.IsNullOrEmpty(rejectFile.RingFile)) ||
-	                (!string.IsNullOrEmpty(m_rejectFile.RingFile) && !m_rejectFile.RingFile.Equals(rejectFile.RingFile, StringComparison.OrdinalIgnoreCase)) ||
-	                m_rejectFile.Occurred == null || rejectFile.Occurred == null || m_rejectFile.Occurred.Value.ToString() != rejectFile.Occurred.Value.ToString()
-	                )))))
-	        {
-	          m_rejectFile = rejectFile;
-	          try
-	          {
-	            // The event is only prepared when the queue was empty before, so a single
-	            // preparation drains several queued entries.
-	            var queueNetworkInformation = m_networkInformationEventsQueue.Count == 0;
-	            var rf = m_rejectFile == null ? null : (m_rejectFile.RingFile.Length == 0 ? " without ringfile" : ", Countdown = " + m_rejectFile.Countdown + "s, Ringfile='" + m_rejectFile.RingFile + "'");
-	            m_networkInformationEventsQueue.Enqueue("options/softphoneconfiguration", (deviceName ?? "") + ", A/V=" + AudioVideoScope + (m_rejectFile != null ? ", silent" : "") + rf + (PreferConsoleDevice ? ", preferConsole" : ""));
-
-	            if (queueNetworkInformation && NetworkInformationEvents)
-	              PrepareNetworkInformationEvent();
-	          }
-	          catch (Exception e)
-	          {
-	            Log.ERROR(e);
-	          }
-	        }
-
-	        if (!isSame)
-	        {
-	          // device changed
-	          await ReinitConversation("RefreshActiveRenderDeviceAsync");
-
-	          UpdateActiveServerConnection();
-	        }
-	        else if (a_deviceChanged && newValue != null)
-	        {
-	          // The device is the same, so only the ringback volume is refreshed instead of
-	          // rebuilding the conversation.
-	          var activeSignalVolume = ActiveSignalVolume();
-	          var ringback = m_ringback;
-	          if (ringback != null)
-	            ringback.Volume = activeSignalVolume;
-	        }
-
-	        AudioDeviceChanged?.Invoke(this, EventArgs.Empty);
-	      });
-	  }
-
 	  /// <summary>
 	  /// Returns an empty list, never null, when there is no local media or the call throws.
 	  /// </summary>

@@ -13,32 +13,18 @@ using System.Threading.Tasks;
 using System.Timers;
 using AForge.Video.DirectShow;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.DesktopCapture;
-using CALBEREL.Atlas.IceLink.AddIns;
-using CALBEREL.Atlas.IceLinkAudioProcessingModule;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Services;
-using CALBEREL.Atlas.Services.Tasks;
-using CALBEREL.Atlas.TelephonyCLTExtensions;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.Atlas.Telephony.Softphone.UserSettings;
-using CALBEREL.Atlas.Telephony.Softphone.XirSys;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Utilities;
-using CALBEREL.Atlas.WCF;
 using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.XirSys;
 using VALMEBEX.IceLink.Vpx;
 using VALMEBEX.IceLink.AForge;
 using VALMEBEX.IceLink.Yuv;
 using VALMEBEX.IceLink.Opus;
-using CALBEREL.Atlas.Softphone.OpenVBX;
-using HIDPhone;
 using NAudio.CoreAudioApi;
 using NAudio.CoreAudioApi.Interfaces;
 using NAudio.Wave;
-using WebService;
 
 #pragma warning disable CS1591
 
@@ -128,15 +114,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     await OpenHIDPhoneAsync(counter);
                     OnHIDStatusChanged(null);
 
-                    // The connection may have been disabled while the open was running. In that
-                    // case the device is not activated for the current calls.
+                    // The connection may have been disabled while the open was running.
                     if (!IsActiveServerConnectionEnabled)
                         return;
 
-                    Log.TRACE("Opened HIDPhone #" + counter + ", CloseRequested is " + m_HIDPhone.CloseRequested, LogEventType.Development, ATLogLevel.DEVELOP);
-
-                    // Activates the HID phone only while at least one call exists.
-                    InvokeHIDActivate(GetCalls().Count() > 0);
+                    Log.TRACE("Opened HIDPhone #" + counter + ", CloseRequested is " + (m_hidPhone?.IsOpen != true), a_type: ATLogEventType.Auto, a_level: ATLogLevel.DebugHigh);
                 }
                 catch (Exception ex)
                 {
@@ -320,7 +302,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// </summary>
         internal float ActiveSignalVolume(bool a_ring = false)
         {
-            if (a_ring || (ConfigInternal.AudioSignalFlags & AudioSignalFlags.SignalFollowsSpeaker) != 0)
+            if (a_ring || (ConfigInternal.AudioSignalFlags & ConfigAudioSignalFlags.SignalFollowsSpeaker) != 0)
             {
                 var activeConfig = ActiveAudioDeviceConfig;
                 if (activeConfig != null)
@@ -363,9 +345,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 {
                     if ((activeConfig.SignalVolume ?? SignalVolume) == 0.0f)
                         return false;
-                    return activeConfig.EnableRingSignal ?? (AutoSelectRingDeviceFlags & AutoSelectRingDeviceFlags.OnRinging) != 0;
+                    return activeConfig.EnableRingSignal ?? (AutoSelectRingDeviceFlags & ATTAutoSelectRingDeviceFlags.SelectedDevice) != 0;
                 }
-                return (AutoSelectRingDeviceFlags & AutoSelectRingDeviceFlags.OnRinging) != 0;
+                return (AutoSelectRingDeviceFlags & ATTAutoSelectRingDeviceFlags.SelectedDevice) != 0;
             }
         }
 
@@ -431,7 +413,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                         var changed = m_activeServerStatus == null;
                         await OpenServerSocketAsync(!changed, a_caller + " => UpdateActiveServerConnection");
                         if (changed)
-                            OnHIDStatusChanged((ATLoggingContext)null);
+                            OnHIDStatusChanged(null);
                     }
                     else
                     {
@@ -441,11 +423,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                         {
                             CloseServerSocket();
                         };
-                        // Closing runs through OnceSaveInvoke rather than a direct call.
-                        ev.OnceSaveInvoke(this);
+                        // Closing runs through SaveInvoke rather than a direct call.
+                        ev.SaveInvoke(this, EventArgs.Empty);
 
                         if (changed)
-                            OnHIDStatusChanged((ATLoggingContext)null);
+                            OnHIDStatusChanged(null);
                     }
                 }
                 catch (Exception ex)
@@ -463,18 +445,18 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
             // XOR gives the bits that changed in either direction.
             var changedFlags = a_nNewState ^ a_nOldState;
-            if((changedFlags & (enumLineStates.eConnected | enumLineStates.eIgnoreRingback)) != 0)
+            if((changedFlags & (enumLineStates.LS_CONNECTED | enumLineStates.LSA_SIGNALLING)) != 0)
                 RefreshRinging();
 
             // Compares the idle part of the state as ordered values. The on-hook signal fires only
             // when the line moves from above eOffHook to eOffHook or below.
-            if ((a_nOldState & enumLineStates.eIdleMask) > enumLineStates.eOffHook
-                && (a_nNewState & enumLineStates.eIdleMask) <= enumLineStates.eOffHook)
+            if ((a_nOldState & enumLineStates.LS_MASK) > enumLineStates.LS_OFFHOOK
+                && (a_nNewState & enumLineStates.LS_MASK) <= enumLineStates.LS_OFFHOOK)
             {
                 SignalOnHook();
             }
 
-            ATCSServices.Forget(RefreshActiveRenderDeviceAsync());
+            ATCSServices.Forget(RefreshActiveRenderDeviceAsync(true));
         }
 
         protected override void signalling_OnPhoneChange(object sender, ATTPhoneEventArgs e)
@@ -492,7 +474,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if (IsRinging || FindRingingState(Tuple.Create(a_call, a_call.State, a_call.Flags, a_call.Flags2)) != null)
                 RefreshRinging();
 
-            if (IsRingback || FindRingbackState(Tuple.Create(a_call.State, a_call.Flags)) != null)
+            if (IsRingback || FindRingbackState(new[] { Tuple.Create(a_call.State, a_call.Flags) }) != null)
                 RefreshRingback();
         }
 
@@ -506,7 +488,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if (IsRinging || FindRingingState(Tuple.Create(a_call, a_nNewState, a_nNewFlags, default(enumCallStateFlags2)), Tuple.Create(a_call, a_nOldState, a_nOldFlags, default(enumCallStateFlags2))) != null)
                 RefreshRinging();
 
-            if (IsRingback || FindRingbackState(Tuple.Create(a_nNewState, a_nNewFlags), Tuple.Create(a_nOldState, a_nOldFlags)) != null)
+            if (IsRingback || FindRingbackState(new[] { Tuple.Create(a_nNewState, a_nNewFlags), Tuple.Create(a_nOldState, a_nOldFlags) }) != null)
                 RefreshRingback();
         }
         #endregion
@@ -577,7 +559,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
         private void TraceDevices()
         {
-            if (!Log.IsLogEnabled(ATLogLevel.TRACE))
+            if (!Log.IsLogEnabled(ATLogLevel.Debug))
                 return;
 
             var str = NAHelpers.TraceDevices();

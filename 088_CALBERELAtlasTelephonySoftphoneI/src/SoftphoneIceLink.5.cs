@@ -5,11 +5,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Win32;
 using VALMEBEX.IceLink;
-using VALMEBEX.IceLink.NAudio;
 using Microsoft.Win32;
-using NAudio.CodecNativeDll;
 using NAudio.CoreAudioApi;
 using NAudio.CoreAudioApi.Interfaces;
 #if IceLinkSDP51
@@ -21,7 +18,6 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 {
     #region Using Directives
 
-    using Infrastructure;
     using Microsoft.Win32;
     using System.Security.Principal;
 
@@ -230,8 +226,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
                         if (connection != null)
                         {
-                            lineActive = connection.Line.State == enumLineStates.Connecting ||
-                                         (connection.Line.State == enumLineStates.Loggedin && (connection.Line.Flags & enumLineFlags.Failed) == 0);
+                            lineActive = connection.Line.State == enumLineStates.LS_CONNECTED ||
+                                         (connection.Line.State == enumLineStates.LS_ONHOOK && (connection.Line.Flags & enumLineStates.LSA_OUTOFSERVICE) == 0);
                         }
                     }
 
@@ -325,7 +321,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         }
 
         /// <summary> Establish a connection with the server </summary>
-        private async Task OpenAsync(IATTSoftphone a_connection)
+        public override async Task OpenAsync(IATTSoftphone a_connection)
         {
             await base.OpenAsync(a_connection).ConfigureAwait(false);
 
@@ -337,34 +333,28 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 /* Update the internal configuration... */
                 ConfigInternal.Update(ServerConfig, Log);
             }
-
-            if (EnableVideo)
-            {
-                // We need to restart sliders
-                if (m_webcamSource != null)
-                    m_webcamSource.ResetForSliders = true;
-            }
         }
 
         private async Task RefreshRinging()
         {
+            RefreshRingTone();
             if (!m_activeRingingCalls.IsEmpty)
             {
                 (IATTCall, ATTSoftphoneCallBase.CallState) ringingState = GetRingingCall();
 
-                if (ringingState.Item1 != null && ringingState.Item2 == ATTSoftphoneCallBase.CallState.AutoAnswer)
+                if (ringingState.Item1 != null && ringingState.Item2 == ATTSoftphoneCallBase.CallState.Ringing && (ConfigInternal.TestFlags & TestFlags.AutoAnswer) != 0)
                 {
                     async Task AutoAnswerAsync()
                     {
                         try
                         {
-                            Log.TRACE("TEST (TestFlags=0x4): AutoAnswer of call pending", logEventType: ATLogEventType.LOOPING);
+                            Log.TRACE("TEST (TestFlags=0x4): AutoAnswer of call pending", a_type: ATLogEventType.Auto);
                             await Task.Delay(200).ContinueWithThreadPool(false);
                             await ringingState.Item1.PickupAsync().ContinueWithThreadPool(false);
                         }
                         catch (Exception exc)
                         {
-                            Log.TRACE($"TEST (TestFlags=0x4): AutoAnswer of call failed: {exc}", logEventType: ATLogEventType.LOOPING);
+                            Log.TRACE($"TEST (TestFlags=0x4): AutoAnswer of call failed: {exc}", a_type: ATLogEventType.Auto);
                         }
                     }
                     await AutoAnswerAsync().ContinueWithThreadPool(false);

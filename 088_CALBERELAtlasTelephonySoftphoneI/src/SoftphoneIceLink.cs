@@ -49,16 +49,16 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 		private MMDeviceEnumerator? m_deviceService;
 		private IDisposable? m_ringing;
 		/// <summary>
-		/// Starts at Null while nothing is ringing; m_ringbackState below starts the same way.
+		/// Starts at New while nothing is ringing; m_ringbackState below starts the same way.
 		/// </summary>
-		private ATTSoftphoneCallBase.CallState m_ringingState = ATTSoftphoneCallBase.CallState.Null;
+		private ATTSoftphoneCallBase.CallState m_ringingState = ATTSoftphoneCallBase.CallState.New;
 		/// <summary>
 		/// When set, the time at which a delay of the given duration started before the next
 		/// ringing.
 		/// </summary>
 		private (DateTime time, TimeSpan duration)? m_delayNextRinging;
 		private IDisposable? m_ringback;
-		private ATTSoftphoneCallBase.CallState m_ringbackState = ATTSoftphoneCallBase.CallState.Null;
+		private ATTSoftphoneCallBase.CallState m_ringbackState = ATTSoftphoneCallBase.CallState.New;
 		private IDisposable? m_onHook;
 
 		#endregion

@@ -18,9 +18,32 @@ namespace VALMEBEX.IceLink
             return new DataBuffer(new byte[length], 0, length);
         }
 
+        public static DataBuffer Allocate(int length, bool littleEndian)
+        {
+            return new DataBuffer(new byte[length], 0, length) { LittleEndian = littleEndian };
+        }
+
         public static DataBuffer Wrap(byte[] data)
         {
             return new DataBuffer(data, 0, data.Length);
+        }
+
+        public static DataBuffer Wrap(byte[] data, int index, int length, bool littleEndian)
+        {
+            return new DataBuffer(data, index, length) { LittleEndian = littleEndian };
+        }
+
+        public static DataBuffer Wrap(byte[] data, bool littleEndian)
+        {
+            return new DataBuffer(data, 0, data.Length) { LittleEndian = littleEndian };
+        }
+
+        /// <summary>
+        /// A buffer of its own holding the same bytes.
+        /// </summary>
+        public DataBuffer Copy()
+        {
+            return new DataBuffer(ToArray(), 0, Length) { LittleEndian = LittleEndian };
         }
 
         public byte[] Data { get; private set; }
@@ -41,6 +64,17 @@ namespace VALMEBEX.IceLink
             var array = new byte[Length];
             Buffer.BlockCopy(Data, Index, array, 0, Length);
             return array;
+        }
+
+        /// <summary>
+        /// Writes a 16-bit value at the offset, in the buffer's byte order.
+        /// </summary>
+        public void Write16(int value, int offset)
+        {
+            var first = LittleEndian ? value : value >> 8;
+            var second = LittleEndian ? value >> 8 : value;
+            Data[Index + offset] = (byte)first;
+            Data[Index + offset + 1] = (byte)second;
         }
 
         public void Keep()
@@ -67,6 +101,29 @@ namespace VALMEBEX.IceLink
         public bool GeneratedByPlc { get; set; }
 
         public bool RecoveredByFec { get; set; }
+
+        /// <summary>
+        /// Scales the 16-bit little-endian samples in place, clipping at the sample range.
+        /// </summary>
+        public void ApplyGain(float gain)
+        {
+            var data = DataBuffer.Data;
+            for (var i = DataBuffer.Index; i + 1 < DataBuffer.Index + DataBuffer.Length; i += 2)
+            {
+                var sample = (short)(data[i] | (data[i + 1] << 8));
+                var scaled = (int)Math.Max(short.MinValue, Math.Min(short.MaxValue, sample * gain));
+                data[i] = (byte)scaled;
+                data[i + 1] = (byte)(scaled >> 8);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Hands out data buffers for reuse.
+    /// </summary>
+    public interface IDataBufferPool
+    {
+        DataBuffer Take(int length);
     }
 
     /// <summary>

@@ -18,6 +18,11 @@ namespace VALMEBEX.IceLink
 
     public class AudioFormat
     {
+        public const string OpusName = "opus";
+        public const string PcmuName = "PCMU";
+        public const string PcmaName = "PCMA";
+        public const string PcmName = "PCM";
+
         public AudioFormat(string name, AudioConfig config)
         {
             Name = name;
@@ -61,6 +66,11 @@ namespace VALMEBEX.IceLink
         public static VideoFormat I420
         {
             get { return new VideoFormat(I420Name); }
+        }
+
+        public static VideoFormat Vp8
+        {
+            get { return new VideoFormat(Vp8Name); }
         }
 
         public static VideoFormat Bgr
@@ -132,7 +142,7 @@ namespace VALMEBEX.IceLink.Pcm
     public class Format : AudioFormat
     {
         public Format(AudioConfig config)
-            : base("PCM", config)
+            : base(PcmName, config)
         {
             LittleEndian = true;
         }

@@ -26,6 +26,20 @@ namespace VALMEBEX.IceLink
         /// </summary>
         public long Timestamp { get; set; }
 
+        /// <summary>
+        /// Capture or arrival time in ticks of the system clock.
+        /// </summary>
+        public long SystemTimestamp { get; set; }
+
+        public int RtpSequenceNumber { get; set; }
+
+        public long RtpTimestamp { get; set; }
+
+        /// <summary>
+        /// Whether the timestamp was synchronized with the other streams (RTCP sender reports).
+        /// </summary>
+        public bool Synchronized { get; set; }
+
         public void AddBuffer(TBuffer buffer)
         {
             _Buffers.Add(buffer);
@@ -47,6 +61,11 @@ namespace VALMEBEX.IceLink
         /// Duration in milliseconds.
         /// </summary>
         public double Duration { get; set; }
+
+        public AudioBuffer Buffer
+        {
+            get { return LastBuffer; }
+        }
 
         public AudioFrame Clone()
         {

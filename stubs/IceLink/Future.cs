@@ -48,6 +48,30 @@ namespace VALMEBEX.IceLink
             return this;
         }
 
+        public Future<T> Then(Action1<T> resolveCallback)
+        {
+            return Then(resolveCallback, null);
+        }
+
+        /// <summary>
+        /// Blocks until the future is settled; returns the result or throws the failure.
+        /// </summary>
+        public T WaitForPromise()
+        {
+            lock (_Lock)
+            {
+                while (State == FutureState.Pending)
+                {
+                    Monitor.Wait(_Lock);
+                }
+            }
+            if (State == FutureState.Failure)
+            {
+                throw Exception;
+            }
+            return Result;
+        }
+
         protected bool Settle(T result, Exception exception)
         {
             Action1<T> onResolve;
@@ -65,6 +89,7 @@ namespace VALMEBEX.IceLink
                 onReject = _OnReject;
                 _OnResolve = null;
                 _OnReject = null;
+                Monitor.PulseAll(_Lock);
             }
             if (exception == null)
             {
@@ -91,6 +116,38 @@ namespace VALMEBEX.IceLink
         public bool Reject(Exception exception)
         {
             return Settle(default(T), exception ?? new Exception("Promise rejected."));
+        }
+
+        /// <summary>
+        /// Runs the callback now; the future resolves when it returns and rejects when it throws.
+        /// </summary>
+        public static Future<T> Wrap(Action0 callback)
+        {
+            var promise = new Promise<T>();
+            try
+            {
+                callback();
+                promise.Resolve(default(T));
+            }
+            catch (Exception ex)
+            {
+                promise.Reject(ex);
+            }
+            return promise;
+        }
+
+        public static Future<T> ResolveNow(T result)
+        {
+            var promise = new Promise<T>();
+            promise.Resolve(result);
+            return promise;
+        }
+
+        public static Future<T> RejectNow(Exception exception)
+        {
+            var promise = new Promise<T>();
+            promise.Reject(exception);
+            return promise;
         }
 
         /// <summary>

@@ -93,7 +93,12 @@ namespace VALMEBEX.IceLink
 
         protected abstract void DoProcessFrame(TFrame frame, TBuffer inputBuffer);
 
-        protected void RaiseFrame(TFrame frame)
+        /// <summary>
+        /// Keeps the bitrate from following the network's estimate.
+        /// </summary>
+        public bool StaticOutputBitrate { get; set; }
+
+        protected virtual void RaiseFrame(TFrame frame)
         {
             OnRaiseFrame?.Invoke(frame);
         }
@@ -308,6 +313,19 @@ namespace VALMEBEX.IceLink
 
     public abstract class VideoSink : MediaPipe<VideoFormat, VideoFrame, VideoBuffer>
     {
+        /// <summary>
+        /// While set, frames are dropped.
+        /// </summary>
+        public bool Deactivated { get; set; }
+
+        public override void ProcessFrame(VideoFrame frame)
+        {
+            if (!Deactivated)
+            {
+                base.ProcessFrame(frame);
+            }
+        }
+
         protected VideoSink(VideoFormat inputFormat)
             : base(inputFormat, null)
         {
@@ -387,14 +405,16 @@ namespace VALMEBEX.IceLink
 
         public abstract Future<SourceInput[]> GetInputs();
 
+        public MediaSourceState State { get; private set; }
+
         public Future<object> Start()
         {
-            return DoStart();
+            return MediaSource.Run(DoStart, s => State = s, MediaSourceState.Starting, MediaSourceState.Started);
         }
 
         public Future<object> Stop()
         {
-            return DoStop();
+            return MediaSource.Run(DoStop, s => State = s, MediaSourceState.Stopping, MediaSourceState.Stopped);
         }
 
         protected abstract Future<object> DoStart();
@@ -449,6 +469,186 @@ namespace VALMEBEX.IceLink
         public Rectangle Region
         {
             get { return Config.Region; }
+        }
+    }
+}
+
+namespace VALMEBEX.IceLink
+{
+    public enum MediaSourceState
+    {
+        New,
+        Starting,
+        Started,
+        Stopping,
+        Stopped
+    }
+
+    internal static class MediaSource
+    {
+        /// <summary>
+        /// Runs a start or stop and sets the state before, on success and (to Stopped) on failure.
+        /// </summary>
+        public static Future<object> Run(Function0<Future<object>> run, Action1<MediaSourceState> setState, MediaSourceState pending, MediaSourceState done)
+        {
+            setState(pending);
+            return run().Then(r => setState(done), e => setState(MediaSourceState.Stopped));
+        }
+    }
+
+    public class SinkOutput
+    {
+        public SinkOutput(string id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        public string Id { get; private set; }
+
+        public string Name { get; private set; }
+    }
+
+    /// <summary>
+    /// A capturer of audio; its frames go to the encoders of the local media.
+    /// </summary>
+    public abstract class AudioSource : MediaPipe<AudioFormat, AudioFrame, AudioBuffer>, IAudioOutput
+    {
+        protected AudioSource(AudioFormat outputFormat)
+            : base(null, outputFormat)
+        {
+        }
+
+        AudioConfig IAudioOutput.Config
+        {
+            get { return OutputFormat.Config; }
+        }
+
+        public SourceInput Input { get; set; }
+
+        /// <summary>
+        /// Gain applied by the source, 1 for none.
+        /// </summary>
+        public double Volume { get; set; } = 1.0;
+
+        public MediaSourceState State { get; private set; }
+
+        public abstract Future<SourceInput[]> GetInputs();
+
+        /// <summary>
+        /// Takes the input for the next start.
+        /// </summary>
+        public Future<object> ChangeInput(SourceInput input)
+        {
+            Input = input;
+            return Promise<object>.ResolveNow(null);
+        }
+
+        public Future<object> Start()
+        {
+            return MediaSource.Run(DoStart, s => State = s, MediaSourceState.Starting, MediaSourceState.Started);
+        }
+
+        public Future<object> Stop()
+        {
+            return MediaSource.Run(DoStop, s => State = s, MediaSourceState.Stopping, MediaSourceState.Stopped);
+        }
+
+        protected abstract Future<object> DoStart();
+
+        protected abstract Future<object> DoStop();
+
+        /// <summary>
+        /// Milliseconds of 16-bit audio in the output format.
+        /// </summary>
+        protected double CalculateDuration(int dataLength)
+        {
+            return (double)dataLength / (2 * OutputFormat.ChannelCount) * 1000 / OutputFormat.ClockRate;
+        }
+
+        protected override void DoProcessFrame(AudioFrame frame, AudioBuffer inputBuffer)
+        {
+        }
+    }
+
+    /// <summary>
+    /// A renderer of audio.
+    /// </summary>
+    public abstract class AudioSink : MediaPipe<AudioFormat, AudioFrame, AudioBuffer>
+    {
+        protected AudioSink(AudioFormat inputFormat)
+            : base(inputFormat, null)
+        {
+        }
+
+        /// <summary>
+        /// While set, frames are dropped.
+        /// </summary>
+        public bool Deactivated { get; set; }
+
+        public SinkOutput Output { get; set; }
+
+        public virtual Future<SinkOutput[]> GetOutputs()
+        {
+            return Promise<SinkOutput[]>.ResolveNow(new SinkOutput[0]);
+        }
+
+        public override void ProcessFrame(AudioFrame frame)
+        {
+            if (!Deactivated)
+            {
+                base.ProcessFrame(frame);
+            }
+        }
+    }
+
+    public class VideoConfig
+    {
+        public VideoConfig(int width, int height, double frameRate)
+        {
+            Width = width;
+            Height = height;
+            FrameRate = frameRate;
+        }
+
+        public int Width { get; private set; }
+
+        public int Height { get; private set; }
+
+        public double FrameRate { get; private set; }
+    }
+
+    /// <summary>
+    /// A video source that raises no frames, for a call without a camera.
+    /// </summary>
+    public class NullVideoSource : VideoSource
+    {
+        public NullVideoSource(VideoFormat outputFormat, VideoConfig config)
+            : base(outputFormat)
+        {
+            Config = config;
+        }
+
+        public VideoConfig Config { get; private set; }
+
+        public override string Label
+        {
+            get { return "Null Video Source"; }
+        }
+
+        public override Future<SourceInput[]> GetInputs()
+        {
+            return Promise<SourceInput[]>.ResolveNow(new SourceInput[0]);
+        }
+
+        protected override Future<object> DoStart()
+        {
+            return Promise<object>.ResolveNow(null);
+        }
+
+        protected override Future<object> DoStop()
+        {
+            return Promise<object>.ResolveNow(null);
         }
     }
 }

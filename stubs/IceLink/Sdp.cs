@@ -1,5 +1,5 @@
 // Stand-in for the IceLink core library (media engine, not served): SDP text in and out (RFC 4566), with the
-// rtpmap, fmtp and ptime attributes understood and every other line kept as it was.
+// rtpmap, fmtp, ptime, mid and candidate attributes understood and every other line kept as it was.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +13,9 @@ namespace VALMEBEX.IceLink.Sdp
         Unknown,
         RtpMap,
         FormatParameters,
-        PacketTime
+        PacketTime,
+        MediaStreamId,
+        Candidate
     }
 
     /// <summary>
@@ -23,7 +25,7 @@ namespace VALMEBEX.IceLink.Sdp
     {
         private readonly string _Value;
 
-        protected Attribute(string name, string value)
+        public Attribute(string name, string value)
         {
             Name = name;
             _Value = value;
@@ -68,6 +70,15 @@ namespace VALMEBEX.IceLink.Sdp
                     if (space > 0 && int.TryParse(value.Substring(0, space), out number))
                     {
                         return new FormatParametersAttribute(number, value.Substring(space + 1));
+                    }
+                    break;
+                case "mid":
+                    return new MediaStreamIdAttribute(value);
+                case "candidate":
+                    var candidate = Ice.CandidateAttribute.ParseValue(value);
+                    if (candidate != null)
+                    {
+                        return candidate;
                     }
                     break;
                 case "ptime":
@@ -149,6 +160,30 @@ namespace VALMEBEX.IceLink.Sdp
     }
 
     /// <summary>
+    /// "a=mid:&lt;identification-tag&gt;" (RFC 5888).
+    /// </summary>
+    public class MediaStreamIdAttribute : Attribute
+    {
+        public MediaStreamIdAttribute(string identificationTag)
+            : base("mid", null)
+        {
+            IdentificationTag = identificationTag;
+        }
+
+        public override AttributeType AttributeType
+        {
+            get { return AttributeType.MediaStreamId; }
+        }
+
+        public string IdentificationTag { get; private set; }
+
+        protected override string Value
+        {
+            get { return IdentificationTag; }
+        }
+    }
+
+    /// <summary>
     /// The "m=&lt;media&gt; &lt;port&gt; &lt;proto&gt; &lt;fmt ...&gt;" line.
     /// </summary>
     public class Media
@@ -204,6 +239,31 @@ namespace VALMEBEX.IceLink.Sdp
         public void AddMediaAttribute(Attribute attribute)
         {
             _MediaAttributes.Add(attribute);
+        }
+
+        public bool RemoveMediaAttribute(Attribute attribute)
+        {
+            return _MediaAttributes.Remove(attribute);
+        }
+
+        public bool IsAudio
+        {
+            get { return Media.MediaType == "audio"; }
+        }
+
+        public bool IsVideo
+        {
+            get { return Media.MediaType == "video"; }
+        }
+
+        public Ice.CandidateAttribute[] GetCandidateAttributes()
+        {
+            return _MediaAttributes.OfType<Ice.CandidateAttribute>().ToArray();
+        }
+
+        public MediaStreamIdAttribute GetMediaStreamIdentifierAttribute()
+        {
+            return _MediaAttributes.OfType<MediaStreamIdAttribute>().FirstOrDefault();
         }
 
         internal void AddLine(string line)
@@ -291,6 +351,16 @@ namespace VALMEBEX.IceLink.Sdp
     {
         private readonly List<string> _SessionLines = new List<string>();
         private readonly List<MediaDescription> _MediaDescriptions = new List<MediaDescription>();
+
+        internal void AddSessionLine(string line)
+        {
+            _SessionLines.Add(line);
+        }
+
+        internal void AddMediaDescription(MediaDescription mediaDescription)
+        {
+            _MediaDescriptions.Add(mediaDescription);
+        }
 
         public MediaDescription[] MediaDescriptions
         {
@@ -393,6 +463,73 @@ namespace VALMEBEX.IceLink.Sdp.Rtp
                 return null;
             }
             return new MapAttribute(payloadType, encoding[0], clockRate, encoding.Length > 2 ? encoding[2] : null);
+        }
+    }
+}
+
+namespace VALMEBEX.IceLink.Sdp.Ice
+{
+    /// <summary>
+    /// "a=candidate:&lt;foundation&gt; &lt;component&gt; &lt;transport&gt; &lt;priority&gt; &lt;address&gt; &lt;port&gt; typ &lt;type&gt; [...]" (RFC 8839).
+    /// </summary>
+    public class CandidateAttribute : Attribute
+    {
+        public CandidateAttribute(string foundation, int componentId, string protocol, long priority, string connectionAddress, int port, string candidateType, string extensions)
+            : base("candidate", null)
+        {
+            Foundation = foundation;
+            ComponentId = componentId;
+            Protocol = protocol;
+            Priority = priority;
+            ConnectionAddress = connectionAddress;
+            Port = port;
+            CandidateType = candidateType;
+            Extensions = extensions;
+        }
+
+        public override AttributeType AttributeType
+        {
+            get { return AttributeType.Candidate; }
+        }
+
+        public string Foundation { get; private set; }
+
+        public int ComponentId { get; private set; }
+
+        public string Protocol { get; private set; }
+
+        public long Priority { get; set; }
+
+        public string ConnectionAddress { get; private set; }
+
+        public int Port { get; private set; }
+
+        public string CandidateType { get; private set; }
+
+        /// <summary>
+        /// What follows the type (raddr, rport, generation, ...), or null.
+        /// </summary>
+        public string Extensions { get; private set; }
+
+        protected override string Value
+        {
+            get
+            {
+                return string.Join(" ", Foundation, ComponentId.ToString(CultureInfo.InvariantCulture), Protocol, Priority.ToString(CultureInfo.InvariantCulture),
+                    ConnectionAddress, Port.ToString(CultureInfo.InvariantCulture), "typ", CandidateType) + (Extensions == null ? string.Empty : " " + Extensions);
+            }
+        }
+
+        internal static CandidateAttribute ParseValue(string value)
+        {
+            var parts = (value ?? string.Empty).Split(new[] { ' ' }, 9, StringSplitOptions.RemoveEmptyEntries);
+            int componentId, port;
+            long priority;
+            if (parts.Length < 8 || parts[6] != "typ" || !int.TryParse(parts[1], out componentId) || !long.TryParse(parts[3], out priority) || !int.TryParse(parts[5], out port))
+            {
+                return null;
+            }
+            return new CandidateAttribute(parts[0], componentId, parts[2], priority, parts[4], port, parts[7], parts.Length > 8 ? parts[8] : null);
         }
     }
 }
