@@ -4,10 +4,11 @@ using System.Windows.Forms;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence;
-using CALBEREL.XPhone.Configuration;
+#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Views;
+#endif
 using System.Threading.Tasks;
 using CALBEREL.Atlas.TPL;
 
@@ -45,7 +46,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 {
                     Logger.WARNING(ex);
                 }
-                return ATConnectionState.Undefined;
+                return ATConnectionState.NotConnected;
             } 
         }
         public AUPClient UserPresenceClient 
@@ -99,6 +100,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             try
             {
                 InitClientConnection(a_syncForm);
+#if XPHONE_SETTINGS_DIALOG
                 IConfigurationDialog setupDialog = new CALBEREL.XPhone.Views.ConfigurationDialog()
                 {
                     Model = new XPhone.Model.XPhoneClient(ClientConnector.Unity)
@@ -107,6 +109,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 // Modal dialog owned by the sync form's window handle, so this call blocks until
                 // the dialog is closed.
                 setupDialog.ShowDialog(ConfigurationOption.ForFeatures, a_syncForm.Handle);
+#endif
                 return true;
             }
             catch (Exception ex)

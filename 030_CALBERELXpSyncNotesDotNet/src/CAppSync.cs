@@ -63,7 +63,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 // The worker thread is set to STA before Start, because it may host Windows Forms
                 // UI or apartment-bound COM objects. SetApartmentState has no effect once the
                 // thread has started.
-                var t = new Thread(() => { ModSync.StartSync(EnCALBERELGroupWareSyncFlags.SILENT, null, true); });
+                var t = new Thread(() => { ModSync.StartSync(EnCALBERELGroupWareSyncFlags.NoUI, null, true); });
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
             }
@@ -79,7 +79,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             {
                 Log.Write.INFO("Begin");
 
-                var t = new Thread(() => { ModSync.StartSync(EnCALBERELGroupWareSyncFlags.SHOW_UI, "ShowWithStartAutoSync", true); });
+                var t = new Thread(() => { ModSync.StartSync(EnCALBERELGroupWareSyncFlags.ShowUI, "ShowWithStartAutoSync", true); });
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
             }
@@ -185,7 +185,7 @@ namespace CALBEREL.XpSyncNotesDotNet
         {
             try
             {
-                ModSync.StartSync(EnCALBERELGroupWareSyncFlags.NOTHING, "ShowWithStartAutoSync", true);
+                ModSync.StartSync(EnCALBERELGroupWareSyncFlags.Empty, "ShowWithStartAutoSync", true);
             }
             catch (Exception exc)
             {
@@ -252,7 +252,7 @@ namespace CALBEREL.XpSyncNotesDotNet
         /// </summary>
         public EnCALBERELGroupWareSyncFlags Update([In] EnCALBERELGroupWareSyncFlags a_flagsAdd, [In] EnCALBERELGroupWareSyncFlags a_flagsRemove, [In] object a_options)
         {
-            return EnCALBERELGroupWareSyncFlags.NOTHING;
+            return EnCALBERELGroupWareSyncFlags.Empty;
         }
 
         public void GetInfo([In, Out] ref EnCALBERELGroupWareSync a_client, [In, Out] ref string a_name, [In, Out] ref string a_description)

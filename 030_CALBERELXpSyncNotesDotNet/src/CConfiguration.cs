@@ -225,16 +225,16 @@ namespace CALBEREL.XpSyncNotesDotNet
                 _syncDays = _config.GroupWareSyncDays;
                 // A missing default pattern makes this throw before any flag below is read.
                 _defaultProfileGuid = _config.GroupWareDefaultPattern.Guid.ToString();
-                _groupwareSyncEnabled = _config.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.Native;
-                _appointmentsWithProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedNoteIfPattern) == AUPGroupWareFlags.SyncedNoteIfPattern;
-                _appointmentsWithProfileAsDefault = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedToDefaultPattern) == AUPGroupWareFlags.SyncedToDefaultPattern;
-                _appointmentsWithoutProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedNoPattern) == AUPGroupWareFlags.SyncedNoPattern;
-                _appointmentsWithProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedInboxNoteIfPattern) == AUPGroupWareFlags.SyncedInboxNoteIfPattern;
-                _appointmentsWithProfileAsDefaultRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedInboxWithDefaultPattern) == AUPGroupWareFlags.SyncedInboxWithDefaultPattern;
-                _appointmentsWithoutProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedInboxNoPattern) == AUPGroupWareFlags.SyncedInboxNoPattern;
-                _noOwnSubject = (_config.GroupWareFlags & AUPGroupWareFlags.CensorSelfSubject) == AUPGroupWareFlags.CensorSelfSubject;
-                _noReceivedSubject = (_config.GroupWareFlags & AUPGroupWareFlags.CensorInboxSubject) == AUPGroupWareFlags.CensorInboxSubject;
-                _withConfidentialSubject = (_config.GroupWareFlags & AUPGroupWareFlags.SyncedWithConfidential) == AUPGroupWareFlags.SyncedWithConfidential;
+                _groupwareSyncEnabled = _config.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.SyncWithMapiOrNotes;
+                _appointmentsWithProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns) == AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns;
+                _appointmentsWithProfileAsDefault = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault) == AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault;
+                _appointmentsWithoutProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns) == AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns;
+                _appointmentsWithProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns) == AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns;
+                _appointmentsWithProfileAsDefaultRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault) == AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault;
+                _appointmentsWithoutProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns) == AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns;
+                _noOwnSubject = (_config.GroupWareFlags & AUPGroupWareFlags.NoOwnSubject) == AUPGroupWareFlags.NoOwnSubject;
+                _noReceivedSubject = (_config.GroupWareFlags & AUPGroupWareFlags.NoReceivedSubject) == AUPGroupWareFlags.NoReceivedSubject;
+                _withConfidentialSubject = (_config.GroupWareFlags & AUPGroupWareFlags.WithConfidentialSubject) == AUPGroupWareFlags.WithConfidentialSubject;
 
                 foreach (AUPAppointmentPattern pattern in aupClient.AppointmentPatterns)
                 {

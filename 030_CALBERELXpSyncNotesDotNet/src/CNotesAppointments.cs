@@ -81,7 +81,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             }
             catch (Exception ex)
             {
-                Logger.WARNING(ex, null, ATLogLevel.WARNING);
+                Logger.WARNING(ex, null, ATLogLevel.Warning);
             }
         }
 
@@ -114,7 +114,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             }
             catch (Exception ex)
             {
-                Logger.WARNING(ex, null, ATLogLevel.WARNING);
+                Logger.WARNING(ex, null, ATLogLevel.Warning);
             }
             // Any failure while building the list yields null rather than an exception; callers
             // must handle null.
@@ -408,8 +408,8 @@ namespace CALBEREL.XpSyncNotesDotNet
                 CalendarAppointmentListData calendarAppointmentListData = new CalendarAppointmentListData()
                 {
                     SourceOrigin = "Notes",
-                    SyncMethod = CalendarSyncMethod.all,
-                    SyncSource = CalendarSyncSource.Agent,
+                    SyncMethod = CalendarSyncMethod.Client,
+                    SyncSource = CalendarSyncSource.Notes,
                     Version = 1,
                     UserGuid = userGuid,
                     SyncStartTime = DateTime.Now.Date.ToUniversalTime(),
@@ -584,7 +584,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 if (sUserAbbreviatedName.Equals(sChairAbbreviatedName))
                 {
                     // User is chair of the appointment -> responseOrganized
-                    responseState = eCalendarResponseState.responseOrganized;
+                    responseState = eCalendarResponseState.Organized;
                     if (bIsMeeting)
                     {
                         appointmentStateFlags = asfMeeting;
@@ -601,7 +601,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 }
                 else
                 {
-                    responseState = eCalendarResponseState.responseAccepted;
+                    responseState = eCalendarResponseState.Accepted;
                     if (bIsMeeting)
                     {
                         // Received meetings get both flags, 1 | 2 = 3; a plain appointment keeps 0

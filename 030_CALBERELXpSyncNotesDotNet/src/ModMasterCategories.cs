@@ -2,7 +2,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.XpSyncNotesDotNet.CalendarListing;
-using CALBEREL.XpSyncNotesDotNet.Generic;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -394,7 +393,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 Logger.INFO("Lade Status-List");
                 foreach (AUPAppointmentStatus _status in a_statusCollection)
                 {
-                    if (Convert.ToInt32(_status.Flags & AUPStatusFlags.AUP_STATUS_FLAG_EN_OUTOFOFFICE) == 0)
+                    if (Convert.ToInt32(_status.Flags & AUPStatusFlags.Away) == 0)
                     {
                         _retVal.Add(_status.StatusGuid);
                     }

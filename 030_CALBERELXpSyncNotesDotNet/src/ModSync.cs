@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using CALBEREL.XpSyncNotesDotNet.COM_Server;
-using CALBEREL.XPhone.Configuration;
 
 namespace CALBEREL.XpSyncNotesDotNet
 {
@@ -108,6 +107,8 @@ namespace CALBEREL.XpSyncNotesDotNet
                         // not be touched from this thread.
                         this.SyncForm.Invoke((MethodInvoker)(() => this.SyncForm.SetCaptions(true, false)));
                     }
+
+                    this.StartSynchronization(closeWhenFinished, true);
                 }
                 else if (Convert.ToString(a_options) == "ShowWithStartAutoSync")
                 {
@@ -136,9 +137,9 @@ namespace CALBEREL.XpSyncNotesDotNet
 
                     Log.Write.INFO("SyncForm loaded complete");
                 }
-                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Handle)
+                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.ShowUI)
                 {
-                    ModSynchronizerBase.Logger.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Handle));
+                    ModSynchronizerBase.Logger.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.ShowUI));
                     System.Threading.Thread syncFormThread = new System.Threading.Thread((System.Threading.ThreadStart)(() => ModSync.RunSyncForm()))
                     {
                         IsBackground = false
@@ -153,9 +154,9 @@ namespace CALBEREL.XpSyncNotesDotNet
                     this.StartSynchronization(closeWhenFinished, true);
                     ModSynchronizerBase.Logger.INFO("SyncForm loaded complete");
                 }
-                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Interactive)
+                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.ShowExistingUI)
                 {
-                    ModSynchronizerBase.Logger.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Interactive));
+                    ModSynchronizerBase.Logger.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.ShowExistingUI));
 
                     // Interactive only shows the form and fires Started; it never calls
                     // StartSynchronization here.
@@ -165,9 +166,9 @@ namespace CALBEREL.XpSyncNotesDotNet
                     this.FireOnStarted(a_flags, a_options);
                     Log.Write.INFO("FireOnStarted complete");
                 }
-                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Idle)
+                else if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.NoUI)
                 {
-                    Log.Write.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Idle));
+                    Log.Write.INFO(string.Format("StartSync via COM, flags={0} ...", (object)CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.NoUI));
 
                     this.SyncForm.SetVisibleSafe(false);
 
@@ -182,7 +183,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 ModSynchronizerBase.Logger.INFO("... done (StartSync)!");
                 // In idle mode no window should remain, so the form is closed once the synchronous
                 // run returns; failures while closing are ignored.
-                if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Idle && !this.SyncForm.IsDisposed)
+                if (a_flags == CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.NoUI && !this.SyncForm.IsDisposed)
                 {
                     try
                     {

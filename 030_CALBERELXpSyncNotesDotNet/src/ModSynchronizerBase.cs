@@ -11,10 +11,8 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.XPhoneConnector;
-using CALBEREL.XPhone.Common.Extensions;
-using CALBEREL.XPhone.Configuration;
 using CALBEREL.XpSyncNotesDotNet.CalendarListing;
-using CALBEREL.XPhone.Classes;
+using CALBEREL.Atlas.ClientConfig;
 
 namespace CALBEREL.XpSyncNotesDotNet
 {
@@ -119,7 +117,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             {
                 // A missing client or one that throws on State is reported as Closed.
                 if (_aupClient == null)
-                    return ATConnectionState.Closed;
+                    return ATConnectionState.NotConnected;
 
                 try
                 {
@@ -129,7 +127,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 {
                     Logger.WARNING(e);
                 }
-                return ATConnectionState.Closed;
+                return ATConnectionState.NotConnected;
             }
         }
 
@@ -572,17 +570,17 @@ namespace CALBEREL.XpSyncNotesDotNet
             string sLangID = "";
             string sRegistryHkcu64 = @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID";
 
-            if (RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID") != null)
+            if (CCHelper.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID") != null)
             {
-                sLangID = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID").ToString();
+                sLangID = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID").ToString();
             }
 
             sRegistryHkcu64 = @"Software\CALBEREL\XPhone50\Localization\LangID";
             if (string.IsNullOrEmpty(sLangID))
             {
-                if (RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID") != null)
+                if (CCHelper.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID") != null)
                 {
-                    sLangID = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID").ToString();
+                    sLangID = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, sRegistryHkcu64, "LangID").ToString();
                 }
             }
 

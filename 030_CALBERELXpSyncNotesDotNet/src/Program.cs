@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using CALBEREL.XpSyncNotesDotNet.COM_Server;
-using CALBEREL.XPhone.Configuration;
 
 namespace CALBEREL.XpSyncNotesDotNet
 {

@@ -33,7 +33,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 {
                     Logger.WARNING(ex);
                 }
-                return ATConnectionState.Disconnected;
+                return ATConnectionState.NotConnected;
             }
         }
         public ATClientVersionInfo ClientVersion
@@ -48,7 +48,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 {
                     Logger.WARNING(ex);
                 }
-                return ATClientVersionInfo.XPhoneEnPro;
+                return ATClientVersionInfo.Unknown;
             }
         }
         public ATGuid UserGuid
@@ -132,7 +132,7 @@ namespace CALBEREL.XpSyncNotesDotNet
 
                     // Attach must precede UpdateAppointments2 and Detach must follow it. If the
                     // update throws, Detach is skipped and only disposal of the wrapper runs.
-                    client.Interface.Attach();
+                    client.Interface.Attach(null, false, false);
                     client.Interface.UpdateAppointments2(a_data);
                     client.Interface.Detach();
                 }

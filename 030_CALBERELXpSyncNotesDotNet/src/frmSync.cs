@@ -69,7 +69,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 // The one button toggles: it stops a running sync or starts a new one.
                 if (ModSync.IsSyncRunning)
                 {
-                    ModSync.StopSync();
+                    ModSync.StopSync(null);
                     Invoke(new MethodInvoker(() =>
                         {
                             SetCaptions(true);
@@ -100,7 +100,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                     }
                     else
                     {
-                        ModSync.StartSynchronization(_closeWhenFinished);                        
+                        ModSync.StartSynchronization(_closeWhenFinished, true);                        
                     }
                 }
             }

@@ -96,16 +96,16 @@ namespace CALBEREL.XpNotesCOMClient
                 // The moderator is the only member at creation and is added as Registered, and
                 // merging later keeps Registered members. The four master-data numbers are offered
                 // as possible caller numbers in this order.
-                ATTSetupConferenceMember member = new ATTSetupConferenceMember(null, userid, ATTSetupConferenceUser.Registered, null, null, null);
+                ATTSetupConferenceMember member = new ATTSetupConferenceMember(null, userid, ATTSetupConferenceUser.XPhoneOwner, null, null, null);
                 member.PossibleFromNumbers.Add(new ATTCallNumber(CConfiguration.Instance.UserSettings.MasterData.TelephoneNumber));
                 member.PossibleFromNumbers.Add(new ATTCallNumber(CConfiguration.Instance.UserSettings.MasterData.MobileTelephoneNumber));
                 member.PossibleFromNumbers.Add(new ATTCallNumber(CConfiguration.Instance.UserSettings.MasterData.HomeOfficeNumber));
                 member.PossibleFromNumbers.Add(new ATTCallNumber(CConfiguration.Instance.UserSettings.MasterData.HomePhoneNumber));
 
                 Log.Cti.TRACE("Create ATTSetupConference");
-                ATTSetupConference conference = new ATTSetupConference(members: null);
-                conference.SendMailFlags = ATTSetupConferenceSendMail.iCal;
-                conference.Sender = ATTSetupConferenceSender.CallSimulation;
+                ATTSetupConference conference = new ATTSetupConference(a_members: null);
+                conference.SendMailFlags = ATTSetupConferenceSendMail.Neither;
+                conference.Sender = ATTSetupConferenceSender.EmailClient;
                 // The start is set to now only as a placeholder; the end is one hour after it, for
                 // example 10:00 UTC gives 11:00 UTC, until the mail code overwrites both.
                 conference.StartTime = DateTime.UtcNow;
@@ -200,7 +200,7 @@ namespace CALBEREL.XpNotesCOMClient
                 {
                     // Every address is wrapped as a mail URI, so the UserId comparisons below only
                     // match members whose UserId was built with the same kind.
-                    emailUriList.Add(new ATUri(emailAddress, ATUri.UriKind.Mail));
+                    emailUriList.Add(new ATUri(emailAddress, ATUri.UriKind.Mailto));
                 }
                 
                 // check if algorithm is required
@@ -211,7 +211,7 @@ namespace CALBEREL.XpNotesCOMClient
                 List<ATTSetupConferenceMember> originalMembers = a_conference.Members.ToList();
 
                 // delete all without moderator
-                a_conference.Members.RemoveAll(a_x => a_x.User != ATTSetupConferenceUser.Registered);
+                a_conference.Members.RemoveAll(a_x => a_x.User != ATTSetupConferenceUser.XPhoneOwner);
 
                 // add 
                 foreach (ATUri emailUri in emailUriList)
@@ -223,7 +223,7 @@ namespace CALBEREL.XpNotesCOMClient
                     if (!a_conference.Members.Any(a_member => a_member.UserId.Equals(emailUri) || (a_member.EmailAddresses != null && a_member.EmailAddresses.Contains(emailUri))))
                     {
                         // find role in orginal members
-                        ATTSetupConferenceMember originalMember = originalMembers.Find(a_member => a_member.User != ATTSetupConferenceUser.Registered &&
+                        ATTSetupConferenceMember originalMember = originalMembers.Find(a_member => a_member.User != ATTSetupConferenceUser.XPhoneOwner &&
                             (a_member.UserId.Equals(emailUri) || (a_member.EmailAddresses != null && a_member.EmailAddresses.Contains(emailUri))));
 
                         if (originalMember != null)
@@ -235,8 +235,8 @@ namespace CALBEREL.XpNotesCOMClient
                         {
                             // create member with role "included"
                             ATTSetupConferenceMember item = new ATTSetupConferenceMember(
-                                userId: null,
-                                user: ATTSetupConferenceUser.Included);
+                                a_userId: null,
+                                a_user: ATTSetupConferenceUser.External);
                             item.DisplayName = emailUri.Value;
                             item.UserId = emailUri;
                             a_conference.Members.Add(item);
@@ -281,7 +281,7 @@ namespace CALBEREL.XpNotesCOMClient
                 {
                     // Registered members are exempt, which matches MergeMembersInConference
                     // keeping them whatever the address list holds.
-                    if (member.User != ATTSetupConferenceUser.Registered &&
+                    if (member.User != ATTSetupConferenceUser.XPhoneOwner &&
                         !a_emailUriList.Any(a_emailUri => (member.UserId.Equals(a_emailUri) || (member.EmailAddresses != null && member.EmailAddresses.Contains(a_emailUri)))))
                     {
                         Log.Cti.TRACE(() => $"Member not found in emails -> merge members with emails\nMember: {MemberToLogString(member)} ");

@@ -1,10 +1,10 @@
 /*--------------------------------------------------------------------*/
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Events;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Utility;
 using System;
 using System.Reflection;
 
@@ -33,7 +33,7 @@ namespace CALBEREL.XpNotesCOMClient
     {
       // Queued settings changes arrive here, but this handler only logs the flags. The profile is
       // written by UpdateNotesProfileDocument, not by the queue.
-      Log.Common.TRACE("OBSOLETE OnDequeueEvent, UpdateNotesDone={0}, UpdateNotesRunning={1} -> exit",ATLogEventType.Trace,ATLogLevel.DEBUG,m_updateNotesDone,m_updateNotesRunning);
+      Log.Common.TRACE("OBSOLETE OnDequeueEvent, UpdateNotesDone={0}, UpdateNotesRunning={1} -> exit",m_updateNotesDone,m_updateNotesRunning);
     }
 
     /*----------------------------------------------------------------*/
@@ -55,7 +55,7 @@ namespace CALBEREL.XpNotesCOMClient
           // until the connector has opened and the first profile update has finished.
           m_instance=new CConfiguration();
           m_instance.Init();
-          Log.Common.TRACE("{0}", ATLogEventType.Trace, ATLogLevel.DEBUG, m_instance);
+          Log.Common.TRACE("{0}", m_instance);
           return m_instance;
         }
       }
@@ -100,7 +100,7 @@ namespace CALBEREL.XpNotesCOMClient
 
           Log.Common.TRACE("Create ClientConnector");
           // Silent mode with single sign-on, so no login dialog is shown to the Notes user.
-          ClientConnector            = ATClientConnector.CreateWithUcSingleSignOn<IXPhoneContract>(ConnectionDialogHandler.CreateWithNoParent(), silentMode:true);
+          ClientConnector            = ATClientConnector.CreateWithUcSingleSignOn<IXPhoneContract>(ConnectionDialogHandler.CreateWithNoParent(), a_automaticReconnect:true);
         }
         Log.Common.TRACE("Successfully created");
       }
@@ -133,14 +133,14 @@ namespace CALBEREL.XpNotesCOMClient
     /*----------------------------------------------------------------*/
     private void Init()
     {
-      Log.Common.TRACE("CConfiguration.Init: Begin, UpdateNotesDone={0}",ATLogEventType.Trace,ATLogLevel.DEBUG,m_updateNotesDone);
+      Log.Common.TRACE("CConfiguration.Init: Begin, UpdateNotesDone={0}",m_updateNotesDone);
 
       Log.Common.TRACE("Initialize UserSettings");
       try
       {
         // Only master data and common server sections are requested. These are the sections the
         // profile update reads.
-        UserSettings.Init(ClientConnector.Unity, CCUserSettings.InitFlag.MasterData | CCUserSettings.InitFlag.CommonServer);
+        UserSettings.Init(ClientConnector.Unity, CCUserSettings.InitFlag.Online | CCUserSettings.InitFlag.Synchronous);
         UserSettings.Start();
       }
       catch (Exception e)
@@ -162,7 +162,7 @@ namespace CALBEREL.XpNotesCOMClient
         CNotesCOMClient.LogException_Error(Log.Common,e,"Cannot initialize ClientConnector");
       }
       UpdateNotesProfileDocument("CConfiguration.Init");
-      Log.Common.TRACE("CConfiguration.Init: End {0}",ATLogEventType.Trace,ATLogLevel.DEBUG,this);
+      Log.Common.TRACE("CConfiguration.Init: End {0}",this);
     }
 
 /*--------------------------------------------------------------------*/
@@ -172,7 +172,7 @@ void OnUserSectionsChanged(object a_sender, PropertiesChangedEventArgs a_propert
   // sections are ignored.
   if (a_propertiesChangedEventArgs.ContainsAny(m_observedSections))
   {
-    Log.Common.TRACE("New settings arrived: {0}",ATLogEventType.Trace,ATLogLevel.DEBUG,UserSettings);
+    Log.Common.TRACE("New settings arrived: {0}",UserSettings);
     // Events are collected by the queue for m_queueCollectionTimeMin before OnDequeueEvents fires,
     // so a burst of changes yields one dequeue call.
     EventQueue.Enqueue(true);
@@ -182,7 +182,7 @@ void OnUserSectionsChanged(object a_sender, PropertiesChangedEventArgs a_propert
 /*--------------------------------------------------------------------*/
 internal void UpdateNotesProfileDocument(string a_src)
 {
-  Log.Common.TRACE("Source='{0}'",ATLogEventType.Trace,ATLogLevel.DEBUG,a_src);
+  Log.Common.TRACE("Source='{0}'",a_src);
   lock (m_muxEventQueue)
   {
     // Is called from different threads. Called the first time if CConfiguration is created.
@@ -193,7 +193,7 @@ internal void UpdateNotesProfileDocument(string a_src)
     }
     m_updateNotesRunning=true;
   }
-  Log.Common.TRACE("Update now: Source={0}, {1}",ATLogEventType.Trace,ATLogLevel.DEBUG,a_src,UserSettings);
+  Log.Common.TRACE("Update now: Source={0}, {1}",a_src,UserSettings);
   UpdateNotesProfileDocument();
   // UpdateNotesProfileDocument() catches every exception itself, so this reset always runs. The
   // flag cannot stay set and block all later updates.
@@ -209,7 +209,7 @@ internal void UpdateNotesProfileDocument(string a_src)
 /*--------------------------------------------------------------------*/
 private void UpdateNotesProfileDocument()
 {
-  Log.Common.TRACE("Begin: UpdateNotesDone={0}, {1}",ATLogEventType.Trace,ATLogLevel.DEBUG,m_updateNotesDone,UserSettings);
+  Log.Common.TRACE("Begin: UpdateNotesDone={0}, {1}",m_updateNotesDone,UserSettings);
   object session	        = null;
   object database         = null;
   object mailDatabase     = null;
@@ -220,7 +220,7 @@ private void UpdateNotesProfileDocument()
     // A local copy keeps every item below taken from the same settings object, even if the
     // property were reassigned during the update.
     CCUserSettings userSettings = UserSettings;
-    Log.Common.TRACE("User settings {0}",ATLogEventType.Trace,ATLogLevel.DEBUG,userSettings);
+    Log.Common.TRACE("User settings {0}",userSettings);
 
     // Until the server has delivered master data the guid is empty. Leaving here keeps an existing
     // profile from being overwritten with blank values.
@@ -263,7 +263,6 @@ private void UpdateNotesProfileDocument()
       throw new Exception("Cannot get or create profile document 'XPhoneConnectSettings' -> exit");
 
     Log.Common.TRACE("Replace settings in profile document 'XPhoneConnectSettings' for {0}, {1} / {2}"
-                             ,ATLogEventType.Trace,ATLogLevel.DEBUG
                              ,userSettings.MasterData.Guid.ToString()
                              ,(userSettings.MasterData.FirstName + " " + userSettings.MasterData.LastName).Trim()
                              ,userSettings.MasterData.AccountName);

@@ -14,12 +14,8 @@ using Microsoft.Win32;
 using CALBEREL.ControlCTI.XPhone;
 using CALBEREL.Component.contracts.ControlCTI;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Configuration;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Discovery;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Notification;
-using CALBEREL.Atlas.Office;
 using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.Telephony.Conference;
 
@@ -135,9 +131,9 @@ namespace CALBEREL.XpNotesCOMClient
 				Log.Cti.TRACE("Succeeded");
 				// The state is read before dialing, so the result reflects readiness at call time;
 				// this call also requires the remote part to run, unlike the search methods.
-				return clientState.HasFlag(ClientStateFlags.IF_READY) &&
-					   clientState.HasFlag(ClientStateFlags.IF_RUNNING) &&
-					   clientState.HasFlag(ClientStateFlags.IF_REMOTERUNNING);
+				return clientState.HasFlag(ClientStateFlags.ConnectedToServer) &&
+					   clientState.HasFlag(ClientStateFlags.ModelIsStarted) &&
+					   clientState.HasFlag(ClientStateFlags.TelephonyIsConnected);
 			}
 			catch (Exception ex)
 			{
@@ -198,8 +194,8 @@ namespace CALBEREL.XpNotesCOMClient
 				cti.In_DialOrSearch(a_search, false);
 
 				Log.Cti.TRACE("Succeeded");
-				return clientState.HasFlag(ClientStateFlags.IF_READY) &&
-					   clientState.HasFlag(ClientStateFlags.IF_RUNNING);
+				return clientState.HasFlag(ClientStateFlags.ConnectedToServer) &&
+					   clientState.HasFlag(ClientStateFlags.ModelIsStarted);
 			}
 			catch (Exception ex)
 			{
@@ -264,8 +260,8 @@ namespace CALBEREL.XpNotesCOMClient
 				cti.In_DialOrSearch(numberOrName, false);
 
 				Log.Cti.TRACE("Succeeded");
-				return clientState.HasFlag(ClientStateFlags.IF_READY) &&
-					   clientState.HasFlag(ClientStateFlags.IF_RUNNING);
+				return clientState.HasFlag(ClientStateFlags.ConnectedToServer) &&
+					   clientState.HasFlag(ClientStateFlags.ModelIsStarted);
 			}
 			catch (Exception ex)
 			{
@@ -365,8 +361,8 @@ namespace CALBEREL.XpNotesCOMClient
 
 				//Return
 				Log.Cti.TRACE("Succeeded");
-				return clientState.HasFlag(ClientStateFlags.IF_READY) &&
-					   clientState.HasFlag(ClientStateFlags.IF_RUNNING);
+				return clientState.HasFlag(ClientStateFlags.ConnectedToServer) &&
+					   clientState.HasFlag(ClientStateFlags.ModelIsStarted);
 			}
 			catch (Exception ex)
 			{
@@ -443,12 +439,12 @@ namespace CALBEREL.XpNotesCOMClient
 				ClientStateFlags clientState = cti.GetClientState();
 				Log.Cti.TRACE(String.Format("Open action dialog '{0}' clientState={1}", a_search, clientState));
 
-				cti.In_ActionDlg(a_caption, ToSearch4.None, new IntPtr(a_hwnd));
+				cti.In_ActionDlg(a_caption, ToSearch4.Contact, new IntPtr(a_hwnd));
 				Log.Cti.TRACE(String.Format("'{0}' succeeded", a_search));
 
-				return clientState.HasFlag(ClientStateFlags.IF_READY) &&
-					   clientState.HasFlag(ClientStateFlags.IF_RUNNING) &&
-					   clientState.HasFlag(ClientStateFlags.IF_REMOTERUNNING);
+				return clientState.HasFlag(ClientStateFlags.ConnectedToServer) &&
+					   clientState.HasFlag(ClientStateFlags.ModelIsStarted) &&
+					   clientState.HasFlag(ClientStateFlags.TelephonyIsConnected);
 			}
 			catch (Exception ex)
 			{
@@ -508,7 +504,7 @@ namespace CALBEREL.XpNotesCOMClient
 				}
 				// Creation needs a logged-on connector and a known user guid; each missing piece
 				// gives the same not-connected message to the caller.
-				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Logon)
+				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Connected)
 				{
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
@@ -597,7 +593,7 @@ namespace CALBEREL.XpNotesCOMClient
 					Log.Cti.ERROR(String.Format("Configuration={0} or ClientConnector is null", CConfiguration.Instance));
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
-				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Logon)
+				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Connected)
 				{
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
@@ -711,7 +707,7 @@ namespace CALBEREL.XpNotesCOMClient
 					Log.Cti.ERROR(String.Format("Configuration={0} or ClientConnector is null", CConfiguration.Instance));
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
-				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Logon)
+				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Connected)
 				{
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
@@ -836,7 +832,7 @@ namespace CALBEREL.XpNotesCOMClient
 		{
 			try
 			{
-				ATUri memberUri = new ATUri(a_emailAddress, ATUri.UriKind.EmailAddr_Ip);
+				ATUri memberUri = new ATUri(a_emailAddress, ATUri.UriKind.Mailto);
 
 				//Check if organizer email
 				if (a_currentMembers.Any(x => x.UserId.Equals(memberUri)))
@@ -1056,14 +1052,14 @@ namespace CALBEREL.XpNotesCOMClient
 					int memberCount1 = setupConf.Members.Count;
 					// RemoveAll counts every member listing this address, so the changed flag also
 					// covers removing several duplicates at once.
-					setupConf.Members.RemoveAll(x => x.EmailAddresses.Contains(new ATUri(members[0], ATUri.UriKind.EmailAddr_Ip)));
+					setupConf.Members.RemoveAll(x => x.EmailAddresses.Contains(new ATUri(members[0], ATUri.UriKind.Mailto)));
 					int memberCount2 = setupConf.Members.Count;
 					bConfChanged = (memberCount1 != memberCount2);
 				}
 				else
 				{
 					Log.Cti.TRACE(String.Format("Add member '{0}'", members[0]));
-					ATUri uri = new ATUri(members[0], ATUri.UriKind.EmailAddr_Ip);
+					ATUri uri = new ATUri(members[0], ATUri.UriKind.Mailto);
 					if (!setupConf.Members.Exists(x => x.EmailAddresses.Contains(uri)))
 					{
 						// New members from replies are added as external users with only the
@@ -1236,7 +1232,7 @@ namespace CALBEREL.XpNotesCOMClient
 					Log.Cti.ERROR(String.Format("Configuration={0} or ClientConnector is null", CConfiguration.Instance));
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
-				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Logon)
+				if (CConfiguration.Instance.ClientConnector.State != ATConnectionState.Connected)
 				{
 					throw new Exception(ResX.ConferenceServerNotConnected);
 				}
@@ -1313,7 +1309,7 @@ namespace CALBEREL.XpNotesCOMClient
 					{
 						if (setupConf.StartTime.Equals(startTime))
 						{
-							if (setupConf.ExpectedEndTime.Equals(endTime) && setupConf.Culture.TwoLetterISOLanguageName == lang.TwoLetterISOLanguageName && setupConf.Subject.Equals(subject) && setupConf.Sender == ATTSetupConferenceSender.Notes)
+							if (setupConf.ExpectedEndTime.Equals(endTime) && setupConf.Culture.TwoLetterISOLanguageName == lang.TwoLetterISOLanguageName && setupConf.Subject.Equals(subject) && setupConf.Sender == ATTSetupConferenceSender.EmailClient)
 							{
 								Log.Cti.TRACE("Conference not changed -> Do nothing");
 								return true;
@@ -1333,7 +1329,7 @@ namespace CALBEREL.XpNotesCOMClient
 				setupConf.ExpectedEndTime = endTime;
 				setupConf.Culture = lang;
 				setupConf.Subject = subject;
-				setupConf.Sender = ATTSetupConferenceSender.Notes;
+				setupConf.Sender = ATTSetupConferenceSender.EmailClient;
 				Conferencing.Update(setupConf);
 				CCalendarSync.Instance.Start("Appointment updated.\nUID=" + uid + "\nSubject=" + subject);
 				

@@ -29,7 +29,7 @@ namespace CALBEREL.XpNotesCOMClient
 		{
 			InitializeComponent();
 
-            this.Icon = System.Drawing.Icon.FromHandle(CALBEREL.XpNotesCOMClient.Resources.ResX.img_conferenceoptions.GetHicon());
+            this.Icon = System.Drawing.Icon.FromHandle(ResX.img_conferenceoptions.GetHicon());
 
 			conferenceObject = a_conference;
             

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Telephony.Conference;
-using CALBEREL.XpNotesCOMClient.Resources;
 using CALBEREL.XPhone.Enums;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -83,7 +82,7 @@ namespace CALBEREL.XpNotesCOMClient
                 }
 
                 // log all conference members in server object
-                Log.Cti.TRACE( () => "Conference members before opening dialog:\n" + CConferencing.MembersToLogString( m_conference ), ATLogEventType.Workflow );
+                Log.Cti.TRACE( () => "Conference members before opening dialog:\n" + CConferencing.MembersToLogString( m_conference ), ATLogEventType.Information );
 
 
                 m_members = new ObservableCollection<Member>();
@@ -91,7 +90,7 @@ namespace CALBEREL.XpNotesCOMClient
                 // its UserId, which SaveChanges uses to find it again in conference.Members.
                 foreach (ATTSetupConferenceMember member in m_conference.Members)
                 {
-                    if (member.User != ATTSetupConferenceUser.LINEPARTICIPANT)
+                    if (member.User != ATTSetupConferenceUser.External)
                     {
 
                         Member membertoadd = new Member();
@@ -104,7 +103,7 @@ namespace CALBEREL.XpNotesCOMClient
 
                         if (string.IsNullOrEmpty(member.DisplayName))
                         {
-                            if (member.UserId.Kind == CALBEREL.Atlas.ATUri.UriKind.mailto)
+                            if (member.UserId.Kind == CALBEREL.Atlas.ATUri.UriKind.Mailto)
                             {
                                 membertoadd.MemberName = ((object)member.UserId).ToString().Replace("mailto:", "");
                             }
@@ -126,7 +125,7 @@ namespace CALBEREL.XpNotesCOMClient
                         membertoadd.MemberEmail.Add(member.UserId);
 
                         // member is moderator
-                        if (member.User == ATTSetupConferenceUser.MODERATOR)
+                        if (member.User == ATTSetupConferenceUser.XPhoneModerator)
                         {
 							// Existing moderators are locked, so this dialog can only promote and
 							// never demote.
@@ -135,7 +134,7 @@ namespace CALBEREL.XpNotesCOMClient
                         }
                         
                         // member is organizer
-                        else if(member.User == ATTSetupConferenceUser.ORGANIZER)
+                        else if(member.User == ATTSetupConferenceUser.XPhoneOwner)
                         {
                             // The organizer counts as a moderator, is locked through IsOrganizer
                             // and gets a suffix on its name. Its DialInId becomes the shown
@@ -157,7 +156,7 @@ namespace CALBEREL.XpNotesCOMClient
                 if( Members != null )
                 { 
                     Log.Cti.TRACE( () => "Members in dialog:\n" +
-                        string.Join( "\n", Members.Select( x => string.Format( "{0} IsOrganizer:{1} IsModerator:{2} IsModeratorReadOnly:{3}", x.MemberName, x.IsOrganizer, x.IsModerator, x.IsModeratorReadOnly ) ).ToList() ), ATLogEventType.Workflow );
+                        string.Join( "\n", Members.Select( x => string.Format( "{0} IsOrganizer:{1} IsModerator:{2} IsModeratorReadOnly:{3}", x.MemberName, x.IsOrganizer, x.IsModerator, x.IsModeratorReadOnly ) ).ToList() ), ATLogEventType.Information );
                 }
 
                 RaisePropertyChanged( () => Members );
@@ -227,8 +226,8 @@ namespace CALBEREL.XpNotesCOMClient
 										if (memberToAdd != null)
 										{
 											// change participant to moderator
-											memberToAdd.User = ATTSetupConferenceUser.MODERATOR;
-											Log.Cti.TRACE(() => string.Format("Member '{0}' will get the role {1}\n{2}", memberToAdd.UserId, ATTSetupConferenceUser.MODERATOR, CConferencing.MemberToLogString(memberToAdd)), ATLogEventType.Workflow);
+											memberToAdd.User = ATTSetupConferenceUser.XPhoneModerator;
+											Log.Cti.TRACE(() => string.Format("Member '{0}' will get the role {1}\n{2}", memberToAdd.UserId, ATTSetupConferenceUser.XPhoneModerator, CConferencing.MemberToLogString(memberToAdd)), ATLogEventType.Information);
 										}
 									}
 								}
@@ -280,10 +279,10 @@ namespace CALBEREL.XpNotesCOMClient
 				{
 					if (m_notesProxy != null)
 					{
-						Log.Cti.TRACE(() => string.Format("Update conference DBGuid:{0} / Guid:{1} from MeetingOptions-Dialog", conference.DBGuid, conference.Guid), ATLogEventType.Workflow);
+						Log.Cti.TRACE(() => string.Format("Update conference DBGuid:{0} / Guid:{1} from MeetingOptions-Dialog", conference.DBGuid, conference.Guid), ATLogEventType.Information);
 
 						// log all conference members in client object
-						Log.Cti.TRACE(() => "Conference members before updating on server:\n" + CConferencing.MembersToLogString(conference), ATLogEventType.Workflow);
+						Log.Cti.TRACE(() => "Conference members before updating on server:\n" + CConferencing.MembersToLogString(conference), ATLogEventType.Information);
 
 						// The returned server object is only logged. m_conference is not replaced
 						// by it.
@@ -292,7 +291,7 @@ namespace CALBEREL.XpNotesCOMClient
 						if (conferenceAfter != null)
 						{
 							// log all conference members in server object
-							Log.Cti.TRACE(() => "Conference members after updating on server:\n" + CConferencing.MembersToLogString(conferenceAfter), ATLogEventType.Workflow);
+							Log.Cti.TRACE(() => "Conference members after updating on server:\n" + CConferencing.MembersToLogString(conferenceAfter), ATLogEventType.Information);
 
 						}
 					}

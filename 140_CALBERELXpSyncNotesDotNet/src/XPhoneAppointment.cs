@@ -1,6 +1,5 @@
 using System;
 using CALBEREL.Atlas;
-using CALBEREL.XPhone.Common;
 
 namespace CALBEREL.XpSyncNotesDotNet
 {

@@ -1,9 +1,11 @@
 // Stand-in for the Lotus Notes client's session (ProgID Notes.NotesSession; host automation object, not
 // served). What the real client reads from the user's ID, notes.ini, mail file and address book is held in
-// static data here: UserName, Environment, MailDatabase and Directory.
+// static data here: UserName, Environment, MailDatabase and Directory; IniFile names a notes.ini to keep the
+// environment in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -37,12 +39,42 @@ namespace Notes
 
         public NotesDateTime CreateDateTime(string a_dateTime) => new NotesDateTime(DateTime.Parse(a_dateTime, CultureInfo.CurrentCulture));
 
-        /// <summary>a_system true reads the variable as written, false with a leading '$'.</summary>
-        public string GetEnvironmentString(string a_name, bool a_system) =>
-            Environment.TryGetValue(a_system ? a_name : "$" + a_name, out string value) ? value : string.Empty;
+        /// <summary>
+        /// The notes.ini file the environment is kept in ("[Notes]", then Name=Value lines), as the client keeps it; null:
+        /// Environment alone.
+        /// </summary>
+        public static string IniFile { get; set; }
 
-        public void SetEnvironmentVar(string a_name, object a_value, bool a_system) =>
-            Environment[a_system ? a_name : "$" + a_name] = Convert.ToString(a_value, CultureInfo.InvariantCulture);
+        /// <summary>a_system true reads the variable as written, false with a leading '$'.</summary>
+        public string GetEnvironmentString(string a_name, bool a_system)
+        {
+            ReadIniFile();
+            return Environment.TryGetValue(a_system ? a_name : "$" + a_name, out string value) ? value : string.Empty;
+        }
+
+        public void SetEnvironmentVar(string a_name, object a_value, bool a_system)
+        {
+            ReadIniFile();
+            string name = a_system ? a_name : "$" + a_name, value = Convert.ToString(a_value, CultureInfo.InvariantCulture);
+            Environment[name] = value;
+            if (IniFile == null)
+                return;
+            var lines = File.Exists(IniFile) ? File.ReadAllLines(IniFile).ToList() : new List<string> { "[Notes]" };
+            int index = lines.FindIndex(l => l.StartsWith(name + "=", StringComparison.OrdinalIgnoreCase));
+            if (index < 0)
+                lines.Add(name + "=" + value);
+            else
+                lines[index] = name + "=" + value;
+            File.WriteAllLines(IniFile, lines);
+        }
+
+        private static void ReadIniFile()
+        {
+            if (IniFile == null || !File.Exists(IniFile))
+                return;
+            foreach (string line in File.ReadAllLines(IniFile).Where(l => l.Contains("=")))
+                Environment[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+        }
     }
 
     /// <summary>A hierarchical name: "CN=Jane Doe/OU=Sales/O=Org", "Jane Doe/Sales/Org" or "Jane Doe".</summary>

@@ -58,6 +58,9 @@ namespace Microsoft.Office.Interop.Outlook
             return folder;
         }
 
+        /// <summary>Late-bound callers pass the folder kind as a number, as IDispatch accepts it.</summary>
+        public MAPIFolder GetDefaultFolder(int FolderType) => GetDefaultFolder((OlDefaultFolders)FolderType);
+
         public AddressList GetGlobalAddressList()
         {
             return AddressLists.List.FirstOrDefault(x => x.AddressListType == OlAddressListType.olExchangeGlobalAddressList);

@@ -3,8 +3,6 @@ using System.Resources;
 using System.Runtime.InteropServices;
 
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATCSSerialization;
-using CALBEREL.Atlas.IO;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.XPhoneConnector;
 

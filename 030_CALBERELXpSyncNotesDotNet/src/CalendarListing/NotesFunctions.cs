@@ -5,10 +5,6 @@ using System.Reflection;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.XPhone.Configuration;
-using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Common;
-using XpNotesDomino;
 
 namespace CALBEREL.XpSyncNotesDotNet.CalendarListing
 {

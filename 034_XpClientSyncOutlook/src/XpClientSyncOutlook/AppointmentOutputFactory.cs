@@ -41,7 +41,7 @@ namespace XpClientSyncOutlook
                         new AppointmentDataSender()
                     });
                 // Any value not matched above ends up sending to the server.
-                case XpSyncOutputOptions.SendAppointments:
+                case XpSyncOutputOptions.ServerSend:
                 default:
                     return new AppointmentDataSender();
             }

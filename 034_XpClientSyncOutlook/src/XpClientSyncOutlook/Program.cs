@@ -38,6 +38,11 @@ namespace XpClientSyncOutlook
             // default and the default read method in place.
             if (opts != null)
             {
+                if (opts.HelpRequested)
+                {
+                    opts.ShowHelp(System.Console.Out);
+                    return;
+                }
                 debugLog = opts.DebugTestMode;
                 loadMethod = opts.LoadMethod;
                 syncDays = opts.SyncDays;

@@ -48,7 +48,7 @@ namespace XpClientSyncOutlook
                 Log.WriteLine($@"Push appointment data to UserPresence Module ({a_data.ComplexAppointments.Count} ComplexAppointments, SyncStartTime {a_data.SyncStartTime}, SyncDays {a_data.SyncDays})");
 
                 // ggf. XP-Attachment setzen, sonst hängt UP bei unvollständigem XP-Login!
-                wrapper.Interface.Attach();
+                wrapper.Interface.Attach(null, false, false);
                 // Attach must come before the update; without it the presence module can hang when
                 // the server login is incomplete.
                 wrapper.Interface.UpdateAppointments2(a_data);

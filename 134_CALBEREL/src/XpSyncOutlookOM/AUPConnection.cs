@@ -3,15 +3,15 @@ using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Diagnostics.Contracts;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UserPresence;
-using CALBEREL.XPhone.Configuration;
+#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Views;
+#endif
 
 namespace CALBEREL.XpSyncOutlookOM;
 internal class AUPConnection
@@ -50,7 +50,7 @@ internal class AUPConnection
 			{
 				Logger.WARNING(ex);
 			}
-			return ATConnectionState.ConnectionDisconnected;
+			return ATConnectionState.NotConnected;
 		}
 	}
 
@@ -109,11 +109,13 @@ internal class AUPConnection
 			// The return value is ignored; if the connection failed, ClientConnector may be null
 			// and the dialog construction throws, ending in false.
 			InitClientConnection(a_syncForm);
+#if XPHONE_SETTINGS_DIALOG
 			ConfigurationDialog configurationDialog = new ConfigurationDialog(null)
 			{
 				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.All, XPComponentFlags.OutlookIntegration | XPComponentFlags.BasicConfiguration | XPComponentFlags.DisableNonOutlookComponents, (TimeZoneInfo)null)
 			};
 			((IConfigurationDialog)configurationDialog).ShowDialog(ConfigurationOption.User, a_syncForm.Handle);
+#endif
 			return true;
 		}
 		catch (Exception ex)
@@ -141,7 +143,7 @@ internal class AUPConnection
 			if (a_syncForm == null)
 			{
 				Logger.INFO("Create new _clientConnector ");
-				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithNoParent(), isUserSelectionDialogAllowed: true);
+				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithNoParent());
 				Logger.INFO("_clientConnector.Open()...");
 				OpenConnectionResult openResult = _clientConnector.Open();
 				Logger.INFO($"Result: {((ATConnectionStateChangedEventArgs)openResult).State}");
@@ -149,7 +151,7 @@ internal class AUPConnection
 			else
 			{
 				Logger.INFO("Create new _clientConnector with ParentForm ");
-				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithParentForm(a_syncForm), isUserSelectionDialogAllowed: true);
+				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithParentForm(a_syncForm));
 				Logger.INFO("_clientConnector.Open()...");
 				OpenConnectionResult openResultWithForm = _clientConnector.Open();
 				Logger.INFO($"Result: {((ATConnectionStateChangedEventArgs)openResultWithForm).State}");
@@ -185,7 +187,7 @@ internal class AUPConnection
 			if (a_syncForm == null)
 			{
 				Logger.INFO("Create new _clientConnector ");
-				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithNoParent(), isUserSelectionDialogAllowed: true);
+				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithNoParent());
 				Logger.INFO("_clientConnector.OpenAsync...");
 				OpenConnectionResult openResult = await _clientConnector.OpenAsync();
 				Logger.INFO($"Result: {((ATConnectionStateChangedEventArgs)openResult).State}");
@@ -193,7 +195,7 @@ internal class AUPConnection
 			else
 			{
 				Logger.INFO("Create new _aupConnector with form ");
-				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithParentForm(a_syncForm), isUserSelectionDialogAllowed: true);
+				_clientConnector = ATClientConnector.CreateWithUcSingleSignOn<IAUPServicesContract>(ConnectionDialogHandler.CreateWithParentForm(a_syncForm));
 				Logger.INFO("_clientConnector.OpenAsync()...");
 				// Only the branch with a parent form resumes on the thread pool after opening.
 				OpenConnectionResult openResultWithForm = await _clientConnector.OpenAsync().ContinueWithThreadPool();
@@ -373,7 +375,7 @@ internal class AUPConnection
 			{
 				return false;
 			}
-			if (ClientConnector.State != ATConnectionState.ConnectionConnected)
+			if (ClientConnector.State != ATConnectionState.Connected)
 			{
 				return false;
 			}

@@ -56,7 +56,7 @@ namespace CALBEREL.XpSyncOutlookOM
                         // Servers below protocol 13.0 also get the complex appointments split into
                         // simple ones within fromdate to untildate. For newer servers Appointments
                         // is left as it is.
-                        if (client.m_connector.ConnectionStateInfo.ClientVersion < EnXpProtocolVersion.c_Version_13_0)
+                        if (client.m_connector.ConnectionStateInfo.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_83)
                         {
                             Logger.INFO("Protocol version is " + client.m_connector.ConnectionStateInfo.ClientVersion.ToString() + ". Include legacy appointment format.");
                             calendarAppointmentListData.Appointments = CalendarSourceAppointmentSplitter.TrySplit(

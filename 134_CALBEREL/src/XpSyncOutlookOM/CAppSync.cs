@@ -3,7 +3,6 @@ using CALBEREL.Atlas.XPhoneConnector;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
-using XpSyncInterface;
 
 namespace CALBEREL.XpSyncOutlookOM
 {
@@ -91,7 +90,7 @@ namespace CALBEREL.XpSyncOutlookOM
         public EnCALBERELGroupWareSyncFlags Update([In] EnCALBERELGroupWareSyncFlags a_flagsAdd,
             [In] EnCALBERELGroupWareSyncFlags a_flagsRemove, [In] object a_options)
         {
-            return EnCALBERELGroupWareSyncFlags.GWS_None;
+            return EnCALBERELGroupWareSyncFlags.Empty;
         }
 
         public void GetInfo([In, Out] ref EnCALBERELGroupWareSync a_client, [In, Out] ref string a_name, [In, Out] ref string a_description)

@@ -114,30 +114,30 @@ namespace CALBEREL.XpSyncOutlookOM
                 _autoSync = _config.GroupWareAutoEnabled;
                 _syncDays = _config.GroupWareSyncDays;
                 _defaultProfileGuid = _config.GroupWareDefaultPattern.Guid.ToString();
-                _groupwareSyncEnabled = _config.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.OutlookCal;
+                _groupwareSyncEnabled = _config.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.SyncWithMapiOrNotes;
 
                 // Each option is true only when its flag bit is set in GroupWareFlags.
-                _appointmentsWithProfile = (_config.GroupWareFlags & AUPGroupWareFlags.RequiredTransferProfile)
-                    .Equals(AUPGroupWareFlags.RequiredTransferProfile);
-                _appointmentsWithProfileAsDefault = (_config.GroupWareFlags & AUPGroupWareFlags.AllowedTransferOwnProfileAsDefault)
-                    .Equals(AUPGroupWareFlags.AllowedTransferOwnProfileAsDefault);
-                _appointmentsWithoutProfile = (_config.GroupWareFlags & AUPGroupWareFlags.RequiredTransferProfileNA)
-                    .Equals(AUPGroupWareFlags.RequiredTransferProfileNA);
-                _appointmentsWithProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.RequiredRecTransferProfile)
-                    .Equals(AUPGroupWareFlags.RequiredRecTransferProfile);
+                _appointmentsWithProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns)
+                    .Equals(AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns);
+                _appointmentsWithProfileAsDefault = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault)
+                    .Equals(AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault);
+                _appointmentsWithoutProfile = (_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns)
+                    .Equals(AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns);
+                _appointmentsWithProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns)
+                    .Equals(AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns);
                 _appointmentsWithProfileAsDefaultRec =
-                    (_config.GroupWareFlags & AUPGroupWareFlags.AllowedRecTransferOwnProfileAsDefault).Equals(
-                        AUPGroupWareFlags.AllowedRecTransferOwnProfileAsDefault);
-                _appointmentsWithoutProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.RequiredRecTransferProfileNA).Equals(
-                    AUPGroupWareFlags.RequiredRecTransferProfileNA);
+                    (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault).Equals(
+                        AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault);
+                _appointmentsWithoutProfileRec = (_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns).Equals(
+                    AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns);
 
-                _noOwnSubject = (_config.GroupWareFlags & AUPGroupWareFlags.AllowedTransferOwnProfileNoOwnSubject).Equals(
-                    AUPGroupWareFlags.AllowedTransferOwnProfileNoOwnSubject);
+                _noOwnSubject = (_config.GroupWareFlags & AUPGroupWareFlags.NoOwnSubject).Equals(
+                    AUPGroupWareFlags.NoOwnSubject);
                 _noReceivedSubject =
-                    (_config.GroupWareFlags & AUPGroupWareFlags.AllowedRecTransferOwnProfileNoOwnSubject).Equals(
-                        AUPGroupWareFlags.AllowedRecTransferOwnProfileNoOwnSubject);
-                _withConfidentialSubject = (_config.GroupWareFlags & AUPGroupWareFlags.TransferPrivateAsConfidential).Equals(
-                    AUPGroupWareFlags.TransferPrivateAsConfidential);
+                    (_config.GroupWareFlags & AUPGroupWareFlags.NoReceivedSubject).Equals(
+                        AUPGroupWareFlags.NoReceivedSubject);
+                _withConfidentialSubject = (_config.GroupWareFlags & AUPGroupWareFlags.WithConfidentialSubject).Equals(
+                    AUPGroupWareFlags.WithConfidentialSubject);
 
                 // Add throws on a duplicate pattern GUID, and that ends the rest of Load,
                 // including the settings comparison.

@@ -23,6 +23,7 @@ namespace CALBEREL.XpSyncOutlookOM
     {
         public const  string _ModuleName     = "COutlookAppointments";
         public const  int    DefaultSyncDays = 30;
+        private const string EXCHANGE_WEEK_START_PROPERTY_NAME = "urn:schemas:calendar:weekstartday";
 
         protected readonly int                   m_syncDays;
         protected readonly IAppointmentDataOutput m_output;
@@ -162,7 +163,7 @@ namespace CALBEREL.XpSyncOutlookOM
             dynamic olAppointmentItems = null;
             try
             {
-                var                                  syncData       = new CalendarAppointmentListData {SourceOrigin = "Outlook", SyncMethod = CalendarSyncMethod.Full, SyncSource = CalendarSyncSource.OutlookAddIn, Version = 1};
+                var                                  syncData       = new CalendarAppointmentListData {SourceOrigin = "Outlook", SyncMethod = CalendarSyncMethod.Client, SyncSource = CalendarSyncSource.Outlook, Version = 1};
                 bool                                 isComplex      = false;
                 var                                  appointments   = new List<CalendarSourceAppointment>();
 
@@ -502,7 +503,7 @@ namespace CALBEREL.XpSyncOutlookOM
                 if( calbeRelOriginalEntryIdProp != null && !String.IsNullOrEmpty(conferenceOriginalEntryId))
                 {
                     if(conferenceOriginalEntryId.ToString().Equals(entryId))
-                    calendarAppointment.ConferenceFlags = (ushort)ConferenceFlags.MainConference;
+                    calendarAppointment.ConferenceFlags = 2;
                     calendarAppointment.ConferenceOriginalEntryId = conferenceOriginalEntryId;   
                 }
                 calendarAppointment.Location               = location;
@@ -656,7 +657,7 @@ namespace CALBEREL.XpSyncOutlookOM
                 if( calbeRelOriginalEntryIdProp != null && !String.IsNullOrEmpty(conferenceOriginalEntryId))
                 {
                     if(conferenceOriginalEntryId.ToString().Equals(entryId))
-                    calendarAppointment.ConferenceFlags = (ushort)ConferenceFlags.MainConference;
+                    calendarAppointment.ConferenceFlags = 2;
                     calendarAppointment.ConferenceOriginalEntryId = conferenceOriginalEntryId;   
                 }
                 calendarAppointment.Location               = location;

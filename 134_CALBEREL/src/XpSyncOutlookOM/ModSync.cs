@@ -83,17 +83,17 @@ namespace CALBEREL.XpSyncOutlookOM
                     // Only KeepOpen starts the form thread. Visible and Hide just toggle the
                     // existing form, marshalled with Invoke when called off its thread, and leave
                     // start false.
-                    if (a_flags == EnCALBERELGroupWareSyncFlags.StartExt_KeepOpen)
+                    if (a_flags == EnCALBERELGroupWareSyncFlags.ShowUI)
                     {
                         start = true;
                         T.Start();
                     }
-                    else if (a_flags == EnCALBERELGroupWareSyncFlags.StartExt_Visible)
+                    else if (a_flags == EnCALBERELGroupWareSyncFlags.ShowExistingUI)
                     {
                         if (SyncForm.InvokeRequired) SyncForm.Invoke(new MethodInvoker(() => { SyncForm.Visible = true; }));
                         else SyncForm.Visible = true;
                     }
-                    else if (a_flags == EnCALBERELGroupWareSyncFlags.StartExt_Hide)
+                    else if (a_flags == EnCALBERELGroupWareSyncFlags.NoUI)
                     {
                         if (SyncForm.InvokeRequired) SyncForm.Invoke(new MethodInvoker(() => { SyncForm.Visible = false; }));
                         else SyncForm.Visible = false;

@@ -8,10 +8,9 @@ using System.Windows.Forms;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Tracking;
 using CALBEREL.Atlas.XPhoneConnector;
 using CALBEREL.AddIn.Outlook.Common;
-using CALBEREL.XPhone.Classes;
+using CALBEREL.Atlas.ClientConfig;
 using Microsoft.Win32;
 
 namespace CALBEREL.XpSyncOutlookOM
@@ -269,10 +268,10 @@ namespace CALBEREL.XpSyncOutlookOM
                 var l_outlookBitness = OutlookBitness.Get();
                 switch (l_outlookBitness)
                 {
-                    case OutlookBitnesses.Bitness32:
+                    case OutlookBitnesses.x86:
                         l_fileName = "XpSyncOutlookRedemption32.exe";
                         break;
-                    case OutlookBitnesses.Bitness64:
+                    case OutlookBitnesses.x64:
                         l_fileName = "XpSyncOutlookRedemption64.exe";
                         break;
                     default:
@@ -563,7 +562,7 @@ namespace CALBEREL.XpSyncOutlookOM
         {
             get
             {
-                if (_aupClient == null) return ATConnectionState.Disconnected;
+                if (_aupClient == null) return ATConnectionState.NotConnected;
 
                 try
                 {
@@ -573,7 +572,7 @@ namespace CALBEREL.XpSyncOutlookOM
                 {
                     Logger.WARNING(exc);
                 }
-                return ATConnectionState.Disconnected; 
+                return ATConnectionState.NotConnected; 
             }
         }
 
@@ -667,13 +666,13 @@ namespace CALBEREL.XpSyncOutlookOM
         protected void LoadLanguageFromRegistry()
         {
             var l_sLangID = "";
-            if (RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
+            if (CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
             {
-                l_sLangID = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
+                l_sLangID = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
             }
-            if (string.IsNullOrEmpty(l_sLangID) && RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
+            if (string.IsNullOrEmpty(l_sLangID) && CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
             {
-                l_sLangID = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
+                l_sLangID = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
             }
 
             if (!string.IsNullOrEmpty(l_sLangID))

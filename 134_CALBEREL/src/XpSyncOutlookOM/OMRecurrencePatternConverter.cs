@@ -34,8 +34,8 @@ namespace CALBEREL.XpSyncOutlookOM
             };
             switch (recurrencePatternBlob.RecurrenceType)
             {
-                case RecurrenceType_t.e_DailyRecurrencePattern:
-                    // Daily patterns store period 0 rather than the interval, unlike every other
+                case RecurrenceType_t.No_Recurrence:
+                    // No recurrence stores period 0 rather than the interval, unlike every other
                     // type.
                     recurrencePatternBlob.RecurrencePeriod = 0;
 
@@ -45,43 +45,43 @@ namespace CALBEREL.XpSyncOutlookOM
 
                     break;
 
-                case RecurrenceType_t.e_DailyWeekdayRecurrencePattern:
+                case RecurrenceType_t.Repeat_every_nth_day:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = 0;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = 0;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.e_WeeklyRecurrencePattern:
+                case RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = 0;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.e_MonthlyRecurrencePattern:
+                case RecurrenceType_t.Repeat_every_workingday:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = 0;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.e_MonthNRecurrencePattern:
+                case RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = a_Pattern.Instance;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = (int)a_Pattern.DayOfWeekMask;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.e_MonthlyRecurrenceExplicitMonthDayPattern:
+                case RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = a_Pattern.DayOfMonth;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = 0;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-				case RecurrenceType_t.e_YearNRecurrencePattern:
+				case RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year:
 					recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
 					recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = a_Pattern.Instance;
 					recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = (int)a_Pattern.DayOfWeekMask;
 					recurrencePatternBlob.RecurrenceTypeSpecificParameter3 = a_Pattern.MonthOfYear;
 					break;
-				case RecurrenceType_t.e_YearRecurrencePattern:
+				case RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year:
                     recurrencePatternBlob.RecurrencePeriod = a_Pattern.Interval;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter1 = a_Pattern.DayOfMonth;
                     recurrencePatternBlob.RecurrenceTypeSpecificParameter2 = a_Pattern.MonthOfYear;
@@ -95,11 +95,11 @@ namespace CALBEREL.XpSyncOutlookOM
             // Any other end kind, such as no end, leaves both end fields at their defaults.
             switch (l_RecurrenceEndKind)
             {
-                case RecurrenceEndKind_t.e_OccurrenceCount:
+                case RecurrenceEndKind_t.EndAfterOccurrences:
 					recurrencePatternBlob.EndAfterNumberOfOccurrences = a_Pattern.Occurrences;
 
                     break;
-                case RecurrenceEndKind_t.e_EndByDate:
+                case RecurrenceEndKind_t.EndByDate:
                     // A null result means the time zone conversion failed or the pattern was null;
                     // the raw PatternEndDate is then used instead.
                     DateTime? l_PatternEndTime_TZ = AdjustEndDate(a_Pattern, timeZoneId);

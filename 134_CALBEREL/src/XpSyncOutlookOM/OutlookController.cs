@@ -1,4 +1,4 @@
-using System; using AddIn.Outlook.Common;
+using System;
 using System.Windows;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 using CALBEREL.XpSync.Logging;

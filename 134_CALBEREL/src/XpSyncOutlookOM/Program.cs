@@ -16,7 +16,7 @@ namespace CALBEREL.XpSyncOutlookOM
       var logEx = debugLogger as IXpSyncLogEx;
       if (logEx != null)
       {
-        logEx.WaitForFinish();
+        logEx.WaitForFinish(null);
       }
     }
 
@@ -94,8 +94,8 @@ namespace CALBEREL.XpSyncOutlookOM
       else
       {
         ModSync.Instance.StartSync(
-          CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.None,
-          "StartModeApplication");
+          CALBEREL.Atlas.XPhoneConnector.EnCALBERELGroupWareSyncFlags.Empty,
+          "StartModeApplication", false);
       }
     }
 

@@ -9,7 +9,6 @@ namespace CALBEREL.XpSyncOutlookOM
   using System.Linq;
   using CALBEREL.Atlas;
   using CALBEREL.Atlas.Connection;
-  using CALBEREL.Atlas.Exceptions;
   using CALBEREL.Atlas.Log;
   using CALBEREL.Atlas.Model;
   using CALBEREL.Atlas.UserPresence;
@@ -59,7 +58,7 @@ namespace CALBEREL.XpSyncOutlookOM
           a_data.ComplexAppointments.Count, a_data.SyncStartTime, a_data.SyncDays));
 
         // Transfer data
-        apiContract.Interface.Attach();
+        apiContract.Interface.Attach(null, false, false);
         // Attach must come before the update and Detach after it; an exception skips Detach,
         // though the wrapper is still disposed.
         apiContract.Interface.UpdateAppointments2(a_data);

@@ -31,7 +31,7 @@ namespace CALBEREL.XpSyncOutlookOM
     protected string _configFilename = DefaultConfigFilename;
     protected int _syncDays = 30;
     protected string _userDataInitializerFile = null;
-    protected XpSyncOutputOptions _outputOptions = XpSyncOutputOptions.SendAppointments;
+    protected XpSyncOutputOptions _outputOptions = XpSyncOutputOptions.ServerSend;
     protected string _syncResultOutputDir = null;
     protected bool _attachDebugger = false;
     #endregion

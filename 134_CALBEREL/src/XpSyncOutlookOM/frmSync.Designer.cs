@@ -198,7 +198,7 @@ namespace CALBEREL.XpSyncOutlookOM
             {
                 if (ModSync.IsSyncRunning)
                 {
-                    ModSync.StopSync();
+                    ModSync.StopSync(null);
                     SetCaptions(true);
                 }
                 else
@@ -262,7 +262,7 @@ namespace CALBEREL.XpSyncOutlookOM
                 {
                     this.Hide();
                     e.Cancel = true;
-                    ModSync.StopSync();
+                    ModSync.StopSync(null);
                 }
                 else
                 {

@@ -29,7 +29,7 @@ namespace RedemptionCALBEREL
         string SenderEmailAddress { get; }
         RDORecipients Recipients { get; }
         RDOUserProperties UserProperties { get; }
-        object GetProps(object PropTags);
+        object[] GetProps(object PropTags);
         /// <summary>A MAPI property by tag, or by DASL name.</summary>
         object this[object PropTag] { get; set; }
     }
@@ -73,7 +73,7 @@ namespace RedemptionCALBEREL
             set { if (PropTag is string name) Item.PropertyAccessor.SetProperty(name, value); else Tags.Set(Item, Convert.ToInt32(PropTag), value); }
         }
 
-        public object GetProps(object PropTags) => ((IEnumerable)PropTags).Cast<object>().Select(x => Tags.Value(Item, Convert.ToInt32(x))).ToArray();
+        public object[] GetProps(object PropTags) => ((IEnumerable)PropTags).Cast<object>().Select(x => Tags.Value(Item, Convert.ToInt32(x))).ToArray();
 
         public void Save() => Item.Save();
 

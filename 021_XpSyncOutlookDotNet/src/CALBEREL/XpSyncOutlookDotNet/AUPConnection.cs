@@ -1,4 +1,3 @@
-using AddIn.Outlook.Common.Configuration;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;

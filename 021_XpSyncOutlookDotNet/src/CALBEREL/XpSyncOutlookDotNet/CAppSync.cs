@@ -91,7 +91,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
 
         public EnCALBERELGroupWareSyncFlags Update([In] EnCALBERELGroupWareSyncFlags a_flagsAdd, [In] EnCALBERELGroupWareSyncFlags a_flagsRemove, [In] Object a_options)
         {
-            return EnCALBERELGroupWareSyncFlags.GW_SYNC_FLAGS_NONE;
+            return EnCALBERELGroupWareSyncFlags.Empty;
         }
 
         public void GetInfo([In,Out] ref EnCALBERELGroupWareSync a_client, [In,Out] ref string a_name, [In,Out] ref string a_description)

@@ -83,24 +83,24 @@ namespace CALBEREL.XpSyncOutlookDotNet
                 // This GUID string is matched against pattern GUID strings in the loop below.
                 _defaultProfileGuid = _config.GroupWareDefaultPattern.Guid.ToString();
 
-                _appointmentsWithProfile = ((_config.GroupWareFlags & AUPGroupWareFlags.CreateWithProfile) ==
-                                    AUPGroupWareFlags.CreateWithProfile);
-                _appointmentsWithProfileAsDefault = ((_config.GroupWareFlags & AUPGroupWareFlags.CreateWithProfileAsDefault) ==
-                                    AUPGroupWareFlags.CreateWithProfileAsDefault);
-                _appointmentsWithoutProfile = ((_config.GroupWareFlags & AUPGroupWareFlags.CreateWithoutProfile) ==
-                                    AUPGroupWareFlags.CreateWithoutProfile);
-                _appointmentsWithProfileRec = ((_config.GroupWareFlags & AUPGroupWareFlags.UpdateWithProfile) ==
-                                    AUPGroupWareFlags.UpdateWithProfile);
-                _appointmentsWithProfileAsDefaultRec = ((_config.GroupWareFlags & AUPGroupWareFlags.UpdateWithProfileAsDefault) ==
-                                    AUPGroupWareFlags.UpdateWithProfileAsDefault);
-                _appointmentsWithoutProfileRec = ((_config.GroupWareFlags & AUPGroupWareFlags.UpdateWithoutProfile) ==
-                                    AUPGroupWareFlags.UpdateWithoutProfile);
-                _noOwnSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.RemoveOwnSubjects) ==
-                                    AUPGroupWareFlags.RemoveOwnSubjects);
-                _noReceivedSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.RemoveReceivedSubjects) ==
-                                    AUPGroupWareFlags.RemoveReceivedSubjects);
-                _withConfidentialSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.IncludeConfidentialSubjects) ==
-                                    AUPGroupWareFlags.IncludeConfidentialSubjects);
+                _appointmentsWithProfile = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns) ==
+                                    AUPGroupWareFlags.SyncOwnAppointmentsWithPatterns);
+                _appointmentsWithProfileAsDefault = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault) ==
+                                    AUPGroupWareFlags.SyncOwnAppointmentsWithPatternsAsDefault);
+                _appointmentsWithoutProfile = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns) ==
+                                    AUPGroupWareFlags.SyncOwnAppointmentsWithoutPatterns);
+                _appointmentsWithProfileRec = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns) ==
+                                    AUPGroupWareFlags.SyncReceivedAppointmentsWithPatterns);
+                _appointmentsWithProfileAsDefaultRec = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault) ==
+                                    AUPGroupWareFlags.SyncReceivedAppointmentsWithPatternsAsDefault);
+                _appointmentsWithoutProfileRec = ((_config.GroupWareFlags & AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns) ==
+                                    AUPGroupWareFlags.SyncReceivedAppointmentsWithoutPatterns);
+                _noOwnSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.NoOwnSubject) ==
+                                    AUPGroupWareFlags.NoOwnSubject);
+                _noReceivedSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.NoReceivedSubject) ==
+                                    AUPGroupWareFlags.NoReceivedSubject);
+                _withConfidentialSubject = ((_config.GroupWareFlags & AUPGroupWareFlags.WithConfidentialSubject) ==
+                                    AUPGroupWareFlags.WithConfidentialSubject);
 
                 // Patterns are keyed by GUID string. A GUID already in the dictionary makes Add
                 // throw, which skips the remaining patterns and CompareSettings.

@@ -11,7 +11,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
             // The manager is set before the log is created, and this runs once on first use of
             // Write.
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();            
-            _logger = ATLogFactory.GetOrCreateClientLog("XpSyncOutlook",ATLogLevelCategory.ClientLevelCategory);
+            _logger = ATLogFactory.GetOrCreateClientLog("XpSyncOutlook",ATLogLevelCategory.Common);
         }
 
         internal static IATLog Write => _logger;

@@ -7,16 +7,17 @@ using System.Windows.Forms;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Connector.Listener;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.Atlas.XPhoneConnector;
 using CALBEREL.AddIn.Outlook.Common;
+#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Views;
+#endif
 
 using Microsoft.Win32;
 using Timer=System.Windows.Forms.Timer;
@@ -123,13 +124,13 @@ namespace CALBEREL.XpSyncOutlookDotNet
         {
           Log.Write.INFO(s_moduleName + "." +
                           MethodBase.GetCurrentMethod().Name + " StartSync via COM...");
-          if (a_flags == EnCALBERELGroupWareSyncFlags.esTriggerSync)
+          if (a_flags == EnCALBERELGroupWareSyncFlags.ShowUI)
           {
             //--- start synchronisation as triggered from outlook
             showUi = true;
             runSyncForm.Start();
           }
-          else if (a_flags == EnCALBERELGroupWareSyncFlags.esShow)
+          else if (a_flags == EnCALBERELGroupWareSyncFlags.ShowExistingUI)
           {
             //--- explicit show
             if (SyncForm.InvokeRequired)
@@ -137,7 +138,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
             else
               SyncForm.Visible = true;
           }
-          else if (a_flags == EnCALBERELGroupWareSyncFlags.esHide)
+          else if (a_flags == EnCALBERELGroupWareSyncFlags.NoUI)
           {
             //--- hide sync
             if (SyncForm.InvokeRequired)
@@ -562,7 +563,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
         {
           return false;
         }
-        if (ClientConnector.State ==     ATConnectionState.Disconnected)
+        if (ClientConnector.State ==     ATConnectionState.NotConnected)
         {
           return false;
         }
@@ -616,11 +617,13 @@ namespace CALBEREL.XpSyncOutlookDotNet
           ClientConnector = await ConnectClient(true).ContinueWithThreadPool();
         }
 
+#if XPHONE_SETTINGS_DIALOG
         var window = new ConfigurationDialog(null);
         window.Model = new XPhoneClient(ClientConnector.Unity,
           (XPComponentType)0x0FFFFFFF, (XPComponentFlags)0x1677FF, null);
 
         ((IConfigurationDialog)window).ShowDialog(ConfigurationOption.Sync, s_frmSync.Handle);
+#endif
       }
       catch (Exception e)
       {

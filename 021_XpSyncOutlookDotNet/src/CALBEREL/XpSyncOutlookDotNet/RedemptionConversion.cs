@@ -131,36 +131,36 @@ namespace CALBEREL.XpSyncOutlookDotNet
             // Any type not listed throws NotSupportedException.
             switch (l_Pattern.RecurrenceType)
             {
-                case RecurrenceType_t.Daily:
-                    // Plain Daily uses no period and no parameters.
+                case RecurrenceType_t.No_Recurrence:
+                    // No recurrence uses no period and no parameters.
                     l_Pattern.RecurrencePeriod = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.DailyEvery:
+                case RecurrenceType_t.Repeat_every_nth_day:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.DailyOnWeekDays:
+                case RecurrenceType_t.Repeat_every_workingday:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.Weekly:
+                case RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = 0;
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.Monthly:
+                case RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     // For Monthly, the parameters are the week instance and the weekday mask. For
                     // Yearly, the month is added as the third parameter.
@@ -169,7 +169,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.MonthlyByDay:
+                case RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     // By-day variants use the day of the month. YearlyByDay stores the month in
                     // parameter 2, not parameter 3.
@@ -178,14 +178,14 @@ namespace CALBEREL.XpSyncOutlookDotNet
                     l_Pattern.RecurrenceTypeSpecificParameter3 = 0;
                     break;
 
-                case RecurrenceType_t.Yearly:
+                case RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = a_Pattern.Instance;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = (int)a_Pattern.DayOfWeekMask;
                     l_Pattern.RecurrenceTypeSpecificParameter3 = a_Pattern.MonthOfYear;
                     break;
 
-                case RecurrenceType_t.YearlyByDay:
+                case RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year:
                     l_Pattern.RecurrencePeriod = a_Pattern.Interval;
                     l_Pattern.RecurrenceTypeSpecificParameter1 = a_Pattern.DayOfMonth;
                     l_Pattern.RecurrenceTypeSpecificParameter2 = a_Pattern.MonthOfYear;
@@ -377,34 +377,34 @@ namespace CALBEREL.XpSyncOutlookDotNet
                     // mask is mapped to Weekly.
                     if (pattern.DayOfWeekMask == 62) // Monday to Friday
                     {
-                        return RecurrenceType_t.DailyOnWeekDays;
+                        return RecurrenceType_t.Repeat_every_workingday;
                     }
                     else if (pattern.DayOfWeekMask == 0) // No day of week selected => daily every
                     {
-                        return RecurrenceType_t.DailyEvery;
+                        return RecurrenceType_t.Repeat_every_nth_day;
                     }
                     else if (pattern.DayOfWeekMask != 0) // Days of week selected => weekly
                     {
-                        return RecurrenceType_t.Weekly;
+                        return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
                     }
                     // Every branch above returns, so a daily pattern never reaches the throw
                     // below.
                     break;
 
                 case rdoRecurrenceType.olRecursWeekly:
-                    return RecurrenceType_t.Weekly;
+                    return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
 
                 case rdoRecurrenceType.olRecursMonthly:
-                    return RecurrenceType_t.MonthlyByDay;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month;
 
                 case rdoRecurrenceType.olRecursMonthNth:
-                    return RecurrenceType_t.Monthly;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month;
 
                 case rdoRecurrenceType.olRecursYearly:
-                    return RecurrenceType_t.YearlyByDay;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year;
 
                 case rdoRecurrenceType.olRecursYearNth:
-                    return RecurrenceType_t.Yearly;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year;
             }
 
             throw new NotSupportedException(
@@ -711,7 +711,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
             }
             catch (Exception ex)
             {
-                Log.Write.ERROR($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: StartTimeZone = {a_Appointment.StartTimeZone}, StartTimeZone.ID = {a_Appointment.StartTimeZone?.ID}" + ex, null, CALBEREL.Atlas.Log.ATLogLevel.ERROR);
+                Log.Write.ERROR($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: StartTimeZone = {a_Appointment.StartTimeZone}, StartTimeZone.ID = {a_Appointment.StartTimeZone?.ID}" + ex, null, CALBEREL.Atlas.Log.ATLogLevel.Error);
                 return null;
             }
         }

@@ -203,8 +203,8 @@ namespace CALBEREL.XpSyncOutlookDotNet
                 }
 
                 appointmentList.SourceOrigin = "Outlook";
-                appointmentList.SyncMethod = CalendarSyncMethod.Complex;
-                appointmentList.SyncSource = CalendarSyncSource.Automatic;
+                appointmentList.SyncMethod = CalendarSyncMethod.Client;
+                appointmentList.SyncSource = CalendarSyncSource.Outlook;
                 appointmentList.Version = 1;
                 appointmentList.UserGuid = userGuid;
                 appointmentList.SyncStartTime = earliestUtc;
@@ -315,7 +315,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
                 {
                     // Servers below RdoFlags also get a split legacy list. A failure here is only
                     // logged, and the submit still happens without Appointments.
-                    if ((int)ModSync.ClientConnector.ConnectionStateInfo.ClientVersion < (int)PROTOCOL_VERSION.RdoFlags)
+                    if ((int)ModSync.ClientConnector.ConnectionStateInfo.ClientVersion < (int)ATClientVersionInfo.Version_83)
                     {
                         Log.Write.INFO($"Protocol version is {ModSync.ClientConnector.ConnectionStateInfo.ClientVersion}. Include legacy appointment format.");
 
@@ -423,10 +423,10 @@ namespace CALBEREL.XpSyncOutlookDotNet
             var context = CLSCTX.CLSCTX_LOCAL_SERVER;
             switch (PEInspector.GetEXETypeByProgId(progId))
             {
-                case PEType.Edll32Bit:
+                case PEType.i386:
                     context |= CLSCTX.CLSCTX_ACTIVATE_32_BIT_SERVER;
                     break;
-                case PEType.Edll64Bit:
+                case PEType.x64:
                     context |= CLSCTX.CLSCTX_ACTIVATE_64_BIT_SERVER;
                     break;
                 default:

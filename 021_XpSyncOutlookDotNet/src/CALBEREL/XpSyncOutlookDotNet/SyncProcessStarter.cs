@@ -157,12 +157,12 @@ namespace CALBEREL.XpSyncOutlookDotNet
             {
                 switch (bitness)
                 {
-                    case OutlookBitnesses.Outlook32:
+                    case OutlookBitnesses.x86:
                     {
                         rv = @"XpSyncOutlookRedemption32.exe";
                         break;
                     }
-                    case OutlookBitnesses.Outlook64:
+                    case OutlookBitnesses.x64:
                     {
                         rv = @"XpSyncOutlookRedemption64.exe";
                         break;

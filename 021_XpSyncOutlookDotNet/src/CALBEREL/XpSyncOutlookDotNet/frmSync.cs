@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CALBEREL.Atlas.Log;
-using CALBEREL.XPhone.Classes;
+using CALBEREL.Atlas.ClientConfig;
 using Microsoft.Win32;
 
 
@@ -212,15 +212,15 @@ namespace CALBEREL.XpSyncOutlookDotNet
             string strRegistry          = "";
             // The Wow6432Node key is read first, and the plain key only if that yields nothing; an
             // empty result leaves the language unchanged.
-            if (RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
+            if (CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
             {
-                strRegistry = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
+                strRegistry = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\Wow6432Node\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
             }
             if (string.IsNullOrEmpty(strRegistry)) 
             {
-                if (RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
+                if (CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID") != null)
             {
-                strRegistry = RegistryAccess.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
+                strRegistry = CCHelper.GetRegistryValue(RegistryHive.CurrentUser, @"Software\CALBEREL\XPhone50\Localization\LangID", "LangID").ToString();
             }
             }
             if (!String.IsNullOrEmpty(strRegistry))

@@ -94,7 +94,7 @@ namespace XpClientSyncOutlook.Output
 
 		#region Private Members
 
-		protected static CALBEREL.Atlas.Log.IATLog Logger { get { return CALBEREL.Atlas.ATLog.Write; } }
+		protected static CALBEREL.Atlas.Log.IATLog Logger { get { return ATLog.Write; } }
 
 		#endregion
 	}

@@ -44,7 +44,7 @@ namespace XpClientSyncOutlook.Redemption
             try
             {
                 Log.WriteLine(LoaderName + " Create RDOSession");
-                session = RedemptionLoader.new_RDOSession();
+                session = new RDOSession();
 
                 Log.WriteLine(LoaderName + " RDOSession.Logon()");
                 session.Logon(Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
@@ -117,7 +117,7 @@ namespace XpClientSyncOutlook.Redemption
                 DateTime endTimeLocalRange = dateTimes.Item2;
 
                 aptListData.SourceOrigin = "Outlook";
-                aptListData.SyncMethod = CalendarSyncMethod.AtlasFormat;
+                aptListData.SyncMethod = CalendarSyncMethod.Client;
                 aptListData.SyncSource = CalendarSyncSource.Outlook;
                 aptListData.Version = 1;
                 aptListData.SyncStartTime = startTimeLocalRange;

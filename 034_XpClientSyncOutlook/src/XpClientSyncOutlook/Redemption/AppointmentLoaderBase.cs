@@ -1,8 +1,8 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.Atlas.UserPresence.Enums;
-using Microsoft.Practices.Unity;
+using Unity;
 using Redemption64CALBEREL;
 using System;
 using System.Diagnostics;
@@ -168,7 +168,7 @@ namespace XpClientSyncOutlook.Redemption
 				// follows.
 				if (string.Equals(appointment.ConferenceOriginalEntryId, appointment.EntryId))
 				{
-					appointment.ConferenceFlags = (short)CalendarConferenceFlag_t.Original;
+					appointment.ConferenceFlags = 2;
 				}
 
 				if (!loadingMailRequired)

@@ -38,7 +38,7 @@ namespace XpClientSyncOutlook.Redemption
             {
                 #region get default folders
                 Log.WriteLine(LoaderName + " Create RDOSession");
-                session = RedemptionLoader.new_RDOSession();
+                session = new RDOSession();
 
                 Log.WriteLine(LoaderName + " RDOSession.Logon()");
                 // Missing arguments let Redemption log on to the default profile.
@@ -108,7 +108,7 @@ namespace XpClientSyncOutlook.Redemption
 				calendarAppointmentListData.SourceOrigin = "Outlook";
 				// Marked partial because only the chosen number of days is read, not the whole
 				// calendar.
-				calendarAppointmentListData.SyncMethod = CalendarSyncMethod.Partial;
+				calendarAppointmentListData.SyncMethod = CalendarSyncMethod.Client;
 				calendarAppointmentListData.SyncSource = CalendarSyncSource.Outlook;
 				calendarAppointmentListData.Version = 1;
 

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 using System.Runtime.InteropServices;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Common.Log;
-using CALBEREL.Atlas.Common.Util;
-using CALBEREL.Atlas.UserPresence.Calendar;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;

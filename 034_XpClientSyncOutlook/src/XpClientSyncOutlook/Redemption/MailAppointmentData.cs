@@ -1,10 +1,8 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Linq;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Common.Log;
-using CALBEREL.Atlas.UserPresence.Calendar;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;

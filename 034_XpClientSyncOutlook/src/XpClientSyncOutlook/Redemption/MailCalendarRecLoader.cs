@@ -125,18 +125,18 @@ namespace XpClientSyncOutlook.Redemption
                 switch (a_pattern.RecurFrequency)
                 {
                     case CalRecurFrequency.calFrequencyDaily:
-                        return CalendarRecurrenceFrequency.enDaily;
+                        return CalendarRecurrenceFrequency.Daily;
                     case CalRecurFrequency.calFrequencyWeekly:
-                        return CalendarRecurrenceFrequency.enWeekly;
+                        return CalendarRecurrenceFrequency.Weekly;
                     case CalRecurFrequency.calFrequencyMonthly:
-                        return CalendarRecurrenceFrequency.enMonthly;
+                        return CalendarRecurrenceFrequency.Monthly;
                     case CalRecurFrequency.calFrequencyYearly:
-                        return CalendarRecurrenceFrequency.enYearly;
+                        return CalendarRecurrenceFrequency.Yearly;
                 }
             }
             catch { }
 
-            return CalendarRecurrenceFrequency.enEmptyCalendarRecurrenceFrequency;
+            return CalendarRecurrenceFrequency.Undefined;
         }
 
         private static CalendarRecurrencePatternType getPatternType(CalRecurrencePattern a_pattern)
@@ -148,26 +148,26 @@ namespace XpClientSyncOutlook.Redemption
                 switch (a_pattern.PatternType)
                 {
                     case CalPatternType.calDay:
-                        return CalendarRecurrencePatternType.enDay;
+                        return CalendarRecurrencePatternType.Day;
                     case CalPatternType.calWeek:
-                        return CalendarRecurrencePatternType.enWeek;
+                        return CalendarRecurrencePatternType.Week;
                     case CalPatternType.calMonth:
-                        return CalendarRecurrencePatternType.enMonth;
+                        return CalendarRecurrencePatternType.Month;
                     case CalPatternType.calMonthEnd:
-                        return CalendarRecurrencePatternType.enMonthEnd;
+                        return CalendarRecurrencePatternType.MonthEnd;
                     case CalPatternType.calMonthNth:
-                        return CalendarRecurrencePatternType.enMonthNth;
+                        return CalendarRecurrencePatternType.MonthNth;
                     case CalPatternType.calHjMonth:
-                        return CalendarRecurrencePatternType.enHjMonth;
+                        return CalendarRecurrencePatternType.HjMonth;
                     case CalPatternType.calHjMonthEnd:
-                        return CalendarRecurrencePatternType.enHjMonthEnd;
+                        return CalendarRecurrencePatternType.HjMonthEnd;
                     case CalPatternType.calHjMonthNth:
-                        return CalendarRecurrencePatternType.enHjMonthNth;
+                        return CalendarRecurrencePatternType.HjMonthNth;
                 }
             }
             catch { }
 
-            return CalendarRecurrencePatternType.enDay;
+            return CalendarRecurrencePatternType.Day;
         }
 
         private static Tuple<int, int> getPatternTypeSpecific(CalRecurrencePattern a_pattern)
@@ -208,24 +208,24 @@ namespace XpClientSyncOutlook.Redemption
                 switch (a_pattern.FirstDOW)
                 {
                     case CalFirstDOW.calSunday:
-                        return CalendarFirstDayOfWeek.enSunday;
+                        return CalendarFirstDayOfWeek.Sunday;
                     case CalFirstDOW.calMonday:
-                        return CalendarFirstDayOfWeek.enMonday;
+                        return CalendarFirstDayOfWeek.Monday;
                     case CalFirstDOW.calTuesday:
-                        return CalendarFirstDayOfWeek.enTuesday;
+                        return CalendarFirstDayOfWeek.Tuesday;
                     case CalFirstDOW.calWednesday:
-                        return CalendarFirstDayOfWeek.enWednesday;
+                        return CalendarFirstDayOfWeek.Wednesday;
                     case CalFirstDOW.calThursday:
-                        return CalendarFirstDayOfWeek.enThursday;
+                        return CalendarFirstDayOfWeek.Thursday;
                     case CalFirstDOW.calFriday:
-                        return CalendarFirstDayOfWeek.enFriday;
+                        return CalendarFirstDayOfWeek.Friday;
                     case CalFirstDOW.calSaturday:
-                        return CalendarFirstDayOfWeek.enSaturday;
+                        return CalendarFirstDayOfWeek.Saturday;
                 }
             }
             catch { }
 
-            return CalendarFirstDayOfWeek.enSunday;
+            return CalendarFirstDayOfWeek.Sunday;
         }
 
         private static CalendarRecurrenceEndType getRecurrenceEndType(int a_endType)
@@ -233,11 +233,11 @@ namespace XpClientSyncOutlook.Redemption
             switch (a_endType)
             {
                 case RecEndTypeDate:
-                    return CalendarRecurrenceEndType.enDate;
+                    return CalendarRecurrenceEndType.EndAfterDate;
                 case RecEndTypeAfterXOccurrences:
-                    return CalendarRecurrenceEndType.enOccurrenceCount;
+                    return CalendarRecurrenceEndType.EndAfterOccurrences;
                 default:
-                    return CalendarRecurrenceEndType.enEmptyCalendarRecurrenceEndType;
+                    return CalendarRecurrenceEndType.NoEndDate;
             }
         }
 
@@ -257,7 +257,7 @@ namespace XpClientSyncOutlook.Redemption
                 Logger.WARNING(ex);
             }
 
-            return CalendarType.enEmptyCalendarType;
+            return CalendarType.Default;
         }
 
         private static DateTime getNormalized(DateTime a_src)

@@ -1,12 +1,7 @@
-using CALBEREL.Atlas.Const;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Sync;
-using CALBEREL.Atlas.Thread;
-using CALBEREL.Atlas.UserPresence.CalendarDatabase.Occurrence;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.Atlas.Validate;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

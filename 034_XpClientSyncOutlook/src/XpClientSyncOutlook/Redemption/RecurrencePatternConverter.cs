@@ -1,11 +1,8 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATString;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
-using CALBEREL.Atlas.UserPresence.Exceptions;
-using CALBEREL.Atlas.Win;
 using Redemption64CALBEREL;
 using System;
 using System.Collections.Generic;
@@ -34,49 +31,49 @@ namespace XpClientSyncOutlook.Redemption
 
             switch (retVal.RecurrenceType)
             {
-                case RecurrenceType_t.NoRecurrencePattern:
+                case RecurrenceType_t.No_Recurrence:
                     retVal.RecurrencePeriod = 0;
                     retVal.RecurrenceTypeSpecificParameter1 = 0;
                     retVal.RecurrenceTypeSpecificParameter2 = 0;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.Daily:
+                case RecurrenceType_t.Repeat_every_nth_day:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = 0;
                     retVal.RecurrenceTypeSpecificParameter2 = 0;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.EveryWorkday:
+                case RecurrenceType_t.Repeat_every_workingday:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     retVal.RecurrenceTypeSpecificParameter2 = 0;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.Weekly:
+                case RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = (int)a_Pattern.DayOfWeekMask;
                     retVal.RecurrenceTypeSpecificParameter2 = 0;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.NthWeekAnyMonth:
+                case RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = a_Pattern.Instance;
                     retVal.RecurrenceTypeSpecificParameter2 = (int)a_Pattern.DayOfWeekMask;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.Monthly:
+                case RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = a_Pattern.DayOfMonth;
                     retVal.RecurrenceTypeSpecificParameter2 = 0;
                     retVal.RecurrenceTypeSpecificParameter3 = 0;
                     break;
-                case RecurrenceType_t.NthWeekSpecificMonth:
+                case RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = a_Pattern.Instance;
                     retVal.RecurrenceTypeSpecificParameter2 = (int)a_Pattern.DayOfWeekMask;
                     retVal.RecurrenceTypeSpecificParameter3 = a_Pattern.MonthOfYear;
                     break;
-                case RecurrenceType_t.YearlyOnNthDate:
+                case RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year:
                     retVal.RecurrencePeriod = a_Pattern.Interval;
                     retVal.RecurrenceTypeSpecificParameter1 = a_Pattern.DayOfMonth;
                     retVal.RecurrenceTypeSpecificParameter2 = a_Pattern.MonthOfYear;
@@ -242,23 +239,23 @@ namespace XpClientSyncOutlook.Redemption
                 case rdoRecurrenceType.olRecursDaily:
                 {
                     if (pattern.DayOfWeekMask == (rdoDaysOfWeek.olMonday | rdoDaysOfWeek.olTuesday | rdoDaysOfWeek.olWednesday | rdoDaysOfWeek.olThursday | rdoDaysOfWeek.olFriday))
-                        return RecurrenceType_t.EveryWorkday;
+                        return RecurrenceType_t.Repeat_every_workingday;
                     if (pattern.DayOfWeekMask == 0)
-                        return RecurrenceType_t.Daily;
+                        return RecurrenceType_t.Repeat_every_nth_day;
                     if (pattern.DayOfWeekMask != 0)
-                        return RecurrenceType_t.Weekly;
+                        return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
                     else break;
                 }
                 case rdoRecurrenceType.olRecursWeekly:
-                    return RecurrenceType_t.Weekly;
+                    return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
                 case rdoRecurrenceType.olRecursMonthly:
-                    return RecurrenceType_t.Monthly;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month;
                 case rdoRecurrenceType.olRecursMonthNth:
-                    return RecurrenceType_t.NthWeekAnyMonth;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month;
                 case rdoRecurrenceType.olRecursYearly:
-                    return RecurrenceType_t.YearlyOnNthDate;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year;
                 case rdoRecurrenceType.olRecursYearNth:
-                    return RecurrenceType_t.NthWeekSpecificMonth;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year;
             }
 
             throw new NotSupportedException("Recurrence pattern '" + pattern.Description + "' not supported");

@@ -72,7 +72,7 @@ namespace XpClientSyncOutlook.Redemption
             // very item.
             if (string.Equals(conferenceOriginalEntryId, a_olAppointment.EntryID))
             {
-                calendarAppointment.ConferenceFlags = (int)XPhoneConferenceFlags.XPHONE_CONFERENCE_FLAG_IS_NON_XPHONECLIENT_MEETING;
+                calendarAppointment.ConferenceFlags = 2;
             }
 
             // The pattern object is released only after both the blob and the exceptions have been
@@ -167,7 +167,7 @@ namespace XpClientSyncOutlook.Redemption
                 // When no exception dates are produced, any exceptions already on the appointment
                 // stay as they are.
                 if (exceptionalInstanceDateByDate != null)                
-                    appointment.RecurrenceExceptions = CalendarExceptionalInstanceDate.GetDeletedInstanceExceptions(exceptionalInstanceDateByDate);
+                    appointment.RecurrenceExceptions = CalendarExceptionalInstanceDate.GetDeletedInstanceExceptions(exceptionalInstanceDateByDate, null, null);
 
                 return appointment;
             }

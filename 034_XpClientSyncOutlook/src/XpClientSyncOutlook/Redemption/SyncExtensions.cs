@@ -68,7 +68,7 @@ namespace XpClientSyncOutlook.Redemption
         public static List<CalendarMessageRecipient>? GetMembersList(this IRDOMail a_Appointment, IATLog? a_logger = null)
         {
             // Null comes back for a null item, for an item without a recipient collection, or for
-            // any failure (logged at CONFIG level). Null therefore does not mean zero recipients.
+            // any failure (logged at Debug level). Null therefore does not mean zero recipients.
             if (a_Appointment == null) return null;
             var logger = ATLogVerifier.Verify(a_logger);
             try
@@ -77,7 +77,7 @@ namespace XpClientSyncOutlook.Redemption
             }
             catch (Exception exc)
             {
-                logger.WARNING(exc, logLevel: ATLogLevel.CONFIG);
+                logger.WARNING(exc, a_level: ATLogLevel.Debug);
             }
             return null;
         }
@@ -127,7 +127,7 @@ namespace XpClientSyncOutlook.Redemption
                     if (recipientFlags is int)
                     {
                         recipientFlagsI4 = (int)recipientFlags;
-                        if ((recipientFlagsI4 & (int)RecipientFlags.R_REMOVABLE) != 0)
+                        if ((recipientFlagsI4 & (int)CalendarMessageRecipientFlags.ExceptionalDeleted) != 0)
                         {
                             isRemoved = true;
                         }
@@ -151,22 +151,23 @@ namespace XpClientSyncOutlook.Redemption
                                 // status, not their own.
                                 if (DoAddRecipient(isRemoved, responseStatus))
                                 {
-                                    var nestedMember = new CalendarMessageRecipient(
-                                        displayName: recipient.Name,
-                                        entryId: recipient.EntryID,
-                                        emailAddress: recipient.SMTPAddress,
-                                        smtpAddress: recipient.SMTPAddress,
-                                        recipientType: (int)recipientType,
-                                        recipientFlags: recipientFlagsI4,
-                                        responseStatus: (int)responseStatus
-                                    );
+                                    var nestedMember = new CalendarMessageRecipient
+                                    {
+                                        DisplayName = recipient.Name,
+                                        EntryId = recipient.EntryID,
+                                        EmailAddress = recipient.SMTPAddress,
+                                        SmtpAddress = recipient.SMTPAddress,
+                                        RecipientType = (int)recipientType,
+                                        RecipientFlags = recipientFlagsI4,
+                                        ResponseStatus = (int)responseStatus
+                                    };
 
                                     nestedRecipients.Add(nestedMember);
                                 }
                             }
                             catch (Exception exc)
                             {
-                                logger.WARNING(exc, logLevel: ATLogLevel.CONFIG);
+                                logger.WARNING(exc, a_level: ATLogLevel.Debug);
                             }
                             ReleaseComObjectSafe(recipient);
                         }
@@ -179,15 +180,16 @@ namespace XpClientSyncOutlook.Redemption
                         {
                             if (DoAddRecipient(isRemoved, responseStatus))
                             {
-                                var member = new CalendarMessageRecipient(
-                                    displayName: recipient.Name,
-                                    entryId: recipient.EntryID,
-                                    emailAddress: recipient.SMTPAddress,
-                                    smtpAddress: recipient.SMTPAddress,
-                                    recipientType: (int)recipientType,
-                                    recipientFlags: recipientFlagsI4,
-                                    responseStatus: (int)responseStatus
-                                );
+                                var member = new CalendarMessageRecipient
+                                {
+                                    DisplayName = recipient.Name,
+                                    EntryId = recipient.EntryID,
+                                    EmailAddress = recipient.SMTPAddress,
+                                    SmtpAddress = recipient.SMTPAddress,
+                                    RecipientType = (int)recipientType,
+                                    RecipientFlags = recipientFlagsI4,
+                                    ResponseStatus = (int)responseStatus
+                                };
 
                                 recipients.Add(member);
                             }
@@ -199,7 +201,7 @@ namespace XpClientSyncOutlook.Redemption
                         }
                         catch (Exception exc)
                         {
-                            logger.WARNING(exc, logLevel: ATLogLevel.CONFIG);
+                            logger.WARNING(exc, a_level: ATLogLevel.Debug);
                         }
                         ReleaseComObjectSafe(recipient);
                     }

@@ -42,7 +42,7 @@ namespace CALBEREL.XpSync.Logging
         }
 
         public XpSyncStreamLogger(TextWriter a_outStream)
-            : this(a_outStream, ATLogLevel.DEBUG)
+            : this(a_outStream, ATLogLevel.Debug)
         {
 
 
@@ -65,29 +65,29 @@ namespace CALBEREL.XpSync.Logging
         public void ASSERT(object a_msg, IEnumerable<object> a_params = null, bool? a_condition = null, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             // Condition is ignored; every assert is written at DEBUG level.
-            Writeln(ATLogLevel.DEBUG, a_msg);
+            Writeln(ATLogLevel.Debug, a_msg);
         }
 
         /// <see cref="IATLog.ERROR(object)"/>
-        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void ERROR(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
         /// <see cref="IATLog.ERROR(Func{object})"/>
-        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.ERROR, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void ERROR(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Error, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
 
         /// <see cref="IATLog.INFO(object)"/>
-        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.INFORMATIONAL, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void INFO(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
         /// <see cref="IATLog.INFO(Func{object})"/>
-        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.INFORMATIONAL, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void INFO(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Information, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
@@ -113,13 +113,13 @@ namespace CALBEREL.XpSync.Logging
         }
 
         /// <see cref="IATLog.TRACE"/>
-        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.START, ATLogLevel a_level = ATLogLevel.DEBUG, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void TRACE(object a_msg, IEnumerable<object> a_params = null, ATLogEventType a_type = ATLogEventType.Auto, ATLogLevel a_level = ATLogLevel.Debug, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
         /// <see cref="IATLog.TRACE(Func{object})"/>
-        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.START, ATLogLevel a_level = ATLogLevel.DEBUG, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void TRACE(Func<object> a_msgFunc, ATLogEventType a_type = ATLogEventType.Auto, ATLogLevel a_level = ATLogLevel.Debug, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
         }
@@ -131,13 +131,13 @@ namespace CALBEREL.XpSync.Logging
         }
 
         /// <see cref="IATLog.WARNING(object)"/>
-        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void WARNING(object a_msg, IEnumerable<object> a_params = null, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msg);
         }
 
         /// <see cref="IATLog.WARNING(Func{object})"/>
-        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.WARNING, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
+        public void WARNING(Func<object> a_msgFunc, ATLogLevel a_level = ATLogLevel.Warning, [CallerMemberName] string a_memberName = "", [CallerFilePath] string a_filePath = "", [CallerLineNumber] int a_lineNumber = 0)
         {
             Writeln(a_level, a_msgFunc);
 
@@ -248,7 +248,7 @@ namespace CALBEREL.XpSync.Logging
         {
             int mode = (int)a_logLevel;
 
-            int errMode = (int)ATLogLevel.ERROR;
+            int errMode = (int)ATLogLevel.Error;
             // Every level at or more severe than ERROR maps to "ERR"; order of checks matters
             // since ERROR is below WARNING.
             if (mode <= errMode)
@@ -256,7 +256,7 @@ namespace CALBEREL.XpSync.Logging
                 return ErrMessage;
             }
 
-            int warnMode = (int)ATLogLevel.WARNING;
+            int warnMode = (int)ATLogLevel.Warning;
             if (mode <= warnMode)
             {
                 return WarnMessage;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
-using CALBEREL.Atlas.Common;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase;
 using CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern;
@@ -295,13 +294,13 @@ namespace CALBEREL.XpSyncOutlookOM.CalendarListing
         }
 
         /// <summary>
-        /// Null patterns and unmapped Outlook types both map to SINGLE. Unmapped types are also
+        /// Null patterns and unmapped Outlook types both map to No_Recurrence. Unmapped types are also
         /// logged.
         /// </summary>
         public static RecurrenceType_t GetRecurrenceType(this RecurrencePattern pattern)
         {
             if (pattern == null)
-                return RecurrenceType_t.SINGLE;
+                return RecurrenceType_t.No_Recurrence;
 
             var type = pattern.RecurrenceType;
             switch (type)
@@ -310,25 +309,25 @@ namespace CALBEREL.XpSyncOutlookOM.CalendarListing
                     // A daily pattern limited to Monday through Friday is a workday series. An
                     // empty mask means every day, and any other mask is treated as weekly.
                     if (pattern.DayOfWeekMask == OMWorkday)
-                        return RecurrenceType_t.DAILY_WORKDAY;
+                        return RecurrenceType_t.Repeat_every_workingday;
                     if( pattern.DayOfWeekMask == 0 )
-                        return RecurrenceType_t.DAILY_DAY;
+                        return RecurrenceType_t.Repeat_every_nth_day;
                     if (pattern.DayOfWeekMask != 0)
-                        return RecurrenceType_t.WEEKLY;
+                        return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
                     break;
                 case OlRecurrenceType.olRecursWeekly:
-                    return RecurrenceType_t.WEEKLY;
+                    return RecurrenceType_t.Repeat_on_DaysOfWeek_of_every_nth_week;
                 case OlRecurrenceType.olRecursMonthly:
-                    return RecurrenceType_t.YEARLY;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_every_nth_month;
                 case OlRecurrenceType.olRecursMonthNth:
-                    return RecurrenceType_t.YEARLY_NTH_WEEKDAY;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_of_every_nth_month;
                 case OlRecurrenceType.olRecursYearly:
-                    return RecurrenceType_t.YEARLY_ABSOLUTE;
+                    return RecurrenceType_t.Repeat_on_DayOfMonth_of_Month_every_nth_year;
                 case OlRecurrenceType.olRecursYearNth:
-                    return RecurrenceType_t.YEARLY_RELATIV;
+                    return RecurrenceType_t.Repeat_on_mth_DayOfWeek_in_Month_every_nth_year;
             }
             Logger.WARNING($"Recurrence pattern '{type}' not supported.");
-            return RecurrenceType_t.SINGLE;
+            return RecurrenceType_t.No_Recurrence;
         }
 
         /// <summary>
@@ -339,21 +338,21 @@ namespace CALBEREL.XpSyncOutlookOM.CalendarListing
         public static RecurrenceEndKind_t GetRecurrenceEndKind(this RecurrencePattern pattern)
         {
             if (pattern == null)
-                return RecurrenceEndKind_t.END_RECURRENCE_NEVER;
+                return RecurrenceEndKind_t.NoEndDate;
 
             try
             {
                 if (pattern.NoEndDate)
-                    return RecurrenceEndKind_t.END_RECURRENCE_NEVER;
+                    return RecurrenceEndKind_t.NoEndDate;
 
                 var occurrences = pattern.Occurrences;
-                return RecurrenceEndKind_t.END_RECURRENCE_AFTER_OCCURRENCES;
+                return RecurrenceEndKind_t.EndAfterOccurrences;
             }
             catch (Exception e)
             {
                 Logger.ERROR(e);
             }
-            return RecurrenceEndKind_t.END_RECURRENCE_NEVER;   // Default value of Microsoft Outlook Calendar.
+            return RecurrenceEndKind_t.NoEndDate;   // Default value of Microsoft Outlook Calendar.
         }
 
         public static RecurrencePatternBlob_t? GetRecurrencePatternBlobSafe(this RecurrencePattern a_Pattern, string timeZoneId)
@@ -380,11 +379,11 @@ namespace CALBEREL.XpSyncOutlookOM.CalendarListing
         }
 
         /// <summary>
-        /// Always CAL_INVALID, whatever the pattern.
+        /// Always UNKNOWN, whatever the pattern.
         /// </summary>
         public static CalendarType_t GetCalendarType(this RecurrencePattern pattern)
         {
-            return CalendarType_t.CAL_INVALID;
+            return CalendarType_t.UNKNOWN;
         }
 
         /// <summary>
