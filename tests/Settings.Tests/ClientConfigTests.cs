@@ -81,6 +81,7 @@ namespace Settings.Tests
 
                 CultureInfo language = null;
                 clientSettings.Out_GetClientLanguage += a_culture => language = a_culture;
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\CALBEREL\XPhone50\Localization\LangID", false);
                 clientSettings.In_GetClientLanguage();
                 Assert.Equal(CultureInfo.CurrentUICulture, language);
                 Registry.CurrentUser.CreateSubKey(@"Software\CALBEREL\XPhone50\Localization\LangID").SetValue("LangID", 1031);
