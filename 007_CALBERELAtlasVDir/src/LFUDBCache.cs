@@ -119,7 +119,7 @@ namespace CALBEREL.Atlas.VDir
                         foreach (var attr in attributes)
                         {
                             IVDValue value = null;
-                            if (a_val.attributes.TryGetValue(attr, ref value))
+                            if (a_val.attributes.TryGetValue(attr, out value))
                             {
                                 att.AddValue(value);
                             }
@@ -183,9 +183,9 @@ namespace CALBEREL.Atlas.VDir
                     // requested.
                     for (int i = 0; i < a_val.attributes.size(); i++)
                     {
-                        var attr = a_val.attributes.get_Renamed(i) as RfcPartialAttribute;
+                        var attr = a_val.attributes.toArray()[i];
 
-                        if (attr != null && !data.attributes.Contains(attr))
+                        if (attr != null && !data.attributes.toArray().Contains(attr))
                         {
                             if (a_attributes.Length == 0
                                 || (a_attributes.Length == 1 && a_attributes[0] == "*")

@@ -5,11 +5,10 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using CALBEREL.Atlas.VDir.Adapter;
-using VDServices;
+using static CALBEREL.Atlas.VDir.VDServices;
 using CALBEREL.Atlas.VDir.Endpoint;
 using CALBEREL.Atlas.VDir.Endpoint.XPS;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Search;
 using CALBEREL.Atlas.Query;
 using CALBEREL.Atlas.VDir.VDSearchService;
 using CALBEREL.Atlas.VDir.Contacts;
@@ -119,7 +118,7 @@ namespace CALBEREL.Atlas.VDir {
     public int SyncQuery(string a_endpointName, ATQuery a_query, out DataTable a_table) {
       // The table is created before the endpoint lookup so the out parameter is always a valid,
       // possibly empty table, even when ServerErrorResult is returned.
-      a_table = VirtualDirectories.CltExport.VDirCltDefines.AppLinkColumns.CreateTable();
+      a_table = VDirCltDefines.AppLinkColumns.CreateTable();
 
       if (!TryGetVDirsByEndpoint(a_endpointName, out var vdirs2XpsEps))
         return ServerErrorResult;
@@ -212,7 +211,7 @@ namespace CALBEREL.Atlas.VDir {
       if( !TryGetVDirsByEndpoint(a_endpointName, out var vdirs2XpsEps) ) {
         // The finished callback fires synchronously on the failure path, so callers get a
         // ServerError notification with zero results as well as the return code.
-        a_callbackSearchFinished( a_queryKey, VDCSearchFinishedReason.ServerError, 0 );
+        a_callbackSearchFinished( a_queryKey, VDCSearchFinishedReason.Failed, 0 );
         return ServerErrorResult;
       }
 
@@ -301,7 +300,7 @@ namespace CALBEREL.Atlas.VDir {
 
       var adapters = VDJobSearchXPSResultManager.GetAdapters( jobList );
 
-      return AdapterInfoBuilder.Build( adapters.Values.ToList(), VDCProvider.XPhone );
+      return AdapterInfoBuilder.Build( adapters.Values.ToList(), VDCProvider.VDir );
     }
 
     /// <summary>
@@ -330,7 +329,7 @@ namespace CALBEREL.Atlas.VDir {
         return null;
 
       // Build is given exactly one adapter, so index 0 assumes it returns one entry per input.
-      return AdapterInfoBuilder.Build( new List<VDAdapterBase>() { adapter }, VDCProvider.XPhone ) [0];
+      return AdapterInfoBuilder.Build( new List<VDAdapterBase>() { adapter }, VDCProvider.VDir ) [0];
     }
 
     /// <summary>
@@ -356,7 +355,7 @@ namespace CALBEREL.Atlas.VDir {
         if( !endpoints.Any() )
           return true;
 
-        IEnumerable<VDEndpointBase> endpointActive = endpoints.Where(ep => ep.State == VDEndpointState.Running);
+        IEnumerable<VDEndpointBase> endpointActive = endpoints.Where(ep => ep.State == VDEndpointState.Active);
         if( endpointActive != null && endpointActive.Count() > 0 ) {
           a_isActive = true;
         }
@@ -471,10 +470,10 @@ namespace CALBEREL.Atlas.VDir {
       foreach( VDValue att in a_result ) {
         string key;
         if (a_isXpsQuery) {
-          key = FieldMapper.SchemaIdToTableColumn( att.Column.ID );
+          key = FieldMapper.SchemaIdToTableColumn( att.Column.ID.ToString() );
         }
         else {
-          key = att.Column.ID;
+          key = att.Column.ID.ToString();
         }
 
         // Attributes with no mapped column, or whose column is absent from the table, are skipped;

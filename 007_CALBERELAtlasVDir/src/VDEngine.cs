@@ -19,7 +19,7 @@ namespace CALBEREL.Atlas.VDir
         /// Process-wide singleton. All engine state, including the directory map and the lock, is
         /// shared by every caller.
         /// </summary>
-        public static readonly IVDEngine Instance = new VDEngine();
+        public static readonly VDEngine Instance = new VDEngine();
 
         private VDEngineState m_state;
         private VDLicenseInfo m_licenseInfo;
@@ -209,10 +209,10 @@ namespace CALBEREL.Atlas.VDir
                         response2.LicensedMode = VDLicensedMode.Basic;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseMode.Standard:
-                        response2.LicensedMode = VDLicensedMode.Standard;
+                        response2.LicensedMode = VDLicensedMode.Advanced;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseMode.Unlimited:
-                        response2.LicensedMode = VDLicensedMode.Unlimited;
+                        response2.LicensedMode = VDLicensedMode.Advanced;
                         break;
                     default:
                         // should never happen, but anyway
@@ -226,11 +226,11 @@ namespace CALBEREL.Atlas.VDir
                         response2.LicenseKind = VDLicenseKind.Trial;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseKind.Subscription:
-                        response2.LicenseKind = VDLicenseKind.Subscription;
+                        response2.LicenseKind = VDLicenseKind.Regular;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseKind.Undefined:
                     default:
-                        response2.LicenseKind = VDLicenseKind.Undefined;
+                        response2.LicenseKind = VDLicenseKind.Unknown;
                         break;
                 }
 
@@ -239,16 +239,16 @@ namespace CALBEREL.Atlas.VDir
                 switch (response.State)
                 {
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.Valid:
-                        response2.LicenseState = VDLicenseState.Valid;
+                        response2.LicenseState = VDLicenseState.Active;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.Expired:
                         response2.LicenseState = VDLicenseState.Expired;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.InactiveTenant:
-                        response2.LicenseState = VDLicenseState.InactiveTenant;
+                        response2.LicenseState = VDLicenseState.Stale;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.Undefined:
-                        response2.LicenseState = VDLicenseState.Undefined;
+                        response2.LicenseState = VDLicenseState.Unknown;
                         break;
                 }
 
@@ -338,10 +338,10 @@ namespace CALBEREL.Atlas.VDir
             // are sent as Unspecified.
             var installationKind = productInfo switch
             {
-                ATProductCALBEREL.DirectorySync => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Xpsync,
-                ATProductCALBEREL.DirectoryCompat => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Cby,
-                ATProductCALBEREL.DirectoryBasicConnect => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Puid,
-                ATProductCALBEREL.DirectoryBasicConnectCloud => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Puid,
+                ATProductCALBEREL.VD => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Xpsync,
+                ATProductCALBEREL.NORRODOR => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Cby,
+                ATProductCALBEREL.UC => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Puid,
+                ATProductCALBEREL.ES => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Puid,
                 _ => CALBEREL.Nephele.ContactsByXPhone.Proto.VDirInstallationKind.Unspecified,
             };
 
@@ -960,7 +960,7 @@ namespace CALBEREL.Atlas.VDir
                     // partial list is returned.
                     m_vdirs.Values.ToList().ForEach((vdir) =>
                     {
-                        if (vdir.State == VDDirectoryState.Activated)
+                        if (vdir.State == VDDirectoryState.Started)
                         {
                             vdirs.Add(vdir);
                         }

@@ -29,9 +29,9 @@ namespace CALBEREL.Atlas.VDir
         private static readonly object Sync = new object();
 
         private static IVDAdapterFactory _adapterFactory;
-        private static IVDAdapterServices _adapterServices;
+        private static Adapter.IVDAdapterServices _adapterServices;
         private static IVDEndpointFactory _endpointFactory;
-        private static IVDEndpointServices _endpointServices;
+        private static Endpoint.IVDEndpointServices _endpointServices;
         private static IVDM365PermissionServices _m365PermissionServices;
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace CALBEREL.Atlas.VDir
             "in the special case where you want to have independent instances of workflow functions " +
             "in order to be able to transmit workflow messages from one dll to another - this is in most cases unwanted for memory leak " +
             "reasons.")]
-        public static IVDAdapterServices GetAdapterServices()
+        public static Adapter.IVDAdapterServices GetAdapterServices()
         {
             try
             {
@@ -92,7 +92,7 @@ namespace CALBEREL.Atlas.VDir
                         return _adapterServices;
                     }
 
-                    _adapterServices = (IVDAdapterServices)Activator.CreateInstance(GetAssembyName(), TypeNameAdapterServices).Unwrap();
+                    _adapterServices = (Adapter.IVDAdapterServices)Activator.CreateInstance(GetAssembyName(), TypeNameAdapterServices).Unwrap();
                     return _adapterServices;
                 }
             }
@@ -189,7 +189,7 @@ namespace CALBEREL.Atlas.VDir
             "in the special case where you want to have independent instances of workflow functions " +
             "in order to be able to transmit workflow messages from one dll to another - this is in most cases unwanted for memory leak " +
             "reasons.")]
-        public static IVDEndpointServices GetEndpointServices()
+        public static Endpoint.IVDEndpointServices GetEndpointServices()
         {
             try
             {
@@ -200,7 +200,7 @@ namespace CALBEREL.Atlas.VDir
                         return _endpointServices;
                     }
 
-                    _endpointServices = (IVDEndpointServices)Activator.CreateInstance(GetAssembyName(), TypeNameEndpointServices).Unwrap();
+                    _endpointServices = (Endpoint.IVDEndpointServices)Activator.CreateInstance(GetAssembyName(), TypeNameEndpointServices).Unwrap();
                     return _endpointServices;
                 }
             }

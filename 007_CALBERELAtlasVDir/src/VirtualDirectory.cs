@@ -10,8 +10,6 @@ namespace CALBEREL.Atlas.VDir
     using CALBEREL.Atlas.VDir.Endpoint;
     using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
     using CALBEREL.Dashboard.Consts;
-    using CALBEREL.Nephele.Apps.Dashboard;
-    using CALBEREL.Nephele.Apps.Dashboard.Contracts.DirectoryClient;
     using Novell.Directory.Ldap.Asn1;
     using System;
     using System.Collections.Concurrent;
@@ -512,7 +510,7 @@ namespace CALBEREL.Atlas.VDir
                     // can be set.
                     if (oldState == VDDirectoryState.Deactivating && m_state == VDDirectoryState.Stopped)
                     {
-                        if (GetActiveTask() == VDTask.Deactivate && ShutdownTaskDone != null)
+                        if (GetActiveTask() == VDTask.Shutdown && ShutdownTaskDone != null)
                         {
                             Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.VirtualDirectory.State", (ATFormatString)ResXEngine.Ids_VDDirectoryStopFinishedObj(Name));
                             ShutdownTaskDone(m_guid);
@@ -566,7 +564,7 @@ namespace CALBEREL.Atlas.VDir
                 {
                     ChangeLogServices.WriteToChangeLog(
                         ChangeLogActionId.Create,
-                        ChangeLogComponent.VirtualDirectoryAdapter,
+                        ChangeLogComponent.Adapter,
                         adapter.DisplayName,
                         adapter.Autostart);
                 }
@@ -609,7 +607,7 @@ namespace CALBEREL.Atlas.VDir
                 VDAdapterBase adapter = m_adapterManager.GetAdapter(a_adapterGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Remove,
-                    ChangeLogComponent.VirtualDirectoryAdapter,
+                    ChangeLogComponent.Adapter,
                     adapter.DisplayName,
                     false);
                 m_adapterManager.RemoveAdapter(a_adapterGuid);
@@ -632,7 +630,7 @@ namespace CALBEREL.Atlas.VDir
                 VDAdapterBase adapter = m_adapterManager.GetAdapter(a_adapterGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Activate,
-                    ChangeLogComponent.VirtualDirectoryAdapter,
+                    ChangeLogComponent.Adapter,
                     adapter.DisplayName,
                     false);
                 m_adapterManager.ActivateAdapter(a_adapterGuid);
@@ -655,7 +653,7 @@ namespace CALBEREL.Atlas.VDir
                 VDAdapterBase adapter = m_adapterManager.GetAdapter(a_adapterGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Deactivate,
-                    ChangeLogComponent.VirtualDirectoryAdapter,
+                    ChangeLogComponent.Adapter,
                     adapter.DisplayName,
                     false);
                 m_adapterManager.DeactivateAdapter(a_adapterGuid);
@@ -680,8 +678,8 @@ namespace CALBEREL.Atlas.VDir
                 // datasource type read from the XML, or an empty string.
                 string adapterName = adapter != null ? adapter.DisplayName : GetAdapterType(a_configXml);
                 ChangeLogServices.WriteToChangeLog(
-                    ChangeLogActionId.Update,
-                    ChangeLogComponent.VirtualDirectoryAdapter,
+                    ChangeLogActionId.Change,
+                    ChangeLogComponent.Adapter,
                     adapterName,
                     false);
                 return adapter;
@@ -779,7 +777,7 @@ namespace CALBEREL.Atlas.VDir
                 {
                     ChangeLogServices.WriteToChangeLog(
                         ChangeLogActionId.Create,
-                        ChangeLogComponent.VirtualDirectoryEndpoint,
+                        ChangeLogComponent.Endpoint,
                         endpoint.Name,
                         endpoint.Autostart);
                 }
@@ -820,7 +818,7 @@ namespace CALBEREL.Atlas.VDir
                 VDEndpointBase endpoint = m_endpointManager.GetEndpoint(a_endpointGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Remove,
-                    ChangeLogComponent.VirtualDirectoryEndpoint,
+                    ChangeLogComponent.Endpoint,
                     endpoint.Name,
                     false);
                 m_endpointManager.RemoveEndpoint(a_endpointGuid);
@@ -843,7 +841,7 @@ namespace CALBEREL.Atlas.VDir
                 VDEndpointBase endpoint = m_endpointManager.GetEndpoint(a_endpointGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Activate,
-                    ChangeLogComponent.VirtualDirectoryEndpoint,
+                    ChangeLogComponent.Endpoint,
                     endpoint.Name,
                     false);
                 m_endpointManager.ActivateEndpoint(a_endpointGuid);
@@ -866,7 +864,7 @@ namespace CALBEREL.Atlas.VDir
                 VDEndpointBase endpoint = m_endpointManager.GetEndpoint(a_endpointGuid);
                 ChangeLogServices.WriteToChangeLog(
                     ChangeLogActionId.Deactivate,
-                    ChangeLogComponent.VirtualDirectoryEndpoint,
+                    ChangeLogComponent.Endpoint,
                     endpoint.Name,
                     false);
                 m_endpointManager.DeactivateEndpoint(a_endpointGuid);
@@ -888,8 +886,8 @@ namespace CALBEREL.Atlas.VDir
                 }
                 VDEndpointConfigBase endpoint = m_endpointManager.ImportEndpointConfig(a_configXml);
                 ChangeLogServices.WriteToChangeLog(
-                    ChangeLogActionId.Update,
-                    ChangeLogComponent.VirtualDirectoryEndpoint,
+                    ChangeLogActionId.Change,
+                    ChangeLogComponent.Endpoint,
                     endpoint.Name,
                     false);
                 return endpoint;
@@ -969,13 +967,13 @@ namespace CALBEREL.Atlas.VDir
             switch (m_taskManager.GetActiveTask())
             {
                 case VDTask.None:
-                case VDTask.ExecuteJob:
+                case VDTask.StartUp:
                 case VDTask.Activate:
                 {
                     m_taskManager.SetActiveTask(VDTask.None);
                     break;
                 }
-                case VDTask.Deactivate:
+                case VDTask.Shutdown:
                 {
                     Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.VirtualDirectory.ActiveTask", (ATFormatString)ResXEngine.Ids_VDDirectoryStopStartedObj(Name));
 
@@ -1201,7 +1199,7 @@ namespace CALBEREL.Atlas.VDir
                 TimeSpan maxOffsetValue = TimeSpan.FromMinutes(60);
                 if (offset > maxOffsetValue)
                 {
-                    if (Log.Common.IsLogEnabled(ATLogLevel.Verbose))
+                    if (Log.Common.IsLogEnabled(ATLogLevel.Debug))
                     {
                         Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.VirtualDirectory.GetOffset", "IndexScanOffset for adapter '" + a_adapterName + "' was '" + offset.GetAsLogTime() + "'. Max value exceeded => set to max value " + maxOffsetValue.GetAsLogTime() + ".");
                     }
@@ -1243,7 +1241,7 @@ namespace CALBEREL.Atlas.VDir
                 // the same write lock, so this never collides.
                 m_approximateScanFinishTimes.Add(a_adapterName, now.Add(offset).Add(a_lastScanDuration));//add new expected finish time
 
-                if (Log.Common.IsLogEnabled(ATLogLevel.Verbose))
+                if (Log.Common.IsLogEnabled(ATLogLevel.Debug))
                 {
                     Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.VirtualDirectory.GetOffset", "IndexScanOffset for adapter '" + a_adapterName + "' was set to '" + offset.GetAsLogTime() + "'.");
                 }

@@ -1,11 +1,7 @@
-using CALBEREL.Component.contracts.ControlCTI.AdressInfo;
-using CALBEREL.Component.contracts.ControlCTI.CallNumSheet;
 using CALBEREL.Component.contracts.GetClientSettings;
-using CALBEREL.Component.contracts.XpFaxViewDotNet;
 using CALBEREL.Component.contracts.XpSendDotNet;
 using CALBEREL.EBCPatterns;
 using CALBEREL.XpFaxDialog.Recipient;
-using CALBEREL.XpFaxDialog.Resources;
 using CALBEREL.XpFaxShared;
 using CALBEREL.XpGUI;
 using CALBEREL.XpUmsShared;
@@ -429,7 +425,7 @@ namespace CALBEREL.XpFaxDialog
 						System.Windows.Forms.Application.DoEvents();
 						if (this.sendAbort) break;
 						faxItem.Body = this.xpFaxView.FaxBody;
-						faxItem.BodyFormat = XsDnBodyFormats.olFormatPlain; // ohne Daten -> kein Anschreiben
+						faxItem.BodyFormat = XsDnBodyFormats.Plain; // ohne Daten -> kein Anschreiben
 						faxItem.Importance = this.xpFaxView.FaxTransmissionPriority;
 
 						// Sendezeit
@@ -470,19 +466,19 @@ namespace CALBEREL.XpFaxDialog
 						if (silentFax)
 						{
 							// FaxRecipients hängt nicht ran
-							this.xpFaxView.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.ApplicationInternal;
+							this.xpFaxView.SaveFileModeNonInteractive = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileModes.Complete;
 						}
 						else
 						{
 							// FaxRecpients hängt ran
-							this.xpFaxView.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.ExternalEmail;
+							this.xpFaxView.SaveFileModeNonInteractive = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileModes.WithoutCoverPage;
 							faxItem.CoverPageGuid = this.xpFaxView.FaxCoverPageGuid;
 						}
 
 						// SaveFileType = DocumentStream im selben Prozess -> siehe Translation.OpenTextSdk
 						using (MemoryStream memoryStream = new MemoryStream())
 						{
-							this.xpFaxView.SaveStream(memoryStream, XpFaxView.SaveFileTypes.DocumentStream);
+							this.xpFaxView.SaveStream(memoryStream, CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.TiffForFax);
 
 							// SentItem wegen Streamabhängigkeit
 							using (MemoryStream memoryStreamSentItem = new MemoryStream(memoryStream.ToArray()))
@@ -653,7 +649,7 @@ namespace CALBEREL.XpFaxDialog
 				// GUI
 				this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 
-				this.controlCTI.In_ActionDlg(Resource.ActionDlgTitleFaxTo, CALBEREL.Component.contracts.ControlCTI.ToSearch4.Telefax, this.buttonRecipients.Handle);
+				this.controlCTI.In_ActionDlg(Resource.ActionDlgTitleFaxTo, CALBEREL.Component.contracts.ControlCTI.ToSearch4.FAX, this.buttonRecipients.Handle);
 			}
 			finally
 			{
@@ -1035,7 +1031,7 @@ namespace CALBEREL.XpFaxDialog
 			this.xpFaxView.EnableAnnotations = true;
 			this.xpFaxView.EnableBiPrnDrvMonitoring = true;
 			this.xpFaxView.FaxTransmissionDateTime = new System.Nullable<System.DateTime>(new System.DateTime(((long)(0))));
-			this.xpFaxView.FaxTransmissionPriority = CALBEREL.Component.contracts.XpSendDotNet.XsDnImportance.olNormalImportance;
+			this.xpFaxView.FaxTransmissionPriority = CALBEREL.Component.contracts.XpSendDotNet.XsDnImportance.Normal;
 			this.xpFaxView.Location = new System.Drawing.Point(0, 85);
 			this.xpFaxView.Margin = new System.Windows.Forms.Padding(0);
 			this.xpFaxView.Name = "xpFaxView";

@@ -1,7 +1,6 @@
 using CALBEREL.Component.contracts.ControlCTI;
 using CALBEREL.Component.contracts.ControlCTI.ActionDlg;
 using CALBEREL.Component.contracts.GetClientSettings;
-using CALBEREL.Component.contracts.XpFaxViewDotNet;
 using CALBEREL.Component.contracts.XpSendDotNet;
 using CALBEREL.XpFaxDialog.Recipient;
 using CALBEREL.XpFaxShared.CoverPage;
@@ -214,15 +213,15 @@ namespace CALBEREL.XpFaxDialog
               switch (l[l.Count - 1].Value.ToLower())
               {
                 case "high":
-                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.xs_dn_importance_high;
+                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.High;
                   break;
 
                 case "low":
-                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.xs_dn_importance_low;
+                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.Low;
                   break;
 
                 default:
-                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.xs_dn_importance_normal;
+                  formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.Normal;
                   break;
               }
               break;
@@ -422,6 +421,65 @@ namespace CALBEREL.XpFaxDialog
       logging.LogDebug($"waited for cover page to be loaded.");
       formMain.SendFax(true, silentFax);
       logging.LogDebug($"fax sent in silent app mode.");
+    }
+
+    /// <summary>
+    /// Entry point: XpFaxDialog.exe [file|.grp]. The first existing file of the command line is taken; the
+    /// annotations the fax view saved for it lie beside it as "&lt;name&gt;.Annotations-&lt;page&gt;-&lt;dpi&gt;-&lt;dpi&gt;.bin".
+    /// The form runs once the workplace informations have been read.
+    /// </summary>
+    [STAThread]
+    private static void Main(string[] args)
+    {
+      try
+      {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+
+        logging = new Logging();
+        logging.LogDebug($"querying command line file from '{string.Join(" ", args ?? new string[0])}'...");
+        path = (args ?? new string[0]).FirstOrDefault(File.Exists);
+        logging.LogDebug($"queried command line file: {path}");
+
+        logging.LogDebug($"initializing fields...");
+        annotationFileNames = path == null ? new string[0]
+                            : Directory.GetFiles(Path.GetDirectoryName(Path.GetFullPath(path)), Path.GetFileNameWithoutExtension(path) + ".Annotations-*.bin").OrderBy(f => f).ToArray();
+        controlCTI = new ControlCTI.XPhone.ControlCTIXPhone();
+        controlWords = new ControlWords();
+        coverPageGuid = null;
+        fileNames = new List<string>();
+        formMain = new FormMain();
+        getClientSettings = new GetClientSettings.Atlas.GetClientSettings();
+        recipientInfos = new List<RecipientInfo>();
+        regexNonDigits = new Regex("[^0-9]");
+        signaledAppendedFiles = new ManualResetEvent(true);
+        signaledReady = new ManualResetEvent(false);
+        silentApp = false;
+        silentFax = false;
+        logging.LogDebug($"initialized fields.");
+
+        logging.LogDebug($"initializing events...");
+        controlCTI.Out_Log_Debug += new Action<string>(controlCTI_Out_Log_Debug);
+        controlCTI.Out_Log_Error += new Action<string>(controlCTI_Out_Log_Error);
+        controlCTI.Out_Parse_Contacts_String += new Action<IEnumerable<ActionDlgSearchResult>>(controlCTI_Out_Parse_Contacts_String);
+        formMain.FormClosing += new FormClosingEventHandler(formMain_FormClosing);
+        formMain.Load += new EventHandler(formMain_Load);
+        formMain.XpFaxView.AppendedFile += new XpFaxViewDotNet.XpFaxView.AppendedFileHandler(XpFaxView_AppendedFile);
+        formMain.XpFaxView.AppendedFiles += new EventHandler(XpFaxView_AppendedFiles);
+        formMain.XpFaxView.Ready += new EventHandler(XpFaxView_Ready);
+        getClientSettings.Out_Log_Debug += new Action<string>(getClientSettings_Out_Log_Debug);
+        getClientSettings.Out_Log_Error += new Action<string>(getClientSettings_Out_Log_Error);
+        getClientSettings.Out_GetWorkplaceInformations += new Action<IEnumerable<KeyValuePair<WorkplaceInfos, bool>>>(getClientSettings_Out_GetWorkplaceInformations);
+        logging.LogDebug($"initialized events.");
+
+        logging.LogDebug($"querying workplace informations...");
+        getClientSettings.In_GetWorkplaceInformations(new WorkplaceInfos[] { WorkplaceInfos.Outlook_Fax, WorkplaceInfos.XPhone_Fax });
+      }
+      catch (Exception exception)
+      {
+        logging?.LogError(exception.Message);
+        MessageBox.Show(formMain != null && !formMain.IsDisposed ? formMain : null, exception.Message, Resource.XpFax, MessageBoxButtons.OK, MessageBoxIcon.Error);
+      }
     }
 
     private static void ShowFormMain()

@@ -70,7 +70,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             if (String.IsNullOrEmpty(attributeName))
                 return;
 
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.EQUAL, attributeName, SupportClass.ToSByteArray(a_equal.Value.ToString()));
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_EQUALITY, attributeName, SupportClass.ToSByteArray(a_equal.Value.ToString()));
         }
 
         public void VisitATQueryElementUnequal(ATQueryElementUnequal a_unequal)
@@ -79,9 +79,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             if (String.IsNullOrEmpty(attributeName))
                 return;
 
-            m_filter.startNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.EQUAL, attributeName, SupportClass.ToSByteArray(a_unequal.Value.ToString()));
-            m_filter.endNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_EQUALITY, attributeName, SupportClass.ToSByteArray(a_unequal.Value.ToString()));
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
         }
 
         public void VisitATQueryElementGreaterOrEqual(ATQueryElementGreaterOrEqual a_greaterOrEqual)
@@ -90,7 +90,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             if (String.IsNullOrEmpty(attributeName))
                 return;
 
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.GREATER_OR_EQUAL, attributeName, SupportClass.ToSByteArray(a_greaterOrEqual.Value.ToString()));
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_GE, attributeName, SupportClass.ToSByteArray(a_greaterOrEqual.Value.ToString()));
         }
 
         public void VisitATQueryElementGreater(ATQueryElementGreater a_greater)
@@ -100,9 +100,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
                 return;
 
             // The filter has no strict greater-than, so "greater" is written as NOT less-or-equal.
-            m_filter.startNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.LESS_OR_EQUAL, attributeName, SupportClass.ToSByteArray(a_greater.Value.ToString()));
-            m_filter.endNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_LE, attributeName, SupportClass.ToSByteArray(a_greater.Value.ToString()));
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
         }
 
         public void VisitATQueryElementLessOrEqual(ATQueryElementLessOrEqual a_lessOrEqual)
@@ -111,7 +111,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             if (String.IsNullOrEmpty(attributeName))
                 return;
 
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.LESS_OR_EQUAL, attributeName, SupportClass.ToSByteArray(a_lessOrEqual.Value.ToString()));
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_LE, attributeName, SupportClass.ToSByteArray(a_lessOrEqual.Value.ToString()));
         }
 
         public void VisitATQueryElementLess(ATQueryElementLess a_less)
@@ -121,9 +121,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
                 return;
 
             // Likewise "less" is written as NOT greater-or-equal.
-            m_filter.startNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
-            m_filter.addAttributeValueAssertion((int)FilterElement.AttributeValueAssertion.GREATER_OR_EQUAL, attributeName, SupportClass.ToSByteArray(a_less.Value.ToString()));
-            m_filter.endNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
+            m_filter.addAttributeValueAssertion(Rfc2251AssertionType.LDAP_FILTER_GE, attributeName, SupportClass.ToSByteArray(a_less.Value.ToString()));
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
         }
 
         public void VisitATQueryElementPresent(ATQueryElementPresent a_present)
@@ -146,12 +146,12 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             // Empty initial or final parts are left out so that no empty substring assertion is
             // sent; each middle part, empty or not, becomes its own ANY part.
             if(!String.IsNullOrEmpty(a_substring.Initial))
-                m_filter.addSubstring((int)FilterElement.SubString.INITIAL, SupportClass.ToSByteArray(a_substring.Initial));
+                m_filter.addSubstring(RfcFilter.SubstringType.Initial, SupportClass.ToSByteArray(a_substring.Initial));
             if (a_substring.Middle != null)
                 foreach (string stringElement in a_substring.Middle)
-                    m_filter.addSubstring((int)FilterElement.SubString.ANY, SupportClass.ToSByteArray(stringElement));
+                    m_filter.addSubstring(RfcFilter.SubstringType.Any, SupportClass.ToSByteArray(stringElement));
             if (!String.IsNullOrEmpty(a_substring.Final))
-                m_filter.addSubstring((int)FilterElement.SubString.FINAL, SupportClass.ToSByteArray(a_substring.Final));
+                m_filter.addSubstring(RfcFilter.SubstringType.Final, SupportClass.ToSByteArray(a_substring.Final));
 
             m_filter.endSubstrings();
         }
@@ -170,29 +170,29 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
         {
             // Start and end must stay paired around the operands; an operand that was skipped
             // leaves a nested filter with fewer parts or none.
-            m_filter.startNestedFilter((int)RfcFilter.Choice.AND_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
             foreach (IATQueryElement element in a_and.Operands)
             {
                 element.ReceiveVisitor(this);
             }
-            m_filter.endNestedFilter((int)RfcFilter.Choice.AND_FILTER);
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
         }
 
         public void VisitATQueryElementOr(ATQueryElementOr a_or)
         {
-            m_filter.startNestedFilter((int)RfcFilter.Choice.OR_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_OR);
             foreach (IATQueryElement element in a_or.Operands)
             {
                 element.ReceiveVisitor(this);
             }
-            m_filter.endNestedFilter((int)RfcFilter.Choice.OR_FILTER);
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_OR);
         }
 
         public void VisitATQueryElementNot(ATQueryElementNot a_not)
         {
-            m_filter.startNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
+            m_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
             a_not.Operand.ReceiveVisitor(this);
-            m_filter.endNestedFilter((int)RfcFilter.Choice.NOT_FILTER);
+            m_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_NOT);
         }
 
         public void VisitATQueryElementFullTextSearch(ATQueryElementFullTextSearch a_fullTextSearch)
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             {
                 try
                 {
-                    numberToCompare = callNumber.GetCallNumber(enumCallNumberFormat.CNO);
+                    numberToCompare = callNumber.GetCallNumber(enumCallNumberFormat.CNFMT_CANONICAL);
                 }
                 catch (Exception)
                 {

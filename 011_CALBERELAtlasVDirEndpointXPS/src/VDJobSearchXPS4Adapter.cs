@@ -40,16 +40,16 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             // meaning no attributes, because only the adapter list is wanted; the time limit is
             // 30.
             return new RfcSearchRequest(
-                baseObject: a_vdir.DN,
-                scope: RfcSearchRequest.Scope.ONELEVEL,
-                deref: RfcSearchRequest.DerefAliases.DEREF_ALWAYS,
-                sizeLimit: a_xpsEndpoint.SizeLimit,
-                timeLimit: 30,
-                typesOnly: false,
-                filter: new RfcFilter("(" + "objectClass" + "=*)"),
-                attributes: new string[] { "1.1" },
-                principal: CreatePrincipal(a_xpsEndpoint, a_query),
-                controlHandle: ATGuid.EmptyGuid());
+                a_vdir.DN,
+                Novell.Directory.Ldap.LdapConnection.SCOPE_ONE,
+                Novell.Directory.Ldap.LdapSearchConstraints.DEREF_ALWAYS,
+                a_xpsEndpoint.SizeLimit,
+                30,
+                false,
+                new RfcFilter("(" + "objectClass" + "=*)"),
+                new string[] { "1.1" },
+                CreatePrincipal(a_xpsEndpoint, a_query),
+                ATGuid.EmptyGuid());
         }
 
         protected override void OnExecuteStart()

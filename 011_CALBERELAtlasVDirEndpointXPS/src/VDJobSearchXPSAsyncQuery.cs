@@ -2,7 +2,8 @@ using System.Threading;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using System;
 using System.Linq;
-using CALBEREL.Atlas.VDir.VDServices;
+using static CALBEREL.Atlas.VDir.VDServices;
+using CALBEREL.Atlas.Query;
 
 namespace CALBEREL.Atlas.VDir.Endpoint.XPS
 {
@@ -149,23 +150,23 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             switch (ResultCode)
             {
                 case (int)RfcLdapMessage.ResultCode.SUCCESS:
-                    reason = VDCSearchFinishedReason.AsyncSearchSuccess;
+                    reason = VDCSearchFinishedReason.Succeeded;
                     break;
 
                 case (int)RfcLdapMessage.ResultCode.SIZE_LIMIT_EXCEEDED:
-                    reason = VDCSearchFinishedReason.AsyncSearchSizeLimitExceeded;
+                    reason = VDCSearchFinishedReason.ContactLimitExceeded;
                     break;
 
                 case (int)RfcLdapMessage.ResultCode.TIME_LIMIT_EXCEEDED:
-                    reason = VDCSearchFinishedReason.AsyncSearchTimeLimitExceeded;
+                    reason = VDCSearchFinishedReason.TimeLimitExceeded;
                     break;
 
                 case (int)RfcLdapMessage.ResultCode.ADMIN_LIMIT_EXCEEDED:
-                    reason = VDCSearchFinishedReason.AsyncSearchAdminLimitExceeded;
+                    reason = VDCSearchFinishedReason.ContactLimitExceeded;
                     break;
 
                 default:
-                    reason = VDCSearchFinishedReason.AsyncSearchFailed;
+                    reason = VDCSearchFinishedReason.Failed;
                     break;
             }
             return reason;
@@ -179,7 +180,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
             base.OnTimeLimitExceeded();
 
             LogDebug(() => { return "OnTimeLimitExceeded - Requestfilter: " + Request.filter.filterToString(); } );
-            _searchFinishedCallback(_queryKey, VDCSearchFinishedReason.AsyncSearchTimeLimitExceeded, Results.Count);
+            _searchFinishedCallback(_queryKey, VDCSearchFinishedReason.TimeLimitExceeded, Results.Count);
         }
 
         /// <see cref="VDJobSearchXPSBase.OnNewResult(RfcSearchResultEntry)"/>

@@ -178,14 +178,14 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
 			if (a_query.SearchModifiers != null && a_query.SearchModifiers.Length != 0)
 			{
 				RfcFilter searchModifierFilter = new RfcFilter();
-				searchModifierFilter.startNestedFilter(RfcFilter.FILTER_TYPE.AND);
+				searchModifierFilter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
 				searchModifierFilter.AppendRfcFilter(filter);
 				foreach (var searchmodifier in a_query.SearchModifiers)
 				{
 					RfcFilter tmpFilter = VDSearchModifierFilterHelper.CreateSearchModifierFilter(searchmodifier);
 					searchModifierFilter.AppendRfcFilter(tmpFilter);
 				}
-				searchModifierFilter.endNestedFilter(RfcFilter.FILTER_TYPE.AND);
+				searchModifierFilter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
 				filter = searchModifierFilter;
 			}
 

@@ -10,7 +10,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             bool bSucceeded = true;
 
             bSucceeded = bSucceeded &
-                   addMappingEntry(a_schema, a_mapping, "entryID",  MAPITAGS.PR_ENTRYID, VDMappingEntryFlags.IsReadOnly) &
+                   addMappingEntry(a_schema, a_mapping, "entryID",  MAPITAGS.PR_ENTRYID, VDMappingEntryFlags.ReadonlySource) &
 	               addMappingEntry(a_schema, a_mapping, "company",  MAPITAGS.PR_COMPANY_NAME) & 
 	               addMappingEntry(a_schema, a_mapping, "displayName",  MAPITAGS.PR_DISPLAY_NAME) & 
 	               addMappingEntry(a_schema, a_mapping, "l",  MAPITAGS.PR_LOCALITY) & 
@@ -43,15 +43,15 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 	               addMappingEntry(a_schema, a_mapping, "privateAddressStreet",  MAPITAGS.PR_HOME_ADDRESS_STREET) & 
 	               addMappingEntry(a_schema, a_mapping, "privateAddressPostalCode",  MAPITAGS.PR_HOME_ADDRESS_POSTAL_CODE) & 
 	               addMappingEntry(a_schema, a_mapping, "initials",  MAPITAGS.PR_INITIALS) &
-                   addPidLidEntry(a_schema, a_mapping, "mail", MapiGUIDs.Address, MAPIPids.PidLidEmail1EmailAddress,  MAPITAGS.PT_STRING8) &
-                   addPidLidEntry(a_schema, a_mapping, "mail2", MapiGUIDs.Address, MAPIPids.PidLidEmail2EmailAddress, MAPITAGS.PT_STRING8) &
-                   addPidLidEntry(a_schema, a_mapping, "mail3", MapiGUIDs.Address, MAPIPids.PidLidEmail3EmailAddress, MAPITAGS.PT_STRING8) &
-                   addPidLidEntry(a_schema, a_mapping, "xmppAddress", MapiGUIDs.Address, MAPIPids.PidLidInstantMessagingAddress, MAPITAGS.PT_STRING8) &
-                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  0x7FFF000Bu, VDMappingEntryFlags.IsCacheOnly);
+                   addPidLidEntry(a_schema, a_mapping, "mail", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail1EmailAddress,  MAPITAGS.PT_STRING8) &
+                   addPidLidEntry(a_schema, a_mapping, "mail2", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail2EmailAddress, MAPITAGS.PT_STRING8) &
+                   addPidLidEntry(a_schema, a_mapping, "mail3", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail3EmailAddress, MAPITAGS.PT_STRING8) &
+                   addPidLidEntry(a_schema, a_mapping, "xmppAddress", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidInstantMessagingAddress, MAPITAGS.PT_STRING8) &
+                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  0x7FFF000Bu, VDMappingEntryFlags.None);
 
             VDImageTransferStrategySettings vdimts = new VDImageTransferStrategySettings(true);
 
-            addMappingEntry(a_schema, a_mapping, "jpegPhoto", 0x7FFF0102u,  VDMappingEntryFlags.IsSync, vdimts);
+            addMappingEntry(a_schema, a_mapping, "jpegPhoto", 0x7FFF0102u,  VDMappingEntryFlags.None, vdimts);
             return 0;
         }
     }

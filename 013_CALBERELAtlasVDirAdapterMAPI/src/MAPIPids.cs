@@ -129,6 +129,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 		public const uint PidLidEmail1EmailAddress = 0x8083;
 		public const uint PidLidEmail1OriginalDisplayName = 0x8084;
 		public const uint PidLidEmail1OriginalEntryId = 0x8085;
+		public const uint PidLidInstantMessagingAddress = 0x8062;
 		
 		public const uint PidLidEmail2DisplayName = 0x8090;
 		public const uint PidLidEmail2AddressType = 0x8092;

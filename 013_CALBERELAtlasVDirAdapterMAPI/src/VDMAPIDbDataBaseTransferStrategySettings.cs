@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Persistence;
 using System;
 using System.Xml.Linq;
 using System.Data.SqlClient;

@@ -14,15 +14,9 @@ namespace CALBEREL.XPhone.Controls
     using GalaSoft.MvvmLight.Messaging;
 
     using CALBEREL.Atlas;
-    using CALBEREL.Atlas.Common;
-    using CALBEREL.Atlas.Dispatcher.Common;
-    using CALBEREL.Atlas.Logging;
     using CALBEREL.Atlas.Model;
-    using CALBEREL.Atlas.Model.Generated;
     using CALBEREL.Atlas.UserPresence;
-    using CALBEREL.Atlas.UserPresence.Results;
     using CALBEREL.XPhone.Extensions;
-    using CALBEREL.XPhone.Messages;
     using CALBEREL.XPhone.Model;
 
     using Properties;

@@ -1,8 +1,5 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Extensions;
-using CALBEREL.Atlas.GUI.ViewModel;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Log.Extensions;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.VDir.Contacts;

@@ -14,7 +14,6 @@ using System.Windows.Threading;
 using CALBEREL.Atlas.Model;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
-using CALBEREL.XPhone.Helpers;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;

@@ -253,7 +253,7 @@ namespace CALBEREL.XPhone.Controls
 
                                    var storyboard = new Storyboard();
 
-                                   storyboard.SetDesiredFrameRate(AnimationHelper.DesiredFrameRate);
+                                   Timeline.SetDesiredFrameRate(storyboard, AnimationHelper.DesiredFrameRate);
                                    storyboard.Children.Add(animation);
                                    storyboard.TryFreeze();
                                    storyboard.Begin(m_focusControl);
@@ -832,7 +832,7 @@ namespace CALBEREL.XPhone.Controls
 
             var storyboard = new Storyboard();
 
-            storyboard.SetDesiredFrameRate(AnimationHelper.DesiredFrameRate);
+            Timeline.SetDesiredFrameRate(storyboard, AnimationHelper.DesiredFrameRate);
             storyboard.Children.Add(animation);
             storyboard.TryFreeze();
             storyboard.Begin(target);

@@ -4,8 +4,6 @@ namespace CALBEREL.XPhone.Controls
     using CALBEREL.Atlas.CallCenter;
     using CALBEREL.Atlas.CallCenter.API;
     using CALBEREL.Atlas.Connection;
-    using CALBEREL.Atlas.DataSource;
-    using CALBEREL.Atlas.GUIServices.Shared;
     using CALBEREL.Atlas.Log;
     using CALBEREL.Atlas.Model;
     using CALBEREL.Atlas.ScheduleCollection.Public;

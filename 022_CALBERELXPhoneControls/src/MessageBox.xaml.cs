@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 
 using CALBEREL.Atlas.Model;
-using CALBEREL.XPhone.Config;
 using CALBEREL.XPhone.Extensions;
 
 using GalaSoft.MvvmLight.Threading;

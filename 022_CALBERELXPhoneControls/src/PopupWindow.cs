@@ -183,7 +183,7 @@ namespace CALBEREL.XPhone.Controls
       }
       catch (Exception e)
       {
-        Log.Control.LogError(e);
+        Log.Control.ERROR(e);
       }
     }
     private void MoveWindowToButtonPosition()

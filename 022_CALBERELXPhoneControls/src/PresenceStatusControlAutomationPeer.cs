@@ -29,12 +29,12 @@ namespace CALBEREL.XPhone.Controls
         {
             // Reads the owner's display text when it is set; with no owner text it falls back to
             // the generic localized control name, so the control never reports an empty name.
-            return (Owner as PresenceStatusControl)?.DisplayText ?? Properties.Resource.ScreenReader_PresenceStatusControl;
+            return (Owner as PresenceStatusControl)?.DisplayText ?? XPhone.Properties.Resource.ScreenReader_PresenceStatusControl;
         }
 
         protected override string GetHelpTextCore()
         {
-            return Properties.Resource.ScreenReader_PresenceStatusControlHelp;
+            return XPhone.Properties.Resource.ScreenReader_PresenceStatusControlHelp;
         }
 
         protected override bool IsKeyboardFocusableCore()

@@ -1,6 +1,4 @@
 using CALBEREL.XPhone.Behaviors;
-using CALBEREL.XPhone.Common.Utils;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Properties;
@@ -18,7 +16,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using VDir2Net;
 using CommandBinding = System.Windows.Input.CommandBinding;
 using ToolTip = System.Windows.Controls.ToolTip;
 

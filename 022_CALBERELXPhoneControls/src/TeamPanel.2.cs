@@ -1,11 +1,9 @@
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model.Extensions;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using XPhone.Common;
 
 namespace CALBEREL.XPhone.Controls
 {

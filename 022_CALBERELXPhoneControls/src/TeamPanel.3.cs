@@ -1,11 +1,7 @@
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.DomainFramework;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.UI.WPF;
-using CALBEREL.Atlas.UI.WPF.Classes;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Classes.FileMgmt;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Properties;

@@ -1,8 +1,6 @@
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.XPhone.Log;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Resources;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

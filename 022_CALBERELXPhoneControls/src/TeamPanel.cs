@@ -1,14 +1,7 @@
-using CALBEREL.Atlas.Containers;
-using CALBEREL.Atlas.Converters;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Sorting;
-using CALBEREL.Atlas.Tools;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Resources;
 using CALBEREL.XPhone.ViewControllerMessages;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
@@ -27,7 +20,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using UserPresenceData = CALBEREL.XPhone.Resources.UserPresenceDataBuilder.UserPresenceData;
 
 namespace CALBEREL.XPhone.Controls
 {

@@ -1,16 +1,9 @@
 namespace CALBEREL.XPhone.Controls {
     using CALBEREL.Atlas.ContactList;
-    using CALBEREL.Atlas.Extensions;
     using CALBEREL.Atlas.Model;
-    using CALBEREL.Atlas.Service;
-    using CALBEREL.XPhone.Common.Extensions;
-    using CALBEREL.XPhone.Controls.Helpers;
-    using CALBEREL.XPhone.Controls.ViewModels;
-    using CALBEREL.XPhone.Controls.ViewModels.Managers;
     using CALBEREL.XPhone.Enums;
     using CALBEREL.XPhone.Extensions;
     using CALBEREL.XPhone.Model;
-    using CALBEREL.XPhone.Services;
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Messaging;
     using Microsoft.Xaml.Behaviors;

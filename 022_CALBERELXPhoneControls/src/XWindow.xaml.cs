@@ -10,7 +10,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Shell;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Extensions;
-using ClientBase;
 using Application = System.Windows.Application;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;

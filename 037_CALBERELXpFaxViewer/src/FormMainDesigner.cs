@@ -55,7 +55,7 @@ namespace CALBEREL.XpFaxViewer
             // xpFaxView
             // 
             this.xpFaxView.AutoFocus = true;
-            this.xpFaxView.AvailableSaveFileTypes = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.PdfSinglePage | CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.Tiff;
+            this.xpFaxView.AvailableSaveFileTypes = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.Pdf | CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.Tiff;
             this.xpFaxView.Changed = false;
             this.xpFaxView.DisplayButtonForward = true;
             this.xpFaxView.DisplayDefaultCoverPageOnStartup = false;
@@ -67,11 +67,11 @@ namespace CALBEREL.XpFaxViewer
             this.xpFaxView.EnableOptionsFaxPrinter = false;
             this.xpFaxView.EnableRemove = false;
             this.xpFaxView.FaxTransmissionDateTime = new System.DateTime(((long)(0)));
-            this.xpFaxView.FaxTransmissionPriority = CALBEREL.Component.contracts.XpSendDotNet.XsDnImportance.aNormal;
+            this.xpFaxView.FaxTransmissionPriority = CALBEREL.Component.contracts.XpSendDotNet.XsDnImportance.Normal;
             this.xpFaxView.Location = new System.Drawing.Point(0, 0);
             this.xpFaxView.Margin = new System.Windows.Forms.Padding(0);
             this.xpFaxView.Name = "xpFaxView";
-            this.xpFaxView.SaveFileModeNonInteractive = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileModes.PrintJob;
+            this.xpFaxView.SaveFileModeNonInteractive = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileModes.Complete;
             this.xpFaxView.Size = new System.Drawing.Size(480, 557);
             this.xpFaxView.TabIndex = 1007;
             // 

@@ -387,7 +387,7 @@ namespace CALBEREL.XpFaxViewer
                             switch(Path.GetExtension(lastOpenedFileName).ToLower())
                             {
                                 case ".pdf":
-                                    formMain.XpFaxView.SaveFile(lastOpenedFileName, XpFaxView.SaveFileTypes.PdfSinglePage);
+                                    formMain.XpFaxView.SaveFile(lastOpenedFileName, XpFaxView.SaveFileTypes.Pdf);
                                     break;
 
                                 case ".tif":

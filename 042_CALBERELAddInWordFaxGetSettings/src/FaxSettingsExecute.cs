@@ -53,12 +53,12 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings {
 
                     // Dialog anzeigen und auswerten
                     eGetSettingsDialogResult result = d.ShowSettingsDialog();
-                    // Settings stays null when the dialog failed. Otherwise it holds a clone, so
+                    // Settings stays null when the dialog was cancelled. Otherwise it holds a clone, so
                     // later changes to m_settings do not reach the caller.
                     GetSettingsEventArgs returnValue = new GetSettingsEventArgs() { DialogResult = result };
 
-                    // im fehlerfall Settings Objekt nicht aendern
-                    if (result != eGetSettingsDialogResult.Failed) {
+                    // beim Abbrechen Settings Objekt nicht aendern
+                    if (result != eGetSettingsDialogResult.Cancel) {
                         // Daten aus dem Dialog in die Rückgabeinstanz übernehmen
                         d.GetDataFromControl(m_settings);
 

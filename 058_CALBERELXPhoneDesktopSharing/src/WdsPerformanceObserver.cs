@@ -103,7 +103,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                     return;
                 }
 
-                if (!WdsLog.DesktopSharing.IsLogEnabled(ATLogLevel.REVIEW))
+                if (!WdsLog.DesktopSharing.IsLogEnabled(ATLogLevel.Debug))
                 {
                     return;
                 }

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.ExtensionMethods;
-using CALBEREL.GUI.Windows.General;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Model;
 
 using RDPCOMAPILib;

@@ -11,7 +11,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.ObjectModel;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.GUI.Windows;
 using CALBEREL.GUI.Windows.Controls;
@@ -20,7 +19,6 @@ using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Utilities;
 using CALBEREL.XPhone.ViewControllerMessages;
 
 namespace CALBEREL.XPhone.DesktopSharing
@@ -368,7 +366,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                                                                                                 // are the messages users see.
                                                                                                                 await WdsSharerStartPresentation_ExecuteAsync(a_message).ContinueWithThreadPool(false);
                                                                                                               } catch (Exception e) {
-                                                                                                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e.Message, MessengerToken.ShowMessage);
+                                                                                                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e.Message, MessengerToken.ErrorMessage);
                                                                                                               }
                                                                                                             },
                                                                                            Options = new Dictionary<string, object> { { "Conversation", a_conversation }, { "CommandData", a_atCommandData } },

@@ -948,7 +948,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                       (int)a_ErrorInfo, (int)a_ErrorInfo));
                 }
 
-                Messenger.Default.Send(ResX.Ids_WdsSharer_CriticalError, MessengerToken.ShowMessageBox);
+                Messenger.Default.Send(ResX.Ids_WdsSharer_CriticalError, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {

@@ -34,5 +34,15 @@ namespace CALBEREL.Atlas.VDir
         void UpdateAdapterIndex(ATGuid a_vdGuid, ATGuid a_adapterGuid);
 
         IVDEndpoint GetEndpoint(ATGuid a_vdGuid, ATGuid a_endpointGuid);
+
+        bool IsShutdown { get; }
+
+        IVDAdapter CreateAdapter(ATGuid a_vdGuid, VDAdapterSerial a_adapterSerial);
+
+        IVDEndpointConfig CreateEndpointConfig(ATGuid a_vdGuid, string a_type);
+
+        IVDEndpoint CreateEndpoint(ATGuid a_vdGuid, VDEndpointSerial a_endpointSerial);
+
+        void ActivateEndpoint(ATGuid a_vdGuid, ATGuid a_endpointGuid);
     }
 }

@@ -22,7 +22,7 @@ namespace CALBEREL.AddIn.Outlook.Model
 
 
         /// <summary>
-        /// Reuses the shared connector unless it is null or Disconnected, so a connector in any
+        /// Reuses the shared connector unless it is null or NotConnected, so a connector in any
         /// other state is returned without being reopened.
         /// </summary>
         public static async System.Threading.Tasks.Task<ATClientConnector> CreateAsync()
@@ -54,7 +54,7 @@ namespace CALBEREL.AddIn.Outlook.Model
         }
 
         /// <summary>
-        /// Only a null connector or the Disconnected state counts as not connected.
+        /// Only a null connector or the NotConnected state counts as not connected.
         /// </summary>
         private static Boolean TelephonyConnected()
         {
@@ -63,7 +63,7 @@ namespace CALBEREL.AddIn.Outlook.Model
                 if (_telephonyConnector == null)
                     return false;
 
-                if (_telephonyConnector.State == ATConnectionState.Disconnected)
+                if (_telephonyConnector.State == ATConnectionState.NotConnected)
                     return false;
 
                 return true;

@@ -14,8 +14,6 @@ namespace CALBEREL.XpFaxViewDotNet
     /// <summary>
     /// Provides all required functions to display and edit TIFF files for faxing.
     /// </summary>
-    [System.ComponentModel.ToolboxItem(true)]
-    [System.Drawing.ToolboxBitmap(typeof(XpFaxView), "Gfx.ToolboxBitmap.bmp")]
     [Designer(typeof(XpFaxViewDesigner))]
     public partial class XpFaxView : UserControl, IBiPrnDrvEventsCallback
     {

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 
 using CALBEREL.Component.contracts.ControlCTI;
 using CALBEREL.XpFaxShared.CoverPage;
+using Util = CALBEREL.XpFaxShared.CoverPage.Util;
 using CALBEREL.XpFaxViewDotNet.Annotations;
 using CALBEREL.XpFaxViewDotNet.CoverPage;
 
@@ -18,7 +19,7 @@ using CALBEREL.XpUmsShared;
 using CALBEREL.XpUmsShared.Log;
 using CALBEREL.XpFaxShared.Print;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Vintasoft.Imaging;
 using Vintasoft.Imaging.Annotation;

@@ -8,14 +8,12 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using CALBEREL.XpFaxShared;
-using CALBEREL.XpFaxShared.Exceptions;
 using CALBEREL.XpFaxShared.Print;
 using CALBEREL.XpFaxViewDotNet.Annotations;
 using CALBEREL.XpFaxShared.CoverPage;
 
 using CALBEREL.Component.contracts.GetClientSettings;
 using CALBEREL.Component.contracts.GetUMSettings;
-using CALBEREL.EBCPatterns.Atlas;
 
 using TXTextControl;
 
@@ -33,9 +31,7 @@ using StampAnnotationUtil = CALBEREL.XpFaxViewDotNet.Annotations.Util;
 
 namespace CALBEREL.XpFaxViewDotNet
 {
-    [ToolboxBitmap(typeof(XpFaxView), "Gfx.ToolboxBitmap.bmp")]
     [Designer(typeof (XpFaxViewDesigner))]
-    [ToolboxItem(true)]
     public partial class XpFaxView : UserControl, IBiPrnDrvEventsCallback
     {
         #region private methods

@@ -1,4 +1,4 @@
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -16,20 +16,13 @@ using Vintasoft.Imaging.Print;
 using Vintasoft.Imaging.UI;
 using CALBEREL.Atlas.Connection.UcSingleSignOn;
 using CALBEREL.EBCPatterns;
-using CALBEREL.GetClientSettings.Atlas.GetClientSettings;
 using CALBEREL.GetUMSettings.Atlas;
-using CALBEREL.GetUMSettings.Atlas.ClientConnection;
-using CALBEREL.GetUMSettings.Atlas.GetUMSettings;
+using static CALBEREL.GetUMSettings.Atlas.ClientConnection;
 using CALBEREL.Component.contracts.GetClientSettings;
 using CALBEREL.Component.contracts.GetUMSettings;
 using CALBEREL.XpFaxShared.CoverPage;
-using CALBEREL.XpFaxShared.Files;
-using CALBEREL.XpFaxShared.Imaging;
-using CALBEREL.XpFaxShared.OpenSaveFileDialog;
-using CALBEREL.XpFaxShared.PrimaryList;
 using CALBEREL.XpFaxShared.Print;
 using CALBEREL.XpFaxShared.Resources;
-using CALBEREL.XpFaxShared.Text;
 using CALBEREL.XpFaxViewDotNet.Annotations;
 using CALBEREL.XpFaxViewDotNet.Files;
 using CALBEREL.XpFaxViewDotNet.Imaging;
@@ -40,8 +33,6 @@ namespace CALBEREL.XpFaxViewDotNet
     /// Represents the viewer for viewing and modification of fax document.
     /// </summary>
     [Designer(typeof(XpFaxViewDesigner))]
-    [ToolboxBitmap(typeof(XpFaxView), "Gfx.ToolboxBitmap.bmp")]
-    [ToolboxItem(true)]
     public partial class XpFaxView : UserControl, IBiPrnDrvEventsCallback
     {
         #region Methods
@@ -1157,7 +1148,7 @@ namespace CALBEREL.XpFaxViewDotNet
                     {
                         // In browse mode the cover page panel is shown. In other modes a dialog
                         // opens next to the clicked button so that a cover page can be picked.
-                        if (OptionModeCoverPage == OptionMode.Browse)
+                        if (OptionModeCoverPage == OptionModes.TabPage)
                         {
                             DisplayOptionCoverPage();
                         }

@@ -1,5 +1,5 @@
+using CALBEREL.Atlas;
 using CALBEREL.EBCPatterns;
-using CALBEREL.XpFaxShared.Common;
 using CALBEREL.XpFaxShared.Pdf;
 using CALBEREL.XpFaxShared.Print;
 using CALBEREL.XpFaxViewDotNet.Print;

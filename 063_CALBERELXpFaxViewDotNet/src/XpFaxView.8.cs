@@ -14,23 +14,13 @@ using CALBEREL.XpFaxViewDotNet.Forms;
 using CALBEREL.XpFaxViewDotNet.CoverPage;
 using CALBEREL.XpFaxViewDotNet.Files;
 using CALBEREL.XpUmsShared.Log;
-using CALBEREL.XpUmsShared.Misc;
 using Vintasoft.Imaging;
-using Vintasoft.Imaging.Annotation.Pdf;
 using Vintasoft.Imaging.Annotation.UI;
-using Vintasoft.Imaging.Annotation.UI.Forms;
 using Vintasoft.Imaging.Codecs.Decoders;
 using Vintasoft.Imaging.Codecs.Encoders;
-using Vintasoft.Imaging.Drawing;
-using Vintasoft.Imaging.Pdf.Drawing;
-using Vintasoft.Imaging.Tiff;
-using Vintasoft.Imaging.Tiff.Services;
 using Vintasoft.Imaging.UI;
-using Vintasoft.Imaging.UI.Tools;
 using Vintasoft.Imaging.UI.VisualTools;
 using Vintasoft.Imaging.Utils;
-using Vintasoft.Imaging.Wmf.WinForms;
-using PdfResources = Vintasoft.Imaging.Pdf.Tree.Resources;
 
 namespace CALBEREL.XpFaxViewDotNet
 {
@@ -82,7 +72,7 @@ namespace CALBEREL.XpFaxViewDotNet
 		/// A delegate that is used to handle 'XpFaxView.DisplayingDefaultCoverPage' event.
 		/// </summary>
 		public delegate void DisplayingDefaultCoverPageHandler(
-			ref bool displayDefaultCoverPage);
+			out bool displayDefaultCoverPage);
 
 		/// <summary>
 		/// A delegate that is used to handle 'XpFaxView.InitRecipients' event.
@@ -118,9 +108,9 @@ namespace CALBEREL.XpFaxViewDotNet
 		/// A delegate that is used to handle 'XpFaxView.UpdateCoverPagesFromServer' event.
 		/// </summary>
 		private delegate void UpdateCoverPagesFromServerHandler(
-			ref bool allowChangeCoverpage,
-			ref string defaultCoverpage,
-			ref bool serverSupported);
+			out bool allowChangeCoverpage,
+			out string defaultCoverpage,
+			out bool serverSupported);
 		#endregion
 
 		#region Nested Types

@@ -16,7 +16,6 @@ namespace CALBEREL.XpFaxViewDotNet
     using Vintasoft.Imaging.Print;
     using Vintasoft.Imaging.UI;
 
-    using CALBEREL.XpFaxViewDotNet.Printing;
     using CALBEREL.XpFaxViewDotNet.Imaging;
 
     using CALBEREL.XpFaxShared;
@@ -382,7 +381,7 @@ namespace CALBEREL.XpFaxViewDotNet
                 switch (fileType)
                 {
                     case SaveFileTypes.Pdf:
-                    case SaveFileTypes.PdfA1b:
+                    case SaveFileTypes.PdfA:
                         SaveFileDialog.Filter = Resource.SaveFile_Filter_PDF + " (*.pdf)|*.pdf";
                         break;
                     case SaveFileTypes.Tiff:
@@ -792,18 +791,6 @@ namespace CALBEREL.XpFaxViewDotNet
             // A missing file, a wrong extension, a missing key or any exception gives false.
             return false;
         }
-        #endregion
-
-        #region WIN32-Stuff
-
-        [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section,
-          string key, string val, string filePath);
-
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section,
-                 string key, string def, StringBuilder retVal,
-            int size, string filePath);
         #endregion
 
         #region AnnotationViewerEventHandling

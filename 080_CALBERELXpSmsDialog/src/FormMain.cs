@@ -498,7 +498,7 @@ namespace CALBEREL.XpSmsDialog
          try
          {
             Cursor = Cursors.WaitCursor;
-            controlCTI.In_ActionDlg(Resource.ActionDlgTitleSmsTo, ToSearch4.Telefonnr, buttonRecipients.Handle);
+            controlCTI.In_ActionDlg(Resource.ActionDlgTitleSmsTo, ToSearch4.SMS, buttonRecipients.Handle);
          }
          finally
          {

@@ -236,6 +236,53 @@ namespace CALBEREL.XpSmsDialog
             }
         }
 
+        /// <summary>
+        /// Entry point: XpSmsDialog.exe [file.grp]. The first existing file of the command line is taken; the
+        /// form runs once the workplace informations have been read.
+        /// </summary>
+        [STAThread]
+        private static void Main( string[] args )
+        {
+            try
+            {
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault( false );
+
+                logging = new Logging();
+                logging.LogDebug( string.Format( "querying command line file from '{0}'...", string.Join( " ", args ?? new string[0] ) ) );
+                path = ( args ?? new string[0] ).FirstOrDefault( File.Exists );
+                logging.LogDebug( string.Format( "queried command line file: {0}", path ) );
+
+                logging.LogDebug( "initializing fields..." );
+                controlCTI = new ControlCTI.XPhone.ControlCTIXPhone();
+                controlWords = new ControlWords();
+                formMain = new FormMain();
+                getClientSettings = new GetClientSettings.Atlas.GetClientSettings();
+                recipientInfos = new List<RecipientInfo>();
+                regexNonDigits = new Regex( "[^0-9]" );
+                logging.LogDebug( "initialized fields." );
+
+                logging.LogDebug( "initializing events..." );
+                controlCTI.Out_Log_Debug += new Action<string>( controlCTI_Out_Log_Debug );
+                controlCTI.Out_Log_Error += new Action<string>( controlCTI_Out_Log_Error );
+                controlCTI.Out_Parse_Contacts_String += new Action<IEnumerable<CALBEREL.Component.contracts.ControlCTI.ActionDlg.ActionDlgSearchResult>>( controlCTI_Out_Parse_Contacts_String );
+                formMain.FormClosing += new FormClosingEventHandler( formMain_FormClosing );
+                formMain.Load += new EventHandler( formMain_Load );
+                getClientSettings.Out_Log_Debug += new Action<string>( getClientSettings_Out_Log_Debug );
+                getClientSettings.Out_Log_Error += new Action<string>( getClientSettings_Out_Log_Error );
+                getClientSettings.Out_GetWorkplaceInformations += new Action<IEnumerable<KeyValuePair<WorkplaceInfos, bool>>>( getClientSettings_Out_GetWorkplaceInformations );
+                logging.LogDebug( "initialized events." );
+
+                logging.LogDebug( "querying workplace informations..." );
+                getClientSettings.In_GetWorkplaceInformations( new WorkplaceInfos[] { WorkplaceInfos.Outlook_SMS, WorkplaceInfos.XPhone_SMS } );
+            }
+            catch ( Exception ex )
+            {
+                logging?.LogError( ex.Message );
+                MessageBox.Show( formMain != null && !formMain.IsDisposed ? formMain : null, ex.Message, Resource.XpSms, MessageBoxButtons.OK, MessageBoxIcon.Error );
+            }
+        }
+
         private static void ShowFormMain()
         {
             // In silent app mode the form is never shown and the message is sent at once.

@@ -68,15 +68,15 @@ namespace Outlook.ForceAddInLoad.App
 
             // get Bitness directly, not with x32 or x64 knowledge
             var bitness = string.Empty;
-            RegistryAccess.Try_GetValue(
+            RegistryAccess.Try_GetValue<string>(
                 Registry.LocalMachine,
                 string.Concat(@"SOFTWARE\Microsoft\Office\", OLVersion, @"\Outlook"),
                 "Bitness",
                 a_x => bitness = a_x,
                 a_errMsg => Fire_Out_Log_Error(string.Concat(LogPrefix, " ", a_errMsg)));
             // A missing or unreadable Bitness value leaves the string empty, which maps to x64;
-            // only "x86", in any case, gives x32.
-            OLBitness = bitness.ToLower() == "x86" ? OutlookBitnesses.x32 : OutlookBitnesses.x64;
+            // only "x86", in any case, gives x86.
+            OLBitness = bitness.ToLower() == "x86" ? OutlookBitnesses.x86 : OutlookBitnesses.x64;
 
             Log.Write.INFO(string.Format("OutlookVersion = {0}, Bitness = {1}", OLVersion, OLBitness));
         }

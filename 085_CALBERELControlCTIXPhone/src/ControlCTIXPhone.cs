@@ -124,12 +124,12 @@ namespace CALBEREL.ControlCTI.XPhone
             clientStateFlags = 0;
             // Only these three flags are mapped. Any other Commander flag is dropped, and if none
             // is set the result is 0.
-            if (returnValue.HasFlag(CommanderApiClientStateFlags.NotLoggedIn))
-                clientStateFlags = clientStateFlags | ClientStateFlags.NotLoggedIn;
-            if (returnValue.HasFlag(CommanderApiClientStateFlags.PhoneActive))
-                clientStateFlags = clientStateFlags | ClientStateFlags.PhoneActive;
-            if (returnValue.HasFlag(CommanderApiClientStateFlags.IsCallOut))
-                clientStateFlags = clientStateFlags | ClientStateFlags.IsCallOut;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.Connected))
+                clientStateFlags = clientStateFlags | ClientStateFlags.ConnectedToServer;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.ProcessRunning))
+                clientStateFlags = clientStateFlags | ClientStateFlags.ModelIsStarted;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.TelOnline))
+                clientStateFlags = clientStateFlags | ClientStateFlags.TelephonyIsConnected;
 
            return clientStateFlags;
         }
@@ -203,7 +203,7 @@ namespace CALBEREL.ControlCTI.XPhone
         {
             // Only DIAL with a non-empty preferred number dials. Every other case, including DIAL
             // without a number, goes to Out_ActionDlg.
-            if (a_search4.Equals(ToSearch4.DIAL) && !string.IsNullOrEmpty(a_result.PreferredNumber))
+            if (a_search4.Equals(ToSearch4.Voice) && !string.IsNullOrEmpty(a_result.PreferredNumber))
             {
                 // Unlike In_DialOrSearch, this connection check cannot be skipped.
                 if (ClientConnection.ClientConnector.State != CALBEREL.Atlas.Connection.ATConnectionState.Connected)

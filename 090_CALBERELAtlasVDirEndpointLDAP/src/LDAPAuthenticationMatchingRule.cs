@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Linq;
-using CALBEREL.Atlas.VDir.Lib.VDirLDAPAttributes.MatchingRule;
 
 // ReSharper disable once CheckNamespace
 namespace CALBEREL.Atlas.VDir.Endpoint.LDAP

@@ -1,4 +1,3 @@
-using CALBEREL.Atlas.ATLocalization;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;

@@ -52,7 +52,7 @@ namespace CALBEREL.Atlas.VDir
         /// </summary>
         public VDClientConfigProxy()
         {
-            _vdEngine.BeginConfiguration(ATProductCALBEREL.OpenScape_Business_UC_Server, VDLicensedMode.Basic, 200);
+            _vdEngine.BeginConfiguration(ATProductCALBEREL.UC, VDLicensedMode.Basic, 200);
             _vdEngine.Activate();
         }
 
@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.VDir
 
         private bool IsAdapterActivated(AdapterStateInfo stateInfo)
         {
-            return stateInfo.State.HasValue && stateInfo.State.Value == VDAdapterState.Ok;
+            return stateInfo.State.HasValue && stateInfo.State.Value == VDAdapterState.Active;
         }
 
         private void WriteXmlAdapterConfigToHardDisc(VDClientProcessAdapterAdminConfigProxy adapterProxy)
@@ -189,7 +189,7 @@ namespace CALBEREL.Atlas.VDir
             // TryTake consumes one queued id, whichever id it is, so each RemoveAdapter call
             // allows one removal cleanup. Because && short-circuits, the queue is only touched
             // when the state is already NotPresent.
-            return stateInfo.State.HasValue && stateInfo.State.Value == VDAdapterState.NotPresent && _removedAdapterIds.TryTake(out var _);
+            return stateInfo.State.HasValue && stateInfo.State.Value == VDAdapterState.Unitialized && _removedAdapterIds.TryTake(out var _);
         }
 
         /// <summary>
@@ -202,15 +202,15 @@ namespace CALBEREL.Atlas.VDir
 			{
 				return false;
 			}
-			if (info.State.Value == VDAdapterState.Ok)
+			if (info.State.Value == VDAdapterState.Active)
 			{
 				return true;
 			}
-			if (info.State.Value == VDAdapterState.Inactive)
+			if (info.State.Value == VDAdapterState.Deactivated)
 			{
 				return true;
 			}
-			if (info.State.Value == VDAdapterState.Wait)
+			if (info.State.Value == VDAdapterState.Initializing)
 			{
 				return true;
 			}

@@ -3,7 +3,6 @@ using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
-using performance;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,7 +89,7 @@ namespace CALBEREL.Atlas.VDir
                 {
                     if (m_state == value) return; // no changes
 
-                    if (Log.Common.IsLogEnabled(ATLogLevel.DEBUGHIGH))
+                    if (Log.Common.IsLogEnabled(ATLogLevel.DebugHigh))
                     {
                         Log.Common.LOG_DEBUGHIGH("JobSearchWorker.State", ResXEngine.Ids_VDValidStateChangeLog("JobSearchWorker " + m_jobIdentity, m_adapter.Name, 
                             Enum.GetName(typeof(VDSearchWorker_State), m_state),
@@ -110,7 +109,7 @@ namespace CALBEREL.Atlas.VDir
                     VDPerformanceCounterServices.Instance.SetJobDuration(m_adapter.DN.stringValue(), searchDuration.Ticks);
                     if (searchDuration.TotalMilliseconds >= 300000.0)
                     {
-                        Log.Common.TRACE(() => $"Adapter: {m_adapter.Name}, now: {DateTime.Now}, startTime: {m_startTime}, resultCount: {m_resultCount}, cacheResultCount: {m_cacheResultCount}", ATLogEventType.LOGEVENT_DIAGNOSTIC, ATLogLevel.INFO);
+                        Log.Common.TRACE(() => $"Adapter: {m_adapter.Name}, now: {DateTime.Now}, startTime: {m_startTime}, resultCount: {m_resultCount}, cacheResultCount: {m_cacheResultCount}", ATLogEventType.Information, ATLogLevel.Information);
                     }
 
                     m_adapter.AddSearchStatistic((uint)searchDuration.TotalMilliseconds, m_resultCount, m_cacheResultCount);
@@ -181,11 +180,11 @@ namespace CALBEREL.Atlas.VDir
                             case Novell.Directory.Ldap.LdapConnection.SCOPE_BASE:
                             default:
                                 break;
-                            case LDAPSearchRequest.SCOPE_ONE:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_ONE:
                                 if (l_request.getRequestDN() == m_adapter.DN)
                                     { l_searchIndex = true; }
                                 break;
-                            case LDAPSearchRequest.SCOPE_SUB:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_SUB:
                                 if (!l_request.getRequestDN().IsDescant(m_adapter.DN))
                                     { l_searchIndex = true; }
                                 break;
@@ -231,11 +230,11 @@ namespace CALBEREL.Atlas.VDir
                                 if (l_request.getRequestDN().IsDescant(m_adapter.DN))
                                     { l_searchAdapter = true; }
                                 break;
-                            case LDAPSearchRequest.SCOPE_ONE:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_ONE:
                                 if (l_request.getRequestDN().IsDescant(m_adapter.VirtualDirectory.DN))
                                     { l_searchAdapter = true; }
                                 break;
-                            case LDAPSearchRequest.SCOPE_SUB:
+                            case Novell.Directory.Ldap.LdapConnection.SCOPE_SUB:
                                 l_searchAdapter = true;
                                 break;
                             default:

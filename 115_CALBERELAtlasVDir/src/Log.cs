@@ -2,7 +2,7 @@ using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.VDir
 {
-	public sealed class Log
+	internal sealed class Log
 	{
 		private static readonly IATLoggingEx CltLogBridge = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateSharedLog("VDir", "", "VDirDirectorySearch", default(ATLogLevelCategory)));
 
@@ -10,7 +10,7 @@ namespace CALBEREL.Atlas.VDir
 		/// A boxed object used only as the lock for lazily creating the module log.
 		/// </summary>
 		private static object m_csModule = 1;
-		private static ATLoggingEx m_logModule;
+		private static IATLoggingEx m_logModule;
 
 		/// <summary>
 		/// An external process and a client process get their own loggers; otherwise a single
@@ -20,12 +20,12 @@ namespace CALBEREL.Atlas.VDir
 		{
 			get
 			{
-				if (ExternalProcess.ATProcessInfo.IsInExternalProcess)
+				if (Atlas.ExternalProcess.ATProcessInfo.IsInExternalProcess)
 				{
 					return ExternalProcess.Process.ATExternalProcessLogHelper.Log;
 				}
 
-				if (ExternalProcess.ATProcessInfo.IsClientProcess)
+				if (Atlas.ExternalProcess.ATProcessInfo.IsClientProcess)
 				{
 					return CltLogBridge;
 				}
@@ -36,7 +36,7 @@ namespace CALBEREL.Atlas.VDir
 					{
 						if (null == m_logModule)
 						{
-							m_logModule = new ATLoggingEx("VDir", "General");
+							m_logModule = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateServerLog("VDir", "General"));
 						}
 					}
 				}

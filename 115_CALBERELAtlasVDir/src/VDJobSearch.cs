@@ -319,9 +319,9 @@ namespace CALBEREL.Atlas.VDir
                 string scope = string.Empty;
                 switch (Request.scope)
                 {
-                    case IVDDN.SCOPE_BASE: scope = "SCOPE_BASE"; break;
-                    case IVDDN.SCOPE_ONEL: scope = "SCOPE_ONE"; break;
-                    case IVDDN.SCOPE_SUBL: scope = "SCOPE_SUB"; break;
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_BASE: scope = "SCOPE_BASE"; break;
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_ONE: scope = "SCOPE_ONE"; break;
+                    case Novell.Directory.Ldap.LdapConnection.SCOPE_SUB: scope = "SCOPE_SUB"; break;
                     default: break;
                 }
                 msg.AppendFormat("Request.Scope: {0}", scope);
@@ -505,7 +505,7 @@ namespace CALBEREL.Atlas.VDir
                 {
                     // The root entry is returned for base and subtree scope but not one-level,
                     // because one-level excludes the base itself.
-                    if (Request.scope != IVDDN.SCOPE_ONEL)
+                    if (Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_ONE)
                     {
                         RfcSearchResultEntry baseEntry = VDir.GenerateInfrastructureResult(a_request, a_adapterList);
                         if (baseEntry != null)
@@ -514,7 +514,7 @@ namespace CALBEREL.Atlas.VDir
                         }
                     }
 
-                    if (Request.scope != IVDDN.SCOPE_BASE)
+                    if (Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_BASE)
                     {
                         foreach (VDAdapterBase adapterBase in m_adapterList)
                         {
@@ -526,14 +526,14 @@ namespace CALBEREL.Atlas.VDir
                         }
                     }
                     //Wenn baseObject gefunden wurde, dann weiter nach unten suchen, ansonsten abbrechen
-                    if (Request.scope != IVDDN.SCOPE_SUBL)
+                    if (Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_SUB)
                     {
                         return false;
                     }
                 }
                 else
                 {
-                    if (Request.scope != IVDDN.SCOPE_ONEL)
+                    if (Request.scope != Novell.Directory.Ldap.LdapConnection.SCOPE_ONE)
                     {
                         foreach (VDAdapterBase adapterBase in m_adapterList)
                         {
@@ -547,7 +547,7 @@ namespace CALBEREL.Atlas.VDir
 
                                 // A base-scope search on an adapter DN is answered by that
                                 // adapter's own entry alone.
-                                if (Request.scope == IVDDN.SCOPE_BASE)
+                                if (Request.scope == Novell.Directory.Ldap.LdapConnection.SCOPE_BASE)
                                 {
                                     return false;
                                 }
@@ -640,7 +640,7 @@ namespace CALBEREL.Atlas.VDir
                     bool hidePasswordValues = false;
                     // In trial mode, values are masked except for the listed adapter types.
                     // Infrastructure entries, which have no worker, are never masked.
-                    if (VDir.LicensedMode == VDLicensedMode.LicenseModeTrial && a_worker != null && a_worker.Adapter != null)
+                    if (VDir.LicensedMode == VDLicensedMode.Demo && a_worker != null && a_worker.Adapter != null)
                     {
                         string adapterType = a_worker.Adapter.GetAdapterType();
                         if (adapterType != "XPSUSER" && 
@@ -686,7 +686,7 @@ namespace CALBEREL.Atlas.VDir
                     switch (searchWorker.State)
                     {
                         case VDSearchWorker_State.Initialized:
-                        case VDSearchWorker_State.Started:
+                        case VDSearchWorker_State.Working:
                             allDone = false;
                             break;
                         default:
@@ -823,28 +823,28 @@ namespace CALBEREL.Atlas.VDir
                 const string WIPEOUT = "*****";
                 for (int i = 0; i < a_resultEntry.attributes.size(); i++)
                 {
-                    RfcPartialAttribute attribute = a_resultEntry.attributes.get_Renamed(i) as RfcPartialAttribute;
+                    RfcPartialAttribute attribute = a_resultEntry.attributes.toArray()[i];
                     if (attribute != null)
                     {
 
-                        if (attribute.Column.EqualsID(XpCdbConsts.IDC_ID_entryID)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_vdir)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_adapter)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_objectClass)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_distinguishedName)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDAdapterType)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDPriority)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDFuzzyMatch)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDAggr)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_iconIndex)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDHasPhoto)
-                         || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_jpegPhoto))
+                        if (attribute.Column.EqualsID(VDConfigSchema.entryID)
+                         || attribute.Column.EqualsID(VDConfigSchema.vdir)
+                         || attribute.Column.EqualsID(VDConfigSchema.adapter)
+                         || attribute.Column.EqualsID(VDConfigSchema.objectClass)
+                         || attribute.Column.EqualsID(VDConfigSchema.distinguishedName)
+                         || attribute.Column.EqualsID(VDConfigSchema.adapterType)
+                         || attribute.Column.EqualsID(VDConfigSchema.priority)
+                         || attribute.Column.EqualsID(VDConfigSchema.fuzzyMatch)
+                         || attribute.Column.EqualsID(VDConfigSchema.aggregatedMatch)
+                         || attribute.Column.EqualsID(VDConfigSchema.iconIndex)
+                         || attribute.Column.EqualsID(VDConfigSchema.hasPhoto)
+                         || attribute.Column.EqualsID(VDConfigSchema.jpegPhoto))
                         {
                             //ignore all values
                         }
-                        else if (attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDDocRef)
-                              || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDRecordInfo)
-                              || attribute.Column.EqualsID(XpCdbConsts.IDC_ID_VDEditInfo))
+                        else if (attribute.Column.EqualsID(VDConfigSchema.docref)
+                              || attribute.Column.EqualsID(VDConfigSchema.recordInfo)
+                              || attribute.Column.EqualsID(VDConfigSchema.editInfo))
                         {
                             attribute.RemoveAllValues();
                         }

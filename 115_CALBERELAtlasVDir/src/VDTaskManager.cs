@@ -75,11 +75,12 @@ namespace CALBEREL.Atlas.VDir
                 switch (a_task)
                 {
                     case VDTask.Remove:
-                    case VDTask.Create:
-                    case VDTask.Load:
-                    case VDTask.Update:
-                    case VDTask.Index:
-                    case VDTask.Validate:
+                    case VDTask.StartUp:
+                    case VDTask.Shutdown:
+                    case VDTask.Modify:
+                    case VDTask.Goto_Config_Error_State:
+                    case VDTask.Activate:
+                    case VDTask.Deactivate:
                         m_nextTask = a_task; // only one task per call
                         break;
                     default:

@@ -32,9 +32,9 @@ namespace CALBEREL.Atlas.VDir
             // cache entries so the next lookup rebuilds them.
             m_telManager                                            = new Telephony.Config.ATTConfigManager (false);
             m_telManager.OnConfigChange                         += new CALBEREL.Atlas.Telephony.Config.ATTOnConfigChangeEventHandler (telManager_OnConfigChange);
-            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.DialParam,     false);
-            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.VirtualLine,   false);
-            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.PBXLine,       false);
+            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.DialParamObject,     false);
+            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.VirtualLineObject,   false);
+            m_telManager.RegisterEvent (Telephony.Config.ATTConfigObject.PBXLineObject,       false);
 
             m_defaultDialParam                                      = new VDTelephonyDefaultDialParam();
         }
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.VDir
 
                 switch (a_objectType)
                 {
-                    case Telephony.Config.ATTConfigObject.DialParam:
+                    case Telephony.Config.ATTConfigObject.DialParamObject:
                         lock (Sync)
                         {
                             // The cache entry is removed under the lock, but the change event is
@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.VDir
 
                     // A changed virtual line drops the user's entry from all three maps, so the
                     // next GetDialParamGuidByUser call queries the config again.
-                    case Telephony.Config.ATTConfigObject.VirtualLine:
+                    case Telephony.Config.ATTConfigObject.VirtualLineObject:
                         lock (Sync)
                         {
                             UserDialParamEntry obj;
@@ -87,7 +87,7 @@ namespace CALBEREL.Atlas.VDir
                         }
                         break;
 
-                    case Telephony.Config.ATTConfigObject.PBXLine:
+                    case Telephony.Config.ATTConfigObject.PBXLineObject:
                         lock(Sync)
                         {
                             UserDialParamEntry obj;
@@ -106,7 +106,7 @@ namespace CALBEREL.Atlas.VDir
             } //try
             catch(Exception ex)
             {
-                Atlas.Log.Common.LOG_DEBUGHIGH ("VDTelephonyServicesServer.telManager_OnConfigChange", ex);
+                Log.Common.LOG_DEBUGHIGH ("VDTelephonyServicesServer.telManager_OnConfigChange", ex);
             }
         }
 
@@ -118,7 +118,7 @@ namespace CALBEREL.Atlas.VDir
         private UserDialParamEntry GenerateUserDialParamEntry(ATGuid a_userGuid)
         {
             UserDialParamEntry obj                                  = new UserDialParamEntry (a_userGuid);
-            System.Collections.ArrayList arr                        = m_telManager.VirtualLineManager.Query (Telephony.Config.ATTVirtualLineQueryParam.User, a_userGuid.ToString ());
+            System.Collections.ArrayList arr                        = m_telManager.VirtualLineManager.Query (Telephony.Config.ATTVirtualLineQueryParam.ParentGuid, a_userGuid.ToString ());
 
             Telephony.Config.ATTVirtualLineObjectSerial vl          = null;
 
@@ -217,7 +217,7 @@ namespace CALBEREL.Atlas.VDir
                 }
                 catch (Exception ex)
                 {
-                    Atlas.Log.Common.LOG_DEBUGHIGH("VDTelephonyServiceServer.IntGetDialParamGuidByUser", ex);
+                    Log.Common.LOG_DEBUGHIGH("VDTelephonyServiceServer.IntGetDialParamGuidByUser", ex);
                 }
                 finally
                 {
@@ -266,7 +266,7 @@ namespace CALBEREL.Atlas.VDir
             }
             catch (Exception ex)
             {
-                Atlas.Log.Common.LOG_WARNING("VDTelephonyServicesServer.RaiseDialParamChanged", ex);
+                Log.Common.LOG_WARNING("VDTelephonyServicesServer.RaiseDialParamChanged", ex);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using CALBEREL.Nephele.ContactsByXPhone.Proto;
 
 namespace CALBEREL.Atlas.VDir
 {

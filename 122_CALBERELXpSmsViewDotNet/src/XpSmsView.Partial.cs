@@ -6,9 +6,9 @@ namespace CALBEREL.XpSmsViewDotNet
     using CALBEREL.EBCPatterns;
     using CALBEREL.GetClientSettings.Atlas;
     using CALBEREL.GetUMSettings.Atlas;
-    using CALBEREL.GetUMSettings.Atlas.ClientConnection;
+    using static CALBEREL.GetUMSettings.Atlas.ClientConnection;
     using CALBEREL.XpUmsShared.Log;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.ComponentModel;
     using System.Drawing;

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using System.Xml.Linq;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 using CALBEREL.Atlas.VDir.Mapping;
 
 namespace CALBEREL.Atlas.VDir.Endpoint.Commander
@@ -113,7 +113,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("providerInfo") },
                 Destination = new VDColumn("providerInfo"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Invisible | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
             };   
   
             Mapping.AddMappingEntry(providerInfoEntry);
@@ -133,7 +133,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             // Flags must match this exact combination; any extra or missing flag causes the entry
             // to be rebuilt.
             if (attributeName != "xmppAddress" ||
-                xmppAddressMappingEntry.Flags != (VDMappingEntryFlags.Invisible | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty))
+                xmppAddressMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required))
             {
                 Mapping.RemoveMappingEntry("xmppAddress");
                 AddXmppAddressToMapping(a_schema);
@@ -147,7 +147,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("xmppAddress") },
                 Destination = new VDColumn("xmppAddress"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Invisible | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
             };   
   
             Mapping.AddMappingEntry(xmppAddressEntry);
@@ -165,7 +165,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             // The xmppAccount destination is fed from the internalXmppAddress attribute, not from
             // an attribute of the same name.
             if (attributeName != "internalXmppAddress" ||
-                xmppAccountMappingEntry.Flags != (VDMappingEntryFlags.Invisible | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty))
+                xmppAccountMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required))
             {
                 Mapping.RemoveMappingEntry("xmppAccount");
                 AddXmppAccountToMapping(a_schema);
@@ -179,7 +179,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("internalXmppAddress") },
                 Destination = new VDColumn("xmppAccount"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Invisible | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
             };   
   
             Mapping.AddMappingEntry(xmppAccountEntry);
@@ -194,7 +194,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
 
         private bool IsMappingEmpty()
         {
-            return Mapping?.MappingEntries == null || !Mapping.MappingEntries.Any();
+            return Mapping?.MappingEntries == null || Mapping.MappingEntries.Count == 0;
         }
 
         private bool ContainsSip()
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                                              : VDCommanderMapping.CreateDefaultMapping();
 
             m_baseData.DialParamGuid = VDTelephonyServices.GetDefaultDialParamGuid();
-            m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Networkformat;
+            m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Unknown;
 
             CountToWaitBeforeInterimResultIsSend = 20;
             MsecToWaitBeforeInterimResultIsSend = 300;
@@ -246,9 +246,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
 
         private void CheckPhoneNumberFormat()
         {
-            if (PhoneNumberFormat != VDPhoneNumberFormat.Networkformat)
+            if (PhoneNumberFormat != VDPhoneNumberFormat.Unknown)
             {
-                m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Networkformat;
+                m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Unknown;
             }
         }
 
@@ -435,7 +435,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             {
                 // A parse failure is logged with the element being read, and values already set
                 // stay applied.
-                Common.LOG_ERROR("Commander.Configuration.SetConfiguration",
+                Log.Common.LOG_ERROR("Commander.Configuration.SetConfiguration",
                     new ATFormatString("Exception: {0}\r\n" + "Element: {1}", ex.ToString(),
                         xElement != null ? xElement.Name : string.Empty));
             }

@@ -153,8 +153,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 DefaultTransferStrategySettings);
 
             // From this point on, entries are write-only, invisible and allow empty values.
-            defaultFlags = VDMappingEntryFlags.AllowEmpty | VDMappingEntryFlags.Invisible |
-                           VDMappingEntryFlags.WriteOnly;
+            defaultFlags = VDMappingEntryFlags.Required | VDMappingEntryFlags.Hidden |
+                           VDMappingEntryFlags.ReadonlyTransferStrategy;
             AddMappingEntry("providerInfo", "providerInfo", defaultFlags,
                 DefaultTransferStrategySettings);
             // internalXmppAddress feeds the xmppAccount field; Configuration.UpdateXmppAccount
@@ -205,7 +205,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 DefaultTransferStrategySettings);
 
             // Adds ReadOnly on top of the write-only set, and only for jpegPhotoSource.
-            defaultFlags |= VDMappingEntryFlags.ReadOnly;
+            defaultFlags |= VDMappingEntryFlags.ReadonlySource;
             AddMappingEntry("jpegPhotoSource", "jpegPhotoSource", defaultFlags, DefaultTransferStrategySettings);
 
         }

@@ -157,7 +157,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             }
             catch (Exception)
             {
-                this.State = VDEndpointState.Failed;
+                this.State = VDEndpointState.Config_Error;
             }
         }
 
@@ -166,11 +166,11 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
         {
             // The format is forced here on every load, which overrides any value set through the
             // admin configuration.
-            if (m_configuration.PhoneNumberFormat != VDPhoneNumberFormat.CommTerminal)
+            if (m_configuration.PhoneNumberFormat != VDPhoneNumberFormat.Unknown)
             {
                 //set to commterminal
                 m_configuration.PhoneNumberFormat 
-                    = VDPhoneNumberFormat.CommTerminal;
+                    = VDPhoneNumberFormat.Unknown;
             }
         }
 
@@ -178,8 +178,10 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
         {
             base.BeginInitialize();
             // State is set after the base call, so the endpoint's own state wins over anything the
-            // base assigned.
-            State = VDEndpointState.Initializing;
+            // base assigned: the base has moved it to Initializing, and the Commander endpoint has
+            // nothing more to prepare, so it ends Initialized (the engine's activation then makes
+            // it Active; setting Initializing again is refused by the base and left it waiting).
+            State = VDEndpointState.Initialized;
         }
 
         /// <summary>Initiates the concrete endpoint's deinitialization.</summary>

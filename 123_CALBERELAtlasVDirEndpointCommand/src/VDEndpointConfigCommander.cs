@@ -202,8 +202,10 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
         public override void BeginInitialize()
         {
             base.BeginInitialize();
-            // State is set after the base call so that this class decides the final state.
-            State = VDEndpointConfigState.Initializing;
+            // State is set after the base call so that this class decides the final state: the
+            // base has moved it to Initializing, and the Commander config has nothing more to
+            // prepare, so it ends Initialized (setting Initializing again is refused by the base).
+            State = VDEndpointConfigState.Initialized;
         }
 
         /// <summary>Pre-deinitializes the endpoints activities.</summary>

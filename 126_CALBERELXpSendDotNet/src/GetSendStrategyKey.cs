@@ -66,12 +66,10 @@ namespace CALBEREL.XpSendDotNet
       // In_GetWorkplaceInfos before the checks below.
       Out_GetWorkplaceInfos.Invoke(new List<WorkplaceInfos>
       {
-        WorkplaceInfos.Commander,
-        WorkplaceInfos.Commander_NET,
-        WorkplaceInfos.OutlookAddin,
-        WorkplaceInfos.OutlookAddin_NET,
-        WorkplaceInfos.DirectRemoting,
-        WorkplaceInfos.DirectRemoting_NET
+        WorkplaceInfos.XPhone_Fax,
+        WorkplaceInfos.XPhone_SMS,
+        WorkplaceInfos.Outlook_Fax,
+        WorkplaceInfos.Outlook_SMS
       });
 
       // Order sets priority: Commander wins over Outlook, Outlook over Notes, and if none apply
@@ -89,11 +87,11 @@ namespace CALBEREL.XpSendDotNet
       // SendSms takes the SMS branch even if SendFax is also set.
       if ((a_requestedFunctionality & SupportedUMFunctionality.SendSms) == SupportedUMFunctionality.SendSms)
       {
-        if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.Commander_NET && x.Value).Count() == 0) return false;
+        if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.XPhone_SMS && x.Value).Count() == 0) return false;
         return Is_Ums_Feature_In_Registry_Defined(RegConsts.Applications.XPhone, RegConsts.Features.Sms);
       }
 
-      if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.Commander && x.Value).Count() == 0) return false;
+      if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.XPhone_Fax && x.Value).Count() == 0) return false;
       return Is_Ums_Feature_In_Registry_Defined(RegConsts.Applications.XPhone, RegConsts.Features.Fax);
     }
 
@@ -118,11 +116,11 @@ namespace CALBEREL.XpSendDotNet
         // Use_Commander.
         if ((a_requestedFunctionality & SupportedUMFunctionality.SendFax) == SupportedUMFunctionality.SendFax)
         {
-          if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.OutlookAddin && x.Value).Count() == 0) return false;
+          if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.Outlook_Fax && x.Value).Count() == 0) return false;
           return Is_Ums_Feature_In_Registry_Defined(RegConsts.Applications.Outlook, RegConsts.Features.Fax);
         }
 
-        if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.OutlookAddin_NET && x.Value).Count() == 0) return false;
+        if (_workplaceInfos.Where(x => x.Key == WorkplaceInfos.Outlook_SMS && x.Value).Count() == 0) return false;
         return Is_Ums_Feature_In_Registry_Defined(RegConsts.Applications.Outlook, RegConsts.Features.Sms);
       }
       catch (Exception e)

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Component.contracts.GetUMSettings;
@@ -36,7 +36,7 @@ namespace CALBEREL.XpSendDotNet
 
         public XpSendDotNet()
         {
-            _logger = ATLogFactory.GetOrCreateClientLog("XpSendDotNet", ATLogLevelCategory.Undefined);
+            _logger = ATLogFactory.GetOrCreateClientLog("XpSendDotNet", ATLogLevelCategory.Common);
             _getSendStrategy = new GetSendStrategy();
 
             _getSendStrategyKey = new GetSendStrategyKey();

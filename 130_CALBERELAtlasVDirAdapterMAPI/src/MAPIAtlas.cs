@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Loader;
-using CALBEREL.Utils.Diagnostics;
 using System.Xml.XPath;
 using System.Diagnostics;
 using System.Globalization;
@@ -315,7 +314,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         protected static bool tryConvertProfileType(int nProfileType, out ATMAPIProfileType profileType)
         {
-            profileType = ATMAPIProfileType.NONE;
+            profileType = ATMAPIProfileType.Undefined;
 
             // A negative number is refused before it can be turned into text like "-1".
             if (nProfileType < 0)
@@ -333,7 +332,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 return true;
             }
 
-            profileType = ATMAPIProfileType.NONE;
+            profileType = ATMAPIProfileType.Undefined;
             return false;
         }
 
@@ -1466,7 +1465,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             bool bData = false;
             try
             {
-                bData = Directory.Exists(a_Directory);
+                bData = System.IO.Directory.Exists(a_Directory);
             }
             catch
             {
@@ -1612,14 +1611,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 	{
 		public static bool IsExchangeCDOInstalled(out ATMapiSupportType mapiSupport)
 		{
-			mapiSupport = ATMapiSupportType.MAPI_NONE;
+			mapiSupport = ATMapiSupportType.Undefined;
 
 			//Exchange 32 bit client dependencies
 			//HKEY_LOCAL_MACHINE\SOFTWARE\Clients\Mail\ExchangeMAPI = Exchange
 
 			if(	existRegistryKey(@"SOFTWARE\Clients\Mail\ExchangeMAPI\")) //path by Microsoft
 			{
-				mapiSupport = ATMapiSupportType.MAPI_CDO;
+				mapiSupport = ATMapiSupportType.Exchange;
 				return true;
 			}
 

@@ -914,7 +914,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             case "debug":
                 return ATLogLevel.Debug;
             case "info":
-                return ATLogLevel.Info;
+                return ATLogLevel.Information;
             case "warn":
             case "warning":
                 return ATLogLevel.Warning;

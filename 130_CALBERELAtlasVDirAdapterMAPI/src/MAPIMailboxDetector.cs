@@ -7,14 +7,9 @@ using System.Runtime.InteropServices.ComTypes;
 
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Mapi;
-using CALBEREL.Atlas.Mapi.Recognition;
-using CALBEREL.Atlas.VDir.ADExternalLib;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using CALBEREL.Atlas.VDir.Common;
 using CALBEREL.Atlas.OS;
-using CALBEREL.Atlas.VDir.Common.Controls;
 using CALBEREL.Atlas.Config;
-using CALBEREL.Atlas.Tool;
 
 
 
@@ -299,7 +294,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             // If no source is given, the messages are filed under LogCategory.
             string source = (a_source == null) ? LogCategory : a_source;
-            a_logger.LOG_DEBUG(ATLogEventType.EVENT_DEBUG, source, a_msg);
+            a_logger.LOG_DEBUG(ATLogEventType.Information, source, a_msg);
         }
 
         protected static void writeLog(IATLoggingEx a_logger, string a_msg)
@@ -322,7 +317,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             string source = (a_source == null) ? LogCategory : a_source;
             // Only the exception message is logged, so the stack trace is not kept.
-            a_logger.LOG_ERROR(ATLogEventType.EVENT_ERROR, source, ex.Message);
+            a_logger.LOG_ERROR(ATLogEventType.Error, source, ex.Message);
             return;
         }
 

@@ -1,5 +1,4 @@
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using CALBEREL.Atlas.VDir.Schema.mapi;
 using CALBEREL.Atlas.Mapi;
 
 

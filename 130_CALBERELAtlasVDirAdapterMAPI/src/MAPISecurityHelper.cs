@@ -5,11 +5,7 @@ using System.DirectoryServices;
 
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Security;
-using CALBEREL.Atlas.VDir.Common;
-using CALBEREL.Atlas.VDir.ADExternalLib;
-using CALBEREL.Atlas.VDir.Distribution;
 using CALBEREL.Atlas.User;
-using CALBEREL.Atlas.DB.Provider.Ldap;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {
@@ -134,7 +130,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 logsrc = func;
             }
 
-            a_logger.LOG_WARNING(ATLogEventType.EVENT_WARN, logsrc, smsg);
+            a_logger.LOG_WARNING(ATLogEventType.Warning, logsrc, smsg);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.ExternalProcess.Process;
-using CALBEREL.Atlas.VDir.Common;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {

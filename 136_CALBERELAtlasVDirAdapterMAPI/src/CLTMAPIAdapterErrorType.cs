@@ -1,6 +1,4 @@
 using CALBEREL.Atlas.VDir;
-using CALBEREL.Atlas.VDir.Query;
-using CALBEREL.Atlas.VDir.Schema;
 
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI

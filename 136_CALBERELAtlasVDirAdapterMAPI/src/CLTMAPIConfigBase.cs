@@ -1,7 +1,5 @@
 using System;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Data.Configuration;
-using CALBEREL.Atlas.Data.Configuration.Attributes;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir;
@@ -187,7 +185,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
     {
       get
       {
-        return MAPIAdapterType.eMapiContact;
+        return MAPIAdapterType.ContactFolder;
       }
     }
 
@@ -329,7 +327,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       m_containerClass  = a_folders.ContainerClass;
       m_folderId        = a_folders.FolderId;
       m_storeId         = a_folders.StoreId;
-      hr                = (UInt32)CServAllApiCode.S_OK;
+      hr                = (UInt32)eMapiError.Success;
       return hr;
     }
 

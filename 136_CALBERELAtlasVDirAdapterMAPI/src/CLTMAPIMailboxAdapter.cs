@@ -247,11 +247,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             switch (a_query.QueryType)
             {
-                case MAPIQueryType.Entries:
+                case MAPIQueryType.Query:
                     ret = searchEntries(args);
                     break;
 
-                case MAPIQueryType.Index:
+                case MAPIQueryType.IndexQuery:
                     ret = searchIndex(args);
                     break;
 
@@ -317,7 +317,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 else
                 {
                     // The client's last error, or E_NOT_FOUND when the client reports none.
-                    ret = getLastError(eMapiError.E_NOT_FOUND);
+                    ret = getLastError(eMapiError.NotFound);
                 }
             }
             catch (Exception ex) 

@@ -355,7 +355,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 // A null entries array always finishes the query, whatever finishState the caller
                 // passed in, so the query is removed and finished with a null entry.
-                transferState = VDSearchWorker_State.Finish;
+                transferState = VDSearchWorker_State.Completed;
             }
             lock (m_lock)
             {
@@ -366,13 +366,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
                 // The query is taken out of the map only when this batch ends it. While the state
                 // is still Find, it stays queued so later batches can be added to it.
-                if (VDSearchWorker_State.Find != transferState)
+                if (VDSearchWorker_State.Working != transferState)
                 {
                     bRemoveQuery = true;
                 }
                 // A message with no queued query makes this return false. In that case no results
                 // are delivered and nothing is finished.
-                bResult = tryGetQuery(msg, VDSearchWorker_State.Finish, bRemoveQuery, out qry);
+                bResult = tryGetQuery(msg, VDSearchWorker_State.Completed, bRemoveQuery, out qry);
                 if (!bResult)
                 {
                     return false;
@@ -621,7 +621,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (entries == null)
             {
                 // set finish state
-                if (VDSearchWorker_State.Find == finishState)
+                if (VDSearchWorker_State.Working == finishState)
                 {
                     return ErrorSuccess;
                 }
@@ -638,12 +638,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 if (entry != null)
                 {
                     // add search result entry 
-                    a_qry.AddResult(entry, VDSearchWorker_State.Find);
+                    a_qry.AddResult(entry, VDSearchWorker_State.Working);
                 }
             }
 
             // finish worker
-            if (VDSearchWorker_State.Find == finishState)
+            if (VDSearchWorker_State.Working == finishState)
             {
                 return ErrorSuccess;
             }

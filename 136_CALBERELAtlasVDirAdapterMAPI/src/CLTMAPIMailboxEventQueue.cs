@@ -357,7 +357,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             // if we have empty results, then finish
             if (entries == null)
             {
-                transferState = VDSearchWorker_State.Finish;
+                transferState = VDSearchWorker_State.Completed;
             }
             lock (m_lock)
             {
@@ -366,13 +366,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                     return false;
                 }
 
-                if (VDSearchWorker_State.Find != transferState)
+                if (VDSearchWorker_State.Working != transferState)
                 {
                     bRemoveQuery = true;
                 }
                 // The lookup uses Finish as the worker state. Every older query skipped by
                 // tryGetQuery is therefore finished with a null entry, whatever transferState is.
-                bResult = tryGetQuery(msg, VDSearchWorker_State.Finish, bRemoveQuery, out qry);
+                bResult = tryGetQuery(msg, VDSearchWorker_State.Completed, bRemoveQuery, out qry);
                 if (!bResult)
                 {
                     return false;
@@ -610,7 +610,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 // been received...
                 if (compareTimestamp(qry, msg) < 0)
                 {
-                    qry.AddResult(null, workerState);
+                    qry.AddResult((RfcSearchResultEntry)null, workerState);
                     continue;
                 }
                 removeList.Add(qry);
@@ -639,7 +639,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (entries == null)
             {
                 // set finish state
-                if (VDSearchWorker_State.Find == finishState)
+                if (VDSearchWorker_State.Working == finishState)
                 {
                     return ErrorSuccess;
                 }
@@ -656,12 +656,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 if (entry != null)
                 {
                     // add search result entry 
-                    a_qry.AddResult(entry, VDSearchWorker_State.Find);
+                    a_qry.AddResult(entry, VDSearchWorker_State.Working);
                 }
             }
 
             // finish worker
-            if (VDSearchWorker_State.Find == finishState)
+            if (VDSearchWorker_State.Working == finishState)
             {
                 return ErrorSuccess;
             }

@@ -234,13 +234,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 return false;
             }
             uint uiRes;
-            // check query type, only MAPIQueryType.Index are handled
+            // check query type, only MAPIQueryType.IndexQuery are handled
             // by that queue
             switch (a_query.QueryType)
             {
                 // Only Index queries are accepted; search or other query types make this return
                 // false and are never queued here.
-                case MAPIQueryType.Index:
+                case MAPIQueryType.IndexQuery:
                 {
                     break;
                 }
@@ -350,11 +350,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             args.MapiStoreId = m_storeId;
             args.MapiFolderId = m_folderId;
 
-            VDSearchWorker_State nNewState = VDSearchWorker_State.Finish;
+            VDSearchWorker_State nNewState = VDSearchWorker_State.Completed;
             // newly started find request
             if (nState == 0)
             {
-                nNewState = VDSearchWorker_State.Find;
+                nNewState = VDSearchWorker_State.Working;
             }
             uint uiRes = 0;
             uint uiMapiResultCode = (uint)results.ResultCode;
@@ -363,7 +363,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (ErrorNoMoreData == uiMapiResultCode)
             {
                 uiRes = ErrorUserCancel;
-                nNewState = VDSearchWorker_State.Finish;
+                nNewState = VDSearchWorker_State.Completed;
             }
             RfcSearchResultEntry[] entriesResult = null;
             RfcSearchResultEntry[] entriesFilter = null;
@@ -432,7 +432,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 // this is normally not possible 
                 // but we want to prevent major blocks
                 // if anybody messes with the queue
-                qry.AddResult(null, VDSearchWorker_State.Finish);
+                qry.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Completed);
                 return null;
             }
             return a_qry;

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 
-using CALBEREL.Atlas.VDir.Asn1;
 
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol;
 
-using CLTProto=CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol.CLT;
-using SRVProto = CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol.SRV;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {
@@ -145,7 +142,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             uint result;
 
             MAPIQueryType type = a_query.QueryType;
-            if (MAPIQueryType.EnumerateByFolder != type) return false;
+            if (MAPIQueryType.Query != type) return false;
 
             lock (m_lock)
             {
@@ -190,8 +187,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             mapiArgs.MapiStoreId = this.m_storeId;
             mapiArgs.MapiFolderId = this.m_folderId;
 
-            VDSearchWorker_State state = VDSearchWorker_State.Result;
-            if (0 == nState) state = VDSearchWorker_State.First;
+            VDSearchWorker_State state = VDSearchWorker_State.Completed;
+            if (0 == nState) state = VDSearchWorker_State.Working;
 
             uint returnHR = (uint)0;
 
@@ -202,7 +199,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (ErrorNoMoreData == hr)
             {
                 returnHR = (uint)ErrorUserCancel;
-                state = VDSearchWorker_State.Result;
+                state = VDSearchWorker_State.Completed;
             }
             //ErrorNoMoreData has NULL result.
             RfcSearchResultEntry[] searchResults = null;
@@ -251,7 +248,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (null == qry)
             {
                 //Probably not a search query
-                q1.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Result);
+                q1.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Completed);
                 return null;
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CALBEREL.Atlas.VDir.Asn1;
 
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 
@@ -75,7 +74,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             this.m_search = null;
             this.m_result = 0;
 
-            this.m_state = VDSearchWorker_State.Idle;
+            this.m_state = VDSearchWorker_State.Initialized;
         }
 
         private int init(RfcSearchRequest a_request)
@@ -116,7 +115,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 this.init(request);
 
-                this.setState(VDSearchWorker_State.First);
+                this.setState(VDSearchWorker_State.Working);
                 // State is set to First before queuing so subscribers see the start before any
                 // result can arrive.
                 this.m_adapter.EnqueueQuery(this);
@@ -154,7 +153,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         public void Reset()
         {
-            this.m_state = VDSearchWorker_State.Idle;
+            this.m_state = VDSearchWorker_State.Initialized;
             this.m_lastError = null;
             this.m_search = null;
         }
@@ -268,7 +267,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         }
         public MAPIQueryType QueryType
         {
-            get { return MAPIQueryType.EnumerateByFolder; }
+            get { return MAPIQueryType.Query; }
         }
         #endregion
 
@@ -279,14 +278,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (null == this.OnNewResult || null == a_entry)
             {
                 VDSearchWorker_State state = a_result;
-                if (VDSearchWorker_State.First == state) state = VDSearchWorker_State.Result;
+                if (VDSearchWorker_State.Working == state) state = VDSearchWorker_State.Completed;
                 this.setState(state);
                 return 1;
             }
 
             this.OnNewResult(this, a_entry);
             // A First entry is only forwarded; state changes only for later entries.
-            if (VDSearchWorker_State.First != a_result)
+            if (VDSearchWorker_State.Working != a_result)
             {
                 this.setState(a_result);
             }
@@ -298,10 +297,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (null == this.OnNewResult || null == a_entry)
             {
                 VDSearchWorker_State state = a_result;
-                if (VDSearchWorker_State.First == state) state = VDSearchWorker_State.Result;
+                if (VDSearchWorker_State.Working == state) state = VDSearchWorker_State.Completed;
 
                 // Timing only stops for Result; the duration log is written once the search ends.
-                this.stopTiming(VDSearchWorker_State.Result);
+                this.stopTiming(VDSearchWorker_State.Completed);
 
                 this.setState(state);
                 return 1;
@@ -311,7 +310,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             //We dont can transer a MAPIResultCollection or any other object whithaving no reference in ICLTMAPIAdapter.
 
             this.OnNewResult(this, dummy);
-            if (VDSearchWorker_State.First != a_result)
+            if (VDSearchWorker_State.Working != a_result)
             {
                 this.stopTiming(a_result);
                 this.setState(a_result);
@@ -330,7 +329,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         private void stopTiming(VDSearchWorker_State a_state)
         {
-            if (VDSearchWorker_State.Result != a_state) return;
+            if (VDSearchWorker_State.Completed != a_state) return;
 
             this.StopTiming();
         }

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using CALBEREL.Atlas.VDir.Asn1;
 
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 
 using CALBEREL.Atlas.VDir.Adapter;
-using CALBEREL.Atlas.VDir.Interop;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {
@@ -70,11 +68,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 // State is First only until the first result or Cleanup, which both move it to
                 // Result.
-                setState(VDSearchWorker_State.First);
+                setState(VDSearchWorker_State.Working);
 
                 // The priority argument puts this query in the index queue instead of the normal
                 // search queue.
-                this.m_adapter.EnqueueQuery(this, MAPIQueryPriority.INDEX);
+                this.m_adapter.EnqueueQuery(this, MAPIQueryPriority.High);
             }
             catch (Exception){}
             finally{}
@@ -145,8 +143,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         {
             try
             {
-                this.m_state = VDSearchWorker_State.Result;
-                this.signalStateChange(VDSearchWorker_State.Result);
+                this.m_state = VDSearchWorker_State.Completed;
+                this.signalStateChange(VDSearchWorker_State.Completed);
             }
             catch
             {
@@ -159,7 +157,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         {
             get
             {
-                return MAPIQueryType.AbortIndex;
+                return MAPIQueryType.CancelIndexQuery;
             }
         }
         public int SizeLimit
@@ -255,7 +253,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         private static bool isScanFinished(VDSearchWorker_State a_state)
         {
-            if (VDSearchWorker_State.Result == a_state) return true;
+            if (VDSearchWorker_State.Completed == a_state) return true;
 
             return false;
         }
@@ -352,7 +350,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         public VDSearchWorker_State State
         {
-            get { return VDSearchWorker_State.Error; }
+            get { return VDSearchWorker_State.Failed; }
         }
 
         public void Execute(List<RfcSearchRequest> a_requestsList)
@@ -381,11 +379,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         {
             // Subscribers first see First, then AddCompleted reports Error, so the pair tells the
             // worker the query has started and ended.
-            this.setState(VDSearchWorker_State.First);
+            this.setState(VDSearchWorker_State.Working);
 
             lock (this.m_lock)
             {
-                this.m_state = VDSearchWorker_State.Error;
+                this.m_state = VDSearchWorker_State.Failed;
             }
 
             AddCompleted(this.m_state);
@@ -398,7 +396,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         public void Reset()
         {
-            this.m_state = VDSearchWorker_State.Idle;
+            this.m_state = VDSearchWorker_State.Initialized;
             this.m_search = null;
         }
 
@@ -426,8 +424,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 this.m_state = a_result;
                 // First is stored as Result, but the event still carries the state passed in.
-                if (VDSearchWorker_State.First == this.m_state)
-                    this.m_state = VDSearchWorker_State.Result;
+                if (VDSearchWorker_State.Working == this.m_state)
+                    this.m_state = VDSearchWorker_State.Completed;
 
                 this.SignalStateChange(a_result);
             }
@@ -443,7 +441,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         private int addResult(RfcSearchResultEntry a_entry, VDSearchWorker_State a_result)
         {
             VDSearchWorker_State state = a_result;
-            if (VDSearchWorker_State.First == state) state = VDSearchWorker_State.Result;
+            if (VDSearchWorker_State.Working == state) state = VDSearchWorker_State.Completed;
             this.setState(state);
 
             return 1;

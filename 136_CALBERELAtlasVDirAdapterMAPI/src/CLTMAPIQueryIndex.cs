@@ -30,7 +30,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         private IVDIndexStrategy m_indexStrategy = null;
         private CLTMAPIAdapterBase m_adapter = null;
-        private VDSearchWorker_State m_state = VDSearchWorker_State.None;
+        private VDSearchWorker_State m_state = VDSearchWorker_State.Initialized;
         private string m_lastError = null;
         private RfcSearchRequest m_search = null; // RfcSearchRequest in MAPI format
         private RfcLdapDN m_adapterBaseDN = null;
@@ -151,12 +151,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             lock (this.m_lock)
             {
                 this.m_result = 2;
-                this.m_state = VDSearchWorker_State.Aborted;
+                this.m_state = VDSearchWorker_State.Canceled;
             }
 
             // setState is called again after the lock is released so that listeners are notified
             // and the index strategy gets ScanAborted.
-            this.setState(VDSearchWorker_State.Aborted);
+            this.setState(VDSearchWorker_State.Canceled);
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// </summary>
         public MAPIQueryType QueryType
         {
-            get { return MAPIQueryType.Index; }
+            get { return MAPIQueryType.IndexQuery; }
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         private RfcSearchRequest createSearchRequestForIndex()
         {
             return new RfcSearchRequest(this.m_adapterBaseDN,
-                                    RfcSearchRequest.BASE,
+                                    Novell.Directory.Ldap.LdapConnection.SCOPE_BASE,
                                     LdapSearchConstraints.DEREF_ALWAYS,
                                     0,
                                     300,
@@ -562,9 +562,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         private static bool isScanAborted(VDSearchWorker_State a_state)
         {
-            if (VDSearchWorker_State.Aborted == a_state)
+            if (VDSearchWorker_State.Canceled == a_state)
                 return true;
-            if (VDSearchWorker_State.Error == a_state)
+            if (VDSearchWorker_State.Failed == a_state)
                 return true;
             return false;
         }

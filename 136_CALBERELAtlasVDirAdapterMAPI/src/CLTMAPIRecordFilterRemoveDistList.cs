@@ -71,7 +71,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			IVDValue objectType = null;
 
 			// the record does not have a message class column
-			if (!entry.TryGetValue(PropTagMessageClass, ref objectType))
+			if (!entry.TryGetValue(PropTagMessageClass, out objectType))
 			{
 				return entry;
 			}

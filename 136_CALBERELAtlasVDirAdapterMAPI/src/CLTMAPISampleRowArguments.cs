@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Data.Configuration;
-using CALBEREL.Atlas.Data.Configuration.Attributes;
-using CALBEREL.Atlas.LDAP.Server;
-using CALBEREL.Atlas.LDAP.Rfc2251;
-using CALBEREL.Atlas.Proto;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.LDAP;
-using CALBEREL.Atlas.VDir.Searching;
 using CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol;
 
 

@@ -41,16 +41,16 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       List<IVDValue> destRec = new List<IVDValue>();
       // These virtual columns are set again for every record and filled by strategies such as the
       // record info one.
-      destRec.Add( new VDValue(new VDConstColumnRecordInfo()));
-      destRec.Add( new VDValue(new VDConstColumnEditInfo()));
-      destRec.Add( new VDValue(new VDConstColumnDbApplication()));
-      destRec.Add( new VDValue(new VDConstColumnDbAppVersion()));
-      destRec.Add( new VDValue(new VDConstColumnDbDataBase()));
-      destRec.Add( new VDValue(new VDConstColumnDbEntityType()));
-      destRec.Add( new VDValue(new VDConstColumnDbInstance()));
-      destRec.Add( new VDValue(new VDConstColumnDbNativeId()));
-      destRec.Add( new VDValue(new VDConstColumnDbParentId()));
-      destRec.Add( new VDValue(new VDConstColumnDbServer()));
+      destRec.Add( new VDValue(new VDConstColumnRecordInfo(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnEditInfo(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbApplication(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbAppVersion(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbDataBase(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbEntityType(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbInstance(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbNativeId(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbParentId(), new object[0]));
+      destRec.Add( new VDValue(new VDConstColumnDbServer(), new object[0]));
 
       // Needs Arguments set, because the strategy data is read from m_mapiArguments; the static
       // transfer methods set it first.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using System.Security.Principal;
-using CALBEREL.Atlas.Base;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {

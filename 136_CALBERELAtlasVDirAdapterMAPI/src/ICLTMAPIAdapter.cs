@@ -109,13 +109,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             a_args.StopTiming();
             // The cast to RfcSearchResultEntry picks the overload for records; a null entry ends
             // the query with the state given.
-            a_args.Query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Error);
-            return eMapiError.NoError;
+            a_args.Query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Failed);
+            return eMapiError.Success;
         }
 
         protected eMapiError execQueryCompleted(IMAPIQuery a_query)
         {
-            eMapiError rc = eMapiError.NoError;
+            eMapiError rc = eMapiError.Success;
             a_query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Completed);
 
             return rc;
@@ -126,7 +126,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             a_args.StopTiming();
             a_args.Query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Completed);
 
-            return eMapiError.NoError;
+            return eMapiError.Success;
         }
 
         /// <summary>log debug message</summary>

@@ -207,8 +207,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             // The mapping is expected to always contain the entry id and object type columns; this
             // is checked only in debug builds.
-            Debug.Assert(m_ColMap.ContainsKey(MapiConfigurationKeywords.PropTagEntryID)
-                        && m_ColMap.ContainsKey(MapiConfigurationKeywords.PropTagObjectType));
+            Debug.Assert(m_ColMap.ContainsKey(MapiTags.ENTRYID)
+                        && m_ColMap.ContainsKey(MapiTags.OBJECT_TYPE));
 
 
             this.addFilterCols();
@@ -222,9 +222,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             // initMap has just cleared the map, so adding the entry id cannot throw on a duplicate
             // key.
-            Debug.Assert(false == m_ColMap.ContainsKey(MapiConfigurationKeywords.PropTagEntryID));
+            Debug.Assert(false == m_ColMap.ContainsKey(MapiTags.ENTRYID));
 
-            m_ColMap.Add(MapiConfigurationKeywords.PropTagEntryID, "entryID"); // PR_ENTRYID
+            m_ColMap.Add(MapiTags.ENTRYID, "entryID"); // PR_ENTRYID
             return 0;
         }
 
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             // Starts from the entry id tag, and GetColumnName's ref argument carries the tag from
             // one attribute to the next.
-            uint colNumber = MapiConfigurationKeywords.PropTagEntryID;
+            uint colNumber = MapiTags.ENTRYID;
             foreach (string sAttribute in Attributes)
             {
                 if (null == sAttribute)
@@ -261,15 +261,15 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             }
 
             // always include entry id
-            if (false == m_ColMap.ContainsKey(MapiConfigurationKeywords.PropTagEntryID))
+            if (false == m_ColMap.ContainsKey(MapiTags.ENTRYID))
             {
-                m_ColMap.Add(MapiConfigurationKeywords.PropTagEntryID, "entryID"); // PR_ENTRYID
+                m_ColMap.Add(MapiTags.ENTRYID, "entryID"); // PR_ENTRYID
             }
 
             // always include object type
-            if (false == m_ColMap.ContainsKey(MapiConfigurationKeywords.PropTagObjectType))
+            if (false == m_ColMap.ContainsKey(MapiTags.OBJECT_TYPE))
             {
-                m_ColMap.Add(MapiConfigurationKeywords.PropTagObjectType, "objectType"); // PR_OBJECT_TYPE
+                m_ColMap.Add(MapiTags.OBJECT_TYPE, "objectType"); // PR_OBJECT_TYPE
             }
 
             this.addFilterCols();
@@ -323,7 +323,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             // do not
             //   1) scan several address books
             //   2) hierarchical searches within address book entries
-            if (rdns.Count > 1 || (1 == rdns.Count && RfcSearchRequest.ONELEVEL == searchRequest.scope))
+            if (rdns.Count > 1 || (1 == rdns.Count && Novell.Directory.Ldap.LdapConnection.SCOPE_ONE == searchRequest.scope))
             {
                 return false;
             }
@@ -332,7 +332,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 string sAttributeType = rdns[0].Type;
                 string sValue = rdns[0].Value;
-                uint aTag = MapiConfigurationKeywords.PropTagEntryID;
+                uint aTag = MapiTags.ENTRYID;
 
                 // The RDN attribute must map to a MAPI column, otherwise the request is rejected,
                 // for example "uid=x" with no uid column.

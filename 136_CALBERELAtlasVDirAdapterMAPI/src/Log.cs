@@ -5,7 +5,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 {
     internal sealed class Log: object
     {
-        static private ATLoggingEx m_logMAPI;
+        static private IATLoggingEx m_logMAPI;
 
         static private object m_csMAPI = 1;
 
@@ -30,10 +30,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                         // create only one instance.
                         if (m_logMAPI == null) 
                         {
-                            m_logMAPI = new ATLoggingEx(
+                            m_logMAPI = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateServerLog(
                                 "VDir",
                                 "CLTMAPI"
-                            );
+                            ));
                         }
                     }
                 }

@@ -27,7 +27,7 @@ namespace CALBEREL.XPhone.Classes
         {
             // IsRemoteApp is nullable, so null counts as not remote. A remote app or terminal
             // server session forces Low whatever the graphics hardware.
-            if (ATParentProcessInfo.IsRemoteApp == true || ATSystemInfo.IsTerminalServerSession)
+            if (ATSystemInfo.IsRemoteApp == true || ATSystemInfo.IsTerminalServerSession)
             {
                 // Remote Desktop normally has a virtual driver instead of a physical one.
                 // Fallback to the slowest animation rate.

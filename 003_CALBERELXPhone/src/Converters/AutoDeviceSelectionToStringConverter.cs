@@ -37,13 +37,13 @@ namespace CALBEREL.XPhone.Converters
 			{
 				switch ((ATTFmcAutoDeviceSelection)a_value)
 				{
-					case ATTFmcAutoDeviceSelection.PreferCallform:
+					case ATTFmcAutoDeviceSelection.SoftphoneDesktopToMobile:
 						return Resource.ConfigurationDevices_SoftphoneDesktopToMobileText;
-					case ATTFmcAutoDeviceSelection.PreferDesktop:
+					case ATTFmcAutoDeviceSelection.SoftphoneMobileToDesktop:
 						return Resource.ConfigurationDevices_SoftphoneMobileToDesktopText;
 					case ATTFmcAutoDeviceSelection.Off:
 						return Resource.ConfigurationDevices_AutoDeviceSelectionOffText;
-					case ATTFmcAutoDeviceSelection.UserChoice:
+					case ATTFmcAutoDeviceSelection.SoftphoneDialed:
 						return Resource.ConfigurationDevices_SoftphoneDialedText;
 					default:
 						break;
@@ -80,12 +80,12 @@ namespace CALBEREL.XPhone.Converters
 			{
 				if (formatedValue.Equals(Resource.ConfigurationDevices_SoftphoneDesktopToMobileText, StringComparison.OrdinalIgnoreCase))
 				{
-					return ATTFmcAutoDeviceSelection.PreferCallform;
+					return ATTFmcAutoDeviceSelection.SoftphoneDesktopToMobile;
 				}
 
 				if (formatedValue.Equals(Resource.ConfigurationDevices_SoftphoneMobileToDesktopText, StringComparison.OrdinalIgnoreCase))
 				{
-					return ATTFmcAutoDeviceSelection.PreferDesktop;
+					return ATTFmcAutoDeviceSelection.SoftphoneMobileToDesktop;
 				}
 
 				if (formatedValue.Equals(Resource.ConfigurationDevices_AutoDeviceSelectionOffText, StringComparison.OrdinalIgnoreCase))
@@ -95,7 +95,7 @@ namespace CALBEREL.XPhone.Converters
 
 				if (formatedValue.Equals(Resource.ConfigurationDevices_SoftphoneDialedText, StringComparison.OrdinalIgnoreCase))
 				{
-					return ATTFmcAutoDeviceSelection.UserChoice;
+					return ATTFmcAutoDeviceSelection.SoftphoneDialed;
 				}
 			}
 

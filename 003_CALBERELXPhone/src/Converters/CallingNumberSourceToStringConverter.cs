@@ -36,9 +36,9 @@ namespace CALBEREL.XPhone.Converters
             // Only the exact localized text for the other source maps back. Any other string, null
             // or non-string value falls back to the master-data mobile number.
             if (val != null && val == Resource.ConfigurationSms_OtherNumbersource)
-                return ATUserUmsCallingNumberSource.otherSource;
+                return ATUserUmsCallingNumberSource.Other;
 
-            return ATUserUmsCallingNumberSource.userMasterDataMobilePhone;
+            return ATUserUmsCallingNumberSource.UserMasterData;
         }
 
         /// <summary>
@@ -49,9 +49,9 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (a_value)
             {
-                case ATUserUmsCallingNumberSource.userMasterDataMobilePhone:
+                case ATUserUmsCallingNumberSource.UserMasterData:
                     return Resource.ConfigurationSms_UserMasterDataNumberSource;
-                case ATUserUmsCallingNumberSource.otherSource:
+                case ATUserUmsCallingNumberSource.Other:
                     return Resource.ConfigurationSms_OtherNumbersource;
                 default:
                     return string.Empty;

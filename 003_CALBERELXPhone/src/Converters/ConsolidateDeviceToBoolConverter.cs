@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using CALBEREL.Atlas.AudioDevice;
 using CALBEREL.XPhone.Classes;
 
 namespace CALBEREL.XPhone.Converters

@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.SystemDb;
 using CALBEREL.XPhone.Classes;
 using GalaSoft.MvvmLight.Messaging;
 using System.Reflection;

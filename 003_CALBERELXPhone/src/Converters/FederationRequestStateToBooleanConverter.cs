@@ -26,7 +26,7 @@ namespace CALBEREL.XPhone.Converters
 		/// The culture to use in the converter.
 		/// </param>
 		/// <returns>
-		/// FederationContactRequestState localize FederationContactRequestState.Accepted == true, auf alle anderen false
+		/// FederationContactRequestState localize FederationContactRequestState.Processed == true, auf alle anderen false
 		/// </returns>
 		public object Convert(object a_values, Type a_targetType, object a_parameter, CultureInfo a_culture)
 		{
@@ -42,7 +42,7 @@ namespace CALBEREL.XPhone.Converters
 			}
 
 			// Only Accepted maps to true; every other state maps to false.
-			return firstValue == FederationContactRequestState.Accepted;
+			return firstValue == FederationContactRequestState.Processed;
 		}
 
 		/// <summary>

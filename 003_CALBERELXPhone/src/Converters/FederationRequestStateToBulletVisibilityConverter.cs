@@ -7,14 +7,14 @@ using CALBEREL.Atlas.Federation;
 namespace CALBEREL.XPhone.Converters
 {
     /// <summary>
-    /// Converter which converts the <see cref="FederationContactRequestState.Sent"/> to <see cref="Visibility.Visible"/>.
+    /// Converter which converts the <see cref="FederationContactRequestState.New"/> to <see cref="Visibility.Visible"/>.
     /// </summary>
     public sealed class FederationRequestStateToBulletVisibilityConverter : IValueConverter
     {
         #region Implementation of IValueConverter
 
         /// <summary>
-        /// Converts the <see cref="FederationContactRequestState.Sent"/> to <see cref="Visibility.Visible"/>.
+        /// Converts the <see cref="FederationContactRequestState.New"/> to <see cref="Visibility.Visible"/>.
         /// </summary>
         /// <param name="value">The value produced by the binding source.</param>
         /// <param name="targetType">The type of the binding target property.</param>
@@ -27,7 +27,7 @@ namespace CALBEREL.XPhone.Converters
         {
             // Equals on the boxed enum is used so that a value of any other type yields Collapsed
             // rather than throwing.
-            return (value != null && value.Equals(FederationContactRequestState.Sent)) ? Visibility.Visible : Visibility.Collapsed;
+            return (value != null && value.Equals(FederationContactRequestState.New)) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

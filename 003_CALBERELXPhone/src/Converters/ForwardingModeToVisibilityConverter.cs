@@ -21,7 +21,7 @@ namespace CALBEREL.XPhone.Converters
                 switch (mode)
                 {
                     case ATTSimpleForwardMode.Off:
-                    case ATTSimpleForwardMode.Disable:
+                    case ATTSimpleForwardMode.Unknown:
                         {
                             return Visibility.Collapsed;
                         }

@@ -29,7 +29,7 @@ namespace CALBEREL.XPhone.Converters
                 {
                     // Only voicemail and fax produce a toast text; every other type gives an empty
                     // string.
-                    case ATComType.Voicemail: return Resource.JournalToast_NewVoicemail;
+                    case ATComType.VoiceMail: return Resource.JournalToast_NewVoicemail;
                     case ATComType.Fax: return Resource.JournalToast_NewFax;
                 }
             }

@@ -72,7 +72,7 @@ namespace CALBEREL.XPhone.Converters
 
                 if (convertValue == Resource.ConfigurationFax_OtherForwardingSource)
                 {
-                    return ATUserUmsMailForwardingSource.OtherEmailAddress;
+                    return ATUserUmsMailForwardingSource.Other;
                 }
             }
 
@@ -88,7 +88,7 @@ namespace CALBEREL.XPhone.Converters
                     return Resource.ConfigurationFax_NoneForwardingSource;
                 case ATUserUmsMailForwardingSource.UserMasterData:
                     return Resource.ConfigurationFax_UserMasterDataForwardingSource;
-                case ATUserUmsMailForwardingSource.OtherEmailAddress:
+                case ATUserUmsMailForwardingSource.Other:
                     return Resource.ConfigurationFax_OtherForwardingSource;
                 // Values outside the three known sources show as empty text.
                 default:

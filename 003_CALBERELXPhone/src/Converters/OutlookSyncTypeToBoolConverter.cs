@@ -32,14 +32,14 @@ namespace CALBEREL.XPhone.Converters
                 {
                     switch ((AUPGroupWareLocalSyncType)a_parameter)
                     {
-                        case AUPGroupWareLocalSyncType.NoOutlookSync:
+                        case AUPGroupWareLocalSyncType.NoSync:
                             // A checked button returns its own sync type; an unchecked one returns
                             // false, not an enum value.
-                            return boolValue ? (object)AUPGroupWareLocalSyncType.NoOutlookSync : false;
-                        case AUPGroupWareLocalSyncType.OutlookSyncOutlookObjects:
-                            return boolValue ? (object)AUPGroupWareLocalSyncType.OutlookSyncOutlookObjects : false;
-                        case AUPGroupWareLocalSyncType.OutlookSyncSnapshot:
-                            return boolValue ? (object)AUPGroupWareLocalSyncType.OutlookSyncSnapshot : false;
+                            return boolValue ? (object)AUPGroupWareLocalSyncType.NoSync : false;
+                        case AUPGroupWareLocalSyncType.SyncWithMapiOrNotes:
+                            return boolValue ? (object)AUPGroupWareLocalSyncType.SyncWithMapiOrNotes : false;
+                        case AUPGroupWareLocalSyncType.SyncWithOutlook365:
+                            return boolValue ? (object)AUPGroupWareLocalSyncType.SyncWithOutlook365 : false;
                     }
                 }
             }

@@ -33,14 +33,14 @@ namespace CALBEREL.XPhone.Converters
 
             // A missing or mistyped fourth value gives NULL, whose com type is then tested below
             // like any other state.
-            var comState = a_value.Length > 3 && a_value[3] is ATComStateEnum ? (ATComStateEnum)a_value[3] : ATComStateEnum.NULL;
+            var comState = a_value.Length > 3 && a_value[3] is ATComStateEnum ? (ATComStateEnum)a_value[3] : ATComStateEnum.Unknown;
             var partValues = Array.ConvertAll(values, obj => obj == null ? string.Empty : obj.ToString());
 
             // The third part counts only for incoming or outgoing entries, so for other states it
             // is never shown.
             var isSecondPartDefined = partValues.Length >= 2 && (!string.IsNullOrWhiteSpace(partValues[1]));
             var isThirdPartDefined = partValues.Length > 2 && !string.IsNullOrWhiteSpace(partValues[2])
-            && (comState.GetComType() == ATComType.Incoming || comState.GetComType() == ATComType.Outgoing);
+            && comState.GetComType() == ATComType.Phone;
 
             if (!isSecondPartDefined && !isThirdPartDefined)
             {

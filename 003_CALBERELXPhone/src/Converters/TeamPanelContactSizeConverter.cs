@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.Converters
         /// </summary>
         private static double GetWidth(Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>> a_value, Dock a_dock)
         {
-            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Bigger)
+            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Default)
             {
                 return DefaultNormalWidth;
             }
@@ -150,7 +150,7 @@ namespace CALBEREL.XPhone.Converters
         {
             if (a_templateSelector != null)
             {
-                if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Smaller)
+                if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.OneLine)
                 {
                     return a_templateSelector.GetMeasureSizeOfSmallContactItemDataTemplate().Height;
                 }
@@ -158,7 +158,7 @@ namespace CALBEREL.XPhone.Converters
                 return a_templateSelector.GetMeasureSizeOfNormalContactItemDataTemplate().Height;
             }
 
-            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Smaller)
+            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.OneLine)
             {
                 return DefaultSmallHeight;
             }

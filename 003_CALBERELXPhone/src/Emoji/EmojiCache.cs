@@ -80,7 +80,7 @@ namespace CALBEREL.XPhone.Emoji
 		/// Index of Emoji group visible to the user (for "remembering" after restart)
 		/// </summary>
 		[ATSupportPropertyChanged]
-		public int SelectedGroupIndex { get => AutoGet(); private set => AutoSet(value); }
+		public int SelectedGroupIndex { get => AutoGet<int>(); private set => AutoSet(value); }
 
 
 		/// <summary>

@@ -44,10 +44,10 @@ namespace CALBEREL.XPhone.Emoji
 
 
 		[ATSupportPropertyChanged]
-		public string Name { get => AutoGet(); set => AutoSet(value); }
+		public string Name { get => AutoGet<string>(); set => AutoSet(value); }
 
 		[ATSupportPropertyChanged]
-		public int SortPos { get => AutoGet(); set => AutoSet(value); }
+		public int SortPos { get => AutoGet<int>(); set => AutoSet(value); }
 
 		public string Annotation
 		{
@@ -86,11 +86,11 @@ namespace CALBEREL.XPhone.Emoji
 
 		[XmlIgnore]
 		[ATSupportPropertyChanged]
-		public virtual bool ContainsSkinModifiers { get => AutoGet(); protected set => AutoSet(value); }
+		public virtual bool ContainsSkinModifiers { get => AutoGet<bool>(); protected set => AutoSet(value); }
 
 		[XmlIgnore]
 		[ATSupportPropertyChanged]
-		public bool IsSearchable { get => AutoGet(); protected set =>	AutoSet(value); }
+		public bool IsSearchable { get => AutoGet<bool>(); protected set =>	AutoSet(value); }
 
 
 		/// <summary>

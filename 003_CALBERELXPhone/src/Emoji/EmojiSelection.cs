@@ -10,9 +10,9 @@ namespace CALBEREL.XPhone.Emoji
 	public class EmojiSelection : ATPropertyChangedBase
 	{
 		[ATSupportPropertyChanged]
-		public Emoji Emoji { get => AutoGet(); set => AutoSet(value); }
+		public Emoji Emoji { get => AutoGet<Emoji>(); set => AutoSet(value); }
 
 		[ATSupportPropertyChanged]
-		public bool IsSelected { get => AutoGet(); set => AutoSet(value); }
+		public bool IsSelected { get => AutoGet<bool>(); set => AutoSet(value); }
 	}
 }

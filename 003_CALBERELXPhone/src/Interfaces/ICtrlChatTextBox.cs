@@ -1,5 +1,4 @@
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Chat;
 
 namespace CALBEREL.XPhone.Interfaces;
 

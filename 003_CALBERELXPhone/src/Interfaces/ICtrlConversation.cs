@@ -1,5 +1,4 @@
 using System.Windows.Forms.Design;
-using CALBEREL.ATAPIX;
 using CALBEREL.XPhone.Model;
 
 namespace CALBEREL.XPhone.Interfaces;

@@ -1,7 +1,4 @@
-using CALBEREL.ATAPIX;
-using CALBEREL.UserPresence;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.QueueDashboard;
 
 namespace CALBEREL.XPhone.Interfaces;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 
 
 namespace CALBEREL.Atlas.VDir.Adapter

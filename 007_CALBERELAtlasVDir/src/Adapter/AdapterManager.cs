@@ -3,7 +3,7 @@ using CALBEREL.Atlas.Security;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Exceptions;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 using CALBEREL.Atlas.VDir.Security;
 using Novell.Directory.Ldap.Utilclass;
 using System;
@@ -44,7 +44,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             {
                 foreach (ATGuid guid in m_adapters.Keys)
                 {
-                    m_adapters[guid].ActiveTask = VDTask.AdapterInit;
+                    m_adapters[guid].ActiveTask = VDTask.StartUp;
                 }
             }
             finally
@@ -77,7 +77,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                         }
                         catch (Exception ex)
                         {
-                            Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.BeginShutdown", ex);
+                            Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.BeginShutdown", ex);
                         }
                     }
                 }
@@ -90,16 +90,16 @@ namespace CALBEREL.Atlas.VDir.Adapter
                         {
                             if (a_remove)
                             {
-                                adapter.ActiveTask = VDTask.RemoveRequest;
+                                adapter.ActiveTask = VDTask.Remove;
                             }
                             else
                             {
-                                adapter.ActiveTask = VDTask.ShutdownRequest;
+                                adapter.ActiveTask = VDTask.Shutdown;
                             }
                         }
                         catch (Exception ex)
                         {
-                            Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.BeginShutdown", ex);
+                            Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.BeginShutdown", ex);
                         }
                     }
                 }
@@ -138,7 +138,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             }
             catch (Exception ex)
             {
-                Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.CreateAdapterConfig", ex);
+                Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.CreateAdapterConfig", ex);
             }
 
             return config;
@@ -189,14 +189,14 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 }
 
                 // Adapters created while the directory is stopped are started later by Activate.
-                if (m_vd.State == VDDirectoryState.Running)
+                if (m_vd.State == VDDirectoryState.Started)
                 {
-                    adapter.ActiveTask = VDTask.AdapterInit;
+                    adapter.ActiveTask = VDTask.StartUp;
                 }
             }
             catch (Exception ex)
             {
-                Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.CreateAdapter", ex);
+                Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.CreateAdapter", ex);
             }
 
             return adapter;
@@ -263,14 +263,13 @@ namespace CALBEREL.Atlas.VDir.Adapter
 
                 switch (licensedMode)
                 {
-                    case VDLicensedMode.Express:
-                    case VDLicensedMode.Professional:
+                    case VDLicensedMode.Demo:
                         // The count excludes adapters already marked for the licensing stop, so
                         // one over the limit means this activation is too many; e.g. limit 3 with
                         // 4 running stops this one.
                         if (RunningAdapterCount > maxAdapterCount)
                         {
-                            newTask = VDTask.License_LicensedAdapter;
+                            newTask = VDTask.Deactivate;
                         }
                         else
                         {
@@ -286,14 +285,14 @@ namespace CALBEREL.Atlas.VDir.Adapter
                                 || adapter.GetAdapterType() == "NOTES_PRIVATE"   //Notes (private)
                                 )    // Licensed Adapter for all XPhone lite editions
                             {
-                                newTask = VDTask.License_LicensedAdapter;
+                                newTask = VDTask.Deactivate;
                             }
                         }
                         break;
-                    case VDLicensedMode.XPhoneEnterprise:
+                    case VDLicensedMode.Basic:
                         if (RunningAdapterCount > maxAdapterCount)
                         {
-                            newTask = VDTask.License_LicensedAdapter;
+                            newTask = VDTask.Deactivate;
                         }
                         break;
                 }
@@ -320,9 +319,9 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 {
                     // Adapters already set or queued for the licensing stop do not count, so they
                     // free their slot for others.
-                    if(adapter.State == VDAdapterState.Running
-                        && adapter.ActiveTask != VDTask.License_LicensedAdapter
-                        && adapter.NextTask != VDTask.License_LicensedAdapter)
+                    if(adapter.State == VDAdapterState.Active
+                        && adapter.ActiveTask != VDTask.Deactivate
+                        && adapter.NextTask != VDTask.Deactivate)
                     {
                         adapterCount++;
                     }
@@ -494,11 +493,11 @@ namespace CALBEREL.Atlas.VDir.Adapter
                     try
                     {
 
-                        adapter.ActiveTask = VDTask.RemoveRequest;
+                        adapter.ActiveTask = VDTask.Remove;
                     }
                     catch (Exception ex)
                     {
-                        Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.RemoveAdapter", ex);
+                        Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.RemoveAdapter", ex);
                         throw;
                     }
                 }
@@ -524,11 +523,11 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 {
                     try
                     {
-                        adapter.ActiveTask = VDTask.License_ActivateLicensing;
+                        adapter.ActiveTask = VDTask.Activate;
                     }
                     catch (Exception ex)
                     {
-                        Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.ActivateAdapter", ex);
+                        Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.ActivateAdapter", ex);
                         throw;
                     }
                 }
@@ -555,11 +554,11 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 {
                     try
                     {
-                        adapter.ActiveTask = VDTask.License_DeactivateLicensing;
+                        adapter.ActiveTask = VDTask.Deactivate;
                     }
                     catch (Exception ex)
                     {
-                        Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.Deactivate", ex);
+                        Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.Deactivate", ex);
                         throw;
                     }
                 }
@@ -628,7 +627,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             }
             catch (Exception ex)
             {
-                Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.ImportAdapterConfig", ex);
+                Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.ImportAdapterConfig", ex);
                 config = null;
             }
 
@@ -657,7 +656,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                     }
                     catch (Exception ex)
                     {
-                        Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.UpdateAdapterIndex", ex);
+                        Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Adapter.AdapterManager.UpdateAdapterIndex", ex);
                         throw;
                     }
                 }
@@ -684,7 +683,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 foreach (VDAdapterBase adapter in m_adapters.Values)
                 {
                     // Adapters that are not running are skipped without an ACL check or log entry.
-                    if (adapter.State != VDAdapterState.Running)
+                    if (adapter.State != VDAdapterState.Active)
                     {
                         continue;
                     }
@@ -696,7 +695,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                         a_request.scope != 0 && adapterDN.IsDescant(a_request.getRequestDN()))
                     {
                         //RendererRequest is allowed to search below adapter DN
-                        if (a_request.Principal.CheckAcl(adapter.Acl, VDAccessRight.Search))
+                        if (a_request.Principal.CheckAcl(adapter.Acl, VDAccessRight.ReadOnly))
                         {
                             if(AdapterManagerFilterParser.NeededForSearch(adapter, a_request))
                             {
@@ -729,7 +728,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
         {
             try
             {
-                if (!Common.IsLogEnabled(ATLogLevel.Debug))
+                if (!Log.Common.IsLogEnabled(ATLogLevel.Debug))
                     return;
 
                 // Entries are built only when debug logging is on, so the list stays empty
@@ -740,7 +739,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             }
             catch (Exception ex)
             {
-                Common.ERROR(ex);
+                Log.Common.ERROR(ex);
             }
         }
 
@@ -777,7 +776,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
             {
                 // The message is built only when debug logging is on; the delegates are not called
                 // otherwise.
-                if (!Common.IsLogEnabled(ATLogLevel.Debug))
+                if (!Log.Common.IsLogEnabled(ATLogLevel.Debug))
                     return;
 
                 StringBuilder msg = new StringBuilder(a_getTopic());
@@ -808,11 +807,11 @@ namespace CALBEREL.Atlas.VDir.Adapter
 
                 a_addDetailsToMessage(msg);
 
-                Common.LOG_DEBUG("AdapterManager.GetAdaptersForSearch", msg.ToString());
+                Log.Common.LOG_DEBUG("AdapterManager.GetAdaptersForSearch", msg.ToString());
             }
             catch (Exception ex)
             {
-                Common.ERROR(ex);
+                Log.Common.ERROR(ex);
             }
         }
 

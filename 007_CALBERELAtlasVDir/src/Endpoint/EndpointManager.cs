@@ -6,7 +6,7 @@ using System.Timers;
 using System.Xml;
 using System.Xml.Linq;
 using CALBEREL.Atlas.Security;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 using CALBEREL.Atlas.VDir.Exceptions;
 using System.Collections.Concurrent;
 
@@ -93,7 +93,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 						}
 						catch (Exception e)
 						{
-							Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.BeginShutdown", e);
+							Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.BeginShutdown", e);
 						}
 					}
 				}
@@ -109,7 +109,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 							// when the endpoint reports back.
 							if (a_remove)
 							{
-								endpoint.ActiveTask = VDTask.ShutdownAndRemove;
+								endpoint.ActiveTask = VDTask.Remove;
 							}
 							else
 							{
@@ -118,7 +118,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 						}
 						catch (Exception e)
 						{
-							Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.BeginShutdown", e);
+							Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.BeginShutdown", e);
 						}
 					}
 				}
@@ -161,7 +161,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 			}
 			catch (Exception e)
 			{
-				Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.CreateEndpointConfig", e);
+				Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.CreateEndpointConfig", e);
 			}
 
 			return endpointConfig;
@@ -199,7 +199,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 				}
 
 				// If VDIR is already running, activate the endpoint.
-				if (m_vd.State == VDDirectoryState.Active)
+				if (m_vd.State == VDDirectoryState.Started)
 				{
 					// Endpoints created while the directory is not active are started later
 					// through Activate.
@@ -208,7 +208,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 			}
 			catch (Exception e)
 			{
-				Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.CreateEndpoint", e);
+				Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.CreateEndpoint", e);
 			}
 
 			return endpoint;
@@ -328,11 +328,11 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 					{
 						// Only requests the task; the entry stays in the map until the endpoint
 						// raises RemoveTaskDone.
-						ep.ActiveTask = VDTask.ShutdownAndRemove;
+						ep.ActiveTask = VDTask.Remove;
 					}
 					catch (Exception e)
 					{
-						Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.RemoveEndpoint", e);
+						Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.RemoveEndpoint", e);
 
 						throw;
 					}
@@ -361,12 +361,18 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 				{
 					try
 					{
-						// Unlike Activate, which sets VDTask.Activate, this sets VDTask.Start.
-						ep.ActiveTask = VDTask.Start;
+						// An endpoint created while the directory runs is already being activated by
+						// CreateEndpoint; asking for the same task again is refused by the task
+						// manager, so the request counts as fulfilled.
+						if (ep.ActiveTask == VDTask.Activate || ep.State == VDEndpointState.Active)
+						{
+							return;
+						}
+						ep.ActiveTask = VDTask.Activate;
 					}
 					catch (Exception e)
 					{
-						Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.ActivateEndpoint", e);
+						Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.ActivateEndpoint", e);
 
 						throw;
 					}
@@ -395,11 +401,11 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 				{
 					try
 					{
-						ep.ActiveTask = VDTask.Stop;
+						ep.ActiveTask = VDTask.Deactivate;
 					}
 					catch (Exception e)
 					{
-						Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.Deactivate", e);
+						Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.Deactivate", e);
 
 						throw;
 					}
@@ -468,7 +474,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 			}
 			catch (Exception e)
 			{
-				Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.ImportEndpointConfig", e);
+				Log.Common.LOG_ERROR("CALBEREL.Atlas.VDir.Endpoint.EndpointManager.ImportEndpointConfig", e);
 				// Unlike CreateEndpointConfig, a failure returns null, but an object already added
 				// to the map stays there.
 				endpointConfig = null;
@@ -563,7 +569,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 			}
 			else
 			{
-				using (m_rwLock.Read())
+				using (new ATAutoLock(m_rwLock, ATAutoLock.LockMode.ReadLock))
 				{
 					return HasEndpoint(a_epName, out a_endPoint);
 				}

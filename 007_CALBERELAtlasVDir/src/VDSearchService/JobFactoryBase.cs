@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CALBEREL.Atlas.Security.ATAuthenticationServices;
-using CALBEREL.Atlas.VDir.Common;
+using static CALBEREL.Atlas.Security.ATAuthenticationServices;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Endpoint;
-using CALBEREL.Atlas.VDir.LDAP.Rfc2245;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.Security;
@@ -84,12 +82,12 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
             switch (a_request.RequestMode)
             {
-                case VDCRequestMode.All:
+                case VDCRequestMode.Full:
                     return GetVDirAttributesAllMapped(a_endPoint);
 
                 // Same as Specific but drops "jpegPhoto", so a mapped picture is never fetched in
                 // this mode.
-                case VDCRequestMode.AllWithoutPicture:
+                case VDCRequestMode.Optimized:
                     vdirAttributes = GetVDirAttributesMappedWithoutPicture(a_request, a_endPoint);
                     break;
 
@@ -227,7 +225,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         /// </summary>
         protected RfcLdapDN CreateRfcLdapDN(ATUri a_searchValue, string a_vdirDn, VDCCategory? a_category, IReadOnlyList<IVDCAdapter> a_adaptersToSearch)
         {
-            if (a_searchValue.Kind == ATUri.UriKind.Dn)
+            if (a_searchValue.Kind == ATUri.UriKind.VDir)
             {
                 return new RfcLdapDN(a_searchValue.Value);
             }
@@ -343,7 +341,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             }
 
             return countUrisByKind
-                .Any(kvp => kvp.Key != ATUri.UriKind.Email && kvp.Value > 1);
+                .Any(kvp => kvp.Key != ATUri.UriKind.Mailto && kvp.Value > 1);
         }
 
         protected string GetErrorMessageFromInvalidUris(List<ATUri> a_invalids)
@@ -352,9 +350,9 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             a_invalids.ForEach(x =>
                 {
                     msg.Append(VDirCltResX.Ids_VDSearchInvalidAtUriArgument(
-                        a_parmArgument0: x.Kind,
-                        a_parmArgument1: x.OriginalString,
-                        a_parmArgument2: x.Value));
+                        x.Kind,
+                        x.OriginalString,
+                        x.Value));
                     msg.AppendLine();
                 });
             return msg.ToString();
@@ -365,12 +363,12 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         /// </summary>
         protected int GetScope(ATUri a_uri)
         {
-            if (a_uri.Kind == ATUri.UriKind.Dn)
+            if (a_uri.Kind == ATUri.UriKind.VDir)
             {
-                return VDRfc2251Defs.BaseObject;
+                return Novell.Directory.Ldap.LdapConnection.SCOPE_BASE;
             }
 
-            return VDRfc2251Defs.SubTreeScope;
+            return Novell.Directory.Ldap.LdapConnection.SCOPE_SUB;
         }
     }
 }

@@ -6,7 +6,6 @@ using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 namespace CALBEREL.Atlas.VDir.VDSearchService
 {
     using CALBEREL.Atlas.VDir.Filter;
-    using CALBEREL.Atlas.VDir.Trace;
 
     using System;
     using System.Collections.Generic;
@@ -107,19 +106,19 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
         private bool IsImSearch(VDCRequest a_request)
         {
-            return (a_request.MatchMode & VDCMatchMode.IMSearch) == VDCMatchMode.IMSearch;
+            return (a_request.MatchMode & VDCMatchMode.IMAddress) == VDCMatchMode.IMAddress;
         }
 
         private bool IsValidImSearch(ATUri[] a_uris)
         {
             // An IM search accepts exactly one URI of kind IM, SIP or XMPP.
             if (a_uris.Length > 1) return false;
-            return a_uris[0].Kind == ATUri.UriKind.IM || a_uris[0].Kind == ATUri.UriKind.SIP || a_uris[0].Kind == ATUri.UriKind.XMPP;
+            return a_uris[0].Kind == ATUri.UriKind.XMPP || a_uris[0].Kind == ATUri.UriKind.Sip || a_uris[0].Kind == ATUri.UriKind.XMPP;
         }
 
         private string GetErrorMessageInvalidImSearch(ATUri[] a_uris)
         {
-            var msg = String.Format("IMSearch accepts only one ATUri from Kind {0} or {1}.", ATUri.UriKind.IM, ATUri.UriKind.IMAP);
+            var msg = String.Format("IMSearch accepts only one ATUri from Kind {0} or {1}.", ATUri.UriKind.XMPP, ATUri.UriKind.Sip_Secure);
             msg += Environment.NewLine;
             msg += "Method was invoked with following ATUri Kinds:";
             a_uris.ForEach(a_u =>

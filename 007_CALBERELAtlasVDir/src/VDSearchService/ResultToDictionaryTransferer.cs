@@ -159,7 +159,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
         }
 
         private static bool WasSearchRequestByXpsUserId(ATUri.UriKind a_uriKind) {
-            return a_uriKind == ATUri.UriKind.xpsuser;
+            return a_uriKind == ATUri.UriKind.UserGuid;
         }
 
         private static bool IsXpsUserAttributeThatShouldAlwaysBeReturned(String a_destinationId) {
@@ -180,14 +180,14 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
 
         private IVDValue GetSourceValue(RfcPartialAttributeList a_resultRecord, string a_destinationId) {
             IVDValue val = null;
-            if (!a_resultRecord.TryGetValue(a_destinationId, ref val))
+            if (!a_resultRecord.TryGetValue(a_destinationId, out val))
                 return null;
 
             return val;
         }
 
         private bool IsImage(VDConfigSchemaAttribute a_attribute) {
-            return a_attribute.AttributeType == AttributeType.BINARY;
+            return a_attribute.AttributeType == AttributeType.Image;
         }
 
         private byte[] GetImageValue(IVDValue a_val) {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALBEREL.Atlas.ExternalProcess;
-using CALBEREL.Atlas.Security.ATAuthenticationServices;
+using static CALBEREL.Atlas.Security.ATAuthenticationServices;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Endpoint;
@@ -28,13 +28,13 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         {
             // UseOrCondition selects the AndRule for the outer nested filter, and its absence
             // selects the OrRule.
-            var useOrCondition = (a_request.MatchMode & VDCMatchMode.UseOrCondition) == VDCMatchMode.UseOrCondition;
+            var useOrCondition = (a_request.MatchMode & VDCMatchMode.OrUriCombination) == VDCMatchMode.OrUriCombination;
             var multiValueSearch = a_uris.Length > 1;
             var filter = new RfcFilter();
             // Only several URIs get an outer nested group; a single URI's filter is appended bare.
             if (multiValueSearch)
             {
-                filter.startNestedFilter(useOrCondition ? VDRfc2251Defs.AndRule : VDRfc2251Defs.OrRule);
+                filter.startNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_AND : Rfc2251AssertionType.LDAP_FILTER_OR);
             }
 
             // A DN URI alone leaves this false, so "(objectClass=*)" gets no best-match clause.
@@ -44,44 +44,44 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             {
                 switch (uri.Kind)
                 {
-                    case ATUri.UriKind.CnoCompactedSip:
-                    case ATUri.UriKind.CnoComplete:
-                    case ATUri.UriKind.CnoInternational:
-                    case ATUri.UriKind.X500Number:
+                    case ATUri.UriKind.Tel:
+                    case ATUri.UriKind.Tel_E164:
+                    case ATUri.UriKind.Tel_Hash:
+                    case ATUri.UriKind.Tel_Internal:
                         filter.AppendRfcFilter(CreateFilterByPhoneNumber(a_endpoint, a_request, uri.Number));
                         ruleFound = true;
                         break;
 
-                    case ATUri.UriKind.Im:
+                    case ATUri.UriKind.XMPP:
                         // With IncludeImSearch set, IM, e-mail and SIP URIs all use the same
                         // IM-search rule on "user@host" instead of their type-specific rule.
-                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IncludeImSearch) == VDCMatchMode.IncludeImSearch
+                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IMAddress) == VDCMatchMode.IMAddress
                                                    ? CreateFilterByImSearch(a_endpoint, a_request, BuildSearchableUri(uri))
                                                    : CreateFilterByXmpp(a_endpoint, a_request, BuildSearchableUri(uri)));
                         ruleFound = true;
                         break;
 
-                    case ATUri.UriKind.Email:
-                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IncludeImSearch) == VDCMatchMode.IncludeImSearch
+                    case ATUri.UriKind.Mailto:
+                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IMAddress) == VDCMatchMode.IMAddress
                                                    ? CreateFilterByImSearch(a_endpoint, a_request, BuildSearchableUri(uri))
                                                    : CreateFilterByEmail(a_endpoint, a_request, BuildSearchableUri(uri)));
                         ruleFound = true;
                         break;
 
-                    case ATUri.UriKind.SipNameOnly:
-                    case ATUri.UriKind.SipWithDomain:
-                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IncludeImSearch) == VDCMatchMode.IncludeImSearch
+                    case ATUri.UriKind.Sip:
+                    case ATUri.UriKind.Sip_Secure:
+                        filter.AppendRfcFilter((a_request.MatchMode & VDCMatchMode.IMAddress) == VDCMatchMode.IMAddress
                                                    ? CreateFilterByImSearch(a_endpoint, a_request, BuildSearchableUri(uri))
                                                    : CreateFilterBySip(a_endpoint, a_request, BuildSearchableUri(uri)));
                         ruleFound = true;
                         break;
 
-                    case ATUri.UriKind.EntryId:
+                    case ATUri.UriKind.UserGuid:
                         filter.AppendRfcFilter(CreateFilterByEntryId(a_request, uri.Value));
                         ruleFound = true;
                         break;
 
-                    case ATUri.UriKind.Dn:
+                    case ATUri.UriKind.VDir:
                         filter.AppendRfcFilter(CreateFilterByDistinguishedName());
                         break;
                 }
@@ -89,7 +89,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
             if (multiValueSearch)
             {
-                filter.endNestedFilter(useOrCondition ? VDRfc2251Defs.AndRule : VDRfc2251Defs.OrRule);
+                filter.endNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_AND : Rfc2251AssertionType.LDAP_FILTER_OR);
             }
 
             if (ruleFound)
@@ -156,7 +156,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             {
                 try
                 {
-                    compactForm = cno.GetCallNumber(enumCallNumberFormat.enumCnoCompacted48);
+                    compactForm = cno.GetCallNumber(enumCallNumberFormat.CNFMT_CANONICAL);
                 }
                 catch (Exception)
                 {
@@ -213,13 +213,13 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         {
             var fields = GetMappedVDirAttributesByVdcAttributes(a_endpoint, a_request.SearchFields);
             // If none of the search fields map, this OR group is left empty.
-            a_filter.startNestedFilter(VDRfc2251Defs.OrRule);
+            a_filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_OR);
             // Search for every attribute specified in the request
             foreach (var field in fields)
             {
                 a_filter.addExtensibleMatch(a_matchingRuleId, field, a_searchValue, false);
             }
-            a_filter.endNestedFilter(VDRfc2251Defs.OrRule);
+            a_filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_OR);
         }
 
         private void AddMatchToFilterToSearchInAllFields(
@@ -319,16 +319,16 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         /// </summary>
         private RfcFilter AddBestMatch(VDCRequest a_request, RfcFilter a_filterToExtend)
         {
-            if (((int)a_request.MatchMode & BestMatchModeMask) == (int)VDCMatchMode.WithoutBestMatch)
+            if (((int)a_request.MatchMode & BestMatchModeMask) == (int)VDCMatchMode.IgnoreDataSourcePriority)
             {
                 return a_filterToExtend;
             }
 
             var filter = new RfcFilter();
-            filter.startNestedFilter(VDRfc2251Defs.AndRule);
+            filter.startNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
             filter.AppendRfcFilter(a_filterToExtend);
             filter.addExtensibleMatch("1.3.6.1.4.1.453.33.335", null, VDSearchModifierFilterHelper.BestPrioModifier, false);
-            filter.endNestedFilter(VDRfc2251Defs.AndRule);
+            filter.endNestedFilter(Rfc2251AssertionType.LDAP_FILTER_AND);
             return filter;
         }
     }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Adapter;
-using CALBEREL.Atlas.VDir.Common;
 using CALBEREL.Atlas.VDir.Endpoint;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using Log = CALBEREL.Atlas.Log.ATApplicationLogEngine;
 using CALBEREL.Atlas.Log;
 
 namespace CALBEREL.Atlas.VDir.VDSearchService

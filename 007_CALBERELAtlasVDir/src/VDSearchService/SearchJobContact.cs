@@ -102,7 +102,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                             ? RemoveAllAdaptersExcludingSimulAdapter(a_adapterList) 
                             : RemoveSimulAdapter(a_adapterList);
 
-            AdapterInfoBuilder.Build(a_adapterList, VDCProvider.XPhoneServer)
+            AdapterInfoBuilder.Build(a_adapterList, VDCProvider.VDir)
                               .ForEach(
                                   adapterInfoDto =>
                                   {
@@ -492,7 +492,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         {
             // The message delegate and filter string are built only when DEBUG_HIGH logging is
             // enabled.
-            if (Log.Common.IsLogEnabled(ATLogLevel.DEBUG_HIGH))
+            if (Log.Common.IsLogEnabled(ATLogLevel.DebugHigh))
             {
                 Log.Common.LOG_DEBUGHIGH(LogSource, $"{GetCurrentTime()} - {a_message()} - Filter: {Request.filter.filterToString()}");
             }

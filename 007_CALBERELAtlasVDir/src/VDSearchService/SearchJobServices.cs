@@ -16,14 +16,14 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
         public static VDCSearchState GetVdcSearchStateByResultCode(int a_resultCode) {
             switch (a_resultCode) {
                 case 1:
-                    return VDCSearchState.ERROR;
+                    return VDCSearchState.Error;
                 case 3:
                 case 4:
-                    return VDCSearchState.LIMIT;
+                    return VDCSearchState.Limit;
                 case 88:
-                    return VDCSearchState.SUCCESS;
+                    return VDCSearchState.Success;
                 default:
-                    return VDCSearchState.SUCCESS;
+                    return VDCSearchState.Success;
             }
         }
 
@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
                 if (a_endpoint.Mapping[VDirModeServices.GetEndpointServices().CommanderMappingKey].Transfer(a_transferer, resultEntry, true, null))
                     return ATOperationResult<List<IVDRecord>>.CreateSucceeded(a_transferer.Result);
             } catch (Exception exception) {
-                Log.Common.ERROR(exception, null, ATLogLevel.NORMAL, MethodBase.GetCurrentMethod().Name);
+                Log.Common.ERROR(exception, null, ATLogLevel.Information, MethodBase.GetCurrentMethod().Name);
                 // The exception text is appended without a separator, for example "Transfer
                 // results failedTimeout".
                 errorMessage += exception.Message;
@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
             IVDValue srcValue = null;
             // Fails unless the entry has an adapter attribute whose first value is a key in the
             // map. The lookup is case-sensitive.
-            if (a_resultEntry.TryGetValue("adapter", ref srcValue)) {
+            if (a_resultEntry.TryGetValue("adapter", out srcValue)) {
                 string adapterName = srcValue.GetStringValue(0);
                 if (a_adapterNameToVdcAdapter.ContainsKey(adapterName))
                     return ATOperationResult<IVDCAdapter>.CreateSucceeded(a_adapterNameToVdcAdapter[adapterName]);
@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
         public static bool IsIgnoreFuzzyContacts(VDCMatchMode a_matchMode) {
             // The match mode is a flag set, so other bits may be set alongside
             // IGNORE_FUZZY_CONTACTS.
-            return (a_matchMode & VDCMatchMode.IGNORE_FUZZY_CONTACTS) == VDCMatchMode.IGNORE_FUZZY_CONTACTS;
+            return (a_matchMode & VDCMatchMode.DisableFuzzyMatch) == VDCMatchMode.DisableFuzzyMatch;
         }
 
         public static bool IsFuzzyContact(this IVDRecord a_record) {

@@ -24,7 +24,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
             IsStressTest = false;
             SearchValue = String.Empty;
             OriginalValue = String.Empty;
-            SearchResultState = VDCSearchState.ERROR;
+            SearchResultState = VDCSearchState.Error;
             SimulIdentifier = SimulIdentifiers.Unknown;
         }
 
@@ -134,19 +134,19 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
             switch(a_simulIdentifier) {
                 case SimulIdentifiers.SendContactsFinishCancel:
                 case SimulIdentifiers.SendNothingFinishCancel:
-                    return VDCSearchState.CANCEL;
+                    return VDCSearchState.Cancel;
                 case SimulIdentifiers.SendContactsFinishLimit:
                 case SimulIdentifiers.SendNothingFinishLimit:
-                    return VDCSearchState.LIMIT;
+                    return VDCSearchState.Limit;
                 case SimulIdentifiers.SendContactsFinishSuccess:
                 case SimulIdentifiers.SendNothingFinishSuccess:
-                    return VDCSearchState.SUCCESS;
+                    return VDCSearchState.Success;
                 case SimulIdentifiers.SendContactsFinishError:
                 case SimulIdentifiers.SendNothingFinishError:
-                    return VDCSearchState.ERROR;
+                    return VDCSearchState.Error;
                 default:
                     // Random and Unknown fall back to SUCCESS.
-                    return VDCSearchState.SUCCESS;
+                    return VDCSearchState.Success;
             }
         }
 
@@ -201,7 +201,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
         }
 
         internal static bool IsNotVDirUri(ATUri.UriKind a_uriKind) {
-            return a_uriKind != ATUri.UriKind.VDIR;
+            return a_uriKind != ATUri.UriKind.VDir;
         }
 
         private static bool AreSimulAdaptersMissing(IEnumerable<string> a_simulAdapterNames) {
@@ -226,7 +226,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
         private static StressTestData CreateValid() {
             return new StressTestData {
                 IsStressTest = true,
-                SearchResultState = VDCSearchState.SUCCESS,
+                SearchResultState = VDCSearchState.Success,
                 SimulIdentifier = SimulIdentifiers.SendContactsFinishSuccess
             };
         }

@@ -11,7 +11,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
             VDEngine.Instance.GetActiveVDirs().ForEach(vdir => {
                 // Only COMMANDER endpoints in state OK are listed, across all active virtual
                 // directories.
-                VDEngine.Instance.GetEndpoints(vdir.Guid, ep => ep.GetEndpointType() == "COMMANDER" && ep.State == VDEndpointState.OK).ForEach(ep => {
+                VDEngine.Instance.GetEndpoints(vdir.Guid, ep => ep.GetEndpointType() == "COMMANDER" && ep.State == VDEndpointState.Active).ForEach(ep => {
                     endpoints.Add(new VDSEndpointInfo(ep.Name, ep.Guid, vdir.Name, vdir.Guid));
                 });
             });
@@ -28,7 +28,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService {
             VDEndpointBase endpoint = null;
             try {
                 // Any exception is swallowed, so callers get null and must check it.
-                endpoint = VDEngine.Instance.GetEndpoint(endpointInfo.VDirId, endpointInfo.Id);
+                endpoint = VDEngine.Instance.GetEndpoint(endpointInfo.VDirId, endpointInfo.Id) as VDEndpointBase;
             } catch (Exception) { }
 
             return endpoint;

@@ -146,7 +146,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                     throw new VDSSearchException(VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailableObj);
                 }
 
-                if (endpoint.State != VDEndpointState.Activated)
+                if (endpoint.State != VDEndpointState.Active)
                 {
                     LogDebugHigh(() => "AdaptersAsync - Endpoint not activated");
                     throw new VDSSearchException(VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailableObj);
@@ -243,7 +243,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                 return _completedTask;
             }
 
-            if (endpoint.State != VDEndpointState.Activated)
+            if (endpoint.State != VDEndpointState.Active)
             {
                 LogDebugHigh(() => $"SearchCommon - Found Endpoint is not active - return error");
                 SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailable));

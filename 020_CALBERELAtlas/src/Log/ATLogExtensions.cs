@@ -15,6 +15,8 @@ namespace CALBEREL.Atlas
 
         public static void TRACE(this IATLog a_log, string a_format, params object[] a_args) => a_log.TRACE(a_format, a_args);
 
+        public static void ASSERT(this IATLog a_log, string a_format, params object[] a_args) => a_log.ASSERT(a_format, a_args);
+
         /// <summary>
         /// The logger itself, or the no-op logger for null.
         /// </summary>

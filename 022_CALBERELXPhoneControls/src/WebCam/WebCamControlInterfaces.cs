@@ -150,3 +150,13 @@ internal interface IMediaControl
 }
 
 // ReSharper restore All
+
+/// <summary>
+/// Interface IPin (a pin of a DirectShow filter; only handed through by IEnumPins here)
+/// </summary>
+[ComImport,
+Guid("56A86891-0AD4-11CE-B03A-0020AF0BA770"),
+InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+internal interface IPin
+{
+}

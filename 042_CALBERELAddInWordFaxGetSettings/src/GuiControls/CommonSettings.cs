@@ -127,6 +127,7 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings.GuiControls {
             // Versendezeit
             string invalidMessage = string.Empty;
             if (!sendTimeCtrl.IsValid(out invalidMessage)) {
+                returnValue = false;
                 a_errorMessage += (" " + invalidMessage);
             }
 

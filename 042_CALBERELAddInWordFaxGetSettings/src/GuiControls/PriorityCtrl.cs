@@ -36,10 +36,10 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings.GuiControls
             // high or low, including unknown ones, shows as normal.
             switch (a_faxSettings.Priority)
             {
-                case eFaxPriority.eHigh:
+                case eFaxPriority.High:
                     radioTransPrioHigh.Checked   = true;
                     break;
-                case eFaxPriority.eLow:
+                case eFaxPriority.Low:
                     radioTransPrioLow.Checked    = true;
                     break;
                 default:
@@ -55,11 +55,11 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings.GuiControls
             // With no button checked the result is normal. The designer starts with normal
             // checked.
             if (radioTransPrioHigh.Checked)
-                priority = eFaxPriority.eHigh;
+                priority = eFaxPriority.High;
             else if (radioTransPrioLow.Checked)
-                priority = eFaxPriority.eLow;
+                priority = eFaxPriority.Low;
             else 
-                priority = eFaxPriority.eNormal;
+                priority = eFaxPriority.Middle;
 
             a_faxSettings.Priority = priority;
         }

@@ -44,8 +44,8 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings.GuiControls
 
         public void SetDataToControl(WordFaxSettings a_faxSettings)
         {
-            // Any value other than eClient shows as server.
-            if (a_faxSettings.RenderingLocation == eFaxRendering.eClient)
+            // Any value other than OnClient shows as server.
+            if (a_faxSettings.RenderingLocation == eFaxRendering.OnClient)
                 radioClient.Checked = true;
             else
                 radioServer.Checked = true;
@@ -54,11 +54,11 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings.GuiControls
         public void GetDataFromControl(WordFaxSettings a_faxSettings)
         {
             // The designer checks neither button, so reading before SetDataToControl yields
-            // eServer.
+            // OnServer.
             if (radioClient.Checked)
-                a_faxSettings.RenderingLocation = eFaxRendering.eClient;
+                a_faxSettings.RenderingLocation = eFaxRendering.OnClient;
             else
-                a_faxSettings.RenderingLocation = eFaxRendering.eServer;
+                a_faxSettings.RenderingLocation = eFaxRendering.OnServer;
         }
 
         #endregion

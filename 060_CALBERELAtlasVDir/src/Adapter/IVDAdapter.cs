@@ -52,5 +52,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
         /// Applies the changed configuration to the running adapter.
         /// </summary>
         void ModifyAdapter();
+
+        VDAdapterSerial GetConfiguration();
     }
 }

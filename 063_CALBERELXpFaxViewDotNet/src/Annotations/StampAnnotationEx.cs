@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Vintasoft.Imaging.Annotation.UI.Forms;
 using Vintasoft.Imaging.Annotation.UI;
 
 namespace CALBEREL.XpFaxViewDotNet.Annotations

@@ -10,14 +10,9 @@ using CALBEREL.AddIn.Word.Fax;
 using CALBEREL.AddIn.Word.Fax.Execute;
 using CALBEREL.AddIn.Word.Fax.GetSettings;
 using CALBEREL.AddIn.Word.Fax.GetSettings.Execute;
-using CALBEREL.AddIn.Word.Fax.GetSettings.GetRecipientsFromFile;
-using CALBEREL.AddIn.Word.Fax.GetSettings.GetRecipientsFromFile.Data;
-using CALBEREL.AddIn.Word.Fax.GetSettings.Settings;
 using CALBEREL.AddIn.Word.Common;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Connection.UcSingleSignOn;
-using CALBEREL.Atlas.Log.SystemDiagnostics;
-using CALBEREL.AddIn.Word.Fax.GetSettings.Factory;
 using CALBEREL.Component.contracts.Fax;
 using CALBEREL.Component.contracts.GetClientSettings;
 using CALBEREL.Component.contracts.GetUMSettings;
@@ -25,7 +20,7 @@ using CALBEREL.Component.contracts.XpSendDotNet;
 using CALBEREL.GetClientSettings.Atlas;
 using CALBEREL.GetUMSettings.Atlas;
 using Microsoft.Office.Interop.Word;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.AddInWordFaxApp
 {
@@ -527,9 +522,7 @@ namespace CALBEREL.AddInWordFaxApp
             {
                 WorkplaceInfos[] checkWorkplaceInfoList = new List<WorkplaceInfos>
                 {
-                    WorkplaceInfos.IsReception,
-                    WorkplaceInfos.Fax,
-                    WorkplaceInfos.PrintServerAvailable
+                    WorkplaceInfos.XPhone_Fax
                 }.ToArray();
 
                 m_getDependency.GetClientSettings().In_GetWorkplaceInformations(checkWorkplaceInfoList);
@@ -563,7 +556,7 @@ namespace CALBEREL.AddInWordFaxApp
             // workplace with the Fax flag still stays hidden if fax usage is not allowed.
             if (m_userState.UMSettings != null)
             {
-                if (m_userState.FaxClient == eFaxClient.XpSend &&
+                if (m_userState.FaxClient == UserState.eFaxClient.XPhone &&
                     m_userState.UMSettings.GeneralSettings.AllowFaxUsage)
                 {
                     GuiControlVisible(true);
@@ -699,7 +692,7 @@ namespace CALBEREL.AddInWordFaxApp
         {
             var result = new WordGetSettingsInitData();
 
-            IEnumerable<string> fieldNames = m_documentHelper.GetMergeFieldNames();
+            string[] fieldNames = m_documentHelper.GetMergeFieldNames();
             result.FieldNames = fieldNames;
 
             // UMSettings must already be loaded. If the server has not delivered settings yet,
@@ -772,7 +765,7 @@ namespace CALBEREL.AddInWordFaxApp
             GetSettingsEventArgs result = m_getDependency.GetFaxSettings().GetSettings(initData, m_userState.GetWordFaxSettings(docID));
 
             // save Settings if not canceled
-            if (result.DialogResult != eGetSettingsDialogResult.Canceled)
+            if (result.DialogResult != eGetSettingsDialogResult.Cancel)
             {
                 m_userState.SetWordFaxSettings(docID, result.Settings);
             }
@@ -795,7 +788,7 @@ namespace CALBEREL.AddInWordFaxApp
                 settings = GetWordFaxSettings();
                 // Only an explicit Ok starts the merge. Every other dialog result ends here
                 // without sending.
-                if (settings.DialogResult != eGetSettingsDialogResult.Ok)
+                if (settings.DialogResult != eGetSettingsDialogResult.ApplyAndSendFax)
                 {
                     return;
                 }

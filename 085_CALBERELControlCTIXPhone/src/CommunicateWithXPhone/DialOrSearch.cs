@@ -29,11 +29,11 @@ namespace CALBEREL.ControlCTI.XPhone.CommunicateWithXPhone
                     // a plain search string.
                     if (ATUri.TryParse(a_numberOrSearchString, out ATUri uri))
                     {
-                        await api.UIAutomationAsync(CommanderUIElements.Main, uri).ContinueWithThreadPool();
+                        await api.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, uri).ContinueWithThreadPool();
                     }
                     else
                     {
-                        await api.UIAutomationAsync(CommanderUIElements.Main, a_numberOrSearchString).ContinueWithThreadPool();
+                        await api.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, a_numberOrSearchString).ContinueWithThreadPool();
                     }
                 }
             }

@@ -37,11 +37,11 @@ namespace CALBEREL.ControlCTI.XPhone.CommunicateWithXPhone
                 {
                     if (ATUri.TryParse(a_contacts.ElementAt(0).EMAIL1, out ATUri uri))
                     {
-                        await api.UIAutomationAsync(CommanderUIElements.Main, uri).ContinueWithThreadPool();
+                        await api.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, uri).ContinueWithThreadPool();
                     }
                     else
                     {
-                        await api.UIAutomationAsync(CommanderUIElements.Main, a_contacts.ElementAt(0).EMAIL1).ContinueWithThreadPool();
+                        await api.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, a_contacts.ElementAt(0).EMAIL1).ContinueWithThreadPool();
                     }
                 }
             }

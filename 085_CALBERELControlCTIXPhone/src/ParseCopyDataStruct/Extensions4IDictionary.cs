@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CALBEREL.ControlCTI.XPhone.FileLogging;
 using System.Collections;
 
 namespace CALBEREL.ControlCTI.XPhone.ParseCopyDataStruct

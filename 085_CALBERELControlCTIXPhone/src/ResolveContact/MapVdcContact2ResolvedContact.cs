@@ -120,12 +120,12 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 			{
 				result.EntryId = a_job.EntryId;
 				result.StoreId = a_job.StoreId;
-				result.Vorname = a_searchResult.Contacts.First().FirstName == null ? "" : a_searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2);
-				result.Firma = a_searchResult.Contacts.First().Company == null ? "" : a_searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2);
-				result.Abteilung = a_searchResult.Contacts.First().Department == null ? "" : a_searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2);
+				result.Vorname = a_searchResult.Contacts.First().FirstName == null ? "" : a_searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Default);
+				result.Firma = a_searchResult.Contacts.First().Company == null ? "" : a_searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Default);
+				result.Abteilung = a_searchResult.Contacts.First().Department == null ? "" : a_searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Default);
 				result.EMail = a_searchResult.Contacts.First().EMail1 == null ? "" : a_searchResult.Contacts.First().EMail1.GetValueOrDefault().ToString();
 				result.Rufnummer_Dienst = a_searchResult.Contacts.First().CnoCompany == null ? "" : a_searchResult.Contacts.First().CnoCompany.GetValueOrDefault().ToString();
-				result.Nachname = a_searchResult.Contacts.First().Name == null ? "" : a_searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2).ToString();
+				result.Nachname = a_searchResult.Contacts.First().Name == null ? "" : a_searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Default).ToString();
 
 				result.FullName = this.Get_FullName();
 				if (string.IsNullOrEmpty(result.FullName))
@@ -201,10 +201,10 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 			bool addComma = false;
 			var output = new StringBuilder();
 
-			Append(output, this._searchResult.Contacts.First().Name == null ? "" : this._searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2), () => addComma, x => addComma = x);
-			Append(output, this._searchResult.Contacts.First().FirstName == null ? "" : this._searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2), () => addComma, x => addComma = x);
-			Append(output, this._searchResult.Contacts.First().Company == null ? "" : this._searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2), () => addComma, x => addComma = x);
-			Append(output, this._searchResult.Contacts.First().Department == null ? "" : this._searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2), () => addComma, x => addComma = x);
+			Append(output, this._searchResult.Contacts.First().Name == null ? "" : this._searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Default), () => addComma, x => addComma = x);
+			Append(output, this._searchResult.Contacts.First().FirstName == null ? "" : this._searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Default), () => addComma, x => addComma = x);
+			Append(output, this._searchResult.Contacts.First().Company == null ? "" : this._searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Default), () => addComma, x => addComma = x);
+			Append(output, this._searchResult.Contacts.First().Department == null ? "" : this._searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Default), () => addComma, x => addComma = x);
 			return output.ToString();
 		}
 
@@ -307,10 +307,10 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 			// The leading empty line separates the block from whatever precedes the body.
 			a_body.AppendLine();
 			a_body.Append(this._caption_2_FormatedCaption[ResX.Name]);
-			a_body.Append(this._searchResult.Contacts.First().FirstName == null ? "" : this._searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2));
+			a_body.Append(this._searchResult.Contacts.First().FirstName == null ? "" : this._searchResult.Contacts.First().FirstName.GetValueOrDefault("", VDCStringDisplay.Default));
 			// The space is written even when both name parts are empty.
 			a_body.Append(" ");
-			a_body.AppendLine(this._searchResult.Contacts.First().Name == null ? "" : this._searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2));
+			a_body.AppendLine(this._searchResult.Contacts.First().Name == null ? "" : this._searchResult.Contacts.First().Name.GetValueOrDefault("", VDCStringDisplay.Default));
 		}
 
 		/// <summary>
@@ -320,7 +320,7 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 		private void Add_2_Body_Company(StringBuilder a_body)
 		{
 			a_body.Append(this._caption_2_FormatedCaption[ResX.Company]);
-			a_body.AppendLine(this._searchResult.Contacts.First().Company == null ? "" : this._searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2));
+			a_body.AppendLine(this._searchResult.Contacts.First().Company == null ? "" : this._searchResult.Contacts.First().Company.GetValueOrDefault("", VDCStringDisplay.Default));
 		}
 
 		/// <summary>
@@ -330,7 +330,7 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 		private void Add_2_Body_Department(StringBuilder a_body)
 		{
 			a_body.Append(this._caption_2_FormatedCaption[ResX.Department]);
-			a_body.AppendLine(this._searchResult.Contacts.First().Department == null ? "" : this._searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Item1LastItem2));
+			a_body.AppendLine(this._searchResult.Contacts.First().Department == null ? "" : this._searchResult.Contacts.First().Department.GetValueOrDefault("", VDCStringDisplay.Default));
 		}
 
 		/// <summary>

@@ -1,8 +1,5 @@
-using CALBEREL.Atlas.ATCompare;
-using CALBEREL.Atlas.ATExpressionParser;
-using CALBEREL.Atlas.ATUri;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.UMSettings;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Component.contracts.ControlCTI.ResolveSender;
 using CALBEREL.EBCPatterns.flow;
@@ -151,10 +148,10 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 
                         if (ATUri.TryParse(ParsableCallerNumber, out atUri))
                         {
-                            // Stays null for schemes other than TelFlex, so SearchAsync then gets
+                            // Stays null for schemes other than Tel, so SearchAsync then gets
                             // no field restrictions.
                             VDCRequest request_telflex = null;
-                            if (atUri.SchemeKind == ATUri.UriKind.TelFlex)
+                            if (atUri.SchemeKind == ATUri.UriKind.Tel)
                             {
                                 request_telflex = new VDCRequest();
                                 request_telflex.SearchFields = new List<string>();
@@ -165,7 +162,7 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
                                 request_telflex.SpecificFields.Add("telephoneNumber");
                                 request_telflex.SpecificFields.Add("company");
                                 request_telflex.SpecificFields.Add("department");
-                                request_telflex.RequestMode = VDCRequestMode.ExactMatchLookup;
+                                request_telflex.RequestMode = VDCRequestMode.Specific;
                                 // Kind is compared case-sensitively; a kind other than "Fax",
                                 // "Sms" or "Voice" leaves SearchFields empty.
                                 if (aResolveContactRequest.Kind.Equals("Fax"))

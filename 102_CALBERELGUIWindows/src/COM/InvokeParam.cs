@@ -69,7 +69,7 @@ namespace CALBEREL.GUI.Windows.COM
             this.invokeParams.Add(new InvokeParam(name));
         }
 
-        public void Add(string name, object[] args)
+        public void Add(string name, params object[] args)
         {
             this.invokeParams.Add(new InvokeParam(name, args));
         }

@@ -1339,7 +1339,7 @@ namespace CALBEREL.GUI.Windows.Controls
                     {
                         String file = this.SaveImage();
                         EMailAttachment[] eMailAttachments = { new EMailAttachment() { Embedded = true, File = file } };
-                        email.CreateEMail(eMailClient, "", "", eMailAttachments, changeOutlook: true);
+                        email.CreateEMail(eMailClient, "", "", eMailAttachments, display: true);
                     }
                 }
             }

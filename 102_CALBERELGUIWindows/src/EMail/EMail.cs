@@ -84,7 +84,7 @@ namespace CALBEREL.GUI.Windows.EMail {
             // Create a new mail item.
             object mailItem = null;
 
-            if ((mailItem = mailClient.Instance.Invoke(new InvokeParams() { { "CreateItem", 0 } }, comObjects)) != null) {
+            if ((mailItem = mailClient.Instance.Invoke(new InvokeParams() { { "CreateItem", new object[] { 0 } } }, comObjects)) != null) {
                 // Set mail properties.
                 mailItem.Invoke(new InvokeParams() { { "Subject", new object[] { mailSubject }, BindingFlags.SetProperty }, { "Body", new object[] { mailBody }, BindingFlags.SetProperty } }, comObjects);
 

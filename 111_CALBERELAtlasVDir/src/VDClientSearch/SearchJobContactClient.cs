@@ -93,7 +93,7 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
                 _adapterRdnNameToAdapterInfo.Clear();
                 Dictionary<ATGuid, string> adapterIdToAdapterRdnName = CreateAdapterIdToAdapterRdnName(a_adapterList);
 
-                List<IVDCAdapter> adapterInfos = AdapterInfoBuilder.Build(a_adapterList, VDCProvider.XPhone);
+                List<IVDCAdapter> adapterInfos = AdapterInfoBuilder.Build(a_adapterList, VDCProvider.VDir);
                 foreach (IVDCAdapter adapterInfo in adapterInfos)
                 {
                     string rdnName = string.Empty;
@@ -300,7 +300,7 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
                 return new Dictionary<VDCProvider, List<string>>();
             }
 
-            return new Dictionary<VDCProvider, List<string>>() { { VDCProvider.XPhone, _errorMessages } };
+            return new Dictionary<VDCProvider, List<string>>() { { VDCProvider.VDir, _errorMessages } };
         }
     }
 }

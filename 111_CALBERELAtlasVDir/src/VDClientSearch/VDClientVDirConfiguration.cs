@@ -4,15 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Xml;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.VDir.Model;
 using CALBEREL.Atlas.VDir.Adapter;
-using CALBEREL.Atlas.VDir.Engine;
 using CALBEREL.Atlas.VDir.Endpoint;
-using CALBEREL.Atlas.VDir.PhoneNumber;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Misc;
-using CALBEREL.Atlas.VDir.DirectorySearchClient.Filter;
 
 namespace CALBEREL.Atlas.VDir.VDClientSearch
 {
@@ -383,8 +378,8 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
 
         private bool WaitUntilAdapterIsActive(ATGuid adapterId)
         {
-            Func<bool> isSuccess = () => m_vdConfig.VdEngine.GetAdapter(m_vdConfig.VDir.Guid, adapterId).State == VDAdapterState.AVAILABLE;
-            Func<bool> isFailed = () => m_vdConfig.VdEngine.GetAdapter(m_vdConfig.VDir.Guid, adapterId).State == VDAdapterState.ERROR;
+            Func<bool> isSuccess = () => m_vdConfig.VdEngine.GetAdapter(m_vdConfig.VDir.Guid, adapterId).State == VDAdapterState.Active;
+            Func<bool> isFailed = () => m_vdConfig.VdEngine.GetAdapter(m_vdConfig.VDir.Guid, adapterId).State == VDAdapterState.Error;
             return WaitOnComponentsStateChange(isSuccess, isFailed);
         }
 
@@ -543,8 +538,8 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
 
         private bool WaitUntilEndpointIsActive(VDEndpointSerial a_endpointSerial)
         {
-            Func<bool> isSuccess = () => m_vdConfig.VdEngine.GetEndpoint(m_vdConfig.VDir.Guid, a_endpointSerial.Guid).State == VDEndpointState.AVAILABLE;
-            Func<bool> isFailed = () => m_vdConfig.VdEngine.GetEndpoint(m_vdConfig.VDir.Guid, a_endpointSerial.Guid).State == VDEndpointState.ERROR;
+            Func<bool> isSuccess = () => m_vdConfig.VdEngine.GetEndpoint(m_vdConfig.VDir.Guid, a_endpointSerial.Guid).State == VDEndpointState.Active;
+            Func<bool> isFailed = () => m_vdConfig.VdEngine.GetEndpoint(m_vdConfig.VDir.Guid, a_endpointSerial.Guid).State == VDEndpointState.Error;
             return WaitOnComponentsStateChange(isSuccess, isFailed);
         }
         #endregion

@@ -1108,8 +1108,8 @@ namespace CALBEREL.Atlas.VDir.Adapter
 			try {
 				var acl = (IEnumerable)m_adapterSerial.Acl;
 				foreach( VDAccessControlEntry entry in acl ) {
-					if( entry.ACEType == VDACEType.Group ) {
-						entry.IdentityId.AddGroup();
+					if( entry.ACEType == VDACEType.WindowsGroup ) {
+						Extensions4WindowsPrincipal.AddGroup(entry.IdentityId);
 					}
 				}
 			}

@@ -22,7 +22,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
     /// and contains default implementation for many methods.
     /// </summary>
     public abstract class VDAdapterConfigBase
-        : IVDKeepAlive, IVDAdapterConfig, IVDAdapterAdminConfig, global::IVDMappingAdminConfig, IVDStopNotifierEntry
+        : IVDKeepAlive, IVDAdapterConfig, IVDAdapterAdminConfig, Mapping.IVDMappingAdminConfig, IVDStopNotifierEntry
     {
         /// <summary>
         /// Object lock
@@ -32,7 +32,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
         /// <summary>
         /// Internal state for the property State.
         /// </summary>
-        private VDAdapterConfigState m_state;
+        private VDAdapterConfigState m_state = VDAdapterConfigState.Created; // 137's enum starts with Unknown; the guarded setter expects Created first
 
         /// <summary>
         /// A reference to the VirtualDirectory instance that owns
@@ -701,7 +701,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                 tmpElement = a_configXml.Element("DialParameter");
                 // In a client process the dial parameter is skipped entirely, so the property
                 // keeps its previous value there.
-                if (tmpElement != null && !(ExternalProcess.ATProcessInfo.IsClientProcess))
+                if (tmpElement != null && !(Atlas.ExternalProcess.ATProcessInfo.IsClientProcess))
                 {
                     try
                     {

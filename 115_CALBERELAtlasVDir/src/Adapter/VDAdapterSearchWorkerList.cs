@@ -50,9 +50,9 @@ namespace CALBEREL.Atlas.VDir.Adapter
             {
                 switch (a_state)
                 {
-                    case VDSearchWorker_State.FINISHED:
-                    case VDSearchWorker_State.CANCELED:
-                    case VDSearchWorker_State.ERROR:
+                    case VDSearchWorker_State.Completed:
+                    case VDSearchWorker_State.Canceled:
+                    case VDSearchWorker_State.Failed:
                         Remove(a_worker);
                         break;
                 }

@@ -149,7 +149,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
             RfcPartialAttributeList attributeList = a_rfcResult.attributes;
             for (int i = 0; i < attributeList.size(); i++)
             {
-                RfcPartialAttribute attribute = attributeList.get_Renamed(i) as RfcPartialAttribute;
+                RfcPartialAttribute attribute = attributeList.toArray()[i];
 
                 // Only the first value of each attribute is kept; attributes without values are
                 // dropped.
@@ -162,7 +162,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 {
                     // Integer attributes keep their raw bytes; every other type is read as a
                     // string.
-                    if (attrSchema.AttributeType != AttributeType.Integer)
+                    if (attrSchema.AttributeType != AttributeType.Image)
                     {
                         value = attribute.GetStringValue(0);
                     }

@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         public VDEndpointBase(IVDVirtualDirectory a_vd)
         {
             m_vd = a_vd;
-            State = VDEndpointState.Uninitialized;
+            State = VDEndpointState.Created;
         }
 
         public abstract System.Collections.Generic.Dictionary<string, VDMapping> Mapping { get; }
@@ -59,14 +59,14 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                     {
                         // Uninitialized may only be entered from Deinitializing or ConfigError.
                         // Setting it again while already Uninitialized is a silent no-op.
-                        if (value == VDEndpointState.Uninitialized)
+                        if (value == VDEndpointState.Created)
                         {
                             if (value == m_state)
                             {
                                 return; // Dieses Event kann mehrfach vorkommen, also keine Exception
                             }
                             if (m_state != VDEndpointState.Deinitializing &&
-                                m_state != VDEndpointState.ConfigError)
+                                m_state != VDEndpointState.Config_Error)
                             {
                                 throw new InvalidOperationException();
                             }
@@ -76,13 +76,13 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             // Initializing may only be entered from Uninitialized or
                             // ConfigErrorInitializing. Repeating it throws, because there is no
                             // same-state shortcut here.
-                            if (m_state != VDEndpointState.Uninitialized &&
-                                m_state != VDEndpointState.ConfigErrorInitializing)
+                            if (m_state != VDEndpointState.Created &&
+                                m_state != VDEndpointState.Deinitializing_Because_Of_Error)
                             {
                                 throw new InvalidOperationException();
                             }
                         }
-                        else if (value == VDEndpointState.Inactive)
+                        else if (value == VDEndpointState.Initialized)
                         {
                             if (value == m_state)
                             {
@@ -104,7 +104,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             }
                             // Active is reachable only from Inactive, so an endpoint must always
                             // pass through Inactive before it can serve.
-                            if (m_state != VDEndpointState.Inactive)
+                            if (m_state != VDEndpointState.Initialized)
                             {
                                 throw new InvalidOperationException();
                             }
@@ -113,8 +113,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         {
                             // Deinitializing may be entered from Inactive or
                             // ConfigErrorInitializing. Active must therefore be deactivated first.
-                            if (m_state != VDEndpointState.Inactive &&
-                                m_state != VDEndpointState.ConfigErrorInitializing)
+                            if (m_state != VDEndpointState.Initialized &&
+                                m_state != VDEndpointState.Deinitializing_Because_Of_Error)
                             {
                                 throw new InvalidOperationException();
                             }
@@ -124,13 +124,13 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             // Error may only be entered from Inactive or Active. No task loop in
                             // this class handles Error, so only code outside this class moves the
                             // endpoint out of it.
-                            if (m_state != VDEndpointState.Inactive &&
+                            if (m_state != VDEndpointState.Initialized &&
                                 m_state != VDEndpointState.Active)
                             {
                                 throw new InvalidOperationException();
                             }
                         }
-                        else if (value == VDEndpointState.ConfigErrorInitializing)
+                        else if (value == VDEndpointState.Deinitializing_Because_Of_Error)
                         {
                             if (value == m_state)
                             {
@@ -144,7 +144,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 throw new InvalidOperationException();
                             }
                         }
-                        else if (value == VDEndpointState.ConfigError)
+                        else if (value == VDEndpointState.Config_Error)
                         {
                             if (value == m_state)
                             {
@@ -153,16 +153,16 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             // ConfigError is reachable only from Uninitialized. An initialized
                             // endpoint has to be torn down before it can be marked as
                             // misconfigured.
-                            if (m_state != VDEndpointState.Uninitialized)
+                            if (m_state != VDEndpointState.Created)
                             {
                                 throw new InvalidOperationException();
                             }
                         }
                         // Any state other than ConfigError clears the error flags. Entering
                         // ConfigError keeps the flags the caller has set.
-                        if (value != VDEndpointState.ConfigError)
+                        if (value != VDEndpointState.Config_Error)
                         {
-                            ConfigErrorFlags = VDEndpointConfigErrorFlags.NoneError;
+                            ConfigErrorFlags = VDEndpointConfigErrorFlags.Unspecified;
                         }
                         VDEndpointState l_oldState = m_state;
                         m_state = value;
@@ -220,7 +220,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         protected virtual void Deactivate()
         {
             m_searchStaistic.Deactivate();
-            State = VDEndpointState.Inactive;
+            State = VDEndpointState.Initialized;
         }
 
         public string GetLastError()
@@ -318,19 +318,19 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         /// </summary>
         public virtual void SetConfiguration(VDEndpointSerial a_configuration)
         {
-            if (State != VDEndpointState.Uninitialized && State != VDEndpointState.ConfigError)
+            if (State != VDEndpointState.Created && State != VDEndpointState.Config_Error)
             {
                 throw new InvalidOperationException();
             }
             if (a_configuration == null)
             {
-                State = VDEndpointState.ConfigError;
+                State = VDEndpointState.Config_Error;
                 throw new ArgumentNullException("a_configuration");
             }
             m_endpointSerial = a_configuration;
-            if (State == VDEndpointState.ConfigError)
+            if (State == VDEndpointState.Config_Error)
             {
-                State = VDEndpointState.Uninitialized;
+                State = VDEndpointState.Created;
             }
         }
 
@@ -433,7 +433,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 {
                     switch (State)
                     {
-                        case VDEndpointState.Uninitialized:
+                        case VDEndpointState.Created:
                             // Without Autostart, the start task ends at Uninitialized and does not
                             // initialize.
                             if (Autostart)
@@ -446,7 +446,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             }
                             break;
 
-                        case VDEndpointState.Inactive:
+                        case VDEndpointState.Initialized:
                             if (Autostart)
                             {
                                 Activate();
@@ -460,8 +460,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         // Active is the goal. The ConfigError states end the task because starting
                         // cannot get past them.
                         case VDEndpointState.Active:
-                        case VDEndpointState.ConfigErrorInitializing:
-                        case VDEndpointState.ConfigError:
+                        case VDEndpointState.Deinitializing_Because_Of_Error:
+                        case VDEndpointState.Config_Error:
                             l_stopLoop = true;
                             break;
                     }
@@ -506,10 +506,10 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                     {
                         switch (State)
                         {
-                            case VDEndpointState.Uninitialized:
+                            case VDEndpointState.Created:
                                 // If the endpoint started out Uninitialized, it stays there after
                                 // the new configuration is set.
-                                if (l_priorState == VDEndpointState.Uninitialized)
+                                if (l_priorState == VDEndpointState.Created)
                                 {
                                     l_stopLoop = true;
                                 } 
@@ -519,10 +519,10 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 }
                                 break;
 
-                            case VDEndpointState.Inactive:
+                            case VDEndpointState.Initialized:
                                 // If the endpoint started out Inactive, it stops there instead of
                                 // activating.
-                                if (l_priorState == VDEndpointState.Inactive)
+                                if (l_priorState == VDEndpointState.Initialized)
                                 {
                                     l_stopLoop = true;
                                 }
@@ -533,8 +533,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 break;
 
                             case VDEndpointState.Active:
-                            case VDEndpointState.ConfigErrorInitializing:
-                            case VDEndpointState.ConfigError:
+                            case VDEndpointState.Deinitializing_Because_Of_Error:
+                            case VDEndpointState.Config_Error:
                                 l_stopLoop = true; // Konfiguration wurde gesetzt
                                 break;
                         }
@@ -554,15 +554,15 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 Deactivate();
                                 break;
 
-                            case VDEndpointState.Inactive:
-                            case VDEndpointState.ConfigErrorInitializing:
+                            case VDEndpointState.Initialized:
+                            case VDEndpointState.Deinitializing_Because_Of_Error:
                                 // ConfigErrorInitializing is torn down the same way as Inactive,
                                 // because both allow Deinitializing.
                                 BeginDeinitialize();
                                 break;
 
-                            case VDEndpointState.Uninitialized:
-                            case VDEndpointState.ConfigError:
+                            case VDEndpointState.Created:
+                            case VDEndpointState.Config_Error:
                                 // The flag is set before the call, so even if SetConfiguration
                                 // throws the loop moves on to the restore phase and does not retry
                                 // setting the configuration.
@@ -604,15 +604,15 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             Deactivate();
                             break;
 
-                        case VDEndpointState.Inactive:
+                        case VDEndpointState.Initialized:
                             BeginDeinitialize();
                             break;
 
                         // Deinitializing has no case, so the loop keeps polling until the
                         // deinitialization finishes and the state becomes Uninitialized.
-                        case VDEndpointState.Uninitialized:
-                        case VDEndpointState.ConfigErrorInitializing:
-                        case VDEndpointState.ConfigError:
+                        case VDEndpointState.Created:
+                        case VDEndpointState.Deinitializing_Because_Of_Error:
+                        case VDEndpointState.Config_Error:
                             l_stopLoop = true; // Shutdown des Endpoints beendet
                             break;
                     }
@@ -653,13 +653,13 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             Deactivate();
                             break;
 
-                        case VDEndpointState.Inactive:
+                        case VDEndpointState.Initialized:
                             BeginDeinitialize();
                             break;
 
-                        case VDEndpointState.Uninitialized:
-                        case VDEndpointState.ConfigErrorInitializing:
-                        case VDEndpointState.ConfigError:
+                        case VDEndpointState.Created:
+                        case VDEndpointState.Deinitializing_Because_Of_Error:
+                        case VDEndpointState.Config_Error:
                             // If CleanUp throws, l_stopLoop stays false and CleanUp is retried on
                             // the next pass.
                             CleanUp();
@@ -699,11 +699,11 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 {
                     switch (State)
                     {
-                        case VDEndpointState.Uninitialized:
-                            State = VDEndpointState.ConfigError;
+                        case VDEndpointState.Created:
+                            State = VDEndpointState.Config_Error;
                             break;
 
-                        case VDEndpointState.Inactive:
+                        case VDEndpointState.Initialized:
                             BeginDeinitialize();
                             break;
 
@@ -711,12 +711,12 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             Deactivate();
                             break;
 
-                        case VDEndpointState.ConfigErrorInitializing:
-                        case VDEndpointState.ConfigError:
+                        case VDEndpointState.Deinitializing_Because_Of_Error:
+                        case VDEndpointState.Config_Error:
                             // The flags are set after the state change, because entering any state
                             // other than ConfigError clears them. In ConfigErrorInitializing they
                             // stay set until the next state change.
-                            ConfigErrorFlags = VDEndpointConfigErrorFlags.LoadError;
+                            ConfigErrorFlags = VDEndpointConfigErrorFlags.Params;
                             l_stopLoop = true;
                             break;
                     }
@@ -754,19 +754,19 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                     {
                         switch (State)
                         {
-                            case VDEndpointState.Uninitialized:
+                            case VDEndpointState.Created:
                                 BeginInitialize();
                                 break;
 
-                            case VDEndpointState.Inactive:
+                            case VDEndpointState.Initialized:
                                 Activate();
                                 break;
 
                             case VDEndpointState.Active:
                             // The config-error states stop the second phase too, so a failed
                             // initialization ends the task instead of looping forever.
-                            case VDEndpointState.ConfigErrorInitializing:
-                            case VDEndpointState.ConfigError:
+                            case VDEndpointState.Deinitializing_Because_Of_Error:
+                            case VDEndpointState.Config_Error:
                                 l_stop = true;
                                 break;
                         }
@@ -781,18 +781,18 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                     {
                         switch (State)
                         {
-                            case VDEndpointState.Uninitialized:
-                            case VDEndpointState.Inactive:
+                            case VDEndpointState.Created:
+                            case VDEndpointState.Initialized:
                             case VDEndpointState.Active:
                                 l_activate = true;
                                 break;
 
-                            case VDEndpointState.ConfigErrorInitializing:
+                            case VDEndpointState.Deinitializing_Because_Of_Error:
                                 BeginDeinitialize();
                                 break;
 
-                            case VDEndpointState.ConfigError:
-                                State = VDEndpointState.Uninitialized;
+                            case VDEndpointState.Config_Error:
+                                State = VDEndpointState.Created;
                                 l_activate = true;
                                 break;
                         }
@@ -817,12 +817,12 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 ResXEngine.Ids_VDEndpointDeactivateStartedObj(Name));
 
             // State partitioning from client perspective: If the endpoint has the error state, goal of the deactivation is to reach the state uninitialized
-            VDEndpointState l_stateGoaleDeactivation = VDEndpointState.Inactive;
+            VDEndpointState l_stateGoaleDeactivation = VDEndpointState.Initialized;
             // The target is decided once, from the state at task start. Without Autostart, or when
             // the endpoint has a configuration error, deactivation continues down to
             // Uninitialized. Otherwise it stops at Inactive.
-            if (!Autostart || State == VDEndpointState.ConfigErrorInitializing ) {
-                l_stateGoaleDeactivation = VDEndpointState.Uninitialized;
+            if (!Autostart || State == VDEndpointState.Deinitializing_Because_Of_Error ) {
+                l_stateGoaleDeactivation = VDEndpointState.Created;
             }
 
             bool l_stop = false;
@@ -833,12 +833,12 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 {
                     switch (State)
                     {
-                        case VDEndpointState.Uninitialized:
+                        case VDEndpointState.Created:
                             l_stop = true;
                             break;
 
-                        case VDEndpointState.Inactive:
-                            if (l_stateGoaleDeactivation == VDEndpointState.Inactive) {
+                        case VDEndpointState.Initialized:
+                            if (l_stateGoaleDeactivation == VDEndpointState.Initialized) {
                                 l_stop = true;
                             } else {
                                 BeginDeinitialize();
@@ -849,12 +849,12 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             Deactivate();
                             break;
 
-                        case VDEndpointState.ConfigErrorInitializing:
+                        case VDEndpointState.Deinitializing_Because_Of_Error:
                             BeginDeinitialize();
                             break;
 
                         // ConfigError is already inactive, so it is left as it is.
-                        case VDEndpointState.ConfigError:
+                        case VDEndpointState.Config_Error:
                             l_stop = true;
                             break;
                     }

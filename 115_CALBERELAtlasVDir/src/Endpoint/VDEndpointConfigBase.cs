@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 			m_vd = a_vd;
 			// The field already holds the default member, so this goes through the setter's
 			// same-state early return and only sets a defined starting point.
-			this.State = VDEndpointConfigState.Unintialized;
+			this.State = VDEndpointConfigState.Created;
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 						{
 							// Going back to Unintialized is allowed only from Deinitializing;
 							// setting it again when already there does nothing.
-							case VDEndpointConfigState.Unintialized:
+							case VDEndpointConfigState.Created:
 								if (value == m_state)
 								{
 									return;
@@ -103,8 +103,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 							// BeginInitialize twice without an intervening ConfigIncomplete
 							// throws.
 							case VDEndpointConfigState.Initializing:
-								if ((m_state != VDEndpointConfigState.Unintialized) &&
-									(m_state != VDEndpointConfigState.ConfigIncomplete))
+								if ((m_state != VDEndpointConfigState.Created) &&
+									(m_state != VDEndpointConfigState.Error))
 								{
 									throw new InvalidOperationException();
 								}
@@ -130,7 +130,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 								}
 								break;
 
-							case VDEndpointConfigState.Deinitialized:
+							case VDEndpointConfigState.Deinitializing_Because_Of_Error:
 								if (m_state != VDEndpointConfigState.Initialized)
 								{
 									throw new InvalidOperationException();
@@ -139,13 +139,13 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 
 							// ConfigIncomplete can be entered from Initializing or Deinitialized,
 							// which lets a failed setup go back to Initializing.
-							case VDEndpointConfigState.ConfigIncomplete:
+							case VDEndpointConfigState.Error:
 								if (value == m_state)
 								{
 									return;
 								}
 								if ((m_state != VDEndpointConfigState.Initializing) &&
-										(m_state != VDEndpointConfigState.Deinitialized))
+										(m_state != VDEndpointConfigState.Deinitializing_Because_Of_Error))
 								{
 									throw new InvalidOperationException();
 								}
@@ -194,7 +194,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 		{
 			// Nothing to shut down before initialization has started, so no background work is
 			// queued.
-			if (this.State == VDEndpointConfigState.Unintialized)
+			if (this.State == VDEndpointConfigState.Created)
 			{
 				return;
 			}
@@ -225,8 +225,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 							BeginDeinitialize();
 							break;
 
-						case VDEndpointConfigState.Unintialized:
-						case VDEndpointConfigState.ConfigIncomplete:
+						case VDEndpointConfigState.Created:
+						case VDEndpointConfigState.Error:
 							finished = true;
 							break;
 					}
@@ -456,14 +456,14 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 					}
 					catch
 					{
-						this.PhoneNumberFormat = VDPhoneNumberFormat.VDirDefaultValue;
+						this.PhoneNumberFormat = VDPhoneNumberFormat.NotDefined;
 					}
 				}
 				else
 				{
 					// Unlike the other fields, a missing element resets this one to the default
 					// rather than keeping the old value.
-					this.PhoneNumberFormat = VDPhoneNumberFormat.VDirDefaultValue;
+					this.PhoneNumberFormat = VDPhoneNumberFormat.NotDefined;
 				}
 
 				// Process generic configuration parameters

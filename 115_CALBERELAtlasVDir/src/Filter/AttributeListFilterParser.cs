@@ -180,7 +180,7 @@ namespace CALBEREL.Atlas.VDir.Filter
                             if (l_schemaAttribute != null)
                             {
                                 if (l_schemaAttribute.AttributeType == AttributeType.Phone ||
-                                    l_schemaAttribute.AttributeType == AttributeType.Mss)
+                                    l_schemaAttribute.AttributeType == AttributeType.Fax)
                                 {
                                     if (!m_attributeList.Contains(l_schemaAttribute.ID.ToString()))
                                     {

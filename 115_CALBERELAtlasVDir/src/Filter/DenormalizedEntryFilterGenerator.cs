@@ -423,7 +423,7 @@ namespace CALBEREL.Atlas.VDir.Filter
                             if (l_schemaAttribute != null)
                             {
                                 if (l_schemaAttribute.AttributeType == AttributeType.Phone ||
-                                    l_schemaAttribute.AttributeType == AttributeType.Mss)
+                                    l_schemaAttribute.AttributeType == AttributeType.Fax)
                                 {
                                     if (!l_attrNames.Contains(l_mappingEntry.Destination.ID.ToString()))
                                     {

@@ -6,7 +6,7 @@ namespace CALBEREL.Atlas.VDir.Mapping
     using System.Drawing.Imaging;
     using System.IO;
     using System.Linq;
-    using ExternalProcess;
+    using CALBEREL.Atlas.ExternalProcess;
     using Adapter;
     using LDAP.Rfc2251;
     using Document;
@@ -248,7 +248,7 @@ namespace CALBEREL.Atlas.VDir.Mapping
                 }
                 // The value is stored under the source column ID, so it looks like a real source
                 // attribute to the mapping step that follows.
-                return new VDValue(new VDColumn(vdMappingEntry.Source[0].ID.ToString(), vdMappingEntry.Source[0].ID), a_getValue());
+                return new VDValue(new VDColumn(vdMappingEntry.Source[0].ID.ToString(), vdMappingEntry.Source[0].ID), new object[] { a_getValue() });
             }
             catch (Exception) { }
             return null;
@@ -390,7 +390,7 @@ namespace CALBEREL.Atlas.VDir.Mapping
             }
             catch (Exception ex)
             {
-                Common.LOG_DEBUG("VDAdapterSearchResultTransferer.CalculateEntryID", ex);
+                Log.Common.LOG_DEBUG("VDAdapterSearchResultTransferer.CalculateEntryID", ex);
                 throw new VDException(ResXEngine.Ids_VDAdapterSearchResultTransfererExceptionInEntryIDObj(ex.Message), ex);
             }
         }
@@ -594,7 +594,7 @@ namespace CALBEREL.Atlas.VDir.Mapping
 
         private bool HasAdapterDialParameter()
         {
-            Guid adapterDialParameterGuid = m_adapter.DialParamGuid;
+            ATGuid adapterDialParameterGuid = m_adapter.DialParamGuid;
             return !m_adapter.DialParamGuid.IsEmptyGuid;
         }
 

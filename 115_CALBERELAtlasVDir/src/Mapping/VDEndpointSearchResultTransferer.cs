@@ -71,7 +71,7 @@ namespace CALBEREL.Atlas.VDir.Mapping
             {
                 AttributeType at = destA.AttributeType;
 
-                Guid adapterDialParameterGuid = m_endpoint.DialParamGuid;
+                ATGuid adapterDialParameterGuid = m_endpoint.DialParamGuid;
                 if (!m_endpoint.DialParamGuid.IsEmptyGuid)
                 {
                     if (at == AttributeType.Phone || at == AttributeType.Fax)

@@ -84,7 +84,7 @@ namespace CALBEREL.Atlas.VDir.Security
         /// </summary>
         public bool CheckAcl(VDAccessControlList a_acl, VDAccessRight a_right)
         {
-            var isReadAccess = (a_right == VDAccessRight.Read);
+            var isReadAccess = (a_right == VDAccessRight.ReadOnly);
 
             if (a_acl.AllowsEveryoneWrite)
                 return true;
@@ -96,19 +96,19 @@ namespace CALBEREL.Atlas.VDir.Security
             {
                 if (VDWellknownAuthenticated.MatchAce(ace))
                 {
-                    if (isReadAccess || ace.Right == VDAccessRight.Write)
+                    if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
                         return true;
                 }
 
                 if (MatchAce(ace))
                 {
-                    if (isReadAccess || ace.Right == VDAccessRight.Write)
+                    if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
                         return true;
                 }
 
                 // A MailboxIdentity entry grants access of either right when it matches the user's
                 // parent object guid, without checking ace.Right.
-                if (ace.ACEType == VDACEType.MailboxIdentity)
+                if (ace.ACEType == VDACEType.AtlasGroup)
                 {
                     var atlasUser = AtlasUser;
                     if (atlasUser != null)
@@ -120,15 +120,15 @@ namespace CALBEREL.Atlas.VDir.Security
                     }
                 }
 
-                if (ace.ACEType == VDACEType.WindowsUserIdentity && MatchWindowsUser(ace.IdentityId))
+                if (ace.ACEType == VDACEType.WindowsUser && MatchWindowsUser(ace.IdentityId))
                 {
-                    if (isReadAccess || ace.Right == VDAccessRight.Write)
+                    if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
                         return true;
                 }
 
-                if (ace.ACEType == VDACEType.WindowsGroupIdentity && MatchWindowsGroup(ace.IdentityId))
+                if (ace.ACEType == VDACEType.WindowsGroup && MatchWindowsGroup(ace.IdentityId))
                 {
-                    if (isReadAccess || ace.Right == VDAccessRight.Write)
+                    if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
                         return true;
                 }
             }
@@ -141,7 +141,7 @@ namespace CALBEREL.Atlas.VDir.Security
 
         public bool MatchAce(VDAccessControlEntry a_ace)
         {
-            return a_ace.ACEType == VDACEType.AtlasUserIdentity &&
+            return a_ace.ACEType == VDACEType.AtlasUser &&
                 a_ace.IdentityId == Id;
         }
 
@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.VDir.Security
                     return false;
 
                 // A malformed group SID throws; the empty catch turns that into no match.
-                return userSid.BelongUserSid2GroupSid(new SecurityIdentifier(a_sid));
+                return Extensions4WindowsPrincipal.BelongUserSid2GroupSid(userSid, new SecurityIdentifier(a_sid));
             }
             catch
             {
@@ -212,7 +212,7 @@ namespace CALBEREL.Atlas.VDir.Security
                         }
                         else
                         {
-                            m_windowsUser = new SecurityIdentifier(atlasUser.WindowsSid).LookupPrincipal() as UserPrincipal;
+                            m_windowsUser = Extensions4WindowsPrincipal.LookupPrincipal(new SecurityIdentifier(atlasUser.WindowsSid)) as UserPrincipal;
                         }
                     }
                 }

@@ -46,7 +46,7 @@ namespace CALBEREL.Atlas.VDir.Security
         /// </summary>
         public bool CheckAcl(VDAccessControlList a_acl, VDAccessRight a_right)
         {
-            var isReadAccess = (a_right == VDAccessRight.Read);
+            var isReadAccess = (a_right == VDAccessRight.ReadOnly);
 
             if (a_acl.AllowsEveryoneWrite)
                 return true;
@@ -58,7 +58,7 @@ namespace CALBEREL.Atlas.VDir.Security
             {
                 if (MatchAce(ace))
                 {
-                    if (isReadAccess || ace.Right == VDAccessRight.Write)
+                    if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
                         return true;
                 }
             }
@@ -72,7 +72,7 @@ namespace CALBEREL.Atlas.VDir.Security
         public bool MatchAce(VDAccessControlEntry a_ace)
         {
             // Ids are compared as the text form of the endpoint guid, case-sensitively.
-            return a_ace.ACEType == VDACEType.EndpointIdentity &&
+            return a_ace.ACEType == VDACEType.Endpoint &&
                 a_ace.IdentityId == Id;
         }
 

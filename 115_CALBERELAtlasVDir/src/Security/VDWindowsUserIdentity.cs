@@ -88,7 +88,7 @@ namespace CALBEREL.Atlas.VDir.Security
 
         public bool CheckAcl(VDAccessControlList a_acl, VDAccessRight a_right)
         {
-            bool l_isReading = a_right == VDAccessRight.Read;
+            bool l_isReading = a_right == VDAccessRight.ReadOnly;
 
             if (a_acl.AllowsEveryoneWrite)
             {
@@ -107,7 +107,7 @@ namespace CALBEREL.Atlas.VDir.Security
             {
                 if (VDWellknownAuthenticated.MatchAce(ace))
                 {
-                    if (l_isReading || ace.Right == VDAccessRight.Full)
+                    if (l_isReading || ace.Right == VDAccessRight.FullAccess)
                     {
                         return true;
                     }
@@ -115,35 +115,35 @@ namespace CALBEREL.Atlas.VDir.Security
 
                 if (MatchAce(ace))
                 {
-                    if (l_isReading || ace.Right == VDAccessRight.Full)
+                    if (l_isReading || ace.Right == VDAccessRight.FullAccess)
                     {
                         return true;
                     }
                 }
 
                 //the entry refers to a Windows user group, there is a potential match if the user is a member of the group
-                if (ace.ACEType == VDACEType.GroupWindows)
+                if (ace.ACEType == VDACEType.WindowsGroup)
                 {
                     if (MatchWindowsGroup(ace.IdentityId))
                     {
-                        if (l_isReading || ace.Right == VDAccessRight.Full)
+                        if (l_isReading || ace.Right == VDAccessRight.FullAccess)
                         {
                             return true;
                         }
                     }
                 }
-                if (ace.ACEType == VDACEType.UserAtlas)
+                if (ace.ACEType == VDACEType.AtlasUser)
                 {
                     if (MatchAtlasUser(ace.IdentityId))
                     {
-                        if (l_isReading || ace.Right == VDAccessRight.Full)
+                        if (l_isReading || ace.Right == VDAccessRight.FullAccess)
                         {
                             return true;
                         }
                     }
                 }
                 //the entry refers to an Atlas user group, there is a potential match if the user is a member of the group
-                if (ace.ACEType == VDACEType.GroupAtlas)
+                if (ace.ACEType == VDACEType.AtlasGroup)
                 {
                     ATUserSerial l_atlasUser = AtlasUser;
                     if (l_atlasUser != null)
@@ -160,7 +160,7 @@ namespace CALBEREL.Atlas.VDir.Security
 
         public bool MatchAce(VDAccessControlEntry a_ace)
         {
-            if (a_ace.ACEType == VDACEType.UserWindows)
+            if (a_ace.ACEType == VDACEType.WindowsUser)
             {
                 if (a_ace.IdentityId == Id)
                 {

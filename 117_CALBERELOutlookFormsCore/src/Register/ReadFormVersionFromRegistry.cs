@@ -57,7 +57,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
 
             FormsRegistrySettings.Try_Read(
                 regKey,
-                FormsRegistryValues.Version_Fax,
+                FormsRegistryValues.FormVersionFax,
                 (val) => { result.Fax = val; },
                 (dbg) => { Out_Log_Debug(LogPrefix + dbg); },
                 (ex) => { Out_Log_Error(regKey + "Try_Read " + LogPrefix + "_Version_Fax Exception: " + ex); }
@@ -65,7 +65,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
 
             FormsRegistrySettings.Try_Read(
                 regKey,
-                FormsRegistryValues.Version_Sms,
+                FormsRegistryValues.FormVersionSMS,
                 (val) => { result.Sms = val; },
                 (dbg) => { Out_Log_Debug(LogPrefix + dbg); },
                 (ex) => { Out_Log_Error(regKey + "Try_Read " + LogPrefix + "_Version_Sms Exception: " + ex); }
@@ -73,7 +73,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
 
             FormsRegistrySettings.Try_Read(
                 regKey,
-                FormsRegistryValues.Version_Voice,
+                FormsRegistryValues.FormVersionVoice,
                 (val) => { result.Voice = val; },
                 (dbg) => { Out_Log_Debug(LogPrefix + dbg); },
                 (ex) => { Out_Log_Error(regKey + "Try_Read " + LogPrefix + "_Version_Voice Exception: " + ex); }

@@ -71,7 +71,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
                     x => firstStart = x,
                     dbg => Out_Log_Debug(dbg),
                     err => Out_Log_Error(err)))
-                    RegistryAccess.Try_SetValue(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Outlook", "FirstOutlookStart", firstStart ? "1" : "0",
+                    AddIn.Outlook.Common.RegistryAccess.Try_SetValue(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Outlook", "FirstOutlookStart", firstStart ? "1" : "0",
                         (err) => Out_Log_Error(err));
 
                 if (!Try_Logon(a_profile))
@@ -80,7 +80,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
                 // Written before publishing and replaced by "Installed" once all forms are
                 // processed. A run that stops part way leaves "0" behind.
                 const string deactivate_registration = "0";
-                FormsRegistrySettings.Try_Write(FormsRegistryValues.Deactivate_Registration,
+                FormsRegistrySettings.Try_Write(FormsRegistryValues.InstallForms,
                     deactivate_registration, (ex) => Out_Log_Error($"{LogPrefix} Write HKCU\\InstallForms Exception: {ex}"));
 
                 // The fallback value is only used when the read succeeds, because the restore
@@ -108,7 +108,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
                 // next version check will not retry them.
                 this.Update_Users_Form_Versions();
                 this.Update_Forms_UpdateTimeStamp();
-                FormsRegistrySettings.Try_Write(FormsRegistryValues.Deactivate_Registration, "Installed",
+                FormsRegistrySettings.Try_Write(FormsRegistryValues.InstallForms, "Installed",
                     (ex) => Out_Log_Error($"{LogPrefix}ProcessFormsSettings.Try_Write HKCU_Installed Exception: {ex}"));
 
                 if (origValueIsDefined)
@@ -386,7 +386,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
             var hklm_version_fax = String.Empty;
             FormsRegistrySettings.Try_Read(
                 Registry.LocalMachine,
-                FormsRegistryValues.Version_Fax,
+                FormsRegistryValues.FormVersionFax,
                 x => hklm_version_fax = x,
                 (dbg) => Out_Log_Debug($"{LogPrefix}{dbg}"),
                 ex => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Read HKLM_Version_Fax Exception: {ex}"));
@@ -394,7 +394,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
             var hklm_version_sms = String.Empty;
             FormsRegistrySettings.Try_Read(
                 Registry.LocalMachine,
-                FormsRegistryValues.Version_Sms,
+                FormsRegistryValues.FormVersionSMS,
                 x => hklm_version_sms = x,
                 (dbg) => Out_Log_Debug($"{LogPrefix}{dbg}"),
                 ex => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Read HKLM_Version_Sms Exception: {ex}"));
@@ -402,22 +402,22 @@ namespace CALBEREL.Outlook.Forms.Core.Register
             var hklm_version_voice = String.Empty;
             FormsRegistrySettings.Try_Read(
                 Registry.LocalMachine,
-                FormsRegistryValues.Version_Voice,
+                FormsRegistryValues.FormVersionVoice,
                 x => hklm_version_voice = x,
                 (dbg) => Out_Log_Debug($"{LogPrefix}{dbg}"),
                 ex => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Read HKLM_Version_Voice Exception: {ex}"));
 
-            bool success = FormsRegistrySettings.Try_Write(FormsRegistryValues.Version_Fax, hklm_version_fax,
+            bool success = FormsRegistrySettings.Try_Write(FormsRegistryValues.FormVersionFax, hklm_version_fax,
                 (ex) => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Write HKCU_Version_Fax Exception: {ex}"));
             if (success)
                 Out_Log_Debug($"{LogPrefix}Update HKCU_Version_Fax with '{hklm_version_fax}' succeeded.");
 
-            success = FormsRegistrySettings.Try_Write(FormsRegistryValues.Version_Sms, hklm_version_sms,
+            success = FormsRegistrySettings.Try_Write(FormsRegistryValues.FormVersionSMS, hklm_version_sms,
                 (ex) => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Write HKCU_Version_Sms Exception: {ex}"));
             if (success)
                 Out_Log_Debug($"{LogPrefix}Update HKCU_Version_SMS with '{hklm_version_sms}' succeeded.");
 
-            success = FormsRegistrySettings.Try_Write(FormsRegistryValues.Version_Voice, hklm_version_voice,
+            success = FormsRegistrySettings.Try_Write(FormsRegistryValues.FormVersionVoice, hklm_version_voice,
                 (ex) => this.Out_Log_Error($"{LogPrefix}FormsRegistrySettings.Try_Write HKCU_Version_Voice Exception: {ex}"));
             if (success)
                 Out_Log_Debug($"{LogPrefix}Update HKCU_Version_Voice with '{hklm_version_voice}' succeeded.");
@@ -428,11 +428,11 @@ namespace CALBEREL.Outlook.Forms.Core.Register
             // Example: 2:05:09 PM on 3 Jan 2024 local time gives "20240103140509". All three
             // entries get the same value.
             var updateTimeStamp = $"{DateTime.Now.ToString("yyyyMMddHHmmss")}";
-            FormsRegistrySettings.Try_Write(FormsRegistryValues.InstallTimeFax, updateTimeStamp,
+            FormsRegistrySettings.Try_Write(FormsRegistryValues.FormsInstallTimeFax, updateTimeStamp,
                 (ex) => this.Out_Log_Error($"{LogPrefix} Write HKCU\\FormsInstallTimeFax Value '0' Exception: {ex}"));
-            FormsRegistrySettings.Try_Write(FormsRegistryValues.InstallTimeSms, updateTimeStamp,
+            FormsRegistrySettings.Try_Write(FormsRegistryValues.FormsInstallTimeSMS, updateTimeStamp,
                 (ex) => this.Out_Log_Error($"{LogPrefix} Write HKCU\\FormsInstallTimeSms Value '0' Exception: {ex}"));
-            FormsRegistrySettings.Try_Write(FormsRegistryValues.InstallTimeVoice, updateTimeStamp,
+            FormsRegistrySettings.Try_Write(FormsRegistryValues.FormsInstallTimeVoice, updateTimeStamp,
                 (ex) => this.Out_Log_Error($"{LogPrefix} Write HKCU\\FormsInstallTimeVoice Value '0' Exception: {ex}"));
         }
     }

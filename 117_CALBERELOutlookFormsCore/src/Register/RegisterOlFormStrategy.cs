@@ -12,7 +12,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
     internal class RegisterOlFormStrategy : IProcessOlFormStrategy
     {
         private readonly Core.Unregister.UnregisterOlFormStrategy _unregisterStrategy;
-        private readonly Core.frmProgress _frmProgress;
+        private readonly frmProgress _frmProgress;
 
         private readonly GetOutlookProfile _getOutlookProfile;
         private readonly GetOutlookVersion _getOutlookVersion;
@@ -29,7 +29,7 @@ namespace CALBEREL.Outlook.Forms.Core.Register
         /// </summary>
         public RegisterOlFormStrategy(bool a_ClearCache)
         {
-            _frmProgress = new Core.frmProgress();
+            _frmProgress = new frmProgress();
             _frmProgress.Init();
 
             _getOutlookProfile = new GetOutlookProfile();

@@ -225,7 +225,7 @@ namespace CALBEREL.Outlook.Forms.Core.Unregister
         return;
 
       string messageDescription = string.Empty;
-      if (Redemption.Try_RDOMail_GetField(_rdoMail, Redemption.RDOMail_Fields.olRDOMailFieldDescription, x => { messageDescription = x; }, ex => { Out_Log_Error($"{LogPrefix} Try_RDOMail_GetField Exception: {ex}"); }) == false)
+      if (Redemption.Try_RDOMail_GetField(_rdoMail, Redemption.RDOMail_Fields.MessageDecription, x => { messageDescription = x; }, ex => { Out_Log_Error($"{LogPrefix} Try_RDOMail_GetField Exception: {ex}"); }) == false)
         return;
 
       if (string.IsNullOrEmpty(messageDescription))

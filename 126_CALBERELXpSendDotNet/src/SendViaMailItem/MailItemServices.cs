@@ -40,7 +40,7 @@ namespace CALBEREL.XpSendDotNet.SendViaMailItem
                     }
                     // A recipient whose type is neither To nor CC is skipped and never reaches the
                     // item.
-                    if (rec.RecipientType == XsDnRecipientType.CC)
+                    if (rec.RecipientType == XsDnRecipientType.Cc)
                     {
                         allCCNumbers += string.Format("{0};", rec.Number.Replace(" ", ""));
                     }

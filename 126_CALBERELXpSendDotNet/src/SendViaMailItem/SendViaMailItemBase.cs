@@ -84,7 +84,7 @@ namespace CALBEREL.XpSendDotNet.SendViaMailItem
 
             // Blocks on the async connection through .Result; the send result text is filled
             // through the ref argument.
-            bool ok = UMSMailMessage.Send(ClientConnection.CreateWithNoParentAsync().Result.Unity, MailItem, ref sendResult);
+            bool ok = UMSMailMessage.Send(ClientConnection.CreateWithNoParentAsync().Result.Unity, MailItem, out sendResult);
 
             // Reached only after both property steps succeeded; the result reports whatever the
             // send returned.

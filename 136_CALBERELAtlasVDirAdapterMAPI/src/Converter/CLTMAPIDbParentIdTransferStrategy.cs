@@ -3,8 +3,6 @@ using System;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Query;
-using CALBEREL.Atlas.VDir.Schema;
 
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Converter

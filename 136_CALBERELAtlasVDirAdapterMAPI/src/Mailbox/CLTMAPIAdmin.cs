@@ -117,7 +117,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             CLTMAPIDefaultFolders df = CLTMAPIDefaultFolders.GetDefaultFolders(a_profile);
             if (df == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "Unable to determine mapi default folders");
+                merr = new MAPIError(eMapiError.NotFound, "Unable to determine mapi default folders");
                 return merr;
             }
             a_defaultFolders = df;
@@ -144,7 +144,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 if(merr != null) {
                     return merr;
                 }
-                merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "Unable to determine mapi store default folders");
+                merr = new MAPIError(eMapiError.NotFound, "Unable to determine mapi store default folders");
                 return merr;
             }
 
@@ -181,7 +181,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             if (folders == null)
             {
                 // The description is read right after the failed call, so it belongs to that call.
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             folders = this.m_mapi.GetFolders(request);
             if (folders == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -254,7 +254,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             folders = this.m_mapi.GetSubfolders(request);
             if (folders == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -283,7 +283,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             MAPIMessageFolders folders = this.m_mapi.GetParentFolders(request);
             if (folders == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -317,7 +317,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             response = this.m_mapi.GetWBLinks(request);
             if (response == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -338,7 +338,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             MAPIMessage request = new MAPIMessage();
             request.ProfileName = a_profileName;
             request.IsWLink = true;
-            request.WLinkType = CALBEREL.Atlas.VDir.Engine.Storage.eWLinkType.OtherUserInboxes;
+            request.WLinkType = eWLinkType.wblSharedFolder;
 
             try
             {
@@ -349,7 +349,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 string mapiMsg = m_mapi.LastErrorDescription;
                 if (mapiMsg == null) mapiMsg = "";
                 String.Format("{0},{1})", x.Message, mapiMsg);
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, m_mapi.LastErrorDescription);
             }
             return merr;
         }
@@ -366,7 +366,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             MAPIMessage request = new MAPIMessage();
             request.ProfileName = a_profileName;
             request.IsWLink = true;
-            request.WLinkType = CALBEREL.Atlas.VDir.Engine.Storage.eWLinkType.OtherUserInboxes;
+            request.WLinkType = eWLinkType.wblSharedFolder;
             try
             {
                 merr = this.GetWBLinks(request, out message);
@@ -380,7 +380,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 string mapiMsg = m_mapi.LastErrorDescription;
                 if (mapiMsg == null) mapiMsg = "";
                 String.Format("{0},{1})", x.Message, mapiMsg);
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
             }
             return merr;
         }
@@ -413,7 +413,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             sample = this.m_mapi.GetRecordSample(request);
             if (sample == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -446,7 +446,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             cols = this.m_mapi.GetSampleColumns(request);
             if (cols == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
             MAPIMessageConverter.Convert(cols, out columns);
@@ -475,7 +475,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             cols = this.m_mapi.GetSampleColumns(request);
             if (cols == null)
             {
-                merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, this.m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.CallFailed, this.m_mapi.LastErrorDescription);
                 return merr;
             }
             MAPIMessageConverter.Convert(cols, out columns);
@@ -503,17 +503,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             response = this.m_mapi.ExecuteTask(request);
             if (response == null)
             {
-                return Tuple.Create(new MAPIError(eMapiError.MAPI_E_CALL_FAILED, m_mapi.LastErrorDescription), (string)null);
+                return Tuple.Create(new MAPIError(eMapiError.CallFailed, m_mapi.LastErrorDescription), (string)null);
             }
 
             if (response.ResultList == null)
             {
-                return Tuple.Create(new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No default profile available"), (string)null);
+                return Tuple.Create(new MAPIError(eMapiError.NotFound, "No default profile available"), (string)null);
             }
 
             if (response.ResultList.Count < 1)
             {
-                return Tuple.Create(new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No default profile available"), (string)null);
+                return Tuple.Create(new MAPIError(eMapiError.NotFound, "No default profile available"), (string)null);
             }
             MAPIMessageTask task = response.ResultList[0];
             name = task.WStringValue;
@@ -521,12 +521,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (string.IsNullOrWhiteSpace(name))
             {
-                return Tuple.Create(new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no default profile available or invalid profile name"), (string)null);
+                return Tuple.Create(new MAPIError(eMapiError.NotFound, "no default profile available or invalid profile name"), (string)null);
             }
 
             if (!isDefault)
             {
-                return Tuple.Create(new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "profile found, but not set as default"), (string)null);
+                return Tuple.Create(new MAPIError(eMapiError.NotFound, "profile found, but not set as default"), (string)null);
             }
             return Tuple.Create((MAPIError)null, name);
         }
@@ -551,9 +551,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 getLogger(a_logger).ERROR(() =>
                 {
-                    merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, m_mapi.LastErrorDescription);
+                    merr = new MAPIError(eMapiError.CallFailed, m_mapi.LastErrorDescription);
                     return merr.ToDisplayString();
-                }, ATLogLevel.ERROR, "GetDefaultProfile");
+                }, ATLogLevel.Error, "GetDefaultProfile");
                 return null;
             }
 
@@ -561,9 +561,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 getLogger(a_logger).ERROR(() =>
                 {
-                    merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No default profile available");
+                    merr = new MAPIError(eMapiError.NotFound, "No default profile available");
                     return merr.ToDisplayString();
-                }, ATLogLevel.ERROR, "GetDefaultProfile");
+                }, ATLogLevel.Error, "GetDefaultProfile");
                 return null;
             }
 
@@ -571,9 +571,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 getLogger(a_logger).ERROR(() =>
                 {
-                    merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No default profile available");
+                    merr = new MAPIError(eMapiError.NotFound, "No default profile available");
                     return merr.ToDisplayString();
-                }, ATLogLevel.ERROR, "GetDefaultProfile");
+                }, ATLogLevel.Error, "GetDefaultProfile");
                 return null;
             }
             MAPIMessageTask task = response.ResultList[0];
@@ -584,9 +584,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 getLogger(a_logger).ERROR(() =>
                 {
-                    merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no default profile available or invalid profile name");
+                    merr = new MAPIError(eMapiError.NotFound, "no default profile available or invalid profile name");
                     return merr.ToDisplayString();
-                }, ATLogLevel.ERROR, "GetDefaultProfile");
+                }, ATLogLevel.Error, "GetDefaultProfile");
                 return null;
             }
 
@@ -594,9 +594,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 getLogger(a_logger).ERROR(() =>
                 {
-                    merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "profile found, but not set as default");
+                    merr = new MAPIError(eMapiError.NotFound, "profile found, but not set as default");
                     return merr.ToDisplayString();
-                }, ATLogLevel.ERROR, "GetDefaultProfile");
+                }, ATLogLevel.Error, "GetDefaultProfile");
                 return null;
             }
 
@@ -628,9 +628,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 {
                     getLogger(a_logger).ERROR(() =>
                     {
-                        merr = new MAPIError(eMapiError.MAPI_E_CALL_FAILED, m_mapi.LastErrorDescription);
+                        merr = new MAPIError(eMapiError.CallFailed, m_mapi.LastErrorDescription);
                         return merr.ToDisplayString();
-                    }, ATLogLevel.ERROR, "GetProfileList");
+                    }, ATLogLevel.Error, "GetProfileList");
                     return null;
                 }
 
@@ -638,9 +638,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 {
                     getLogger(a_logger).ERROR(() =>
                     {
-                        merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No profiles found.");
+                        merr = new MAPIError(eMapiError.NotFound, "No profiles found.");
                         return merr.ToDisplayString();
-                    }, ATLogLevel.ERROR, "GetProfileList");
+                    }, ATLogLevel.Error, "GetProfileList");
                     return null;
                 }
 
@@ -648,9 +648,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 {
                     getLogger(a_logger).ERROR(() =>
                     {
-                        merr = new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "No profiles found.");
+                        merr = new MAPIError(eMapiError.NotFound, "No profiles found.");
                         return merr.ToDisplayString();
-                    }, ATLogLevel.ERROR, "GetProfileList");
+                    }, ATLogLevel.Error, "GetProfileList");
                     return null;
                 }
 

@@ -207,7 +207,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
                 if (string.IsNullOrEmpty(m_defaultProfileName))
                 {
                     // unable to continue w/o the profile name
-                    return new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no mapi default profile retrieved");
+                    return new MAPIError(eMapiError.NotFound, "no mapi default profile retrieved");
                 }
             }
 
@@ -222,7 +222,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             // text.
             if (newMsgFolders == null)
             {
-                merr = new MAPIError(eMapiError.CLT_E_FAIL, m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.Fail, m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -317,7 +317,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             // invalid parameter
             if (a_store == null)
             {
-                merr = new MAPIError(eMapiError.CLT_E_INVALIDARG, "store must not be null");
+                merr = new MAPIError(eMapiError.InvalidParameter, "store must not be null");
                 return merr;
             }
 
@@ -326,7 +326,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (msgStore == null)
             {
-                return new MAPIError(eMapiError.CLT_E_INVALIDARG, "conversion of store failed. unable to create config.");
+                return new MAPIError(eMapiError.InvalidParameter, "conversion of store failed. unable to create config.");
             }
 
             // pure store entryid is required
@@ -334,7 +334,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             {
                 // The converted store must carry a store entry id, otherwise the query is refused
                 // before reaching the server.
-                return new MAPIError(eMapiError.CLT_E_INVALIDARG, "store enrtryId missing.");
+                return new MAPIError(eMapiError.InvalidParameter, "store enrtryId missing.");
             }
 
             // a_profile replaces any profile name the conversion set.
@@ -344,7 +344,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (newMsgFolders == null)
             {
-                merr = new MAPIError(eMapiError.CLT_E_FAIL, m_mapi.LastErrorDescription);
+                merr = new MAPIError(eMapiError.Fail, m_mapi.LastErrorDescription);
                 return merr;
             }
 
@@ -520,7 +520,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             // the connection, an uncached lookup fails here.
             if (m_mapi == null)
             {
-                return new MAPIError(eMapiError.MAPI_E_NOT_INITIALIZED, "mapi client not initialized");
+                return new MAPIError(eMapiError.NotInitialized, "mapi client not initialized");
             }
 
             merr = getDefaultProfile(out sDefaultProfile);
@@ -556,18 +556,18 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (taskList == null)
             {
-                return new MAPIError(eMapiError.CLT_E_FAIL, "ExecuteTask failed");
+                return new MAPIError(eMapiError.Fail, "ExecuteTask failed");
             }
 
             // check the return list
             if (taskList.ResultList == null)
             {
-                return new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no default profile available");
+                return new MAPIError(eMapiError.NotFound, "no default profile available");
             }
 
             if (taskList.ResultList.Count < 1)
             {
-                return new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no default profile available");
+                return new MAPIError(eMapiError.NotFound, "no default profile available");
             }
 
             // Only the first result is read. Any further entries are ignored.
@@ -575,13 +575,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (string.IsNullOrEmpty(result.WStringValue))
             {
-                return new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "no default profile available");
+                return new MAPIError(eMapiError.NotFound, "no default profile available");
             }
 
             // the profile found is not the default profile
             if (!result.BoolValue)
             {
-                return new MAPIError(eMapiError.MAPI_E_NOT_FOUND, "profile found, but not set as default");
+                return new MAPIError(eMapiError.NotFound, "profile found, but not set as default");
             }
 
             // get value
@@ -665,7 +665,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
             // 0xFFFFFFFF".
             uint rc = (uint)a_error.Result;
 
-            if (a_error.Result == eMapiError.SUCCESS)
+            if (a_error.Result == eMapiError.Success)
             {
                 return "Success";
             }

@@ -39,7 +39,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
 
             switch (type)
             {
-                case (uint)EncodeType.PT_SYSTIME:
+                case (uint)MapiPropType.PT_SYSTIME:
                     {
                         // If the systime cannot be decoded, decodedValue keeps the hex string and
                         // the method still returns true.
@@ -50,7 +50,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
                     }
                     break;
 
-                case (uint)EncodeType.PT_BINARY:
+                case (uint)MapiPropType.PT_BINARY:
                     {
                         value = HexEncoder.Decode(hexValue);
                         decodedValue = value;

@@ -175,11 +175,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
         {
             CLSCTX context = CLSCTX.CLSCTX_LOCAL_SERVER;
             PEType eTypeImage = PEInspector.GetEXETypeByProgId(progId);
-            if (PEType.PE_TYPE_32 == eTypeImage)
+            if (PEType.i386 == eTypeImage)
             {
                 context |= CLSCTX.CLSCTX_ACTIVATE_32_BIT_SERVER;
             }
-            else if (PEType.PE_TYPE_64 == eTypeImage)
+            else if (PEType.x64 == eTypeImage)
             {
                 context |= CLSCTX.CLSCTX_ACTIVATE_64_BIT_SERVER;
             }

@@ -253,7 +253,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
 
             MAPIMessageCol rv = new MAPIMessageCol();
 
-            if (MAPIColumnType.Pid == colType)
+            if (MAPIColumnType.PidLid == colType)
             {
                 // Relies on a Pid ColumnType always coming from a MAPIPidCol; any other class
                 // would give null here and throw on the next call.
@@ -275,7 +275,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
             // Any ColumnType other than Pid is assumed to be a MAPICol.
             MAPICol mapiCol = icol as MAPICol;
 
-            rv.ColType = (int)MAPIMessageColumnType.Std;
+            rv.ColType = (int)MAPIMessageColumnType.Default;
             rv.PropTag = (int)mapiCol.GetTag();
             rv.PropValue = mapiCol.Value;
             return rv;

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Runtime.Remoting.Messaging;
-using CALBEREL.Atlas.Base;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.VDir.Engine.Client;
 using CALBEREL.Atlas.VDir.Adapter.MAPI;
 using CALBEREL.Atlas.Security;
 
@@ -208,7 +206,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
       {
         // Asks the running query to cancel with a MapiCancel request, instead of removing it from
         // the thread.
-        searchQuery.AddRequest(MAPIQueryRequest.MapiCancel, null);
+        searchQuery.AddRequest(MAPIQueryRequest.UserCancel, null);
       }
 
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CALBEREL.Atlas.VDir.Common;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
-using Log = CALBEREL.Atlas.VDir.Common.Log;
 using System.Threading;
 
 namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool

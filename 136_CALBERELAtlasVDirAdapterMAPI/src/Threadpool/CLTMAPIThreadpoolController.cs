@@ -1,10 +1,8 @@
 using System;
 using System.Threading;
-using CALBEREL.Atlas.VDir.Common;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.Security;
 using System.Diagnostics;
-using Log = CALBEREL.Atlas.VDir.Common.Log;
 using RfcSearchResultEntry = CALBEREL.Atlas.VDir.LDAP.Rfc2251.RfcSearchResultEntry;
 
 
@@ -429,7 +427,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
             }
 
             threadpool.CancelIndexQueries();
-            query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.CLOSED);
+            query.AddResult((RfcSearchResultEntry)null, VDSearchWorker_State.Canceled);
 
             return true;
         }

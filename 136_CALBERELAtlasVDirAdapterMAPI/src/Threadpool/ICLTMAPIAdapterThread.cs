@@ -1,6 +1,5 @@
 using System;
 
-using CALBEREL.Atlas.LongTermSchedule;
 using CALBEREL.Atlas.Resource;
 using System.Diagnostics.CodeAnalysis;
 

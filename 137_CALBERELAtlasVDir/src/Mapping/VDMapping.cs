@@ -284,6 +284,13 @@ namespace CALBEREL.Atlas.VDir.Mapping
             {
                 m_enumerator.Reset();
             }
+
+            /// <summary>
+            /// The table enumerator holds nothing to release.
+            /// </summary>
+            public void Dispose()
+            {
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()

@@ -78,6 +78,31 @@ namespace RedemptionCALBEREL
         public void Save() => Item.Save();
 
         public void Delete() => Item.Delete();
+
+        public string To { get => (Item as Outlook.MailItem)?.To; set => ((Outlook.MailItem)Item).To = value; }
+
+        public RDOAttachments Attachments => new RDOAttachments(Item.Attachments);
+
+        /// <summary>The tag of a named property (type bits clear), as the session hands it out.</summary>
+        public int GetIDsFromNames(string GUID, object ID) => RDOSession.GetIDsFromNames(GUID, ID);
+
+        /// <summary>Sends the message: it goes to Sent Items, as Outlook's Send.</summary>
+        public void Send() => ((Outlook.MailItem)Item).Send();
+    }
+
+    public class RDOAttachments
+    {
+        private readonly Outlook.Attachments m_attachments;
+
+        internal RDOAttachments(Outlook.Attachments a_attachments)
+        {
+            m_attachments = a_attachments;
+        }
+
+        public int Count => m_attachments.Count;
+
+        /// <summary>Attaches a copy of the file.</summary>
+        public Outlook.Attachment Add(object Source) => m_attachments.Add(Source);
     }
 
     [Guid("4959BA11-F9D0-4E57-AA7E-125636EEE44A")]

@@ -43,6 +43,23 @@ namespace CALBEREL.Atlas.Runtime.InteropServices
                 if (gh.IsAllocated) gh.Free();
             }
         }
+        /// <summary>
+        /// The SID of its string form (S-1-5-...), null when the system does not accept it.
+        /// </summary>
+        public static ATSID Create(string a_sid)
+        {
+            var sid = new System.Security.Principal.SecurityIdentifier(a_sid);
+            byte[] binary = new byte[sid.BinaryLength];
+            sid.GetBinaryForm(binary, 0);
+            return Create(binary);
+        }
+        /// <summary>
+        /// The SID of an account name (DOMAIN\name or a machine name).
+        /// </summary>
+        public static ATSID CreateFromName(string a_name)
+        {
+            return Create(new System.Security.Principal.NTAccount(a_name).Translate(typeof(System.Security.Principal.SecurityIdentifier)).Value);
+        }
         public int Length  {  get { return m_sid.Length; } }
         public string Name
         {

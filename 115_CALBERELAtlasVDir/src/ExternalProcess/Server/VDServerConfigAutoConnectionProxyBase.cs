@@ -28,7 +28,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 
 		protected void InitializeLogLevel(IATLog a_logger)
 		{
-			(bool bDummy, ATLogLevel level) = HasLogLevelChanged(a_logger, ATLogLevel.INFO);
+			(bool bDummy, ATLogLevel level) = HasLogLevelChanged(a_logger, ATLogLevel.Information);
 
 			m_logLevelSaved = level;
 		}
@@ -108,25 +108,25 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 			if (null == a_logger) return (false, a_compareLevel);
 			try
 			{
-				if (a_logger.IsLogEnabled(ATLogLevel.TRACE))
+				if (a_logger.IsLogEnabled(ATLogLevel.DebugHigh))
 				{
-					bool bCompare = ATLogLevel.TRACE == a_compareLevel;
-					return (bCompare, ATLogLevel.TRACE);
+					bool bCompare = ATLogLevel.DebugHigh == a_compareLevel;
+					return (bCompare, ATLogLevel.DebugHigh);
 				}
-				if (a_logger.IsLogEnabled(ATLogLevel.VERBOSE))
+				if (a_logger.IsLogEnabled(ATLogLevel.Debug))
 				{
-					bool bCompare = ATLogLevel.VERBOSE == a_compareLevel;
-					return (bCompare, ATLogLevel.VERBOSE);
+					bool bCompare = ATLogLevel.Debug == a_compareLevel;
+					return (bCompare, ATLogLevel.Debug);
 				}
-				if (a_logger.IsLogEnabled(ATLogLevel.INFO))
+				if (a_logger.IsLogEnabled(ATLogLevel.Information))
 				{
-					bool bCompare = ATLogLevel.INFO == a_compareLevel;
-					return (bCompare, ATLogLevel.INFO);
+					bool bCompare = ATLogLevel.Information == a_compareLevel;
+					return (bCompare, ATLogLevel.Information);
 				}
-				if (a_logger.IsLogEnabled(ATLogLevel.WARNING))
+				if (a_logger.IsLogEnabled(ATLogLevel.Warning))
 				{
-					bool bCompare = ATLogLevel.WARNING == a_compareLevel;
-					return (bCompare, ATLogLevel.WARNING);
+					bool bCompare = ATLogLevel.Warning == a_compareLevel;
+					return (bCompare, ATLogLevel.Warning);
 				}
 
 				{

@@ -175,7 +175,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 			}
 			catch (Exception ex)
 			{
-				Logger.WARNING(ex, null, ATLogLevel.WARNING);
+				Logger.WARNING(ex, null, ATLogLevel.Warning);
 			}
 			return false;
 		}

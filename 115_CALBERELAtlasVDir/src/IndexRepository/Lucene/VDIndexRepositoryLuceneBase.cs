@@ -258,44 +258,44 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         /// </summary>
         protected virtual void PrepareMappedAttribute(VDConfigSchemaAttribute attribute)
         {
-            if ((attribute.Flags & AttributeFlags.SEARCHABLE) != 0)
+            if ((attribute.Flags & AttributeFlags.Index) != 0)
             {
                 m_indexColumnsForDefaultSearch.Add(attribute.AttributeName, attribute.AttributeName);
                 m_indexColumnsForFullTextSearch.Add(attribute.AttributeName, $"{attribute.AttributeName}_FTS");
             }
 
-            if ((attribute.Flags & AttributeFlags.PHONE_NUMBER) != 0)
+            if ((attribute.Flags & AttributeFlags.PhoneNumberSearch) != 0)
             {
                 m_indexColumnsForPhoneNumberSearch.Add(attribute.AttributeName, $"{attribute.AttributeName}_Cno2Hashcode");
             }
 
-            if ((attribute.Flags & AttributeFlags.XMPP) != 0)
+            if ((attribute.Flags & AttributeFlags.XMPPSearch) != 0)
             {
                 m_indexColumnsForXmppSearch.Add(attribute.AttributeName, $"{attribute.AttributeName}_XMPP");
 
                 // An attribute counts for IM search only together with the XMPP, SIP or EMAIL
                 // flag; IM on its own adds no column.
-                if ((attribute.Flags & AttributeFlags.IM) != 0)
+                if ((attribute.Flags & AttributeFlags.IMSearch) != 0)
                 {
                     m_allIndexColumnsForImSearch.Add($"{attribute.AttributeName}_XMPP");
                 }
             }
 
-            if ((attribute.Flags & AttributeFlags.SIP) != 0)
+            if ((attribute.Flags & AttributeFlags.SIPSearch) != 0)
             {
                 m_indexColumnsForSipSearch.Add(attribute.AttributeName, $"{attribute.AttributeName}_SIP");
 
-                if ((attribute.Flags & AttributeFlags.IM) != 0)
+                if ((attribute.Flags & AttributeFlags.IMSearch) != 0)
                 {
                     m_allIndexColumnsForImSearch.Add($"{attribute.AttributeName}_SIP");
                 }
             }
             
-            if ((attribute.Flags & AttributeFlags.EMAIL) != 0)
+            if ((attribute.Flags & AttributeFlags.EmailSearch) != 0)
             {
                 m_indexColumnsForEmailSearch.Add(attribute.AttributeName, $"{attribute.AttributeName}_EMAIL");
 
-                if ((attribute.Flags & AttributeFlags.IM) != 0)
+                if ((attribute.Flags & AttributeFlags.IMSearch) != 0)
                 {
                     m_allIndexColumnsForImSearch.Add($"{attribute.AttributeName}_EMAIL");
                 }
@@ -310,16 +310,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             {
                 foreach (var attributeType in AllAttributeNamesWithColumns)
                 {
-                    var transferSettings = new VDTransferStrategySettingsSingle(new VDValidateStringStrategy())
-                    {
-                        ValueIfValidationFails = Resource.ATRString.ATEmpty()
-                    };
+                    var transferSettings = new VDIndexTransferStrategySettings();
                     
-                    var mappingEntry = CreateMappingEntry(attributeType, attributeType, AttributeType.String, AttributeFlags.SEARCHABLE, transferSettings);
-                    // ToEnum is expected to turn every attribute name into an eAttributeType. If
-                    // one name fails, the loop stops at that point, the error is logged, and
-                    // Mapping keeps only the entries added before the failure.
-                    Mapping.Add(attributeType.ToEnum<VDApplicationMappedAttribute.eAttributeType>(), mappingEntry);
+                    var mappingEntry = CreateMappingEntry(attributeType, attributeType, AttributeType.Other, AttributeFlags.Index, transferSettings);
+                    Mapping.AddMappingEntry(mappingEntry);
                 }
             }
             catch (Exception exception)
@@ -336,7 +330,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
             mappingEntry.Destination = attributeDest;
             mappingEntry.Source = new[] { attributeSrc };
-            mappingEntry.Flags = VDMappingEntryFlags.NONE;
+            mappingEntry.Flags = VDMappingEntryFlags.None;
             mappingEntry.TransferStrategySettings = transferSettings;
             return mappingEntry;
         }
@@ -499,7 +493,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
             // Fallback scenario
             Log.Common.LOG_WARNING(
-                Log.ATLogEventType.WARNING,
+                CALBEREL.Atlas.Log.ATLogEventType.Warning,
                 "CALBEREL.Atlas.VDir.IndexRepository.Lucene.VDIndexRepositoryLuceneBase.ReadIndexStrategyInfo",
                 $"LastScanDuration ({scanDuration}) exceeds maximum ({maxAllowedScanDuration}). Resetting to default.");
 
@@ -535,8 +529,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
         protected string GetLuceneIndexPath(string a_index)
         {
-            // A backslash is added by hand here, so the path form depends on Windows.
-            return LuceneDirBase + @"\" + a_index;
+            // The original joined with a hand-written backslash (the same path on Windows);
+            // Path.Combine gives the subfolder on every system.
+            return Path.Combine(LuceneDirBase, a_index);
         }
 
         protected global::Lucene.Net.Store.Directory CreateOrOpenLuceneDirectory(string a_indexPath, bool a_withVersionCheck = true)

@@ -14,6 +14,7 @@ using Lucene.Net.Util;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
     public class VDIndexRepositoryLuceneCS : VDIndexRepositoryLuceneCSBase, IVDIndexRepositoryScanUserIndependent
     {
         public override IVDSearchWorker GetSearchWorker(IVDIndexStrategy a_indexStrategy)
@@ -25,13 +26,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
         public void AddContact(RfcSearchResultEntry a_entry)
         {
-            // Entries the mapping does not transfer are skipped and nothing is added to the index.
-            if (!Mapping.Transfer(m_transferer, a_entry, false, null))
-                return;
-            Document document;
-            // Only the first document the transferer yields for this entry is indexed.
-            if (m_transferer.TryGetNextDocument(out document))
-                FillLuceneIndex(document);
+            // The document carries the search columns of SetMapping (the search workers query
+            // "<attr>_FTS", "<attr>_Cno2Hashcode", ...); the transfer into attribute-named fields
+            // only, of the other version, left those columns empty.
+            FillLuceneIndex(CreateDocument(a_entry));
         }
     }
 }

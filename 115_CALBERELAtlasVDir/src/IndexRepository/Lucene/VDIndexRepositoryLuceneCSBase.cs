@@ -191,6 +191,28 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             return value;
         }
 
+        /// <summary>
+        /// The index document of a contact: one field per index column of SetMapping (default,
+        /// full-text, phone-number hash code, XMPP, SIP and e-mail columns, analyzed by the
+        /// writer's per-field analyzer) and the stored-only columns of the not indexed attributes.
+        /// </summary>
+        protected Document CreateDocument(VDir.LDAP.Rfc2251.RfcSearchResultEntry a_resultEntry)
+        {
+            var document = new Document();
+            foreach (var column in SetMapping(a_resultEntry))
+            {
+                if (column.Value.indexed)
+                {
+                    document.Add(new TextField(column.Key, column.Value.value, Field.Store.YES));
+                }
+                else
+                {
+                    document.Add(new StoredField(column.Key, column.Value.value));
+                }
+            }
+            return document;
+        }
+
         protected void FillLuceneIndex(Document document)
         {
             try

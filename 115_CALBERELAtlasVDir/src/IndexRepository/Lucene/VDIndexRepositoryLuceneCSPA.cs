@@ -14,6 +14,8 @@ using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
+    using Directory = global::Lucene.Net.Store.Directory;
     #region VDIndexRepositoryLuceneCSPA
     /// <summary>
     /// Index repositiory for Lucene.Net index
@@ -147,18 +149,12 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         public void AddContact(LDAP.Rfc2251.RfcSearchResultEntry a_entry,
             VDIndexUserInfoCSPA a_userInfo)
         {
-            if (!Mapping.Transfer(m_transferer, a_entry, false))
-            {
-                return;
-            }
+            // As in the CS repository: the document carries the search columns of SetMapping.
+            Document doc = CreateDocument(a_entry);
+            // add a filterable IndexId filed to each document
+            doc.Add(new Field(VDIndexRepositoryLuceneCSPA.INDEX_ID, a_userInfo.IndexId.ToString(), TextField.TYPE_STORED));
 
-            if (m_transferer.TryGetNextDocument(out Document doc))
-            {
-                // add a filterable IndexId filed to each document
-                doc.Add(new Field(VDIndexRepositoryLuceneCSPA.INDEX_ID, a_userInfo.IndexId.ToString(), TextField.TYPE_STORED));
-
-                FillLuceneIndex(doc);
-            }
+            FillLuceneIndex(doc);
         }
 
         public void UserScanFinished(VDIndexUserInfoCSPA a_userInfo)

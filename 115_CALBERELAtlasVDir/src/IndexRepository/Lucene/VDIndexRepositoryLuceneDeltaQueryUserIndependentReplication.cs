@@ -12,6 +12,8 @@ using Lucene.Net.Util;
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Document = global::Lucene.Net.Documents.Document;
+    using Directory = global::Lucene.Net.Store.Directory;
     #region VDIndexRepositoryLuceneDeltaQueryUserIndependentReplication
     /// <summary>
     /// Index repositiory for Lucene.Net index of installation directory
@@ -158,7 +160,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         {
             try
             {
-                if (!Mapping.Transfer(m_transferer, a_entry, false))
+                if (!Mapping.Transfer(m_transferer, a_entry, false, null))
                 {
                     return false;
                 }
@@ -233,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         {
             try
             {
-                if (!Mapping.Transfer(m_transferer, a_entry, false))
+                if (!Mapping.Transfer(m_transferer, a_entry, false, null))
                 {
                     return false;
                 }
@@ -270,7 +272,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
                 }
 
                 // Prepare a new index entry
-                if (!Mapping.Transfer(m_transferer, a_entry, false))
+                if (!Mapping.Transfer(m_transferer, a_entry, false, null))
                 {
                     return false;
                 }

@@ -7,7 +7,6 @@ using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
-using CommonCore;
 using Lucene.Net.Analysis.Core;
 using Lucene.Net.Documents;
 using Lucene.Net.Search;
@@ -19,6 +18,7 @@ using VDSearchModifierFilterHelper = CALBEREL.Atlas.VDir.Filter.VDSearchModifier
 
 namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 {
+    using Query = global::Lucene.Net.Search.Query;
     using Document = global::Lucene.Net.Documents.Document;
     /// <summary>
     /// Search worker over a Lucene contact index for one adapter. Each instance runs a single

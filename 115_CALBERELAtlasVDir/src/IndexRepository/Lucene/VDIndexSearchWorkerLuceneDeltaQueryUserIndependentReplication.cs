@@ -134,7 +134,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
                 State = VDSearchWorker_State.Failed;
                 m_errorMsg = ex.Message;
                 var strCommand = selectCommand != null ? selectCommand.CommandText : "empty";
-                Common.LOG_ERROR(
+                Log.Common.LOG_ERROR(
                     "CALBEREL.Atlas.VDir.IndexRepository.Lucene.VDIndexSearchWorkerLuceneDeltaQueryUserIndependentReplication.SearchInIndex",
                     new ATFormatString("Failed Command: {0}. Exception: {1}", strCommand, ex.ToString()));
                 return;

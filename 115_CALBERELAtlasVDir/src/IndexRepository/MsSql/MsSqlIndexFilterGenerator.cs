@@ -929,7 +929,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
             var indexedCsMsSqlRepo = m_repository;
 
-            var containsIndexColumns = indexedCsMsSqlRepo.Schema.GetAttributeNames(AttributeFlags.CONTAINS_INDIZIERT);
+            var containsIndexColumns = indexedCsMsSqlRepo.Schema.GetAttributeNames(AttributeFlags.Index);
 
             foreach (string attrName1 in a_attrNames)
             {

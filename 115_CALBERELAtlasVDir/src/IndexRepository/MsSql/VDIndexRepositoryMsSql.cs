@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
                     // Phone-number attributes get an extra _Cno2Hashcode column next to them for
                     // the converted form used by the fuzzy search.
-                    if (indexedAttribute.Flags.HasFlag(VDSchemaAttributeFlags.IntegerReverseConversion)) // reverse conversion of phonenumbers into integer (for faster search)
+                    if (indexedAttribute.Flags.HasFlag(AttributeFlags.PhoneNumberSearch)) // reverse conversion of phonenumbers into integer (for faster search)
                     {
                         allIndexedColumns.Add(indexedAttribute.AttributeName + "_Cno2Hashcode");
                     }
@@ -319,7 +319,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
         {
             // Runs on a thread pool thread, so any authentication context left there by earlier
             // work is cleared before the search starts.
-            Security.AuthenticationCallContext.DeleteContext();
+            Atlas.Security.AuthenticationCallContext.DeleteContext();
 
             var l_request = a_obj as RfcSearchRequest;
             // Any argument that is not a search request ends the worker as Completed, not Failed.
@@ -546,7 +546,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
         private void SearchInIndex(object a_obj)
         {
-            Security.AuthenticationCallContext.DeleteContext();
+            Atlas.Security.AuthenticationCallContext.DeleteContext();
 
             var l_request = a_obj as RfcSearchRequest;
 
@@ -763,7 +763,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
         private void SearchInIndex(object a_obj)
         {
-            Security.AuthenticationCallContext.DeleteContext();
+            Atlas.Security.AuthenticationCallContext.DeleteContext();
 
             var l_request = a_obj as RfcSearchRequest;
             if (l_request == null)

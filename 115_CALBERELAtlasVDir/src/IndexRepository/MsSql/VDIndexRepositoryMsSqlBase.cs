@@ -279,7 +279,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
         private List<string> GetMappedCno2HashColumnNames()
         {
-            List<string> phoneAttributes = m_adapter.Schema.GetAttributeNames(AttributeFlags.PhoneNumber);
+            List<string> phoneAttributes = m_adapter.Schema.GetAttributeNames(AttributeFlags.PhoneNumberSearch);
             HashSet<string> cnoHashColumns = new HashSet<string>();
             foreach (string column in MappedSearchableColumnNames)
             {
@@ -309,7 +309,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                     if (attr.IsIndexed && attr.AttributeName != "entryID")
                     {
                         // strip sip:
-                        if ((attr.Flags & AttributeFlags.AutoIndexSIP) != 0)
+                        if ((attr.Flags & AttributeFlags.SIPSearch) != 0)
                         {
                             VDEditTransferStrategySettings settings = new VDEditTransferStrategySettings();
                             settings.Operations = new IVDEditOperation[] {
@@ -318,7 +318,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                             mappingEntry.TransferStrategySettings = settings;
                         }
                         // strip xmpp:
-                        else if ((attr.Flags & AttributeFlags.AutoIndexXMPP) != 0)
+                        else if ((attr.Flags & AttributeFlags.XMPPSearch) != 0)
                         {
                             VDEditTransferStrategySettings settings = new VDEditTransferStrategySettings();
                             settings.Operations = new IVDEditOperation[] {
@@ -327,7 +327,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                             mappingEntry.TransferStrategySettings = settings;
                         }
                         // strip mailto
-                        else if ((attr.Flags & AttributeFlags.AutoIndexMAILTO) != 0)
+                        else if ((attr.Flags & AttributeFlags.EmailSearch) != 0)
                         {
                             VDEditTransferStrategySettings settings = new VDEditTransferStrategySettings();
                             settings.Operations = new IVDEditOperation[] {
@@ -349,7 +349,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
                     // handle hashcode creation. Make sure the '_Cno2Hashcode' column follows directly after the column 'attr' in the select query to the scan data source
                     // (important for scanners that build a list of columns via parsing the xml file and adding the '_Cno2Hashcode' suffix)
-                    if ((attr.Flags & AttributeFlags.PhoneNumber) != 0)
+                    if ((attr.Flags & AttributeFlags.PhoneNumberSearch) != 0)
                     {
                         VDConfigSchemaAttribute attrHashCode = new VDConfigSchemaAttribute(attr.AttributeName + "_Cno2Hashcode", attr.AttributeType, attr.Flags);
 
@@ -1292,7 +1292,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
                     // also add a column for HashCode. Make sure that it follows directly after the column it is based on
                     // (important for scanners that build a list of columns via parsing the search table and adding the '_Cno2Hashcode' suffix)
-                    if ((attr.Flags & AttributeFlags.PhoneNumber) != 0)
+                    if ((attr.Flags & AttributeFlags.PhoneNumberSearch) != 0)
                     {
                         column = new ATMSSQLColumnInfo(attr.AttributeName + "_Cno2Hashcode", "NVARCHAR(450)");
                         tableColumnInfos.Add(column);

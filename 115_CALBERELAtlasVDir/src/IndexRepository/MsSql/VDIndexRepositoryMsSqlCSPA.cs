@@ -55,7 +55,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                         ret.Add(schemaAttribute.AttributeName);
                         // Transliterated attributes get an extra hash column next to them;
                         // duplicate attribute names are added only once.
-                        if ((schemaAttribute.Flags & VDConfigSchemaAttribute.Flag.translit) != 0)  
+                        if ((schemaAttribute.Flags & AttributeFlags.PhoneNumberSearch) != 0)  
                         {
                             ret.Add(schemaAttribute.AttributeName + "_Cno2Hashcode");
                         }

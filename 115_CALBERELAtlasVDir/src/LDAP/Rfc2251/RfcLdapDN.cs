@@ -42,6 +42,40 @@ namespace CALBEREL.Atlas.VDir.LDAP.Rfc2251
         }
 
         /// <summary>
+        /// True when the string is a distinguished name.
+        /// </summary>
+        public bool IsValid
+        {
+            get
+            {
+                try
+                {
+                    return DN != null;
+                }
+                catch (System.ArgumentException)
+                {
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True for the root (no relative names).
+        /// </summary>
+        public bool IsEmpty
+        {
+            get { return DN.RDNs.Count == 0; }
+        }
+
+        /// <summary>
+        /// True when this DN lies below a_ancestor.
+        /// </summary>
+        public bool IsDescant(RfcLdapDN a_ancestor)
+        {
+            return DN.isDescendantOf(a_ancestor.DN);
+        }
+
+        /// <summary>
         /// The relative names of this DN below a_baseDN, leftmost first: empty when this DN is a_baseDN or
         /// lies above it, null when it lies neither above nor below.
         /// </summary>

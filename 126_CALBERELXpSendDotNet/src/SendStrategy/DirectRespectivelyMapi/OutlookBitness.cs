@@ -3,7 +3,6 @@ using System.Linq;
 
 using Microsoft.Win32;
 
-using CALBEREL.XpSendDotNet.Outlook.Common;
 
 namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Microsoft.Win32;
-using CALBEREL.XpSendDotNet.Outlook.Common;
 
 namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
 {

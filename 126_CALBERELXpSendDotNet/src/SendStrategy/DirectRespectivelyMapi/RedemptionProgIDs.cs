@@ -59,7 +59,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
                 // Out_Log_Debug. If there are no subscribers, the event invocation throws a
                 // NullReferenceException.
                 var retVal = 
-                    OutlookBitness.Get() == OutlookBitness.Bit32 ? 
+                    OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.MAPIUtils_x86 : 
                         RedemptionProgIDs.MAPIUtils_x64;
                 // Out_Log_Debug must have a subscriber before any ProgID is read, otherwise this
@@ -82,7 +82,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             get
             {
                 var retVal = 
-                    OutlookBitness.Get() == OutlookBitness.Bit32 ? 
+                    OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.SafeMailItem_x86 : 
                         RedemptionProgIDs.SafeMailItem_x64;
                 Out_Log_Debug(obj: $"{LogPrefix} SafeMailitem: '{retVal}'");
@@ -103,7 +103,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             get
             {
                 var retVal = 
-                    OutlookBitness.Get() == OutlookBitness.Bit32 ? 
+                    OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.MAPITable_x86 : 
                         RedemptionProgIDs.MAPITable_x64;
                 Out_Log_Debug(obj: $"{LogPrefix} MAPITable: '{retVal}'");
@@ -124,7 +124,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             get
             {
                 var retVal = 
-                    OutlookBitness.Get() == OutlookBitness.Bit32 ? 
+                    OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.RdoSession_x86 : 
                         RedemptionProgIDs.RdoSession_x64;
                 Out_Log_Debug(obj: $"{LogPrefix} RdoSession: '{retVal}'");

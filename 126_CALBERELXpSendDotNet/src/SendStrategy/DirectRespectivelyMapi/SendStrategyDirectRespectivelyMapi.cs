@@ -5,11 +5,10 @@ using CALBEREL.Component.contracts.GetUMSettings;
 using CALBEREL.Component.contracts.XpSendDotNet;
 using CALBEREL.GetClientSettings.Atlas;
 using CALBEREL.GetUMSettings.Atlas;
-using CALBEREL.MessageStore;
 using CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.Facades;
 using CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SentItem;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi

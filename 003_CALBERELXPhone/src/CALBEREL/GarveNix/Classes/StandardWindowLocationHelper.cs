@@ -1,8 +1,7 @@
 using CALBEREL.Atlas;
-using CALBEREL.GarveNix.Extensions;
 using Microsoft.Win32;
 
-namespace CALBEREL.GarveNix.Classes
+namespace CALBEREL.XPhone.Classes
 {
   /// <summary>
   /// Standard logic for determining window locations. Contains all the common logic used in the client to decide whether last location/size 
@@ -38,7 +37,7 @@ namespace CALBEREL.GarveNix.Classes
       catch (System.Exception ex)
       {
         // Errors are logged and swallowed, so callers fall back to restoring the last position.
-        Log.Common.LogError(ex, "IgnoreLastWindowPosition");
+        Log.Common.ERROR(ex, new[] { "IgnoreLastWindowPosition" });
       }
 
       return false;

@@ -1,18 +1,17 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
-using CALBEREL.GarveNix.Model;
+using CALBEREL.XPhone.Model;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.GarveNix.Extensions;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 
-namespace CALBEREL.GarveNix.Classes
+namespace CALBEREL.XPhone.Classes
 {
   /// <summary>
   /// Used to gather information about the GarveNix client for support cases.

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Windows;
 
-namespace CALBEREL.GarveNix.Classes
+namespace CALBEREL.XPhone.Classes
 {
   /// <summary>
   /// Marked serializable so stored positions can be written and read back; renaming or retyping

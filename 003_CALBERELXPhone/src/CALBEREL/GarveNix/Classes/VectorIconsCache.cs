@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace CALBEREL.GarveNix.Classes
+namespace CALBEREL.XPhone.Classes
 {
   /// <summary>
   /// Facility to read <see cref="DrawingBrush">GeometryDrawings</see> from the vector icons XAML at runtime.

@@ -30,8 +30,8 @@ namespace CALBEREL.AddIn.Word.Fax
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();
             // Requested only after the log manager above has been replaced. Moving this line above
             // that assignment would request the logger before the swap. The category is fixed to
-            // Normal.
-            _logger = ATLogFactory.GetOrCreateClientLog("AddIn.Word.Fax.App",ATLogLevelCategory.Normal);
+            // Common.
+            _logger = ATLogFactory.GetOrCreateClientLog("AddIn.Word.Fax.App",ATLogLevelCategory.Common);
             // Each service is created once here. The getters below return these same instances on
             // every call, never new ones.
             _getClientSettings = new CALBEREL.GetClientSettings.Atlas.GetClientSettings();

@@ -100,8 +100,8 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.CreateAndSho
           }
 
           switch (rec.RecipientType) {
-          case XsDnRecipientType.Number: AddRecipient(toValue, rec.Number); break;
-          case XsDnRecipientType.Email: AddRecipient(ccValue, rec.EMail); break;
+          case XsDnRecipientType.To: AddRecipient(toValue, rec.Number); break;
+          case XsDnRecipientType.Cc: AddRecipient(ccValue, rec.EMail); break;
           }
         });
 

@@ -7,7 +7,7 @@ using CALBEREL.Atlas.Serialisation;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Filter;
-using CALBEREL.Atlas.VDir.Log;
+using static CALBEREL.Atlas.VDir.Log;
 using CALBEREL.Atlas.VDir.Security;
 using CALBEREL.Atlas.Visualization;
 using CALBEREL.Atlas.Visualization.Wcf;
@@ -158,9 +158,9 @@ namespace CALBEREL.Atlas.Visualization.VDir
 
         private void LogDebug(Func<string> a_source, Func<string> a_message)
         {
-            if (Common.IsLogEnabled(ATLogLevel.Debug))
+            if (Log.Common.IsLogEnabled(ATLogLevel.Debug))
             {
-                Common.LOG_DEBUG("VDResourceExplorer." + a_source(), string.Format("{0} - {1}", GetCurrentTime(), a_message()));
+                Log.Common.LOG_DEBUG("VDResourceExplorer." + a_source(), string.Format("{0} - {1}", GetCurrentTime(), a_message()));
             }
         }
 
@@ -522,7 +522,7 @@ namespace CALBEREL.Atlas.Visualization.VDir
                 bool vdActive = false;
                 if (string.IsNullOrEmpty(vdirEndpointName) || (string.Compare(vdirEndpointName, "XPS", StringComparison.InvariantCultureIgnoreCase) == 0))
                 {
-                    Common.LOG_ERROR("VDResourceExplorer.RetrieveVDirSearch", ResXEngine.Ids_WrongEndpointConfigObj);
+                    Log.Common.LOG_ERROR("VDResourceExplorer.RetrieveVDirSearch", ResXEngine.Ids_WrongEndpointConfigObj);
                 }
                 else
                 {

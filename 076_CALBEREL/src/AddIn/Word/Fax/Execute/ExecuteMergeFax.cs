@@ -677,7 +677,7 @@ namespace CALBEREL.AddIn.Word.Fax.Execute
             Dictionary<String, String> recipientData = a_wordfaxItem.RecipientData;
 
             XsDnRecipient recipient = new XsDnRecipient();
-            recipient.RecipientType = XsDnRecipientType.Fax; //Faxempfänger
+            recipient.RecipientType = XsDnRecipientType.To; //Faxempfänger
             recipient.Number = recipientData.GetValue(WordFaxItem.FAX);
             recipient.Company = recipientData.GetValue(WordFaxItem.COMPANY);
             recipient.Department = recipientData.GetValue(WordFaxItem.DEPARTMENT);
@@ -694,7 +694,7 @@ namespace CALBEREL.AddIn.Word.Fax.Execute
             FaxItem faxItem = new FaxItem();
             // The only attachment is the print image file name taken from the driver.
             faxItem.AddAttachmentFile(a_wordFaxItem.ImageFilename);
-            faxItem.BodyFormat = XsDnBodyFormats.PlainText;
+            faxItem.BodyFormat = XsDnBodyFormats.Plain;
             faxItem.Body = a_faxSettings.CoverPage.Message;
             faxItem.CoverPageGuid = a_faxSettings.CoverPage.CoverPage;
             faxItem.Subject = a_faxSettings.Subject;
@@ -714,26 +714,26 @@ namespace CALBEREL.AddIn.Word.Fax.Execute
             // Any value not listed, including Aufbewahren, maps to "Retain".
             switch (a_faxSettings.SendTimeOptions)
             {
-                case eSendTimeOption.Direkt:
+                case eSendTimeOption.AsSoonAsPossible:
                     faxItem.SendOptions = "Directly";
                     break;
-                case eSendTimeOption.Datum:
+                case eSendTimeOption.AtSpecificTime:
                     faxItem.SendOptions = "DateTime";
                     break;
-                case eSendTimeOption.Niedrig:
+                case eSendTimeOption.SaveMoney:
                     faxItem.SendOptions = "LowCost";
                     break;
-                default://case eSendTimeOption.Aufbewahren:
+                default://case eSendTimeOption.SendManual:
                     faxItem.SendOptions = "Retain";
                     break;
             }
             switch (a_faxSettings.Priority)
             {
-                case eFaxPriority.Hoch:
-                    faxItem.Importance = XsDnImportance.Low;
-                    break;
-                case eFaxPriority.Niedrig:
+                case eFaxPriority.High:
                     faxItem.Importance = XsDnImportance.High;
+                    break;
+                case eFaxPriority.Low:
+                    faxItem.Importance = XsDnImportance.Low;
                     break;
                 default://Case eFaxprorität.Normal
                     faxItem.Importance = XsDnImportance.Normal;

@@ -37,15 +37,15 @@ namespace CALBEREL.AddIn.Word.Fax.GetSettings
     {
       get
         {
-          if (Workplace.Contains(WorkplaceInfos.XPMobil))
+          if (Workplace.Contains(WorkplaceInfos.XPhone_Fax))
           {
             return eFaxClient.XPhone;
           }
-          else if (Workplace.Contains(WorkplaceInfos.Outlook))
+          else if (Workplace.Contains(WorkplaceInfos.Outlook_Fax))
           {
             return eFaxClient.Outlook;
           }
-          else if (Workplace.Contains(WorkplaceInfos.Notes))
+          else if (Workplace.Contains(WorkplaceInfos.Notes_Fax))
           {
             return eFaxClient.Notes;
           }

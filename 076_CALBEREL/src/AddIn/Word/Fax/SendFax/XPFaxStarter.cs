@@ -66,7 +66,7 @@ namespace CALBEREL.AddIn.Word.Fax.SendFax
             // empty values.
             switch (a_faxSettings.SendTimeOptions)
             {
-                case eSendTimeOption.SendTime:
+                case eSendTimeOption.AtSpecificTime:
                     sendDate = a_faxSettings.SendTime.ToString("yyyyMMdd");
                     sendTime = a_faxSettings.SendTime.ToString("HHmmss");
                     // Here SendDateTime gets a readable form, while the other branches write the
@@ -74,17 +74,17 @@ namespace CALBEREL.AddIn.Word.Fax.SendFax
                     // 88888888888888, with SendDate 88888888 and SendTime 888888.
                     sendDateTime = a_faxSettings.SendTime.ToString("dd.MM.yyyy HH:mm");
                     break;
-                case eSendTimeOption.WhileLowCost:
+                case eSendTimeOption.SaveMoney:
                     sendDate = SEND_OPTIONS_LOWCOST.Substring(0, 8);
                     sendTime = SEND_OPTIONS_LOWCOST.Substring(0, 6);
                     sendDateTime = SEND_OPTIONS_LOWCOST;
                     break;
-                case eSendTimeOption.RetainSendTimes:
+                case eSendTimeOption.SendManual:
                     sendDate = SEND_OPTIONS_RETAIN.Substring(0, 8);
                     sendTime = SEND_OPTIONS_RETAIN.Substring(0, 6);
                     sendDateTime = SEND_OPTIONS_RETAIN;
                     break;
-                case eSendTimeOption.Immediate:
+                case eSendTimeOption.AsSoonAsPossible:
                     sendDate = SEND_OPTIONS_IMMEDIATE.Substring(0, 8);
                     sendTime = SEND_OPTIONS_IMMEDIATE.Substring(0, 6);
                     sendDateTime = SEND_OPTIONS_IMMEDIATE;
@@ -110,7 +110,7 @@ namespace CALBEREL.AddIn.Word.Fax.SendFax
                 case eFaxPriority.High:
                     priority = 2;
                     break;
-                case eFaxPriority.Normal:
+                case eFaxPriority.Middle:
                 default:
                     priority = 1;
                     break;

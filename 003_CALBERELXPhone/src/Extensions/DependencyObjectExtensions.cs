@@ -1,0 +1,51 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace CALBEREL.XPhone.Extensions {
+
+  /// <summary>
+  /// Visual tree searches and screen placement of elements.
+  /// </summary>
+  public static class DependencyObjectExtensions {
+    /// <summary>
+    /// The nearest ancestor of type T; starts at the parent, so the element itself never counts.
+    /// </summary>
+    public static T FindVisualAncestor<T>(this DependencyObject a_element) where T : DependencyObject {
+      var parent = a_element == null ? null : VisualTreeHelper.GetParent(a_element);
+      while (parent != null) {
+        if (parent is T result) {
+          return result;
+        }
+        parent = VisualTreeHelper.GetParent(parent);
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// Depth-first search that returns the first descendant of type T in child order.
+    /// </summary>
+    public static T FindVisualChild<T>(this DependencyObject a_parent) where T : DependencyObject {
+      if (a_parent == null) {
+        return null;
+      }
+      int childCount = VisualTreeHelper.GetChildrenCount(a_parent);
+      for (int i = 0; i < childCount; i++) {
+        var child = VisualTreeHelper.GetChild(a_parent, i);
+        var result = child as T ?? child.FindVisualChild<T>();
+        if (result != null) {
+          return result;
+        }
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// The element's bounds in screen coordinates.
+    /// </summary>
+    public static Rect GetAbsolutePlacement(this FrameworkElement a_element) {
+      Point topLeft = a_element.PointToScreen(new Point(0, 0));
+      return new Rect(topLeft.X, topLeft.Y, a_element.ActualWidth, a_element.ActualHeight);
+    }
+  }
+
+}

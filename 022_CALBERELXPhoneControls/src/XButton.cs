@@ -1,0 +1,14 @@
+using System.ComponentModel;
+using System.Windows.Controls;
+
+namespace CALBEREL.XPhone.Controls
+{
+    /// <summary>
+    /// The client's button, styled by the theme like the other X controls.
+    /// </summary>
+    [Description("The class XButton represents the client's Button.")]
+    [Category("CALBEREL Additional")]
+    public class XButton : Button
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.VDir;
+using CALBEREL.Atlas.VDir.Contacts;
+using CALBEREL.Atlas.VDir.DirectorySearchClient;
+using Unity;
+using Xunit;
+
+namespace VDirEngine.Tests
+{
+    [Collection("VDirEngine")]
+    public class ClientEngineTests
+    {
+        /// <summary>
+        /// The client program starts the engine through the contact search (094): its VDirClient
+        /// configuration is served by the factory that MEF finds in VDirClientSearch.dll, which
+        /// builds the engine (directory LOCAL, the stored local adapter, the COMMANDER endpoint).
+        /// A full-text search and a search by phone number return the local adapter's contacts in
+        /// the fields of the COMMANDER endpoint's mapping.
+        /// </summary>
+        [Fact]
+        public void ClientEngineFindsLocalContactsThroughTheCommanderEndpoint()
+        {
+            string localData = TestEnvironment.UseTempLocalData();
+            TestEnvironment.UseTestModeClientModule();
+            TestContacts.Data = LuceneIndexStrategyTests.SampleContacts();
+
+            // The stored configuration of the local adapter, as the client keeps it.
+            var adapterId = ATGuid.NewGuid();
+            string configDirectory = Path.Combine(localData, "CALBEREL", "VDirClient");
+            Directory.CreateDirectory(configDirectory);
+            File.WriteAllText(Path.Combine(configDirectory, adapterId + ".xml"),
+                new XElement("Configuration",
+                    new XElement("Datasource", new XAttribute("type", TestLocalAdapter.Type),
+                        new XElement("Name", "Local"),
+                        new XElement("Displayname", "Lokale Kontakte"),
+                        new XElement("Autostart", "true"),
+                        new XElement("AdapterClassification", "private"))).ToString());
+
+            VDClientConfig config = TestEnvironment.CreateClientConfig();
+            using (var search = new ContactSearch())
+            {
+                Assert.True(search.Init(new List<VDCConfig> { config }, new UnityContainer()),
+                            string.Join("; ", search.InitErrors.Select(e => e.Value.ToString())));
+                Assert.NotNull(config.VDirAdminConfig);   // what the address-book settings use
+
+                var adapters = search.GetAdaptersAsync().Result;
+                Assert.Contains(adapters, a => a.Name == "Lokale Kontakte");
+
+                var full = new SearchRequest { RequestMode = VDCRequestMode.Full };
+                VDCSearchResponse byText = WaitForContacts(() => search.SearchFulltextAsync("Schulz", full).Result);
+                VDCContact erika = Assert.Single(byText.Contacts);
+                Assert.Equal("Erika", erika.GetData("givenName").GetValueOrDefault((string)null, VDCStringDisplay.Native));
+                Assert.Equal("Beta GmbH", erika.GetData("company").GetValueOrDefault((string)null, VDCStringDisplay.Native));
+
+                VDCSearchResponse byNumber = search.SearchAsync(new ATUri("089 1234567", ATUri.UriKind.Tel), full).Result;
+                VDCContact hans = Assert.Single(byNumber.Contacts);
+                Assert.Equal("Meier", hans.GetData("sn").GetValueOrDefault((string)null, VDCStringDisplay.Native));
+            }
+        }
+
+        /// <summary>
+        /// The adapter indexes in the background after it is created; searches are repeated until
+        /// the index has been filled.
+        /// </summary>
+        private static VDCSearchResponse WaitForContacts(Func<VDCSearchResponse> a_search)
+        {
+            VDCSearchResponse response = null;
+            for (int i = 0; i < 60; i++)
+            {
+                response = a_search();
+                if (response.Contacts.Count > 0)
+                {
+                    break;
+                }
+                System.Threading.Thread.Sleep(250);
+            }
+            return response;
+        }
+    }
+}
