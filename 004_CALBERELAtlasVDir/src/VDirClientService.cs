@@ -181,6 +181,15 @@ namespace CALBEREL.Atlas.VDir.Adapter
             return null;
         }
 
+        /// <summary>
+        /// The client-mode configs are created with their default configuration only (their
+        /// constructors taking a serial are internal to the adapter parts).
+        /// </summary>
+        public VDAdapterConfigBase CreateAdapterConfig(string a_type, IVDVirtualDirectory a_vd, object a_serial)
+        {
+            return CreateAdapterConfig(a_type, a_vd);
+        }
+
         public VDAdapterBase CreateAdapter(string a_type, IVDVirtualDirectory a_vd)
         {
             if (a_type == "CLTMAPI")

@@ -11,9 +11,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// every thread that calls CLTMAPI.
         /// </summary>
         private static Object m_csMAPI = 0x1;
-        static private ATLoggingEx m_logMAPI;
+        static private IATLoggingEx m_logMAPI;
         private static readonly IATLoggingEx CltLogBridge = new ATLogBridgeToATLoggingEx(
-            ATLogFactory.GetOrCreateSharedLog("VDir", "CLTMAPI", "VDirCLTMAPI", ATLogLevelCategory.Stable));
+            ATLogFactory.GetOrCreateSharedLog("VDir", "CLTMAPI", "VDirCLTMAPI", ATLogLevelCategory.Common));
 
         public static IATLoggingEx CLTMAPI
         {
@@ -35,7 +35,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                     {
                         if (m_logMAPI == null)
                         {
-                            m_logMAPI = new ATLoggingEx("VDir", "CLTMAPI");
+                            m_logMAPI = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateServerLog("VDir", "CLTMAPI"));
                         }
                     }
                 }

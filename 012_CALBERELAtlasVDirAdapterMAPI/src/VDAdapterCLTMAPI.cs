@@ -7,7 +7,6 @@ using CALBEREL.Atlas.OS;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Mapping;
-using CALBEREL.Atlas.VDir.Search;
 using CALBEREL.Atlas.VDir.Security;
 using CALBEREL.Atlas.VDir.Adapter;
 
@@ -78,7 +77,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public override void EnqueueQuery(IVDSearchWorker a_worker) 
 		{
-			EnqueueQuery(a_worker, MAPIQueryPriority.eNormal);
+			EnqueueQuery(a_worker, MAPIQueryPriority.Normal);
 		}
 
 		#endregion
@@ -116,7 +115,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 				rc = checkForOutlook(m_config.Name);
 				if (0 != rc)
 				{
-					m_operabilityKind = VDHealthState.Error;
+					m_operabilityKind = VDHealthState.ErrorConfig;
 					return;
 				}
 
@@ -138,7 +137,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			{
 				string error = m_config.GetErrorDescription();
 				string name = m_config.Name ?? "";
-				this.State = VDAdapterState.ConfigError;
+				this.State = VDAdapterState.ConfigurationError;
 				string msg = string.Format("Configuration {0} is invalid - {1} - unable to continue", name, error);
 				Log.CLTMAPI.LOG_ERROR("VDAdapterCLTMAPI.SetConfiguration", ResX.Log_GenericErrorObj(msg));
 
@@ -149,17 +148,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					// ConfigErrorFlags unchanged.
 					if (error == "field mapping is invalid")
 					{
-						this.ConfigErrorFlags = VDAdapterConfigErrorFlags.FLAG_MAPPING_ERROR;
+						this.ConfigErrorFlags = VDAdapterConfigErrorFlags.InvalidMappingConfig;
 					}
 					else
 					{
-						this.ConfigErrorFlags = VDAdapterConfigErrorFlags.FLAG_ADAPTER_ERROR;
+						this.ConfigErrorFlags = VDAdapterConfigErrorFlags.InvalidConfiguration;
 					}
 				}
 
 				// An invalid configuration leaves health at Warning rather than Error, so
 				// CheckOperability reports it without probing for Outlook again.
-				m_operabilityKind = VDHealthState.Warning;
+				m_operabilityKind = VDHealthState.ErrorConfig;
 				return;
 			}
 
@@ -236,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public override int IconIndex
 		{
-			get { return (int)VDAdapterIconIndex.ICON_EXCHANGEDATAPROCESS; }
+			get { return 1; }
 		}
 
 		/// <summary>
@@ -258,7 +257,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public override Dictionary<string, VDMapping> Mapping
 		{
-			get { return m_configuration.Mapping; }
+			get { return ((VDAdapterConfiguration<CLTMAPIConfigurationSerial>)m_configuration).Mapping; }
 		}
 
 		public override IVDIndexStrategy IndexStrategy
@@ -301,7 +300,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 			// Any non-zero return from initialize, including a failed threadpool startup, puts the
 			// adapter into Error.
-			if (0 == rc) { this.State = VDAdapterState.Active; return; }
+			if (0 == rc) { this.State = VDAdapterState.Deactivated; return; }
 			this.State = VDAdapterState.Error;
 		}
 
@@ -316,7 +315,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			m_indexStrategy.Deinitialize();
 			deinitialize(this);
 
-			this.State = VDAdapterState.Inactive;
+			this.State = VDAdapterState.Unitialized;
 		}
 
 		#endregion
@@ -366,13 +365,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			CLTMAPIThreadpoolController threadpool = null;
 			lock (m_lock)
 			{
-				if (null == m_config) return new CLTMAPIQueryError(this);
+				if (null == m_config) return new CLTMAPIQueryError(this, null);
 				// The pool reference is copied under the lock and checked outside it, so a
 				// concurrent close cannot null it between the checks.
-				if (null == (threadpool = m_threadpool)) return new CLTMAPIQueryError(this);
+				if (null == (threadpool = m_threadpool)) return new CLTMAPIQueryError(this, null);
 			}
 
-			if (!threadpool.IsActive()) { return new CLTMAPIQueryError(this); }
+			if (!threadpool.IsActive()) { return new CLTMAPIQueryError(this, null); }
 			return new CLTMAPIQuery(this);
 		}
 
@@ -388,11 +387,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 				if(VDAdapterState.Error != this.State) { return; } 
 				this.State = VDAdapterState.Initializing;
 				this.State = VDAdapterState.Active;
-				this.ActiveTask = VDTask.VDWorker;
+				this.ActiveTask = VDTask.Activate;
 			}
 			else
 			{
-				this.State = VDAdapterState.Exiting;
+				this.State = VDAdapterState.Closing;
 				this.State = VDAdapterState.Error;
 			}
 		}
@@ -455,10 +454,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			// otherwise rc stays -1.
 			if (!string.IsNullOrEmpty(path)) { return 0; }
 
-			this.State = VDAdapterState.ConfigError;
+			this.State = VDAdapterState.ConfigurationError;
 			string error = "outlook not found on this machine";
 			string name = configName ?? "";
-			this.State = VDAdapterState.ConfigError;
+			this.State = VDAdapterState.ConfigurationError;
 			string msg = string.Format("Configuration {0} is invalid - {1} - unable to continue", name, error);
 			Log.CLTMAPI.LOG_DEBUG("VDAdapterCLTMAPI.SetConfiguration", ResX.Log_GenericErrorObj(msg));
 
@@ -477,8 +476,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 			switch (m_config.DefaultFolders)
 			{
-                case eMapiDefaultFolders.APPOINTMENTFOLDER :
-                    defaultFolders = CLTMAPIDefaultFolders.GetDefaultFolders(profileName, ref error);
+                case eMapiDefaultFolders.Appointments :
+                    defaultFolders = CLTMAPIDefaultFolders.GetDefaultFolders(profileName, out error);
                     if (null == defaultFolders) { break; }
 
 					m_defaultFolders = defaultFolders;
@@ -486,8 +485,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					mapirc = m_config.SetDefaultFolders(fAppointments);
 					break;
 
-                case eMapiDefaultFolders.CONTACTSFOLDER :
-					defaultFolders = CLTMAPIDefaultFolders.GetDefaultFolders(profileName, ref error);
+                case eMapiDefaultFolders.Contacts :
+					defaultFolders = CLTMAPIDefaultFolders.GetDefaultFolders(profileName, out error);
                     if (null == defaultFolders) { break; }
 
 					m_defaultFolders = defaultFolders;
@@ -509,7 +508,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 				if (null != error)
 				{
 					if (!string.IsNullOrEmpty(error.Description)) { serr = error.Description; }
-					if (eMapiError.S_OK != error.Result) { merr = error.Result; }
+					if (eMapiError.Success != error.Result) { merr = error.Result; }
 				}
                 string strmerr = string.Format("mapi error ({0}), description({1})", merr, serr);
 				string msg = string.Format("set default folder configuration failed ({0})({1})", formate((int)mapirc), strmerr);
@@ -569,7 +568,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         bool isErrorState()
 		{
-			if (VDAdapterState.ConfigError == this.State) { return true; }
+			if (VDAdapterState.ConfigurationError == this.State) { return true; }
 			if (VDAdapterState.Error == this.State) { return true; }
 			return false;
 		}
@@ -654,7 +653,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			// Casting to uint shows negative HRESULTs as unsigned hex, e.g. a Result of
 			// -2147467259 prints as "Error 0x80004005".
 			var code = (uint)a_error.Result;
-			if (eMapiError.S_OK == a_error.Result) { return "Success"; }
+			if (eMapiError.Success == a_error.Result) { return "Success"; }
 			
 			string hex = code.ToString("X");
 			return string.Format("Error 0x{0}", hex);
@@ -681,7 +680,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			if (m_operabilityKind != VDHealthState.Ok) { return new VDHealthStateResult(m_operabilityKind); }
 
 			var rc = checkForOutlook(string.Empty);
-			VDHealthState state = 0 == rc ? VDHealthState.Ok : VDHealthState.Error;
+			VDHealthState state = 0 == rc ? VDHealthState.Ok : VDHealthState.ErrorConfig;
 
 			return new VDHealthStateResult(state);
 		}

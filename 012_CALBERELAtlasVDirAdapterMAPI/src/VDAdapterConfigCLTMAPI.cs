@@ -9,7 +9,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Mapi;
 using CALBEREL.Atlas.Resource;
 
-using AtlasLogSrv = CALBEREL.Atlas.Log.Internal;
 
 using CALBEREL.Atlas.VDir.Security;
 using CALBEREL.Atlas.VDir.Mapping;
@@ -174,7 +173,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       // here.
       deinitialize(this);
 
-      State = VDAdapterConfigState.Supported;
+      State = VDAdapterConfigState.Initialized;
     }
     #endregion
 
@@ -774,7 +773,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         return null;
       }
       return new MAPIError(
-        eMapiError.hrCallFailed, "Unable to obtain profile list."
+        eMapiError.CallFailed, "Unable to obtain profile list."
       );
     }
 
@@ -793,7 +792,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         return null;
       }
       return new MAPIError(
-        eMapiError.hrCallFailed, "Unable to obtain default profile."
+        eMapiError.CallFailed, "Unable to obtain default profile."
       );
     }
     #endregion
@@ -871,7 +870,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       // hrNotFound.
       if (null == folders)
         return new MAPIError(
-          eMapiError.hrNotFound, "Unable to determine default ipm subtree folder"
+          eMapiError.NotFound, "Unable to determine default ipm subtree folder"
         );
 
       return null;
@@ -900,7 +899,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
       if (null == folders)
         return new MAPIError(
-          eMapiError.hrNotFound, "Unable to determine default ipm subtree folder"
+          eMapiError.NotFound, "Unable to determine default ipm subtree folder"
         );
 
       return null;
@@ -919,7 +918,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       var profile = this.initAdmin();
 
       return m_cltAdmin.GetMailboxFolders(
-        profile, ref folders
+        profile, out folders
       );
     }
 
@@ -932,7 +931,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       var profile = this.initAdmin();
 
       // The profile name returned by initAdmin is the one just applied to the admin.
-      return m_cltAdmin.GetFolders(profile, ref folders);
+      return m_cltAdmin.GetFolders(profile, out folders);
     }
 
     private MAPIError getSharedFolders(
@@ -944,7 +943,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       this.initAdmin();
 
       return m_cltAdmin.GetSharedFolders(
-        ref folders
+        out folders
       );
     }
 
@@ -956,7 +955,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
       this.initAdmin();
 
-      return m_cltAdmin.GetSubFolders(a_parentFolder, ref subFolders);
+      return m_cltAdmin.GetSubFolders(a_parentFolder, out subFolders);
     }
 
     /// <summary>
@@ -980,7 +979,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       this.initAdmin();
 
       return m_cltAdmin.GetSampleRecords(
-        a_storeid, a_folderId, ref table, ref a_counter
+        a_storeid, a_folderId, out table, ref a_counter
       );
     }
 
@@ -993,7 +992,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       this.initAdmin();
 
       return m_cltAdmin.GetColumns(
-        a_storeid, a_folderId, ref cols
+        a_storeid, a_folderId, out cols
       );
     }
 
@@ -1006,7 +1005,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       this.initAdmin();
 
       return m_cltAdmin.GetParentFolders(
-        a_storeId, a_folderId, ref folders
+        a_storeId, a_folderId, out folders
       );
     }
 
@@ -1030,7 +1029,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
       this.initAdmin();
 
-      m_cltAdmin.GetColumns(storeId, folderId, ref cols);
+      m_cltAdmin.GetColumns(storeId, folderId, out cols);
 
       return cols;
     }
@@ -1066,7 +1065,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       if (ATMAPIRequirements.IsSystem())
       {
         error = new MAPIError(
-          eMapiError.hrLogonFailed, ResX.Maex_SystemAccount
+          eMapiError.LogonFailed, ResX.Maex_SystemAccount
         );
       }
 
@@ -1220,7 +1219,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       if (null == description)
       {
         error = new MAPIError(
-          eMapiError.hrCallFailed,
+          eMapiError.CallFailed,
           errorDesc
         );
 
@@ -1235,7 +1234,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
           == description.Code)
         {
           error = new MAPIError(
-            eMapiError.hrCallFailed, ResX.Maex_SystemAccount
+            eMapiError.CallFailed, ResX.Maex_SystemAccount
           );
         }
         else
@@ -1246,7 +1245,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
           }
 
           error = new MAPIError(
-            eMapiError.hrCallFailed, errorDesc
+            eMapiError.CallFailed, errorDesc
           );
         }
 
@@ -1283,7 +1282,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       // A missing or empty Outlook executable path for the ProgID reports OutdatedDependencies
       // rather than an error.
       return new VDHealthStateResult(
-        string.IsNullOrEmpty(outlookPath) ? VDHealthState.OutdatedDependencies : VDHealthState.Healthy);
+        string.IsNullOrEmpty(outlookPath) ? VDHealthState.ErrorOutlookMissing : VDHealthState.Ok);
     }
   }
 }

@@ -86,8 +86,8 @@ namespace CALBEREL.XPhone.Controls
             {
                 IATCommandData commandData = commandExecuteException.Item2;
                 if (commandData != null
-                    && commandData.GetCommandData("CommandExecutionSource", out CommonDeclarations.CommandExecutionSource executionSource)
-                    && executionSource == CommonDeclarations.CommandExecutionSource.CommandContext)
+                    && commandData.GetCommandData("CommandExecutionSource", out XPhone.Classes.CommonDeclarations.CommandExecutionSource executionSource)
+                    && executionSource == XPhone.Classes.CommonDeclarations.CommandExecutionSource.CommandContext)
                 {
                     ErrorMessage = commandExecuteException.Item1.Message;
                 }
@@ -100,6 +100,9 @@ namespace CALBEREL.XPhone.Controls
             IsInteractionInProgress = false;
         }
 
+        // Another version of OpenTeamGroupDropdownMenu (opens the first menu entry); TeamPanel.3.xaml.cs holds
+        // the form its caller uses (bool, opens the selected group's menu), so this one stays out of the build.
+#if TEAMPANEL_FIRST_ENTRY_MENU
         private void OpenTeamGroupDropdownMenu()
         {
             try
@@ -272,6 +275,7 @@ namespace CALBEREL.XPhone.Controls
                 Log.Team.WARNING(ex, null, ATLogLevel.MID);
             }
         }
+#endif
 
         /// <summary>
         /// Waits for XPCommandToolbar.Collection to be populated, then opens the dropdown and focuses the first item.

@@ -449,7 +449,7 @@ namespace CALBEREL.XPhone.Controls
 				{
 					// Every federation group value other than UnProcessed is announced as
 					// Processed.
-					if (xpGroup == CALBEREL.XPhone.Model.XPFederationGroup.UnProcessed)
+					if (xpGroup == CALBEREL.XPhone.Model.XPFederationGroup.Unprocessed)
 					{
 						return CALBEREL.XPhone.Properties.Resource.FederationContactRequestsGroup_UnProcessed;
 					}

@@ -346,7 +346,7 @@ namespace CALBEREL.XPhone.Controls
                 if (groupObject is XPFederationGroup fedGroup)
                 {
                     // Every value other than UnProcessed maps to the Processed text.
-                    return fedGroup == XPFederationGroup.UnProcessed 
+                    return fedGroup == XPFederationGroup.Unprocessed 
                         ? Resource.FederationContactRequestsGroup_UnProcessed
                         : Resource.FederationContactRequestsGroup_Processed;
                 }

@@ -8,11 +8,6 @@ using AddinExpress.MSO;
 using AddinExpress.OL;
 using CALBEREL.AddIn.Outlook.Common;
 using CALBEREL.AddIn.Outlook.Model;
-using CALBEREL.AddIn.Outlook.Model.Converter;
-using CALBEREL.AddIn.Outlook.Model.Interfaces;
-using CALBEREL.AddIn.Outlook.Model.Views.Outlook.Ribbon.RenderContracts;
-using CALBEREL.AddIn.Outlook.UI;
-using CALBEREL.AddIn.Outlook.ViewModel.ForXPhoneModel.RefreshFolderView;
 using CALBEREL.Component.contracts.GetUMSettings;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -21,14 +16,12 @@ using GalaSoft.MvvmLight.Messaging;
 using CALBEREL.GetUMSettings.Atlas;
 using System.Threading;
 using System.Linq;
-using Outlook.Forms.Core;
+using CALBEREL.Outlook.Forms.Core;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.Model;
 using AddinOutlookApp.CTI;
-using CALBEREL.AddIn.Outlook.ViewModel.ForXPhoneModel.Notifications;
 
 namespace AddinOutlookApp
 {

@@ -9,7 +9,7 @@ using CALBEREL.Common;
 using CALBEREL.Component.contracts.GetUMSettings;
 using CALBEREL.GetUMSettings.Atlas;
 using CALBEREL.XPhone.Classes;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,15 +5,9 @@ using System.Linq;
 using System.Reflection;
 using AddinExpress.MSO;
 using CALBEREL.Atlas.Log;
-using CALBEREL.XPhone.Common.Server.Skype;
-using CALBEREL.XPhone.Configuration;
-using CALBEREL.XPhone.PresencePublisher.Integrated;
-using CALBEREL.XPhone.Teams;
 using AddinOutlookApp.Conference;
 using AddinOutlookApp.CTI;
 using System.Runtime.CompilerServices;
-using Addin.Outlook.Model.Shared;
-using Addin.Outlook.Common;
 
 namespace AddinOutlookApp
 {

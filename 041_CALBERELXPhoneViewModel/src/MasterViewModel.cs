@@ -30,7 +30,7 @@ using CALBEREL.XPhone.ViewModel.DatevIntegration;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.ViewModel
 {

@@ -1,11 +1,9 @@
 using System.Windows;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Collection;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight.Command;
 using MasterViewModel = CALBEREL.XPhone.ViewModel.MasterViewModel;
-using UIServices = CALBEREL.XPhone.Common.UIServices;
 
 namespace CALBEREL.XPhone.ViewModel
 {

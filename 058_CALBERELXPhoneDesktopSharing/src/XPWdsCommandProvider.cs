@@ -58,21 +58,21 @@ namespace CALBEREL.XPhone.DesktopSharing
       WdsSharerStopPresentationRunning = false;
 
       // Desktop sharing commands for conversation
-      m_cmdWdsSharerStartPresentation = new ATCommand<XPConversation>(ATCommandId.MeetingShareStartPresentation, WdsSharerStartPresentation_ExecuteAsync, WdsSharerStartPresentation_CanExecute, WdsSharerStartPresentation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_StartPresentationCmdText, (a_conversation, a_data) => (a_conversation.IsConversationWithBlockedPerson()) ? ResX.Ids_WdsSharer_CantStartPresentationWithBlockedPersonTooltipText : ResX.Ids_WdsSharer_StartPresentationTooltipText);
-      m_cmdWdsSharerStopPresentation = new ATCommand<XPConversation>(ATCommandId.MeetingShareStopPresentation, WdsSharerStopPresentation_ExecuteAsync, WdsSharerStopPresentation_CanExecute, WdsSharerStopPresentation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_StopPresentationCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_StopPresentationTooltipText);
-      m_cmdWdsViewerOpen = new ATCommand<XPConversation>(ATCommandId.MeetingShareOpenViewer, WdsViewerOpen_Execute, (a_group, a_data) => true, WdsViewerOpen_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_OpenCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_OpenTooltipText);
-      m_cmdWdsViewerUnhold = new ATCommand<XPConversation>(ATCommandId.MeetingShareOpenHold, WdsViewerUnhold_Execute, (a_group, a_data) => true, WdsViewerUnhold_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_OpenCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_OpenTooltipText);
-      m_cmdWdsViewerClose = new ATCommand<XPConversation>(ATCommandId.MeetingShareCloseViewer, WdsViewerClose_Execute, (a_group, a_data) => true, WdsViewerClose_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_CloseCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_CloseTooltipText);
-      m_cmdWdsViewerHideArea = new ATCommand<XPConversation>(ATCommandId.MeetingShareHideArea, WdsViewerHideArea_Execute, (a_group, a_data) => true, WdsViewerHideArea_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_HideAreaCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_HideAreaTooltipText);
-      m_cmdWdsViewerSmartSizingOn = new ATCommand<XPConversation>(ATCommandId.MeetingViewerSmartSizingOn, WdsViewerSmartSizingOn_Execute, (a_group, a_data) => true, WdsViewerSmartSizingOn_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOnCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOnTooltipText);
-      m_cmdWdsViewerSmartSizingOff = new ATCommand<XPConversation>(ATCommandId.MeetingViewerSmartSizingOff, WdsViewerSmartSizingOff_Execute, (a_group, a_data) => true, WdsViewerSmartSizingOff_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOffCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOffTooltipText);
-      m_cmdWdsSetCtrlLevelView = new ATCommand<XPCMember>(ATCommandId.MeetingShareSetCtrlLevelView, WdsSharerSetCtrlLevelView_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelView_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewTooltipText);
-      m_cmdWdsSetCtrlLevelInteract = new ATCommand<XPCMember>(ATCommandId.MeetingShareSetCtrlLevelInteract, WdsSharerSetCtrlLevelInteract_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelInteract_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractTooltipText);
+      m_cmdWdsSharerStartPresentation = new ATCommand<XPConversation>(ATCommandId.WdsSharerStartPresentation, WdsSharerStartPresentation_ExecuteAsync, WdsSharerStartPresentation_CanExecute, WdsSharerStartPresentation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_StartPresentationCmdText, (a_conversation, a_data) => (a_conversation.IsConversationWithBlockedPerson()) ? ResX.Ids_WdsSharer_CantStartPresentationWithBlockedPersonTooltipText : ResX.Ids_WdsSharer_StartPresentationTooltipText);
+      m_cmdWdsSharerStopPresentation = new ATCommand<XPConversation>(ATCommandId.WdsSharerStopPresentation, WdsSharerStopPresentation_ExecuteAsync, WdsSharerStopPresentation_CanExecute, WdsSharerStopPresentation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_StopPresentationCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_StopPresentationTooltipText);
+      m_cmdWdsViewerOpen = new ATCommand<XPConversation>(ATCommandId.WdsViewerOpen, WdsViewerOpen_Execute, (a_group, a_data) => true, WdsViewerOpen_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_OpenCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_OpenTooltipText);
+      m_cmdWdsViewerUnhold = new ATCommand<XPConversation>(ATCommandId.WdsViewerUnhold, WdsViewerUnhold_Execute, (a_group, a_data) => true, WdsViewerUnhold_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_OpenCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_OpenTooltipText);
+      m_cmdWdsViewerClose = new ATCommand<XPConversation>(ATCommandId.WdsViewerClose, WdsViewerClose_Execute, (a_group, a_data) => true, WdsViewerClose_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_CloseCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_CloseTooltipText);
+      m_cmdWdsViewerHideArea = new ATCommand<XPConversation>(ATCommandId.WdsViewerHideArea, WdsViewerHideArea_Execute, (a_group, a_data) => true, WdsViewerHideArea_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_HideAreaCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_HideAreaTooltipText);
+      m_cmdWdsViewerSmartSizingOn = new ATCommand<XPConversation>(ATCommandId.WdsViewerSmartSizingOn, WdsViewerSmartSizingOn_Execute, (a_group, a_data) => true, WdsViewerSmartSizingOn_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOnCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOnTooltipText);
+      m_cmdWdsViewerSmartSizingOff = new ATCommand<XPConversation>(ATCommandId.WdsViewerSmartSizingOff, WdsViewerSmartSizingOff_Execute, (a_group, a_data) => true, WdsViewerSmartSizingOff_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOffCmdText, (a_group, a_data) => ResX.Ids_WdsViewer_SmartSizingOffTooltipText);
+      m_cmdWdsSetCtrlLevelView = new ATCommand<XPCMember>(ATCommandId.ConversationMemberWdsSetCtrlLevelView, WdsSharerSetCtrlLevelView_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelView_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewTooltipText);
+      m_cmdWdsSetCtrlLevelInteract = new ATCommand<XPCMember>(ATCommandId.ConversationMemberWdsSetCtrlLevelInteract, WdsSharerSetCtrlLevelInteract_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelInteract_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractTooltipText);
 
       // This is a conversation members command.
       // It is executed for the primary member.
-      m_cmdWdsSetCtrlLevelViewConversation = new ATCommand<XPConversation>(ATCommandId.MeetingShareSetCtrlLevelView, WdsSharerSetCtrlLevelViewConversation_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelViewConversation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewTooltipText);
-      m_cmdWdsSetCtrlLevelInteractConversation = new ATCommand<XPConversation>(ATCommandId.MeetingShareSetCtrlLevelInteract, WdsSharerSetCtrlLevelInteractConversation_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelInteractConversation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractTooltipText);
+      m_cmdWdsSetCtrlLevelViewConversation = new ATCommand<XPConversation>(ATCommandId.ConversationMemberWdsSetCtrlLevelView, WdsSharerSetCtrlLevelViewConversation_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelViewConversation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelViewTooltipText);
+      m_cmdWdsSetCtrlLevelInteractConversation = new ATCommand<XPConversation>(ATCommandId.ConversationMemberWdsSetCtrlLevelInteract, WdsSharerSetCtrlLevelInteractConversation_Execute, (a_group, a_data) => true, WdsSharerSetCtrlLevelInteractConversation_IsVisible, null, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractCmdText, (a_group, a_data) => ResX.Ids_WdsSharer_SetCtrlLevelInteractTooltipText);
 
       // Sharer Property changes for command visibility
       PropertyObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
@@ -114,7 +114,7 @@ namespace CALBEREL.XPhone.DesktopSharing
       PropertyObserverForStartPresentation.RegisterHandler<XPCMember>(XPCMember.UriProperty, (conversation, args) => RaiseVisibleFeatureChangedSharerViewer());
       // Changes to the partner's rights update both visibility and enabled state, because whether
       // the conversation is with a blocked person controls the start's enabled state and tooltip.
-      PropertyObserverForStartPresentation.RegisterHandler<XPContact>(XPContact.PresenceRoleAndRightsProperty, (conversation, args) => { RaiseVisibleFeatureChangedSharerViewer(); m_cmdWdsSharerStartPresentation.RaiseFeaturesChanged(ATCommand.Feature.Enabled); });
+      PropertyObserverForStartPresentation.RegisterHandler<XPContact>(XPContact.PresenceRoleAndRightsProperty, (conversation, args) => { RaiseVisibleFeatureChangedSharerViewer(); m_cmdWdsSharerStartPresentation.RaiseFeaturesChanged(ATCommand.Feature.CanExecute); });
       PropertyObserverForStartPresentation.CompleteRegistration();
       }
 
@@ -183,7 +183,7 @@ namespace CALBEREL.XPhone.DesktopSharing
       try {
         // Without force, only closed conversations lose their viewer session. A null conversation
         // throws here and is only logged.
-        if (a_bForce == false && a_conversation.State != XPCState.Closed) {
+        if (a_bForce == false && a_conversation.State != XPCState.Terminated) {
           return;
         }
 
@@ -303,7 +303,7 @@ namespace CALBEREL.XPhone.DesktopSharing
             return false;
           }
 
-          if (primaryMember.Uri.Kind != ATUri.UriKind.Xphone) {
+          if (primaryMember.Uri.Kind != ATUri.UriKind.UserGuid) {
             return false;
           }
         }
@@ -467,7 +467,7 @@ namespace CALBEREL.XPhone.DesktopSharing
         WdsLog.DesktopSharing.TRACE("WdsSharerStartPresentation_ExecuteAsync: ViewerCreated={0}, SharerInvitationArrived={1}", new object[] { bViewerCreated, bSharerInvitationArrived });
 
         Window owner = null;
-        atCommandData.GetToolbarData<Window>("View.Owner", ref owner, false);
+        atCommandData.GetToolbarData<Window>("View.Owner", out owner, false);
 
         // If there is already someone sharing in viewer, viewer must be disconnected, before sharing can start
         if (bViewerCreated || bSharerInvitationArrived) {
@@ -497,7 +497,7 @@ namespace CALBEREL.XPhone.DesktopSharing
           WdsLog.DesktopSharing.TRACE("WdsSharerStartPresentation_ExecuteAsync: Check primary member for 'DS not possible': '{0}'", new object[] { conversation.PrimaryMember.ToString() });
           // In a 1:1 call, if the partner reports that desktop sharing is not possible, the user
           // is told by name; when no name can be found, a generic text is used.
-          if (conversation.PrimaryMember.MediaStatusDesktopSharing.Item1 == XPCMediaStatus.NotPossible) {
+          if (conversation.PrimaryMember.MediaStatusDesktopSharing.Item1 == XPCMediaStatus.Disabled) {
             string memberDisplayName = GetSingleConversationMemberDisplayName(conversation);
             if (string.IsNullOrEmpty(memberDisplayName)) {
               throw new Exception(ResX.Ids_Wds_MemberNotPossible_Unknown);
@@ -915,7 +915,7 @@ namespace CALBEREL.XPhone.DesktopSharing
       try {
         // Unhold and Open run the same call and differ only in the command id passed in, which
         // lets the viewer tell the two paths apart.
-        await a_conversation.GetWdsViewer().OpenViewerAsync(ATCommandId.MeetingShareOpenHold).ContinueWithThreadPool(false);
+        await a_conversation.GetWdsViewer().OpenViewerAsync(ATCommandId.WdsViewerUnhold).ContinueWithThreadPool(false);
         RaiseVisibleFeatureChangedSharerViewer();
         RaiseVisibleFeatureChangedSmartSizing();
       } catch (Exception ex) {
@@ -944,7 +944,7 @@ namespace CALBEREL.XPhone.DesktopSharing
       }
 
       try {
-        await a_conversation.GetWdsViewer().OpenViewerAsync(ATCommandId.MeetingShareOpenViewer).ContinueWithThreadPool(false);
+        await a_conversation.GetWdsViewer().OpenViewerAsync(ATCommandId.WdsViewerOpen).ContinueWithThreadPool(false);
         RaiseVisibleFeatureChangedSharerViewer();
         RaiseVisibleFeatureChangedSmartSizing();
       } catch (Exception ex) {
@@ -1222,7 +1222,7 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// <param name="a_toolbar"></param>
     public void AddCommand(ATCommandId a_commandId, XPConversation a_context, IXPCommandToolbar a_toolbar) {
       switch (a_commandId) {
-        case ATCommandId.MeetingShareStartPresentation:
+        case ATCommandId.WdsSharerStartPresentation:
           a_toolbar.AddCommand(m_cmdWdsSharerStartPresentation, a_context);
 
           // Monitor this conversation to update the di and cd of the command
@@ -1230,30 +1230,30 @@ namespace CALBEREL.XPhone.DesktopSharing
           PropertyObserverForStartPresentation.TryAddSource(a_context.PrimaryMember);
           PropertyObserverForStartPresentation.TryAddSource(a_context.PrimaryMember?.Contact);
           break;
-        case ATCommandId.MeetingShareStopPresentation:
+        case ATCommandId.WdsSharerStopPresentation:
           a_toolbar.AddCommand(m_cmdWdsSharerStopPresentation, a_context);
           break;
-        case ATCommandId.MeetingShareOpenViewer:
+        case ATCommandId.WdsViewerOpen:
           a_toolbar.AddCommand(m_cmdWdsViewerOpen, a_context);
           break;
-        case ATCommandId.MeetingShareOpenHold:
+        case ATCommandId.WdsViewerUnhold:
           a_toolbar.AddCommand(m_cmdWdsViewerUnhold, a_context);
           break;
-        case ATCommandId.MeetingShareCloseViewer:
+        case ATCommandId.WdsViewerClose:
           a_toolbar.AddCommand(m_cmdWdsViewerClose, a_context);
           break;
-        case ATCommandId.MeetingShareHideArea:
+        case ATCommandId.WdsViewerHideArea:
           a_toolbar.AddCommand(m_cmdWdsViewerHideArea, a_context);
           break;
-        case ATCommandId.MeetingViewerSmartSizingOn:
-          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOn, a_context, ATCommandMode.CheckBox);
+        case ATCommandId.WdsViewerSmartSizingOn:
+          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOn, a_context, ATCommandMode.Default);
           break;
-        case ATCommandId.MeetingViewerSmartSizingOff:
-          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOff, a_context, ATCommandMode.CheckBox);
+        case ATCommandId.WdsViewerSmartSizingOff:
+          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOff, a_context, ATCommandMode.Default);
           break;
 
         // Conversation members commands
-        case ATCommandId.MeetingShareSetCtrlLevelView:
+        case ATCommandId.ConversationMemberWdsSetCtrlLevelView:
           // On conversation toolbars, the control-level ids map to the conversation variants that
           // act on the primary member; member toolbars use the member variants instead.
           a_toolbar.AddCommand(m_cmdWdsSetCtrlLevelViewConversation, a_context);
@@ -1262,7 +1262,7 @@ namespace CALBEREL.XPhone.DesktopSharing
           PropertyObserverForCtrlLevel.TryAddSource(a_context);
           PropertyObserverForCtrlLevel.TryAddSource(a_context.PrimaryMember);
           break;
-        case ATCommandId.MeetingShareSetCtrlLevelInteract:
+        case ATCommandId.ConversationMemberWdsSetCtrlLevelInteract:
           a_toolbar.AddCommand(m_cmdWdsSetCtrlLevelInteractConversation, a_context);
 
           // Monitor this conversation to update the di and cd of the command
@@ -1280,10 +1280,10 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// <param name="a_toolbar"></param>
     public void AddCommand(ATCommandId a_commandId, XPCMember a_context, IXPCommandToolbar a_toolbar) {
       switch (a_commandId) {
-        case ATCommandId.MeetingShareSetCtrlLevelView:
+        case ATCommandId.ConversationMemberWdsSetCtrlLevelView:
           a_toolbar.AddCommand(m_cmdWdsSetCtrlLevelView, a_context);
           break;
-        case ATCommandId.MeetingShareSetCtrlLevelInteract:
+        case ATCommandId.ConversationMemberWdsSetCtrlLevelInteract:
           a_toolbar.AddCommand(m_cmdWdsSetCtrlLevelInteract, a_context);
           break;
       }
@@ -1301,10 +1301,10 @@ namespace CALBEREL.XPhone.DesktopSharing
       }
 
       switch (a_commandId) {
-        case ATCommandId.MeetingShareOpenViewer:
+        case ATCommandId.WdsViewerOpen:
           // Toasts only get the open-viewer command for desktop-sharing media; other toast media
           // add nothing.
-          if (a_context.Media.Type == XPCMediaType.WdsMedia) {
+          if (a_context.Media.Type == XPCMediaType.DesktopSharing) {
             a_toolbar.AddCommand(m_cmdWdsViewerOpen, a_context.Conversation);
           }
 
@@ -1320,11 +1320,11 @@ namespace CALBEREL.XPhone.DesktopSharing
       try {
         // Only visibility is raised here. The enabled state of Start is refreshed separately, when
         // presence rights change.
-        m_cmdWdsSharerStartPresentation.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-        m_cmdWdsSharerStopPresentation.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-        m_cmdWdsViewerOpen.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-        m_cmdWdsViewerUnhold.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-        m_cmdWdsViewerClose.RaiseFeaturesChanged(ATCommand.Feature.Visible);
+        m_cmdWdsSharerStartPresentation.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+        m_cmdWdsSharerStopPresentation.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+        m_cmdWdsViewerOpen.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+        m_cmdWdsViewerUnhold.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+        m_cmdWdsViewerClose.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
       } catch (Exception ex) {
         WdsLog.DesktopSharing.ERROR("RaiseVisibleFeatureChangedSharerViewer: Exception '{0}'", new object[] { ex });
       }
@@ -1340,10 +1340,10 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// </summary>
     internal void RaiseVisibleFeatureChangedCtrlLevel() {
       try {
-        m_cmdWdsSetCtrlLevelInteract.RaiseFeaturesChanged(ATCommand.Feature.Visible); // by MEMBER
-        m_cmdWdsSetCtrlLevelView.RaiseFeaturesChanged(ATCommand.Feature.Visible);     // by MEMBER
-        m_cmdWdsSetCtrlLevelInteractConversation.RaiseFeaturesChanged(ATCommand.Feature.Visible); // by CONVERSATION
-        m_cmdWdsSetCtrlLevelViewConversation.RaiseFeaturesChanged(ATCommand.Feature.Visible);     // by CONVERSATION
+        m_cmdWdsSetCtrlLevelInteract.RaiseFeaturesChanged(ATCommand.Feature.IsVisible); // by MEMBER
+        m_cmdWdsSetCtrlLevelView.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);     // by MEMBER
+        m_cmdWdsSetCtrlLevelInteractConversation.RaiseFeaturesChanged(ATCommand.Feature.IsVisible); // by CONVERSATION
+        m_cmdWdsSetCtrlLevelViewConversation.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);     // by CONVERSATION
       } catch (Exception ex) {
         WdsLog.DesktopSharing.ERROR("RaiseVisibleFeatureChangedCtrlLevel: Exception '{0}'", new object[] { ex });
       }
@@ -1355,8 +1355,8 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// </summary>
     internal void RaiseVisibleFeatureChangedSmartSizing() {
       try {
-        m_cmdWdsViewerSmartSizingOff.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-        m_cmdWdsViewerSmartSizingOn.RaiseFeaturesChanged(ATCommand.Feature.Visible);
+        m_cmdWdsViewerSmartSizingOff.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+        m_cmdWdsViewerSmartSizingOn.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
       } catch (Exception ex) {
         WdsLog.DesktopSharing.ERROR("RaiseVisibleFeatureChangedSmartSizing: Exception '{0}'", new object[] { ex });
       }
@@ -1368,7 +1368,7 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// </summary>
     internal void RaiseVisibleFeatureChangedHideArea() {
       try {
-        m_cmdWdsViewerHideArea.RaiseFeaturesChanged(ATCommand.Feature.Visible); // by CONVERSATION
+        m_cmdWdsViewerHideArea.RaiseFeaturesChanged(ATCommand.Feature.IsVisible); // by CONVERSATION
       } catch (Exception ex) {
         WdsLog.DesktopSharing.ERROR("RaiseVisibleFeatureChangedHideArea: Exception '{0}'", new object[] { ex });
       }
@@ -1388,7 +1388,7 @@ namespace CALBEREL.XPhone.DesktopSharing
           if (a_conversation.Description is string) {
             displayName = (string) a_conversation.Description;
           } else {
-            displayName = XPConversationToDisplayConverter.Instance.Convert(a_conversation, XPConversationToDisplayConverter.Parameter.DisplayName) as string;
+            displayName = XPConversationToDisplayConverter.Instance.Convert(a_conversation, XPConversationToDisplayConverter.Parameter.Description) as string;
           }
           if (!string.IsNullOrWhiteSpace(displayName)) {
             return displayName;
@@ -1406,7 +1406,7 @@ namespace CALBEREL.XPhone.DesktopSharing
     /// <param name="a_atCommandData">command data</param>
     private async Task ShowLimitScreenSharingResolution(IATCommandData a_atCommandData) {
       Window owner = null;
-      a_atCommandData.GetToolbarData<Window>("View.Owner", ref owner, false);
+      a_atCommandData.GetToolbarData<Window>("View.Owner", out owner, false);
       var allScreens = await ScreenInfos.GetAllScreensAsync().ContinueWithThreadPool(false);
       // With more than one monitor, the dialog text refers to all resolutions, because the user
       // must fix the right one of several.
@@ -1446,25 +1446,25 @@ namespace CALBEREL.XPhone.DesktopSharing
     private readonly static Dictionary<Type, ATCommandId[]> m_allCommandIds = new Dictionary<Type, ATCommandId[]> {
       {
         typeof(XPConversation), new[] {
-                                        ATCommandId.MeetingShareStartPresentation,
-                                        ATCommandId.MeetingShareStopPresentation,
-                                        ATCommandId.MeetingShareHideArea,
-                                        ATCommandId.MeetingShareOpenViewer,
-                                        ATCommandId.MeetingShareOpenHold,
-                                        ATCommandId.MeetingShareCloseViewer,
-                                        ATCommandId.MeetingShareSetCtrlLevelInteract,
-                                        ATCommandId.MeetingShareSetCtrlLevelView,
-                                        ATCommandId.MeetingViewerSmartSizingOn,
-                                        ATCommandId.MeetingViewerSmartSizingOff,
+                                        ATCommandId.WdsSharerStartPresentation,
+                                        ATCommandId.WdsSharerStopPresentation,
+                                        ATCommandId.WdsViewerHideArea,
+                                        ATCommandId.WdsViewerOpen,
+                                        ATCommandId.WdsViewerUnhold,
+                                        ATCommandId.WdsViewerClose,
+                                        ATCommandId.ConversationMemberWdsSetCtrlLevelInteract,
+                                        ATCommandId.ConversationMemberWdsSetCtrlLevelView,
+                                        ATCommandId.WdsViewerSmartSizingOn,
+                                        ATCommandId.WdsViewerSmartSizingOff,
                                       }
       },
       { typeof(XPCMember), new[] {
-                                    ATCommandId.MeetingShareSetCtrlLevelView,
-                                    ATCommandId.MeetingShareSetCtrlLevelInteract,
+                                    ATCommandId.ConversationMemberWdsSetCtrlLevelView,
+                                    ATCommandId.ConversationMemberWdsSetCtrlLevelInteract,
                                   }
       },
       { typeof(XPCToast), new[] {
-                                  ATCommandId.MeetingShareOpenViewer,
+                                  ATCommandId.WdsViewerOpen,
                                 }
       },
     };

@@ -12,6 +12,19 @@ namespace CALBEREL.XPhone.DesktopSharing
         #region "Methods"
 
         /// <summary>
+        /// True when a member of the conversation is a contact that the user has blocked.
+        /// </summary>
+        public static bool IsConversationWithBlockedPerson(this XPConversation a_conversation)
+        {
+            foreach (XPCMember member in a_conversation.Members)
+            {
+                if (member.Contact?.PresenceRoleAndRights?.IsBlockedContact == true)
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Is Desktop Sharing features activated?
         /// </summary>
         /// <param name="a_conversation"></param>
@@ -33,12 +46,12 @@ namespace CALBEREL.XPhone.DesktopSharing
                 // logged.
                 if (null == componentConfiguration) return;
 
-                a_bWorkplace = componentConfiguration.Workplace.HasFeature(ATFeature.ScreenSharing);
+                a_bWorkplace = componentConfiguration.Workplace.HasFeature(ATFeature.Screensharing);
                 // Workplace permission counts only when the collaboration template also enables
                 // screen sharing.
                 if (a_bWorkplace) { a_bWorkplace = componentConfiguration.CollaborationTemplate.EnableScreenSharing; }
                 // The licence flag is read on its own and is not combined with the workplace flag.
-                a_bLicense = componentConfiguration.License.HasFeature(ATFeature.ScreenSharing);
+                a_bLicense = componentConfiguration.License.HasFeature(ATFeature.Screensharing);
                 a_bLimitScreenSharingResolution = componentConfiguration.CollaborationTemplate.LimitScreenSharingResolution;
             }
             catch (Exception ex)

@@ -101,7 +101,7 @@ namespace CALBEREL.XPhone.DesktopSharing
 
             // Conversation and member property changes are routed through this observer.
             // CloseSharerAsync clears its sources, so no handler fires for a closed session.
-            PropertyObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Other);
+            PropertyObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default);
 
             PropertyObserver.RegisterHandler<XPConversation>(
                 XPConversation.MediaStateProperty, OnConversationMediaStateChanged);
@@ -396,7 +396,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                 WdsLog.DesktopSharing.TRACE(
                     "SendAttendeeStatesToMemberAsync: Send to member '{0}'", new object[] { a_member });
 
-                await a_member.SendMessageToAsync(a_memberStates, IMMessageFlags.Hidden).ContinueWithThreadPool(false);
+                await a_member.SendMessageToAsync(a_memberStates, IMMessageFlags.SystemMessage).ContinueWithThreadPool(false);
             }
             catch (Exception ex)
             {
@@ -1020,7 +1020,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                 // bookkeeping is updated even if parsing or sending fails later.
                 m_AttendeeCollection.RemoveRdpAttendee(att.Id);
 
-                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.Trace))
+                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.DebugHigh))
                 {
                     WdsLog.DesktopSharing.TRACE(
                         () =>
@@ -1033,7 +1033,7 @@ namespace CALBEREL.XPhone.DesktopSharing
 
                 // detect attendee WebMeetingRdpProxy disconnected
                 ATUri attendeeUri;
-                if (ATUri.TryParse(att.RemoteName, ATUri.UriKind.User, out attendeeUri))
+                if (ATUri.TryParse(att.RemoteName, ATUri.UriKind.UserGuid, out attendeeUri))
                 {
                     // When the web meeting proxy disconnects, all web attendees go with it,
                     // because they reached this session only through that proxy.
@@ -1076,13 +1076,13 @@ namespace CALBEREL.XPhone.DesktopSharing
                 // Remote names that parse as a user URI are recognised only when they are the web
                 // meeting proxy. Other user URIs are not added to the collection. Names that do
                 // not parse as a user URI are pure RDP viewers.
-                if (ATUri.TryParse(att.RemoteName, ATUri.UriKind.User, out attendeeUri))
+                if (ATUri.TryParse(att.RemoteName, ATUri.UriKind.UserGuid, out attendeeUri))
                 {
                     // detect attendee WebMeetingRdpProxy connected
                     if (attendeeUri == ATUri.FromUserGuid(CALBEREL.Atlas.Conference.ConferenceCltDefines.WebMeeting.RdpProxyAttendee))
                     {
                         m_connectionObserver.StopObserving(ATUri.FromUserGuid(CALBEREL.Atlas.Conference.ConferenceCltDefines.WebMeeting.RdpProxyAttendee), "Attendee is connected", false);
-                        m_AttendeeCollection.AddOrUpdateRdpAttendee(att.Id, attendeeUri, XPCMediaState.Active);
+                        m_AttendeeCollection.AddOrUpdateRdpAttendee(att.Id, attendeeUri, XPCMediaState.Connected);
                     }
                 }
                 else
@@ -1090,10 +1090,10 @@ namespace CALBEREL.XPhone.DesktopSharing
                     // pure rdp viewer
                     attendeeUri = ATUri.Parse(att.RemoteName);
 
-                    m_AttendeeCollection.AddOrUpdateRdpAttendee(att.Id, attendeeUri, XPCMediaState.Active);                    
+                    m_AttendeeCollection.AddOrUpdateRdpAttendee(att.Id, attendeeUri, XPCMediaState.Connected);                    
                 }
 
-                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.Trace))
+                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.DebugHigh))
                 {
                     WdsLog.DesktopSharing.TRACE(() =>
                         string.Format("RdpSharer_OnAttendeeConnected for attendee '{0}' / '{1}' begin.\n{2}\nClosedByChangeDirection={3}",
@@ -1199,7 +1199,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                 // observe the reception of the remote dsrsp on another thread
                 ObserveAttendee(a_arrivedInvitation.SenderUri);
 
-                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.Trace))
+                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.DebugHigh))
                 {
                     WdsLog.DesktopSharing.TRACE("HandleArrivedInvitation (Sharer): Start reverse connect to viewer '{0}' for conversation '{1}'",
                              new object[] { a_arrivedInvitation, Conversation });
@@ -1259,10 +1259,10 @@ namespace CALBEREL.XPhone.DesktopSharing
                 }
 
                 // web attendee connected or disconnected?
-                if (a_message.State == XPCMediaState.Active)
+                if (a_message.State == XPCMediaState.Connected)
                 {
                     // Web attendees are kept separately from RDP attendees and have no RDP id.
-                    m_AttendeeCollection.AddOrUpdateWebAttendee(a_message.WebMemberUri, XPCMediaState.Active);
+                    m_AttendeeCollection.AddOrUpdateWebAttendee(a_message.WebMemberUri, XPCMediaState.Connected);
 
                     // update color sharer bar
                     UpdateColorSharerBars(true);
@@ -1407,7 +1407,7 @@ namespace CALBEREL.XPhone.DesktopSharing
             // and trace logging is on. The start is not awaited.
             if (GetPerformanceObserverEnabled(a_conversation) == 1)
             {
-                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.Trace))
+                if (WdsLog.DesktopSharing.IsLogEnabled(Atlas.Log.ATLogLevel.DebugHigh))
                 {
                     m_performanceObserver.StartObservingAsync(string.Format("OpenSharer {0}", myUri));
                     m_performanceObserver.TracePerformance(string.Format("OpenSharer {0}", myUri));
@@ -1518,7 +1518,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                 // NOTE: Own endpoint ist zuerst ins Dictionary einzutragen, da beim Eintreten von 
                 //       Ereignissen die Membervollständigkeit im Dictionary erforderlich ist!!!
 
-                m_AttendeeCollection.AddOrUpdateRdpAttendee(-1, myUri, XPCMediaState.Inactive);
+                m_AttendeeCollection.AddOrUpdateRdpAttendee(-1, myUri, XPCMediaState.Disconnected);
 
                 WdsLog.DesktopSharing.TRACE(
                     "OpenSharer: Register RdpSharer events", null);
@@ -1820,7 +1820,7 @@ namespace CALBEREL.XPhone.DesktopSharing
 
                         // complete dictionary
                         m_AttendeeCollection.SharerUri = ownEndpointUri;
-                        m_AttendeeCollection.AddOrUpdateRdpAttendee(-1, ownEndpointUri, XPCMediaState.Inactive);
+                        m_AttendeeCollection.AddOrUpdateRdpAttendee(-1, ownEndpointUri, XPCMediaState.Disconnected);
 
                         XPDesktopSharingInvitation revokeInv = null;
 
@@ -2066,7 +2066,7 @@ namespace CALBEREL.XPhone.DesktopSharing
 
                                 // Waiting marks the member that has been granted control. All
                                 // other entries are set to Active.
-                                attendeeEntry.Value.State = XPCMediaState.Waiting;
+                                attendeeEntry.Value.State = XPCMediaState.Connecting;
                             }
                             else
                             {
@@ -2075,7 +2075,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                 {
                                     RdpSharer.Attendees[attendeeEntry.Key].ControlLevel = CTRL_LEVEL.CTRL_LEVEL_VIEW;
                                 }
-                                attendeeEntry.Value.State = XPCMediaState.Active;
+                                attendeeEntry.Value.State = XPCMediaState.Connected;
                             }
                         }
                     }
@@ -2099,7 +2099,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                 RdpSharer.Attendees[attendeeEntry.Key].ControlLevel = CTRL_LEVEL.CTRL_LEVEL_VIEW;
                             }
 
-                            attendeeEntry.Value.State = XPCMediaState.Active;
+                            attendeeEntry.Value.State = XPCMediaState.Connected;
                         }
                     }
                 }
@@ -2203,9 +2203,9 @@ namespace CALBEREL.XPhone.DesktopSharing
                             RdpSharer.Attendees[attendeeEntry.Key].ControlLevel = CTRL_LEVEL.CTRL_LEVEL_VIEW;
                             bNeedsSending = true;
                         }
-                        if (attendeeEntry.Value.State != XPCMediaState.Active)
+                        if (attendeeEntry.Value.State != XPCMediaState.Connected)
                         {
-                            attendeeEntry.Value.State = XPCMediaState.Active;
+                            attendeeEntry.Value.State = XPCMediaState.Connected;
                             bNeedsSending = true;
                         }
                     }

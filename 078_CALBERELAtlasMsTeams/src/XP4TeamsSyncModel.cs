@@ -3,8 +3,7 @@ namespace CALBEREL.Atlas.MsTeams
     using Connection;
     using Log;
     using Model;
-    using Model.ServiceContracts;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
@@ -72,7 +71,7 @@ namespace CALBEREL.Atlas.MsTeams
         [ATSupportPropertyChanged(true)]
         public ATConnectionState TeamsConnectionState
         {
-            get => AutoGet(ATConnectionState.Unknown);
+            get => AutoGet(ATConnectionState.NotConnected);
             private set => AutoSet(value);
         }
 
@@ -81,7 +80,7 @@ namespace CALBEREL.Atlas.MsTeams
         [ATSupportPropertyChanged(true)]
         public (byte[] pictureBytes, string displayName) TeamsUserInformation
         {
-            get => AutoGet<(byte[] pictureBytes, string displayName)>(default);
+            get => AutoGet<(byte[] pictureBytes, string displayName)>(default((byte[] pictureBytes, string displayName)));
             private set => AutoSet(value);
         }
 
@@ -91,7 +90,7 @@ namespace CALBEREL.Atlas.MsTeams
         [ATSupportPropertyChanged(true)]
         public ATConnectionState XPhoneConnectionState
         {
-            get => AutoGet(ATConnectionState.Unknown);
+            get => AutoGet(ATConnectionState.NotConnected);
             private set => AutoSet(value);
         }
 

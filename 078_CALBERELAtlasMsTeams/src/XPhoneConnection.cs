@@ -12,7 +12,7 @@ using CALBEREL.Atlas.UserPresence;
 using CALBEREL.Atlas.UserService;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.Atlas.MsTeams
 {
@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.MsTeams
         {
             m_useInXp4Teams = true;
             m_clientConnector = CreateClientConnector(a_unityContainer, a_dispatcher);
-            m_clientConnector.SetClientInfo(new ATClientInfo(ATClientType.OtherExport, ATAssemblyInfo.InformationalVersion));
+            m_clientConnector.SetClientInfo(new ATClientInfo(ATClientType.Unknown, ATAssemblyInfo.InformationalVersion));
             m_xPhoneModel = new XPhoneClient(m_clientConnector.Unity);
         }
 
@@ -98,7 +98,7 @@ namespace CALBEREL.Atlas.MsTeams
             Log = a_log;
             ConnectionState = ATConnectionState.NotConnected;
             PresenceState = XPhoneAvailabilityStatus.PresenceUnknown;
-            TelephonyState = USMDataTelephoneState.None;
+            TelephonyState = USMDataTelephoneState.Unknown;
             CreateHandlers();
             InitPatterns();
         }
@@ -152,7 +152,7 @@ namespace CALBEREL.Atlas.MsTeams
         private async Task EvaluateAllStatesAsync()
         {
             XPhoneAvailabilityStatus presenceState = XPhoneAvailabilityStatus.PresenceUnknown;
-            USMDataTelephoneState telephoneState = USMDataTelephoneState.None;
+            USMDataTelephoneState telephoneState = USMDataTelephoneState.Unknown;
             ATConnectionState connectionState = ATConnectionState.NotConnected;
             await EnterSemaphoreAsync(() =>
             {
@@ -161,17 +161,17 @@ namespace CALBEREL.Atlas.MsTeams
                 if (!m_isStarted && !m_isStopPending)
                 {
                     presenceState = XPhoneAvailabilityStatus.PresenceUnknown;
-                    telephoneState = USMDataTelephoneState.None;
+                    telephoneState = USMDataTelephoneState.Unknown;
                     connectionState = ATConnectionState.NotConnected;
                     return Task.CompletedTask;
                 }
 
                 var presenceComponent = m_xPhoneModel.GetComponent<XPComponentPresence>();
                 presenceState = (m_self?.PresenceStatus == null) ? XPhoneAvailabilityStatus.PresenceUnknown : ParseFromXPhonePresenceState(m_self.PresenceStatus.StatusGuid);
-                telephoneState = m_self?.PresenceTelephone ?? USMDataTelephoneState.None;
+                telephoneState = m_self?.PresenceTelephone ?? USMDataTelephoneState.Unknown;
                 // Fallback state: Loading while started, Closing while a stop is in progress,
                 // NotConnected otherwise.
-                connectionState = m_isStarted ? ATConnectionState.Loading : (m_isStopPending ? ATConnectionState.Closing : ATConnectionState.NotConnected);
+                connectionState = m_isStarted ? ATConnectionState.ConnectionPending : (m_isStopPending ? ATConnectionState.Disconnecting : ATConnectionState.NotConnected);
 
                 // Connection state reports the connector's real state only when all these hold:
                 // started and not stopping, online mode, presence component enabled, self presence
@@ -408,7 +408,7 @@ namespace CALBEREL.Atlas.MsTeams
             await EvaluateAllStatesAsync();
         }
 
-        public async Task<(IAUPAppointment a_appointment, bool a_foundMsTeamsPattern, XPhoneAvailabilityStatus a_status)> CreateInATeamsCallAppointmentAsync()
+        public async Task<(IAUPAppointment appointment, bool mobile, XPhoneAvailabilityStatus inCallAppointmentStatus)> CreateInATeamsCallAppointmentAsync()
         {
             Log.LogInfo("Creating InATeamsCall appointment in XPhone...");
             return await EnterSemaphoreAsync(async () =>
@@ -422,13 +422,13 @@ namespace CALBEREL.Atlas.MsTeams
                 {
                     // Preferred choice is an active pattern named "ms teams". When it is used, no
                     // team status text is set, so the pattern's own text applies.
-                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Total, null));
+                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
                     teamsPresence = true;
                     SetupInATeamsCallAppointment(inACallAppointment);
                 }
                 else if (TryGetPattern(out pattern, XPhoneAvailabilityStatus.Busy))
                 {
-                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Total, null));
+                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
                     SetupInATeamsCallAppointment(inACallAppointment, ResX.IdsAppointmentStatusText);
                 }                   
                 else
@@ -454,7 +454,7 @@ namespace CALBEREL.Atlas.MsTeams
             // This origin name is what GetAllInATeamsCallAppointmentsAsync filters on when
             // deleting, so both strings must match.
             a_appointment.OriginName = "MS Teams";
-            a_appointment.Priority = AUPAppointmentPriority.Normal;
+            a_appointment.Priority = AUPAppointmentPriority.Low;
             // The appointment expires after 12 hours, so it does not stay forever if it is never
             // deleted, for example after a crash during a call.
             a_appointment.ValidityPeriod = AUPPeriod.NewPeriod(DateTime.UtcNow + DurationOfAnInATeamsCallAppointment);
@@ -477,7 +477,7 @@ namespace CALBEREL.Atlas.MsTeams
                 if (TryGetPattern(out var pattern, a_status))
                 {
                     Log.LogInfo($"Create new XPhone appointment with pattern {pattern}");
-                    appointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Total, null));
+                    appointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
                 }
                 else
                 {

@@ -113,7 +113,7 @@ namespace CALBEREL.XPhone.Commander
                 // its later use.
                 var actCommanderModel = _model;
 
-                if (actCommanderModel == null || actCommanderModel.ClientProcessState != XPClientProcessState.Running)
+                if (actCommanderModel == null || actCommanderModel.ClientProcessState != XPClientProcessState.Running_EnableBackgroundTasks)
                 {
                     return;
                 }
@@ -125,7 +125,7 @@ namespace CALBEREL.XPhone.Commander
                     return;
                 }
 
-                if ((MailClientHelper.GetDefault() == EnDefaultMailClient.eMailClientOutlook) && XpSyncHelper.IsNotesCAppSyncInstalled())
+                if ((GetDefaultMailClient.Execute() == EnDefaultMailClient.Outlook) && XpSyncHelper.IsNotesCAppSyncInstalled())
                 {
                     return;
                 }
@@ -355,7 +355,7 @@ namespace CALBEREL.XPhone.Commander
                     RegistryAccess.Try_SetValue(Registry.CurrentUser, ImProviderAppRegistryPath, DefaultImProviderAppRegistryValue, "", errMsg => { _logger.WARNING(errMsg); });
                 }
 
-                RegistryAccess.Try_GetValue(Registry.CurrentUser, ImProviderAppRegistryPath, DefaultImProviderAppRegistryValue, x => { defaultImProvider = x; }, errMsg => { _logger.WARNING(errMsg); });
+                RegistryAccess.Try_GetValue<string>(Registry.CurrentUser, ImProviderAppRegistryPath, DefaultImProviderAppRegistryValue, x => { defaultImProvider = x; }, errMsg => { _logger.WARNING(errMsg); });
             }
             catch (Exception ex)
             {
@@ -384,7 +384,7 @@ namespace CALBEREL.XPhone.Commander
                 {
                     RegistryAccess.Try_SetValue(Registry.CurrentUser, ImProviderAppRegistryPath, SavedDefaultImProviderAppRegistryValue, "", errMsg => { _logger.WARNING(errMsg); });
                 }
-                RegistryAccess.Try_GetValue(Registry.CurrentUser, ImProviderAppRegistryPath, SavedDefaultImProviderAppRegistryValue, x => { savedDefaultImProvider = x; }, errMsg => { _logger.WARNING(errMsg); });
+                RegistryAccess.Try_GetValue<string>(Registry.CurrentUser, ImProviderAppRegistryPath, SavedDefaultImProviderAppRegistryValue, x => { savedDefaultImProvider = x; }, errMsg => { _logger.WARNING(errMsg); });
             }
             catch (Exception ex)
             {

@@ -11,8 +11,6 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.XPhone.ClientSync.Calendar;
 using CALBEREL.XPhone.ClientSync.ExternalProcess.Client;
-using CALBEREL.XPhone.Commander.Service.Model;
-using CALBEREL.XPhone.Configuration;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Properties;

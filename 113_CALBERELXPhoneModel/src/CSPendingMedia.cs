@@ -67,7 +67,7 @@ namespace CALBEREL.XPhone.Model
 
                 // The primary pending media refreshes its timestamp on every update, restarting
                 // its timeout window.
-                if (a_status.PendingMedia() != XPCMediaType.None)
+                if (a_status.PendingMedia() != XPCMediaType.Unknown)
                 {
                     m_pendingMedia.AddOrUpdate(key: a_status.PendingMedia(),
                                                addValueFactory: k => now,

@@ -104,7 +104,7 @@ namespace CALBEREL.XPhone.Model
             if (a_monitor)
             {
                 m_observer = ATPropertyObserver.Create();
-                m_observer.RegisterHandler(XPComponentConfiguration.ClientTemplateProperty, OnClientTemplateChanged);
+                m_observer.RegisterHandler<XPComponentConfiguration>(XPComponentConfiguration.ClientTemplateProperty, OnClientTemplateChanged);
             }
         }
 
@@ -122,7 +122,7 @@ namespace CALBEREL.XPhone.Model
                 if (Root != null)
                 {
                     componentConfiguration = Root.GetComponentThrow<XPComponentConfiguration>();
-                    m_observer?.TryAddSource(componentConfiguration, ATPropertyObserver.SourceReference.Global);
+                    m_observer?.TryAddSource(componentConfiguration, ATPropertyObserver.SourceReference.Default);
                 }
 
                 // Only the low nibble of each key is used. The internal-to-dialable value goes to
@@ -246,13 +246,13 @@ namespace CALBEREL.XPhone.Model
                 case XPCallNumberDisplayFormat.Journal:
                 case XPCallNumberDisplayFormat.Team:
                 case XPCallNumberDisplayFormat.ContactCard:
-                    return enumCallNumbers.RComm;
+                    return enumCallNumbers.CN_REDIRECTING;
 
                 case XPCallNumberDisplayFormat.Device:
-                    return enumCallNumbers.SComm;
+                    return enumCallNumbers.CN_REDIRECTION;
 
                 case XPCallNumberDisplayFormat.Forwarding:
-                    return enumCallNumbers.Forward;
+                    return enumCallNumbers.CN_REDIRECTION;
             }
 
             return null;

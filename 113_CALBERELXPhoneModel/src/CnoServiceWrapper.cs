@@ -62,7 +62,7 @@ namespace CALBEREL.XPhone.Model
             return Tuple.Create(dialableNumber, disName, isdnNumber);
         }
 
-        public string DisplayToDisplay(string a_number, enumCallNumberFormat a_format = enumCallNumberFormat.Local)
+        public string DisplayToDisplay(string a_number, enumCallNumberFormat a_format = enumCallNumberFormat.CNFMT_DISPLAY)
              => GetCnoService().DisplayToDisplayFmt(a_number, a_format);
 
         public string AutoStripExtDialPrefix(string a_number, bool a_incomingCall = true)

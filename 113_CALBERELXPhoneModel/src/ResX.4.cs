@@ -1,8 +1,6 @@
 namespace CALBEREL.XPhone.Model
 {
     using System;
-    using CALBEREL.Atlas.Base;
-    using CALBEREL.Atlas.Diagnostics;
     using CALBEREL.Atlas.Resource;
     
     

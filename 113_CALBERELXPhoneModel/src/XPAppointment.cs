@@ -4,7 +4,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.UserService.Appointment;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Attributes;
 using CALBEREL.Atlas.UserPresence.CalendarSync;
 using CALBEREL.Atlas.TPL;
 
@@ -26,7 +25,7 @@ namespace CALBEREL.XPhone.Model
 		/// <summary>
 		/// Strong source references keep observed sources alive until this object is disposed.
 		/// </summary>
-		readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(flags: ATPropertyObserver.SourceReference.Strong);
+		readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong);
 		private bool m_disposed;
 
 		#endregion
@@ -55,13 +54,13 @@ namespace CALBEREL.XPhone.Model
 		{
 			try
 			{
-				XPLog.Appointment.TRACE(() => "Initialize appointment list",ATLogEventType.FunctionCall);
+				XPLog.Appointment.TRACE(() => "Initialize appointment list",ATLogEventType.Auto);
 
 				// When disabled, the client is never initialised. LoadAppointments checks the same
 				// flag, so the list stays empty.
 				if((m_root.ComponentFlags & XPComponentFlags.DisableAppointmentList) != 0)
 				{
-					XPLog.Appointment.TRACE(()=> "Component in model is disabled (DisableAppointmentList)-> appointment list disabled", ATLogEventType.FunctionCall);
+					XPLog.Appointment.TRACE(()=> "Component in model is disabled (DisableAppointmentList)-> appointment list disabled", ATLogEventType.Auto);
 					return;
 				}
 
@@ -69,8 +68,8 @@ namespace CALBEREL.XPhone.Model
 				// 365 are the sources. OR-ing with None adds nothing.
 				var flag =
 					m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ?
-					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseLocalCache :
-					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseOutlook | USMAppointmentClient.InitFlag.UseOffice365;
+					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.SaveOnlyOnServer | USMAppointmentClient.InitFlag.Offline :
+					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.SaveOnlyOnServer | USMAppointmentClient.InitFlag.Online | USMAppointmentClient.InitFlag.Web;
 
 				// The list is loaded once after init, so it reflects the cache even if no change
 				// event follows. Errors are only logged, so awaiting callers never see a failure.
@@ -111,10 +110,10 @@ namespace CALBEREL.XPhone.Model
 		{
 			try
 			{
-				XPLog.Appointment.TRACE(() => "Save appointment list in user.config", ATLogEventType.FunctionCall);
+				XPLog.Appointment.TRACE(() => "Save appointment list in user.config", ATLogEventType.Auto);
 				if ((m_root.ComponentFlags & XPComponentFlags.DisableAppointmentList) != 0)
 				{
-					XPLog.Appointment.TRACE(() => "Component in model is disabled (DisableAppointmentList)-> appointment list disabled", ATLogEventType.FunctionCall);
+					XPLog.Appointment.TRACE(() => "Component in model is disabled (DisableAppointmentList)-> appointment list disabled", ATLogEventType.Auto);
 					return;
 				}
 
@@ -136,7 +135,7 @@ namespace CALBEREL.XPhone.Model
 		{
 			try
 			{
-				XPLog.Appointment.TRACE(()=>"AppointmentClient_OnAppointmentCacheChanged called", ATLogEventType.FunctionCall);
+				XPLog.Appointment.TRACE(()=>"AppointmentClient_OnAppointmentCacheChanged called", ATLogEventType.Auto);
 				// Exceptions are logged here and not passed back into the client that raised the
 				// event.
 				LoadAppointments();
@@ -156,7 +155,7 @@ namespace CALBEREL.XPhone.Model
 		{
 			try
 			{
-			XPLog.Appointment.TRACE(() => String.Format("LoadAppointments: disposed={0}, state={1}", m_disposed, m_root.State), ATLogEventType.FunctionCall);
+			XPLog.Appointment.TRACE(() => String.Format("LoadAppointments: disposed={0}, state={1}", m_disposed, m_root.State), ATLogEventType.Auto);
 			if (m_disposed) return;
 			
 			// Nothing is loaded while the client is terminating.

@@ -8,9 +8,6 @@ namespace CALBEREL.XPhone.Model
 	using System;
 	using CALBEREL.Atlas;
 	using CALBEREL.Atlas.Conference;
-	using CALBEREL.Atlas.Conference.ConferenceDb;
-	using CALBEREL.Atlas.Model.Attributes;
-	using CALBEREL.Atlas.ContactServer;
 	using CALBEREL.Atlas.UserPresence.CalendarSync;
 	using CALBEREL.Atlas.UserService.Appointment;
 	using CALBEREL.Atlas.Model;
@@ -111,13 +108,13 @@ namespace CALBEREL.XPhone.Model
 			if (ConferenceDbGuid.HasValue)
 				Type = XPAppointmentType.Meeting;
 			else
-			if (a_appointment.OriginType == CalendarSyncSource.XPhoneNote)
+			if (a_appointment.OriginType == CalendarSyncSource.Unknown)
 				Type = XPAppointmentType.Notes;
 			else
-			if (a_appointment.OriginType == CalendarSyncSource.OutlookCalendar)
+			if (a_appointment.OriginType == CalendarSyncSource.Outlook)
 				Type = XPAppointmentType.Outlook;
 			else 
-			if (a_appointment.OriginType == CalendarSyncSource.ExchangeOnline)
+			if (a_appointment.OriginType == CalendarSyncSource.Office365)
 				Type = XPAppointmentType.Office365;
 
 		}

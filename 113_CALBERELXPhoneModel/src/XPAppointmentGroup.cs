@@ -3,7 +3,6 @@ namespace CALBEREL.XPhone.Model
 	using System;
 	using System.Globalization;
 	using CALBEREL.Atlas.Model;
-	using CALBEREL.Atlas.Model.Attributes;
 
 	public class XPAppointmentGroup : ATPropertyChangedBase
 	{
@@ -27,7 +26,7 @@ namespace CALBEREL.XPhone.Model
 
 		public string Name
 		{
-			get { return AutoGet<string>(null); }
+			get { return AutoGet<string>(default(string)); }
 			private set { AutoSet(value); }
 		}
 

@@ -50,25 +50,25 @@ namespace CALBEREL.XPhone.Model
 		#region Properties
 
 		/// <see cref="XPCMediaProperty.State"/>
-		public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<XPCMedia>(c => c.State, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<XPCMedia>(c => c.State, true, false);
 
 		/// <see cref="XPCMediaProperty.Description"/>
-		public static readonly ATPropertyInfo DescriptionProperty = ATPropertyInfo.Create<XPCMedia>(c => c.Description, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo DescriptionProperty = ATPropertyInfo.Create<XPCMedia>(c => c.Description, true, false);
 
 		/// <see cref="XPCMediaProperty.NativeDescription"/>
-		public static readonly ATPropertyInfo NativeDescriptionProperty = ATPropertyInfo.Create<XPCMedia>(c => c.NativeDescription, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo NativeDescriptionProperty = ATPropertyInfo.Create<XPCMedia>(c => c.NativeDescription, true, false);
 
 		/// <see cref="XPCMediaProperty.ContactUri"/>
-		public static readonly ATPropertyInfo ContactUriProperty = ATPropertyInfo.Create<XPCMedia>(c => c.ContactUri, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo ContactUriProperty = ATPropertyInfo.Create<XPCMedia>(c => c.ContactUri, true, false);
 
 		/// <see cref="XPCMediaProperty.TimeStarted"/>
-		public static readonly ATPropertyInfo TimeStartedProperty = ATPropertyInfo.Create<XPCMedia>(c => c.TimeStarted, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo TimeStartedProperty = ATPropertyInfo.Create<XPCMedia>(c => c.TimeStarted, true, false);
 
 		/// <see cref="XPCMediaProperty.Status"/>
-		public static readonly ATPropertyInfo StatusProperty = ATPropertyInfo.Create<XPCMedia>(c => c.Status, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo StatusProperty = ATPropertyInfo.Create<XPCMedia>(c => c.Status, true, false);
 
 		/// <see cref="XPCMediaProperty.ContactSearchPending"/>
-		public static readonly ATPropertyInfo IsContactSearchPendingProperty = ATPropertyInfo.Create<XPCMedia>(c => c.IsContactSearchPending, canNotify: true, isReadOnly: false);
+		public static readonly ATPropertyInfo IsContactSearchPendingProperty = ATPropertyInfo.Create<XPCMedia>(c => c.IsContactSearchPending, true, false);
 		#endregion
 
 		public event EventHandler<ATEventArg<Object>> MediaPropertyChanged;
@@ -330,7 +330,7 @@ namespace CALBEREL.XPhone.Model
 				if (xpCall != null)
 				{
 					var call = xpCall.BaseCall;
-					if ( call != null && (call.Flags & enumCallStateFlags.Conference) == 0 )
+					if ( call != null && (call.Flags & enumCallStateFlags.CSA_CONF_MASTER) == 0 )
 					{
 						if (a_disconnect)
 						{

@@ -154,14 +154,14 @@ namespace CALBEREL.XPhone.Model
             // state.
             switch (member.Room.State)
             {
-                case enumConferenceRoomStates.Disconnecting:
+                case enumConferenceRoomStates.CFRS_CLOSING:
                     return XPCMediaState.Disconnecting;
 
-                case enumConferenceRoomStates.RoomChanging:
+                case enumConferenceRoomStates.CFRS_HIDDEN:
                     switch (member.State)
                     {
-                        case enumConferenceMemberStates.Disconnected:
-                        case enumConferenceMemberStates.Removing:
+                        case enumConferenceMemberStates.CFMS_IDLE:
+                        case enumConferenceMemberStates.CFMS_KICKED:
                             break;
 
                         default:
@@ -172,15 +172,14 @@ namespace CALBEREL.XPhone.Model
             }
 
             //preview
-            if (member.IsSelf && member.State == enumConferenceMemberStates.Invited) return XPCMediaState.Offering;
+            if (member.IsSelf && member.State == enumConferenceMemberStates.CFMS_SIGNALLING) return XPCMediaState.Offering;
 
             switch (member.State)
             {
-                case enumConferenceMemberStates.Invited: return XPCMediaState.Prepared;
-                case enumConferenceMemberStates.Removing: return XPCMediaState.Disconnecting;
-                case enumConferenceMemberStates.Disconnected: return XPCMediaState.Disconnected;
-                case enumConferenceMemberStates.Alerting: return XPCMediaState.Notified;
-                case enumConferenceMemberStates.Connected: return XPCMediaState.Connected;
+                case enumConferenceMemberStates.CFMS_SIGNALLING: return XPCMediaState.Prepared;
+                case enumConferenceMemberStates.CFMS_KICKED: return XPCMediaState.Disconnecting;
+                case enumConferenceMemberStates.CFMS_IDLE: return XPCMediaState.Disconnected;
+                case enumConferenceMemberStates.CFMS_CONNECTED: return XPCMediaState.Connected;
             }
 
             return XPCMediaState.Unknown;
@@ -191,14 +190,14 @@ namespace CALBEREL.XPhone.Model
             ATTConferenceMember member = this.Source;
             // While the room is changing, the status is disabled regardless of mute or speaker
             // flags.
-            if (member == null || member.Room.State == enumConferenceRoomStates.RoomChanging) return XPCMediaStatus.Disabled;
+            if (member == null || member.Room.State == enumConferenceRoomStates.CFRS_HIDDEN) return XPCMediaStatus.Disabled;
             // Mute is checked before speaker, so a muted member never shows as speaking.
-            if (member.StateFlags.HasFlag(enumConferenceMemberStateFlags.Muted)) return XPCMediaStatus.Muted;
+            if (member.StateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MUTED)) return XPCMediaStatus.Muted;
             if (member.IsCurrentSpeaker) return XPCMediaStatus.Speaking;
             switch (member.State)
             {
-                case enumConferenceMemberStates.Connected: return XPCMediaStatus.Active;
-                case enumConferenceMemberStates.Removing: return XPCMediaStatus.Hidden;
+                case enumConferenceMemberStates.CFMS_CONNECTED: return XPCMediaStatus.Active;
+                case enumConferenceMemberStates.CFMS_KICKED: return XPCMediaStatus.Hidden;
             }
 
             return XPCMediaStatus.Disabled;
@@ -211,7 +210,7 @@ namespace CALBEREL.XPhone.Model
             if (sender != this.Source) return;
 
             //if self is hidden -> propagate to all others (room)
-            if (this.IsSelf && ((e.ChangedStateFlags & enumConferenceMemberStateFlags.IsHidden) != 0))
+            if (this.IsSelf && ((e.ChangedStateFlags & enumConferenceMemberStateFlags.CFMA_HIDDEN) != 0))
             {
                 // Only the self member's hidden flag is pushed to the rest of the room; other
                 // members take it over and never push it on.
@@ -228,7 +227,7 @@ namespace CALBEREL.XPhone.Model
             if (member == null || sender != member.Room) return;
 
             //only handle state changes
-            if (e.OldState == e.NewState || (((e.OldState | e.NewState) & (enumConferenceRoomStates.Disconnecting | enumConferenceRoomStates.RoomChanging)) == 0)) return;
+            if (e.OldState == e.NewState || (((e.OldState | e.NewState) & (enumConferenceRoomStates.CFRS_CLOSING | enumConferenceRoomStates.CFRS_HIDDEN)) == 0)) return;
             this.FirePropertyChanged(XPCMediaProperty.State, XPCMediaProperty.Status);
         }
 

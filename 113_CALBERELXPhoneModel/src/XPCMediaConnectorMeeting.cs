@@ -8,6 +8,7 @@ using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using static CALBEREL.Atlas.Model.ATPropertyObserver;
+using ATCMeetingMember = CALBEREL.Atlas.ConferenceLib.Client.ATCMeetingMember;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -103,6 +104,26 @@ namespace CALBEREL.XPhone.Model
             return default;
         }
 
+        private object GetProperty(XPCMedia a_media, XPCMediaProperty a_property)
+        {
+            var src = Source;
+            switch (a_property)
+            {
+                case XPCMediaProperty.State:
+                    return GetMediaState();
+                case XPCMediaProperty.Status:
+                    return GetMediaStatus();
+                case XPCMediaProperty.Description:
+                case XPCMediaProperty.NativeDescription:
+                    return src?.DisplayName ?? string.Empty;
+                case XPCMediaProperty.ContactUri:
+                    return ATUri.IsUriValidAndNotEmpty(src?.UserId) ? src.UserId : src?.Member?.UserId;
+                case XPCMediaProperty.NativeCommands:
+                    return ATCommand.EmptyList;
+            }
+            return null;
+        }
+
         #endregion
         #region public properties
 
@@ -116,7 +137,7 @@ namespace CALBEREL.XPhone.Model
                 return XPCMediaState.Disconnected;
 
             // Any known mute state, muted or not, counts as being connected to the audio.
-            if ((src.HasActiveUI == true) || (src.AudioMuteState.IsMuted.HasValue))
+            if ((src.HasActiveUI == true) || (src.AudioMuteState.mutedRequested.HasValue))
                 return XPCMediaState.Connected;
 
             // Our own room member that is not yet connected is offering; others are only prepared.
@@ -134,10 +155,10 @@ namespace CALBEREL.XPhone.Model
                 return XPCMediaStatus.Disabled;
 
             // An unmuted member is active even without an active UI.
-            if ((src.HasActiveUI == true) || (src.AudioMuteState.IsMuted == false))
+            if ((src.HasActiveUI == true) || (src.AudioMuteState.mutedRequested == false))
                 return XPCMediaStatus.Active;
 
-            if (src.AudioMuteState.IsMuted == true)
+            if (src.AudioMuteState.mutedRequested == true)
                 return XPCMediaStatus.Muted;
 
             return XPCMediaStatus.Inactive;
@@ -213,7 +234,7 @@ namespace CALBEREL.XPhone.Model
 
             CmdRemove = new ATCommand(ATCommandId.Delete,
                                    _ => Source.RemoveAsync(),
-            _ => Source is not null && !Member.Flags.IsOrganizer() && (Chat.IsOffline || !Member.Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.ConferenceStart)),
+            _ => Source is not null && !Member.Flags.IsOrganizer() && (Chat.IsOffline || !Member.Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Func_ShowConversation)),
             FinalizeSessionIfLastParticipant,
                                    null,
                                    _ => ResX.Ids_Cmd_ChatMemberRemoveObj,
@@ -289,7 +310,7 @@ namespace CALBEREL.XPhone.Model
         private bool FinalizeSessionIfLastParticipant(IATCommandData cd)
         {
             // Finalizing only applies to multi-user chats whose member is not already removed.
-            if (Source == null || !Source.Session.IsMUC || Source.State == IMChatState.Removed)
+            if (Source == null || !Source.Session.IsMUC || Source.State == IMChatState.Gone)
                 return false;
 
             // ATCommand defines "removeSelf" as an parameter for table view commands

@@ -41,13 +41,13 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         private static readonly IReadOnlyDictionary<enumCallStateFlags, PartyReason> m_convertPartyReason = new Dictionary<enumCallStateFlags, PartyReason>()
         {
-            { enumCallStateFlags.ReasonServiceCallTransfer, PartyReason.RedirectingTransfer },
-            { enumCallStateFlags.ReasonServicePickup, PartyReason.RedirectingPickup },
-            { enumCallStateFlags.ReasonServiceNoUserResponding, PartyReason.RedirectingForward }, {enumCallStateFlags.ReasonServiceCallbackBusy, PartyReason.RedirectingForward },
-            { enumCallStateFlags.ReasonRealtimeAlternateTransfer, PartyReason.RedirectionTransfer },
-            { enumCallStateFlags.ReasonRealtimeAlternatePickUp, PartyReason.RedirectionPickup },
-            { enumCallStateFlags.ReasonRealtimeAlternateRedirectDnd, PartyReason.RedirectionForward },
-            { enumCallStateFlags.ReasonRealtimeAlternateRedirectStationBusy, PartyReason.RedirectionForward }
+            { enumCallStateFlags.CSA_TRANSFERRED, PartyReason.RedirectingTransfer },
+            { enumCallStateFlags.CSA_PICKUPED, PartyReason.RedirectingPickup },
+            { enumCallStateFlags.CSA_FORWARDED, PartyReason.RedirectingForward }, {enumCallStateFlags.CSA_COMPLETION, PartyReason.RedirectingForward },
+            { enumCallStateFlags.CSA_TRANSFERRED2, PartyReason.RedirectionTransfer },
+            { enumCallStateFlags.CSA_PICKUPED2, PartyReason.RedirectionPickup },
+            { enumCallStateFlags.CSA_DONOTDISTURB, PartyReason.RedirectionForward },
+            { enumCallStateFlags.CSA_REDIRECTED2, PartyReason.RedirectionForward }
         };
 
         public enum PartyReason
@@ -69,7 +69,7 @@ namespace CALBEREL.XPhone.Model
 
         //construction/destruction ----------------------------------------------
 
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.UseWeakReference, null, true, true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, true, true);
         private bool m_monitored;
         private bool m_contactSearchPending;
 
@@ -77,7 +77,7 @@ namespace CALBEREL.XPhone.Model
         /// Presence changes of the watched contact rebuild the description, since presence text is
         /// part of it.
         /// </summary>
-        internal XPCMediaParty(PartyReason? a_reason = null, enumCallStateFlags a_nativeReason = enumCallStateFlags.None)
+        internal XPCMediaParty(PartyReason? a_reason = null, enumCallStateFlags a_nativeReason = enumCallStateFlags.CSF_EMPTY)
         {
             // A specific reason derived from the native flags wins over a generic one passed in;
             // with neither, the reason is Unknown.
@@ -103,17 +103,17 @@ namespace CALBEREL.XPhone.Model
         {
             // Service flags are checked before redirect flags; a value having both is treated as a
             // service reason.
-            if ((a_nativeReason & enumCallStateFlags.ServiceMask) != 0)
+            if ((a_nativeReason & enumCallStateFlags.CSA_REASON_MASK) != 0)
             {
                 // A given reason is kept unless it is the generic Redirecting, which the lookup
                 // may refine into forward, pickup or transfer.
                 if (a_reason != null && (a_reason != PartyReason.Redirecting)) return a_reason;
-                if (m_convertPartyReason.TryGetValue(a_nativeReason & enumCallStateFlags.ServiceMask, out PartyReason reason)) return reason;
+                if (m_convertPartyReason.TryGetValue(a_nativeReason & enumCallStateFlags.CSA_REASON_MASK, out PartyReason reason)) return reason;
             }
-            else if ((a_nativeReason & enumCallStateFlags.RedirectMask) != 0)
+            else if ((a_nativeReason & enumCallStateFlags.CSA_REASON2_MASK) != 0)
             {
                 if (a_reason != null && (a_reason != PartyReason.Redirection)) return a_reason;
-                if (m_convertPartyReason.TryGetValue(a_nativeReason & enumCallStateFlags.RedirectMask, out PartyReason reason)) return reason;
+                if (m_convertPartyReason.TryGetValue(a_nativeReason & enumCallStateFlags.CSA_REASON2_MASK, out PartyReason reason)) return reason;
             }
 
             // Null means nothing could be derived, letting the caller fall back to the given

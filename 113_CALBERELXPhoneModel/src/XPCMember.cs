@@ -44,7 +44,7 @@ namespace CALBEREL.XPhone.Model
         {
             m_media = new ATObservableCollection<XPCMedia>(true);
             m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
-            m_contact = new XPCMediaParty(XPCMediaParty.PartyReason.Partner, enumCallStateFlags.None);
+            m_contact = new XPCMediaParty(XPCMediaParty.PartyReason.Partner, enumCallStateFlags.CSF_EMPTY);
             m_compareObjectByReference = new(Object.ReferenceEquals);
             // Ids are unique per process and increasing, and are used in the log text.
             Id = Interlocked.Increment(ref m_nextId);
@@ -183,6 +183,34 @@ namespace CALBEREL.XPhone.Model
         public XPConversation Conversation { get; private set; }
         public bool IsSelf { get; private set; }
 
+        public static readonly ATPropertyInfo SignalingStateProperty = ATPropertyInfo.Create<XPCMember>(m => m.SignalingState);
+
+        /// <summary>Signaling of this member in the conference or meeting room.</summary>
+        [ATSupportPropertyChanged(true)]
+        public XPCSignalingState SignalingState
+        {
+            get { return AutoGet(XPCSignalingState.None); }
+            private set { AutoSet(value); }
+        }
+
+        /// <summary>
+        /// Pending marks an invited member; Confirmed raises it to the Default level; Ready is set
+        /// on top of it and Default takes Ready back.
+        /// </summary>
+        internal void RaiseSignalingState(XPCSignalingState a_state, object a_source)
+        {
+            var state = SignalingState;
+            switch (a_state)
+            {
+                case XPCSignalingState.Pending: state = (state & ~XPCSignalingState.Confirmed) | XPCSignalingState.Pending; break;
+                case XPCSignalingState.Confirmed: state = (state & ~(XPCSignalingState.Pending | XPCSignalingState.Mask)) | XPCSignalingState.Confirmed | XPCSignalingState.Default; break;
+                case XPCSignalingState.Ready: state |= XPCSignalingState.Ready; break;
+                default: state = (state & ~(XPCSignalingState.Ready | XPCSignalingState.Mask)) | (a_state & XPCSignalingState.Mask); break;
+            }
+            if (state != SignalingState) XPLog.Conversation.INFO("{0}: SignalingState {1} by {2}", this, state, a_source);
+            SignalingState = state;
+        }
+
         [ATSupportPropertyChanged(true)]
         public bool IsInternal
         {
@@ -239,7 +267,7 @@ namespace CALBEREL.XPhone.Model
             }
 
             // Sonderfälle entfernen
-            clearFlags &= ~(XPCMemberFlags.InitialContactSelection | XPCMemberFlags.OrganizerSet);
+            clearFlags &= ~(XPCMemberFlags.InitialContactSelection | XPCMemberFlags.Empty);
 
             // Flags setzen und löschen
             XPCMemberFlags mergedFlags = (origFlags | newFlags) & ~clearFlags;
@@ -278,7 +306,7 @@ namespace CALBEREL.XPhone.Model
                     return false;
                 }
 
-                if (uriOld.Kind == ATUri.UriKind.XmppId)
+                if (uriOld.Kind == ATUri.UriKind.XMPP)
                 {
                     // Es ist nur ein Update von XmppId auf Tel gestattet, wenn die KA-UserGuid korrekt ist!
                     if (a_uri.Kind != ATUri.UriKind.Tel) return false;
@@ -288,7 +316,7 @@ namespace CALBEREL.XPhone.Model
                     {
                         // Fehlerauswertung ist hier keine gute idee.
                         // Die Information der Rufnummer kann z.B. kurzzeitig im LDAP nicht gepflegt sein.
-                        var res = root.Main.ConvertUserUri(uriOld, ATUri.UriKind.Tel, remote: false, kaCheck: false, wait: TimeSpan.Zero);
+                        var res = root.Main.ConvertUserUri(uriOld, ATUri.UriKind.Tel, false, false, TimeSpan.Zero);
                         if (!res.Item1 || !Object.Equals(res.Item2, a_uri)) return false;
                     }
                 }
@@ -318,7 +346,7 @@ namespace CALBEREL.XPhone.Model
             ATUri uri = Uri;
             if (ATUri.IsUriValidAndNotEmpty(uri, a_kind, true))
             {
-                if (a_kind != ATUri.UriKind.XmppId || !a_toXmppAccount)
+                if (a_kind != ATUri.UriKind.XMPP || !a_toXmppAccount)
                 {
                     return uri;
                 }
@@ -326,10 +354,10 @@ namespace CALBEREL.XPhone.Model
 
             XPhoneClient root = FindRoot(false);
             if (root == null) return ATUri.Empty;
-            var res = root.Main.ConvertUserUri(uri, a_kind, remote: false, a_toXmppAccount, wait: a_timeout);
+            var res = root.Main.ConvertUserUri(uri, a_kind, false, a_toXmppAccount, a_timeout);
             if (res.Item1) return res.Item2;
 
-            if (a_kind == ATUri.UriKind.XmppId)
+            if (a_kind == ATUri.UriKind.XMPP)
             {
                 XPContact contact = Contact;
                 if (contact?.IsValidForXmpp == true)
@@ -356,7 +384,7 @@ namespace CALBEREL.XPhone.Model
             ATUri uri = Uri;
             if (ATUri.IsUriValidAndNotEmpty(uri, a_kind, true))
             {
-                if (a_kind != ATUri.UriKind.XmppId || !a_toXmppAccount)
+                if (a_kind != ATUri.UriKind.XMPP || !a_toXmppAccount)
                 {
                     return uri;
                 }
@@ -364,7 +392,7 @@ namespace CALBEREL.XPhone.Model
 
             XPhoneClient root = FindRoot(false);
             if (root == null) return ATUri.Empty;
-            var res = await root.Main.ConvertUserUriAsync(uri, a_kind, remote: true, a_toXmppAccount)
+            var res = await root.Main.ConvertUserUriAsync(uri, a_kind, true, a_toXmppAccount)
                 .ContinueWithThreadPool();
             if (res.Item1)
             {
@@ -375,7 +403,7 @@ namespace CALBEREL.XPhone.Model
                 return res.Item2;
             }
 
-            if (a_kind == ATUri.UriKind.XmppId)
+            if (a_kind == ATUri.UriKind.XMPP)
             {
                 XPContact contact = Contact;
                 if (contact?.IsValidForXmpp == true)
@@ -408,7 +436,7 @@ namespace CALBEREL.XPhone.Model
             if (a_contactSelection)
                 journal?.SelectPartnerContact(this, a_contact);
             else
-                journal?.SelectPartnerContact(this, null, reset:true);
+                journal?.SelectPartnerContact(this, null, true);
 
             m_contact.SetContact(a_contact);
             IsExternal = Contact?.UserServiceStatus.HasFlag(USMUserStatusFlags.ExternalUser) == true;
@@ -452,7 +480,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // This assignment also fills the out call, so callers get the call even when the
                 // journal check fails. a_call stays null if an earlier condition fails.
-                if ((a_call = this.FindMediaSource<XPCall>()) != null && a_call.State != ATTCall.enumCallStates.Idle)
+                if ((a_call = this.FindMediaSource<XPCall>()) != null && a_call.State != enumCallStates.CS_IDLE)
                 {
                     return a_journal?.CanSelectPartnerContact == true;
                 }
@@ -565,7 +593,7 @@ namespace CALBEREL.XPhone.Model
             }
             else
             {
-                return contacts.CreateContactCardModel(a_party.Contact, loadData: a_loadData);
+                return contacts.CreateContactCardModel(a_party.Contact, a_loadData: a_loadData);
             }
         }
 
@@ -1126,7 +1154,7 @@ namespace CALBEREL.XPhone.Model
                     await video.RemoveMemberAsync().ContinueWithThreadPool();
                     return;
                 }
-                else if (Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.ChangeMember) && 
+                else if (Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Func_RemoveConversationMember) && 
                          (Conversation.MediaFlags & XPCMediaFlags.ActiveTypeMask) != 0)
                 {
                     if (IsSelf)
@@ -1135,7 +1163,7 @@ namespace CALBEREL.XPhone.Model
                         Conversation.CloseBySelfPending = true;
                     }
 
-                    ATUri uri = await TryGetUriAsync(ATUri.UriKind.XmppId).ContinueWithThreadPool();
+                    ATUri uri = await TryGetUriAsync(ATUri.UriKind.XMPP).ContinueWithThreadPool();
                     var conf = FindMediaSource<ATTConferenceMember>();
                     await Conversation.Manager.ConversationManager.Interface
                         .RemoveConversationMemberAsync(Conversation.ConversationId, null, uri, conf?.Guid)
@@ -1191,17 +1219,17 @@ namespace CALBEREL.XPhone.Model
                     // Otherwise the moderator is written into the chat session tag.
                     if (Conversation.ConferenceRoom != null || (chat != null && chat.IsOffline == false))
                     {
-                        if (Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.RoleChange) == false)
+                        if (Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Func_SetConversationMemberRole) == false)
                             throw new NotImplementedException();
 
-                        await Conversation.Manager.ConversationManager.Interface.SetConversationMemberRoleAsync(Conversation.ConversationId, Uri, ATCConversationMemberRole.Admin).ContinueWithThreadPool();
+                        await Conversation.Manager.ConversationManager.Interface.SetConversationMemberRoleAsync(Conversation.ConversationId, Uri, ATCConversationMemberRole.Moderator).ContinueWithThreadPool();
                     }
                     else
                     {
                         if (chat == null) chat = await Conversation.GetOrCreateChatAsync().ContinueWithThreadPool();
                         ATCChatSessionTag tag = Conversation.GetIMSessionTag(IMChannels.Chat, chat.Tag as ATCChatSessionTag);
                         var res = await Conversation.Manager.Root.Main.ConvertUserUriAsync(
-                            Uri, ATUri.UriKind.XmppId, remote: true, false).ContinueWithThreadPool();
+                            Uri, ATUri.UriKind.XMPP, true, false).ContinueWithThreadPool();
                         ATUri uriXmpp = res.Item2;
                         if (tag.AddModerator(uriXmpp))
                         {
@@ -1271,10 +1299,10 @@ namespace CALBEREL.XPhone.Model
                     // When the party has no Tel uri, the contact's user-guid uri is tried. Any Tel
                     // result forces the update past the SetUri downgrade guard.
                     if (!ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Tel, true))
-                        uri = contact.GetUserGuidUri(contact.Uri, remote:false, kaCheck:false);
+                        uri = contact.GetUserGuidUri(contact.Uri, false, false);
                     if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Tel, true))
                         force = true;
-                    if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Open, true))
+                    if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Unknown, true))
                     {
                         SetUri(uri, force);
                         return;
@@ -1299,7 +1327,7 @@ namespace CALBEREL.XPhone.Model
                 if (call != null)
                 {
                     var c = call.BaseCall;
-                    if (c != null) return !c.Flags.HasFlag(enumCallStateFlags.External);
+                    if (c != null) return !c.Flags.HasFlag(enumCallStateFlags.CSA_EXTERNAL);
                 }
                 else
                 {
@@ -1334,7 +1362,7 @@ namespace CALBEREL.XPhone.Model
                 if (party == null || party.Number != conference.CallerFromNumber)
                 {
                     m_contact.NumberParty = new T2(
-                        enumCallNumbers.From, conference.CallerFromNumber, conference.Name, enumCallStateFlags.None);
+                        enumCallNumbers.CN_LINE, conference.CallerFromNumber, conference.Name, enumCallStateFlags.CSF_EMPTY);
                 }
 
                 UpdateMediaParty(conferenceMedia, ConnectedMediaParty, null, p =>
@@ -1375,7 +1403,7 @@ namespace CALBEREL.XPhone.Model
 
                 if (partyConnected != null)
                 {
-                    UpdateMediaParty(callMedia, ConnectedMediaParty, new XPCMediaParty(XPCMediaParty.PartyReason.Connected, enumCallStateFlags.None)
+                    UpdateMediaParty(callMedia, ConnectedMediaParty, new XPCMediaParty(XPCMediaParty.PartyReason.Connected, enumCallStateFlags.CSF_EMPTY)
                     {
                         ContactUri = T2.ToUri(partyConnected),
                         Description = T2.GetDisplayName(partyConnected, n => FindRoot(false)?.GetComponent<XPComponentTelephony>()?.NumberFormat.FormatDisplayNumber(n)),
@@ -1589,8 +1617,8 @@ namespace CALBEREL.XPhone.Model
                     if (chat != null && !chat.IsOffline && !chat.IsClosed && chat.LocalState.IsNotDisabledOrGone())
                     {
                         memberFlags |= XPCMediaFlags.ChatActive;
-                        if (chat.LocalState > IMChatState.Offering) memberFlags |= XPCMediaFlags.ChatConnected;
-                        if (chat.LocalState == IMChatState.Offering) memberFlags |= XPCMediaFlags.ChatOffering;
+                        if (chat.LocalState > IMChatState.Starting) memberFlags |= XPCMediaFlags.ChatConnected;
+                        if (chat.LocalState == IMChatState.Starting) memberFlags |= XPCMediaFlags.ChatOffering;
                     }
                 }
                 if (memberFlags.HasFlag(XPCMediaFlags.Speech))
@@ -1761,7 +1789,7 @@ namespace CALBEREL.XPhone.Model
                 // The partner party must never come through here, because its uri changes need the
                 // conversation check in StartContactSearch.
                 XPLog.Conversation.ASSERT("UpdateMediaParty should not be used for party of type 'Partner'. Look at code for UriChange in StartContactSearch.",
-                    null, condition: a_value.Reason != XPCMediaParty.PartyReason.Partner);
+                    null, a_value.Reason != XPCMediaParty.PartyReason.Partner);
 
                 try
                 {
@@ -1939,7 +1967,7 @@ namespace CALBEREL.XPhone.Model
                         {
                             flags |= XPCMemberFlags.Organizer;
                         }
-                        else if (tel.State != enumConferenceMemberStates.Unknown &&
+                        else if (tel.State != enumConferenceMemberStates.CFMS_UNKNOWN &&
                             tel.IsModerator)
                         {
                             flags |= XPCMemberFlags.Moderator;
@@ -2059,7 +2087,7 @@ namespace CALBEREL.XPhone.Model
                 .OrderBy(x => x.Type.GetMediaTypeSearchOrder())
                 .Select(x => x.ContactUri)
                 .FirstOrDefault(
-                u => ATUri.IsUriValidAndNotEmpty(u, ATUri.UriKind.Open, true));
+                u => ATUri.IsUriValidAndNotEmpty(u, ATUri.UriKind.Unknown, true));
         }
         /// <summary>
         /// These are extra search uris from all media in search order. Kinds outside
@@ -2075,7 +2103,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     foreach (var uri in list)
                     {
-                        if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Open, true)) 
+                        if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Unknown, true)) 
                             data.Value.Add(Tuple.Create(media, uri, !m_primarySearchUri.Contains(uri.SchemeKind)));
                     }
                 }
@@ -2182,7 +2210,7 @@ namespace CALBEREL.XPhone.Model
                     if (contact.IsTemporary() && root != null)
                     {
                         ATUri originDN = contact.BaseContact.OriginalDistinguishedNameUri();
-                        if (ATUri.IsUriValidAndNotEmpty(originDN, ATUri.UriKind.Open, true))
+                        if (ATUri.IsUriValidAndNotEmpty(originDN, ATUri.UriKind.Unknown, true))
                         {
                             XPComponentContacts comp = root.GetComponentThrow<XPComponentContacts>();
                             XPContact originContact = await comp
@@ -2202,7 +2230,7 @@ namespace CALBEREL.XPhone.Model
                     if (!contact.IsTemporary())
                     {
                         XPLog.Conversation.INFO("{0}[{1}]: Search uri {2} skipped, existing contact is valid match: {3} / {4}", this, a_callerName, uri, a_party, contact);
-                        if (contactSelection) root.GetComponent<XPComponentJournal>()?.SelectPartnerContact(this, null, reset: false);
+                        if (contactSelection) root.GetComponent<XPComponentJournal>()?.SelectPartnerContact(this, null, false);
                         return true;
                     }
                 }
@@ -2266,7 +2294,7 @@ namespace CALBEREL.XPhone.Model
 
                     // Offlinekontakt extern überschreiben
                     XPContact old = a_party.Contact;
-                    if (contact == null && (uri.Kind == ATUri.UriKind.DN || a_secondarySearch))
+                    if (contact == null && (uri.Kind == ATUri.UriKind.VDir || a_secondarySearch))
                     {
                         // Abbruch
                     }
@@ -2347,7 +2375,7 @@ namespace CALBEREL.XPhone.Model
             {
                 foreach (var it in a_searchData)
                 {
-                    if (it != null && ATUri.IsUriValidAndNotEmpty(it.Item1, ATUri.UriKind.Open, true))
+                    if (it != null && ATUri.IsUriValidAndNotEmpty(it.Item1, ATUri.UriKind.Unknown, true))
                     {
                         var res = await StartContactSearch(null, m_contact, 
                             () => it.Item1, 
@@ -2379,7 +2407,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     foreach (var it in uris)
                     {
-                        if (it != null && ATUri.IsUriValidAndNotEmpty(it.Item2, ATUri.UriKind.Open, true))
+                        if (it != null && ATUri.IsUriValidAndNotEmpty(it.Item2, ATUri.UriKind.Unknown, true))
                         {
                             res = await StartContactSearch(it.Item1, m_contact, 
                                 () => it.Item2, 
@@ -2426,10 +2454,10 @@ namespace CALBEREL.XPhone.Model
                 if (contact != null)
                 {
                     VDCContact baseContact = contact.BaseContact;
-                    if (baseContact != null && baseContact.AdapterRef.Provider == VDCProvider.AD && 
+                    if (baseContact != null && baseContact.AdapterRef.Provider == VDCProvider.VDir && 
                         !string.IsNullOrEmpty(baseContact.OriginalDistinguishedName))
                     {
-                        infoList.Value.Add(Tuple.Create(new ATUri(baseContact.OriginalDistinguishedName, ATUri.UriKind.DN), true));
+                        infoList.Value.Add(Tuple.Create(new ATUri(baseContact.OriginalDistinguishedName, ATUri.UriKind.VDir), true));
                     }
                     if (contact.SearchData != null)
                     {
@@ -2457,10 +2485,10 @@ namespace CALBEREL.XPhone.Model
             {
                 if (Conversation == null) return;
                 var uri = Uri;
-                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Open, true) && uri.Kind != ATUri.UriKind.Tel)
+                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Unknown, true) && uri.Kind != ATUri.UriKind.Tel)
                 {
                     var res = await Conversation.Manager.Root.Main.ConvertUserUriAsync(
-                        uri, ATUri.UriKind.Tel, remote: true, false)
+                        uri, ATUri.UriKind.Tel, true, false)
                         .ContinueWithThreadPool();
                     if (res.Item1) SetUri(res.Item2, a_validateCurrentValue:uri);
                 }
@@ -2545,10 +2573,10 @@ namespace CALBEREL.XPhone.Model
 
         private static readonly HashSet<ATUri.UriKind> m_primarySearchUri = new HashSet<ATUri.UriKind>
         {
-            ATUri.UriKind.Mail,
+            ATUri.UriKind.Mailto,
             ATUri.UriKind.UserGuid,
             ATUri.UriKind.Sip,
-            ATUri.UriKind.XmppId
+            ATUri.UriKind.XMPP
         };
 
         /// <summary>

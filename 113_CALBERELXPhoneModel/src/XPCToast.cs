@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Model.Extensions;
 
 namespace CALBEREL.XPhone.Model

@@ -11,7 +11,6 @@ using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Telephony;
-using CALBEREL.Atlas.Telephony.Plugins;
 using CALBEREL.XPhone.Model.Extensions;
 using PartyReason    = CALBEREL.XPhone.Model.XPCMediaParty.PartyReason;
 
@@ -112,7 +111,7 @@ namespace CALBEREL.XPhone.Model
             get
             {
                 // ReSharper disable once ConstantConditionalAccessQualifier, PossibleNullReferenceException
-                return BaseCall?.TimeStarted.ConvertTimeFromUtc(Component.Root.LocalTimeZone) ?? DateTime.Today;
+                return BaseCall != null ? ATCSServices.ConvertTimeFromUtc(BaseCall.TimeStarted, Component.Root.LocalTimeZone) : DateTime.Today;
             }
         }
 
@@ -121,7 +120,7 @@ namespace CALBEREL.XPhone.Model
             get
             {
                 // ReSharper disable once ConstantConditionalAccessQualifier, PossibleNullReferenceException
-                return BaseCall?.TimeFinished.ConvertTimeFromUtc(Component.Root.LocalTimeZone) ?? DateTime.MinValue;
+                return BaseCall != null ? ATCSServices.ConvertTimeFromUtc(BaseCall.TimeFinished, Component.Root.LocalTimeZone) : DateTime.MinValue;
             }
         }
 
@@ -157,6 +156,14 @@ namespace CALBEREL.XPhone.Model
                 // ReSharper disable once PossibleNullReferenceException
                 return BaseCall?.Guid;
             }
+        }
+
+        /// <summary>True when the partner of this call is the device a conversation status reports.</summary>
+        internal bool MatchSessionStatus(CALBEREL.Atlas.Conference.ATCConversationSessionStatus a_status)
+        {
+            if (a_status == null || string.IsNullOrEmpty(a_status.DeviceAddress)) return false;
+            var number = GetDialedOrPartnerNumber(true);
+            return !ATTCallNumber.IsNullOrEmpty(number) && number.Equals(a_status.DeviceAddress);
         }
 
         /// <summary>
@@ -230,7 +237,7 @@ namespace CALBEREL.XPhone.Model
 
             return a_call == null
                 ? $"XPCall({Id}): detached"
-                : a_call.Flags.HasFlag(enumCallStateFlags.Incoming)
+                : a_call.Flags.HasFlag(enumCallStateFlags.CSA_INCALL)
                     ? $"XPCall({Id}): PartnerNumber={PartnerNumber}, Started={TimeStarted}, State=IN-{State}, CallID={CallID}, Device={Device}"
                     : $"XPCall({Id}): PartnerNumber={PartnerNumber}, DialedNumber={DialedNumber}, Started={TimeStarted}, State=OUT-{State}, CallID={CallID}, IsAssisted={IsAssisted}, Device={Device}, AgentOND={AgentONDCall?.Item2}";
         }
@@ -332,7 +339,7 @@ namespace CALBEREL.XPhone.Model
         
             if (a_existing != null && a_existing.Number == a_partnerNumber) return a_existing;
         
-            return new ATTCallParty(enumCallNumbers.ConnectedNumber, a_partnerNumber);
+            return new ATTCallParty(enumCallNumbers.CN_PARTNER, a_partnerNumber, null, enumCallStateFlags.CSF_EMPTY);
         }
         
         internal ATTCallParty GetConnectedParty(ATTCallParty a_existing = null)
@@ -346,7 +353,7 @@ namespace CALBEREL.XPhone.Model
         
             if (a_existing != null && a_existing.Number == a_connectedNumber) return a_existing;
         
-            return new ATTCallParty(enumCallNumbers.ConnectedNumber, a_connectedNumber);
+            return new ATTCallParty(enumCallNumbers.CN_PARTNER, a_connectedNumber, null, enumCallStateFlags.CSF_EMPTY);
         }
 
         [ATSupportPropertyChanged(true)]
@@ -376,7 +383,7 @@ namespace CALBEREL.XPhone.Model
 
                 if (a_call != null && !ReferenceEquals(a_call, BaseCallFromAgentOND))
                 {
-                    OnCallChange(a_call, a_call.State, a_call.State, a_call.Flags, a_call.Flags, enumCallChange.GeneralInfo, enumCallNumbers.All, enumCallInfo.AgentInformation);
+                    OnCallChange(a_call, a_call.State, a_call.State, a_call.Flags, a_call.Flags, enumCallChange.CC_ALL_MASK, enumCallNumbers.CN_ALL_MASK, enumCallInfo.CALLINFO_CALLDATA);
                 }
             }
         }
@@ -406,31 +413,31 @@ namespace CALBEREL.XPhone.Model
 
             var a_fireProperty_lazy = new Lazy<HashSet<XPCMediaProperty>>();
 
-            if ((a_nCallChange & (enumCallChange.CallState | enumCallChange.CallState2)) != 0)
+            if ((a_nCallChange & (enumCallChange.CC_STATE | enumCallChange.CC_ATTRIBUTES)) != 0)
             {
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.State);
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.Status);
             }
 
-            if ((a_nChangedInfos & enumCallInfo.AgentInformation) != 0)
+            if ((a_nChangedInfos & enumCallInfo.CALLINFO_CALLDATA) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.Description);
 
-            if ((a_nChangedInfos & enumCallInfo.TimeStarted) != 0)
+            if ((a_nChangedInfos & enumCallInfo.CALLINFO_TIME_STARTED) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.TimeStarted);
 
-            if ((a_nChangedNumbers & enumCallNumbers.CalledNumber) != 0
-             || (a_nChangedInfos   & enumCallInfo.PartnerPartyInformation) != 0)
+            if ((a_nChangedNumbers & enumCallNumbers.CN_PARTNER) != 0
+             || (a_nChangedInfos   & enumCallInfo.CALLINFO_PARTNER_NAME) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.CalledParty);
 
-            if ((a_nChangedNumbers & enumCallNumbers.RedirectingNumber) != 0
-             || (a_nChangedInfos   & enumCallInfo.RedirectingInformation) != 0)
+            if ((a_nChangedNumbers & enumCallNumbers.CN_REDIRECTING) != 0
+             || (a_nChangedInfos   & enumCallInfo.CALLINFO_REDIRECTING_NAME) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.RedirectingParty);
 
-            if ((a_nChangedNumbers & enumCallNumbers.RedirectionNumber) != 0
-             || (a_nChangedInfos   & enumCallInfo.RedirectionInformation) != 0)
+            if ((a_nChangedNumbers & enumCallNumbers.CN_REDIRECTION) != 0
+             || (a_nChangedInfos   & enumCallInfo.CALLINFO_REDIRECTION_NAME) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.RedirectionParty);
 
-            if ((a_nChangedInfos   & enumCallInfo.WaitingCallState) != 0)
+            if ((a_nChangedInfos   & enumCallInfo.CALLINFO_PARTNER_CALLS) != 0)
                 a_fireProperty_lazy.Value.Add(XPCMediaProperty.PartnerWaitingParty);
 
             FirePropertyChanged(a_fireProperty_lazy);
@@ -438,7 +445,7 @@ namespace CALBEREL.XPhone.Model
             // Numbers are refreshed when the connected number changes or on the transition into
             // Connected, for example Dialing to Connected. Connected to Connected does not count.
             // CallHistory is raised in either branch, but only if something changed.
-            if ((a_nChangedNumbers & enumCallNumbers.ConnectedNumber) != 0 || (a_nNewState == enumCallStates.Connected && a_nOldState != enumCallStates.Connected))
+            if ((a_nChangedNumbers & enumCallNumbers.CN_PARTNER) != 0 || (a_nNewState == enumCallStates.CS_CONNECTED && a_nOldState != enumCallStates.CS_CONNECTED))
             {
                 UpdatePartnerAndConnectedNumber(true);
                 FirePropertyChanged(XPCMediaProperty.CallHistory);
@@ -463,11 +470,11 @@ namespace CALBEREL.XPhone.Model
 
             // Use another device if the actual device 
             // does not seem to handle this call
-            if ((a_nChangedInfos & enumCallInfo.FmcDeviceInfo) != 0 && Device.IsAnyDevice())
+            if ((a_nChangedInfos & enumCallInfo.CALLINFO_ROUTING) != 0 && Device.IsAnyDevice())
             {
-                var a_fmcDeviceType = BaseCall.CallData?.FmcDeviceType ?? Atlas.Telephony.Fmc.ATTFmcDeviceTypes.None;
+                var a_fmcDeviceType = BaseCall.CallData?.FmcDeviceType ?? Atlas.Telephony.Fmc.ATTFmcDeviceTypes.EMPTY;
 
-                if (a_fmcDeviceType != Atlas.Telephony.Fmc.ATTFmcDeviceTypes.None)
+                if (a_fmcDeviceType != Atlas.Telephony.Fmc.ATTFmcDeviceTypes.EMPTY)
                 {
                     IXPDevice a_suitableDevice = Component.Devices.FirstOrDefault(d => d is XPDevice a_d && a_d.FmcDevice?.Item1 == a_fmcDeviceType);
 
@@ -523,7 +530,7 @@ namespace CALBEREL.XPhone.Model
                     if (a_callFromAgentOnd == null) break;
 
                     {
-                        var a_calledParty = a_callFromAgentOnd.CallParty(enumCallNumbers.CalledNumber);
+                        var a_calledParty = a_callFromAgentOnd.CallParty(enumCallNumbers.CN_PARTNER);
 
                         // No called party is shown when it is our own line's address number.
                         if (a_calledParty == null || ATTCallNumber.IsNullOrEmpty(a_calledParty.Number) || a_callFromAgentOnd.Line.AddressNumber == a_calledParty.Number)
@@ -541,7 +548,7 @@ namespace CALBEREL.XPhone.Model
                     if (a_callFromAgentOnd == null) break;
 
                     {
-                        var a_redirectingParty = a_callFromAgentOnd.CallParty(enumCallNumbers.RedirectingNumber);
+                        var a_redirectingParty = a_callFromAgentOnd.CallParty(enumCallNumbers.CN_REDIRECTING);
 
                         if (a_redirectingParty == null || ATTCallNumber.IsNullOrEmpty(a_redirectingParty.Number))
                             break;
@@ -558,7 +565,7 @@ namespace CALBEREL.XPhone.Model
                     if (a_callFromAgentOnd == null) break;
 
                     {
-                        var a_redirectionParty = a_callFromAgentOnd.CallParty(enumCallNumbers.RedirectionNumber);
+                        var a_redirectionParty = a_callFromAgentOnd.CallParty(enumCallNumbers.CN_REDIRECTION);
 
                         if (a_redirectionParty == null || ATTCallNumber.IsNullOrEmpty(a_redirectionParty.Number))
                             break;
@@ -574,7 +581,7 @@ namespace CALBEREL.XPhone.Model
                 case XPCMediaProperty.PartnerWaitingParty:
                     if (a_call == null) break;
 
-                    if (a_call.HasInfos(enumCallInfo.WaitingCallState))
+                    if (a_call.HasInfos(enumCallInfo.CALLINFO_PARTNER_CALLS))
                     {
                         // Prefer call on hold, use any as fallback
                         try
@@ -585,8 +592,8 @@ namespace CALBEREL.XPhone.Model
                             // A call on hold is preferred; otherwise the first partner call is
                             // used. A failure while reading partner calls is logged and yields
                             // null.
-                            var a_partnerCall = a_partnerCalls.FirstOrDefault(c => c.State == enumCallStates.OnHold) ?? a_partnerCalls.First();
-                            var a_waitingParty = new ATTCallParty(enumCallNumbers.ConnectedNumber, a_partnerCall.PartnerNumber, state: enumCallStateFlags.InboundBlindTransferLocked);
+                            var a_partnerCall = a_partnerCalls.FirstOrDefault(c => c.State == enumCallStates.CS_ONHOLD) ?? a_partnerCalls.First();
+                            var a_waitingParty = new ATTCallParty(enumCallNumbers.CN_PARTNER, a_partnerCall.PartnerNumber, null, enumCallStateFlags.CSA_TRANSFERRED);
 
                             return new XPCMediaParty(PartyReason.PartnerCall, 0)
                             {
@@ -624,29 +631,29 @@ namespace CALBEREL.XPhone.Model
 
             switch(a_call.State)
             {
-                case enumCallStates.Disconnected:
+                case enumCallStates.CS_IDLED:
                     return XPCMediaState.Disconnected;
 
-                case enumCallStates.Disconnecting:
+                case enumCallStates.CS_IDLEC:
                     return XPCMediaState.Disconnecting;
 
-                case enumCallStates.OnHold:
+                case enumCallStates.CS_ONHOLD:
                     return XPCMediaState.OnHold;
 
-                case enumCallStates.Offering:
+                case enumCallStates.CS_SIGNALLING:
                     return XPCMediaState.Offering;
 
-                case enumCallStates.Failed:
+                case enumCallStates.CS_BUSY:
                     return XPCMediaState.Failed;
 
-                case enumCallStates.Dialing:
+                case enumCallStates.CS_DIALING:
                     // Dialing with the Notified flag is shown as Notified; plain Dialing is shown
                     // as Connecting.
-                    if(a_call.HasFlags(enumCallStateFlags.Notified))
+                    if(a_call.HasFlags(enumCallStateFlags.CSA_RINGBACK))
                         return XPCMediaState.Notified;
                     return XPCMediaState.Connecting;
 
-                case enumCallStates.Connected:
+                case enumCallStates.CS_CONNECTED:
                     return XPCMediaState.Connected;
 
                 default:
@@ -661,12 +668,12 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_call.State)
             {
-                case enumCallStates.Connected:
+                case enumCallStates.CS_CONNECTED:
                     return XPCMediaStatus.Active;
 
-                case enumCallStates.Disconnected:
-                case enumCallStates.Busy:
-                case enumCallStates.Disconnecting:
+                case enumCallStates.CS_IDLED:
+                case enumCallStates.CS_BUSY:
+                case enumCallStates.CS_IDLEC:
                     return XPCMediaStatus.Disabled;
                 
                 default:
@@ -683,39 +690,39 @@ namespace CALBEREL.XPhone.Model
         )
         {
             // No support in states
-            if ((a_state & (enumCallStates.Disconnected | enumCallStates.Busy | enumCallStates.Disconnecting)) != 0)
-                return enumCallStateFlags2.None;
+            if ((a_state & (enumCallStates.CS_IDLED | enumCallStates.CS_BUSY | enumCallStates.CS_IDLEC)) != 0)
+                return enumCallStateFlags2.CSA2_EMPTY;
 
             // Connected or on hold with at least one assistance flag
-            if ((a_state & (enumCallStates.Connected | enumCallStates.OnHold)) != 0 && ((enumCallStateFlags2.ConsultationTransferControl | enumCallStateFlags2.ConsultationControl | enumCallStateFlags2.BlindCallOversendControl | enumCallStateFlags2.CallReroutingControl | enumCallStateFlags2.CallInterceptControl | enumCallStateFlags2.OnHoldCall | enumCallStateFlags2.ConferenceCall | enumCallStateFlags2.ConsultationCall) & a_flags) != 0)
-                return enumCallStateFlags2.OnHoldCall;
+            if ((a_state & (enumCallStates.CS_CONNECTED | enumCallStates.CS_ONHOLD)) != 0 && ((enumCallStateFlags2.CSA2_ASSISTED_MASK | enumCallStateFlags2.CSA2_ASSISTED_RINGBACK | enumCallStateFlags2.CSA2_ASSISTED_DELIVERED | enumCallStateFlags2.CSA2_ASSISTED_PENDING | enumCallStateFlags2.CSA2_ASSISTED_INITIATED | enumCallStateFlags2.CSA2_LOCAL_CONNECT_PENDING | enumCallStateFlags2.CSA2_ASSISTED_INTERCONNECTED | enumCallStateFlags2.CSA2_ASSISTED_CONNECTED) & a_flags) != 0)
+                return enumCallStateFlags2.CSA2_LOCAL_CONNECT_PENDING;
 
             // Hold
-            if (a_flags.HasFlag(enumCallStateFlags2.OnHoldCall))
-                return enumCallStateFlags2.OnHoldCall;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_LOCAL_CONNECT_PENDING))
+                return enumCallStateFlags2.CSA2_LOCAL_CONNECT_PENDING;
 
             // Conference
-            if (a_flags.HasFlag(enumCallStateFlags2.ConferenceCall))
-                return enumCallStateFlags2.ConferenceCall;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_ASSISTED_INTERCONNECTED))
+                return enumCallStateFlags2.CSA2_ASSISTED_INTERCONNECTED;
 
             // Consultation
-            if (a_flags.HasFlag(enumCallStateFlags2.ConsultationCall))
-                return enumCallStateFlags2.ConsultationCall;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_ASSISTED_CONNECTED))
+                return enumCallStateFlags2.CSA2_ASSISTED_CONNECTED;
 
             // Reroute
-            if (a_flags.HasFlag(enumCallStateFlags2.CallReroutingControl ))
-                return enumCallStateFlags2.CallReroutingControl;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_ASSISTED_PENDING ))
+                return enumCallStateFlags2.CSA2_ASSISTED_PENDING;
 
             // Redirect
-            if (a_flags.HasFlag(enumCallStateFlags2.CallInterceptControl))
-                return enumCallStateFlags2.CallInterceptControl;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_ASSISTED_INITIATED))
+                return enumCallStateFlags2.CSA2_ASSISTED_INITIATED;
 
             // Consultation control
-            if (a_flags.HasFlag(enumCallStateFlags2.ConsultationControl))
-                return enumCallStateFlags2.ConsultationControl;
+            if (a_flags.HasFlag(enumCallStateFlags2.CSA2_ASSISTED_RINGBACK))
+                return enumCallStateFlags2.CSA2_ASSISTED_RINGBACK;
 
             // Normal
-            return enumCallStateFlags2.None;
+            return enumCallStateFlags2.CSA2_EMPTY;
         }
 
         private void Update(enumCallInfo? a_nChangedInfos = default)
@@ -744,17 +751,17 @@ namespace CALBEREL.XPhone.Model
                 Flags                  =  a_call.Flags;
                 // HasFlag with a combined mask is true only if all three flags are set, not any
                 // one of them.
-                IsAssisted             =  a_call.Flags.HasFlag(enumCallStateFlags.PrimaryAssistanceCall | enumCallStateFlags.IncomingRerouteCall | enumCallStateFlags.IncomingInterceptCall);
+                IsAssisted             =  a_call.Flags.HasFlag(enumCallStateFlags.CSA_ASSISTED | enumCallStateFlags.CSA_REDIRECTED | enumCallStateFlags.CSA_PICKUPED);
                 // AssistedState is non-zero only for assisted calls; otherwise it is forced to 0.
                 AssistedState          =  IsAssisted ? EvaluateAssistedState(a_call.State, a_call.Flags2) : 0;
 
-                TimeConnected          = a_call.TimeConnected.ConvertTimeFromUtc(Component.Root.LocalTimeZone);
+                TimeConnected          = ATCSServices.ConvertTimeFromUtc(a_call.TimeConnected, Component.Root.LocalTimeZone);
 
                 try
                 {
                     // CallHistory is formatted only when the stored value is not null. Its getter
                     // defaults to an empty string, so it counts as non-null once read.
-                    if (AutoGet(CallHistoryProperty, (string)null) != null)
+                    if (AutoGet<string>(CallHistoryProperty, (string)null) != null)
                         CallHistory = ATTCltRoot.FormatCallHistory(a_call);
                 }
                 catch(Exception e)
@@ -763,7 +770,7 @@ namespace CALBEREL.XPhone.Model
                 }
 
                 // Update call flags.
-                if (((a_nChangedInfos ?? enumCallInfo.GeneralCallFlags) & enumCallInfo.GeneralCallFlags) != 0)
+                if (((a_nChangedInfos ?? enumCallInfo.CALLINFO_CSA2) & enumCallInfo.CALLINFO_CSA2) != 0)
                      ConferenceRoomGuid = a_call.GetConfernceRoomGuid();
             }
         }
@@ -780,7 +787,7 @@ namespace CALBEREL.XPhone.Model
                 var a_call = BaseCallFromAgentOND;
                 if (a_call == null) return;
             
-                var a_connectedNumber = a_call.CallNumber(enumCallNumbers.ConnectedNumber);
+                var a_connectedNumber = a_call.CallNumber(enumCallNumbers.CN_PARTNER);
                 
                 ATTCallNumber a_number = null;
 
@@ -854,17 +861,17 @@ namespace CALBEREL.XPhone.Model
 
         public void FirePropertyChanged(XPCMediaProperty? a_property = null)
         {
-            XPCMediaConnector<XPCall>.FindConnector(this, recurse: true)?.FirePropertyChanged(a_property);
+            XPCMediaConnector<XPCall>.FindConnector(this, (ATUri)null, true)?.FirePropertyChanged(a_property);
         }
 
         public void FirePropertyChanged(params XPCMediaProperty[] a_properties)
         {
-            XPCMediaConnector<XPCall>.FindConnector(this, recurse: true)?.FirePropertyChanged(a_properties);
+            XPCMediaConnector<XPCall>.FindConnector(this, (ATUri)null, true)?.FirePropertyChanged(a_properties);
         }
 
         public void FirePropertyChanged(IEnumerable<XPCMediaProperty> a_properties)
         {
-            XPCMediaConnector<XPCall>.FindConnector(this, recurse: true)?.FirePropertyChanged(a_properties);
+            XPCMediaConnector<XPCall>.FindConnector(this, (ATUri)null, true)?.FirePropertyChanged(a_properties);
         }
       
        /// <summary>
@@ -873,7 +880,7 @@ namespace CALBEREL.XPhone.Model
        public void FirePropertyChanged(Lazy<HashSet<XPCMediaProperty>> a_properties)
         {
             if (a_properties.IsValueCreated == false) return;
-            XPCMediaConnector<XPCall>.FindConnector(this, recurse: true)?.FirePropertyChanged(a_properties.Value.ToArray());
+            XPCMediaConnector<XPCall>.FindConnector(this, (ATUri)null, true)?.FirePropertyChanged(a_properties.Value.ToArray());
         }
 
         public IExtensionCollection<XPCall> Extensions

@@ -19,7 +19,7 @@ namespace CALBEREL.XPhone.Model
         #region Construction
 
         private static long m_nextId = 0;
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(sourceRef: ATPropertyObserver.SourceReference.Weak, weakEvents: true, tracking: true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, true, true);
 
         internal XPCallCenterCall(XPComponentTelephony a_component, ATCallCenterCall a_call)
         {
@@ -32,18 +32,18 @@ namespace CALBEREL.XPhone.Model
             this.BaseCall = a_call ?? throw new ArgumentNullException(nameof(a_call));
             // Handlers are registered before the source is added, so no change raised by the base
             // call can be missed.
-            m_observer.RegisterHandler(ATCallCenterCall.NumberProperty,
+            m_observer.RegisterHandler<ATCallCenterCall>(ATCallCenterCall.NumberProperty,
                 (s, c) => { UpdateNumber(); }
                 );
-            m_observer.RegisterHandler(ATCallCenterObservableBase.ObjectStateProperty,
-                (s, c) => { if (s.ObjectState == ATCallCenterObjectState.Removed) Detach(s); }
+            m_observer.RegisterHandler<ATCallCenterObservableBase>(ATCallCenterObservableBase.ObjectStateProperty,
+                (s, c) => { if (s.ObjectState == ATCallCenterObjectState.Offline) Detach((ATCallCenterCall)s); }
                 );
             m_observer.AddSource(a_call);
 
             UpdateNumber();
             // A call that was already removed when wrapped is dropped at once, because its removal
             // event will not fire again.
-            if (BaseCall?.ObjectState == ATCallCenterObjectState.Removed) Detach(BaseCall);
+            if (BaseCall?.ObjectState == ATCallCenterObjectState.Offline) Detach(BaseCall);
         }
 
         #endregion

@@ -20,7 +20,7 @@ namespace CALBEREL.XPhone.Model
         #region Construction
 
         public XPCallNumber()
-            : this(null, XPCallNumberType.Any, XPCallNumberDisplayFormat.Default) { }
+            : this((string)null, XPCallNumberType.Any, XPCallNumberDisplayFormat.Default) { }
 
         public XPCallNumber(string a_number, XPCallNumberType a_type = XPCallNumberType.Any, XPCallNumberDisplayFormat a_format = XPCallNumberDisplayFormat.Default, object a_description = null, ATTCallNumber a_cnoService = null)
         {
@@ -220,7 +220,7 @@ namespace CALBEREL.XPhone.Model
                 }
             }
 
-            var attached = a_telephony.AttachNumberToDevice(CallNumber, device, true, useDefault: a_primaryDevice);
+            var attached = a_telephony.AttachNumberToDevice(CallNumber, device, true, a_primaryDevice);
             // This instance is returned when attaching fails or yields the same number, so callers
             // can test for a change by reference.
             if (attached.Item1 == false || ReferenceEquals(attached.Item2, CallNumber))
@@ -349,7 +349,7 @@ namespace CALBEREL.XPhone.Model
             /// Weak references let an unused number be collected even while the telephony stays
             /// alive.
             /// </summary>
-            private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(sourceRef: ATPropertyObserver.SourceReference.Weak, weakEvents: true, tracking: true);
+            private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, null, true, true);
 
             public ActiveDeviceMonitor(XPCallNumber a_root, XPComponentTelephony a_telephony)
             {
@@ -364,8 +364,8 @@ namespace CALBEREL.XPhone.Model
 
                 m_root = a_root;
                 m_telephony = a_telephony;
-                m_observer.RegisterHandler(XPComponentTelephony.ActiveDeviceOnlineProperty, (s, c) => { RefreshNumber(); });
-                m_observer.RegisterHandler(XPComponentTelephony.ActiveDeviceProperty, (s, c) => { RefreshNumber(); });
+                m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceOnlineProperty, (s, c) => { RefreshNumber(); });
+                m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceProperty, (s, c) => { RefreshNumber(); });
                 m_observer.AddSource(m_telephony);
 
                 RefreshNumber();
@@ -532,13 +532,13 @@ namespace CALBEREL.XPhone.Model
         public bool IsCTI
         {
             // Relies on the enum order: every value below FirstNonCTI counts as CTI.
-            get { return Type < XPCallNumberType.FirstNonCTI; }
+            get { return Type < XPCallNumberType.Fax; }
         }
 
         public bool IsFax
         {
             // The fax types must form one range from FirstFax to LastFax in the enum.
-            get { return Type >= XPCallNumberType.FirstFax && Type <= XPCallNumberType.LastFax; }
+            get { return Type >= XPCallNumberType.Fax && Type <= XPCallNumberType.Fax2; }
         }
 
         public bool IsVoicemail
@@ -620,8 +620,8 @@ namespace CALBEREL.XPhone.Model
             return ATCSServices.CombineHashCodes(Type.GetHashCode(), CallNumber.GetHashCode());
         }
 
-        public static readonly IEqualityComparer<XPCallNumber> CompareByTypeAndDisplay = new LambdaEqualityComparer<XPCallNumber, string>(x => string.Format("{0}-{1}", x.Type, x.DisplayNumber));
-        public static readonly IEqualityComparer<XPCallNumber> CompareByReference = new LambdaEqualityComparer<XPCallNumber>((x, y) => ReferenceEquals(x, y), null);
+        public static readonly IEqualityComparer<XPCallNumber> CompareByTypeAndDisplay = new LambdaEqualityComparer1<XPCallNumber, string>(x => string.Format("{0}-{1}", x.Type, x.DisplayNumber));
+        public static readonly IEqualityComparer<XPCallNumber> CompareByReference = new LambdaEqualityComparer2<XPCallNumber>((x, y) => ReferenceEquals(x, y), null);
 
         #endregion
 

@@ -124,13 +124,13 @@ namespace CALBEREL.XPhone.Model {
 
 		[ATSupportPropertyChanged]
 		public string LastError {
-			get { return AutoGet<string>(null); }
+			get { return AutoGet<string>(default(string)); }
 			private set { AutoSet(value); }
 		}
 
 		[ATSupportPropertyChanged]
 		public string LastFile {
-			get { return AutoGet<string>(null); }
+			get { return AutoGet<string>(default(string)); }
 			private set { AutoSet(value); }
 		}
 
@@ -356,7 +356,7 @@ namespace CALBEREL.XPhone.Model {
 			if (typeof(T) == typeof(string)) {
 				var fileName = a_target as string;
 				if (string.IsNullOrWhiteSpace(fileName)) {
-					fileName = ATKnownFolders.GetPath(ATKnownFolders.KnownFolder.Downloads);
+					fileName = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
 				}
 				
 				if (!System.IO.Path.HasExtension(fileName)) {
@@ -381,7 +381,7 @@ namespace CALBEREL.XPhone.Model {
 				State = XPChatAttachmentState.DownloadStarted;
 				LastFile = a_target as string;
 
-				var result = await IMFileTransfer.DownloadAsync(Component.Root.Unity, BaseAttachment, a_target, cancel.Token, new FileTransferProgress(p => { Progress = p.TransferedPercent; }))
+				var result = await IMFileTransfer.DownloadAsync<T>(Component.Root.Unity, BaseAttachment, a_target, cancel.Token, new FileTransferProgress(p => { Progress = p.TransferedPercent; }))
 					.ContinueWithThreadPool();
 
 				state = XPChatAttachmentState.DownloadDone;
@@ -461,10 +461,10 @@ namespace CALBEREL.XPhone.Model {
 
 			try {
 				var client = Component.Client;
-				if (client != null && client.IsRegistered && client.AttachmentsSupported) {
-					var attachmentState = client.GetAttachmentState(BaseAttachment.FileGuid);
+				if (client != null && client.IsOnline && client.AttachmentsSupported) {
+					var attachmentState = client.Interface.GetAttachmentState(BaseAttachment.FileGuid);
 					switch (attachmentState) {
-                        case IMAttachmentState.NotUploaded:
+                        case IMAttachmentState.Unknown:
                             if (state == XPChatAttachmentState.Unkown || state == XPChatAttachmentState.DownloadPendingWaitUpload) {
                                 state = XPChatAttachmentState.DownloadPending;
                             }

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.ServiceModel;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Conference;
-using CALBEREL.Atlas.Connection.DataReceipts;
-using CALBEREL.Atlas.Diagnostics;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.ProtocolService;
-using CALBEREL.Atlas.Verify;
 using CALBEREL.XPhone.Model.Extensions;
 
 namespace CALBEREL.XPhone.Model {
@@ -111,6 +109,24 @@ namespace CALBEREL.XPhone.Model {
 				return canConnect;
 			}
 		}
+		#endregion
+
+		#region Messages
+
+		/// <summary>Loads the messages of the recent session (or of the recent days) into the chat.</summary>
+		internal Task<int> LoadRecentMessagesAsync(DateTime? a_recentSessionId = null)
+		{
+			return this.Execute(s => s.LoadRecentMessagesAsync(-1, null, a_recentSessionId), Task.FromResult(0));
+		}
+
+		/// <summary>Synchronises the chat media of the members with the session again.</summary>
+		internal void TrySyncMember(XPCMember a_member)
+		{
+			var session = Session;
+			if (session != null && a_member != null && Conversation != null && Conversation.Members.Contains(a_member))
+				SyncMembers(session.Members.ToList(), null);
+		}
+
 		#endregion
 
 		#region Id handling

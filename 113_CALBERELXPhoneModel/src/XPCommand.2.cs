@@ -1,7 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Data;
-using CALBEREL.Atlas.Extensions;
-using CALBEREL.Atlas.Messenger;
 using CALBEREL.Atlas.Model;
 using System;
 using System.Threading;
@@ -36,7 +33,7 @@ namespace CALBEREL.XPhone.Model
 			IsEnabled = a_cmd.CanExecute(m_cmdContext, this);
 
 			// With HideOnDisabled, a visible but disabled command is hidden instead of greyed.
-			if (IsVisible && !IsEnabled && m_cmdData.CommandMode.HasFlag(ATCommandMode.HideOnDisabled)) IsVisible = false;
+			if (IsVisible && !IsEnabled && m_cmdData.CommandMode.HasFlag(ATCommandMode.DisabledToUnvisible)) IsVisible = false;
 
 			// A text override in the command data wins over the command's own text; the same holds
 			// for the tooltip below.

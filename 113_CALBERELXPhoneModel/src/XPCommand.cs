@@ -38,12 +38,12 @@ namespace CALBEREL.XPhone.Model
 		/// Only these command ids write trace output when their state changes; see TraceCommand.
 		/// </summary>
 		private static readonly IReadOnlyList<ATCommandId> m_traceCommands = new List<ATCommandId>() {
-			XPCommandId.ChangeOwnStatusCmd,
-			XPCommandId.MakeAppointmentCallCmd,
-			XPCommandId.MakeCallCmd,
-			XPCommandId.MakeFederatedSearchConferenceCallCmd,
-			XPCommandId.ShareDesktopCmd,
-			XPCommandId.HangUpCurrentConferenceCmd
+			ATCommandId.PresenceSetStatus,
+			ATCommandId.CallContact,
+			ATCommandId.Call,
+			ATCommandId.CallConference,
+			ATCommandId.WdsSharerStartPresentation,
+			ATCommandId.xpCmd_ConferenceRoomEnd
 		}.AsReadOnly();
 
 		public static readonly ATPropertyInfo CommandTextProperty = ATPropertyInfo.Create<XPCommand>(c => c.CommandText, true, false);
@@ -115,7 +115,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged]
 		public ATCommandId IconId
 		{
-			get => AutoGet(ATCommandId.Unknown);
+			get => AutoGet(ATCommandId.None);
 			protected set => AutoSet(value);
 		}
 		/// <summary>
@@ -162,7 +162,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged]
 		public object CommandText
 		{
-			get => AutoGet<object>(null);
+			get => AutoGet<object>(default(object));
 			protected set => AutoSet(value);
 		}
 		/// <summary>
@@ -171,7 +171,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged]
 		public object ToolTipText
 		{
-			get => AutoGet<object>(null);
+			get => AutoGet<object>(default(object));
 			// A null tooltip is stored as an empty string, so the getter returns null only before
 			// the first set.
 			protected set => AutoSet(value != null ? value : string.Empty);
@@ -194,7 +194,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged]
 		public Exception ExecuteException
 		{
-			get => AutoGet<Exception>(null);
+			get => AutoGet<Exception>(default(Exception));
 			// The exception is converted for display before being stored, so the getter may return
 			// a different object than the one assigned.
 			protected set => AutoSet(XPExceptionToDisplayConverter.Convert(value, null));
@@ -263,7 +263,7 @@ namespace CALBEREL.XPhone.Model
 
 		public async Task<TResult> ExecuteAsync<TResult>(bool? a_continueOnCapturedContext = null)
 		{
-			if (CommandMode.HasFlag(ATCommandMode.ProtectsReentrace))
+			if (CommandMode.HasFlag(ATCommandMode.ProtectReentrace))
 			{
 				// Sets the reentrancy flag from 0 to 1 atomically. A second call that starts while
 				// one is still running, even from another thread, finds the flag already 1 and
@@ -301,7 +301,7 @@ namespace CALBEREL.XPhone.Model
 						return default(TResult);
 					}
 				}
-				else if (CommandMode == ATCommandMode.DropDown)
+				else if (CommandMode == ATCommandMode.Default)
 				{
 					bool beginExecute = true;
 					if (GetCommandExecuteWithAwaitAndContinueWithThreadPool(a_continueOnCapturedContext))
@@ -453,7 +453,7 @@ namespace CALBEREL.XPhone.Model
 			}
 			finally
 			{
-				if (CommandMode.HasFlag(ATCommandMode.ProtectsReentrace))
+				if (CommandMode.HasFlag(ATCommandMode.ProtectReentrace))
 				{
 					// Clears the flag only if it is still 1. This is the single place that ends
 					// the reentrancy block, so every return path inside the try must pass through
@@ -537,7 +537,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				CommandId = a_id.Value;
 			}
-			IconId = ATCommandId.Unknown;
+			IconId = ATCommandId.None;
 			m_syncContext = a_syncContext;
 			m_toolbar = a_toolbar;
 			m_cmdData = new ATCommandData(a_cmdMode, a_toolbar.ToolbarData);
@@ -546,8 +546,8 @@ namespace CALBEREL.XPhone.Model
 			// Feature changes are subscribed through a weak event manager, so the command does not
 			// keep this wrapper alive. SmartDispose removes the handler using the same manager
 			// type.
-			m_eventManager = ATWeakEventManager<ATCommand, ATEventArg<ATCommand.Feature>>.AddHandler(a_cmd, ATCommand.FeatureChangedEvent,
-				new EventHandler<ATEventArg<ATCommand.Feature>>(OnFeatureChanged), ATWeakEventManagerServices.ManagerType.Message);
+			m_eventManager = ATWeakEventManager<ATCommand, ATEventArg<ATCommand.Feature>>.AddHandler(a_cmd, "FeatureChanged",
+				new EventHandler<ATEventArg<ATCommand.Feature>>(OnFeatureChanged), ATWeakEventManagerServices.ManagerType.Atlas);
 		}
 
 		protected XPCommand(ATCommandId a_id)
@@ -556,7 +556,7 @@ namespace CALBEREL.XPhone.Model
 			m_cmd = null;
 			m_cmdWeak = null;
 			CommandId = a_id;
-			IconId = ATCommandId.Unknown;
+			IconId = ATCommandId.None;
 			Group = 0;
 
 			IsLongRunning = false;
@@ -672,23 +672,23 @@ namespace CALBEREL.XPhone.Model
 			{
 				int beforeChanges = GetPendingChanges();
 
-				if (a_args.Data.HasFlag(ATCommand.Feature.Checked))
+				if (a_args.Data.HasFlag(ATCommand.Feature.IsChecked))
 				{
 					IsChecked = cmd.IsChecked(CommandContext, this);
 				}
 				bool? canExecute = null;
 				// CanExecute is computed once and shared, because visibility can depend on it when
 				// the mode includes HideIfDisabled.
-				if(a_args.Data.HasFlag(ATCommand.Feature.Enabled) || a_args.Data.HasFlag(ATCommand.Feature.Visible))
+				if(a_args.Data.HasFlag(ATCommand.Feature.CanExecute) || a_args.Data.HasFlag(ATCommand.Feature.IsVisible))
 				{
 					canExecute = cmd.CanExecute(CommandContext, this);
 				}
-				if (a_args.Data.HasFlag(ATCommand.Feature.Visible))
+				if (a_args.Data.HasFlag(ATCommand.Feature.IsVisible))
 				{
 					bool isVisible = cmd.IsVisible(CommandContext, this);
 					// With HideIfDisabled, a command that is visible but cannot execute is hidden
 					// instead of greyed out.
-					if (isVisible && !canExecute.GetValueOrDefault(IsEnabled) && CommandMode.HasFlag(ATCommandMode.HideIfDisabled))
+					if (isVisible && !canExecute.GetValueOrDefault(IsEnabled) && CommandMode.HasFlag(ATCommandMode.DisabledToUnvisible))
 					{
 						isVisible = false;
 					}
@@ -717,7 +717,7 @@ namespace CALBEREL.XPhone.Model
 					// every refresh.
 					CommandText = m_cmdData.CommandData.GetValue<object>(DataOverrideCommandText, cmd.GetCommandText(CommandContext, this), false, false);
 				}
-				if (a_args.Data.HasFlag(ATCommand.Feature.TooltipText))
+				if (a_args.Data.HasFlag(ATCommand.Feature.ToolTipText))
 				{
 					// The same override rule applies to the tooltip, using
 					// DataOverrideToolTipText.
@@ -975,7 +975,7 @@ namespace CALBEREL.XPhone.Model
 			// The observer is created weak and bound to the same sync context, and the caller
 			// configures it before the change handler is attached. Any observed change triggers a
 			// full feature refresh.
-			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.External, m_syncContext, true, true);
+			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, m_syncContext, true, true);
 			a_initObserver(observer);
 			observer.RegisterAnyChangeHandler(AnyChanged);
 			m_observer.Add(observer);
@@ -995,7 +995,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				throw new InvalidOperationException();
 			}
-			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.External, m_syncContext, true, true);
+			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, m_syncContext, true, true);
 
 			// When no properties are given, all properties of TContext are observed.
 			if (a_contextObserver == null || a_contextObserver.Count() == 0)
@@ -1009,7 +1009,7 @@ namespace CALBEREL.XPhone.Model
 
 			// Observes whatever CommandContext holds at this moment. A context assigned later is
 			// not picked up by this observer.
-			observer.TryAddSource<object>(CommandContext, ATPropertyObserver.SourceReference.Internal);
+			observer.TryAddSource<object>(CommandContext, ATPropertyObserver.SourceReference.Default);
 
 			m_observer.Add(observer);
 			RaiseFeaturesChanged();
@@ -1026,7 +1026,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				throw new InvalidOperationException();
 			}
-			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.External, m_syncContext, true, true);
+			ATPropertyObserver observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, m_syncContext, true, true);
 
 			if (a_contextObserver == null || a_contextObserver.Count() == 0)
 			{
@@ -1038,7 +1038,7 @@ namespace CALBEREL.XPhone.Model
 			}
 
 			// Observes the given object rather than the current CommandContext.
-			observer.TryAddSource(a_context, ATPropertyObserver.SourceReference.Internal);
+			observer.TryAddSource(a_context, ATPropertyObserver.SourceReference.Default);
 
 			m_observer.Add(observer);
 			RaiseFeaturesChanged();
@@ -1061,7 +1061,7 @@ namespace CALBEREL.XPhone.Model
 				ATCommand cmd;
 				if (TryGetCommand(out cmd))
 				{
-					ATWeakEventManager<ATCommand, ATEventArg<ATCommand.Feature>>.RemoveHandler(cmd, ATCommand.FeatureChangedEvent,
+					ATWeakEventManager<ATCommand, ATEventArg<ATCommand.Feature>>.RemoveHandler(cmd, "FeatureChanged",
 						new EventHandler<ATEventArg<ATCommand.Feature>>(OnFeatureChanged), m_eventManager);
 				}
 

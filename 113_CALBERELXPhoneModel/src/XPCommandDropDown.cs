@@ -1,7 +1,4 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.CompatibleWrapper;
-using CALBEREL.Atlas.Data;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Model;
 using System;
 using System.ComponentModel;
@@ -45,7 +42,7 @@ namespace CALBEREL.XPhone.Model
 			// enabled state then follow the entries through the observer.
 			if (DropDownType == DropDownTypeEnum.ExecuteAll)
 			{
-				m_commandobserver = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Protected, a_syncContext, true, true);
+				m_commandobserver = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, a_syncContext, true, true);
 
 				if (m_setToolbarData != null) m_setToolbarData(a_context, CommandToolbar.ToolbarData);
 

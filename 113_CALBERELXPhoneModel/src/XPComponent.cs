@@ -267,7 +267,7 @@ namespace CALBEREL.XPhone.Model
 
     private void InitObserver()
     {
-      m_observer.RegisterHandler(XPComponentServer.ConnectionStateProperty, OnConnectionStateChanged);
+      m_observer.RegisterHandler<XPComponentServer>(XPComponentServer.ConnectionStateProperty, OnConnectionStateChanged);
       m_observer.CompleteRegistration();
     }
 

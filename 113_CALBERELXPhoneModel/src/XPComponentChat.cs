@@ -8,7 +8,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.ServiceModel;
 using System.Runtime.Serialization;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Log;
@@ -19,7 +19,7 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.XPhone.Model.Extensions;
-using P = CALBEREL.XPhone.Resources.Properties.ResX;
+using P = CALBEREL.XPhone.Model.ResX;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -97,7 +97,7 @@ namespace CALBEREL.XPhone.Model
             {
                 if (AutoSet(value))
                 {
-                    XPLog.Chat.INFO("XPComponentChat({0}).IsOnline={1}", new object[] { Root.Key, value }, ATLogLevel.Important);
+                    XPLog.Chat.INFO("XPComponentChat({0}).IsOnline={1}", new object[] { Root.Key, value }, ATLogLevel.Information);
                     UpdateCanSend();
                 }
             }
@@ -105,7 +105,7 @@ namespace CALBEREL.XPhone.Model
         [ATSupportPropertyChanged(true)]
         public IMChannels Channels
         {
-            get => AutoGet(IMChannels.Null);
+            get => AutoGet(IMChannels.Empty);
             private set
             {
                 var prev = Channels;
@@ -276,7 +276,7 @@ namespace CALBEREL.XPhone.Model
                     }
 
                     List<XPCMediaConnectorChat<IMChatMember>> membertags = a_conversation.Members.Where(m => !m.IsSelf).Select(m => new XPCMediaConnectorChat<IMChatMember>(m)).ToList();
-                    IEnumerable<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.Xmpp));
+                    IEnumerable<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.XMPP));
                     // All xmpp uri lookups must finish before their Result is read below; the
                     // deferred Select is enumerated again there, which reads completed tasks.
                     await Task.WhenAll(membertagsXMPP).ContinueWithThreadPool();
@@ -508,7 +508,7 @@ namespace CALBEREL.XPhone.Model
                     // resets it on every exit path.
                     a_conversation.SetAttachChatPending(true);
                     setAttachChat = true;
-                    List<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.Xmpp)).ToList();
+                    List<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.XMPP)).ToList();
                     await Task.WhenAll(membertagsXMPP).ContinueWithThreadPool();
                     #endregion
 
@@ -525,7 +525,7 @@ namespace CALBEREL.XPhone.Model
                     Tuple<object, Action> attachments = ConvertAttachments(a_messageOrAttachments);
                     #endregion
 
-                    Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), attachments.Item1, null, a_conversation.Subject, IMChannels.Chat, a_conversation.IsConference ? IMSessionFlags.Conference : IMSessionFlags.Emtpy, null, null, membertags, a_conversation.GetIMSessionTag(IMChannels.Chat, chat?.Tag as ATCChatSessionTag), messageKey).ContinueWithThreadPool();
+                    Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), attachments.Item1, null, a_conversation.Subject, IMChannels.Chat, a_conversation.IsConference ? IMSessionFlags.ForceMUC : IMSessionFlags.Empty, null, null, membertags, a_conversation.GetIMSessionTag(IMChannels.Chat, chat?.Tag as ATCChatSessionTag), messageKey).ContinueWithThreadPool();
                     // Attachment states move to UploadPending only after the session was created,
                     // so a failed creation leaves them pending to send.
                     if (attachments.Item2 != null)
@@ -601,7 +601,7 @@ namespace CALBEREL.XPhone.Model
             {
                 return false;
             }
-            return uri.Kind == ATUri.UriKind.Contact || uri.Kind == ATUri.UriKind.Xmpp;
+            return uri.Kind == ATUri.UriKind.VDir || uri.Kind == ATUri.UriKind.XMPP;
         }
 
         internal async Task SendConversationStatusAsync(XPConversation a_conversation, IExtensibleDataObject a_message, string a_messageKey = null)
@@ -622,7 +622,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Conversation status uses a hidden session without history; TimeSpan.Zero is
                     // passed as session timeout.
-                    await SendChannelMessageAsync<XPConversationSession, IMConversationMember>(a_conversation.Session, a_conversation, IMChannels.Conversation, a_message, IMSessionFlags.Hidden | IMSessionFlags.NoHistory, IMMessageFlags.Control, TimeSpan.Zero, SendMessageFlags.Default, s =>
+                    await SendChannelMessageAsync<XPConversationSession, IMConversationMember>(a_conversation.Session, a_conversation, IMChannels.Conversation, a_message, IMSessionFlags.DisableMessageHistory | IMSessionFlags.DisableMessageHistory, IMMessageFlags.SystemMessage, TimeSpan.Zero, SendMessageFlags.Default, s =>
                     {
                         if (!a_conversation.AttachSession(s))
                         {
@@ -666,8 +666,8 @@ namespace CALBEREL.XPhone.Model
                         a_conversation,
                         IMChannels.DesktopSharing,
                         a_message,
-                        IMSessionFlags.Emtpy,
-                        a_isInitiation ? IMMessageFlags.Control : IMMessageFlags.Control | IMMessageFlags.Transient,
+                        IMSessionFlags.Empty,
+                        a_isInitiation ? IMMessageFlags.SystemMessage : IMMessageFlags.SystemMessage | IMMessageFlags.DisableNewSessions,
                         TimeSpan.Zero,
                         a_isInitiation ? SendMessageFlags.Default : SendMessageFlags.Emtpy,
                         s => a_conversation.AttachDesktopSharing(s),
@@ -741,7 +741,7 @@ namespace CALBEREL.XPhone.Model
                         }
 
                         membertag = new List<XPCMediaConnectorChat<TChannelMember>> { new XPCMediaConnectorChat<TChannelMember>(a_conversation.PrimaryMember, a_session) };
-                        membertagXMPP = membertag.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.Xmpp)).ToList();
+                        membertagXMPP = membertag.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.XMPP)).ToList();
                         if (membertagXMPP.Count > 0)
                         {
                             await Task.WhenAll(membertagXMPP).ContinueWithThreadPool();
@@ -755,7 +755,7 @@ namespace CALBEREL.XPhone.Model
                         if (a_conversation.IsConference && a_addMissingMembers)
                         {
                             membertag = a_conversation.Members.Where(m => !m.IsSelf && !a_session.HasMember(m)).Select(m => new XPCMediaConnectorChat<TChannelMember>(m, a_session)).ToList();
-                            membertagXMPP = membertag.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.Xmpp)).ToList();
+                            membertagXMPP = membertag.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.XMPP)).ToList();
                             if (membertagXMPP.Count > 0)
                             {
                                 await Task.WhenAll(membertagXMPP).ContinueWithThreadPool();
@@ -798,7 +798,7 @@ namespace CALBEREL.XPhone.Model
                 }
 
                 List<XPCMediaConnectorChat<TChannelMember>> membertags = a_conversation.Members.Where(m => !m.IsSelf).Select(m => new XPCMediaConnectorChat<TChannelMember>(m, null)).ToList();
-                IEnumerable<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.Xmpp));
+                IEnumerable<Task<ATUri>> membertagsXMPP = membertags.Select(m => m.Member.TryGetUriAsync(ATUri.UriKind.XMPP));
                 await Task.WhenAll(membertagsXMPP).ContinueWithThreadPool();
 
                 if (a_updateSession != null)
@@ -815,7 +815,7 @@ namespace CALBEREL.XPhone.Model
 
                 // Control channel sessions are always conference and persistent regardless of
                 // member count.
-                Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), a_message, a_messageFlags, a_conversation.Subject, a_channel, IMSessionFlags.Conference | IMSessionFlags.Persistent | a_sessionFlags, null, a_sessionTimeout, membertags, sessionTag, sessionKey, a_messageKey).ContinueWithThreadPool();
+                Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), a_message, a_messageFlags, a_conversation.Subject, a_channel, IMSessionFlags.ForceMUC | IMSessionFlags.AllowMultipleActiveClients | a_sessionFlags, null, a_sessionTimeout, membertags, sessionTag, sessionKey, a_messageKey).ContinueWithThreadPool();
                 // If the conversation refuses the new session it is closed without leaving the
                 // server.
                 if (!a_attachSession(ret.Item1))
@@ -892,7 +892,7 @@ namespace CALBEREL.XPhone.Model
 
                         var channels = EvaluateChannels();
                         HasFeatureChat = channels.HasFlag(IMChannels.Chat);
-                        await m_client.RegisterAsync(null, null, IMState.Online, channels, 0).ContinueWithThreadPool();
+                        await m_client.RegisterAsync(null, null, IMState.Registered, channels, 0).ContinueWithThreadPool();
                         XPLog.Chat.INFO("Channels initialized to: {0}", new object[] { channels });
 
                         UpdateUserState();
@@ -1160,7 +1160,7 @@ namespace CALBEREL.XPhone.Model
         }
 
         static readonly TimeSpan PendingSessionRetry = TimeSpan.FromSeconds(3);
-        static readonly Tuple<IMClientState, IReadOnlyList<ATUri>, ATUri> m_emptyMessageStatus = Tuple.Create(IMClientState.Null, (IReadOnlyList<ATUri>)null, (ATUri)null);
+        static readonly Tuple<IMClientState, IReadOnlyList<ATUri>, ATUri> m_emptyMessageStatus = Tuple.Create(IMClientState.NoEndpoints, (IReadOnlyList<ATUri>)null, (ATUri)null);
 
         /// <summary>
         /// Registers a conversation-channel session; a session that closed before observation
@@ -1701,19 +1701,19 @@ namespace CALBEREL.XPhone.Model
                 {
                     switch (c.Uri.Kind)
                     {
-                        case ATUri.UriKind.Contact:
+                        case ATUri.UriKind.VDir:
                             return true;
 
-                        case ATUri.UriKind.Email:
-                        case ATUri.UriKind.Xmpp:
-                        case ATUri.UriKind.Phone:
+                        case ATUri.UriKind.Mailto:
+                        case ATUri.UriKind.XMPP:
+                        case ATUri.UriKind.Tel:
                         case ATUri.UriKind.Sip:
                             return true;
                     }
                 }
                 return false;
-            }, null, (c, cd) => P.Ids_Cmd_ChatOpenObj, (c, cd) => c.PresenceRoleAndRights?.IsBlockedContact == true ? P.Ids_Cmd_CantChatOpenWithBlockedPersonTTObj : P.Ids_Cmd_ChatOpenTTObj, null, ATCommand.Feature.Text | ATCommand.Feature.ToolTip, ATCommand.Feature.All);
-            CmdStart = new ATCommand<XPConversation>(ATCommandId.ChatStart, (c, cd) => c.SendChatMessageAsync(), (c, cd) => Root.State == XPClientState.OnlineAndRunning, (c, cd) => c != null && (c.Flags & (XPCFlags.Locked | XPCFlags.Closed)) == 0 && (c.MediaFlags & XPCMediaFlags.ChatActive) == 0 && c.Flags.IsModerator() && Channels.HasFlag(IMChannels.Chat), null, (c, d) => P.Ids_Cmd_ChatStartObj, (c, d) => P.Ids_Cmd_ChatStartTooltipObj, null, ATCommand.Feature.Text | ATCommand.Feature.ToolTip, ATCommand.Feature.All);
+            }, null, (c, cd) => P.Ids_Cmd_ChatOpenObj, (c, cd) => c.PresenceRoleAndRights?.IsBlockedContact == true ? P.Ids_Cmd_CantChatOpenWithBlockedPersonTTObj : P.Ids_Cmd_ChatOpenTTObj, null, ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText, ATCommand.Feature.All);
+            CmdStart = new ATCommand<XPConversation>(ATCommandId.ChatStart, (c, cd) => c.SendChatMessageAsync(), (c, cd) => Root.State == XPClientState.OnlineAndRunning, (c, cd) => c != null && (c.Flags & (XPCFlags.Locked | XPCFlags.Closed)) == 0 && (c.MediaFlags & XPCMediaFlags.ChatActive) == 0 && c.Flags.IsModerator() && Channels.HasFlag(IMChannels.Chat), null, (c, d) => P.Ids_Cmd_ChatStartObj, (c, d) => P.Ids_Cmd_ChatStartTooltipObj, null, ATCommand.Feature.CommandText | ATCommand.Feature.ToolTipText, ATCommand.Feature.All);
         }
         ATCommand CmdOpen { get; set; }
         ATCommand CmdStart { get; set; }
@@ -1831,7 +1831,7 @@ namespace CALBEREL.XPhone.Model
 
             if (a_commandId == ATCommandId.ChatOpen)
             {
-                a_toolbar.AddCommand(CmdOpen, a_context, ATCommandMode.Context)
+                a_toolbar.AddCommand(CmdOpen, a_context, ATCommandMode.NewContextOnExecute)
                                 .AddContextObserver(XPContact.UriProperty
                                                    , XPContact.PresenceRoleAndRightsProperty);
             }
@@ -1914,7 +1914,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // CollaborationTemplate is read without a null check, unlike workplace and
                 // license.
-                if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableDesktopSharing) && config.Workplace != null && config.License != null && config.Workplace.HasFeature(ATFeature.VNC) && config.CollaborationTemplate.EnableScreenSharing && config.License.HasFeature(ATFeature.VNC))
+                if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableDesktopSharing) && config.Workplace != null && config.License != null && config.Workplace.HasFeature(ATFeature.Screensharing) && config.CollaborationTemplate.EnableScreenSharing && config.License.HasFeature(ATFeature.Screensharing))
                 {
                     ret |= IMChannels.DesktopSharing;
                 }
@@ -1947,7 +1947,7 @@ namespace CALBEREL.XPhone.Model
 
         IMClient m_client = null;
         readonly ATAsyncLock m_lockStartStop = new ATAsyncLock();
-        readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakAuto, null, true, true);
+        readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, true, true);
 
         readonly ATObservableCollection<IMChatSession> m_conversationSessions = new ATObservableCollection<IMChatSession>(true);
         //=> Chat-Message Status for Chat-Session-Channel
@@ -2017,7 +2017,7 @@ namespace CALBEREL.XPhone.Model
                 var state = ClientState;
                 // Active elsewhere means the state carries the Remote flag but not the Local flag;
                 // a state that is both local and remote counts as active here.
-                bool value = state != null && !state.Item1.HasFlag(IMClientState.Local) && state.Item1.HasFlag(IMClientState.Remote);
+                bool value = state != null && !state.Item1.HasFlag(IMClientState.HasLocalEndpoint) && state.Item1.HasFlag(IMClientState.HasEndpoints);
                 if (value == IsActiveOnOtherClient)
                 {
                     return false;
@@ -2045,7 +2045,7 @@ namespace CALBEREL.XPhone.Model
             public DateTime? FindChatRecentSessionId(ATUri a_partner)
             {
                 var state = ClientState;
-                if (state != null && state.Item1.HasFlag(IMClientState.Active) && Equals(state.Item3, a_partner))
+                if (state != null && state.Item1.HasFlag(IMClientState.HasActiveEndpoint) && Equals(state.Item3, a_partner))
                 {
                     return Id;
                 }
@@ -2056,7 +2056,7 @@ namespace CALBEREL.XPhone.Model
             /// A session can be continued if it is open locally, or if the server state exists and
             /// it is either a MUC session or still marked Active.
             /// </summary>
-            public bool CanContinueExistingChatSession => Sessions.Count > 0 || (ClientState != null && (IMChatSession.IsMUCSession(Id) || ClientState.Item1.HasFlag(IMClientState.Active)));
+            public bool CanContinueExistingChatSession => Sessions.Count > 0 || (ClientState != null && (IMChatSession.IsMUCSession(Id) || ClientState.Item1.HasFlag(IMClientState.HasActiveEndpoint)));
         }
     }
 }

@@ -14,7 +14,6 @@ namespace CALBEREL.XPhone.Model
     using CALBEREL.Atlas.License;
     using CALBEREL.Atlas.VDir.Contacts;
     using CALBEREL.Atlas.Template;
-    using CALBEREL.Atlas.Log.DataSource;
     using CALBEREL.XPhone.Model.Extensions;
     using CALBEREL.Atlas.Connection.DataTransfer;
     using System.Threading;
@@ -26,9 +25,9 @@ namespace CALBEREL.XPhone.Model
     {
         #region Fields
 
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.This, null, enableThreadSync: true, useStrongReference: true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, null, true, true);
         private readonly CCUserSettings m_settings;
-        private readonly ATObservableCollection<CCSectionBase> m_sections = new ATObservableCollection<CCSectionBase>(threadSafe: true);
+        private readonly ATObservableCollection<CCSectionBase> m_sections = new ATObservableCollection<CCSectionBase>(true);
         private readonly Dictionary<ATPropertyInfo, Action<ATPropertyInfo, PropertyChangedEventArgs>> m_sectionMapping = new Dictionary<ATPropertyInfo, Action<ATPropertyInfo, PropertyChangedEventArgs>>();
         private Exception m_settingsError;
         private ATTemplateIntegrationTypes? m_templateIntegrationType;
@@ -53,7 +52,7 @@ namespace CALBEREL.XPhone.Model
                 this.CheckClientLicense = true;
                 return;
             }
-            this.RaisePropertyChanged(CheckClientLicenseProperty);
+            this.RaisePropertyChanged<object>(CheckClientLicenseProperty);
         }
 
         [ATSupportPropertyChanged]
@@ -78,7 +77,7 @@ namespace CALBEREL.XPhone.Model
                 this.CheckWorkplaceConfig = true;
                 return;
             }
-            this.RaisePropertyChanged(CheckWorkplaceConfigProperty);
+            this.RaisePropertyChanged<object>(CheckWorkplaceConfigProperty);
         }
 
         [ATSupportPropertyChanged]
@@ -298,7 +297,7 @@ namespace CALBEREL.XPhone.Model
             get
             {
                 // Native is reported until InitTemplateIntegrationType has been called.
-                return m_templateIntegrationType ?? ATTemplateIntegrationTypes.Native;
+                return m_templateIntegrationType ?? ATTemplateIntegrationTypes.None;
             }
         }
 
@@ -434,7 +433,7 @@ namespace CALBEREL.XPhone.Model
         {
             // Unknown is rejected. A second call throws even with the same value, so the type can
             // be set only once.
-            if (a_type == ATTemplateIntegrationTypes.Unknown)
+            if (a_type == ATTemplateIntegrationTypes.None)
                 throw new ArgumentOutOfRangeException(nameof(a_type));
 
             if (m_templateIntegrationType != null)
@@ -484,9 +483,9 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Without local storage, the settings report external changes to master data,
                     // client template and client data.
-                    flag = CCUserSettings.InitFlag.NotifyMasterDataExternalChange |
-                           CCUserSettings.InitFlag.NotifyClientTemplateExternalChange |
-                           CCUserSettings.InitFlag.NotifyClientDataExternalChange;
+                    flag = CCUserSettings.InitFlag.Online |
+                           CCUserSettings.InitFlag.Online |
+                           CCUserSettings.InitFlag.Online;
                 }
 
                 m_settings.Init(this.Root.Unity, flag);
@@ -584,7 +583,7 @@ namespace CALBEREL.XPhone.Model
             // sections are mirrored.
             foreach (var change in a_change.Properties)
             {
-                var property = change.GetProperty(a_source);
+                var property = change.GetProperty<CCUserSettings>(a_source);
                 Action<ATPropertyInfo, PropertyChangedEventArgs> action;
                 if (m_sectionMapping.TryGetValue(property, out action))
                     action(property, change);
@@ -604,7 +603,7 @@ namespace CALBEREL.XPhone.Model
                     // so Self is present whenever settings changes arrive after that point. Errors
                     // are logged and not rethrown, so a bad section doesn't break the notification
                     // chain.
-                    XPContactExtensions.CreateOrUpdateSelfContact(m_settings.MasterData, Self.BaseContact);
+                    Extensions.XPContactExtensions.CreateOrUpdateSelfContact(m_settings.MasterData, Self.BaseContact);
                     if (checker.HasChanged)
                     {
                         XPLog.Contacts.INFO("Self-Contact changed: {0}", Self);
@@ -626,7 +625,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Both the voicemail and client template sections feed the self contact. This
                     // handler and the client template handler therefore run the same update.
-                    XPContactExtensions.CreateOrUpdateSelfContact(m_settings.Voicemail, Self.BaseContact, m_settings.ClientTemplate);
+                    Extensions.XPContactExtensions.CreateOrUpdateSelfContact(m_settings.Voicemail, Self.BaseContact, m_settings.ClientTemplate);
                     if (checker.HasChanged)
                         this.RaisePropertyChanged(SelfProperty, Self, Self);
                 }
@@ -650,7 +649,7 @@ namespace CALBEREL.XPhone.Model
                 
                 using (var checker = new VDCContactObserver(this.Self.BaseContact))
                 {
-                    XPContactExtensions.CreateOrUpdateSelfContact(m_settings.Voicemail, Self.BaseContact, m_settings.ClientTemplate);
+                    Extensions.XPContactExtensions.CreateOrUpdateSelfContact(m_settings.Voicemail, Self.BaseContact, m_settings.ClientTemplate);
                     if (checker.HasChanged)
                         this.RaisePropertyChanged(SelfProperty, Self, Self);
                 }

@@ -20,6 +20,8 @@ using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Contacts.Telephony;
 using CALBEREL.Atlas.VDir.Contacts.UserService;
+using CALBEREL.Atlas.UserService;
+using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.VDir.DirectorySearch;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;
 using CALBEREL.XPhone.Model.CContacts;
@@ -190,7 +192,7 @@ namespace CALBEREL.XPhone.Model
                         }
 
                         a_self.EnableMonitor(true, null, true);
-                        XPLog.Contacts.INFO("Self changed: monitoring activated, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault(null).GetValueOrDefault(), a_self);
+                        XPLog.Contacts.INFO("Self changed: monitoring activated, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault((bool?)null).GetValueOrDefault(), a_self);
                         return;
                     }
                 }
@@ -206,7 +208,7 @@ namespace CALBEREL.XPhone.Model
                     if (extensions.Contacts?.Contains(previousSelf.BaseContact) == true)
                     {
                         previousSelf.EnableMonitor(true, null, true);
-                        XPLog.Contacts.INFO("Self changed: monitoring forced to be activated, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault(null).GetValueOrDefault(), a_self);
+                        XPLog.Contacts.INFO("Self changed: monitoring forced to be activated, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault((bool?)null).GetValueOrDefault(), a_self);
                         return;
                     }
                 }
@@ -215,17 +217,17 @@ namespace CALBEREL.XPhone.Model
             {
                 // Dereferences a_self without a null check, so this path expects a non-null self
                 // contact.
-                XPLog.Contacts.INFO("Self changed: monitoring skipped, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault(null).GetValueOrDefault(), a_self);
+                XPLog.Contacts.INFO("Self changed: monitoring skipped, hasPicture={0}, {1}", a_self.BaseContact.HasPicture.GetValueOrDefault((bool?)null).GetValueOrDefault(), a_self);
             }
         }
         #endregion
 
         #region ConfigurationState / Adapters
-        public static readonly ATPropertyInfo SelfProperty = ATPropertyInfo.Create((XPComponentContacts c) => c.Self, isPublic: true);
+        public static readonly ATPropertyInfo SelfProperty = ATPropertyInfo.Create((XPComponentContacts c) => c.Self, true);
         [ATSupportPropertyChanged(true)]
         public XPContact Self { get => this.AutoGet(null as XPContact); private set { if (!this.AutoSet(value)) { this.RaisePropertyChanged(SelfProperty, value, value); } } }
 
-        public static readonly ATPropertyInfo AdaptersProperty = ATPropertyInfo.Create((XPComponentContacts c) => c.Adapters, isPublic: true);
+        public static readonly ATPropertyInfo AdaptersProperty = ATPropertyInfo.Create((XPComponentContacts c) => c.Adapters, true);
         [ATSupportPropertyChanged(true)]
         public IReadOnlyList<IVDCAdapter> Adapters { get => this.AutoGet<IReadOnlyList<IVDCAdapter>>(() => new List<IVDCAdapter>()); private set => this.AutoSet(value); }
 
@@ -386,17 +388,17 @@ namespace CALBEREL.XPhone.Model
         #endregion
 
         #region Methodes
-        public XPContactSearch CreateSearch(SearchRequest a_request = null, XPContactExtensions a_extensions = XPContactExtensions.Default, ContactSortMode a_sortMode = ContactSortMode.MatchLevel, string a_reason = null)
+        public XPContactSearch CreateSearch(SearchRequest a_request = null, XPContactExtensions a_extensions = XPContactExtensions.Default, ContactSortMode a_sortMode = ContactSortMode.Auto, string a_reason = null)
         {
             var extensions = this.CreateContactExtensions(a_extensions);
             var contactSet = new ContactSet(this.m_search, extensions, a_extensions.HasFlag(XPContactExtensions.Edit_Enabled), null, true, a_sortMode);
             var searchVdos = new XPContactSearch(this, contactSet, a_request, a_reason);
-            if (a_sortMode == ContactSortMode.MatchLevel)
+            if (a_sortMode == ContactSortMode.Auto)
             {
                 // Sorting by match level needs exact matches ranked first, so the fuzzy priority
                 // bit is cleared and the exact one set, leaving the other match-mode bits
                 // untouched.
-                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.PrioFuzzy) | VDCMatchMode.PrioExact;
+                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.Default) | VDCMatchMode.DisableFuzzyMatch;
             }
             return searchVdos;
         }
@@ -409,12 +411,12 @@ namespace CALBEREL.XPhone.Model
             }
             ThrowState(XPComponentState.Running);
             var extensions = this.CreateContactExtensions(a_extensions | XPContactExtensions.RequestPicture_Enabled);
-            var contactSet = new ContactSet(this.m_search, extensions, true, null, true, ContactSortMode.None);
+            var contactSet = new ContactSet(this.m_search, extensions, true, null, true, ContactSortMode.Off);
             // The new contact keeps its contact set alive through XPContactOwner, which disposes
             // the set together with the contact.
-            var contact = await contactSet.CreateNewAsync(a_adapter, a_copyFrom, a_forceSave).ContinueWithThreadPool(configureAwait: false);
+            var contact = await contactSet.CreateNewAsync(a_adapter, a_copyFrom, a_forceSave).ContinueWithThreadPool(false);
             var xpContact = XPContact.Create(this.Root, contact);
-            xpContact.Extensions.Add(new XPContactOwner(contactSet, autoDispose: true));
+            xpContact.Extensions.Add(new XPContactOwner(contactSet, true));
             return xpContact;
         }
 
@@ -439,7 +441,7 @@ namespace CALBEREL.XPhone.Model
             var contactComponent = this.Root.GetComponentThrow<XPComponentContacts>();
 
             // The new contact is always created at the w1p server.
-            var adapterW1P = contactComponent.Adapters.FirstOrDefault(a_adapter => a_adapter.Provider == VDCProvider.W1P);
+            var adapterW1P = contactComponent.Adapters.FirstOrDefault(a_adapter => a_adapter.Provider == VDCProvider.MyProfile);
             // Blocks on the async creation; the adapter may be null when no W1P adapter exists,
             // and CreateNewContactAsync then throws ArgumentNullException.
             var newContact = contactComponent.CreateNewContactAsync(adapterW1P).Result;
@@ -464,7 +466,7 @@ namespace CALBEREL.XPhone.Model
             Task<(XPContact, bool)> task;
 
             // Look for cached request
-            var useCache = a_adapters == null && a_extensions == XPContactExtensions.Disabled && a_priority.GetValueOrDefault() == SearchSchedulerPrio.Normal && a_disableFuzzyMatch == null;
+            var useCache = a_adapters == null && a_extensions == XPContactExtensions.Disabled && a_priority.GetValueOrDefault() == SearchSchedulerPrio.Medium && a_disableFuzzyMatch == null;
             // Only the URI and the scheduler match mode form the key, which is why caching is
             // limited to calls with no adapters, disabled extensions, normal priority and no fuzzy
             // override; any other argument would make two different searches share one entry.
@@ -524,7 +526,7 @@ namespace CALBEREL.XPhone.Model
             [CallerMemberName] string a_memberName = "")
         {
             var tuple = await this.SearchFirstAndMoreAsync(a_searchValue, a_adapters, a_extensions, a_priority, a_matchMode, a_disableFuzzyMatch, a_reason, a_memberName)
-                .ContinueWithThreadPool(configureAwait: false);
+                .ContinueWithThreadPool(false);
             return tuple.Item1;
         }
 
@@ -534,22 +536,22 @@ namespace CALBEREL.XPhone.Model
         {
             a_searchValue ??= ATUri.Empty;
 
-            var search = this.CreateSearch(a_extensions: a_extensions, a_sortMode: ContactSortMode.None, a_reason: a_reason);
+            var search = this.CreateSearch(a_extensions: a_extensions, a_sortMode: ContactSortMode.Off, a_reason: a_reason);
             var traceSearch = new Lazy<string>(() => a_adapters != null ? $"SearchTask '{a_searchValue}', adapters={a_adapters.Count()}, prio={a_priority}, mode={a_matchMode}, cache={a_enableCache}" :
                 $"SearchTask '{a_searchValue}', adapters=null, prio={a_priority}, mode={a_matchMode}, cache={a_enableCache}");
             try
             {
                 // Get first AND some more
                 search.Request.SizeLimit = 2;
-                search.Request.RequestMode = VDCRequestMode.Search;
-                search.Request.MatchMode = VDCMatchMode.PrioExact;
+                search.Request.RequestMode = VDCRequestMode.Specific;
+                search.Request.MatchMode = VDCMatchMode.DisableFuzzyMatch;
                 search.Request.SchedulerPrio = a_priority.GetValueOrDefault();
                 search.Request.SchedulerMatchMode = a_matchMode.GetValueOrDefault();
 
                 // Only when the caller left fuzzy matching unspecified: internal phone numbers are
                 // matched exactly, so a short extension does not fuzzily match longer external
                 // numbers.
-                if (!a_disableFuzzyMatch.HasValue && a_searchValue.SchemeKind == ATUri.UriKind.Phone)
+                if (!a_disableFuzzyMatch.HasValue && a_searchValue.SchemeKind == ATUri.UriKind.Tel)
                 {
                     var telephony = this.Root.GetComponent<XPComponentTelephony>();
                     if (telephony != null)
@@ -559,10 +561,10 @@ namespace CALBEREL.XPhone.Model
                 }
                 if (a_disableFuzzyMatch == true)
                 {
-                    search.Request.MatchMode = VDCMatchMode.PrioExact | VDCMatchMode.MatchAnyWord;
+                    search.Request.MatchMode = VDCMatchMode.DisableFuzzyMatch | VDCMatchMode.SearchFulltext;
                 }
 
-                var res = await search.SearchAsync(a_searchValue, a_adapters).ContinueWithThreadPool(configureAwait: false);
+                var res = await search.SearchAsync(a_searchValue, a_adapters).ContinueWithThreadPool(false);
                 var contact = search.Contacts.FirstOrDefault();
                 var hasMore = search.Contacts.Count > 1;
 
@@ -576,7 +578,7 @@ namespace CALBEREL.XPhone.Model
                         XPLog.Contacts.WARNING(() => $"{traceSearch.Value}: difference between search-result (VDCContact) and collection (XPContact): {res}, fixed={contact != null}");
                     }
                 }
-                if (res == null || res.State != VDCSearchState.Completed)
+                if (res == null || res.State != VDCSearchState.Success)
                 {
                     XPLog.Contacts.WARNING(() => $"{traceSearch.Value}: aborted: {res}");
                 }
@@ -585,7 +587,7 @@ namespace CALBEREL.XPhone.Model
                 // XPContactOwner and the local is nulled so the finally block does not dispose it.
                 if (contact != null && a_extensions != XPContactExtensions.Disabled)
                 {
-                    contact.Extensions.Add(new XPContactOwner(search, autoDispose: true));
+                    contact.Extensions.Add(new XPContactOwner(search, true));
                     search = null;
                 }
 
@@ -625,7 +627,7 @@ namespace CALBEREL.XPhone.Model
             this.ThrowState(XPComponentState.Running);
             var extensionSet = this.CreateExtensionSet(a_extensions);
             extensionSet.AddContact(contact, XPContactExtensionSet.UpdateMonitor.Optimized);
-            contact.Extensions.Add(new XPContactOwner(extensionSet, autoDispose: true));
+            contact.Extensions.Add(new XPContactOwner(extensionSet, true));
 
             return contact;
         }
@@ -638,11 +640,11 @@ namespace CALBEREL.XPhone.Model
             }
             // Parsing is tried as phone, then as mailbox, then with the general parser; the first
             // that succeeds wins.
-            if (!ATUri.TryParse(a_uriValue, ATUri.UriKind.Phone, out ATUri uri))
+            if (!ATUri.TryParse(a_uriValue, ATUri.UriKind.Tel, out ATUri uri))
             {
-                if (!ATUri.TryParse(a_uriValue, ATUri.UriKind.Mailbox, out uri))
+                if (!ATUri.TryParse(a_uriValue, ATUri.UriKind.Mailto, out uri))
                 {
-                    if (!ATUri.TryParse(a_uriValue, ref uri))
+                    if (!ATUri.TryParse(a_uriValue, out uri))
                     {
                         return null;
                     }
@@ -666,7 +668,7 @@ namespace CALBEREL.XPhone.Model
             // value.
             if (a_displayName == null)
             {
-                if (a_uri.SchemeKind == ATUri.UriKind.Phone)
+                if (a_uri.SchemeKind == ATUri.UriKind.Tel)
                 {
                     a_displayName = a_uri.Number;
                 }
@@ -678,14 +680,14 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_uri.SchemeKind)
             {
-                case ATUri.UriKind.IM:
-                case ATUri.UriKind.Phone:
+                case ATUri.UriKind.XMPP:
+                case ATUri.UriKind.Tel:
                 // here we need a more prowerfull way to create abd resolve a contact.
-                case ATUri.UriKind.Mailbox:
-                case ATUri.UriKind.Users:
-                case ATUri.UriKind.Teams:
+                case ATUri.UriKind.Mailto:
+                case ATUri.UriKind.Tel_Internal:
+                case ATUri.UriKind.Sip:
                     return XPContact.CreateFromUri(this.Root, a_uri, a_displayName, a_adapter);
-                case ATUri.UriKind.User:
+                case ATUri.UriKind.UserGuid:
                     {
                         // A user URI with the empty guid stands for the current user and resolves
                         // to Self.
@@ -695,7 +697,7 @@ namespace CALBEREL.XPhone.Model
                         }
                         break;
                     }
-                case ATUri.UriKind.Temporary:
+                case ATUri.UriKind.Unknown:
                     break;
                 default:
                     break;
@@ -703,6 +705,9 @@ namespace CALBEREL.XPhone.Model
 
             return null;
         }
+
+        /// <summary>Journals a call notification for the partner of the running call (conversation command).</summary>
+        internal System.Threading.Tasks.Task CallNotificationAsync(XPContact a_contact) => this.m_contactListCommandProvider.CallNotificationAsync(a_contact);
 
         internal override void OnComponentsCreated()
         {
@@ -758,14 +763,14 @@ namespace CALBEREL.XPhone.Model
                 if (presence != null && server != null)
                 {
                     // make synchronous calls, because both component must have been init
-                    await server.WaitRunning().ContinueWithThreadPool(configureAwait: false);
-                    await presence.WaitRunning().ContinueWithThreadPool(configureAwait: false);
+                    await server.WaitRunning().ContinueWithThreadPool(false);
+                    await presence.WaitRunning().ContinueWithThreadPool(false);
                 }
 
                 var config = this.Root.GetComponent<XPComponentConfiguration>();
                 if (config != null)
                 {
-                    await config.WaitRunning().ContinueWithThreadPool(configureAwait: false);
+                    await config.WaitRunning().ContinueWithThreadPool(false);
                 }
 
 
@@ -776,11 +781,11 @@ namespace CALBEREL.XPhone.Model
                 this.m_contactUserService.IMStateFilter = this.EvaluateIMFilter();
 
                 XPLog.Contacts.INFO("XPComponentContacts({0}): entering await ContactList.InitAsync", this.Root.Key);
-                await this.ContactList.InitAsync().ContinueWithThreadPool(configureAwait: false);
+                await this.ContactList.InitAsync().ContinueWithThreadPool(false);
                 XPLog.Contacts.INFO("XPComponentContacts({0}): exit await ContactList.InitAsync", this.Root.Key);
 
                 XPLog.Contacts.INFO("XPComponentContacts({0}): entering await InitSearch", this.Root.Key);
-                await this.InitSearch().ContinueWithThreadPool(configureAwait: false);
+                await this.InitSearch().ContinueWithThreadPool(false);
                 XPLog.Contacts.INFO("XPComponentContacts({0}): exit await InitSearch", this.Root.Key);
 
                 XPLog.Contacts.INFO("XPComponentContacts({0}): entering UpdateSelf", this.Root.Key);
@@ -803,16 +808,16 @@ namespace CALBEREL.XPhone.Model
 
             // The base start runs even after a failure, so the component's state transition still
             // happens; the error state was set above.
-            await base.StartAsync().ContinueWithThreadPool(configureAwait: false);
+            await base.StartAsync().ContinueWithThreadPool(false);
 
             // Reminders and appointments are loaded after the Running state and their failures
             // only warn, so they never block startup.
             try
             {
-                await this.ContactList.RefreshCollectionContactsAsync(true).ContinueWithThreadPool(configureAwait: false);
+                await this.ContactList.RefreshCollectionContactsAsync(true).ContinueWithThreadPool(false);
 
                 XPLog.Contacts.INFO("XPComponentContacts({0}): entering await Reminder.InitAsync", this.Root.Key);
-                await this.Reminder.InitAsync().ContinueWithThreadPool(configureAwait: false);
+                await this.Reminder.InitAsync().ContinueWithThreadPool(false);
                 XPLog.Contacts.INFO("XPComponentContacts({0}): exit await Reminder.InitAsync", this.Root.Key);
             }
             catch (Exception ex)
@@ -823,7 +828,7 @@ namespace CALBEREL.XPhone.Model
             try
             {
                 XPLog.Contacts.INFO("XPComponentContacts({0}): entering await Appointment.InitAsync", this.Root.Key);
-                await this.Appointment.InitAsync().ContinueWithThreadPool(configureAwait: false);
+                await this.Appointment.InitAsync().ContinueWithThreadPool(false);
                 XPLog.Contacts.INFO("XPComponentContacts({0}): exit await Appointment.InitAsync", this.Root.Key);
             }
             catch (Exception ex)
@@ -927,7 +932,7 @@ namespace CALBEREL.XPhone.Model
         {
             var result = this.SearchWellknownNumberAsync(a_searchValue, CancellationToken.None, true).Result;
             if (result?.Item2 != null)
-                return new VDCSearchResponse(VDCSearchState.Completed, new[] { result.Item2.BaseContact }, null, null);
+                return new VDCSearchResponse(VDCSearchState.Success, new[] { result.Item2.BaseContact }, null, null);
 
             return VDCSearchResponse.Empty;
         }
@@ -937,7 +942,7 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         internal async Task<XPCallNumberType> SearchNumberTypeAsync(ATUri a_searchValue, CancellationToken a_cancellationToken)
         {
-            var result = await this.SearchWellknownNumberAsync(a_searchValue, a_cancellationToken).ContinueWithThreadPool(configureAwait: false);
+            var result = await this.SearchWellknownNumberAsync(a_searchValue, a_cancellationToken).ContinueWithThreadPool(false);
             return result?.Item1 ?? XPCallNumberType.Any;
         }
         /// <summary>
@@ -945,9 +950,9 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         internal async Task<VDCSearchResponse> SearchWellknownAsync(ATUri a_searchValue, CancellationToken a_cancellationToken)
         {
-            var result = await this.SearchWellknownNumberAsync(a_searchValue, a_cancellationToken).ContinueWithThreadPool(configureAwait: false);
+            var result = await this.SearchWellknownNumberAsync(a_searchValue, a_cancellationToken).ContinueWithThreadPool(false);
             if (result?.Item2 != null)
-                return new VDCSearchResponse(VDCSearchState.Completed, new[] { result.Item2.BaseContact }, null, null);
+                return new VDCSearchResponse(VDCSearchState.Success, new[] { result.Item2.BaseContact }, null, null);
 
             return VDCSearchResponse.Empty;
         }
@@ -975,12 +980,12 @@ namespace CALBEREL.XPhone.Model
                     var telephony = this.Root.GetComponent<XPComponentTelephony>();
                     if (telephony != null)
                     {
-                        number = telephony.ToCallNumber(a_searchValue, enumCallNumbers.Undefined, true);
+                        number = telephony.ToCallNumber(a_searchValue, enumCallNumbers.CN_UNKNOWN, true);
                         numberFormat = telephony.NumberFormat;
                     }
                     number ??= new ATTCallNumber(a_searchValue.Number);
 
-                    var type = ATTInternalNumberType.None;
+                    var type = ATTInternalNumberType.Unknown;
                     var updateCache = false;
 
                     // The local well-known list is used when present; otherwise the remote service
@@ -993,7 +998,7 @@ namespace CALBEREL.XPhone.Model
                     }
                     else if (!a_noAsync)
                     {
-                        type = await this.m_localSearch.Interface.GetNumberTypeAsync(null, number).ContinueWithThreadPool(configureAwait: false);
+                        type = await this.m_localSearch.Interface.GetNumberTypeAsync(null, number).ContinueWithThreadPool(false);
                         // Remote answers are cached even when the number is not special, so
                         // repeated lookups of an ordinary number do not query the service again.
                         updateCache = true;
@@ -1009,7 +1014,7 @@ namespace CALBEREL.XPhone.Model
                                 { "telephoneNumber3", ATTCallNumber.ToUri(number, true, true) }
                             };
                             break;
-                        case ATTInternalNumberType.Voicemail:
+                        case ATTInternalNumberType.VoiceMail:
                             xtype = XPCallNumberType.Voicemail;
                             dictValues = new Dictionary<string, object> {
                                 { "displayName", ResX.Ids_WellKnownContactVoicemail },
@@ -1019,7 +1024,7 @@ namespace CALBEREL.XPhone.Model
                         case ATTInternalNumberType.AnyDevice:
                             xtype = XPCallNumberType.AnyDevice;
                             break;
-                        case ATTInternalNumberType.CallCenterQueue:
+                        case ATTInternalNumberType.CallCenter:
                             xtype = XPCallNumberType.CallCenterQueue;
                             break;
                     }
@@ -1066,7 +1071,7 @@ namespace CALBEREL.XPhone.Model
                     {
                         case ATTInternalNumberType.Conference: return XPCallNumberType.Conference;
                         case ATTInternalNumberType.AnyDevice: return XPCallNumberType.AnyDevice;
-                        case ATTInternalNumberType.Voicemail: return XPCallNumberType.Voicemail;
+                        case ATTInternalNumberType.VoiceMail: return XPCallNumberType.Voicemail;
                     }
                 }
             }
@@ -1121,7 +1126,7 @@ namespace CALBEREL.XPhone.Model
                 // Adapters are updated only while the component has not passed Running.
                 if (this.State <= XPComponentState.Running)
                 {
-                    await this.UpdateAdapters(a_source).ContinueWithThreadPool(configureAwait: false);
+                    await this.UpdateAdapters(a_source).ContinueWithThreadPool(false);
                 }
             }
             catch (Exception ex)
@@ -1142,7 +1147,7 @@ namespace CALBEREL.XPhone.Model
                 }
             }
 
-            if (a_source.ConnectionState == ATConnectionState.Disconnected)
+            if (a_source.ConnectionState == ATConnectionState.NotConnected)
             {
                 this.m_infoWhenAvailableToastManager.Initialize(false);
             }
@@ -1164,7 +1169,7 @@ namespace CALBEREL.XPhone.Model
             {
                 try
                 {
-                    await this.InitSearch(true, true).ContinueWithThreadPool(configureAwait: false);
+                    await this.InitSearch(true, true).ContinueWithThreadPool(false);
                 }
                 catch (Exception ex)
                 {
@@ -1177,7 +1182,7 @@ namespace CALBEREL.XPhone.Model
         {
             // Serialises initialisation so a configuration-triggered reinit cannot interleave with
             // the startup init.
-            var lck = await this.m_lockSearchInit.LockAsync().ContinueWithThreadPool(configureAwait: false);
+            var lck = await this.m_lockSearchInit.LockAsync().ContinueWithThreadPool(false);
             try
             {
                 var config = this.Root.GetComponent<XPComponentConfiguration>();
@@ -1224,7 +1229,7 @@ namespace CALBEREL.XPhone.Model
 
                 if (this.Root.HasComponent(XPComponentType.Server))
                 {
-                    vdcConfigs.Add(VDCConfig.CreateDefault(VDCProvider.W1P));
+                    vdcConfigs.Add(VDCConfig.CreateDefault(VDCProvider.MyProfile));
 
                     var local = this.CreateVDirClientConfig(config);
                     if (local != null)
@@ -1238,11 +1243,11 @@ namespace CALBEREL.XPhone.Model
                     // and ahead of local.
                     if (this.m_configAddressbooksPrioritizeLocalAddressbooksHigherThanVDir)
                     {
-                        vdcConfigs.Add(VDCConfig.CreateDefault(VDCProvider.OC));
+                        vdcConfigs.Add(VDCConfig.CreateDefault(VDCProvider.Roster));
                     }
                     else
                     {
-                        vdcConfigs.Insert(1, VDCConfig.CreateDefault(VDCProvider.OC));
+                        vdcConfigs.Insert(1, VDCConfig.CreateDefault(VDCProvider.Roster));
                     }
                 }
                 else
@@ -1278,7 +1283,7 @@ namespace CALBEREL.XPhone.Model
                 try
                 {
                     // Init ContactSet and -list, after ContactSearch has init
-                    await this.UpdateAdapters(null).ContinueWithThreadPool(configureAwait: false);
+                    await this.UpdateAdapters(null).ContinueWithThreadPool(false);
                 }
                 catch (Exception ex)
                 {
@@ -1316,15 +1321,15 @@ namespace CALBEREL.XPhone.Model
                 var wrapper = new CnoServiceWrapper(telephony);
                 return new VDClientConfig
                 (
-                    VDCProvider.VDirLocal,
+                    VDCProvider.VDirClient,
                     VDCConfig.VDirLocalDefaultId,
                     "Res:Lokale Kontakte",
-                    hashNumberFunc: wrapper.DisplayToHashCode,
-                    hashDialableFunc: wrapper.DisplayToDialable,
-                    displayFunc: wrapper.DisplayToDisplay,
-                    stripExtDialPrefix: wrapper.AutoStripExtDialPrefix,
-                    getCountryCode: wrapper.GetCountryCode,
-                    andNotOutlook: this.m_configConnectToOutlookDefaultContactsFolder
+                    wrapper.DisplayToHashCode,
+                    wrapper.DisplayToDialable,
+                    wrapper.DisplayToDisplay,
+                    wrapper.AutoStripExtDialPrefix,
+                    wrapper.GetCountryCode,
+                    this.m_configConnectToOutlookDefaultContactsFolder
                 );
             }
             return null;
@@ -1345,8 +1350,8 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Whether an OC adapter existed is captured before the list is replaced, to
                     // detect its first appearance.
-                    var anyVDir = this.Adapters.Any(a => a.Provider == VDCProvider.OC);
-                    this.Adapters = await this.m_search.GetAdaptersAsync().ContinueWithThreadPool(configureAwait: false);
+                    var anyVDir = this.Adapters.Any(a => a.Provider == VDCProvider.Roster);
+                    this.Adapters = await this.m_search.GetAdaptersAsync().ContinueWithThreadPool(false);
                     XPLog.Contacts.INFO("Initalized adapters, count={0}", this.Adapters.Count);
                     // Zero adapters is logged as a failure by the catch below instead of
                     // propagating.
@@ -1359,13 +1364,13 @@ namespace CALBEREL.XPhone.Model
                     // temporary contacts are reloaded against it.
                     if (!anyVDir)
                     {
-                        if (this.Adapters.Any(a => a.Provider == VDCProvider.OC))
+                        if (this.Adapters.Any(a => a.Provider == VDCProvider.Roster))
                         {
                             if (this.CreateContactExtensions(XPContactExtensions.Default).Contains(this.m_contactReference))
                             {
                                 // Initial contactlist load now uses TEMP_... contacts, but we must update if VDir goes first online
                                 XPLog.Contacts.INFO("Updating contactlist reference contacts after VDir goes first online");
-                                await this.ContactList.RefreshCollectionContactsAsync(false).ContinueWithThreadPool(configureAwait: false);
+                                await this.ContactList.RefreshCollectionContactsAsync(false).ContinueWithThreadPool(false);
                             }
                         }
                     }
@@ -1384,8 +1389,8 @@ namespace CALBEREL.XPhone.Model
         {
             try
             {
-                await this.UpdateAdapters(null).ContinueWithThreadPool(configureAwait: false);
-                await this.m_infoWhenAvailableToastManager.LoadSavedContacsWhenAvailable().ContinueWithThreadPool(configureAwait: false);
+                await this.UpdateAdapters(null).ContinueWithThreadPool(false);
+                await this.m_infoWhenAvailableToastManager.LoadSavedContacsWhenAvailable().ContinueWithThreadPool(false);
             }
             catch (Exception ex)
             {
@@ -1456,8 +1461,8 @@ namespace CALBEREL.XPhone.Model
                     return true;
                 }
 
-                var data = Root.Main.ConvertUserUri(a_userUri, ATUri.UriKind.IM, false, false);
-                if (ATUri.IsUriValidAndNotEmpty(data.Item2, ATUri.UriKind.IM) && filter.IsMatch(data.Item2.Value))
+                var data = Root.Main.ConvertUserUri(a_userUri, ATUri.UriKind.XMPP, false, false);
+                if (ATUri.IsUriValidAndNotEmpty(data.Item2, ATUri.UriKind.XMPP) && filter.IsMatch(data.Item2.Value))
                 {
                     return true;
                 }
@@ -1506,11 +1511,11 @@ namespace CALBEREL.XPhone.Model
                 var clientTemplate = configuration.ClientTemplate;
                 // The lower-case key is tried first; only when it is absent is the mixed-case key
                 // read as a boolean.
-                if (!clientTemplate.Get("ContactTeamInfo.NoInternalMark".ToLower(), ref this.m_teamInfoNoInternalMark))
+                if (!clientTemplate.Get("ContactTeamInfo.NoInternalMark".ToLower(), out this.m_teamInfoNoInternalMark))
                 {
-                    this.m_teamInfoNoInternalMark = clientTemplate.GetBool("ContactTeamInfo.NoInternalMark");
+                    this.m_teamInfoNoInternalMark = clientTemplate.GetBool("ContactTeamInfo.NoInternalMark", false);
                 }
-                var filter = clientTemplate.GetString("ContactTeamInfo.ShowLineState");
+                var filter = clientTemplate.GetString("ContactTeamInfo.ShowLineState", null);
                 if (string.IsNullOrWhiteSpace(filter))
                 {
                     this.m_teamInfoShowLineStateFilter = null;
@@ -1523,7 +1528,7 @@ namespace CALBEREL.XPhone.Model
                 }
 
                 this.m_teamInfoShowACDInfo = clientTemplate.GetInt("ContactTeamInfo.ShowACDInfo", 1);
-                XPContactTeamInfoToBooleanConverter.Instance.ShowForwardInfoWithFollowMe = clientTemplate.GetBool("ContactTeamInfo.ShowForwardInfoWithFollowMe");
+                XPContactTeamInfoToBooleanConverter.Instance.ShowForwardInfoWithFollowMe = clientTemplate.GetBool("ContactTeamInfo.ShowForwardInfoWithFollowMe", false);
             }
             catch (Exception ex)
             {
@@ -1545,13 +1550,13 @@ namespace CALBEREL.XPhone.Model
                     return null;
                 }
 
-                var imAddress = a_contact.IMAddress.GetValueOrDefault(null);
+                var imAddress = a_contact.IMAddress.GetValueOrDefault((ATUri)null);
                 if (ATUri.IsUriNullOrEmpty(imAddress))
                 {
                     return null;
                 }
 
-                var cLSContact = this.m_contactList.ContactList.FindFirst(imAddress, VDCMatchMode.AllMailboxes); 
+                var cLSContact = this.m_contactList.ContactList.FindFirst(imAddress, VDCMatchMode.IMAddress); 
                 if (cLSContact == null || cLSContact.IsUserContact)
                 {
                     return null;
@@ -1569,7 +1574,7 @@ namespace CALBEREL.XPhone.Model
         public XPContactExtensionSet CreateExtensionSet(XPContactExtensions a_extensions = XPContactExtensions.Default, bool a_autoMonitor = false)
         {
             // Each call creates a new extension set; the caller owns it.
-            return new XPContactExtensionSet(new ContactExtensionSet(this.CreateContactExtensions(a_extensions), null, false, ContactSortMode.None, XPLog.Contacts), a_autoMonitor);
+            return new XPContactExtensionSet(new ContactExtensionSet(this.CreateContactExtensions(a_extensions), null, false, ContactSortMode.Off, XPLog.Contacts), a_autoMonitor);
         }
 
         /// <summary>
@@ -1608,22 +1613,46 @@ namespace CALBEREL.XPhone.Model
         }
 
         /// <summary>
+        /// The data elements of the user service subscribed for contacts: availability and roles
+        /// always, presence with the workplace's presence feature, telephone and call center data
+        /// with telephony and the IM state with chat.
+        /// </summary>
+        private USMDataType[] EvaluateUserServiceData()
+        {
+            var data = new List<USMDataType> { USMDataType.Available, USMDataType.RoleAndRights };
+            if (this.Root.GetComponent<XPComponentConfiguration>()?.Workplace?.HasFeature(ATFeature.Presence) == true)
+            {
+                data.Add(USMDataType.PresenceState);
+                data.Add(USMDataType.PresenceStateDetail);
+            }
+            if (this.Root.HasComponent(XPComponentType.Telephony))
+            {
+                data.AddRange(new[] { USMDataType.Telephone, USMDataType.TelephoneDetail, USMDataType.PickUpCalls, USMDataType.CallCenterState });
+            }
+            if (this.Root.HasComponent(XPComponentType.Chat))
+            {
+                data.Add(USMDataType.IM);
+            }
+            return data.ToArray();
+        }
+
+        /// <summary>
         /// Starts from every state bit and clears the mailbox and SMS bits when chat is absent or
         /// lacks those channels.
         /// </summary>
         private IMState EvaluateIMFilter()
         {
             var chat = this.Root.GetComponent<XPComponentChat>();
-            var filter = IMState.Max;
+            var filter = IMState.MaskChannel;
 
-            if (chat == null || !chat.Channels.HasFlag(IMChannel.Mail))
+            if (chat == null || !chat.Channels.HasFlag(IMChannels.Conversation))
             {
-                filter &= ~IMState.HasMailbox;
+                filter &= ~IMState.AnyConversationChannelRegistered;
             }
 
-            if (chat == null || !chat.Channels.HasFlag(IMChannel.SMS))
+            if (chat == null || !chat.Channels.HasFlag(IMChannels.Video))
             {
-                filter &= ~IMState.HasSMS;
+                filter &= ~IMState.AnyVideoChannelRegistered;
             }
             return filter;
         }

@@ -19,7 +19,7 @@ namespace CALBEREL.XPhone.Model
     {
         /// <summary>Handles changes of attributes (properties).</summary>
         public static readonly ATPropertyInfo IsEnabledProperty =
-            ATPropertyInfo.Create<XPComponentFederation>(c => c.IsEnabled, autoCreateBackingField: false);
+            ATPropertyInfo.Create<XPComponentFederation>(c => c.IsEnabled, false);
 
         /// <summary>
         /// Max number, how much requests will be show in one page
@@ -28,7 +28,7 @@ namespace CALBEREL.XPhone.Model
         private const int DelayForChangeStatesStarting = 1000;
 
         private readonly ATPropertyObserver m_observer =
-            ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakReference);
+            ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
         private readonly ATContractWrapper<IFederationClientContract> m_service;
 
          /// <summary>Synchronizes delay Task</summary>
@@ -232,7 +232,7 @@ namespace CALBEREL.XPhone.Model
         }
 
         /// <summary>Enabled State.</summary>
-        [ATSupportPropertyChanged(autoCreateBackingField: true)]
+        [ATSupportPropertyChanged(true)]
         public bool IsEnabled
         {
             get { return AutoGet<bool>(); }
@@ -261,7 +261,7 @@ namespace CALBEREL.XPhone.Model
         }
 
         /// <summary>Number of new subscribe requests.</summary>
-        [ATSupportPropertyChanged(autoCreateBackingField: true)]
+        [ATSupportPropertyChanged(true)]
         public int NewSubscribeRequestsCount
         {
             get { return AutoGet<int>(); }
@@ -353,7 +353,7 @@ namespace CALBEREL.XPhone.Model
 
                     if (a_forcechangeStatetoUnNew && i.State == FederationContactRequestState.New)
                     {
-                        ChangeContactRequestsState(i.RequestId, FederationContactRequestState.UnNew);
+                        ChangeContactRequestsState(i.RequestId, FederationContactRequestState.Unprocessed);
                     }
                 });
 
@@ -513,8 +513,8 @@ namespace CALBEREL.XPhone.Model
 
                     // One server call per target state, because SetContactRequestsStateAsync takes
                     // a single state for a whole list of ids.
-                    UpdateRequestsState(toChangeStateList, FederationContactRequestState.Display);
-                    UpdateRequestsState(toChangeStateList, FederationContactRequestState.UnNew);
+                    UpdateRequestsState(toChangeStateList, FederationContactRequestState.Processed);
+                    UpdateRequestsState(toChangeStateList, FederationContactRequestState.Unprocessed);
                     UpdateRequestsState(toChangeStateList, FederationContactRequestState.Deleted);
                 }
                 catch (Exception ex)
@@ -726,11 +726,11 @@ namespace CALBEREL.XPhone.Model
             {
                 // These are flags combined, so a single request fetches both New and UnNew entries
                 // for the unprocessed group.
-                return FederationContactRequestState.New | FederationContactRequestState.UnNew;
+                return FederationContactRequestState.New | FederationContactRequestState.Unprocessed;
             }
             else
             {
-                return FederationContactRequestState.Display;
+                return FederationContactRequestState.Processed;
             }
         }
 
@@ -745,10 +745,10 @@ namespace CALBEREL.XPhone.Model
             XPFederationContactRequest fedContactRequest = new XPFederationContactRequest(
                 this,
                 contact,
-                requestId: a_request.RequestId,
-                timestamp: a_request.FirstAttempt,
-                requestState: a_request.State,
-                senderDN: a_request.SenderDN);
+                a_request.RequestId,
+                a_request.FirstAttempt,
+                a_request.State,
+                a_request.SenderDN);
 
             return fedContactRequest;
         }
@@ -769,7 +769,7 @@ namespace CALBEREL.XPhone.Model
         /// When Wcf-proxy is not compatible with server, it shows unsupported protocol version popup
         /// and wcf tries to connect many time in a second.
         /// </summary>
-        private bool IsInvalidWcfContractVersion => m_service.ClientVersion < VersionSyncId.WCF_VERSION_GUID_CHECK_NTA_57;
+        private bool IsInvalidWcfContractVersion => m_service.ClientVersion < ATClientVersionInfo.Version_57;
 
         /// <summary>Contact Request was changed.</summary>
         /// <param name="a_requests">list of contact requests, changed</param>
@@ -791,10 +791,10 @@ namespace CALBEREL.XPhone.Model
                         switch (request.State)
                         {
                             case FederationContactRequestState.New:
-                            case FederationContactRequestState.UnNew:
+                            case FederationContactRequestState.Unprocessed:
                                 RequestList.AddSortedOrUpdate(federationRequest, XPFederationGroup.Unprocessed);
                                 break;
-                            case FederationContactRequestState.Display:
+                            case FederationContactRequestState.Processed:
                                 RequestList.AddSortedOrUpdate(federationRequest, XPFederationGroup.Processed);
                                 break;
                             case FederationContactRequestState.Deleted:

@@ -465,7 +465,7 @@ namespace CALBEREL.XPhone.Model
 					return new TranscriptionResult
 					{
 						Success = false,
-						ErrorCode = TranscriptionErrorCode.InvalidInput
+						ErrorCode = TranscriptionErrorCode.InvalidAudioData
 					};
 				}
 
@@ -474,7 +474,7 @@ namespace CALBEREL.XPhone.Model
 					return new TranscriptionResult
 					{
 						Success = false,
-						ErrorCode = TranscriptionErrorCode.ImapIdMissing
+						ErrorCode = TranscriptionErrorCode.NoImapId
 					};
 				}
 
@@ -491,7 +491,7 @@ namespace CALBEREL.XPhone.Model
 				return new TranscriptionResult
 				{
 					Success = false,
-					ErrorCode = TranscriptionErrorCode.UnknownError,
+					ErrorCode = TranscriptionErrorCode.TranscriptionFailed,
 					ErrorMessage = ex.Message
 				};
 			}
@@ -700,7 +700,7 @@ namespace CALBEREL.XPhone.Model
 				}
 				XPLog.Journal.INFO("CreateCallNotificationAsync: defaultMailClient = " + defaultMailClient.ToString());
 
-				if(defaultMailClient == EnDefaultMailClient.NotFound)
+				if(defaultMailClient == EnDefaultMailClient.None)
 				{
 					ATCSServices.SaveInvoke(OnJournalMessage, this, new ATEventArg<string>(ResX.Ids_Journal_NoDefaultMailclient));
 					return false;
@@ -928,17 +928,17 @@ namespace CALBEREL.XPhone.Model
 								switch(a_xpJournalEntry.BaseEntry.ComState)
 								{
 									//the remote entity initiated the phone call
-									case ATComStateEnum.IncomingCall:
-									case ATComStateEnum.IncomingService:
+									case ATComStateEnum.Incall_Connect:
+									case ATComStateEnum.Incall_CallCenter_Connect_Self:
 									//this entity initiated the phone call
-									case ATComStateEnum.OutgoingCall:
-									case ATComStateEnum.OutgoingReady:
+									case ATComStateEnum.Outcall_Connect:
+									case ATComStateEnum.Outcall_NoConnect:
 										uri = DisplayHelper.FindCalledPartyForCallNotification(a_xpJournalEntry.BaseEntry.CallSerial);
 										break;
 									//the remote entity initiated the phone call
-									case ATComStateEnum.IncomingRedirect:
-									case ATComStateEnum.IncomingFollowMe:
-									case ATComStateEnum.OutgoingService:
+									case ATComStateEnum.Incall_RedirectFrom_Connect:
+									case ATComStateEnum.Incall_ForwardFrom_Connect:
+									case ATComStateEnum.Outcall_NoConnect_Callback:
 										uri = ATTCallNumber.ToUri(a_xpJournalEntry.BaseEntry.CallSerial.RedirectingParty.Number, true);
 										break;
 									default:
@@ -1042,7 +1042,7 @@ namespace CALBEREL.XPhone.Model
 								// Late-bound COM through the ProgID, so no interop assembly is
 								// referenced. Argument 0 to CreateItem and 2 for BodyFormat are
 								// passed exactly as given to the automation object.
-								olApp = Activator.CreateInstance(Type.GetTypeFromProgID("Outlook.Application"));
+								olApp = Activator.CreateInstance(System.Type.GetTypeFromProgID("Outlook.Application"));
 								olItem = olApp.GetType().InvokeMember("CreateItem", System.Reflection.BindingFlags.InvokeMethod, null, olApp, new object[] { 0 });
 
 								olItem.GetType().InvokeMember("To", System.Reflection.BindingFlags.SetProperty, null, olItem, new object[] { mailItem.To });
@@ -1118,8 +1118,8 @@ namespace CALBEREL.XPhone.Model
 								}
 
 								XPLog.Journal.TRACE("Create NotesSession");
-								var typeNotesAppSession = Type.GetTypeFromProgID("Notes.NotesSession");
-								var typeNotesApp = Type.GetTypeFromProgID("Notes.NotesUIWorkspace");
+								var typeNotesAppSession = System.Type.GetTypeFromProgID("Notes.NotesSession");
+								var typeNotesApp = System.Type.GetTypeFromProgID("Notes.NotesUIWorkspace");
 
 								notesAppSession = Activator.CreateInstance(typeNotesAppSession);
 								notesApp = Activator.CreateInstance(typeNotesApp);
@@ -1245,7 +1245,7 @@ namespace CALBEREL.XPhone.Model
 				{
 					return false;
 				}
-				if(userOption.GroupWareLocalSyncType == CALBEREL.Atlas.UserPresence.AUPGroupWareLocalSyncType.Client && userOption.GroupWareAutoEnabled)
+				if(userOption.GroupWareLocalSyncType == CALBEREL.Atlas.UserPresence.AUPGroupWareLocalSyncType.SyncWithMapiOrNotes && userOption.GroupWareAutoEnabled)
 				{
 					return true;
 				}
@@ -1365,9 +1365,9 @@ namespace CALBEREL.XPhone.Model
 
 					// The "more exists" flags from the first load are stored per filter type with
 					// an empty text filter, because the first load applies no search text.
-					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.All, string.Empty, journalEntriesResults.MorePhoneEntriesExist);
-					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.Messages, string.Empty, journalEntriesResults.MoreMessageEntriesExist);
-					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.Faxes, string.Empty, journalEntriesResults.MoreFaxEntriesExist);
+					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.None, string.Empty, journalEntriesResults.MorePhoneEntriesExist);
+					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.GroupMessage, string.Empty, journalEntriesResults.MoreMessageEntriesExist);
+					m_moreDataAvailable.SetMoreDataAvailableStateOnlyFirstEntries(JournalFilterType.GroupFax, string.Empty, journalEntriesResults.MoreFaxEntriesExist);
 
 					LoadMoreEntriesCommand.RaiseFeaturesChanged();
 				}
@@ -1567,7 +1567,7 @@ namespace CALBEREL.XPhone.Model
 							entry.Name.GetValueOrDefault(""),
 							entry.DistinguishedName.GetValueOrDefault(""),
 							entry.OriginalDistinguishedName,
-							entry.UserGuid.GetValueOrDefault<ATUri>(null));
+							entry.UserGuid.GetValueOrDefault<ATUri>((ATUri)null));
 						sb.AppendLine();
 					}
 					XPLog.Journal.TRACE(sb.ToString());
@@ -1887,7 +1887,7 @@ namespace CALBEREL.XPhone.Model
 						{
 							// The media key identifies the call by its Guid. The other tuple
 							// fields are fixed values.
-							MediaKey = Tuple.Create(ATComType.Call, DateTime.MinValue, ATUri.Empty, xpCall.BaseCall.Guid.Guid, 2),
+							MediaKey = Tuple.Create(ATComType.Phone, DateTime.MinValue, ATUri.Empty, xpCall.BaseCall.Guid.Guid, 2),
 							Contact = contact == null ? null : JournalContact.Create(contact)
 						}
 					});

@@ -13,8 +13,7 @@ using CALBEREL.Atlas.UserService;
 using CALBEREL.Atlas.UserService.Search;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Common;
-using CALBEREL.Conference.ClientServices;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -130,7 +129,7 @@ namespace CALBEREL.XPhone.Model
 		/// Max possible value is <see cref="m_maxConvertTimeout" /> (8 seconds)</param>
 		/// <returns>A tuple with bool value that idicates the success and
 		/// the uri which is an available with the desired kind or the specified one in case of failure</returns>
-		public Tuple<bool, ATUri> ConvertUserUri(ATUri a_uri, ATUri.UriKind a_kind = ATUri.UriKind.User, bool a_force = false, bool a_toXmppAccount = false, TimeSpan? a_timeout = null)
+		public Tuple<bool, ATUri> ConvertUserUri(ATUri a_uri, ATUri.UriKind a_kind = ATUri.UriKind.UserGuid, bool a_force = false, bool a_toXmppAccount = false, TimeSpan? a_timeout = null)
 		{
 			// The timeout is capped at 8 seconds. For example, null gives 1000 ms, 20 s becomes 8
 			// s, and 500 ms stays 500 ms.
@@ -159,7 +158,7 @@ namespace CALBEREL.XPhone.Model
 		/// <param name="a_toXmppAccount">true to return the Xmpp account instead of normal Xmpp address</param>
 		/// <returns>A tuple with bool value that idicates the success and
 		/// the uri which is an available with the desired kind or the specified one in case of failure</returns>
-		public async Task<Tuple<bool, ATUri>> ConvertUserUriAsync(ATUri a_uri, ATUri.UriKind a_kind = ATUri.UriKind.User, bool a_force = true, bool a_toXmppAccount = false)
+		public async Task<Tuple<bool, ATUri>> ConvertUserUriAsync(ATUri a_uri, ATUri.UriKind a_kind = ATUri.UriKind.UserGuid, bool a_force = true, bool a_toXmppAccount = false)
 		{
 			if (a_uri == null || a_uri.IsEmpty)
 			{
@@ -169,7 +168,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				return new Tuple<bool, ATUri>(false, a_uri);
 			}
-			if (a_uri.Kind == ATUri.UriKind.Xmpp)
+			if (a_uri.Kind == ATUri.UriKind.XMPP)
 			{
 				// Xmpp uris are normalised to the user form first, so that cache keys match what
 				// CacheUserInfo and CacheEqualUris store.
@@ -177,7 +176,7 @@ namespace CALBEREL.XPhone.Model
 			}
 			(ATGuid, bool)? xmppParseRes = null;
 			bool? xmppIsCat = null;
-			if (a_uri.Kind == ATUri.UriKind.Xmpp && UserXmppFormat == ATUserXmppFormat.ConstantXmpp)
+			if (a_uri.Kind == ATUri.UriKind.XMPP && UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain)
 			{
 				xmppParseRes = ATUserCltServices.TryParseXPhoneUserConstXmpp(a_uri, null);
 				// In ConstantXmpp format, an Xmpp uri that does not parse as the constant user
@@ -195,8 +194,8 @@ namespace CALBEREL.XPhone.Model
 			{
 				switch (a_kind)
 				{
-					case ATUri.UriKind.User:
-						if (a_uri.Kind == ATUri.UriKind.Xmpp)
+					case ATUri.UriKind.UserGuid:
+						if (a_uri.Kind == ATUri.UriKind.XMPP)
 						{
 							if (m_cacheXmppAddressToGuid.TryGetValue(a_uri, out var value))
 							{
@@ -210,13 +209,13 @@ namespace CALBEREL.XPhone.Model
 							}
 						}
 						break;
-					case ATUri.UriKind.Xmpp:
-						if (a_uri.Kind == ATUri.UriKind.User)
+					case ATUri.UriKind.XMPP:
+						if (a_uri.Kind == ATUri.UriKind.UserGuid)
 						{
 							// The account cache is only consulted in ConstantXmpp format.
 							// Otherwise the normal address cache answers even when an account was
 							// requested.
-							if (a_toXmppAccount && UserXmppFormat == ATUserXmppFormat.ConstantXmpp)
+							if (a_toXmppAccount && UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain)
 							{
 								if (m_cacheGuidToXmppAccount.TryGetValue(a_uri, out var value2))
 								{
@@ -246,10 +245,10 @@ namespace CALBEREL.XPhone.Model
 				ATContractWrapper<IUSMUserSearchService> userServiceSearch = Root.GetComponent<XPComponentServer>().UserServiceSearch;
 				if (userServiceSearch != null && userServiceSearch.IsConnected)
 				{
-					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(new ATUri[1] { a_uri }));
+					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(new ATUri[1] { a_uri }, USMOneUserSearchType.Default));
 					// A null value makes CacheUserInfo return the guid uri. A non-null value
 					// selects the Xmpp address (false) or the account (true).
-					bool? val = (a_kind != ATUri.UriKind.User) ? new bool?(a_toXmppAccount) : ((bool?)null);
+					bool? val = (a_kind != ATUri.UriKind.UserGuid) ? new bool?(a_toXmppAccount) : ((bool?)null);
 					ATUri aTUri;
 					if ((aTUri = CacheUserInfo(uSMUserInfo, val)) != null)
 					{
@@ -280,7 +279,7 @@ namespace CALBEREL.XPhone.Model
 				// entries.
 				m_cacheXmppAddressToGuid.TryAdd(xmppAddressUri, userGuidUri);
 				m_cacheGuidToXmppAddress.TryAdd(userGuidUri, xmppAddressUri);
-				if (ATUri.IsUriValidAndNotEmpty(a_info.XmppAccount, ATUri.UriKind.Unknown, nullIsValid: true))
+				if (ATUri.IsUriValidAndNotEmpty(a_info.XmppAccount, ATUri.UriKind.Unknown, true))
 				{
 					if (a_toXmppAccount == true)
 					{
@@ -330,11 +329,11 @@ namespace CALBEREL.XPhone.Model
 				ATContractWrapper<IUSMUserSearchService> userServiceSearch = Root.GetComponent<XPComponentServer>().UserServiceSearch;
 				if (userServiceSearch != null && userServiceSearch.IsConnected)
 				{
-					USMOneUserSearchType sType = USMOneUserSearchType.None;
+					USMOneUserSearchType sType = USMOneUserSearchType.Default;
 					// Only servers at Version6000 or later are asked to return the Xmpp account.
-					if (userServiceSearch.ClientVersion >= ATVersionCodes.Version6000)
+					if (userServiceSearch.ClientVersion >= ATClientVersionInfo.Version_60)
 					{
-						sType |= USMOneUserSearchType.ReturnXmppAccount;
+						sType |= USMOneUserSearchType.Flag_UserStatus;
 					}
 					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(a_uris, sType));
 					CacheUserInfo(uSMUserInfo);
@@ -369,7 +368,7 @@ namespace CALBEREL.XPhone.Model
 		/// <returns>true if the user is self</returns>
 		public bool IsSelf(ATUri a_uri)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, nullIsValid: true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, true))
 			{
 				return false;
 			}
@@ -386,11 +385,11 @@ namespace CALBEREL.XPhone.Model
 				{
 					// Fast path for User and Xmpp kinds against the known self pair. Other kinds
 					// fall through to a conversion to a User uri.
-					if (a_uri.Kind == ATUri.UriKind.User)
+					if (a_uri.Kind == ATUri.UriKind.UserGuid)
 					{
 						return a_uri.Equals(selfUri.Item1);
 					}
-					if (a_uri.Kind == ATUri.UriKind.Xmpp)
+					if (a_uri.Kind == ATUri.UriKind.XMPP)
 					{
 						return a_uri.Equals(selfUri.Item2);
 					}
@@ -454,9 +453,9 @@ namespace CALBEREL.XPhone.Model
 			{
 				// Cross-kind equality is only tried for a User/Xmpp pair. a_uri1 is converted and
 				// compared to a_uri2, which may block up to the default timeout.
-				if (ATUri.IsUriValidAndNotEmpty(a_uri1, ATUri.UriKind.Unknown, nullIsValid: true) && ATUri.IsUriValidAndNotEmpty(a_uri2, ATUri.UriKind.Unknown, nullIsValid: true) && ((a_uri1.Kind == ATUri.UriKind.Xmpp && a_uri2.Kind == ATUri.UriKind.User) || (a_uri2.Kind == ATUri.UriKind.Xmpp && a_uri1.Kind == ATUri.UriKind.User)))
+				if (ATUri.IsUriValidAndNotEmpty(a_uri1, ATUri.UriKind.Unknown, true) && ATUri.IsUriValidAndNotEmpty(a_uri2, ATUri.UriKind.Unknown, true) && ((a_uri1.Kind == ATUri.UriKind.XMPP && a_uri2.Kind == ATUri.UriKind.UserGuid) || (a_uri2.Kind == ATUri.UriKind.XMPP && a_uri1.Kind == ATUri.UriKind.UserGuid)))
 				{
-					Tuple<bool, ATUri> tuple = ConvertUserUri(a_uri1, (a_uri1.Kind == ATUri.UriKind.Xmpp) ? ATUri.UriKind.User : ATUri.UriKind.Xmpp);
+					Tuple<bool, ATUri> tuple = ConvertUserUri(a_uri1, (a_uri1.Kind == ATUri.UriKind.XMPP) ? ATUri.UriKind.UserGuid : ATUri.UriKind.XMPP);
 					if (tuple != null && tuple.Item1)
 					{
 						num = tuple.Item2.Equals(a_uri2);
@@ -524,7 +523,7 @@ namespace CALBEREL.XPhone.Model
 		internal void CacheEqualUris(ATUri a_uri1, ATUri a_uri2)
 		{
 			// Only a pair of different kinds can be linked. Two User or two Xmpp uris are ignored.
-			if (!ATUri.IsUriValidAndNotEmpty(a_uri1, ATUri.UriKind.Unknown, nullIsValid: true) || !ATUri.IsUriValidAndNotEmpty(a_uri2, ATUri.UriKind.Unknown, nullIsValid: true) || a_uri1.Kind == a_uri2.Kind)
+			if (!ATUri.IsUriValidAndNotEmpty(a_uri1, ATUri.UriKind.Unknown, true) || !ATUri.IsUriValidAndNotEmpty(a_uri2, ATUri.UriKind.Unknown, true) || a_uri1.Kind == a_uri2.Kind)
 			{
 				return;
 			}
@@ -534,10 +533,10 @@ namespace CALBEREL.XPhone.Model
 			{
 				default:
 					return;
-				case ATUri.UriKind.User:
+				case ATUri.UriKind.UserGuid:
 					guid = a_uri1;
 					break;
-				case ATUri.UriKind.Xmpp:
+				case ATUri.UriKind.XMPP:
 					xmpp = a_uri1.ToXMPPUser();
 					break;
 			}
@@ -545,10 +544,10 @@ namespace CALBEREL.XPhone.Model
 			{
 				default:
 					return;
-				case ATUri.UriKind.User:
+				case ATUri.UriKind.UserGuid:
 					guid = a_uri2;
 					break;
-				case ATUri.UriKind.Xmpp:
+				case ATUri.UriKind.XMPP:
 					xmpp = a_uri2.ToXMPPUser();
 					break;
 			}
@@ -559,7 +558,7 @@ namespace CALBEREL.XPhone.Model
 			bool flag = ATUserCltServices.IsXPhoneUserConstXmpp(xmpp, null);
 			// In ConstantXmpp format, a non-constant Xmpp address is an account, so it goes to the
 			// account cache instead of the address cache.
-			if (UserXmppFormat == ATUserXmppFormat.ConstantXmpp && !flag)
+			if (UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain && !flag)
 			{
 				m_cacheGuidToXmppAccount.AddOrUpdate(guid, (ATUri k) => xmpp, (ATUri k, ATUri v) => v.Equals(xmpp) ? v : xmpp);
 			}
@@ -613,7 +612,7 @@ namespace CALBEREL.XPhone.Model
 			ConversationManager.OnConnectionStateChanged(a_source, a_change);
 			// Cached mappings and failures belong to one server session. After a disconnect they
 			// are dropped and the Xmpp format is read again.
-			if (a_source.ConnectionState == ATConnectionState.Disconnected)
+			if (a_source.ConnectionState == ATConnectionState.NotConnected)
 			{
 				m_cacheXmppAddressToGuid.Clear();
 				m_cacheGuidToXmppAddress.Clear();
@@ -630,7 +629,7 @@ namespace CALBEREL.XPhone.Model
 
 		private bool IsUriConvertFailed(ATUri a_uri)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, nullIsValid: true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, true))
 			{
 				return true;
 			}
@@ -642,7 +641,7 @@ namespace CALBEREL.XPhone.Model
 
 		private void AddUriConvertFailed(ATUri a_uri)
 		{
-			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, nullIsValid: true))
+			if (!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, true))
 			{
 				return;
 			}
@@ -657,7 +656,7 @@ namespace CALBEREL.XPhone.Model
 
 		private void RemoveUriConvertFailed(ATUri a_uri)
 		{
-			if (ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, nullIsValid: true))
+			if (ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, true))
 			{
 				lock (m_failedUriConvert)
 				{
@@ -678,7 +677,7 @@ namespace CALBEREL.XPhone.Model
 					tuple = Tuple.Create(self.BaseContact.UserGuid.Value, self.BaseContact.XmppAddress.Value);
 					// Self is only kept when both its guid and Xmpp uri are valid. Otherwise
 					// m_selfUri becomes null and IsSelf falls back to conversion.
-					if (!ATUri.IsUriValidAndNotEmpty(tuple.Item1, ATUri.UriKind.Unknown, nullIsValid: true) || !ATUri.IsUriValidAndNotEmpty(tuple.Item2, ATUri.UriKind.Unknown, nullIsValid: true))
+					if (!ATUri.IsUriValidAndNotEmpty(tuple.Item1, ATUri.UriKind.Unknown, true) || !ATUri.IsUriValidAndNotEmpty(tuple.Item2, ATUri.UriKind.Unknown, true))
 					{
 						tuple = null;
 					}
@@ -710,7 +709,7 @@ namespace CALBEREL.XPhone.Model
 					}
 				}
 				XPComponentConfiguration component = Root.GetComponent<XPComponentConfiguration>();
-				UserXmppFormat = component?.CommonServer.UserXmppFormat ?? ATUserXmppFormat.ConstantXmpp;
+				UserXmppFormat = component?.CommonServer.UserXmppFormat ?? ATUserXmppFormat.ConstGuidAndConstDomain;
 			}
 			catch
 			{

@@ -5,7 +5,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Model.Extensions;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace CALBEREL.XPhone.Model
             {
                 if (AutoSet(value))
                 {
-                    XPLog.Meeting.INFO(() => $"XPComponentMeeting.{nameof(IsInService)}={value}", ATLogLevel.INFO);
+                    XPLog.Meeting.INFO(() => $"XPComponentMeeting.{nameof(IsInService)}={value}", ATLogLevel.Information);
                     if (!value)
                     {
                         // Reset the counter first, because UpdateMeetingCounter returns early
@@ -68,7 +68,7 @@ namespace CALBEREL.XPhone.Model
             {
                 if (AutoSet(value))
                 {
-                    XPLog.Meeting.INFO(() => $"XPComponentMeeting.{nameof(MeetingCounter)}={value}", ATLogLevel.DEBUG);
+                    XPLog.Meeting.INFO(() => $"XPComponentMeeting.{nameof(MeetingCounter)}={value}", ATLogLevel.Debug);
                 }
             }
         }
@@ -344,7 +344,7 @@ namespace CALBEREL.XPhone.Model
                     Subject = a_conversation.Subject,
                     NextAppointment = ATCMeetingAppointment.CreateAdHoc(ATCMeetingAppointmentOrigin.API),
                     Origin = ATCMeetingOrigin.XP,
-                    Settings = new ATCMeetingSettings(a_initialMediaType: a_initialMedia),
+                    Settings = new ATCMeetingSettings(initialMedia: a_initialMedia),
                     Members = members.ToArray(),
                 };
                 XPLog.Meeting.TRACE(() => $"Requesting meeting creation with Id: {a_conversation.MeetingGuid}");
@@ -574,11 +574,11 @@ namespace CALBEREL.XPhone.Model
                 foreach (var meeting in m_client.Meetings)
                 {
                     var member = meeting.Self;
-                    if (member != null && (member.Flags & ATCMeetingMember.Flag.Removed) == 0) // exclude (old) meetings where removed from meeting
+                    if (member != null && (member.Flags & ATCMeetingMemberFlags.Removed) == 0) // exclude (old) meetings where removed from meeting
                     {
                         // Only appointments still in the Scheduled state are considered.
                         // GetFutureAppointments then limits them to the window.
-                        foreach (var a in meeting.Appointments.Where(a => a.State == ATCMeetingAppointmentState.Scheduled).GetFutureAppointments(startTime, (true, endTime)))
+                        foreach (var a in meeting.Appointments.Where(a => a.State == ATCMeetingAppointmentState.Initialized).GetFutureAppointments(startTime, (true, endTime)))
                         {
                             var tuple = (meeting, a);
                             list.Add(tuple);

@@ -4,11 +4,8 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UserService;
-using CALBEREL.Atlas.UserService.Contract;
-using CALBEREL.Atlas.UserService.Requests;
 using CALBEREL.Atlas.UserService.Search;
-using CALBEREL.Atlas.UserService.Structures;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -33,7 +30,7 @@ namespace CALBEREL.XPhone.Model
         /// Shared fallback for a missing or cleared connection info. The setter maps null to it, so
         /// ConnectionInfo is never null and Item1/Item2 can be read without checks.
         /// </summary>
-        private static readonly Tuple<ATConnectionState, DateTime> m_disconnectedInfo = Tuple.Create(ATConnectionState.Disconnected, DateTime.MinValue);
+        private static readonly Tuple<ATConnectionState, DateTime> m_disconnectedInfo = Tuple.Create(ATConnectionState.NotConnected, DateTime.MinValue);
         /// <summary>
         /// Get information about current data connection state.
         /// [#-1, Observable, Inform: *ConnectionState, *ConnectionTime]
@@ -241,7 +238,7 @@ namespace CALBEREL.XPhone.Model
         {
             // Without a connection the client version info is not asked for at all, and the
             // default is returned.
-            if (this.ConnectionState == ATConnectionState.Disconnected)
+            if (this.ConnectionState == ATConnectionState.NotConnected)
                 return default(ATClientVersionInfo);
             return Root.Unity.Resolve<IATClientConnectionStateInfo>().ClientVersion;
         }
@@ -277,10 +274,10 @@ namespace CALBEREL.XPhone.Model
 
         private void InitCommands()
         {
-            this.SwitchToOnlineModeCommand = new ATCommand(ATCommandId.Unknown,
+            this.SwitchToOnlineModeCommand = new ATCommand(ATCommandId.None,
                 ExecuteSwitchToOnlineModeAsync,
                 CanExecuteSwitchToOnlineMode,
-                constructTextFunc: a_data => ResX.Ids_ConnectionState_Reconnect);
+                a_commandText: a_data => ResX.Ids_ConnectionState_Reconnect);
         }
 
         private async Task ExecuteSwitchToOnlineModeAsync(IATCommandData a_atCommandData)
@@ -299,7 +296,7 @@ namespace CALBEREL.XPhone.Model
                 // the state is still Disconnected after that.
                 await Task.Delay(3000).ContinueWithThreadPool();
 
-                if (this.ConnectionState == ATConnectionState.Disconnected)
+                if (this.ConnectionState == ATConnectionState.NotConnected)
                     await m_connectionControl.OpenAsync().ContinueWithThreadPool();
 
                 // Recomputes the description and whether the command can run. This is the only
@@ -409,7 +406,7 @@ namespace CALBEREL.XPhone.Model
                     {
                         // Forces Disconnected. Since the setter ignores equal states, this raises
                         // events only if the previous state was something else.
-                        this.ConnectionInfo = Tuple.Create(ATConnectionState.Disconnected, DateTime.MinValue);
+                        this.ConnectionInfo = Tuple.Create(ATConnectionState.NotConnected, DateTime.MinValue);
                         this.ConnectionStateDescription = string.Empty;
                     }
                 }
@@ -443,14 +440,14 @@ namespace CALBEREL.XPhone.Model
                 switch (a_e.State)
                 {
                     case ATConnectionState.Connected:
-                    case ATConnectionState.OpenOffline:
+                    case ATConnectionState.ConnectionPending:
                         this.ConnectionError = string.Empty;
                         break;
 
                     // Only Disconnected and SwitchOnline take the error text from the event. Other
                     // states keep the previous error.
-                    case ATConnectionState.Disconnected:
-                    case ATConnectionState.SwitchOnline:
+                    case ATConnectionState.NotConnected:
+                    case ATConnectionState.Disconnecting:
                         this.ConnectionError = a_e.ErrorMessage;
                         break;
                 }
@@ -478,7 +475,7 @@ namespace CALBEREL.XPhone.Model
                     this.ConnectionInfo = Tuple.Create(this.m_connectionState.ConnectionState, DateTime.MinValue);
                     if (hasUserChanged)
                     {
-                        XPLog.Main.INFO(() => String.Format("ConnectionInfo: User: {0}/{1}, Server: {2}, State: {3}", UserName, UserUri, ServerAddress, ConnectionInfo.Item1), lifeFeature: "RefreshInfos");
+                        XPLog.Main.INFO(() => String.Format("ConnectionInfo: User: {0}/{1}, Server: {2}, State: {3}", UserName, UserUri, ServerAddress, ConnectionInfo.Item1));
                     }
 
                     try
@@ -505,7 +502,7 @@ namespace CALBEREL.XPhone.Model
                     {
                         // Disconnected in online mode without auto-reconnect offers the command.
                         // The user has to reconnect by hand.
-                        if (!m_isAutoReconnect && this.ConnectionState == ATConnectionState.Disconnected)
+                        if (!m_isAutoReconnect && this.ConnectionState == ATConnectionState.NotConnected)
                         {
                             this.ConnectionStateDescription = ResX.Ids_ConnectionState_Offline;
                             m_canExecuteSwitchToOnlineMode = true;

@@ -307,7 +307,7 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// Counts only virtual lines without the Hidden flag.
         /// </summary>
-        private int CountVisibleDevices() => m_client.VLines.Count(x => (x.Flags & ATTVirtualLineFlags.Hidden) == 0);
+        private int CountVisibleDevices() => m_client.VLines.Count(x => (x.Flags & enumVirtualLineFlags.VLFLAGS_CONFIG_NO_SELECT) == 0);
 
         protected override void Dispose(bool a_disposing)
         {
@@ -381,7 +381,7 @@ namespace CALBEREL.XPhone.Model
                 // container changes from adding a second one.
                 s.User.ForEach(x => x.Extensions.GetOrAddExtension(() => new XPContactListObserver(contactList, x.XmppAddress)));
 
-                if (((s.SelfUser as ATCallCenterObservableBase)?.ObjectState ?? ATCallCenterObjectState.Removed) != ATCallCenterObjectState.Removed) m_observer.TryAddSource(s.SelfUser);
+                if (((s.SelfUser as ATCallCenterObservableBase)?.ObjectState ?? ATCallCenterObjectState.Offline) != ATCallCenterObjectState.Offline) m_observer.TryAddSource(s.SelfUser);
                 UpdateCallCenterSelfAgent(CallCenter);
             }
         }

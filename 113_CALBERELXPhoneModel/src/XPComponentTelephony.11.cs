@@ -1,44 +1,20 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
-using CALBEREL.Atlas.Configuration;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Gui;
 using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.MsgStore;
-using CALBEREL.Atlas.MsgStore.Finder;
-using CALBEREL.Atlas.Presence;
-using CALBEREL.Atlas.Path;
-using CALBEREL.Atlas.Path.XPhone;
-using CALBEREL.Atlas.Router;
-using CALBEREL.Atlas.Service.UserPresence;
-using CALBEREL.Atlas.Service.UserService.Api;
-using CALBEREL.Atlas.Service.VDir;
-using CALBEREL.Atlas.Service.VDir.ClientSearch;
 using CALBEREL.Atlas.Telephony;
-using CALBEREL.Atlas.Telephony.ConferenceService;
-using CALBEREL.Atlas.Telephony.DeviceSwitch;
-using CALBEREL.Atlas.Telephony.interfaces.Federation;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.UMS.Message;
-using CALBEREL.IMPresence;
-using CALBEREL.Sn;
-using InTAttoOne.Services.User;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using CALBEREL.Atlas.Service.UserPresence.Model;
-using CALBEREL.Atlas.Util;
-using CALBEREL.Sn.Presence;
 using System.Diagnostics.CodeAnalysis;
 using System.ServiceModel;
-using CALBEREL.XPhone.Model.CSignIn;
 using System.Security;
 using System.Security.Principal;
-using Message = CALBEREL.Atlas.UMS.Message.Message;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -79,7 +55,7 @@ namespace CALBEREL.XPhone.Model
 			try
 			{
 				var line = ActiveDevice?.Line as IATTLine;
-				if (line == null || !line.LineFlags.HasFlag(ATTLineFlags.LineSupportsAuthentication))
+				if (line == null || !line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION))
 				{
 					ActiveDeviceAuthentication = default;
 					return;
@@ -103,13 +79,13 @@ namespace CALBEREL.XPhone.Model
 				// a code or device name is actually required.
 				string authData = null;
 				line.GetFeatureData(
-					enumFeatures.enumFeatureAuthentication,
-					ref authData);
+					enumFeatures.FEATURE_MXP_SERVICE,
+					out authData);
 
 				// LineSupportsAuthentication alone is not enough; without code or device name
 				// support there is nothing for the user to enter.
-				if (!line.LineFlags.HasFlag(ATTLineFlags.LineSupportsAuthenticationCode) &&
-					!line.LineFlags.HasFlag(ATTLineFlags.LineSupportsAuthenticationDeviceName))
+				if (!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION) &&
+					!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION))
 				{
 					XPLog.Telephony.TRACE(() => $@"Authentication not necessary");
 					ActiveDeviceAuthentication = default;

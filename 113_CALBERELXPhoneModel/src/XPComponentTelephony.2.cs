@@ -7,20 +7,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
-using CALBEREL.Atlas.Client.Service;
-using CALBEREL.Atlas.Contact;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Manifest;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Presence;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.User;
 using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
-using ATEndpointType = CALBEREL.Atlas.Telephony.enumEndpointType;
 using ATSynchronizationContext = System.Threading.SynchronizationContext;
 
 namespace CALBEREL.XPhone.Model
@@ -32,7 +27,7 @@ namespace CALBEREL.XPhone.Model
             // The provider is updated before the check below, so a state change from a new
             // provider can claim ownership first; going Offline is passed on so the provider can
             // be released.
-            UpdateAgentProvider(CallCenter, false, a_state == enumAgentStates.Offline);
+            UpdateAgentProvider(CallCenter, false, a_state == enumAgentStates.AGENTSTATE_LOGGEDOFF);
 
             // Once a provider owns the agent state, updates from any other provider are dropped;
             // Unknown means no owner yet.
@@ -112,7 +107,7 @@ namespace CALBEREL.XPhone.Model
                         }
                         else
                         {
-                            ond = ToCallNumber(number, enumCallNumbers.EXTERNAL, isAgentOND: true);
+                            ond = ToCallNumber(number, enumCallNumbers.CN_PARTNER, true);
                         }
                     }
                 }
@@ -153,16 +148,14 @@ namespace CALBEREL.XPhone.Model
         [ATSupportPropertyChanged(true)]
         public (XPDeviceAuthentication Authentication, string DeviceName, string DevicePassword)? ActiveDeviceAuthentication
         {
-            get => AutoGet<(XPDeviceAuthentication, string, string)?>(null);
+            get => AutoGet<(XPDeviceAuthentication, string, string)?>(default((XPDeviceAuthentication, string, string)?));
             private set
             {
                 if (AutoSet(value))
                 {
-                    using (XPLog.Telephony.IndentLevel(
+                    XPLog.Telephony.TRACE(
                         "XPComponentTelephony({0}).ActiveDeviceAuthentication={1}",
-                        new object[] { Root.Key, value }))
-                    {
-                    }
+                        new object[] { Root.Key, value });
                 }
             }
         }
@@ -372,7 +365,7 @@ namespace CALBEREL.XPhone.Model
             // matching wrapped call.
             if (a_call is null)
             {
-                var calls = ValidateCTILine(ref a_device, true, false, true).Calls(enumSortMode.Date);
+                var calls = ValidateCTILine(ref a_device, true, false, true).Calls(enumSortMode.SORTEMODE_TIME);
 
                 if (calls.Count == 0)
                 {
@@ -384,7 +377,7 @@ namespace CALBEREL.XPhone.Model
                 if (a_callFilter is null)
                 {
                     var call                                                                = calls[0];
-                    if (call.State != enumCallStates.RINGING_OUT || !call.CanDial) return Task.FromResult<XPCall>(null);
+                    if (call.State != enumCallStates.CS_DIALTONE || !call.CanDial) return Task.FromResult<XPCall>(null);
                     if ((a_call = call.Extensions.Find<XPCall>()) is null) return Task.FromResult<XPCall>(null);
                 }
                 else
@@ -413,7 +406,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // With an agent on-demand number set and no device given, the dial device derived
                 // from it is used.
-                if (a_device == null && (!(AgentONDNumber.IsNullOrEmpty())))
+                if (a_device == null && (!(ATTCallNumber.IsNullOrEmpty(AgentONDNumber))))
                 {
                     a_device = UpdateDialDevice();
                 }
@@ -425,7 +418,7 @@ namespace CALBEREL.XPhone.Model
                     return false;
                 }
 
-                if (line.FindCommand(PSCommand.MakeCallNumber) is ATCommand<ATTCallNumber> cmd)
+                if (line.FindCommand(ATCommandId.Dial) is ATCommand<ATTCallNumber> cmd)
                 {
                     // "#91" is only a sample number used to ask whether the command can run; no
                     // call is placed.
@@ -453,7 +446,7 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException(nameof(a_number));
             }
 
-            if (a_device == null && (!(AgentONDNumber.IsNullOrEmpty())))
+            if (a_device == null && (!(ATTCallNumber.IsNullOrEmpty(AgentONDNumber))))
             {
                 a_device = UpdateDialDevice();
             }
@@ -462,7 +455,7 @@ namespace CALBEREL.XPhone.Model
 
             try
             {
-                var cmd  = line.FindCommand(PSCommand.MakeCallNumber) as ATCommand<ATTCallNumber>;
+                var cmd  = line.FindCommand(ATCommandId.Dial) as ATCommand<ATTCallNumber>;
 
                 if (cmd is null)
                 {
@@ -579,8 +572,8 @@ namespace CALBEREL.XPhone.Model
         {
             // Both URIs must be valid and non-empty; two empty URIs do not compare equal, unlike
             // the overloads above.
-            return ATUri.IsUriValidAndNotEmpty(a_number1, ATUri.UriKind.ATUri, false)
-                && ATUri.IsUriValidAndNotEmpty(a_number2, ATUri.UriKind.ATUri, false)
+            return ATUri.IsUriValidAndNotEmpty(a_number1, ATUri.UriKind.Unknown, false)
+                && ATUri.IsUriValidAndNotEmpty(a_number2, ATUri.UriKind.Unknown, false)
                 && new ATTCallNumber(a_number1.Number, ActiveLine).Equals(a_number2.Number);
         }
 
@@ -618,7 +611,7 @@ namespace CALBEREL.XPhone.Model
                 }
 
                 var fmcData = line.GetFeatureFmc();
-                if (fmcData == null || fmcData.State == enumFeatureStates.InvalidConfiguration ||
+                if (fmcData == null || fmcData.State == enumFeatureStates.FEATURESTATE_UNKNOWN ||
                     ATTCallNumber.IsNullOrEmpty(fmcData.FmcNumber))
                 {
                     XPLog.Telephony.TRACE("<null>: FMC setting invalid");
@@ -628,9 +621,9 @@ namespace CALBEREL.XPhone.Model
 
                 // A known device matching the configured FMC number is returned; otherwise the
                 // number is shown as a temporary target with no device.
-                device = QueryDevice(m_devices, number: fmcData.FmcNumber, type: XPDeviceType.FMC);
+                device = QueryDevice(m_devices, null, null, XPDeviceType.FMC, fmcData.FmcNumber);
 
-                if (device != null && device.ID != (int) KnownDevice.NONE)
+                if (device != null && device.ID != XPDevice.IDFromFmcDeviceType(Atlas.Telephony.Fmc.ATTFmcDeviceTypes.EMPTY))
                 {
                     XPLog.Telephony.TRACE("{1}{0}{2}{0}{3}{0}{4}: FMC setting valid",
                                           new object[] { Environment.NewLine, forwardings[0], forwardings[1], device.DisplayNumber, device });
@@ -693,13 +686,13 @@ namespace CALBEREL.XPhone.Model
 
             // Advanced forwarding is offered only when the line supports FORWARD and the feature
             // is writable.
-            if ((line.Features & enumFeatures.FORWARD) == 0 ||
-                (line.FeaturesReadonly & enumFeatures.FORWARD) != 0)
+            if ((line.Features & enumFeatures.FEATURE_FORWARD) == 0 ||
+                (line.FeaturesReadonly & enumFeatures.FEATURE_FORWARD) != 0)
             {
                 return null;
             }
 
-            var fwd = line.GetFeatureForward(enumFeatures.FORWARD);
+            var fwd = line.GetFeatureForward(enumFeatures.FEATURE_FORWARD);
             if (fwd == null)
             {
                 return null;
@@ -711,13 +704,13 @@ namespace CALBEREL.XPhone.Model
         }
 
         public async Task SetAdvancedForwardingAsync(IXPDevice a_device, ATTForwardDataList a_fwd,
-                                                     enumFeatureForwardFlags a_reset = enumFeatureForwardFlags.NONE)
+                                                     enumFeatureForwardFlags a_reset = enumFeatureForwardFlags.FWDFLAG_UNKNOWN)
         {
             var line = ValidateCTILine(ref a_device, true, false, true);
 
             try
             {
-                await line.SetFeatureForwardAsync(enumFeatures.FORWARD, a_fwd, a_reset).ContinueWithThreadPool();
+                await line.SetFeatureForwardAsync(enumFeatures.FEATURE_FORWARD, a_fwd, a_reset).ContinueWithThreadPool();
             }
             catch (Exception ex)
             {

@@ -19,7 +19,6 @@ using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
 
 using CALBEREL.Atlas.CallCenter.API;
-using CALBEREL.Atlas.Service.BackendCommunication;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -183,8 +182,8 @@ namespace CALBEREL.XPhone.Model
 
             if (config != null)
             {
-                m_observer.AddSource(config, ATPropertyObserver.SourceReference.Global);
-                m_observer.AddSource(config.Device, ATPropertyObserver.SourceReference.Global);
+                m_observer.AddSource(config, ATPropertyObserver.SourceReference.Default);
+                m_observer.AddSource(config.Device, ATPropertyObserver.SourceReference.Default);
             }
 
             ConfigTemplate = new TelephonyTemplate(config?.TelephonyTemplate);
@@ -299,15 +298,15 @@ namespace CALBEREL.XPhone.Model
                     if (xpDevice == null)
                     {
                         ATTFmcDeviceTypes fmcDeviceType = a_call.CallData?.FmcDeviceType ?? default;
-                        if (fmcDeviceType != ATTFmcDeviceTypes.Unknown)
+                        if (fmcDeviceType != ATTFmcDeviceTypes.EMPTY)
                         {
-                            xpDevice = m_devices.FirstOrDefault(d => (d.Line as IATTLine)?.DevicePriority == fmcDeviceType);
+                            xpDevice = m_devices.FirstOrDefault(d => d.FmcDevice?.Item1 == fmcDeviceType);
                         }
                     }
                     if (xpDevice == null)
                     {
                         // Incoming calls
-                        if (a_call.State == enumCallStates.Signaled_In || a_call.State == enumCallStates.OnHook)
+                        if (a_call.State == enumCallStates.CS_SIGNALLING || a_call.State == enumCallStates.CS_IDLE)
                         {
                             xpDevice = ActiveDevice;
 
@@ -429,8 +428,8 @@ namespace CALBEREL.XPhone.Model
         {
             // This collects conferenced calls on every line except the global conference line.
             return GetCalls(null,
-                l => !l.Flags.HasFlag(enumLineFlags.LF_IS_GLOBAL_CONFERENCE_LINE),
-                c => c.State == enumCallStates.Conferenced);
+                l => !l.Flags.HasFlag(enumLineFlags.FLAG_SETUP_CONFERENCE),
+                c => c.State == enumCallStates.CS_CONNECTED);
         }
 
         /// <summary>
@@ -455,9 +454,9 @@ namespace CALBEREL.XPhone.Model
                             // Members whose termination was reported, or who were superseded, are
                             // never returned. With a_activeOnly, only members that are
                             // Unacknowledged or Active are kept.
-                            if (member.State != enumConferenceMemberStates.TerminationReported && member.State != enumConferenceMemberStates.Superseded)
+                            if (member.State != enumConferenceMemberStates.CFMS_KICKED && member.State != enumConferenceMemberStates.CFMS_DELETED)
                             {
-                                if (!a_activeOnly || (member.State & (enumConferenceMemberStates.Unacknowledged | enumConferenceMemberStates.Active)) != 0)
+                                if (!a_activeOnly || (member.State & (enumConferenceMemberStates.CFMS_SIGNALLING | enumConferenceMemberStates.CFMS_CONNECTED)) != 0)
                                 {
                                     // The user's own member is always placed first in the list.
                                     if (member.IsSelf)
@@ -497,10 +496,10 @@ namespace CALBEREL.XPhone.Model
             {
                 // The argument can be either the room GUID or its DB GUID, so the DB lookup is
                 // tried when the room lookup fails.
-                var room = devLine.Item2.Find(a_conferenceGuidOrDBGuid);
+                var room = devLine.Item2.Rooms.FirstOrDefault(r => r.Guid == a_conferenceGuidOrDBGuid);
                 if (room == null)
                 {
-                    room = devLine.Item2.FindByDBGuid(a_conferenceGuidOrDBGuid);
+                    room = devLine.Item2.Rooms.FirstOrDefault(r => r.DBGuid == a_conferenceGuidOrDBGuid);
                 }
 
                 if (room != null && !room.IsClosed)
@@ -527,7 +526,7 @@ namespace CALBEREL.XPhone.Model
         {
             // URI kind Any is accepted here, while ToCallNumber accepts only TEL URIs, so a valid
             // non-TEL URI can still be checked as internal.
-            return ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.Any, true) && IsInternalNumber(a_number.Number, a_anyDevice);
+            return ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.Unknown, true) && IsInternalNumber(a_number.Number, a_anyDevice);
         }
 
         /// <summary>
@@ -544,7 +543,7 @@ namespace CALBEREL.XPhone.Model
                 return false;
             }
 
-            var ccn = ToCallNumber(a_number, enumCallNumbers.CnoNone, a_anyDevice);
+            var ccn = ToCallNumber(a_number, enumCallNumbers.CN_UNKNOWN, a_anyDevice);
             return ccn.IsInternal;
         }
         internal string FormatDisplayNumber(ATTCallNumber a_number, XPCallNumberDisplayFormat a_format = XPCallNumberDisplayFormat.Default)
@@ -552,16 +551,16 @@ namespace CALBEREL.XPhone.Model
             return m_numberFormat.FormatDisplayNumber(a_number, a_format);
         }
 
-        internal ATTCallNumber ToUmsCallNumber(ATUri a_number, enumCallNumbers a_cnoType = enumCallNumbers.CnoNone)
+        internal ATTCallNumber ToUmsCallNumber(ATUri a_number, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN)
         {
-            if (ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.TEL_Uri, false))
+            if (ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.Tel, false))
             {
                 return ToUmsCallNumber(a_number.Number, a_cnoType);
             }
             return ATTCallNumber.Empty;
         }
 
-        internal ATTCallNumber ToUmsCallNumber(string a_number, enumCallNumbers a_cnoType = enumCallNumbers.CnoNone)
+        internal ATTCallNumber ToUmsCallNumber(string a_number, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN)
         {
             if (string.IsNullOrEmpty(a_number))
             {
@@ -586,16 +585,16 @@ namespace CALBEREL.XPhone.Model
         }
 
         // translation for ATT - Service, CallByCallProvider, TelDisplay, IsPartnerNumber is private
-        internal ATTCallNumber ToCallNumber(ATUri a_number, enumCallNumbers a_cnoType = enumCallNumbers.CnoNone, bool a_anyDevice = true)
+        internal ATTCallNumber ToCallNumber(ATUri a_number, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN, bool a_anyDevice = true)
         {
-            if (ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.TEL_Uri, false))
+            if (ATUri.IsUriValidAndNotEmpty(a_number, ATUri.UriKind.Tel, false))
             {
                 return ToCallNumber(a_number.Number, a_cnoType, a_anyDevice);
             }
             return ATTCallNumber.Empty;
         }
 
-        internal ATTCallNumber ToCallNumber(string a_number, enumCallNumbers a_cnoType = enumCallNumbers.CnoNone, bool a_anyDevice = true)
+        internal ATTCallNumber ToCallNumber(string a_number, enumCallNumbers a_cnoType = enumCallNumbers.CN_UNKNOWN, bool a_anyDevice = true)
         {
             if (string.IsNullOrWhiteSpace(a_number))
             {
@@ -606,9 +605,9 @@ namespace CALBEREL.XPhone.Model
             // producing a number with an unsupported type.
             switch (a_cnoType)
             {
-                case enumCallNumbers.CnoNone:
-                case enumCallNumbers.CnoAll:
-                case enumCallNumbers.CnoExternal:
+                case enumCallNumbers.CN_UNKNOWN:
+                case enumCallNumbers.CN_ALL_MASK:
+                case enumCallNumbers.CN_PARTNER:
                     break;
 
                 default:

@@ -63,12 +63,12 @@ namespace CALBEREL.XPhone.Model
 				}
 
 				// setup delta
-				var setup = new ATTSetupConference(ATTSetupConferenceSender.Organizer, a_confRoom.DBGuid, null, a_confRoom.Guid)
+				var setup = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, a_confRoom.DBGuid, null, a_confRoom.Guid)
 				{
 					Culture       = ConferenceService.UserLanguage,
 					StartTime     = DateTime.MinValue,
-					SendMailFlags = ATTSetupConferenceSendMail.Invite,
-					IsActive      = (((int)a_confRoom.State & (int)(Atlas.Telephony.enumConferenceRoomStates.InService | Atlas.Telephony.enumConferenceRoomStates.Scheduled | Atlas.Telephony.enumConferenceRoomStates.NoAct)) == 0),
+					SendMailFlags = ATTSetupConferenceSendMail.All,
+					IsActive      = (((int)a_confRoom.State & (int)(Atlas.Telephony.enumConferenceRoomStates.CFRS_ACTIVE | Atlas.Telephony.enumConferenceRoomStates.CFRS_IDLE | Atlas.Telephony.enumConferenceRoomStates.CFRS_IDLE)) == 0),
 				};
 
 				if (a_conversation.Flags.IsMeetingCti())
@@ -162,16 +162,16 @@ namespace CALBEREL.XPhone.Model
 						throw new System.InvalidOperationException("Invalid state for update conference");
 					}
 
-					if (activeConferenceRoom.State != Atlas.Telephony.enumConferenceRoomStates.InService)
+					if (activeConferenceRoom.State != Atlas.Telephony.enumConferenceRoomStates.CFRS_ACTIVE)
 					{
 						return false;
 					}
 
 					// setup update
-					var updSetup = new ATTSetupConference(ATTSetupConferenceSender.Organizer, activeConferenceRoom.DBGuid, activeConferenceRoom.Guid, null)
+					var updSetup = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, activeConferenceRoom.DBGuid, activeConferenceRoom.Guid, null)
 					{
-						Flags = ATTSetupConferenceFlags.DontSetup,
-						SendMailFlags = ATTSetupConferenceSendMail.None,
+						Flags = ATTSetupConferenceFlags.Hidden,
+						SendMailFlags = ATTSetupConferenceSendMail.Neither,
 						IsActive = a_activate,
 					};
 
@@ -201,7 +201,7 @@ namespace CALBEREL.XPhone.Model
 							foreach (var confMember in template.Members)
 							{
 								// add/update any existing non-self Member
-								if (confMember.UserId.IsValidAndNotEmpty() && !a_conversation.Members.Any(m=>m.UriEquals(confMember.UserId)))
+								if (ATUri.IsUriValidAndNotEmpty(confMember.UserId) && !a_conversation.Members.Any(m=>m.UriEquals(confMember.UserId)))
 								{
 									var contact = XPContact.CreateFromConferenceMember(Root, confMember, false);
 									a_conversation.AddOrUpdateMember(contact, XPConversation.AddMemberFlags.Default, null)
@@ -218,18 +218,18 @@ namespace CALBEREL.XPhone.Model
 
 				if (template == null)
 				{
-					template = new ATTSetupConference(ATTSetupConferenceSender.Organizer, a_conversation.MeetingGuid);
+					template = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, a_conversation.MeetingGuid);
 					template.Culture = ConferenceService.UserLanguage;
 					template.StartTime = DateTime.MinValue;
 				}
 
 				template.Subject = a_conversation.Subject;
-				template.Flags = ATTSetupConferenceFlags.InService;
+				template.Flags = ATTSetupConferenceFlags.Empty;
 				if (a_hideAudio)
 				{
-					template.Flags |= ATTSetupConferenceFlags.HideAudio;
+					template.Flags |= ATTSetupConferenceFlags.Hidden;
 				}
-				template.SendMailFlags = ATTSetupConferenceSendMail.Invite;
+				template.SendMailFlags = ATTSetupConferenceSendMail.All;
 				template.IsActive = a_activate;
 				template.GroupName = ATTSetupConference.GroupName_ConferenceCTI;
 
@@ -247,7 +247,7 @@ namespace CALBEREL.XPhone.Model
 				{
 					// in REACTIVATE case (template!=null), keep any existing conversation Members
 					// in CREATE case (template==null), build ATTSetupConference anew
-					var existing = template.Members.Where(m => m.UserId.IsValidAndNotEmpty())
+					var existing = template.Members.Where(m => ATUri.IsUriValidAndNotEmpty(m.UserId))
 												   .ToDictionary(m => m.UserId);
 
 					template.Members.Clear();
@@ -256,7 +256,7 @@ namespace CALBEREL.XPhone.Model
 					// SetupConferenceMemberAsync returns null are dropped.
 					var members = await Task.WhenAll(a_conversation.Members.Select(m=>m.SetupConferenceMemberAsync(a_activate, GetDefaultDialParam(), organizer, existing))).ContinueWithThreadPool();
 					template.Members.AddRange(members.Where(x => x != null));
-					template.SortMembers(a_sortIndex: true);
+					template.Members.Sort((a, b) => string.Compare(a.DisplayName, b.DisplayName, StringComparison.CurrentCulture));
 
 					// mark when meeting invitation were sent
 					a_conversation.ConferenceRoomPending = template.Guid;
@@ -332,12 +332,12 @@ namespace CALBEREL.XPhone.Model
 		/// </summary>
 		private async Task SendConferenceEmailAsync(XPConversation a_conversation, ATTSetupConference a_conference)
 		{
-			if (a_conference == null || ((a_conference.SendMailFlags & ATTSetupConferenceSendMail.NoSendEmail) != 0) || !a_conference.IsActive)
+			if (a_conference == null || ((a_conference.SendMailFlags & ATTSetupConferenceSendMail.Neither) != 0) || !a_conference.IsActive)
 			{
 				return;
 			}
 
-			if (!a_conference.Members.Any(m => m.User == ATTSetupConferenceUser.Teilnehmer))
+			if (!a_conference.Members.Any(m => m.User == ATTSetupConferenceUser.External))
 			{
 				return;
 			}
@@ -364,7 +364,7 @@ namespace CALBEREL.XPhone.Model
 				await Task.Delay(EMailDelay).ContinueWithThreadPool();
 
 				var membersMax = a_conference.Members.Count;
-				var members = a_conference.Members.Where(m => m.User == ATTSetupConferenceUser.Teilnehmer).ToList();
+				var members = a_conference.Members.Where(m => m.User == ATTSetupConferenceUser.External).ToList();
 				// The conference object is reused as the email delta. After this point it holds
 				// only the members still to be notified.
 				a_conference.Members.Clear();
@@ -477,10 +477,10 @@ namespace CALBEREL.XPhone.Model
 				{
 					// FMC device (UMS call)
 					var fmcDeviceType = a_callInfo.CallData?.FmcDeviceType ?? default(ATTFmcDeviceTypes);
-					if (fmcDeviceType != ATTFmcDeviceTypes.Unknown)
+					if (fmcDeviceType != ATTFmcDeviceTypes.EMPTY)
 					{
 						// try to find fixed FMC type device first
-						var mf = m_devices.FirstOrDefault(d => d.Type == XPDeviceType.FMC && ((XPCFmcDeviceTypes)fmcDeviceType).HasFlag(d.FmcDeviceType));
+						var mf = m_devices.FirstOrDefault(d => d.Type == XPDeviceType.FMC && fmcDeviceType.HasFlag(d.FmcDevice.Item1));
 						if (mf != null) 
 						{
 							return mf;
@@ -488,7 +488,7 @@ namespace CALBEREL.XPhone.Model
 					}
 
 					// no specific device, fallback to mobile, or first Software Phone
-					if (a_callInfo.AssistedNumber.IsNullOrEmpty())
+					if (ATTCallNumber.IsNullOrEmpty(a_callInfo.AssistedNumber))
 					{
 						return m_devices.FirstOrDefault(d => d.IsSoftphoneDevice());
 					}
@@ -572,8 +572,8 @@ namespace CALBEREL.XPhone.Model
 			var state = a_call.State;
 			// A call counts as active only if it is neither Idle nor carries a Disconnecting or
 			// Disconnected flag. Ringing calls are active but still left out of the list.
-			var active = state != CALBEREL.Atlas.Telephony.enumCallStates.Idle && (state & (CALBEREL.Atlas.Telephony.enumCallStates.Disconnecting | CALBEREL.Atlas.Telephony.enumCallStates.Disconnected)) == 0;
-			var ringing = a_call.State == CALBEREL.Atlas.Telephony.enumCallStates.Ringing;
+			var active = state != CALBEREL.Atlas.Telephony.enumCallStates.CS_IDLE && (state & (CALBEREL.Atlas.Telephony.enumCallStates.CS_IDLEC | CALBEREL.Atlas.Telephony.enumCallStates.CS_IDLED)) == 0;
+			var ringing = a_call.State == CALBEREL.Atlas.Telephony.enumCallStates.CS_SIGNALLING;
 			var trace = active && !ringing;
 
 			// Both sets are changed only while m_callsLookup is locked, so only the thread that

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.ServiceModel;
 using System.ServiceModel.Security;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Runtime.CompilerServices;
 
 using CALBEREL.Atlas;
@@ -13,12 +13,8 @@ using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Model;
-using CALBEREL.Atlas.Telephony.WCF;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Directory;
-using CALBEREL.Atlas.Directory.Model;
-using CALBEREL.Atlas.Directory.WCF;
 
 using CALBEREL.XPhone.Model.Extensions;
 
@@ -55,7 +51,7 @@ namespace CALBEREL.XPhone.Model
 
         void m_connection_OnDisconnect(IATTConnection a_connection, enumServiceChangeReason a_nServiceChangeReason)
         {
-            UpdateServiceStatus(a_newRunning: false);
+            UpdateServiceStatus(null, false);
         }
 
         /// <summary>
@@ -114,7 +110,7 @@ namespace CALBEREL.XPhone.Model
             UpdateConference(e.Data, true);
 
             // Call eventually connected/waiting in conference already and got FsConnection in room already:
-            if (e.Data.Self is not null && e.Data.Self.State == enumConferenceMemberStates.CMST_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
+            if (e.Data.Self is not null && e.Data.Self.State == enumConferenceMemberStates.CFMS_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
                 GetCallsForAttachFsConference().ForEach(c => AttachFsConference(c, e.Data.Self));
         }
 
@@ -124,7 +120,7 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         XPConversation UpdateConference(ATTConferenceRoom a_conferenceRoom, bool a_validationTrace, [CallerMemberName] string a_memberName = "")
         {
-            if (a_conferenceRoom == null || a_conferenceRoom.IsClosed || a_conferenceRoom.State == enumConferenceRoomStates.CRST_CLOSING)
+            if (a_conferenceRoom == null || a_conferenceRoom.IsClosed || a_conferenceRoom.State == enumConferenceRoomStates.CFRS_CLOSING)
                 return null;
 
             if (string.IsNullOrWhiteSpace(a_conferenceRoom.MemberPin))
@@ -177,7 +173,7 @@ namespace CALBEREL.XPhone.Model
         {
             if (e == null) return;
 
-            if (e.NewState == enumConferenceRoomStates.CRST_CLOSING)
+            if (e.NewState == enumConferenceRoomStates.CFRS_CLOSING)
             {
                 XPLog.Telephony.TRACE($"Room closing: {e.Room}");
 
@@ -185,7 +181,7 @@ namespace CALBEREL.XPhone.Model
                 if (conversation != null && conversation.Flags.IsMeeting())
                     conversation.SetFlags(XPCFlags.Closed, true);
             }
-            else if (e.NewState == enumConferenceRoomStates.CRST_CLOSED)
+            else if (e.NewState == enumConferenceRoomStates.CFRS_CLOSED)
             {
                 XPLog.Telephony.TRACE($"Room closed: {e.Room}");
                 e.Room.OnMemberAdd -= ConfereneRoom_OnMemberAdd;
@@ -204,7 +200,7 @@ namespace CALBEREL.XPhone.Model
             UpdateConference(cr, true);
 
             // Call eventually connected/waiting in conference already and got FsConnection in room already:
-            if (e.Data.State == enumConferenceMemberStates.CMST_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
+            if (e.Data.State == enumConferenceMemberStates.CFMS_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
                 GetCallsForAttachFsConference().ForEach(c => AttachFsConference(c, e.Data));
         }
 
@@ -214,7 +210,7 @@ namespace CALBEREL.XPhone.Model
 
             // CMST_FREE marks the member as gone. The handler is removed, and any call attached
             // through the member's media is detached from the FS conference.
-            if (e.NewState == enumConferenceMemberStates.CMST_FREE)
+            if (e.NewState == enumConferenceMemberStates.CFMS_IDLE)
             {
                 XPLog.Telephony.TRACE($"Room-Member removed: {e}");
                 e.Member.OnMemberChange -= ConfereneMember_OnMemberChange;
@@ -231,24 +227,24 @@ namespace CALBEREL.XPhone.Model
                     XPLog.Telephony.TRACE($"Room-Self changed: {e}");
                     // A failed Self ends the meeting through ClosedByRemove, unlike the Closed
                     // flag set when the room closes.
-                    if (e.NewState == enumConferenceMemberStates.CMST_FAILED)
+                    if (e.NewState == enumConferenceMemberStates.CFMS_KICKED)
                     {
                         XPConversation conversation = Root.Main.ConversationManager.Conversations.FirstOrDefault(x => x.ConferenceRoom == e.Member.Room);
                         if (conversation != null && conversation.Flags.IsMeeting())
                             conversation.SetFlags(XPCFlags.ClosedByRemove, true);
                     }
 
-                    if (e.ChangedStateFlags.HasFlag(XPCMemberChangedState.XPCMCH_MODERATORSTATE))
+                    if (e.ChangedStateFlags.HasFlag(enumConferenceMemberStateFlags.CFMA_MODERATOR))
                         UpdateConference(e.Member.Room, false);
 
                     // Call connected/waiting in conference later because FsConnection is only set after e.Member.State == enumConferenceMemberStates.CMST_CONNECTED:
-                    if (e.NewState == enumConferenceMemberStates.CMST_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
+                    if (e.NewState == enumConferenceMemberStates.CFMS_CONNECTED) // No connection no FsSession necessary yet, will be done in AttachFsConference
                         GetCallsForAttachFsConference().ForEach(c => AttachFsConference(c, e.Member));
                 }
 
-                const XPCMemberChangedState relevantMemberState = XPCMemberChangedState.XPCMCH_CONVERSATIONAUTHORITY |
-                                                                  XPCMemberChangedState.XPCMCH_HOSTFLAGS |
-                                                                  XPCMemberChangedState.XPCMCH_MODERATORSTATE;
+                const enumConferenceMemberStateFlags relevantMemberState = enumConferenceMemberStateFlags.CFMA_ORGANIZER |
+                                                                  (enumConferenceMemberStateFlags.CFMA_CREATOR | enumConferenceMemberStateFlags.CFMA_ACTIVATOR) |
+                                                                  enumConferenceMemberStateFlags.CFMA_MODERATOR;
                 // Role flags follow moderator and authority changes, and member flags follow host
                 // flag changes. These are checked for every member, not only Self.
                 if ((relevantMemberState & e.ChangedStateFlags) != default)
@@ -256,11 +252,11 @@ namespace CALBEREL.XPhone.Model
                     XPConversation conversation = Root.Main.ConversationManager.Conversations.FirstOrDefault(x => x.ConferenceRoom == e.Member.Room);
                     if (conversation != null && conversation.Flags.IsMeeting())
                     {
-                        const XPCMemberChangedState CsChangedState = XPCMemberChangedState.XPCMCH_MODERATORSTATE | XPCMemberChangedState.XPCMCH_CONVERSATIONAUTHORITY;
+                        const enumConferenceMemberStateFlags CsChangedState = enumConferenceMemberStateFlags.CFMA_MODERATOR | enumConferenceMemberStateFlags.CFMA_ORGANIZER;
                         if ((CsChangedState & e.ChangedStateFlags) != default)
                             conversation.UpdateRoleFlags();
 
-                        if ((XPCMemberChangedState.XPCMCH_HOSTFLAGS & e.ChangedStateFlags) != default)
+                        if (((enumConferenceMemberStateFlags.CFMA_CREATOR | enumConferenceMemberStateFlags.CFMA_ACTIVATOR) & e.ChangedStateFlags) != default)
                             conversation.UpdateMemberFlags();
                     }
                 }
@@ -337,7 +333,7 @@ namespace CALBEREL.XPhone.Model
             if (a_call is null)
                 return;
 
-            if (a_call.State != enumCallStates.CallStateIdle)
+            if (a_call.State != enumCallStates.CS_IDLE)
                 return;
 
             if (ATTCallNumber.IsNullOrEmpty(AgentONDNumber))
@@ -362,7 +358,7 @@ namespace CALBEREL.XPhone.Model
                         return;
                     // Only a primary call that is idle, dialing or connected can be a partner. The
                     // first such call in CallList wins.
-                    IATTCall call = line.CallList.FirstOrDefault(c => (c.State & (enumCallStates.CallStateIdle | enumCallStates.CallStateDialing | enumCallStates.CallStateConnected)) != default);
+                    IATTCall call = line.CallList.FirstOrDefault(c => (c.State & (enumCallStates.CS_IDLE | enumCallStates.CS_DIALING | enumCallStates.CS_CONNECTED)) != default);
 
                     if (call is not null && call.HasExtensions)
                     {
@@ -370,7 +366,7 @@ namespace CALBEREL.XPhone.Model
                         if (fmcCall is not null)
                         {
                             //Dialing Call, we wait for active here
-                            if (fmcCall.State == enumCallStates.CallStateDialing
+                            if (fmcCall.State == enumCallStates.CS_DIALING
                                     && XPCallNumber.IsNullOrEmpty(fmcCall.DialedNumber) == true)
                             {
                                 fmcCall = null;
@@ -429,7 +425,7 @@ namespace CALBEREL.XPhone.Model
                         return;
                     // On this side only an idle any-device call can be a partner, unlike the wider
                     // state mask used in the AnyDevice branch.
-                    IATTCall call = line.CallList.FirstOrDefault(c => c.State == enumCallStates.CallStateIdle);
+                    IATTCall call = line.CallList.FirstOrDefault(c => c.State == enumCallStates.CS_IDLE);
 
                     if (call is not null && call.HasExtensions)
                     {
@@ -474,8 +470,8 @@ namespace CALBEREL.XPhone.Model
                 // Softphone dial popup window/screen
                 if ((AgentONDFlags & (int)enumXPONDFlags.XPONDF_DIALPOPUP) != 0
                     && fmcCallInitialized.Device.IsSoftphoneDevice()
-                    && fmcCallInitialized.State == enumCallStates.CallStateIdle
-                    && (primaryCall.State & (enumCallStates.CallStateConnected | enumCallStates.CallStateDialing)) != default
+                    && fmcCallInitialized.State == enumCallStates.CS_IDLE
+                    && (primaryCall.State & (enumCallStates.CS_CONNECTED | enumCallStates.CS_DIALING)) != default
                     && !XPCallNumber.IsNullOrEmpty(primaryCall.DialedNumber))
                 {
                     // The task only waits and logs a failed delay. It is fire-and-forget, so

@@ -1,21 +1,10 @@
 using CALBEREL.Atlas;
 
-using CALBEREL.Atlas.Attributes;
-using CALBEREL.Atlas.Collections;
-using CALBEREL.Atlas.Extensions;
-using CALBEREL.Atlas.Localization;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.Trace;
 using CALBEREL.Atlas.Telephony;
-using CALBEREL.Atlas.Telephony.Voice;
 using CALBEREL.Atlas.Telephony.Fmc;
-using CALBEREL.XPhone.Model.Base;
-using CALBEREL.XPhone.Model.Backup;
-using CALBEREL.XPhone.Model.Diagnostic.VariableCallTrace;
-using CALBEREL.XPhone.Model.Diagnostic.VariableCallTrace.Trace;
-using CALBEREL.XPhone.Model.Common.QOS;
 
 using Microsoft.Win32;
 
@@ -32,7 +21,6 @@ using System.Threading.Tasks;
 
 using static System.Environment;
 
-using ATConfigPath = CALBEREL.Atlas.Telephony.Configuration.ATTConfigPath;
 
 #pragma warning disable 0618 // Will be removed
 
@@ -50,7 +38,7 @@ namespace CALBEREL.XPhone.Model {
 				return;
 			}
 			// Idle and Unknown are only traced, so a finished call is never published or merged.
-			if (e.NewState == enumCallStates.Idle || e.NewState == enumCallStates.Unknown) {
+			if (e.NewState == enumCallStates.CS_IDLE || e.NewState == enumCallStates.CS_UNKNOWN) {
 				XPLog.Telephony.TRACE(xpf);
 				return;
 			}
@@ -107,7 +95,7 @@ namespace CALBEREL.XPhone.Model {
 			// Reached only for calls that were already published and kept or changed their
 			// conference role. The forwarding-override flag keeps the call out of the FS
 			// conference even while connected.
-			if (e.Call.State == enumCallStates.Connected && (e.Call.Line.Flags & enumLineFlags.SERV_BASIC_FORWARD_OVERRIDE) == 0) {
+			if (e.Call.State == enumCallStates.CS_CONNECTED && (e.Call.Line.LineFlags & enumLineFlags.FLAG_PABX) == 0) {
 				AttachFsConference(xpf);
 				return;
 			}
@@ -210,18 +198,18 @@ namespace CALBEREL.XPhone.Model {
 		/// dial parameters, forwarding, active device handling, online status.
 		/// </summary>
 		private async void m_client_OnLineChange(object sender, ATTClientLineEventArgs e) {
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			// Update the line inservice and activestation flags
 			UpdateServiceStatus(e.Line);
 			// Check if the line has newly become inservice or out of service
-			bool newInService = e.Line.IsInService && e.ChangedStateFlags.HasFlag(enumLineStates.INSERVICE);
-			bool newOutOfService = !e.Line.IsInService && e.ChangedStateFlags.HasFlag(enumLineStates.INSERVICE);
+			bool newInService = e.Line.IsInService && e.ChangedStateFlags.HasFlag(enumLineStates.LSA_INSERVICE);
+			bool newOutOfService = !e.Line.IsInService && e.ChangedStateFlags.HasFlag(enumLineStates.LSA_INSERVICE);
 			XPLog.Telephony.TRACE(e);
 			if (e.Line.IsCTILine() || e.Line.IsFmcLine()) {
 				// CTI lines are filtered from m_client_OnLineChange, 
 				// but CTILINE_CHANGE_DSP_DEFINITION is sent by the sever when the user opens the device se section
 				// Is line in service?
-				if (newInService || e.Change.HasFlag(enumLineChange.CTILINE_CHANGE_DSP_DEFINITION)) {
+				if (newInService || e.Change.HasFlag(enumLineChange.LC_ATTRIBUTES)) {
 					// The display definition flag is reported by HiPath If a user changes the dsp definition in the self adminstration, e.g. adds a second line
 					UpdateDevices(Origin.Server);
 				}
@@ -244,9 +232,7 @@ namespace CALBEREL.XPhone.Model {
 				activeDevice = device.LineGuid == e.Line.Guid;
 				// Determine if an update of device forwarding is necessary
 				bool updateForwarding = (activeDevice || device.Type == XPDeviceType.FMC) && 
-					(newInService || newOutOfService || (e.ChangedFeatures & (enumLineFeatures.FWD_NOANSWER_CHANGEICON | 
-						enumLineFeatures.FWD_BUSY_CHANGEICON | enumLineFeatures.FWD_UNCONDITIONAL_CHANGEICON | 
-						enumLineFeatures.CTILINE_FORWARD_MODES)) != 0);
+					(newInService || newOutOfService || (e.ChangedFeatures & (enumFeatures.FEATURE_FORWARD | enumFeatures.FEATURE_MXP_FORWARD)) != 0);
 				XPLog.Telephony.INFO("OnDeviceChange {0}, activeDevice={1}, updateForwarding={2}: {3}", device, activeDevice, updateForwarding, e);
 				if (updateForwarding) {
 					try {
@@ -269,7 +255,7 @@ namespace CALBEREL.XPhone.Model {
 			}
 			if (activeDevice) {
 				// The device with the changed line is the active one
-				if (newInService || (e.ChangedFeatures & enumLineFeatures.AGENT_RELATED_CHANGEICON) != 0) {
+				if (newInService || (e.ChangedFeatures & enumFeatures.FEATURE_MXP_SERVICE) != 0) {
 					// Line has become inservice or agent status has changed
 					UpdateActiveDeviceAuthentication();
 				}
@@ -279,7 +265,7 @@ namespace CALBEREL.XPhone.Model {
 				try {
 					// Update the device status for all devices using this line
 					// ChildLines are removed in UpdateStatus. Do not filter from null here because null is used when the line has been closed.
-					SetIsOnline(null, (e.ChangedStateFlags & (enumLineStates.INSERVICE | enumLineStates.CONNECTIONLOST)) != 0, m_devices.FirstOrDefault(d => d.Line == e.Line));
+					SetIsOnline(null, (e.ChangedStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSA_OUTOFSERVICE)) != 0, m_devices.FirstOrDefault(d => d.Line == e.Line));
 				}
 				catch (Exception x) {
 					XPLog.Telephony.ERROR(x);
@@ -294,7 +280,7 @@ namespace CALBEREL.XPhone.Model {
 		private async void OnMainLineChanged(CALBEREL.Atlas.Telephony.ATTClient a_source, System.ComponentModel.PropertyChangedEventArgs a_change) {
 			// If mainline feature is not enabled, do nothing
 			if (!Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync)) return;
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			// Sample case: X-Press connect for a user with a FMC device is sent when the user does not select the external device dispite FollowMe==YES
 			// Enqueue the mainline. We assume mainline changes are not so often that the queue is permanently filled with mainline changes.
 			var mainLine = a_source.MainLine;
@@ -305,7 +291,7 @@ namespace CALBEREL.XPhone.Model {
 						var sel = a_source.FmcDevice;
 						// A missing selection or an Unknown device type is not a valid selection,
 						// so the active device is left unchanged.
-						if (sel == null || sel.Item1 == ATTFmcDeviceTypes.Unknown) {
+						if (sel == null || sel.Item1 == ATTFmcDeviceTypes.EMPTY) {
 							// There is no device selection. This is not a valid mainline change
 							return;
 						}
@@ -332,7 +318,7 @@ namespace CALBEREL.XPhone.Model {
 		}
 
 		private async void OnFmcDeviceChanged(CALBEREL.Atlas.Telephony.ATTClient a_source, System.ComponentModel.PropertyChangedEventArgs a_change) {
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			var device = ActiveDevice;
 			// Ignore changes if we are not using MainLine API and the XPhone model doesn't has an external FMC device as active device
 			if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync)) {
@@ -354,12 +340,12 @@ namespace CALBEREL.XPhone.Model {
 					// With main-line sync an Unknown type often comes just before the real
 					// selection. The delay lets that selection arrive, and the queued action then
 					// reads the current value.
-					if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync) && change.NewValue.Type == ATTFmcDeviceTypes.Unknown) {
+					if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync) && change.NewValue.Type == ATTFmcDeviceTypes.EMPTY) {
 						// Wait a moment. There may be more changes coming right behind this one
 						await Task.Delay(MainLineEventTime).ContinueWithThreadPool();
 					}
 					// The component may have started closing during the delay.
-					if (State <= XPComponentState.Closing) {
+					if (State <= XPComponentState.Stopping) {
 						// We assume that mainline changes are not so often that the queue is permanently filled with mainline changes.
 						await m_taskQueue.EnqueueFunc(() => {							
 							var sel = a_source.FmcDevice;
@@ -396,25 +382,25 @@ namespace CALBEREL.XPhone.Model {
 		}
 
 		private void OnFmcDevicesChanged(CALBEREL.Atlas.Telephony.ATTClient a_source, System.ComponentModel.PropertyChangedEventArgs a_change) {
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			// No need to check if FMC lines are to be...stop/started. Update devices checks that.
 			UpdateDevices(Origin.Server);
 		}
 
 		private void OnConnectedChanged(CALBEREL.Atlas.Telephony.ATTClient a_source, System.ComponentModel.PropertyChangedEventArgs a_change) {
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			// A lost connection marks all devices offline before the device list is rebuilt.
 			if (!a_source.IsConnected) {
 				SetIsOnline(false, false);
 			}
-			if (State <= XPComponentState.Closing) {
+			if (State <= XPComponentState.Stopping) {
 				// Update device list
 				UpdateDevices(Origin.Server);
 			}
 		}
 
 		private async void OnLineCollectionChanged(CALBEREL.Atlas.Model.ATReadOnlyObservableCollection<CALBEREL.Atlas.Telephony.IATTLine> a_source, object a_collection, NotifyCollectionChangedEventArgs a_change) {
-			if (State > XPComponentState.Closing) return;
+			if (State > XPComponentState.Stopping) return;
 			// The task list is Lazy so that no list is allocated and nothing is awaited when every
 			// line is already open.
 			Lazy<List<Task>> tasks = new Lazy<List<Task>>();

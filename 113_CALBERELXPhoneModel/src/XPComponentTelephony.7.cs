@@ -150,12 +150,12 @@ namespace CALBEREL.XPhone.Model
 
       // Only calls from any-device lines, calls with a conference room, or calls flagged as
       // conference members can belong to an FS conference.
-      if (!a_call.Device.IsAnyDevice() && !a_call.ConferenceRoomGuid.HasValue && (a_call.Flags & enumCallStateFlags.IsConferenceMember) == 0)
+      if (!a_call.Device.IsAnyDevice() && !a_call.ConferenceRoomGuid.HasValue && (a_call.Flags & enumCallStateFlags.CSA_CONF_CHILD) == 0)
         return;
 
       // The call must still sit in a non-conference conversation; if it is already in a conference
       // conversation there is nothing to move.
-      XPCMedia<XPCall> answer = Root.Main.ConversationManager.FindMedia(a_call, c => c.ConferenceRoom == null);
+      XPCMedia<XPCall> answer = Root.Main.ConversationManager.FindMedia<XPCall>(a_call, c => c.ConferenceRoom == null);
       if (answer == null)
         return;
 
@@ -166,7 +166,7 @@ namespace CALBEREL.XPhone.Model
 
       foreach (var memb in members)
       {
-        if (memb.State != enumConferenceMemberStates.eCONFERENCE_MEMBER_ACTIVE_CONF) // Keep only an active conference.
+        if (memb.State != enumConferenceMemberStates.CFMS_CONNECTED) // Keep only an active conference.
           continue;
 
         string found = null;
@@ -206,7 +206,7 @@ namespace CALBEREL.XPhone.Model
       bool ignoreMeetingV10 = Root.GetComponent<XPComponentMeeting>()?.ShowDialInConversation ?? false;
       // When the meeting component shows dial-ins in the conversation, conferences tied to a
       // meeting room are not used as targets.
-      var foundMember = Root.Main.ConversationManager.FindMedia(a_member, c => c.ConferenceRoom != null && (!ignoreMeetingV10 || c.MeetingRoom == null));
+      var foundMember = Root.Main.ConversationManager.FindMedia<ATTConferenceMember>(a_member, c => c.ConferenceRoom != null && (!ignoreMeetingV10 || c.MeetingRoom == null));
       if (foundMember != null)
         member = foundMember.Member;
 
@@ -217,9 +217,9 @@ namespace CALBEREL.XPhone.Model
 
       // Another valid call already held by the member is moved to its own conversation first, and
       // its CTI media is removed from the member, so the member can take the new call.
-      if (member_call != null && member_call != a_call && member_call.State != enumCallStates.Invalid)
+      if (member_call != null && member_call != a_call && member_call.State != enumCallStates.CS_UNKNOWN)
       {
-        Root.Main.ConversationManager.AddOrCreate(member_call, member_call.BaseCall.HasFlags(enumCallStateFlags.ControlGranted), c => member.RemoveMedia(XPCMediaType.CTI));
+        Root.Main.ConversationManager.AddOrCreate(member_call, member_call.BaseCall.HasFlags(enumCallStateFlags.CSA_OUTCALL), c => member.RemoveMedia(XPCMediaType.CTI));
       }
 
       var conversation = answer.Member?.Conversation;
@@ -244,13 +244,13 @@ namespace CALBEREL.XPhone.Model
       XPCMember member = null;
       if (a_member == null)
       {
-        var answer = Root.Main.ConversationManager.FindMedia(a_call, c => c.ConferenceRoom != null);
+        var answer = Root.Main.ConversationManager.FindMedia<XPCall>(a_call, c => c.ConferenceRoom != null);
         if (answer != null)
           member = answer.Member;
       }
       else
       {
-        var found = Root.Main.ConversationManager.FindMedia(a_member, c => c.ConferenceRoom != null);
+        var found = Root.Main.ConversationManager.FindMedia<ATTConferenceMember>(a_member, c => c.ConferenceRoom != null);
         // With an explicit member, the member is detached only if it actually holds this call.
         if (found != null && found.Member.FindMediaSource<XPCall>() == a_call)
           member = found.Member;
@@ -260,9 +260,9 @@ namespace CALBEREL.XPhone.Model
         return;
 
       // Invalid (ended) calls get no new conversation.
-      if (a_call != null && a_call.State != enumCallStates.Invalid)
+      if (a_call != null && a_call.State != enumCallStates.CS_UNKNOWN)
       {
-        XPConversation conversation = Root.Main.ConversationManager.AddOrCreate(a_call, a_call.BaseCall.HasFlags(enumCallStateFlags.ControlGranted), c => member.RemoveMedia(XPCMediaType.CTI));
+        XPConversation conversation = Root.Main.ConversationManager.AddOrCreate(a_call, a_call.BaseCall.HasFlags(enumCallStateFlags.CSA_OUTCALL), c => member.RemoveMedia(XPCMediaType.CTI));
 
         XPLog.Telephony.INFO(() => $"New conversation after detaching call {a_call} from conference member: {conversation}");
       }
@@ -456,13 +456,13 @@ namespace CALBEREL.XPhone.Model
       }
       else
       {
-        SetIsOnline((a_change.NewStateFlags & (enumLineStates.LSATTOUT_IOREGISTERED | enumLineStates.LSATTOUT_IOFAC)) != 0, (a_change.ChangedStateFlags & (enumLineStates.LSATTOUT_IOREGISTERED | enumLineStates.LSATTOUT_IOFAC)) != 0, a_device);
+        SetIsOnline((a_change.NewStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0, (a_change.ChangedStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0, a_device);
 
-        var registered = a_change.NewStateFlags.HasFlag(enumLineStates.LSATTOUT_IOREGISTERED);
+        var registered = a_change.NewStateFlags.HasFlag(enumLineStates.LSA_INSERVICE);
         // Only a fresh registration (the flag changed in this event) on a non-retry call restarts
         // the softphone startup window; snapshots and retries leave the timestamp alone, so the
         // window cannot be extended forever.
-        if (registered && !a_retry && (a_change.ChangedStateFlags & enumLineStates.LSATTOUT_IOREGISTERED) != 0)
+        if (registered && !a_retry && (a_change.ChangedStateFlags & enumLineStates.LSA_INSERVICE) != 0)
           LastActiveDeviceOnline = DateTime.Now;
 
         bool? softphoneOnline = null;
@@ -507,7 +507,7 @@ namespace CALBEREL.XPhone.Model
 
         // Non-softphone devices leave softphoneOnline null, so only the registration flag decides
         // for them.
-        ActiveDeviceOnline = a_change.NewStateFlags.HasFlag(enumLineStates.LSATTOUT_IOREGISTERED) && softphoneOnline.GetValueOrDefault(true);
+        ActiveDeviceOnline = a_change.NewStateFlags.HasFlag(enumLineStates.LSA_INSERVICE) && softphoneOnline.GetValueOrDefault(true);
       }
 
       UpdateActiveDeviceAuthentication();

@@ -1,26 +1,19 @@
 namespace CALBEREL.XPhone.Model
 {
     using CALBEREL.Atlas;
-    using CALBEREL.Atlas.AIS;
     using CALBEREL.Atlas.ClientConfig;
-    using CALBEREL.Atlas.Common;
     using CALBEREL.Atlas.Config;
     using CALBEREL.Atlas.IM;
     using CALBEREL.Atlas.Journal;
     using CALBEREL.Atlas.MessageStore;
     using CALBEREL.Atlas.Model;
     using CALBEREL.Atlas.Telephony;
-    using CALBEREL.Atlas.Telephony.Common;
     using CALBEREL.Atlas.Telephony.Conference;
     using CALBEREL.Atlas.Telephony.Fmc;
     using CALBEREL.Atlas.TPL;
-    using CALBEREL.Atlas.Triplet;
     using CALBEREL.Atlas.UserPresence;
     using CALBEREL.Atlas.UserService;
-    using CALBEREL.Atlas.Xml;
     using CALBEREL.Common;
-    using CALBEREL.Serialization;
-    using CALBEREL.XPhone.Extensibility;
     using CALBEREL.XPhone.Model.Extensions;
     using System;
     using System.Collections.Generic;
@@ -35,7 +28,7 @@ namespace CALBEREL.XPhone.Model
         #region Setter
         private async Task SetActiveDeviceAsync(IXPDevice a_device, Origin a_origin, bool a_forceChanged = false, bool a_forceOnline = false, bool? a_overwriteFollowMe = null)
         {
-            if (State > XPComponentState.Deinitializing) { return; }
+            if (State > XPComponentState.Stopping) { return; }
             XPDevice newDevice = null;
             bool newDeviceInvalidArgument = false;
             XPDevice oldDeviceActive = ActiveDevice as XPDevice;
@@ -65,7 +58,7 @@ namespace CALBEREL.XPhone.Model
             // invalid argument?
             if (newDeviceInvalidArgument)
             {
-                if (a_origin == Origin.UI)
+                if (a_origin == Origin.User)
                 {
                     XPLog.Telephony.WARNING($"#DEVICE# Invalid device: {a_device}");
                     throw new XPException(new ArgumentOutOfRangeException("invalid device"));
@@ -75,7 +68,7 @@ namespace CALBEREL.XPhone.Model
             // invisible device?
             else if (newDevice != null && !newDevice.IsVisible)
             {
-                if (a_origin == Origin.UI)
+                if (a_origin == Origin.User)
                 {
                     XPLog.Telephony.WARNING($"#DEVICE# Invalid hidden device: {a_device}");
                     throw new XPException(new ArgumentOutOfRangeException("invisible device"));
@@ -90,7 +83,7 @@ namespace CALBEREL.XPhone.Model
             // handle exceptions
             var handleException = new Lazy<Func<Exception, bool>>(() => (Exception e) =>
             {
-                if (a_origin == Origin.UI)
+                if (a_origin == Origin.User)
                 {
                     if (e is XPException) { return true; }
                     if (!newDevice.IsInService)
@@ -121,7 +114,7 @@ namespace CALBEREL.XPhone.Model
                     }
                     else if (!m_client.MainLine.IsFmcLine())
                     {
-                        m_client.SetFmcDevice(ATTFmcDeviceTypes.None, null);
+                        m_client.SetFmcDevice(ATTFmcDeviceTypes.EMPTY, null);
                     }
                 }
                 catch (Exception e)
@@ -140,7 +133,7 @@ namespace CALBEREL.XPhone.Model
                     }
                 }
             }
-            else if (a_origin == Origin.UI && newDevice != null)
+            else if (a_origin == Origin.User && newDevice != null)
             {
                 XPLog.Telephony.WARNING($"#DEVICE# Setting device skipped: ActiveDeviceOnline={ActiveDeviceOnline}, connected={connected}: {newDevice}");
 
@@ -203,7 +196,7 @@ namespace CALBEREL.XPhone.Model
 
         private Task DoUpdateDevices(Origin a_origin, [CallerMemberName] string a_memberName = "")
         {
-            if (State > XPComponentState.Deinitializing) { return Task.FromResult(false); }
+            if (State > XPComponentState.Stopping) { return Task.FromResult(false); }
             var origin = (origin: a_origin, memberName: a_memberName);
 
             var config = Root.GetComponent<XPComponentConfiguration>();
@@ -441,7 +434,7 @@ namespace CALBEREL.XPhone.Model
 
                 XPForwarding oldActiveForwarding = a_list?.FirstOrDefault(x => x?.IsActive ?? false);
                 for (XPForwarding x = oldActiveForwarding; x != null; x = (a_list?.FirstOrDefault(y => y?.IsActive ?? false)))
-                    if (x.IsFollowMe && x.ForwardMode == ATTSimpleForwardMode.DialAtOnce && a_item.ForwardMode != ATTSimpleForwardMode.DialAtOnce)
+                    if (x.IsFollowMe && x.ForwardMode == ATTSimpleForwardMode.Unconditional && a_item.ForwardMode != ATTSimpleForwardMode.Unconditional)
                         x.SetFollowMeOff(false);
                     else
                         return;
@@ -484,7 +477,7 @@ namespace CALBEREL.XPhone.Model
             foreach (var x in numbers)
             {
                 if (added.Add(x.CallNumber.GetCnoHash(a_device.Line)))
-                    AddForwarding(ref a_list, XPForwarding.CreateDefaultForwarding(this, a_device, ATTSimpleForwardMode.Busy, x, true));
+                    AddForwarding(ref a_list, XPForwarding.CreateDefaultForwarding(this, a_device, ATTSimpleForwardMode.DoNotDisturb, x, true));
             }
         }
 
@@ -509,19 +502,19 @@ namespace CALBEREL.XPhone.Model
                 if (a_default)
                 {
                     // default
-                    if (followMeFwding != null && followMeFwding[0].ForwardMode == ATTSimpleForwardMode.Busy)
+                    if (followMeFwding != null && followMeFwding[0].ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
                     {
                         AddForwarding(ref mergedList, followMeFwding);
                     }
                     else if (activeFwding != null)
                     {
-                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.DialAtOnce));
+                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.Unconditional));
                     }
 
                     if (activeFwding != null)
                     {
                         AddDefaultForwarding(ref mergedList, a_device, config);
-                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.ForwardQueue));
+                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.Unconditional));
                         AddForwarding(ref mergedList, XPForwarding.SeperatorRecentForwarding); // sep
                         AddForwarding(ref mergedList, activeFwding, false, true);
                         AddForwarding(ref mergedList, XPForwarding.CreateRecentForwarding(this, a_device, config?.ClientData.RecentForwarding));
@@ -533,7 +526,7 @@ namespace CALBEREL.XPhone.Model
                     // custom
                     if (activeFwding != null)
                     {
-                        var customFwding = XPForwarding.CreateCustomForwarding(this, a_device, activeFwding.ForwardMode != ATTSimpleForwardMode.DialAtOnce);
+                        var customFwding = XPForwarding.CreateCustomForwarding(this, a_device, activeFwding.ForwardMode != ATTSimpleForwardMode.Unconditional);
                         if (customFwding != null)
                         {
                             AddForwarding(ref mergedList, customFwding);
@@ -560,7 +553,7 @@ namespace CALBEREL.XPhone.Model
                         if (activeFwding != null)
                         {
                             AddDefaultForwarding(ref mergedList, cti, config);
-                            AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, cti, ATTSimpleForwardMode.ForwardQueue));
+                            AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, cti, ATTSimpleForwardMode.Unconditional));
                             AddForwarding(ref mergedList, XPForwarding.SeperatorRecentForwarding); // sep
                             AddForwarding(ref mergedList, activeFwding, false, true);
                             AddForwarding(ref mergedList, XPForwarding.CreateRecentForwarding(this, cti, config?.ClientData.RecentForwarding));

@@ -1,16 +1,10 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATCSControls;
 using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.ClientConfig;
-using CALBEREL.Atlas.ContactList.Client;
-using CALBEREL.Atlas.ContactList.DataObjects.Contacts;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Messenger;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Commands;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Authentication;
-using CALBEREL.Atlas.Telephony.CallHistory;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.XPhone.Model.Extensions;
 using System;
@@ -114,7 +108,7 @@ namespace CALBEREL.XPhone.Model
 			if (atCommand != null && (AgentONDFlags & 0x10) != 0 && (agentONDTrace?.StartsWith("Softphone") ?? false))
 			{
 				ATCommand<ATTCallNumber> cmdDial0 = atCommand;
-				atCommand = new ATCommand<ATTCallNumber>(atCommand, null, null, delegate (ATTCallNumber c, IATCommandData cd)
+				atCommand = new ATCommand<ATTCallNumber>(atCommand, a_execute: delegate (ATTCallNumber c, IATCommandData cd)
 				{
 					TimeSpan delay = AgentONDRingDelay;
 					// Sends the send time along with the delay, so the receiver can tell how much
@@ -163,7 +157,7 @@ namespace CALBEREL.XPhone.Model
 
 		internal void SimulateDeviceAuthentication()
 		{
-			UpdateDeviceAuthentication(XPDeviceAuthentication.CreateSimulation(this, ATTAuthenticationStatus.AuthenticationRequired, 0));
+			UpdateDeviceAuthentication(XPDeviceAuthentication.CreateSimulation(this, ATTAuthenticationStatus.Unauthenticated, 0));
 		}
 
 		internal void ResetDeviceAuthentication()
@@ -173,7 +167,7 @@ namespace CALBEREL.XPhone.Model
 				List<ATTAuthentication> list = m_userService.Authentications.ToList();
 				foreach (ATTAuthentication item in list)
 				{
-					if (item.Status == ATTAuthenticationStatus.AuthenticationInProgress)
+					if (item.Status == ATTAuthenticationStatus.Unauthenticated)
 					{
 						// Every in-progress sign-in is answered with an empty credential, sent
 						// without waiting for the result.
@@ -226,27 +220,6 @@ namespace CALBEREL.XPhone.Model
 			}
 		}
 
-		private async void UpdateActiveDeviceAuthentication()
-		{
-			// Only an authentication in progress becomes active. Entries that merely need
-			// authentication do not show a prompt.
-			XPDeviceAuthentication deviceAuthentication = m_deviceAuthentication.FirstOrDefault((XPDeviceAuthentication x) => x.Authentication.Status == ATTAuthenticationStatus.AuthenticationInProgress);
-			ActiveDeviceAuthentication = deviceAuthentication;
-			if (deviceAuthentication != null && deviceAuthentication.ShowOTPWorkflow)
-			{
-				ParameterlessActionCommand cmd = deviceAuthentication.ResumeActionUserAuthentication;
-				if (cmd != null)
-				{
-					await QualityAssurance.QA.AdjustTimerToHighPerfomanceOn(nameof(UpdateActiveDeviceAuthentication));
-					// Cleared before awaiting so that a second call made meanwhile cannot run the
-					// same resume command again.
-					deviceAuthentication.ResumeActionUserAuthentication = null;
-					XPLog.Telephony.TRACE("RetryDeviceRegistration ...");
-					await cmd();
-					XPLog.Telephony.TRACE("RetryDeviceRegistration done.");
-				}
-			}
-		}
 
 		private void SafeRecentForwarding(XPForwarding a_newForwarding)
 		{
@@ -254,7 +227,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				// Only non-empty targets of type Phone are remembered; any other forwarding is
 				// ignored here.
-				if (a_newForwarding != null && !a_newForwarding.ForwardNumber.IsEmpty && a_newForwarding.ForwardNumber.Type == ATTCallNumberType.Phone)
+				if (a_newForwarding != null && !a_newForwarding.ForwardNumber.IsEmpty && a_newForwarding.ForwardNumber.Type == XPCallNumberType.Any)
 				{
 					XPComponentConfiguration component = Root.GetComponent<XPComponentConfiguration>();
 					if (component != null)
@@ -263,7 +236,7 @@ namespace CALBEREL.XPhone.Model
 						CCCustomData configData = a_newForwarding.GetConfigData();
 						int fwdId = configData.Get("Device", 0);
 						string number = configData.Get("ForwardNumber", string.Empty);
-						ATTSimpleForwardMode mode = configData.Get("ForwardMode", ATTSimpleForwardMode.AllCallsAddressNo);
+						ATTSimpleForwardMode mode = configData.Get("ForwardMode", ATTSimpleForwardMode.Unconditional);
 						List<CCCustomData> list = recentdata.Where((CCCustomData d) => d.Get("Device", 0) == fwdId).ToList();
 						// Nothing is written when the newest stored entry for this device already
 						// equals the new one, which avoids a commit on every repeat.
@@ -271,7 +244,7 @@ namespace CALBEREL.XPhone.Model
 						{
 							// Drops earlier entries with the same number and mode so that one
 							// target appears only once and moves to the front.
-							list.Where((CCCustomData d) => string.Equals(d.Get("ForwardNumber", string.Empty), number) && d.Get("ForwardMode", ATTSimpleForwardMode.AllCallsAddressNo) == mode).ToList().ForEach(delegate (CCCustomData d)
+							list.Where((CCCustomData d) => string.Equals(d.Get("ForwardNumber", string.Empty), number) && d.Get("ForwardMode", ATTSimpleForwardMode.Unconditional) == mode).ToList().ForEach(delegate (CCCustomData d)
 							{
 								recentdata.Remove(d);
 							});

@@ -8,26 +8,16 @@ namespace CALBEREL.XPhone.Model {
     using CALBEREL.Atlas.TPL;
     using CALBEREL.Atlas.Model;
     using CALBEREL.Common;
-    using CALBEREL.Atlas.Common;
     using CALBEREL.Atlas.Telephony;
     using CALBEREL.Atlas.Telephony.Authentication;
     using CALBEREL.Atlas.Connection;
     using CALBEREL.Atlas.Conference;
-    using CALBEREL.Atlas.Model.Interfaces;
     using CALBEREL.Atlas.Telephony.Model;
     using CALBEREL.Atlas.Telephony.Conference;
     using CALBEREL.Atlas.CallCenter.API;
-    using CALBEREL.Atlas.Conference.V2.Model;
-    using CALBEREL.Atlas.CallCenter.API.v2x0;
-    using CALBEREL.Atlas.Model.Address;
-    using VirtualDir.Types;
     using CALBEREL.XPhone.Model.Extensions;
     using System.Collections.Concurrent;
-    using CALBEREL.Atlas.Execution;
-    using CALBEREL.Atlas.JsonRpcMod;
-    using CALBEREL.Atlas.Executables.Types;
     using System.ServiceModel.Channels;
-    using CALBEREL.XPhone.Model.Configuration;
 
     public partial class XPComponentTelephony : XPComponent {
 
@@ -94,15 +84,15 @@ internal                            XPComponentTelephony                        
     m_connection = ATTCltRoot.NewConnection(Root.Unity, ATTProperties, XPLog.Telephony);
     // Access is locked with the same code that is later passed to ATTClient, so the client created
     // below uses the connection under this component's access code.
-    m_connection.LockAccess(true, ATTIAccess.Client, ATTAccessCode);
+    m_connection.LockAccess(true, ATTIAccess.Connection, ATTAccessCode);
     m_connection.OnConnect      += m_connection_OnConnect;
     m_connection.OnDisconnect   += m_connection_OnDisconnect;
 
     // Calls, conference and agent features are always requested; main-line sync is added only when
     // the root enables it.
-    var features = ATTClient.Feature.Calls | ATTClient.Feature.Conference | ATTClient.Feature.Agent;
+    var features = ATTClient.Feature.Empty | ATTClient.Feature.Empty | ATTClient.Feature.AgentEnabled;
     if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync))
-        features |= ATTClient.Feature.MainLineSync;
+        features |= ATTClient.Feature.FmcSetMainLine;
 
     m_client = new ATTClient(m_connection, XPLog.Telephony, ATTAccessCode, features);
     m_client.OnLineChange           += m_client_OnLineChange;
@@ -152,7 +142,7 @@ internal                            XPComponentTelephony                        
     m_observer.RegisterAutoObservableCollectionHandler<ATCallCenterClientService, ATCallCenterContainer>(ATCallCenterClientService.ContainerProperty, null, (s, o, c) => {
     }, ATPropertyObserver.SourceReference.Default, ATPropertyObserver.SourceReference.Default, containerObserver => {
 
-        containerObserver.RegisterAutoObservableCollectionHandler<ATCallCenterContainer, ATCallCenterUser>(ATCallCenterContainer.UserProperty, null, OnCallCenterUserCollectionChanged, ATPropertyObserver.SourceReference.Default, ATPropertyObserver.SourceReference.Weak, null);
+        containerObserver.RegisterAutoObservableCollectionHandler<ATCallCenterContainer, ATCallCenterUser>(ATCallCenterContainer.UserProperty, null, OnCallCenterContainerChanged, ATPropertyObserver.SourceReference.Default, ATPropertyObserver.SourceReference.Weak, null);
 
         containerObserver.RegisterAutoObservableCollectionHandler<ATCallCenterContainer, ATCallCenterQueue>(ATCallCenterContainer.QueuesProperty, null, (s, o, c) => {
             if (State == XPComponentState.Running || State == XPComponentState.Starting) {
@@ -180,12 +170,12 @@ internal                            XPComponentTelephony                        
     m_observer.RegisterHandler<ATCallCenterAgent>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
         if (CallCenter != null) {
             SetAgentState(s.GetAgentStateOnline(true).ToAgentState(), XPAgentProvider.TeamDesk);
-            if (s.ObjectState == ATCallCenterObjectState.Deleted)
+            if (s.ObjectState == ATCallCenterObjectState.Offline)
                 UpdateCallCenterSelfAgent(CallCenter);
         }
         // Deleted agents and users are dropped from the observer whether or not a call-center
         // service is still set, so deleted objects do not stay observed.
-        if (s.ObjectState == ATCallCenterObjectState.Deleted)
+        if (s.ObjectState == ATCallCenterObjectState.Offline)
             m_observer.RemoveSource(s);
     });
     m_observer.RegisterHandler<ATCallCenterUser>(ATCallCenterUser.AgentProperty, (s, c) => {
@@ -193,7 +183,7 @@ internal                            XPComponentTelephony                        
             UpdateCallCenterSelfAgent(CallCenter);
     });
     m_observer.RegisterHandler<ATCallCenterUser>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
-        if (s.ObjectState == ATCallCenterObjectState.Deleted)
+        if (s.ObjectState == ATCallCenterObjectState.Offline)
             m_observer.RemoveSource(s);
     });
 
@@ -223,12 +213,12 @@ public  ATReadOnlyObservableCollection<XPForwarding>    Forwarding  { get; priva
 
 [ATSupportPropertyChanged(true)]
 public  IXPDevice                   ActiveDevice {
-    get { return AutoGet<IXPDevice>(null); }
+    get { return AutoGet<IXPDevice>(default(IXPDevice)); }
 }
 
 [ATSupportPropertyChanged(true)]
 public  XPForwarding                ActiveForwarding {
-    get { return AutoGet<XPForwarding>(null); }
+    get { return AutoGet<XPForwarding>(default(XPForwarding)); }
     private set {
         // The recent-forwarding history is updated only on a real change, so setting the same
         // forwarding twice does not add a duplicate entry.

@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.TPL;

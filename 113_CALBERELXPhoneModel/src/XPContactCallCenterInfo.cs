@@ -94,7 +94,7 @@ namespace CALBEREL.XPhone.Model
     {
       try
       {
-        var userGuid = Contact.GetUserGuid(ignoreNotFound: true, includeChecks: true);
+        var userGuid = Contact.GetUserGuid(null, true, true);
         var uri = Contact.BaseContact.XmppAddress.Value;
 
         if (userGuid != null)
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.Model
           }
 
           // If no queue found: it could be a shadow contact that was not synchronized (e.g., Resource Type = Shadow)
-          if (Queue == null && Contact.IsCallCenterQueue() && ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XmppUser))
+          if (Queue == null && Contact.IsCallCenterQueue() && ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XMPP))
           {
 
             // Create temporary
@@ -142,7 +142,7 @@ namespace CALBEREL.XPhone.Model
         else
         {
           if(Contact.IsCallCenterQueue() &&
-            ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XmppUser))
+            ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XMPP))
           {
             var newQueue = Contact.Root.GetComponent<XPComponentTelephony>()?.CallCenter?.FindQueue(uri);
 
@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.Model
 
               // Returning here keeps the existing temporary queue instance rather than replacing
               // it on every refresh.
-              if (Queue?.ObjectState == ATCallCenterObjectState.Temporary)
+              if (Queue?.ObjectState == ATCallCenterObjectState.Idle)
                 return; // Temporary queue already exists
 
               Queue = ATCallCenterQueue.CreateTemporary(uri, 
@@ -175,7 +175,7 @@ namespace CALBEREL.XPhone.Model
                 m_observer.RegisterHandler<ATCallCenterQueue>(ATCallCenterQueue.ObjectStateProperty,
                     (s, c) =>
                     {
-                      if(s.ObjectState == ATCallCenterObjectState.Removed)
+                      if(s.ObjectState == ATCallCenterObjectState.Offline)
                       {
                         // re-add on next instantiation on CallCenter component
                         m_observer.RemoveSource(s);
@@ -193,7 +193,7 @@ namespace CALBEREL.XPhone.Model
               m_observer.AddOrReplaceSource(newQueue);
 
               // Edge case: Queue was removed before was fetched - don't if it has already been removed
-              if (newQueue.ObjectState == ATCallCenterObjectState.Removed)
+              if (newQueue.ObjectState == ATCallCenterObjectState.Offline)
               {
                 // A queue already marked Removed raises no state change, so it is detached and
                 // cleared here directly.

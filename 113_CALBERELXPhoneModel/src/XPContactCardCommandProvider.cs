@@ -9,18 +9,18 @@ namespace CALBEREL.XPhone.Model
 {
 	/// <summary>
 	/// Supplies the contact card media buttons. Commands are offered only for
-	/// XPJournalContextMenuItemContext; every other context type gets an empty list.
+	/// XPContactCard; every other context type gets an empty list.
 	/// </summary>
 	public class XPContactCardCommandProvider : IXPCommandProvider<XPContactCard>
 	{
 		// Static fields 
 		private static readonly Dictionary<System.Type, ATCommandId[]> m_allCommandIds = new Dictionary<System.Type, ATCommandId[]> 
 		{
-			{ typeof(XPJournalContextMenuItemContext),
+			{ typeof(XPContactCard),
 				new[] {
-					ATCommandId.CallContactCardMediaButtonDial,
-                    ATCommandId.CallContactCardMediaButtonChat,
-					ATCommandId.CallContactCardMediaButtonVideo,
+					ATCommandId.ContactCardMediaButtonDial,
+                    ATCommandId.ContactCardMediaButtonOpenChat,
+					ATCommandId.ContactCardMediaButtonOpenVideo,
 				}
             }
         };
@@ -48,15 +48,15 @@ namespace CALBEREL.XPhone.Model
 			// Ids not listed here are ignored.
 			switch (a_commandId)
 			{
-				case ATCommandId.CallContactCardMediaButtonDial:
+				case ATCommandId.ContactCardMediaButtonDial:
 					this.AddContactCardMediaButtonDial(a_context, a_toolbar);
 					break;
 
-                case ATCommandId.CallContactCardMediaButtonChat:
+                case ATCommandId.ContactCardMediaButtonOpenChat:
                     this.AddContactCardMediaButtonChat(a_context, a_toolbar);
                     break;
                     
-                case ATCommandId.CallContactCardMediaButtonVideo:
+                case ATCommandId.ContactCardMediaButtonOpenVideo:
 					this.AddContactCardMediaButtonVideo(a_context, a_toolbar);
 					break;
 			}
@@ -82,9 +82,7 @@ namespace CALBEREL.XPhone.Model
 				// types fall through to the contact-only path below.
 				switch (entry.BaseEntry.ComState.GetComType())
 				{
-					case ATComType.Ingoing:
-					case ATComType.Outgoing:
-					case ATComType.Missed:
+					case ATComType.Phone:
                     {
 						var number = entry.BaseEntry.GetPartnerCallNumber();
 						if (number != null)
@@ -113,7 +111,7 @@ namespace CALBEREL.XPhone.Model
 								dataSource.AddDataTrigger(
 									observer =>
 									{
-										observer.RegisterHandler(XPContact.CallNumbersProperty, ATPropertyObserver.EmptyHandler);
+										observer.RegisterHandler<XPContact>(XPContact.CallNumbersProperty, ATPropertyObserver.EmptyHandler);
 										observer.AddSource(contact);
 									}
 								);

@@ -3,10 +3,7 @@ using System.ComponentModel;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.ComponentModel;
-using CALBEREL.Atlas.Helpers;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Exceptions;
 
 namespace CALBEREL.XPhone.Model
 {

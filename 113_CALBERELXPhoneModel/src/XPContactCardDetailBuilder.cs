@@ -346,7 +346,7 @@ namespace CALBEREL.XPhone.Model
 
 		private XPCommand CreateOpenMailCommand(VDCFieldEMail eMail)
 		{
-			var emailValue = eMail.GetValueOrDefault(null).Value;
+			var emailValue = eMail.GetValueOrDefault((ATUri)null).Value;
 			return GetFirstCommandOfToolbar(XPCommandToolbarId.ContactCardDetailsSendMail, emailValue);
 		}
 

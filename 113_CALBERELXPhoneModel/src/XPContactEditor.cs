@@ -64,10 +64,10 @@ namespace CALBEREL.XPhone.Model
 			EditableContact = new XPContactEditorContactWrapper(m_xpContact.BeginEdit());
 
 			// init commands
-			SaveCommand = new ATCommand(ATCommandId.Undefined,
+			SaveCommand = new ATCommand(ATCommandId.None,
 				a_cd => DoSave(),
 				a_data => true);
-			CancelCommand = new ATCommand(ATCommandId.Undefined,
+			CancelCommand = new ATCommand(ATCommandId.None,
 				a_cd => DoCancel(),
 				a_data => true);
 
@@ -171,7 +171,7 @@ namespace CALBEREL.XPhone.Model
 			// The picture is scaled with 250 as the size argument and re-encoded as JPEG off the
 			// UI thread before it is stored on the editable copy.
 			var picBytesScaled = await ATPhotoHelper.FormatPhotoAsync(a_picBytesSource, 250, 
-				ATPhotoHelper.ImageFormats.Jpeg).ContinueWithThreadPool();
+				ATPhotoHelper.ImageFormats.JPEG).ContinueWithThreadPool();
 			EditableContact.Picture = picBytesScaled;
 			// Picture is computed from EditableContact, so the change has to be raised by hand.
 			RaisePropertyChanged<byte[]>(PictureProperty);

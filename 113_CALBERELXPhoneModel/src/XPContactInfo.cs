@@ -5,7 +5,6 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.UserService;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.XPhone.DataObjects;
 using CALBEREL.XPhone.Model.Extensions;
 using System;
 using System.Collections.Generic;
@@ -138,7 +137,7 @@ namespace CALBEREL.XPhone.Model
         public bool? IsInternal(VDCContact? a_contact, USMUserStatusFlags a_userStatus)
         {
             // Contactless user
-            if (a_userStatus.HasFlag(USMUserStatusFlags.Contactless))
+            if (a_userStatus.HasFlag(USMUserStatusFlags.UserNotFound))
             {
                 return true;
             }

@@ -5,17 +5,11 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Feature.Model;
-using CALBEREL.Atlas.History;
-using CALBEREL.Atlas.History.Utils;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.M2Mobile;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Shell.Presentation;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir;
-using CALBEREL.Atlas.View;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.Model {
     /// <summary>
@@ -123,7 +117,7 @@ namespace CALBEREL.XPhone.Model {
 
                 // If dialing is possible but not executable, no error is raised and the method
                 // moves on to the one-click step.
-                if(dblclickCommand.CanExecute()) {
+                if(dblclickCommand.CanExecute(null)) {
                     await dblclickCommand.ExecuteAsync<XPContact>().ContinueWithThreadPool();
                     return;
                 }
@@ -142,7 +136,7 @@ namespace CALBEREL.XPhone.Model {
                     var commands = toolbar.Collection;
                     // Only the first executable command in the menu is considered; it runs only
                     // when it is the one-click command, otherwise nothing happens.
-                    dblclickCommand = commands.FirstOrDefault(cmd => cmd.CanExecute());
+                    dblclickCommand = commands.FirstOrDefault(cmd => cmd.CanExecute(null));
 
                     if(dblclickCommand?.CommandId == ATCommandId.OneClick) {
                         XPLog.ContactList.TRACE(string.Format("Execute OneClick command: {0}", dblclickCommand));

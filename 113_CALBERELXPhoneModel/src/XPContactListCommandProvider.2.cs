@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Utilities.Trace;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.Atlas.Communication;
-using CALBEREL.Atlas.Communication.SCS.Client.ContactsManager;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -34,30 +31,30 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderEdit:
-					XPCommand command = a_toolbar.AddCommand(m_cmdReminderEdit, a_context, ATCommandMode.ToolbarIcon);
+					XPCommand command = a_toolbar.AddCommand(m_cmdReminderEdit, a_context, ATCommandMode.Default);
 					// On reminder toasts the edit command is labelled "Open". Other toolbars keep
 					// the edit command's default text.
 					if(a_toolbar.ToolbarId == XPCommandToolbarId.ReminderToastWithContact || a_toolbar.ToolbarId == XPCommandToolbarId.ReminderToastWithoutContact)
 						command.ChangeCommandText(ResX.Ids_ReminderOpen);
 					break;
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromReminderWindow, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromReminderWindow, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderCloseWindow:
-					a_toolbar.AddCommand(m_cmdReminderCloseWindow, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderCloseWindow, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderSetDone:
 					// Done, not done and delete work on lists, so a single entry is wrapped in a
 					// one-element list. The same commands then serve both single entries and
 					// multi-selection.
-					a_toolbar.AddCommand(m_cmdReminderSetDone, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon)
+					a_toolbar.AddCommand(m_cmdReminderSetDone, new List<XPReminderEntry> { a_context }, ATCommandMode.Default)
 							.ChangeCommandText(ResX.Ids_ReminderDone);
 					break;
 				case ATCommandId.ReminderSetNotDone:
-					a_toolbar.AddCommand(m_cmdReminderSetNotDone, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderSetNotDone, new List<XPReminderEntry> { a_context }, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelete:
-					a_toolbar.AddCommand(m_cmdReminderDelete, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelete, new List<XPReminderEntry> { a_context }, ATCommandMode.Default);
 					break;
 
 				case ATCommandId.ReminderEntryToolbarDropDown:
@@ -66,19 +63,19 @@ namespace CALBEREL.XPhone.Model
 					a_toolbar.AddDropDownCommand(m_cmdReminderEntryToolbarDropdown, XPCommandToolbarId.ReminderEntryToolbarDropDown, a_context);
 					break;
 				case ATCommandId.ReminderDelayBy15Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy15Minutes, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy15Minutes, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelayBy30Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy30Minutes, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy30Minutes, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelayBy60Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy60Minutes, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy60Minutes, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelayTillTomorrow:
-					a_toolbar.AddCommand(m_cmdReminderDelayTillTomorrow, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelayTillTomorrow, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelayUntilAvailable:
-					a_toolbar.AddCommand(m_cmdReminderDelayUntilAvailable, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelayUntilAvailable, a_context, ATCommandMode.Default);
 					break;
 				
 				case ATCommandId.ReminderContactAdd:
@@ -168,13 +165,13 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderSetDone:
-					a_toolbar.AddCommand(m_cmdReminderSetDone, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderSetDone, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderSetNotDone:
-					a_toolbar.AddCommand(m_cmdReminderSetNotDone, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderSetNotDone, a_context, ATCommandMode.Default);
 					break;
 				case ATCommandId.ReminderDelete:
-					a_toolbar.AddCommand(m_cmdReminderDelete, a_context, ATCommandMode.ToolbarIcon);
+					a_toolbar.AddCommand(m_cmdReminderDelete, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -199,8 +196,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromContact, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromContact, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -209,8 +206,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromJournalEntry, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromJournalEntry, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -219,8 +216,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromEmptyContext, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromEmptyContext, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -229,8 +226,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromReminderGroup, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromReminderGroup, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -239,8 +236,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
-					a_toolbar.AddCommand(m_cmdReminderAddFromAppointmentGroup, a_context, ATCommandMode.ToolbarIcon);
+				case ATCommandId.ReminderAdd:
+					a_toolbar.AddCommand(m_cmdReminderAddFromAppointmentGroup, a_context, ATCommandMode.Default);
 					break;
 			}
 		}
@@ -249,7 +246,7 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_commandId)
 			{
-				case ATCommandId.ReminderAddFromReminderWindow:
+				case ATCommandId.ReminderAdd:
 					// This is the only add-reminder command added without a command mode.
 					a_toolbar.AddCommand(m_cmdReminderAddFromConversation, a_context, null);
 					break;
@@ -380,7 +377,7 @@ namespace CALBEREL.XPhone.Model
 			if (a_reminderEntry.Contact == null)
 				return false;
 
-			XPContactExtensions.PresenceAvailability availability;
+			Extensions.XPContactExtensions.PresenceAvailability availability;
 			return
 				a_reminderEntry.Contact.IsNotifyWhenPresentAllowed(a_reminderEntry.Root.GetComponent<XPComponentConfiguration>(), out availability);
 		}

@@ -10,9 +10,6 @@ using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.VDir.Contacts;
 using ContactList = CALBEREL.Atlas.ContactList;
 using VDir = CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.XPhone.Model.Interface;
-using CALBEREL.XPhone.Model.CAppointments.Reminder;
-using CALBEREL.XPhone.Model.CConversations;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -58,8 +55,8 @@ namespace CALBEREL.XPhone.Model
             }
 
             // Groups synchronized from the server or from Entra get the second tooltip text.
-            if (a_group.Features.HasFlag(ContactList.CLSGroup.Feature.ServerSynchronization) ||
-                a_group.Features.HasFlag(ContactList.CLSGroup.Feature.EntraSynchronization))
+            if (a_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsSharedServerGroup) ||
+                a_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsSharedServerGroup))
             {
                 return ResX.Ids_ContactList_GroupAddNewContactTooltipText2;
             }
@@ -67,30 +64,6 @@ namespace CALBEREL.XPhone.Model
             return ResX.Ids_ContactList_GroupAddNewContactTooltipText;
         }
 
-        private async Task ContactDblClickDialOffice_Execute(XPContact a_contact, IATCommandData a_atCommandData)
-        {
-            if ((a_contact != null) && (a_atCommandData != null))
-            {
-                // A PIM contact may have null phone numbers, so dialing needs a phone or fax
-                // number and either a base contact or a channel contact type.
-                if (((a_contact.BaseContact != null) || (a_contact.Type == ContactList.CLSContactType.ChannelContact))
-                    && ((a_contact.BaseContactPhoneNumber != null) || (a_contact.BaseContactFaxNumber != null)))                  // SSP-586 A PIM contact may have NULL value for its phone numbers 
-                {
-                    try
-                    {
-                        var l_ExecutionContext = XPExecutionContext.NewDial(0, null, null);
-
-                        // Errors from dialing are logged and swallowed, because this is an async
-                        // handler for a double-click and has no caller to report to.
-                        await XPApplication.RootApplicationModel.Main.ClientManager.MessageExecutionHandlerProvider.Value.ExecuteConversationWithExecutionContextAsync(a_contact, l_ExecutionContext);
-                    }
-                    catch (Exception e)
-                    {
-                        XPLog.CallCenterModel.LogException(e);
-                    }
-                }
-            }
-        }
         #endregion
 
         #region Single-Commands
@@ -229,12 +202,12 @@ namespace CALBEREL.XPhone.Model
             ATCommandId cmdid;
             a_atCommandData.GetCommandData("command", out cmdid);
 
-            if (cmdid == ATCommandId.CONTACT_ADD_TO_GROUP)
+            if (cmdid == ATCommandId.ContactAddExistingToGroup)
             {
                 return ResX.Ids_ContactList_AddToGroupDropDownTooltipText;
             }
 
-            if (cmdid == ATCommandId.CONTACT_MOVE_TO_GROUP)
+            if (cmdid == ATCommandId.ContactMoveExistingToGroup)
             {
                 return ResX.Ids_ContactList_MoveToGroupDropDownTooltipText;
             }
@@ -258,12 +231,12 @@ namespace CALBEREL.XPhone.Model
             ATCommandId cmdid;
             a_atCommandData.GetCommandData("command", out cmdid);
 
-            if (cmdid == ATCommandId.CONTACT_ADD_TO_GROUP)
+            if (cmdid == ATCommandId.ContactAddExistingToGroup)
             {
                 return Parent.ContactList.AddContactAsync(a_xpContact, group_guid);
             }
 
-            if (cmdid == ATCommandId.CONTACT_MOVE_TO_GROUP)
+            if (cmdid == ATCommandId.ContactMoveExistingToGroup)
             {
                 // A move needs a source group from the selected tuple; Guid.Empty means there is
                 // none and a CLSException is thrown, never a silent add.
@@ -309,19 +282,19 @@ namespace CALBEREL.XPhone.Model
                 // group.
                 var l_cref_group = l_grp;
                 var l_strName = l_grp.Name;
-                ATCommandId l_cmdId = ATCommandId.CONTACT_ADD_TO_GROUP_CUSTOM;
-                if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.Default))
+                ATCommandId l_cmdId = ATCommandId.ContactAddExistingToGroupOther;
+                if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsDefault))
                 {
                     // The default and favourites groups get their localized names and their own
                     // command ids in place of the stored group name; all other groups use the
                     // custom id.
                     l_strName = ResX.Ids_GroupName_Default;  // SSP-533 rename default group
-                    l_cmdId = ATCommandId.CONTACT_ADD_TO_GROUP_DEFAULT;
+                    l_cmdId = ATCommandId.ContactAddExistingToGroupDefault;
                 }
-                else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.Favourites))
+                else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsFavourites))
                 {
                     l_strName = ResX.Ids_GroupName_Favourites;
-                    l_cmdId = ATCommandId.CONTACT_ADD_TO_GROUP_FAVOURITES;
+                    l_cmdId = ATCommandId.ContactAddExistingToGroupFavourites;
                 }
 
                 // Every menu item, move or add, is built from m_cmdContactAddExistingToGroup; the
@@ -346,7 +319,7 @@ namespace CALBEREL.XPhone.Model
 
                         // Execute and TooltipText both branch on this value; any other id makes
                         // Execute throw ArgumentOutOfRangeException.
-                        a_container.SetValue("command", ATCommandId.CONTACT_ADD_TO_GROUP);
+                        a_container.SetValue("command", ATCommandId.ContactAddExistingToGroup);
                     },
                     l_cmdId);
             }
@@ -368,16 +341,16 @@ namespace CALBEREL.XPhone.Model
             {
                 var l_cref_group = l_grp;
                 var l_strName = l_grp.Name;
-                ATCommandId l_cmdId = ATCommandId.CONTACT_MOVE_TO_GROUP_CUSTOM;
-                if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.Default))
+                ATCommandId l_cmdId = ATCommandId.ContactMoveExistingToGroupOther;
+                if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsDefault))
                 {
                     l_strName = ResX.Ids_GroupName_Default;  // SSP-533 rename default group
-                    l_cmdId = ATCommandId.CONTACT_MOVE_TO_GROUP_DEFAULT;
+                    l_cmdId = ATCommandId.ContactMoveExistingToGroupDefault;
                 }
-                else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.Favourites))
+                else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsFavourites))
                 {
                     l_strName = ResX.Ids_GroupName_Favourites;
-                    l_cmdId = ATCommandId.CONTACT_MOVE_TO_GROUP_FAVOURITES;
+                    l_cmdId = ATCommandId.ContactMoveExistingToGroupFavourites;
                 }
 
                 // The move menu reuses the add command object and differs only in the "command"
@@ -394,7 +367,7 @@ namespace CALBEREL.XPhone.Model
 
                         // No "group_ids" value is stored for the move menu, so CanExecute and
                         // IsChecked read it as null and judge only by the contact's own group ids.
-                        a_container.SetValue("command", ATCommandId.CONTACT_MOVE_TO_GROUP);
+                        a_container.SetValue("command", ATCommandId.ContactMoveExistingToGroup);
                     },
                     l_cmdId);
             }
@@ -543,7 +516,7 @@ namespace CALBEREL.XPhone.Model
 
             // Remove runs in PostDialog mode and carries the source tuple so Execute knows which
             // group entry to drop.
-            a_toolbar.AddCommand(m_cmdContactRemoveFromGroup, a_xpContact, ATCommandMode.PostDialog,
+            a_toolbar.AddCommand(m_cmdContactRemoveFromGroup, a_xpContact, ATCommandMode.Default,
                 (a_contact, a_container) =>
                 {
                     a_container.SetValue("selected_contact_tuple", tupleSourceGroup);
@@ -577,7 +550,7 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_relationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData("relationship", out l_relationship);
 
             HashSet<ATUserRelationshipType> l_relationshipTypes;
@@ -591,7 +564,7 @@ namespace CALBEREL.XPhone.Model
                     return false;
             }
 
-            return (l_relationship != ATUserRelationshipType.Default);
+            return (l_relationship != ATUserRelationshipType.None);
         }
 
         private Task ContactRelationshipSet_Execute(XPContact a_contact, IATCommandData a_atCommandData)
@@ -602,7 +575,7 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_relationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData("relationship", out l_relationship);
 
             // Blocking a contact that has a pending availability alert is refused unless the
@@ -657,11 +630,11 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_relationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData("relationship", out l_relationship);
 
             XPRelationshipData l_text = null;
-            if (l_relationship == ATUserRelationshipType.Default)
+            if (l_relationship == ATUserRelationshipType.None)
             {
                 // Default takes its text from the toolbar data, every other relationship from
                 // m_relationshipCmdText; a type missing from that map gives null.
@@ -679,11 +652,11 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_relationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData("relationship", out l_relationship);
 
             string l_text = String.Empty;
-            if (l_relationship == ATUserRelationshipType.Default)
+            if (l_relationship == ATUserRelationshipType.None)
             {
                 return l_text;
             }
@@ -698,13 +671,13 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_ownRelationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_ownRelationship = ATUserRelationshipType.None;
             a_atCommandData.GetToolbarData("own_relationship", out l_ownRelationship);
 
-            ATUserRelationshipType l_relationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData("relationship", out l_relationship);
 
-            if (l_relationship == ATUserRelationshipType.Default)
+            if (l_relationship == ATUserRelationshipType.None)
             {
                 return false;
             }
@@ -734,12 +707,12 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData == null)
                 throw new ArgumentNullException("a_atCommandData");
 
-            ATUserRelationshipType l_ownRelationship = ATUserRelationshipType.Default;
+            ATUserRelationshipType l_ownRelationship = ATUserRelationshipType.None;
             a_atCommandData.GetToolbarData("own_relationship", out l_ownRelationship);
 
             // The default item is ticked when no own relationship is stored, because the value
             // then stays Default.
-            if (l_ownRelationship == ATUserRelationshipType.Default)
+            if (l_ownRelationship == ATUserRelationshipType.None)
             {
                 return true;
             }
@@ -790,7 +763,7 @@ namespace CALBEREL.XPhone.Model
             // "default_relationships" list is checked only when that value is absent.
             if (a_atCommandData.GetCommandData("relationship", out relationship))
             {
-                isBlocked = (relationship == ATUserRelationshipType.Blocked);
+                isBlocked = (relationship == ATUserRelationshipType.BlockedPerson);
                 return (isBlocked && Parent.InfoWhenAvailableToastManager.ContainsContactToAlertWhenAvailable(a_contact));
             }
 
@@ -800,7 +773,7 @@ namespace CALBEREL.XPhone.Model
             if (a_atCommandData.GetToolbarData("default_relationships", out relationships) &&
                     relationships != null && relationships.Count > 0)
             {
-                isBlocked = relationships.Any(a_x => a_x == ATUserRelationshipType.Blocked);
+                isBlocked = relationships.Any(a_x => a_x == ATUserRelationshipType.BlockedPerson);
                 return (isBlocked && Parent.InfoWhenAvailableToastManager.ContainsContactToAlertWhenAvailable(a_contact));
             }
 

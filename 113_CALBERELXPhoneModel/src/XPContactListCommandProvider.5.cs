@@ -61,12 +61,12 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException("a_atCommandData");
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.DefaultGroup))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsDefault))
             {
                 throw new CLSException(ResX.Ids_CannotRemoveWellKnownGroupObj(ResX.Ids_GroupName_Default));
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.Favorites))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsFavourites))
             {
                 throw new CLSException(ResX.Ids_CannotRemoveWellKnownGroupObj(ResX.Ids_GroupName_Favourites));
             }
@@ -86,12 +86,12 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException("a_atCommandData");
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.DefaultGroup))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsDefault))
             {
                 throw new CLSException(ResX.Ids_CannotRenameWellKnownGroupObj(ResX.Ids_GroupName_Default));
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.Favorites))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsFavourites))
             {
                 throw new CLSException(ResX.Ids_CannotRenameWellKnownGroupObj(ResX.Ids_GroupName_Favourites));
             }
@@ -122,12 +122,12 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException("a_atCommandData");
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.DefaultGroup))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsDefault))
             {
                 return false;
             }
 
-            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.Favorites))
+            if (a_clsGroup.Features.HasFlag(CLSGroup.Feature.IsFavourites))
             {
                 return false;
             }
@@ -376,7 +376,7 @@ namespace CALBEREL.XPhone.Model
             {
                 RelationshipMultiselectCommandRunning = true;
 
-                ATUserRelationshipType relationship = ATUserRelationshipType.NONE;
+                ATUserRelationshipType relationship = ATUserRelationshipType.None;
                 a_atCommandData.GetCommandData<ATUserRelationshipType>("relationship", out relationship);
 
                 HashSet<ATUri> uris = GetUriForSetRelationshipFromContacts(a_xpContacts);
@@ -492,14 +492,14 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException("a_atCommandData");
             }
 
-            ATUserRelationshipType relationship = ATUserRelationshipType.NONE;
+            ATUserRelationshipType relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData<ATUserRelationshipType>("relationship", out relationship);
 
             XPRelationshipData cmdtext = null;
 
             // NONE means no relationship was chosen. The text then comes from toolbar data instead
             // of the per-relationship table.
-            if (relationship == ATUserRelationshipType.NONE)
+            if (relationship == ATUserRelationshipType.None)
             {
                 a_atCommandData.GetToolbarData<XPRelationshipData>("default_cmd_text", out cmdtext, false);
             }
@@ -518,14 +518,14 @@ namespace CALBEREL.XPhone.Model
                 throw new ArgumentNullException("a_atCommandData");
             }
 
-            ATUserRelationshipType relationship = ATUserRelationshipType.NONE;
+            ATUserRelationshipType relationship = ATUserRelationshipType.None;
             a_atCommandData.GetCommandData<ATUserRelationshipType>("relationship", out relationship);
 
             string tooltip = string.Empty;
 
             // NONE gets an empty tooltip. A relationship that is missing from the table yields
             // null, because TryGetValue sets its out value to the default.
-            if (relationship == ATUserRelationshipType.NONE)
+            if (relationship == ATUserRelationshipType.None)
             {
                 return tooltip;
             }
@@ -556,12 +556,12 @@ namespace CALBEREL.XPhone.Model
 
                 // Well-known groups are listed under their localised names with their own icons.
                 // All other groups get the server-group icon, whatever kind of group they are.
-                if (group.Features.HasFlag(CLSGroup.Feature.DefaultGroup))
+                if (group.Features.HasFlag(CLSGroup.Feature.IsDefault))
                 {
                     sName = ResX.Ids_GroupName_Default;
                     iconId = ATCommandId.GroupDefault;
                 }
-                else if (group.Features.HasFlag(CLSGroup.Feature.Favorites))
+                else if (group.Features.HasFlag(CLSGroup.Feature.IsFavourites))
                 {
                     sName = ResX.Ids_GroupName_Favourites;
                     iconId = ATCommandId.GroupFavorites;
@@ -599,12 +599,12 @@ namespace CALBEREL.XPhone.Model
                 string sName = group.Name;
                 ATCommandId iconId = ATCommandId.MoveToServerGroup;
 
-                if (group.Features.HasFlag(CLSGroup.Feature.DefaultGroup))
+                if (group.Features.HasFlag(CLSGroup.Feature.IsDefault))
                 {
                     sName = ResX.Ids_GroupName_Default;
                     iconId = ATCommandId.MoveToGroupDefault;
                 }
-                else if (group.Features.HasFlag(CLSGroup.Feature.Favorites))
+                else if (group.Features.HasFlag(CLSGroup.Feature.IsFavourites))
                 {
                     sName = ResX.Ids_GroupName_Favourites;
                     iconId = ATCommandId.MoveToGroupFavorites;

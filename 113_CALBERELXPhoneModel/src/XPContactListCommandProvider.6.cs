@@ -4,15 +4,8 @@ using System.Linq;
 using System.Windows.Input;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.User;
-using CALBEREL.AtlasClientServices.Conference;
-using CALBEREL.Rest.Model.Federation.Member;
-using CALBEREL.Rest.Model.Reminder;
-using CALBEREL.UMS.Client.Model;
-using CALBEREL.XPhone.Model.CallCenter;
-using CALBEREL.XPhone.Model.Conversation;
 using CALBEREL.XPhone.Model.Extensions;
 
 
@@ -74,10 +67,10 @@ namespace CALBEREL.XPhone.Model
 					a_toolbar.AddDropDownCommand(m_cmdContactMoveToGroupDropDownMultiselect, XPCommandToolbarId.ContactMoveToGroupDropDownMultiselect, a_context);
 					break;
 
-				case ATCommandId.ContactRemoveToGroupMultiselect:
+				case ATCommandId.ContactRemoveFromGroupMultiselect:
 					// With ATCommandMode.Hide the entry is hidden rather than shown disabled when
 					// it cannot run for this selection.
-					a_toolbar.AddCommand(m_cmdContactRemoveFromGroupMultiselect, a_context, ATCommandMode.Hide);
+					a_toolbar.AddCommand(m_cmdContactRemoveFromGroupMultiselect, a_context, ATCommandMode.DisabledToUnvisible);
 					break;
 
 				case ATCommandId.ContactAddExistingToGroupMultiselect:
@@ -115,18 +108,18 @@ namespace CALBEREL.XPhone.Model
                         {
                             // Every relationship entry shares the same command. The value written
                             // to "relationship" in the container is what tells them apart.
-                            a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Observe), ATCommandId.ContactRelationshipSetContactObserveMultiselect);
-                            a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Ignore), ATCommandId.ContactRelationshipSetContactIgnoreMultiselect);
+                            a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.ObservedUser), ATCommandId.ContactRelationshipSetContactObserveMultiselect);
+                            a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.UnknownPerson), ATCommandId.ContactRelationshipSetContactIgnoreMultiselect);
                         }
 
-                        a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Required), ATCommandId.ContactRelationshipSetContactRequiredMultiselect);
-						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Favorite), ATCommandId.ContactRelationshipSetFavoriteMultiselect);
-						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Follow), ATCommandId.ContactRelationshipSetFollowMultiselect);
-						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Resolve), ATCommandId.ContactRelationshipSetResolveMultiselect);
+                        a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.AssistantPlus), ATCommandId.ContactRelationshipSetContactRequiredMultiselect);
+						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Friend), ATCommandId.ContactRelationshipSetFavoriteMultiselect);
+						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Observer), ATCommandId.ContactRelationshipSetFollowMultiselect);
+						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.ExternalPerson), ATCommandId.ContactRelationshipSetResolveMultiselect);
 					}
 					else
 					{
-						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Hide), ATCommandId.ContactRelationshipSetHideMultiselect);
+						a_toolbar.AddCommand(m_cmdContactRelationshipSetMultiselect, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.UnknownPerson), ATCommandId.ContactRelationshipSetHideMultiselect);
 					}
 					break;
 
@@ -183,17 +176,17 @@ namespace CALBEREL.XPhone.Model
                         {
                             if (a_context.IsXPhoneContact())
                             {
-                                a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Observe), ATCommandId.ContactRelationshipSetContactObserve);
-                                a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Ignore), ATCommandId.ContactRelationshipSetContactIgnore);
+                                a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.ObservedUser), ATCommandId.ContactRelationshipSetContactObserve);
+                                a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.UnknownPerson), ATCommandId.ContactRelationshipSetContactIgnore);
                             }
-                            a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Required), ATCommandId.ContactRelationshipSetContactRequired);
-							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Favorite), ATCommandId.ContactRelationshipSetFavorite);
-							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Follow), ATCommandId.ContactRelationshipSetFollow);
-							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Resolve), ATCommandId.ContactRelationshipSetResolve);
+                            a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.AssistantPlus), ATCommandId.ContactRelationshipSetContactRequired);
+							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Friend), ATCommandId.ContactRelationshipSetFavorite);
+							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Observer), ATCommandId.ContactRelationshipSetFollow);
+							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.ExternalPerson), ATCommandId.ContactRelationshipSetResolve);
 						}
                         else
                         {
-							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.Hide), ATCommandId.ContactRelationshipSetHide);
+							a_toolbar.AddCommand(this.m_cmdContactRelationshipSet, a_context, null, (a_contact, a_container) => a_container.SetValue("relationship", ATUserRelationshipType.UnknownPerson), ATCommandId.ContactRelationshipSetHide);
 						}
                         break;
                     }

@@ -7,24 +7,11 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AIStudio.Common.Log;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Common;
+using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Media;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Network.Ucws;
 using CALBEREL.Atlas.User;
-using CALBEREL.Atlas.Util;
-using CALBEREL.Atlas.Util.InputValidation;
-using CALBEREL.Sip.Authorization;
-using CALBEREL.XPhone.Contact;
-using CALBEREL.XPhone.Jabber.Contacts;
-using CALBEREL.XPhone.Model.Contacts;
-using CALBEREL.XPhone.Settings;
-using CALBEREL.XPhone.TouchScreen;
-using CALBEREL.XPhone.UI.XPPages;
-using CALBEREL.XPhone.UI.XPViews;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -44,27 +31,27 @@ namespace CALBEREL.XPhone.Model
         {
             switch (a_commandId)
             {
-                case ATCommandId.TeamSortHeaderDropDown:                    a_toolbar.AddDropDownCommand(m_cmdTeamDisplayGroupDropDown, XPCommandToolbarId.TeamPanelDisplayDropDown, a_context);   break;
+                case ATCommandId.TeamPanelSortDropDown:                    a_toolbar.AddDropDownCommand(m_cmdTeamDisplayGroupDropDown, XPCommandToolbarId.TeamPanelDisplayDropDown, a_context);   break;
                 case ATCommandId.TeamSortGroupHeaderDropDown:               a_toolbar.AddDropDownCommand(m_cmdTeamViewGroupDropDown,    XPCommandToolbarId.TeamPanelViewDropDown,    a_context);   break;
                 case ATCommandId.TeamGroupPlusDropDown:                     a_toolbar.AddDropDownCommand(m_cmdTeamSortGroupDropDown,    XPCommandToolbarId.TeamPanelSortDropDown,    a_context);   break;
-                case ATCommandId.TeamTabContextMenuDropDown:                a_toolbar.AddDropDownCommand(m_cmdTeamTabContextMenuDropDown, XPCommandToolbarId.TeamPanelTabContextMenuDropDown,    a_context);   break;
+                case ATCommandId.ContactTeamPanelTabContextMenuDropDown:                a_toolbar.AddDropDownCommand(m_cmdTeamTabContextMenuDropDown, XPCommandToolbarId.TeamPanelTabContextMenuDropDown,    a_context);   break;
                 case ATCommandId.TeamPanelGroupPlusDropDown:                a_toolbar.AddDropDownCommand(m_cmdTeamGroupPlusDropDown, XPCommandToolbarId.TeamPanelGroupPlusDropDown,    a_context);   break;
-                case ATCommandId.TeamPanelContactGroupDropDown:             a_toolbar.AddDropDownCommand(m_cmdContactGroupDropDown,     XPCommandToolbarId.ContactGroupDropDown,     a_context);   break;
+                case ATCommandId.ContactGroupDropDown:             a_toolbar.AddDropDownCommand(m_cmdContactGroupDropDown,     XPCommandToolbarId.ContactGroupDropDown,     a_context);   break;
                 // Group management is offered only when the client version reaches the client-sync
                 // minimum. The final argument is false for the plain variant and true for the plus
                 // drop-down.
-                case ATCommandId.TeamPanelContactGroupManagementDropDown:   if (GetClientVersionInfo() >= XPClientServerInfoHelper.ClientSyncMinVersion) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
-                case ATCommandId.TeamPanelContactGroupManagementPlusDropDown: if (GetClientVersionInfo() >= XPClientServerInfoHelper.ClientSyncMinVersion) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
-                case ATCommandId.TeamPanelContactGroupRemove:               a_toolbar.AddCommand(m_cmdContactGroupRemove, a_context, ATCommandMode.ShortcutButton);    break;
-                case ATCommandId.TeamPanelContactGroupRename:               a_toolbar.AddCommand(m_cmdContactGroupRename, a_context, ATCommandMode.ShortcutButton);    break;
-                case ATCommandId.TeamPanelContactGroupAdd:                  a_toolbar.AddCommand(m_cmdContactGroupAdd,    a_context, ATCommandMode.ShortcutButton);    break;
-                case ATCommandId.TeamPanelContactGroupAddNewContact:        a_toolbar.AddCommand(m_cmdContactGroupAddNewContact,    a_context, ATCommandMode.ShortcutButton);    break;
-                case ATCommandId.TeamSortByGroupHeader:                     a_toolbar.AddCommand(m_cmdTeamSortHeader,     a_context);           break;
-                case ATCommandId.TeamSortByGroupName:                       a_toolbar.AddCommand(m_cmdTeamSortByName,     a_context);           break;
+                case ATCommandId.ContactGroupManagement:   if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.Default, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
+                case ATCommandId.ContactTeamGroupManagement: if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.Default, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
+                case ATCommandId.ContactGroupRemove:               a_toolbar.AddCommand(m_cmdContactGroupRemove, a_context, ATCommandMode.Default);    break;
+                case ATCommandId.ContactGroupRename:               a_toolbar.AddCommand(m_cmdContactGroupRename, a_context, ATCommandMode.Default);    break;
+                case ATCommandId.ContactGroupAdd:                  a_toolbar.AddCommand(m_cmdContactGroupAdd,    a_context, ATCommandMode.Default);    break;
+                case ATCommandId.ContactGroupAddNewContact:        a_toolbar.AddCommand(m_cmdContactGroupAddNewContact,    a_context, ATCommandMode.Default);    break;
+                case ATCommandId.ContactTeamSortHeader:                     a_toolbar.AddCommand(m_cmdTeamSortHeader,     a_context);           break;
+                case ATCommandId.ContactTeamSortByName:                       a_toolbar.AddCommand(m_cmdTeamSortByName,     a_context);           break;
                 // The sort-by-number label names whatever the team's info text currently shows.
                 // Any type not listed, such as hidden info, falls back to the display-number
                 // wording.
-                case ATCommandId.TeamSortByGroupCallnumber:                 var displayNumberCmd = a_toolbar.AddCommand(m_cmdTeamSortByNumber, a_context);
+                case ATCommandId.ContactTeamSortByNumber:                 var displayNumberCmd = a_toolbar.AddCommand(m_cmdTeamSortByNumber, a_context);
                     string sortDisplayNumberTo;
 
                     switch (a_context.TeamContactInfoTextType)
@@ -79,7 +66,7 @@ namespace CALBEREL.XPhone.Model
                     displayNumberCmd.ChangeCommandText(ResX.Ids_TeamList_SortByCallnumber(sortDisplayNumberTo));
                     displayNumberCmd.ChangeToolTipText(ResX.Ids_TeamList_SortByCallnumberToolTip(sortDisplayNumberTo));
                     break;
-                case ATCommandId.TeamViewByGroupHeader:                     a_toolbar.AddCommand(m_cmdTeamViewHeader,     a_context);           break;
+                case ATCommandId.ContactTeamViewHeader:                     a_toolbar.AddCommand(m_cmdTeamViewHeader,     a_context);           break;
                 case ATCommandId.TeamViewByGroupCallNumbers:
                 case ATCommandId.TeamViewByGroupStatusText:
                 case ATCommandId.TeamViewByGroupMobileLogin:
@@ -93,11 +80,11 @@ namespace CALBEREL.XPhone.Model
                 case ATCommandId.TeamSetInfoTextToCompany:
                 case ATCommandId.TeamSetInfoTextToDepartment:
                 case ATCommandId.TeamSetInfoTextToPosition:                 ContactTeam_AddSetInfoTextTypeCommand(a_context, a_toolbar, a_commandId); break;
-                case ATCommandId.TeamSetRegister:                           ContactTeam_AddRegisterCommand(a_context, a_toolbar); break;
-                case ATCommandId.TeamDisplayOptions:                        ContactTeamDisplayOptions_AddCommand(a_context, a_toolbar); break;
-                case ATCommandId.TeamDisplayPositionIsCustomized:           ContactTeamDisplayPositionIsCustomized_AddCommand(a_context, a_toolbar); break;
+                case ATCommandId.ContactTeamRegisterSet:                           ContactTeam_AddRegisterCommand(a_context, a_toolbar); break;
+                case ATCommandId.ContactTeamDisplayOptionSet:                        ContactTeamDisplayOptions_AddCommand(a_context, a_toolbar); break;
+                case ATCommandId.ContactTeamDisplayPositionIsCustomized:           ContactTeamDisplayPositionIsCustomized_AddCommand(a_context, a_toolbar); break;
                 // The help page is passed as the decimal string of its enum value.
-                case ATCommandId.ContextHelp:                               a_toolbar.ForwardAddCommand(ATCommandId.Help, ((int)HelpPage.ContactsOverview).ToString()); break; 
+                case ATCommandId.Help:                               a_toolbar.ForwardAddCommand(ATCommandId.Help, ((int)HelpPage.ContactsOverview).ToString()); break; 
             }
 
             return;
@@ -107,10 +94,10 @@ namespace CALBEREL.XPhone.Model
         {
             switch (a_commandId)
             {
-                case ATCommandId.TeamPhoneHangUp:                                a_toolbar.AddCommand(m_cmdTeamPhoneHangUp, a_context); break;
-                case ATCommandId.TeamSearchResultsSortHeaderDropDown:            a_toolbar.AddDropDownCommand(m_cmdTeamSortSearchResultsDropDown, XPCommandToolbarId.TeamPanelSearchResultsDisplayDropDown, a_context);        break;
-                case ATCommandId.TeamSearchResultsViewHeaderDropDown:            a_toolbar.AddDropDownCommand(m_cmdTeamViewSearchResultsDropDown, XPCommandToolbarId.TeamPanelSearchResultsViewDropDown,    a_context);        break;
-                case ATCommandId.TeamViewByGroupHeader:                          a_toolbar.AddCommand(m_cmdTeamViewSearchResultsHeader,     a_context);        break;
+                case ATCommandId.ContactTeamPhoneHangUp:                                a_toolbar.AddCommand(m_cmdTeamPhoneHangUp, a_context); break;
+                case ATCommandId.TeamPanelSearchResultsDisplayDropDown:            a_toolbar.AddDropDownCommand(m_cmdTeamSortSearchResultsDropDown, XPCommandToolbarId.TeamPanelSearchResultsDisplayDropDown, a_context);        break;
+                case ATCommandId.TeamPanelSearchResultsViewDropDown:            a_toolbar.AddDropDownCommand(m_cmdTeamViewSearchResultsDropDown, XPCommandToolbarId.TeamPanelSearchResultsViewDropDown,    a_context);        break;
+                case ATCommandId.ContactTeamViewHeader:                          a_toolbar.AddCommand(m_cmdTeamViewSearchResultsHeader,     a_context);        break;
 
                 case ATCommandId.TeamViewByGroupCallNumbers:
                 case ATCommandId.TeamViewByGroupStatusText:
@@ -126,12 +113,12 @@ namespace CALBEREL.XPhone.Model
                 case ATCommandId.TeamSetInfoTextToCompany:
                 case ATCommandId.TeamSetInfoTextToDepartment:
                 case ATCommandId.TeamSetInfoTextToPosition:                      ContactTeam_AddSearchResultsSetInfoTextTypeCommand(a_context, a_toolbar, a_commandId); break;
-                case ATCommandId.ContextHelp:                                    a_toolbar.ForwardAddCommand(ATCommandId.Help, ((int)HelpPage.ContactsOverview).ToString());  break;
+                case ATCommandId.Help:                                    a_toolbar.ForwardAddCommand(ATCommandId.Help, ((int)HelpPage.ContactsOverview).ToString());  break;
 
                 // don't execute for switch
-                case ATCommandId.TeamSetInfoTextHeader:
+                case ATCommandId.ContactTeamViewInfoText:
                 case ATCommandId.TeamSortGroupHeaderDropDown:
-                case ATCommandId.TeamSortHeaderDropDown:
+                case ATCommandId.TeamPanelSortDropDown:
                 case ATCommandId.TeamPanelGroupPlusDropDown:
                 case ATCommandId.TeamGroupPlusDropDown:
                 case ATCommandId.TeamDynamicGroupSelectionChat:
@@ -180,7 +167,7 @@ namespace CALBEREL.XPhone.Model
                 // ReadOnlyMode. A read-only role continues, so the relationship can still be
                 // shown.
                 if (!Parent.Root.GetComponent<XPComponentConfiguration>().ContactList.AllowChangingRelationship &&
-                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.ReadOnlyMode))
+                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.Normal))
                 {
                     XPLog.ContactList.TRACE("Changing of the relationship is not allowed");
 
@@ -224,9 +211,9 @@ namespace CALBEREL.XPhone.Model
                     return;
                 }
 
-                if (Parent.ContactList.ClientVersion < ClientServerMatrix.RelationshipRequestMinVersion)
+                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
                 {
-                    XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ClientServerMatrix.RelationshipRequestMinVersion, contactId);
+                    XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.Version_Min, contactId);
                     a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                     a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                     return;
@@ -242,9 +229,9 @@ namespace CALBEREL.XPhone.Model
                 else
                 {
                     // contactId cannot be determined, so use xmppAddress, but consider the server version first
-                    if (Parent.ContactList.ClientVersion < ClientServerMatrix.RelationshipRequestXMPPMinVersion)
+                    if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
                     {
-                        XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ClientServerMatrix.RelationshipRequestXMPPMinVersion, contactId);
+                        XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.Version_Min, contactId);
                         a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                         a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                         return;
@@ -293,7 +280,7 @@ namespace CALBEREL.XPhone.Model
 
                     // For a VIP display, or when the default relationship mode is Disabled, no
                     // entry is disabled and the server's own relationship is kept unchanged.
-                    if (displayRelation || Parent.Root.GetComponent<XPComponentConfiguration>().ContactList.DefaultRelationshipMode == ATUserRelationshipMode.Disabled)
+                    if (displayRelation || Parent.Root.GetComponent<XPComponentConfiguration>().ContactList.DefaultRelationshipMode == ATUserRelationshipMode.Unknown)
                     {
                         a_dropDownToolbar.ToolbarData.SetValue("disabled_relationships", new HashSet<ATUserRelationshipType>());
                         a_dropDownToolbar.ToolbarData.SetValue("own_relationship", ownRelation);
@@ -447,7 +434,7 @@ namespace CALBEREL.XPhone.Model
             // None and StayAnonymous are never disabled
             
             names.Remove(ATUserRelationshipType.None);
-            names.Remove(ATUserRelationshipType.StayAnonymous);
+            names.Remove(ATUserRelationshipType.UnknownPerson);
 
             return names;
         }

@@ -3,16 +3,9 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Toolbars;
 using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.UserService;
-using CALBEREL.XPhone.Common.Enum;
-using CALBEREL.XPhone.ContactListModel;
-using CALBEREL.XPhone.Folder;
-using CALBEREL.XPhone.Journal;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.PersonalDataManager;
-using CALBEREL.XPhone.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +36,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // Either the global switch or a SuperUser relationship role is enough to continue.
                 if (!Parent.Root.GetComponent<XPComponentConfiguration>().ContactList.AllowChangingRelationship && 
-                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.SuperUser))
+                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.Vip))
                 {
                     XPLog.ContactList.TRACE("Changing of the relationship is not allowed");
                     a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
@@ -64,7 +57,7 @@ namespace CALBEREL.XPhone.Model
                         // be the user.
                         if (item.Item2.IsXPhoneContact() || item.Item2.IsFederationUser)
                         {
-                            if (guid.IsEmptyGuid || !(selfGuid == guid))
+                            if (guid.GetValueOrDefault().IsEmptyGuid || !(selfGuid == guid))
                             {
                                 canChange = true;
                                 // One qualifying contact enables the command for the whole
@@ -93,9 +86,9 @@ namespace CALBEREL.XPhone.Model
                 // The relationship commands need a server client version of at least
                 // ClientXP345_SDK12. The connection check comes first, so this version is only
                 // compared while connected.
-                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.ClientXP345_SDK12)
+                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
                 {
-                    XPLog.ContactList.TRACE("Wrong server version < {0}", ATClientVersionInfo.ClientXP345_SDK12);
+                    XPLog.ContactList.TRACE("Wrong server version < {0}", ATClientVersionInfo.Version_Min);
                     a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                     a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                     return;
@@ -272,7 +265,7 @@ namespace CALBEREL.XPhone.Model
 
             // Alerts only make sense for contacts whose presence is configured. Without the
             // Configured flag no availability change could be observed.
-            if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.Configured))
+            if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.Status))
             {
                 return false;
             }
@@ -282,7 +275,7 @@ namespace CALBEREL.XPhone.Model
                 XPComponentConfiguration config = Parent.Root.GetComponent<XPComponentConfiguration>();
                 // The feature flag is only enforced when a client template is loaded. With no
                 // config or no template the commands stay available while Root exists.
-                if (config is not null && config.ClientTemplate is not null && !config.Workplace.HasFeature(ATFeature.PresenceInforWhenAvailable))
+                if (config is not null && config.ClientTemplate is not null && !config.Workplace.HasFeature(ATFeature.Presence))
                 {
                     return false;
                 }

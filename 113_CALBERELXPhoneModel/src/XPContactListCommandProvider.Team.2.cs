@@ -3,15 +3,9 @@ using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Events;
 using CALBEREL.Atlas.Model;
 using System;
-using CALBEREL.Atlas.ConferenceCallSC;
-using CALBEREL.Atlas.ModelServices;
 using System.Threading.Tasks;
-using CALBEREL.Atlas.SCUICommands;
-using CALBEREL.Atlas.Resources;
-using CALBEREL.Atlas.XpTel3;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.ContactListBase;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -78,12 +72,12 @@ namespace CALBEREL.XPhone.Model
         {
             a_toolbar.AddCommand<CLSGroup>(m_cmdTeamSetDisplayOptions, a_context, null, (a_contact, a_container) =>
             {
-                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.TeamDefault);
+                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.Default);
             });
 
             a_toolbar.AddCommand<CLSGroup>(m_cmdTeamSetDisplayOptions, a_context, null, (a_contact, a_container) =>
             {
-                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.OptionTwoLineDisplay);
+                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.Default);
             });
         }
 
@@ -128,7 +122,7 @@ namespace CALBEREL.XPhone.Model
             // The text names the layout being switched to: the entry carrying OptionTwoLineDisplay
             // shows the one-line label, and every other value, including TeamDefault, shows the
             // two-line label.
-            if (displayOptions == CLSDisplayOptions.OptionTwoLineDisplay)
+            if (displayOptions == CLSDisplayOptions.Default)
             {
                 return ResX.Ids_TeamList_ContactOption_OneLine;
             }
@@ -146,7 +140,7 @@ namespace CALBEREL.XPhone.Model
             CLSDisplayOptions displayOptions;
             a_data.GetCommandData("teampanel_displayoptions", out displayOptions);
 
-            if (displayOptions == CLSDisplayOptions.OptionTwoLineDisplay)
+            if (displayOptions == CLSDisplayOptions.Default)
             {
                 return ResX.Ids_TeamList_ContactOption_OneLine_ToolTip;
             }
@@ -167,13 +161,13 @@ namespace CALBEREL.XPhone.Model
             // Checked reflects the group's current flags: the two-line entry is checked only while
             // TeamDisplayOptions holds OptionTwoLineDisplay, and every other entry is checked only
             // while it does not.
-            if (displayOptions == CLSDisplayOptions.OptionTwoLineDisplay)
+            if (displayOptions == CLSDisplayOptions.Default)
             {
-                return a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.OptionTwoLineDisplay);
+                return a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.Default);
             }
             else
             {
-                return !a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.OptionTwoLineDisplay);
+                return !a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.Default);
             }
         }
 

@@ -23,7 +23,7 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         private Task ContactGroupAdd_Execute(CLSGroup a_group, IATCommandData a_data)
         {
-            return TaskUtils.TRUE;
+            return Task.FromResult(true);
         }
 
         private async Task ExecuteSortByName(CLSGroup a_group, IATCommandData a_data)
@@ -91,7 +91,7 @@ namespace CALBEREL.XPhone.Model
                         // follows.
                         var flagsChange = change.OfType<enumCallStateFlags>();
                         if (flagsChange != null
-                            && ((flagsChange.OldValue ^ flagsChange.NewValue) & enumCallStateFlags.Dropping) != 0)
+                            && ((flagsChange.OldValue ^ flagsChange.NewValue) & enumCallStateFlags.CSC_DROP) != 0)
                         {
                             RefreshCanExecutePhoneHangUp();
                         }
@@ -168,7 +168,7 @@ namespace CALBEREL.XPhone.Model
                     return;
                 }
 
-                m_cmdTeamPhoneHangUp.RaiseFeaturesChanged(ATCommand.Feature.Enabled | ATCommand.Feature.Visible);
+                m_cmdTeamPhoneHangUp.RaiseFeaturesChanged(ATCommand.Feature.CanExecute | ATCommand.Feature.IsVisible);
             }
             catch (Exception ex)
             {
@@ -212,7 +212,7 @@ namespace CALBEREL.XPhone.Model
         private void ContactTeamPhone_AddCommand(ATCommandId a_commandId, XPContact a_context, IXPCommandToolbar a_toolbar)
         {
             // Handle calls to all other numbers
-            if (a_commandId == (ATCommandId)XPCommandId.CallsToOtherNumbers)
+            if (a_commandId == ATCommandId.TeamPhone)
             {
                 Parent.TeamList.TeamPhoneCommandBuilder.AddPhoneCommands(a_context, a_toolbar);
             }
@@ -239,7 +239,7 @@ namespace CALBEREL.XPhone.Model
                 baseJEntry.TimeStarted = DateTime.UtcNow;
                 // The wrapper is created before the partner fields are filled in. Later
                 // assignments to baseJEntry still go to the same entry object.
-                XPJournalEntry item = new XPJournalEntry(baseJEntry, component.DisplayHelper);
+                XPJournalEntry item = new XPJournalEntry(baseJEntry, component.DisplayHelper, null, component);
                 var callMember = conv.PrimaryMember;
                 if(callMember == null)
                 {
@@ -344,37 +344,37 @@ namespace CALBEREL.XPhone.Model
             CLSContactDisplayNameType type;
             switch (a_commandid)
             {
-                case CommandId.TeamSetFirstNameLastName:
-                    type = CLSContactDisplayNameType.FirstNameLastName;
+                case ATCommandId.TeamSetFirstNameLastName:
+                    type = CLSContactDisplayNameType.FirstNameLongLastNameLong;
                     break;
-                case CommandId.TeamSetFirstNameLongLastNameShort:
-                    type = CLSContactDisplayNameType.FirstNameLongLastNameShort;
+                case ATCommandId.TeamSetFirstNameLongLastNameShort:
+                    type = CLSContactDisplayNameType.FirstNameLongLastnameShort;
                     break;
-                case CommandId.TeamSetLastNameLongFirstNameLong:
-                    type = CLSContactDisplayNameType.LastNameFirstName;
+                case ATCommandId.TeamSetLastNameLongFirstNameLong:
+                    type = CLSContactDisplayNameType.LastNameLongFirstNameLong;
                     break;
-                case CommandId.TeamSetLastNameLongFirstNameShort:
-                    type = CLSContactDisplayNameType.LastNameFirstNameShort;
+                case ATCommandId.TeamSetLastNameLongFirstNameShort:
+                    type = CLSContactDisplayNameType.LastNameLongFirstNameShort;
                     break;
-                case CommandId.TeamSetLastNameShortFirstNameLong:
-                    type = CLSContactDisplayNameType.LastNameShortFirstName;
+                case ATCommandId.TeamSetLastNameShortFirstNameLong:
+                    type = CLSContactDisplayNameType.LastNameShortFirstNameLong;
                     break;
-                case CommandId.TeamSetOnlyFirstName:
-                    type = CLSContactDisplayNameType.FirstNameOnly;
+                case ATCommandId.TeamSetOnlyFirstName:
+                    type = CLSContactDisplayNameType.FirstName;
                     break;
-                case CommandId.TeamSetOnlyLastName:
-                    type = CLSContactDisplayNameType.LastNameOnly;
+                case ATCommandId.TeamSetOnlyLastName:
+                    type = CLSContactDisplayNameType.LastName;
                     break;
                 default:
-                    type = CLSContactDisplayNameType.DisplayName;
+                    type = CLSContactDisplayNameType.DefaultDisplayName;
                     break;
             }
 
             // Each command id registers its own instance of the shared m_cmdTeamSetView command.
             // The context action captures that instance's display type.
-            a_toolbar.AddCommand(m_cmdTeamSetView, a_context,
-                a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_view", type),
-                a_commandId: a_commandid);
+            a_toolbar.AddCommand(m_cmdTeamSetView, a_context, null,
+                (a_contact, a_container) => a_container.SetValue("teampanel_view", type),
+                a_commandid);
         }
 
 
@@ -418,26 +418,26 @@ namespace CALBEREL.XPhone.Model
             CLSContactInfoTextType type;
             switch (a_commandid)
             {
-                case CommandId.TeamSetInfoTextDepartment:
+                case ATCommandId.TeamSetInfoTextToDepartment:
                     type = CLSContactInfoTextType.Department;
                     break;
-                case CommandId.TeamSetInfoTextPosition:
+                case ATCommandId.TeamSetInfoTextToPosition:
                     type = CLSContactInfoTextType.Position;
                     break;
-                case CommandId.TeamSetInfoTextCity:
+                case ATCommandId.TeamSetInfoTextToCountryCity:
                     type = CLSContactInfoTextType.City;
                     break;
-                case CommandId.TeamSetInfoTextCompany:
+                case ATCommandId.TeamSetInfoTextToCompany:
                     type = CLSContactInfoTextType.Company;
                     break;
                 default:
-                    type = CLSContactInfoTextType.None;
+                    type = CLSContactInfoTextType.TeamDisplayNumber;
                     break;
             }
 
-            a_toolbar.AddCommand(m_cmdTeamSetInfoTextType, a_context,
-                a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_infotexttype", type),
-                a_commandId: a_commandid);
+            a_toolbar.AddCommand(m_cmdTeamSetInfoTextType, a_context, null,
+                (a_contact, a_container) => a_container.SetValue("teampanel_infotexttype", type),
+                a_commandid);
         }
 
         private Task TeamSetInfoTextType_Execute(CLSGroup a_group, IATCommandData a_data)
@@ -474,36 +474,36 @@ namespace CALBEREL.XPhone.Model
             CLSContactDisplayNameType type;
             switch (a_commandid)
             {
-                case CommandId.TeamSetFirstNameLastName:
-                    type = CLSContactDisplayNameType.FirstNameLastName;
+                case ATCommandId.TeamSetFirstNameLastName:
+                    type = CLSContactDisplayNameType.FirstNameLongLastNameLong;
                     break;
-                case CommandId.TeamSetLastNameLongFirstNameLong:
-                    type = CLSContactDisplayNameType.LastNameFirstName;
+                case ATCommandId.TeamSetLastNameLongFirstNameLong:
+                    type = CLSContactDisplayNameType.LastNameLongFirstNameLong;
                     break;
-                case CommandId.TeamSetLastNameLongFirstNameShort:
-                    type = CLSContactDisplayNameType.LastNameFirstNameShort;
+                case ATCommandId.TeamSetLastNameLongFirstNameShort:
+                    type = CLSContactDisplayNameType.LastNameLongFirstNameShort;
                     break;
-                case CommandId.TeamSetFirstNameLongLastNameShort:
-                    type = CLSContactDisplayNameType.FirstNameLongLastNameShort;
+                case ATCommandId.TeamSetFirstNameLongLastNameShort:
+                    type = CLSContactDisplayNameType.FirstNameLongLastnameShort;
                     break;
-                case CommandId.TeamSetLastNameShortFirstNameLong:
-                    type = CLSContactDisplayNameType.LastNameShortFirstName;
+                case ATCommandId.TeamSetLastNameShortFirstNameLong:
+                    type = CLSContactDisplayNameType.LastNameShortFirstNameLong;
                     break;
-                case CommandId.TeamSetOnlyFirstName:
-                    type = CLSContactDisplayNameType.FirstNameOnly;
+                case ATCommandId.TeamSetOnlyFirstName:
+                    type = CLSContactDisplayNameType.FirstName;
                     break;
-                case CommandId.TeamSetOnlyLastName:
-                    type = CLSContactDisplayNameType.LastNameOnly;
+                case ATCommandId.TeamSetOnlyLastName:
+                    type = CLSContactDisplayNameType.LastName;
                     break;
                 default:
-                    type = CLSContactDisplayNameType.DisplayName;
+                    type = CLSContactDisplayNameType.DefaultDisplayName;
                     break;
             }
 
             // The command is added with ATCommandMode.Off, unlike the team-group variants.
-            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsView, a_context, ATCommandMode.Off, 
-                a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_view", type),
-                a_commandId: a_commandid); 
+            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsView, a_context, ATCommandMode.Default, 
+                (a_contact, a_container) => a_container.SetValue("teampanel_view", type),
+                a_commandid); 
         }
 
         //VU#116230
@@ -512,27 +512,27 @@ namespace CALBEREL.XPhone.Model
             CLSContactInfoTextType type;
             switch (a_commandid)
             {
-                case CommandId.TeamSetInfoTextDepartment:
+                case ATCommandId.TeamSetInfoTextToDepartment:
                     type = CLSContactInfoTextType.Department;
                     break;
-                case CommandId.TeamSetInfoTextPosition:
+                case ATCommandId.TeamSetInfoTextToPosition:
                     type = CLSContactInfoTextType.Position;
                     break;
-                case CommandId.TeamSetInfoTextCity:
+                case ATCommandId.TeamSetInfoTextToCountryCity:
                     type = CLSContactInfoTextType.City;
                     break;
-                case CommandId.TeamSetInfoTextCompany:
+                case ATCommandId.TeamSetInfoTextToCompany:
                     type = CLSContactInfoTextType.Company;
                     break;
                 default:
-                    type = CLSContactInfoTextType.None;
+                    type = CLSContactInfoTextType.TeamDisplayNumber;
                     break;
             }
 
 
-            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsInfoTextType, a_context, ATCommandMode.Off,
-                a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_infotexttype", type),
-                a_commandId: a_commandid);
+            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsInfoTextType, a_context, ATCommandMode.Default,
+                (a_contact, a_container) => a_container.SetValue("teampanel_infotexttype", type),
+                a_commandid);
         }
 
         private Task TeamSearchResultsViewSet_Execute(XPEmptyContext a_emptyContext, IATCommandData a_data)
@@ -546,7 +546,7 @@ namespace CALBEREL.XPhone.Model
             // The search-result display settings are global on TeamList and do not belong to a
             // group, which is why the context is empty.
             Parent.TeamList.SearchResultDisplayNameType = type;
-            return TaskUtils.TRUE;
+            return Task.FromResult(true);
         }
 
         private bool TeamSearchResultsViewSet_Checked(XPEmptyContext a_emptyContext, IATCommandData a_data)
@@ -569,7 +569,7 @@ namespace CALBEREL.XPhone.Model
 
             a_data.GetCommandData("teampanel_infotexttype", out CLSContactInfoTextType type);
             Parent.TeamList.SearchResultInfoTextType = type;
-            return TaskUtils.TRUE;
+            return Task.FromResult(true);
         }
 
         private bool TeamSearchResultsInfoTextType_Checked(XPEmptyContext a_emptyContext, IATCommandData a_data)
@@ -606,19 +606,19 @@ namespace CALBEREL.XPhone.Model
         {
             switch (a_displayNameType)
             {
-                case CLSContactDisplayNameType.LastNameFirstName:
+                case CLSContactDisplayNameType.LastNameLongFirstNameLong:
                     return ResX.Ids_TeamList_ViewLastNameLongFirstNameLong;
-                case CLSContactDisplayNameType.LastNameFirstNameShort:
+                case CLSContactDisplayNameType.LastNameLongFirstNameShort:
                     return ResX.Ids_TeamList_ViewLastNameLongFirstNameShort;
-                case CLSContactDisplayNameType.LastNameShortFirstName:
+                case CLSContactDisplayNameType.LastNameShortFirstNameLong:
                     return ResX.Ids_TeamList_ViewLastNameShortFirstNameLong;
-                case CLSContactDisplayNameType.FirstNameLongLastNameShort:
+                case CLSContactDisplayNameType.FirstNameLongLastnameShort:
                     return ResX.Ids_TeamList_ViewFirstNameLongLastNameShort;
-                case CLSContactDisplayNameType.FirstNameOnly:
+                case CLSContactDisplayNameType.FirstName:
                     return ResX.Ids_TeamList_ViewFirstName;
-                case CLSContactDisplayNameType.LastNameOnly:
+                case CLSContactDisplayNameType.LastName:
                     return ResX.Ids_TeamList_ViewLastName;
-                case CLSContactDisplayNameType.DisplayName:
+                case CLSContactDisplayNameType.DefaultDisplayName:
                     return ResX.Ids_TeamList_ViewDisplayName;
                 default:
                     // FirstNameLastName has no explicit case here. It, along with any unlisted
@@ -673,15 +673,15 @@ namespace CALBEREL.XPhone.Model
             }
 
             // The first entry stores an empty register value, ahead of one entry per character.
-            a_toolbar.AddCommand(m_cmdTeamSetRegister, a_context,
-                a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_register", String.Empty));
+            a_toolbar.AddCommand(m_cmdTeamSetRegister, a_context, null,
+                (a_contact, a_container) => a_container.SetValue("teampanel_register", String.Empty));
             foreach (var registerItem in registerName)
             {
                 // Each iteration copies the character into its own string. That way every context
                 // action captures its own letter or digit.
                 var tmpString = registerItem.ToString();
-                a_toolbar.AddCommand(m_cmdTeamSetRegister, a_context,
-                    a_contextAction: (a_contact, a_container) => a_container.SetValue("teampanel_register", tmpString));
+                a_toolbar.AddCommand(m_cmdTeamSetRegister, a_context, null,
+                    (a_contact, a_container) => a_container.SetValue("teampanel_register", tmpString));
             }
         }
         

@@ -1,7 +1,5 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Contacts.Contacts_4_0;
-using CALBEREL.Atlas.ListManagementSystem;
 using CALBEREL.Atlas.User;
 using System.Collections.Generic;
 
@@ -208,12 +206,12 @@ namespace CALBEREL.XPhone.Model
       private static readonly Dictionary<ATUserRelationshipType, XPRelationshipData> m_relationshipCmdText =
        new Dictionary<ATUserRelationshipType, XPRelationshipData>
        {
-      {ATUserRelationshipType.None, new XPRelationshipData(ATUserRelationshipType.None, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE_TOOLTIP}")},
-      {ATUserRelationshipType.Colleague, new XPRelationshipData(ATUserRelationshipType.Colleague, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP}")},
-      {ATUserRelationshipType.Boss, new XPRelationshipData(ATUserRelationshipType.Boss, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP}")},
-      {ATUserRelationshipType.Customer, new XPRelationshipData(ATUserRelationshipType.Customer, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP}")},
-      {ATUserRelationshipType.Family, new XPRelationshipData(ATUserRelationshipType.Family, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP}")},
-      {ATUserRelationshipType.WorkingGroup, new XPRelationshipData(ATUserRelationshipType.WorkingGroup, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP}")},
+      {ATUserRelationshipType.None, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE_TOOLTIP}")},
+      {ATUserRelationshipType.Coworker, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP}")},
+      {ATUserRelationshipType.Assistant, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP}")},
+      {ATUserRelationshipType.ExternalPerson, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP}")},
+      {ATUserRelationshipType.Friend, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP}")},
+      {ATUserRelationshipType.TeamMember, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP}")},
        };
 
       /// <summary>
@@ -223,11 +221,11 @@ namespace CALBEREL.XPhone.Model
         new Dictionary<ATUserRelationshipType, string>
         {
       {ATUserRelationshipType.None, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.Colleague, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.Boss, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.Customer, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.Family, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.WorkingGroup, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.Coworker, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.Assistant, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.ExternalPerson, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.Friend, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.TeamMember, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP_XPHONE}"},
         };
 
       /// <summary>
@@ -235,7 +233,7 @@ namespace CALBEREL.XPhone.Model
       /// </summary>
       private static readonly Model.ATCommandId[] m_dblClickDialLookup = new Model.ATCommandId[]
       {
-            Model.ATCommandId.CallPhoneContactOffice,
+            Model.ATCommandId.DialOffice,
             Model.ATCommandId.ContactDblClickDialOffice,
             Model.ATCommandId.CallComHistoryContactOffice
       };

@@ -87,7 +87,7 @@ namespace CALBEREL.XPhone.Model
 
          // No execute handler is given. This command carries only the "more" text and tooltip for
          // the reminder toolbar menu.
-         m_cmdReminderEntryToolbarDropdown = new ATCommand<XPReminderEntry>(ATCommandId.ReminderToolbarDropdown, null, (a_reminderEntry, a_data) => true,
+         m_cmdReminderEntryToolbarDropdown = new ATCommand<XPReminderEntry>(ATCommandId.ReminderEntryToolbarDropDown, null, (a_reminderEntry, a_data) => true,
                                                                             (a_reminderEntry, a_data) => true, null,
                                                                             (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownCmdText,
                                                                             (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownTooltipText);
@@ -120,7 +120,7 @@ namespace CALBEREL.XPhone.Model
 
          // The with-contact and without-contact toast menus share text and predicates. Only their
          // command ids tell them apart.
-         m_cmdReminderToastDropdownWithContact = new ATCommand<XPReminderEntry>(ATCommandId.ReminderToastDropdownWithContact, null, (a_reminderEntry, a_data) => true,
+         m_cmdReminderToastDropdownWithContact = new ATCommand<XPReminderEntry>(ATCommandId.ReminderToastDropDownWithContact, null, (a_reminderEntry, a_data) => true,
                                                                                 (a_reminderEntry, a_data) => true, null,
                                                                                 (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownCmdText,
                                                                                 (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownTooltipText);
@@ -135,7 +135,7 @@ namespace CALBEREL.XPhone.Model
          // The second predicate depends on the entry's state: a reminder still flagged
          // IsNewReminder fails it. A null entry would throw here. The other drop-downs use
          // constant predicates and never touch the entry.
-         m_cmdReminderWindowDropdown = new ATCommand<XPReminderEntry>(ATCommandId.ReminderWindowDropdown, null, (a_reminderEntry, a_data) => true,
+         m_cmdReminderWindowDropdown = new ATCommand<XPReminderEntry>(ATCommandId.ReminderWindowToolbarDropDown, null, (a_reminderEntry, a_data) => true,
                                                                       (a_reminderEntry, a_data) => !a_reminderEntry.IsNewReminder, null,
                                                                       (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownCmdText,
                                                                       (a_reminderEntry, a_data) => ResX.Ids_ContactList_MoreDropDownTooltipText);

@@ -3,16 +3,11 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Assert;
 using CALBEREL.Atlas.CallCenter.API;
-using CALBEREL.Atlas.CallCenter.Server.ContactList;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.M2Mobile;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.Wrapper;
 using CALBEREL.Atlas.VDir;
-using CALBEREL.XPhone.Interfaces;
 
 namespace CALBEREL.XPhone.Model {
     /// <summary>
@@ -29,7 +24,7 @@ namespace CALBEREL.XPhone.Model {
             if(a_contactList == null) {
                 throw new ArgumentNullException(nameof(a_contactList));
             }
-            if(!ATUri.IsUriValidAndNotEmpty(a_uri, acceptedUriKind: ATUri.UriKind.Absolute)) {
+            if(!ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown)) {
                 throw new ArgumentOutOfRangeException(nameof(a_uri));
             }
 
@@ -49,13 +44,13 @@ namespace CALBEREL.XPhone.Model {
             // When an attached user or queue reports Deleted, the observer disposes itself, which
             // also detaches the call-center info from the contact.
             m_observer.RegisterHandler<ATCallCenterObservableBase>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
-                if(s.ObjectState == ATCallCenterObjectState.Deleted) {
+                if(s.ObjectState == ATCallCenterObjectState.Offline) {
                     Dispose();
                 }
             });
 
             // add constructor argument as soft reference
-            m_observer.AddSource(a_contactList, ATPropertyObserver.SourceReference.WeakPrivate);
+            m_observer.AddSource(a_contactList, ATPropertyObserver.SourceReference.Weak);
 
             // initialize
             XPContact contactValue;
@@ -82,7 +77,7 @@ namespace CALBEREL.XPhone.Model {
 
         [ATSupportPropertyChanged]
         public XPContact Contact {
-            get { return AutoGet<XPContact>(null); }
+            get { return AutoGet<XPContact>(default(XPContact)); }
             private set {
                 // The old value is captured before AutoSet so its call-center info can be reset
                 // after the change.
@@ -111,8 +106,8 @@ namespace CALBEREL.XPhone.Model {
                 return;
             }
 
-            Contact?.CallCenterInfo?.RefreshAll(owner: this);
-            a_reset?.CallCenterInfo?.RefreshAll(reset: this);
+            Contact?.CallCenterInfo?.RefreshAll(this);
+            a_reset?.CallCenterInfo?.RefreshAll(this);
             // When Contact has just been cleared, the reset contact is used to reach the contacts
             // component so self queues are still refreshed.
             var context = Contact ?? a_reset;
@@ -130,11 +125,11 @@ namespace CALBEREL.XPhone.Model {
                 throw new ObjectDisposedException(nameof(XPContactListObserver));
             }
 
-            m_observer.AddOrReplaceSource(a_owner, ATPropertyObserver.SourceReference.WeakPrivate);
+            m_observer.AddOrReplaceSource(a_owner, ATPropertyObserver.SourceReference.Weak);
 
             // An owner that is already Deleted disposes the observer at once, but the owner is
             // still stored and a refresh is attempted, which the disposed flag then skips.
-            if(a_owner.ObjectState == ATCallCenterObjectState.Deleted) {
+            if(a_owner.ObjectState == ATCallCenterObjectState.Offline) {
                 Dispose();
             }
 
@@ -164,9 +159,9 @@ namespace CALBEREL.XPhone.Model {
                 throw new ObjectDisposedException(nameof(XPContactListObserver));
             }
 
-            m_observer.AddOrReplaceSource(a_owner, ATPropertyObserver.SourceReference.WeakPrivate);
+            m_observer.AddOrReplaceSource(a_owner, ATPropertyObserver.SourceReference.Weak);
 
-            if(a_owner.ObjectState == ATCallCenterObjectState.Deleted) {
+            if(a_owner.ObjectState == ATCallCenterObjectState.Offline) {
                 Dispose();
             }
 

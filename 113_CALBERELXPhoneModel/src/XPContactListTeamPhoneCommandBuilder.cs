@@ -1,7 +1,5 @@
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
-using CALBEREL.Globalization.Utilities;
-using CALBEREL.Logging;
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +26,7 @@ namespace CALBEREL.XPhone.Model
             TryAddConversationCommand(a_contact, a_toolbar, ATCommandId.CallContact);
             TryAddConversationMemberCommand(a_contact, a_toolbar, ATCommandId.TransferCommandForward);
             TryAddConversationMemberCommand(a_contact, a_toolbar, ATCommandId.TransferCommandReplaced);
-            TryAddConversationCommandCheckForOwnNumber(a_contact, a_toolbar, ATCommandId.ConsultationCall);
+            TryAddConversationCommandCheckForOwnNumber(a_contact, a_toolbar, ATCommandId.Consultation);
             TryAddConversationCommandCheckForOwnNumber(a_contact, a_toolbar, ATCommandId.MergeCommandAttended);
             TryAddCallPickup(a_contact, a_toolbar);
         }
@@ -97,7 +95,7 @@ namespace CALBEREL.XPhone.Model
 
         private void TryAddCallPickup(XPContact a_contact, IXPCommandToolbar a_toolbar)
         {
-            a_toolbar.ForwardAddCommand(ATCommandId.Pickup, a_contact);
+            a_toolbar.ForwardAddCommand(ATCommandId.TeamCallPickup, a_contact);
         }
 
         private void AddXPCallNumberContextToCommands(XPContact a_contact, IList<XPCommand> a_commands)

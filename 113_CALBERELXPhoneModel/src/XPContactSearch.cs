@@ -10,17 +10,15 @@ using System.Text.RegularExpressions;
 using System.Windows.Documents;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.ATGeneratedModel;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.XPhone.Model.Extension;
 using CALBEREL.Atlas.ContactList;
 using System.ComponentModel;
 
 namespace CALBEREL.XPhone.Model
 {
-    public class XPContactSearch : ATPropertyChangedBase, IDisposable
+    public partial class XPContactSearch : ATPropertyChangedBase, IDisposable
     {
         public enum AdapterMode
         {
@@ -99,7 +97,7 @@ namespace CALBEREL.XPhone.Model
         private bool m_autoClear;
         private readonly ContactSet m_contactSet;
         private bool m_disposed;
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Background);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default);
 
         internal XPContactSearch(XPComponentContacts a_component, ContactSet a_contactSet, SearchRequest a_searchRequest = null, string a_reason = null)
         {
@@ -122,9 +120,9 @@ namespace CALBEREL.XPhone.Model
                 // 100 results. The roster request has no cap.
                 Request = new SearchRequest();
                 Request.SpecificFields = VDCFields.Lookup.Keys.ToList();
-                Request.SchedulerPrio = SearchSchedulerPrio.Default;
-                Request.MatchMode = VDCMatchMode.Exact;
-                Request.RequestMode = VDCRequestMode.FastInfo;
+                Request.SchedulerPrio = SearchSchedulerPrio.Medium;
+                Request.MatchMode = VDCMatchMode.EqualsValue;
+                Request.RequestMode = VDCRequestMode.Optimized;
                 Request.SizeLimit = 100;
             }
 
@@ -222,7 +220,7 @@ namespace CALBEREL.XPhone.Model
                     }
 
                     AutoClear();
-                    return XPContactSearchResponse.Create(new VDCSearchResponse(VDCSearchState.Ok, m_contactSet.Contacts), this);
+                    return XPContactSearchResponse.Create(new VDCSearchResponse(VDCSearchState.Success, m_contactSet.Contacts), this);
                 }
 
                 // For an ATUri search the prefix branch never applies; only the adapter category
@@ -420,9 +418,9 @@ namespace CALBEREL.XPhone.Model
         {
             m_loadRosterRequest = new SearchRequest();
             m_loadRosterRequest.SpecificFields = VDCFields.Lookup.Keys.ToList();
-            m_loadRosterRequest.SchedulerPrio = SearchSchedulerPrio.Default;
-            m_loadRosterRequest.MatchMode = VDCMatchMode.Exact; 
-            m_loadRosterRequest.RequestMode = VDCRequestMode.FastInfo;
+            m_loadRosterRequest.SchedulerPrio = SearchSchedulerPrio.Medium;
+            m_loadRosterRequest.MatchMode = VDCMatchMode.EqualsValue; 
+            m_loadRosterRequest.RequestMode = VDCRequestMode.Optimized;
             m_loadRosterRequest.SizeLimit = 0; // No Limit
         }
 

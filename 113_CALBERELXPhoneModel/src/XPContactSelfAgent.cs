@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
@@ -13,7 +14,7 @@ namespace CALBEREL.XPhone.Model
 	internal class XPContactSelfAgent : IExtension<XPContact>
 	{
 		private readonly XPComponentTelephony Component;
-		private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Model);
+		private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default);
 		/// <summary>
 		/// Contacts are held weakly so this extension does not keep a contact alive after it is
 		/// dropped elsewhere.

@@ -72,10 +72,10 @@ namespace CALBEREL.XPhone.Model
                 // Flags are only reported when the component is online, enabled and has presence;
                 // otherwise zero, meaning no flags.
                 if (Component.IsOnline && Component.UserPresence != null && Component.IsEnabled)
-                    return USMPresenceState.ScheduleAvailable
-                        | USMPresenceState.Authenticated
-                        | USMPresenceState.InCompanySchedule
-                        | USMPresenceState.RuleAllowed;
+                    return USMPresenceState.MayShowUserLocation
+                        | USMPresenceState.Status
+                        | USMPresenceState.CompanyInfo
+                        | USMPresenceState.MayShowUserPicture;
 
                 return 0;
             }

@@ -36,7 +36,7 @@ namespace CALBEREL.XPhone.Model
         {
             // Only the Number order uses number comparison. Every other order goes through the
             // name or field comparison, including orders not handled by name in GetCompareValues.
-            if (m_group.TeamContactSortOrder == CLSContactSortOrder.Number)
+            if (m_group.TeamContactSortOrder == CLSContactSortOrder.ByNumber)
             {
                 return CompareByNumber(a_contact1, a_contact2);
             }
@@ -119,7 +119,7 @@ namespace CALBEREL.XPhone.Model
                 return r;
 
             //Additional order by display name if item should not be ordered by name.
-            (b1, b2, _) = GetCompareValues(a_contact1, a_contact2, CLSContactSortOrder.Name);
+            (b1, b2, _) = GetCompareValues(a_contact1, a_contact2, CLSContactSortOrder.ByName);
             // This tie-break does not apply the empty-last rule, so a blank name sorts before any
             // non-blank name.
             return string.Compare(b1, b2, StringComparison.CurrentCultureIgnoreCase);
@@ -145,21 +145,21 @@ namespace CALBEREL.XPhone.Model
             // caller that no further name tie-break is needed.
             switch (a_sortOrder)
             {
-                case CLSContactSortOrder.Location:
+                case CLSContactSortOrder.ByCity:
                     // A missing field yields null, which the caller treats as empty and sorts
                     // last.
                     n1 = a_contact1.Contact.BaseContact.City?.Value; 
                     n2 = a_contact2.Contact.BaseContact.City?.Value;
                     break;
-                case CLSContactSortOrder.Department:
+                case CLSContactSortOrder.ByDepartment:
                     n1 = a_contact1.Contact.BaseContact.Department?.Value;
                     n2 = a_contact2.Contact.BaseContact.Department?.Value;
                     break;
-                case CLSContactSortOrder.Position:
+                case CLSContactSortOrder.ByPosition:
                     n1 = a_contact1.Contact.BaseContact.Position?.Value;
                     n2 = a_contact2.Contact.BaseContact.Position?.Value;
                     break;
-                case CLSContactSortOrder.Company:
+                case CLSContactSortOrder.ByCompany:
                     n1 = a_contact1.Contact.BaseContact.Company?.Value;
                     n2 = a_contact2.Contact.BaseContact.Company?.Value;
                     break;
@@ -190,18 +190,17 @@ namespace CALBEREL.XPhone.Model
                     lhs = a_contact.BaseContact.FirstName.GetValueOrDefault("");
                     rhs = lhs;
                     break;
-                case CLSContactDisplayNameType.FirstNameSurName:
-                case CLSContactDisplayNameType.FirstNameSurNameCompany:
-                case CLSContactDisplayNameType.FirstNameSurNameOnline:
+                case CLSContactDisplayNameType.FirstNameLongLastNameLong:
+                case CLSContactDisplayNameType.FirstNameLongLastnameShort:
                     lhs = a_contact.BaseContact.FirstName.GetValueOrDefault("");
                     rhs = a_contact.BaseContact.Name.GetValueOrDefault("");
                     break;
-                case CLSContactDisplayNameType.Name:
+                case CLSContactDisplayNameType.LastName:
                     lhs = a_contact.BaseContact.Name.GetValueOrDefault("");
                     rhs = lhs;
                     break;
-                case CLSContactDisplayNameType.SurNameFirstName:
-                case CLSContactDisplayNameType.SurNameFirstNameCompany:
+                case CLSContactDisplayNameType.LastNameLongFirstNameLong:
+                case CLSContactDisplayNameType.LastNameLongFirstNameShort:
                     lhs = a_contact.BaseContact.Name.GetValueOrDefault("");
                     rhs = a_contact.BaseContact.FirstName.GetValueOrDefault("");
                     break;

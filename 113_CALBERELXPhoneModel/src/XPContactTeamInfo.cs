@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
-using CALBEREL.Atlas.ClientLib.Modeling;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
@@ -218,18 +217,18 @@ namespace CALBEREL.XPhone.Model
 			using (SuspendPropertyChanged())
 			{
 				// Keep in sync with method RefreshAll.
-				if (IsRelevant(m_getShortInfoFields, a_changedKeys))
+				if (m_getShortInfoFields.Any(a_key => IsRelevant(a_key, a_changedKeys)))
 				{
 					RefreshShortInfoIcon();
 					RefreshShortInfoText();
 				}
 
-				if (IsRelevant(m_getAdvancedPresenceStateFields, a_changedKeys))
+				if (m_getAdvancedPresenceStateFields.Any(a_key => IsRelevant(a_key, a_changedKeys)))
 				{
 					RefreshAdvancedPresenceState();
 				}
 				
-				if (IsRelevant(m_getPresenceInfoFields, a_changedKeys))
+				if (m_getPresenceInfoFields.Any(a_key => IsRelevant(a_key, a_changedKeys)))
 				{
 					RefreshPresenceInfo();
 				}
@@ -244,7 +243,7 @@ namespace CALBEREL.XPhone.Model
 					RefreshForwardInfo();
 				}
 
-				if (IsRelevant(m_getAcdInfoFields, a_changedKeys))
+				if (m_getAcdInfoFields.Any(a_key => IsRelevant(a_key, a_changedKeys)))
 				{
 					RefreshACDInfo();
 				}
@@ -403,25 +402,23 @@ namespace CALBEREL.XPhone.Model
 		private XPContactAdvancedPresenceState GetAdvancedPresenceState()
 		{
 			// - 1. priority has CallCenter
-			ATCallCenterQueueState callCenterState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.NoEntry;
+			ATCallCenterQueueState callCenterState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.Unknown;
 			// A configured queue counts even when the queue state is NoEntry; that case falls to
 			// the default branch and yields Offline.
-			if (callCenterState != ATCallCenterQueueState.NoEntry || 
+			if (callCenterState != ATCallCenterQueueState.Unknown || 
 			    Contact.CallCenterInfo?.Queue!=null)
 			{
 				switch (callCenterState)
 				{
-					case ATCallCenterQueueState.Ready:
+					case ATCallCenterQueueState.Available:
 
 						return XPContactAdvancedPresenceState.Online;
 
-					case ATCallCenterQueueState.NotReady:
+					case ATCallCenterQueueState.Unavailable:
 
 						return XPContactAdvancedPresenceState.Offline;
 
-					case ATCallCenterQueueState.AfterCallWork:
-					case ATCallCenterQueueState.Talking:
-					case ATCallCenterQueueState.Ringing:
+					case ATCallCenterQueueState.Busy:
 
 						return XPContactAdvancedPresenceState.Busy;
 
@@ -433,12 +430,12 @@ namespace CALBEREL.XPhone.Model
 
 			// - Phone is a common use case. So check it secondly.
 			USMDataTelephoneState telephoneState=Contact.PresenceTelephone;
-			if ((telephoneState&USMDataTelephoneState.ConnectedExternal)==USMDataTelephoneState.ConnectedExternal)
+			if ((telephoneState&USMDataTelephoneState.BusyExternal)==USMDataTelephoneState.BusyExternal)
 			{
 				return XPContactAdvancedPresenceState.SpeakingExternal;
 			}
 
-			if ((telephoneState&USMDataTelephoneState.ConnectedInternal)==USMDataTelephoneState.ConnectedInternal)
+			if ((telephoneState&USMDataTelephoneState.Busy)==USMDataTelephoneState.Busy)
 			{
 				return XPContactAdvancedPresenceState.SpeakingInternal;
 			}
@@ -448,7 +445,7 @@ namespace CALBEREL.XPhone.Model
 				return XPContactAdvancedPresenceState.RingingExternal;
 			}
 
-			if ((telephoneState&USMDataTelephoneState.RingingInternal)==USMDataTelephoneState.RingingInternal)
+			if ((telephoneState&USMDataTelephoneState.Ringing)==USMDataTelephoneState.Ringing)
 			{
 				return XPContactAdvancedPresenceState.RingingInternal;
 			}
@@ -458,7 +455,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				switch (Contact.PresenceStatus.Icon)
 				{
-					case AUPStatusIcon.Be_Right_Back:
+					case AUPStatusIcon.Away:
 						
 						return XPContactAdvancedPresenceState.Away;
 
@@ -466,7 +463,7 @@ namespace CALBEREL.XPhone.Model
 						
 						return XPContactAdvancedPresenceState.Busy;
 
-					case AUPStatusIcon.Do_Not_Disturb:
+					case AUPStatusIcon.DoNotDisturb:
 						
 						return XPContactAdvancedPresenceState.DoNotDisturb;
 				
@@ -557,11 +554,11 @@ namespace CALBEREL.XPhone.Model
 			{
 				a_stateIcon=XPContactTeamState.PickUpIsPossible;
 			}
-			else if ((a_phoneState&USMDataTelephoneState.ConnectedExternal)==USMDataTelephoneState.ConnectedExternal)
+			else if ((a_phoneState&USMDataTelephoneState.BusyExternal)==USMDataTelephoneState.BusyExternal)
 			{
 				a_stateIcon=XPContactTeamState.BusyExternal; // #1
 			}
-			else if ((a_phoneState&USMDataTelephoneState.ConnectedInternal)==USMDataTelephoneState.ConnectedInternal)
+			else if ((a_phoneState&USMDataTelephoneState.Busy)==USMDataTelephoneState.Busy)
 			{
 				a_stateIcon=XPContactTeamState.Busy; // #2
 			}
@@ -569,7 +566,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				a_stateIcon=XPContactTeamState.RingingExternal; // #3
 			}
-			else if ((a_phoneState&USMDataTelephoneState.RingingInternal)==USMDataTelephoneState.RingingInternal || (a_phoneState&USMDataTelephoneState.HoldInternal)==USMDataTelephoneState.HoldInternal)
+			else if ((a_phoneState&USMDataTelephoneState.Ringing)==USMDataTelephoneState.Ringing || (a_phoneState&USMDataTelephoneState.Busy)==USMDataTelephoneState.Busy)
 			{
 				a_stateIcon=XPContactTeamState.Ringing; // #4
 			}
@@ -586,21 +583,20 @@ namespace CALBEREL.XPhone.Model
 			switch (a_agentState)
 			{
 				case ATCallCenterAgentSimpleState.LoggedOut:
-				case ATCallCenterAgentSimpleState.NotActive:
 					return null;
 
-				case ATCallCenterAgentSimpleState.LoggedIn:
-				case ATCallCenterAgentSimpleState.ReadyForQueue:
+				case ATCallCenterAgentSimpleState.Available:
+				case ATCallCenterAgentSimpleState.AvailableWithWrapUp:
 				case ATCallCenterAgentSimpleState.Unknown:
 					return XPContactTeamState.ACDReady;
 
-				case ATCallCenterAgentSimpleState.NotReady:
+				case ATCallCenterAgentSimpleState.OnBreak:
 					return XPContactTeamState.ACDNotReady;
 
-				case ATCallCenterAgentSimpleState.AfterCallWork:
+				case ATCallCenterAgentSimpleState.WrapUp:
 					return XPContactTeamState.ACDWorkingAfterCall;
 
-				case ATCallCenterAgentSimpleState.Busy:
+				case ATCallCenterAgentSimpleState.InAQueueCall:
 					return XPContactTeamState.ACDBusy;
 			}
 
@@ -609,22 +605,22 @@ namespace CALBEREL.XPhone.Model
 
 		private static XPContactTeamState? ToACDIconState(enumAgentStates a_agentState)
 		{
-			switch (a_agentState&enumAgentStates.ValuesMask)
+			switch (a_agentState&enumAgentStates.AGENTSTATE_MASK)
 			{
-				case enumAgentStates.unknown:
-				case enumAgentStates.LoggedOut:
+				case enumAgentStates.AGENTSTATE_UNKNOWN:
+				case enumAgentStates.AGENTSTATE_LOGGEDOFF:
 					return null;
 
-				case enumAgentStates.Ready:
+				case enumAgentStates.AGENTSTATE_READY:
 					return XPContactTeamState.ACDReady;
 
-				case enumAgentStates.NotReady:
+				case enumAgentStates.AGENTSTATE_NOTREADY:
 					return XPContactTeamState.ACDNotReady;
 
-				case enumAgentStates.WAC:
+				case enumAgentStates.AGENTSTATE_WORKINGAFTERCALL:
 					return XPContactTeamState.ACDWorkingAfterCall;
 
-				case enumAgentStates.Busy:
+				case enumAgentStates.AGENTSTATE_BUSY:
 					return XPContactTeamState.ACDBusy;
 			}
 
@@ -633,18 +629,18 @@ namespace CALBEREL.XPhone.Model
 
 		private static ATResourceString ToACDInfo(enumAgentStates a_agentState)
 		{
-			switch (a_agentState&enumAgentStates.ValuesMask)
+			switch (a_agentState&enumAgentStates.AGENTSTATE_MASK)
 			{
-				case enumAgentStates.Ready:
+				case enumAgentStates.AGENTSTATE_READY:
 					return ResX.Ids_ContactTeamInfo_ACD_ReadyObj;
 
-				case enumAgentStates.NotReady:
+				case enumAgentStates.AGENTSTATE_NOTREADY:
 					return ResX.Ids_ContactTeamInfo_ACD_NotReadyObj;
 
-				case enumAgentStates.WAC:
+				case enumAgentStates.AGENTSTATE_WORKINGAFTERCALL:
 					return ResX.Ids_ContactTeamInfo_ACD_WorkingAfterCallObj;
 
-				case enumAgentStates.Busy:
+				case enumAgentStates.AGENTSTATE_BUSY:
 					return ResX.Ids_ContactTeamInfo_ACD_BusyObj;
 			}
 
@@ -685,7 +681,7 @@ namespace CALBEREL.XPhone.Model
 
 			// lines/directions
 			List<USMDataTelephoneDetail.Line> lines=a_phoneDetailState.Lines.Values.ToList();
-			int count=lines.Count(x=>x!=null && x.ACDState!=USMTelephoneAgentState.unknown);
+			int count=lines.Count(x=>x!=null && x.ACDState!=USMTelephoneAgentState.Unknown);
 
 			// main line directly from CTI
 			if (count==0)
@@ -700,12 +696,12 @@ namespace CALBEREL.XPhone.Model
 				{
 					// A main line without the call forwarding flag, or one held for consultation
 					// or conference, counts as not ready.
-					if ((bestLine.Flags&USMDataTelephoneDetail.Line.FlagCallForwarding)==0 || bestLine.CallState==USMDataTelephoneDetail.CallStates.ConsultedOnHold || bestLine.CallState==USMDataTelephoneDetail.CallStates.ConferenceOnHold)
+					if (!bestLine.CallForwardingEnabled || bestLine.CallState==USMDataTelephoneDetail.CallStates.External || bestLine.CallState==USMDataTelephoneDetail.CallStates.Internal)
 					{
 						a_stateIcon=XPContactTeamState.ACDNotReady;
 						a_stateInfo=ResX.Ids_ContactTeamInfo_ACD_NotReadyObj;
 					}
-					else if (bestLine.CallState==USMDataTelephoneDetail.CallStates.Idle || bestLine.CallState==USMDataTelephoneDetail.CallStates.Unknown)
+					else if (bestLine.CallState==USMDataTelephoneDetail.CallStates.Free || bestLine.CallState==USMDataTelephoneDetail.CallStates.Unknown)
 					{
 						a_stateIcon=XPContactTeamState.ACDReady;
 						a_stateInfo=ResX.Ids_ContactTeamInfo_ACD_ReadyObj;
@@ -727,7 +723,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				lines.Insert(0,a_phoneDetailState.MainLine);
 				lines.Insert(0,a_phoneDetailState.UserMainLine); // User first.
-				bestLine=lines.FirstOrDefault(x=>x!=null && x.ACDState!=USMTelephoneAgentState.unknown);
+				bestLine=lines.FirstOrDefault(x=>x!=null && x.ACDState!=USMTelephoneAgentState.Unknown);
 			}
 			else
 			{
@@ -738,7 +734,7 @@ namespace CALBEREL.XPhone.Model
 				bestLine=lines.FirstOrDefault(x=>x!=null && x.ACDState>=USMTelephoneAgentState.Ready);
 				if (bestLine==null)
 				{
-					bestLine=lines.FirstOrDefault(x=>x!=null && x.ACDState!=USMTelephoneAgentState.unknown);
+					bestLine=lines.FirstOrDefault(x=>x!=null && x.ACDState!=USMTelephoneAgentState.Unknown);
 				}
 			}
 
@@ -761,7 +757,7 @@ namespace CALBEREL.XPhone.Model
 						a_stateIcon=XPContactTeamState.ACDBusy;
 						a_stateInfo=ResX.Ids_ContactTeamInfo_ACD_BusyObj;
 						break;
-					case USMTelephoneAgentState.wac:
+					case USMTelephoneAgentState.WorkingAfterCall:
 						a_stateIcon=XPContactTeamState.ACDWorkingAfterCall;
 						a_stateInfo=ResX.Ids_ContactTeamInfo_ACD_WorkingAfterCallObj;
 						break;
@@ -807,8 +803,8 @@ namespace CALBEREL.XPhone.Model
 				else
 				{
 					// - 2. Priority Agent is configured with CTI server.
-					enumAgentStates agentState=selfAgentOfContact.AgentState&enumAgentStates.ValuesMask;
-					if (agentState!=enumAgentStates.unknown)
+					enumAgentStates agentState=selfAgentOfContact.AgentState&enumAgentStates.AGENTSTATE_MASK;
+					if (agentState!=enumAgentStates.AGENTSTATE_UNKNOWN)
 					{
 						a_provider=XPAgentProvider.CTI;
 						XPContactTeamState? newIconState=ToACDIconState(agentState);
@@ -875,8 +871,8 @@ namespace CALBEREL.XPhone.Model
 			// - CallCenter --------------------
 
 			// - priority is official statement of user
-			ATCallCenterQueueState queueState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.NoEntry;
-			if (queueState!=ATCallCenterQueueState.NoEntry || Contact.CallCenterInfo?.Queue!=null)
+			ATCallCenterQueueState queueState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.Unknown;
+			if (queueState!=ATCallCenterQueueState.Unknown || Contact.CallCenterInfo?.Queue!=null)
 			{
 				return queueState.Description()?.ToString()??String.Empty;
 			}
@@ -901,7 +897,7 @@ namespace CALBEREL.XPhone.Model
 			string ret;
 			// Ringing is checked before connected, the reverse of the icon order, so a line that
 			// both rings and talks shows as ringing here.
-			if ((USMPhoneState&USMDataTelephoneState.RingingInternal)==USMDataTelephoneState.RingingInternal)
+			if ((USMPhoneState&USMDataTelephoneState.Ringing)==USMDataTelephoneState.Ringing)
 			{
 				isPhone=true;
 				isPhoneRinging=true;
@@ -916,11 +912,11 @@ namespace CALBEREL.XPhone.Model
 					ret=ResX.Ids_ContactTeamInfo_RingingInternal;
 				}
 			}
-			else if ((USMPhoneState&USMDataTelephoneState.ConnectedInternal)==USMDataTelephoneState.ConnectedInternal)
+			else if ((USMPhoneState&USMDataTelephoneState.Busy)==USMDataTelephoneState.Busy)
 			{
 				isPhone=true;
 				isPhoneBusy=true;
-				if ((USMPhoneState&USMDataTelephoneState.ConnectedExternal)!=0 || NoInternalMark)
+				if ((USMPhoneState&USMDataTelephoneState.BusyExternal)!=0 || NoInternalMark)
 				{
 					ret=ResX.Ids_ContactTeamInfo_Busy;
 				}
@@ -944,12 +940,12 @@ namespace CALBEREL.XPhone.Model
 			if (webRTC!=null)
 			{
 				// - 1. Presenter
-				if (webRTC.AnySessionOfType(USMDataWebRTC.WebRTCSessionType.ApplicationSharing,USMDataWebRTC.WebRTCSessionFlags.Presenter))
+				if (webRTC.AnySessionOfType(USMDataWebRTC.WebRTCSessionType.MeetingScreenSharing,USMDataWebRTC.WebRTCSessionFlags.ScreenSharingPresenter))
 				{
 					phoneState=ResX.Ids_TeamInfoScreenSharingPresenter;
 				}
 				// - 2. Viewer
-				else if (webRTC.AnySessionOfType(USMDataWebRTC.WebRTCSessionType.ApplicationSharing,USMDataWebRTC.WebRTCSessionFlags.Viewer))
+				else if (webRTC.AnySessionOfType(USMDataWebRTC.WebRTCSessionType.MeetingScreenSharing,USMDataWebRTC.WebRTCSessionFlags.ScreenSharingViewer))
 				{
 					phoneState=ResX.Ids_TeamInfoScreenSharingViewer;
 				}
@@ -1004,8 +1000,8 @@ namespace CALBEREL.XPhone.Model
 					bool add=false;
 					switch (line.CallState)
 					{
-						case USMDataTelephoneDetail.CallStates.Calling:
-						case USMDataTelephoneDetail.CallStates.Proceeding:
+						case USMDataTelephoneDetail.CallStates.External:
+						case USMDataTelephoneDetail.CallStates.Internal:
 							{
 								// - #1 and #2
 								// - is status busy
@@ -1015,8 +1011,8 @@ namespace CALBEREL.XPhone.Model
 								}
 								break;
 							}
-						case USMDataTelephoneDetail.CallStates.Alerting:
-						case USMDataTelephoneDetail.CallStates.Incoming:
+						case USMDataTelephoneDetail.CallStates.RingingExternal:
+						case USMDataTelephoneDetail.CallStates.RingingInternal:
 							{
 								// - #3 and #4
 								//  = status ringing
@@ -1079,7 +1075,7 @@ namespace CALBEREL.XPhone.Model
 					XPComponentTelephony phone=Contact.Root.GetComponent<XPComponentTelephony>();
 					if (phone!=null)
 					{
-						partner=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.PartnerNumberUri,enumCallNumbers.Ton_OffNetATND,true),XPCallNumberDisplayFormat.Team);
+						partner=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.PartnerNumberUri,enumCallNumbers.CN_PARTNER,true),XPCallNumberDisplayFormat.Team);
 						return partner;
 					}
 				}
@@ -1108,7 +1104,7 @@ namespace CALBEREL.XPhone.Model
 				XPComponentTelephony phone=Contact.Root.GetComponent<XPComponentTelephony>();
 				if (phone!=null)
 				{
-					return phone.FormatDisplayNumber(phone.ToCallNumber(a_line.Address,enumCallNumbers.Ton_OffNet,true),XPCallNumberDisplayFormat.Team);
+					return phone.FormatDisplayNumber(phone.ToCallNumber(a_line.Address,enumCallNumbers.CN_PARTNER,true),XPCallNumberDisplayFormat.Team);
 				}
 			}
 			catch
@@ -1122,7 +1118,7 @@ namespace CALBEREL.XPhone.Model
 			try
 			{
 				PresenceInfo=GetPresenceInfo();
-				MayCreateAppointment = (Contact.PresenceFlags & USMPresenceState.RcAppointmentQuery) != 0;
+				MayCreateAppointment = (Contact.PresenceFlags & USMPresenceState.MayCreateAppointment) != 0;
 			}
 			catch (Exception e)
 			{
@@ -1141,8 +1137,8 @@ namespace CALBEREL.XPhone.Model
 			// - CallCenter --------------------
 
 			// - priority is official statement of user
-			ATCallCenterQueueState queueState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.NoEntry;
-			if (queueState!=ATCallCenterQueueState.NoEntry || Contact.CallCenterInfo?.Queue!=null)
+			ATCallCenterQueueState queueState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.Unknown;
+			if (queueState!=ATCallCenterQueueState.Unknown || Contact.CallCenterInfo?.Queue!=null)
 			{
 				// - empty because of shortinfo
 				return String.Empty;
@@ -1243,7 +1239,7 @@ namespace CALBEREL.XPhone.Model
 
 			if (a_phoneDetail.Lines.Any(a_line => a_line.Value.FollowMe))
 			{
-				if (mainLine.FollowMe || mainLine.CallForwardingMode==ATTSimpleForwardMode.DeactivateForwarding)
+				if (mainLine.FollowMe || mainLine.CallForwardingMode==ATTSimpleForwardMode.Off)
 				{
 					return true;
 				}
@@ -1291,9 +1287,9 @@ namespace CALBEREL.XPhone.Model
 		{
 			switch (a_line.CallForwardingMode)
 			{
-				case ATTSimpleForwardMode.SimpleForwardOfInternalCalls:
-				case ATTSimpleForwardMode.SimpleForwardOfExternalCalls:
-				case ATTSimpleForwardMode.SimpleForwardOfAllCalls:
+				case ATTSimpleForwardMode.UnconditionalInternal:
+				case ATTSimpleForwardMode.UnconditionalExternal:
+				case ATTSimpleForwardMode.Unconditional:
 					{
 						return XPContactTeamState.Forward;
 					}
@@ -1301,7 +1297,7 @@ namespace CALBEREL.XPhone.Model
 					{
 						return XPContactTeamState.DoNotDisturb;
 					}
-				case ATTSimpleForwardMode.DeactivateForwarding:
+				case ATTSimpleForwardMode.Off:
 				default:
 					{
 						return XPContactTeamState.None;
@@ -1315,19 +1311,19 @@ namespace CALBEREL.XPhone.Model
 			string retVal;
 			switch (a_line.CallForwardingMode)
 			{
-				case ATTSimpleForwardMode.SimpleForwardOfAllCalls:
+				case ATTSimpleForwardMode.Unconditional:
 					retVal=ResX.Ids_ContactTeamInfo_ForwardAllCalls(forwardTarget);
 					break;
-				case ATTSimpleForwardMode.SimpleForwardOfInternalCalls:
+				case ATTSimpleForwardMode.UnconditionalInternal:
 					retVal=ResX.Ids_ContactTeamInfo_ForwardInternalCalls(forwardTarget);
 					break;
-				case ATTSimpleForwardMode.SimpleForwardOfExternalCalls:
+				case ATTSimpleForwardMode.UnconditionalExternal:
 					retVal=ResX.Ids_ContactTeamInfo_ForwardExternalCalls(forwardTarget);
 					break;
 				case ATTSimpleForwardMode.DoNotDisturb:
 					retVal=ResX.Ids_ContactTeamInfo_DoNotDisturb;
 					break;
-				case ATTSimpleForwardMode.DeactivateForwarding:
+				case ATTSimpleForwardMode.Off:
 				default:
 					if (a_line.FollowMe)
 					{
@@ -1366,12 +1362,12 @@ namespace CALBEREL.XPhone.Model
 				{
 					if (ATUri.IsUriValidAndNotEmpty(a_line.CallForwardingNumberUri))
 					{
-						ret=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.CallForwardingNumberUri,enumCallNumbers.Ton_OffNetATND,true),XPCallNumberDisplayFormat.Forwarding);
+						ret=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.CallForwardingNumberUri,enumCallNumbers.CN_PARTNER,true),XPCallNumberDisplayFormat.Forwarding);
 					}
 					else
 					{
 						// - Do not forget the modifying dial prefix
-						ret=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.CallForwardingNumber,enumCallNumbers.Ton_OffNetATND,true),XPCallNumberDisplayFormat.Forwarding);
+						ret=phone.FormatDisplayNumber(phone.ToCallNumber(a_line.CallForwardingNumber,enumCallNumbers.CN_PARTNER,true),XPCallNumberDisplayFormat.Forwarding);
 					}
 					return ret;
 				}
@@ -1446,10 +1442,10 @@ namespace CALBEREL.XPhone.Model
 
 			// Each flag is read from the same IM state snapshot, so the four values always agree
 			// with each other.
-			MediaChatAvailable = ( (webrtc_state & IMState.ImCanUse) !=0);
+			MediaChatAvailable = ( (webrtc_state & IMState.AnyChatChannelRegistered) !=0);
 
-			MediaDesktopSharingAvailable=(webrtc_state&IMState.ScCanUse)!=0;
-			MediaVideoAvailable=(webrtc_state&IMState.ViCanUse)!=0;
+			MediaDesktopSharingAvailable=(webrtc_state&IMState.AnyDesktopSharingChannelRegistered)!=0;
+			MediaVideoAvailable=(webrtc_state&IMState.AnyVideoChannelRegistered)!=0;
 
 			AnyConversationChannelRegistered=((webrtc_state&IMState.AnyConversationChannelRegistered)!=0);
 		}
@@ -1512,15 +1508,15 @@ namespace CALBEREL.XPhone.Model
 			bool isRinging=false;
 			switch (a_line.CallState)
 			{
-				case USMDataTelephoneDetail.CallStates.Calling:
-				case USMDataTelephoneDetail.CallStates.Proceeding:
+				case USMDataTelephoneDetail.CallStates.External:
+				case USMDataTelephoneDetail.CallStates.Internal:
 					{
 						// - is status busy -> speak to {0}
 						add=true;
 						break;
 					}
-				case USMDataTelephoneDetail.CallStates.Alerting:
-				case USMDataTelephoneDetail.CallStates.Incoming:
+				case USMDataTelephoneDetail.CallStates.RingingExternal:
+				case USMDataTelephoneDetail.CallStates.RingingInternal:
 					{
 						// - #3 and #4
 						// - is status ringing -> ring at {0}
@@ -1633,7 +1629,7 @@ namespace CALBEREL.XPhone.Model
 				if (contacts!=null)
 				{
 					VDCSearchResponse response=contacts.SearchWellknown(a_number);
-					if (response!=null && response.State==VDCSearchState.Completed && response.Contacts!=null)
+					if (response!=null && response.State==VDCSearchState.Success && response.Contacts!=null)
 					{
 						VDCContact contactVD=response.Contacts.FirstOrDefault();
 						if (contactVD!=null)

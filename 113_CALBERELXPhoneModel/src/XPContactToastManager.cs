@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.Model
             this.m_root    = a_root;
             // Synchronization is on because toasts are removed from thread-pool tasks while events
             // may add new ones.
-            this.m_toasts  = new ATObservableCollection<XPContactToast>(a_shouldUseSynchronization : true);
+            this.m_toasts  = new ATObservableCollection<XPContactToast>(true);
             // Consumers see only a read-only view, so adding and removing stay inside this
             // manager.
             this.Toasts    = new ATReadOnlyObservableCollection<XPContactToast>(this.m_toasts, true);
@@ -70,7 +70,7 @@ namespace CALBEREL.XPhone.Model
             }
             catch (Exception ex)
             {
-                XPLog.ContactList.WARNING(ex, null, ATLogLevel.USER_ACTION);
+                XPLog.ContactList.WARNING(ex, null, ATLogLevel.Information);
             }
         }
 
@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.Model
             catch (Exception ex)
             {
                 // Exceptions are logged and not passed back to whoever raised the server event.
-                XPLog.Contacts.WARNING(ex, null, ATLogLevel.USER_ACTION);
+                XPLog.Contacts.WARNING(ex, null, ATLogLevel.Information);
             }
         }
 
@@ -223,7 +223,7 @@ namespace CALBEREL.XPhone.Model
                 }
                 catch (Exception ex)
                 {
-                    XPLog.Journal.WARNING(ex, null, ATLogLevel.USER_ACTION);
+                    XPLog.Journal.WARNING(ex, null, ATLogLevel.Information);
                 }
 
                 try
@@ -232,7 +232,7 @@ namespace CALBEREL.XPhone.Model
                 }
                 catch (Exception ex)
                 {
-                    XPLog.Journal.WARNING(ex, null, ATLogLevel.USER_ACTION);
+                    XPLog.Journal.WARNING(ex, null, ATLogLevel.Information);
                 }
             });
         }

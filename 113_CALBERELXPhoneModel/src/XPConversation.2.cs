@@ -220,9 +220,9 @@ namespace CALBEREL.XPhone.Model
             else
             {
                XPCFlags flags = XPCFlags.Meeting;
-               if ((room.StateFlags&RoomStateFlags.ADHOC) != 0) flags |= XPCFlags.AdHocMeeting;
-               if ((room.StateFlags&RoomStateFlags.LOCKED) != 0) flags |= XPCFlags.Locked;
-               if ((room.StateFlags&RoomStateFlags.MODERATOR) != 0) flags |= XPCFlags.ModeratorActive;
+               if ((room.StateFlags&enumConferenceRoomStateFlags.CFRA_ADHOC) != 0) flags |= XPCFlags.AdHocMeeting;
+               if ((room.StateFlags&enumConferenceRoomStateFlags.CFRA_LOCKED) != 0) flags |= XPCFlags.Locked;
+               if ((room.StateFlags&enumConferenceRoomStateFlags.CFRA_MODERATOR_CONNECTED) != 0) flags |= XPCFlags.ModeratorActive;
                if (room.HasAudioConference()) flags |= XPCFlags.AudioMeeting;
                if (room.IsConferenceCTI()) flags |= XPCFlags.MeetingCti;
                // The mask resets every room-derived flag, so flags the room no longer reports are
@@ -234,7 +234,7 @@ namespace CALBEREL.XPhone.Model
             XPMeetingInfo info = MeetingInfo;
             // Meeting info is rebuilt unless it already exists and the room is closing or
             // released. Closing keeps the last known info.
-            if (info == null || !(a_closed || (room.State&(ConferenceState.Released|ConferenceState.Closed)) != 0))
+            if (info == null || !(a_closed || (room.State&(enumConferenceRoomStates.CFRS_CLOSING|enumConferenceRoomStates.CFRS_CLOSED)) != 0))
             {
                // try to find setup conference
                XPComponentJournal journal = Manager.Root.GetComponent<XPComponentJournal>();
@@ -247,13 +247,13 @@ namespace CALBEREL.XPhone.Model
                {
                   setup = info.Setup;
                }
-               if (setup == null || (setup.Flags&ATTSetupConferenceFlags.Creator) != 0)
+               if (setup == null || (setup.Flags&ATTSetupConferenceFlags.Empty) != 0)
                {
                   // only apply for telephony
                   if (MeetingRoom == null && (ConferenceRoom == null || ConferenceRoom.IsConferenceCTI()))
                   {
                      // (3) member list (if adhoc meeting)
-                     if (info != null && info.Origin == ConferenceOrigin.AdHocJoined && info.Setup != null)
+                     if (info != null && info.Origin == XPMeetingInfo.DataOrigin.Room && info.Setup != null)
                      {
                         setup = info.Setup;
                      }
@@ -292,11 +292,11 @@ namespace CALBEREL.XPhone.Model
          {
             if (CmdSetupConference != null)
             {
-               CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.Availability|ATCommand.Feature.Execution);
+               CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.CanExecute|ATCommand.Feature.Execute);
             }
             if (CmdSetupMeeting != null)
             {
-               CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.Availability|ATCommand.Feature.Execution);
+               CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.CanExecute|ATCommand.Feature.Execute);
             }
             RaiseCanCloseMediaChanged();
             UpdateCollapsed();
@@ -358,8 +358,8 @@ namespace CALBEREL.XPhone.Model
             else
             {
                XPCFlags flags = XPCFlags.Meeting;
-               if (room.Appointment.Type == ATCMeetingAppointmentType.Adhoc) flags |= XPCFlags.AdHocMeeting;
-               if ((room.ActiveMedia&IMDesktopSharingMediaType.Audio) != 0) flags |= XPCFlags.AudioMeeting;
+               if (room.Appointment.Type == ATCMeetingAppointmentType.AdHoc) flags |= XPCFlags.AdHocMeeting;
+               if ((room.ActiveMedia&ATCMeetingMediaType.Audio) != 0) flags |= XPCFlags.AudioMeeting;
                // The mask clears the room-only flags ModeratorActive and Locked, which a meeting
                // room never sets. MeetingCti is left untouched.
                SetFlags(flags, XPCFlags.Meeting | XPCFlags.AdHocMeeting | XPCFlags.AudioMeeting | XPCFlags.ModeratorActive | XPCFlags.Locked);
@@ -378,11 +378,11 @@ namespace CALBEREL.XPhone.Model
          {
             if (CmdSetupConference != null)
             {
-               CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.Availability|ATCommand.Feature.Execution);
+               CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.CanExecute|ATCommand.Feature.Execute);
             }
             if (CmdSetupMeeting != null)
             {
-               CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.Availability|ATCommand.Feature.Execution);
+               CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.CanExecute|ATCommand.Feature.Execute);
             }
             RaiseCanCloseMediaChanged();
             UpdateCollapsed();
@@ -547,7 +547,7 @@ namespace CALBEREL.XPhone.Model
          {
             if (!AutoTerminate || Flags.IsClosedOrScheduled() && !IsCollapsed && (!Flags.IsMeeting() || Flags.IsMeetingCti() || Manager.Root.GetComponent<XPComponentMeeting>().ShowConversation))
             {
-               state = XPCState.Disconnected;
+               state = XPCState.Inactive;
             }
          }
 
@@ -600,7 +600,7 @@ namespace CALBEREL.XPhone.Model
       {
          // try to find icon by media flags
          XPCIcon icon = MediaFlags.ConvertToIcon();
-         if (icon == XPCIcon.None)
+         if (icon == XPCIcon.Unknown)
          {
             // desperate find icon by reason
             icon = Reason.ConvertToIcon();
@@ -608,7 +608,7 @@ namespace CALBEREL.XPhone.Model
          Icon = icon;
       }
 
-      internal void UpdateRoleFlags( bool a_reset )
+      internal void UpdateRoleFlags( bool a_reset = false )
       {
          // Member roles are disabled in a non-meeting conference while speech media is active.
          if (a_reset && IsConference && !Flags.IsMeeting())

@@ -9,25 +9,15 @@ namespace CALBEREL.XPhone.Model
   using System.Windows;
   using System.Windows.Input;
   using System.Windows.Threading;
-  using Microsoft.Practices.Unity;
+  using Unity;
   using CALBEREL.Atlas;
   using CALBEREL.Atlas.Conference;
-  using CALBEREL.Atlas.File;
   using CALBEREL.Atlas.IM;
   using CALBEREL.Atlas.Meeting;
   using CALBEREL.Atlas.Model;
-  using CALBEREL.Atlas.RTC;
-  using CALBEREL.Atlas.Service;
-  using CALBEREL.Atlas.Service.Conference;
-  using CALBEREL.Atlas.Service.File;
-  using CALBEREL.Atlas.Service.IM;
-  using CALBEREL.Atlas.Service.Meeting;
-  using CALBEREL.Atlas.Service.Presence;
-  using CALBEREL.Atlas.Service.RTC;
   using CALBEREL.Atlas.Telephony;
   using CALBEREL.Atlas.Telephony.Conference;
   using CALBEREL.Atlas.TPL;
-  using CALBEREL.Atlas.UI.Controls;
   using CALBEREL.XPhone.Model.Extensions;
 
   public partial class XPConversation : ATPropertyChangedBase, IExtensibleObject<XPConversation>, IATSmartDisposable
@@ -56,7 +46,7 @@ namespace CALBEREL.XPhone.Model
         // AddMemberMediaByClientDelay before adding.
         if (a_addMemberFlags.HasFlag(AddMemberFlags.AddByMedia))
         {
-          if (Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.SessionAddUsersInMUCSupported))
+          if (Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_SearchMemberContactsByServer))
           {
             return;
           }
@@ -191,15 +181,15 @@ namespace CALBEREL.XPhone.Model
     private void RaiseCanCloseMediaChanged()
     {
       XPLog.Conversation.TRACE("CanCloseMedia={0}", CanCloseMedia);
-      CmdClose.RaiseFeaturesChanged(ATCommand.Feature.Label);
-      CmdTerminate.RaiseFeaturesChanged(ATCommand.Feature.Label);
+      CmdClose.RaiseFeaturesChanged(ATCommand.Feature.CommandText);
+      CmdTerminate.RaiseFeaturesChanged(ATCommand.Feature.CommandText);
     }
 
     private void RaiseCallNotificationChanged()
     {
       XPLog.Conversation.TRACE("CanCallNotification={0}", CanCallNotification);
-      CmdCallNotification.RaiseFeaturesChanged(ATCommand.Feature.TilesVisibility);
-      CmdDropDownConversationMember.RaiseFeaturesChanged(ATCommand.Feature.TilesVisibility);
+      CmdCallNotification.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+      CmdDropDownConversationMember.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
     }
 
     /// <summary>
@@ -210,7 +200,7 @@ namespace CALBEREL.XPhone.Model
     {
       if (!IsConference && (a_member == PrimaryMember))
       {
-        CmdDropSignallingPrepareChat?.RaiseFeaturesChanged(ATCommand.Feature.TilesVisibility);
+        CmdDropSignallingPrepareChat?.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
       }
     }
 
@@ -244,8 +234,8 @@ namespace CALBEREL.XPhone.Model
       }
 
       r = new ATCommand<Tuple<XPCallNumber, XPCMember>>(a_linked,
-        isVisible: (c, cd) => (!IsConference && ((ATCommand)a_linked).IsVisible(c, cd)),
-        featuresRelated: ATCommand.Feature.TilesVisibility);
+        a_isVisible: (c, cd) => (!IsConference && ((ATCommand)a_linked).IsVisible(c, cd)),
+        a_staticFeatures: ATCommand.Feature.IsVisible);
       CmdXPDial = r;
       return r;
     }
@@ -268,8 +258,8 @@ namespace CALBEREL.XPhone.Model
       }
 
       r = new ATCommand(a_linked,
-        isVisible: cd => (!IsConference && a_linked.IsVisible(null, cd)),
-        featuresRelated: ATCommand.Feature.TilesVisibility);
+        a_isVisible: cd => (!IsConference && a_linked.IsVisible(null, cd)),
+        a_staticFeatures: ATCommand.Feature.IsVisible);
       CmdDropDownDial = r;
       return r;
     }
@@ -292,24 +282,24 @@ namespace CALBEREL.XPhone.Model
         throw new ArgumentNullException(nameof(a_linked));
       }
 
-      r = new ATCommand<XPConversation>(a_linked, null, null, null, (c, cd) =>
+      r = new ATCommand<XPConversation>(a_linked, a_canExecute: (c, cd) =>
         {
           if (c == this)
           {
-            if ((ConferenceRoom == null) || (ConferenceRoom.State == enumConferenceRoomStates.Stopped))
+            if ((ConferenceRoom == null) || (ConferenceRoom.State == enumConferenceRoomStates.CFRS_IDLE))
             {
               return !Flags.IsClosedOrScheduled() && ((ATCommand)a_linked).CanExecute(c, cd);
             }
           }
           return false;
         },
-        isVisible: (c, cd) =>
+        a_isVisible: (c, cd) =>
         {
           return (c == this) && (IsConference && Flags.IsMeeting() && Flags.IsModerator() &&
             !MediaFlags.HasFlag(XPCMediaFlags.Speech) &&
             ((ATCommand)a_linked).IsVisible(c, cd));
         },
-        featuresRelated: ATCommand.Feature.Label);
+        a_staticFeatures: ATCommand.Feature.CommandText);
       CmdSetupConference = r;
       return r;
     }
@@ -332,14 +322,14 @@ namespace CALBEREL.XPhone.Model
       }
 
       r = new ATCommand<XPConversation>(a_linked,
-        isVisible: (c, cd) =>
+        a_isVisible: (c, cd) =>
         {
           return (c == this) && (IsConference && Flags.IsModerator() &&
             !Flags.IsClosedOrScheduled() && !Flags.IsMeeting() &&
             !Flags.AreMemberRolesDisabled() &&
             ((ATCommand)a_linked).IsVisible(c, cd));
         },
-        featuresRelated: ATCommand.Feature.TilesVisibility);
+        a_staticFeatures: ATCommand.Feature.IsVisible);
       CmdSetupMeeting = r;
       return r;
     }
@@ -364,34 +354,33 @@ namespace CALBEREL.XPhone.Model
 
       r = new ATCommand<XPConversation>(
         /*linked*/a_linked,
-        null,
         /*commandId*/ ATCommandId.PrepareForMessage,
-        executeTaskOverride: (c, cd) => ExecuteCmdDropSignallingPrepareChat(a_linked, cd),
-        isVisible: (c, cd) =>
+        (c, cd) => ExecuteCmdDropSignallingPrepareChat(a_linked, cd),
+        a_isVisible: (c, cd) =>
         {
           if ((c == this) && (!IsConference))
           {
             // PrimaryMember is dereferenced unchecked, so this path assumes a 1:1 conversation
             // always has a primary member.
             var uriKind = PrimaryMember.Uri.Kind;
-            if ((uriKind == ATUri.UriKind.User) || (uriKind == ATUri.UriKind.AliasUser))
+            if ((uriKind == ATUri.UriKind.UserGuid) || (uriKind == ATUri.UriKind.XMPP))
             {
               if (!Manager.Root.Main.IsSelf(PrimaryMember.Uri))
               {
                 if (a_linked.IsVisible(null, cd))
                 {
                   var cc = Manager.Root.GetComponent<XPComponentChat>();
-                  return (cc != null) && cc.IsChannelOnline(IMChannels.LcsChat);
+                  return (cc != null) && cc.IsChannelOnline(IMChannels.Chat);
                 }
               }
             }
           }
           return false;
         },
-        labelOverride: (c, cd) => ResX.Ids_Cmd_DropSignallingPrepareChatObj,
-        toolTipOverride: (c, cd) => ResX.Ids_Cmd_DropSignallingPrepareChatTTObj,
-        features: ATCommand.Feature.Visibility | ATCommand.Feature.TilesHighlighted,
-        featuresRelated: ATCommand.Feature.TilesVisibility | ATCommand.Feature.TilesUpdateRequired);
+        a_commandText: (c, cd) => ResX.Ids_Cmd_DropSignallingPrepareChatObj,
+        a_toolTipText: (c, cd) => ResX.Ids_Cmd_DropSignallingPrepareChatTTObj,
+        a_staticFeatures: ATCommand.Feature.IsVisible | ATCommand.Feature.IsChecked,
+        a_strongFeatures: ATCommand.Feature.IsVisible | ATCommand.Feature.All);
       CmdDropSignallingPrepareChat = r;
       return r;
     }
@@ -491,7 +480,7 @@ namespace CALBEREL.XPhone.Model
             s.Value.CallID = call.BaseCall.CallID;
             s.Value.CallStartedUtcTime = call.BaseCall.TimeStarted;
 
-            num = call.Device.LineAddress.CallNumber.TryGetCallNumber(enumCallNumberFormat.E164WithoutInternational);
+            num = call.Device.LineAddress.CallNumber.TryGetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT);
             if (!num.Item2)
             {
               XPLog.Conversation.WARNING("Failed converting number of device {0}", call.Device);
@@ -499,9 +488,9 @@ namespace CALBEREL.XPhone.Model
             s.Value.DeviceAddress = num.Item1;
 
             // The partner number is left out while the call is only in the Created state.
-            if (!call.BaseCall.HasFlags(enumCallStateFlags.Created))
+            if (!call.BaseCall.HasFlags(enumCallStateFlags.CSC_DIAL))
             {
-              num = call.PartnerNumber.TryGetCallNumber(enumCallNumberFormat.E164WithoutInternational);
+              num = call.PartnerNumber.TryGetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT);
               if (!num.Item2)
               {
                 XPLog.Conversation.WARNING("Failed converting partner number of call {0}", call);
@@ -518,7 +507,7 @@ namespace CALBEREL.XPhone.Model
               var dev = tc.ActiveDevice;
               if (dev != null)
               {
-                num = dev.LineAddress.CallNumber.TryGetCallNumber(enumCallNumberFormat.E164WithoutInternational);
+                num = dev.LineAddress.CallNumber.TryGetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL_FLAT);
                 if (!num.Item2)
                 {
                   XPLog.Conversation.WARNING("Failed converting number of active device {0}", dev);

@@ -100,7 +100,7 @@ namespace CALBEREL.XPhone.Model
 
 		private static readonly IReadOnlyList<XPCToast> m_emptyToasts = new List< XPCToast >().AsReadOnly();
 
-		private static readonly ATUri.UriKind[] m_strongMemberKinds = new ATUri.UriKind[] { ATUri.UriKind.User, ATUri.UriKind.Call };
+		private static readonly ATUri.UriKind[] m_strongMemberKinds = new ATUri.UriKind[] { ATUri.UriKind.UserGuid, ATUri.UriKind.Tel };
 
 		private static long m_nextId = 0;
 
@@ -123,7 +123,7 @@ namespace CALBEREL.XPhone.Model
 					&& ConferenceRoom == null)
 				{
 					var crm = Manager.Root.GetComponent<XPComponentTelephony>()?.Client.ConferenceLine;
-					var confRoom = crm?.FindByDBGuid(room.RoomId);
+					var confRoom = crm?.Rooms.FirstOrDefault(r => r.DBGuid == room.RoomId);
 					// A room found without extensions is ignored, as is a null result when
 					// telephony or its conference line is missing.
 					if (confRoom is { HasExtensions: true })
@@ -145,7 +145,7 @@ namespace CALBEREL.XPhone.Model
 			try
 			{
 				// Chat?
-				if ((a_mediaAdded & ATCMeetingMediaType.Session) != 0
+				if ((a_mediaAdded & ATCMeetingMediaType.AudioVideo) != 0
 					&& ((Chat?.IsOffline ?? true) || Chat?.IsClosed == true))
 				{
 					// The chat is created if missing and then connected to the room's chat media
@@ -184,6 +184,13 @@ namespace CALBEREL.XPhone.Model
 
 		#region typedefs
 
+		/// <summary>Static and strong features of the conversation's own commands (the command defaults).</summary>
+		internal static class XPCFeatures
+		{
+			internal const ATCommand.Feature CommandFeatures = ATCommand.Feature.Empty;
+			internal const ATCommand.Feature CommandFeaturesMask = ATCommand.Feature.All;
+		}
+
 		[Flags]
 		internal enum AddMemberFlags : int
 		{
@@ -214,7 +221,7 @@ namespace CALBEREL.XPhone.Model
 
 		#region Media
 
-		private async Task<bool> TryConnectChatAsync(bool a_force = false)
+		internal async Task<bool> TryConnectChatAsync(bool a_force = false)
 		{
 			// Without force, collapsed conversations and conference rooms where the local member
 			// is hidden never connect.
@@ -234,7 +241,7 @@ namespace CALBEREL.XPhone.Model
 					// With the chat component missing, the ?. yields a null task and awaiting it
 					// throws, which the catch logs before returning false.
 					var ret = await Manager.Root.GetComponent<XPComponentChat>()?
-						.TryConnectChatAsync(this, recentSessionId, force: true).ContinueWithThreadPool(false);
+						.TryConnectChatAsync(this, recentSessionId, true).ContinueWithThreadPool(false);
 					XPLog.Conversation.TRACE(() => $"{this}: ret={ret}");
 					return ret;
 				}

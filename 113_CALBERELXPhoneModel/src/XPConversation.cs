@@ -14,9 +14,7 @@ using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.IM;
-using CALBEREL.Atlas.IM.Galdevia.Service;
 using CALBEREL.Atlas.ConferenceLib.Client;
-using CALBEREL.Atlas.Telephony.Telephony;
 using CALBEREL.XPhone.Model.Extensions;
 
 namespace CALBEREL.XPhone.Model
@@ -208,7 +206,7 @@ namespace CALBEREL.XPhone.Model
 
             #endregion //
 
-            CmdClose = new ATCommand(XPCommandId.Close, cd => CloseMediaAsync(true), 
+            CmdClose = new ATCommand(ATCommandId.ConversationClose, cd => CloseMediaAsync(true), 
                 null, 
                 cd => CanCloseMedia, 
                 null,
@@ -221,7 +219,7 @@ namespace CALBEREL.XPhone.Model
             // A forced terminate needs a moderator in a conference that is neither closed nor
             // scheduled. A normal terminate is offered only when Close is not available, so the
             // two commands do not overlap.
-            CmdTerminate = new ATCommand(XPCommandId.Terminate, cd => TerminateMediaAsync(true, true, cd.GetCommandData<bool>("force", false)), null, 
+            CmdTerminate = new ATCommand(ATCommandId.ConversationTerminate, cd => TerminateMediaAsync(true, true, cd.GetCommandData<bool>("force", false)), null, 
                 cd => (cd.GetCommandData<bool>("force", false) &&
                     IsConference && Flags.IsModerator() && !Flags.IsClosedOrScheduled()) ||
                     (!cd.GetCommandData<bool>("force", false) && !CanCloseMedia),
@@ -232,7 +230,7 @@ namespace CALBEREL.XPhone.Model
                 XPCFeatures.CommandFeatures,
                 XPCFeatures.CommandFeaturesMask);
 
-            CmdDropDownConversationMember = new ATCommand(XPCommandId.DropDownConversationMember, cd => null,
+            CmdDropDownConversationMember = new ATCommand(ATCommandId.DropDownConversationMember, cd => null,
                 null,
                 cd => CanCallNotification,
                 null,
@@ -242,7 +240,7 @@ namespace CALBEREL.XPhone.Model
                 XPCFeatures.CommandFeatures, 
                 XPCFeatures.CommandFeaturesMask);
 
-            CmdCallNotification = new ATCommand(XPCommandId.CallNotification, cd => CallNotificationAsync(), null, 
+            CmdCallNotification = new ATCommand(ATCommandId.ConversationCallNotification, cd => CallNotificationAsync(), null, 
                 cd => CanCallNotification,
                 null,
                 cd => ResX.Ids_Journal_CallNotificationObj,
@@ -326,7 +324,7 @@ namespace CALBEREL.XPhone.Model
         [ATSupportPropertyChanged(true)]
         public XPCState State
         {
-            get { return AutoGet(XPCState.Initializing); }
+            get { return AutoGet(XPCState.Inactive); }
             private set 
             {
                 var oldState = State;
@@ -368,7 +366,7 @@ namespace CALBEREL.XPhone.Model
             if ((newSet & XPCFlags.Organizer) != 0)
             {
                 newSet |= XPCFlags.Moderator;
-                newReset &= ~XPCFlags.UserModeratorOverridenBit;
+                newReset &= ~XPCFlags.Empty;
             }
 
             // If a close by this client is pending, a remote-removal close is recorded as
@@ -389,11 +387,11 @@ namespace CALBEREL.XPhone.Model
             // recorded close reason is kept.
             if ((oldFlags & XPCFlags.Closed) != 0)
             {
-                newSet &= ~XPCFlags.ClosedNotBySelf;
+                newSet &= ~XPCFlags.ClosedByRemove;
             }
 
             // Bits in NotUserOverridenBits are never cleared through this method.
-            newReset &= ~XPCFlags.NotUserOverridenBits;
+            newReset &= ~XPCFlags.Empty;
 
             var newFlags = oldFlags | newSet;
             newFlags &= ~newReset;
@@ -412,8 +410,8 @@ namespace CALBEREL.XPhone.Model
                 UpdateState();
                 UpdateDescription();
 
-                if(CmdSetupConference != null) CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.State | ATCommand.Feature.Visibility);
-                if (CmdSetupMeeting != null) CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.State | ATCommand.Feature.Visibility);
+                if(CmdSetupConference != null) CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.IsChecked | ATCommand.Feature.IsVisible);
+                if (CmdSetupMeeting != null) CmdSetupMeeting.RaiseFeaturesChanged(ATCommand.Feature.IsChecked | ATCommand.Feature.IsVisible);
 
                 // Each follow-up update runs only when its flag actually changed, which limits
                 // repeated work on every flag write.
@@ -460,7 +458,7 @@ namespace CALBEREL.XPhone.Model
                     IsOffering = ((ulong)value & 0x0F) << 24 == ((ulong)value & 0xFF000000);
                     RaiseCanCloseMediaChanged();
                     RaiseCallNotificationChanged();
-                    if (CmdSetupConference != null) CmdSetupConference.RaiseFeaturesChanged(XPCommand.SetupConferenceFeatures);
+                    if (CmdSetupConference != null) CmdSetupConference.RaiseFeaturesChanged(ATCommand.Feature.All);
                     UpdateIcon();
                     XPLog.Conversation.INFO("{0}:{3}MediaFlags changed ({1})->({2})", this, oldVal, value, Environment.NewLine);
                     AutoAddMessages();

@@ -43,12 +43,12 @@ namespace CALBEREL.XPhone.Model
         private static readonly Dictionary<Type, List<ATCommandId>> m_providerCommands = new Dictionary<Type, List<ATCommandId>>()
         {   
             { typeof(XPContact),             new List<ATCommandId>() { ATCommandId.ConversationForward } },
-            { typeof(XPConversation), new List<ATCommandId>() { ATCommandId.ConversationJoin, ATCommandId.ConversationLeave, ATCommandId.ConversationAddContact, ATCommandId.DropDownConversationMember, ATCommandId.ConversationChatRecentToggle } },
+            { typeof(XPConversation), new List<ATCommandId>() { ATCommandId.ConversationJoin, ATCommandId.ConversationLeaveMeeting, ATCommandId.ConversationAddContact, ATCommandId.DropDownConversationMember, ATCommandId.ConversationChatRecentToggle } },
             { typeof(XPCMember),             new List<ATCommandId>() { ATCommandId.ConversationMemberRemove, ATCommandId.DropDownConversationMemberRemove, ATCommandId.ConversationMemberSetRoleModerator } },
             { typeof(XPEmptyContext),        new List<ATCommandId>() { ATCommandId.ConversationForward } },
             { typeof(IEnumerable<XPContact>),new List<ATCommandId>() { ATCommandId.ConversationForward } },
             { typeof(CLSGroup),              new List<ATCommandId>() { ATCommandId.ConversationForward } },
-            { typeof(XPMeetingEntry),        new List<ATCommandId>() { ATCommandId.ConversationLeave, ATCommandId.DropDownConversationMemberRemove } },
+            { typeof(XPMeetingEntry),        new List<ATCommandId>() { ATCommandId.ConversationLeaveMeeting, ATCommandId.DropDownConversationMemberRemove } },
         };
         #endregion
 
@@ -292,21 +292,21 @@ namespace CALBEREL.XPhone.Model
             var number = a_call.GetDialedOrPartnerNumber();
             if (number.IsEmpty)
             {
-                XPLog.Conversation.TRACE("MediaMerge-call skipped: Empty callnumber", eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-call skipped: Empty callnumber", ATLogEventType.Information);
                 return null;
             }
 
             // Only connected, established or offering calls are merged.
-            if ((a_call.State & XPCMediaState.MaskConnected_Established_Offering) == 0)
+            if ((a_call.State & (enumCallStates.CS_CONNECTED | enumCallStates.CS_ONHOLD | enumCallStates.CS_SIGNALLING)) == 0)
             {
-                XPLog.Conversation.TRACE("MediaMerge-call skipped: Call not in valid state={0}", a_call.State, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-call skipped: Call not in valid state={0}", a_call.State, ATLogEventType.Information);
                 return null;
             }
 
             var sessions = this.ActiveSessions;
             if (sessions.Count == 0)
             {
-                XPLog.Conversation.TRACE("MediaMerge-call skipped: No sessions", eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-call skipped: No sessions", ATLogEventType.Information);
             }
 
             foreach (var s in sessions)
@@ -318,18 +318,18 @@ namespace CALBEREL.XPhone.Model
                 }
             }
 
-            XPLog.Conversation.TRACE("MediaMerge-call: No match", eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-call: No match", ATLogEventType.Information);
 
             // Conversations that already carry speech are excluded, so a second call never joins a
             // conversation that already has a call.
             var members = this.FindMemberAll(c => !c.IsConference && (c.MediaFlags & XPCMediaFlags.Speech) == 0, m => m.IsPrimary && m.Contact?.CallNumbers.Any(n => n.IsCTI && n.NumberEquals(number)) == true);
 
-            XPLog.Conversation.TRACE("MediaMerge-call: Found {0} members with number {1}", (members == null) ? 0 : members.Count, number, eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-call: Found {0} members with number {1}", (members == null) ? 0 : members.Count, number, ATLogEventType.Information);
 
             if (members != null && members.Count > 0)
             {
                 var member = members[0];
-                XPLog.Conversation.TRACE("MediaMerge-call: Found by number: {0}", member, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-call: Found by number: {0}", member, ATLogEventType.Information);
                 return member;
             }
 
@@ -358,7 +358,7 @@ namespace CALBEREL.XPhone.Model
                 }
                 if (conversation == null)
                 {
-                    XPLog.Conversation.TRACE("MediaMerge-confRoom: No match", eventType: ATLogEventType.Stats);
+                    XPLog.Conversation.TRACE("MediaMerge-confRoom: No match", ATLogEventType.Information);
                 }
                 return conversation;
             }
@@ -379,7 +379,7 @@ namespace CALBEREL.XPhone.Model
 
             if (conversation != null)
             {
-                XPLog.Conversation.TRACE("MediaMerge-confRoom: Match with pending conference {0} found: {1}", a_confRoom.Guid, conversation, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-confRoom: Match with pending conference {0} found: {1}", a_confRoom.Guid, conversation, ATLogEventType.Information);
 
                 // Direct matches by tag or by room reference are returned even when closed; only
                 // the GUID match is checked against the offer session.
@@ -396,7 +396,7 @@ namespace CALBEREL.XPhone.Model
             var sessions = this.ActiveSessions;
             if (sessions.Count == 0)
             {
-                XPLog.Conversation.TRACE("MediaMerge-confRoom skipped: No sessions", eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-confRoom skipped: No sessions", ATLogEventType.Information);
             }
 
             foreach (var s in sessions)
@@ -408,7 +408,7 @@ namespace CALBEREL.XPhone.Model
                 }
             }
 
-            XPLog.Conversation.TRACE("MediaMerge-confRoom: No match", eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-confRoom: No match", ATLogEventType.Information);
             return null;
         }
 
@@ -425,7 +425,7 @@ namespace CALBEREL.XPhone.Model
             var checkOfferSession = false;
 
             XPConversation conversation = null;
-            a_room.TryGetTag<ATCMeetingRoom, XPConversation>(ref conversation);
+            a_room.TryGetTag<ATCMeetingRoom, XPConversation>(out conversation);
 
             if (conversation == null)
             {
@@ -440,7 +440,7 @@ namespace CALBEREL.XPhone.Model
 
             if (conversation != null)
             {
-                XPLog.Conversation.TRACE("MediaMerge-meetingRoom: Match with pending conference {0} found: {1}", a_room.RoomId, conversation, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-meetingRoom: Match with pending conference {0} found: {1}", a_room.RoomId, conversation, ATLogEventType.Information);
 
                 if (!checkOfferSession || !conversation.Flags.IsClosedOrScheduled())
                 {
@@ -452,7 +452,7 @@ namespace CALBEREL.XPhone.Model
                 conversation = null;
             }
 
-            XPLog.Conversation.TRACE("MediaMerge-meetingRoom: No match", eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-meetingRoom: No match", ATLogEventType.Information);
             return null;
         }
 
@@ -473,11 +473,11 @@ namespace CALBEREL.XPhone.Model
                 {
                     try
                     {
-                        c.Execute(s => s.GoOnline(), throwIfNull: false);
+                        c.Execute(s => s.GoOnline(), false);
                     }
                     catch (Exception e)
                     {
-                        XPLog.Conversation.ERROR(e, ATLogLevel.WARN);
+                        XPLog.Conversation.ERROR(e, a_level: ATLogLevel.Warning);
                     }
                 }
             }
@@ -502,30 +502,30 @@ namespace CALBEREL.XPhone.Model
                     return true;
                 }
 
-                if (a_existing.BaseContact.AdapterRef.Provider != VDCProvider.Dbx && a_pending.BaseContact.AdapterRef.Provider == VDCProvider.Dbx)
+                if (a_existing.BaseContact.AdapterRef.Provider != VDCProvider.ODBC && a_pending.BaseContact.AdapterRef.Provider == VDCProvider.ODBC)
                 {
-                    XPLog.Conversation.TRACE("CanMergeMemberContacts: temporary merged to {0}", a_existing, eventType: ATLogEventType.Stats);
+                    XPLog.Conversation.TRACE("CanMergeMemberContacts: temporary merged to {0}", a_existing, ATLogEventType.Information);
                     return true;
                 }
 
                 if (a_existing.UriEquals(a_pending))
                 {
-                    XPLog.Conversation.TRACE("CanMergeMemberContacts: equal uri {0}", a_existing, eventType: ATLogEventType.Stats);
+                    XPLog.Conversation.TRACE("CanMergeMemberContacts: equal uri {0}", a_existing, ATLogEventType.Information);
                     return true;
                 }
 
                 if (string.Equals(a_existing.BaseContact.OriginalDistinguishedName, a_pending.BaseContact.OriginalDistinguishedName))
                 {
-                    XPLog.Conversation.TRACE("CanMergeMemberContacts: equal DN {0}", a_existing, eventType: ATLogEventType.Stats);
+                    XPLog.Conversation.TRACE("CanMergeMemberContacts: equal DN {0}", a_existing, ATLogEventType.Information);
                     return true;
                 }
 
-                XPLog.Conversation.TRACE("CanMergeMemberContacts: existing={0}, pending={1}", a_existing, a_pending, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("CanMergeMemberContacts: existing={0}, pending={1}", a_existing, a_pending, ATLogEventType.Information);
                 return false;
             }
             catch (Exception e)
             {
-                XPLog.Conversation.ERROR(e, ATLogLevel.WARN);
+                XPLog.Conversation.ERROR(e, a_level: ATLogLevel.Warning);
             }
 
             return false;
@@ -542,7 +542,7 @@ namespace CALBEREL.XPhone.Model
                 var conversation = this.FindMeeting(a_chat);
                 if (conversation != null)
                 {
-                    XPLog.Conversation.TRACE("MediaMerge-chat: meeting found: {0}", conversation, eventType: ATLogEventType.Stats);
+                    XPLog.Conversation.TRACE("MediaMerge-chat: meeting found: {0}", conversation, ATLogEventType.Information);
 
                     // A closed or scheduled meeting is terminated and the search falls through, as
                     // in the room merges.
@@ -562,7 +562,7 @@ namespace CALBEREL.XPhone.Model
 
             var sessions = this.ActiveSessions;
 
-            XPLog.Conversation.TRACE("MediaMerge-chat: sessions={0}, offlineChats={1}", sessions.Count, (offlineChats == null) ? 0 : offlineChats.Count, eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-chat: sessions={0}, offlineChats={1}", sessions.Count, (offlineChats == null) ? 0 : offlineChats.Count, ATLogEventType.Information);
 
             if (sessions.Count > 0)
             {
@@ -579,16 +579,16 @@ namespace CALBEREL.XPhone.Model
             var muc = this.FindMUC(a_chat, default);
             if (muc != null)
             {
-                XPLog.Conversation.TRACE("MediaMerge-chat: MUC found: {0}", muc, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-chat: MUC found: {0}", muc, ATLogEventType.Information);
                 return new Tuple<XPConversation, Action<XPConversation>>(muc, null);
             }
 
-            XPLog.Conversation.TRACE("MediaMerge-chat: No match", eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaMerge-chat: No match", ATLogEventType.Information);
 
             if (offlineChats != null && offlineChats.Count > 0)
             {
                 var conversation = offlineChats[0].Conversation;
-                XPLog.Conversation.TRACE("MediaMerge-chat: Found offlineChat: {0}, {1}", offlineChats[0], conversation, eventType: ATLogEventType.Stats);
+                XPLog.Conversation.TRACE("MediaMerge-chat: Found offlineChat: {0}, {1}", new object[] { offlineChats[0], conversation }, ATLogEventType.Information);
                 return new Tuple<XPConversation, Action<XPConversation>>(conversation, c => HandleOfflineChatsAfterMerge(c, offlineChats));
             }
 
@@ -602,7 +602,7 @@ namespace CALBEREL.XPhone.Model
         private XPCReason GetCallReason(XPCall a_call)
         {
             var reason = XPCReason.Call;
-            if ((a_call.Flags & XPCMediaFlags.NotOffering) != 0 || !XPCallNumber.IsNullOrEmpty(a_call.DialedNumber))
+            if ((a_call.Flags & enumCallStateFlags.CSA_OUTCALL) != 0 || !XPCallNumber.IsNullOrEmpty(a_call.DialedNumber))
             {
                 var number = a_call.GetDialedOrPartnerNumber(false);
                 if (!ATTCallNumber.IsNullOrEmpty(number) && Conversations.Any(c => c.ConferenceRoom?.Addresses.Any(n => number.Equals(n.Item1)) == true))
@@ -650,7 +650,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // A call whose location change failed does not get a conversation of its own; this
                 // returns null, not an existing one.
-                if ((a_call.Flags & XPCFlags.Mask_LocationChange) == XPCFlags.CSA_FAILED)
+                if ((a_call.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_FAILED)
                 {
                     // Do not create a conversation for a failed call
                     XPLog.Conversation.INFO("New conversation for CSA_FAILED call skipped: {0}", a_call);
@@ -672,7 +672,7 @@ namespace CALBEREL.XPhone.Model
             // For a comfort call on a conversation with an open session, the CTI session is added
             // again so that chat keeps working after the self member was dropped and the
             // conversation recreated.
-            if (ret.Session is { } session && (a_call.Flags & XPCMediaFlags.Comfortcall) != 0)
+            if (ret.Session is { } session && (a_call.Flags & enumCallStateFlags.CSA_COMPLETION) != 0)
             {
                 // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
                 if (session.Execute(s => !s.IsClosed, false))
@@ -711,7 +711,7 @@ namespace CALBEREL.XPhone.Model
                 var existing = this.FindMediaMerge(a_media.GetSource<XPCall>());
                 // AttachMember forces the existing member's contact onto the media, so both
                 // contacts must pass CanMergeMemberContacts first.
-                if (existing != null && CanMergeMemberContacts(existing.Contact, a_media.Member.Contact) && a_media.AttachMember(existing, forceContact: true))
+                if (existing != null && CanMergeMemberContacts(existing.Contact, a_media.Member.Contact) && a_media.AttachMember(existing, true))
                 {
                     existing.AddOrUpdateMedia(a_media);
                     a_executeAfterAdd?.Invoke(existing.Conversation);
@@ -738,7 +738,7 @@ namespace CALBEREL.XPhone.Model
                 a_executeAfterAdd?.Invoke(ret);
             }
 
-            if (ret.Session is { } session && a_media.GetSource<XPCall>()?.Flags.HasFlag(XPCMediaFlags.Comfortcall) == true)
+            if (ret.Session is { } session && a_media.GetSource<XPCall>()?.Flags.HasFlag(enumCallStateFlags.CSA_COMPLETION) == true)
             {
                 // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
                 if (session.Execute(s => !s.IsClosed, false))
@@ -850,7 +850,7 @@ namespace CALBEREL.XPhone.Model
 
                             // Once the room is in the default state, members that are not yet
                             // confirmed are confirmed.
-                            if (a_confRoom.State == ATCSConferenceRoomState.Default
+                            if (a_confRoom.State == enumConferenceRoomStates.CFRS_ACTIVE
                                 && (member.SignalingState & XPCSignalingState.Confirmed) == XPCSignalingState.None)
                             {
                                 member.RaiseSignalingState(XPCSignalingState.Confirmed, confmember);
@@ -994,7 +994,7 @@ namespace CALBEREL.XPhone.Model
                         // Default or above get confirmed when pending and toggle Ready with the
                         // room member. Members below Default become Pending when invited,
                         // otherwise Confirmed.
-                        if (a_room.State == ATCMeetingRoomState.Default)
+                        if (a_room.StartedTime != null)
                         {
                             if ((member.SignalingState & XPCSignalingState.Mask) >= XPCSignalingState.Default)
                             {
@@ -1003,7 +1003,7 @@ namespace CALBEREL.XPhone.Model
                                     member.RaiseSignalingState(XPCSignalingState.Confirmed, roomMember);
                                 }
 
-                                if (roomMember.State == ATCMeetingRoomMemberState.Ready)
+                                if (roomMember.HasActiveUI)
                                 {
                                     if ((member.SignalingState & XPCSignalingState.Ready) == 0)
                                     {
@@ -1018,7 +1018,7 @@ namespace CALBEREL.XPhone.Model
                                     }
                                 }
                             }
-                            else if (roomMember.IsInvited)
+                            else if ((roomMember.Flags & ATCMeetingMemberFlags.Prospective) != 0)
                             {
                                 if ((member.SignalingState & XPCSignalingState.Mask) < XPCSignalingState.Default)
                                 {
@@ -1115,7 +1115,7 @@ namespace CALBEREL.XPhone.Model
                     return null;
                 }
 
-                return c.GetOrCreateSelfMember().FindMedia<IMDesktopSharingMember>(null);
+                return c.GetOrCreateSelfMember().FindMedia<IMDesktopSharingMember>();
             }
             , a_executeAfterAdd
             , a_commandData
@@ -1182,7 +1182,7 @@ namespace CALBEREL.XPhone.Model
                 return null;
             }
 
-            var uri = Root.Main.ConvertUserUri(a_contact.Uri, ATUri.UriKind.User);
+            var uri = Root.Main.ConvertUserUri(a_contact.Uri, ATUri.UriKind.UserGuid);
             if (!uri.Item1)
             {
                 return null;
@@ -1297,7 +1297,7 @@ namespace CALBEREL.XPhone.Model
                     return null;
                 }
 
-                return c.GetOrCreateSelfMember().FindMedia<IMChatMember>(null);
+                return c.GetOrCreateSelfMember().FindMedia<IMChatMember>();
             }
             , a_executeAfterAdd
             , a_commandData
@@ -1518,7 +1518,7 @@ namespace CALBEREL.XPhone.Model
                 // separately afterwards.
                 var contacts = conference.Members.Where(m => !String.Equals(Root.Main.SelfXmpp.Value, m.XpXmppAddress, StringComparison.InvariantCultureIgnoreCase)).Select(m => XPContact.CreateFromConferenceMember(Root, m, true)).ToList();
                 var reason = XPCReason.Conference | XPCReason.Journal;
-                if ((conference.Flags & AtlasMeetingControlFlags.Meeting_Flag_ExistsInDB) == 0)
+                if (!conference.Started)
                 {
                     reason |= XPCReason.Scheduled;
                 }
@@ -1529,7 +1529,7 @@ namespace CALBEREL.XPhone.Model
 
                 XPMemberMeetingInfo.TryAttachMember(ret.GetOrCreateSelfMember(), conference);
 
-                if ((conference.Flags & AtlasMeetingControlFlags.Meeting_Flag_ExistsInDB) == 0)
+                if (!conference.Started)
                 {
                     ret.StartMeetingObserver(a_conference);
                 }
@@ -1903,7 +1903,7 @@ namespace CALBEREL.XPhone.Model
                 return CancellationToken.None;
             }
 
-            XPLog.Conversation.TRACE("MediaSignal media={0}", flags, eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaSignal media={0}", flags, ATLogEventType.Information);
 
             // One token source is kept per media-flag combination. A source that was already
             // cancelled is disposed and replaced, so callers always receive a token that has not
@@ -1924,7 +1924,7 @@ namespace CALBEREL.XPhone.Model
         {
             var flag = a_media.ToMediaFlag();
 
-            XPLog.Conversation.TRACE("MediaSignal media={0}", flag, eventType: ATLogEventType.Stats);
+            XPLog.Conversation.TRACE("MediaSignal media={0}", flag, ATLogEventType.Information);
 
             // Every waiter whose flag set contains this media type is cancelled and its entry
             // removed. For example, a key of Chat|Speech fires on Chat and on CTI signals alike,
@@ -2003,7 +2003,7 @@ namespace CALBEREL.XPhone.Model
             if (a_new)
             {
                 XPLog.Conversation.TRACE(() => $"Conversation published: {a_conversation}, IsOffering={a_conversation.IsOffering}"
-                    , eventType: ATLogEventType.Stats);
+                    , ATLogEventType.Information);
             }
 
             // The event is raised on the thread pool, so handlers never run on the caller's
@@ -2016,13 +2016,13 @@ namespace CALBEREL.XPhone.Model
         internal void OnConnectionStateChanged(XPComponentServer a_source
             , System.ComponentModel.PropertyChangedEventArgs a_change)
         {
-            if (a_source.ConnectionState == ATConnectionState.CONNECTED)
+            if (a_source.ConnectionState == ATConnectionState.Connected)
             {
                 this.UpdateConversationCapsAsync();
                 return;
             }
 
-            if (a_source.ConnectionState == ATConnectionState.DISCONNECTED)
+            if (a_source.ConnectionState == ATConnectionState.NotConnected)
             {
                 this.m_conversationCaps = null;
             }
@@ -2074,7 +2074,7 @@ namespace CALBEREL.XPhone.Model
                         // Version-based caps are set first, so Caps reflects the server version
                         // even if the GetConversationCaps call throws afterwards.
                         m_conversationCaps = new ATCConversationCaps(this.ConversationManager.ClientVersion);
-                        m_conversationCaps = this.ConversationManager.Interface.GetConversationCaps(ATClientVersionInfo.DefaultValue);
+                        m_conversationCaps = this.ConversationManager.Interface.GetConversationCaps(ATClientVersionInfo.Version_Current);
                     }
                 }
                 catch (Exception e)
@@ -2236,7 +2236,7 @@ namespace CALBEREL.XPhone.Model
 
             CmdSetRoleModerator = new ATCommand<XPCMember>(ATCommandId.ConversationMemberSetRoleModerator,
                                                         (c, cd) => c.SetRoleModeratorAsync(),
-                                                        (c, cd) => c.Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.ConversationAdd_SetModerator) && c.Flags.IsMember() == true && ATUri.IsUriValidAndNotEmpty(c.Uri, true, ATUri.UriKind.XMPP, ATUri.UriKind.User) && (c.Contact?.IsInternal ?? false),
+                                                        (c, cd) => c.Conversation.Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Func_SetConversationMemberRole) && c.Flags.IsMember() == true && ATUri.IsUriValidAndNotEmpty(c.Uri, true, ATUri.UriKind.XMPP, ATUri.UriKind.UserGuid) && (c.Contact?.IsInternal ?? false),
                                                         (c, cd) => c != null && !c.IsSelf && !ATUserCltServices.IsTemporaryUserXmpp(c.TryGetUri()) && c.Conversation != null && c.Conversation.IsConference && !c.Conversation.Flags.IsClosed() && c.Conversation.Flags.IsModerator(),
                                                         null,
                                                         (c, cd) => ResX.Ids_Cmd_ConversationMemberSetRoleModeratorObj,
@@ -2335,12 +2335,12 @@ namespace CALBEREL.XPhone.Model
                     a_toolbar.ForwardAddCommand<XPConversation>(ATCommandId.CallConference, a_context);
                     return;
                 }
-                else if (a_context.ConferenceRoom.IsConferenceCTI() && !Caps.HasFeature(ATCConversationCaps.FeatureFlags.ConversationSupportV11))
+                else if (a_context.ConferenceRoom.IsConferenceCTI() && !Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_AddMemberMediaByServer))
                 {
                     return;
                 }
 
-                a_toolbar.AddCommand(CmdAddContact, a_context, ATCommandMode.Extended)
+                a_toolbar.AddCommand(CmdAddContact, a_context, ATCommandMode.Default)
                          .AddContextObserver(XPConversation.MediaFlagsProperty, XPConversation.ConferenceRoomProperty, XPConversation.FlagsProperty, XPConversation.IsConferenceProperty);
 
             }
@@ -2352,10 +2352,10 @@ namespace CALBEREL.XPhone.Model
                     switch (cmd.CommandId)
                     {
                         case ATCommandId.ConversationJoin:
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Label);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
                             break;
-                        case ATCommandId.ConversationLeave:
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Extended);
+                        case ATCommandId.ConversationLeaveMeeting:
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
                             break;
                         case ATCommandId.DropDownConversationMember:
                             a_toolbar.AddDropDownCommand(cmd, XPCommandToolbarId.DropDownConversationMember, a_context);
@@ -2420,11 +2420,11 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.ConversationLeave:
+                case ATCommandId.ConversationLeaveMeeting:
 
                     if (a_context?.Conversation != null)
                     {
-                        var cmd = a_toolbar.ForwardAddCommand(a_commandId, a_context.Conversation).FirstOrDefault(c => c.CommandId == ATCommandId.ConversationLeave);
+                        var cmd = a_toolbar.ForwardAddCommand(a_commandId, a_context.Conversation).FirstOrDefault(c => c.CommandId == ATCommandId.ConversationLeaveMeeting);
                         if (cmd != null)
                         {
                             // Show forced leave (DPHONE-10396)
@@ -2434,7 +2434,7 @@ namespace CALBEREL.XPhone.Model
                             cmd.ChangeCommandText(a_context.Conversation.Flags.IsMeeting() ? ResX.Ids_Cmd_MeetingTerminateObj : ResX.Ids_Cmd_ChatTerminateObj);
                             cmd.ChangeToolTipText(a_context.Conversation.Flags.IsMeeting() ? ResX.Ids_Cmd_MeetingTerminateTTObj : ResX.Ids_Cmd_ChatTerminateTTObj);
 
-                            cmd.RaiseFeaturesChanged(ATCommand.Feature.AllExtended);
+                            cmd.RaiseFeaturesChanged(ATCommand.Feature.All);
                         }
                     }
 
@@ -2461,7 +2461,7 @@ namespace CALBEREL.XPhone.Model
                                 cmd.ChangeIconId(ATCommandId.ConversationMemberRemoveSelf);
 
                                 cmd.SetIsDropDownVisible(false);
-                                cmd.RaiseFeaturesChanged(ATCommand.Feature.AllExtended);
+                                cmd.RaiseFeaturesChanged(ATCommand.Feature.All);
                             }
                         }
                     }
@@ -2471,8 +2471,8 @@ namespace CALBEREL.XPhone.Model
 
         private void RaiseFeatureChatChanged()
         {
-            this.CmdNew.RaiseFeaturesChanged(ATCommand.Feature.AllExtended);
-            this.CmdNewFromContacts.RaiseFeaturesChanged(ATCommand.Feature.AllExtended);
+            this.CmdNew.RaiseFeaturesChanged(ATCommand.Feature.All);
+            this.CmdNewFromContacts.RaiseFeaturesChanged(ATCommand.Feature.All);
         }
         #endregion
 
@@ -2487,7 +2487,7 @@ namespace CALBEREL.XPhone.Model
         private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, true, true);
         private readonly ConcurrentDictionary<XPCMediaFlags, CancellationTokenSource> m_newMediaSignals = new ConcurrentDictionary<XPCMediaFlags, CancellationTokenSource>();
         private readonly ATAsyncLock m_mediaLock = new ATAsyncLock();
-        private readonly ATCConversationCaps m_conversationCapsDefault = new ATCConversationCaps(ATClientVersionInfo.DefaultValue);
+        private readonly ATCConversationCaps m_conversationCapsDefault = new ATCConversationCaps(ATClientVersionInfo.Version_Current);
         #endregion
 
         #region IExtensibleObject

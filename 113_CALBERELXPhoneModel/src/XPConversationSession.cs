@@ -188,7 +188,7 @@ namespace CALBEREL.XPhone.Model
 					IMChatMemberBase requester = Session.Members.FirstOrDefault((IMChatMemberBase m) => m.User == request.From);
 					if (requester != null)
 					{
-						await requester.SendMessageToAsync(Conversation.GetSessionData(XPCMediaType.Unknown), IMMessageFlags.Silent).ContinueWithThreadPool();
+						await requester.SendMessageToAsync(Conversation.GetSessionData(XPCMediaType.Unknown), IMMessageFlags.SystemMessage).ContinueWithThreadPool();
 					}
 				}
 				catch (Exception a_exception)
@@ -382,7 +382,7 @@ namespace CALBEREL.XPhone.Model
 						await requestMember.SendMessageToAsync(new ATCConversationSessionStatusRequest(Conversation.Manager.Root.Key)
 						{
 							From = session.Self.User
-						}, IMMessageFlags.Silent).ContinueWithThreadPool();
+						}, IMMessageFlags.SystemMessage).ContinueWithThreadPool();
 						ATPropertyAwaiter<IMChatSession> waitResponse = ATPropertyAwaiter<IMChatSession>.Create((IMChatSession m) => m.MostRecentMemberMessage.MessageId >= id, IMChatSession.MostRecentMemberMessageProperty).AddSource(session);
 						// The wait is bounded at WaitStatusResponse (3 s). The awaiter is then
 						// cancelled so it stops watching the session property.
@@ -416,7 +416,7 @@ namespace CALBEREL.XPhone.Model
 						OnNewMessage(m);
 					});
 				}
-				SafeDispose(monitor);
+				ATCSServices.SafeDispose(monitor);
 			}
 			base.EnableMessages();
 		}
@@ -452,7 +452,7 @@ namespace CALBEREL.XPhone.Model
 			}
 			// If there is no active partner, we ask ourselves only while our side is active and
 			// the session is still in its initial state.
-			if (a_session.LocalState == IMChatState.Active && a_session.SessionState == IMChatState.Initial)
+			if (a_session.LocalState == IMChatState.Active && a_session.SessionState == IMChatState.Starting)
 			{
 				return a_session.Self;
 			}
@@ -468,7 +468,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				return;
 			}
-			Forget(a_session.DisableAsync());
+			ATCSServices.Forget(a_session.DisableAsync());
 			try
 			{
 				if (a_session.IsClosed)

@@ -118,7 +118,7 @@ namespace CALBEREL.XPhone.Model
 						await member.SendMessageToAsync(new ATCConversationSessionStatusRequest(Root.Key)
 						{
 							From = a_session.Self.User,
-						}, IMMessageFlags.DontSave).ContinueWithThreadPool(false);
+						}, IMMessageFlags.DisableNewSessions).ContinueWithThreadPool(false);
 					}
 				}
 
@@ -452,7 +452,7 @@ namespace CALBEREL.XPhone.Model
 		{
 			if (a_session == null)
 				throw new ArgumentNullException("a_session");
-			if (a_session.Channel != IMChannels.Conference)
+			if (a_session.Channel != IMChannels.Conversation)
 				throw new ArgumentException("a_session");
 
 			// One monitor serves only one session; a second Attach is rejected.

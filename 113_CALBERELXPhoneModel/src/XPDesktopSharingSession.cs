@@ -8,6 +8,7 @@ using System.ServiceModel;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Model.Extensions;
 
 namespace CALBEREL.XPhone.Model
@@ -766,11 +767,11 @@ namespace CALBEREL.XPhone.Model
                 // command is disabled, nothing is executed.
                 if (IsSharerOpened ?? false)
                 {
-                    cmd = Component.Root.Main.CommandManager.CreateCommand( XPCmdId.ChatMediaToggleDs, Conversation, XPCommandToolbarId.ConversationMedia);
+                    cmd = Component.Root.Main.CommandManager.CreateCommand( ATCommandId.WdsSharerStopPresentation, Conversation, XPCommandToolbarId.ConversationMedia);
                 }
                 else if (IsViewerOpened)
                 {
-                    cmd = Component.Root.Main.CommandManager.CreateCommand( XPCmdId.WdsViewerToggle, Conversation, XPCommandToolbarId.WdsViewer);
+                    cmd = Component.Root.Main.CommandManager.CreateCommand( ATCommandId.WdsViewerClose, Conversation, XPCommandToolbarId.WdsViewer);
                 }
 
                 if (cmd != null && cmd.IsEnabled)
@@ -787,7 +788,7 @@ namespace CALBEREL.XPhone.Model
                             XPLog.DesktopSharing.ERROR(e);
                         }
 
-                    }, CancellationToken.None, TaskCreationOptions.None, Component.Root.UIScheduler).ContinueWithThreadPool(continueFromCurrent: false);
+                    }, CancellationToken.None, TaskCreationOptions.None, Component.Root.UIScheduler).ContinueWithThreadPool(false);
                 }
             }
             catch (Exception e)
@@ -836,7 +837,7 @@ namespace CALBEREL.XPhone.Model
                 // are swallowed, so callers never see a failure.
                 CallHandlerSessionClosed();
                 XPLog.DesktopSharing.TRACE(() => "XPDesktopSharingSession.CloseAsync: call base.CloseAsync()");
-                await base.CloseAsync(a_localClose).ContinueWithThreadPool(continueFromCurrent:false);
+                await base.CloseAsync(a_localClose).ContinueWithThreadPool(false);
             }
             catch { }
         }

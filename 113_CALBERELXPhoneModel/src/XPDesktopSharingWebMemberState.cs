@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using System.ServiceModel;
 using CALBEREL.Atlas;
 
 namespace CALBEREL.XPhone.Model

@@ -65,9 +65,9 @@ namespace CALBEREL.XPhone.Model
             
             // DisplayNumber
             enumCallNumbers callNrType = Type == XPDeviceType.FMC ?
-                (IsSoftphone ? enumCallNumbers.Normalized :
-                               enumCallNumbers.External) :
-                enumCallNumbers.Normalized;
+                (IsSoftphone ? enumCallNumbers.CN_UNKNOWN :
+                               enumCallNumbers.CN_PARTNER) :
+                enumCallNumbers.CN_UNKNOWN;
             // SetDisplayNumber fills an empty display name from the number, so the configured name
             // must already be in place.
             AutoSet(a_configData.GetString("DisplayName", string.Empty), DisplayNameProperty); // must set before display number, since SetDisplayNumber will overwrite the display name
@@ -75,7 +75,7 @@ namespace CALBEREL.XPhone.Model
                                     a_configData.GetString("DisplayNumber", string.Empty),
                                     callNrType,
                                     a_configData.Get<XPCallNumberType>("DisplayNumberType", XPCallNumberType.Additional1),
-                                    displayFormat: XPCallNumberDisplayFormat.Device)
+                                    XPCallNumberDisplayFormat.Device)
             {
                 NumberFormat = a_root?.GetComponent<XPComponentTelephony>()?.NumberFormat,
             };
@@ -96,7 +96,7 @@ namespace CALBEREL.XPhone.Model
                                     a_configData.GetString("LineAddress", string.Empty),
                                     callNrType,
                                     a_configData.Get<XPCallNumberType>("LineAddressType", XPCallNumberType.Any),
-                                    displayFormat: XPCallNumberDisplayFormat.Device)
+                                    XPCallNumberDisplayFormat.Device)
             {
                 NumberFormat = a_root?.GetComponent<XPComponentTelephony>()?.NumberFormat,
             };
@@ -122,7 +122,7 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// Describe whole device object. This property used to trigger bindings for DescriptionChanged event
         /// </summary>
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public object Description => this;
 
         public int ID { get; private set; }
@@ -136,7 +136,7 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// TRUE, if the device is selected and used for new calls
         /// </summary>
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public bool IsUsed
         {
             get => AutoGet(false);
@@ -158,9 +158,9 @@ namespace CALBEREL.XPhone.Model
 
         public bool IsVisible { get; private set; }
 
-        public bool CanSetSymbol => IsVisible && !IsSoftphoneDevice();
+        public bool CanSetSymbol => IsVisible && !this.IsSoftphoneDevice();
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public ATTDeviceSymbol Symbol
         {
             get => AutoGet(default(ATTDeviceSymbol));
@@ -180,9 +180,9 @@ namespace CALBEREL.XPhone.Model
 
         public XPDeviceType Type { get; private set; }
 
-        public bool CanSetDisplayName => IsVisible && !IsSoftphoneDevice();
+        public bool CanSetDisplayName => IsVisible && !this.IsSoftphoneDevice();
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public string DisplayName
         {
             get => AutoGet(string.Empty);
@@ -204,7 +204,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public XPCallNumber DisplayNumber
         {
             get => AutoGet((XPCallNumber)XPCallNumber.Empty);
@@ -231,7 +231,7 @@ namespace CALBEREL.XPhone.Model
 
         public bool CanSetDisplayNumber { get; private set; }
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public XPCallNumber LineAddress
         {
             get => AutoGet((XPCallNumber)XPCallNumber.Empty);
@@ -249,7 +249,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public bool FollowMe
         {
             get => AutoGet(false);
@@ -287,7 +287,7 @@ namespace CALBEREL.XPhone.Model
                 // Primary means the first child of a CTI line, or an FMC line flagged as the
                 // physical device.
                 this.IsPrimaryDevice = a_line.IsCTILine() && a_line.VirtualLine.ChildIndex == 0 ||
-                                       a_line.IsFmcLine() && (a_line.VirtualLine.Flags & ATTVirtualLineFlags.PhysicalDevice) != 0;
+                                       a_line.IsFmcLine() && (a_line.VirtualLine.Flags & enumVirtualLineFlags.VLFLAGS_MAINLINE) != 0;
             }
 
             // The service status is recomputed from the new line. A null line always counts as out
@@ -316,7 +316,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        [ATSupportPropertyChanged(onlyRaiseWithDefault: true)]
+        [ATSupportPropertyChanged(true)]
         public bool IsInService
         {
             get => AutoGet(false);
@@ -439,7 +439,7 @@ namespace CALBEREL.XPhone.Model
             {
                 return;
             }
-            RaisePropertyChanged(DescriptionProperty);
+            RaisePropertyChanged<string>(DescriptionProperty);
         }
 
         /// <summary>
@@ -617,7 +617,7 @@ namespace CALBEREL.XPhone.Model
             }
             else
             {
-                this.SetLineAddress(new XPCallNumber(a_line.AddressNumber, a_fmcType.IsSoftphoneType() ? XPCallNumberType.IntVoice : XPCallNumberType.Host, XPCallNumberDisplayFormat.Device) { NumberFormat = a_telephony.NumberFormat });
+                this.SetLineAddress(new XPCallNumber(a_line.AddressNumber, a_fmcType.IsSoftphoneType() ? XPCallNumberType.UserMainLine : XPCallNumberType.UserMainLine, XPCallNumberDisplayFormat.Device) { NumberFormat = a_telephony.NumberFormat });
             }
 
             // A softphone's display number is its own line address, so the server value always
@@ -631,7 +631,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // FMC display numbers are always External. ReadOnlyCallNumber from the server
                 // decides whether the user may edit the number.
-                this.SetDisplayNumber(new XPCallNumber(a_fmcData.CallNumber, enumCallNumbers.External, a_fmcType.NumberType(), XPCallNumberDisplayFormat.Device, null, a_line?.AddressNumber) { NumberFormat = a_telephony.NumberFormat }, !a_fmcData.ReadOnlyCallNumber); // UMC DN always External
+                this.SetDisplayNumber(new XPCallNumber(a_fmcData.CallNumber, enumCallNumbers.CN_PARTNER, a_fmcType.NumberType(), XPCallNumberDisplayFormat.Device, null, a_line?.AddressNumber) { NumberFormat = a_telephony.NumberFormat }, !a_fmcData.ReadOnlyCallNumber); // UMC DN always External
             }
 
             this.IsVisible = true;
@@ -778,8 +778,8 @@ namespace CALBEREL.XPhone.Model
                         // Same type rule as in the config constructor: an FMC non-softphone gets
                         // External, and softphones and all other device types get Normalized.
                         enumCallNumbers type = Type == XPDeviceType.FMC ?
-                                                        (IsSoftphone ? enumCallNumbers.Normalized : enumCallNumbers.External) :
-                                                        enumCallNumbers.Normalized;
+                                                        (IsSoftphone ? enumCallNumbers.CN_UNKNOWN : enumCallNumbers.CN_PARTNER) :
+                                                        enumCallNumbers.CN_UNKNOWN;
 
                         // replacing the service information of the call string here since our new call type may not correspond
                         // to the call type the call manager used to create the call numer, especially when calling a_number.CallNumber.RemoveServices()

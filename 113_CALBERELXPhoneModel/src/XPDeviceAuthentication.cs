@@ -36,11 +36,11 @@ namespace CALBEREL.XPhone.Model
       return $"XPDeviceAuthentication(IsNoticed={IsNoticed}, {Authentication})";
     }
 
-    internal static XPDeviceAuthentication CreateSimulation(XPComponentTelephony a_component, ATTAuthenticationStatus a_status = ATTAuthenticationStatus.NeedsChange, int a_authenticationsFailedCount = 0)
+    internal static XPDeviceAuthentication CreateSimulation(XPComponentTelephony a_component, ATTAuthenticationStatus a_status = ATTAuthenticationStatus.Unauthenticated, int a_authenticationsFailedCount = 0)
     {
       // The simulated account uses the AlcatelCloud provider info with an empty second argument,
       // and defaults to NeedsChange so the login problem shows.
-      var i = new XPDeviceAuthentication(a_component, new ATTAuthentication("simulate@pbx-provider.example", string.Empty, ATTPBXType.AlcatelCloud.ToAuthenticationProviderInfo(), a_status, null, a_authenticationsFailedCount)
+      var i = new XPDeviceAuthentication(a_component, new ATTAuthentication("simulate@pbx-provider.example", string.Empty, ATTPBXType.AlcatelOXE.ToAuthenticationProviderInfo(), a_status, null, a_authenticationsFailedCount)
       {
         AccountDisplayName = "simulate",
         ProviderDisplayName = "Simulated Provider PBX",
@@ -55,7 +55,7 @@ namespace CALBEREL.XPhone.Model
     {
       // Builds a fresh simulated authentication and merges it into the current one, keeping any
       // value not passed in; a null status keeps the current status.
-      ATTAuthentication.AddOrUpdate(CreateSimulation(Component, a_status ?? Authentication.Status, a_authenticationsFailedCount ?? Authentication.AuthenticationsFailedCount).Authentication, Authentication);
+      ATTAuthentication.AddOrUpdate(CreateSimulation(Component, a_status ?? Authentication.Status, a_authenticationsFailedCount ?? Authentication.AuthenticationsFailedCount).Authentication, new[] { Authentication });
     }
 
     #region Model Properties
@@ -106,12 +106,12 @@ namespace CALBEREL.XPhone.Model
         // throws the timeout error, and anything else adds one to the failure count.
         await Task.Delay(5000).ContinueWithThreadPool();
         if (a_password == "123")
-          UpdateSimulation(ATTAuthenticationStatus.Ok);
+          UpdateSimulation(ATTAuthenticationStatus.Authenticated);
         else if (a_password == "timeout")
           throw new XPException(ResX.Ids_Ex_DeviceAuthenticationTimeout, XPException.UXFeatureFlags.IsWarning | XPException.UXFeatureFlags.IsSystemFail | XPException.UXFeatureFlags.ProvidesActionOrHint);
         else
-          UpdateSimulation(ATTAuthenticationStatus.NeedsChange, Authentication.AuthenticationsFailedCount + 1);
-        return Authentication.Status == ATTAuthenticationStatus.Ok;
+          UpdateSimulation(ATTAuthenticationStatus.Unauthenticated, Authentication.AuthenticationsFailedCount + 1);
+        return Authentication.Status == ATTAuthenticationStatus.Authenticated;
       }
 
       try
@@ -123,19 +123,19 @@ namespace CALBEREL.XPhone.Model
         XPLog.Telephony.TRACE(() => $"Authenticate of {this} finished: {ret}");
         switch (ret)
         {
-          case ATTChangeAuthenticationResult.Ok:
+          case ATTChangeAuthenticationResult.Changed:
             TakeNotice();
             break;
           case ATTChangeAuthenticationResult.Timeout:
             throw new XPException(ResX.Ids_Ex_DeviceAuthenticationTimeout, XPException.UXFeatureFlags.IsWarning | XPException.UXFeatureFlags.IsSystemFail | XPException.UXFeatureFlags.ProvidesActionOrHint);
-          case ATTChangeAuthenticationResult.NoPassword:
+          case ATTChangeAuthenticationResult.Skipped:
           default:
             break;
         }
         // The result code alone does not decide success; the status on the authentication is read
         // after the call, so NoPassword and unknown results return whatever status the service
         // left.
-        return Authentication.Status == ATTAuthenticationStatus.Ok;
+        return Authentication.Status == ATTAuthenticationStatus.Authenticated;
       }
       catch (Exception ex)
       {

@@ -1,7 +1,5 @@
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Config;
-using CALBEREL.Atlas.Telephony.Devices;
-using CALBEREL.Atlas.Telephony.Registration;
 using CALBEREL.XPhone.Model.Extensions;
 using System;
 using System.Collections.Generic;

@@ -66,7 +66,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged(true)]
 		public XPContact Contact
 		{
-			get { return AutoGet<XPContact>(null); }
+			get { return AutoGet<XPContact>(default(XPContact)); }
 			internal set { AutoSet(value); }
 		}
 
@@ -76,7 +76,7 @@ namespace CALBEREL.XPhone.Model
 		[ATSupportPropertyChanged(true)]
 		public string CompanyName
 		{
-			get { return AutoGet<string>(null); }
+			get { return AutoGet<string>(default(string)); }
 			private set { AutoSet(value); }
 		}
 
@@ -92,9 +92,9 @@ namespace CALBEREL.XPhone.Model
 
 		public string SenderDN { get; }
 
-		public static readonly ATPropertyInfo StateProperty      = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.State, isWriteable: true);
-		public static readonly ATPropertyInfo ContactProperty    = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.Contact, isWriteable: true);
-		public static readonly ATPropertyInfo CompanyNameProperty = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.CompanyName, isWriteable: true);
+		public static readonly ATPropertyInfo StateProperty      = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.State, true);
+		public static readonly ATPropertyInfo ContactProperty    = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.Contact, true);
+		public static readonly ATPropertyInfo CompanyNameProperty = ATPropertyInfo.Create<XPFederationContactRequest>(c => c.CompanyName, true);
 
 		#endregion
 
@@ -128,7 +128,7 @@ namespace CALBEREL.XPhone.Model
 			try
 			{
 				// An empty display name falls back to the contact's current display name.
-				return m_component.UpdateContactRequestAsync(ContactRequestId, FederationContactRequestState.DoStore,
+				return m_component.UpdateContactRequestAsync(ContactRequestId, FederationContactRequestState.Processed,
 					string.IsNullOrEmpty(a_displayName) ? Contact?.DisplayName : a_displayName, a_senderDN);
 			}
 			catch (Exception ex)
@@ -164,8 +164,8 @@ namespace CALBEREL.XPhone.Model
 					uri,
 					null,
 					XPContactExtensions.Disabled,
-					callingTag:  "XPFederationContactSearch",
-					callingObjectTag: "GetAlternativeContactAsync");
+					a_reason: "XPFederationContactSearch",
+					a_memberName: "GetAlternativeContactAsync");
 			}
 			catch (Exception ex)
 			{

@@ -54,7 +54,7 @@ namespace CALBEREL.XPhone.Model
 
 		public ATReadOnlyObservableCollection<XPFederationGroup> IsInLoadingGroups { get; private set; }
 
-		public static readonly ATPropertyInfo RequestsProperty     = ATPropertyInfo.Create<XPFederationContactRequestsList>(cc => cc.Requests, isWriteable: false);
+		public static readonly ATPropertyInfo RequestsProperty     = ATPropertyInfo.Create<XPFederationContactRequestsList>(cc => cc.Requests, false);
 
 		private readonly ATObservableCollection<Tuple<XPFederationGroup, XPFederationContactRequest>> m_requests;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Model;
-using ResX = CALBEREL.XPhone.Model.Properties.Resources;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -23,13 +22,13 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         private static readonly Dictionary<Type, ATCommandId[]> m_allCommandIds = new Dictionary<Type, ATCommandId[]>
         {
-            { typeof(XPFederationContactRequest), new ATCommandId[1] { ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_SINGLE } },
-            { typeof(List<XPFederationContactRequest>), new ATCommandId[1] { ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_MULTI } }
+            { typeof(XPFederationContactRequest), new ATCommandId[1] { ATCommandId.FederationContactRequestDelete } },
+            { typeof(List<XPFederationContactRequest>), new ATCommandId[1] { ATCommandId.FederationContactRequestDeleteMulti } }
         };
 
         internal XPFederationContactRequestsCommandProvider(XPComponentFederation a_parent)
         {
-            m_cmdDeleteContactRequest = new ATCommand<XPFederationContactRequest>(ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_SINGLE, delegate (XPFederationContactRequest a_request, IATCommandData a_data)
+            m_cmdDeleteContactRequest = new ATCommand<XPFederationContactRequest>(ATCommandId.FederationContactRequestDelete, delegate (XPFederationContactRequest a_request, IATCommandData a_data)
             {
                 // A null request is rejected with an exception instead of completing as a no-op.
                 if (a_request == null)
@@ -37,13 +36,13 @@ namespace CALBEREL.XPhone.Model
                     throw new ArgumentNullException("a_request");
                 }
 
-                a_request.ChangeState(CALBEREL.Atlas.Federation.FederationContactRequestState.Withdrawn);
+                a_request.ChangeState(CALBEREL.Atlas.Federation.FederationContactRequestState.Deleted);
                 // The result is always true; the command does not wait for or report the outcome
                 // of the state change.
                 return Task.FromResult(true);
-            }, (XPFederationContactRequest a_request, IATCommandData a_data) => a_parent?.Root?.GetComponent<XPComponentServer>()?.ConnectionState == ATConnectionState.Connected, (XPFederationContactRequest a_request, IATCommandData a_data) => true, null, (XPFederationContactRequest a_request, IATCommandData a_data) => (string)ResX.Ids_FContactRequest_DeleteObj, (XPFederationContactRequest a_request, IATCommandData a_data) => (string)ResX.Ids_FContactRequest_DeleteObj);
+            }, (XPFederationContactRequest a_request, IATCommandData a_data) => a_parent?.Root?.GetComponent<XPComponentServer>()?.ConnectionState == ATConnectionState.Connected, (XPFederationContactRequest a_request, IATCommandData a_data) => true, null, (XPFederationContactRequest a_request, IATCommandData a_data) => ResX.Ids_FContactRequest_DeleteObj, (XPFederationContactRequest a_request, IATCommandData a_data) => ResX.Ids_FContactRequest_DeleteObj);
 
-            m_cmdDeleteContactRequestMulti = new ATCommand<List<XPFederationContactRequest>>(ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_MULTI, delegate (List<XPFederationContactRequest> a_request, IATCommandData a_data)
+            m_cmdDeleteContactRequestMulti = new ATCommand<List<XPFederationContactRequest>>(ATCommandId.FederationContactRequestDeleteMulti, delegate (List<XPFederationContactRequest> a_request, IATCommandData a_data)
             {
                 if (a_request == null)
                 {
@@ -54,10 +53,10 @@ namespace CALBEREL.XPhone.Model
                 // remaining requests are still withdrawn.
                 a_request.ForEach(delegate (XPFederationContactRequest a)
                 {
-                    a?.ChangeState(CALBEREL.Atlas.Federation.FederationContactRequestState.Withdrawn);
+                    a?.ChangeState(CALBEREL.Atlas.Federation.FederationContactRequestState.Deleted);
                 });
                 return Task.FromResult(true);
-            }, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => a_parent?.Root?.GetComponent<XPComponentServer>()?.ConnectionState == ATConnectionState.Connected, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => true, null, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => (string)ResX.Ids_FContactRequests_DeleteObj, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => (string)ResX.Ids_FContactRequests_DeleteObj);
+            }, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => a_parent?.Root?.GetComponent<XPComponentServer>()?.ConnectionState == ATConnectionState.Connected, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => true, null, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => ResX.Ids_FContactRequests_DeleteObj, (List<XPFederationContactRequest> a_request, IATCommandData a_data) => ResX.Ids_FContactRequests_DeleteObj);
         }
 
         public IReadOnlyList<ATCommandId> GetSupportedCommands(Type a_contextType)
@@ -76,9 +75,9 @@ namespace CALBEREL.XPhone.Model
         {
             // Only the multi-removal id is handled for a list context; any other id adds nothing
             // to the toolbar.
-            if (a_commandId == ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_MULTI)
+            if (a_commandId == ATCommandId.FederationContactRequestDeleteMulti)
             {
-                a_toolbar.AddCommand(m_cmdDeleteContactRequestMulti, a_context, ATCommandMode.Button, null, ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_MULTI, isRepeatable: false);
+                a_toolbar.AddCommand(m_cmdDeleteContactRequestMulti, a_context, ATCommandMode.Default, null, ATCommandId.FederationContactRequestDeleteMulti, false);
             }
         }
 
@@ -86,9 +85,9 @@ namespace CALBEREL.XPhone.Model
         {
             // Only the single-removal id is handled for a single request; any other id adds
             // nothing.
-            if (a_commandId == ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_SINGLE)
+            if (a_commandId == ATCommandId.FederationContactRequestDelete)
             {
-                a_toolbar.AddCommand(m_cmdDeleteContactRequest, a_context, ATCommandMode.Button, null, ATCommandId.FEDERATION_REQUESTS_USER_REMOVE_SINGLE, isRepeatable: false);
+                a_toolbar.AddCommand(m_cmdDeleteContactRequest, a_context, ATCommandMode.Default, null, ATCommandId.FederationContactRequestDelete, false);
             }
         }
     }

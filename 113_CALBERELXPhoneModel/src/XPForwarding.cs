@@ -30,7 +30,7 @@ namespace CALBEREL.XPhone.Model
     private XPForwarding(bool a_seperatorRecentForwarding)
     {
       this.IsSeperatorRecentForwarding = a_seperatorRecentForwarding;
-      this.ForwardMode = ATTSimpleForwardMode.Default;
+      this.ForwardMode = ATTSimpleForwardMode.Unknown;
       this.EnableSetActive = false;
       this.CanSetForwardNumber = false;
       return;
@@ -129,18 +129,18 @@ namespace CALBEREL.XPhone.Model
               disableCTIForwarding = 1;
           // The client switch is set before the CTI line is touched, so follow-me state changes
           // even if clearing the CTI forwarding then fails.
-          if (m_client != null) m_client.SetFmcDevice(null, this.ForwardMode == ATTSimpleForwardMode.Immediate, false, null);
+          if (m_client != null) m_client.SetFmcDevice(null, this.ForwardMode == ATTSimpleForwardMode.Unconditional, false, null);
           // The CTI forwarding is cleared only on a line in service; otherwise
           // disableCTIForwarding stays at 1 and the log shows that nothing was sent.
           if (disableCTIForwarding == 1 && this.FollowMeCTIDevice?.Line?.IsInService == true) {
             disableCTIForwarding = 2;
-            await ((IATTLine)FollowMeCTIDevice.Line).SetFeatureForwardAsync(enumFeatures.AFTER_ALL, ATTForwardDataList.Create(ATTSimpleForwardMode.Off, ATTCallNumber.Empty)).ContinueWithThreadPool(false);
+            await ((IATTLine)FollowMeCTIDevice.Line).SetFeatureForwardAsync(enumFeatures.FEATURE_FORWARD, ATTForwardDataList.Create(ATTSimpleForwardMode.Off, ATTCallNumber.Empty)).ContinueWithThreadPool(false);
           }
           XPLog.Telephony.INFO(() => $"{this}, success, disableCTIForwarding={disableCTIForwarding}");
           return;
         }
 
-        await ((IATTLine)this.Device.Line).SetFeatureForwardAsync(enumFeatures.AFTER_ALL, ATTForwardDataList.Create(this.ForwardMode, this.ForwardNumber.CallNumber)).ContinueWithThreadPool(false);
+        await ((IATTLine)this.Device.Line).SetFeatureForwardAsync(enumFeatures.FEATURE_FORWARD, ATTForwardDataList.Create(this.ForwardMode, this.ForwardNumber.CallNumber)).ContinueWithThreadPool(false);
         XPLog.Telephony.INFO(@"{0}, success", new[] { this });
       } catch (Exception exc) {
         XPLog.Telephony.ERROR(@"{0}: {1}", new object[] { this, exc });
@@ -209,14 +209,14 @@ namespace CALBEREL.XPhone.Model
       if (a_telephony == null) throw new ArgumentNullException(nameof(a_telephony));
       if (!a_device.EnableCTIForwarding()) return null;
       var result = new XPForwarding(a_device, null);
-      result.ForwardMode = ATTSimpleForwardMode.Default;
+      result.ForwardMode = ATTSimpleForwardMode.Unknown;
       result.ForwardNumber = XPCallNumber.Empty;
 
       XPLog.Telephony.TRACE(@"{0}: override={1}", new object[] { a_device, a_overrideMode });
       if (a_device.Line != null && a_device.Line.IsInService) {
         var lineExt = (IATTLine)a_device.Line;
         if (!lineExt.CanSetFeatureForward) result.EnableSetActive = false;
-        fwdList = ((IATTLine)a_device.Line).GetFeatureForward(enumFeatures.AFTER_ALL);
+        fwdList = ((IATTLine)a_device.Line).GetFeatureForward(enumFeatures.FEATURE_FORWARD);
         if (fwdList != null) {
           fwd = fwdList.FindSimpleMode();
           XPLog.Telephony.TRACE(() => {
@@ -262,12 +262,12 @@ namespace CALBEREL.XPhone.Model
       var lineExt = (IATTLine)a_device.Line;
       if (!lineExt.CanSetFeatureForward) return null;
       var caps = lineExt.GetSimpleForwardCaps();
-      if (caps == ATTSimpleForwardMode.Default) return null;
+      if (caps == ATTSimpleForwardMode.Unknown) return null;
       var result = new List<XPForwarding>();
       // One entry per supported flag in caps, in enum order; Default is skipped because caps equal
       // to Default mean no supported mode.
       foreach (ATTSimpleForwardMode mode in Enum.GetValues(typeof(ATTSimpleForwardMode))) {
-        if (mode == ATTSimpleForwardMode.Default) continue;
+        if (mode == ATTSimpleForwardMode.Unknown) continue;
         if (mode == ATTSimpleForwardMode.Off && !a_includeOff) continue;
         if (caps.HasFlag(mode)) {
           var forwarding = new XPForwarding(a_device) {
@@ -324,9 +324,9 @@ namespace CALBEREL.XPhone.Model
       if (a_telephony == null) throw new ArgumentNullException(nameof(a_telephony));
       if (a_data == null) return null;
 
-      var forwardMode = a_data.Get(@"ForwardMode", ATTSimpleForwardMode.Default);
+      var forwardMode = a_data.Get(@"ForwardMode", ATTSimpleForwardMode.Unknown);
       // Default and Off carry no target, so they are not kept as recent entries.
-      if (forwardMode == ATTSimpleForwardMode.Default || forwardMode == ATTSimpleForwardMode.Off) return null;
+      if (forwardMode == ATTSimpleForwardMode.Unknown || forwardMode == ATTSimpleForwardMode.Off) return null;
       var forwarding = CreateCTIForwarding(a_telephony, a_device, forwardMode);
       if (forwarding == null) return null;
       // A saved entry belongs to the device whose ID it stored; missing IDs read as 0 and are
@@ -354,7 +354,7 @@ namespace CALBEREL.XPhone.Model
       if (a_client == null) throw new ArgumentNullException(nameof(a_client));
       m_observer = ATPropertyObserver.CreateWeak();
       m_client = a_client;
-      this.ForwardMode = a_isFollowMeOn ? ATTSimpleForwardMode.Immediate : ATTSimpleForwardMode.Off;
+      this.ForwardMode = a_isFollowMeOn ? ATTSimpleForwardMode.Unconditional : ATTSimpleForwardMode.Off;
       // The On entry is active only while the client reports an FMC device whose flag is true; the
       // Off entry takes a forced value from SetFollowMeOff when one is set, and otherwise is
       // active whenever the On entry is not.

@@ -45,8 +45,8 @@ namespace CALBEREL.XPhone.Model {
             }
 
             TimeStamp = a_configData.GetDateTime(TimeStampConfigKey, DateTime.UtcNow);
-            DistinguishedName = a_configData.Get<ATUri>(DistinguishedNameConfigKey);
-            AdapterDN = a_configData.GetString(AdapterDNConfigKey);
+            DistinguishedName = a_configData.Get<ATUri>(DistinguishedNameConfigKey, null);
+            AdapterDN = a_configData.GetString(AdapterDNConfigKey, null);
         }
 
         internal CCCustomData GetConfigData() {

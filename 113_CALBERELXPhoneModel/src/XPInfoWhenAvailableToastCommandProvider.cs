@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Feature.Model;
-using CALBEREL.Atlas.History;
-using CALBEREL.Atlas.History.Utils;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Shell.Presentation;
-using CALBEREL.XPhone.Model.Common;
 
 namespace CALBEREL.XPhone.Model {
 
@@ -19,10 +14,10 @@ namespace CALBEREL.XPhone.Model {
         private static readonly Dictionary<Type, List<ATCommandId>> ProviderCommands = new Dictionary<Type, List<ATCommandId>> {
             { typeof(XPInfoWhenAvailableToast), new List<ATCommandId>{ 
                 ATCommandId.DialPhoneNumber, 
-                ATCommandId.Chat, 
-                ATCommandId.Mail, 
-                ATCommandId.XPhoneDropDown,
-                ATCommandId.XPhoneDummy } }
+                ATCommandId.ChatOpen, 
+                ATCommandId.Email, 
+                ATCommandId.DropDownInfoWhenAvailableToast,
+                ATCommandId.DummyInfoWhenAvailableToast } }
         };
 
         private readonly ATCommand<XPInfoWhenAvailableToast> m_cmdDropDownInfoWhenAvailableToast;
@@ -39,7 +34,7 @@ namespace CALBEREL.XPhone.Model {
 
             // The drop-down is always enabled and shows the info-when-available text.
             m_cmdDropDownInfoWhenAvailableToast = new ATCommand<XPInfoWhenAvailableToast>(
-                    ATCommandId.XPhoneDropDown,
+                    ATCommandId.DropDownInfoWhenAvailableToast,
                     null,
                     (a_group, a_data) => true,
                     (a_group, a_data) => true,
@@ -50,7 +45,7 @@ namespace CALBEREL.XPhone.Model {
 
             // The placeholder has empty text and a CanExecute of false.
             m_cmdDummyInfoWhenAvailableToast = new ATCommand<XPInfoWhenAvailableToast>(
-                    ATCommandId.XPhoneDummy,
+                    ATCommandId.DummyInfoWhenAvailableToast,
                     null,
                     (a_group, a_data) => false,
                     (a_group, a_data) => true,
@@ -87,17 +82,17 @@ namespace CALBEREL.XPhone.Model {
                         }
                     }
                     break;
-                case ATCommandId.Chat:
-                case ATCommandId.Mail:
+                case ATCommandId.ChatOpen:
+                case ATCommandId.Email:
                     if(context.Contact == null) {
                         XPLog.Contacts.WARNING(() => $"Cannot add command {commandId}. Contact is null.");
                     }
                     toolbar.ForwardAddCommand(commandId, context.Contact);
                     break;
-                case ATCommandId.XPhoneDropDown:
+                case ATCommandId.DropDownInfoWhenAvailableToast:
                     toolbar.AddDropDownCommand(m_cmdDropDownInfoWhenAvailableToast, XPCommandToolbarId.DropDownInfoWhenAvailableToast, context);
                     break;
-                case ATCommandId.XPhoneDummy:
+                case ATCommandId.DummyInfoWhenAvailableToast:
                     toolbar.AddCommand(m_cmdDummyInfoWhenAvailableToast, context);
                     break;
             }

@@ -57,7 +57,7 @@ namespace CALBEREL.XPhone.Model
 			// returns null.
 			if(!TryGetValue(a_contactGuid, out i_journalEntry) && a_contactGuid != System.Guid.Empty)
 			{
-				XPLog.Journal.TRACE("No journal contact found for: {0}!", a_contactGuid);
+				XPLog.Journal.TRACE("No journal contact found for: {0}!", new object[] { a_contactGuid });
 			}
 			return i_journalEntry;
 		}

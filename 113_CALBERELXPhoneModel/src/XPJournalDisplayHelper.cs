@@ -39,7 +39,7 @@ namespace CALBEREL.XPhone.Model
           case ATComType.Fax:
             // Within the fax type, only SMS_RX_CONFIRMATION uses the fax layout, which puts the
             // company first; every other fax state uses the default layout.
-            if (a_journalEntry.BaseEntry.ComState == ATComStateEnum.SMS_RX_CONFIRMATION)
+            if (a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Success)
             {
               GetPartnerDisplayNameFax(a_journalEntry, out a_part1, out a_part2);
             }
@@ -48,7 +48,7 @@ namespace CALBEREL.XPhone.Model
               GetPartnerDisplayNameDefault(a_journalEntry, out a_part1, out a_part2);
             }
             break;
-          case ATComType.IM:
+          case ATComType.Chat:
             if (a_journalEntry.BaseEntry.ComState.IsGroupChat())
             {
               GetPartnerDisplayNameGroupChat(a_journalEntry, out a_part1, out a_part2);
@@ -97,7 +97,7 @@ namespace CALBEREL.XPhone.Model
       {
         case ATComType.Phone:
           return GetAdditionalCallStateDescriptionPhone(a_journalEntry);
-        case ATComType.Voice:
+        case ATComType.VoiceMail:
           // A voicemail with a displayable duration needs no extra text; only an empty duration
           // string gets the "no message" caption.
           if (!string.IsNullOrEmpty(XPDurationToDisplayStringConverter
@@ -107,7 +107,7 @@ namespace CALBEREL.XPhone.Model
           }
 
           return ResX.Ids_Journal_NoMessageForVoiceMail;
-        case ATComType.IM:
+        case ATComType.Chat:
           return GetAdditionalCallStateDescriptionChat(a_journalEntry, out a_isSystemMessage);
         case ATComType.Conference:
           return GetAdditionalCallStateDescriptionConference(a_journalEntry, out a_isSystemMessage);
@@ -118,7 +118,7 @@ namespace CALBEREL.XPhone.Model
           // Zero pages while the state is still SMS_TX_CONFIRMING means the fax is still being
           // sent. In every other case the page count is shown, e.g. "3 " plus the plural page
           // caption.
-          if (pages == 0 && a_journalEntry.BaseEntry.ComState == ATComStateEnum.SMS_TX_CONFIRMING)
+          if (pages == 0 && a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Sending)
           {
             return ResX.Ids_Journal_FaxSending;
           }
@@ -146,7 +146,7 @@ namespace CALBEREL.XPhone.Model
         var call = a_journalEntry.BaseEntry.CallSerial;
         // Only entries flagged as call notifications are rewritten. The LineParty (called) check
         // runs first, so it wins over the redirecting-party check when both apply.
-        if ((call.Flags & ATTCallSerialFlags.Notify) != 0)
+        if ((call.Flags & enumCallStateFlags.CSA_REMINDER) != 0)
         {
           // The third party counts only when it has a number that differs from the own line
           // address; otherwise the entry would show the user's own line.
@@ -156,9 +156,9 @@ namespace CALBEREL.XPhone.Model
           {
             // A CppOccured bit in the state history turns the simulated state into a CPP variant,
             // e.g. CPP_CALLED instead of MISSED_CALLED.
-            a_journalEntry.BaseEntry.ComState = (call.StateHistory & ATTCallStateHistory.CppOccured) != 0
-              ? ATComStateEnum.CPP_CALLED
-              : ATComStateEnum.MISSED_CALLED;
+            a_journalEntry.BaseEntry.ComState = (call.StateHistory & enumCallStates.CS_CONNECTED) != 0
+              ? ATComStateEnum.Incall_RedirectFrom_Connect
+              : ATComStateEnum.Incall_RedirectFrom_NoConnect;
             XPLog.Journal.TRACE(
               "JournalDisplay(DisableHackSimulateComStateCalledForCallNotification): Simulate {0} with {1}",
               new[] {(object)call.LineParty, (object)a_journalEntry.BaseEntry.ComState});
@@ -168,9 +168,9 @@ namespace CALBEREL.XPhone.Model
                    !ATTCallNumber.IsNullOrEmpty(call.RedirectingParty.Number) &&
                    !call.LineAddressNumber.Equals(call.RedirectingParty.Number))
           {
-            a_journalEntry.BaseEntry.ComState = (call.StateHistory & ATTCallStateHistory.CppOccured) != 0
-              ? ATComStateEnum.FORWARDED_CPP_CALLED
-              : ATComStateEnum.FORWARDED_REDIRECTION;
+            a_journalEntry.BaseEntry.ComState = (call.StateHistory & enumCallStates.CS_CONNECTED) != 0
+              ? ATComStateEnum.Incall_ForwardFrom_Connect
+              : ATComStateEnum.Incall_ForwardFrom_NoConnect;
             XPLog.Journal.TRACE(
               "JournalDisplay(DisableHackSimulateComStateRedirectiongForCallNotification): Simulate {0} with {1}",
               new[] {(object)call.RedirectingParty, (object)a_journalEntry.BaseEntry.ComState});
@@ -360,43 +360,41 @@ namespace CALBEREL.XPhone.Model
 
       switch (a_journalEntry.BaseEntry.ComState)
       {
-        case ATComStateEnum.CPP_CALLED:
-        case ATComStateEnum.MISSED_CALLED:
-        case ATComStateEnum.FORWARDED_CPP_CALLED:
-        case ATComStateEnum.FORWARDED_REDIRECTION:
-        case ATComStateEnum.FORWARDED_REDIRECTION_CALLED:
-        case ATComStateEnum.CPP_REDIRECTION:
-        case ATComStateEnum.MULTIACCESS_CALL:
-        case ATComStateEnum.FORWARDED_NOACK:
-        case ATComStateEnum.FORWARDED_BUSY:
+        case ATComStateEnum.Incall_RedirectFrom_Connect:
+        case ATComStateEnum.Incall_RedirectFrom_NoConnect:
+        case ATComStateEnum.Incall_ForwardFrom_Connect:
+        case ATComStateEnum.Incall_ForwardFrom_NoConnect:
+        case ATComStateEnum.Incall_TransferFrom_Connect:
+        case ATComStateEnum.Incall_TransferFrom_NoConnect:
+        case ATComStateEnum.Incall_Connect:
           if (TryGetThirdPartyName(a_journalEntry, out thirdPartyCallStateDescription))
           {
             return ResX.Ids_Journal_CallStateFrom + " " + thirdPartyCallStateDescription;
           }
 
           break;
-        case ATComStateEnum.MISSED_FORWARD:
-        case ATComStateEnum.MISSED_REDIRECTION:
-        case ATComStateEnum.FORWARDED_REDIRECTION_MISSED:
-        case ATComStateEnum.CPP_COMBINED:
-        case ATComStateEnum.CPP_FAILED:
-        case ATComStateEnum.FORWARDED_PICKUP:
+        case ATComStateEnum.Incall_NoConnect_ForwardTo:
+        case ATComStateEnum.Incall_NoConnect_RedirectTo:
+        case ATComStateEnum.Incall_NoConnect_RedirectTo_Missed:
+        case ATComStateEnum.Incall_Connect_TransferTo:
+        case ATComStateEnum.Incall_Connect_TransferTo_Missed:
+        case ATComStateEnum.Incall_NoConnect_PickupTo:
           if (TryGetThirdPartyName(a_journalEntry, out thirdPartyCallStateDescription))
           {
             return ResX.Ids_Journal_CallStateForwardTo + " " + thirdPartyCallStateDescription;
           }
 
           break;
-        case ATComStateEnum.PICKUP:
+        case ATComStateEnum.Incall_PickupFrom_Connect:
           if (TryGetThirdPartyName(a_journalEntry, out thirdPartyCallStateDescription))
           {
             return ResX.Ids_Journal_CallStatePickupFrom + " " + thirdPartyCallStateDescription;
           }
 
           break;
-        case ATComStateEnum.MISSED_CALLQUEUE:
-        case ATComStateEnum.MISSED_CALLQUEUE_BUSIN:
-        case ATComStateEnum.MISSED_CALLQUEUE_BUSOUT:
+        case ATComStateEnum.Incall_CallCenter_NoConnect:
+        case ATComStateEnum.Incall_CallCenter_Connect_Self:
+        case ATComStateEnum.Incall_CallCenter_Connect_Others:
           // Queue states show the line name and the call-center queue description and do not use
           // the third-party lookup.
           return ResX.Ids_Journal_CallStateFrom + " " + a_journalEntry.BaseEntry.CallSerial.LineName +
@@ -530,13 +528,11 @@ namespace CALBEREL.XPhone.Model
 
       switch (a_journalEntry.BaseEntry.ComState)
       {
-        case ATComStateEnum.FORWARDED_CPP_CALLED:
-        case ATComStateEnum.FORWARDED_REDIRECTION:
-        case ATComStateEnum.FORWARDED_REDIRECTION_CALLED:
-        case ATComStateEnum.CPP_REDIRECTION:
-        case ATComStateEnum.MULTIACCESS_CALL:
-        case ATComStateEnum.FORWARDED_NOACK:
-        case ATComStateEnum.FORWARDED_BUSY:
+        case ATComStateEnum.Incall_ForwardFrom_Connect:
+        case ATComStateEnum.Incall_ForwardFrom_NoConnect:
+        case ATComStateEnum.Incall_TransferFrom_Connect:
+        case ATComStateEnum.Incall_TransferFrom_NoConnect:
+        case ATComStateEnum.Incall_Connect:
           if (a_journalEntry.BaseEntry.CallSerial != null)
           {
             // Unless disabled, LineParty is preferred over RedirectingParty for forwarded states.
@@ -560,8 +556,8 @@ namespace CALBEREL.XPhone.Model
           }
 
           break;
-        case ATComStateEnum.CPP_CALLED:
-        case ATComStateEnum.MISSED_CALLED:
+        case ATComStateEnum.Incall_RedirectFrom_Connect:
+        case ATComStateEnum.Incall_RedirectFrom_NoConnect:
           // A called state gets a third party only through the LineParty rule; without it,
           // thirdParty stays null and the method returns false.
           if ((a_journalEntry.BaseEntry.CallSerial != null) &&
@@ -576,16 +572,16 @@ namespace CALBEREL.XPhone.Model
           }
 
           break;
-        case ATComStateEnum.MISSED_FORWARD:
-        case ATComStateEnum.MISSED_REDIRECTION:
-        case ATComStateEnum.PICKUP:
-        case ATComStateEnum.FORWARDED_REDIRECTION_MISSED:
-        case ATComStateEnum.CPP_COMBINED:
-        case ATComStateEnum.CPP_FAILED:
-        case ATComStateEnum.FORWARDED_PICKUP:
+        case ATComStateEnum.Incall_NoConnect_ForwardTo:
+        case ATComStateEnum.Incall_NoConnect_RedirectTo:
+        case ATComStateEnum.Incall_PickupFrom_Connect:
+        case ATComStateEnum.Incall_NoConnect_RedirectTo_Missed:
+        case ATComStateEnum.Incall_Connect_TransferTo:
+        case ATComStateEnum.Incall_Connect_TransferTo_Missed:
+        case ATComStateEnum.Incall_NoConnect_PickupTo:
         // MISSED_CALLQUEUE_BUSOUT is listed here, but GetAdditionalCallStateDescriptionPhone
         // handles that state with its own queue caption, so it never calls this method for it.
-        case ATComStateEnum.MISSED_CALLQUEUE_BUSOUT:
+        case ATComStateEnum.Incall_CallCenter_Connect_Others:
           if (a_journalEntry.BaseEntry.CallSerial != null)
           {
             thirdParty = a_journalEntry.BaseEntry.CallSerial.RedirectionParty;
@@ -654,7 +650,7 @@ namespace CALBEREL.XPhone.Model
         // When there is no partner number, the URI is converted as a SIP address so it can be
         // formatted the same way.
         return telephony.FormatDisplayNumber(
-          telephony.ToCallNumber(uri, enumCallNumbers.SIPAddress), XPCallNumberDisplayFormat.Journal);
+          telephony.ToCallNumber(uri, enumCallNumbers.CN_UNKNOWN), XPCallNumberDisplayFormat.Journal);
       }
       catch
       {
@@ -689,7 +685,7 @@ namespace CALBEREL.XPhone.Model
             // The value from "Telephony.JournalDisplay" is cast straight to the flag enum; each
             // set bit turns off one hack.
             m_displayFlags = (JournalDisplay) configuration.ClientTemplate.GetInt(
-              "Telephony.JournalDisplay");
+              "Telephony.JournalDisplay", 0);
             m_displayFlagsInitialized = true;
           }
         }
@@ -719,42 +715,42 @@ namespace CALBEREL.XPhone.Model
       // overrides both FaxOut descriptions for any states they share.
       var dict = new Dictionary<ATComStateEnum, ATResourceString>();
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.PhoneMissed),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.VoiceMissed),
         ResX.Ids_Journal_MissedCallDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.PhoneIncoming),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.VoiceIncommingSuccess),
         ResX.Ids_Journal_IncomingCallDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.PhoneOutgoing),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.VoiceOutgoingSuccess),
         ResX.Ids_Journal_OutgoingCallDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.Fax),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.GroupFax),
         ResX.Ids_Journal_ReceivedFaxDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.FaxOutErrors),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.FaxError),
         ResX.Ids_Journal_SendedFaxErrorDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.FaxOutConfimration),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.FaxOutgoing),
         ResX.Ids_Journal_SendedFaxDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.Fax),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.GroupFax),
         ResX.Ids_Journal_ReceivedFaxDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.SmsOutConfirmation),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.Sms),
         ResX.Ids_Journal_SendedSmsDescrObj);
 
       // These three entries are set last, so they override any description the filters gave these
       // states.
-      dict[ATComStateEnum.PHONE_MISSED_OUT] = ResX.Ids_Journal_OutgoingMissedCallObj;
-      dict[ATComStateEnum.VOICE_U_OUTGOING] = ResX.Ids_Journal_VoiceMailDescrObj;
-      dict[ATComStateEnum.VOICE_U_INCOMING] = ResX.Ids_Journal_VoiceMailDescrObj;
+      dict[ATComStateEnum.Outcall_NoConnect] = ResX.Ids_Journal_OutgoingMissedCallObj;
+      dict[ATComStateEnum.InVM_RepresentativeConnected] = ResX.Ids_Journal_VoiceMailDescrObj;
+      dict[ATComStateEnum.InVM_Success] = ResX.Ids_Journal_VoiceMailDescrObj;
 
       s_comStateToDescription = dict;
     }

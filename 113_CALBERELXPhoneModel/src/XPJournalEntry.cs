@@ -39,7 +39,7 @@ namespace CALBEREL.XPhone.Model
         /// Holds the wrapped entry only through weak events, so a long-lived JournalEntry does not
         /// keep this wrapper alive. Handlers must be registered before CompleteRegistration.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakEventsOnly, default(SynchronizationContext), true, true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, default(SynchronizationContext), true, true);
         private XPContact m_partnerContact;
         private JournalEntry m_baseEntry;
         private string m_chatMessage;
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // Calls report Duration. For every other com type the time actually connected is
                 // shown instead.
-                var value = this.BaseEntry.ComState.GetComType() == ATComType.CALL
+                var value = this.BaseEntry.ComState.GetComType() == ATComType.Phone
                     ? this.BaseEntry.Duration
                     : this.BaseEntry.SecondsConnected;
 
@@ -142,7 +142,7 @@ namespace CALBEREL.XPhone.Model
         {
             get
             {
-                var value = this.BaseEntry.ComState.GetComType() == ATComType.CALL
+                var value = this.BaseEntry.ComState.GetComType() == ATComType.Phone
                    ? this.BaseEntry.Duration
                    : this.BaseEntry.SecondsConnected;
 
@@ -269,7 +269,7 @@ namespace CALBEREL.XPhone.Model
         {
             get
             {
-                return this.AutoGet<XPJournalEntryUMInfo>(null);
+                return this.AutoGet<XPJournalEntryUMInfo>(default(XPJournalEntryUMInfo));
             }
 
             private set
@@ -312,7 +312,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Lookup failures are logged as warnings, and the property falls back to an
                     // empty string so the binding never throws.
-                    XPLog.Journal.WARNING(e, LogReason: nameof(this.UsedDevice));
+                    XPLog.Journal.WARNING(e);
                 }
 
                 return string.Empty;
@@ -335,9 +335,9 @@ namespace CALBEREL.XPhone.Model
                         switch (this.BaseEntry.ComState)
                         {
                             // Call-center calls always show the formatted call history.
-                            case ATComStateEnum.OUTGOINGCALLTOCALLCENTER:
-                            case ATComStateEnum.OUTGOINGCALLTOCALLCENTERFAILED:
-                            case ATComStateEnum.OUTGOINGCALLTOCALLCENTER_EXTERNALUSERS:
+                            case ATComStateEnum.Incall_CallCenter_Connect_Self:
+                            case ATComStateEnum.Incall_CallCenter_NoConnect:
+                            case ATComStateEnum.Incall_CallCenter_Connect_Others:
                             {
                                 return this.BaseEntry.CallSerial.FormatCallHistory(true);
                             }
@@ -360,7 +360,7 @@ namespace CALBEREL.XPhone.Model
                 }
                 catch (Exception e)
                 {
-                    XPLog.Journal.ERROR(e, LogReason: nameof(this.ShortHistory));
+                    XPLog.Journal.ERROR(e);
                 }
 
                 return string.Empty;
@@ -516,8 +516,8 @@ namespace CALBEREL.XPhone.Model
 
             switch (type)
             {
-                case ATComType.FAX:
-                case ATComType.SMS:
+                case ATComType.Fax:
+                case ATComType.Sms:
                     this.UMInfos = new XPJournalEntryUMInfo(this.m_baseEntry);
                     break;
 
@@ -635,7 +635,7 @@ namespace CALBEREL.XPhone.Model
             }
             catch (Exception e)
             {
-                XPLog.Journal.TRACE(e, LogReason: nameof(this.RaiseTimeStartedDisplayStringChanged));
+                XPLog.Journal.TRACE(e);
             }
         }
 

@@ -52,7 +52,7 @@ namespace CALBEREL.XPhone.Model
 			return new JournalEntry()
 			{
 				TimeStarted = DateTime.MinValue,
-				ComState = ATComStateEnum.Idle
+				ComState = ATComStateEnum.Unknown
 			};
 		}
 

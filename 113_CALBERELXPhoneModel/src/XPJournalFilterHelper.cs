@@ -34,12 +34,12 @@ namespace CALBEREL.XPhone.Model
         private static bool MatchFilterType(XPJournalEntry a_entry, JournalFilterType a_filterType)
         {
             // Filter types without a com-state set also let every entry through.
-            if (a_filterType == JournalFilterType.NO_FILTER)
+            if (a_filterType == JournalFilterType.None)
             {
                 return true;
             }
 
-            HashSet<ATComStateEnum> comStatesByFilter = a_filterType.GetComStatesByFilter();
+            HashSet<ATComStateEnum> comStatesByFilter = JournalEnumConverter.GetComStatesByFilter(a_filterType);
     
             if (comStatesByFilter == null)
             {
@@ -53,16 +53,16 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_filterType)
             {
-                case JournalFilterType.VOICE_MISSED:
-                case JournalFilterType.CHAT_NEW_MESSAGE:
-                case JournalFilterType.FAX_NEW_MESSAGE:
+                case JournalFilterType.VoiceMissed:
+                case JournalFilterType.MessageUnread:
+                case JournalFilterType.FaxUnread:
                 {
                     return !a_entry.IsRead;
                 }
 
                 // A failed group of two or more attempts counts as failed only if none of its
                 // attempts succeeded. A single entry needs only the com-state match.
-                case JournalFilterType.VOICE_FAILED:
+                case JournalFilterType.VoiceMissedWithVoiceMail:
                 {
                     if (a_entry.SubEntries != null &&
                         a_entry.SubEntries.Count >= 2)
@@ -200,16 +200,16 @@ namespace CALBEREL.XPhone.Model
             // means only direct misses.
             if (a_callCener == null)
             {
-                return a_journalEntry.ComState == ATComStateEnum.INCOMINGCALLFAILED ||
-                       a_journalEntry.ComState == ATComStateEnum.INCOMINGCALLFAILED_FROMCALLCENTER;
+                return a_journalEntry.ComState == ATComStateEnum.Incall_NoConnect ||
+                       a_journalEntry.ComState == ATComStateEnum.Incall_CallCenter_NoConnect;
             }
 
             if (a_callCener.Value)
             {
-                return a_journalEntry.ComState == ATComStateEnum.INCOMINGCALLFAILED_FROMCALLCENTER;
+                return a_journalEntry.ComState == ATComStateEnum.Incall_CallCenter_NoConnect;
             }
 
-            return a_journalEntry.ComState == ATComStateEnum.INCOMINGCALLFAILED;
+            return a_journalEntry.ComState == ATComStateEnum.Incall_NoConnect;
         }
 
         internal static XPJournalMainFilterType GetFilterType(XPJournalEntry a_journalEntry)
@@ -223,13 +223,13 @@ namespace CALBEREL.XPhone.Model
 
             switch (comType)
             {
-                case ATComType.FAX:
+                case ATComType.Fax:
                 {
                     return XPJournalMainFilterType.Fax;
                 }
 
-                case ATComType.SMS:
-                case ATComType.CHAT:
+                case ATComType.Sms:
+                case ATComType.Chat:
                 {
                     return XPJournalMainFilterType.Chat;
                 }

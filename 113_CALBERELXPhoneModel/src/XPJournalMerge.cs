@@ -264,7 +264,7 @@ namespace CALBEREL.XPhone.Model
 
         static bool IsVoicemailEntry(JournalEntry a_journalEntry)
         {
-            return a_journalEntry.ComState.GetComType() == ATComType.Voicemail;
+            return a_journalEntry.ComState.GetComType() == ATComType.VoiceMail;
         }
 
         static void AddOrMergeEntry(IList<XPJournalEntry> a_collectionToInsert, XPJournalEntry a_baseJournalEntry, XPJournalEntry a_newJournalEntry)
@@ -391,7 +391,7 @@ namespace CALBEREL.XPhone.Model
             // head entry already added.
             foreach (var journalEntry in a_baseJournalEntry.SubEntries)
             {
-                if (journalEntry.BaseEntry.ComState.GetComType() != ATComType.Voicemail)
+                if (journalEntry.BaseEntry.ComState.GetComType() != ATComType.VoiceMail)
                 {
                     if (journalEntry.BaseEntry.TimeStarted < a_newJournalEntry.BaseEntry.TimeStarted)
                     {

@@ -23,8 +23,8 @@ namespace CALBEREL.XPhone.Model
 
         #region Properties
 
-        public static readonly ATPropertyInfo IsReadProperty = ATPropertyInfo.Create<XPJournalMergedEntry>(a_prop => a_prop.IsRead, notifyPropertyChanged: true);
-        public static readonly ATPropertyInfo IsNewProperty = ATPropertyInfo.Create<XPJournalMergedEntry>(a_prop => a_prop.IsNew, notifyPropertyChanged: true);
+        public static readonly ATPropertyInfo IsReadProperty = ATPropertyInfo.Create<XPJournalMergedEntry>(a_prop => a_prop.IsRead, true);
+        public static readonly ATPropertyInfo IsNewProperty = ATPropertyInfo.Create<XPJournalMergedEntry>(a_prop => a_prop.IsNew, true);
         #endregion Properties
 
         #endregion Fields
@@ -37,7 +37,7 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         internal XPJournalMergedEntry(XPJournalEntry a_journalEntry) : base(a_journalEntry.BaseEntry, a_journalEntry.DisplayHelper, a_journalEntry.GetPartnerContactFunc, a_journalEntry.ComponentJournal)
         {
-            m_subEntries = new ATObservableCollection<XPJournalEntry>(boundToSyncContext: true);
+            m_subEntries = new ATObservableCollection<XPJournalEntry>(true);
 
             m_observer.RegisterHandler<XPJournalEntry>(XPJournalEntry.IsNewProperty, (a_j, e) => RaisePropertyChanged_IsNew());
             m_observer.RegisterHandler<XPJournalEntry>(XPJournalEntry.IsReadProperty, (a_j, e) => RaisePropertyChanged_IsRead());
@@ -71,7 +71,7 @@ namespace CALBEREL.XPhone.Model
                         string historyName = fu.CallHistory;
                         // Anything without the Incoming flag is treated as outgoing and keeps the
                         // Unknown state. Incoming follow-ups are marked answered.
-                        if ((fu.Flags & CallFlags.Incoming) != CallFlags.Incoming)
+                        if ((fu.Flags & enumCallStateFlags.CSA_INCALL) != enumCallStateFlags.CSA_INCALL)
                         {
                             displayName = (fu.UserDisplayName == null || ComponentJournal.Root.Main.IsSelf(fu.UserGuid))
                             ? ResX.Ids_JournalCallFollowUp_Outgoing
@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.Model
                         }
                         else
                         {
-                            comState = ATComStateEnum.IN_ANSWERED;
+                            comState = ATComStateEnum.Incall_Connect;
                             displayName = (fu.UserDisplayName == null || ComponentJournal.Root.Main.IsSelf(fu.UserGuid))
                             ? ResX.Ids_JournalCallFollowUp_Incoming
                             : ResX.Ids_JournalCallFollowUp_IncomingBy(fu.UserDisplayName);
@@ -119,10 +119,10 @@ namespace CALBEREL.XPhone.Model
         /// All sub-entries must be read before the group counts as read. With no sub-entries, All
         /// returns true.
         /// </summary>
-        [ATSupportPropertyChanged(raiseOnAnySubPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public override bool IsRead => SubEntries.All(a_entry => a_entry.IsRead);
 
-        [ATSupportPropertyChanged(raiseOnAnySubPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public override bool IsNew => SubEntries.Any(a_entry => a_entry.IsNew);
 
         #endregion CALBEREL.XPhone.Model.XPJournalEntry Overrides
@@ -136,7 +136,7 @@ namespace CALBEREL.XPhone.Model
             // The observer is only registered when the insert succeeds. If TryInsertSorted rejects
             // the entry, the group does not watch it.
             if (m_subEntries.TryInsertSorted(0, a_newJournalEntry, XPJournalEntryDateTimeComparer.Descending))  
-                m_observer.AddSource(a_newJournalEntry,ATPropertyObserver.SourceReference.StrongRef); 
+                m_observer.AddSource(a_newJournalEntry,ATPropertyObserver.SourceReference.Strong); 
 
             // BaseEntry is the newest sub-entry with a real Guid. It falls back to the newest
             // sub-entry when all of them are synthetic follow-ups.
@@ -166,12 +166,12 @@ namespace CALBEREL.XPhone.Model
 
         protected override void RaisePropertyChanged_IsNew()
         {
-            base.RaisePropertyChanged(IsNewProperty);
+            base.RaisePropertyChanged<bool>(IsNewProperty);
         }
 
         protected override void RaisePropertyChanged_IsRead()
         {
-            base.RaisePropertyChanged(IsReadProperty);
+            base.RaisePropertyChanged<bool>(IsReadProperty);
         }
         #endregion CALBEREL.XPhone.Model.XPJournalEntry Overrides
 

@@ -64,7 +64,7 @@ namespace CALBEREL.XPhone.Model
         /// Watches the contacts component's adapter list so the provider lookup is rebuilt whenever
         /// adapters change.
         /// </summary>
-        private readonly ATPropertyObserver m_clientobserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.ATO_Required, (SynchronizationContext)null, true, true);
+        private readonly ATPropertyObserver m_clientobserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default, (SynchronizationContext)null, true, true);
 
         private string m_autoClientId;
 
@@ -199,7 +199,7 @@ namespace CALBEREL.XPhone.Model
                     JournalContactSourceEnum[] prioList = GetCurrentPrioList();
                     // JCS_NONE as the current source means no source ranks at or below it, so the
                     // search covers the whole priority list.
-                    JournalContactSourceEnum currentPrio = JournalContactSourceEnum.JCS_NONE;
+                    JournalContactSourceEnum currentPrio = JournalContactSourceEnum.None;
                     SearchInDataSources(searchTask, currentPrio, prioList, true);
                     JournalContact newPartnerContact = null;
                     XPContact foundContact = searchTask.FoundContact;
@@ -240,18 +240,18 @@ namespace CALBEREL.XPhone.Model
             {
                 currentPrioList = new JournalContactSourceEnum[]
                 {
-                    JournalContactSourceEnum.JCS_CONTACT_SOURCE,
-                    JournalContactSourceEnum.JCS_LOCAL_DATABASE,
-                    JournalContactSourceEnum.JCS_EXTERNAL_DIR_SERVER
+                    JournalContactSourceEnum.ContactList,
+                    JournalContactSourceEnum.Local,
+                    JournalContactSourceEnum.Vdir
                 };
             }
             else
             {
                 currentPrioList = new JournalContactSourceEnum[]
                 {
-                    JournalContactSourceEnum.JCS_CONTACT_SOURCE,
-                    JournalContactSourceEnum.JCS_EXTERNAL_DIR_SERVER,
-                    JournalContactSourceEnum.JCS_LOCAL_DATABASE
+                    JournalContactSourceEnum.ContactList,
+                    JournalContactSourceEnum.Vdir,
+                    JournalContactSourceEnum.Local
                 };
             }
             return currentPrioList;
@@ -420,7 +420,7 @@ namespace CALBEREL.XPhone.Model
 
             if (a_searchTwiceForFuzzyMatch)
             {
-                if (bestProvider == JournalContactSourceEnum.JCS_NONE)
+                if (bestProvider == JournalContactSourceEnum.None)
                 {
                     (bestLocalMatch, bestProvider, fuzzyMatch) = GetBestLocalMatch(a_searchTask, currentPrio);
                 }
@@ -434,7 +434,7 @@ namespace CALBEREL.XPhone.Model
                 XPLog.Journal.TRACE("Search for {0}: No result.", a_searchTask.SearchUri.Value);
                 return;
             }
-            XPLog.Journal.TRACE("Search for {0}: Found: {1}", a_searchTask.SearchUri.Value, bestLocalMatch.BaseContact.DistinguishedName.TryGetValueOrDefault());
+            XPLog.Journal.TRACE("Search for {0}: Found: {1}", a_searchTask.SearchUri.Value, bestLocalMatch.BaseContact.DistinguishedName.TryGetValueOrDefault<string>());
             // Walks the list in priority order and stops at the current source. Example with the
             // list [contact source, directory server, local database] and the directory server as
             // current source: a match from the contact source or the directory server is kept. A
@@ -459,9 +459,9 @@ namespace CALBEREL.XPhone.Model
             XPContact xpcontact = TrySearchInProvider(a_searchTask, list, a_disableFuzzyMatch).Item2;
             if (xpcontact != null && xpcontact.BaseContact.FuzzyMatch != null)
             {
-                flag = new bool?(xpcontact.BaseContact.FuzzyMatch.Value);
+                flag = xpcontact.BaseContact.FuzzyMatch.Value;
             }
-            JournalContactSourceEnum item = (xpcontact != null) ? XPJournalSearchHelper.VDCProviderToJournalContactSourceEnum(xpcontact.BaseContact.AdapterRef.Provider) : JournalContactSourceEnum.JCS_NONE;
+            JournalContactSourceEnum item = (xpcontact != null) ? XPJournalSearchHelper.VDCProviderToJournalContactSourceEnum(xpcontact.BaseContact.AdapterRef.Provider) : JournalContactSourceEnum.None;
             return new Tuple<XPContact, JournalContactSourceEnum, bool?>(xpcontact, item, flag);
         }
 
@@ -498,13 +498,13 @@ namespace CALBEREL.XPhone.Model
         {
             switch (a_vdcProvider)
             {
-                case VDCProvider.VDP_CONTACT_LIST:
+                case VDCProvider.Roster:
                     if (!a_searchTask.IncludeAlwaysContactList)
                     {
                         return IsOwnClientAbleToFindInContactList(a_searchTask.JournalEntry);
                     }
                     return true;
-                case VDCProvider.VDP_LOCAL_DATABASE:
+                case VDCProvider.Outlook:
                     if (!a_searchTask.IncludeAlwaysLocalDatabase)
                     {
                         return IsOwnClientAbleToFindInLocalDatabase(a_searchTask.JournalEntry);
@@ -523,7 +523,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // Runs the async search on the thread pool and blocks until it ends. The caller is
                 // already a queue or pool thread and needs the result synchronously.
-                Task<XPContact> task = Task.Run(async () => await m_componentContacts.SearchFirstAsync(a_searchTask.SearchUri, a_adapters, default, SearchSchedulerPrio.LowPrio, SearchSchedulerMatchMode.FirstResult, new bool?(a_disableFuzzyMatch), "XPJournalSearch", "TrySearchInProvider").ContinueWithThreadPool(false));
+                Task<XPContact> task = Task.Run(async () => await m_componentContacts.SearchFirstAsync(a_searchTask.SearchUri, a_adapters, default, SearchSchedulerPrio.Low, SearchSchedulerMatchMode.Default, new bool?(a_disableFuzzyMatch), "XPJournalSearch", "TrySearchInProvider").ContinueWithThreadPool(false));
                 task.Wait();
                 result = task.Result;
                 item = true;

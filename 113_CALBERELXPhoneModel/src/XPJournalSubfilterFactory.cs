@@ -75,14 +75,14 @@ namespace CALBEREL.XPhone.Model
         {
             return new List<XPJournalSubFilter>
             {
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Call, ResX.Ids_JournalFilter_All),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Lost, ResX.Ids_JournalFilter_Missed),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Voice, ResX.Ids_JournalFilter_Voicemail),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.GroupVoice, ResX.Ids_JournalFilter_All),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.VoiceMissed, ResX.Ids_JournalFilter_Missed),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Voicemail, ResX.Ids_JournalFilter_Voicemail),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Conference, ResX.Ids_JournalFilter_Conference),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallUnseen, ResX.Ids_JournalFilter_Unread),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.VoiceUnread, ResX.Ids_JournalFilter_Unread),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallCenter, ResX.Ids_JournalFilter_CallCenter),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallCenterLostCall, ResX.Ids_JournalFilter_CallCenterMissed),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallCenterLostCallWithoutCallback, ResX.Ids_JournalFilter_CallCenterMissedWithoutCallback),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallCenterMissed, ResX.Ids_JournalFilter_CallCenterMissed),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.CallCenterMissedWithoutCallback, ResX.Ids_JournalFilter_CallCenterMissedWithoutCallback),
             };
         }
 
@@ -91,9 +91,9 @@ namespace CALBEREL.XPhone.Model
             return new List<XPJournalSubFilter>
             {
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Chat, ResX.Ids_JournalFilter_All),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.IM, ResX.Ids_JournalFilter_Chat),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.SMS, ResX.Ids_JournalFilter_SMS),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.IMUnread, ResX.Ids_JournalFilter_Unread)
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Chat, ResX.Ids_JournalFilter_Chat),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Sms, ResX.Ids_JournalFilter_SMS),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.MessageUnread, ResX.Ids_JournalFilter_Unread)
             };
         }
 
@@ -101,11 +101,11 @@ namespace CALBEREL.XPhone.Model
         {
             return new List<XPJournalSubFilter>
             {
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Fax, ResX.Ids_JournalFilter_All),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.GroupFax, ResX.Ids_JournalFilter_All),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.FaxIncoming, ResX.Ids_JournalFilter_Incoming),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.FaxOutgoing, ResX.Ids_JournalFilter_Outgoing),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.FaxError, ResX.Ids_JournalFilter_Error),
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.FaxUnseen, ResX.Ids_JournalFilter_Unread),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.FaxUnread, ResX.Ids_JournalFilter_Unread),
             };
         }
 

@@ -100,7 +100,7 @@ namespace CALBEREL.XPhone.Model
         {
             return JournalEntry.PartnerContact == null
                        ? null
-                       : new ATUri(JournalEntry.PartnerContact.BaseContact.OriginalDistinguishedName, ATUri.UriKind.Ldap);
+                       : new ATUri(JournalEntry.PartnerContact.BaseContact.OriginalDistinguishedName, ATUri.UriKind.VDir);
         }
 
         public void SmartDispose()

@@ -64,9 +64,9 @@ namespace CALBEREL.XPhone.Model
         static bool ShouldShowToast(XPJournalEntry a_journalEntry)
         {
             var astate = a_journalEntry.BaseEntry.ComState;
-            return astate == ATComStateEnum.Ringing ||
-                   astate == ATComStateEnum.Answered || 
-                   astate == ATComStateEnum.Missed;
+            return astate == ATComStateEnum.Incall_NoConnect ||
+                   astate == ATComStateEnum.Incall_Connect || 
+                   astate == ATComStateEnum.Incall_NoConnect;
         }
 
         bool AlreadyExists(XPJournalEntry a_journalEntry) { return m_toasts.Any(a_toast => a_toast.JournalEntry == a_journalEntry); }

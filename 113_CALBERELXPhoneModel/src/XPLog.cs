@@ -1,7 +1,7 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Concurrent;
 

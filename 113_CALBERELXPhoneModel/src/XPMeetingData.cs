@@ -5,6 +5,7 @@ using System.Linq;
 using System.Collections.Generic;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.XPhone.Model.Extensions;
 
@@ -83,9 +84,9 @@ namespace CALBEREL.XPhone.Model
             // Watches the conversation collection and also each conversation's Flags. A
             // conversation changing state, not only being added or removed, moves it between
             // groups.
-            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Force_SenderType);
+            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default);
             m_observer.RegisterAutoObservableCollectionHandler<XPConversationManager, XPConversation>(XPConversationManager.ConversationsProperty, null, ConversationManager_ConversationsChanged,
-                ATPropertyObserver.SourceReference.DoNotSetSource,  ATPropertyObserver.SourceReference.DoNotSetSource,
+                ATPropertyObserver.SourceReference.Default,  ATPropertyObserver.SourceReference.Default,
                 a_observerConversation => {
                     a_observerConversation.RegisterHandler<XPConversation>(XPConversation.FlagsProperty, Conversation_FlagsChanged);
                 });
@@ -142,7 +143,7 @@ namespace CALBEREL.XPhone.Model
             // A recurring conference shares one DBGuid across its occurrences, so a match also
             // needs the occurrence date. If the stored entry is for another day, it is replaced
             // with one for the requested date.
-            if (a_conference.Flags.HasFlag(ATTSetupConferenceFlags.Regular))
+            if (a_conference.Flags.HasFlag(ATTSetupConferenceFlags.Recurring))
             {
                 var setupConferenceEntry = m_setupConferenceEntries.FirstOrDefault(a_x => a_x.SetupConference.DBGuid == a_conference.DBGuid);
                 if (setupConferenceEntry == null)

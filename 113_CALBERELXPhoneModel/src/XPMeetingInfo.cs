@@ -72,8 +72,8 @@ namespace CALBEREL.XPhone.Model
 
             // Dial-in data is filled in only while the room is Created or Attached. In any other
             // state only the web link and times are set.
-            if (a_room.State == enumConferenceRoomStates.Created ||
-                a_room.State == enumConferenceRoomStates.Attached)
+            if (a_room.State == enumConferenceRoomStates.CFRS_IDLE ||
+                a_room.State == enumConferenceRoomStates.CFRS_ACTIVE)
             {
                 ret.IsDialInEnabled = true;
 
@@ -121,14 +121,14 @@ namespace CALBEREL.XPhone.Model
 
             // Setup times replace the room's start time only when the setup belongs to this room
             // (same guid), the room is not momentary and the owner is active.
-            if (!a_room.IsMomentary && a_setup != null &&
+            if ((a_room.StateFlags & enumConferenceRoomStateFlags.CFRA_ADHOC) == 0 && a_setup != null &&
                 a_setup.DBGuid == ret.MeetingGuid &&
-                !a_setup.OwnerIsInactive)
+                a_setup.IsActive)
             {
                 // Setup times are used directly for a fixed setup. For an any-moment setup they
                 // are used only if its start is within 15 minutes of the room's start, e.g. 10:00
                 // against 10:12.
-                if (!a_setup.IsAnyMoment || Math.Abs((a_setup.StartTime - ret.StartTime.Value).TotalMinutes) <= 15.0)
+                if (!a_setup.IsMomentary || Math.Abs((a_setup.StartTime - ret.StartTime.Value).TotalMinutes) <= 15.0)
                 {
                     ret.StartTime = a_setup.StartTime;
                     ret.EndTime = a_setup.ExpectedEndTime;
@@ -177,8 +177,8 @@ namespace CALBEREL.XPhone.Model
 
             var owner = a_setup.GetOwner();
 
-            ret.IsModerator = self != null && (self.User == ATTSetupConferenceUser.Moderator ||
-                self.User == ATTSetupConferenceUser.OwnerAndModerator);
+            ret.IsModerator = self != null && (self.User == ATTSetupConferenceUser.XPhoneModerator ||
+                self.User == ATTSetupConferenceUser.XPhoneOwner);
 
             XPLog.Conversation.TRACE(() => $"Create from ATTSetupConference: flags={a_setup.Flags}, self={self}, owner={owner}, ret.IsModerator={ret.IsModerator}");
 
@@ -320,7 +320,7 @@ namespace CALBEREL.XPhone.Model
             var cm = a_meeting.Self;
             // Role is a flag set, so moderator is tested by bit and may be combined with other
             // roles.
-            ret.IsModerator = cm != null && (cm.Role & ATCMeetingMemberRoleFlags.Moderator) != 0;
+            ret.IsModerator = cm != null && (cm.Role & ATCMeetingMemberRole.Moderator) != 0;
 
             // A closed meeting keeps the web link and times but has no dial-in data.
             if (!a_closed)

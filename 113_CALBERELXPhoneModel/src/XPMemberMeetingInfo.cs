@@ -2,7 +2,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Conference;
-using CALBEREL.Atlas.Utils;
 using CALBEREL.XPhone.Model.Extensions;
 using System;
 using System.Linq;
@@ -38,8 +37,8 @@ namespace CALBEREL.XPhone.Model
                         {
                             switch (setupMember.User)
                             {
-                                case ATTSetupConferenceUser.Organizer: roleFlags |= XPCMemberFlags.Organizer; break;
-                                case ATTSetupConferenceUser.Speaker: roleFlags |= XPCMemberFlags.Moderator; break;
+                                case ATTSetupConferenceUser.XPhoneOwner: roleFlags |= XPCMemberFlags.Organizer; break;
+                                case ATTSetupConferenceUser.XPhoneModerator: roleFlags |= XPCMemberFlags.Moderator; break;
                                 // Any setup user other than organizer or speaker counts as a plain
                                 // member.
                                 default: roleFlags |= XPCMemberFlags.Member; break;
@@ -51,9 +50,9 @@ namespace CALBEREL.XPhone.Model
                     if (m_journalRoles != null)
                     {
                         // Organizer outranks moderator, so only one role flag is ever set.
-                        if (m_journalRoles.Value.HasFlags(JournalMemberRoles.Organizer))
+                        if (m_journalRoles.Value.HasFlag(JournalMemberRoles.Organizer))
                             roleFlags |= XPCMemberFlags.Organizer;
-                        else if (m_journalRoles.Value.HasFlags(JournalMemberRoles.Moderator))
+                        else if (m_journalRoles.Value.HasFlag(JournalMemberRoles.Moderator))
                             roleFlags |= XPCMemberFlags.Moderator;
                         else
                             roleFlags |= XPCMemberFlags.Member;
@@ -126,7 +125,7 @@ namespace CALBEREL.XPhone.Model
 
             // Only XPhone users match, compared by their XMPP presence address; the first match
             // wins.
-            ATTSetupConferenceMember match = a_conference.Members.FirstOrDefault(m => m.User.IsXPhoneUser() && a_member.UriEquals(new ATUri(m.XpXmppAddress, ATUri.UriKind.XmppMyPresence)));
+            ATTSetupConferenceMember match = a_conference.Members.FirstOrDefault(m => m.User.IsXPhoneUser() && a_member.UriEquals(new ATUri(m.XpXmppAddress, ATUri.UriKind.XMPP)));
             if (match == null)
                 return false;
             a_member.Extensions.ReplaceExtensionByType<XPCMember>(Create(match));

@@ -8,7 +8,7 @@ namespace CALBEREL.XPhone.Model
     using CALBEREL.Atlas.UserService.Appointment;
     using CALBEREL.Atlas.UserService.Reminder;
     using CALBEREL.XPhone.Model.Converter;
-    using Microsoft.Practices.Unity;
+    using Unity;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -26,7 +26,7 @@ namespace CALBEREL.XPhone.Model
         private readonly ATObservableCollection<XPReminderEntry> m_toasts;
         private readonly XPDayChangeTracker m_dayChangeTracker;
         private readonly ATEventQueue<bool> m_eventQueue;
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(referenceMode: ATPropertyObserver.SourceReference.WeakReference);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
 
         private bool m_disposed;
 
@@ -56,9 +56,9 @@ namespace CALBEREL.XPhone.Model
         public static readonly ATPropertyInfo ReminderEntriesProperty = ATPropertyInfo.Create((XPReminder a_r) => a_r.ReminderEntries);
         internal List<XPReminderGroup> ReminderGroups { get; }
         public ATReadOnlyObservableCollection<XPReminderEntry> Toasts { get; }
-        public static readonly ATPropertyInfo ExpiredEntriesCountProperty = ATPropertyInfo.Create((XPReminder a_prop) => a_prop.ExpiredEntriesCount, supportPropertyChanged: true);
+        public static readonly ATPropertyInfo ExpiredEntriesCountProperty = ATPropertyInfo.Create((XPReminder a_prop) => a_prop.ExpiredEntriesCount, true);
 
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public int ExpiredEntriesCount
         {
             get { return AutoGet(0); }
@@ -91,15 +91,15 @@ namespace CALBEREL.XPhone.Model
             // Any change to the appointment source rebuilds the whole appointment list rather than
             // applying the single change.
             m_observer.RegisterObservableCollectionHandler<ATReadOnlyObservableCollection<USMAppointmentEntry>, USMAppointmentEntry>(
-                handleReadOnly: null,
-                handleWith: AppointmentsCollectionChanged, 
-                referenceMode: ATPropertyObserver.SourceReference.StrongReference);
+                null,
+                AppointmentsCollectionChanged, 
+                ATPropertyObserver.SourceReference.Strong);
 
             // Meeting changes only refresh the IsActive flag of appointments that are already
             // listed; the list itself is not rebuilt.
             m_observer.RegisterObservableCollectionHandler<ATReadOnlyObservableCollection<Tuple<XPMeetingGroup,XPMeetingEntry>>, Tuple<XPMeetingGroup,XPMeetingEntry>>(
                 null,
-                MeetingCollectionChanged, ATPropertyObserver.SourceReference.StrongReference);
+                MeetingCollectionChanged, ATPropertyObserver.SourceReference.Strong);
 
 
             m_toasts = new ATObservableCollection<XPReminderEntry>(true);
@@ -141,17 +141,17 @@ namespace CALBEREL.XPhone.Model
                 // Clears earlier sources first so a repeated init does not observe the same
                 // collection twice.
                 m_observer.ClearSource();
-                m_observer.AddCollectionSource(appointmentEntries, referenceMode: ATPropertyObserver.SourceReference.Default);
+                m_observer.AddCollectionSource(appointmentEntries, ATPropertyObserver.SourceReference.Default);
                 LoadAppointments(appointmentEntries);
 
                 var meetingEntries = m_root.GetComponentThrow<XPComponentJournal>().MeetingEntries;
-                m_observer.AddCollectionSource(meetingEntries, referenceMode: ATPropertyObserver.SourceReference.Default);
+                m_observer.AddCollectionSource(meetingEntries, ATPropertyObserver.SourceReference.Default);
                 UpdateMeetingAppointments(meetingEntries);
 
                 // With local storage, the cache starts from the local config section; otherwise
                 // the local section is updated and compared with the server data. In both modes a
                 // cache is created when there is no configuration.
-                var flag = m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ? (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.InitFromLocalConfigSectionAfterStartUp) : (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.UpdateLocalConfigSectionAndCompare);
+                var flag = m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ? USMReminderClient.InitFlag.Offline : USMReminderClient.InitFlag.Online;
                 await m_reminderClient.InitAsync(m_root.Unity, m_root.GetComponentThrow<XPComponentConfiguration>().UserSettings, flag).ContinueWithThreadPool(false);
                 // Reminders must be loaded before the toasts are shown, because the toast check
                 // reads ReminderEntries.
@@ -427,7 +427,7 @@ namespace CALBEREL.XPhone.Model
             }
             catch (Exception e)
             {
-                XPLog.Reminder.ERROR(e, level: ATLogLevel.ERROR);
+                XPLog.Reminder.ERROR(e, a_level: ATLogLevel.Error);
             }
         }
 
@@ -626,7 +626,7 @@ namespace CALBEREL.XPhone.Model
             }
             catch (Exception e)
             {
-                XPLog.Reminder.ERROR(e, level: ATLogLevel.ERROR);
+                XPLog.Reminder.ERROR(e, a_level: ATLogLevel.Error);
             }
         }
 
@@ -653,7 +653,7 @@ namespace CALBEREL.XPhone.Model
             }
             catch (Exception e)
             {
-                XPLog.Reminder.ERROR(e, level: ATLogLevel.ERROR);
+                XPLog.Reminder.ERROR(e, a_level: ATLogLevel.Error);
             }
         }
 
@@ -834,7 +834,7 @@ namespace CALBEREL.XPhone.Model
 
         private void AddAppointmentToGroup(List<Tuple<XPAppointmentGroup, XPAppointmentEntry>> a_appointmentEntries, USMAppointmentEntry a_appointment, DateTime a_maxDate, DateTime a_startTime, DateTime? a_endTime, bool a_allDayEvent)
         {
-            var localStartTime = a_startTime.ConvertToLocalDateTime(m_root.LocalTimeZone);
+            var localStartTime = XPDateTimeToDisplayStringConverter.ConvertToLocalDateTime(a_startTime, m_root.LocalTimeZone);
 
             // Entries that start after the window go into the extra group instead of a day group.
             if (localStartTime > a_maxDate)

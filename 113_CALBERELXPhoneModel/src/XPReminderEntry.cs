@@ -250,7 +250,7 @@ namespace CALBEREL.XPhone.Model
 
 				if (contacts != null)
 				{
-					var uri = new ATUri(m_reminder.ContactVdirRefId, ATUri.UriKind.StandardSerializedUri);
+					var uri = new ATUri(m_reminder.ContactVdirRefId, ATUri.UriKind.Unknown);
 					// A search that finds nothing sets Contact to null, which clears every stored
 					// contact field of the reminder.
 					Contact = await contacts.SearchFirstAsync(uri, null, XPContactExtensions.Default, null, null, null, "XPReminderEntry").ContinueWithThreadPool();
@@ -263,7 +263,7 @@ namespace CALBEREL.XPhone.Model
 
 				if (contacts != null)
 				{
-					var uri = new ATUri(m_reminder.ContactUserRefGuid.ToString(), ATUri.UriKind.Absolute);
+					var uri = new ATUri(m_reminder.ContactUserRefGuid.ToString(), ATUri.UriKind.Unknown);
 					Contact = await contacts.SearchFirstAsync(uri, null, XPContactExtensions.Default, null, null, null, "XPReminderEntry").ContinueWithThreadPool();
 				}
 			}
@@ -358,7 +358,7 @@ namespace CALBEREL.XPhone.Model
 
 			// The first pass looks for an exact number or URI match with extensions disabled; the
 			// full-text search below runs only when it finds nothing.
-			XPContact contact = await contacts.SearchFirstAsync(new ATUri(a_number, ATUri.UriKind.AbsoluteUriOrTelephone), null,
+			XPContact contact = await contacts.SearchFirstAsync(new ATUri(a_number, ATUri.UriKind.Unknown), null,
 			                                                    XPContactExtensions.Disabled).ContinueWithThreadPool();
 			if (contact != null)
 			{
@@ -368,10 +368,10 @@ namespace CALBEREL.XPhone.Model
 			// Lazy evaluation of number.
 			using (var search = contacts.CreateSearch(new SearchRequest
 			                                         {
-			                                         	RequestMode = VDCRequestMode.FullMatching
+			                                         	RequestMode = VDCRequestMode.Full
 			                                         },
 			                                         XPContactExtensions.Default,
-			                                         ContactSortMode.Full,
+			                                         ContactSortMode.Auto,
 			                                         "XPReminderEntry"))
 			{
 				await search.SearchFulltextAsync(a_number).ContinueWithThreadPool();

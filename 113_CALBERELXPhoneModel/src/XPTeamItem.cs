@@ -14,7 +14,7 @@ namespace CALBEREL.XPhone.Model
 		/// The observer holds the contact weakly, so this item does not keep the contact alive.
 		/// </summary>
 		private readonly ATPropertyObserver m_obserer =
-			ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.OwnerIsEnumerationElement);
+			ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak);
 
 		private readonly XPContact m_contact;
 		private string m_lastRefreshNumberAndFormatHash;
@@ -223,7 +223,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				// A failure is logged and the values gathered so far are still returned; the empty
 				// display text replaces the old one, and the hash may already be set.
-				XPLog.Contacts.WARNING(e, null, ATLogLevel.NONE);
+				XPLog.Contacts.WARNING(e, null, ATLogLevel.Off);
 			}
 			
 			return Tuple.Create(teamDisplayNumber, sortNumber, isInternal, displayNumber, numberAndFormatHash);

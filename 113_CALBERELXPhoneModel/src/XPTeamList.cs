@@ -3,7 +3,6 @@ using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.License;
-using CALBEREL.Atlas.Misc;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using System;
@@ -50,7 +49,7 @@ namespace CALBEREL.XPhone.Model
             m_teams = new ATObservableCollection<Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>>>();
             Teams = new ATReadOnlyObservableCollection<Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>>>(m_teams);
             TeamPhoneCommandBuilder = new XPContactListTeamPhoneCommandBuilder(a_root);
-            SearchResultDisplayNameType = CLSContactDisplayNameType.Default;
+            SearchResultDisplayNameType = CLSContactDisplayNameType.DefaultDisplayName;
         }
 
         /// <summary>
@@ -65,7 +64,7 @@ namespace CALBEREL.XPhone.Model
                     XPComponentTelephony telephony = m_root.GetComponent<XPComponentTelephony>();
                     // The observer is weak, so it does not keep this list alive through the
                     // telephony component.
-                    m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.BackgroundThread);
+                    m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak);
                     m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceOnlineProperty, (s, e) => RefreshSortIfPhoneNumbers());
                     m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceProperty, (s, e) => RefreshSortIfPhoneNumbers());
                     m_observer.AddSource(telephony);
@@ -88,7 +87,7 @@ namespace CALBEREL.XPhone.Model
                 return false;
             }
 
-            if (!config.Workplace.HasFeature(ATFeature.OC_XpBoard_App))
+            if (!config.Workplace.HasFeature(ATFeature.TeamPanelWindow))
             {
                 XPLog.ContactList.WARNING("TeamList: Team-Panel Window is not allowed: no workplace for TeamPanelWindow.");
                 return false;
@@ -387,30 +386,26 @@ namespace CALBEREL.XPhone.Model
                 
                 // Manual ordering is kept when the info text changes. Any other order follows the
                 // new info text, and types with no case here fall back to DisplayName.
-                if (a_group.TeamContactSortOrder == CLSContactSortOrder.Manual)
+                if (a_group.TeamContactSortOrder == CLSContactSortOrder.NoneOrCustom)
                 {
                     return;
                 }
 
-                CLSContactSortOrder contactSortOrder = CLSContactSortOrder.DisplayName;
+                CLSContactSortOrder contactSortOrder = CLSContactSortOrder.ByName;
                 // This reads the group's value after UpdateGroupAsync, which assumes that call has
                 // already stored a_type on the group.
                 switch (a_group.TeamContactInfoTextType)
                 {
-                    case CLSContactInfoTextType.Job:
-                        contactSortOrder = CLSContactSortOrder.WorkplaceJob;
+                    case CLSContactInfoTextType.Position:
+                        contactSortOrder = CLSContactSortOrder.ByPosition;
                         break;
 
-                    case CLSContactInfoTextType.Phone:
-                        contactSortOrder = CLSContactSortOrder.WorkplacePhone;
+                    case CLSContactInfoTextType.TeamDisplayNumber:
+                        contactSortOrder = CLSContactSortOrder.ByNumber;
                         break;
 
-                    case CLSContactInfoTextType.PhoneMobil:
-                        contactSortOrder = CLSContactSortOrder.WorkplaceMobilephone;
-                        break;
-
-                    case CLSContactInfoTextType.Location:
-                        contactSortOrder = CLSContactSortOrder.WorkplaceLocation;
+                    case CLSContactInfoTextType.City:
+                        contactSortOrder = CLSContactSortOrder.ByCity;
                         break;
                 }
                 await SetSortOrder(a_group, contactSortOrder).ContinueWithThreadPool(false);
@@ -450,7 +445,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     var group = team.Item1;
                     Tuple<ATObservableCollection<XPTeamItem>, ATReadOnlyObservableCollection<XPTeamItem>, ATThreadSafeList<XPTeamItem>> editableTeam = GetEditableContactLists(group.Id);
-                    if (RefreshContacts(editableTeam.Item3) && group.TeamContactSortOrder == CLSContactSortOrder.DisplayName)
+                    if (RefreshContacts(editableTeam.Item3) && group.TeamContactSortOrder == CLSContactSortOrder.ByName)
                     {
                         SortContacts(group, editableTeam.Item3);
                         editableTeam.Item1.Swap(editableTeam.Item3);
@@ -490,7 +485,7 @@ namespace CALBEREL.XPhone.Model
             foreach (CLSGroup group in a_groups)
             {
                 bool hasViewReference = group.ViewReference != Guid.Empty;
-                bool hasMultiGroupReferenceFeature = group.Features.HasFlag(CLSGroup.Feature.IsMultiGroupReference);
+                bool hasMultiGroupReferenceFeature = group.Features.HasFlag(CLSGroup.Feature.IsCallCenterContainer);
 
                 if (hasViewReference && !hasMultiGroupReferenceFeature)
                 {
@@ -659,7 +654,7 @@ namespace CALBEREL.XPhone.Model
 
                 // With DefaultSort the contacts keep the order they were added in, which follows
                 // the contact order of a_contacts.
-                if (a_group.TeamContactSortOrder != CLSContactSortOrder.DefaultSort)
+                if (a_group.TeamContactSortOrder != CLSContactSortOrder.ByName)
                 {
                     XPContactTeamContactComparer comparer = new XPContactTeamContactComparer(a_group, telephony);
                     a_contacts.Sort(comparer);

@@ -9,17 +9,10 @@ using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Model.Control;
-using CALBEREL.Atlas.Service;
-using CALBEREL.Atlas.Plugin;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.UserService;
-using CALBEREL.Atlas.UserService.Devices;
-using CALBEREL.XPhone.UI;
-using CALBEREL.XPhone.UI.Infrastructure.CallCenter;
-using CALBEREL.XPhone.Conference;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.Atlas.TPL;
 
@@ -35,150 +28,150 @@ namespace CALBEREL.XPhone.Model
             {
                 { typeof (XPContact), new List<ATCommandId>
                     {
-                        ATCommandId.xpDial,
-                        ATCommandId.xpDropDownDial,
-                        ATCommandId.xpDialList,
-                        ATCommandId.xpCmd_DialOffice,
-                        ATCommandId.xpCmd_DialMobile,
-                        ATCommandId.xpCmd_DialPrivate,
-                        ATCommandId.xpCmd_DialHomeOffice,
-                        ATCommandId.xpCmd_DialVoiceMail,
-                        ATCommandId.xpCmd_TeamCallPickup,
+                        ATCommandId.Dial,
+                        ATCommandId.DropDownDial,
+                        ATCommandId.DialCommandSelector,
+                        ATCommandId.DialOffice,
+                        ATCommandId.DialMobile,
+                        ATCommandId.DialPrivate,
+                        ATCommandId.DialHomeOffice,
+                        ATCommandId.DialVoicemail,
+                        ATCommandId.TeamCallPickup,
                         ATCommandId.xpCmd_DropDownCallCenterAgentCurrentAvailability,
                         ATCommandId.xpCmd_DropDownCallCenterAgentCurrentAvailabilityProspective,
                     }
                 },
                 { typeof (IEnumerable<XPContact>), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_ConversationMeetingNew,
+                        ATCommandId.ConversationMeetingNew,
                     }
                 },
                 { typeof (XPCMember), new List<ATCommandId>
                     {
-                        ATCommandId.xpDial,
-                        ATCommandId.xpDropDownDial,
-                        ATCommandId.xpCmd_Hold,
-                        ATCommandId.xpDropDownDrop,
-                        ATCommandId.xpCmd_Line_AnswerCall,
-                        ATCommandId.xpCmd_StartConsultation,
+                        ATCommandId.Dial,
+                        ATCommandId.DropDownDial,
+                        ATCommandId.Hold,
+                        ATCommandId.DropDownDrop,
+                        ATCommandId.Answer,
+                        ATCommandId.Consultation,
                         ATCommandId.xpCmd_Line_AllowCall,
-                        ATCommandId.xpCmd_Resume,
+                        ATCommandId.Unhold,
                         ATCommandId.xpCmd_StartTeamConsultation,
-                        ATCommandId.xpCmd_Line_DropCall,
+                        ATCommandId.Drop,
                         ATCommandId.xpCmd_StartConsultationVoiceMail,
-                        ATCommandId.xpCmd_StartConference,
-                        ATCommandId.xpCmd_Line_DropSignalling,
+                        ATCommandId.ConsultationConference,
+                        ATCommandId.DropSignalling,
                         ATCommandId.xpCmd_ClickToTalk,
                         ATCommandId.xpCmd_StartConsultationVM_Transfer,
-                        ATCommandId.xpCmd_Conference,
-                        ATCommandId.xpCmd_RedirectCallTo,
-                        ATCommandId.xpCmd_TransferTo,
+                        ATCommandId.ConferenceMemberAdd,
+                        ATCommandId.Redirect,
+                        ATCommandId.BlindTransfer,
                         ATCommandId.xpCmd_FmcConference,
                     }
                 },
                 { typeof (XPConversation), new List<ATCommandId>
                     {
-                        ATCommandId.xpDial,
-                        ATCommandId.xpDropDownDial,
-                        ATCommandId.xpCmd_Hold,
-                        ATCommandId.xpDropDownDrop,
-                        ATCommandId.xpCmd_Line_AnswerCall,
-                        ATCommandId.xpCmd_AnswerWithLocalSoftphone,
-                        ATCommandId.xpCmd_StartConsultation,
+                        ATCommandId.Dial,
+                        ATCommandId.DropDownDial,
+                        ATCommandId.Hold,
+                        ATCommandId.DropDownDrop,
+                        ATCommandId.Answer,
+                        ATCommandId.AnswerWithLocalSoftphone,
+                        ATCommandId.Consultation,
                         ATCommandId.xpCmd_Line_AllowCall,
-                        ATCommandId.xpCmd_Resume,
+                        ATCommandId.Unhold,
                         ATCommandId.xpCmd_StartTeamConsultation,
-                        ATCommandId.xpCmd_Line_DropCall,
+                        ATCommandId.Drop,
                         ATCommandId.xpCmd_StartConsultationVoiceMail,
-                        ATCommandId.xpCmd_StartConference,
+                        ATCommandId.ConsultationConference,
                         ATCommandId.xpCmd_StartConsultationVM_Transfer,
-                        ATCommandId.xpCmd_Line_DropSignalling,
+                        ATCommandId.DropSignalling,
                         ATCommandId.xpCmd_ClickToTalk,
-                        ATCommandId.xpCmd_RedirectCallTo,
-                        ATCommandId.xpCmd_TransferTo,
-                        ATCommandId.xpDropDownSignalling,
-                        ATCommandId.xpCmd_RedirectCallToMobile,
-                        ATCommandId.xpCmd_RedirectCallToHomeOffice,
-                        ATCommandId.xpCmd_RedirectCallToVoicemail,
-                        ATCommandId.xpCmd_RedirectCallToAnyDeviceFollowMeNumber,
-                        ATCommandId.xpCmd_ConferenceRoomLock,
+                        ATCommandId.Redirect,
+                        ATCommandId.BlindTransfer,
+                        ATCommandId.DropDownSignalling,
+                        ATCommandId.RedirectMobile,
+                        ATCommandId.RedirectHomeOffice,
+                        ATCommandId.RedirectVoicemail,
+                        ATCommandId.RedirectAnyDevice,
+                        ATCommandId.ConferenceRoomLock,
                         ATCommandId.xpCmd_ConferenceRoomUnlock,
                         ATCommandId.xpCmd_ConferenceRoomEnd,
-                        ATCommandId.xpCmd_SetupConference,
+                        ATCommandId.SetupConference,
                         ATCommandId.xpCmd_NewCall,
                         ATCommandId.xpCmd_Line_Reset,
-                        ATCommandId.xpCmd_SetupMeeting,
-                        ATCommandId.xpCmd_ShowCallControl,
-                        ATCommandId.xpCmd_DropDownConversationMediaControl,
+                        ATCommandId.SetupMeeting,
+                        ATCommandId.DropDownCallControl,
+                        ATCommandId.DropDownConversationMediaControl,
                     }
                 },
                 { typeof (XPCallNumber), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_Dial,
+                        ATCommandId.DialCTIDefault,
                     }
                 },
 
                 { typeof (XPCToast), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_Line_AnswerCall,
-                        ATCommandId.xpCmd_AnswerWithLocalSoftphone,
-                        ATCommandId.xpCmd_Line_DropSignalling,
-                        ATCommandId.xpCmd_DropSignallingPrepareChat,
-                        ATCommandId.xpCmd_DropDownToast,
-                        ATCommandId.xpCmd_RedirectCallTo,
-                        ATCommandId.xpCmd_RedirectCallToMobile,
-                        ATCommandId.xpCmd_RedirectCallToHomeOffice,
-                        ATCommandId.xpCmd_RedirectCallToVoicemail,
-                        ATCommandId.xpCmd_RedirectCallToAnyDeviceFollowMeNumber,
-                        ATCommandId.xpDial
+                        ATCommandId.Answer,
+                        ATCommandId.AnswerWithLocalSoftphone,
+                        ATCommandId.DropSignalling,
+                        ATCommandId.DropSignallingPrepareChat,
+                        ATCommandId.DropDownToast,
+                        ATCommandId.Redirect,
+                        ATCommandId.RedirectMobile,
+                        ATCommandId.RedirectHomeOffice,
+                        ATCommandId.RedirectVoicemail,
+                        ATCommandId.RedirectAnyDevice,
+                        ATCommandId.Dial
                     }
                 },
                 { typeof (IEnumerable<XPCallNumber>), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_Dial,
-                        ATCommandId.xpDial,
-                        ATCommandId.xpDropDownDial,
-                        ATCommandId.xpDialList,
+                        ATCommandId.DialCTIDefault,
+                        ATCommandId.Dial,
+                        ATCommandId.DropDownDial,
+                        ATCommandId.DialCommandSelector,
                     }
                 },
                 { typeof (XPEmptyContext), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_DropDownAgent,
-                        ATCommandId.xpCmd_DropDownPresence,
-                        ATCommandId.xpCmd_AgentLogin,
-                        ATCommandId.xpCmd_AgentWrapUp,
-                        ATCommandId.xpCmd_AgentLogout,
-                        ATCommandId.xpCmd_AgentReady,
-                        ATCommandId.xpCmd_AgentNotReady,
-                        ATCommandId.xpCmd_ConversationMeetingNew,
+                        ATCommandId.DropDownAgent,
+                        ATCommandId.DropDownPresence,
+                        ATCommandId.AgentLogin,
+                        ATCommandId.AgentWorkingAfterCall,
+                        ATCommandId.AgentLogoff,
+                        ATCommandId.AgentReady,
+                        ATCommandId.AgentNotReady,
+                        ATCommandId.ConversationMeetingNew,
                     }
                 },
                 { typeof (Tuple<XPConversation, XPCallNumber>), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_RedirectCallTo,
-                        ATCommandId.xpCmd_TransferTo,
+                        ATCommandId.Redirect,
+                        ATCommandId.BlindTransfer,
                     }
                 },
                 { typeof (Tuple<XPCMember, XPCallNumber>), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_RedirectCallTo,
-                        ATCommandId.xpCmd_TransferTo,
+                        ATCommandId.Redirect,
+                        ATCommandId.BlindTransfer,
                     }
                 },
                 { typeof (CLSGroup), new List<ATCommandId>
                     {
-                        ATCommandId.xpCmd_ConversationMeetingNew,
+                        ATCommandId.ConversationMeetingNew,
                     }
                 },
                 { typeof (Tuple<ATCallCenterUser, ATCallCenterQueue>), new List<ATCommandId>
                     {
                         ATCommandId.xpCmd_DropDownCallCenterAgentCurrentAvailability,
                         ATCommandId.xpCmd_DropDownCallCenterAgentCurrentAvailabilityProspective,
-                        ATCommandId.xpCmd_DropDownCallCenterAgentListItem,
-                        ATCommandId.xpCmd_DropDownSupervisorListItem,
+                        ATCommandId.CallCenterAgentListItemDropDown,
+                        ATCommandId.CallCenterSupervisorListItemDropDown,
                         ATCommandId.xpCmd_CallCenterAgentPositions,
-                        ATCommandId.xpDialList,
-                        ATCommandId.xpCmd_ConversationCreate,
+                        ATCommandId.DialCommandSelector,
+                        ATCommandId.ConversationNew,
                         ATCommandId.xpCreateTopic,
                         ATCommandId.xpCmd_RequestCallCenterFeedback,
                     }
@@ -207,8 +200,8 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// Dummy commands
         /// </summary>
-        internal static readonly ATCommand<ATTCallNumber> CmdNoDevice = new ATCommand<ATTCallNumber>(ATCommandId.xpCmd_Dial, (c, cd) => { throw new XPException("Dial disabled"); }, (c, cd) => false, (c, cd) => true, null, (c, cd) => ResX.Ids_Dial_NoDeviceObj, iconFeatures: ATCommand.Feature.All);
-        internal static readonly ATCommand<XPCallNumber> CmdDialDisabled = new ATCommand<XPCallNumber>(ATCommandId.xpCmd_Dial, (c, cd) => { throw new XPException("Invalid Number"); }, (c, cd) => false, (c, cd) => true, null, (c, cd) => ResX.Ids_Dial_NoNumbersObj, iconFeatures: ATCommand.Feature.All);
+        internal static readonly ATCommand<ATTCallNumber> CmdNoDevice = new ATCommand<ATTCallNumber>(ATCommandId.DialCTIDefault, (c, cd) => { throw new XPException("Dial disabled"); }, (c, cd) => false, (c, cd) => true, null, (c, cd) => ResX.Ids_Dial_NoDeviceObj, a_staticFeatures: ATCommand.Feature.All);
+        internal static readonly ATCommand<XPCallNumber> CmdDialDisabled = new ATCommand<XPCallNumber>(ATCommandId.DialCTIDefault, (c, cd) => { throw new XPException("Invalid Number"); }, (c, cd) => false, (c, cd) => true, null, (c, cd) => ResX.Ids_Dial_NoNumbersObj, a_staticFeatures: ATCommand.Feature.All);
 
         private readonly XPComponentTelephony Component;
         private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, null, true, true);
@@ -275,7 +268,7 @@ namespace CALBEREL.XPhone.Model
 
         internal void RaiseAgentStateChanged()
         {
-            CmdDropDownAgent.RaiseFeaturesChanged(ATCommand.Feature.EnableState);
+            CmdDropDownAgent.RaiseFeaturesChanged(ATCommand.Feature.CanExecute);
         }
 
 
@@ -286,24 +279,24 @@ namespace CALBEREL.XPhone.Model
         internal XPTelephonyCommandProvider(XPComponentTelephony a_component)
         {
             Component = a_component;
-            m_observer.RegisterHandler(ATReadOnlyObservableCollection<IXPDevice>.ItemProperty, (s, c) => RaiseConferenceCapsChanged());
-            m_observer.RegisterHandler(XPComponentTelephony.IsOnlineProperty, (s, c) => RaiseConferenceCapsChanged());
-            m_observer.RegisterHandler(XPComponentTelephony.AgentStateProperty, (s, c) => RaiseAgentStateChanged());
+            m_observer.RegisterHandler<ATReadOnlyObservableCollection<IXPDevice>>(ATReadOnlyObservableCollection<IXPDevice>.ItemProperty, (s, c) => RaiseConferenceCapsChanged());
+            m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.IsOnlineProperty, (s, c) => RaiseConferenceCapsChanged());
+            m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.AgentStateProperty, (s, c) => RaiseAgentStateChanged());
             m_observer.AddSource(Component.Devices);
             m_observer.AddSource(Component);
 
             // Every function is a late-bound call to CmdDialDevice. Replacing the device command
             // therefore takes effect without recreating this command or the toolbars holding it.
-            CmdDialNumber = new ATCommand<ATTCallNumber>(ATCommandId.xpCmd_Dial, (c, cd) => CmdDialDevice.Execute(c, cd), (c, cd) => CmdDialDevice.CanExecute(c, cd), (c, cd) => CmdDialDevice.IsVisible(c, cd), (c, cd) => CmdDialDevice.IsChecked(c, cd), (c, cd) => CmdDialDevice.GetCommandText(c, cd), (c, cd) => CmdDialDevice.GetToolTipText(c, cd), (c, cd) => CmdDialDevice.GetOrder(c, cd));
+            CmdDialNumber = new ATCommand<ATTCallNumber>(ATCommandId.DialCTIDefault, (c, cd) => CmdDialDevice.Execute(c, cd), (c, cd) => CmdDialDevice.CanExecute(c, cd), (c, cd) => CmdDialDevice.IsVisible(c, cd), (c, cd) => CmdDialDevice.IsChecked(c, cd), (c, cd) => CmdDialDevice.GetCommandText(c, cd), (c, cd) => CmdDialDevice.GetToolTipText(c, cd), (c, cd) => CmdDialDevice.GetOrder(c, cd));
             // The drop-down has no context of its own. It asks the device command with a null
             // number and a new-context mode, so it only reflects whether dialing is possible at
             // all.
-            CmdDropDownDial = new ATCommand(ATCommandId.xpDropDownDial, (cd) => null, (cd) => CmdDialDevice.CanExecute(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsVisible(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsChecked(null, ATCommandData.EmptyWithNewContextMode), (cd) => ResX.Ids_Cmd_DropDownDialObj, (cd) => ResX.Ids_Cmd_DropDownDialTTObj, (cd) => CmdDialDevice.GetOrder(null, ATCommandData.EmptyWithNewContextMode), iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+            CmdDropDownDial = new ATCommand(ATCommandId.DropDownDial, (cd) => null, (cd) => CmdDialDevice.CanExecute(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsVisible(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsChecked(null, ATCommandData.EmptyWithNewContextMode), (cd) => ResX.Ids_Cmd_DropDownDialObj, (cd) => ResX.Ids_Cmd_DropDownDialTTObj, (cd) => CmdDialDevice.GetOrder(null, ATCommandData.EmptyWithNewContextMode), ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
             // main dialing points
             CmdXPDial = new ATCommand<Tuple<XPCallNumber, XPCMember>>(CmdDialNumber,
                 ConvertToNumber,
-                executeAsyncFunc: async (c, cd) =>
+                a_execute: async (c, cd) =>
                 {
                     // With no member, the call is created with IsPublished false, and no
                     // conversation member is touched. It is only remembered with the number that
@@ -337,7 +330,7 @@ namespace CALBEREL.XPhone.Model
                                 }));
                             // The call is attached to the member before dialing completes, so the
                             // conversation shows it from the first call event on.
-                            Component.Root.Main.ConversationManager.AddOrCreate(new XPCMedia<XPCall>(c.Item2, xCall), false, cd: cd);
+                            Component.Root.Main.ConversationManager.AddOrCreate(new XPCMedia<XPCall>(c.Item2, xCall), false, a_commandData: cd);
                         }));
                     // A member whose conversation has already ended is detached first, so the new
                     // call starts a new conversation instead of reviving the terminated one. A
@@ -375,26 +368,26 @@ namespace CALBEREL.XPhone.Model
                             throw;
                         }
                     }
-                }, textFunc: (c, cd) =>
+                }, a_commandText: (c, cd) =>
                     {
                         // An empty number shows the "no numbers" text instead of an empty
                         // formatted number.
                         if (ConvertToNumber(c).IsEmpty) return ResX.Ids_Dial_NoNumbersObj;
                         return c.Item1.ChangeDisplayFormat(XPCallNumberDisplayFormat.ContactCard, false, default(XPCallNumberDisplayFormat)).FormatWithActiveDevice(Component);
                     },
-                    toolTipFunc: (c, cd) =>
+                    a_toolTipText: (c, cd) =>
                     {
                         var n = ConvertToNumber(c);
                         if (n.IsEmpty)
                             return CmdDialNumber.GetToolTipText(n, cd);
                         return ResX.Ids_Cmd_DialTTObj(n.DisplayNumber);
                     },
-                    availabilityFn: (c, cd) =>
+                    a_isVisible: (c, cd) =>
                     {
                         // A null context is only accepted in one-time-observable mode, where the
                         // number is supplied at execution time. In every other mode, a missing
                         // context hides the command.
-                        if (c == null && (cd.CommandMode & ATCommandMode.OneTimeObservable) == 0)
+                        if (c == null && (cd.CommandMode & ATCommandMode.NewContextOnExecute) == 0)
                             return false;
                         var res = CmdDialNumber.IsVisible(ConvertToNumber(c), cd);
                         // In a conversation toolbar, dialing is offered only while the member's
@@ -405,13 +398,13 @@ namespace CALBEREL.XPhone.Model
                         return res;
                     });
 
-            CmdDropDownToast = new ATCommand(ATCommandId.xpCmd_DropDownToast, (cd) => null, (cd) => true, (cd) => true, iconFeatures: ATCommand.Feature.All, textFunc: (cd) => string.Empty);
+            CmdDropDownToast = new ATCommand(ATCommandId.DropDownToast, a_execute: (cd) => null, a_canExecute: (cd) => true, a_isVisible: (cd) => true, a_staticFeatures: ATCommand.Feature.All, a_commandText: (cd) => string.Empty);
 
-            CmdDropDownAgent = new ATCommand(ATCommandId.xpCmd_DropDownAgent, (cd) => null, (cd) => true, (cd) => Component.AgentState != XPAgentStates.Unavailable, textFunc: (cd) => ResX.Ids_Agent_DropDownCommandObj, iconFeatures: ATCommand.Feature.All, order: (cd) => 1000);
+            CmdDropDownAgent = new ATCommand(ATCommandId.DropDownAgent, a_execute: (cd) => null, a_canExecute: (cd) => true, a_isVisible: (cd) => Component.AgentState != enumAgentStates.AGENTSTATE_UNKNOWN, a_commandText: (cd) => ResX.Ids_Agent_DropDownCommandObj, a_staticFeatures: ATCommand.Feature.All, a_order: (cd) => 1000);
 
 
-            CmdTeamCallPickup = new ATCommand<XPContact>(ATCommandId.xpCmd_TeamCallPickup,
-                (c, cd) =>
+            CmdTeamCallPickup = new ATCommand<XPContact>(ATCommandId.TeamCallPickup,
+                a_execute: (c, cd) =>
                 {
                     // The pickup call is looked up again at execution, since presence may have
                     // changed since the button was shown. When no call is left, an XPException is
@@ -422,21 +415,21 @@ namespace CALBEREL.XPhone.Model
                             presencePickupCall.VirtualLineGuid, presencePickupCall.LineGuid, presencePickupCall.CallGuid);
                     throw new XPException(ResX.Ids_Cmd_TeamCallPickupFailed);
                 },
-                textFunc: (c, cd) => ResX.Ids_Cmd_TeamCallPickupObj,
-                availabilityFn: (c, cd) => FindTeamPickupCall(c) != null,
-                toolTipFunc: (c, cd) => ResX.Ids_Cmd_TeamCallPickupTTObj,
-                iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+                a_commandText: (c, cd) => ResX.Ids_Cmd_TeamCallPickupObj,
+                a_canExecute: (c, cd) => FindTeamPickupCall(c) != null,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_TeamCallPickupTTObj,
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
-            CmdSetupConference = new ATCommand<XPConversation>(ATCommandId.xpCmd_SetupConference,
-                (c, cd) => Component.SetupConferenceAsync(c, true, false, !cd.GetCommandData<bool>("ReturnBool", false), false),
-                enabledFunc: (c, cd) => Component.GetConferenceDevice(true) != null,
-                availabilityFn: (c, cd) => Component.IsOnline && c != null,
-                textFunc: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
-                toolTipFunc: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
-                iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+            CmdSetupConference = new ATCommand<XPConversation>(ATCommandId.SetupConference,
+                a_execute: (c, cd) => Component.SetupConferenceAsync(c, true, false, !cd.GetCommandData<bool>("ReturnBool", false), false),
+                a_canExecute: (c, cd) => Component.GetConferenceDevice(true) != null,
+                a_isVisible: (c, cd) => Component.IsOnline && c != null,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
-            CmdSetupMeeting = new ATCommand<XPConversation>(ATCommandId.xpCmd_SetupMeeting,
-                (c, cd) =>
+            CmdSetupMeeting = new ATCommand<XPConversation>(ATCommandId.SetupMeeting,
+                a_execute: (c, cd) =>
                 {
                     var xpMeetingComponent = Component.Root.GetComponent<XPComponentMeeting>();
                     // The meeting component is fetched a second time inside the condition. The
@@ -445,22 +438,22 @@ namespace CALBEREL.XPhone.Model
                     if (xpMeetingComponent != null)
                         if (Component.Root.GetComponent<XPComponentMeeting>()?.TestConferenceLib ?? false)
                         {
-                            return xpMeetingComponent.CreateMeetingAsync(c, !cd.GetCommandData<bool>("ReturnBool", false), ATCMeetingMediaType.WithVideo);
+                            return xpMeetingComponent.CreateMeetingAsync(c, !cd.GetCommandData<bool>("ReturnBool", false), ATCMeetingMediaType.AudioVideo);
                         }
                     // CreateCommand may return null, and the null-conditional then makes the
                     // execute function return null instead of a task.
-                    return Component.Root.Main.CommandManager.CreateCommand(ATCommandId.xpWebMeetingContacts, c.GetContactsForMeeting(Component.Root),
-                        XPCommandToolbarId.WebMeetingDropDownHidden, showDialogConfig: null, iconFeatures: null, client: null)
+                    return Component.Root.Main.CommandManager.CreateCommand(ATCommandId.CreateWebMeetingHidden, c.GetContactsForMeeting(Component.Root),
+                        XPCommandToolbarId.WebMeetingDropDownHidden)
                             ?.ExecuteAsync(true);
                 },
-                enabledFunc: (c, cd) => Component.GetConferenceDevice(true) != null,
-                availabilityFn: (c, cd) => Component.IsOnline && c != null,
-                textFunc: (c, cd) => ResX.Ids_Cmd_SetupMeetingObj,
-                toolTipFunc: (c, cd) => ResX.Ids_Cmd_SetupMeetingTTObj,
-                iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+                a_canExecute: (c, cd) => Component.GetConferenceDevice(true) != null,
+                a_isVisible: (c, cd) => Component.IsOnline && c != null,
+                a_commandText: (c, cd) => ResX.Ids_Cmd_SetupMeetingObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupMeetingTTObj,
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
-            CmdConversationMeetingNew = new ATCommand(ATCommandId.xpCmd_ConversationMeetingNew,
-                (cd) =>
+            CmdConversationMeetingNew = new ATCommand(ATCommandId.ConversationMeetingNew,
+                a_execute: (cd) =>
                 {
                     var xpMeetingComponent = Component.Root.GetComponent<XPComponentMeeting>();
                     if (xpMeetingComponent != null)
@@ -474,21 +467,21 @@ namespace CALBEREL.XPhone.Model
                             // with participants.
                             if (reason == 0) reason = XPCReason.Empty | XPCReason.Conference | XPCReason.Meeting;
                             var conversation = Component.Root.Main.ConversationManager.CreateSelf(reason, null, null, cd);
-                            return xpMeetingComponent.CreateMeetingAsync(conversation, true, ATCMeetingMediaType.AnyMedia);
+                            return xpMeetingComponent.CreateMeetingAsync(conversation, true, ATCMeetingMediaType.All);
                         }
-                    return Component.Root.Main.CommandManager.CreateCommand<IEnumerable<XPContact>>(ATCommandId.xpWebMeetingContacts, null,
-                        XPCommandToolbarId.WebMeetingDropDownHidden, showDialogConfig: null, iconFeatures: null, client: null)
+                    return Component.Root.Main.CommandManager.CreateCommand<IEnumerable<XPContact>>(ATCommandId.CreateWebMeetingHidden, null,
+                        XPCommandToolbarId.WebMeetingDropDownHidden)
                             ?.ExecuteAsync(true);
                 },
-                enabledFunc: (cd) => Component.GetConferenceDevice(true) != null,
-                availabilityFn: (cd) => Component.IsOnline && (Component.Root?.GetComponent<XPComponentConfiguration>()
+                a_canExecute: (cd) => Component.GetConferenceDevice(true) != null,
+                a_isVisible: (cd) => Component.IsOnline && (Component.Root?.GetComponent<XPComponentConfiguration>()
                                             ?.CollaborationTemplate?.MeetingEnabled ?? false),
-                textFunc: (cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
-                toolTipFunc: (cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
-                iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+                a_commandText: (cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
+                a_toolTipText: (cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
-            CmdConversationMeetingNewFromContacts = new ATCommand<IEnumerable<XPContact>>(ATCommandId.xpCmd_ConversationMeetingNew,
-                (c, cd) =>
+            CmdConversationMeetingNewFromContacts = new ATCommand<IEnumerable<XPContact>>(ATCommandId.ConversationMeetingNew,
+                a_execute: (c, cd) =>
                 {
                     var xpMeetingComponent = Component.Root.GetComponent<XPComponentMeeting>();
                     if (xpMeetingComponent != null)
@@ -496,33 +489,33 @@ namespace CALBEREL.XPhone.Model
                         {
                             var reason = cd.GetCommandData<XPCReason>("ConversationReason", cd.GetToolbarData<XPCReason>("ConversationReason", XPCReason.Unknown, false, true));
                             if (reason == 0) reason = XPCReason.Conference | XPCReason.Meeting;
-                            var conversation = Component.Root.Main.ConversationManager.Create(c, reason, cd: cd);
-                            return xpMeetingComponent.CreateMeetingAsync(conversation, true, ATCMeetingMediaType.AnyMedia);
+                            var conversation = Component.Root.Main.ConversationManager.Create(c, reason, a_commandData: cd);
+                            return xpMeetingComponent.CreateMeetingAsync(conversation, true, ATCMeetingMediaType.All);
                         }
-                    return Component.Root.Main.CommandManager.CreateCommand(ATCommandId.xpWebMeetingContacts, c,
-                        XPCommandToolbarId.WebMeetingDropDownHidden, showDialogConfig: null, iconFeatures: null, client: null)
+                    return Component.Root.Main.CommandManager.CreateCommand(ATCommandId.CreateWebMeetingHidden, c,
+                        XPCommandToolbarId.WebMeetingDropDownHidden)
                             ?.ExecuteAsync(true);
                 },
-                enabledFunc: (c, cd) => Component.GetConferenceDevice(true) != null,
-                availabilityFn: (c, cd) => Component.IsOnline && (Component.Root?.GetComponent<XPComponentConfiguration>()
+                a_canExecute: (c, cd) => Component.GetConferenceDevice(true) != null,
+                a_isVisible: (c, cd) => Component.IsOnline && (Component.Root?.GetComponent<XPComponentConfiguration>()
                     ?.CollaborationTemplate?.MeetingEnabled ?? false),
-                textFunc: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
-                toolTipFunc: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
-                iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+                a_commandText: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
 
-            CmdDropDownCallControl = new ATCommand<XPConversation>(ATCommandId.xpCmd_DropDownConversationMediaControl, (c, cd) => null, (c, cd) => true,
-                (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.CanPhoneHandover ?? false,
-                iconFeatures: ATCommand.Feature.Text | ATCommand.Feature.Availability | ATCommand.Feature.Icon, textFunc: (c, cd) => string.Empty,
-                toolTipFunc: (c, cd) => ResX.Ids_Cmd_DropDownCallControlTTObj);
+            CmdDropDownCallControl = new ATCommand<XPConversation>(ATCommandId.DropDownConversationMediaControl, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true,
+                a_isVisible: (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.CanPhoneHandover ?? false,
+                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText, a_commandText: (c, cd) => string.Empty,
+                a_toolTipText: (c, cd) => ResX.Ids_Cmd_DropDownCallControlTTObj);
 
             // drop down
-            CmdDropDownAgentListItem = new ATCommand<Tuple<ATCallCenterUser, ATCallCenterQueue>>(ATCommandId.xpCmd_DropDownCallCenterAgentListItem, (c, cd) => null, (c, cd) => true, (c, cd) => true,
-                textFunc: (c, cd) => ResX.Ids_ContactList_MoreDropDownCmdTextObj, toolTipFunc: (c, cd) => ResX.Ids_ContactList_MoreDropDownTooltipTextObj, iconFeatures: ATCommand.Feature.All);
-            CmdDropDownSupervisorListItem = new ATCommand<Tuple<ATCallCenterUser, ATCallCenterQueue>>(ATCommandId.xpCmd_DropDownSupervisorListItem, (c, cd) => null, (c, cd) => true, (c, cd) => true,
-                textFunc: (c, cd) => ResX.Ids_ContactList_MoreDropDownCmdTextObj, toolTipFunc: (c, cd) => ResX.Ids_ContactList_MoreDropDownTooltipTextObj, iconFeatures: ATCommand.Feature.All);
-            CmdDropDownDrop = new ATCommand<XPConversation>(ATCommandId.xpDropDownDrop, (c, cd) => null, (c, cd) => true,
-                (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.FindCommand(ATCommandId.xpCmd_Line_DropCall)?.CanExecute(null, cd) == true,
-                iconFeatures: ATCommand.Feature.Text | ATCommand.Feature.Availability | ATCommand.Feature.Icon, textFunc: (c, cd) => string.Empty, toolTipFunc: (c, cd) => string.Empty);
+            CmdDropDownAgentListItem = new ATCommand<Tuple<ATCallCenterUser, ATCallCenterQueue>>(ATCommandId.CallCenterAgentListItemDropDown, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true, a_isVisible: (c, cd) => true,
+                a_commandText: (c, cd) => ResX.Ids_ContactList_MoreDropDownCmdTextObj, a_toolTipText: (c, cd) => ResX.Ids_ContactList_MoreDropDownTooltipTextObj, a_staticFeatures: ATCommand.Feature.All);
+            CmdDropDownSupervisorListItem = new ATCommand<Tuple<ATCallCenterUser, ATCallCenterQueue>>(ATCommandId.CallCenterSupervisorListItemDropDown, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true, a_isVisible: (c, cd) => true,
+                a_commandText: (c, cd) => ResX.Ids_ContactList_MoreDropDownCmdTextObj, a_toolTipText: (c, cd) => ResX.Ids_ContactList_MoreDropDownTooltipTextObj, a_staticFeatures: ATCommand.Feature.All);
+            CmdDropDownDrop = new ATCommand<XPConversation>(ATCommandId.DropDownDrop, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true,
+                a_isVisible: (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.FindCommand(ATCommandId.Drop)?.CanExecute(null, cd) == true,
+                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText, a_commandText: (c, cd) => string.Empty, a_toolTipText: (c, cd) => string.Empty);
         }
 
         public IReadOnlyList<ATCommandId> GetSupportedCommands(Type a_contextType)
@@ -539,18 +532,18 @@ namespace CALBEREL.XPhone.Model
         {
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_ConversationMeetingNew:
+                case ATCommandId.ConversationMeetingNew:
                     a_toolbar.AddCommand(CmdConversationMeetingNew, XPEmptyContext.Instance);
                     break;
-                case ATCommandId.xpCmd_DropDownAgent:
+                case ATCommandId.DropDownAgent:
                     a_toolbar.AddDropDownCommand(CmdDropDownAgent, XPCommandToolbarId.DropDownAgent, a_context);
                     break;
-                case ATCommandId.xpCmd_DropDownPresence:
-                case ATCommandId.xpCmd_AgentLogin:
-                case ATCommandId.xpCmd_AgentLogout:
-                case ATCommandId.xpCmd_AgentReady:
-                case ATCommandId.xpCmd_AgentNotReady:
-                case ATCommandId.xpCmd_AgentWrapUp:
+                case ATCommandId.DropDownPresence:
+                case ATCommandId.AgentLogin:
+                case ATCommandId.AgentLogoff:
+                case ATCommandId.AgentReady:
+                case ATCommandId.AgentNotReady:
+                case ATCommandId.AgentWorkingAfterCall:
                     {
                         // With the CTI agent provider, the call-center service is deliberately
                         // ignored and the commands come from Component.Agent. Otherwise only the
@@ -569,7 +562,7 @@ namespace CALBEREL.XPhone.Model
                                 // toolbar.
                                 a_toolbar.AddAnyObserver(observer =>
                                 {
-                                    observer.RegisterHandler(XPComponentTelephony.AgentProviderProperty, ATPropertyObserver.EmptyHandler);
+                                    observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.AgentProviderProperty, ATPropertyObserver.EmptyHandler);
                                 }, "SelfAgent");
                             }
                             // For a call-center provider, nothing falls through to the CTI agent.
@@ -585,12 +578,12 @@ namespace CALBEREL.XPhone.Model
                                 model = cti.FindCommand(a_commandId);
                                 if (model != null)
                                 {
-                                    if (a_commandId == ATCommandId.xpCmd_DropDownPresence)
+                                    if (a_commandId == ATCommandId.DropDownPresence)
                                     {
                                         // The CTI presence drop-down takes a string pair chosen at
                                         // execution time, so it is added with a null context in
                                         // one-time-observable mode.
-                                        a_toolbar.AddCommand<Tuple<string, string>>(model, null, ATCommandMode.OneTimeObservable, (t, cd) => { });
+                                        a_toolbar.AddCommand<Tuple<string, string>>(model, null, ATCommandMode.Default, (t, cd) => { });
                                     }
                                     else
                                     {
@@ -615,7 +608,7 @@ namespace CALBEREL.XPhone.Model
         /// <param name="a_toolbar">The toolbar to which the commands are to be added.</param>
         public void AddCommand(ATCommandId a_commandId, XPCallNumber a_context, IXPCommandToolbar a_toolbar)
         {
-            if (a_commandId == ATCommandId.xpDial || a_commandId == ATCommandId.xpCmd_Dial)
+            if (a_commandId == ATCommandId.Dial || a_commandId == ATCommandId.DialCTIDefault)
             {
                 // Null and empty numbers add nothing. The disabled "no numbers" entry is only
                 // produced by AddDialCommands.
@@ -648,12 +641,13 @@ namespace CALBEREL.XPhone.Model
             // In a contact list item, dialing is hidden while team pickup is offered for that
             // contact, so pickup takes the button's place.
             if (a_toolbar.ToolbarId == XPCommandToolbarId.ContactListItem
-                && (a_commandId == ATCommandId.xpDropDownDial || a_commandId == ATCommandId.xpDial)
+                && (a_commandId == ATCommandId.DropDownDial || a_commandId == ATCommandId.Dial)
                 && CmdTeamCallPickup.IsVisible(a_context, null))
                 return;
 
             // use existing attached member otherwise create a new member
-            var member = a_toolbar.ToolbarData.GetOrAddValue("xpcmember", () => new XPCMember(a_context, null, null));
+            if (!a_toolbar.ToolbarData.GetValue("xpcmember", out XPCMember member))
+                a_toolbar.ToolbarData.SetValue("xpcmember", member = new XPCMember(a_context, null, null));
             // A member of a terminated conversation is replaced and stored back, so later commands
             // in the same toolbar dial into a new conversation.
             if (member.Conversation != null && member.Conversation.State == XPCState.Terminated)
@@ -664,7 +658,7 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpDropDownDial:
+                case ATCommandId.DropDownDial:
                     // The drop-down is only offered when the contact has at least one CTI number.
                     // The conversation may supply its own variant of the command.
                     if (dd.Value.Any(n => n.IsCTI))
@@ -673,10 +667,10 @@ namespace CALBEREL.XPhone.Model
                         a_toolbar.AddDropDownCommand(cmd, XPCommandToolbarId.DropDownDial, a_context);
                     }
                     break;
-                case ATCommandId.xpDialList:
+                case ATCommandId.DialCommandSelector:
                     AddDialCommands(dd.Value, a_toolbar, member);
                     break;
-                case ATCommandId.xpCmd_TeamCallPickup:
+                case ATCommandId.TeamCallPickup:
                     // The self contact gets no pickup button. FindTeamPickupCall would return null
                     // for it anyway.
                     if (!a_context.IsSelf)
@@ -685,7 +679,7 @@ namespace CALBEREL.XPhone.Model
                         // The button is re-evaluated when the contact's pickup calls or self flag
                         // change, and the toolbar observes its visibility to relayout.
                         xcmd.AddContextObserver<XPContact>(XPContact.PresencePickupCallsProperty, XPContact.IsSelfProperty);
-                        a_toolbar.AddAnyObserver(observer => { observer.RegisterHandler(XPCommand.IsVisibleProperty, ATPropertyObserver.EmptyHandler); observer.AddSource(xcmd); });
+                        a_toolbar.AddAnyObserver(observer => { observer.RegisterHandler<XPCommand>(XPCommand.IsVisibleProperty, ATPropertyObserver.EmptyHandler); observer.AddSource(xcmd); });
                     }
                     break;
                 case ATCommandId.xpCmd_DropDownCallCenterAgentCurrentAvailability:
@@ -700,7 +694,7 @@ namespace CALBEREL.XPhone.Model
                         if (model != null)
                         {
                             a_toolbar.AddCommand(model, Tuple.Create((IEnumerable<ATCallCenterUser>)new List<ATCallCenterUser> { user }, qu),
-                                                    actionOnBeforeExecute: (x, cd) => cd.SetValue("HotlineContext", true)); 
+                                                    null, (x, cd) => cd.SetValue("HotlineContext", true)); 
                         }
                     }
                     break;
@@ -716,9 +710,9 @@ namespace CALBEREL.XPhone.Model
                             {
                                 // Plain xpDial takes the generic dial icon. The typed dial ids
                                 // keep their own.
-                                var icon = a_commandId == ATCommandId.xpDial ? ATCommandId.xpCmd_Dial : a_commandId;
+                                var icon = a_commandId == ATCommandId.Dial ? ATCommandId.DialCTIDefault : a_commandId;
                                 var cmd = member.Conversation != null ? member.Conversation.GetCmdXPDial(CmdXPDial) : CmdXPDial;
-                                a_toolbar.AddCommand(cmd, new Tuple<XPCallNumber, XPCMember>(number, member), icon: icon);
+                                a_toolbar.AddCommand(cmd, new Tuple<XPCallNumber, XPCMember>(number, member), a_id: icon);
                             }
                         }
                     }
@@ -748,7 +742,7 @@ namespace CALBEREL.XPhone.Model
             // other commands
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_SetupConference:
+                case ATCommandId.SetupConference:
                     {
                         // In the transfer/conference drop-down, the conference entry is produced
                         // by the member path as a new-call command, so the conversation-level
@@ -758,14 +752,14 @@ namespace CALBEREL.XPhone.Model
                         {
                             // Button to push conference, runs with XPConversation instead of XPCMember 
                             // If there is a toolbar, that is not the conference dropdown, create Button with XPConversation as context
-                            a_toolbar.AddCommand(a_context.GetCmdSetupConference(CmdSetupConference), a_context, ATCommandMode.ActionTargetCmd);
+                            a_toolbar.AddCommand(a_context.GetCmdSetupConference(CmdSetupConference), a_context, ATCommandMode.Default);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_SetupMeeting:
+                case ATCommandId.SetupMeeting:
                     {
                         // Button to create new meeting, runs with XPConversation instead of XPCMember, same as conference
-                        a_toolbar.AddCommand(a_context.GetCmdSetupMeeting(CmdSetupMeeting), a_context, ATCommandMode.ActionTargetCmd);
+                        a_toolbar.AddCommand(a_context.GetCmdSetupMeeting(CmdSetupMeeting), a_context, ATCommandMode.Default);
                     }
                     break;
                 case ATCommandId.xpCmd_NewCall:
@@ -786,8 +780,8 @@ namespace CALBEREL.XPhone.Model
                                         if (cmd != null)
                                         {
                                             a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                                                ATCommandMode.OneTimeObservable,
-                                                (c, cd) => cd.SetValue("native", cmd), isXun: true)
+                                                ATCommandMode.Default,
+                                                (c, cd) => cd.SetValue("native", cmd), a_strongReference: true)
                                                 .AddContextObserver(a_context, XPConversation.MediaFlagsProperty, XPConversation.ConferenceRoomProperty);
                                         }
                                     }
@@ -878,7 +872,7 @@ namespace CALBEREL.XPhone.Model
             {
                 // For an agent's outbound call with the Primary flag, commands act on the paired
                 // call. Answering always stays on the call that is ringing.
-                if (a_commandId != ATCommandId.xpCmd_Line_AnswerCall)
+                if (a_commandId != ATCommandId.Answer)
                     if (call.AgentONDCall?.Item2.HasFlag(XPCall.XPAgendONDCallFlags.Primary) == true)
                         call = call.AgentONDCall?.Item1 ?? call;
             }
@@ -890,7 +884,7 @@ namespace CALBEREL.XPhone.Model
                 // own drop-down. Without the drop-down check, the drop-down would contain itself.
                 if (!a_fromConversation || a_toolbar.ToolbarId == XPCommandToolbarId.DropDownSetupTransferOrConference)
                     return false;
-                return call?.Execute(c => (c.Line.LineFlags & LineFlags.CTI) != 0, false) ?? false;
+                return call?.Execute(c => c.Line.IsCTILine(), false) ?? false;
             });
             // Redirect targets are the user's own numbers from configuration, not the other
             // party's. Without a configuration component, the list is empty and no redirect
@@ -899,16 +893,16 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpDropDownSignalling:
-                    if (call != null && call.State == enumCallStates.Offering)
+                case ATCommandId.DropDownSignalling:
+                    if (call != null && call.State == enumCallStates.CS_SIGNALLING)
                     {
-                        var cmd = call.BaseCall.FindCommand(ATCommandId.xpCmd_Line_DropSignalling);
+                        var cmd = call.BaseCall.FindCommand(ATCommandId.DropSignalling);
                         if (cmd != null)
                             a_toolbar.AddDropDownCommand(cmd, XPCommandToolbarId.DropDownSignalling, a_context.Conversation,
-                                (c, cd) => cd.SetValue("DataOverrideCommandText", "DropDownSignalling"), null, ATCommandId.xpDropDownSignalling);
+                                (c, cd) => cd.SetValue("DataOverrideCommandText", "DropDownSignalling"), null, ATCommandId.DropDownSignalling);
                     }
                     break;
-                case ATCommandId.xpCmd_Hold:
+                case ATCommandId.Hold:
                     // Skipped only for the self member in a member toolbar. The self member in a
                     // conversation toolbar still gets hold.
                     if ((a_context.IsSelf && !a_fromConversation) == false)
@@ -921,7 +915,7 @@ namespace CALBEREL.XPhone.Model
                             {
                                 var model = a_toolbar.AddCommand(cmd, XPEmptyContext.Instance);
                                 if (a_toolbar?.ToolbarId == XPCommandToolbarId.DropDownDrop)
-                                    model.ChangeIconId(ATCommandId.xpDropDownDrop);
+                                    model.ChangeIconId(ATCommandId.DropDownDrop);
                                 // When the call supplies a hold command, it wins and the FMC
                                 // conference hold is not added as well.
                                 break;
@@ -936,17 +930,17 @@ namespace CALBEREL.XPhone.Model
                         }
                     }
                     break;
-                case ATCommandId.xpDropDownDrop:
+                case ATCommandId.DropDownDrop:
                     if ((a_context.IsSelf && !a_fromConversation) == false)
                     {
                         if (call != null)
                         {
                             var xcmd = a_toolbar.AddDropDownCommand(CmdDropDownDrop, XPCommandToolbarId.DropDownDrop, a_context.Conversation, (c, cd) => cd.SetValue("ConsultationPickup", false));
-                            var cmdDrop = call.BaseCall.FindCommand(ATCommandId.xpCmd_Line_DropCall);
+                            var cmdDrop = call.BaseCall.FindCommand(ATCommandId.Drop);
                             if (cmdDrop != null)
                                 xcmd.AddAnyObserver(observer =>
                                 {
-                                    observer.RegisterHandler(ATCommandVM.IsEnabledProperty, ATPropertyObserver.EmptyHandler);
+                                    observer.RegisterHandler<ATCommandVM>(ATCommandVM.IsEnabledProperty, ATPropertyObserver.EmptyHandler);
                                     // The drop-down watches a view model of the real drop command
                                     // with a strong reference, so its enabled state follows the
                                     // drop command for as long as the toolbar lives.
@@ -969,11 +963,11 @@ namespace CALBEREL.XPhone.Model
                         var cmd = call.BaseCall.FindCommand(a_commandId);
                         if (cmd != null)
                         {
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_Line_DropSignalling:
+                case ATCommandId.DropSignalling:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -985,15 +979,15 @@ namespace CALBEREL.XPhone.Model
                             if (call.BaseCall.Line.IsFmcLine() && call.IsAssisted)
                             {
                                 cmd = new ATCommand(cmd, null,
-                                    textFunc: cd => ResX.Ids_Cmd_DropSignallingAssistedObj,
-                                    toolTipFunc: cd => ResX.Ids_Cmd_DropSignallingAssistedTTObj);
+                                    a_commandText: cd => ResX.Ids_Cmd_DropSignallingAssistedObj,
+                                    a_toolTipText: cd => ResX.Ids_Cmd_DropSignallingAssistedTTObj);
                                 isXun = true;
                             }
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, isXun: isXun);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: isXun);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_Line_AnswerCall:
+                case ATCommandId.Answer:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1006,21 +1000,21 @@ namespace CALBEREL.XPhone.Model
                             if (call.BaseCall.Line.IsFmcLine()
                                 && Component.Client.SoftphoneConnection?.CanAnswerIncomingSoftphoneCall(call.BaseCall) != true)
                             {
-                                cmd = new ATCommand(cmd, null, enabledFunc: cd => false);
+                                cmd = new ATCommand(cmd, null, a_canExecute: cd => false);
                                 isXun = true;
                             }
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, isXun: isXun);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: isXun);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_AnswerWithLocalSoftphone:
+                case ATCommandId.AnswerWithLocalSoftphone:
                     // Offered exactly when the normal answer is disabled above, and only when the
                     // active device is a softphone. The local softphone of a matching type answers
                     // instead.
                     if (call != null && fmc == null && call.BaseCall.Line.IsFmcLine() && Component.ActiveDevice.IsSoftphoneDevice()
                         && Component.Client.SoftphoneConnection?.CanAnswerIncomingSoftphoneCall(call.BaseCall) != true)
                     {
-                        var answerCmd = call.BaseCall.FindCommand(ATCommandId.xpCmd_Line_AnswerCall);
+                        var answerCmd = call.BaseCall.FindCommand(ATCommandId.Answer);
                         if (answerCmd != null)
                         {
                             var localSoftphoneTypes = Component.Client.SoftphoneConnection?.ActiveLocalSoftphoneTypes ?? default(ATTFmcDeviceTypes);
@@ -1029,15 +1023,15 @@ namespace CALBEREL.XPhone.Model
                             var localSoftphone = Component.Devices.FirstOrDefault(d => (d.GetSoftphoneType() & localSoftphoneTypes) != 0);
                             if (localSoftphone != null)
                             {
-                                var answerWithSoftphone = new ATCommand(answerCmd, ATCommandId.xpCmd_AnswerWithLocalSoftphone,
-                                    textFunc: _ => new Tuple<object, XPCallNumber>(ResX.Ids_Cmd_AnswerWithLocalSoftphoneObj(localSoftphone.DisplayName), localSoftphone.LineAddress.ChangeType(XPCallNumberType.Any)),
-                                    toolTipFunc: _ => ResX.Ids_Cmd_AnswerWithLocalSoftphoneTTObj(localSoftphone.DisplayName));
-                                a_toolbar.AddCommand(answerWithSoftphone, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, isXun: true);
+                                var answerWithSoftphone = new ATCommand(answerCmd, ATCommandId.AnswerWithLocalSoftphone,
+                                    a_commandText: _ => new Tuple<object, XPCallNumber>(ResX.Ids_Cmd_AnswerWithLocalSoftphoneObj(localSoftphone.DisplayName), localSoftphone.LineAddress.ChangeType(XPCallNumberType.Any)),
+                                    a_toolTipText: _ => ResX.Ids_Cmd_AnswerWithLocalSoftphoneTTObj(localSoftphone.DisplayName));
+                                a_toolbar.AddCommand(answerWithSoftphone, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: true);
                             }
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_Resume:
+                case ATCommandId.Unhold:
                     if (call != null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1070,7 +1064,7 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand<IATTCall>(cmd, null);
                     }
                     break;
-                case ATCommandId.xpCmd_Line_DropCall:
+                case ATCommandId.Drop:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1078,30 +1072,30 @@ namespace CALBEREL.XPhone.Model
                         {
                             var model = a_toolbar.AddCommand<IATTCall>(cmd, null, null, (c, cd) => cd.SetValue("ConsultationPickup", false));
                             if (a_toolbar?.ToolbarId == XPCommandToolbarId.DropDownDrop)
-                                model.ChangeIconId(ATCommandId.xpDropDownDrop);
+                                model.ChangeIconId(ATCommandId.DropDownDrop);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_Conference:
+                case ATCommandId.ConferenceMemberAdd:
                     if (fmc != null)
                     {
                         // When the conversation manager handles conferences itself, the FMC
                         // member's conference command is not added. The call's command is not used
                         // in its place either.
-                        if (Component.Root.Main.ConversationManager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Conference))
+                        if (Component.Root.Main.ConversationManager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_AddMemberToConferenceCti))
                             break;
                         var cmd = fmc.FindCommand(a_commandId);
                         if (cmd != null)
-                            a_toolbar.AddCommand<ATTConferenceMember>(cmd, null, ATCommandMode.NewContext);
+                            a_toolbar.AddCommand<ATTConferenceMember>(cmd, null, ATCommandMode.NewContextOnExecute);
                     }
                     else if (call != null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
                         if (cmd != null)
-                            a_toolbar.AddCommand<IATTCall>(cmd, null, ATCommandMode.NewContext);
+                            a_toolbar.AddCommand<IATTCall>(cmd, null, ATCommandMode.NewContextOnExecute);
                     }
                     break;
-                case ATCommandId.xpCmd_TransferTo:
+                case ATCommandId.BlindTransfer:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1114,18 +1108,18 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand<XPCallNumber>(
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert),
                                 null,
-                                ATCommandMode.OneTimeObservable,
-                                isXun: true
+                                ATCommandMode.Default,
+                                a_strongReference: true
                             );
                         else
                             a_toolbar.AddCommand(
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert),
                                 a_targetNumber,
-                                isXun: true
+                                a_strongReference: true
                             );
                     }
                     break;
-                case ATCommandId.xpCmd_RedirectCallTo:
+                case ATCommandId.Redirect:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1134,25 +1128,25 @@ namespace CALBEREL.XPhone.Model
                         if (a_targetNumber == null)
                             a_toolbar.AddCommand<XPCallNumber>(
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert,
-                                    textFunc: (c, cd) => ResX.Ids_Cmd_RedirectSearchObj),
+                                    a_commandText: (c, cd) => ResX.Ids_Cmd_RedirectSearchObj),
                                 null,
-                                ATCommandMode.OneTimeObservable,
-                                isXun: true
+                                ATCommandMode.Default,
+                                a_strongReference: true
                             );
                         else
                             a_toolbar.AddCommand(
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert),
                                 a_targetNumber,
-                                isXun: true
+                                a_strongReference: true
                             );
                     }
                     break;
-                case ATCommandId.xpCmd_RedirectCallToMobile:
-                case ATCommandId.xpCmd_RedirectCallToHomeOffice:
-                case ATCommandId.xpCmd_RedirectCallToVoicemail:
+                case ATCommandId.RedirectMobile:
+                case ATCommandId.RedirectHomeOffice:
+                case ATCommandId.RedirectVoicemail:
                     if (call != null)
                     {
-                        var cmd = call.BaseCall.FindCommand(ATCommandId.xpCmd_RedirectCallTo);
+                        var cmd = call.BaseCall.FindCommand(ATCommandId.Redirect);
                         Func<XPCallNumber, bool> predicate;
                         // The generic redirect command of the call is reused for fixed targets.
                         // The first own number of the matching type is bound as its context.
@@ -1162,40 +1156,40 @@ namespace CALBEREL.XPhone.Model
                             if (numberToUse != null)
                             {
                                 a_toolbar.AddCommand(
-                                    new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert, a_commandId, textFunc: (c, cd) => Tuple.Create((object)ResX.Ids_Cmd_RedirectNumberObj, c)),
+                                    new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert, a_commandId, a_commandText: (c, cd) => Tuple.Create((object)ResX.Ids_Cmd_RedirectNumberObj, c)),
                                     numberToUse,
-                                    icon: numberToUse.Type.ToRedirectCommand(),
-                                    isXun: true
+                                    a_id: numberToUse.Type.ToRedirectCommand(),
+                                    a_strongReference: true
                                 );
                             }
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_RedirectCallToAnyDeviceFollowMeNumber:
+                case ATCommandId.RedirectAnyDevice:
                     {
                         // Follow-me redirect needs a desk phone call, an in-service and free FMC
                         // line that the user has not disabled, the FMC feature enabled, and a
                         // follow-me number. The pattern variables bind each value for the next
                         // test.
-                        if (call != null && call.Device.Type == XPTelephonyDeviceTypes.Phone &&
-                            call.BaseCall.FindCommand(ATCommandId.xpCmd_RedirectCallTo) is var cmdRedirect && cmdRedirect != null &&
+                        if (call != null && call.Device.Type == XPDeviceType.CTI &&
+                            call.BaseCall.FindCommand(ATCommandId.Redirect) is var cmdRedirect && cmdRedirect != null &&
                             Component.FmcLine is var fmcLine && fmcLine?.IsInService == true && 
-                            fmcLine.State == enumLineStates.Free && (fmcLine.Flags & ATTLineFlags.DisabledUser) == 0 &&
-                            fmcLine.GetFeatureFmc() is var fmcData && fmcData?.State == enumFeatureStates.Enabled && !string.IsNullOrEmpty(fmcData.FollowMeFwdNr))
+                            fmcLine.State == enumLineStates.LS_ONHOOK && (fmcLine.Flags & enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) == 0 &&
+                            fmcLine.GetFeatureFmc() is var fmcData && fmcData?.State == enumFeatureStates.FEATURESTATE_ON && !string.IsNullOrEmpty(fmcData.FollowMeFwdNr))
                         {
                             var fmcDeviceEntry = Component.Client.FmcDeviceEntry(null);
                             var fmcDeviceNumber = new XPCallNumber(fmcData.FmcNumber, XPCallNumberType.AnyDevice, XPCallNumberDisplayFormat.Device, fmcDeviceEntry?.DisplayName);
                             // The redirect goes to the follow-me number, while the text shows the
                             // FMC number with the FMC device name.
-                            a_toolbar.AddCommand(new ATCommand<ATTCallNumber>(cmdRedirect, nativeParameterConvertFunc: null, nativeCommandId: a_commandId,
-                                    textFunc: (c, cd) => new Tuple<object, XPCallNumber>(ResX.Ids_Cmd_RedirectAnyDeviceObj, fmcDeviceNumber),
-                                    toolTipFunc: (c, cd) => ResX.Ids_Cmd_RedirectAnyDeviceTTObj),
+                            a_toolbar.AddCommand(new ATCommand<ATTCallNumber>(cmdRedirect, a_commandId,
+                                    a_commandText: (c, cd) => new Tuple<object, XPCallNumber>(ResX.Ids_Cmd_RedirectAnyDeviceObj, fmcDeviceNumber),
+                                    a_toolTipText: (c, cd) => ResX.Ids_Cmd_RedirectAnyDeviceTTObj),
                                 new ATTCallNumber(fmcData.FollowMeFwdNr),
-                                isXun: true);
+                                a_strongReference: true);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_StartConsultation:
+                case ATCommandId.Consultation:
                     if (call != null && fmc == null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId) as ATCommand<ATTCallNumber>;
@@ -1206,7 +1200,7 @@ namespace CALBEREL.XPhone.Model
                         // not added.
                         if (hasCTI.Value)
                         {
-                            a_toolbar.AddDropDownCommand(CreateDropDownSetupTransferOrConferenceCommand(cmd), XPCommandToolbarId.DropDownSetupTransferOrConference, a_context.Conversation, isXun: true);
+                            a_toolbar.AddDropDownCommand(CreateDropDownSetupTransferOrConferenceCommand(cmd), XPCommandToolbarId.DropDownSetupTransferOrConference, a_context.Conversation, a_strongReference: true);
                             break;
                         }
                         Action<XPCommand> checkConsultationTarget = x =>
@@ -1228,7 +1222,7 @@ namespace CALBEREL.XPhone.Model
                             }
                         };
                         a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                            ATCommandMode.OneTimeObservable,
+                            ATCommandMode.Default,
                             (c, cd) =>
                             {
                                 // "native" tells the wrapper which line command to execute. The
@@ -1237,16 +1231,16 @@ namespace CALBEREL.XPhone.Model
                                 cd.SetValue("native", cmd);
                                 cd.SetValue("ActionOnBeforeExecute", checkConsultationTarget);
                             },
-                            isXun: true);
+                            a_strongReference: true);
                     }
                     break;
-                case ATCommandId.xpCmd_SetupConference:
+                case ATCommandId.SetupConference:
                     if (call != null && a_toolbar.ToolbarId == XPCommandToolbarId.DropDownSetupTransferOrConference)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId) as ATCommand<ATTCallNumber>;
                         if (cmd != null)
                             a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                                ATCommandMode.OneTimeObservable,
+                                ATCommandMode.Default,
                                 (c, cd) =>
                                 {
                                     cd.SetValue("native", cmd);
@@ -1254,10 +1248,10 @@ namespace CALBEREL.XPhone.Model
                                     // conference starts made from a member.
                                     cd.SetValue("CreateAsyncConfMasterCall", false);
                                 },
-                                isXun: true);
+                                a_strongReference: true);
                     }
                     break;
-                case ATCommandId.xpCmd_StartConference:
+                case ATCommandId.ConsultationConference:
                     if (call != null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
@@ -1265,7 +1259,7 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand<IATTCall>(cmd, null, null, (c, cd) => cd.SetValue("CreateAsyncConfMasterCall", false));
                     }
                     break;
-                case ATCommandId.xpCmd_ConferenceRoomLock:
+                case ATCommandId.ConferenceRoomLock:
                 case ATCommandId.xpCmd_ConferenceRoomUnlock:
                 case ATCommandId.xpCmd_ConferenceRoomEnd:
                     if (confRoom != null)
@@ -1283,25 +1277,25 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand<XPEmptyContext>(cmd, null);
                     }
                     break;
-                case ATCommandId.xpCmd_ShowCallControl:
+                case ATCommandId.DropDownCallControl:
                     if (call != null)
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
                         if (cmd != null)
-                            a_toolbar.AddCommand<string>(cmd, null, ATCommandMode.ActionTargetCmd);
+                            a_toolbar.AddCommand<string>(cmd, null, ATCommandMode.Default);
                     }
                     break;
-                case ATCommandId.xpCmd_DropDownConversationMediaControl:
+                case ATCommandId.DropDownConversationMediaControl:
                     {
                         var xcmd = a_toolbar.AddDropDownCommand(CmdDropDownCallControl, XPCommandToolbarId.DropDownConversationMediaControl, a_context.Conversation);
                         xcmd.AddContextObserver<XPConversation>(XPConversation.MediaFlagsProperty);
                         if (call != null && fmc == null)
                         {
-                            var cmdCallControl = call.BaseCall.FindCommand(ATCommandId.xpCmd_ShowCallControl);
+                            var cmdCallControl = call.BaseCall.FindCommand(ATCommandId.DropDownCallControl);
                             if (cmdCallControl != null)
                                 xcmd.AddAnyObserver(observer =>
                                 {
-                                    observer.RegisterHandler(ATCommandVM.IsVisibleProperty, ATPropertyObserver.EmptyHandler);
+                                    observer.RegisterHandler<ATCommandVM>(ATCommandVM.IsVisibleProperty, ATPropertyObserver.EmptyHandler);
                                     observer.AddSource(new ATCommandVM(cmdCallControl, (SynchronizationContext)null), ATPropertyObserver.SourceReference.Strong);
                                 });
                         }
@@ -1312,20 +1306,20 @@ namespace CALBEREL.XPhone.Model
                     {
                         // Dialing into a conference room is offered only from a conversation
                         // toolbar whose data has "V8" set.
-                        if (a_commandId == ATCommandId.xpDial && a_fromConversation && a_toolbar.ToolbarData.GetValue("V8", false))
+                        if (a_commandId == ATCommandId.Dial && a_fromConversation && a_toolbar.ToolbarData.GetValue("V8", false))
                         {
                             var cmd = CreateConfernceDialCommand(confRoom);
                             a_toolbar.AddCommand(
                                 cmd,
                                 Tuple.Create(new XPCallNumber(confRoom.GetAddressNumber(), XPCallNumberType.Any), (XPCMember)null),
-                                actionOnBeforeExecute: (x, cd) => {
+                                a_setCmdData: (x, cd) => {
                                     cd.SetValue("AutoConsultation", false);
                                     cd.SetValue("ConferenceRoom", confRoom.DBGuid);
                                     // The conference dial command reads itself back from "this" to
                                     // decide availability. Without this value it stays hidden.
                                     cd.SetValue("this", cmd);  // ConferenceDialCommand specific
                                 }, 
-                                isXun: true);
+                                a_strongReference: true);
                         }
                     }
                     else if (call == null && a_context.Contact != null)
@@ -1333,8 +1327,8 @@ namespace CALBEREL.XPhone.Model
                         // A member without a call is handled as a contact. The flag and member are
                         // stored first, because the contact path reuses "xpcmember" and the dial
                         // availability checks "xpconversation".
-                        a_toolbar.ToolbarData.TrySetValue("xpconversation", true);
-                        a_toolbar.ToolbarData.TrySetValue("xpcmember", a_context);
+                        a_toolbar.ToolbarData.SetValue("xpconversation", true);
+                        a_toolbar.ToolbarData.SetValue("xpcmember", a_context);
                         a_toolbar.ForwardAddCommand(a_commandId, a_context.Contact);
                     }
                     break;
@@ -1349,7 +1343,7 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpDial:
+                case ATCommandId.Dial:
                     // The conference dial-in is offered from a toast only for conference media
                     // with a room.
                     if (a_context.Media.Type == XPCMediaType.Conference)
@@ -1361,40 +1355,40 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand(
                                 cmdMain,
                                 Tuple.Create(new XPCallNumber(confRoom.GetAddressNumber(), XPCallNumberType.Any, XPCallNumberDisplayFormat.Default), (XPCMember)null),
-                                actionOnBeforeExecute: (x, cd) => {
+                                a_setCmdData: (x, cd) => {
                                     cd.SetValue("AutoConsultation", false);
                                     cd.SetValue("ConferenceRoom", confRoom.DBGuid);
                                     cd.SetValue("this", cmdMain);
                                 }, 
-                                isXun: true);
+                                a_strongReference: true);
                         }
                     }
                     break;
-                case ATCommandId.xpCmd_DropDownToast:
+                case ATCommandId.DropDownToast:
                     if (a_context.Media.Type == XPCMediaType.CTI)
                         a_toolbar.AddDropDownCommand(CmdDropDownToast, XPCommandToolbarId.DropDownToast, a_context);
                     break;
-                case ATCommandId.xpCmd_Line_DropSignalling:
-                case ATCommandId.xpCmd_Line_AnswerCall:
-                case ATCommandId.xpCmd_AnswerWithLocalSoftphone:
-                case ATCommandId.xpCmd_RedirectCallTo:
-                case ATCommandId.xpCmd_RedirectCallToMobile:
-                case ATCommandId.xpCmd_RedirectCallToHomeOffice:
-                case ATCommandId.xpCmd_RedirectCallToVoicemail:
-                case ATCommandId.xpCmd_RedirectCallToAnyDeviceFollowMeNumber:
+                case ATCommandId.DropSignalling:
+                case ATCommandId.Answer:
+                case ATCommandId.AnswerWithLocalSoftphone:
+                case ATCommandId.Redirect:
+                case ATCommandId.RedirectMobile:
+                case ATCommandId.RedirectHomeOffice:
+                case ATCommandId.RedirectVoicemail:
+                case ATCommandId.RedirectAnyDevice:
                     // Call commands in a toast apply only to CTI media and reuse the conversation
                     // path of the toast's member.
                     if (a_context.Media.Type == XPCMediaType.CTI)
                         AddCommand(a_commandId, a_context.Member, a_toolbar, true, null);
                     break;
-                case ATCommandId.xpCmd_DropSignallingPrepareChat:
+                case ATCommandId.DropSignallingPrepareChat:
                     // Not offered for conferences.
                     if (a_context.Media.Type == XPCMediaType.CTI && a_context.Conversation.IsConference == false)
                     {
                         var call = a_context.Member.FindMediaSource<XPCall>();
                         if (call != null)
                         {
-                            var cmd = call.BaseCall.FindCommand(ATCommandId.xpCmd_Line_DropSignalling);
+                            var cmd = call.BaseCall.FindCommand(ATCommandId.DropSignalling);
                             if (cmd != null)
                                 a_toolbar.AddCommand(a_context.Conversation.GetCmdDropSignallingPrepareChat(cmd), a_context.Conversation);
                         }
@@ -1417,24 +1411,24 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_Dial:
+                case ATCommandId.DialCTIDefault:
                     a_context.ForEach(n => AddCommand(n.Type.ToDialCommand(), n, a_toolbar));
                     break;
-                case ATCommandId.xpDial:
+                case ATCommandId.Dial:
                     // Takes the first CTI number. With none, the number path receives null and
                     // adds nothing.
-                    AddCommand(ATCommandId.xpCmd_Dial, a_context.FirstOrDefault(n => n.IsCTI), a_toolbar);
+                    AddCommand(ATCommandId.DialCTIDefault, a_context.FirstOrDefault(n => n.IsCTI), a_toolbar);
                     break;
-                case ATCommandId.xpDropDownDial:
+                case ATCommandId.DropDownDial:
                     if (a_context.Any(n => n != null && n.IsCTI))
                         a_toolbar.AddDropDownCommand(CmdDropDownDial, XPCommandToolbarId.DropDownDial, a_context);
                     break;
-                case ATCommandId.xpDialList:
+                case ATCommandId.DialCommandSelector:
                     // the numbers may change, just observe
                     if (a_context is ATObservableCollection<XPCallNumber>)
                         a_toolbar.AddAnyObserver(observer =>
                         {
-                            observer.RegisterHandler(ATObservableCollection<XPCallNumber>.ItemProperty,
+                            observer.RegisterHandler<ATObservableCollection<XPCallNumber>>(ATObservableCollection<XPCallNumber>.ItemProperty,
                                 ATPropertyObserver.EmptyHandler);
                             observer.AddSource((IEnumerable<XPCallNumber>)a_context);
                         });
@@ -1451,7 +1445,7 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_ConversationMeetingNew:
+                case ATCommandId.ConversationMeetingNew:
                     // When the contacts were forwarded from the user's own queues group, no
                     // meeting command is added.
                     if (a_toolbar.ToolbarData.GetValue<CLSGroup>("group", out var group) && group.IsSelfQueuesGroup())
@@ -1470,7 +1464,7 @@ namespace CALBEREL.XPhone.Model
 
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_ConversationMeetingNew:
+                case ATCommandId.ConversationMeetingNew:
                     var cl = Component.Root.GetComponent<XPComponentContacts>();
                     if (cl?.ContactList != null)
                     {
@@ -1497,15 +1491,15 @@ namespace CALBEREL.XPhone.Model
             var contact = a_context.Item1.Contact()?.Contact;
             switch (a_commandId)
             {
-                case ATCommandId.xpCmd_DropDownCallCenterAgentListItem:
+                case ATCommandId.CallCenterAgentListItemDropDown:
                     a_toolbar.AddDropDownCommand(CmdDropDownAgentListItem, XPCommandToolbarId.CallCenterAgentListItemDropDown, a_context);
                     break;
-                case ATCommandId.xpCmd_DropDownSupervisorListItem:
-                    a_toolbar.AddDropDownCommand(CmdDropDownSupervisorListItem, XPCommandToolbarId.SupervisorListItemDropDown, a_context);
+                case ATCommandId.CallCenterSupervisorListItemDropDown:
+                    a_toolbar.AddDropDownCommand(CmdDropDownSupervisorListItem, XPCommandToolbarId.CallCenterSupervisorListItemDropDown, a_context);
                     break;
 
-                case ATCommandId.xpDialList:
-                case ATCommandId.xpCmd_ConversationCreate:
+                case ATCommandId.DialCommandSelector:
+                case ATCommandId.ConversationNew:
                 case ATCommandId.xpCreateTopic:
                 case ATCommandId.xpCmd_RequestCallCenterFeedback:
                     // These commands act on the agent's contact, so an agent without a contact
@@ -1534,11 +1528,11 @@ namespace CALBEREL.XPhone.Model
                             {
                                 var users = new List<ATCallCenterUser>() { a_context.Item1 };
                                 a_toolbar.AddCommand(model, Tuple.Create((IEnumerable<ATCallCenterUser>)users, a_context.Item2),
-                                            icon: ATCommandId.xpCmd_DropDownCallCenterAgentAvailable,
-                                            actionOnBeforeExecute: (c, cd) => cd.SetValue("CallCenterAgentPositions", "-"));
+                                            a_id: ATCommandId.xpCmd_DropDownCallCenterAgentAvailable,
+                                            a_setCmdData: (c, cd) => cd.SetValue("CallCenterAgentPositions", "-"));
                                 a_toolbar.AddCommand(model, Tuple.Create((IEnumerable<ATCallCenterUser>)users, a_context.Item2),
-                                            icon: ATCommandId.xpCmd_DropDownCallCenterAgentAvailableProspective,
-                                            actionOnBeforeExecute: (c, cd) => cd.SetValue("CallCenterAgentPositions", "+"));
+                                            a_id: ATCommandId.xpCmd_DropDownCallCenterAgentAvailableProspective,
+                                            a_setCmdData: (c, cd) => cd.SetValue("CallCenterAgentPositions", "+"));
 
                                 a_toolbar.AddCommand(model, Tuple.Create((IEnumerable<ATCallCenterUser>)new List<ATCallCenterUser>(), a_context.Item2));
                                 users = a_context.Item2.Container.User.Where(x => x.IsProspectiveAgent).OrderBy(x => x.XmppAddress.Value).ToList();
@@ -1613,7 +1607,7 @@ namespace CALBEREL.XPhone.Model
                                 new ATCommand<ATCallCenterUser>(model,
                                 ctx => Tuple.Create(ctx, (ATCallCenterQueue)null)),
                                 a_context,
-                                mode: ATCommandMode.OneTimeObservable);
+                                a_cmdMode: ATCommandMode.Default);
                         }
                     }
                     break;
@@ -1645,7 +1639,7 @@ namespace CALBEREL.XPhone.Model
                                 new ATCommand<ATCallCenterQueue>(model,
                                 ctx => Tuple.Create((ATCallCenterUser)null, ctx)),
                                 a_context,
-                                mode: ATCommandMode.OneTimeObservable);
+                                a_cmdMode: ATCommandMode.Default);
                         }
                     }
                     break;
@@ -1690,7 +1684,7 @@ namespace CALBEREL.XPhone.Model
             return new ATCommand<Tuple<XPCallNumber, XPContact>>(
                                 a_native,
                                 ConvertToNumber,
-                                executeAsyncFunc: async (c, cd) =>
+                                a_execute: async (c, cd) =>
                                     {
                                         // there must be a member and a number to dial, the number may be empty 
                                         // if the search buttons have been pressed to reference an existing member 
@@ -1706,7 +1700,7 @@ namespace CALBEREL.XPhone.Model
                                         if (member == null && c.Item2 == null)
                                         {
                                             // simply dial from client without member
-                                            if (cd.GetCommandData<ATCommand>("native", null)?.Execute(ConvertToNumber(c), cd) is Task tsk)
+                                            if (cd.GetCommandData<ATCommand>("native", (ATCommand)null)?.Execute(ConvertToNumber(c), cd) is Task tsk)
                                                 await tsk.ContinueWithThreadPool(false);
                                         }
                                         else
@@ -1723,9 +1717,9 @@ namespace CALBEREL.XPhone.Model
                                                     (call, idx) =>
                                                         {
                                                             var xCall = Component.CreateCall(call, (Action<XPCall>)(x => x.IsPublished= true));
-                                                            Component.Root.Main.ConversationManager.AddOrCreate(new XPCMedia<XPCall>(member, xCall), false, cd: cd);
+                                                            Component.Root.Main.ConversationManager.AddOrCreate(new XPCMedia<XPCall>(member, xCall), false, a_commandData: cd);
                                                         }));
-                                            var task = cd.GetCommandData<ATCommand>("native", null)?.Execute(ConvertToNumber(c), data) as Task<IATTCall>;
+                                            var task = cd.GetCommandData<ATCommand>("native", (ATCommand)null)?.Execute(ConvertToNumber(c), data) as Task<IATTCall>;
                                             if (task != null)
                                             {
                                                 try
@@ -1742,10 +1736,10 @@ namespace CALBEREL.XPhone.Model
                                             }
                                         }
                                     },
-                                enabledFunc: (c, cd) => cd.GetCommandData<ATCommand>("native", null).CanExecute(ConvertToNumber(c), cd),
-                                availabilityFn: (c, cd) =>
+                                a_canExecute: (c, cd) => cd.GetCommandData<ATCommand>("native", (ATCommand)null).CanExecute(ConvertToNumber(c), cd),
+                                a_isVisible: (c, cd) =>
                                     {
-                                        var res = cd.GetCommandData<ATCommand>("native", null)?.IsVisible(ConvertToNumber(c), cd) == true;
+                                        var res = cd.GetCommandData<ATCommand>("native", (ATCommand)null)?.IsVisible(ConvertToNumber(c), cd) == true;
                                         if (!a_createNewConversation)
                                         {
                                             var xpmember = cd.GetToolbarData<XPCMember>("xpcmember");
@@ -1768,7 +1762,7 @@ namespace CALBEREL.XPhone.Model
         {
             // The conversation context is converted to the same fixed number every time, so the
             // split button takes its states from the native command without a real target.
-            return new ATCommand<XPConversation>(a_native, c => m_dummyNumber, textFunc: (c, cd) => "ResX:SetupTransferOrConference", toolTipFunc: (c, cd) => string.Empty, iconFeatures: ATCommand.Feature.Availability | ATCommand.Feature.Icon);
+            return new ATCommand<XPConversation>(a_native, c => m_dummyNumber, a_commandText: (c, cd) => "ResX:SetupTransferOrConference", a_toolTipText: (c, cd) => string.Empty, a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
         }
 
         private void AddDialCommands(IEnumerable<XPCallNumber> a_numbers, IXPCommandToolbar a_toolbar, XPCMember a_member = null, bool a_addDisabledCommand = true)
@@ -1836,7 +1830,7 @@ namespace CALBEREL.XPhone.Model
                     // Every entry shares the one CmdXPDial instance. The icon is chosen from the
                     // number type, and the member (possibly null) goes along in the tuple. With no
                     // member, the call is created unpublished.
-                    a_toolbar.AddCommand(CmdXPDial, new Tuple<XPCallNumber, XPCMember>(n, a_member), icon: n.Type.ToDialCommand());
+                    a_toolbar.AddCommand(CmdXPDial, new Tuple<XPCallNumber, XPCMember>(n, a_member), a_id: n.Type.ToDialCommand());
                 });
                 return;
             }
@@ -1851,7 +1845,7 @@ namespace CALBEREL.XPhone.Model
             ATCSServices.SafeDispose(m_observer);
         }
 
-        private static readonly IReadOnlyList<ATCommandId> m_commandsForSelfMember = new List<ATCommandId>() { ATCommandId.xpCmd_Hold, ATCommandId.xpCmd_Conference }.AsReadOnly();
+        private static readonly IReadOnlyList<ATCommandId> m_commandsForSelfMember = new List<ATCommandId>() { ATCommandId.Hold, ATCommandId.ConferenceMemberAdd }.AsReadOnly();
         private static readonly ATTCallNumber m_dummyNumber = new ATTCallNumber("123");
         /// <summary>
         /// Maps dial command ids to the first number type they select. xpDial accepts any CTI
@@ -1859,18 +1853,18 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         private static readonly Dictionary<ATCommandId, Func<XPCallNumber, bool>> m_dialCommandToNumber = new Dictionary<ATCommandId, Func<XPCallNumber, bool>>()
             {
-                { ATCommandId.xpDial,           n => n.IsCTI },
-                { ATCommandId.xpCmd_DialOffice, n => n.Type == XPCallNumberType.Office },
-                { ATCommandId.xpCmd_DialMobile, n => n.Type == XPCallNumberType.Mobile },
-                { ATCommandId.xpCmd_DialPrivate, n => n.Type == XPCallNumberType.Private },
-                { ATCommandId.xpCmd_DialHomeOffice, n => n.Type == XPCallNumberType.HomeOffice },
-                { ATCommandId.xpCmd_DialVoiceMail, n => n.Type == XPCallNumberType.Voicemail }
+                { ATCommandId.Dial,           n => n.IsCTI },
+                { ATCommandId.DialOffice, n => n.Type == XPCallNumberType.Office },
+                { ATCommandId.DialMobile, n => n.Type == XPCallNumberType.Mobile },
+                { ATCommandId.DialPrivate, n => n.Type == XPCallNumberType.Private },
+                { ATCommandId.DialHomeOffice, n => n.Type == XPCallNumberType.HomeOffice },
+                { ATCommandId.DialVoicemail, n => n.Type == XPCallNumberType.Voicemail }
             };
         private static readonly Dictionary<ATCommandId, Func<XPCallNumber, bool>> m_redirectCommandToNumber = new Dictionary<ATCommandId, Func<XPCallNumber, bool>>()
             {
-                { ATCommandId.xpCmd_RedirectCallToMobile, n => n.Type == XPCallNumberType.Mobile },
-                { ATCommandId.xpCmd_RedirectCallToHomeOffice, n => n.Type == XPCallNumberType.HomeOffice },
-                { ATCommandId.xpCmd_RedirectCallToVoicemail, n => n.Type == XPCallNumberType.Voicemail }
+                { ATCommandId.RedirectMobile, n => n.Type == XPCallNumberType.Mobile },
+                { ATCommandId.RedirectHomeOffice, n => n.Type == XPCallNumberType.HomeOffice },
+                { ATCommandId.RedirectVoicemail, n => n.Type == XPCallNumberType.Voicemail }
             };
 
         /// <summary>
@@ -1882,19 +1876,19 @@ namespace CALBEREL.XPhone.Model
             private readonly ATTConferenceRoom m_room;
 
             public ConferenceDialCommand(ATCommand a_linked, ATTConferenceRoom a_room)
-                : base(a_linked, availabilityFn: (c,cd)=>
+                : base(a_linked, a_isVisible: (c,cd)=>
                     {
                         var cmd = cd.GetCommandData<ConferenceDialCommand>("this");
                         if (cmd != null)
                         {
                             // Hidden while the user's own member is in the locally-dialed state,
                             // so a second dial-in cannot start during dialing.
-                            if ((cmd.m_room.Self != null) && (cmd.m_room.Self.State == enumConferenceMemberStates.cmsLocallyDialed))
+                            if ((cmd.m_room.Self != null) && (cmd.m_room.Self.State == enumConferenceMemberStates.CFMS_SIGNALLING))
                                 return false;
                             return true;
                         }
                         return false;
-                    }, textFunc: (c, cd) => ResX.Ids_Cmd_ConferenceDialInObj, toolTipFunc:(c,cd)=>ResX.Ids_Cmd_ConferenceDialInTTObj)
+                    }, a_commandText: (c, cd) => ResX.Ids_Cmd_ConferenceDialInObj, a_toolTipText:(c,cd)=>ResX.Ids_Cmd_ConferenceDialInTTObj)
             {
                 m_linked = a_linked;
                 m_room = a_room;
@@ -1917,10 +1911,10 @@ namespace CALBEREL.XPhone.Model
                     return;
 
                 // Stops watching once established. Any state change still raises a refresh first.
-                if ((e != null) && (e.NewState == enumConferenceMemberStates.cmsEstablished))
+                if ((e != null) && (e.NewState == enumConferenceMemberStates.CFMS_CONNECTED))
                     conferenceMemberInfo.OnMemberChange -= OnSelfChange;
 
-                RaiseFeaturesChanged(ATCommand.Feature.EnableState);
+                RaiseFeaturesChanged(ATCommand.Feature.CanExecute);
             }
 
             private void OnMemberAdd(object sender, ATEventArg<ATTConferenceMember> e)
@@ -1932,7 +1926,7 @@ namespace CALBEREL.XPhone.Model
                     // Unsubscribes after the self member appears, so the switch to watching the
                     // self member happens once.
                     m_room.OnMemberAdd -= OnMemberAdd;
-                    RaiseFeaturesChanged(ATCommand.Feature.EnableState);
+                    RaiseFeaturesChanged(ATCommand.Feature.CanExecute);
                 }
             }
         }

@@ -63,7 +63,7 @@ namespace CALBEREL.XPhone.Model
                 if (config != null)
                 {
                     // get list of commands to be removed
-                    var remove_config = config.ClientTemplate.GetString("Command.Remove") ?? string.Empty;
+                    var remove_config = config.ClientTemplate.GetString("Command.Remove", null) ?? string.Empty;
                     // An empty or missing setting still splits into one empty entry. That entry
                     // has no ':', so it is skipped, and the result equals the defaults.
                     var cmds = remove_config.Split(';');

@@ -9,8 +9,6 @@ using System.Diagnostics.CodeAnalysis;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Contact;
-using CALBEREL.Atlas.Contact.Model;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.UserPresence;
 
@@ -22,7 +20,7 @@ namespace CALBEREL.XPhone.Model
   /// <summary>
   /// Client for online presence and teamstatus.
   /// </summary>
-  public class XPUserPresence : ATPropertyChangedBase, IDisposable
+  public partial class XPUserPresence : ATPropertyChangedBase, IDisposable
   {
     /// <summary>
     /// Reference to XPClient.Presence.
@@ -216,7 +214,7 @@ namespace CALBEREL.XPhone.Model
     public Boolean CanSetPresence
     {
       // Setting presence needs ManageForeignAppoints as well as a connection.
-      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ManageForeignAppoints); }
+      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.WriteAppointment); }
     }
 
     /// <summary>
@@ -224,7 +222,7 @@ namespace CALBEREL.XPhone.Model
     /// </summary>
     public Boolean CanSetCompanyStatusText
     {
-      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ChangeTeamStatusText); }
+      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.SetTeamStatusText); }
     }
 
     /// <summary>
@@ -232,7 +230,7 @@ namespace CALBEREL.XPhone.Model
     /// </summary>
     public Boolean CanGroupWareSync
     {
-      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ContactListSync); }
+      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ReadAppointmentPattern); }
     }
 
     /// <summary>
@@ -306,7 +304,7 @@ namespace CALBEREL.XPhone.Model
               // Only call numbers whose type maps to a template other than None are kept. The null
               // tuples produced for the others are filtered out next.
               var num = Extensions.XPPresenceExtensions.ToAUPNumberTemplate(x.Type);
-              if (num != AUPNumberTemplate.None)
+              if (num != AUPNumberTemplate.Off)
                 return Tuple.Create(num, x);
               return null;
             }).Where(x => x != null).ToList();
@@ -597,7 +595,7 @@ namespace CALBEREL.XPhone.Model
         if (statusList == null && this.PresenceClient.IsConnected)
         {
           // Statuses flagged Endless are left out, so they are never offered through StatusList.
-          statusList = this.PresenceClient.UserCaps.StatusList.Cast<AUPAppointmentStatus>().Where(x => !x.Flags.HasFlag(AUPStatusFlags.Endless)).ToList();
+          statusList = this.PresenceClient.UserCaps.StatusList.Cast<AUPAppointmentStatus>().Where(x => !x.Flags.HasFlag(AUPStatusFlags.DefaultSignedOn)).ToList();
           Interlocked.CompareExchange(ref this.m_statusList, statusList, null);
         }
       }
@@ -619,7 +617,7 @@ namespace CALBEREL.XPhone.Model
       try
       {
         AUPAppointmentPatternCollection? patterns = null;
-        if (this.PresenceClient.IsConnected && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.PresenceRead))
+        if (this.PresenceClient.IsConnected && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ReadAppointmentPattern))
           patterns = this.PresenceClient.AppointmentPatterns;
 
         if (patterns != null)
@@ -651,7 +649,7 @@ namespace CALBEREL.XPhone.Model
       try
       {
         AUPAppointmentCollection? appointments = null;
-        if (this.PresenceClient.IsConnected && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ReadForeignAppoints))
+        if (this.PresenceClient.IsConnected && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ReadAppointment))
           appointments = this.PresenceClient.Appointments;
 
         if (appointments != null)
@@ -726,11 +724,11 @@ namespace CALBEREL.XPhone.Model
         if (a_period == null)
           throw new XPException(new ArgumentNullException(nameof(a_period)));
 
-        var flags = AUPAddAppointmentFlags.None;
+        var flags = AUPAddAppointmentFlags.Default;
         // Deleting the current appointment removes both private and public ones before the new one
         // is added.
         if (a_deleteCurrent)
-          flags |= AUPAddAppointmentFlags.RemoveCurrentPrivate | AUPAddAppointmentFlags.RemoveCurrentPublic;
+          flags |= AUPAddAppointmentFlags.DeleteCurrentInternal | AUPAddAppointmentFlags.DeleteCurrentExternal;
 
         XPLog.Presence.INFO("Adding appointment for user {0}: {1}, {2}, flags={3}", this.User, a_pattern, a_period, flags);
 
@@ -760,9 +758,9 @@ namespace CALBEREL.XPhone.Model
         if (a_period == null)
           throw new XPException(new ArgumentNullException(nameof(a_period)));
 
-        var flags = AUPAddAppointmentFlags.None;
+        var flags = AUPAddAppointmentFlags.Default;
         if (a_deleteCurrent)
-          flags |= AUPAddAppointmentFlags.RemoveCurrentPrivate | AUPAddAppointmentFlags.RemoveCurrentPublic;
+          flags |= AUPAddAppointmentFlags.DeleteCurrentInternal | AUPAddAppointmentFlags.DeleteCurrentExternal;
 
         XPLog.Presence.INFO("Adding appointment for user {0}: {1}, {2}, flags={3}", this.User, a_status, a_period, flags);
 
@@ -795,9 +793,9 @@ namespace CALBEREL.XPhone.Model
           a_appointment.SetData(new AUPTeamStatusText() { Enabled = true, Value = this.PresenceClient.FindStatusName(a_appointment) });
         }
 
-        var flags = AUPAddAppointmentFlags.None;
+        var flags = AUPAddAppointmentFlags.Default;
         if (a_deleteCurrent)
-          flags |= AUPAddAppointmentFlags.RemoveCurrentPrivate | AUPAddAppointmentFlags.RemoveCurrentPublic;
+          flags |= AUPAddAppointmentFlags.DeleteCurrentInternal | AUPAddAppointmentFlags.DeleteCurrentExternal;
 
         // UpdateAppointment takes no flags, so a_deleteCurrent only affects the add path. Here the
         // flags appear only in the log line.
@@ -842,7 +840,7 @@ namespace CALBEREL.XPhone.Model
 
         // Current appointments are removed before the listed ones are replaced. The new
         // appointment is therefore not deleted along with them.
-        this.PresenceClient.DeleteCurrentAppointments(AUPAddAppointmentFlags.RemoveCurrentPrivate | AUPAddAppointmentFlags.RemoveCurrentPublic);
+        this.PresenceClient.DeleteCurrentAppointments(AUPAddAppointmentFlags.DeleteCurrentInternal | AUPAddAppointmentFlags.DeleteCurrentExternal);
 
         var appointments = new List<AUPAppointment>() { a_newAppointment };
         this.PresenceClient.UpdateAppointments(a_delete, appointments);

@@ -55,7 +55,7 @@ namespace CALBEREL.XPhone.Model
 			UserSettings = new UMSVoicemailUserSettings();
 		}
 
-		internal void InitServerAccess(Microsoft.Practices.Unity.IUnityContainer a_unityContainer)
+		internal void InitServerAccess(Unity.IUnityContainer a_unityContainer)
 		{
          try
          {

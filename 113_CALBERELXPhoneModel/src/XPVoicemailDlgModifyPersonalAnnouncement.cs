@@ -1,7 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using Microsoft.Practices.Unity;
+using Unity;
 
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.UMS;

@@ -5,7 +5,7 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UMS;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -126,7 +126,7 @@ namespace CALBEREL.XPhone.Model
       [ATSupportPropertyChangedAttribute]
       public string AnnouncementText
       {
-         get { return AutoGet<string>( null ); }
+         get { return AutoGet<string>( (string)null ); }
          private set { AutoSet( value ); }
       }
 

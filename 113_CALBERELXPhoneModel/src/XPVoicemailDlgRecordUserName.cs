@@ -2,7 +2,6 @@ using System;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.PL;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UMS;
 #pragma warning disable 1591
@@ -116,7 +115,7 @@ namespace CALBEREL.XPhone.Model
 		/// initializes the communication endpoint for the voicemail services running on the server
 		/// </summary>
 		/// <param name="a_unityContainer">container for the contract</param>
-		internal void InitServerAccess(Microsoft.Practices.Unity.IUnityContainer a_unityContainer)
+		internal void InitServerAccess(Unity.IUnityContainer a_unityContainer)
 		{
 			try
 			{

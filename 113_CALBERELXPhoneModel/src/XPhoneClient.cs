@@ -4,8 +4,7 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.UC.Client.ClientConfig.DC.V1;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
 using System;
 using System.CodeDom.Compiler;
@@ -21,15 +20,15 @@ namespace CALBEREL.XPhone.Model
 {
     public sealed class XPhoneClient : ATPropertyChangedBase, IDisposable
     {
-        public static readonly ATPropertyInfo IsStartedProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.IsStarted, supportPropertyChanged: true);
-        public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.State, supportPropertyChanged: true);
-        public static readonly ATPropertyInfo ClientProcessStateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.ClientProcessState, supportPropertyChanged: true);
-        public static readonly ATPropertyInfo ClientUserStateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.ClientUserState, supportPropertyChanged: true);
-        public static readonly ATPropertyInfo SelfProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.Self, supportPropertyChanged: true);
+        public static readonly ATPropertyInfo IsStartedProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.IsStarted, true);
+        public static readonly ATPropertyInfo StateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.State, true);
+        public static readonly ATPropertyInfo ClientProcessStateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.ClientProcessState, true);
+        public static readonly ATPropertyInfo ClientUserStateProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.ClientUserState, true);
+        public static readonly ATPropertyInfo SelfProperty = ATPropertyInfo.Create<XPhoneClient>(c => c.Self, true);
         public readonly IUnityContainer Unity;
         internal readonly TaskScheduler UIScheduler;
         private CancellationTokenSource m_shutdown;
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakNoCtxSwitch);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
         private bool m_enableBackgroundTasksPublic = true;
         private bool m_firstBackgroundTask = true;
         private TimeSpan m_defaultBackgroundDelay = TimeSpan.FromSeconds(5);
@@ -73,7 +72,7 @@ namespace CALBEREL.XPhone.Model
                 // Any failure while reading the key leaves EnableDebug false.
                 using (var hcu = Registry.CurrentUser.OpenSubKey($"Software\\CALBEREL\\XPhoneModel"))
                 {
-                    this.EnableDebug = hcu.Read<bool>(nameof(this.EnableDebug), false);
+                    this.EnableDebug = ATRegistryHelper.ReadCurrentUser<bool>("Software\\CALBEREL\\XPhoneModel", nameof(this.EnableDebug), false);
                 }
             }
             catch
@@ -85,7 +84,7 @@ namespace CALBEREL.XPhone.Model
         public Guid Key { get; private set; }
         public XPComponentMain Main { get; private set; }
 
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public XPContact Self
         {
             get => this.AutoGet(default(XPContact));
@@ -95,10 +94,10 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// True from the moment StartAsync installs its token source until StopAsync takes it.
         /// </summary>
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public bool IsStarted => m_shutdown != null;
 
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public XPClientState State
         {
             get => this.AutoGet(XPClientState.Unknown);
@@ -112,7 +111,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public XPClientProcessState ClientProcessState
         {
             get => this.AutoGet(XPClientProcessState.Initialized);
@@ -129,7 +128,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        [ATSupportPropertyChanged(supportPropertyChanged: true)]
+        [ATSupportPropertyChanged(true)]
         public XPClientUserState ClientUserState
         {
             get => this.AutoGet(XPClientUserState.Unknown);
@@ -152,6 +151,9 @@ namespace CALBEREL.XPhone.Model
         /// <summary>
         /// Follows the zone given to the constructor, not necessarily the machine zone.
         /// </summary>
+        /// <summary>The major version of the connected server (0 while not connected).</summary>
+        public int ServerMajorVersion => (int)(GetComponent<XPComponentServer>()?.GetClientVersionInfo() ?? default) / 10;
+
         public DateTime LocalNow => TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, this.LocalTimeZone);
 
         public async Task StartAsync(IProgress<Tuple<DateTime, XPComponentState, XPComponentState, XPComponent>> a_progress = null)
@@ -173,7 +175,7 @@ namespace CALBEREL.XPhone.Model
                 // was never installed.
                 newshutdown = null;
 
-                progress = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakNoSynchronization);
+                progress = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
                 if (a_progress != null)
                 {
                     progress.RegisterHandler<XPComponent>(XPComponent.StateProperty, (s, a) =>
@@ -185,7 +187,7 @@ namespace CALBEREL.XPhone.Model
                     Components.ForEach(x => progress.AddSource(x));
                 }
                 this.Main.SetState(XPComponentState.Starting);
-                this.RaisePropertyChanged(IsStartedProperty);
+                this.RaisePropertyChanged<bool>(IsStartedProperty);
 
                 // Resets background state, so a restart waits for InitializeBackgroundTasks again
                 // and treats the next enable as the first.
@@ -265,7 +267,7 @@ namespace CALBEREL.XPhone.Model
                 // InitializeBackgroundTasks waits that were bound to this run's token.
                 shutdown.Cancel();
 
-                progress = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakNoSynchronization);
+                progress = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak);
                 if (a_progress != null)
                 {
                     progress.RegisterHandler<XPComponent>(XPComponent.StateProperty, (s, a) =>
@@ -275,7 +277,7 @@ namespace CALBEREL.XPhone.Model
                     Components.ForEach(x => progress.AddSource(x));
                 }
                 this.Main.SetState(XPComponentState.Stopping);
-                this.RaisePropertyChanged(IsStartedProperty);
+                this.RaisePropertyChanged<bool>(IsStartedProperty);
 
                 Components.ForEach(c => c.OnStopping());
 

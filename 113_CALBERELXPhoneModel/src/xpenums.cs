@@ -207,6 +207,22 @@ namespace CALBEREL.XPhone.Model
         Meeting,
     }
 
+    /// <summary>
+    /// Signaling of a member in a room: the low bits are the reached level (ordered), the high
+    /// bits mark invitation, confirmation and readiness.
+    /// </summary>
+    [Flags]
+    public enum XPCSignalingState
+    {
+        None = 0,
+        Default = 1,
+        Mask = 0x0F,
+
+        Pending = 1 << 4,
+        Confirmed = 1 << 5,
+        Ready = 1 << 6,
+    }
+
     [Flags]
     public enum XPCMemberFlags
     {

@@ -265,7 +265,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             // The schedule is copied out, changed by ref and assigned back, because a property
             // cannot be passed by ref.
             VDIndexSchedule schedule = this.IndexSchedule;
-            DirectorySearchClient.VDIndexScheduleClientProcessInterpreter.SetServerInterval(DirectorySearchClient.VDClientUpdateInterval.NightlyRefresh, ref schedule);
+            DirectorySearchClient.VDIndexScheduleClientProcessInterpreter.SetServerInterval(DirectorySearchClient.VDClientUpdateInterval.Daily, ref schedule);
             this.IndexSchedule = schedule;
             this.DialParamGuid = VDTelephonyServices.GetDefaultDialParamGuid();
             this.ContainerClass = "";

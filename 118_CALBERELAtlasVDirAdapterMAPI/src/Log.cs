@@ -15,7 +15,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         
         private static readonly IATLoggingEx CltLogBridge = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateSharedLog("VDir", "CLTMAPI", "VDirCLTMAPI"));
 
-        static private ATLoggingEx m_logMAPI = null;
+        static private IATLoggingEx m_logMAPI = null;
 
         #endregion members
 
@@ -40,7 +40,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                     lock (m_csMAPI)
                     {
                         if (m_logMAPI == null)
-                            m_logMAPI = new ATLoggingEx("VDir", "CLTMAPI");
+                            m_logMAPI = new ATLogBridgeToATLoggingEx(ATLogFactory.GetOrCreateServerLog("VDir", "CLTMAPI"));
                     }
                 }
                 return m_logMAPI;

@@ -37,7 +37,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			m_configuration = null;
 			m_threadpool = null;
 			m_config = null;
-			m_operabilityKind = VDHealthState.HealthyActive;
+			m_operabilityKind = VDHealthState.Ok;
 		}
 
 		public override void EnqueueQuery( IVDSearchWorker a_worker, MAPIQueryPriority a_priority ) {
@@ -86,7 +86,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 		#region IVDClientProcessAdapterSupport
 
 		public override void SetConfiguration( VDAdapterSerial a_configuration ) {
-			m_operabilityKind = VDHealthState.HealthyActive;
+			m_operabilityKind = VDHealthState.Ok;
 			try
 			{
 				base.SetConfiguration(a_configuration);
@@ -98,7 +98,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 				// run.
 				var mapi_check = checkForOutlook(m_config.Name); 
 				if (mapi_check != 0) {
-					m_operabilityKind = VDHealthState.PermanentlyUnavailable;
+					m_operabilityKind = VDHealthState.ErrorOutlookMissing;
 					return;
 				}
 			}
@@ -112,7 +112,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			if (!m_config.IsValid()) {
 				string config_msg = m_config.GetErrorDescription();
 				string config_name = m_config.Name ?? "";
-				State = VDAdapterState.Disabled;
+				State = VDAdapterState.ConfigurationError;
 				var outer_err = String.Format("Configuration {0} is invalid - {1} - unable to continue", config_name, config_msg);
 				Log.CLTMAPI.LOG_ERROR("VDAdapterCLTMAPIContacts.SetConfiguration", ResX.Log_GenericErrorObj(outer_err));
 
@@ -124,11 +124,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 						ConfigErrorFlags = VDAdapterConfigErrorFlags.InvalidMappingConfig;
 					}
 					else {
-						ConfigErrorFlags = VDAdapterConfigErrorFlags.InvalidConfig;
+						ConfigErrorFlags = VDAdapterConfigErrorFlags.InvalidConfiguration;
 					}
 				}
 
-				m_operabilityKind = VDHealthState.Misconfigured;
+				m_operabilityKind = VDHealthState.ErrorConfig;
 				return;
 			}
 
@@ -210,7 +210,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 		}
 
 		public override Dictionary<string, VDMapping> Mapping {
-			get { return m_configuration.Mapping; }
+			get { return ((VDAdapterConfiguration<CLTMAPIContactsConfigurationSerial>)m_configuration).Mapping; }
 		} //field name mapping 
 
 		public override IVDIndexStrategy IndexStrategy {
@@ -239,7 +239,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			m_indexStrategy.Initialize();
 			int init = initialize(this);
 			if (init == 0) {
-				State = VDAdapterState.Initialized;
+				State = VDAdapterState.Deactivated;
 			} else {
 				State = VDAdapterState.Error;
 			}
@@ -253,7 +253,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			// The index strategy is stopped before the thread pool is closed.
 			m_indexStrategy.Deinitialize();
 			deinitialize(this);
-			State = VDAdapterState.Unloading;
+			State = VDAdapterState.Unitialized;
 		}
 
 		protected override void Activate() {
@@ -280,17 +280,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			lock (m_lock) {
 				// Without a config or a thread pool, the caller gets an error worker instead of
 				// null, so it never needs a null check.
-				if (m_config == null) { return new CLTMAPIQueryError(this); }
+				if (m_config == null) { return new CLTMAPIQueryError(this, null); }
 
 				threadpool = m_threadpool;
 				if (threadpool == null) {
-					return new CLTMAPIQueryError(this);
+					return new CLTMAPIQueryError(this, null);
 				}
 			}
 
 			// IsActive is checked outside the lock on a local copy, so the pool may still be
 			// closed before the returned query runs.
-			if (!threadpool.IsActive()) { return new CLTMAPIQueryError(this); }
+			if (!threadpool.IsActive()) { return new CLTMAPIQueryError(this, null); }
 
 			return new CLTMAPIQuery(this);
 		}
@@ -306,10 +306,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 				// normal start or stop. Recovery only happens from Error; every other state is
 				// left alone.
 				State = VDAdapterState.Initializing;
-				State = VDAdapterState.Initialized;
-				ActiveTask = VDTask.Listen;
+				State = VDAdapterState.Deactivated;
+				ActiveTask = VDTask.Activate;
 			} else {
-				State = VDAdapterState.Deactivating;
+				State = VDAdapterState.Closing;
 				State = VDAdapterState.Error;
 			}
 		}
@@ -354,10 +354,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 				return (0);
 			}
 			else {
-				State = VDAdapterState.Disabled;
+				State = VDAdapterState.ConfigurationError;
 				var errormsg = "outlook not found on this machine";
 				string configname = configName ?? "";
-				State = VDAdapterState.Disabled;
+				State = VDAdapterState.ConfigurationError;
 				var finalmsg = String.Format("Configuration {0} is invalid - {1} - unable to continue", configname, errormsg);
 				Log.CLTMAPI.LOG_DEBUG("VDAdapterCLTMAPIContacts.SetConfiguration", ResX.Log_GenericErrorObj(finalmsg));
 				
@@ -399,12 +399,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 
 			// report error
 			if (hr != 0) {
-				eMapiError error_result = eMapiError.E_FAIL;
+				eMapiError error_result = eMapiError.Fail;
 				string error_desc = "unknown mapi error";
 				if (error != null) {
 					if (!string.IsNullOrEmpty(error.Description))
 						error_desc = error.Description;
-					if (error.Result != eMapiError.E_SUCCESS)
+					if (error.Result != eMapiError.Success)
 						error_result = error.Result;
 				}
 				extended = string.Format("mapi error ({0}), description({1})",
@@ -460,7 +460,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 		}
 
 		private bool isErrorState() {
-			if (VDAdapterState.Disabled == State) { return true; } //other initialize failures
+			if (VDAdapterState.ConfigurationError == State) { return true; } //other initialize failures
 			if (VDAdapterState.Error == State) { return (true); }
 			return false;
 		}
@@ -521,7 +521,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 		protected string formate( MAPIError a_error ) {
 			if (a_error == null) { return ("ArgInvalid"); }
 			uint hr = (uint)a_error.Result;
-			if (a_error.Result == eMapiError.E_SUCCESS) {
+			if (a_error.Result == eMapiError.Success) {
 				return ("Success");
 			}
 
@@ -564,11 +564,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 		public VDHealthStateResult CheckOperability() {
 			// Problems found during SetConfiguration are sticky. Only a healthy config re-checks
 			// whether the mail client is installed.
-			if ( m_operabilityKind != VDHealthState.HealthyActive ) {
+			if ( m_operabilityKind != VDHealthState.Ok ) {
 				return new VDHealthStateResult( m_operabilityKind );
 			}
 			int mapiCheck = checkForOutlook( string.Empty );
-			return new VDHealthStateResult( mapiCheck == 0 ? VDHealthState.HealthyActive : VDHealthState.PermanentlyUnavailable );
+			return new VDHealthStateResult( mapiCheck == 0 ? VDHealthState.Ok : VDHealthState.ErrorOutlookMissing );
 		}
 		public bool IsIndexRebuildOnActivationRequired()
 		{

@@ -193,7 +193,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             logflow("VDAdapterConfigCLTMAPIContacts.BeginDeinitialize", ResX.Log_DeinitializingStartedObj(m_configuration.Name));
             deinitialize(this);
-            State = VDAdapterConfigState.Deinitialized;
+            State = VDAdapterConfigState.DeInitialized;
         }
 
         /// <summary>
@@ -930,7 +930,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             // A null subtree folder is returned as a MAPI error rather than as a null result, so
             // callers always get either a folder or an exception.
             if (null == folders)
-                return new MAPIError(eMapiError.MAPIEX_ERROR_DEFAULT_SUBTREE, "Unable to determine default ipm subtree folder");
+                return new MAPIError(eMapiError.NotFound, "Unable to determine default ipm subtree folder");
 
             return null;
         }
@@ -950,7 +950,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             folders = getDefaultSubtreeFolder(defaultFolders);
             if (null == folders)
-                return new MAPIError(eMapiError.MAPIEX_ERROR_DEFAULT_SUBTREE, "Unable to determine default ipm subtree folder");
+                return new MAPIError(eMapiError.NotFound, "Unable to determine default ipm subtree folder");
 
             return null;
         }
@@ -968,7 +968,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             string profileName = initAdmin();
 
-            return m_cltAdmin.GetMailboxFolders(profileName, ref folders);
+            return m_cltAdmin.GetMailboxFolders(profileName, out folders);
         }
 
         /// <summary>
@@ -982,7 +982,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             string profileName = initAdmin();
 
-            return m_cltAdmin.GetFolders(profileName, ref folders);
+            return m_cltAdmin.GetFolders(profileName, out folders);
         }
 
         /// <summary>
@@ -994,7 +994,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            return m_cltAdmin.GetSharedFolders(ref folders);
+            return m_cltAdmin.GetSharedFolders(out folders);
         }
 
         /// <summary>
@@ -1006,7 +1006,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            return m_cltAdmin.GetSubFolders(a_parentFolder, ref subFolders);
+            return m_cltAdmin.GetSubFolders(a_parentFolder, out subFolders);
         }
 
         /// <summary>
@@ -1025,7 +1025,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            return m_cltAdmin.GetSampleRecords(a_storeid, a_folderId, ref table, ref a_counter);
+            return m_cltAdmin.GetSampleRecords(a_storeid, a_folderId, out table, ref a_counter);
         }
 
         /// <summary>
@@ -1037,7 +1037,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            return m_cltAdmin.GetColumns(a_storeid, a_folderId, ref cols);
+            return m_cltAdmin.GetColumns(a_storeid, a_folderId, out cols);
         }
 
         /// <summary>
@@ -1049,7 +1049,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            return m_cltAdmin.GetParentFolders(a_storeId, a_folderId, ref folders);
+            return m_cltAdmin.GetParentFolders(a_storeId, a_folderId, out folders);
         }
 
         /// <summary>
@@ -1070,7 +1070,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             initAdmin();
 
-            m_cltAdmin.GetColumns(storeId, folderId, ref columns);
+            m_cltAdmin.GetColumns(storeId, folderId, out columns);
 
             return columns;
         }
@@ -1095,7 +1095,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 return null;
             }
 
-            return new MAPIError(eMapiError.MAPIEX_GENERIC, "Unable to obtain profile list.");
+            return new MAPIError(eMapiError.Fail, "Unable to obtain profile list.");
         }
 
         /// <summary>
@@ -1118,7 +1118,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 return null;
             }
 
-            return new MAPIError(eMapiError.MAPIEX_GENERIC, "Unable to obtain default profile.");
+            return new MAPIError(eMapiError.Fail, "Unable to obtain default profile.");
         }
 
         /// <summary>
@@ -1157,7 +1157,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             MAPIError err = null;
             if (ATMAPIRequirements.IsSystem())
             {
-                err = new MAPIError(eMapiError.MAPIEX_ERROR_SYSTEM_USER, ResX.Maex_SystemAccount);
+                err = new MAPIError(eMapiError.LogonFailed, ResX.Maex_SystemAccount);
             }
 
             return err;
@@ -1268,7 +1268,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         {
             // The module counts as operable only when the registry gives an executable path for
             // the Outlook.Application ProgID. An empty or missing path means NotOperable.
-            return new VDHealthStateResult(string.IsNullOrEmpty(COMObjectInfo.GetEXEPathFromProgID("Outlook.Application", null)) ? VDHealthState.NotOperable : VDHealthState.OK);
+            return new VDHealthStateResult(string.IsNullOrEmpty(COMObjectInfo.GetEXEPathFromProgID("Outlook.Application", null)) ? VDHealthState.ErrorOutlookMissing : VDHealthState.Ok);
         }
 
 
@@ -1333,10 +1333,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             }
             catch
             {
-                checkres = ATMAPIRequirements.Result.Failed;
+                checkres = ATMAPIRequirements.Result.FailFatal;
             }
 
-            if (ATMAPIRequirements.Result.Passed == checkres)
+            if (ATMAPIRequirements.Result.Success == checkres)
             {
                 // ok, do nothing
             }
@@ -1346,25 +1346,25 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 // the result was only a warning-like non-pass.
                 if (null == matched)
                 {
-                    err = new MAPIError(eMapiError.MAPIEX_GENERIC, _msg);
+                    err = new MAPIError(eMapiError.Fail, _msg);
                     loge(err);
                     throw err.ToException();
                 }
 
                 // Only Failed throws here with a message. Any other non-pass result that has a
                 // match returns null, so the caller then throws its own original error.
-                if (ATMAPIRequirements.Result.Failed == checkres)
+                if (ATMAPIRequirements.Result.FailFatal == checkres)
                 {
-                    if (ATMAPIRequirements.ResultCode.System == matched.Code)
+                    if (ATMAPIRequirements.ResultCode.RunOutsideSystemAccount == matched.Code)
                     {
-                        err = new MAPIError(eMapiError.MAPIEX_GENERIC, ResX.Maex_SystemAccount);
+                        err = new MAPIError(eMapiError.Fail, ResX.Maex_SystemAccount);
                     }
                     else
                     {
                         if (null != matched.Message)
                             _msg = matched.Message;
 
-                        err = new MAPIError(eMapiError.MAPIEX_GENERIC, _msg);
+                        err = new MAPIError(eMapiError.Fail, _msg);
                     }
 
                     loge(err);

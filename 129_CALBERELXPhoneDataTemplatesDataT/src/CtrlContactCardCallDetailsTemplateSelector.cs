@@ -37,8 +37,8 @@ namespace CALBEREL.XPhone.DataTemplates.DataTemplateSelectors
         {
             switch (a_journalEntry.BaseEntry.ComState.GetComType())
             {
-                case ATComType.Call: return "CallDetailsCallTemplate";
-                case ATComType.Voice: return "CallDetailsVoiceMailTemplate";
+                case ATComType.Phone: return "CallDetailsCallTemplate";
+                case ATComType.VoiceMail: return "CallDetailsVoiceMailTemplate";
                 case ATComType.Fax: return "CallDetailsFaxTemplate";
                 case ATComType.Sms: return "CallDetailsSmsTemplate";
                 // Any other communication type gets an empty name, so no template is chosen.

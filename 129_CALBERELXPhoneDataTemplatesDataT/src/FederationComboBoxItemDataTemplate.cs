@@ -60,7 +60,7 @@ namespace CALBEREL.XPhone.DataTemplates.DataTemplateSelectors
             {
                 // Only commands from the federation-relationships toolbar get a template. Other
                 // commands fall through to null.
-                if (command.ParentToolbarId == XPCommandToolbarId.AllFederationRelationships)
+                if (command.ParentToolbarId == XPCommandToolbarId.ContactRelationshipDropDown)
                     return RelationshipItemDataTemplate;
             }
 

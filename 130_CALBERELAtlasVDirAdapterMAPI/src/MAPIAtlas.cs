@@ -457,10 +457,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             {
                 Assembly exec_asmlocator = Assembly.GetExecutingAssembly();
 
-                // CodeBase is a URI, so the directory name comes back in a form like
-                // "file:\C:\dir". Removing the scheme below leaves a plain path. Escaped
-                // characters such as %20 are not decoded.
-                string sAssemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
+                // CodeBase is a URI; its local path gives the directory on every platform.
+                string sAssemblyPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 if (string.IsNullOrEmpty(sAssemblyPath))
                 {
                     return null;

@@ -59,16 +59,16 @@ namespace VDirEngine.Tests
         }
 
         /// <summary>
-        /// The client-mode module VDirEngineModuleModeClient (004) is not built (its Outlook
-        /// adapters come from 012/118), so the engine's mode services get the test module's
-        /// factories: the real COMMANDER endpoint and the TESTLOCAL adapter.
+        /// The engine's mode services come from the client-mode module VDirEngineModuleModeClient
+        /// (004: COMMANDER endpoint, endpoint and adapter services), except its adapter factory,
+        /// whose Outlook adapters are replaced by the test's TESTLOCAL adapter.
         /// </summary>
         public static void UseTestModeClientModule()
         {
             SetModeService("_adapterFactory", new TestModeClientAdapterFactory());
-            SetModeService("_adapterServices", new TestModeClientAdapterServices());
-            SetModeService("_endpointFactory", new TestModeClientEndpointFactory());
-            SetModeService("_endpointServices", new TestModeClientEndpointServices());
+            SetModeService("_adapterServices", null);
+            SetModeService("_endpointFactory", null);
+            SetModeService("_endpointServices", null);
         }
 
         private static void SetModeService(string a_field, object a_value)

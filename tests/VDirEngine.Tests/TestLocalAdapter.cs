@@ -7,7 +7,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Endpoint;
-using CALBEREL.Atlas.VDir.Endpoint.Commander;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.Mapping;
 using CALBEREL.Atlas.VDir.Security;
@@ -258,9 +257,8 @@ namespace VDirEngine.Tests
     }
 
     /// <summary>
-    /// The client-mode module's factories and services (004's VDirClientService.cs) for the test:
-    /// the same COMMANDER endpoint (123) and, in place of the Outlook adapters CLTMAPI and
-    /// CLTMAPICONTACTS (012/118, not built yet), the TESTLOCAL adapter.
+    /// The adapter factory of the client-mode module (004) for the test: in place of the Outlook
+    /// adapters CLTMAPI and CLTMAPICONTACTS, the TESTLOCAL adapter.
     /// </summary>
     public class TestModeClientAdapterFactory : IVDAdapterFactory
     {
@@ -272,35 +270,5 @@ namespace VDirEngine.Tests
         public VDAdapterConfigBase CreateAdapterConfig(string a_type, IVDVirtualDirectory a_vdir, object a_serial) => CreateAdapterConfig(a_type, a_vdir);
         public VDAdapterBase CreateAdapter(string a_type, IVDVirtualDirectory a_vdir) =>
             a_type == TestLocalAdapter.Type ? new TestLocalAdapter(a_vdir) : null;
-    }
-
-    public class TestModeClientEndpointFactory : IVDEndpointFactory
-    {
-        public ArrayList GetEndpointTypes(ATProductCALBEREL a_product) =>
-            new ArrayList(VDEndpointTypes.GetEndpointTypes().Cast<VDEndpointDescription>().Where(d => d.Type == "COMMANDER").ToList());
-        public VDEndpointConfigBase CreateEndpointConfig(string a_type, IVDVirtualDirectory a_vd) =>
-            a_type == "COMMANDER" ? new VDEndpointConfigCommander(a_vd) : null;
-        public VDEndpointBase CreateEndpoint(string a_type, IVDVirtualDirectory a_vd) =>
-            a_type == "COMMANDER" ? new VDEndpointCommander(a_vd) : null;
-    }
-
-    public class TestModeClientEndpointServices : CALBEREL.Atlas.VDir.Endpoint.IVDEndpointServices
-    {
-        public bool HasEndpoint(IReadOnlyDictionary<ATGuid, VDEndpointBase> a_endPointIdToEndpoint, string a_epName, out VDEndpointBase a_endPoint)
-        {
-            a_endPoint = a_endPointIdToEndpoint?.Values.FirstOrDefault(e => e.Name == a_epName);
-            return a_endPoint != null;
-        }
-        public string EndpointWebClientAuthenticationType => throw new InvalidOperationException();
-        public void LoadAdditionalInterfaces() { }
-        public string CommanderMappingKey => "Commander";
-        public int GetCountToWaitFromCommanderEndpoint(VDEndpointBase a_endPoint) =>
-            a_endPoint is VDEndpointCommander commander ? commander.CountToWaitBeforeInterimResultIsSend : 10;
-    }
-
-    public class TestModeClientAdapterServices : CALBEREL.Atlas.VDir.Adapter.IVDAdapterServices
-    {
-        public void DeleteMapiAdapterProfiles() { }
-        public void CheckMapiRequirements() { }
     }
 }

@@ -140,7 +140,7 @@ namespace CALBEREL.XPhone.Behaviors
                     {
                         // The toolbar is built on each double-click with the current
                         // synchronization context so the command resumes on the UI thread.
-                        XPCommandToolbar<XPContact> toolbar = commandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactList, null, null, null, null, SynchronizationContext.Current);
+                        XPCommandToolbar<XPContact> toolbar = commandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactListItem, null, null, null, null, SynchronizationContext.Current);
                         if (toolbar == null)
                         {
                             return;
@@ -157,7 +157,7 @@ namespace CALBEREL.XPhone.Behaviors
                         if (defaultCommand != null && defaultCommand.CanExecute(null))
                         {
                             defaultCommand.SetCommandData<Window>("CommandOwnerWindow", Application.Current.MainWindow);
-                            defaultCommand.SetCommandData<CommonDeclarations.CommandExecutionSource>("CommandExecutionSource", CommonDeclarations.CommandExecutionSource.Principal);
+                            defaultCommand.SetCommandData<Classes.CommonDeclarations.CommandExecutionSource>("CommandExecutionSource", Classes.CommonDeclarations.CommandExecutionSource.Principal);
                             await defaultCommand.ExecuteAsync(null);
                             // ExecuteAsync reports failure through ExecuteException; rethrowing it
                             // routes it to the catch below so the user sees the message.

@@ -179,7 +179,7 @@ namespace CALBEREL.XPhone.Behaviors
             // A fresh contact-list toolbar is built on each double-click only to pick the default
             // command.
             var toolbar = commandManager.CreateCommandToolbar<XPContact>(
-              XPCommandToolbarId.ContactList, null, null, null, null,
+              XPCommandToolbarId.ContactListItem, null, null, null, null,
               SynchronizationContext.Current);
             if (toolbar == null)
             {
@@ -196,7 +196,7 @@ namespace CALBEREL.XPhone.Behaviors
               command.SetCommandData("CommandOwnerWindow",
                 Application.Current.MainWindow);
               command.SetCommandData("CommandExecutionSource",
-                CommonDeclarations.CommandExecutionSource.Principal);
+                Classes.CommonDeclarations.CommandExecutionSource.Principal);
 
               await command.ExecuteAsync();
               if (command.ExecuteException != null)

@@ -41,7 +41,7 @@ namespace CALBEREL.XPhone.Behaviors
             {
                 _associatedObject.MouseEnter += this.OnAssociatedObjectMouseEnter;
                 _associatedObject.MouseLeave += this.OnAssociatedObjectMouseLeave;
-                _associatedObject.PreviewMouseLeftButtonDown += this.OnAssociatedObjectPreviewMouseLeftButtonDown;
+                _associatedObject.PreviewMouseLeftButtonDown += OnAssociatedObjectPreviewMouseLeftButtonDown;
                 _associatedObject.PreviewMouseLeftButtonUp += this.OnAssociatedObjectPreviewMouseLeftButtonUp;
             }
         }
@@ -60,7 +60,7 @@ namespace CALBEREL.XPhone.Behaviors
             {
                 _associatedObject.MouseEnter -= this.OnAssociatedObjectMouseEnter;
                 _associatedObject.MouseLeave -= this.OnAssociatedObjectMouseLeave;
-                _associatedObject.PreviewMouseLeftButtonDown -= this.OnAssociatedObjectPreviewMouseLeftButtonDown;
+                _associatedObject.PreviewMouseLeftButtonDown -= OnAssociatedObjectPreviewMouseLeftButtonDown;
                 _associatedObject.PreviewMouseLeftButtonUp -= this.OnAssociatedObjectPreviewMouseLeftButtonUp;
             }
 
@@ -177,7 +177,7 @@ namespace CALBEREL.XPhone.Behaviors
 
                 // A new toolbar is built on every double click; passing
                 // SynchronizationContext.Current ties it to the UI thread.
-                var _commandToolbar = _commandManager.CreateCommandToolbar<XPFederationContactRequest>(XPCommandToolbarId.FederationContactRequestToolbar, null, null, null, null, SynchronizationContext.Current);
+                var _commandToolbar = _commandManager.CreateCommandToolbar<XPFederationContactRequest>(XPCommandToolbarId.FederationContactRequestsToolbar, null, null, null, null, SynchronizationContext.Current);
                 if (_commandToolbar == null)
                 {
                     return;

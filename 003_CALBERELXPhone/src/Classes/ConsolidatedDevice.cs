@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.Classes
         {
             // Captures the synchronization context of the constructing thread. On a thread without
             // one, null is passed.
-            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Source, SynchronizationContext.Current);
+            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current);
 
             // Only the telephony device is required. A null audio device means a plain row with no
             // custom mic or speaker.
@@ -73,7 +73,7 @@ namespace CALBEREL.XPhone.Classes
         [ATSupportPropertyChanged]
         public ATTAudioDeviceInfo CustomMicDevice
         {
-            get => AutoGet<ATTAudioDeviceInfo>(null);
+            get => AutoGet<ATTAudioDeviceInfo>((ATTAudioDeviceInfo)null);
             private set => AutoSet(value);
         }
 
@@ -84,7 +84,7 @@ namespace CALBEREL.XPhone.Classes
         [ATSupportPropertyChanged]
         public ATTAudioDeviceInfo CustomSpeakerDevice
         {
-            get => AutoGet<ATTAudioDeviceInfo>(null);
+            get => AutoGet<ATTAudioDeviceInfo>((ATTAudioDeviceInfo)null);
             private set => AutoSet(value);
         }
 
@@ -114,7 +114,7 @@ namespace CALBEREL.XPhone.Classes
 
             // Observation starts before the initial lookup below, so a capture or render ID change
             // made in between is not lost.
-            m_observer.AddSource(AudioDevice, ATPropertyObserver.SourceReference.AutomaticCleanup);
+            m_observer.AddSource(AudioDevice, ATPropertyObserver.SourceReference.Weak);
 
             // The enumerator is called once per lookup, so the device list is fetched twice here.
             CustomMicDevice = AudioDevice.FindCaptureDevice(m_getaudiodevices());

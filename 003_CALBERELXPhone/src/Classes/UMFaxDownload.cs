@@ -147,8 +147,8 @@ namespace CALBEREL.XPhone.Classes
                 }
 
                 filenameTemp = storage.GetFullFilename(m_journalEntry.BaseEntry.Guid.ToString(), m_journalEntry.BaseEntry.ImapId.Value, FileExtensionTmp);                
-                await this.m_root.GetComponent<XPComponentJournal>().GetUmMessageStream(m_journalEntry)
-                    .SaveStreamToFileAsync(filenameTemp, this.m_cancelTokenSource.Token).ContinueWithThreadPool(false);
+                await ATStreamHelper.SaveStreamToFileAsync(this.m_root.GetComponent<XPComponentJournal>().GetUmMessageStream(m_journalEntry),
+                    filenameTemp, this.m_cancelTokenSource.Token).ContinueWithThreadPool(false);
 
                 // On cancellation the .tmp file is left in place, and the method returns the .tiff
                 // name even though that file was not created.

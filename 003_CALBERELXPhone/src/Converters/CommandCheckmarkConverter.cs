@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using CALBEREL.Atlas.Model;
 using CALBEREL.XPhone.Model;
 
 namespace CALBEREL.XPhone.Converters
@@ -38,7 +39,7 @@ namespace CALBEREL.XPhone.Converters
 			{
 				// Separators are collapsed before IsChecked is read, so a separator never shows a
 				// mark even when it is flagged as checked.
-				if (value.CommandId == XPCmd.Separator)
+				if (value.CommandId == ATCommandId.Separator)
 				{
 					return Visibility.Collapsed;
 				}

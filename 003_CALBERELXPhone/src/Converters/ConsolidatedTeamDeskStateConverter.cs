@@ -28,18 +28,18 @@ namespace CALBEREL.XPhone.Converters
                     ATCallCenterQueueState? callcenterQueueState = queue?.CallCenterInfo?.Queue?.State;
                     // The queue counts as open only when it is online and free. Agent reachability
                     // below requires this as well.
-                    bool queStatein = queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.ATObjectOnline && callcenterQueueState == ATCallCenterQueueState.ATQFree;
+                    bool queStatein = queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Online && callcenterQueueState == ATCallCenterQueueState.Available;
                     // Queue problems are checked before the agent, in order: object offline, queue
                     // offline, invalid number. These outranks any agent state.
-                    if (queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.ATObjectOffline)
+                    if (queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Offline)
                     {
                         return ConsolidatedTeamDeskState.NotReachableHotlineOffline;
                     }
-                    else if (callcenterQueueState == ATCallCenterQueueState.ATQOffline)
+                    else if (callcenterQueueState == ATCallCenterQueueState.Unavailable)
                     {
                         return ConsolidatedTeamDeskState.NotReachableHotlineUnavailable;
                     }
-                    else if (callcenterQueueState == ATCallCenterQueueState.ATQInvalidNumber)
+                    else if (callcenterQueueState == ATCallCenterQueueState.NoNumberConfigured)
                     {
                         // Supervisors get a separate variant of the unconfigured-number state.
                         ATCallCenterUser teamuser = a_values[1] as ATCallCenterUser;
@@ -60,8 +60,8 @@ namespace CALBEREL.XPhone.Converters
                         if (queueUser.IsAgent && queueUser?.Agent != null)
                         {
                             ATCallCenterAgentSimpleState? agentState = queueUser?.Agent.State;
-                            if ((agentState == ATCallCenterAgentSimpleState.ATASAvailable 
-                                && queueUser?.Agent?.ObjectState == ATCallCenterObjectState.ATObjectOnline)
+                            if ((agentState == ATCallCenterAgentSimpleState.Available 
+                                && queueUser?.Agent?.ObjectState == ATCallCenterObjectState.Online)
                                 && queStatein)
                             {
                                 return ConsolidatedTeamDeskState.Reachable;
@@ -87,8 +87,8 @@ namespace CALBEREL.XPhone.Converters
                     if (agent != null)
                     {
                         ATCallCenterAgentSimpleState? agentState = agent?.State;
-                        if ((agentState == ATCallCenterAgentSimpleState.ATASAvailable
-                            && agent?.ObjectState == ATCallCenterObjectState.ATObjectOnline)
+                        if ((agentState == ATCallCenterAgentSimpleState.Available
+                            && agent?.ObjectState == ATCallCenterObjectState.Online)
                            && queStatein)
                         {
                             return ConsolidatedTeamDeskState.Reachable;
@@ -118,15 +118,15 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (a_state)
             {
-                case ATCallCenterAgentSimpleState.ATASACD:
+                case ATCallCenterAgentSimpleState.InAQueueCall:
                     return ConsolidatedTeamDeskState.NotReachableAgentInAQueueCall;
-                case ATCallCenterAgentSimpleState.ATASLoggedOut:
+                case ATCallCenterAgentSimpleState.LoggedOut:
                     return ConsolidatedTeamDeskState.NotReachableAgentLoggedOut;
-                case ATCallCenterAgentSimpleState.ATASBreak:
+                case ATCallCenterAgentSimpleState.OnBreak:
                     return ConsolidatedTeamDeskState.NotReachableAgentOnBreak;
-                case ATCallCenterAgentSimpleState.ATASReceiving:
+                case ATCallCenterAgentSimpleState.Receiving:
                     return ConsolidatedTeamDeskState.NotReachableAgentReceiving;
-                case ATCallCenterAgentSimpleState.ATASWrapUp:
+                case ATCallCenterAgentSimpleState.WrapUp:
                     return ConsolidatedTeamDeskState.NotReachableAgentOnWrapUp;
                 default:
                     Log.Common.ERROR($"ConsolidatedTeamDeskStateConverter returns -1:  ProcessState = {a_state}");

@@ -26,7 +26,7 @@ namespace CALBEREL.XPhone.Converters
                 {
                     // Mode OFF shows the follow-me CTI device as "name | number". Other modes show
                     // the forwarding device through a localized resource.
-                    if (xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.OFF)
+                    if (xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.Off)
                     {
                         if (param.Equals("Icon"))
                         {

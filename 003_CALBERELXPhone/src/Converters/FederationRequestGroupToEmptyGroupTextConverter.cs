@@ -44,7 +44,7 @@ namespace CALBEREL.XPhone.Converters
 			}
 
 			// Every group except the unprocessed-requests group gets the processed-requests text.
-			if (group != Model.XPFederationGroup.FederationContactRequestsUnproccessed)
+			if (group != Model.XPFederationGroup.Unprocessed)
 			{
 				return Properties.Resource.Principal_ProccessedFederationContactRequestsEmptyGroupInfo;
 			}

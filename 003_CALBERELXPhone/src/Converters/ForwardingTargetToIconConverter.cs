@@ -19,7 +19,7 @@ namespace CALBEREL.XPhone.Converters
             bool? mouseIsOver = a_values[1] as bool?;
             if (xpForwarding != null && xpForwarding.Item1 != null && mouseIsOver != null)
             {
-                if (xpForwarding.Item1.IsFollowMe && xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.OFF)
+                if (xpForwarding.Item1.IsFollowMe && xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.Off)
                 {
                     if (mouseIsOver.Value)
                     {
@@ -30,7 +30,7 @@ namespace CALBEREL.XPhone.Converters
                         return ForwardingTargetIconStates.FollowMeActiveState;
                     }
                 }
-                else if (xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.NA)
+                else if (xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
                 {
                     if (mouseIsOver.Value)
                     {

@@ -40,7 +40,7 @@ namespace CALBEREL.XPhone.Converters
             {
                 // With follow-me active, any mode other than OFF shows the "all" icon. OFF shows
                 // the outbound icon, which is the reverse of the non-follow-me mapping below.
-                if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.OFF)
+                if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.Off)
                 {
                     return this.All(mouseover.Value);
                 }
@@ -53,13 +53,13 @@ namespace CALBEREL.XPhone.Converters
             {
                 switch (forwarding.Item1.ForwardMode)
                 {
-                    case ATTSimpleForwardMode.OFF:
+                    case ATTSimpleForwardMode.Off:
                         return this.All(mouseover.Value);
-                    case ATTSimpleForwardMode.B:
+                    case ATTSimpleForwardMode.Unconditional:
                         return this.Outbound(mouseover.Value);
-                    case ATTSimpleForwardMode.NA:
+                    case ATTSimpleForwardMode.DoNotDisturb:
                         return this.Outbound(mouseover.Value);
-                    case ATTSimpleForwardMode.I:
+                    case ATTSimpleForwardMode.UnconditionalInternal:
                         // Internal or external forwarding counts as plain outbound only when no
                         // device is standalone and the connected device is an "any" or softphone
                         // device. Otherwise the icon marks that some inbound calls are handled as
@@ -74,7 +74,7 @@ namespace CALBEREL.XPhone.Converters
                         {
                             return this.OutboundExceptionalInbound(mouseover.Value);
                         }
-                    case ATTSimpleForwardMode.E:
+                    case ATTSimpleForwardMode.UnconditionalExternal:
                         if (!anyDeviceStandalone &&
                             (connectedDevice.TelephonyDevice.IsAnyDevice() ||
                              connectedDevice.TelephonyDevice.IsSoftphoneDevice()))

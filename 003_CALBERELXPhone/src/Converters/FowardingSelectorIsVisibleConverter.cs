@@ -27,7 +27,7 @@ namespace CALBEREL.XPhone.Converters
 
                 if (forwarding.Item1.IsFollowMe)
                 { 
-                    if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.OFF)
+                    if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.Off)
                     {
                         return false; //don't show for ALL follow me no matter the mouse is over or not
                     }
@@ -36,7 +36,7 @@ namespace CALBEREL.XPhone.Converters
                         return true;
                     }
                 }
-                else if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.OFF)
+                else if (forwarding.Item1.ForwardMode != ATTSimpleForwardMode.Off)
                 {
                     return true;
                 }

@@ -35,8 +35,8 @@ namespace CALBEREL.XPhone.Converters
                 // ComState.
                 switch (journalEntry.BaseEntry.ComState)
                 {
-                    case ATComStateEnum.CallMissed:
-                    case ATComStateEnum.CallMissedGroup:
+                    case ATComStateEnum.Incall_NoConnect:
+                    case ATComStateEnum.Incall_NoConnect_RedirectTo_Missed:
                         return true;
                     default:
                         return true;

@@ -16,7 +16,7 @@ namespace CALBEREL.XPhone.Converters
             var xpForwarding = value as Tuple<XPForwarding, string>;
             if (xpForwarding != null &&
                 xpForwarding.Item1.IsFollowMe &&
-                xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.OFF)
+                xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.Off)
             {
                 return true;
             }

@@ -27,7 +27,7 @@ namespace CALBEREL.XPhone.Converters
                 {
                     if(string.Compare(param,"IsModerator",StringComparison.OrdinalIgnoreCase)== 0)
                     {
-                        if ( value.HasFlag(XPCMemberFlags.CallInitiator)||value.HasFlag(XPCMemberFlags.ConversationOwner))
+                        if ( value.HasFlag(XPCMemberFlags.Organizer)||value.HasFlag(XPCMemberFlags.Moderator))
                         {
                             return string.Format("- {0}", Resource.Principal_ConversationModerator);
                         }

@@ -132,10 +132,10 @@ namespace CALBEREL.XPhone.Converters
                 case ATTSimpleForwardMode.Off:
                     return Resource.ForwardingSelector_ForwardingOff;
 
-                case ATTSimpleForwardMode.Disable:
+                case ATTSimpleForwardMode.DoNotDisturb:
                     return Resource.ForwardingSelector_DoNotDisturb;
 
-                case ATTSimpleForwardMode.A:
+                case ATTSimpleForwardMode.Unconditional:
                     // Voicemail forwarding
                     if (a_forwarding.ForwardNumber.IsVoicemail)
                     {
@@ -144,7 +144,7 @@ namespace CALBEREL.XPhone.Converters
 
                     return string.Format(Resource.ForwardingSelector_AllCallsTo, GetForwardingNumber(a_forwarding.ForwardNumber, a_parameter));
 
-                case ATTSimpleForwardMode.I:
+                case ATTSimpleForwardMode.UnconditionalInternal:
                     // Voicemail forwarding
                     if (a_forwarding.ForwardNumber.IsVoicemail)
                     {
@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.Converters
 
                     return string.Format(Resource.ForwardingSelector_InternalTo, GetForwardingNumber(a_forwarding.ForwardNumber, a_parameter));
 
-                case ATTSimpleForwardMode.E:
+                case ATTSimpleForwardMode.UnconditionalExternal:
                     // Voicemail forwarding
                     if (a_forwarding.ForwardNumber.IsVoicemail)
                     {
@@ -188,18 +188,18 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (a_activeForwarding.ForwardMode)
             {
-                case ATTSimpleForwardMode.A:
+                case ATTSimpleForwardMode.Unconditional:
                     return Tuple.Create(string.Format(Resource.ForwardingSelector_AllCallsTo, GetForwardingNumber(a_activeForwarding.ForwardNumber, "short")), string.Format(Resource.ForwardingSelector_AllCallsTo, GetForwardingNumber(a_activeForwarding.ForwardNumber, "short")));
 
-                case ATTSimpleForwardMode.Disable:
+                case ATTSimpleForwardMode.DoNotDisturb:
                     return Tuple.Create(Resource.ForwardingSelector_DoNotDisturb, Resource.ForwardingSelector_DoNotDisturb);
 
-                case ATTSimpleForwardMode.I:
+                case ATTSimpleForwardMode.UnconditionalInternal:
                     return Tuple.Create(
                         $"{string.Format(Resource.ForwardingSelector_InboundInternal, GetForwardingNumber(a_activeForwarding.ForwardNumber, "short"))}\n{string.Format(Resource.ForwardingSelector_InboundExternal, a_primaryDevice.DisplayName)}",
                         $"{Resource.ForwardingSelector_InternalShort} {GetForwardingNumber(a_activeForwarding.ForwardNumber, "short")} / {Resource.ForwardingSelector_ExternalShort} {a_primaryDevice.DisplayName}");
 
-                case ATTSimpleForwardMode.E:
+                case ATTSimpleForwardMode.UnconditionalExternal:
                     return Tuple.Create(
                         $"{string.Format(Resource.ForwardingSelector_InboundInternal, a_primaryDevice.DisplayName)}\n{string.Format(Resource.ForwardingSelector_InboundExternal, GetForwardingNumber(a_activeForwarding.ForwardNumber, "short"))}",
                         $"{Resource.ForwardingSelector_InternalShort} {a_primaryDevice.DisplayName} / {Resource.ForwardingSelector_ExternalShort} {GetForwardingNumber(a_activeForwarding.ForwardNumber, "short")}");

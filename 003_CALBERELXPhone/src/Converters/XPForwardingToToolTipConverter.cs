@@ -23,7 +23,7 @@ namespace CALBEREL.XPhone.Converters
             {
                 // Follow-me with mode OFF describes the follow-me CTI device instead of a
                 // forwarding target.
-                if (xpForwarding.Item1.IsFollowMe && xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.OFF)
+                if (xpForwarding.Item1.IsFollowMe && xpForwarding.Item1.ForwardMode == ATTSimpleForwardMode.Off)
                 {
                     return String.Format(Properties.Resource.ForwardingIconSelectorToolTip_FollowMeOff,
                         xpForwarding.Item1.FollowMeCTIDevice.DisplayName);
@@ -34,20 +34,20 @@ namespace CALBEREL.XPhone.Converters
                     // string.
                     switch (xpForwarding.Item1.ForwardMode)
                     {
-                        case ATTSimpleForwardMode.B:
+                        case ATTSimpleForwardMode.Unconditional:
                             return String.Format(Properties.Resource.ForwardingIconSelectorToolTip_ForwardingUnconditional,
                                 GetForwardingNumber(xpForwarding.Item1.ForwardNumber, "short"));
-                        case ATTSimpleForwardMode.NA:
+                        case ATTSimpleForwardMode.DoNotDisturb:
                             // Do-not-disturb needs no target number, so the resource is formatted
                             // without arguments.
                             return String.Format(Properties.Resource.ForwardingIconSelectorToolTip_ForwardingDnd);
-					    case ATTSimpleForwardMode.I:
+					    case ATTSimpleForwardMode.UnconditionalInternal:
                             // Internal and external variants also name the forwarding device, so
                             // the resource takes two placeholders.
                             return String.Format(Properties.Resource.ForwardingIconSelectorToolTip_ForwardingUnconditionalInt,
                                 GetForwardingNumber(xpForwarding.Item1.ForwardNumber, "short"),
                                 xpForwarding.Item1.Device.DisplayName);
-					    case ATTSimpleForwardMode.E:
+					    case ATTSimpleForwardMode.UnconditionalExternal:
                             return String.Format(Properties.Resource.ForwardingIconSelectorToolTip_ForwardingUnconditionalExt,
                                 GetForwardingNumber(xpForwarding.Item1.ForwardNumber, "short"),
                                 xpForwarding.Item1.Device.DisplayName);

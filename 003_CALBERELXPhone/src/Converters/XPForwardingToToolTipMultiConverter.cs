@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.Converters
                         // An active mode names the connected device, because calls go there. Mode
                         // OFF names the forwarding's own device, for both follow-me and plain
                         // forwarding.
-                        if (forwardResult.Item1.ForwardMode != ATTSimpleForwardMode.OFF)
+                        if (forwardResult.Item1.ForwardMode != ATTSimpleForwardMode.Off)
                         {
                             return String.Format(Properties.Resource.ForwardingIconDeviceToolTip_FollowMeOn,
                                 device.TelephonyDevice.DisplayName);
@@ -46,7 +46,7 @@ namespace CALBEREL.XPhone.Converters
                     }
                     else
                     {
-                        if (forwardResult.Item1.ForwardMode == ATTSimpleForwardMode.OFF)
+                        if (forwardResult.Item1.ForwardMode == ATTSimpleForwardMode.Off)
                         {
                             return String.Format(Properties.Resource.ForwardingIconDeviceToolTip_ForwardingOff,
                                 forwardResult.Item1.Device.DisplayName);

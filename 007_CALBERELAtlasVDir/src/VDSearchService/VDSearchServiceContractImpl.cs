@@ -7,12 +7,10 @@ using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.Transfer.Contract;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.DirectorySearch;
 using CALBEREL.Atlas.VDir.DirectorySearchService;
 using CALBEREL.Atlas.VDir.Endpoint;
-using CALBEREL.Atlas.VDir.Server.Common;
 using CALBEREL.Atlas.Connection;
 using ILOG = CALBEREL.Atlas.Log.IATLog;
 using Novell.Directory.Ldap;
@@ -110,10 +108,10 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                     return Task.FromResult(
                         ATOperationResult.CreateFailed(VDirCltResX.Ids_VDSearchCommanderInitArgumentIsNull));
 
-                if (a_config.Provider != VDCProvider.VDSearch)
+                if (a_config.Provider != VDCProvider.VDir)
                     return Task.FromResult(ATOperationResult.CreateFailed(
                         VDirCltResX.Ids_VDSearchCommanderInitArgumentInvalidProvider(a_config.Provider,
-                            VDCProvider.VDSearch)));
+                            VDCProvider.VDir)));
 
                 _config = a_config;
 
@@ -159,7 +157,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                     throw new VDSSearchException(VDirCltResX.Ids_VDSearchVDirNotAvailableObj);
                 }
 
-                var adaptersJob = _jobFactory.CreateSearchAdapter(endpoint, vdir, VDCProvider.VDSearch);
+                var adaptersJob = _jobFactory.CreateSearchAdapter(endpoint, vdir, VDCProvider.VDir);
                 vdir.AddJob(adaptersJob);
 
                 // Blocks the calling thread until the adapter job signals its finished handle.
@@ -239,14 +237,14 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             if (endpoint == null)
             {
                 LogDebugHigh(() => $"SearchCommon - Endpoint not found - return error");
-                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailable));
+                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Error, VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailable));
                 return _completedTask;
             }
 
             if (endpoint.State != VDEndpointState.Active)
             {
                 LogDebugHigh(() => $"SearchCommon - Found Endpoint is not active - return error");
-                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailable));
+                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Error, VDirCltResX.Ids_VDSearchCommanderEndpointNotAvailable));
                 return _completedTask;
             }
 
@@ -255,7 +253,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             if (vdir == null)
             {
                 LogDebugHigh(() => $"SearchCommon - VDir not found - return error");
-                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, VDirCltResX.Ids_VDSearchVDirNotAvailable));
+                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Error, VDirCltResX.Ids_VDSearchVDirNotAvailable));
                 return _completedTask;
             }
 
@@ -269,7 +267,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                 if (contactsJobResult.Failed)
                 {
                     LogDebugHigh(() => $"SearchCommon - Create Job failed because of: '{contactsJobResult.ErrorMessage}' - return error");
-                    SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, contactsJobResult.ErrorMessage));
+                    SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Error, contactsJobResult.ErrorMessage));
                     return _completedTask;
                 }
 
@@ -293,7 +291,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             }
             catch (Exception e)
             {
-                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Finished, VDirCltResX.Ids_VDSearchException(e.Message)));
+                SendInterimResult(a_requestId, SearchJobContact.CreateFinishedNotificationMessage(VDCSearchState.Error, VDirCltResX.Ids_VDSearchException(e.Message)));
                 Log.Common.ERROR(e);
             }
 

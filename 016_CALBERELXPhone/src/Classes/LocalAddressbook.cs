@@ -3,7 +3,6 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Adapter;
 using CALBEREL.Atlas.VDir.Adapter.MAPI;
-using CALBEREL.Atlas.VDir.Adapter.TAPIAddressBook;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;
 using IVDAdapterAdminConfig = CALBEREL.Atlas.VDir.Adapter.IVDAdapterAdminConfig;
 using IVDAdapterAdminConfigCLTMAPI = CALBEREL.Atlas.VDir.Adapter.MAPI.IVDAdapterAdminConfigCLTMAPI;
@@ -40,7 +39,7 @@ namespace CALBEREL.XPhone.Classes
         }
 
         /// <summary>
-        /// UpdateInterval is always Daily and HealthState always starts RED, whatever the adapter
+        /// UpdateInterval is always Daily and HealthState always starts ErrorConfig, whatever the adapter
         /// reports. LastIndexUpdated is the raw text stored under the LAST_SCAN_DATE index key.
         /// </summary>
         public LocalAddressbook(IVDAdapterAdmin a_adapter, AdapterStateInfo a_adapterStateInfo)
@@ -56,7 +55,7 @@ namespace CALBEREL.XPhone.Classes
             UpdateInterval = VDClientUpdateInterval.Daily;
             AdapterType = a_adapter.GetAdapterType();
             Priority = a_adapter.GetAdapterConfig().Priority;
-            HealthState = VDHealthState.RED;
+            HealthState = VDHealthState.ErrorConfig;
 
             // IsIndexRunning stays false when the state info or its value is missing.
             if (a_adapterStateInfo != null)
@@ -82,7 +81,7 @@ namespace CALBEREL.XPhone.Classes
             UpdateInterval = VDClientUpdateInterval.Daily;
             AdapterType = a_adapter.GetAdapterType();
             Priority = a_adapter.GetAdapterConfig().Priority;
-            HealthState = VDHealthState.RED;
+            HealthState = VDHealthState.ErrorConfig;
 
             if (a_adapterStateInfo != null)
             {
@@ -140,7 +139,7 @@ namespace CALBEREL.XPhone.Classes
                 UpdateInterval = VDIndexScheduleClientProcessInterpreter.GetClientInterval(mapiConfig.IndexSchedule);
                 AdapterType = a_adapter.GetAdapterType();
                 Priority = a_adapter.GetAdapterConfig().Priority;
-                HealthState = VDHealthState.RED;
+                HealthState = VDHealthState.ErrorConfig;
 
                 if (a_adapterStateInfo != null)
                 {
@@ -171,7 +170,7 @@ namespace CALBEREL.XPhone.Classes
                 UpdateInterval = VDIndexScheduleClientProcessInterpreter.GetClientInterval(mapiConfig.IndexSchedule);
                 AdapterType = a_adapter.GetAdapterType();
                 Priority = a_adapter.GetAdapterConfig().Priority;
-                HealthState = VDHealthState.RED;
+                HealthState = VDHealthState.ErrorConfig;
 
                 if (a_adapterStateInfo != null)
                 {

@@ -34,11 +34,11 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (value)
             {
-                case VDHealthState.Healthy:
+                case VDHealthState.Ok:
                     return "";
                 case VDHealthState.ErrorConfig:
                     return Resource.ConfigurationAdressbooks_ErrorConfig;
-                case VDHealthState.ErrorOutlookNotInstalled:
+                case VDHealthState.ErrorOutlookMissing:
                     return Resource.ConfigurationAdressbooks_ErrorOutlookNotInstalled;
                 // Unlisted states show no text, the same as Healthy.
                 default:

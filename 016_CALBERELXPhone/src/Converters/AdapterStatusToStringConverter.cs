@@ -34,17 +34,15 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (value)
             {
-                case VDAdapterState.ActiveRW:
+                case VDAdapterState.Active:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusActive;
-                // A permanent error and the temporary outages for no internet or no server all
-                // share the error text.
-                case VDAdapterState.PermanentError:
-                case VDAdapterState.TempDeactivatedNoInternet:
-                case VDAdapterState.TempDeactivatedNoServer:
+                // Errors and the temporary outage share the error text.
+                case VDAdapterState.Error:
+                case VDAdapterState.ConfigurationError:
+                case VDAdapterState.Suspended:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusError;
                 case VDAdapterState.Deactivated:
-                // NetCheck shows as deactivated, as does any unlisted state.
-                case VDAdapterState.NetCheck:
+                // Any unlisted state shows as deactivated.
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusDeactivated;
                 case VDAdapterState.Initializing:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusInitializing;

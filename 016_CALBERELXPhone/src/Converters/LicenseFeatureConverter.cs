@@ -16,21 +16,21 @@ namespace CALBEREL.XPhone.Converters
             {
                 switch ((ATFeature)value)
                 {
-                    case ATFeature.Telephony:
+                    case ATFeature.CtiAndTeamPanel:
                         return "CTI";
-                    case ATFeature.Contacts:
+                    case ATFeature.VDirBasic:
                         return "Contacts";
-                    case ATFeature.Meetings:
+                    case ATFeature.Conference:
                         return "Meetings";
                     case ATFeature.Presence:
                         return "Presence/Presence-Synchronization";
-                    case ATFeature.TeamsApp:
+                    case ATFeature.LoginByMobileClients:
                         return "MobileApp";
                     case ATFeature.WebMeetings:
                         return "Web-Meetings";
-                    case ATFeature.TeamPanel:
+                    case ATFeature.TeamPanelWindow:
                         return "Team-Panel";
-                    case ATFeature.Analytics:
+                    case ATFeature.TeamDesk:
                         // The embedded newline splits this label over two lines.
                         return "TeamDesk \nAnalytics";
 

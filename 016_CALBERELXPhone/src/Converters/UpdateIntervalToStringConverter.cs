@@ -32,32 +32,32 @@ namespace CALBEREL.XPhone.Converters
             {
                 if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH1)
                 {
-                    return VDClientUpdateInterval.Interval_1h;
+                    return VDClientUpdateInterval.H1;
                 }
                 else if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH2)
                 {
-                    return VDClientUpdateInterval.Interval_2h;
+                    return VDClientUpdateInterval.H2;
                 }
                 else if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH4)
                 {
-                    return VDClientUpdateInterval.Interval_4h;
+                    return VDClientUpdateInterval.H4;
                 }
                 else if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallDaily)
                 {
-                    return VDClientUpdateInterval.OnceADay;
+                    return VDClientUpdateInterval.Daily;
                 }
                 else if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallWeekly)
                 {
-                    return VDClientUpdateInterval.OnceAWeek;
+                    return VDClientUpdateInterval.Weekly;
                 }
                 else if (stringval == Resource.ConfigurationAdressbooks_GeneralSettingsIntervallManually)
                 {
-                    return VDClientUpdateInterval.Manual;
+                    return VDClientUpdateInterval.Manually;
                 }
                 
             }
             // Null, non-string or unmatched text falls back to once a day.
-            return VDClientUpdateInterval.OnceADay;
+            return VDClientUpdateInterval.Daily;
         }
 
 
@@ -69,17 +69,17 @@ namespace CALBEREL.XPhone.Converters
         {
             switch (value)
             {
-                case VDClientUpdateInterval.Interval_1h:
+                case VDClientUpdateInterval.H1:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH1;
-                case VDClientUpdateInterval.Interval_2h:
+                case VDClientUpdateInterval.H2:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH2;
-                case VDClientUpdateInterval.Interval_4h:
+                case VDClientUpdateInterval.H4:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallH4;
-                case VDClientUpdateInterval.OnceADay:
+                case VDClientUpdateInterval.Daily:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallDaily;
-                case VDClientUpdateInterval.OnceAWeek:
+                case VDClientUpdateInterval.Weekly:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallWeekly;
-                case VDClientUpdateInterval.Manual:
+                case VDClientUpdateInterval.Manually:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsIntervallManually;
                 // An unlisted interval shows the 1-hour text, so converting it back yields
                 // Interval_1h.

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.Interfaces
 {

@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -254,7 +255,7 @@ namespace CALBEREL.XPhone.ViewModels
                     SelectedCategoryIndex = xpConfig.AppDataRoaming.SelectedConfigurationTab;
                 }
 
-                XPConfigLog.Main.LogMessage("ConfigurationDialogViewModel initialized");
+                XPConfigLog.Main.INFO("ConfigurationDialogViewModel initialized");
             }
             catch (Exception e)
             {
@@ -283,7 +284,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // Pages answer by sending themselves back on the same token, which signals the
                 // event below. The wait after this send gives up after 30000 ms, so the window
                 // still closes if no page answers.
-                Messenger.Default.Send(false, MessengerToken.CloseConfigurationDialogue);
+                Messenger.Default.Send(false, MessengerToken.Configuration);
 
                 // Wait for ReleaseWindowResources 
                 s_resetEvent.WaitOne(30000);
@@ -333,27 +334,27 @@ namespace CALBEREL.XPhone.ViewModels
 
             // Error messages
             messenger.Register<string>(this,
-                MessengerToken.CofigurationWindowManager,
+                MessengerToken.ErrorMessage,
                 a_errorMessage =>
                 {
                     ErrorMessage = a_errorMessage;
                 });
 
             messenger.Register<Exception>(this,
-                MessengerToken.CofigurationWindowManager,
+                MessengerToken.ErrorMessage,
                 a_exception =>
                 {
                     // Exceptions on the window-manager token are shown only when their Source has
                     // been set to the close token's name. Exceptions from any other source are
                     // ignored.
-                    if (a_exception.Source == MessengerToken.CloseConfigurationDialogue.ToString())
+                    if (a_exception.Source == MessengerToken.Configuration.ToString())
                     {
                         ErrorMessage = a_exception.Message;
                     }
                 });
 
             // Child viewmodels registration
-            messenger.Register<Exception>(this, MessengerToken.CloseConfigurationDialogue,
+            messenger.Register<Exception>(this, MessengerToken.Configuration,
                 a_e => { throw a_e; });
 
             // Each page reply both signals the waiting close or save step and keeps the page so
@@ -361,7 +362,7 @@ namespace CALBEREL.XPhone.ViewModels
             // assign the field. A waiter woken on another thread may therefore run the release
             // before the field is assigned.
             messenger.Register<CtrlAdressbooksViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -369,7 +370,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlAudioViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -377,7 +378,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlDeviceManagerViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -385,7 +386,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlFaxViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -393,7 +394,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlGeneralViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -401,7 +402,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlHotkeyViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -409,7 +410,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlInstantMessagingViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -417,7 +418,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlLoggingViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -425,7 +426,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlAccessibilityViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -433,7 +434,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlMobileClientViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -441,7 +442,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlNotificationsViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -449,7 +450,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlPasswordManagementModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -457,7 +458,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlPresenceProfilesViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -465,7 +466,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlSmsViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -473,7 +474,7 @@ namespace CALBEREL.XPhone.ViewModels
                 });
 
             messenger.Register<CtrlVoicemailViewModel>(this,
-                MessengerToken.CloseConfigurationDialogue,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     s_resetEvent.Set();
@@ -499,7 +500,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // an Exception handler calls Set. The wait returns as soon as the first reply
                 // signals the event. Replies from other pages may still arrive afterwards and
                 // overwrite their fields.
-                Messenger.Default.Send(true, MessengerToken.CloseConfigurationDialogue);
+                Messenger.Default.Send(true, MessengerToken.Configuration);
 
                 // waiting until all messages received
                 s_resetEvent.WaitOne();
@@ -547,7 +548,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // it, the request is only logged.
                 if (xpConfig?.CommonServer == null)
                 {
-                    XPConfigLog.Main.LogError("Null XPComponentConfiguration object");
+                    XPConfigLog.Main.ERROR("Null XPComponentConfiguration object");
                     return;
                 }
 
@@ -603,7 +604,7 @@ namespace CALBEREL.XPhone.ViewModels
                         page = 243;
                         break;
                     default:
-                        XPConfigLog.Main.LogMessage("No help support for configuration option {0}", a_option);
+                        XPConfigLog.Main.INFO("No help support for configuration option {0}", a_option);
                         return;
                 }
 
@@ -752,29 +753,29 @@ namespace CALBEREL.XPhone.ViewModels
                 // Messenger.Default keeps delivering close messages to this instance after the
                 // dialog has gone. A page type added to RegisterMessenger also needs a matching
                 // Unregister line.
-                messenger.Unregister<string>(this, MessengerToken.CofigurationWindowManager);
-                messenger.Unregister<Exception>(this, MessengerToken.CofigurationWindowManager);
+                messenger.Unregister<string>(this, MessengerToken.ErrorMessage);
+                messenger.Unregister<Exception>(this, MessengerToken.ErrorMessage);
 
-                messenger.Unregister<CtrlGeneralViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlPresenceProfilesViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlDeviceManagerViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlLoggingViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlAccessibilityViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlFaxViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlSmsViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlVoicemailViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlInstantMessagingViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlHotkeyViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlMobileClientViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlPasswordManagementModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlAudioViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlNotificationsViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<CtrlAdressbooksViewModel>(this, MessengerToken.CloseConfigurationDialogue);
-                messenger.Unregister<Exception>(this, MessengerToken.CloseConfigurationDialogue);
+                messenger.Unregister<CtrlGeneralViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlPresenceProfilesViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlDeviceManagerViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlLoggingViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlAccessibilityViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlFaxViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlSmsViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlVoicemailViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlInstantMessagingViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlHotkeyViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlMobileClientViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlPasswordManagementModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlAudioViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlNotificationsViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<CtrlAdressbooksViewModel>(this, MessengerToken.Configuration);
+                messenger.Unregister<Exception>(this, MessengerToken.Configuration);
             }
 
             base.Cleanup();
-            XPConfigLog.Main.LogMessage("ConfigurationDialogViewModel cleaned up");
+            XPConfigLog.Main.INFO("ConfigurationDialogViewModel cleaned up");
         }
 
         #endregion

@@ -43,7 +43,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
             // The observer posts to the current synchronization context and holds weak references,
             // so it has to be built on the UI thread, and status callbacks then arrive there too.
-            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Dynamic, SynchronizationContext.Current, dispatchOnMainThread: true, holdWeakReferences: true);
+            m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current);
             m_observer.RegisterHandler<ATTAuthentication>(ATTAuthentication.StatusProperty, (s, c) => HandleAuthenticationStatusChanged());
             // The source is attached before the fields are assigned; a status change is still
             // harmless at this point, because the handler returns while TargetWindow is null.
@@ -186,7 +186,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception e)
             {
                 m_logger.ERROR(e);
-                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -220,12 +220,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Atlas.Connection.ATConnectionException e)
             {
                 m_logger.ERROR(e);
-                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 m_logger.ERROR(e);
-                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -248,12 +248,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Atlas.Connection.ATConnectionException e)
             {
                 m_logger.ERROR(e);
-                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 m_logger.ERROR(e);
-                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(m_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -267,7 +267,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
             // Unregistering by token is harmless when nothing was registered; this class never
             // registers any handler itself.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.ViewModel);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
 
             base.Cleanup();
             m_logger?.TRACE("CpbxPasswordManagementViewModel cleaned up");

@@ -1,4 +1,6 @@
+using CALBEREL.XPhone.Model.Extensions;
 using System;
+using CALBEREL.Atlas;
 using Atlas = CALBEREL.Atlas;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
@@ -35,7 +37,7 @@ namespace CALBEREL.XPhone.ViewModels
             // Register for save trigger
             Messenger.Default.Register<bool>(
                 this,
-                MessengerToken.ToolsConfig,
+                MessengerToken.Configuration,
                 SaveConfiguration);
         }
         #endregion
@@ -186,16 +188,16 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(eConnEx);
                 Messenger.Default.Send<Exception>(
                         new Exception(Resource.Configuration_NoServerConnection)
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                        MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                        MessengerToken.ErrorMessage);
             }
             catch (Exception eEx)
             {
                 XPConfigLog.Main.ERROR(eEx);
                 Messenger.Default.Send<Exception>(
                         new Exception(eEx.GetDetailedMessage(XPConfigLog.Main))
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                        MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                        MessengerToken.ErrorMessage);
             }
         }
         
@@ -211,8 +213,8 @@ namespace CALBEREL.XPhone.ViewModels
                 if (a_o && m_isDirty)
                 {
                     // Check connection status first
-                    if (XPConfigModel.Instance.State != Model.XPClientState.Connected
-                        && XPConfigModel.Instance.State != Model.XPClientState.Reconnected)
+                    if (XPConfigModel.Instance.State != Model.XPClientState.OnlineAndRunning
+                        && XPConfigModel.Instance.State != Model.XPClientState.OnlineWithErrors)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
                         // Thrown so that the connection handler below reports it, leaving the
@@ -236,30 +238,30 @@ namespace CALBEREL.XPhone.ViewModels
                 }
 
                 // Sent on every path that does not throw, whether or not anything was written.
-                Messenger.Default.Send(this, MessengerToken.ToolsConfig);
+                Messenger.Default.Send(this, MessengerToken.Configuration);
             }
             catch (Atlas.Connection.ATConnectionException eConnEx)
             {
                 XPConfigLog.Main.ERROR(eConnEx);
                 Messenger.Default.Send<Exception>(
                     new Exception(Resource.Configuration_NoServerConnection)
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                    MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
             catch (Exception eEx)
             {
                 XPConfigLog.Main.ERROR(eEx);
                 Messenger.Default.Send<Exception>(
                     new Exception(eEx.GetDetailedMessage(XPConfigLog.Main))
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                    MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
         }
         
         public override void Cleanup()
         {
             // Drops the save registration so this instance no longer receives save requests.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.ToolsConfig);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             base.Cleanup();
             XPConfigLog.Main?.TRACE("CtrlAccessibilityViewModel cleaned up");
         }

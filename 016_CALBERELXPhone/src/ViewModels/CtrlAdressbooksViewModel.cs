@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.OS;
@@ -139,7 +138,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
             Messenger.Default.Register<bool>(
                 this,
-                MessengerToken.ClientInitializationStateChange,
+                MessengerToken.Configuration,
                 async o =>
                 {
                     try
@@ -149,8 +148,8 @@ namespace CALBEREL.XPhone.ViewModels
                         // before anything is written.
                         if (o && m_isDirty)
                         {
-                            if (XPConfigModel.Instance.State != XPClientState.Connected &&
-                                XPConfigModel.Instance.State != XPClientState.Initialized)
+                            if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
+                                XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
                             {
                                 XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.",
                                                          XPConfigModel.Instance.State);
@@ -180,7 +179,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                         // Sent whether or not anything was saved, so listeners learn this view
                         // model has handled the state change.
-                        Messenger.Default.Send(this, MessengerToken.ClientInitializationStateChange);
+                        Messenger.Default.Send(this, MessengerToken.Configuration);
                     }
                     catch (ATConnectionException ex)
                     {
@@ -188,9 +187,9 @@ namespace CALBEREL.XPhone.ViewModels
                         Messenger.Default.Send(
                             new Exception(Resource.Configuration_NoServerConnection)
                             {
-                                Source = MessengerToken.ClientInitializationStateChange.ToString()
+                                Source = MessengerToken.Configuration.ToString()
                             },
-                            MessengerToken.GlobalExceptionHappenedEvent);
+                            MessengerToken.ErrorMessage);
                     }
                     catch (Exception ex)
                     {
@@ -198,9 +197,9 @@ namespace CALBEREL.XPhone.ViewModels
                         Messenger.Default.Send(
                             new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                             {
-                                Source = MessengerToken.ClientInitializationStateChange.ToString()
+                                Source = MessengerToken.Configuration.ToString()
                             },
-                            MessengerToken.GlobalExceptionHappenedEvent);
+                            MessengerToken.ErrorMessage);
                     }
                 }
             );
@@ -327,9 +326,9 @@ namespace CALBEREL.XPhone.ViewModels
                     Messenger.Default.Send(
                         new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                         {
-                            Source = MessengerToken.ClientInitializationStateChange.ToString(),
+                            Source = MessengerToken.Configuration.ToString(),
                         },
-                        MessengerToken.GlobalExceptionHappenedEvent);
+                        MessengerToken.ErrorMessage);
                 }
 
                 RaisePropertyChanged(() => SelectedLocalAddressbook);
@@ -880,9 +879,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -932,9 +931,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1018,9 +1017,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1046,9 +1045,9 @@ namespace CALBEREL.XPhone.ViewModels
                     addressbook.State = a_stateInfo.State.Value;
 
                     // Operability is checked only for adapters that are ready or running. Any
-                    // other state resets the health to Unspecified.
-                    if (a_stateInfo.State.Value == VDAdapterState.Ready ||
-                        a_stateInfo.State.Value == VDAdapterState.Running)
+                    // other state resets the health to Ok.
+                    if (a_stateInfo.State.Value == VDAdapterState.Initialized ||
+                        a_stateInfo.State.Value == VDAdapterState.Active)
                     {
                         UseVDirAdminConfig(delegate(IVDClientProcessConfig config)
                                            {
@@ -1059,7 +1058,7 @@ namespace CALBEREL.XPhone.ViewModels
                                            });
                     }
                     else
-                        addressbook.HealthState = VDHealthState.Unspecified;
+                        addressbook.HealthState = VDHealthState.Ok;
                 }
 
                 if (a_stateInfo.IsIndexRunning.HasValue)
@@ -1081,9 +1080,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1143,9 +1142,9 @@ namespace CALBEREL.XPhone.ViewModels
                                            Messenger.Default.Send(
                                                new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                                                {
-                                                   Source = MessengerToken.ClientInitializationStateChange.ToString()
+                                                   Source = MessengerToken.Configuration.ToString()
                                                },
-                                               MessengerToken.GlobalExceptionHappenedEvent);
+                                               MessengerToken.ErrorMessage);
                                        }
                                    }
                                });
@@ -1159,9 +1158,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1207,9 +1206,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1221,7 +1220,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // Polls while the client window is not open do nothing, but the finally block
                 // still re-arms the timer, so polling continues until a scan end is seen or the
                 // timer is stopped.
-                if (client is null || client.ClientProcessState != XPClientProcessState.WindowOpened)
+                if (client is null || client.ClientProcessState != XPClientProcessState.Running_EnableBackgroundTasks)
                     return;
 
                 UseVDirAdminConfig(delegate(IVDClientProcessConfig config)
@@ -1359,9 +1358,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -1407,9 +1406,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1440,9 +1439,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1468,9 +1467,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1487,9 +1486,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1532,9 +1531,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -1567,9 +1566,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1605,9 +1604,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1622,7 +1621,7 @@ namespace CALBEREL.XPhone.ViewModels
                     AdressbookMaintenanceTitle =
                         Resource.ConfigurationAdressbooks_GeneralSettingsAddNewAddressbook;
 
-                    SelectedUpdateInterval = VDClientUpdateInterval.Never;
+                    SelectedUpdateInterval = VDClientUpdateInterval.Manually;
                     AddressbookCustomName = SelectedFolder.FriendlyName;
                     FolderOriginName = SelectedFolder.FriendlyName;
                     AddressbookProfileName = SelectedProfile.DisplayName;
@@ -1655,9 +1654,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1713,7 +1712,7 @@ namespace CALBEREL.XPhone.ViewModels
                                        // The adapter is saved only when the name or interval
                                        // changed. Activation is applied afterwards in every case.
                                        if (!generalAdapterConfig.DisplayName.Equals(AddressbookCustomName) ||
-                                           mapiAdapterConfig.IndexSchedule.GetClientInterval() !=
+                                           VDIndexScheduleClientProcessInterpreter.GetClientInterval(mapiAdapterConfig.IndexSchedule) !=
                                            SelectedUpdateInterval)
                                        {
                                            generalAdapterConfig.DisplayName = AddressbookCustomName;
@@ -1751,9 +1750,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1828,9 +1827,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1895,9 +1894,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1965,9 +1964,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
 
             return prio;
@@ -1993,9 +1992,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
 
             return false;
@@ -2017,9 +2016,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
 
             return false;
@@ -2067,9 +2066,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(Resource.Configuration_NoServerConnection)
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
@@ -2077,9 +2076,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -2126,9 +2125,9 @@ namespace CALBEREL.XPhone.ViewModels
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
                     {
-                        Source = MessengerToken.ClientInitializationStateChange.ToString()
+                        Source = MessengerToken.Configuration.ToString()
                     },
-                    MessengerToken.GlobalExceptionHappenedEvent);
+                    MessengerToken.ErrorMessage);
             }
 
             return cfg;
@@ -2136,7 +2135,7 @@ namespace CALBEREL.XPhone.ViewModels
 
         public override void Cleanup()
         {
-            Messenger.Default.Unregister<bool>(this, MessengerToken.ClientInitializationStateChange);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             try
             {
                 // Removing the handler relies on the same admin config found at load time. A

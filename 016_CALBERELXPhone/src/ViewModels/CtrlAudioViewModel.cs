@@ -139,7 +139,7 @@ namespace CALBEREL.XPhone.ViewModels
       });
 
       // Register for config start/stop message
-      Messenger.Default.Register<bool>(this, MessengerToken.UserDefinedCustomerPropertyConfig, async (o) =>
+      Messenger.Default.Register<bool>(this, MessengerToken.Configuration, async (o) =>
       {
         try
         {
@@ -148,47 +148,47 @@ namespace CALBEREL.XPhone.ViewModels
         catch (ATConnectionException ex)
         {
           XPConfigLog.Main.ERROR(ex);
-          Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.UserDefinedCustomerPropertyConfig.ToString() }, MessengerToken.ExceptionThrow);
+          Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
         }
         catch (Exception ex)
         {
           XPConfigLog.Main.ERROR(ex);
-          Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.UserDefinedCustomerPropertyConfig.ToString() }, MessengerToken.ExceptionThrow);
+          Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
         }
       });
 
       // Test Call
-      Messenger.Default.Register<bool>(this, MessengerToken.ShowConfigurationMessagebox, (canMakeTestCall) =>
+      Messenger.Default.Register<bool>(this, MessengerToken.SoftphoneTestCall, (canMakeTestCall) =>
       {
         this.CanMakeTestCall = canMakeTestCall;
       });
 
       // This shares the token with the bool registration above and is told apart by payload type.
       // A state above 1 counts as an active test call.
-      Messenger.Default.Register<int>(this, MessengerToken.ShowConfigurationMessagebox, (testCallState) =>
+      Messenger.Default.Register<int>(this, MessengerToken.SoftphoneTestCall, (testCallState) =>
       {
         this.TestCallActive = testCallState > 1;
       });
 
-      Messenger.Default.Register<(bool showPauseHIDPhone, string showPauseHIDPhoneText)>(this, MessengerToken.CheckHidActive, (arg) =>
+      Messenger.Default.Register<(bool showPauseHIDPhone, string showPauseHIDPhoneText)>(this, MessengerToken.PauseHIDPhone, (arg) =>
       {
         (var showPauseHIDPhone, var showPauseHIDPhoneText) = arg;
         this.ShowPauseHIDPhone = showPauseHIDPhone;
         this.ShowPauseHIDPhoneText = showPauseHIDPhoneText;
       });
 
-      Messenger.Default.Register<string>(this, MessengerToken.CommandForOtherViewModels, (cmd) =>
+      Messenger.Default.Register<string>(this, MessengerToken.SoftphoneConfig, (cmd) =>
       {
         // The config is handed out only after Initialize completed. Before that it may not be
         // started yet.
         if (cmd == "GetRemoteConfig" && this.m_isInitialized)
-          Messenger.Default.Send(this.SoftphoneConfig, MessengerToken.CommandForOtherViewModels);
+          Messenger.Default.Send(this.SoftphoneConfig, MessengerToken.SoftphoneConfig);
         if (cmd == "GetAudioViewModel")
-          Messenger.Default.Send(this, MessengerToken.CommandForOtherViewModels);
+          Messenger.Default.Send(this, MessengerToken.SoftphoneConfig);
       });
 
       // Announces this instance to other view models as soon as it is built, ahead of Initialize.
-      Messenger.Default.Send(this, MessengerToken.CommandForOtherViewModels);
+      Messenger.Default.Send(this, MessengerToken.SoftphoneConfig);
     }
 
     #region Commands
@@ -731,7 +731,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
           // Dropping and starting are both done by messages, and the result comes back through the
           // int message handler.
-          Messenger.Default.Send("DropTestCall", MessengerToken.ShowConfigurationMessagebox);
+          Messenger.Default.Send("DropTestCall", MessengerToken.SoftphoneTestCall);
         }
         else
         {
@@ -739,7 +739,7 @@ namespace CALBEREL.XPhone.ViewModels
           try
           {
             Mouse.OverrideCursor = Cursors.Wait;
-            Messenger.Default.Send("MakeTestCall", MessengerToken.ShowConfigurationMessagebox);
+            Messenger.Default.Send("MakeTestCall", MessengerToken.SoftphoneTestCall);
             try
             {
               // Waits up to 3 seconds for the call to become active, only to keep the wait cursor
@@ -757,7 +757,7 @@ namespace CALBEREL.XPhone.ViewModels
       catch (Exception ex)
       {
         XPConfigLog.Main.ERROR(ex);
-        Messenger.Default.Send(ex, MessengerToken.UserDefinedCustomerPropertyConfig);
+        Messenger.Default.Send(ex, MessengerToken.Configuration);
       }
     }
 
@@ -806,22 +806,22 @@ namespace CALBEREL.XPhone.ViewModels
         // This is set only after the monitor and sample checks, so unforced paths run only after
         // setup.
         this.m_isInitialized = true;
-        Messenger.Default.Send(this, MessengerToken.UserDefinedCustomerPropertyConfig);
+        Messenger.Default.Send(this, MessengerToken.Configuration);
 
-        Messenger.Default.Send("BeginMakeTestCall", MessengerToken.ShowConfigurationMessagebox);
-        Messenger.Default.Send("Get", MessengerToken.CheckHidActive);
+        Messenger.Default.Send("BeginMakeTestCall", MessengerToken.SoftphoneTestCall);
+        Messenger.Default.Send("Get", MessengerToken.PauseHIDPhone);
 
         XPConfigLog.Main.TRACE("CtrlAudioViewModel initialized");
       }
       catch (ATConnectionException ex)
       {
         XPConfigLog.Main.ERROR(ex);
-        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.UserDefinedCustomerPropertyConfig.ToString() }, MessengerToken.ExceptionThrow);
+        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
       catch (Exception ex)
       {
         XPConfigLog.Main.ERROR(ex);
-        Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.UserDefinedCustomerPropertyConfig.ToString() }, MessengerToken.ExceptionThrow);
+        Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
 
       // Any failure above leaves m_isInitialized false, and everything acquired so far is
@@ -850,7 +850,7 @@ namespace CALBEREL.XPhone.ViewModels
       await client.InitAsync(conf);
 
       // Add immediately because AddOrReplaceSource asynchronously invokes the callback
-      this.m_observer.AddOrReplaceSource(this.SoftphoneConfig, ATPropertyObserver.SourceReference.Static);
+      this.m_observer.AddOrReplaceSource(this.SoftphoneConfig, ATPropertyObserver.SourceReference.Strong);
 
       
       // #14256 Bei den Audio-Einstellungen die Aufzeichnung für Softphone ein,- bzw. abschaltbar machen
@@ -880,7 +880,7 @@ namespace CALBEREL.XPhone.ViewModels
       this.SoftphoneConfig.Devices.CollectionChanged += OnDeviceCollectionChanged;
       this.SoftphoneConfig.RingDevices.CollectionChanged += OnRingDeviceCollectionChanged;
 
-      Messenger.Default.Send(this.SoftphoneConfig, MessengerToken.CommandForOtherViewModels);
+      Messenger.Default.Send(this.SoftphoneConfig, MessengerToken.SoftphoneConfig);
     }
 
     /// <summary>
@@ -899,7 +899,7 @@ namespace CALBEREL.XPhone.ViewModels
             // Saving dirty changes needs the model to be running or reconnecting. Otherwise this
             // throws ServerNotAvailable before anything is saved, and the client stays
             // initialized.
-            if (XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.Running && XPConfigModel.Instance.State != XPClientState.TryReconnect)
+            if (XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
             {
               XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
               throw ATConnectionException.ServerNotAvailable();
@@ -934,14 +934,14 @@ namespace CALBEREL.XPhone.ViewModels
       this.m_isInitialized = false;
       this.ReleaseResources();
 
-      Messenger.Default.Unregister<bool>(this, MessengerToken.UserDefinedCustomerPropertyConfig);
-      Messenger.Default.Unregister<bool>(this, MessengerToken.ShowConfigurationMessagebox);
-      Messenger.Default.Unregister<int>(this, MessengerToken.ShowConfigurationMessagebox);
-      Messenger.Default.Unregister<(bool showPauseHIDPhone, string showPauseHIDPhoneText)>(this, MessengerToken.CheckHidActive);
-      Messenger.Default.Unregister<string>(this, MessengerToken.CommandForOtherViewModels);
+      Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
+      Messenger.Default.Unregister<bool>(this, MessengerToken.SoftphoneTestCall);
+      Messenger.Default.Unregister<int>(this, MessengerToken.SoftphoneTestCall);
+      Messenger.Default.Unregister<(bool showPauseHIDPhone, string showPauseHIDPhoneText)>(this, MessengerToken.PauseHIDPhone);
+      Messenger.Default.Unregister<string>(this, MessengerToken.SoftphoneConfig);
       // Tells the test call owner that this screen no longer drives test calls, mirroring
       // BeginMakeTestCall in Initialize.
-      Messenger.Default.Send("EndMakeTestCall", MessengerToken.ShowConfigurationMessagebox);
+      Messenger.Default.Send("EndMakeTestCall", MessengerToken.SoftphoneTestCall);
 
       base.Cleanup();
       XPConfigLog.Main.TRACE("CtrlAudioViewModel cleaned up");

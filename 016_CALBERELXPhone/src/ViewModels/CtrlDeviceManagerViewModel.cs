@@ -9,8 +9,6 @@ using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Model.Interfaces;
-using CALBEREL.XPhone.Resources;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight;
@@ -117,12 +115,12 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 return new List<ATTDeviceSymbol>()
                 {
-                    ATTDeviceSymbol.ANYDEVICE,
-                    ATTDeviceSymbol.CLASSIC,
-                    ATTDeviceSymbol.MOBILE,
-                    ATTDeviceSymbol.NONE,
-                    ATTDeviceSymbol.SOFTPHONE,
-                    ATTDeviceSymbol.TABLET
+                    ATTDeviceSymbol.Custom,
+                    ATTDeviceSymbol.Office,
+                    ATTDeviceSymbol.HomeOffice,
+                    ATTDeviceSymbol.Mobile,
+                    ATTDeviceSymbol.Softphone,
+                    ATTDeviceSymbol.SoftphoneMobile
                 };
             }
         }
@@ -944,7 +942,7 @@ namespace CALBEREL.XPhone.ViewModels
             Messenger.Default.Register<bool>
             (
                 this,
-                MessengerToken.SaveDevices,
+                MessengerToken.Configuration,
                 a_o =>
                 {
                     try
@@ -958,8 +956,8 @@ namespace CALBEREL.XPhone.ViewModels
                                 // Saving requires a live server connection; the exception raised
                                 // here is reported to the UI with the no-connection text instead
                                 // of its own message.
-                                if (XPConfigModel.Instance.State != XPClientState.Connected
-                                    && XPConfigModel.Instance.State != XPClientState.Reconnected)
+                                if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning
+                                    && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
                                 {
                                     XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.",
                                         XPConfigModel.Instance.State);
@@ -1007,7 +1005,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                         // Acknowledges the request even when nothing was saved; on an exception no
                         // acknowledgement is sent and the UI exception message is sent instead.
-                        Messenger.Default.Send(this, MessengerToken.SaveDevices);
+                        Messenger.Default.Send(this, MessengerToken.Configuration);
                     }
                     catch (ATConnectionException ex)
                     {
@@ -1016,8 +1014,8 @@ namespace CALBEREL.XPhone.ViewModels
                         // Connection problems get a fixed user-facing text; the original exception
                         // only goes to the log.
                         Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection)
-                        { Source = MessengerToken.SaveDevices.ToString() },
-                            MessengerToken.UIException);
+                        { Source = MessengerToken.Configuration.ToString() },
+                            MessengerToken.ErrorMessage);
                     }
                     catch (Exception ex)
                     {
@@ -1026,8 +1024,8 @@ namespace CALBEREL.XPhone.ViewModels
                         // Any other failure is shown with its detailed message and tagged with the
                         // save-devices token as source.
                         Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
-                        { Source = MessengerToken.SaveDevices.ToString() },
-                            MessengerToken.UIException);
+                        { Source = MessengerToken.Configuration.ToString() },
+                            MessengerToken.ErrorMessage);
                     }
                 }
             );
@@ -1193,15 +1191,15 @@ namespace CALBEREL.XPhone.ViewModels
                 // Initialization failures are reported with the save-devices token as source, like
                 // save failures.
                 Messenger.Default.Send(
-                    new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.SaveDevices.ToString() },
-                    MessengerToken.UIException);
+                    new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 Messenger.Default.Send(
-                    new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.SaveDevices.ToString() },
-                    MessengerToken.UIException);
+                    new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
         }
 
@@ -1257,12 +1255,12 @@ namespace CALBEREL.XPhone.ViewModels
                         SupportFwdmodeBusy = true;
                     }
 
-                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY2))
+                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_2))
                     {
                         SupportFwdmodeBusy2 = true;
                     }
 
-                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY3))
+                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_3))
                     {
                         SupportFwdmodeBusy3 = true;
                     }
@@ -1272,7 +1270,7 @@ namespace CALBEREL.XPhone.ViewModels
                         SupportFwdmodeUnavailable = true;
                     }
 
-                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE2))
+                    if (totalModes.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE_2))
                     {
                         SupportFwdmodeUnavailable2 = true;
                     }
@@ -1300,14 +1298,14 @@ namespace CALBEREL.XPhone.ViewModels
                                 // shown unchanged.
                                 SelectedForwardDelaySeconds = forwardingRule.Delay == 0 ? 5 : forwardingRule.Delay;
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
                                     // An off rule is shown as None, but a rule that still has a
                                     // number is then shown as Mailbox or OtherNumber, because the
                                     // number check below runs regardless of state.
-                                    if (forwardingRule.State == enumFeatureStates.FEAST_OFF)
+                                    if (forwardingRule.State == enumFeatureStates.FEATURESTATE_OFF)
                                     {
-                                        SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.None;
+                                        SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.Aus;
                                     }
 
                                     if (!ATTCallNumber.IsNullOrEmpty(forwardingRule.ForwardNumber))
@@ -1317,11 +1315,11 @@ namespace CALBEREL.XPhone.ViewModels
                                         // OtherNumber.
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.Mailbox;
+                                            SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.OtherNumber;
+                                            SelectedAnyDeviceForwardTargetInternalCalls = AnyDeviceForwardTarget.Rufnummer;
                                         }
                                     }
 
@@ -1331,22 +1329,22 @@ namespace CALBEREL.XPhone.ViewModels
                                     SelectedForwardTargetInternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
-                                    if (forwardingRule.State == enumFeatureStates.FEAST_OFF)
+                                    if (forwardingRule.State == enumFeatureStates.FEATURESTATE_OFF)
                                     {
-                                        SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.None;
+                                        SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.Aus;
                                     }
 
                                     if (!ATTCallNumber.IsNullOrEmpty(forwardingRule.ForwardNumber))
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.Mailbox;
+                                            SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.OtherNumber;
+                                            SelectedAnyDeviceForwardTargetExternalCalls = AnyDeviceForwardTarget.Rufnummer;
                                         }
                                     }
 
@@ -1356,23 +1354,23 @@ namespace CALBEREL.XPhone.ViewModels
 
                             if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY) && SupportFwdmodeBusy)
                             {
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
                                     // An immediate busy rule is shown as None; only non-immediate
                                     // rules carry a target number.
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetInternal = AnyDeviceBusyTarget.None;
+                                        SelectedBusyTargetInternal = AnyDeviceBusyTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetInternal = AnyDeviceBusyTarget.Mailbox;
+                                            SelectedBusyTargetInternal = AnyDeviceBusyTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetInternal = AnyDeviceBusyTarget.OtherNumber;
+                                            SelectedBusyTargetInternal = AnyDeviceBusyTarget.Rufnummer;
                                         }
                                         // This setter also copies the number into both internal
                                         // unavailable fields.
@@ -1380,21 +1378,21 @@ namespace CALBEREL.XPhone.ViewModels
                                     }
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetExternal = AnyDeviceBusyTarget.None;
+                                        SelectedBusyTargetExternal = AnyDeviceBusyTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetExternal = AnyDeviceBusyTarget.Mailbox;
+                                            SelectedBusyTargetExternal = AnyDeviceBusyTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetExternal = AnyDeviceBusyTarget.OtherNumber;
+                                            SelectedBusyTargetExternal = AnyDeviceBusyTarget.Rufnummer;
                                         }
                                         // This setter also copies the number into both external
                                         // unavailable fields.
@@ -1403,53 +1401,53 @@ namespace CALBEREL.XPhone.ViewModels
                                 }
                             }
 
-                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY2) && SupportFwdmodeBusy2)
+                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_2) && SupportFwdmodeBusy2)
                             {
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
                                     // Immediate takes precedence over the client-device flag; a
                                     // client-device rule is shown as the desktop default device.
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.None;
+                                        SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.Abweisen;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_CAMP_ON))
                                     {
-                                        SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.SoftphoneDesktopDefaultDevice;
+                                        SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.Anklopfen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.Mailbox;
+                                            SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.OtherNumber;
+                                            SelectedBusyTargetSoftphoneDesktopInternal = AnyDeviceBusySoftphoneTarget.Rufnummer;
                                         }
                                         SelectedBusyTargetSoftphoneDesktopInternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.None;
+                                        SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.Abweisen;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_CAMP_ON))
                                     {
-                                        SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.SoftphoneDesktopDefaultDevice;
+                                        SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.Anklopfen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.Mailbox;
+                                            SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.OtherNumber;
+                                            SelectedBusyTargetSoftphoneDesktopExternal = AnyDeviceBusySoftphoneTarget.Rufnummer;
                                         }
                                         SelectedBusyTargetSoftphoneDesktopExternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
@@ -1457,51 +1455,51 @@ namespace CALBEREL.XPhone.ViewModels
                             }
 
 
-                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY3) && SupportFwdmodeBusy3)
+                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_3) && SupportFwdmodeBusy3)
                             {
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.None;
+                                        SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.Abweisen;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_CAMP_ON))
                                     {
-                                        SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.None;
+                                        SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.Mailbox;
+                                            SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.OtherNumber;
+                                            SelectedBusyTargetSoftphoneMobileInternal = AnyDeviceBusySoftphoneMobileTarget.Rufnummer;
                                         }
                                         SelectedBusyTargetSoftphoneMobileInternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.None;
+                                        SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.Abweisen;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_CAMP_ON))
                                     {
-                                        SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.None;
+                                        SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.Mailbox;
+                                            SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.OtherNumber;
+                                            SelectedBusyTargetSoftphoneMobileExternal = AnyDeviceBusySoftphoneMobileTarget.Rufnummer;
                                         }
                                         SelectedBusyTargetSoftphoneMobileExternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
@@ -1510,7 +1508,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                             if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE) && SupportFwdmodeUnavailable)
                             {
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
                                     // For unavailable rules the voicemail match is checked before
                                     // the immediate flag, so an immediate rule pointing at
@@ -1518,96 +1516,96 @@ namespace CALBEREL.XPhone.ViewModels
                                     // into the number field.
                                     if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                     {
-                                        SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Mailbox;
+                                        SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Voicemail;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.None;
+                                        SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Mailbox;
+                                            SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.OtherNumber;
+                                            SelectedUnavailableTargetInternalSoftphoneDesktop = AnyDeviceUnavailableTarget.Rufnummer;
                                         }
                                         SelectedUnavailableTargetSoftphoneDesktopInternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
                                     if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                     {
-                                        SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Mailbox;
+                                        SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Voicemail;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.None;
+                                        SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Mailbox;
+                                            SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.OtherNumber;
+                                            SelectedUnavailableTargetSoftphoneDesktopExternal = AnyDeviceUnavailableTarget.Rufnummer;
                                         }
                                         SelectedUnavailableTargetSoftphoneDesktopExternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
                                 }
                             }
 
-                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE2) && SupportFwdmodeUnavailable2)
+                            if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE_2) && SupportFwdmodeUnavailable2)
                             {
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                 {
                                     if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                     {
-                                        SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Mailbox;
+                                        SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Voicemail;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.None;
+                                        SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Mailbox;
+                                            SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.OtherNumber;
+                                            SelectedUnavailableTargetInternalSoftphoneMobile = AnyDeviceUnavailableTarget.Rufnummer;
                                         }
                                         SelectedUnavailableTargetSoftphoneMobileInternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
                                 }
 
-                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                 {
                                     if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                     {
-                                        SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Mailbox;
+                                        SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Voicemail;
                                     }
-                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE))
+                                    else if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_REJECT))
                                     {
-                                        SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.None;
+                                        SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Abweisen;
                                     }
                                     else
                                     {
                                         if (forwardingRule.ForwardNumber.Equals(currentVoicemailNumber) && !string.IsNullOrEmpty(currentVoicemailNumber))
                                         {
-                                            SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Mailbox;
+                                            SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Voicemail;
                                         }
                                         else
                                         {
-                                            SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.OtherNumber;
+                                            SelectedUnavailableTargetSoftphoneMobileExternal = AnyDeviceUnavailableTarget.Rufnummer;
                                         }
                                         SelectedUnavailableTargetSoftphoneMobileExternalCallNumber = forwardingRule.ForwardNumber.GetCallNumber();
                                     }
@@ -1627,8 +1625,8 @@ namespace CALBEREL.XPhone.ViewModels
                 // Failures while loading or showing the dialog are sent to the UI; they are not
                 // logged here.
                 Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
-                { Source = MessengerToken.SaveDevices.ToString() },
-                MessengerToken.UIException);
+                { Source = MessengerToken.Configuration.ToString() },
+                MessengerToken.ErrorMessage);
             }
         }
 
@@ -1669,17 +1667,17 @@ namespace CALBEREL.XPhone.ViewModels
                                     // turned on or off.
                                     forwardingRule.Delay = SelectedForwardDelaySeconds;
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
                                         // None clears the number and switches the rule off; the
                                         // other no-answer targets switch it on.
-                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.None)
+                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.Aus)
                                         {
                                             forwardingRule.ForwardNumber = null;
-                                            forwardingRule.State = enumFeatureStates.FEAST_OFF;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_OFF;
                                         }
 
-                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.Mailbox)
+                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.Voicemail)
                                         {
                                             // Mailbox needs a voicemail number; without one the
                                             // save stops with the empty-number message.
@@ -1690,10 +1688,10 @@ namespace CALBEREL.XPhone.ViewModels
                                             }
 
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
-                                            forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
                                         }
 
-                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.OtherNumber)
+                                        if (SelectedAnyDeviceForwardTargetInternalCalls == AnyDeviceForwardTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedForwardTargetInternalCallNumber))
                                             {
@@ -1702,7 +1700,7 @@ namespace CALBEREL.XPhone.ViewModels
                                             }
 
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedForwardTargetInternalCallNumber);
-                                            forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
                                         }
 
                                         // Checked after the target is applied; a null number from
@@ -1718,15 +1716,15 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.None)
+                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.Aus)
                                         {
                                             forwardingRule.ForwardNumber = null;
-                                            forwardingRule.State = enumFeatureStates.FEAST_OFF;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_OFF;
                                         }
 
-                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.Mailbox)
+                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1735,11 +1733,11 @@ namespace CALBEREL.XPhone.ViewModels
                                             }
 
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
-                                            forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
                                         }
 
 
-                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.OtherNumber)
+                                        if (SelectedAnyDeviceForwardTargetExternalCalls == AnyDeviceForwardTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedForwardTargetExternalCallNumber))
                                             {
@@ -1748,7 +1746,7 @@ namespace CALBEREL.XPhone.ViewModels
                                             }
 
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedForwardTargetExternalCallNumber);
-                                            forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                            forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
                                         }
 
                                         if (!string.IsNullOrEmpty(forwardingRule.ForwardNumber.GetCallNumber())
@@ -1763,22 +1761,22 @@ namespace CALBEREL.XPhone.ViewModels
                                 //FWDMODE_BUSY
                                 if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY) && SupportFwdmodeBusy)
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
                                         // Busy rules stay on in every case; None is expressed
                                         // through the immediate flag instead of the state.
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.None)
+                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.Abweisen)
                                         {
                                             // None marks the rule immediate and clears the number,
                                             // which is how it is read back as None when the dialog
                                             // opens again.
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.Mailbox)
+                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1788,11 +1786,11 @@ namespace CALBEREL.XPhone.ViewModels
 
                                             // A voicemail target clears the immediate flag so it
                                             // is not read back as None.
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
-                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.OtherNumber)
+                                        if (SelectedBusyTargetInternal == AnyDeviceBusyTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedForwardBusyTargetInternalCallNumber))
                                             {
@@ -1800,7 +1798,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedForwardBusyTargetInternalCallNumber);
                                         }
 
@@ -1812,17 +1810,17 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.None)
+                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.Mailbox)
+                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1830,12 +1828,12 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
 
-                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.OtherNumber)
+                                        if (SelectedBusyTargetExternal == AnyDeviceBusyTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedForwardBusyTargetExternalCallNumber))
                                             {
@@ -1843,7 +1841,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedForwardBusyTargetExternalCallNumber);
                                         }
 
@@ -1857,33 +1855,33 @@ namespace CALBEREL.XPhone.ViewModels
                                 }
 
                                 //FWDMODE_BUSY2
-                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY2) && SupportFwdmodeBusy2)
+                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_2) && SupportFwdmodeBusy2)
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
                                         // The desktop busy mode also uses the client-device flag;
                                         // each target sets exactly one of immediate, client-device
                                         // or a number.
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.None)
+                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
                                         // The default device target is stored as the client-device
                                         // flag with no number; immediate is removed so it is read
                                         // back as this target.
-                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.SoftphoneDesktopDefaultDevice)
+                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.Anklopfen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.Mailbox)
+                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1891,12 +1889,12 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.OtherNumber)
+                                        if (SelectedBusyTargetSoftphoneDesktopInternal == AnyDeviceBusySoftphoneTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedBusyTargetSoftphoneDesktopInternalCallNumber))
                                             {
@@ -1904,8 +1902,8 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedBusyTargetSoftphoneDesktopInternalCallNumber);
                                         }
 
@@ -1917,25 +1915,25 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.None)
+                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.SoftphoneDesktopDefaultDevice)
+                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.Anklopfen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.Mailbox)
+                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1943,13 +1941,13 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
 
-                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.OtherNumber)
+                                        if (SelectedBusyTargetSoftphoneDesktopExternal == AnyDeviceBusySoftphoneTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedBusyTargetSoftphoneDesktopExternalCallNumber))
                                             {
@@ -1957,8 +1955,8 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedBusyTargetSoftphoneDesktopExternalCallNumber);
                                         }
 
@@ -1974,22 +1972,22 @@ namespace CALBEREL.XPhone.ViewModels
 
 
                                 //FWDMODE_BUSY3
-                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY3) && SupportFwdmodeBusy3)
+                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_BUSY_3) && SupportFwdmodeBusy3)
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
                                         // The mobile busy mode has no default device target, so
                                         // every choice clears the client-device flag.
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.None)
+                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.Mailbox)
+                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -1997,12 +1995,12 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.OtherNumber)
+                                        if (SelectedBusyTargetSoftphoneMobileInternal == AnyDeviceBusySoftphoneMobileTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedBusyTargetSoftphoneMobileInternalCallNumber))
                                             {
@@ -2010,8 +2008,8 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedBusyTargetSoftphoneMobileInternalCallNumber);
                                         }
 
@@ -2023,18 +2021,18 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.None)
+                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.Mailbox)
+                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -2042,13 +2040,13 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
 
-                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.OtherNumber)
+                                        if (SelectedBusyTargetSoftphoneMobileExternal == AnyDeviceBusySoftphoneMobileTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedBusyTargetSoftphoneMobileExternalCallNumber))
                                             {
@@ -2056,8 +2054,8 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_CLIENT_DEVICE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_CAMP_ON);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedBusyTargetSoftphoneMobileExternalCallNumber);
                                         }
 
@@ -2073,19 +2071,19 @@ namespace CALBEREL.XPhone.ViewModels
                                 //FWDMODE_UNAVAILABLE
                                 if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE) && SupportFwdmodeUnavailable)
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
                                         // Unavailable rules stay on like busy rules; None is
                                         // stored as immediate with no number.
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.None)
+                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.Mailbox)
+                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -2093,11 +2091,11 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.OtherNumber)
+                                        if (SelectedUnavailableTargetInternalSoftphoneDesktop == AnyDeviceUnavailableTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedUnavailableTargetSoftphoneDesktopInternalCallNumber))
                                             {
@@ -2105,7 +2103,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedUnavailableTargetSoftphoneDesktopInternalCallNumber);
                                         }
 
@@ -2117,17 +2115,17 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.None)
+                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.Mailbox)
+                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -2135,12 +2133,12 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
 
-                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.OtherNumber)
+                                        if (SelectedUnavailableTargetSoftphoneDesktopExternal == AnyDeviceUnavailableTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedUnavailableTargetSoftphoneDesktopExternalCallNumber))
                                             {
@@ -2148,7 +2146,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedUnavailableTargetSoftphoneDesktopExternalCallNumber);
                                         }
 
@@ -2162,19 +2160,19 @@ namespace CALBEREL.XPhone.ViewModels
                                 }
 
                                 //FWDMODE_UNAVAILABLE2
-                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE2) && SupportFwdmodeUnavailable2)
+                                if (forwardingRule.Mode.HasFlag(enumFeatureForwardFlags.FWDMODE_UNAVAILABLE_2) && SupportFwdmodeUnavailable2)
                                 {
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_INTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_INTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.None)
+                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.Mailbox)
+                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -2182,11 +2180,11 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
-                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.OtherNumber)
+                                        if (SelectedUnavailableTargetInternalSoftphoneMobile == AnyDeviceUnavailableTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedUnavailableTargetSoftphoneMobileInternalCallNumber))
                                             {
@@ -2194,7 +2192,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedUnavailableTargetSoftphoneMobileInternalCallNumber);
                                         }
 
@@ -2206,17 +2204,17 @@ namespace CALBEREL.XPhone.ViewModels
                                         }
                                     }
 
-                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.fwdKIND_EXTERNAL))
+                                    if (forwardingRule.Flags.HasFlag(enumFeatureForwardFlags.FWDFLAG_EXTERNAL))
                                     {
-                                        forwardingRule.State = enumFeatureStates.FEAST_ON;
+                                        forwardingRule.State = enumFeatureStates.FEATURESTATE_ON;
 
-                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.None)
+                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.Abweisen)
                                         {
-                                            forwardingRule.AddFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.AddFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = null;
                                         }
 
-                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.Mailbox)
+                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.Voicemail)
                                         {
                                             if (string.IsNullOrEmpty(SelectedVoicemailNumber))
                                             {
@@ -2224,12 +2222,12 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedVoicemailNumber);
                                         }
 
 
-                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.OtherNumber)
+                                        if (SelectedUnavailableTargetSoftphoneMobileExternal == AnyDeviceUnavailableTarget.Rufnummer)
                                         {
                                             if (string.IsNullOrEmpty(SelectedUnavailableTargetSoftphoneMobileExternalCallNumber))
                                             {
@@ -2237,7 +2235,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                 break;
                                             }
 
-                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.fwdFLAGS_IMMEDIATE);
+                                            forwardingRule.RemoveFlags(enumFeatureForwardFlags.FWDFLAG_REJECT);
                                             forwardingRule.ForwardNumber = new ATTCallNumber(SelectedUnavailableTargetSoftphoneMobileExternalCallNumber);
                                         }
 
@@ -2271,8 +2269,8 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main))
-                { Source = MessengerToken.SaveDevices.ToString() },
-                MessengerToken.UIException);
+                { Source = MessengerToken.Configuration.ToString() },
+                MessengerToken.ErrorMessage);
             }
         }
 
@@ -2291,7 +2289,7 @@ namespace CALBEREL.XPhone.ViewModels
         public override void Cleanup()
         {
             // Stops answering save requests for this instance before the observer is disposed.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.SaveDevices);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
 
             // Disposing the observer removes the device property handlers, so later device changes
             // no longer mark the page dirty.
@@ -2309,10 +2307,11 @@ namespace CALBEREL.XPhone.ViewModels
 
         private static readonly IReadOnlyList<ATTFmcAutoDeviceSelection> m_softphoneAutoDeviceSelectionValues = new List<ATTFmcAutoDeviceSelection>()
         {
-            ATTFmcAutoDeviceSelection.NONE,
-            ATTFmcAutoDeviceSelection.ANY_NUMBER,
-            ATTFmcAutoDeviceSelection.SIXS,
-            ATTFmcAutoDeviceSelection.API
+            ATTFmcAutoDeviceSelection.Off,
+            ATTFmcAutoDeviceSelection.SoftphoneDesktopOfflineToMobile,
+            ATTFmcAutoDeviceSelection.SoftphoneDesktopToMobile,
+            ATTFmcAutoDeviceSelection.SoftphoneMobileToDesktop,
+            ATTFmcAutoDeviceSelection.SoftphoneDialed
         }.AsReadOnly();
 
         private ATObservableCollection<XPDevice> m_devices;
@@ -2396,7 +2395,7 @@ namespace CALBEREL.XPhone.ViewModels
         /// Captures the synchronization context of the creating thread, which is the UI thread when
         /// the view model is created by the view.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Internal, SynchronizationContext.Current);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default, SynchronizationContext.Current);
 
         #endregion
     }

@@ -1,4 +1,6 @@
+using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight;
+using CALBEREL.Atlas;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
@@ -47,8 +49,8 @@ namespace CALBEREL.XPhone.ViewModels
 						// Connected and Degraded are both accepted for saving. Any other state
 						// aborts with ServerNotAvailable, which the first catch turns into the "no
 						// server connection" message.
-						if (XPConfigModel.Instance.State != Model.XPClientState.Connected
-							&& XPConfigModel.Instance.State != Model.XPClientState.Degraded)
+						if (XPConfigModel.Instance.State != Model.XPClientState.OnlineAndRunning
+							&& XPConfigModel.Instance.State != Model.XPClientState.OnlineWithErrors)
 						{
 							XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
 							throw Atlas.Connection.ATConnectionException.ServerNotAvailable();
@@ -96,12 +98,12 @@ namespace CALBEREL.XPhone.ViewModels
 				catch (Atlas.Connection.ATConnectionException ex)
 				{
 					XPConfigLog.Main.ERROR(ex);
-					Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+					Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 				}
 				catch (Exception ex)
 				{
 					XPConfigLog.Main.ERROR(ex);
-					Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+					Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 				}
 			});
 		}
@@ -288,13 +290,13 @@ namespace CALBEREL.XPhone.ViewModels
 					this.m_isDirty = true;
 
 				// The address list can only be edited when forwarding goes to another address.
-				this.IsEmailListEnabled = this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.OtherMail;
+				this.IsEmailListEnabled = this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.Other;
 
 				// OwnMail always replaces the list with the master data e-mail. OtherMail does so
 				// only when the list is empty. Because this goes through the EmailList setter, it
 				// also marks the page dirty once initialized.
-				if(this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.OwnMail ||
-				  (this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.OtherMail && string.IsNullOrEmpty(this.EmailList)))
+				if(this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.UserMasterData ||
+				  (this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.Other && string.IsNullOrEmpty(this.EmailList)))
 				{
 					var masterData = XPConfigModel.Instance.GetComponent<Model.XPComponentConfiguration>()?.MasterData;
 
@@ -406,17 +408,16 @@ namespace CALBEREL.XPhone.ViewModels
 					{
 						// Get IsSmsFeatureAvailable
 						// ---------------------------------------------------------------------------------------
-						this.IsSmsFeatureAvailable = a_workplace.HasFeature(Atlas.License.ATFeature.SMS);
+						this.IsSmsFeatureAvailable = a_workplace.HasFeature(Atlas.License.ATFeature.Sms);
 
 						// Integration types not listed here leave FaxClient unchanged.
 						switch (a_workplace.IntegrationTypeFax)
 						{
-							case Atlas.Template.ATTemplateIntegrationTypes.OutlookStandard:
+							case Atlas.Template.ATTemplateIntegrationTypes.Groupware:
 								this.FaxClient = Properties.Resource.ConfigurationFax_FaxClientGroupware;
 								break;
 
 							case Atlas.Template.ATTemplateIntegrationTypes.Commander:
-							case Atlas.Template.ATTemplateIntegrationTypes.CommanderLight:
 								this.FaxClient = Properties.Resource.ConfigurationFax_FaxClientCommander;
 								break;
 						}
@@ -428,7 +429,7 @@ namespace CALBEREL.XPhone.ViewModels
 					{
 						// Update this component model with the changed values
 						// ---------------------------------------------------------------------------------------
-						this.FaxNumber                      = a_fax.FaxCallingNumberSource == User.ATUserUmsCallingNumberSource.PEER_STATION ? a_fax.FaxNumber : faxConfig.MasterData.FaxNumber;
+						this.FaxNumber                      = a_fax.FaxCallingNumberSource == User.ATUserUmsCallingNumberSource.Other ? a_fax.FaxNumber : faxConfig.MasterData.FaxNumber;
 						this.Headline                       = a_fax.Headline;
 						this.IsHeadlineEnabled              = a_fax.AllowUserToModifyHeadLine;
 						this.Coverpages                     = a_fax.Coverpages;
@@ -454,14 +455,14 @@ namespace CALBEREL.XPhone.ViewModels
 
 						// NoForwarding is always offered first. OwnMail and OtherMail are added
 						// only when the server allows them, in that order.
-						var mailForwardingSource = new List<User.ATUserUmsMailForwardingSource>() { User.ATUserUmsMailForwardingSource.NoForwarding };
+						var mailForwardingSource = new List<User.ATUserUmsMailForwardingSource>() { User.ATUserUmsMailForwardingSource.None };
 						if (a_fax.FaxReceiptAllowUserReceiptToOwnMailAddress)
 						{
-							mailForwardingSource.Add(User.ATUserUmsMailForwardingSource.OwnMail);
+							mailForwardingSource.Add(User.ATUserUmsMailForwardingSource.UserMasterData);
 						}
 						if (a_fax.FaxReceiptAllowUserReceiptToOtherMailAddress)
 						{
-							mailForwardingSource.Add(User.ATUserUmsMailForwardingSource.OtherMail);
+							mailForwardingSource.Add(User.ATUserUmsMailForwardingSource.Other);
 						}
 						// The backing field is set directly, so the equality check in the private
 						// setter is bypassed and the change notification is always raised.
@@ -475,7 +476,7 @@ namespace CALBEREL.XPhone.ViewModels
 						if (a_fax.FaxReceiptAllowUserReceiptToOwnMailAddress
 							&& a_fax.FaxReceiptAllowUserReceiptToOtherMailAddress
 							&& string.IsNullOrEmpty(this.EmailList) 
-							&& this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.OtherMail)
+							&& this.SelectedForwardingSource == User.ATUserUmsMailForwardingSource.Other)
 						{
 							var masterData = faxConfig.MasterData;
 							if (masterData != null)
@@ -495,12 +496,12 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (Atlas.Connection.ATConnectionException ex)
 			{
 				XPConfigLog.Main.ERROR(ex);
-				Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+				Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 			}
 			catch (Exception ex)
 			{
 				XPConfigLog.Main.ERROR(ex);
-				Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+				Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -526,12 +527,12 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (Atlas.Connection.ATConnectionException ex)
 			{
 				XPConfigLog.Main.ERROR(ex);
-				Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+				Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 			}
 			catch (Exception ex)
 			{
 				XPConfigLog.Main.ERROR(ex);
-				Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.Configuration_ErrorNotification);
+				Messenger.Default.Send(new Exception(ex.GetDetailedMessage()) { Source = Enums.MessengerToken.Configuration.ToString() }, Enums.MessengerToken.ErrorMessage);
 			}
 		}
 

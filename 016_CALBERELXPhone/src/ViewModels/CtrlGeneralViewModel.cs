@@ -10,7 +10,6 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Resources;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.User;
 using CALBEREL.Common;
@@ -24,9 +23,8 @@ using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.Unity;
+using Unity;
 using Microsoft.Win32;
-using Component.contracts;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows;
@@ -111,13 +109,13 @@ namespace CALBEREL.XPhone.ViewModels
                     catch (Exception e)
                     {
                         XPConfigLog.Main.ERROR(e);
-                        Messenger.Default.Send(e.InnerException ?? e, MessengerToken.Init);
+                        Messenger.Default.Send(e.InnerException ?? e, MessengerToken.Configuration);
                     }
                 });
 
             // On the Init token, true means "save if anything changed". Either way this instance
             // is then sent back on the same token to say the save step is done.
-            Messenger.Default.Register<bool>(this, MessengerToken.Init,
+            Messenger.Default.Register<bool>(this, MessengerToken.Configuration,
                 async a_o =>
                 {
                     try
@@ -129,8 +127,8 @@ namespace CALBEREL.XPhone.ViewModels
                             // Saving only happens while connected or logged in. In any other state
                             // it fails at once with a connection exception, so no snapshot is half
                             // committed.
-                            if (XPConfigModel.Instance.State != XPClientState.Connected &&
-                                XPConfigModel.Instance.State != XPClientState.LoggedIn)
+                            if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
+                                XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
                             {
                                 XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", XPConfigModel.Instance.State);
                                 throw ATConnectionException.ServerNotAvailable();
@@ -200,17 +198,17 @@ namespace CALBEREL.XPhone.ViewModels
                             m_isDirty = false;
                         }
 
-                        Messenger.Default.Send(this, MessengerToken.Init);
+                        Messenger.Default.Send(this, MessengerToken.Configuration);
                     }
                     catch (ATConnectionException e)
                     {
                         XPConfigLog.Main.ERROR(e);
-                        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
                     }
                     catch (Exception e)
                     {
                         XPConfigLog.Main.ERROR(e);
-                        Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                        Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
                     }
                 });
 
@@ -230,7 +228,7 @@ namespace CALBEREL.XPhone.ViewModels
                         XPConfigLog.Main.ERROR(e);
                         // Uses the inner exception when there is one, because it usually holds the
                         // real cause.
-                        Messenger.Default.Send(e.InnerException ?? e, MessengerToken.Init);
+                        Messenger.Default.Send(e.InnerException ?? e, MessengerToken.Configuration);
                     }
                 })));
         }
@@ -453,7 +451,7 @@ namespace CALBEREL.XPhone.ViewModels
         /// Read from the system each time it is asked for. It is true only when Notes is the
         /// default mail client and the Notes sync part is installed.
         /// </summary>
-        public bool IsNotesDefaultMailClient => MailClientHelper.GetDefault() == EnDefaultMailClient.DefaultMailClientNotes && XpSyncHelper.IsNotesCAppSyncInstalled();
+        public bool IsNotesDefaultMailClient => GetDefaultMailClient.Execute() == EnDefaultMailClient.Notes && XpSyncHelper.IsNotesCAppSyncInstalled();
 
         public bool DashboardAutoActivateInContactCard
         {
@@ -654,7 +652,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                             // A flag test: true when the XPhone bit is set, whatever other login
                             // modes are combined with it.
-                            AllowXPhoneLogin = (masterData.LoginMode & ATUserLoginMode.XPhone).Equals(ATUserLoginMode.XPhone);
+                            AllowXPhoneLogin = (masterData.LoginMode & ATUserLoginMode.Atlas).Equals(ATUserLoginMode.Atlas);
                         }
 
                         var workplace = configModel.Workplace;
@@ -663,7 +661,7 @@ namespace CALBEREL.XPhone.ViewModels
                             // Client features are enabled only when a workplace exists, and they
                             // are never switched off here.
                             IsClientFeatureEnabled = true;
-                            IsDashboadFeatureEnabled = workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.CALBERELDashboard);
+                            IsDashboadFeatureEnabled = workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.Dashboard);
                         }
 
                         var calbeRelStoreClientTemplate = configModel.ClientTemplate;
@@ -764,12 +762,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -850,7 +848,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -870,7 +868,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Init.ToString() }, MessengerToken.Close);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -1035,7 +1033,7 @@ namespace CALBEREL.XPhone.ViewModels
             m_observer.SafeDispose();
 
             InputLanguageManager.Current.InputLanguageChanged -= OnInputLanguageChanged;
-            Messenger.Default.Unregister<bool>(this, MessengerToken.Init);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             // The ImageSource registration is removed through its token.
             Messenger.Default.Unregister<ImageSource>("GeneralViewModelImageSourceProperty");
             base.Cleanup();

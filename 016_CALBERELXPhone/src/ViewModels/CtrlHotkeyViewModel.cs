@@ -12,7 +12,6 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Configuration;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
@@ -20,8 +19,7 @@ using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ObjectBuilder2;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.ViewModels
 {
@@ -206,7 +204,7 @@ namespace CALBEREL.XPhone.ViewModels
 			// does not receive them.
 			Messenger.Default.Register <Boolean>(
 				 this,
-				 MessengerToken.ToggleConnection,
+				 MessengerToken.Configuration,
 				 async a_o =>
 					{
 					try
@@ -217,8 +215,8 @@ namespace CALBEREL.XPhone.ViewModels
 						if (a_o == true && this.m_isDirty)
 						{
 							// Check model state
-							if (XPConfigModel.Instance.State != XPClientState.Synchronized &&
-								XPConfigModel.Instance.State != XPClientState.Refreshed)
+							if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
+								XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
 							{
 								XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", new object[] { XPConfigModel.Instance.State });
 								throw ATConnectionException.ServerNotAvailable();
@@ -1073,42 +1071,42 @@ namespace CALBEREL.XPhone.ViewModels
 
 					// Logs the values about to be committed, so they can be compared with the
 					// "After storage" lines written after the commit.
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, autoConfig.DialSearchActive, autoConfig.DialSearchModifiers, autoConfig.DialSearchKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, autoConfig.PickupActive, autoConfig.PickupModifiers, autoConfig.PickupKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, autoConfig.HangupActive, autoConfig.HangupModifiers, autoConfig.HangupKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, autoConfig.BringToFrontActive, autoConfig.BringToFrontModifiers, autoConfig.BringToFrontKey });
-			        XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, autoConfig.HoldCallActive, autoConfig.HoldCallModifiers, autoConfig.HoldCallKey });
-			        XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, autoConfig.BlindTransferActive, autoConfig.BlindTransferModifiers, autoConfig.BlindTransferKey });
-			        XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, autoConfig.ConsultationActive, autoConfig.ConsultationModifiers, autoConfig.ConsultationKey });
-			        XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, autoConfig.ConsultationConferenceActive, autoConfig.ConsultationConferenceModifiers, autoConfig.ConsultationConferenceKey });
-			        XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, autoConfig.SwapHoldActive, autoConfig.SwapHoldModifiers, autoConfig.SwapHoldKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, autoConfig.ShiftNavigationItemsActive, autoConfig.ShiftNavigationItemsModifiers, autoConfig.ShiftNavigationItemsKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, autoConfig.TeamDeskAvailableNotAvailableActive, autoConfig.TeamDeskAvailableNotAvailableModifiers, autoConfig.TeamDeskAvailableNotAvailableKey });
-					XPConfigLog.Main.LogMessage("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, autoConfig.TeamDeskWrapUpActive, autoConfig.TeamDeskWrapUpModifiers, autoConfig.TeamDeskWrapUpKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, autoConfig.DialSearchActive, autoConfig.DialSearchModifiers, autoConfig.DialSearchKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, autoConfig.PickupActive, autoConfig.PickupModifiers, autoConfig.PickupKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, autoConfig.HangupActive, autoConfig.HangupModifiers, autoConfig.HangupKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, autoConfig.BringToFrontActive, autoConfig.BringToFrontModifiers, autoConfig.BringToFrontKey });
+			        XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, autoConfig.HoldCallActive, autoConfig.HoldCallModifiers, autoConfig.HoldCallKey });
+			        XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, autoConfig.BlindTransferActive, autoConfig.BlindTransferModifiers, autoConfig.BlindTransferKey });
+			        XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, autoConfig.ConsultationActive, autoConfig.ConsultationModifiers, autoConfig.ConsultationKey });
+			        XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, autoConfig.ConsultationConferenceActive, autoConfig.ConsultationConferenceModifiers, autoConfig.ConsultationConferenceKey });
+			        XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, autoConfig.SwapHoldActive, autoConfig.SwapHoldModifiers, autoConfig.SwapHoldKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, autoConfig.ShiftNavigationItemsActive, autoConfig.ShiftNavigationItemsModifiers, autoConfig.ShiftNavigationItemsKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, autoConfig.TeamDeskAvailableNotAvailableActive, autoConfig.TeamDeskAvailableNotAvailableModifiers, autoConfig.TeamDeskAvailableNotAvailableKey });
+					XPConfigLog.Main.INFO("Store {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, autoConfig.TeamDeskWrapUpActive, autoConfig.TeamDeskWrapUpModifiers, autoConfig.TeamDeskWrapUpKey });
 
 					// Commits the snapshot to the server-side client template. Any exception from
 					// the commit reaches the outer catch, and the dirty flag stays set.
 					await autoConfig.CommitChangesAsync(false).ContinueWithThreadPool(false);
 									// Reads component.ClientTemplate, not the snapshot, so the log
 									// shows what the template holds after the commit.
-									XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, component.ClientTemplate.DialSearchActive, component.ClientTemplate.DialSearchModifiers, component.ClientTemplate.DialSearchKey });
-									XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, component.ClientTemplate.PickupActive, component.ClientTemplate.PickupModifiers, component.ClientTemplate.PickupKey });
-									XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, component.ClientTemplate.HangupActive, component.ClientTemplate.HangupModifiers, component.ClientTemplate.HangupKey });
-									XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, component.ClientTemplate.BringToFrontActive, component.ClientTemplate.BringToFrontModifiers, component.ClientTemplate.BringToFrontKey });
-			                    XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, component.ClientTemplate.HoldCallActive, component.ClientTemplate.HoldCallModifiers, component.ClientTemplate.HoldCallKey });
-			                    XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, component.ClientTemplate.BlindTransferActive, component.ClientTemplate.BlindTransferModifiers, component.ClientTemplate.BlindTransferKey });
-			                    XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, component.ClientTemplate.ConsultationActive, component.ClientTemplate.ConsultationModifiers, component.ClientTemplate.ConsultationKey });
-			                    XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, component.ClientTemplate.ConsultationConferenceActive, component.ClientTemplate.ConsultationConferenceModifiers, component.ClientTemplate.ConsultationConferenceKey });
-			                    XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, component.ClientTemplate.SwapHoldActive, component.ClientTemplate.SwapHoldModifiers, component.ClientTemplate.SwapHoldKey });
-					            XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, component.ClientTemplate.ShiftNavigationItemsActive, component.ClientTemplate.ShiftNavigationItemsModifiers, component.ClientTemplate.ShiftNavigationItemsKey });
-						        XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, component.ClientTemplate.TeamDeskAvailableNotAvailableActive, component.ClientTemplate.TeamDeskAvailableNotAvailableModifiers, component.ClientTemplate.TeamDeskAvailableNotAvailableKey });
-						        XPConfigLog.Main.LogMessage("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, component.ClientTemplate.TeamDeskWrapUpActive, component.ClientTemplate.TeamDeskWrapUpModifiers, component.ClientTemplate.TeamDeskWrapUpKey });
+									XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, component.ClientTemplate.DialSearchActive, component.ClientTemplate.DialSearchModifiers, component.ClientTemplate.DialSearchKey });
+									XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, component.ClientTemplate.PickupActive, component.ClientTemplate.PickupModifiers, component.ClientTemplate.PickupKey });
+									XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, component.ClientTemplate.HangupActive, component.ClientTemplate.HangupModifiers, component.ClientTemplate.HangupKey });
+									XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, component.ClientTemplate.BringToFrontActive, component.ClientTemplate.BringToFrontModifiers, component.ClientTemplate.BringToFrontKey });
+			                    XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, component.ClientTemplate.HoldCallActive, component.ClientTemplate.HoldCallModifiers, component.ClientTemplate.HoldCallKey });
+			                    XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, component.ClientTemplate.BlindTransferActive, component.ClientTemplate.BlindTransferModifiers, component.ClientTemplate.BlindTransferKey });
+			                    XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, component.ClientTemplate.ConsultationActive, component.ClientTemplate.ConsultationModifiers, component.ClientTemplate.ConsultationKey });
+			                    XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, component.ClientTemplate.ConsultationConferenceActive, component.ClientTemplate.ConsultationConferenceModifiers, component.ClientTemplate.ConsultationConferenceKey });
+			                    XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, component.ClientTemplate.SwapHoldActive, component.ClientTemplate.SwapHoldModifiers, component.ClientTemplate.SwapHoldKey });
+					            XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, component.ClientTemplate.ShiftNavigationItemsActive, component.ClientTemplate.ShiftNavigationItemsModifiers, component.ClientTemplate.ShiftNavigationItemsKey });
+						        XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, component.ClientTemplate.TeamDeskAvailableNotAvailableActive, component.ClientTemplate.TeamDeskAvailableNotAvailableModifiers, component.ClientTemplate.TeamDeskAvailableNotAvailableKey });
+						        XPConfigLog.Main.INFO("After storage {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, component.ClientTemplate.TeamDeskWrapUpActive, component.ClientTemplate.TeamDeskWrapUpModifiers, component.ClientTemplate.TeamDeskWrapUpKey });
 							}
 
 							// Sent with an int payload, so the Boolean handler above does not
 							// receive it. This happens even if the snapshot was null and nothing
 							// was stored.
-							Messenger.Default.Send(0, MessengerToken.ToggleConnection);
+							Messenger.Default.Send(0, MessengerToken.Configuration);
 							// Cleared only after a save that did not throw. A failed save keeps
 							// the page dirty, so the next toggle tries again.
 							this.m_isDirty = false;
@@ -1214,7 +1212,7 @@ namespace CALBEREL.XPhone.ViewModels
 						}
 						// Sent after either branch finishes without error. If a branch throws, one
 						// of the catches sends an Exception instead.
-						Messenger.Default.Send(this, MessengerToken.ToggleConnection);
+						Messenger.Default.Send(this, MessengerToken.Configuration);
 					}
 					catch (ATConnectionException ex)
 					{
@@ -1223,7 +1221,7 @@ namespace CALBEREL.XPhone.ViewModels
 						XPConfigLog.Main.ERROR(ex);
 						Messenger.Default.Send(
 							new Exception(Resource.Configuration_NoServerConnection),
-							MessengerToken.ToggleConnection);
+							MessengerToken.Configuration);
 					}
 					catch (Exception ex)
 					{
@@ -1232,7 +1230,7 @@ namespace CALBEREL.XPhone.ViewModels
 						// action failed.
 						XPConfigLog.Main.ERROR(ex);
 						Messenger.Default.Send(
-							new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) {Source = MessengerToken.ToggleConnection.ToString()},
+							new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) {Source = MessengerToken.Configuration.ToString()},
 							MessengerToken.ErrorMessage);
 					}
 				});
@@ -2532,18 +2530,18 @@ namespace CALBEREL.XPhone.ViewModels
 					this.IsActivateWindowAltActive = clientTemplate.BringToFrontModifiers.HasFlag(ModifierKeys.Alt);
 					this.IsActivateWindowShiftActive = clientTemplate.BringToFrontModifiers.HasFlag(ModifierKeys.Shift);
 
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, clientTemplate.DialSearchActive, clientTemplate.DialSearchModifiers, clientTemplate.DialSearchKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, clientTemplate.PickupActive, clientTemplate.PickupModifiers, clientTemplate.PickupKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, clientTemplate.HangupActive, clientTemplate.HangupModifiers, clientTemplate.HangupKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, clientTemplate.BringToFrontActive, clientTemplate.BringToFrontModifiers, clientTemplate.BringToFrontKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, clientTemplate.HoldCallActive, clientTemplate.HoldCallModifiers, clientTemplate.HoldCallKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, clientTemplate.BlindTransferActive, clientTemplate.BlindTransferModifiers, clientTemplate.BlindTransferKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, clientTemplate.ConsultationActive, clientTemplate.ConsultationModifiers, clientTemplate.ConsultationKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, clientTemplate.ConsultationConferenceActive, clientTemplate.ConsultationConferenceModifiers, clientTemplate.ConsultationConferenceKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, clientTemplate.SwapHoldActive, clientTemplate.SwapHoldModifiers, clientTemplate.SwapHoldKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, clientTemplate.ShiftNavigationItemsActive, clientTemplate.ShiftNavigationItemsModifiers, clientTemplate.ShiftNavigationItemsKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, clientTemplate.TeamDeskAvailableNotAvailableActive, clientTemplate.TeamDeskAvailableNotAvailableModifiers, clientTemplate.TeamDeskAvailableNotAvailableKey });
-					XPConfigLog.Main.LogMessage("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, clientTemplate.TeamDeskWrapUpActive, clientTemplate.TeamDeskWrapUpModifiers, clientTemplate.TeamDeskWrapUpKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.MakeCall, clientTemplate.DialSearchActive, clientTemplate.DialSearchModifiers, clientTemplate.DialSearchKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.AnswerCall, clientTemplate.PickupActive, clientTemplate.PickupModifiers, clientTemplate.PickupKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.DropCall, clientTemplate.HangupActive, clientTemplate.HangupModifiers, clientTemplate.HangupKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ActivateWindow, clientTemplate.BringToFrontActive, clientTemplate.BringToFrontModifiers, clientTemplate.BringToFrontKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.HoldCall, clientTemplate.HoldCallActive, clientTemplate.HoldCallModifiers, clientTemplate.HoldCallKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.BlindTransfer, clientTemplate.BlindTransferActive, clientTemplate.BlindTransferModifiers, clientTemplate.BlindTransferKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.Consultation, clientTemplate.ConsultationActive, clientTemplate.ConsultationModifiers, clientTemplate.ConsultationKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ConsultationConference, clientTemplate.ConsultationConferenceActive, clientTemplate.ConsultationConferenceModifiers, clientTemplate.ConsultationConferenceKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.SwapHold, clientTemplate.SwapHoldActive, clientTemplate.SwapHoldModifiers, clientTemplate.SwapHoldKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.ShiftNavigationItems, clientTemplate.ShiftNavigationItemsActive, clientTemplate.ShiftNavigationItemsModifiers, clientTemplate.ShiftNavigationItemsKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskAvailableNotAvailable, clientTemplate.TeamDeskAvailableNotAvailableActive, clientTemplate.TeamDeskAvailableNotAvailableModifiers, clientTemplate.TeamDeskAvailableNotAvailableKey });
+					XPConfigLog.Main.INFO("Initialized hotkey {0} active={1}, hotkey={2}-{3}", new object[] { Hotkeys.TeamDeskWrapUp, clientTemplate.TeamDeskWrapUpActive, clientTemplate.TeamDeskWrapUpModifiers, clientTemplate.TeamDeskWrapUpKey });
 				}
 
 				// The setters above all marked the page dirty. Resetting here means loading alone
@@ -2557,7 +2555,7 @@ namespace CALBEREL.XPhone.ViewModels
 				// Errors are logged and reported with the ToggleConnection source. The page stays
 				// uninitialised, so Initialize can run again.
 				XPConfigLog.Main.ERROR(ex);
-				Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.ToggleConnection.ToString() }, MessengerToken.ErrorMessage);
+				Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -2821,7 +2819,7 @@ namespace CALBEREL.XPhone.ViewModels
 		{
 			Messenger.Default.Unregister <Boolean>(
 				 this,
-				 MessengerToken.ToggleConnection);
+				 MessengerToken.Configuration);
 			base.Cleanup();
 			XPConfigLog.Main.TRACE("CtrlHotkeyViewModel cleaned up");
 		}

@@ -1,9 +1,8 @@
+using Unity;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Common;
-using CALBEREL.XPhone.Common.Interfaces;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
@@ -43,13 +42,13 @@ namespace CALBEREL.XPhone.ViewModels
     /// </summary>
     public CtrlInfoViewModel()
     {
-      Messenger.Default.Register<bool>(this, MessengerToken.UpdateClient, a_o =>
+      Messenger.Default.Register<bool>(this, MessengerToken.Configuration, a_o =>
       {
         try
         {
           // Only a true payload is checked against the connection state. False, or a missing
           // model, goes straight to the update send below.
-          if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.Connected && XPConfigModel.Instance.State != XPClientState.PendingApproval)
+          if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
           {
             // Im dem Fall, wo Model nicht in Verbundenem oder Ausstehenden Zustand ist
             // Anhalten und Server-Status-Frage stellen
@@ -59,17 +58,17 @@ namespace CALBEREL.XPhone.ViewModels
             throw ATConnectionException.ServerNotAvailable();
           }
           // Update Ausführen
-          Messenger.Default.Send(this, MessengerToken.UpdateClient);
+          Messenger.Default.Send(this, MessengerToken.Configuration);
         }
         catch (ATConnectionException connectionException)
         {
           XPConfigLog.Main.ERROR(connectionException);
-          Messenger.Default.Send<Exception>(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.UpdateClient.ToString() }, MessengerToken.ExceptionAlert);
+          Messenger.Default.Send<Exception>(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
         }
         catch (Exception ex)
         {
           XPConfigLog.Main.ERROR(ex);
-          Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.UpdateClient.ToString() }, MessengerToken.ExceptionAlert);
+          Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
         }
       });
     }
@@ -379,7 +378,7 @@ namespace CALBEREL.XPhone.ViewModels
                     a_featurenames.Add(pluspack.Name,
                       a_serverInfo.UserLicenses
                         .Where(a_x => a_x.Value.Code.Equals(a_produktcode.Key) || a_x.Value.Code.Equals(pluspack.Code)).Select(a_t => a_t.Key)
-                        .Where(a_feature => !a_feature.Equals(ATFeature.PluginExtension)).ToList());
+                        .Where(a_feature => !a_feature.Equals(ATFeature.Unknown)).ToList());
                   }
                   else if (!a_featurenames.ContainsKey(a_produktcode.Value))
                   {
@@ -390,7 +389,7 @@ namespace CALBEREL.XPhone.ViewModels
                       a_serverInfo.UserLicenses
                       .Where(a_x => a_x.Value.Code.Equals(a_produktcode.Key))
                       .Select(a_t => a_t.Key)
-                      .Where(a_feature => !a_feature.Equals(ATFeature.PluginExtension)).ToList());
+                      .Where(a_feature => !a_feature.Equals(ATFeature.Unknown)).ToList());
                   }
                 }
               }
@@ -400,13 +399,13 @@ namespace CALBEREL.XPhone.ViewModels
               // as an empty string.
               switch (a_serverInfo.Up2DateValidity)
               {
-                case Up2DateOptions.Valid:
+                case Up2DateOptions.Available:
                   Up2Date = string.Format(Resource.ConfigurationInfo_InfoUp2DateAvailable, a_serverInfo.Up2DateValidUntil.HasValue ? a_serverInfo.Up2DateValidUntil.Value.ToShortDateString() : "");
                   break;
                 case Up2DateOptions.Expired:
                   Up2Date = string.Format(Resource.ConfigurationInfo_InfoUp2DateExpired, a_serverInfo.Up2DateValidUntil.HasValue ? a_serverInfo.Up2DateValidUntil.Value.ToShortDateString() : "");
                   break;
-                case Up2DateOptions.NotLicensed:
+                case Up2DateOptions.NotAvailable:
                   Up2Date = string.Format(Resource.ConfigurationInfo_InfoUp2DateNotAvailable);
                   break;
               }
@@ -422,7 +421,7 @@ namespace CALBEREL.XPhone.ViewModels
       catch (Exception ex)
       {
         XPConfigLog.Main.ERROR(ex);
-        Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.UpdateClient.ToString() }, MessengerToken.ExceptionAlert);
+        Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
     }
     #endregion
@@ -463,7 +462,7 @@ namespace CALBEREL.XPhone.ViewModels
       catch (Exception ex)
       {
         XPConfigLog.Main.ERROR(ex);
-        Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)), MessengerToken.ExceptionAlert);
+        Messenger.Default.Send<Exception>(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)), MessengerToken.ErrorMessage);
       }
     }
 
@@ -516,7 +515,7 @@ namespace CALBEREL.XPhone.ViewModels
     {
       // Removes the UpdateClient registration made in the constructor, so a cleaned-up instance no
       // longer reacts to update requests.
-      Messenger.Default.Unregister<bool>(this, MessengerToken.UpdateClient);
+      Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
       base.Cleanup();
       XPConfigLog.Main?.TRACE("CtrlInfoViewModel cleaned up");
     }

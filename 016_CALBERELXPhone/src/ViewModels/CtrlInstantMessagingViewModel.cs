@@ -1,5 +1,4 @@
 using System;
-using CALBEREL.Atlas.ClientConfig.Extensions;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
@@ -33,7 +32,7 @@ namespace CALBEREL.XPhone.ViewModels
         public CtrlInstantMessagingViewModel()
         {
             // when the control became visible, check to submit pending changes to the server
-            Messenger.Default.Register<bool>(this, MessengerToken.InstantMessagingIsVisible, a_o => SubmitChangeToServerIfNeccessaryAsync(a_o));
+            Messenger.Default.Register<bool>(this, MessengerToken.Configuration, a_o => SubmitChangeToServerIfNeccessaryAsync(a_o));
         }
 
         #endregion // Constructors
@@ -147,7 +146,7 @@ namespace CALBEREL.XPhone.ViewModels
                     var workplaceSection = cmpConfig.Workplace;
                     if (workplaceSection != null)
                     {
-                        IsFeatureEnabled = workplaceSection.HasFeature(Atlas.License.ATFeature.XPhoneInstantMessaging);
+                        IsFeatureEnabled = workplaceSection.HasFeature(Atlas.License.ATFeature.Chat);
                     }
 
                     // get data from the instant messaging section
@@ -169,7 +168,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.InstantMessagingIsVisible.ToString() }, MessengerToken.InstantMessagingErrorOccurred);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -184,7 +183,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // Changes are saved only on a visible signal and only after a user edit.
                 if (a_visible && m_isDirty)
                 {
-                    if (XPConfigModel.Instance.State != XPClientState.ConnectedToServer && XPConfigModel.Instance.State != XPClientState.ConnectedToServerSyncInProgress)
+                    if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
                         // Thrown to reach the connection catch below, which shows the no-server
@@ -216,19 +215,19 @@ namespace CALBEREL.XPhone.ViewModels
 
                 // Reached also when nothing was saved, so the receiver always gets a reply for a
                 // bool signal.
-                Messenger.Default.Send(this, MessengerToken.InstantMessagingIsVisible);
+                Messenger.Default.Send(this, MessengerToken.Configuration);
             }
             catch (Atlas.Connection.ATConnectionException ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection), MessengerToken.InstantMessagingIsVisible);
+                Messenger.Default.Send(new Exception(Properties.Resource.Configuration_NoServerConnection), MessengerToken.Configuration);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 // The inner exception is preferred, so a wrapped server error is shown instead of
                 // its wrapper.
-                Messenger.Default.Send(ex.InnerException ?? ex, MessengerToken.InstantMessagingIsVisible);
+                Messenger.Default.Send(ex.InnerException ?? ex, MessengerToken.Configuration);
             }
         }
 
@@ -241,7 +240,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
             // Without unregistering, the messenger would keep submitting changes for this instance
             // after cleanup.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.InstantMessagingIsVisible);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             base.Cleanup();
 
             XPConfigLog.Main?.TRACE("CtrlInstantMessagingViewModel cleaned up");

@@ -45,13 +45,13 @@ namespace CALBEREL.XPhone.ViewModels
         public CtrlMobileClientViewModel()
         {
             // when the control became visible, check the connection state of the model
-            Messenger.Default.Register<bool>(this, MessengerToken.InstantMessagingIsVisible, a_o =>
+            Messenger.Default.Register<bool>(this, MessengerToken.Configuration, a_o =>
             {
                 try
                 {
                     // Only a visible signal is checked; a hidden signal never raises the
                     // connection error and still sends the view model on.
-                    if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.ConnectedToServer && XPConfigModel.Instance.State != XPClientState.ConnectedToServerSyncInProgress)
+                    if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
                         // Thrown only to reach the connection catch below, so the user sees the
@@ -61,19 +61,19 @@ namespace CALBEREL.XPhone.ViewModels
 
                     // Sends this view model on the same token with a non-bool payload, so the bool
                     // handler above is not triggered again by it.
-                    Messenger.Default.Send(this, MessengerToken.InstantMessagingIsVisible);
+                    Messenger.Default.Send(this, MessengerToken.Configuration);
                 }
                 catch (ATConnectionException ex)
                 {
                     XPConfigLog.Main.ERROR(ex);
                     // Source is set to the visibility token so the receiver can tell which action
                     // failed.
-                    Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.InstantMessagingIsVisible.ToString() }, MessengerToken.InstantMessagingErrorOccurred);
+                    Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
                 }
                 catch (Exception ex)
                 {
                     XPConfigLog.Main.ERROR(ex);
-                    Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.InstantMessagingIsVisible.ToString() }, MessengerToken.InstantMessagingErrorOccurred);
+                    Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
                 }
             });
         }
@@ -212,7 +212,7 @@ namespace CALBEREL.XPhone.ViewModels
                     // Blocks on the async call; a failed task surfaces as an AggregateException
                     // and lands in the general catch, not the connection catch.
                     ATUserLoginInfo info = connection.GetCurrentUserLoginInfoAsync(true).Result;
-                    AllowXPhoneLogin = info.AllowedLoginModes.HasFlag(Atlas.User.ATUserLoginMode.XPhone);
+                    AllowXPhoneLogin = info.AllowedLoginModes.HasFlag(Atlas.User.ATUserLoginMode.Atlas);
                 }
 
                 // Must come after the username and addresses are set, because the QR text is built
@@ -228,12 +228,12 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(ex);
                 // This path sends on the visibility token, while the general catch below sends on
                 // the error token with a Source set.
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection), MessengerToken.InstantMessagingIsVisible);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection), MessengerToken.Configuration);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.InstantMessagingIsVisible.ToString() }, MessengerToken.InstantMessagingErrorOccurred);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -284,7 +284,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.InstantMessagingIsVisible.ToString() }, MessengerToken.InstantMessagingErrorOccurred);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -296,7 +296,7 @@ namespace CALBEREL.XPhone.ViewModels
         public override void Cleanup()
         {
             // Without unregistering, the messenger would keep calling this instance after cleanup.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.InstantMessagingIsVisible);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             base.Cleanup();
 
             XPConfigLog.Main?.TRACE("CtrlMobileClientViewModel cleaned up");

@@ -31,7 +31,7 @@ namespace CALBEREL.XPhone.ViewModels
       private readonly RelayCommand m_playExternalRingtoneCommand;
       private readonly RelayCommand m_playMessageRingtoneCommand;
 
-      private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Immutable);
+      private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong);
       private readonly Dictionary<string, string> m_messageRingTones = new Dictionary<string, string>
       {
          { Resource.ConfigurationNotifications_RingtoneOff, "off" },
@@ -64,7 +64,7 @@ namespace CALBEREL.XPhone.ViewModels
          // The audio view model can arrive before or after Initialize. If Initialize has already
          // run, the observer is pointed at the new softphone config and the ringtone buttons are
          // refreshed. Otherwise Initialize does this later.
-         Messenger.Default.Register<CtrlAudioViewModel>(this, MessengerToken.CommunicationAudio, a_audioViewModel =>
+         Messenger.Default.Register<CtrlAudioViewModel>(this, MessengerToken.SoftphoneConfig, a_audioViewModel =>
          {
             m_audioViewModel = a_audioViewModel;
             if (m_isInitialized)
@@ -76,11 +76,11 @@ namespace CALBEREL.XPhone.ViewModels
          });
          // Asks the audio page to send its view model back on the same token, so the handler
          // registered above receives it.
-         Messenger.Default.Send("GetAudioViewModel", MessengerToken.CommunicationAudio);
+         Messenger.Default.Send("GetAudioViewModel", MessengerToken.SoftphoneConfig);
 
          // The bool tells whether changes should be written. Cleanup removes only this
          // registration, not the one for the audio view model.
-         Messenger.Default.Register<bool>(this, MessengerToken.ConfigurationSaveChanges, SaveConfigurationMessageReceived);
+         Messenger.Default.Register<bool>(this, MessengerToken.Configuration, SaveConfigurationMessageReceived);
       }
 
       #region [PROPERTIES]
@@ -352,12 +352,12 @@ namespace CALBEREL.XPhone.ViewModels
          {
             // The server lost the connection
             XPConfigLog.Main.ERROR(ex);
-            Messenger.Default.Send(GetNoServerConnectionException(), MessengerToken.UIErrorMessage);
+            Messenger.Default.Send(GetNoServerConnectionException(), MessengerToken.ErrorMessage);
          }
          catch (Exception ex)
          {
             XPConfigLog.Main.ERROR(ex);
-            Messenger.Default.Send(GetDetailedMessageException(ex, XPConfigLog.Main), MessengerToken.UIErrorMessage);
+            Messenger.Default.Send(GetDetailedMessageException(ex, XPConfigLog.Main), MessengerToken.ErrorMessage);
          }
       }
       #endregion
@@ -404,14 +404,14 @@ namespace CALBEREL.XPhone.ViewModels
          var exception = new Exception(Resource.Configuration_NoServerConnection);
          // The source is set to the save token, so that the message receiver can tell which
          // exceptions come from the settings page.
-         exception.Source = MessengerToken.ConfigurationSaveChanges.ToString();
+         exception.Source = MessengerToken.Configuration.ToString();
          return exception;
       }
 
       private Exception GetDetailedMessageException(Exception a_exception, IATLog a_logger)
       {
          var exception = new Exception(a_exception.GetDetailedMessage(a_logger));
-         exception.Source = MessengerToken.ConfigurationSaveChanges.ToString();
+         exception.Source = MessengerToken.Configuration.ToString();
          return exception;
       }
 
@@ -431,7 +431,7 @@ namespace CALBEREL.XPhone.ViewModels
             // The reply is sent whether or not anything was saved, so the sender can count this
             // page as done. On an exception no reply is sent, and m_isDirty stays set so that a
             // later save tries again.
-            Messenger.Default.Send(this, MessengerToken.ConfigurationSaveChanges);
+            Messenger.Default.Send(this, MessengerToken.Configuration);
             // The flag is cleared after the reply is sent, so changes made while the save is
             // awaited are lost from the dirty state.
             m_isDirty = false;
@@ -440,12 +440,12 @@ namespace CALBEREL.XPhone.ViewModels
          {
             // The server lost the connection
             XPConfigLog.Main.ERROR(ex);
-            Messenger.Default.Send(GetNoServerConnectionException(), MessengerToken.UIErrorMessage);
+            Messenger.Default.Send(GetNoServerConnectionException(), MessengerToken.ErrorMessage);
          }
          catch (Exception ex)
          {
             XPConfigLog.Main.ERROR(ex);
-            Messenger.Default.Send(GetDetailedMessageException(ex, XPConfigLog.Main), MessengerToken.UIErrorMessage);
+            Messenger.Default.Send(GetDetailedMessageException(ex, XPConfigLog.Main), MessengerToken.ErrorMessage);
          }
       }
 
@@ -456,7 +456,7 @@ namespace CALBEREL.XPhone.ViewModels
       {
          // Connecting is accepted as well as Online. Any other state throws ATConnectionException,
          // which the caller turns into the no-server-connection message.
-         if (XPConfigModel.Instance.State != XPClientState.Online && XPConfigModel.Instance.State != XPClientState.Connecting)
+         if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
          {
             XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", XPConfigModel.Instance.State);
             throw ATConnectionException.ServerNotAvailable();
@@ -778,17 +778,17 @@ namespace CALBEREL.XPhone.ViewModels
          if (BusylightRingtonePlayActive == true)
          {
             this.BusylightRingtonePlayActive = false;
-            Messenger.Default.Send(argsStop, MessengerToken.AlertBusylight);
+            Messenger.Default.Send(argsStop, MessengerToken.BusylightTestPlay);
          }
          else
          {
-            Messenger.Default.Send(args, MessengerToken.AlertBusylight);
+            Messenger.Default.Send(args, MessengerToken.BusylightTestPlay);
             this.BusylightRingtonePlayActive = true;
 
             // Play busylight signal tune 10s
             await Task.Delay(TimeSpan.FromSeconds(10));
 
-            Messenger.Default.Send(argsStop, MessengerToken.AlertBusylight);
+            Messenger.Default.Send(argsStop, MessengerToken.BusylightTestPlay);
             this.BusylightRingtonePlayActive = false;
          }
       }
@@ -817,7 +817,7 @@ namespace CALBEREL.XPhone.ViewModels
          m_playRingtone.SafeDispose();
 
          m_observer.SafeDispose();
-         Messenger.Default.Unregister<bool>(this, MessengerToken.ConfigurationSaveChanges);
+         Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
          base.Cleanup();
 
          XPConfigLog.Main.TRACE("CtrlNotificationsViewModel cleaned up");

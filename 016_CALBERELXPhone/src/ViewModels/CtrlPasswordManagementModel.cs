@@ -39,18 +39,18 @@ namespace CALBEREL.XPhone.ViewModels
         {
             // Any bool sent on the ViewModel token causes this instance to send itself back on the
             // same token, so the view can find it. The bool's value is ignored.
-            Messenger.Default.Register<bool>(this, MessengerToken.ViewModel, o =>
+            Messenger.Default.Register<bool>(this, MessengerToken.Configuration, o =>
             {
                 try
                 {
-                    Messenger.Default.Send<CtrlPasswordManagementModel>(this, MessengerToken.ViewModel);
+                    Messenger.Default.Send<CtrlPasswordManagementModel>(this, MessengerToken.Configuration);
                 }
                 catch (Exception e)
                 {
                     XPConfigLog.Main.ERROR(e);
                     // The inner exception is forwarded when there is one, so the receiver sees the
                     // root cause rather than the wrapper.
-                    Messenger.Default.Send<Exception>(e.InnerException ?? e, MessengerToken.ViewModel);
+                    Messenger.Default.Send<Exception>(e.InnerException ?? e, MessengerToken.Configuration);
                 }
             });
         }
@@ -89,7 +89,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                             // Only a login mode that includes the XPhone flag enables
                             // ChangePasswordCommand.
-                            AllowXPhoneLogin = configRef.MasterData.LoginMode.HasFlag(ATUserLoginMode.XPhone);
+                            AllowXPhoneLogin = configRef.MasterData.LoginMode.HasFlag(ATUserLoginMode.Atlas);
                         }
                     }
                 }
@@ -213,7 +213,7 @@ namespace CALBEREL.XPhone.ViewModels
                                 task.Wait();
                                 if (!task.Result)
                                 {
-                                    Messenger.Default.Send(P.Resource.ConfigurationGeneral_PasswortNotSaved, MessengerToken.LogError);
+                                    Messenger.Default.Send(P.Resource.ConfigurationGeneral_PasswortNotSaved, MessengerToken.ErrorMessage);
                                     window.Close();
                                 }
                             }
@@ -236,14 +236,14 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Atlas.Connection.ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(P.Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
                 // The configuration log gets the entry, while _logger only serves message
                 // formatting and may still be null if Tuple was never set.
-                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(_logger)) { Source = MessengerToken.ViewModel.ToString() }, MessengerToken.LogError);
+                Messenger.Default.Send<Exception>(new(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -255,7 +255,7 @@ namespace CALBEREL.XPhone.ViewModels
         #region Cleanup
         public override void Cleanup()
         {
-            Messenger.Default.Unregister<bool>(this, MessengerToken.ViewModel);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
 
             base.Cleanup();
             _logger?.TRACE("CtrlPasswordManagementModel cleaned up");

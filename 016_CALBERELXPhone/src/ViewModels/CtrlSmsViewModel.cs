@@ -1,4 +1,7 @@
+using CALBEREL.XPhone.Model.Extensions;
+using CALBEREL.Atlas.TPL;
 using System;
+using CALBEREL.Atlas;
 using Atlas = CALBEREL.Atlas;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
@@ -37,7 +40,7 @@ namespace CALBEREL.XPhone.ViewModels
             // Register for save trigger
             Messenger.Default.Register<bool>(
                 this,
-                MessengerToken.ToolsConfig,
+                MessengerToken.Configuration,
                 SaveConfiguration);
         }
         #endregion
@@ -163,14 +166,14 @@ namespace CALBEREL.XPhone.ViewModels
                 
                 // This assignment can itself overwrite the number (from configuration or to
                 // empty); the sync below then runs and sets it again from the chosen source.
-                IsSmsSenderCallingNumberEnabled = (value != Atlas.User.ATUserUmsCallingNumberSource.UseSenderGroupPhoneNumber);
+                IsSmsSenderCallingNumberEnabled = (value != Atlas.User.ATUserUmsCallingNumberSource.UserMasterData);
                 if (XPConfigModel.Instance != null)
                 {
                     var cfg = XPConfigModel.Instance.GetComponent<Model.XPComponentConfiguration>();
                     var sec = cfg?.Sms;
                     if (sec is not null)
                     {
-                        if (value == Atlas.User.ATUserUmsCallingNumberSource.ConfigValue)
+                        if (value == Atlas.User.ATUserUmsCallingNumberSource.Other)
                         {
                             // Sync from configuration
                             SmsSenderCallingNumber = sec.SmsSenderCallingNumber;
@@ -213,14 +216,14 @@ namespace CALBEREL.XPhone.ViewModels
                 
                 // Same order as the sender source: enabled state first, then the number synced
                 // from configuration or master data.
-                IsSmsNotificationCallingNumberEnabled = (value != Atlas.User.ATUserUmsCallingNumberSource.UseSenderGroupPhoneNumber);
+                IsSmsNotificationCallingNumberEnabled = (value != Atlas.User.ATUserUmsCallingNumberSource.UserMasterData);
                 if (XPConfigModel.Instance != null)
                 {
                     var cfg = XPConfigModel.Instance.GetComponent<Model.XPComponentConfiguration>();
                     var sec = cfg?.Sms;
                     if (sec is not null)
                     {
-                        if (value == Atlas.User.ATUserUmsCallingNumberSource.ConfigValue)
+                        if (value == Atlas.User.ATUserUmsCallingNumberSource.Other)
                         {
                             // Sync from configuration
                             SmsNotificationCallingNumber = sec.SmsNotificationCallingNumber;
@@ -325,7 +328,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // in turn disables the sender number field and clears its value.
                 if (!value)
                 {
-                    SelectedSmsSenderCallingNumber = Atlas.User.ATUserUmsCallingNumberSource.UseSenderGroupPhoneNumber;
+                    SelectedSmsSenderCallingNumber = Atlas.User.ATUserUmsCallingNumberSource.UserMasterData;
                 }
             }
         }
@@ -366,7 +369,7 @@ namespace CALBEREL.XPhone.ViewModels
                         // Assigned after both sources, so a false value overrides the loaded
                         // sender source.
                         AllowEditSenderNumber = cfg.Sms.AllowEditSenderNumber;
-                        if (SelectedSmsSenderCallingNumber == Atlas.User.ATUserUmsCallingNumberSource.ConfigValue)
+                        if (SelectedSmsSenderCallingNumber == Atlas.User.ATUserUmsCallingNumberSource.Other)
                         {
                             SmsSenderCallingNumber = sec.SmsSenderCallingNumber;
                         }
@@ -378,7 +381,7 @@ namespace CALBEREL.XPhone.ViewModels
                                 SmsSenderCallingNumber = md.MobileTelephoneNumber;
                             }
                         }
-                        if (SelectedSmsNotificationCallingNumber == Atlas.User.ATUserUmsCallingNumberSource.ConfigValue)
+                        if (SelectedSmsNotificationCallingNumber == Atlas.User.ATUserUmsCallingNumberSource.Other)
                         {
                             SmsNotificationCallingNumber = sec.SmsNotificationCallingNumber;
                         }
@@ -393,7 +396,7 @@ namespace CALBEREL.XPhone.ViewModels
                         // Enforce sender selection when editing is not allowed
                         if (!AllowEditSenderNumber)
                         {
-                            SelectedSmsSenderCallingNumber = Atlas.User.ATUserUmsCallingNumberSource.UseSenderGroupPhoneNumber;
+                            SelectedSmsSenderCallingNumber = Atlas.User.ATUserUmsCallingNumberSource.UserMasterData;
                         }
                     }
                 }
@@ -407,16 +410,16 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(eConnEx);
                 Messenger.Default.Send<Exception>(
                         new Exception(Resource.Configuration_NoServerConnection)
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                        MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                        MessengerToken.ErrorMessage);
             }
             catch (Exception eEx)
             {
                 XPConfigLog.Main.ERROR(eEx);
                 Messenger.Default.Send<Exception>(
                         new Exception(eEx.GetDetailedMessage(XPConfigLog.Main))
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                        MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                        MessengerToken.ErrorMessage);
             }
         }
 
@@ -432,8 +435,8 @@ namespace CALBEREL.XPhone.ViewModels
                 if (a_o && m_isDirty)
                 {
                     // Check connection status first
-                    if (XPConfigModel.Instance.State != Model.XPClientState.Connected
-                        && XPConfigModel.Instance.State != Model.XPClientState.Reconnected)
+                    if (XPConfigModel.Instance.State != Model.XPClientState.OnlineAndRunning
+                        && XPConfigModel.Instance.State != Model.XPClientState.OnlineWithErrors)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
                         // Thrown so that the connection handler below reports it, leaving the
@@ -466,7 +469,7 @@ namespace CALBEREL.XPhone.ViewModels
                 }
 
                 // Sent on every path that does not throw, after the awaited commit when one ran.
-                Messenger.Default.Send(this, MessengerToken.ToolsConfig);
+                Messenger.Default.Send(this, MessengerToken.Configuration);
             }
             catch (Atlas.Connection.ATConnectionException eConnEx)
             {
@@ -475,23 +478,23 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(eConnEx);
                 Messenger.Default.Send<Exception>(
                     new Exception(Resource.Configuration_NoServerConnection)
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                    MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
             catch (Exception eEx)
             {
                 XPConfigLog.Main.ERROR(eEx);
                 Messenger.Default.Send<Exception>(
                     new Exception(eEx.GetDetailedMessage(XPConfigLog.Main))
-                        { Source = MessengerToken.ToolsConfig.ToString() },
-                    MessengerToken.Error);
+                        { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
         }
 
         public override void Cleanup()
         {
             // Drops the save registration so this instance no longer receives save requests.
-            Messenger.Default.Unregister<bool>(this, MessengerToken.ToolsConfig);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
             base.Cleanup();
             XPConfigLog.Main?.TRACE("CtrlSmsViewModel cleaned up");
         }

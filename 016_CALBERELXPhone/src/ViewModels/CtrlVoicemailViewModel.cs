@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModels
 
 			// The bool decides whether to commit. SaveConfiguration answers on the same token with
 			// this instance in every case, even when nothing is written.
-			Messenger.Default.Register<bool>(this, (MessengerToken.XPhoneConfiguration), SaveConfiguration);
+			Messenger.Default.Register<bool>(this, (MessengerToken.Configuration), SaveConfiguration);
 		}
 		#endregion
 
@@ -244,7 +244,7 @@ namespace CALBEREL.XPhone.ViewModels
 				// stored in the server section, and any other source takes the mobile number from
 				// master data. This relies on m_voicemail already being loaded, so it must not be
 				// set before Initialize has assigned it.
-				if (m_remoteAccessCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.DefinedNumber)
+				if (m_remoteAccessCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.Other)
 				{
 					RemoteAccessCallingNumber = m_voicemail.RemoteAccessCallingNumber;
 				}
@@ -596,8 +596,8 @@ namespace CALBEREL.XPhone.ViewModels
 					Atlas.ClientConfig.CCServerSectionWorkplace workplace = component.Workplace;
 					if (workplace != null)
 					{
-						IsFeatureEnabled = workplace.HasFeature(Atlas.License.ATFeature.Voicemail);
-						IsSmsFeatureAvailable = workplace.HasFeature(Atlas.License.ATFeature.SmsForwarding);
+						IsFeatureEnabled = workplace.HasFeature(Atlas.License.ATFeature.VoiceMail);
+						IsSmsFeatureAvailable = workplace.HasFeature(Atlas.License.ATFeature.Sms);
 					}
 
 					Atlas.ClientConfig.CCServerSectionMasterData masterData = component.MasterData;
@@ -693,7 +693,7 @@ namespace CALBEREL.XPhone.ViewModels
 						AllowUserToActivateRouting = m_voicemail.AllowUserToActivateRouting;
 						IsRoutingActive = m_voicemail.RoutingActive;
 
-						if (m_voicemail.VoiceMailCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.DefinedNumber)
+						if (m_voicemail.VoiceMailCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.Other)
 						{
 							VoiceMailCallingNumber = m_voicemail.VoiceMailCallingNumber;
 						}
@@ -707,7 +707,7 @@ namespace CALBEREL.XPhone.ViewModels
 						// source equals the field's initial value and the setter returns early.
 						RemoteAccessCallingNumberSource = m_voicemail.RemoteAccessCallingNumberSource;
 
-						if (m_voicemail.RemoteAccessCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.DefinedNumber)
+						if (m_voicemail.RemoteAccessCallingNumberSource == Atlas.User.ATUserUmsCallingNumberSource.Other)
 						{
 							RemoteAccessCallingNumber = m_voicemail.RemoteAccessCallingNumber;
 						}
@@ -733,7 +733,7 @@ namespace CALBEREL.XPhone.ViewModels
 							IsPinDefined = userSettings.IsPinDefinded;
 							PinMinLength = userSettings.PinMinLength;
 							IsPasswordDefined = userSettings.IsPasswordDefinded;
-							IsImapAccessible = userSettings.MailboxAccessType == Atlas.UMS.UMSMailAccessTypeEnum.Imap;
+							IsImapAccessible = userSettings.MailboxAccessType == Atlas.UMS.UMSMailAccessTypeEnum.IMAP;
 							PostOffice = userSettings.MailboxAccessDisplayName;
 							IsNameRecorded = userSettings.IsNameRecorded;
 						}
@@ -780,12 +780,12 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (ATConnectionException exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -801,7 +801,7 @@ namespace CALBEREL.XPhone.ViewModels
 				{
 					// Saving is refused unless the client is registered or dialing. The exception
 					// is reported as a missing server connection.
-					if (XPConfigModel.Instance.State != XPClientState.Registered && XPConfigModel.Instance.State != XPClientState.Dialing)
+					if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
 					{
 						XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
 						throw ATConnectionException.ServerNotAvailable();
@@ -836,8 +836,8 @@ namespace CALBEREL.XPhone.ViewModels
 									.Replace(")", "")
 									.Replace("-", "")
 									.Replace("+", ""))
-									? Atlas.User.ATUserUmsCallingNumberSource.MasterData
-									: Atlas.User.ATUserUmsCallingNumberSource.DefinedNumber;
+									? Atlas.User.ATUserUmsCallingNumberSource.UserMasterData
+									: Atlas.User.ATUserUmsCallingNumberSource.Other;
 						}
 						voicemail.RemoteAccessCallingNumber = RemoteAccessCallingNumber;
 
@@ -850,11 +850,11 @@ namespace CALBEREL.XPhone.ViewModels
 						voicemail.MailForwardingAdress = MailForwardingAddress;
 
 						// A forwarding source is recorded only when e-mail notification is on and
-						// an address is present. Otherwise forwarding is set to Off.
+						// an address is present. Otherwise forwarding is set to None.
 						voicemail.MailForwardingSource = voicemail.MailNotification && 
 							! string.IsNullOrEmpty(voicemail.MailForwardingAdress)? 
-							Atlas.User.ATUserUmsMailForwardingSource.OnDifferentAddress :
-							Atlas.User.ATUserUmsMailForwardingSource.Off;
+							Atlas.User.ATUserUmsMailForwardingSource.Other :
+							Atlas.User.ATUserUmsMailForwardingSource.None;
 
 						voicemail.RoutingActive = IsRoutingActive;
 
@@ -867,17 +867,17 @@ namespace CALBEREL.XPhone.ViewModels
 					// dropped in that case as well.
 					m_isDirty = false;
 				}
-				Messenger.Default.Send(this, MessengerToken.XPhoneConfiguration);
+				Messenger.Default.Send(this, MessengerToken.Configuration);
 			}
 			catch (ATConnectionException exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -896,7 +896,7 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -914,7 +914,7 @@ namespace CALBEREL.XPhone.ViewModels
 			}
 			catch (Exception exc)
 			{
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -937,7 +937,7 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -992,7 +992,7 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -1014,7 +1014,7 @@ namespace CALBEREL.XPhone.ViewModels
 			}
 			catch (Exception exc)
 			{
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -1033,7 +1033,7 @@ namespace CALBEREL.XPhone.ViewModels
 						await m_voicemailConfig.SetPinAsync(a_window.Pin.Password);
 						a_window.Close();
 						// An empty string on the error token is sent after success.
-						Messenger.Default.Send(string.Empty, MessengerToken.XPhoneError);
+						Messenger.Default.Send(string.Empty, MessengerToken.ErrorMessage);
 						IsPinDefined = true;
 					}
 					else 
@@ -1045,12 +1045,12 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (ATConnectionException exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -1078,12 +1078,12 @@ namespace CALBEREL.XPhone.ViewModels
 			catch (ATConnectionException exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 			catch (Exception exc)
 			{
 				XPConfigLog.Main.ERROR(exc);
-				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneConfiguration.ToString() }, MessengerToken.XPhoneError);
+				Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 			}
 		}
 
@@ -1091,7 +1091,7 @@ namespace CALBEREL.XPhone.ViewModels
 		public override void Cleanup()
 		{
 			// Stops save requests from reaching this view model after the page has been torn down.
-			Messenger.Default.Unregister<bool>(this, MessengerToken.XPhoneConfiguration);
+			Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
 			base.Cleanup();
 			XPConfigLog.Main?.TRACE($"{GetType().Name} cleaned up");
 		}

@@ -20,7 +20,6 @@ using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Modeling;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.Views;
 using CALBEREL.XPhone.ViewControllerMessages;
@@ -253,7 +252,7 @@ namespace CALBEREL.XPhone.ViewModels
             // view model is sent back on the same token. MVVM Light delivers by message type, so
             // this reply and the exception reach other recipients and never re-enter this bool
             // handler.
-            Messenger.Default.Register<bool>(this, MessengerToken.WndVoicemailGreetingEditorCloseProcess, o =>
+            Messenger.Default.Register<bool>(this, MessengerToken.Configuration, o =>
             {
                 try
                 {
@@ -261,13 +260,13 @@ namespace CALBEREL.XPhone.ViewModels
                     {
                         _isDirty = false;
                     }
-                    Messenger.Default.Send(this, MessengerToken.WndVoicemailGreetingEditorCloseProcess);
+                    Messenger.Default.Send(this, MessengerToken.Configuration);
                 }
                 catch (Exception x)
                 {
                     XPConfigLog.Main.ERROR(x);
 
-                    Messenger.Default.Send((x.InnerException) ?? x, MessengerToken.WndVoicemailGreetingEditorCloseProcess);
+                    Messenger.Default.Send((x.InnerException) ?? x, MessengerToken.Configuration);
                 }
             });
         }
@@ -1158,7 +1157,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                     if (commandsMenu != null)
                     {
-                        var cmdBar = XPhoneCommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.VoicemailGreetingEditorContextMenu, OnNewContext, null, null, null, SynchronizationContext.Current);
+                        var cmdBar = XPhoneCommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.VoicemailFileDropDown, OnNewContext, null, null, null, SynchronizationContext.Current);
                         cmdBar.GetCommands(XPEmptyContext.Instance);
 
                         if (cmdBar.Collection != null && cmdBar.Collection.Count > 0)
@@ -1184,7 +1183,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send((ex), MessengerToken.Error);
+                Messenger.Default.Send((ex), MessengerToken.ErrorMessage);
             }
         }
 
@@ -1219,11 +1218,11 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 switch (command.CommandId)
                 {
-                    case ATCommandId.UploadAnnouncement:
+                    case ATCommandId.UploadVoicemailFileCommand:
                         Upload();
                         return System.Threading.Tasks.Task.FromResult(true);
 
-                    case ATCommandId.DownloadAnnouncement:
+                    case ATCommandId.DownloadVoicemailFileCommand:
                         Download();
                         return System.Threading.Tasks.Task.FromResult(true);
                 }
@@ -1231,7 +1230,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send((ex), MessengerToken.Error);
+                Messenger.Default.Send((ex), MessengerToken.ErrorMessage);
             }
             return System.Threading.Tasks.Task.FromResult(true);
         }
@@ -1242,10 +1241,10 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 switch (command.CommandId)
                 {
-                    case ATCommandId.UploadAnnouncement:
+                    case ATCommandId.UploadVoicemailFileCommand:
                         command.CanExecute(_canExecuteUpload);
                         break;
-                    case ATCommandId.DownloadAnnouncement:
+                    case ATCommandId.DownloadVoicemailFileCommand:
                         command.CanExecute(_canExecuteDownload);
                         break;
                 }
@@ -1253,7 +1252,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send((ex), MessengerToken.Error);
+                Messenger.Default.Send((ex), MessengerToken.ErrorMessage);
             }
         }
 
@@ -1495,7 +1494,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "CheckDtmfKeyLists")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "CheckDtmfKeyLists")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -1587,13 +1586,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SetExtendedDtmfKey")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SetExtendedDtmfKey")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             return null;
         }
@@ -1617,12 +1616,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenPlaybackGreeting")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenPlaybackGreeting")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -1644,7 +1643,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenOwnNameRecorder")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenOwnNameRecorder")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -1667,13 +1666,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenPrivateAnnouncmentRecorder")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "OpenPrivateAnnouncmentRecorder")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -1926,7 +1925,7 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(x);
                 StatusMessage = "";
                 ErrorMessage = Resource.ConfigurationVoicemail_GreetingEditorSettingsNotSaved;
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Save")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Save")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             finally
             {
@@ -2021,12 +2020,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SaveChangesPrompt")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SaveChangesPrompt")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
 
             return false;
@@ -2058,13 +2057,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Upload")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Upload")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
 
         }
@@ -2109,13 +2108,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Download")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Download")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
 
         }
@@ -2164,7 +2163,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Playback")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Playback")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2203,7 +2202,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlayAnnouncementAgain")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlayAnnouncementAgain")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2250,7 +2249,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlaybackCentralAnnouncement")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlaybackCentralAnnouncement")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2301,7 +2300,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlaybackCancel")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "PlaybackCancel")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2355,7 +2354,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Record")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "Record")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2380,7 +2379,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "ListenToNameOrAnnouncement")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "ListenToNameOrAnnouncement")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2417,7 +2416,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "RecordAgain")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "RecordAgain")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2452,13 +2451,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "StopRecording")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "StopRecording")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2516,7 +2515,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(x);
 
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "HangUp")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "HangUp")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2564,12 +2563,12 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SaveRecord")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SaveRecord")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2625,7 +2624,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception x)
             {
                 XPConfigLog.Main.ERROR(x);
-                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "UpdateLruList")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "UpdateLruList")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2640,56 +2639,56 @@ namespace CALBEREL.XPhone.ViewModels
         {
             try
             {
-                if ((args.Play.State & XPVoicemailDlgState.Enabled) == XPVoicemailDlgState.Enabled)
+                if ((args.Play.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecutePlayback = true);
                 }
-                else if ((args.Play.State & XPVoicemailDlgState.Disabled) == XPVoicemailDlgState.Disabled)
+                else if ((args.Play.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecutePlayback = false);
                     CommandManager.InvalidateRequerySuggested();
                 }
 
-                if ((args.Cancel.State & XPVoicemailDlgState.Enabled) == XPVoicemailDlgState.Enabled)
+                if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteHangUp = true);
                     CommandManager.InvalidateRequerySuggested();
                 }
-                else if ((args.Cancel.State & XPVoicemailDlgState.Disabled) == XPVoicemailDlgState.Disabled)
+                else if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteHangUp = false);
                     CommandManager.InvalidateRequerySuggested();
                 }
 
-                if ((args.Record.State & XPVoicemailDlgState.Enabled) == XPVoicemailDlgState.Enabled)
+                if ((args.Record.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteRecord = true);
                     CommandManager.InvalidateRequerySuggested();
                 }
-                else if ((args.Record.State & XPVoicemailDlgState.Disabled) == XPVoicemailDlgState.Disabled)
+                else if ((args.Record.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteRecord = false);
                     CommandManager.InvalidateRequerySuggested();
                 }
 
-                if ((args.Stop.State & XPVoicemailDlgState.Enabled) == XPVoicemailDlgState.Enabled)
+                if ((args.Stop.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteStopRecording = true);
                     CommandManager.InvalidateRequerySuggested();
                     RecordPhase = 2;
                 }
-                else if ((args.Stop.State & XPVoicemailDlgState.Disabled) == XPVoicemailDlgState.Disabled)
+                else if ((args.Stop.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteStopRecording = false);
                     CommandManager.InvalidateRequerySuggested();
                 }
 
-                if ((args.Save.State & XPVoicemailDlgState.Enabled) == XPVoicemailDlgState.Enabled)
+                if ((args.Save.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteSave = true);
                     CommandManager.InvalidateRequerySuggested();
                 }
-                else if ((args.Save.State & XPVoicemailDlgState.Disabled) == XPVoicemailDlgState.Disabled)
+                else if ((args.Save.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => _canExecuteSave = false);
                     CommandManager.InvalidateRequerySuggested();
@@ -2825,7 +2824,7 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Exception exception)
             {
                 XPConfigLog.Main.ERROR(exception);
-                Messenger.Default.Send(new Exception(exception.GetDetailedMessage(_logger, "OnChanged")) { Source = MessengerToken.WndVoicemailGreetingEditorCloseProcess.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(exception.GetDetailedMessage(_logger, "OnChanged")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2839,7 +2838,7 @@ namespace CALBEREL.XPhone.ViewModels
         /// </summary>
         public override void Cleanup()
         {
-            Messenger.Default.Unregister<bool>(this, MessengerToken.WndVoicemailGreetingEditorCloseProcess);
+            Messenger.Default.Unregister<bool>(this, MessengerToken.Configuration);
 
             base.Cleanup();
             _logger?.TRACE("VoicemailGreetingEditorViewModel cleaned up");

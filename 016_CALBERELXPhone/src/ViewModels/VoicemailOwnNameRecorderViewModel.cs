@@ -344,7 +344,7 @@ namespace CALBEREL.XPhone.ViewModels
                 lruList.Add(a_number);
                 cCServerSectionClientData.VmcalledLru = lruList;
 
-                _ = await cCServerSectionClientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                await cCServerSectionClientData.CommitChangesAsync(true).ContinueWithThreadPool();
 
                 // The view list is rebuilt only after the commit, so PhoneNumber and the
                 // selectable numbers show the saved order.
@@ -482,13 +482,13 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(ex);
                 Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection)
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -532,13 +532,13 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(ex);
                 Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection)
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -564,7 +564,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -593,7 +593,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -615,13 +615,13 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(ex);
                 Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection)
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -638,7 +638,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -664,13 +664,13 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(ex);
                 Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection)
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -685,49 +685,49 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 // Each element is checked for Enabled first, so a state carrying both flags counts
                 // as enabled; a state carrying neither leaves the current value unchanged.
-                if ((args.Play.State & XPDlgState.Enabled) == XPDlgState.Enabled)
+                if ((args.Play.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     // The flags are read by the commands' CanExecute predicates, so they are
                     // written on the UI thread through the dispatcher.
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecutePlayback = true; });
                 }
-                else if ((args.Play.State & XPDlgState.Disabled) == XPDlgState.Disabled)
+                else if ((args.Play.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecutePlayback = false; });
                 }
 
-                if ((args.Cancel.State & XPDlgState.Enabled) == XPDlgState.Enabled)
+                if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteHangUp = true; });
                 }
-                else if ((args.Cancel.State & XPDlgState.Disabled) == XPDlgState.Disabled)
+                else if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteHangUp = false; });
                 }
 
-                if ((args.Record.State & XPDlgState.Enabled) == XPDlgState.Enabled)
+                if ((args.Record.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => IsRecordVisible = true);
                 }
-                else if ((args.Record.State & XPDlgState.Disabled) == XPDlgState.Disabled)
+                else if ((args.Record.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => IsRecordVisible = false);
                 }
 
-                if ((args.Stop.State & XPDlgState.Enabled) == XPDlgState.Enabled)
+                if ((args.Stop.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => IsStopRecordingVisible = true);
                 }
-                else if ((args.Stop.State & XPDlgState.Disabled) == XPDlgState.Disabled)
+                else if ((args.Stop.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => IsStopRecordingVisible = false);
                 }
 
-                if ((args.Save.State & XPDlgState.Enabled) == XPDlgState.Enabled)
+                if ((args.Save.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteSave = true; });
                 }
-                else if ((args.Save.State & XPDlgState.Disabled) == XPDlgState.Disabled)
+                else if ((args.Save.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteSave = false; });
                 }
@@ -757,7 +757,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -780,7 +780,7 @@ namespace CALBEREL.XPhone.ViewModels
                 if (clientData != null && this.PhoneNumber != clientData.VoicemailConfigurationNumber)
                 {
                     clientData.VoicemailConfigurationNumber = this.PhoneNumber;
-                    _ = await clientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                    await clientData.CommitChangesAsync(true).ContinueWithThreadPool();
                 }
             }
         }
@@ -830,7 +830,7 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(e);
                 Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
-                { Source = MessengerToken.StartupViewShutdown.ToString() }, MessengerToken.AlertMessage);
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

@@ -7,7 +7,6 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Model.Interface;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -356,15 +355,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "Upload");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -396,15 +395,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "Download");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -427,15 +426,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "Playback");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -461,15 +460,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "Record");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -489,8 +488,8 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "StopRecording");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -503,15 +502,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "HangUp");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -531,15 +530,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "Save");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -549,45 +548,45 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 // Each item is checked for Enabled first and Disabled second; when neither flag is
                 // set the current value is kept.
-                if ((args.Play.State & XPVoicemailDlgItemState.Enabled) == XPVoicemailDlgItemState.Enabled)
+                if ((args.Play.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     // The event can arrive off the UI thread, so flags and bound properties are
                     // changed through the dispatcher.
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecutePlayback = true; });
                 }
-                else if ((args.Play.State & XPVoicemailDlgItemState.Disabled) == XPVoicemailDlgItemState.Disabled)
+                else if ((args.Play.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecutePlayback = false; });
                 }
-                if ((args.Cancel.State & XPVoicemailDlgItemState.Enabled) == XPVoicemailDlgItemState.Enabled)
+                if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteHangUp = true; });
                 }
-                else if ((args.Cancel.State & XPVoicemailDlgItemState.Disabled) == XPVoicemailDlgItemState.Disabled)
+                else if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteHangUp = false; });
                 }
-                if ((args.Record.State & XPVoicemailDlgItemState.Enabled) == XPVoicemailDlgItemState.Enabled)
+                if ((args.Record.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { IsRecordVisible = true; });
                 }
-                else if ((args.Record.State & XPVoicemailDlgItemState.Disabled) == XPVoicemailDlgItemState.Disabled)
+                else if ((args.Record.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { IsRecordVisible = false; });
                 }
-                if ((args.Stop.State & XPVoicemailDlgItemState.Enabled) == XPVoicemailDlgItemState.Enabled)
+                if ((args.Stop.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { IsStopRecordingVisible = true; });
                 }
-                else if ((args.Stop.State & XPVoicemailDlgItemState.Disabled) == XPVoicemailDlgItemState.Disabled)
+                else if ((args.Stop.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { IsStopRecordingVisible = false; });
                 }
-                if ((args.Save.State & XPVoicemailDlgItemState.Enabled) == XPVoicemailDlgItemState.Enabled)
+                if ((args.Save.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteSave = true; });
                 }
-                else if ((args.Save.State & XPVoicemailDlgItemState.Disabled) == XPVoicemailDlgItemState.Disabled)
+                else if ((args.Save.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
                 {
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { _canExecuteSave = false; });
                 }
@@ -612,15 +611,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "OnChanged");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 
@@ -686,15 +685,15 @@ namespace CALBEREL.XPhone.ViewModels
             catch (ATConnectionException e)
             {
                 XPConfigLog.Main.ERROR(e);
-                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(ex, MessengerToken.ShowErrorDialog);
+                var ex = new Exception(Properties.Resource.Configuration_NoServerConnection) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(ex, MessengerToken.ErrorMessage);
             }
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
                 var exception = ex.GetDetailedMessage(_logger, memberName: "UpdateLruList");
-                var e = new Exception(exception) { Source = MessengerToken.ShowErrorDialog.ToString() };
-                Messenger.Default.Send(e, MessengerToken.ShowErrorDialog);
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
         #endregion

@@ -7,7 +7,6 @@ using CALBEREL.Atlas.Collection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
@@ -238,7 +237,7 @@ namespace CALBEREL.XPhone.ViewModels
                 XPConfigLog.Main.ERROR(e);
                 // Errors go to the UI as a message box request and are never rethrown, because an
                 // async void method has no caller to observe them.
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.ConfigurationVoicemailPlaybackGreetingPlayError.ToString() }, MessengerToken.WindowsMessageBox);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -250,15 +249,15 @@ namespace CALBEREL.XPhone.ViewModels
             }
             catch (Exception e)
             {
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.ConfigurationVoicemailPlaybackGreetingPlayError.ToString() }, MessengerToken.WindowsMessageBox);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
         private void OnChanged(object sender, XPVoicemailDlgEventArgs args)
         {
-            // Active is checked before Interrupted, so if both bits are set the Active branch
+            // Enable is checked before Disable, so if both bits are set the Enable branch
             // wins.
-            if ((args.Play.State & XPVoicemailDlgPlayState.Active) == XPVoicemailDlgPlayState.Active)
+            if ((args.Play.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
             {
                 // The event can arrive off the UI thread, so the command flags are changed through
                 // the dispatcher.
@@ -267,7 +266,7 @@ namespace CALBEREL.XPhone.ViewModels
                                                                      _canExecuteStartPlayback = true;
                                                                  }));
             }
-            else if ((args.Play.State & XPVoicemailDlgPlayState.Interrupted) == XPVoicemailDlgPlayState.Interrupted)
+            else if ((args.Play.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
                                                                  {
@@ -275,14 +274,14 @@ namespace CALBEREL.XPhone.ViewModels
                                                                  }));
             }
 
-            if ((args.Cancel.State & XPVoicemailDlgPlayState.Active) == XPVoicemailDlgPlayState.Active)
+            if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Enable) == XPVoicemailDlgButton.EnState.Enable)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
                                                                  {
                                                                      _canExecuteStopPlayback = true;
                                                                  }));
             }
-            else if ((args.Cancel.State & XPVoicemailDlgPlayState.Interrupted) == XPVoicemailDlgPlayState.Interrupted)
+            else if ((args.Cancel.State & XPVoicemailDlgButton.EnState.Disable) == XPVoicemailDlgButton.EnState.Disable)
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
                 {
@@ -359,13 +358,13 @@ namespace CALBEREL.XPhone.ViewModels
             catch (Atlas.Connection.ATConnectionException ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.ConfigurationVoicemailPlaybackGreetingPlayError.ToString() }, MessengerToken.WindowsMessageBox);
+                Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
 
             }
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.ConfigurationVoicemailPlaybackGreetingPlayError.ToString() }, MessengerToken.WindowsMessageBox);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

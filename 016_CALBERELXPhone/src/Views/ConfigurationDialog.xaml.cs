@@ -22,7 +22,7 @@ using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Model;
 using System.Runtime.CompilerServices;
 using System.Windows.Automation.Peers;
-using Microsoft.Practices.Unity;
+using Unity;
 using CALBEREL.XPGraphAPILibrary;
 using CALBEREL.XPhone.Commander.Api;
 using GalaSoft.MvvmLight.Threading;
@@ -85,7 +85,7 @@ namespace CALBEREL.XPhone.Views
                     a_option = a_option & ~ConfigurationOption.Audio;
                 }
 
-                if (!Model.HasComponent(XPComponentType.Hotkey))
+                if (!Model.HasComponent(XPComponentType.Telephony))
                 {
                     a_option = a_option & ~ConfigurationOption.Hotkey;
                 }
@@ -98,26 +98,26 @@ namespace CALBEREL.XPhone.Views
                     if (clientWorkplaceConfiguration != null)
                     {
                         // if user does not have the license feature of configuring hot keys, do not show the hotkey tab page
-                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.HOTKEYS))
+                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.CtiAndTeamPanel))
                         {
                             a_option = a_option & ~ConfigurationOption.Hotkey;
                         }
-                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.XPCTI))
+                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.CtiAndTeamPanel))
                         {
                             a_option = a_option & ~ConfigurationOption.Fax;
                         }
 
-                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.SMS))
+                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.Sms))
                         {
                             a_option = a_option & ~ConfigurationOption.Sms;
                         }
 
-                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.VOICEMAIL))
+                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.VoiceMail))
                         {
                             a_option = a_option & ~ConfigurationOption.Voicemail;
                         }
 
-                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.ADREX))
+                        if (!clientWorkplaceConfiguration.HasFeature(ATFeature.AppLinkVDirClients))
                         {
                             a_option = a_option & ~ConfigurationOption.AdressBooks;
                         }
@@ -126,32 +126,32 @@ namespace CALBEREL.XPhone.Views
                     CCServerSectionLicense license = cfg.License;
                     if (license != null)
                     {
-                        if (!license.HasFeature(ATFeature.HOTKEYS))
+                        if (!license.HasFeature(ATFeature.CtiAndTeamPanel))
                         {
                             a_option = a_option & ~ConfigurationOption.Hotkey;
                         }
 
-                        if (!license.HasFeature(ATFeature.XPCTI))
+                        if (!license.HasFeature(ATFeature.CtiAndTeamPanel))
                         {
                             a_option = a_option & ~ConfigurationOption.Fax;
                         }
 
-                        if (!license.HasFeature(ATFeature.SMS))
+                        if (!license.HasFeature(ATFeature.Sms))
                         {
                             a_option = a_option & ~ConfigurationOption.Sms;
                         }
 
-                        if (!license.HasFeature(ATFeature.XPL_ME))
+                        if (!license.HasFeature(ATFeature.Chat))
                         {
                             a_option = a_option & ~ConfigurationOption.InstantMessaging;
                         }
 
-                        if (!license.HasFeature(ATFeature.VOICEMAIL))
+                        if (!license.HasFeature(ATFeature.VoiceMail))
                         {
                             a_option = a_option & ~ConfigurationOption.Voicemail;
                         }
 
-                        if (!license.HasFeature(ATFeature.ADREX))
+                        if (!license.HasFeature(ATFeature.AppLinkVDirClients))
                         {
                             a_option = a_option & ~ConfigurationOption.AdressBooks;
                         }

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Common.Logging;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.ViewModels;
 using GalaSoft.MvvmLight;
@@ -172,7 +171,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.ModalDialog) }, MessengerToken.ShowError);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ErrorMessage);
             }
         }
     }

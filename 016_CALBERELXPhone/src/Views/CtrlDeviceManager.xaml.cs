@@ -5,11 +5,9 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Resources;
 using CALBEREL.XPhone.ViewModels;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using XPhone3;
 using Resource = CALBEREL.XPhone.Properties.Resource;
 
 namespace CALBEREL.XPhone.Views
@@ -58,8 +56,8 @@ namespace CALBEREL.XPhone.Views
 				// Any failure while loading is sent as a fatal exception through the messenger,
 				// after it has been logged.
 				Messenger.Default.Send(
-					new Exception(exception.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Exception.ToString() },
-					MessengerToken.FatalException);
+					new Exception(exception.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() },
+					MessengerToken.ErrorMessage);
 			}
 		}
 

@@ -68,8 +68,8 @@ namespace CALBEREL.XPhone.Views
 			{
 				XPConfigLog.Main.ERROR(exception);
 				Messenger.Default.Send(
-					new Exception(exception.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Exception.ToString() },
-					MessengerToken.FatalException);
+					new Exception(exception.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() },
+					MessengerToken.ErrorMessage);
 			}
 		}
 

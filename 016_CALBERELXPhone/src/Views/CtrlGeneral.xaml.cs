@@ -62,7 +62,7 @@ namespace CALBEREL.XPhone.Views
                 XPConfigLog.Main.ERROR(ex);
                 // The exception is not rethrown, so the page still opens. It is logged and
                 // forwarded on the Main token, with Source set to the Configuration token name.
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main, "InitializeViewModel")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.Main);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main, "InitializeViewModel")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
         

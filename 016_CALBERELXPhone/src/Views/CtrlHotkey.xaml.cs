@@ -1,12 +1,9 @@
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.MsgLoc;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
-using CALBEREL.XPhone.Resources;
 using CALBEREL.XPhone.ViewModels;
 using GalaSoft.MvvmLight;
 using System;
@@ -78,9 +75,9 @@ namespace CALBEREL.XPhone.Views
         Messenger.Default.Send(
           new Exception(l_ex.GetDetailedMessage(XPConfigLog.Main))
           {
-            Source = MessengerToken.Logs.ToString()
+            Source = MessengerToken.Configuration.ToString()
           },
-          MessengerToken.ForwardedException);
+          MessengerToken.ErrorMessage);
       }
     }
 
@@ -344,16 +341,16 @@ namespace CALBEREL.XPhone.Views
       }
 
       // Zuerst Fehleranzeige zurücksetzen, dann ggf. neuen Fehler senden.
-      Messenger.Default.Send(string.Empty, MessengerToken.ForwardedException);
+      Messenger.Default.Send(string.Empty, MessengerToken.ErrorMessage);
 
       if (!string.IsNullOrEmpty(a_errorMessage))
       {
         Messenger.Default.Send(
           new Exception(a_errorMessage)
           {
-            Source = MessengerToken.Logs.ToString()
+            Source = MessengerToken.Configuration.ToString()
           },
-          MessengerToken.ForwardedException);
+          MessengerToken.ErrorMessage);
       }
     }
 

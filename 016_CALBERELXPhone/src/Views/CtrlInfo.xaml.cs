@@ -74,7 +74,7 @@ namespace CALBEREL.XPhone.Views
                 XPConfigLog.Main.ERROR(ex);
                 // Initialization errors are logged and then shown through the shared error dialog
                 // instead of reaching the caller, so construction of the view always completes.
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Error.ToString() }, MessengerToken.ShowExceptionDialog);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

@@ -38,7 +38,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.ExceptionMessage.ToString() }, MessengerToken.Error);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
     }

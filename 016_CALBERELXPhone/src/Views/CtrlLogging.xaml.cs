@@ -70,7 +70,7 @@ namespace CALBEREL.XPhone.Views
                 XPConfigLog.Main.ERROR(ex);
                 // Failures go to the log and to the shared error dialog, so the control still
                 // constructs.
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Error.ToString() }, MessengerToken.ShowExceptionDialog);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

@@ -65,7 +65,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception ex)
             {
                 XPConfigLog.Main.ERROR(ex);
-                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Error.ToString() }, MessengerToken.ShowExceptionDialog);
+                Messenger.Default.Send(new Exception(ex.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
         #endregion

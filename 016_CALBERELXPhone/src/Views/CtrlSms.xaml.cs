@@ -88,7 +88,7 @@ namespace CALBEREL.XPhone.Views
             {
                 XPConfigLog.Main.ERROR(exc);
                 // in case of exception forward it to the message tile where it will be displayed
-                Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.ErrorMessage.ToString() }, MessengerToken.ForwardException);
+                Messenger.Default.Send(new Exception(exc.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

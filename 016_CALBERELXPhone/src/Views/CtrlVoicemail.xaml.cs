@@ -82,7 +82,7 @@ namespace CALBEREL.XPhone.Views
                 // Initialization errors are not rethrown: they are logged and handed to the
                 // exception messenger, addressed to the main window, so a failing view model does
                 // not stop the panel from loading.
-                Messenger.Default.Send(new Exception(a_initEx.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.XPhoneWindow.ToString() }, MessengerToken.ExceptionMessenger);
+                Messenger.Default.Send(new Exception(a_initEx.GetDetailedMessage(XPConfigLog.Main)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

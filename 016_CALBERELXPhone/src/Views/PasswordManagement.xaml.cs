@@ -1,13 +1,11 @@
+using CALBEREL.Atlas;
 using System;
 using System.ComponentModel;
-using Atlas.Log;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.User;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
-using CALBEREL.XPhone.CtrlXConnectorService;
 using CALBEREL.XPhone.Enums;
-using CALBEREL.XPhone.Helpers;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
@@ -154,13 +152,13 @@ namespace CALBEREL.XPhone.Views
       }
       catch (Exception a_ex)
       {
-        XPConfigLog.Main.ERROR(ex: a_ex);
+        XPConfigLog.Main.ERROR(a_ex);
         Messenger.Default.Send<Exception>(
-          new(a_ex.GetDetailedMessage(a_logger: a_logger))
+          new(a_ex.GetDetailedMessage(logger: a_logger))
           {
-            Source = MessengerToken.Exceptions.ToString()
+            Source = MessengerToken.Configuration.ToString()
           },
-          token: MessengerToken.AnnounceMessageToTray);
+          token: MessengerToken.ErrorMessage);
       }
     }
 
@@ -173,7 +171,7 @@ namespace CALBEREL.XPhone.Views
       if (DataContext is CtrlPasswordManagementModel ctrlPasswordManagementModel)
       {
         ATUserExceptionPasswordComplexity atUserExceptionPasswordComplexity = new ATUserExceptionPasswordComplexity(ctrlPasswordManagementModel.PasswordComplexity);
-        ATUserPasswordComplexity passwordComplexity = Password.Password.GetPasswordComplexity();
+        ATUserPasswordComplexity passwordComplexity = ATUserPasswordComplexityHelper.GetPasswordComplexity(Password.Password);
 
         // Complexity is checked first; a too-weak password disables confirm and clears the match
         // status, whatever the confirmation box holds.

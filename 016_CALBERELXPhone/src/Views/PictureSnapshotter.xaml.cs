@@ -14,7 +14,6 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Controls.WebCam;
 using CALBEREL.XPhone.Enums;
-using CALBEREL.XPhone.Messages;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
@@ -162,7 +161,7 @@ namespace CALBEREL.XPhone.Views
       }
       catch (Exception exception)
       {
-        Messenger.Default.Send(new Exception(exception.GetDetailedMessage()) { Source = MessengerToken.TechMonitoring.ToString() }, MessengerToken.ShowException);
+        Messenger.Default.Send(new Exception(exception.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
     }
 
@@ -281,7 +280,7 @@ namespace CALBEREL.XPhone.Views
       }
       catch (Exception exception)
       {
-        Messenger.Default.Send(new Exception(exception.GetDetailedMessage()) { Source = MessengerToken.TechMonitoring.ToString() }, MessengerToken.ShowException);
+        Messenger.Default.Send(new Exception(exception.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
     }
 
@@ -512,7 +511,7 @@ namespace CALBEREL.XPhone.Views
       }
       catch (Exception e)
       {
-        Messenger.Default.Send(new Exception(e.GetDetailedMessage()) { Source = MessengerToken.TechMonitoring.ToString() }, MessengerToken.ShowException);
+        Messenger.Default.Send(new Exception(e.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
     }
 
@@ -682,11 +681,11 @@ namespace CALBEREL.XPhone.Views
       }
       catch (ATConnectionException)
       {
-        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.TechMonitoring.ToString() }, MessengerToken.ShowException);
+        Messenger.Default.Send(new Exception(Resource.Configuration_NoServerConnection) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
       catch (Exception e)
       {
-        Messenger.Default.Send(new Exception(e.GetDetailedMessage()) { Source = MessengerToken.TechMonitoring.ToString() }, MessengerToken.ShowException);
+        Messenger.Default.Send(new Exception(e.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
       }
     }
 

@@ -15,7 +15,6 @@ using GalaSoft.MvvmLight.Messaging;
 namespace CALBEREL.XPhone.Views
 {
     using Model;
-    using Common.Interfaces;
 
 
     /// <summary>
@@ -153,8 +152,8 @@ namespace CALBEREL.XPhone.Views
                 // A failure is reported on the messenger's error channel instead of escaping from
                 // the text or selection event.
                 Messenger.Default.Send(
-                    new Exception(ex.GetDetailedMessage()) { Source = MessengerToken.Error.ToString() },
-                    MessengerToken.ShowError);
+                    new Exception(ex.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() },
+                    MessengerToken.ErrorMessage);
             }
         }
 

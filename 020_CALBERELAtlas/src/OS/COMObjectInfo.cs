@@ -65,7 +65,7 @@ namespace CALBEREL.Atlas.OS
 				return null;
 			}
 
-			string regPath = @"\CLSID\" + classID + @"\LocalServer32\";
+			string regPath = @"CLSID\" + classID + @"\LocalServer32\";
 
 			return getDefaultRegistryValue(regPath, logger);
 		}

@@ -4,10 +4,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using AddinExpress.MSO;
 using AddinOutlookApp.CTI.Extensions;
-using AddinOutlookApp.Utils;
 using CALBEREL.AddIn.Common;
 using CALBEREL.Component.contracts.ControlCTI;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using Action = System.Action;
 using _MailItem = Microsoft.Office.Interop.Outlook._MailItem;
 using _MeetingItem = Microsoft.Office.Interop.Outlook._MeetingItem;
@@ -587,6 +587,6 @@ namespace AddinOutlookApp.CTI
         /// <summary>
         /// Opens the contact-search dialog for all search kinds, owned by the given window handle.
         /// </summary>
-        internal void ShowActionDlg(IntPtr a_wHnd) { Out_ShowActionDlg?.Invoke(ResX.ActionDlgTitleContactSearch, ToSearch4.All, a_wHnd); }
+        internal void ShowActionDlg(IntPtr a_wHnd) { Out_ShowActionDlg?.Invoke(ResX.ActionDlgTitleContactSearch, ToSearch4.Contact, a_wHnd); }
     }
 }

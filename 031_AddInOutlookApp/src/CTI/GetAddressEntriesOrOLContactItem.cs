@@ -4,6 +4,7 @@ namespace AddinOutlookApp.CTI
     using System.Collections.Generic;
     using System;
     using Microsoft.Office.Interop.Outlook;
+    using Exception = System.Exception;
 
     /// <summary>
     /// Reads the item selected for the request source and reports through one callback (entries,

@@ -4,19 +4,18 @@ using CALBEREL.AddIn.Common;
 using CALBEREL.AddIn.Outlook.Common;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.ClientSDK.MeetingService.PublicService;
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
-using CALBEREL.ClientSDK.Model.XPhone;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 using CALBEREL.XPhone.Commander.Api;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
-using AddinModule = AddInOutlookApp.AddinModule;
+using AddinModule = AddinOutlookApp.AddinModule;
 
 namespace AddinOutlookApp.Conference
 {

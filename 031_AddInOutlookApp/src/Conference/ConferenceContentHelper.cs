@@ -1,4 +1,4 @@
-using CALBEREL.ClientSDK.Model.MeetingServiceShared;
+using static CALBEREL.ClientSDK.Model.MeetingServiceShared;
 using System;
 using System.Collections.Generic;
 using System.IO;

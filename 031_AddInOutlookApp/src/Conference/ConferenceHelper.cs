@@ -1,7 +1,7 @@
 using AddinOutlookApp;
 using CALBEREL.Atlas;
-using CALBEREL.XPhone.Configuration;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

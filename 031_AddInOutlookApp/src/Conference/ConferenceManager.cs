@@ -4,15 +4,15 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.AddIn.Outlook.Common;
-using CALBEREL.AddIn.Outlook.Common.ExchangeWebApi;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using System.Threading.Tasks;
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 
 namespace AddinOutlookApp.Conference
 {

@@ -1,7 +1,5 @@
-using CALBEREL.ClientSDK.Facade;
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
-using CALBEREL.ClientSDK.Model.MeetingServiceShared;
-using CALBEREL.XPhone.Common.Outlook;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
+using static CALBEREL.ClientSDK.Model.MeetingServiceShared;
 using Microsoft.Office.Interop.Outlook;
 using System.Collections.Generic;
 

@@ -2,6 +2,7 @@ using AddinOutlookApp;
 using CALBEREL.Atlas;
 using CALBEREL.Component.contracts.Conference;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -1,7 +1,6 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Contract;
-using CALBEREL.XPhone.Configuration;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Linq;
 

@@ -5,7 +5,6 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.AddIn.Common;
 
-using GS = CALBEREL.AddIn.Outlook.Model.GlobalSettings;
 
 using Microsoft.Office.Interop.Outlook;
 

@@ -1,5 +1,4 @@
 using CALBEREL.AddIn.Common;
-using CALBEREL.Atlas.Log.Logger;
 using CALBEREL.GetClientSettings.Atlas;
 using CALBEREL.GetUMSettings.Atlas;
 using Microsoft.Win32;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATCSHelper;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Events;
 using CALBEREL.Atlas.Model;
@@ -13,7 +12,6 @@ using CALBEREL.XPhone.DesktopSharing;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Converter;
-using CALBEREL.XPhone.Userinterface.Windows;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel.CommandProviders;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
@@ -80,7 +78,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception ex)
 			{
-				MasterViewModel.Instance.Logger.LogError(ex);
+				MasterViewModel.Instance.Logger.ERROR(ex);
 				// If registration throws, the constructor returns before any messenger
 				// registrations, and the controller then receives no requests at all.
 				return;
@@ -151,7 +149,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception ex)
 			{
-				MasterViewModel.Instance.Logger.LogError(ex);
+				MasterViewModel.Instance.Logger.ERROR(ex);
 				Messenger.Default.Send<Exception>(ex, MessengerToken.ShowErrorDialog);
 			}
 		}
@@ -247,14 +245,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				// clears m_teamPanelMainWindow through the Closing handler.
 				if (m_teamPanelMainWindow != null && m_teamPanelMainWindow.TeamPanelIsStarted)
 				{
-					MasterViewModel.Instance.Logger.LogMessage("Shutting down Team Panel");
+					MasterViewModel.Instance.Logger.TRACE("Shutting down Team Panel");
 					SaveTeamPanelSettings();
 					Messenger.Default.Send(TeamPanelMessage.ExitTeamPanel(disableAppBarMode));
 				}
 			}
 			catch (Exception ex)
 			{
-				MasterViewModel.Instance.Logger.LogError(ex);
+				MasterViewModel.Instance.Logger.ERROR(ex);
 			}
 		}
 
@@ -288,7 +286,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 		private void ProcessStartTeamPanel(Boolean a_showAsActivated)
 		{
-			MasterViewModel.Instance.Logger.LogMessage("Start Team Panel");
+			MasterViewModel.Instance.Logger.TRACE("Start Team Panel");
 
 			// Only one panel instance exists; a repeat start just extends the panel if it is
 			// collapsed.
@@ -325,7 +323,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception ex)
 			{
-				MasterViewModel.Instance.Logger.LogError(ex);
+				MasterViewModel.Instance.Logger.ERROR(ex);
 
 				// If Show fails, the handler is detached and the view model disposed, so the next
 				// start creates a new panel.
@@ -408,7 +406,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog);
 			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage);
 
-			MasterViewModel.Instance.Logger.LogMessage("ApplicationController disposed");
+			MasterViewModel.Instance.Logger.TRACE("ApplicationController disposed");
 		}
 	}
 }

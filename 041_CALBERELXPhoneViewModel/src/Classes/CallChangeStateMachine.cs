@@ -176,11 +176,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					}
 				}
 
-				MasterViewModel.Instance.Logger.LogMessage("Settings: StartCall='{0}', EndCall='{1}' Timeout.PartnerNumber={2}, Timeout.ContactSearch={3}, StartEndCall.MainLine={4}", new String[5] { this.m_startCall.ToString(), this.m_endCall.ToString(), this.TimeoutPartnerNumber.ToString(), this.TimeoutContactSearch.ToString(), this.StartEndCallMainLine.ToString() } );
+				MasterViewModel.Instance.Logger.TRACE("Settings: StartCall='{0}', EndCall='{1}' Timeout.PartnerNumber={2}, Timeout.ContactSearch={3}, StartEndCall.MainLine={4}", new String[5] { this.m_startCall.ToString(), this.m_endCall.ToString(), this.TimeoutPartnerNumber.ToString(), this.TimeoutContactSearch.ToString(), this.StartEndCallMainLine.ToString() } );
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("Clear");
+				MasterViewModel.Instance.Logger.TRACE("Clear");
 				lock (m_cache)
 				{
 					m_cache.Clear();
@@ -221,7 +221,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -243,7 +243,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				// actions.
 				if (this.StartEndCallMainLine && !IsMainLineCallEvent(a_xpCallChangeEventArgs))
 				{
-					MasterViewModel.Instance.Logger.LogMessage("Only main line calls allowed -> ignore event");
+					MasterViewModel.Instance.Logger.TRACE("Only main line calls allowed -> ignore event");
 					return;
 				}
 				// This is sent for every accepted event, before the Enabled check, so the
@@ -272,7 +272,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -327,7 +327,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -339,7 +339,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("OnEndCall {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
+				MasterViewModel.Instance.Logger.TRACE("OnEndCall {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
 				var call = a_xpCallChangeEventArgs.Call;
 				if (call == null)
 				{
@@ -382,7 +382,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -394,7 +394,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("OnStartCall {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
+				MasterViewModel.Instance.Logger.TRACE("OnStartCall {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
                 var call = a_xpCallChangeEventArgs.Call;
 				if (call == null)
 				{
@@ -426,7 +426,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                             };
 							m_cache[guid] = entry;
 
-							MasterViewModel.Instance.Logger.LogMessage("Start task #1 'OnTimeoutPartnerNumber' in {0} ms for {1}, entry={2}",
+							MasterViewModel.Instance.Logger.TRACE("Start task #1 'OnTimeoutPartnerNumber' in {0} ms for {1}, entry={2}",
 								new string[] {
 								TimeoutPartnerNumber.ToString(), 
 								a_xpCallChangeEventArgs.ToString(),
@@ -458,7 +458,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								};
 								m_cache[guid] = entry;
 
-								MasterViewModel.Instance.Logger.LogMessage("Start task #2 'OnTimeoutPartnerContact' in {0} ms for {1}, entry={2}",
+								MasterViewModel.Instance.Logger.TRACE("Start task #2 'OnTimeoutPartnerContact' in {0} ms for {1}, entry={2}",
 									new string[] {
 									TimeoutContactSearch.ToString(), 
 									a_xpCallChangeEventArgs.ToString(),
@@ -494,7 +494,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								m_cache[guid] = entry;
 								execute = true;
 								
-								MasterViewModel.Instance.Logger.LogMessage("PartnerContact #1 {0}, entry={1}",
+								MasterViewModel.Instance.Logger.TRACE("PartnerContact #1 {0}, entry={1}",
 									new string[] {
 									partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 									entry.ToString() });
@@ -520,7 +520,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								entry.CallConnected = true;
 								execute = true;
 								
-								MasterViewModel.Instance.Logger.LogMessage("PartnerContact #2 {0}, entry={1}",
+								MasterViewModel.Instance.Logger.TRACE("PartnerContact #2 {0}, entry={1}",
 									new string[] {
 									partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 									entry.ToString() });
@@ -529,7 +529,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 						}
 						else
 						{
-							MasterViewModel.Instance.Logger.LogMessage("Entry={0} im cache", new string[] { entry.ToString() });
+							MasterViewModel.Instance.Logger.TRACE("Entry={0} im cache", new string[] { entry.ToString() });
 							if (entry.State == CacheEntry.EnState.WaitPartnerNumber)
 							{
 								var partnerNumber = call.PartnerNumber;
@@ -553,7 +553,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 											entry.CallConnected = true;
                                         }
 
-										MasterViewModel.Instance.Logger.LogMessage("Start task #3 'OnTimeoutPartnerContact' in {0} ms for {1}, entry={2}",
+										MasterViewModel.Instance.Logger.TRACE("Start task #3 'OnTimeoutPartnerContact' in {0} ms for {1}, entry={2}",
 											new string[] {
 											TimeoutContactSearch.ToString(), 
 											a_xpCallChangeEventArgs.ToString(),
@@ -581,7 +581,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 										}
 										execute = true;
 
-										MasterViewModel.Instance.Logger.LogMessage("PartnerContact #3 {0}, entry={1}",
+										MasterViewModel.Instance.Logger.TRACE("PartnerContact #3 {0}, entry={1}",
 											new string[] {
 											partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 											entry.ToString() });
@@ -612,7 +612,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 									}
 									execute = true;
 									
-									MasterViewModel.Instance.Logger.LogMessage("PartnerContact #4 {0}, entry={1}",
+									MasterViewModel.Instance.Logger.TRACE("PartnerContact #4 {0}, entry={1}",
 										new string[] {
 										partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 										entry.ToString() });
@@ -628,7 +628,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -640,7 +640,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("OnTimeoutPartnerNumber {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
+				MasterViewModel.Instance.Logger.TRACE("OnTimeoutPartnerNumber {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
                 var call = a_xpCallChangeEventArgs.Call;
 				if (call == null)
 				{
@@ -664,7 +664,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					}
 					else
 					{	// cache hit
-						MasterViewModel.Instance.Logger.LogMessage("Entry={0} im cache", new string[] { entry.ToString() });
+						MasterViewModel.Instance.Logger.TRACE("Entry={0} im cache", new string[] { entry.ToString() });
 						if (entry.State == CacheEntry.EnState.ConnectedExecuted)
 						{
 							return;
@@ -686,7 +686,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								entry.State = CacheEntry.EnState.ConnectedExecuted;
 								execute = true;
 
-								MasterViewModel.Instance.Logger.LogMessage("PartnerContact #5 {0}, entry={1}",
+								MasterViewModel.Instance.Logger.TRACE("PartnerContact #5 {0}, entry={1}",
 									new string[] {
 									partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 									entry.ToString() });
@@ -700,7 +700,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								entry.State = CacheEntry.EnState.NewCallExecuted;
 								execute = true;
 
-								MasterViewModel.Instance.Logger.LogMessage("PartnerNumber #1 {0}", new string[] { partnerNumber == null ? "<empty>" : partnerNumber.ToString() });
+								MasterViewModel.Instance.Logger.TRACE("PartnerNumber #1 {0}", new string[] { partnerNumber == null ? "<empty>" : partnerNumber.ToString() });
 							}
 							else
 							{	// partner number arrived, check contact search
@@ -711,7 +711,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								{
 									entry.State = CacheEntry.EnState.WaitPartnerContact;
 
-									MasterViewModel.Instance.Logger.LogMessage("Start task #4 'OnTimeoutPartnerContact' in {0} ms for {1}",
+									MasterViewModel.Instance.Logger.TRACE("Start task #4 'OnTimeoutPartnerContact' in {0} ms for {1}",
 										new string[] {
 										TimeoutContactSearch.ToString(), 
 										a_xpCallChangeEventArgs.ToString() });
@@ -729,7 +729,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 									entry.State = CacheEntry.EnState.NewCallExecuted;
 									execute = true;
 
-									MasterViewModel.Instance.Logger.LogMessage("PartnerContact #6 {0}", new string[] { partnerContact == null ? "<empty>" : partnerContact.ToString() });
+									MasterViewModel.Instance.Logger.TRACE("PartnerContact #6 {0}", new string[] { partnerContact == null ? "<empty>" : partnerContact.ToString() });
 								}
 							}
 						}
@@ -742,7 +742,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 		
@@ -754,7 +754,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("OnTimeoutPartnerContact {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
+				MasterViewModel.Instance.Logger.TRACE("OnTimeoutPartnerContact {0}", new XPCallChangeEventArgs[] { a_xpCallChangeEventArgs });
 				var call = a_xpCallChangeEventArgs.Call;
 				if (call == null)
 				{
@@ -775,7 +775,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					}
 					else
 					{	// cache hit
-						MasterViewModel.Instance.Logger.LogMessage("Entry={0} im cache", new string[] { entry.ToString() });
+						MasterViewModel.Instance.Logger.TRACE("Entry={0} im cache", new string[] { entry.ToString() });
 						if (entry.State == CacheEntry.EnState.ConnectedExecuted)
 						{
 							return;
@@ -794,7 +794,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								entry.State = CacheEntry.EnState.ConnectedExecuted;
 								execute = true;
 
-								MasterViewModel.Instance.Logger.LogMessage("PartnerContact #7 {0}, entry={1}",
+								MasterViewModel.Instance.Logger.TRACE("PartnerContact #7 {0}, entry={1}",
 									new string[] {
 									partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 									entry.ToString() });
@@ -825,7 +825,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							}
 							execute = true;
 
-							MasterViewModel.Instance.Logger.LogMessage("PartnerContact #8 {0}, entry={1}",
+							MasterViewModel.Instance.Logger.TRACE("PartnerContact #8 {0}, entry={1}",
 								new string[] {
 								partnerContact == null ? "<empty>" : partnerContact.ToString(), 
 								entry.ToString() });
@@ -839,7 +839,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -853,7 +853,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				MasterViewModel.Instance.Logger.LogMessage("ExecuteDashboard. {0}, entry={1}, callArgs={2}", 
+				MasterViewModel.Instance.Logger.TRACE("ExecuteDashboard. {0}, entry={1}, callArgs={2}", 
 					new string[] {
 					a_settings.ToString(), 
 					a_entry.ToString(),
@@ -876,7 +876,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			}
 			catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError(e);
+				MasterViewModel.Instance.Logger.ERROR(e);
 			}
 		}
 
@@ -929,7 +929,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
             return false;
         }
@@ -952,7 +952,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
             return false;
         }

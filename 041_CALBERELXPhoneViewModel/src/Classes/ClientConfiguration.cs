@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
-using CALBEREL.Atlas.Diagnostics;
-using CALBEREL.Atlas.Logging;
 using CALBEREL.Atlas.Model;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Extensions;
@@ -95,7 +93,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             snapshot.PopoutWindowWidth = a_width;
             snapshot.PopoutWindowHeight = a_height;
             await snapshot.CommitChangesAsync(ignoreFileLock: true);
-            MasterViewModel.Instance.Logger.LogMessage("Pop-out window width and height stored [{0}, {1}]", new object[] { snapshot.PopoutWindowWidth, snapshot.PopoutWindowHeight });
+            MasterViewModel.Instance.Logger.TRACE("Pop-out window width and height stored [{0}, {1}]", new object[] { snapshot.PopoutWindowWidth, snapshot.PopoutWindowHeight });
         }
 
         /// <summary>

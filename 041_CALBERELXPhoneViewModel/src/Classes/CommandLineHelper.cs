@@ -4,13 +4,11 @@ using System.Windows;
 using System.Windows.Threading;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Telephony.Dialing;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.ViewControllerMessages;
-using CALBEREL.XPhone.ViewModelMessages;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 
@@ -34,17 +32,17 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             switch (a_message.ArgsType)
             {
-                case HandleCommandLineArgsMessage.Type.TryMakeCall:
+                case HandleCommandLineArgsMessage.Type.MakeCall:
                     // "call" function runs in background thread --> we need to run this method on the main thread
                     DispatcherHelper.CheckBeginInvokeOnUI(() => TryMakeCallAsync(a_message.AllArgs, a_message.TelhandlerPrefix));
                     break;
-                case HandleCommandLineArgsMessage.Type.IsCommander:
-                    Messenger.Default.Send(true, MessengerToken.IsCommanderMessage);
+                case HandleCommandLineArgsMessage.Type.StatusNew:
+                    Messenger.Default.Send(true, MessengerToken.OpenPresenceStatusDropDown);
                     break;
-                case HandleCommandLineArgsMessage.Type.IsPhone:
-                    Messenger.Default.Send(true, MessengerToken.IsPhoneMessage);
+                case HandleCommandLineArgsMessage.Type.ReminderNew:
+                    Messenger.Default.Send(true, MessengerToken.CreateReminderDialog);
                     break;
-                case HandleCommandLineArgsMessage.Type.TryExecuteCommandMeetingNew:
+                case HandleCommandLineArgsMessage.Type.MeetingNew:
                     TryExecuteCommandMeetingNew();
                     break;
             }
@@ -168,7 +166,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         private async void TryExecuteCommandMeetingNew()
         {
-            await MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(XPCommandId.ConferenceToolbar_New).TryExecuteCommandAsync();
+            await MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.ConversationMeetingNew).ExecuteAsync();
         }
 
         /// <summary>

@@ -139,7 +139,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_toasts == null)
             {
-                MasterViewModel.Instance.Logger?.LogError("Failed removing toasts: null toasts collection");
+                MasterViewModel.Instance.Logger?.ERROR("Failed removing toasts: null toasts collection");
                 return;
             }
 
@@ -210,7 +210,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_conversation?.PrimaryMember == null || NavigationItems == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed adding conversation");
+                MasterViewModel.Instance.Logger.ERROR("Failed adding conversation");
                 return null;
             }
 
@@ -228,7 +228,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             if (viewModel == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed adding conversation {0}", a_conversation);
+                MasterViewModel.Instance.Logger.ERROR("Failed adding conversation {0}", a_conversation);
                 return null;
             }
 
@@ -281,7 +281,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 CreateOutgoingConversation(a_conversation);
             }
 
-            MasterViewModel.Instance.Logger.LogMessage("Successfully added {0}conversation {1}", viewModel.IsPoppedOut ? "popped-out " : string.Empty, a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Successfully added {0}conversation {1}", viewModel.IsPoppedOut ? "popped-out " : string.Empty, a_conversation);
             return conversationNavigationItem;
         }
 
@@ -328,7 +328,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         private void TryActivateNewConversation(XPConversation a_conversation)
         {
-            MasterViewModel.Instance.Logger.LogMessage("Activate conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Activate conversation {0}", a_conversation);
             MoveNext(a_conversation, TransitionCommand.Activate);
         }
 
@@ -370,13 +370,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_conversation == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed removing conversation: NULL conversation parameter passed");
+                MasterViewModel.Instance.Logger.ERROR("Failed removing conversation: NULL conversation parameter passed");
                 return null;
             }
 
             if (NavigationItems == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed removing conversation: NULL NavigationItems");
+                MasterViewModel.Instance.Logger.ERROR("Failed removing conversation: NULL NavigationItems");
                 return null;
             }
 
@@ -384,7 +384,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             if (item == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed removing conversation {0}", a_conversation);
+                MasterViewModel.Instance.Logger.ERROR("Failed removing conversation {0}", a_conversation);
                 return null;
             }
 
@@ -413,7 +413,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     SetConversationWindow(a_conversation, null);
                     conversationWindow.Close();
 
-                    MasterViewModel.Instance.Logger.LogMessage("Closed conversation window for {0}", a_conversation);
+                    MasterViewModel.Instance.Logger.TRACE("Closed conversation window for {0}", a_conversation);
                 }
                 else
                 {
@@ -441,7 +441,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 viewState.IsDisposed = true;
             }
 
-            MasterViewModel.Instance.Logger.LogMessage("Successfully removed conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Successfully removed conversation {0}", a_conversation);
             return item;
         }
 
@@ -453,13 +453,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_viewModel == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed pop-out conversation: null view-model");
+                MasterViewModel.Instance.Logger.ERROR("Failed pop-out conversation: null view-model");
                 return;
             }
 
             XPConversation conversation = a_viewModel.NavigationItem.Conversation;
             MoveNext(conversation, TransitionCommand.PopOutConversation);
-            MasterViewModel.Instance.Logger.LogMessage("Popped-out conversation {0}", conversation);
+            MasterViewModel.Instance.Logger.TRACE("Popped-out conversation {0}", conversation);
 
             if (!conversation.Reason.HasFlag(XPCReason.Conference))
             {
@@ -475,13 +475,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_viewModel == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed pop-in conversation: null view-model");
+                MasterViewModel.Instance.Logger.ERROR("Failed pop-in conversation: null view-model");
                 return;
             }
 
             XPConversation conversation = a_viewModel.NavigationItem.Conversation;
             MoveNext(conversation, TransitionCommand.PopInConversation);
-            MasterViewModel.Instance.Logger.LogMessage("Popped-in conversation {0}", conversation);
+            MasterViewModel.Instance.Logger.TRACE("Popped-in conversation {0}", conversation);
 
             if (!conversation.Reason.HasFlag(XPCReason.Conference))
             {
@@ -515,12 +515,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             if (ShouldCreatePopOutConversation(a_conversation))
             {
-                MasterViewModel.Instance.Logger.LogMessage("Create PopOut conversation {0}", a_conversation);
+                MasterViewModel.Instance.Logger.TRACE("Create PopOut conversation {0}", a_conversation);
                 MoveNext(a_conversation, TransitionCommand.CreatePopOutConversation);
             }
             else
             {
-                MasterViewModel.Instance.Logger.LogMessage("Activate conversation {0}", a_conversation);
+                MasterViewModel.Instance.Logger.TRACE("Activate conversation {0}", a_conversation);
                 MoveNext(a_conversation, TransitionCommand.Activate);
             }
         }
@@ -534,7 +534,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_conversation == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Failed showing conversation: null conversation object");
+                MasterViewModel.Instance.Logger.ERROR("Failed showing conversation: null conversation object");
                 return false;
             }
 
@@ -602,7 +602,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -785,7 +785,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
 
                 return;
             }
@@ -878,7 +878,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -899,7 +899,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_conversation == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Setting conversation's host window failed (conversation is NULL)");
+                MasterViewModel.Instance.Logger.ERROR("Setting conversation's host window failed (conversation is NULL)");
                 return;
             }
 
@@ -915,7 +915,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (a_conversation == null)
             {
-                MasterViewModel.Instance.Logger.LogError("Getting conversation's host window failed (conversation is NULL)");
+                MasterViewModel.Instance.Logger.ERROR("Getting conversation's host window failed (conversation is NULL)");
                 return null;
             }
 
@@ -945,7 +945,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             m_toastWindowManager?.Dispose();
             Cleanup();
-            MasterViewModel.Instance.Logger.LogMessage("ConversationsViewManager disposed");
+            MasterViewModel.Instance.Logger.TRACE("ConversationsViewManager disposed");
         }
 
         #endregion
@@ -965,7 +965,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return;
             }
 
-            MasterViewModel.Instance.Logger.LogMessage("Conversation {0} changed from {1} to {2} (executed {3})",
+            MasterViewModel.Instance.Logger.TRACE("Conversation {0} changed from {1} to {2} (executed {3})",
                 conversation.Description,
                 a_oldState,
                 a_newState,
@@ -1014,7 +1014,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         /// </summary>
         private void CreatePopInConversation(XPConversation a_conversation)
         {
-            MasterViewModel.Instance.Logger.LogMessage("Created popped-in conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Created popped-in conversation {0}", a_conversation);
         }
 
         private Window CreatePopOutConversation(XPConversation a_conversation)
@@ -1030,7 +1030,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             SetConversationWindow(a_conversation, popOutWindow);
             popOutWindow.Show();
-            MasterViewModel.Instance.Logger.LogMessage("Window successfully created for popped-out conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Window successfully created for popped-out conversation {0}", a_conversation);
 
             if (!a_conversation.Reason.HasFlag(XPCReason.Conference))
             {
@@ -1043,7 +1043,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         private void Activate(XPConversation a_conversation)
         {
             BringConversationToTop(a_conversation);
-            MasterViewModel.Instance.Logger.LogMessage("Activated conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Activated conversation {0}", a_conversation);
         }
 
         private void PopInConversation(XPConversation a_conversation)
@@ -1063,7 +1063,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // The recorded window is cleared even if none existed, so the state always ends with
             // no pop-out window.
             SetConversationWindow(a_conversation, null);
-            MasterViewModel.Instance.Logger.LogMessage("Popped-in conversation {0}", a_conversation);
+            MasterViewModel.Instance.Logger.TRACE("Popped-in conversation {0}", a_conversation);
 
             if (!a_conversation.Reason.HasFlag(XPCReason.Conference))
             {

@@ -17,7 +17,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using CALBEREL.Atlas.ClientConfig;
-using CALBEREL.Atlas.Helper;
 using CALBEREL.Common;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
@@ -105,7 +104,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         /// </summary>
         internal void RegisterHotkeys()
         {
-            MasterViewModel.Instance.Logger.LogMessage("Register application's hotkeys");
+            MasterViewModel.Instance.Logger.TRACE("Register application's hotkeys");
             var configuration = MasterViewModel.Instance.Configuration.ClientTemplate;
 
             if (configuration == null)
@@ -131,7 +130,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_makeCallModifiers = configuration.DialSearchModifiers;
                 m_makeCallKey = configuration.DialSearchKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_makeCallModifiers, m_makeCallKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_makeCallModifiers, m_makeCallKey);
                 if (!HotkeyHandler.Register(Hotkeys.MakeCall, m_makeCallModifiers, m_makeCallKey))
                 {
                     // GetLastWin32Error is read right after the failed Register call, before
@@ -148,7 +147,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_answerCallModifiers = configuration.PickupModifiers;
                 m_answerCallKey = configuration.PickupKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_answerCallModifiers, m_answerCallKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_answerCallModifiers, m_answerCallKey);
                 if (!HotkeyHandler.Register(Hotkeys.AnswerCall, m_answerCallModifiers, m_answerCallKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -161,7 +160,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_dropCallModifiers = configuration.HangupModifiers;
                 m_dropCallKey = configuration.HangupKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_dropCallModifiers, m_dropCallKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_dropCallModifiers, m_dropCallKey);
                 if (!HotkeyHandler.Register(Hotkeys.DropCall, m_dropCallModifiers, m_dropCallKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -175,7 +174,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_activateWindowModifiers = configuration.BringToFrontModifiers;
                 m_activateWindowKey = configuration.BringToFrontKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_activateWindowModifiers, m_activateWindowKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_activateWindowModifiers, m_activateWindowKey);
                 if (!HotkeyHandler.Register(Hotkeys.ActivateWindow, m_activateWindowModifiers, m_activateWindowKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -188,7 +187,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_holdCallModifiers = configuration.HoldCallModifiers;
                 m_holdCallKey = configuration.HoldCallKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_holdCallModifiers, m_holdCallKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_holdCallModifiers, m_holdCallKey);
                 if (!HotkeyHandler.Register(Hotkeys.HoldCall, m_holdCallModifiers, m_holdCallKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -201,7 +200,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_blindTransferModifiers = configuration.BlindTransferModifiers;
                 m_blindTransferKey = configuration.BlindTransferKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_blindTransferModifiers, m_blindTransferKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_blindTransferModifiers, m_blindTransferKey);
                 if (!HotkeyHandler.Register(Hotkeys.BlindTransfer, m_blindTransferModifiers, m_blindTransferKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -214,7 +213,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_consultationModifiers = configuration.ConsultationModifiers;
                 m_consultationKey = configuration.ConsultationKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_consultationModifiers, m_consultationKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_consultationModifiers, m_consultationKey);
                 if (!HotkeyHandler.Register(Hotkeys.Consultation, m_consultationModifiers, m_consultationKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -227,7 +226,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_consultationConferenceModifiers = configuration.ConsultationConferenceModifiers;
                 m_consultationConferenceKey = configuration.ConsultationConferenceKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_consultationConferenceModifiers, m_consultationConferenceKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_consultationConferenceModifiers, m_consultationConferenceKey);
                 if (!HotkeyHandler.Register(Hotkeys.ConsultationConference, m_consultationConferenceModifiers, m_consultationConferenceKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -240,7 +239,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_swapHoldModifiers = configuration.SwapHoldModifiers;
                 m_swapHoldKey = configuration.SwapHoldKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_swapHoldModifiers, m_swapHoldKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_swapHoldModifiers, m_swapHoldKey);
                 if (!HotkeyHandler.Register(Hotkeys.SwapHold, m_swapHoldModifiers, m_swapHoldKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -254,7 +253,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_shiftNavigationItemsModifiers = configuration.ShiftNavigationItemsModifiers;
                 m_shiftNavigationItemsKey = configuration.ShiftNavigationItemsKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_shiftNavigationItemsModifiers, m_shiftNavigationItemsKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_shiftNavigationItemsModifiers, m_shiftNavigationItemsKey);
                 if (!HotkeyHandler.Register(Hotkeys.ShiftNavigationItems, m_shiftNavigationItemsModifiers, m_shiftNavigationItemsKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -267,7 +266,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_teamDeskAvailableNotAvailableModifiers = configuration.TeamDeskAvailableNotAvailableModifiers;
                 m_teamDeskAvailableNotAvailableKey = configuration.TeamDeskAvailableNotAvailableKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_teamDeskAvailableNotAvailableModifiers, m_teamDeskAvailableNotAvailableKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_teamDeskAvailableNotAvailableModifiers, m_teamDeskAvailableNotAvailableKey);
                 if (!HotkeyHandler.Register(Hotkeys.TeamDeskAvailableNotAvailable, m_teamDeskAvailableNotAvailableModifiers, m_teamDeskAvailableNotAvailableKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -280,7 +279,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 m_teamDeskWrapUpModifiers = configuration.TeamDeskWrapUpModifiers;
                 m_teamDeskWrapUpKey = configuration.TeamDeskWrapUpKey;
-                MasterViewModel.Instance.Logger.LogMessage(@"Register hotkey {0}-{1}", m_teamDeskWrapUpModifiers, m_teamDeskWrapUpKey);
+                MasterViewModel.Instance.Logger.TRACE(@"Register hotkey {0}-{1}", m_teamDeskWrapUpModifiers, m_teamDeskWrapUpKey);
                 if (!HotkeyHandler.Register(Hotkeys.TeamDeskWrapUp, m_teamDeskWrapUpModifiers, m_teamDeskWrapUpKey))
                 {
                     var lastError = Marshal.GetLastWin32Error();
@@ -291,20 +290,20 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             // Logs the configured values of all hotkeys, the inactive ones included, to help
             // diagnose why a hotkey was not registered.
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.MakeCall, configuration.DialSearchActive, configuration.DialSearchModifiers, configuration.DialSearchKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.AnswerCall, configuration.PickupActive, configuration.PickupModifiers, configuration.PickupKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.DropCall, configuration.HangupActive, configuration.HangupModifiers, configuration.HangupKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ActivateWindow, configuration.BringToFrontActive, configuration.BringToFrontModifiers, configuration.BringToFrontKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.HoldCall, configuration.HoldCallActive, configuration.HoldCallModifiers, configuration.HoldCallKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.BlindTransfer, configuration.BlindTransferActive, configuration.BlindTransferModifiers, configuration.BlindTransferKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.Consultation, configuration.ConsultationActive, configuration.ConsultationModifiers, configuration.ConsultationKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ConsultationConference, configuration.ConsultationConferenceActive, configuration.ConsultationConferenceModifiers, configuration.ConsultationConferenceKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.SwapHold, configuration.SwapHoldActive, configuration.SwapHoldModifiers, configuration.SwapHoldKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ShiftNavigationItems, configuration.ShiftNavigationItemsActive, configuration.ShiftNavigationItemsModifiers, configuration.ShiftNavigationItemsKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.TeamDeskAvailableNotAvailable, configuration.TeamDeskAvailableNotAvailableActive, configuration.TeamDeskAvailableNotAvailableModifiers, configuration.TeamDeskAvailableNotAvailableKey);
-            MasterViewModel.Instance.Logger.LogMessage("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.TeamDeskWrapUp, configuration.TeamDeskWrapUpActive, configuration.TeamDeskWrapUpModifiers, configuration.TeamDeskWrapUpKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.MakeCall, configuration.DialSearchActive, configuration.DialSearchModifiers, configuration.DialSearchKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.AnswerCall, configuration.PickupActive, configuration.PickupModifiers, configuration.PickupKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.DropCall, configuration.HangupActive, configuration.HangupModifiers, configuration.HangupKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ActivateWindow, configuration.BringToFrontActive, configuration.BringToFrontModifiers, configuration.BringToFrontKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.HoldCall, configuration.HoldCallActive, configuration.HoldCallModifiers, configuration.HoldCallKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.BlindTransfer, configuration.BlindTransferActive, configuration.BlindTransferModifiers, configuration.BlindTransferKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.Consultation, configuration.ConsultationActive, configuration.ConsultationModifiers, configuration.ConsultationKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ConsultationConference, configuration.ConsultationConferenceActive, configuration.ConsultationConferenceModifiers, configuration.ConsultationConferenceKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.SwapHold, configuration.SwapHoldActive, configuration.SwapHoldModifiers, configuration.SwapHoldKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.ShiftNavigationItems, configuration.ShiftNavigationItemsActive, configuration.ShiftNavigationItemsModifiers, configuration.ShiftNavigationItemsKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.TeamDeskAvailableNotAvailable, configuration.TeamDeskAvailableNotAvailableActive, configuration.TeamDeskAvailableNotAvailableModifiers, configuration.TeamDeskAvailableNotAvailableKey);
+            MasterViewModel.Instance.Logger.TRACE("Register {0} active={1}, hotkey={2}-{3}", Hotkeys.TeamDeskWrapUp, configuration.TeamDeskWrapUpActive, configuration.TeamDeskWrapUpModifiers, configuration.TeamDeskWrapUpKey);
 
-            MasterViewModel.Instance.Logger.LogMessage("Register hotkey ALT-Pause");
+            MasterViewModel.Instance.Logger.TRACE("Register hotkey ALT-Pause");
             // Alt+Pause is registered regardless of configuration, under the MakeHangup id.
             // UnregisterHotkeys releases it too.
             if (!HotkeyHandler.Register(Hotkeys.MakeHangup, ModifierKeys.Alt, Key.Pause))
@@ -336,7 +335,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception exception)
             {
-                MasterViewModel.Instance.Logger.LogError(exception);
+                MasterViewModel.Instance.Logger.ERROR(exception);
             }
         }
 
@@ -347,7 +346,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         /// </summary>
         internal async Task<ProcessHotkeyResult> ProcessHotkey(ModifierKeys a_modifiers, Key a_key, List<XPConversation> a_conversations)
         {
-            MasterViewModel.Instance.Logger.LogMessage(@"Process hotkey {0}-{1}", a_modifiers, a_key);
+            MasterViewModel.Instance.Logger.TRACE(@"Process hotkey {0}-{1}", a_modifiers, a_key);
 
             // These four checks run before the call hotkeys. A combination shared with a call
             // action therefore always resolves to the non-call result.
@@ -496,7 +495,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // Errors are shown to the user and logged rather than thrown, so that a bad
                 // configuration does not break the messenger callback.
                 Messenger.Default.Send(exception.GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowErrorDialog);
-                MasterViewModel.Instance.Logger.LogError(exception);
+                MasterViewModel.Instance.Logger.ERROR(exception);
             }
         }
 
@@ -519,16 +518,16 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     await Task.Delay(250);
                 }
 
-                MasterViewModel.Instance.Logger.LogMessage(@"MakeCall {0}-{1} active: {2})", m_makeCallModifiers, m_makeCallKey, m_isMakeCallHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"AnswerCall {0}-{1} active: {2})", m_answerCallModifiers, m_answerCallKey, m_isAnswerCallHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"DropCall {0}-{1} active: {2})", m_dropCallModifiers, m_dropCallKey, m_isDropCallHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"HoldCall {0}-{1} active: {2})", m_holdCallModifiers, m_holdCallKey, m_isHoldCallHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"BlindTransfer {0}-{1} active: {2})", m_blindTransferModifiers, m_blindTransferKey, m_isBlindTransferHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"Consultation {0}-{1} active: {2})", m_consultationModifiers, m_consultationKey, m_isConsultationHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"Consultation Conference {0}-{1} active: {2})", m_consultationConferenceModifiers, m_consultationConferenceKey, m_isConsultationConferenceHotkeyActive);
-                MasterViewModel.Instance.Logger.LogMessage(@"Swap Hold {0}-{1} active: {2})", m_swapHoldModifiers, m_swapHoldKey, m_isSwapHoldHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"MakeCall {0}-{1} active: {2})", m_makeCallModifiers, m_makeCallKey, m_isMakeCallHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"AnswerCall {0}-{1} active: {2})", m_answerCallModifiers, m_answerCallKey, m_isAnswerCallHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"DropCall {0}-{1} active: {2})", m_dropCallModifiers, m_dropCallKey, m_isDropCallHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"HoldCall {0}-{1} active: {2})", m_holdCallModifiers, m_holdCallKey, m_isHoldCallHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"BlindTransfer {0}-{1} active: {2})", m_blindTransferModifiers, m_blindTransferKey, m_isBlindTransferHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"Consultation {0}-{1} active: {2})", m_consultationModifiers, m_consultationKey, m_isConsultationHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"Consultation Conference {0}-{1} active: {2})", m_consultationConferenceModifiers, m_consultationConferenceKey, m_isConsultationConferenceHotkeyActive);
+                MasterViewModel.Instance.Logger.TRACE(@"Swap Hold {0}-{1} active: {2})", m_swapHoldModifiers, m_swapHoldKey, m_isSwapHoldHotkeyActive);
 
-                MasterViewModel.Instance.Logger.LogMessage(@"Hotkey {0} will be executed", a_hotkeyCommand);
+                MasterViewModel.Instance.Logger.TRACE(@"Hotkey {0} will be executed", a_hotkeyCommand);
 
                 bool canActivate = true;
                 bool callInProgress = false;
@@ -586,7 +585,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception exception)
             {
-                MasterViewModel.Instance.Logger.LogError(exception);
+                MasterViewModel.Instance.Logger.ERROR(exception);
             }
             finally
             {
@@ -684,7 +683,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         clipboardText = await ClipCopy.ClipCopyTextAsync(copyText: true);
                         var parsedText = HotkeyPhoneNumberConverter.TryGetPhoneNumber(clipboardText);
                         var valid = parsedText.Item1.IsValidPhoneNumber();
-                        MasterViewModel.Instance.Logger.LogMessage("Hotkey-Dial: originalText: '{0}', parsedText: {1} IsPhoneNumber: {2} IsValidPhoneNumber: {3})",
+                        MasterViewModel.Instance.Logger.TRACE("Hotkey-Dial: originalText: '{0}', parsedText: {1} IsPhoneNumber: {2} IsValidPhoneNumber: {3})",
                                                                    clipboardText, parsedText, parsedText.Item1 != null, valid);
 
 
@@ -734,12 +733,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         break;
                 }
 
-                MasterViewModel.Instance.Logger.LogMessage("Hotkey processed (command: {0}, source text: {1})", a_hotkeyCommand, clipboardText);
+                MasterViewModel.Instance.Logger.TRACE("Hotkey processed (command: {0}, source text: {1})", a_hotkeyCommand, clipboardText);
                 return callInProgress;
             }
             catch (Exception exception)
             {
-                MasterViewModel.Instance.Logger.LogError("Hotkey failed (command: {0}): {1}", a_hotkeyCommand, exception);
+                MasterViewModel.Instance.Logger.ERROR("Hotkey failed (command: {0}): {1}", a_hotkeyCommand, exception);
             }
 
             return false;
@@ -777,7 +776,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError("TryExecuteSwapHold failed: {0}", e);
+                MasterViewModel.Instance.Logger.ERROR("TryExecuteSwapHold failed: {0}", e);
             }
         }
 
@@ -812,7 +811,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError("TryExecuteBlindTransfer failed: {0}", e);
+                MasterViewModel.Instance.Logger.ERROR("TryExecuteBlindTransfer failed: {0}", e);
             }
         }
 
@@ -846,7 +845,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError("TryExecuteBlindTransfer failed: {0}", e);
+                MasterViewModel.Instance.Logger.ERROR("TryExecuteBlindTransfer failed: {0}", e);
             }
         }
 
@@ -879,7 +878,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError("TryExecuteBlindTransfer failed: {0}", e);
+                MasterViewModel.Instance.Logger.ERROR("TryExecuteBlindTransfer failed: {0}", e);
             }
         }
 

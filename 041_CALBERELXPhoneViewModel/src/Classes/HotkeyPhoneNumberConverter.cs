@@ -41,7 +41,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             string text2 = stringBuilder.ToString().Trim();
             // The alternative is built from the text with similar characters already replaced, but
             // before line breaks are removed.
-            string text3 = GetAlternativeString(text);
+            string text3 = GetAlternativeString(ReplaceSimilarChars(a_baseString));
             // Length is counted after separators are removed, so "1 2" counts as two characters.
             if (text2.Length >= a_minLength)
             {

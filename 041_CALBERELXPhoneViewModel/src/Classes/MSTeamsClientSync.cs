@@ -72,7 +72,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -142,7 +142,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
 
             return changeXp4TeamsSync;
@@ -164,7 +164,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 return null;
             }
         }
@@ -219,7 +219,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -241,7 +241,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -430,7 +430,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
     }

@@ -119,7 +119,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         }
                         catch (Exception e)
                         {
-                            MasterViewModel.Instance.Logger.LogError(e);
+                            MasterViewModel.Instance.Logger.ERROR(e);
                         }
                     }
                 });
@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -148,7 +148,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 return null;
             }
         }
@@ -258,7 +258,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         }
                         catch (Exception e)
                         {
-                            MasterViewModel.Instance.Logger.LogError(e);
+                            MasterViewModel.Instance.Logger.ERROR(e);
                         }
                     }
                 });
@@ -285,11 +285,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (TimeoutException e)
             {
-                MasterViewModel.Instance.Logger.LogError("MicrophoneUsageSync Cleanup operation has timed out. Exception: " + e);
+                MasterViewModel.Instance.Logger.ERROR("MicrophoneUsageSync Cleanup operation has timed out. Exception: " + e);
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -315,7 +315,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -334,7 +334,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
 
             a_pattern = null;
@@ -710,7 +710,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     }
                     catch (Exception e)
                     {
-                        MasterViewModel.Instance.Logger.LogError(e);
+                        MasterViewModel.Instance.Logger.ERROR(e);
                         continue;
                     }
                 }
@@ -738,7 +738,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
                 catch (Exception e)
                 {
-                    MasterViewModel.Instance.Logger.LogError(e);
+                    MasterViewModel.Instance.Logger.ERROR(e);
                     continue;
                 }
             }
@@ -753,7 +753,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
                 catch (Exception e)
                 {
-                    MasterViewModel.Instance.Logger.LogError(e);
+                    MasterViewModel.Instance.Logger.ERROR(e);
                 }
             }
 
@@ -798,7 +798,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             catch (Exception e)
             {
                 MasterViewModel.Instance.Logger
-                    .LogError("Failed to Recover From COM Exception. Shutting down sync. Message: " + e);
+                    .ERROR("Failed to Recover From COM Exception. Shutting down sync. Message: " + e);
                 // Passing false also disposes the settings observer, so after a failed recovery a
                 // settings change will not restart the sync.
                 await CleanupAsync(false);
@@ -832,7 +832,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -856,7 +856,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -883,7 +883,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -906,7 +906,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -957,12 +957,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (COMException e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 await TryRecoverFromComError();
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -976,7 +976,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 return string.Empty;
             }
         }
@@ -1012,12 +1012,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (COMException e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 await TryRecoverFromComError();
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -1038,12 +1038,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (COMException e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 await TryRecoverFromComError();
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 
@@ -1065,12 +1065,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (COMException e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
                 await TryRecoverFromComError();
             }
             catch (Exception e)
             {
-                MasterViewModel.Instance.Logger.LogError(e);
+                MasterViewModel.Instance.Logger.ERROR(e);
             }
         }
 

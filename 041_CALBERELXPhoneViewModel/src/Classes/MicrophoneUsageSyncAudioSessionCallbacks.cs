@@ -185,7 +185,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // Exceptions are logged rather than rethrown because the caller is an async void
                 // event handler, where an escaping exception is not observed by any caller and can
                 // end the process.
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -225,7 +225,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -288,7 +288,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 // Logged and swallowed because this also runs on the finalizer thread, where an
                 // unhandled exception ends the process.
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -310,7 +310,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     // Prevent the failed instance from being finalized
                     GC.SuppressFinalize(a_toDispose);
                 }
-                MasterViewModel.Instance.Logger.LogError(ex); 
+                MasterViewModel.Instance.Logger.ERROR(ex); 
             }
 
             // Now dispose managed instances

@@ -13,7 +13,6 @@ using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.Atlas.UserService;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
@@ -85,16 +84,16 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 this.m_callChangeStateMachine.ReadServerSettings();
                 this.m_callChangeStateMachine.Clear();
 
-                MasterViewModel.Instance.Logger.LogMessage("BusylightCtrlExePath is set to '{0}'", new[] { this.m_busylightCtrlExePath });
+                MasterViewModel.Instance.Logger.TRACE("BusylightCtrlExePath is set to '{0}'", new[] { this.m_busylightCtrlExePath });
 
                 var currentBusylightSetting = MasterViewModel.Instance.Configuration.AppDataRoaming.BusylightPresence;
-                MasterViewModel.Instance.Logger.LogMessage("BusylightPresence in AppDataRoaming is set to {0}", new[] { currentBusylightSetting.ToString() });
+                MasterViewModel.Instance.Logger.TRACE("BusylightPresence in AppDataRoaming is set to {0}", new[] { currentBusylightSetting.ToString() });
                 // This is the baseline for detecting a switch to Off in the change handlers.
                 this.BusylightSettingsLast = currentBusylightSetting;
                 this.BusylightSettingsSwitchedOff = false;
 
                 this.Self = MasterViewModel.Instance.Contacts.Self;
-                MasterViewModel.Instance.Logger.LogMessage("Self is set to {0}", new[] { this.Self.ToString() });
+                MasterViewModel.Instance.Logger.TRACE("Self is set to {0}", new[] { this.Self.ToString() });
 
                 this.m_observer.RegisterHandler<XPComponentContacts>(XPComponentContacts.SelfProperty, (contact, args) =>
                 {
@@ -131,7 +130,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -147,7 +146,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
 
             try
@@ -156,7 +155,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -179,13 +178,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 this.BusylightSettingsLast = currentBusylightSetting;
 
-                MasterViewModel.Instance.Logger.LogMessage("BusylightPresence in AppDataRoaming is set to {0}, switched off={1}", new[] { currentBusylightSetting.ToString(), this.BusylightSettingsSwitchedOff.ToString() });
+                MasterViewModel.Instance.Logger.TRACE("BusylightPresence in AppDataRoaming is set to {0}, switched off={1}", new[] { currentBusylightSetting.ToString(), this.BusylightSettingsSwitchedOff.ToString() });
 
                 this.UpdateExternalPresence();
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -202,13 +201,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 this.BusylightSettingsLast = currentBusylightSetting;
 
-                MasterViewModel.Instance.Logger.LogMessage("BusylightPresence in AppDataRoaming is set to {0}, switched off={1}", new[] { currentBusylightSetting.ToString(), this.BusylightSettingsSwitchedOff.ToString() });
+                MasterViewModel.Instance.Logger.TRACE("BusylightPresence in AppDataRoaming is set to {0}, switched off={1}", new[] { currentBusylightSetting.ToString(), this.BusylightSettingsSwitchedOff.ToString() });
 
                 this.UpdateExternalPresence();
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -396,7 +395,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
 
             return false;
@@ -414,14 +413,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             if (MasterViewModel.Instance.Contacts == null)
             {
-                MasterViewModel.Instance.Logger.LogMessage("Instance.Contacts is null");
+                MasterViewModel.Instance.Logger.TRACE("Instance.Contacts is null");
                 return false;
             }
 
             a_self = MasterViewModel.Instance.Contacts.Self;
             if (a_self == null)
             {
-                MasterViewModel.Instance.Logger.LogMessage("Contacts.Self is null");
+                MasterViewModel.Instance.Logger.TRACE("Contacts.Self is null");
                 return false;
             }
 
@@ -435,7 +434,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // Only PresenceStatus is checked; a_contact itself must not be null.
             if (a_contact.PresenceStatus == null)
             {
-                MasterViewModel.Instance.Logger.LogMessage("PresenceStatus is null");
+                MasterViewModel.Instance.Logger.TRACE("PresenceStatus is null");
                 return false;
             }
 
@@ -467,7 +466,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // refreshed and the call state reset for the new self.
                 if (this.Self != self)
                 {
-                    MasterViewModel.Instance.Logger.LogMessage("Self changed to {0}", new[] { self.ToString() });
+                    MasterViewModel.Instance.Logger.TRACE("Self changed to {0}", new[] { self.ToString() });
                     this.m_observer.RemoveSource(this.Self);
                     this.m_observer.AddSource(self, ATPropertyObserver.SourceReference.Strong);
                     this.Self = self;
@@ -478,7 +477,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -497,7 +496,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -511,7 +510,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     return;
                 }
 
-                MasterViewModel.Instance.Logger.LogMessage("Update external presence {0} on stopping", new[] { externalUpdate.ToString() });
+                MasterViewModel.Instance.Logger.TRACE("Update external presence {0} on stopping", new[] { externalUpdate.ToString() });
 
                 var arg1 = string.Empty;
                 var arg2 = string.Empty;
@@ -530,7 +529,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -550,7 +549,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -562,7 +561,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -574,7 +573,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -593,14 +592,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     this.TryGetXPhoneStatusInfo(self, out var statusInfo))
                 {
                     var journalEntriesCount = MasterViewModel.Instance.Journal.NewEntriesCounter.NewEntriesCount;
-                    MasterViewModel.Instance.Logger.LogMessage("Update external presence {0} (BusylightSettingsSwitched={1}), status {2} / {3} / {4}, self {5}",
+                    MasterViewModel.Instance.Logger.TRACE("Update external presence {0} (BusylightSettingsSwitched={1}), status {2} / {3} / {4}, self {5}",
                                           new[] { externalUpdate.ToString(), this.BusylightSettingsSwitchedOff.ToString(), statusInfo.a_status.ToString(), statusInfo.a_statusTelephone.ToString(), journalEntriesCount.ToString(), self.ToString() });
                     this.UpdateExternalPresence(externalUpdate, statusInfo.a_status, statusInfo.a_statusTelephone, journalEntriesCount);
                 }
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -630,7 +629,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         #endregion Methods - Handler
@@ -657,7 +656,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -685,7 +684,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     return;
                 }
 
-                MasterViewModel.Instance.Logger.LogMessage("Update external presence: {0} {1}", new[] { exePath, args });
+                MasterViewModel.Instance.Logger.TRACE("Update external presence: {0} {1}", new[] { exePath, args });
 
                 var psi = new ProcessStartInfo(exePath, args);
                 psi.UseShellExecute = false;
@@ -705,7 +704,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
 
                 this.m_hashSetLogging.Add(exePath);
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         #endregion Methods - External Client Connect (Others)

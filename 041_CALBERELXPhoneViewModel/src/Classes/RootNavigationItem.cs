@@ -10,7 +10,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
     public sealed class RootNavigationItem : NavigationItem
     {
         public RootNavigationItem(string a_automationPropertiesHelpText, PrincipalViewModel a_principalViewModel)
-            : base(NavigationItemType.Root, true, a_automationPropertiesHelpText, a_automationPropertiesHelpText, a_principalViewModel)
+            : base(NavigationItemType.RootNavigation, true, a_automationPropertiesHelpText, a_automationPropertiesHelpText, a_principalViewModel)
         {
         }
 

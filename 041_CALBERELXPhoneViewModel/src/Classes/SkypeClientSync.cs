@@ -1,3 +1,4 @@
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
@@ -199,7 +200,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (!a_contact.IsSelf)
                 return;
 
-            MasterViewModel.Instance.Logger.LogMessage("XPhone telephone state changed.");
+            MasterViewModel.Instance.Logger.TRACE("XPhone telephone state changed.");
 
             if (!TryGetOnThePhoneOrQuitCall(a_contact.PresenceTelephone, out var phoneTransitionState))
             {
@@ -406,7 +407,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -490,7 +491,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (usedPeriod == null || usedPeriod.Equals(AUPPeriod.NewPeriodUnlimited) || usedPeriod.Equals(AUPPeriod.NewPeriodUnspecified) ||
                 a_originName == "Skype:Idle" || a_originName == "Skype:Telephony")
             {
-                validityPeriod = AUPPeriod.NewPeriod(AUPStatusDurations.Hour24);
+                validityPeriod = AUPPeriod.NewPeriod(AUPStatusDurations.Hours_24);
             }
             else
             {
@@ -513,7 +514,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         }
 
         private AUPAppointment CreateAppointment(IAUPAppointmentPattern a_appointmentPattern, string a_originName = "Skype",
-                                                 AUPStatusDurations a_duration = AUPStatusDurations.Hour24)
+                                                 AUPStatusDurations a_duration = AUPStatusDurations.Hours_24)
         {
             if (a_appointmentPattern is AUPAppointmentPattern pattern)
             {
@@ -523,7 +524,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     Priority = AUPAppointmentPriority.Skype
                 };
             }
-            MasterViewModel.Instance.Logger.LogMessage("a_appointmentPattern is not of Type AUPAppointmentPattern");
+            MasterViewModel.Instance.Logger.TRACE("a_appointmentPattern is not of Type AUPAppointmentPattern");
             return null;
         }
 
@@ -601,7 +602,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
                 catch (Exception ex)
                 {
-                    MasterViewModel.Instance.Logger.LogError(ex);
+                    MasterViewModel.Instance.Logger.ERROR(ex);
                 }
                 finally
                 {
@@ -687,7 +688,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -711,7 +712,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -724,7 +725,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
             return;
         }
@@ -756,7 +757,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -786,12 +787,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
                 else
                 {
-                    skypeCallAppointment = CreateAppointment(skypeCallPattern, statusOriginName, AUPStatusDurations.Hour24);
+                    skypeCallAppointment = CreateAppointment(skypeCallPattern, statusOriginName, AUPStatusDurations.Hours_24);
                 }
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
             return skypeCallAppointment;
         }
@@ -826,7 +827,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
             return newAppointment;
         }
@@ -898,7 +899,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -934,7 +935,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -979,7 +980,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -1002,7 +1003,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
     }

@@ -35,7 +35,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 // Any failure reading the configuration yields Off, so a broken configuration
                 // disables client sync.
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
                 return SkypeSyncSettings.Off;
             } 
         }
@@ -48,7 +48,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 RegisterSettingObservers();
             }
             catch (Exception ex) { 
-                MasterViewModel.Instance.Logger.LogError(ex); 
+                MasterViewModel.Instance.Logger.ERROR(ex); 
             }
         }
 
@@ -139,7 +139,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 MasterViewModel.Instance.Logger.TRACE($"Updated Settings. CurrentSettings: {CurrentSkypeSyncSettings}");
             }
             catch (Exception ex) {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             } 
         }
 
@@ -171,7 +171,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return userConfig.Options;
             }
             catch (Exception ex) {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
                 return null;
             }
         }        

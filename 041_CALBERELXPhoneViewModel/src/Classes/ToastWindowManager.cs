@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
     internal void CloseConversationToastWindow(XPConversation a_conversation)
     {
-      MasterViewModel.Instance.Logger.LogMessage("Close conversation toast window for {0}", a_conversation);
+      MasterViewModel.Instance.Logger.TRACE("Close conversation toast window for {0}", a_conversation);
 
       if (a_conversation == null)
       {
@@ -124,7 +124,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
           if (toastView == null)
           {
-            MasterViewModel.Instance.Logger.LogError("Toast View is not available anymore.");
+            MasterViewModel.Instance.Logger.ERROR("Toast View is not available anymore.");
             continue;
           }
 
@@ -153,13 +153,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
           }
           catch (Exception a_ex)
           {
-            MasterViewModel.Instance.Logger.LogError(a_ex);
+            MasterViewModel.Instance.Logger.ERROR(a_ex);
           }
         }
       }
       catch (Exception a_ex)
       {
-        MasterViewModel.Instance.Logger.LogError(a_ex);
+        MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }
 
@@ -293,7 +293,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         return null;
       }
 
-      MasterViewModel.Instance.Logger.LogMessage("Create toast: {0} for conversation: {1}", toast, toast.Conversation);
+      MasterViewModel.Instance.Logger.TRACE("Create toast: {0} for conversation: {1}", toast, toast.Conversation);
       Window toastWindow = null;
       // The view side creates the window synchronously inside Send and hands it back through the
       // callback; if no recipient handles the message, null is returned and no toast is tracked.
@@ -450,7 +450,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       catch (Exception a_ex)
       {
         Messenger.Default.Send(a_ex.Message, MessengerToken.LogException);
-        MasterViewModel.Instance.Logger.LogError(a_ex);
+        MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }
 
@@ -474,13 +474,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
     {
       if (a_toast == null)
       {
-        MasterViewModel.Instance.Logger.LogError("Failed adding " + a_toastView + " toasts: null toast object");
+        MasterViewModel.Instance.Logger.ERROR("Failed adding " + a_toastView + " toasts: null toast object");
         return;
       }
 
       ShowToastWindow(a_toast, a_toastView);
 
-      MasterViewModel.Instance.Logger.LogMessage("Successfully added " + a_toastView + " toast {0}", a_toast);
+      MasterViewModel.Instance.Logger.TRACE("Successfully added " + a_toastView + " toast {0}", a_toast);
     }
 
 
@@ -492,13 +492,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       {
         if (toastWindow == null)
         {
-          MasterViewModel.Instance.Logger.LogError("Failed closing " + a_toastName + " toast window: no toast window found");
+          MasterViewModel.Instance.Logger.ERROR("Failed closing " + a_toastName + " toast window: no toast window found");
           return;
         }
 
         toastWindow.Close();
 
-        MasterViewModel.Instance.Logger.LogMessage("Successfully closed " + a_toastName + " toast window for {0}", toastWindow);
+        MasterViewModel.Instance.Logger.TRACE("Successfully closed " + a_toastName + " toast window for {0}", toastWindow);
       }
     }
 
@@ -514,7 +514,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
       catch (Exception a_ex)
       {
-        MasterViewModel.Instance.Logger.LogError(a_ex);
+        MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }
 
@@ -706,7 +706,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         return;
       }
 
-      MasterViewModel.Instance.Logger.LogMessage("Close conversation toast window for {0}", a_toast);
+      MasterViewModel.Instance.Logger.TRACE("Close conversation toast window for {0}", a_toast);
 
       XPConversation conversation = a_toast.Conversation;
       m_toasterWindows.TryGetValue(a_toast, out var toaster);
@@ -720,7 +720,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       bool isOfflineChat = a_toast.Media.Type == XPCMediaType.Chat && conversation.MediaFlags.HasFlag(XPCMediaFlags.UserNotified) && !conversation.MediaFlags.HasFlag(XPCMediaFlags.DeviceChat) &&
                            !conversation.MediaFlags.HasFlag(XPCMediaFlags.WantsDeviceChat) && !conversation.MediaFlags.HasFlag(XPCMediaFlags.MeetingV2Client) &&
                            ((ConversationToasterViewModel)toaster.DataContext).TookNotice;
-      MasterViewModel.Instance.Logger.LogMessage("Close toast window for {0}, isOfflineChat={1}", a_toast, isOfflineChat);
+      MasterViewModel.Instance.Logger.TRACE("Close toast window for {0}, isOfflineChat={1}", a_toast, isOfflineChat);
 
       if (conversation.Flags.IsClosedOrScheduled() || !isOfflineChat)
       {
@@ -743,13 +743,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
           XPCToast existingToaster = toasts.FirstOrDefault(a_t => a_t == toaster);
           if (existingToaster != null)
           {
-            MasterViewModel.Instance.Logger.LogMessage("Model toaster still exists => do not close the window. Toast {0}", toaster);
+            MasterViewModel.Instance.Logger.TRACE("Model toaster still exists => do not close the window. Toast {0}", toaster);
             return;
           }
 
           if (toaster?.Media is not null && toaster.Media.Type == XPCMediaType.Chat && model.TookNotice)
           {
-            MasterViewModel.Instance.Logger.LogMessage("Chat toaster window is touched => do not close the window. Toast {0}", toaster);
+            MasterViewModel.Instance.Logger.TRACE("Chat toaster window is touched => do not close the window. Toast {0}", toaster);
             return;
           }
         }
@@ -772,7 +772,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
       catch (Exception a_ex)
       {
-        MasterViewModel.Instance.Logger.LogError(a_ex);
+        MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }
 

@@ -229,7 +229,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             wdsSharer.SetAppBarVisible(true);
 
             bool isRemoteApp = ATParentProcessInfo.IsRemoteApp == true;
-            MasterViewModel.Instance.Logger.LogMessage(string.Format("isRemoteApp={0}", isRemoteApp));
+            MasterViewModel.Instance.Logger.TRACE(string.Format("isRemoteApp={0}", isRemoteApp));
 
             // In a remote app session no frame windows are created, though the sharer still
             // reports them visible.

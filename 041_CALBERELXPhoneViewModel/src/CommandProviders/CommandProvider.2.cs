@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Microsoft.Practices.Unity;
+using Unity;
 
 using GalaSoft.MvvmLight.Messaging;
 
@@ -25,7 +25,6 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.Atlas.CallCenter.API;
-using RESTApiLib.Model;
 
 namespace CALBEREL.XPhone.ViewModel.CommandProviders
 {

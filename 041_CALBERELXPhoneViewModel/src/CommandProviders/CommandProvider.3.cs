@@ -1,17 +1,11 @@
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Flist;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Protocol;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.Common;
-using CALBEREL.XPhone.AtlasUserPresence.Model;
-using CALBEREL.XPhone.AudioPlayer;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Resources.Language;
 using CALBEREL.XPhone.ViewControllerMessages;
-using DashboardWpfClientCtrl2;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using System;
@@ -28,14 +22,11 @@ using System.Windows;
 using System.ComponentModel;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.Atlas.VDir;
-using CALBEREL.Xp7.UserService;
-using CALBEREL.XPhone.Util;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.ViewModel.Classes;
 using Application = System.Windows.Application;
 using DataFormats = System.Windows.DataFormats;
 using CALBEREL.XPhone.Enums;
-using CALBEREL.GUI.Windows.Classes;
 using System.Windows.Controls;
 using System.Text;
 using System.Xml;
@@ -294,13 +285,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             if (!config.License.HasFeature(ATFeature.ChatAndPresence))
             {
-                App.Logger.LogMessage("Chat is not allowed: no license for chat.");
+                App.Logger.TRACE("Chat is not allowed: no license for chat.");
                 return false;
             }
 
             if (!config.Workplace.HasFeature(ATFeature.ChatAndPresence))
             {
-                App.Logger.LogMessage("Chat is not allowed: no workplace for chat.");
+                App.Logger.TRACE("Chat is not allowed: no workplace for chat.");
                 return false;
             }
 
@@ -378,13 +369,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             if (!config.License.HasFeature(ATFeature.ChatAndPresence))
             {
-                App.Logger.LogMessage("Chat is not allowed: no license for chat.");
+                App.Logger.TRACE("Chat is not allowed: no license for chat.");
                 return false;
             }
 
             if (!config.Workplace.HasFeature(ATFeature.ChatAndPresence))
             {
-                App.Logger.LogMessage("Chat is not allowed: no workplace for chat.");
+                App.Logger.TRACE("Chat is not allowed: no workplace for chat.");
                 return false;
             }
 

@@ -3,14 +3,10 @@ using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.ContactList.Classes;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
-using CALBEREL.XPhone.Controls.Classes;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.Classes;
-using CALBEREL.XPhone.Resources.Lang;
 using CALBEREL.XPhone.ViewModel.Classes;
 using GalaSoft.MvvmLight.Messaging;
 using NAudio.Wave;
@@ -19,7 +15,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Windows.Controls;
-using Client.Core;
 
 namespace CALBEREL.XPhone.ViewModel.CommandProviders
 {

@@ -1,20 +1,13 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATCS;
-using CALBEREL.Atlas.ATCS.DataConvert;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Journal;
-using CALBEREL.Atlas.Logic2005;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.SwissQRFactura;
-using CALBEREL.Atlas.VCF;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.Atlas.VDir.Contacts.VCard;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
-using CALBEREL.XPhone.ViewModel.CommandProviders.Helper;
 using CALBEREL.XPhone.ViewModel.Dashboard;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
@@ -35,14 +28,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         private const string ProgIdOutlook = "Outlook.Application";
         private const string ProgIdNotes = "Notes.NotesSession";
 
-        private static readonly ATCommand<XPContact> OpenContactCardWithXPContactCommand;
-        private static readonly ATCommand<XPJournalEntry> OpenContactCardWithXPJournalEntryCommand;
-        private static readonly ATCommand<XPCMember> OpenContactCardWithXPCMemberCommand;
-        private static readonly ATCommand<XPConversation> OpenContactCardWithXPConversationCommand;
 
-        private static readonly ATCommand<XPJournalEntry> CreateContactCommand;
-        private static readonly ATCommand<XPJournalEntry> SendContactAsVcfJournalCommand;
-        private static readonly ATCommand<XPContact> SendContactAsVcfContactCommand;
 
         #region Execute
         /// <summary>

@@ -7,10 +7,8 @@ using System.Windows;
 
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Log;
-using CALBEREL.Atlas.VDir.Journal;
 using CALBEREL.Atlas.VDir.Contacts;
 
-using CALBEREL.Controls.Dialogs;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;

@@ -11,8 +11,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Color = System.Windows.Media.Color;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
 using System.Windows;
-using CALBEREL.Atlas.Exceptions;
-using CALBEREL.Atlas.RestApi;
 using Application = System.Windows.Application;
 
 

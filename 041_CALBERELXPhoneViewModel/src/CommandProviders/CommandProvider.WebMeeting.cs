@@ -1,6 +1,5 @@
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.SwissQRFactura;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
@@ -8,7 +7,6 @@ using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel.ViewModels;
-using CALBEREL.XPhone.ViewModel.WebMeetings;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
@@ -28,23 +26,9 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		IXPCommandProvider<IEnumerable<XPContact>>, IDisposable
 	{
         /// <summary>
-        /// The web-meeting commands are static like the rest of the provider, so every instance
-        /// shares a single command object per action.
-        /// </summary>
-        private static readonly ATCommand<XPCToast> JoinWebMeetingCommand;
-        private static readonly ATCommand<XPCToast> CopyWebMeetingUrlCommand;
-        private static readonly ATCommand<System.Collections.Generic.IEnumerable<XPContact>> CreateWebMeetingHiddenCommand;
-
-        /// <summary>
-        /// Maps a context type to the command ids offered for it. It is static and therefore shared
-        /// by all provider instances.
-        /// </summary>
-        private static readonly Dictionary<Type, List<ATCommandId>> ProviderCommands;
-        /// <summary>
         /// Null means the dashboard setting has not been determined yet.
         /// </summary>
         private static bool? _isDashboardEnabled;
-        private static readonly IList<Tuple<XPConversation, ATCommandId>> LastExecutedCommands;
         private static readonly MasterViewModel App;
         private static readonly ATCommand<XPContact> SetContactPresenceCommand;
         private static readonly ATCommand<Label> TeamPanelRenameLabelCommand;

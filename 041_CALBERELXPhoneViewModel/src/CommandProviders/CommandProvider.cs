@@ -8,18 +8,13 @@ using System.Windows.Controls;
 
 using GalaSoft.MvvmLight.Messaging;
 
-using CALBEREL.Atlas.Contacts;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.Atlas.VDir.Journal;
 
-using CALBEREL.Controls.Dialogs;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Conferencing;
-using CALBEREL.XPhone.Controls.Toast;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.ViewModel;

@@ -367,7 +367,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.LogError(x, "OnServerConnectionStateChanged");
+				MasterViewModel.Instance.Logger.ERROR(x, "OnServerConnectionStateChanged");
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.LogError(x, "OnTelephonyActiveDeviceOnlineChanged");
+                MasterViewModel.Instance.Logger.ERROR(x, "OnTelephonyActiveDeviceOnlineChanged");
             }
         }
 

@@ -26,7 +26,6 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
-using CALBEREL.XPhone.Messages;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
@@ -767,7 +766,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
     {
         if (m_commandsMenuHelper.FindToolbarAndSetItemSource(a_source, out var toolbarId, out var count))
         {
-            Logger.LogMessage("CommandsMenu {0} constructed ({1} commands)", new object[] { toolbarId, count });
+            Logger.TRACE("CommandsMenu {0} constructed ({1} commands)", new object[] { toolbarId, count });
         }
     }
 
@@ -1259,7 +1258,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
             m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.WeakRef);
             toolbar.GetCommands(param, false);
 
-            Logger.LogMessage("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
+            Logger.TRACE("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
 
             if (a_param.Item1 is CommandsMenu commandsMenu && toolbar.Collection.Count > 0)
             {
@@ -1305,7 +1304,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
             m_commandsMenuHelper.SetToolbarDataWeakReference(a_param, toolbar);
             m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.WeakRef);
             toolbar.GetCommands(param, false);
-            Logger.LogMessage("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
+            Logger.TRACE("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
 
             if (a_param.Item1 is CommandsMenu commandsMenu && toolbar.Collection.Count > 0)
             {

@@ -44,11 +44,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				catch( Exception tempException )
 				{
 					Messenger.Default.SendError( tempException.GetDetailedMessage( Logger ) );
-					Logger.LogError( tempException );
+					Logger.ERROR( tempException );
 				}
 			});
 
-			Logger.LogMessage( "ContactFinderViewModel constructed" );
+			Logger.TRACE( "ContactFinderViewModel constructed" );
 		}
 		#endregion
 
@@ -141,7 +141,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			catch( Exception tempException )
 			{
 				Messenger.Default.SendError( tempException.GetDetailedMessage( Logger ) );
-				Logger.LogError( tempException );
+				Logger.ERROR( tempException );
 			}
 		}
 		#endregion
@@ -168,7 +168,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			ParentWindow = null;
 			base.Cleanup();
 
-			Logger.LogMessage( "ContactFinderViewModel cleaned up" );
+			Logger.TRACE( "ContactFinderViewModel cleaned up" );
 		}
 		#endregion
 	}

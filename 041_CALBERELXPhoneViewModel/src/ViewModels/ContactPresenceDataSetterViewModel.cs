@@ -13,7 +13,6 @@ using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
-using CALBEREL.XPhone.ViewModel.Extensions;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 

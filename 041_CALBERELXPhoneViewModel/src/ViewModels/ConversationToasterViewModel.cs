@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.System;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Interfaces;
@@ -20,10 +19,8 @@ using CALBEREL.XPhone.Properties;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using CALBEREL.Atlas.Model.Toolkit;
 using CALBEREL.XPhone.ViewControllerMessages;
 
-using ATLogger = CALBEREL.Atlas.Log.ATLogger;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {
@@ -103,7 +100,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				(a_messages, a_args) => UpdateLastMessage(Toaster.Media.GetSource<XPChatSession>())
 			);
 
-			ConversationToasterViewModel.Logger.LogMessage("ConversationToasterViewModel constructed");
+			ConversationToasterViewModel.Logger.TRACE("ConversationToasterViewModel constructed");
 		}
 
 		#endregion
@@ -361,7 +358,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ConversationToasterViewModel.Logger.LogError(ex);
+				ConversationToasterViewModel.Logger.ERROR(ex);
 			}
 		}
 
@@ -500,7 +497,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ConversationToasterViewModel.Logger.LogError(ex);
+				ConversationToasterViewModel.Logger.ERROR(ex);
 			}
 		}
 		/// <summary>
@@ -560,7 +557,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex)
 			{
-				ConversationToasterViewModel.Logger.LogError(ex);
+				ConversationToasterViewModel.Logger.ERROR(ex);
 			}
 		}
 
@@ -594,7 +591,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 			if (conv != null)
 			{
-				ConversationToasterViewModel.Logger.LogMessage("Message to be send via toast {0}: {1}", toast, Message);
+				ConversationToasterViewModel.Logger.TRACE("Message to be send via toast {0}: {1}", toast, Message);
 
 				await conv.SendChatMessageAsync(Message);
 
@@ -606,7 +603,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 			Executed = false;
 		}
 	}
@@ -653,7 +650,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 		return Task.FromResult(false);
 	}
@@ -688,7 +685,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 	}
 
@@ -738,7 +735,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 	}
 
@@ -765,7 +762,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 	}
 
@@ -793,7 +790,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 		finally
 		{
@@ -813,7 +810,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 	}
 	#endregion
@@ -833,7 +830,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 	{
 		try
 		{
-			ConversationToasterViewModel.Logger.LogMessage("OnTick...");
+			ConversationToasterViewModel.Logger.TRACE("OnTick...");
 
 			m_dispatcherTimer.Stop();
 			m_dispatcherTimer.Tick -= OnTick;
@@ -846,7 +843,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		}
 		catch (Exception ex)
 		{
-			ConversationToasterViewModel.Logger.LogError(ex);
+			ConversationToasterViewModel.Logger.ERROR(ex);
 		}
 	}
 	#endregion
@@ -858,7 +855,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 	/// </summary>
 	public override void Cleanup()
 	{
-		ConversationToasterViewModel.Logger.LogMessage("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", Toaster?.Conversation, ATLogHelper.GetStackTraceSafe());
+		ConversationToasterViewModel.Logger.TRACE("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", Toaster?.Conversation, ATLogHelper.GetStackTraceSafe());
 
 		if (m_dispatcherTimer != null)
 		{

@@ -1,9 +1,7 @@
 using System;
 using CALBEREL.Atlas.Connection;
-using CALBEREL.XPhone.Common;
-using CALBEREL.XPhone.ViewModel.Interfaces;
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {

@@ -17,8 +17,6 @@ using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.ViewControllerMessages;
-using CALBEREL.XPhone.ViewModel.Interfaces;
-using CALBEREL.XPhone.ViewModel.Messenger;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;

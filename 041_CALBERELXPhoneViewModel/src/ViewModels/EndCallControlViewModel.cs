@@ -11,7 +11,6 @@ using System.Windows.Threading;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Model.PropertyContext; 
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.XPhone.Classes;

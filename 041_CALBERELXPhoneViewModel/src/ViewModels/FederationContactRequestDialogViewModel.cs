@@ -22,7 +22,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Properties;
-using XPhoneShared.Localisation;
 using CALBEREL.XPhone.ViewModel.Classes;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
@@ -833,7 +832,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex, "OpenHelp");
+                Logger.ERROR(ex, "OpenHelp");
             }
         }
 

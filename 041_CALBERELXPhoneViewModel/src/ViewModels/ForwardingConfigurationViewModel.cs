@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.AtlasClientSDK;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.XPhone.Model;

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using System;
 using CALBEREL.Atlas.Log;
 using CALBEREL.XPhone.Extensions;
@@ -41,7 +42,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// </summary>
         public GroupCreatorViewModel()
         {
-            Logger.LogMessage("GroupCreatorViewModel constructed");
+            Logger.TRACE("GroupCreatorViewModel constructed");
         }
 
         /// <summary>

@@ -5,10 +5,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Linq;
 using CALBEREL.Atlas.ContactList;
-using CALBEREL.Atlas.Exception;
 using CALBEREL.Atlas.IM;
 using CALBEREL.Atlas.Model;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
@@ -62,7 +60,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 m_isDirty = true;
             });
-            Logger.LogMessage("GroupsManagerViewModel constructed");
+            Logger.TRACE("GroupsManagerViewModel constructed");
         }
 
         /// <summary>
@@ -406,7 +404,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // instance afterwards.
             m_observer.SmartDispose();
             base.Cleanup();
-            Logger.LogMessage("GroupsManagerViewModel cleaned up");
+            Logger.TRACE("GroupsManagerViewModel cleaned up");
         }
         public override string ToString()
         {

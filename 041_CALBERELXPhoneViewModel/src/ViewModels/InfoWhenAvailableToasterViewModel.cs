@@ -82,7 +82,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception l_ex)
 			{
-				MasterViewModel.Instance.Logger.LogError(l_ex);
+				MasterViewModel.Instance.Logger.ERROR(l_ex);
 			}
 		}
 	}

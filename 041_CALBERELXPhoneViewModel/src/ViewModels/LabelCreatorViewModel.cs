@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using CALBEREL.XPhone.Extensions;
 using Resources = CALBEREL.XPhone.Properties.Resource;
 using System.ComponentModel;

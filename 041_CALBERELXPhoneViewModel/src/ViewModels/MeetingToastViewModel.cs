@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using CALBEREL.Atlas.Exception;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
@@ -128,7 +126,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (System.Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
         }
 
@@ -159,7 +157,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch(System.Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
             finally
             {
@@ -171,7 +169,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         public override void Cleanup()
         {
-            Logger.LogMessage("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", new object[] { Toast?.Conversation, ATLogHelper.GetStackTraceSafe() });
+            Logger.TRACE("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", new object[] { Toast?.Conversation, ATLogHelper.GetStackTraceSafe() });
             // Toast is cleared before m_isDisposed is set, because the guarded setters would
             // ignore the null afterwards.
             Toast = null;

@@ -6,20 +6,14 @@ using System.Reflection;
 using System.Threading;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Common;
-using CALBEREL.Atlas.Event;
 using CALBEREL.Atlas.License;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Common;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.DashboardData;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.Controls;
 using CALBEREL.XPhone.ViewControllerMessages;
 using GalaSoft.MvvmLight.Messaging;
-using XpClientSyncInterface;
-using XPhoneApi.ViewControllerMessages;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {

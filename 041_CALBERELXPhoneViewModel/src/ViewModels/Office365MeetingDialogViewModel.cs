@@ -18,14 +18,10 @@ using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Contacts;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
-using CALBEREL.XPhone.Controls.ViewModels;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.ViewModel.Utils;
 
-using MsgContact = CALBEREL.XPhone.Messages.Base.Contact;
 using Res = CALBEREL.XPhone.Properties.Resource;
 
 using GalaSoft.MvvmLight.Command;
@@ -404,7 +400,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				await ReminderModel.SearchContactAsync ();
 			} catch (Exception exc)
 			{
-				Logger.LogError (exc);
+				Logger.ERROR (exc);
 			}
 
 			CreateToolbar ();

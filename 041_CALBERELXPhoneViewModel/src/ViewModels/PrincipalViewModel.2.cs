@@ -10,51 +10,28 @@ using System.Windows.Input;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Rtc;
-using CALBEREL.Atlas.Rtc.Federation;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.UserPresence;
-using CALBEREL.Atlas.Collections;
-using CALBEREL.XPhone.CityInfo;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.ClientSync;
-using CALBEREL.XPhone.Common.Extensions;
-using CALBEREL.XPhone.Common.JournalSubscription;
-using CALBEREL.XPhone.Configuration;
-using CALBEREL.XPhone.Configuration.Contracts;
-using CALBEREL.XPhone.Configuration.Enums;
 using CALBEREL.XPhone.Controls;
-using CALBEREL.XPhone.ConnectionService.Interface;
 using CALBEREL.XPhone.DesktopSharing;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
-using CALBEREL.XPhone.Forwarding;
-using CALBEREL.XPhone.Helpers;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
-using CALBEREL.XPhone.Rtc;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel.Classes;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
-using CALBEREL.XPhone.PersonalSettings;
-using CALBEREL.XPhone.PersonalSettings.Contracts;
-using CALBEREL.XPhone.PersonalSettings.Enums;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Microsoft.Practices.Unity;
+using Unity;
 
 using Application = System.Windows.Application;
-using CALBEREL.XPhone.ViewModel.ViewModels.ViewConfiguration;
-using CALBEREL.XPhone.Forwarding.Contracts;
-using CALBEREL.Atlas.BaseComponent;
 using System.Windows;
-using CALBEREL.Client.OSInterface;
-using global::XpCltServices.IMComponent;
-using CALBEREL.XPhone.CallCenter.InformationControl;
-using CALBEREL.XPhone.Utilities;
-using CALBEREL.XPhone.Controls.Interfaces;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {
@@ -67,39 +44,6 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     /// </remarks>
     public sealed partial class PrincipalViewModel : ViewModel
     {
-        private string m_notificationMessage;
-        private string m_notificationMessageLinkText;
-        private ICommand m_notificationMessageHyperLinkCommand;
-        private bool? m_pauseHIDPhone;
-        private bool m_isConversationsPanelCollapsed;
-        private IAUPAppointmentPattern m_appointmentPatternAvailable;
-        private IAUPAppointmentPattern m_appointmentPatternBreak;
-        private IAUPAppointmentPattern m_appointmentPatternDoNotDisturb;
-        private ICommand m_selectCategoryCommand;
-        private ICommand m_openDeviceManagerCommand;
-        private ICommand m_clearNoteCommand;
-        private ICommand m_showStatusTextboxCommand;
-        private ICommand m_setCompanyInfoCommand;
-        private ICommand m_restoreCompanyInfoCommand;
-        private ICommand m_openHelpCommand;
-        private ICommand m_closeWindowCommand;
-        private ATCommandVM m_switchToOnlineModeCommand;
-        private ICommand m_thumbButtonBreakCommand;
-        private ICommand m_thumbButtonAvailableCommand;
-        private ICommand m_thumbButtonDoNotDisturbCommand;
-        private ICommand m_openForwardingConfigurationCommand;
-        private ICommand m_setContactPresenceCommand;
-        private ICommand m_openSettingsCommand;
-        private ICommand m_newAdhocMeetingCommand;
-        private ICommand m_newReminderCommand;
-        private ICommand m_activateCallProtectionCommand;
-        private IATTSoftphoneClient m_softphone;
-        private string m_trayIconToolTip;
-        private ManualOneWayBindingBridge m_journalTaskbarBadge;
-        private ManualOneWayBindingBridge m_reminderTaskbarBadge;
-        private ManualOneWayBindingBridge m_activeMeetingsTaskbarBadge;
-        private ManualOneWayBindingBridge m_presenceStatusBridge;
-        private bool m_shouldHide;
         private bool m_coreConfigDone;
 
 
@@ -768,7 +712,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private async void CreateNewAdhocMeeting()
         {
-            using (var meetingNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.MeetingNew))
+            using (var meetingNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.ConversationMeetingNew))
             {
                 // A null command means the command could not be created, and the method returns
                 // quietly. The using block disposes the command after the await has finished.

@@ -157,7 +157,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
             Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveDevice, SetActiveDeviceAsync);
             Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveAudioDevice, SetActiveAudioDevice);
             Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveDeviceWithLastUsedAudioDevice, SetActiveDeviceWithLastUsedAudioDevice);
-            Messenger.Default.Register<bool>(this, MessengerToken.SCReminderDialog, a_b => ShowReminderDialog());
+            Messenger.Default.Register<bool>(this, MessengerToken.CreateReminderDialog, a_b => ShowReminderDialog());
             // The same ShowNotification token also carries messages with a hyperlink; the plain
             // string handler leaves link text and command unchanged.
             Messenger.Default.Register<MessageWithHyperLink>(this, MessengerToken.ShowNotification, a_s => {
@@ -218,7 +218,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
                     // Failures are shown to the user through the ShowError token and logged to the
                     // softphone log; the async void method must not let them escape.
                     Messenger.Default.Send(XPExceptionToDisplayConverter.Convert(ex, typeof(ATTSoftphoneException)).GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowError);
-                    MasterViewModel.Instance.SoftphoneLogger.LogError(ex);
+                    MasterViewModel.Instance.SoftphoneLogger.ERROR(ex);
                 }
             }
         }

@@ -184,7 +184,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                 foreach (var device in m_softphoneConfig.Devices)
                 {
-                    ViewModel.Logger.LogMessage("Device DisplayName={0} RenderID={1} CaptureID={2} CaptureName={3}", new[] { device.DisplayName, device.RenderID, device.CaptureID, device.CaptureName });
+                    ViewModel.Logger.TRACE("Device DisplayName={0} RenderID={1} CaptureID={2} CaptureName={3}", new[] { device.DisplayName, device.RenderID, device.CaptureID, device.CaptureName });
 
                     if (!isDefaultDeviceHandled)
                     {
@@ -256,19 +256,19 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     IsConnected = false;
                     // The server's own state description is shown to the user while disconnected.
                     ConnectivityErrorMessage = server.ConnectionStateDescription;
-                    Logger.LogMessage("Not connected: {0}", ConnectivityErrorMessage);
+                    Logger.TRACE("Not connected: {0}", ConnectivityErrorMessage);
                 }
                 else
                 {
                     IsConnected = true;
                     ConnectivityErrorMessage = String.Empty;
-                    Logger.LogMessage("Connected");
+                    Logger.TRACE("Connected");
                 }
             }
             else
             {
                 IsConnected = false;
-                Logger.LogMessage("Not connected");
+                Logger.TRACE("Not connected");
             }
 
 
@@ -285,7 +285,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     SelectedDevice = telephony.ActiveDevice;
                 });
-                Logger.LogMessage("InitConnectivity: set device {0}", telephony.ActiveDevice);
+                Logger.TRACE("InitConnectivity: set device {0}", telephony.ActiveDevice);
 
                 var consolidatedList = new List<Tuple<XPForwarding, string>>();
                 foreach (var forwarding in telephony.Forwarding)
@@ -303,11 +303,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     // entries, with an empty string, so it can be compared with them.
                     ActiveForwarding = Tuple.Create(telephony.ActiveForwarding, "");
                 });
-                Logger.LogMessage("InitConnectivity: set active forwarding {0}", telephony.ActiveForwarding);
+                Logger.TRACE("InitConnectivity: set active forwarding {0}", telephony.ActiveForwarding);
             }
             else
             {
-                Logger.LogMessage("Telephony not available");
+                Logger.TRACE("Telephony not available");
             }
 
             SetIsPresenceOnline();
@@ -319,7 +319,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Presence counts as online when presence is disabled, so a disabled feature does not
             // show as offline. A missing presence object counts as offline.
             IsPresenceOnline = presence != null && (presence.IsOnline || !presence.IsEnabled);
-            Logger.LogMessage("Presence is {0}", IsPresenceOnline ? "online" : "offline");
+            Logger.TRACE("Presence is {0}", IsPresenceOnline ? "online" : "offline");
         }
 
         /// <summary>

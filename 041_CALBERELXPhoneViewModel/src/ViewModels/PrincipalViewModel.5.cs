@@ -1,4 +1,3 @@
-using CALBEREL.XPhone.ViewModel.Opal.CustomData;
 using System;
 using System.ComponentModel;
 using System.Collections.Concurrent;
@@ -8,55 +7,26 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATCSTask;
-using CALBEREL.Atlas.Chat;
-using CALBEREL.Atlas.Client;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
-using CALBEREL.Atlas.Services.Plugin;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
-using CALBEREL.Atlas.UI.Model;
-using CALBEREL.Atlas.UI.Services;
-using CALBEREL.Atlas.XPhoneApi;
 using CALBEREL.GUI.Windows;
-using CALBEREL.GUI.Windows.Dialogs;
-using CALBEREL.Opal;
-using CALBEREL.XPhone.AIStudio;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Contacts;
-using CALBEREL.XPhone.Datev;
-using CALBEREL.XPhone.Dialogs;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
-using CALBEREL.XPhone.JournalCommon;
-using CALBEREL.XPhone.MainView.JournalView;
-using CALBEREL.XPhone.MediaCommon;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Model.Telephony;
 using CALBEREL.XPhone.Properties;
-using CALBEREL.XPhone.Screenshot;
-using CALBEREL.XPhone.Telephony;
-using CALBEREL.XPhone.Telephony.CallLogicCommon;
-using CALBEREL.XPhone.UserPresence;
 using CALBEREL.XPhone.ViewModel.Classes;
-using CALBEREL.XPhone.ViewModel.Dialogs;
-using CALBEREL.XPhone.ViewModel.JournalViews;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
-using CALBEREL.XPhone.ViewModel.OwnerDraw;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using ClickableToolbarButton = CALBEREL.XPhone.ViewModel.Dialogs.ClickableToolbarButton;
 using Task = System.Threading.Tasks.Task;
-using CALBEREL.XPhone.ViewModel.MessengerArgs.Chat;
-using CALBEREL.XPhone.ViewModel.Classes.Presence;
-using CALBEREL.XPhone.ViewModel.Opal.ActiveSearch;
-using CALBEREL.XPhone.ViewModel.Extensions;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {
@@ -107,7 +77,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private void ComponentServer_ConnectionStateChanged(XPComponentServer a_server, PropertyChangedEventArgs a_args)
         {
-            Logger.LogMessage("SERVER CONNECTION STATE CHANGED: {0}", new object[] { a_server.ConnectionState });
+            Logger.TRACE("SERVER CONNECTION STATE CHANGED: {0}", new object[] { a_server.ConnectionState });
             try
             {
                 IsConnected = a_server.ConnectionState == ATConnectionState.Connected;
@@ -126,10 +96,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
 
-            Logger.LogMessage("SERVER CONNECTION STATE IS {0}", new object[] { IsConnected });
+            Logger.TRACE("SERVER CONNECTION STATE IS {0}", new object[] { IsConnected });
         }
 
         private void RefreshTelephonyState()
@@ -168,12 +138,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         ConnectivityErrorMessage = authState.Value.Item2;
                         ConnectivityErrorMessageToolTip = authState.Value.Item3 ?? authState.Value.Item2;
                         ConnectivityErrorMessageCommand = new RelayCommand(() => ShowDeviceAuthentications(true));
-                        Logger.LogMessage("Telephony connected (AuthenticationMessage)");
+                        Logger.TRACE("Telephony connected (AuthenticationMessage)");
                     }
                     else
                     {
                         ConnectivityErrorMessage = string.Empty;
-                        Logger.LogMessage("Telephony connected");
+                        Logger.TRACE("Telephony connected");
                     }
                 }
                 else
@@ -182,12 +152,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         ? Resource.ErrorMessage_TelephonyOnlinePending
                         : Resource.ErrorMessage_TelephonyIsOffline;
 
-                    Logger.LogMessage("Telephony not connected: {0}", new[] { ConnectivityErrorMessage });
+                    Logger.TRACE("Telephony not connected: {0}", new[] { ConnectivityErrorMessage });
                 }
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
         }
 
@@ -203,7 +173,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 if (a_args is PropertyChangedEventArgs<IXPDevice> xargs)
                 {
-                    Logger.LogMessage("OnTelephonyActiveDeviceChanged: {0}", new[] { xargs });
+                    Logger.TRACE("OnTelephonyActiveDeviceChanged: {0}", new[] { xargs });
 
                     DispatcherHelper.CheckBeginInvokeOnUI(() => { SelectedDevice = xargs.NewValue; });
 
@@ -216,10 +186,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
 
-            Logger.LogMessage("Active device is {0}", new[] { a_telephony.ActiveDevice });
+            Logger.TRACE("Active device is {0}", new[] { a_telephony.ActiveDevice });
         }
 
         private void ComponentTelephony_ActiveDeviceOnlineChanged(XPComponentTelephony a_telephony,
@@ -233,7 +203,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
         }
 
@@ -248,9 +218,6 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             AgentProvider = a_arg1.AgentProvider;
         }
 
-        private ATTSoftphoneClientConfigModel m_softphoneConfig;
-        private LyncMonitor m_lyncMonitor;
-        private int m_softphoneDeviceID;
 
         /// <summary>
         /// Serializes creation, reopening and disposal of the softphone behind m_softphoneLock, so
@@ -570,7 +537,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
 
             // Errors are logged and reported as "nothing to update", so a failed lookup never
@@ -642,7 +609,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
         }
     }

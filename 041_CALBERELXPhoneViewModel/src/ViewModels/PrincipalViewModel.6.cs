@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Data.Interface;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
@@ -18,18 +17,15 @@ using CALBEREL.XPhone.Converters;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Interfaces;
-using CALBEREL.XPhone.Messages;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
-using CALBEREL.XPhone.ViewModel.ClassExtensions;
 using CALBEREL.XPhone.ViewModel.Classes;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Xp4Teams.Model;
 
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
@@ -156,10 +152,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 
-			ViewModel.Logger.LogMessage("Active forwarding is {0}", a_telephony.ActiveForwarding);
+			ViewModel.Logger.TRACE("Active forwarding is {0}", a_telephony.ActiveForwarding);
 		}
 
 		private void ComponentPresence_IsOnlineOrIsEnabledChanged(XPComponentPresence a_presence, PropertyChangedEventArgs a_args)
@@ -170,10 +166,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 
-			ViewModel.Logger.LogMessage("Presence is {0} online", IsPresenceOnline ? string.Empty : "not");
+			ViewModel.Logger.TRACE("Presence is {0} online", IsPresenceOnline ? string.Empty : "not");
 		}
 
 		private void ComponentPresence_UserPresenceChanged(XPComponentPresence a_componentPresence, PropertyChangedEventArgs a_args)
@@ -186,7 +182,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 
@@ -208,7 +204,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 
@@ -376,14 +372,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					catch (Exception ex1)
 					{
 						ErrorMessage = ex1.Message;
-						ex1.LogError(ViewModel.Logger);
+						ViewModel.Logger.ERROR(ex1);
 					}
 				});
 			}
 			catch (Exception ex2)
 			{
 				ErrorMessage = ex2.Message;
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 
@@ -410,7 +406,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 
@@ -442,7 +438,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			// Tidying after an add drops any tab whose conversation has left the manager in the
 			// meantime.
 			TidyUpConversations(false);
-			ViewModel.Logger.LogMessage("Adding conversation completed");
+			ViewModel.Logger.TRACE("Adding conversation completed");
 		}
 
 		private void InitializePoppedInConversation(ConversationNavigationItem a_navigationItem, XPConversation a_conversation)
@@ -512,7 +508,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// step throws.
 				m_isConversationRemoving = true;
 
-				ViewModel.Logger.LogMessage("Removing conversation in progress: {0}", a_conversation);
+				ViewModel.Logger.TRACE("Removing conversation in progress: {0}", a_conversation);
 
 				Messenger.Default.Send(a_conversation, MessengerToken.RemovePhoneCallEvent);
 
@@ -534,7 +530,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					conversationNavigationItem.Conversation = null;
 				}
 
-				ViewModel.Logger.LogMessage("Removing conversation completed");
+				ViewModel.Logger.TRACE("Removing conversation completed");
 			}
 			finally
 			{
@@ -593,7 +589,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			m_selectedItem = a_value;
 			Messenger.Default.Send(true, MessengerToken.ResetAppModeToActive);
 
-			ViewModel.Logger.LogMessage("Selected {0}", a_value.Entry);
+			ViewModel.Logger.TRACE("Selected {0}", a_value.Entry);
 
 			RaisePropertyChanged(() => SelectedItem);
 
@@ -611,7 +607,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 
@@ -624,7 +620,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch (Exception ex2)
 			{
-				ex2.LogError(ViewModel.Logger);
+				ViewModel.Logger.ERROR(ex2);
 			}
 		}
 	}

@@ -1,6 +1,3 @@
-using CALBEREL.Atlas.Contacts2018;
-using CALBEREL.Atlas.GUI.WPF;
-using CALBEREL.Atlas.GUI.WPF.DataProvider;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Softphone;
@@ -8,17 +5,13 @@ using CALBEREL.Atlas.UserPresence;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Converters;
-using CALBEREL.XPhone.CtrlConfiguration.Classes;
-using CALBEREL.XPhone.CtrlConfiguration.ViewModels;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.Contracts;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel.Classes;
-using CALBEREL.XPhone.ViewModel.Localization;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight.Command;
@@ -151,7 +144,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 DispatcherHelper.RunAsync(() =>
                 {
                     ErrorMessage = exception.Message;
-                    Logger.LogError(exception);
+                    Logger.ERROR(exception);
                 });
             }
             else if (a_messageObject is string errorMessage)
@@ -170,7 +163,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         a_stackFrame.GetMethod().Name, a_stackFrame.GetFileName(), a_stackFrame.GetFileLineNumber()));
                     }
 
-                    Logger.LogError(errorMessage);
+                    Logger.ERROR(errorMessage);
                 });
             }
         }
@@ -208,7 +201,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
             }
         }
@@ -224,7 +217,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
             }
         }
@@ -268,7 +261,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
             }
         }
@@ -283,7 +276,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
             }
             return false;
@@ -305,7 +298,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
             }
         }
@@ -341,7 +334,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     return;
                 }
 
-                Logger.LogMessage("Try to select device {0}", new[] { a_activeDevice });
+                Logger.TRACE("Try to select device {0}", new[] { a_activeDevice });
 
                 if (!Equals(componentTelephony.ActiveDevice, a_activeDevice.TelephonyDevice))
                 {
@@ -371,7 +364,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
                 SetConsolidatedDeviceSelection();
             }
@@ -390,7 +383,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     return;
                 }
 
-                Logger.LogMessage(string.Format("Try to select audio device {0} for device {1}", a_activeDevice, a_activeDevice.AudioDevice));
+                Logger.TRACE(string.Format("Try to select audio device {0} for device {1}", a_activeDevice, a_activeDevice.AudioDevice));
 
                 // Unlike SetActiveDeviceAsync, this writes the audio device without comparing it
                 // to the current one. The telephony device itself is never changed here.
@@ -408,7 +401,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
                 SetConsolidatedDeviceSelection();
             }
@@ -426,7 +419,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     return;
                 }
 
-                Logger.LogMessage("Try to select device {0}", new[] { a_activeDevice });
+                Logger.TRACE("Try to select device {0}", new[] { a_activeDevice });
 
                 if (!Equals(componentTelephony.ActiveDevice, a_activeDevice.TelephonyDevice))
                 {
@@ -455,7 +448,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
                 Messenger.Default.Send(ex.Message, MessengerToken.VM);
                 SetConsolidatedDeviceSelection();
             }
@@ -483,7 +476,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
             return false;
         }
@@ -497,7 +490,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -528,7 +521,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -542,7 +535,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -574,7 +567,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -593,7 +586,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -609,7 +602,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -636,7 +629,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
         }
 
@@ -688,7 +681,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private void ActivateApplicationWindow(Window a_window, bool a_isCallInProgress)
         {
-            Logger.LogMessage("Activate application window");
+            Logger.TRACE("Activate application window");
             // Without a call, activating the window returns the user to the contacts view. During
             // a call the current item stays selected and the window also takes focus.
             if (!a_isCallInProgress && SelectedItem != null && SelectedItem != m_contactsNavigationItem)

@@ -1,28 +1,12 @@
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.AIStudio.ViewModel;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.ClientSync;
-using CALBEREL.XPhone.ConferenceCltExport.UCVideoChat.ViewModel;
-using CALBEREL.XPhone.CSCommon;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.DataTypes;
 using CALBEREL.XPhone.Model.Extensions;
-using CALBEREL.XPhone.Model.Extensions.MoreLinq;
-using CALBEREL.XPhone.Model.ViewModel;
-using CALBEREL.XPhone.Multimedia.Producers.Audio.Devices;
-using CALBEREL.XPhone.Multimedia.Producers.Video.Devices;
-using CALBEREL.XPhone.UserPresenceCltExport.Contracts;
-using CALBEREL.XPhone.UserPresenceCltExport.Domain;
-using CALBEREL.XPhone.UserPresenceCltExport.ViewModels;
 using CALBEREL.XPhone.ViewModel.Classes;
-using CALBEREL.XPhone.ViewModel.ViewModels.UserStatusHistory;
-using CALBEREL.XPhone.XAB.ViewModel.Services.Search;
-using CALBEREL.XPhone.XAB.ViewModels;
-using CALBEREL.XPhone.XAB.ViewModels.BaseClasses;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -113,11 +97,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // removeAll: true closes every open conversation, not just a subset.
                 TidyUpConversations(removeAll: true);
 
-                Logger.LogMessage("PrincipalViewModel cleaned up");
+                Logger.TRACE("PrincipalViewModel cleaned up");
             }
             catch (Exception ex)
             {
-                Logger.LogError(ex);
+                Logger.ERROR(ex);
             }
 
             // This call sits outside the try, so the base cleanup runs even when a step above

@@ -179,7 +179,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
                 // The error message is queued at ContextIdle so it is sent only after the window
                 // and its message receivers exist. Sending it directly from the constructor could
                 // reach no listener.
@@ -322,7 +322,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 m_selectedDevice = value;
                 RaisePropertyChanged(() => SelectedDevice);
-                Logger.LogMessage("Selected device: {0}", new[] { value });
+                Logger.TRACE("Selected device: {0}", new[] { value });
             }
         }
 
@@ -342,7 +342,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 m_selectedconsolidateddevice = value;
                 RaisePropertyChanged(() => SelectedConsolidatedDevice);
-                Logger.LogMessage("Selected mix device: {0} ", new[] { value });
+                Logger.TRACE("Selected mix device: {0} ", new[] { value });
                 Messenger.Default.Send(SelectedConsolidatedDevice, MessengerToken.SelectedConsolidatedDeviceChanged);
             }
         }
@@ -388,7 +388,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     Logger.INFO("ActiveForwarding = " + m_activeForwarding?.ToString(), null, ATLogLevel.Debug);
                 }
                 RaisePropertyChanged(() => ActiveForwarding);
-                Logger.LogMessage("Active forwarding: {0}", new[] { value });
+                Logger.TRACE("Active forwarding: {0}", new[] { value });
             }
         }
 
@@ -568,7 +568,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     SetSelectedItem(value);
                     Mouse.OverrideCursor = previousCursor;
-                    Logger.LogMessage("Selected item: {0}", new[] { m_selectedItem });
+                    Logger.TRACE("Selected item: {0}", new[] { m_selectedItem });
                 }
             }
         }

@@ -902,7 +902,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Logger.LogError(e);
+                Logger.ERROR(e);
             }
 
             // Assigning the contact fills Subject from the contact name while Subject is still

@@ -4,11 +4,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using CALBEREL.Atlas.Model;
-using CALBEREL.XPhone.Common;
 using CALBEREL.XPhone.Enums;
-using CALBEREL.XPhone.Messages;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Controls.ViewModels;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.ViewControllerMessages;
 using GalaSoft.MvvmLight.Command;
@@ -213,7 +210,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				MasterViewModel.Instance.Contacts.Reminder.CloseToast (ReminderEntry);
 			} catch (Exception e)
 			{
-				MasterViewModel.Instance.Logger.LogError (e);
+				MasterViewModel.Instance.Logger.ERROR (e);
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         public VideoPanelViewModel()
         {
-            Logger.LogMessage("VideoPanelViewModel constructed");
+            Logger.TRACE("VideoPanelViewModel constructed");
         }
 
         #endregion

@@ -39,7 +39,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
-            Log.Write.LogMessage("ConversationToasterBehavior.OnAttached");
+            Log.Write.TRACE("ConversationToasterBehavior.OnAttached");
 
             // Any item change in the shared toaster list may mean this toast's entry was removed,
             // which starts the close countdown.
@@ -56,7 +56,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
         protected override void OnDetaching()
         {
-            Log.Write.LogMessage("ConversationToasterBehavior.OnDetaching");
+            Log.Write.TRACE("ConversationToasterBehavior.OnDetaching");
 
             var window = AssociatedObject;
             if (window != null)
@@ -75,7 +75,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
             try
             {
-                Log.Write.LogMessage("ConversationToasterBehavior target loaded");
+                Log.Write.TRACE("ConversationToasterBehavior target loaded");
 
                 var window = AssociatedObject;
                 if (window == null)
@@ -103,7 +103,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 
@@ -111,7 +111,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
             try
             {
-                Log.Write.LogMessage("ConversationToasterBehavior target closed");
+                Log.Write.TRACE("ConversationToasterBehavior target closed");
 
                 // Timer and observer are released first so no tick or item change reaches a
                 // closing window.
@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
             finally
             {
@@ -203,7 +203,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
             try
             {
-                Log.Write.LogMessage("ConversationToasterBehavior.OnToastersItemChanged");
+                Log.Write.TRACE("ConversationToasterBehavior.OnToastersItemChanged");
 
                 // While hovered or before the view model is known, list changes never start the
                 // timer.
@@ -223,7 +223,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 
@@ -231,7 +231,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
             try
             {
-                Log.Write.LogMessage("ConversationToasterBehavior.StartTimerIfToasterNotAvailable");
+                Log.Write.TRACE("ConversationToasterBehavior.StartTimerIfToasterNotAvailable");
 
                 // A non-blank draft message keeps the toast open after mouse leave or focus loss.
                 if (m_viewModel == null || !string.IsNullOrWhiteSpace(m_viewModel.Message))
@@ -247,7 +247,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 
@@ -257,11 +257,11 @@ namespace CALBEREL.XPhone.View.Behaviors
             // hover ends.
             if (m_isWindowHovered)
             {
-                Log.Write.LogMessage("Toast window was hovered => do nothing");
+                Log.Write.TRACE("Toast window was hovered => do nothing");
                 return;
             }
 
-            Log.Write.LogMessage("ConversationToasterBehavior.OnTimerTick");
+            Log.Write.TRACE("ConversationToasterBehavior.OnTimerTick");
             try
             {
                 StopTimer();
@@ -270,13 +270,13 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 
         private void StartTimer()
         {
-            Log.Write.LogMessage("ConversationToasterBehavior.StartTimer");
+            Log.Write.TRACE("ConversationToasterBehavior.StartTimer");
 
             // Restarting replaces the old timer, so the full four seconds always count from the
             // latest start.
@@ -295,7 +295,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
         private void StopTimer()
         {
-            Log.Write.LogMessage("ConversationToasterBehavior.StopTimer");
+            Log.Write.TRACE("ConversationToasterBehavior.StopTimer");
 
             if (m_timer == null)
             {
@@ -345,7 +345,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 dashboardCtrl.MinHeight = size * dpi.DpiScaleY;
             }
 
-            Log.Write.LogMessage("Dashboard retrieved height: {0}; dashboard final height: {1}", new object[] { height, dashboardCtrl.Height });
+            Log.Write.TRACE("Dashboard retrieved height: {0}; dashboard final height: {1}", new object[] { height, dashboardCtrl.Height });
         }
 
         private void UpdateToasterPositionValues(Window a_toaster, double a_newHeight)

@@ -204,7 +204,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     protected override void OnAttached()
     {
       base.OnAttached();
-      Log.Write.LogMessage("OnAttached...");
+      Log.Write.TRACE("OnAttached...");
 
       if (AssociatedObject == null)
       {
@@ -270,7 +270,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     /// </summary>
     protected override void OnDetaching()
     {
-      Log.Write.LogMessage("Dashboard clean up...");
+      Log.Write.TRACE("Dashboard clean up...");
 
       // Unregister for call notifications
       Messenger.Default.Unregister<NotificationMessage>(
@@ -317,7 +317,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     /// </summary>
     private void Initialize()
     {
-      Log.Write.LogMessage("Dashboard Initializing");
+      Log.Write.TRACE("Dashboard Initializing");
 
       try
       {
@@ -333,7 +333,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
           // Conference doesn't have specific dashboard. Calls inside the conference do have their own
           Messenger.Default.Send(Tuple.Create(l_conversation, -1), MessengerToken.DashboardEnqueueDequeue);
-          Log.Write.LogMessage("Conference doesn't support dashboard");
+          Log.Write.TRACE("Conference doesn't support dashboard");
           return;
         }
 
@@ -342,7 +342,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
           // A unknown conversation doesn't have a dashboard either
           Messenger.Default.Send(Tuple.Create(l_conversation, -1), MessengerToken.DashboardEnqueueDequeue);
-          Log.Write.LogMessage("Unknown member: no dashboard info to be displayed");
+          Log.Write.TRACE("Unknown member: no dashboard info to be displayed");
           return;
         }
 
@@ -416,7 +416,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         if (l_observeMemberChanges)
         {
           Messenger.Default.Send(Tuple.Create(l_conversation, -1), MessengerToken.DashboardEnqueueDequeue);
-          Log.Write.LogMessage("Unknown contact: register for contact changes");
+          Log.Write.TRACE("Unknown contact: register for contact changes");
           if (l_member.Contact?.BaseContact != null &&
               !String.IsNullOrWhiteSpace(l_member.Contact.BaseContact.VDirOriginalDistinguishedName))
           {
@@ -677,7 +677,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         XPConversation l_conversation = Conversation;
         if (l_conversation == null)
         {
-          Log.Write.LogError("Null Conversation");
+          Log.Write.ERROR("Null Conversation");
           return;
         }
 
@@ -685,7 +685,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
           // Conference doesn't have specific dashboard. Calls inside the conference do have their own
           Messenger.Default.Send(Tuple.Create(l_conversation, -1), MessengerToken.DashboardEnqueueDequeue);
-          Log.Write.LogError("Conference doesn't support dashboard");
+          Log.Write.ERROR("Conference doesn't support dashboard");
           return;
         }
 
@@ -695,7 +695,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         XPCMember l_member = l_conversation.PrimaryMember;
         if (l_member == null)
         {
-          Log.Write.LogError("Null Conversation.PrimaryMember");
+          Log.Write.ERROR("Null Conversation.PrimaryMember");
           return;
         }
 
@@ -760,7 +760,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
       string l_url = MasterViewModel.Instance.DashboardConfig.DashboardUrl;
 
-      Log.Write.LogMessage("Dashboard.Client: {0} (URL: {1})", new[] { l_clientTag, l_url });
+      Log.Write.TRACE("Dashboard.Client: {0} (URL: {1})", new[] { l_clientTag, l_url });
 
       AssociatedObject.Config(
         l_url,
@@ -771,7 +771,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       // Callers pass a contact only when its BaseContact is non-null, so BaseContact is not
       // checked here. A null contact gives a null search value.
       string l_searchValue = a_contact?.BaseContact.VDirOriginalDistinguishedName;
-      Log.Write.LogMessage("Start dashboard searching for {0}", new[] { l_searchValue });
+      Log.Write.TRACE("Start dashboard searching for {0}", new[] { l_searchValue });
 
       // A forced number search takes precedence over the directory name. It runs only while the
       // conversation has current main media; otherwise no search starts and m_searchInProgress
@@ -916,7 +916,7 @@ namespace CALBEREL.XPhone.View.Behaviors
               RedirectCallNo = l_redirectCallNo,
               State = DashboardContextConverter.GetCallState(l_call, l_member)
             };
-            Log.Write.LogMessage("Call data for {0} => call#: {1}, called#: {2}, redirect: {3}, redirect#: {4}",
+            Log.Write.TRACE("Call data for {0} => call#: {1}, called#: {2}, redirect: {3}, redirect#: {4}",
               new[] { l_ctxCall.DisplayName, l_ctxCall.CallNo, l_ctxCall.CalledNo, l_ctxCall.RedirectDisplayName, l_ctxCall.RedirectCallNo });
           }
           else
@@ -993,7 +993,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             {
               CallNo = FormatNumber(l_call.PartnerNumber, a_forceCallnoSearchFmt)
             };
-            Log.Write.LogMessage("Contact search data for call#: {0}", new[] { l_ctxContact.CallNo });
+            Log.Write.TRACE("Contact search data for call#: {0}", new[] { l_ctxContact.CallNo });
           }
           else
           {
@@ -1017,7 +1017,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     /// <param name="a_args">Argument instance.</param>
     private void OnAssociatedObjectFound(object a_sender, FoundEventArgs a_args)
     {
-      Log.Write.LogMessage("Dashboard searching succeeded");
+      Log.Write.TRACE("Dashboard searching succeeded");
 
       try
       {
@@ -1028,7 +1028,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         XPConversation l_conversation = Conversation;
         if (l_conversation == null)
         {
-          Log.Write.LogError("Null Conversation");
+          Log.Write.ERROR("Null Conversation");
           return;
         }
 
@@ -1052,7 +1052,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     /// <param name="a_args">Argument instance.</param>
     private void OnAssociatedObjectNotFound(object a_sender, EventArgs a_args)
     {
-      Log.Write.LogMessage("Dashboard searching failed");
+      Log.Write.TRACE("Dashboard searching failed");
 
       try
       {
@@ -1062,7 +1062,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         XPConversation l_conversation = Conversation;
         if (l_conversation == null)
         {
-          Log.Write.LogError("Null Conversation");
+          Log.Write.ERROR("Null Conversation");
           return;
         }
 
@@ -1136,7 +1136,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       }
       catch (Exception l_e)
       {
-        Log.Write.LogError(l_e);
+        Log.Write.ERROR(l_e);
       }
     }
 
@@ -1198,7 +1198,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       }
       catch (Exception l_e)
       {
-        Log.Write.LogError(l_e);
+        Log.Write.ERROR(l_e);
       }
     }
     #endregion Set Error message check
@@ -1224,7 +1224,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       {
         Messenger.Default.Send(a_e.GetDetailedMessage(), MessengerToken.InformationMessageClose);
       }
-      Log.Write.LogError(a_e, a_memberName, a_filePath, a_lineNumber);
+      Log.Write.ERROR(a_e, a_memberName, a_filePath, a_lineNumber);
     }
 
     #endregion Implementation

@@ -32,7 +32,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
-            Log.Write.LogMessage("DialPadBehavior OnAttached...");
+            Log.Write.TRACE("DialPadBehavior OnAttached...");
             if (AssociatedObject != null)
             {
                 AssociatedObject.Loaded += OnAssociatedObjectLoaded;
@@ -146,7 +146,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
         protected override void OnDetaching()
         {
-            Log.Write.LogMessage("DialPadBehavior OnDetaching...");
+            Log.Write.TRACE("DialPadBehavior OnDetaching...");
             if (AssociatedObject != null)
             {
                 // Clearing DataContext detaches the view's bindings together with the behavior.

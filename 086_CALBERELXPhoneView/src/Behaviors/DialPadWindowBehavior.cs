@@ -32,7 +32,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
-            Log.Write.LogMessage("DialPadBehavior OnAttached...");
+            Log.Write.TRACE("DialPadBehavior OnAttached...");
             if (AssociatedObject != null)
             {
                 AssociatedObject.Loaded += OnAssociatedObjectLoaded;
@@ -143,7 +143,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
         protected override void OnDetaching()
         {
-            Log.Write.LogMessage("DialPadBehavior OnDetaching...");
+            Log.Write.TRACE("DialPadBehavior OnDetaching...");
             if (AssociatedObject != null)
             {
                 // Dropping DataContext releases the bindings when the behavior is removed.

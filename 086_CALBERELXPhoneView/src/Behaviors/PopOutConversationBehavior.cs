@@ -74,7 +74,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 

@@ -79,7 +79,7 @@ public class PrincipalBehavior : Behavior<Principal>
     public PrincipalBehavior()
     {
         m_trayIcon = new TrayIcon();
-        m_meetingNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.CommandMeetingNew);
+        m_meetingNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.ConversationMeetingNew);
         m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.IsOnlineProperty, MeetingCommandAvailability_Changed);
         m_observer.RegisterHandler<XPCommand>(XPCommand.IsVisibleProperty, MeetingCommandAvailability_Changed);
         m_observer.RegisterHandler<XPCommand>(XPCommand.IsEnabledProperty, MeetingCommandAvailability_Changed);
@@ -219,7 +219,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
             Messenger.Default.Send(ex, MessengerToken.Exception);
         }
     }
@@ -328,7 +328,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -352,7 +352,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
         finally
         {
@@ -379,7 +379,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -415,7 +415,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -489,7 +489,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -505,7 +505,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -520,7 +520,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -602,7 +602,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -626,7 +626,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -682,7 +682,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -705,7 +705,7 @@ public class PrincipalBehavior : Behavior<Principal>
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 

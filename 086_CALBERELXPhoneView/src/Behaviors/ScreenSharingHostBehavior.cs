@@ -47,7 +47,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception e )
             {
-                Log.Write.LogError( e );
+                Log.Write.ERROR( e );
             }
         }
 
@@ -74,7 +74,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception ex)
             {
-                Log.Write.LogError( ex );
+                Log.Write.ERROR( ex );
             }
             base.OnDetaching( );
         }
@@ -96,7 +96,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception e )
             {
-                Log.Write.LogError( e );
+                Log.Write.ERROR( e );
             }
         }
 
@@ -112,7 +112,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception ex )
             {
-                Log.Write.LogError( ex );
+                Log.Write.ERROR( ex );
             }
 
             m_viewer = null;
@@ -128,7 +128,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception e )
             {
-                Log.Write.LogError( e );
+                Log.Write.ERROR( e );
             }
         }
 
@@ -145,7 +145,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception e )
             {
-                Log.Write.LogError( e );
+                Log.Write.ERROR( e );
             }
 
             // Smart sizing is enabled after a one-second delay at idle priority, and only if the
@@ -165,7 +165,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 }
                 catch( Exception e )
                 {
-                    Log.Write.LogError( e );
+                    Log.Write.ERROR( e );
                 }
             } ) );
         }
@@ -181,7 +181,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             }
             catch( Exception e )
             {
-                Log.Write.LogError( e );
+                Log.Write.ERROR( e );
             }
         }
 
@@ -241,7 +241,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 }
             }
 
-            Log.Write.LogMessage(
+            Log.Write.TRACE(
                 "Screen sharing host size: {0:F0};{1:F0} (host actual size: {2:F0};{3:F0}, host factor: {4:F1}, parent size: {5:F0};{6:F0})",
                 new object[] { host.Width, host.Height, host.ActualWidth, host.ActualHeight,
                                cf,
@@ -265,7 +265,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                                                      / m_viewModel.ScreenSharingPresenterSize.Height
                                                      : 1;
                 // Log this screen sharing aspect ratio
-                Log.Write.LogMessage(
+                Log.Write.TRACE(
                                 "Screen sharing factor: {0:F1} (presenter size: {1})",
                                 new object[] { m_screenFactor, m_viewModel?.ScreenSharingPresenterSize ?? Size.Empty } );
 

@@ -52,7 +52,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                Log.Write.LogError(ex);
+                Log.Write.ERROR(ex);
             }
         }
 

@@ -290,7 +290,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception e)
             {
-                Log.Write.LogError(e);
+                Log.Write.ERROR(e);
             }
         }
 

@@ -112,7 +112,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -130,7 +130,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -160,7 +160,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -231,14 +231,14 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 					}
 					catch (Exception ex)
 					{
-						MasterViewModel.Instance.Logger.LogError(ex);
+						MasterViewModel.Instance.Logger.ERROR(ex);
 					}
 				}), DispatcherPriority.Background);
 			}
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -262,7 +262,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -292,7 +292,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -333,7 +333,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -348,7 +348,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -377,7 +377,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -401,7 +401,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -428,7 +428,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 
@@ -461,7 +461,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 		return null;
 	}
@@ -487,7 +487,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		}
 		catch (Exception ex)
 		{
-			MasterViewModel.Instance.Logger.LogError(ex);
+			MasterViewModel.Instance.Logger.ERROR(ex);
 		}
 	}
 

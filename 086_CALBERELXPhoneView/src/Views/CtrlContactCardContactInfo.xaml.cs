@@ -44,7 +44,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
 
@@ -83,7 +83,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
 
@@ -126,7 +126,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
 
@@ -145,7 +145,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
 
@@ -196,7 +196,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
 
@@ -245,7 +245,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception exc)
             {
-                MasterViewModel.Instance.Logger.LogError(exc);
+                MasterViewModel.Instance.Logger.ERROR(exc);
             }
         }
     }

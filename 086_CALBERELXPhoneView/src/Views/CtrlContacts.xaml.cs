@@ -143,7 +143,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -212,7 +212,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -385,7 +385,7 @@ namespace CALBEREL.XPhone.View.Views
                             catch (Exception ex)
                             {
                                 System.Diagnostics.Debug.WriteLine($"TryOpenGroupHeaderActionsMenu: Error in dispatcher: {ex.Message}");
-                                MasterViewModel.Instance.Logger.LogError(ex);
+                                MasterViewModel.Instance.Logger.ERROR(ex);
                             }
                         }, DispatcherPriority.Loaded);
                         
@@ -406,7 +406,7 @@ namespace CALBEREL.XPhone.View.Views
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine($"TryOpenGroupHeaderActionsMenu: Exception: {ex.Message}");
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
                 return false;
             }
         }
@@ -617,7 +617,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -663,7 +663,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -690,7 +690,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -728,7 +728,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -756,7 +756,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -823,14 +823,14 @@ namespace CALBEREL.XPhone.View.Views
                         }
                         catch (Exception ex)
                         {
-                            MasterViewModel.Instance.Logger.LogError(ex);
+                            MasterViewModel.Instance.Logger.ERROR(ex);
                         }
                     }, DispatcherPriority.Background);
                 }
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -860,7 +860,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -889,13 +889,13 @@ namespace CALBEREL.XPhone.View.Views
                     }
                     catch (Exception ex)
                     {
-                        MasterViewModel.Instance.Logger.LogError(ex);
+                        MasterViewModel.Instance.Logger.ERROR(ex);
                     }
                 }, DispatcherPriority.Input);
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -1034,7 +1034,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -1060,7 +1060,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 
@@ -1155,7 +1155,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
         
@@ -1320,7 +1320,7 @@ namespace CALBEREL.XPhone.View.Views
             }
             catch (Exception ex)
             {
-                MasterViewModel.Instance.Logger.LogError(ex);
+                MasterViewModel.Instance.Logger.ERROR(ex);
             }
         }
 

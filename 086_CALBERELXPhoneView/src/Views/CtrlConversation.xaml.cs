@@ -138,7 +138,7 @@ namespace CALBEREL.XPhone.View.Views
 			{
 				// Exceptions are logged and swallowed so a failing shortcut never escapes the key
 				// handler.
-				Log.Write.LogError(exc);
+				Log.Write.ERROR(exc);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace CALBEREL.XPhone.View.Views
 			}
 			catch (Exception exc)
 			{
-				Log.Write.LogError(exc);
+				Log.Write.ERROR(exc);
 			}
 		}
 
@@ -184,12 +184,12 @@ namespace CALBEREL.XPhone.View.Views
 						// change is raised, and the text goes to the log.
 						peer.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
 					}
-					Log.Write.LogMessage("CtrlConversation Accessibility announcement: " + message);
+					Log.Write.TRACE("CtrlConversation Accessibility announcement: " + message);
 				}
 			}
 			catch (Exception exc)
 			{
-				Log.Write.LogError(exc);
+				Log.Write.ERROR(exc);
 			}
 		}
 		#endregion

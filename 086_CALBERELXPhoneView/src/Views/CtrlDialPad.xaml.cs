@@ -99,7 +99,7 @@ namespace CALBEREL.XPhone.View.Views
       catch (Exception e)
       {
         // Failures are only logged, so a failed pop-out leaves the caller unaffected.
-        MasterViewModel.Instance.Logger.LogError(e);
+        MasterViewModel.Instance.Logger.ERROR(e);
       }
     }
   }

@@ -74,7 +74,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -90,7 +90,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -118,7 +118,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -169,7 +169,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -205,7 +205,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -243,7 +243,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -272,7 +272,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -295,7 +295,7 @@ public partial class CtrlFederationContactRequests
         }
         catch( Exception ex )
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 }

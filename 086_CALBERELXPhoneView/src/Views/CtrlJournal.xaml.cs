@@ -134,7 +134,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -172,7 +172,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -217,7 +217,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -287,7 +287,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -321,7 +321,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -358,7 +358,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -396,7 +396,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -416,7 +416,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -455,14 +455,14 @@ public sealed partial class CtrlJournal : UserControl
                     }
                     catch (Exception ex)
                     {
-                        MasterViewModel.Instance.Logger.LogError(ex);
+                        MasterViewModel.Instance.Logger.ERROR(ex);
                     }
                 }), System.Windows.Threading.DispatcherPriority.Background);
             }
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -488,7 +488,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -504,7 +504,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -539,7 +539,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -576,7 +576,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -615,7 +615,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -649,7 +649,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 
@@ -681,7 +681,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
 
         return null;
@@ -714,7 +714,7 @@ public sealed partial class CtrlJournal : UserControl
         }
         catch (Exception ex)
         {
-            MasterViewModel.Instance.Logger.LogError(ex);
+            MasterViewModel.Instance.Logger.ERROR(ex);
         }
     }
 }

@@ -124,13 +124,13 @@ namespace CALBEREL.XPhone.View.Views
           {
             string automationName = $"{Resource.ScreenReader_PopOutWindowName}: {conversationName}";
             AutomationProperties.SetName(this, automationName);
-            Log.Write.LogMessage($"Updated automation name: {automationName}");
+            Log.Write.TRACE($"Updated automation name: {automationName}");
           }
         }
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
     }
 
@@ -189,7 +189,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
     }
 
@@ -227,7 +227,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
     }
 
@@ -244,7 +244,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
     }
 
@@ -263,12 +263,12 @@ namespace CALBEREL.XPhone.View.Views
           }
 
           // Also log for debugging
-          Log.Write.LogMessage($"Accessibility announcement: {message}");
+          Log.Write.TRACE($"Accessibility announcement: {message}");
         }
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
     }
 
@@ -294,7 +294,7 @@ namespace CALBEREL.XPhone.View.Views
       // nothing here can block shutdown.
       if (MasterViewModel.Instance.IsApplicationExitInitiated)
       {
-        Log.Write.LogMessage("OnClosing: application exit initiated");
+        Log.Write.TRACE("OnClosing: application exit initiated");
         return;
       }
 
@@ -311,7 +311,7 @@ namespace CALBEREL.XPhone.View.Views
             (!viewModel.NavigationItem.Conversation.State.HasFlag(XPCState.DESTROYED)) &&
             !(Tag != null && Tag.Equals(true)))
         {
-          Log.Write.LogMessage("OnClosing: execute CloseConversationCommand");
+          Log.Write.TRACE("OnClosing: execute CloseConversationCommand");
           // Tag is the re-entry guard. Once Tag is non-null, a second Closing does not enter this
           // branch again, even while the close command is still running.
           Tag = false; // Prevent to call conversation close again.
@@ -328,7 +328,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
 
       base.OnClosing(a_args);
@@ -349,7 +349,7 @@ namespace CALBEREL.XPhone.View.Views
         ScreenSharingHost.PreviewKeyDown -= ScreenSharingHost_PreviewKeyDown;
 
         var vm = CtrlConversation.DataContext as CtrlConversationViewModel;
-        Log.Write.LogMessage($"On pop-out window closed{(vm == null ? string.Empty : " for " + vm.NavigationItem?.Conversation)}");
+        Log.Write.TRACE($"On pop-out window closed{(vm == null ? string.Empty : " for " + vm.NavigationItem?.Conversation)}");
 
         if (vm != null)
         {
@@ -375,7 +375,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       catch (Exception ex)
       {
-        Log.Write.LogError(ex);
+        Log.Write.ERROR(ex);
       }
 
       // Bindings are cleared after base cleanup has run in the try block, so that closing releases
@@ -434,7 +434,7 @@ namespace CALBEREL.XPhone.View.Views
       try
       {
         CtrlConversationViewModel viewModel = DataContext as CtrlConversationViewModel;
-        Log.Write.LogMessage("Pop-out window IsVisibleChanged [Visibility: {0}, IsCollapsed: {1}, Tag: {2}]",
+        Log.Write.TRACE("Pop-out window IsVisibleChanged [Visibility: {0}, IsCollapsed: {1}, Tag: {2}]",
             Visibility, viewModel?.NavigationItem?.Conversation?.IsCollapsed, Tag);
       }
       catch (Exception ex)
@@ -732,7 +732,7 @@ namespace CALBEREL.XPhone.View.Views
         }
       }
 
-      Log.Write.LogMessage("CalculateHeights({0}): height={1}, minheight={2}", a_args.NewArea, initialHeight, minHeight);
+      Log.Write.TRACE("CalculateHeights({0}): height={1}, minheight={2}", a_args.NewArea, initialHeight, minHeight);
 
       return new CalculateHeightsResult(initialHeight, finalHeight, minHeight, animateHeight);
     }
@@ -780,7 +780,7 @@ namespace CALBEREL.XPhone.View.Views
       }
 
       m_presentationViewConstructed = true;
-      Log.Write.LogMessage("WDS.OnWdsViewer: Begin ConstructPresentationView");
+      Log.Write.TRACE("WDS.OnWdsViewer: Begin ConstructPresentationView");
 
       try
       {
@@ -819,7 +819,7 @@ namespace CALBEREL.XPhone.View.Views
       {
         Log.Write.ERROR(ex);
       }
-      Log.Write.LogMessage("WDS.OnWdsViewer: End ConstructPresentationView");
+      Log.Write.TRACE("WDS.OnWdsViewer: End ConstructPresentationView");
     }
 
     void DestructPresentationView(WDSDestructPresentationViewMessage a_args)
@@ -829,7 +829,7 @@ namespace CALBEREL.XPhone.View.Views
         return;
       }
 
-      Log.Write.LogMessage("WDS.OnWdsViewer: Begin DestructPresentationView");
+      Log.Write.TRACE("WDS.OnWdsViewer: Begin DestructPresentationView");
       try
       {
         RestoreWindowSizeAndLocation();
@@ -854,7 +854,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       // The flag is reset even after an error, so a later construct message can rebuild the view.
       m_presentationViewConstructed = false; // Mark as either already destructed or error.
-      Log.Write.LogMessage("WDS.OnWdsViewer: End DestructPresentationView");
+      Log.Write.TRACE("WDS.OnWdsViewer: End DestructPresentationView");
 
     }
   }

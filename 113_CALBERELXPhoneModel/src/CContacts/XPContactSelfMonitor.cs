@@ -9,7 +9,6 @@ namespace CALBEREL.XPhone.Model.CContacts
     using CALBEREL.Atlas;
     using CALBEREL.Atlas.Log;
     using CALBEREL.Atlas.Model;
-    using CALBEREL.Atlas.UserPresence.Agent;
     using CALBEREL.XPhone.Model.Extensions;
 
     using CALBEREL;

@@ -23,11 +23,11 @@ namespace CALBEREL.XPhone.Model.Converter
 		private static readonly IReadOnlyDictionary<Tuple<XPAgentProvider, AUPAgentStateAction>, ATResourceString> m_data = new Dictionary<Tuple<XPAgentProvider, AUPAgentStateAction>, ATResourceString>()
 		{
 			{ Tuple.Create(XPAgentProvider.CTI,      AUPAgentStateAction.NoChange       ), ResX.Ids_ConfigurationPresence_ACDDoNotChangeObj        },
-			{ Tuple.Create(XPAgentProvider.CTI,      AUPAgentStateAction.LoginLogout    ), ResX.Ids_ConfigurationPresence_ACDLogOnObj              },
-			{ Tuple.Create(XPAgentProvider.CTI,      AUPAgentStateAction.Logout         ), ResX.Ids_ConfigurationPresence_ACDLogOffObj             },
+			{ Tuple.Create(XPAgentProvider.CTI,      AUPAgentStateAction.Login    ), ResX.Ids_ConfigurationPresence_ACDLogOnObj              },
+			{ Tuple.Create(XPAgentProvider.CTI,      AUPAgentStateAction.Logoff         ), ResX.Ids_ConfigurationPresence_ACDLogOffObj             },
 			{ Tuple.Create(XPAgentProvider.TeamDesk, AUPAgentStateAction.NoChange       ), ResX.Ids_ConfigurationPresence_TeamDeskDoNotChangeObj   },
-			{ Tuple.Create(XPAgentProvider.TeamDesk, AUPAgentStateAction.LoginLogout    ), ResX.Ids_ConfigurationPresence_TeamDeskLogOnObj         },
-			{ Tuple.Create(XPAgentProvider.TeamDesk, AUPAgentStateAction.Logout         ), ResX.Ids_ConfigurationPresence_TeamDeskLogOffObj        },
+			{ Tuple.Create(XPAgentProvider.TeamDesk, AUPAgentStateAction.Login    ), ResX.Ids_ConfigurationPresence_TeamDeskLogOnObj         },
+			{ Tuple.Create(XPAgentProvider.TeamDesk, AUPAgentStateAction.Logoff         ), ResX.Ids_ConfigurationPresence_TeamDeskLogOffObj        },
 		};
 
 		public string Convert(AUPAgentStateAction a_action, XPAgentProvider a_agentProvider = XPAgentProvider.CTI)

@@ -27,37 +27,37 @@ namespace CALBEREL.XPhone.Model.Converter
 				// Comparison is against the current localized text, so a string from another
 				// language matches nothing.
 				if (tempReturnValue == ResX.Ids_ForwardingConfiguration_ForwardingOff)
-					return AUPCallForwardingAction.SetForwarding_Reject;
+					return AUPCallForwardingAction.Off;
 				else if (tempReturnValue == ResX.Ids_ForwardingConfiguration_AllCalls)
-					return AUPCallForwardingAction.SetForwarding_AlwaysForward;
+					return AUPCallForwardingAction.FwdAll;
 				else if (tempReturnValue == ResX.Ids_ForwardingConfiguration_InternalCalls)
-					return AUPCallForwardingAction.SetForwarding_BusyInternalForward;
+					return AUPCallForwardingAction.FwdInternal;
 				else if (tempReturnValue == ResX.Ids_ForwardingConfiguration_ExternalCalls)
-					return AUPCallForwardingAction.SetForwarding_BusyExternalForward;
+					return AUPCallForwardingAction.FwdExternal;
 				else if (tempReturnValue == ResX.Ids_ForwardingConfiguration_DoNotDisturb)
-					return AUPCallForwardingAction.SetForwarding_DoNotDisturb;
+					return AUPCallForwardingAction.DoNotDisturb;
 				else if (tempReturnValue == ResX.Ids_ForwardingConfiguration_DoNotChange)
-					return AUPCallForwardingAction.DoNotChange;
+					return AUPCallForwardingAction.NoChange;
 			}
 			// Any string that is not recognized, or any value that is not a string, means
 			// forwarding off.
-			return AUPCallForwardingAction.SetForwarding_Reject;
+			return AUPCallForwardingAction.Off;
 		}
 		private static string ProcessForwardingAction(AUPCallForwardingAction forwardingAction)
 		{
 			switch (forwardingAction)
 			{
-				case AUPCallForwardingAction.SetForwarding_Reject:
+				case AUPCallForwardingAction.Off:
 					return ResX.Ids_ForwardingConfiguration_ForwardingOff;
-				case AUPCallForwardingAction.SetForwarding_AlwaysForward:
+				case AUPCallForwardingAction.FwdAll:
 					return ResX.Ids_ForwardingConfiguration_AllCalls;
-				case AUPCallForwardingAction.SetForwarding_BusyInternalForward:
+				case AUPCallForwardingAction.FwdInternal:
 					return ResX.Ids_ForwardingConfiguration_InternalCalls;
-				case AUPCallForwardingAction.SetForwarding_BusyExternalForward:
+				case AUPCallForwardingAction.FwdExternal:
 					return ResX.Ids_ForwardingConfiguration_ExternalCalls;
-				case AUPCallForwardingAction.SetForwarding_DoNotDisturb:
+				case AUPCallForwardingAction.DoNotDisturb:
 					return ResX.Ids_ForwardingConfiguration_DoNotDisturb;
-				case AUPCallForwardingAction.DoNotChange:
+				case AUPCallForwardingAction.NoChange:
 					return ResX.Ids_ForwardingConfiguration_DoNotChange;
 			}
 			// Reached only for enum values without a case, which display as nothing.

@@ -276,7 +276,7 @@ namespace CALBEREL.XPhone.Model.Converter
                 {
                     string callhistoryResult = XPCallHistoryToStringConverter.Instance.Convert(
                       partnerNumberDescription.Item2,
-                      p.HasFlag(Parameter.HistoryWithUserPresence) ? XPCallHistoryToStringConverter.Parameter.WithUserPresense : 0) as string;
+                      p.HasFlag(Parameter.HistoryWithUserPresence) ? XPCallHistoryToStringConverter.Parameter.WithUserPresence : 0) as string;
 
                     if (!string.IsNullOrEmpty(callhistoryResult))
                     {
@@ -364,11 +364,11 @@ namespace CALBEREL.XPhone.Model.Converter
             {
                 result = ResX.Ids_CallReason_PartnerCalls;
             }
-            else if ((a_nativeReason & CALBEREL.Atlas.Telephony.enumCallStateFlags.CSF_INCOMING) != 0)
+            else if ((a_nativeReason & CALBEREL.Atlas.Telephony.enumCallStateFlags.CSA_INCALL) != 0)
             {
                 result = a_reason == XPCMediaParty.PartyReason.RedirectingPickup ? ResX.Ids_Journal_CallStatePickupFrom : ResX.Ids_Journal_CallStateFrom;
             }
-            else if ((a_nativeReason & CALBEREL.Atlas.Telephony.enumCallStateFlags.CSF_OUTGOING) != 0)
+            else if ((a_nativeReason & CALBEREL.Atlas.Telephony.enumCallStateFlags.CSA_OUTCALL) != 0)
             {
                 result = ResX.Ids_Journal_CallStateForwardTo;
             }

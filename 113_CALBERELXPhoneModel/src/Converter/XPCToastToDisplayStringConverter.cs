@@ -65,7 +65,7 @@ namespace CALBEREL.XPhone.Model.Converter
                         var videoMedia = conversation.Manager.FindMediaAll<CALBEREL.Atlas.IM.IMDesktopSharingMember>(null,
                                                                                                                 c => (object)c == conversation,
                                                                                                                 m => m.MediaStatusDesktopSharing.Item2 == XPCMediaState.Connected,
-                                                                                                                includeSelf: false);
+                                                                                                                false);
                         if (videoMedia != null && videoMedia.Count > 0)
                         {
                             result = XPCMediaToStringConverter.Instance.Convert(videoMedia[0], parameterMedia);
@@ -83,7 +83,7 @@ namespace CALBEREL.XPhone.Model.Converter
                     {
                         var conferenceMedia = conversation.Manager.FindMediaAll<CALBEREL.Atlas.Telephony.Conference.ATTConferenceMember>(m => m.IsModerator,
                                                                                                                                     c => (object)c == conversation,
-                                                                                                                                    includeSelf: false);
+                                                                                                                                    null, false);
                         if (conferenceMedia != null && conferenceMedia.Count > 0)
                         {
                             result = XPCMediaToStringConverter.Instance.Convert(conferenceMedia[0], parameterMedia);

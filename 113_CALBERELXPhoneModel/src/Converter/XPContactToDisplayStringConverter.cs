@@ -116,7 +116,7 @@ namespace CALBEREL.XPhone.Model.Converter
 			{
 				return result;
 			}
-			return CLSContactDisplayNameType.DisplayName;
+			return CLSContactDisplayNameType.DefaultDisplayName;
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.Model.Converter
 			{
 				return result;
 			}
-			return CLSContactInfoTextType.ShortInfoText;
+			return CLSContactInfoTextType.TeamDisplayNumber;
 		}
 
 		/// <summary>
@@ -158,8 +158,8 @@ namespace CALBEREL.XPhone.Model.Converter
 				XPContact a_contact,
 				string a_client,
 				object a_callCenterMember,
-				CLSContactDisplayNameType a_displayMode = CLSContactDisplayNameType.DisplayName,
-				CLSContactInfoTextType a_infoTextType = CLSContactInfoTextType.ShortInfoText,
+				CLSContactDisplayNameType a_displayMode = CLSContactDisplayNameType.DefaultDisplayName,
+				CLSContactInfoTextType a_infoTextType = CLSContactInfoTextType.TeamDisplayNumber,
 				XPFederationGroup a_requestGroup = XPFederationGroup.Processed,
 				string a_companyName = "")
 		{
@@ -205,7 +205,7 @@ namespace CALBEREL.XPhone.Model.Converter
 		/// </summary>
 		private static XPContactUiData GetCallCenterMemberContactData(XPContact a_contact, object a_callCenterMember)
 		{
-			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 			VDCContact baseContact = a_contact.BaseContact;
 			string info = string.Empty;
 			string location;
@@ -295,7 +295,7 @@ namespace CALBEREL.XPhone.Model.Converter
 
 		private static XPContactUiData GetClientContactData(XPContact a_contact)
 		{
-			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 			VDCContact baseContact = a_contact.BaseContact;
 			string info = string.Empty;
 			string location;
@@ -358,7 +358,7 @@ namespace CALBEREL.XPhone.Model.Converter
 				}
 			}
 
-			return new XPContactUiData(displayName, info, location, string.Empty);
+			return new XPContactUiData(displayName, info, location, string.Empty, false);
 		}
 
 		private static XPContactUiData GetFederationContactData(
@@ -370,7 +370,7 @@ namespace CALBEREL.XPhone.Model.Converter
 			if (a_contact == null)
 				return null;
 
-			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 			string info;
 
 			if (IsEmptyDisplayName(a_contact))
@@ -380,7 +380,7 @@ namespace CALBEREL.XPhone.Model.Converter
 				// form.
 				displayName = a_contact.BaseContact?.SipAddress?.Value.Value;
 				info = displayName == a_contact.BaseContact?.SipAddress?.RawValue
-					? a_contact.BaseContact.SipAddress?.User
+					? a_contact.BaseContact.SipAddress?.RawValue?.Split('@')[0]
 					: a_contact.BaseContact.SipAddress?.RawValue;
 			}
 			else
@@ -397,7 +397,7 @@ namespace CALBEREL.XPhone.Model.Converter
 
 		private static XPContactUiData GetCallCenterDetailsContactData(XPContact a_contact, object a_callCenterMember)
 		{
-			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 			var info = string.Empty;
 			var location = string.Empty;
 			var queues = string.Empty;
@@ -424,12 +424,12 @@ namespace CALBEREL.XPhone.Model.Converter
 				}
 			}
 
-			return new XPContactUiData(displayName, info, location, queues);
+			return new XPContactUiData(displayName, info, location, queues, false);
 		}
 
 		private static XPContactUiData GetCallCenterDetailHeaderData(XPContact a_contact)
 		{
-			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			var displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 
 			// A contact with no displayable name falls back to its raw SIP address in the header.
 			if(string.IsNullOrEmpty(displayName))
@@ -466,12 +466,12 @@ namespace CALBEREL.XPhone.Model.Converter
 				location = string.Empty;
 			}
 
-			return new XPContactUiData(displayName, extension, location, string.Empty);
+			return new XPContactUiData(displayName, extension, location, string.Empty, false);
 		}
 
 		private static XPContactUiData GetAlternativeContactData(XPContact a_contact)
 		{
-			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DisplayName);
+			string displayName = GetDisplayName(a_contact, CLSContactDisplayNameType.DefaultDisplayName);
 
 			var adapter = a_contact.BaseContact?.OriginalAdapterRef;
 			// Unknown and Temporary source adapters carry no useful origin, so the current adapter
@@ -488,7 +488,7 @@ namespace CALBEREL.XPhone.Model.Converter
 				displayName = a_contact.Uri?.Value;
 			}
 
-			return new XPContactUiData(displayName, location, string.Empty, string.Empty);
+			return new XPContactUiData(displayName, location, string.Empty, string.Empty, false);
 		}
 
 		/// <summary>
@@ -547,7 +547,7 @@ namespace CALBEREL.XPhone.Model.Converter
 				}
 			}
 
-			return new XPContactUiData(displayName, info, location, string.Empty);
+			return new XPContactUiData(displayName, info, location, string.Empty, false);
 		}
 
 		/// <summary>
@@ -604,40 +604,40 @@ namespace CALBEREL.XPhone.Model.Converter
 			string displayName = string.Empty;
 			switch (a_displayMode)
 			{
-				case CLSContactDisplayNameType.DisplayName:
+				case CLSContactDisplayNameType.DefaultDisplayName:
 					displayName = a_contact.DisplayName;
 					break;
-				case CLSContactDisplayNameType.NameFirstname:
+				case CLSContactDisplayNameType.FirstNameLongLastNameLong:
 					if (isMissingFirstname == false && showTitle == true)
 						displayName = $"{title} {firstname} {name}";
 					else if (isMissingFirstname == false)
 						displayName = $"{firstname} {name}";
 					break;
-				case CLSContactDisplayNameType.FirstnameName:
+				case CLSContactDisplayNameType.LastNameLongFirstNameLong:
 					if (isMissingName == false && showTitle == true)
 						displayName = $"{title} {name}{(isMissingFirstname ? string.Empty : ",")} {firstname}";
 					else if (isMissingName == false)
 						displayName = $"{name}{(isMissingFirstname ? string.Empty : ",")} {firstname}";
 					break;
-				case CLSContactDisplayNameType.FirstnameNameShort:
+				case CLSContactDisplayNameType.LastNameLongFirstNameShort:
 					if (isMissingName == false && showTitle == true)
 						displayName = $"{title} {name}{(isMissingFirstname ? string.Empty : ",")} {firstnameShort}";
 					else if (isMissingName == false)
 						displayName = $"{name}{(isMissingFirstname ? string.Empty : ",")} {firstnameShort}";
 					break;
-				case CLSContactDisplayNameType.FirstnameShortName:
+				case CLSContactDisplayNameType.LastNameShortFirstNameLong:
 					if (isMissingName == false && showTitle == true)
 						displayName = $"{title} {nameShort}{(isMissingFirstname ? string.Empty : ",")} {firstname}";
 					else if (isMissingName == false)
 						displayName = $"{nameShort}{(isMissingFirstname ? string.Empty : ",")} {firstname}";
 					break;
-				case CLSContactDisplayNameType.NameFirstnameShort:
+				case CLSContactDisplayNameType.FirstNameLongLastnameShort:
 					if (isMissingFirstname == false && showTitle == true)
 						displayName = $"{title} {firstname} {nameShort}";
 					else if (isMissingFirstname == false)
 						displayName = $"{firstname} {nameShort}";
 					break;
-				case CLSContactDisplayNameType.Name:
+				case CLSContactDisplayNameType.LastName:
 					if (showTitle == true)
 					{
 						displayName = $"{title} {name}";
@@ -647,7 +647,7 @@ namespace CALBEREL.XPhone.Model.Converter
 						displayName = name;
 					}
 					break;
-				case CLSContactDisplayNameType.FirstnameOnly:
+				case CLSContactDisplayNameType.FirstName:
 					displayName = firstname;
 					break;
 			}
@@ -683,7 +683,7 @@ namespace CALBEREL.XPhone.Model.Converter
 				case CLSContactInfoTextType.Position:
 					text = a_teamItem.Contact.BaseContact.Position?.Value;
 					break;
-				case CLSContactInfoTextType.Location:
+				case CLSContactInfoTextType.City:
 					text = a_teamItem.Contact.BaseContact.City?.Value;
 					break;
 				case CLSContactInfoTextType.Company:

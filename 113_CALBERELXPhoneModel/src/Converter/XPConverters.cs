@@ -13,7 +13,6 @@ using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Resource;
 
 namespace CALBEREL.XPhone.Model.Converter
@@ -470,7 +469,7 @@ namespace CALBEREL.XPhone.Model.Converter
                 // is above 0, or with OnlyToastWanted when the Toast flag is missing. With neither
                 // filter flag, the entry is always shown.
                 l_isMostInteresting = ((p.HasFlag(Parameter.OnlyMostWanted) && tuple.Item3 > 0) ||
-                                        (p.HasFlag(Parameter.OnlyToastWanted) && tuple.Item2.HasFlag(enumCallStateFlags.Toast) == false));
+                                        (p.HasFlag(Parameter.OnlyToastWanted) && tuple.Item2.HasFlag(enumCallStateFlags.CSA_INCALL) == false));
                 if (l_isMostInteresting == false)
                 {
                     var l_reason = XPCMediaParty.ConvertReason(tuple.Item2);

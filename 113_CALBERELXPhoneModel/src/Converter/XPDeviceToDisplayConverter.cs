@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using CALBEREL.Atlas.ClientServer;
-using CALBEREL.Atlas.Extensions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.XPhone.Model.Extensions;
@@ -82,7 +80,7 @@ namespace CALBEREL.XPhone.Model.Converter
                             }
                             catch (Exception e)
                             {
-                                XPLog.Telephony.ERROR(exception: e);
+                                XPLog.Telephony.ERROR(e);
                             }
 
                             return device.DisplayNumber.DisplayNumber + ", " + part + ": " + description;

@@ -43,25 +43,25 @@ namespace CALBEREL.XPhone.Model.Converter
 
             if (st == ResX.Ids_ForwardingConfiguration_InternalCalls)
             {
-               return ATTSimpleForwardMode.Internal;
+               return ATTSimpleForwardMode.UnconditionalInternal;
 
             }
 
             if (st == ResX.Ids_ForwardingConfiguration_ExternalCalls)
             {
-               return ATTSimpleForwardMode.External;
+               return ATTSimpleForwardMode.UnconditionalExternal;
 
             }
 
             if (st == ResX.Ids_ForwardingConfiguration_DoNotDisturb)
             {
-               return ATTSimpleForwardMode.DND;
+               return ATTSimpleForwardMode.DoNotDisturb;
 
             }
 
             if (st == ResX.Ids_ForwardingConfiguration_DoNotChange)
             {
-               return ATTSimpleForwardMode.Unchanged;
+               return ATTSimpleForwardMode.Unknown;
             }
 
             // Any string that matches no label falls back to Off rather than failing the binding.
@@ -108,16 +108,16 @@ namespace CALBEREL.XPhone.Model.Converter
             case ATTSimpleForwardMode.Unconditional:
                return ResX.Ids_ForwardingConfiguration_AllCalls;
 
-            case ATTSimpleForwardMode.Internal:
+            case ATTSimpleForwardMode.UnconditionalInternal:
                return ResX.Ids_ForwardingConfiguration_InternalCalls;
 
-            case ATTSimpleForwardMode.External:
+            case ATTSimpleForwardMode.UnconditionalExternal:
                return ResX.Ids_ForwardingConfiguration_ExternalCalls;
 
-            case ATTSimpleForwardMode.DND:
+            case ATTSimpleForwardMode.DoNotDisturb:
                return ResX.Ids_ForwardingConfiguration_DoNotDisturb;
 
-            case ATTSimpleForwardMode.Unchanged:
+            case ATTSimpleForwardMode.Unknown:
                return ResX.Ids_ForwardingConfiguration_DoNotChange;
 
             default:

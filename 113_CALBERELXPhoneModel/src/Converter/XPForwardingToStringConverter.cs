@@ -47,7 +47,7 @@ namespace CALBEREL.XPhone.Model.Converter
                case ATTSimpleForwardMode.Off:
                   return ResX.Ids_ForwardingConfiguration_ForwardingOff;
 
-               case ATTSimpleForwardMode.DND:
+               case ATTSimpleForwardMode.DoNotDisturb:
                   return ResX.Ids_ForwardingConfiguration_DoNotDisturb;
 
                case ATTSimpleForwardMode.Unconditional:
@@ -55,10 +55,10 @@ namespace CALBEREL.XPhone.Model.Converter
                   // parameter is "short".
                   return string.Format("{0} {1}" , ResX.Ids_ForwardingConfiguration_AllCalls , GetForwardingNumber(forwarding.Item1.ForwardNumber , parameter));
 
-               case ATTSimpleForwardMode.Internal:
+               case ATTSimpleForwardMode.UnconditionalInternal:
                   return string.Format("{0} {1}" , ResX.Ids_ForwardingConfiguration_InternalCalls , GetForwardingNumber(forwarding.Item1.ForwardNumber , parameter));
 
-               case ATTSimpleForwardMode.External:
+               case ATTSimpleForwardMode.UnconditionalExternal:
                   return string.Format("{0} {1}" , ResX.Ids_ForwardingConfiguration_ExternalCalls , GetForwardingNumber(forwarding.Item1.ForwardNumber , parameter));
             }
          }

@@ -28,7 +28,7 @@ namespace CALBEREL.XPhone.Model.Converter
 
             // Missed calls and voicemails with a recorded length use Duration, since the connected
             // seconds do not describe them.
-            if (comType == ATComType.Miss || (comType == ATComType.Voicemail && a_journalEntry.Duration > 0))
+            if (comType == ATComType.Phone || (comType == ATComType.VoiceMail && a_journalEntry.Duration > 0))
             {
                 secondsDuration = a_journalEntry.Duration;
             }
@@ -36,7 +36,7 @@ namespace CALBEREL.XPhone.Model.Converter
             var durationString = XPDurationToDisplayStringConverter.GetDurationStringShort(secondsDuration);
             // Only outgoing and missed entries show a duration. Example: "Yesterday 14:05,
             // Duration 2:30".
-            var dateAndDurationString = (comType == ATComType.Out || comType == ATComType.Miss) ?
+            var dateAndDurationString = (comType == ATComType.Phone || comType == ATComType.Phone) ?
                 string.Format("{0} {1}, {2} {3}", dateString, timeString, ResX.Ids_Duration, durationString)
                 : string.Format("{0} {1}", dateString, timeString);
             var description = XPJournalDisplayHelper.GetComStateDescription(a_journalEntry.ComState);

@@ -80,7 +80,7 @@ namespace CALBEREL.XPhone.Model.Converter
                         var federationGroup = (XPFederationGroup)a_value;
 
                         // Every value other than UnProcessed shows the processed text.
-                        var name = federationGroup == XPFederationGroup.UnProcessed
+                        var name = federationGroup == XPFederationGroup.Unprocessed
                             ? ResX.Ids_FContactRequestsGroup_UnProcessed
                             : ResX.Ids_FContactRequestsGroup_Processed;
 
@@ -104,10 +104,10 @@ namespace CALBEREL.XPhone.Model.Converter
             // get a localized title for specific groups
             switch (a_group.Features)
             {
-                case CLSGroup.Feature.XPFavorites:
+                case CLSGroup.Feature.IsFavourites:
                     return ResX.Ids_Group_Favorites;
 
-                case CLSGroup.Feature.XPOtherContacts:
+                case CLSGroup.Feature.IsDefault:
                     return ResX.Ids_Group_OtherContacts;
 
                 default:

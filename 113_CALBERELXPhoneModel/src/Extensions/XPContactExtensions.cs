@@ -163,7 +163,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 		/// Hidden, never enabled.
 		/// </summary>
 		internal static XPCMediaStatus GetMediaStatusChat(this IMState a_usState) {
-			if (a_usState.HasFlag(IMState.NotAvailable)) {
+			if (a_usState.HasFlag(IMState.Unregistered)) {
 				return XPCMediaStatus.Disabled;
 			}
 			return XPCMediaStatus.Hidden;
@@ -176,7 +176,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 			return a_contact.PresenceImState.GetMediaStatusDesktopSharing();
 		}
 		internal static XPCMediaStatus GetMediaStatusDesktopSharing(this IMState a_usState) {
-			if (a_usState.HasFlag(IMState.DesktopSharingNotAvailable)) {
+			if (a_usState.HasFlag(IMState.AnyDesktopSharingChannelRegistered)) {
 				return XPCMediaStatus.Disabled;
 			}
 			return XPCMediaStatus.Hidden;
@@ -196,7 +196,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 				return false;
 			}
 			VDCProvider Provider = a_contact.BaseContact.AdapterRef.Provider;
-			if (Provider == VDCProvider.Search || Provider == VDCProvider.Temporary) {
+			if (Provider == VDCProvider.VDirClient || Provider == VDCProvider.Temporary) {
 				return true;
 			}
 			return false;
@@ -213,7 +213,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 				return false;
 			}
 			VDCProvider Provider = a_contact.BaseContact.AdapterRef.Provider;
-			if (Provider == VDCProvider.Search || Provider == VDCProvider.Temporary) {
+			if (Provider == VDCProvider.VDirClient || Provider == VDCProvider.Temporary) {
 				return true;
 			}
 			return false;
@@ -338,21 +338,21 @@ namespace CALBEREL.XPhone.Model.Extensions {
 		/// user form, so it compares like the stored XMPP address.
 		/// </summary>
 		internal static bool IsSearchMatch(this XPContact a_contact, ATUri a_uri) {
-			if (a_contact == null || !ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Any, true)) {
+			if (a_contact == null || !ATUri.IsUriValidAndNotEmpty(a_uri, ATUri.UriKind.Unknown, true)) {
 				return false;
 			}
 			ATUri Uri = a_uri;
-			if (a_uri.Kind == ATUri.UriKind.SipXmpp) {
+			if (a_uri.Kind == ATUri.UriKind.XMPP) {
 				Uri = a_uri.ToXMPPUser();
 			}
 			if (a_contact.UriEquals(Uri)) {
 				return true;
 			}
 			switch (Uri.SchemeKind) {
-				case ATUri.UriKind.SipXmpp: {
+				case ATUri.UriKind.XMPP: {
 					return object.Equals(a_contact.BaseContact.XmppAddress.GetValueOrDefault(), Uri);
 				}
-				case ATUri.UriKind.Phone: {
+				case ATUri.UriKind.Tel: {
 					var Tel = a_contact.Root.GetComponent<XPComponentTelephony>();
 					if (Tel != null) {
 						// Only CTI numbers are compared, and through the telephony component's own
@@ -362,12 +362,12 @@ namespace CALBEREL.XPhone.Model.Extensions {
 					}
 					break;
 				}
-				case ATUri.UriKind.Email: {
+				case ATUri.UriKind.Mailto: {
 					return object.Equals(a_contact.BaseContact.EMail1.GetValueOrDefault(), Uri)
 						|| object.Equals(a_contact.BaseContact.EMail2.GetValueOrDefault(), Uri)
 						|| object.Equals(a_contact.BaseContact.EMail3.GetValueOrDefault(), Uri);
 				}
-				case ATUri.UriKind.DistinguishedName: {
+				case ATUri.UriKind.VDir: {
 					var Dn = a_contact.BaseContact.DistinguishedName.GetValueOrDefault("");
 					// An empty or whitespace DN never matches, even a URI with an empty value.
 					if (string.IsNullOrWhiteSpace(Dn)) {
@@ -452,7 +452,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 				throw new ArgumentNullException(nameof(a_config));
 			}
 			// A null workplace or license counts as the feature being missing.
-			if (a_config.Workplace?.HasFeature(ATFeature.NotifyWhenTelephonePresent) != true || a_config.License?.HasFeature(ATFeature.NotifyWhenTelephonePresent) != true) {
+			if (a_config.Workplace?.HasFeature(ATFeature.Presence) != true || a_config.License?.HasFeature(ATFeature.Presence) != true) {
 				a_presenceAvailability = PresenceAvailability.FeatureNotActivatedOnServer;
 				return false;
 			}
@@ -461,7 +461,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 				a_presenceAvailability = PresenceAvailability.NoSubscriptions;
 				return false;
 			}
-			if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.PhonePresent)) {
+			if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.TeamInfo)) {
 				a_presenceAvailability = PresenceAvailability.ContactTypeDoesNotSupportPresence;
 				return false;
 			}

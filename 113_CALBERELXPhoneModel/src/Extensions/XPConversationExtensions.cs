@@ -8,8 +8,6 @@ using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.ConferenceLib.Client;
-using CALBEREL.XPhone.Model.Components;
-using CALBEREL.XPhone.Model.Conferences;
 
 namespace CALBEREL.XPhone.Model.Extensions
 {
@@ -266,17 +264,17 @@ namespace CALBEREL.XPhone.Model.Extensions
 
         private static readonly IReadOnlyDictionary<XPCMediaState, XPCState> m_mediaToConversationState = new Dictionary<XPCMediaState, XPCState>
         {
-            { XPCMediaState.Offering, XPCState.Incoming },
-            { XPCMediaState.Connecting, XPCState.Incoming },
-            { XPCMediaState.Notified, XPCState.Incoming },
+            { XPCMediaState.Offering, XPCState.Progress },
+            { XPCMediaState.Connecting, XPCState.Progress },
+            { XPCMediaState.Notified, XPCState.Progress },
             { XPCMediaState.Connected, XPCState.Active },
             { XPCMediaState.OnHold, XPCState.Inactive },
             { XPCMediaState.Failed, XPCState.Inactive },
-            { XPCMediaState.Prepared, XPCState.Incoming },
+            { XPCMediaState.Prepared, XPCState.Progress },
             { XPCMediaState.Offline, XPCState.Inactive },
             { XPCMediaState.Unknown, XPCState.Inactive },
             { XPCMediaState.Disconnecting, XPCState.Inactive },
-            { XPCMediaState.Disconnected, XPCState.Ended },
+            { XPCMediaState.Disconnected, XPCState.Terminated },
             { XPCMediaState.Inactive1, XPCState.Inactive },
             { XPCMediaState.Inactive2, XPCState.Inactive },
             { XPCMediaState.Active1, XPCState.Inactive },
@@ -301,9 +299,9 @@ namespace CALBEREL.XPhone.Model.Extensions
         private static readonly IReadOnlyDictionary<XPCState, int> m_conversationStateOrder = new Dictionary<XPCState, int>
         {
             { XPCState.Active, 0 },
-            { XPCState.Incoming, 1 },
+            { XPCState.Progress, 1 },
             { XPCState.Inactive, 2 },
-            { XPCState.Ended, 3 }
+            { XPCState.Terminated, 3 }
         };
 
         /// <summary>
@@ -437,7 +435,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         public static bool HasActiveMediaWithDifferentSource<T>(this XPCMember a_member, T a_mediaSource) where T : class, IExtensibleObject<T>
         {
             if (a_member == null || a_mediaSource == null) return false;
-            var media = a_member.FindMedia<T>(null);
+            var media = a_member.FindMedia<T>((object)null);
             return media != null && media.Source != a_mediaSource && media.State.IsActiveState();
         }
 
@@ -454,7 +452,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                 if (conferenceRoom == null) return false;
                 var self = conferenceRoom.Self;
                 if (self == null) return false;
-                return (self.StateHistory & ATTConferenceMemberStateHistory.Inactive) != 0;
+                return (self.StateHistory & enumConferenceMemberStates.CFMS_CONNECTED) != 0;
             }
             catch { }
             return false;
@@ -748,7 +746,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             var call = a_toast?.Media?.GetSource<XPCall>();
             // Ticket 818677: Voraussetzungen
-            if (call == null || (call.Flags & (XPCCallFlags.Dial | XPCCallFlags.User | XPCCallFlags.Number)) == 0) return false;
+            if (call == null || (call.Flags & (enumCallStateFlags.CSC_DIAL | enumCallStateFlags.CSA_OUTCALL)) == 0) return false;
             if (call.Device.IsSoftphoneDevice() == false) return false;
             var componentTelephony = a_toast.Conversation.Manager.Root.GetComponent<XPComponentTelephony>();
             if (componentTelephony == null) return false;
@@ -763,6 +761,17 @@ namespace CALBEREL.XPhone.Model.Extensions
         /// Returns null, not an empty sequence, when either argument is null. The result is
         /// evaluated lazily, and members without a meeting contact are left out.
         /// </summary>
+        /// <summary>
+        /// The contact a member is invited to a meeting with: its contact, else a contact for its
+        /// uri; none for the own user.
+        /// </summary>
+        internal static XPContact GetContactForMeeting(this XPCMember a_member, XPhoneClient a_root)
+        {
+            if (a_member == null || a_member.IsSelf) return null;
+            if (a_member.Contact != null) return a_member.Contact;
+            return Atlas.ATUri.IsUriValidAndNotEmpty(a_member.Uri) ? XPContact.CreateFromUri(a_root, a_member.Uri) : null;
+        }
+
         internal static IEnumerable<XPContact> GetContactsForMeeting(this XPConversation a_conversation, XPhoneClient a_root)
         {
             if (a_conversation == null || a_root == null) return null;

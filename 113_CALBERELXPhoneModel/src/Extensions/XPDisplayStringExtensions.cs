@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using CALBEREL.Atlas.ATExtensions;
-using CALBEREL.Atlas.ATGuidExtensions;
-using CALBEREL.Atlas.ATObjectExtensions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.XPhone.Model.Converter;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CALBEREL.Atlas.ATExtensions;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 

@@ -16,7 +16,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                                                  [CallerFilePath] string filePath = "",
                                                  [CallerLineNumber] int lineNumber = 0 )
         {
-            logger?.ERROR( e, null, ATLogLevel.ERROR, memberName, filePath, lineNumber );
+            logger?.ERROR( e, null, ATLogLevel.Error, memberName, filePath, lineNumber );
 
             // With an inner exception the inner message leads and the outer one follows in
             // brackets, for example "timeout (call failed)".

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
-using CALBEREL.Atlas.ATExtensions;
-using CALBEREL.Atlas.ATObjectExtensions;
-using CALBEREL.Atlas.ATReadExtensions;
 using CALBEREL.Atlas.ConferenceLib;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.Log;
@@ -29,10 +26,10 @@ namespace CALBEREL.XPhone.Model.Extensions
             }
 
             if (!a_member.IsSelf &&
-                !ATUri.IsUriValidAndNotEmpty(a_member.Uri, true, ATUri.UriKind.XmppXphoneDn, ATUri.UriKind.Email))
+                !ATUri.IsUriValidAndNotEmpty(a_member.Uri, true, ATUri.UriKind.XMPP, ATUri.UriKind.Mailto))
             {
-                var uri = await a_member.TryGetUriAsync(ATUri.UriKind.XmppXphoneDn).ContinueWithThreadPool();
-                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XmppXphoneDn, true))
+                var uri = await a_member.TryGetUriAsync(ATUri.UriKind.XMPP).ContinueWithThreadPool();
+                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.XMPP, true))
                 {
                     return new ATCMeetingMember.AddRequest
                     {
@@ -60,9 +57,9 @@ namespace CALBEREL.XPhone.Model.Extensions
             return new ATCMeetingMember.AddRequest
             {
                 UserId = a_member.Uri,
-                Role = a_member.IsSelf ? ATCMeetingMemberRole.Initiator :
-                    a_internalModerator ? ATCMeetingMemberRole.InternOrganizer :
-                    xpPhoneUserUri?.Item2 == true ? ATCMeetingMemberRole.Organizer : ATCMeetingMemberRole.Guest,
+                Role = a_member.IsSelf ? ATCMeetingMemberRole.Organizer :
+                    a_internalModerator ? ATCMeetingMemberRole.Organizer :
+                    xpPhoneUserUri?.Item2 == true ? ATCMeetingMemberRole.Organizer : ATCMeetingMemberRole.External,
             };
         }
 
@@ -95,14 +92,14 @@ namespace CALBEREL.XPhone.Model.Extensions
                 dialInData = new ATTConferenceDialInData(a_meeting.AudioAccess?.DialInData);
             }
 
-            var attConference = new ATTSetupConference(ATTSetupConferenceSender.User, a_appointment.Id, room?.MediaIdAudioVideo)
+            var attConference = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, a_appointment.Id, room?.MediaIdAudioVideo)
             {
-                ServerMsg = ATTSetupConferenceServerMsg.Setup
+                ServerMsg = ATTSetupConferenceServerMsg.AddMember
             };
-            if (attConference.ServerMsg is ATTSetupConferenceServerMsg.Setup or ATTSetupConferenceServerMsg.Fault)
+            if (attConference.ServerMsg is ATTSetupConferenceServerMsg.AddMember or ATTSetupConferenceServerMsg.Unknown)
             {
                 attConference.Started = room != null || a_appointment.State == ATCMeetingAppointmentState.Started;
-                attConference.IsActive = a_appointment.State == ATCMeetingAppointmentState.Running;
+                attConference.IsActive = a_appointment.State == ATCMeetingAppointmentState.Started;
                 attConference.Culture = settings.Language;
                 attConference.StartTime = a_appointment.StartTime;
                 attConference.LastModifiedTime = DateTime.UtcNow;
@@ -110,14 +107,14 @@ namespace CALBEREL.XPhone.Model.Extensions
                 attConference.Subject = a_meeting.Subject;
                 attConference.Password = a_meeting.Access?.CommonId;
                 attConference.ModeratorPassword = a_meeting.Access?.ModeratorId;
-                attConference.Sender = ATTSetupConferenceSender.MeetingManager;
-                attConference.SendMailFlags = ATTSetupConferenceSendMail.None;
-                attConference.Flags = a_appointment.Type == ATCMeetingAppointmentType.PlainMeeting
-                    ? ATTSetupConferenceFlags.ConfInitiated_1
+                attConference.Sender = ATTSetupConferenceSender.XPhoneServer;
+                attConference.SendMailFlags = ATTSetupConferenceSendMail.Neither;
+                attConference.Flags = a_appointment.Type == ATCMeetingAppointmentType.Single
+                    ? ATTSetupConferenceFlags.AdHoc
                     :
-                    a_appointment.Type == ATCMeetingAppointmentType.Webinar
-                        ? ATTSetupConferenceFlags.Webinar_2
-                        : ATTSetupConferenceFlags.None;
+                    a_appointment.Type == ATCMeetingAppointmentType.Single
+                        ? ATTSetupConferenceFlags.Empty
+                        : ATTSetupConferenceFlags.Empty;
             }
 
             var overrideMembers = a_appointment.OverrideMembers;
@@ -172,22 +169,18 @@ namespace CALBEREL.XPhone.Model.Extensions
 
             switch (a_member.Role)
             {
-                case ATCMeetingMemberRole.InternOrganizer:
-                    attMember.User = ATTSetupConferenceUser.InternOrganizer;
+                case ATCMeetingMemberRole.Internal:
+                    attMember.User = ATTSetupConferenceUser.XPhoneOwner;
                     break;
                 case ATCMeetingMemberRole.Organizer:
-                case ATCMeetingMemberRole.Guest:
-                    attMember.User = ATTSetupConferenceUser.User;
+                case ATCMeetingMemberRole.External:
+                    attMember.User = ATTSetupConferenceUser.XPhone;
                     break;
-                case ATCMeetingMemberRole.Admin:
-                    attMember.User = ATTSetupConferenceUser.Secretary;
+                case ATCMeetingMemberRole.Moderator:
+                    attMember.User = ATTSetupConferenceUser.XPhoneModerator;
                     break;
-                case ATCMeetingMemberRole.Initiator:
-                    attMember.User = ATTSetupConferenceUser.InitiatorUser;
-                    break;
-                case ATCMeetingMemberRole.Invited:
-                case ATCMeetingMemberRole.PreInvited:
-                case ATCMeetingMemberRole.Requested:
+                case ATCMeetingMemberRole.None:
+                    attMember.User = ATTSetupConferenceUser.XPhoneOwner;
                     break;
             }
 
@@ -195,11 +188,11 @@ namespace CALBEREL.XPhone.Model.Extensions
             var memberInfo = a_member.ContactInfo ?? ATCMeetingMemberContactInfo.Empty;
 
             attMember.UserId = a_member.UserId;
-            attMember.XpXmppAddress = ATUri.IsUriValidAndNotEmpty(a_member.UserId, ATUri.UriKind.XmppXphoneDn, true)
+            attMember.XpXmppAddress = ATUri.IsUriValidAndNotEmpty(a_member.UserId, ATUri.UriKind.XMPP, true)
                 ? a_member.UserId.Value
                 : null;
             attMember.SetEmailAddresses(memberInfo?.EMailAddresses);
-            attMember.SendMailResult = ATTSetupConferenceSendMailResult.NoNeed;
+            attMember.SendMailResult = ATTSetupConferenceSendMailResult.NothingToDo;
             attMember.DisplayName = memberInfo?.DisplayName;
             attMember.DnReference = memberInfo?.ContactDN?.Value;
 

@@ -10,11 +10,9 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             switch (a_icon)
             {
-                case AUPStatusIcon.OfflineDisconnected: return ATCommandId.UserStatus_Cm;
-                case AUPStatusIcon.InCall: return ATCommandId.UserStatus_CmTalk;
+                case AUPStatusIcon.Offline: return ATCommandId.UserStatus_Cm;
                 case AUPStatusIcon.Busy: return ATCommandId.UserStatus_CmBusy;
-                case AUPStatusIcon.InWebConf: return ATCommandId.UserStatus_CmWeb;
-                case AUPStatusIcon.None: return ATCommandId.UserStatus_CmHome;
+                case AUPStatusIcon.Online: return ATCommandId.UserStatus_CmHome;
                 default:
                     return ATCommandId.UserStatus_CmOutlook;
             }
@@ -31,9 +29,9 @@ namespace CALBEREL.XPhone.Model.Extensions
                 case XPCallNumberType.HomeOffice:
                     return AUPNumberTemplate.HomeOffice;
                 case XPCallNumberType.Voicemail:
-                    return AUPNumberTemplate.Voicemail;
+                    return AUPNumberTemplate.Voicemail_Company;
                 default:
-                    return AUPNumberTemplate.Override;
+                    return AUPNumberTemplate.Private;
             }
         }
 
@@ -45,7 +43,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             }
 
             var userMainLine = a_telData.UserMainLine;
-            if (userMainLine == null || a_dynamicLine && (userMainLine.Flags & UserTelephoneDevLineFlags.IsActiveLine) == 0 ||
+            if (userMainLine == null || a_dynamicLine && (userMainLine.Flags & USMDataTelephoneDetail.LineFlags.InService) == 0 ||
                 string.IsNullOrWhiteSpace(userMainLine.Address))
             {
                 return null;

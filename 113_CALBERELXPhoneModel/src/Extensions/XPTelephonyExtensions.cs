@@ -27,16 +27,16 @@ namespace CALBEREL.XPhone.Model.Extensions
             switch ( a_this )
             {
             case XPCallNumberType.Office:
-                return ATTDeviceSymbol.PlantTerminal;
+                return ATTDeviceSymbol.Office;
 
             case XPCallNumberType.Mobile:
                 return ATTDeviceSymbol.Mobile;
 
             case XPCallNumberType.HomeOffice:
-                return ATTDeviceSymbol.HomeTerminal;
+                return ATTDeviceSymbol.HomeOffice;
             }
 
-            return ATTDeviceSymbol.None;
+            return ATTDeviceSymbol.Custom;
         }
 
         /// <summary>
@@ -47,23 +47,23 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             switch ( a_this )
             {
-            case ATTFmcDeviceTypes.Plant:
+            case ATTFmcDeviceTypes.SOFTPHONE_MOBILE:
                 return XPCallNumberType.Office;
 
-            case ATTFmcDeviceTypes.Mobile:
+            case ATTFmcDeviceTypes.MOBILE:
                 return XPCallNumberType.Mobile;
 
-            case ATTFmcDeviceTypes.Home:
+            case ATTFmcDeviceTypes.HOMEOFFICE:
                 return XPCallNumberType.HomeOffice;
 
-            case ATTFmcDeviceTypes.Office:
-            case ATTFmcDeviceTypes.OfficeSoftphone:
+            case ATTFmcDeviceTypes.OFFICE:
+            case ATTFmcDeviceTypes.SOFTPHONE:
                 return XPCallNumberType.Office;
 
-            case ATTFmcDeviceTypes.Additional1:
+            case ATTFmcDeviceTypes.CUSTOM_1:
                 return XPCallNumberType.Additional1;
 
-            case ATTFmcDeviceTypes.Additional2:
+            case ATTFmcDeviceTypes.CUSTOM_2:
                 return XPCallNumberType.Additional2;
             }
 
@@ -116,33 +116,33 @@ namespace CALBEREL.XPhone.Model.Extensions
             switch ( a_this )
             {
             case XPCallNumberType.Any:
-                return ATCommandId.DialCommand_Any;
+                return ATCommandId.DialCTIDefault;
 
             case XPCallNumberType.Office:
-                return ATCommandId.DialCommand_Office;
+                return ATCommandId.DialOffice;
 
             case XPCallNumberType.Mobile:
-                return ATCommandId.DialCommand_Mobile;
+                return ATCommandId.DialMobile;
 
             case XPCallNumberType.HomeOffice:
-                return ATCommandId.DialCommand_Home;
+                return ATCommandId.DialHomeOffice;
 
             case XPCallNumberType.Private:
-                return ATCommandId.DialCommand_Private;
+                return ATCommandId.DialPrivate;
 
             case XPCallNumberType.Fax:
             case XPCallNumberType.Fax2:
-                return ATCommandId.DialCommand_FAX;
+                return ATCommandId.DialFax;
 
             case XPCallNumberType.Additional1:
             case XPCallNumberType.Additional2:
-                return ATCommandId.DialCommand_Any;
+                return ATCommandId.DialCTIDefault;
 
             case XPCallNumberType.Voicemail:
-                return ATCommandId.DialCommand_Voicemail;
+                return ATCommandId.DialVoicemail;
             }
 
-            return ATCommandId.DialCommand_Any;
+            return ATCommandId.DialCTIDefault;
         }
 
         /// <summary>
@@ -154,13 +154,13 @@ namespace CALBEREL.XPhone.Model.Extensions
             switch ( a_this )
             {
             case XPCallNumberType.Mobile:
-                return ATCommandId.Redirect_Mobile;
+                return ATCommandId.RedirectMobile;
 
             case XPCallNumberType.Voicemail:
-                return ATCommandId.Redirect_Voicemail;
+                return ATCommandId.RedirectVoicemail;
 
             case XPCallNumberType.HomeOffice:
-                return ATCommandId.Redirect_Home;
+                return ATCommandId.RedirectHomeOffice;
             }
 
             return ATCommandId.Redirect_Office;
@@ -173,7 +173,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             // True when any NumberValid bit is set in the mode, so a combined mode needs a number
             // as soon as one such bit is present.
-            return (a_this & ATTSimpleForwardMode.NumberValid) != ATTSimpleForwardMode.Off;
+            return (a_this & ATTSimpleForwardMode.Unconditional) != ATTSimpleForwardMode.Off;
         }
 
         public static IXPDevice GetActiveDevice( this XPComponentTelephony a_this )
@@ -197,7 +197,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             {
                 // 1. just user
 
-                var uri = await a_this.TryGetUriAsync( ATUri.UriKind.User ).ContinueWithThreadPool( false );
+                var uri = await a_this.TryGetUriAsync( ATUri.UriKind.UserGuid ).ContinueWithThreadPool( false );
 
                 ATTSetupConferenceMember ret = null;
                 // A member already set up for the same URI is returned unchanged, so passing the
@@ -208,7 +208,7 @@ namespace CALBEREL.XPhone.Model.Extensions
 
                 // A user URI gives an internal member unless the contact is a temporary XMPP user,
                 // which goes down the external path instead.
-                if ( ( uri.Kind == ATUri.UriKind.User ) && ( !a_this.Contact.IsTemporaryUserXmpp() ) )
+                if ( ( uri.Kind == ATUri.UriKind.UserGuid ) && ( !a_this.Contact.IsTemporaryUserXmpp() ) )
                 {
                     // Only the organizer member carries the organizer id; everyone else gets null.
                     var organizerId = a_this == a_organizer ? a_this.OrganizerId : (ATGuid?)null;
@@ -219,8 +219,8 @@ namespace CALBEREL.XPhone.Model.Extensions
                     ret.UserId = uri;
                     // Organizer wins over moderator: an organizer flagged as moderator is still
                     // set up as Organizer.
-                    ret.User = a_this == a_organizer ? ATTSetupConferenceUser.Organizer : a_this.Flags.IsModerator()
-                                    ? ATTSetupConferenceUser.Moderator : ATTSetupConferenceUser.Regular;
+                    ret.User = a_this == a_organizer ? ATTSetupConferenceUser.XPhoneOwner : a_this.Flags.IsModerator()
+                                    ? ATTSetupConferenceUser.XPhoneModerator : ATTSetupConferenceUser.XPhone;
                     XPLog.Telephony.TRACE( () => $"Internal member created: {ret}, {a_this}" );
                     return ret;
                 }
@@ -242,7 +242,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                     // the member, not here.
                     IEnumerable<ATTCallNumber> numbers = contact.CallNumbers
                                             .Where( n => !XPCallNumber.IsNullOrEmpty( n ) && n.IsCTI )
-                                            .Select( n => new ATTCallNumber( n.CallNumber.TryGetCallNumber( enumCallNumberFormat.Canonical, false ).Item1, a_dialParam ) );
+                                            .Select( n => new ATTCallNumber( n.CallNumber.TryGetCallNumber( enumCallNumberFormat.CNFMT_CANONICAL, false ).Item1, a_dialParam ) );
                     ret = new ATTSetupConferenceMember( null, null, ATTSetupConferenceUser.External, numbers, null, uri_s );
                     if ( a_activate ) a_this.ConferenceMemberPending = ret.Guid;
                     ret.User = ATTSetupConferenceUser.External;
@@ -309,7 +309,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             if ( IsSoftphoneDevice( a_this ) )
                 return (ATTFmcDeviceTypes)( a_this.ID - 2000 );
             else
-                return ATTFmcDeviceTypes.None;
+                return ATTFmcDeviceTypes.EMPTY;
         }
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                                             Tuple<ATTFmcDeviceTypes, bool> a_other )
         {
             if ( a_other == null )
-                return FmcDeviceEquals( a_this, ATTFmcDeviceTypes.None );
+                return FmcDeviceEquals( a_this, ATTFmcDeviceTypes.EMPTY );
 
             return FmcDeviceEquals( a_this, a_other.Item1 );
         }
@@ -370,7 +370,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             // A null tuple equals None only, so two null tuples compare as equal.
             if ( a_this == null )
-                return a_other == ATTFmcDeviceTypes.None;
+                return a_other == ATTFmcDeviceTypes.EMPTY;
 
             return a_this.Item1 == a_other;
         }
@@ -387,7 +387,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             if ( call == null )
                 return ATTCallNumber.Empty;
 
-            return call.CallNumber( enumCallNumbers.Called );
+            return call.CallNumber( enumCallNumbers.CN_PARTNER );
         }
 
         public static ATTCallNumber GetRedirectingNumber( this XPCall a_this )
@@ -400,7 +400,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             if ( call == null )
                 return ATTCallNumber.Empty;
 
-            return call.CallNumber( enumCallNumbers.Redirecting );
+            return call.CallNumber( enumCallNumbers.CN_REDIRECTING );
         }
 
         public static ATTCallNumber GetRedirectionNumber( this XPCall a_this )
@@ -413,16 +413,16 @@ namespace CALBEREL.XPhone.Model.Extensions
             if ( call == null )
                 return ATTCallNumber.Empty;
 
-            return call.CallNumber( enumCallNumbers.Redirection );
+            return call.CallNumber( enumCallNumbers.CN_REDIRECTION );
         }
 
         public static bool IsXPhoneUser( this ATTSetupConferenceUser a_user )
         {
             switch ( a_user )
             {
-            case ATTSetupConferenceUser.Organizer:
-            case ATTSetupConferenceUser.Moderator:
-            case ATTSetupConferenceUser.Regular:
+            case ATTSetupConferenceUser.XPhoneOwner:
+            case ATTSetupConferenceUser.XPhoneModerator:
+            case ATTSetupConferenceUser.XPhone:
                 return true;
             }
             return false;
@@ -437,25 +437,21 @@ namespace CALBEREL.XPhone.Model.Extensions
             // any unlisted state becomes Other.
             switch ( a_state )
             {
-            case ATCallCenterAgentSimpleState.Ready:
-            case ATCallCenterAgentSimpleState.NotReady:
-            case ATCallCenterAgentSimpleState.Working:
-                return enumAgentStates.Available;
+            case ATCallCenterAgentSimpleState.Available:
+            case ATCallCenterAgentSimpleState.Receiving:
+                return enumAgentStates.AGENTSTATE_READY;
 
             case ATCallCenterAgentSimpleState.LoggedOut:
-                return enumAgentStates.LoggedOut;
+                return enumAgentStates.AGENTSTATE_LOGGEDOFF;
 
-            case ATCallCenterAgentSimpleState.Break:
-                return enumAgentStates.WrapUp;
+            case ATCallCenterAgentSimpleState.WrapUp:
+                return enumAgentStates.AGENTSTATE_WORKINGAFTERCALL;
 
-            case ATCallCenterAgentSimpleState.Meeting:
-                return enumAgentStates.Meeting;
-
-            case ATCallCenterAgentSimpleState.DoNotDisturb:
-                return enumAgentStates.DoNotDisturb;
+            case ATCallCenterAgentSimpleState.OnBreak:
+                return enumAgentStates.AGENTSTATE_NOTREADY;
 
             default:
-                return enumAgentStates.Other;
+                return enumAgentStates.AGENTSTATE_UNKNOWN;
             }
         }
 
@@ -503,8 +499,8 @@ namespace CALBEREL.XPhone.Model.Extensions
                     {
                         switch ( contact.BaseContact.AdapterRef.Provider )
                         {
-                        case VDCProvider.LDAP:
-                        case VDCProvider.ADAP:
+                        case VDCProvider.VDirClient:
+                        case VDCProvider.VDir:
                             break;
                         default:
                             XPLog.Telephony.TRACE( () => $"Setting '{a_name}' in member with contact skipped: {a_member}" );
@@ -555,7 +551,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             var followUp = a_call.FollowUp.FirstOrDefault();
             if ( followUp == null )
                 return false;
-            return ( followUp.Flags & ATTCallFollowUp.enumFlags.Incoming ) == 0;
+            return ( followUp.Flags & enumCallStateFlags.CSA_INCALL ) == 0;
         }
 
         public static bool IsCallFollowUpIncoming( this ATTCallSerial a_call )
@@ -565,7 +561,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             var followUp = a_call.FollowUp.FirstOrDefault();
             if ( followUp == null )
                 return false;
-            return ( followUp.Flags & ATTCallFollowUp.enumFlags.Incoming ) != 0;
+            return ( followUp.Flags & enumCallStateFlags.CSA_INCALL ) != 0;
         }
 
         public static bool IsConferenceCTI( this ATTConferenceRoom a_confRoom )

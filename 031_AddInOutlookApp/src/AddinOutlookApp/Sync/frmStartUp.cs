@@ -1,5 +1,4 @@
 using AddinOutlookApp.Sync.Extensions;
-using CALBEREL.Atlas.EventPubSub;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Component.contracts.UserPresence;
 using GalaSoft.MvvmLight.Messaging;

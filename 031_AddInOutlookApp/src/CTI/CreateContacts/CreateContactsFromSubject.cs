@@ -4,6 +4,7 @@ using CALBEREL.AddIn.Common;
 using System.Text;
 using System;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 
 namespace AddinOutlookApp.CTI.CreateContacts
 {
@@ -36,7 +37,7 @@ namespace AddinOutlookApp.CTI.CreateContacts
       string subject = string.Empty;
       try
       {
-        if (a_requestSource == GetAddressEntriesRequestSource.EXPLORER)
+        if (a_requestSource == GetAddressEntriesRequestSource.Explorer)
         {
           olExplorer = AddinModule.CurrentInstance.OutlookApp.ActiveExplorer();
           if (olExplorer == null) return;

@@ -5,6 +5,7 @@ using Microsoft.Office.Core;
 using System;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 
 namespace AddinOutlookApp.CTI.CreateContacts
 {

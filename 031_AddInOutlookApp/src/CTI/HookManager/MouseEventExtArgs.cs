@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace AddinOutlookApp.CTI.HookManager
+namespace AddInOutlookApp.Common.HookManager
 {
     /// <summary>
     /// Mouse event arguments with a Handled flag, so a handler can mark the event as consumed.

@@ -1,5 +1,6 @@
 using CALBEREL.Component.contracts.XpSendDotNet;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Collections.Generic;
 using AddinOutlookApp.Conference;

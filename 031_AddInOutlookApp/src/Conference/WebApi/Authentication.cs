@@ -1,5 +1,5 @@
 using CALBEREL.Atlas.Connection;
-using CALBEREL.ClientSDK.Model.AuthenticationService;
+using static CALBEREL.ClientSDK.Model.AuthenticationService;
 using AddinOutlookApp;
 using System;
 using System.Threading;

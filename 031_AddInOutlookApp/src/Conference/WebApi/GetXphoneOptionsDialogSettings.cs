@@ -1,4 +1,4 @@
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 using AddinOutlookApp;
 
 using System;

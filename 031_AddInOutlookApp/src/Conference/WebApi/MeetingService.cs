@@ -5,10 +5,8 @@ using System.Threading.Tasks;
 
 using AddinOutlookApp;
 
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
-using CALBEREL.Lib.Extensions;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 
-using ControlCTI.XPhone;
 
 using Newtonsoft.Json;
 

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 using AddinOutlookApp;
 
-using CALBEREL.ClientSDK.Model.MeetingPlanningService;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 
 using Newtonsoft.Json;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Office.Interop.Outlook;
-using CALBEREL.AddIn.Outlook.OlCommon;
 using CALBEREL.AddIn.Outlook.Common;
 using static CALBEREL.GetUMSettings.Atlas.ClientConnection;
 using CALBEREL.AddIn.Common;

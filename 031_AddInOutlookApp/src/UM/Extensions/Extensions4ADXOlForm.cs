@@ -1,6 +1,7 @@
 using AddinExpress.OL;
 using CALBEREL.AddIn.Common;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 using System.Windows.Forms;
 

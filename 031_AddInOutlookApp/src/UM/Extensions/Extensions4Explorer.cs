@@ -1,5 +1,6 @@
 using CALBEREL.AddIn.Common;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using System;
 
 namespace AddInOutlookApp.UM.Extensions

@@ -9,7 +9,6 @@ using AddinOutlookApp;
 using CALBEREL.Atlas;
 using CALBEREL.Component.contracts.GetUMSettings;
 using CALBEREL.Component.contracts.XpSendDotNet;
-using AddIn.Outlook.Model.ComponentModel;
 using AddInOutlookApp.UM.MailItems;
 using CALBEREL.Atlas.Log;
 using System.Reflection;

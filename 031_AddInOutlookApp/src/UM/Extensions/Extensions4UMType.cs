@@ -1,4 +1,3 @@
-using CALBEREL.XPhone.UM.Common;
 
 namespace AddInOutlookApp.UM.Extensions
 {
@@ -9,7 +8,7 @@ namespace AddInOutlookApp.UM.Extensions
       /// </summary>
       public static bool IsUMType(this UMType a_type)
       {
-         return a_type == UMType.SMS || a_type == UMType.Fax || a_type == UMType.Mail;
+         return a_type == UMType.Sms || a_type == UMType.Fax || a_type == UMType.Mail;
       }
 
       /// <summary>

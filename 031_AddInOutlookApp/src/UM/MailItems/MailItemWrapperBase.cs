@@ -15,7 +15,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AddInOutlookApp.UM.Extensions;
-using AddInOutlookApp.UM.MailItems.Fax.ReplyAndForward;
 
 namespace AddInOutlookApp.UM.MailItems
 {

@@ -62,7 +62,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
             IEnumerable<UMAddInContactData.UMAddInContact> withOutMismatch;
             IEnumerable<UMAddInContactData.UMAddInContact> withMismatch;
             // Any type other than SMS is treated as fax.
-            if (a_umType == UMType.SMS)
+            if (a_umType == UMType.Sms)
             {
                 // Both filters run over the same input and are materialised with ToList, so each
                 // contact lands in exactly one group.

@@ -62,7 +62,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
             if (e.ClickedItem.Name == Consts.ContextMenuItems2SelectContactSource.XPhone)
             {
                 // XPhoneDlg starten
-                if (m_umType == UMType.SMS)
+                if (m_umType == UMType.Sms)
                 {
                     AddinModule.CurrentInstance.SendMessage(UMModule.WM_UM_GET_SMS_TOBTN_WINHANDLE);
                     return;

@@ -50,7 +50,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
         private static void GetPrepared_GetSelectedNamesDialog(NameSpace a_nameSpace, UMType a_umType, Action<SelectNamesDialog> out_dlg)
         {
             SelectNamesDialog selNmDlg = a_nameSpace.GetSelectNamesDialog();
-            selNmDlg.ToLabel = a_umType == UMType.SMS ? ResX.SelNmsDlg_Btn_To_SMS : ResX.SelNmsDlg_Btn_To_FAX;
+            selNmDlg.ToLabel = a_umType == UMType.Sms ? ResX.SelNmsDlg_Btn_To_SMS : ResX.SelNmsDlg_Btn_To_FAX;
             selNmDlg.NumberOfRecipientSelectors = OlRecipientSelectors.olShowTo;
             out_dlg.Invoke(selNmDlg);
         }

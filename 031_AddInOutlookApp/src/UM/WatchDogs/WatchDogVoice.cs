@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using AddInOutlookApp.UM.Extensions;
-using AddInOutlookApp.UM.MailItems.ParseTransportMessageHeaders;
 using CALBEREL.AddIn.Common;
 using Microsoft.Office.Interop.Outlook;
 using Action = Microsoft.Office.Interop.Outlook.Action;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AddInOutlookApp.Interfaces;
 using Microsoft.Office.Interop.Outlook;
 
 namespace AddInOutlookApp.UM.WatchDogs

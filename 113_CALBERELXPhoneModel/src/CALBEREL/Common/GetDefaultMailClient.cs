@@ -103,9 +103,9 @@ namespace CALBEREL.Common
             }
             catch (Exception e)
             {
-                XPLog.Main.TRACE("Call {0} failed with Exception: {1}", new object[] { "Notes:", e }, ATLogEventType.Call, ATLogLevel.Debug);
+                XPLog.Main.TRACE("Call {0} failed with Exception: {1}", new object[] { "Notes:", e }, ATLogEventType.Auto, ATLogLevel.Debug);
                 string notesPath = GetNotesPath(); //V9.0
-                XPLog.Main.TRACE("Retry with NotesPath: '{0}' - NotesUrl: '{1}'", new object[] { notesPath, a_notesUrl }, ATLogEventType.Call, ATLogLevel.Debug); //V9.0
+                XPLog.Main.TRACE("Retry with NotesPath: '{0}' - NotesUrl: '{1}'", new object[] { notesPath, a_notesUrl }, ATLogEventType.Auto, ATLogLevel.Debug); //V9.0
                 // If the path lookup failed the path is empty and this call throws to the caller.
                 Process.Start(notesPath, a_notesUrl); //V9.0
             }
@@ -123,7 +123,7 @@ namespace CALBEREL.Common
                     notesProgramPath = key.GetValue("path").ToString();
                     // Appends "notes" to the install folder read from the registry.
                     notesProgramPath = System.IO.Path.Combine(notesProgramPath, "notes");
-                    XPLog.Main.TRACE("Read notes path from registry: {0}", new object[] { notesProgramPath }, ATLogEventType.Call, ATLogLevel.Debug);
+                    XPLog.Main.TRACE("Read notes path from registry: {0}", new object[] { notesProgramPath }, ATLogEventType.Auto, ATLogLevel.Debug);
                 }
             }
             catch (Exception ex)

@@ -100,7 +100,7 @@ namespace CALBEREL.XPhone.Classes
           case Up2DateOptions.Expired:
             result = string.Format(Properties.Resource.OutlookMail_SystemInfo_Up2DateExpired, a_serverInfos.Up2DateValidUntil.HasValue ? a_serverInfos.Up2DateValidUntil.Value.ToShortDateString() : "");
             break;
-          case Up2DateOptions.None:
+          case Up2DateOptions.NotAvailable:
             result = Properties.Resource.OutlookMail_SystemInfo_Up2DateNotAvailable;
             break;
           default:
@@ -206,7 +206,7 @@ namespace CALBEREL.XPhone.Classes
         // The value is read only when the key exists; otherwise the product name stays empty.
         if (RegistryAccess.Try_SubKey_Exists(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows NT\CurrentVersion", a_x => exists = a_x, _ => { }) && exists)
         {
-          RegistryAccess.Try_GetValue(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName", a_x => productName = $"({a_x})", x => { });
+          RegistryAccess.Try_GetValue<string>(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName", a_x => productName = $"({a_x})", x => { });
         }
       }
       catch (System.Exception ex)

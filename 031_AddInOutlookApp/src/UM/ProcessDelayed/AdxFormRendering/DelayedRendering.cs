@@ -5,7 +5,6 @@ using CALBEREL.EBCPatterns;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
 
-using InProceedCallConsts = CALBEREL.UserPresence.Common.Consts.InProceedCallConsts;
 
 namespace AddInOutlookApp.UM.ProcessDelayed.AdxFormRendering
 {

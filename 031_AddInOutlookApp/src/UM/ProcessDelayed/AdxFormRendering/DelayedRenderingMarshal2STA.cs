@@ -9,7 +9,6 @@ using CALBEREL.Atlas.TPL;
 using CALBEREL.EBCPatterns;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;
-using InProceedCallConsts = CALBEREL.UserPresence.Common.Consts.InProceedCallConsts;
 
 namespace AddInOutlookApp.UM.ProcessDelayed.AdxFormRendering
 {

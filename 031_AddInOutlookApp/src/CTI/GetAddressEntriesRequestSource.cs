@@ -1,0 +1,11 @@
+namespace AddinOutlookApp.CTI
+{
+    /// <summary>
+    /// Window the address entries are requested for.
+    /// </summary>
+    public enum GetAddressEntriesRequestSource
+    {
+        Explorer,
+        Inspector,
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for WPF's PresentationFramework (not in Mono): only the types that project classes carry in their
+// fields, so that these classes load in tests under Mono. Nothing here draws anything.
+[assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
+
+namespace System.Windows
+{
+    public class Window
+    {
+    }
+}
