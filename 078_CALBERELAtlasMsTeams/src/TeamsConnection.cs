@@ -30,6 +30,11 @@ namespace CALBEREL.Atlas.MsTeams
         private static readonly string TeamAppId = "00000000-0000-0000-0000-000000000000";
         private static readonly string[] m_scopes = new string[] { "https://api.spaces.skype.com/.default" };
         private static readonly string[] m_knownAreaPrefix = new string[] { "", "emea.", "noam.", "apac.", "noamdf." };
+        /// <summary>
+        /// The environment variable XPHONE_TEAMS_URL names another sign-in and Teams service (e.g. a local stand-in,
+        /// "http://127.0.0.1:18230/"): the requests of the HTTP client go there instead, with path and query kept.
+        /// </summary>
+        private static readonly string TeamsUrl = Environment.GetEnvironmentVariable("XPHONE_TEAMS_URL");
         
         public enum Availabilities
         {
@@ -245,7 +250,7 @@ namespace CALBEREL.Atlas.MsTeams
                     UseProxy = true,
                     DefaultProxyCredentials = CredentialCache.DefaultCredentials
                 };
-                result = new HttpClient(handler);
+                result = new HttpClient(TeamsUrl == null ? (HttpMessageHandler)handler : new RedirectHandler(handler));
             }
             else
             {
@@ -255,7 +260,7 @@ namespace CALBEREL.Atlas.MsTeams
                     Proxy = null,	
                     UseProxy = false,
                 };
-                result = new HttpClient(handler);
+                result = new HttpClient(TeamsUrl == null ? (HttpMessageHandler)handler : new RedirectHandler(handler));
             }
 
             return result;
@@ -1562,6 +1567,17 @@ namespace CALBEREL.Atlas.MsTeams
             AddCommandToRequest(a_request, requestJson);
         }
         #endregion
+
+        private class RedirectHandler : DelegatingHandler
+        {
+            public RedirectHandler(HttpMessageHandler a_inner) : base(a_inner) { }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage a_request, CancellationToken a_cancellationToken)
+            {
+                a_request.RequestUri = new Uri(new Uri(TeamsUrl), a_request.RequestUri.PathAndQuery);
+                return base.SendAsync(a_request, a_cancellationToken);
+            }
+        }
 
         #region Members
 

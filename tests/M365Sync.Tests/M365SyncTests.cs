@@ -22,7 +22,7 @@ namespace M365Sync.Tests
     /// One Graph stand-in for the whole class; the parts read XPHONE_GRAPH_URL / XPHONE_LOGIN_URL once, so they are
     /// set before any of their types is touched, and the user is signed in (token cache) once.
     /// </summary>
-    public class M365SyncTests
+    public partial class M365SyncTests
     {
         const int Port = 18237;
         static readonly string Url = $"http://127.0.0.1:{Port}/";
@@ -32,6 +32,7 @@ namespace M365Sync.Tests
         {
             Environment.SetEnvironmentVariable("XPHONE_GRAPH_URL", Url);
             Environment.SetEnvironmentVariable("XPHONE_LOGIN_URL", Url);
+            Environment.SetEnvironmentVariable("XPHONE_TEAMS_URL", Url);
             s_standIn = new GraphStandIn(Port, CalendarData.Mailbox());
             SignIn.Run(CalendarData.ClientId, CalendarData.Tenant, CalendarData.Mail, CalendarData.Scopes);
         }
