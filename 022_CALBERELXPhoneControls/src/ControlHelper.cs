@@ -17,14 +17,14 @@ namespace CALBEREL.XPhone.Controls
             // Attach context menu to control.
             CommandsContextMenu menu = a_target.ContextMenu as CommandsContextMenu;
             // Does nothing unless the control's ContextMenu is already a CommandsContextMenu.
-            CreateContextMenu<XPEmptyContext>(a_target, menu, a_commandManager, XPCommandToolbarId.Unavailable, XPEmptyContext.Instance);
+            CreateContextMenu<XPEmptyContext>(a_target, menu, a_commandManager, XPCommandToolbarId.CommonTextBoxOperations, XPEmptyContext.Instance);
         }
 
         public static void CreateImageCommandsContextMenu(this Image a_target, XPCommandManager a_commandManager)
         {
             // Attach context menu to control.
             CommandsContextMenu menu = a_target.ContextMenu as CommandsContextMenu;
-            CreateContextMenu<XPEmptyContext>(a_target, menu, a_commandManager, XPCommandToolbarId.ChatItemImage, XPEmptyContext.Instance);
+            CreateContextMenu<XPEmptyContext>(a_target, menu, a_commandManager, XPCommandToolbarId.CommonImageOperations, XPEmptyContext.Instance);
         }
 
         static private void CreateContextMenu<T>(UIElement a_target, CommandsContextMenu a_contextMenu, XPCommandManager a_commandManager, XPCommandToolbarId a_toolBarId, T a_context, string menukey = "ContextMenuTarget") where T : class

@@ -108,7 +108,7 @@ namespace CALBEREL.XpSyncNotesDotNet
 
                 // Modal dialog owned by the sync form's window handle, so this call blocks until
                 // the dialog is closed.
-                setupDialog.ShowDialog(ConfigurationOption.ForFeatures, a_syncForm.Handle);
+                setupDialog.ShowDialog(ConfigurationOption.All, a_syncForm.Handle);
 #endif
                 return true;
             }

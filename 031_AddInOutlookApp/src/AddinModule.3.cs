@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using GalaSoft.MvvmLight.Messaging;
 using CALBEREL.GetUMSettings.Atlas;
+using RegistryAccess = CALBEREL.AddIn.Outlook.Common.RegistryAccess;
 using System.Threading;
 using System.Linq;
 using CALBEREL.Outlook.Forms.Core;
@@ -199,15 +200,6 @@ namespace AddinOutlookApp
 			{
 				m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {e}");
 			}
-		}
-
-		private void StopXPhoneModel()
-		{
-			UseXPhoneModelSynced(() =>
-			{
-				var model = m_getDependency.GetModelInstance();
-				model.Stop();
-			}, true);
 		}
 
 		/// <summary>

@@ -9,6 +9,8 @@ using CALBEREL.Common;
 using CALBEREL.Component.contracts.GetUMSettings;
 using CALBEREL.GetUMSettings.Atlas;
 using CALBEREL.XPhone.Classes;
+using OutlookVersion = CALBEREL.AddIn.Outlook.Common.OutlookVersion;
+using OutlookVersions = CALBEREL.AddIn.Outlook.Common.OutlookVersions;
 using Unity;
 using System;
 using System.Collections.Generic;
@@ -29,11 +31,11 @@ namespace AddinOutlookApp
                 try {
                     // Set first so that a repeated call cannot start a second initialization.
                     m_isSyncModuleInitialized = true;
-                    m_getDependency.GetLogger().INFO("########## Initializing Sync Module ##########", logLevel: ATLogLevel.INFO);
+                    m_getDependency.GetLogger().INFO("########## Initializing Sync Module ##########", a_level: ATLogLevel.Information);
 
                     m_syncModule = new Sync.SyncModule();
 
-          m_syncModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+          m_syncModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
           m_syncModule.Out_Log_Error += a_x => m_getDependency.GetLogger().ERROR(a_x);
 
           m_syncModule.OutModuleDisposed += OnSyncModuleDisposed;
@@ -57,7 +59,7 @@ namespace AddinOutlookApp
       lock (m_syncModuleSync) {
         try {
           m_getDependency.GetLogger()
-            .INFO("########## DE-Initializing Sync Module ##########", logLevel: ATLogLevel.INFO);
+            .INFO("########## DE-Initializing Sync Module ##########", a_level: ATLogLevel.Information);
 
           if (m_syncModule == null) {
             m_isSyncModuleInitialized = false;
@@ -78,7 +80,7 @@ namespace AddinOutlookApp
     /// </summary>
     private void OnSyncModuleDisposed(bool a_disposed) {
       m_syncModule.OutModuleDisposed -= a_x => OnSyncModuleDisposed(a_x);
-      m_syncModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+      m_syncModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
       m_syncModule.Out_Log_Error -= a_x => m_getDependency.GetLogger().ERROR(a_x);
 
       m_syncModule = null;
@@ -117,10 +119,10 @@ namespace AddinOutlookApp
                     // As with sync, a failed initialization leaves the flag true until the module
                     // is disposed.
                     m_isConferenceModuleInitialized = true;
-                    m_getDependency.GetLogger().INFO("########## Initializing Conference Module ##########", logLevel: ATLogLevel.INFO);
+                    m_getDependency.GetLogger().INFO("########## Initializing Conference Module ##########", a_level: ATLogLevel.Information);
                     m_conferenceModule = new Conference.ConferenceModule();
 
-          m_conferenceModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+          m_conferenceModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
           m_conferenceModule.Out_Log_Error += a_x => m_getDependency.GetLogger().ERROR(a_x);
 
           m_conferenceModule.OutModuleDisposed += OnConferenceModuleDisposed;
@@ -138,7 +140,7 @@ namespace AddinOutlookApp
       lock (m_conferenceModuleSync) {
         try {
           m_getDependency.GetLogger().INFO("########## DE-Initializing Conference Module ##########",
-            logLevel: ATLogLevel.INFO);
+            a_level: ATLogLevel.Information);
 
           if (m_conferenceModule == null) {
             m_isConferenceModuleInitialized = false;
@@ -158,7 +160,7 @@ namespace AddinOutlookApp
 
     private void OnConferenceModuleDisposed(bool a_disposed) {
       m_conferenceModule.OutModuleDisposed -= a_x => OnConferenceModuleDisposed(a_x);
-      m_conferenceModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+      m_conferenceModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
       m_conferenceModule.Out_Log_Error -= a_x => m_getDependency.GetLogger().ERROR(a_x);
 
       m_conferenceModule = null;
@@ -193,7 +195,7 @@ namespace AddinOutlookApp
       lock (m_umModuleSync) {
         try {
           m_isUmModuleInitialized = true;
-          m_getDependency.GetLogger().INFO("########## Initializing UM Module ##########", logLevel: ATLogLevel.INFO);
+          m_getDependency.GetLogger().INFO("########## Initializing UM Module ##########", a_level: ATLogLevel.Information);
 
           // Explorer wrappers are used only without a V4 UM installation and on a supported
           // Outlook version. This matches the condition in adxOutlookEvents_NewExplorer.
@@ -201,7 +203,7 @@ namespace AddinOutlookApp
             m_explorerWrappers = new AddInOutlookApp.Common.ExplorerWrappers();
 
 
-            m_explorerWrappers.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+            m_explorerWrappers.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
             m_explorerWrappers.Out_Log_Error += a_x => m_getDependency.GetLogger().ERROR(a_x);
 
             // Explorers opened before UM initialization were queued. They are handed over here and
@@ -215,7 +217,7 @@ namespace AddinOutlookApp
           }
 
           m_umModule = new AddInOutlookApp.UM.UMModule();
-          m_umModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+          m_umModule.Out_Log_Debug += a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
           m_umModule.Out_Log_Error += a_x => m_getDependency.GetLogger().ERROR(a_x);
           m_umModule.OutModuleDisposed += OnUmModuleDisposed;
 
@@ -232,7 +234,7 @@ namespace AddinOutlookApp
     private void DeInitUmModule() {
       lock (m_umModuleSync) {
         try {
-          m_getDependency.GetLogger().INFO("########## DE-Initializing UM Module ##########", logLevel: ATLogLevel.INFO);
+          m_getDependency.GetLogger().INFO("########## DE-Initializing UM Module ##########", a_level: ATLogLevel.Information);
 
           if (m_umModule == null) {
             m_isUmModuleInitialized = false;
@@ -254,7 +256,7 @@ namespace AddinOutlookApp
 
     private void OnUmModuleDisposed(bool a_disposed) {
       m_umModule.OutModuleDisposed -= a_x => OnUmModuleDisposed(a_x);
-      m_umModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, logLevel: ATLogLevel.INFO);
+      m_umModule.Out_Log_Debug -= a_x => m_getDependency.GetLogger().INFO(a_x, a_level: ATLogLevel.Information);
       m_umModule.Out_Log_Error -= a_x => m_getDependency.GetLogger().ERROR(a_x);
 
       m_umModule = null;
@@ -271,11 +273,11 @@ namespace AddinOutlookApp
           // Without an XMPP address, none of the later steps run: no language switch, no captions,
           // no startup handling and no module initialization.
           if (string.IsNullOrEmpty(UserUMSettings.PersonalSettings.XmppAddress)) {
-            m_getDependency.GetLogger().INFO("UserUMSettings.PersonalSettings.XmppAddress is null or empty", logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO("UserUMSettings.PersonalSettings.XmppAddress is null or empty", a_level: ATLogLevel.Information);
             return;
           }
 
-          m_getDependency.GetLogger().INFO("CultureInfo.CurrentCulture.TwoLetterISOLanguageName: '{0}' - UserUMSettings.PersonalSettings.Language: '{1}'", new object[] { System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName, UserUMSettings.PersonalSettings.Language }, logLevel: ATLogLevel.INFO);
+          m_getDependency.GetLogger().INFO("CultureInfo.CurrentCulture.TwoLetterISOLanguageName: '{0}' - UserUMSettings.PersonalSettings.Language: '{1}'", new object[] { System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName, UserUMSettings.PersonalSettings.Language }, a_level: ATLogLevel.Information);
           System.Globalization.CultureInfo ci = null;
           // Only de, en, fr and it are mapped. For example, "EN" becomes en-GB. Any other value
           // leaves the UI culture unchanged.
@@ -324,29 +326,29 @@ namespace AddinOutlookApp
             // auto=true, type=ASK gives false.
             AccessCheck.AllowSyncUsage = !bSyncByServer
                                                        && m_aupClient.UserConfig.GroupWareAutoEnabled
-                                                       && m_aupClient.UserConfig.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.ASK;
+                                                       && m_aupClient.UserConfig.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.NoSync;
 
             ClientConnection.ClientConnector.Unity.Resolve<IATUcSingleSignOnService>()?.RegisterAndReplaceClientMethod(
-              presenceMethodName: "FlushLog",
-              methodHandler: FlushLog);
+              "FlushLog",
+              FlushLog);
 
-            m_getDependency.GetLogger().INFO(UserUMSettings.ToString, logLevel: ATLogLevel.INFO);
-            m_getDependency.GetLogger().INFO(string.Format("StartAndQuitCommanderWithGroupware = {0}", UserUMSettings.GeneralSettings.StartAndQuitCommanderWithGroupware), logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO(UserUMSettings.ToString, a_level: ATLogLevel.Information);
+            m_getDependency.GetLogger().INFO(string.Format("StartAndQuitCommanderWithGroupware = {0}", UserUMSettings.GeneralSettings.StartAndQuitCommanderWithGroupware), a_level: ATLogLevel.Information);
 
             // The Commander is started on a background task only when three conditions hold: the
             // setting is on, Outlook is the default mail client, and the sync component is
             // installed.
-            if (UserUMSettings.GeneralSettings.StartAndQuitCommanderWithGroupware && MailClientHelper.GetDefault() == EnDefaultMailClient.MS_OUTLOOK && XpSyncHelper.IsOutlookCAppSyncInstalled()) {
+            if (UserUMSettings.GeneralSettings.StartAndQuitCommanderWithGroupware && CALBEREL.Common.GetDefaultMailClient.Execute() == EnDefaultMailClient.Outlook && XpSyncHelper.IsOutlookCAppSyncInstalled()) {
               Task.Factory.StartNew(StartCommander);
             }
 
-            m_getDependency.GetLogger().INFO(string.Format("XPhone Commander installed = {0}", AccessCheck.IsXPhoneCommanderInstalled()), logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO(string.Format("XPhone Commander installed = {0}", AccessCheck.IsXPhoneCommanderInstalled()), a_level: ATLogLevel.Information);
           }
 
           // Module setup is deferred through a window message and happens only while connected. It
           // is also skipped while an initialization or dispose is already running, which avoids
           // overlapping runs.
-          if (UserUMSettings != null && !m_isModulesInitializationInProgress && !m_isModulesDisposeInProgress && ClientConnection.ClientConnector?.State == ATConnectionState.CONNECTED) {
+          if (UserUMSettings != null && !m_isModulesInitializationInProgress && !m_isModulesDisposeInProgress && ClientConnection.ClientConnector?.State == ATConnectionState.Connected) {
             ADXAddinModule.CurrentInstance.SendMessage(WM_INITIALIZE_MODULES);
           }
         }
@@ -373,21 +375,21 @@ namespace AddinOutlookApp
             // module setup do not run. The ribbon is still prepared.
             if (m_isSupportedOutlookVersion) {
                 m_getDependency.GetUMSettingsAtlas().UserSettings.CreateUserSettings();
-            } else { m_getDependency.GetLogger().WARNING("Unsupported Outlook Version (" + CurrentOutlookVersion + "). Outlook Integration not loaded.", logLevel: ATLogLevel.WARNING); }
+            } else { m_getDependency.GetLogger().WARNING("Unsupported Outlook Version (" + CurrentOutlookVersion + "). Outlook Integration not loaded.", a_level: ATLogLevel.Warning); }
 
-            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeCreate - Start ###########", logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeCreate - Start ###########", a_level: ATLogLevel.Information);
             Create_Map_ControlIDs_2_Ctrls();
             MapImagesToControls();
             AttachEventHandlerToRibbonDialogBoxLauncher();
-            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeCreate - Finished ###########", logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeCreate - Finished ###########", a_level: ATLogLevel.Information);
         }
 
         private void AddinModule_OnRibbonBeforeLoad(object a_sender, ADXRibbonBeforeLoadEventArgs a_e) {
-            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeLoad START ###########", logLevel: ATLogLevel.INFO);
+            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeLoad START ###########", a_level: ATLogLevel.Information);
             // Replaces getVisible callbacks with a fixed visible=true for the tabs listed in
             // GetRibbonTabsIdMso.
-            a_e.Xml = m_modifyRibbonXml.ReplaceGetVisibleWithVisible(xml: a_e.Xml, tabsItemIdMso: GetRibbonTabsIdMso(), visible: true);
-            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeLoad FINISHED ###########", logLevel: ATLogLevel.INFO);
+            a_e.Xml = m_modifyRibbonXml.ReplaceGetVisibleWithVisible(a_e.Xml, GetRibbonTabsIdMso(), true);
+            m_getDependency.GetLogger().INFO("########### AddinOutlookApp.AddInModule - AddinModule_OnRibbonBeforeLoad FINISHED ###########", a_level: ATLogLevel.Information);
         }
 
         /// <summary>

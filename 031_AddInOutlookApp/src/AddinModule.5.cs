@@ -84,7 +84,7 @@ namespace AddinOutlookApp {
           m_getDependency.GetLogger().INFO(LogPrefix + " - Closing Commander with Outlook");
           // The client is only asked to quit when it is running, so Outlook's exit never starts a
           // client just to close it.
-          await new CommanderApiChannel().UIAutomationAsync(CommanderUIElements.Quit).ContinueWithThreadPool(false);
+          await new CommanderApiChannel().UIAutomationAsync(CommanderUIElements.ShutdownServer, null).ContinueWithThreadPool(false);
         }
       }
       catch (Exception ex)
@@ -103,7 +103,7 @@ namespace AddinOutlookApp {
         if (CommanderInstance.Instance.IsStarted == false)
         {
           m_getDependency.GetLogger().INFO(LogPrefix + " - Starting Commander with Outlook");
-          await new CommanderApiChannel(GetAutoStart()).UIAutomationAsync(CommanderUIElements.Start)
+          await new CommanderApiChannel(GetAutoStart()).UIAutomationAsync(CommanderUIElements.ActivateMainWindow, null)
             .ContinueWithThreadPool(false);
         }
       }
@@ -183,10 +183,10 @@ namespace AddinOutlookApp {
       {
         // Without an authenticated server connection the dialog cannot be filled, so the user sees
         // an error box and nothing is created.
-        if (ClientConnection.ClientConnector == null || ClientConnection.ClientConnector.State != ATConnectionState.Authenticated)
+        if (ClientConnection.ClientConnector == null || ClientConnection.ClientConnector.State != ATConnectionState.Connected)
         {
-          MessageBox.Show($"{ResX.Err_User_NoServerConnection} {ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
-          m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ResX.Err_User_NoServerConnection} {ResX.Err_Technical_NoServerConnection1}");
+          MessageBox.Show($"{AddInOutlookApp.ResX.Err_User_NoServerConnection} {AddInOutlookApp.ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+          m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {AddInOutlookApp.ResX.Err_User_NoServerConnection} {AddInOutlookApp.ResX.Err_Technical_NoServerConnection1}");
           return;
         }
 
@@ -208,31 +208,31 @@ namespace AddinOutlookApp {
           if (m_xphoneModel == null)
           {
             m_getDependency.GetLogger().INFO("ActionToUseModel creates the Model. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-              Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+              new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
-            m_xphoneModel = new XPhoneClient(ClientConnection.ClientConnector.Unity, XPComponentType.Sync2OutlookApp, XPComponentFlags.NotifyErrors | XPComponentFlags.AllowDroppedCalls, null);
+            m_xphoneModel = new XPhoneClient(ClientConnection.ClientConnector.Unity, XPComponentType.Defaul_Config, XPComponentFlags.Default_Config, null);
             await m_xphoneModel.StartAsync();
 
             m_getDependency.GetLogger().INFO("ActionToUseModel Model created. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-              Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+              new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
           }
 
           m_getDependency.GetLogger().INFO("Create ConfigurationDlg object in the context from ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-            Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+            new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
           var configuration = new ConfigurationDialog(m_xphoneModel) { Logger = m_getDependency.GetLogger() };
 
           m_getDependency.GetLogger().INFO("Create ConfigurationDlg object created successfully. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-            Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+            new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
           // ShowDialog runs on the dialog's own dispatcher and blocks until the dialog is closed,
           // so the IsStarted check below runs only afterwards.
           configuration.Dispatcher.Invoke(new Action(() =>
           {
             m_getDependency.GetLogger().INFO("Show ConfigurationDlg in the context from ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-              Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+              new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
-            configuration.ShowDialog(ConfigurationOption.Application | ConfigurationOption.Email | ConfigurationOption.General | ConfigurationOption.Headset | ConfigurationOption.Phone);
+            configuration.ShowDialog(ConfigurationOption.Outlook);
           }));
 
           if (m_xphoneModel.IsStarted==false)
@@ -253,12 +253,12 @@ namespace AddinOutlookApp {
 
     private void CreateWpfSyncContext()
     {
-      m_getDependency.GetLogger().INFO("Required SynchronizationContext from UI-Thread is missing. Create and use a WPF DispatcherSynchronizationContext. ManagedThreadId: '{0}'", Thread.CurrentThread.ManagedThreadId);
+      m_getDependency.GetLogger().INFO("Required SynchronizationContext from UI-Thread is missing. Create and use a WPF DispatcherSynchronizationContext. ManagedThreadId: '{0}'", new object[] { Thread.CurrentThread.ManagedThreadId });
 
       SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
 
       m_getDependency.GetLogger().INFO("WPF DispatcherSynchronizationContext created manually. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
-        Thread.CurrentThread.ManagedThreadId, ExistsSyncContect());
+        new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
     }
     #endregion
 
@@ -297,11 +297,11 @@ namespace AddinOutlookApp {
     /// </summary>
     internal void BuildCtiMenues()
     {
-      _build_MenueItem_With_SearchBtn = new MenueItemBuilder.BuildMenueItemWithSearchButton(components, m_imageList);
-      _build_Menue_Seperator = new MenueItemBuilder.BuildMenueSeperator(components);
-      _build_MenueItem_NoData = new MenueItemBuilder.BuildMenueItemNoData(components);
-      _build_MenueItem_With_Name = new MenueItemBuilder.BuildMenueItemWithName(components);
-      _build_MenueItems_With_PhoneNumbers = new MenueItemBuilder.BuildMenueItemsWithPhoneNumbers(components, m_imageList);
+      _build_MenueItem_With_SearchBtn = new CTI.MenueItemBuilder.BuildMenueItemWithSearchButton(components, m_imageList);
+      _build_Menue_Seperator = new CTI.MenueItemBuilder.BuildMenueSeperator(components);
+      _build_MenueItem_NoData = new CTI.MenueItemBuilder.BuildMenueItemNoData(components);
+      _build_MenueItem_With_Name = new CTI.MenueItemBuilder.BuildMenueItemWithName(components);
+      _build_MenueItems_With_PhoneNumbers = new CTI.MenueItemBuilder.BuildMenueItemsWithPhoneNumbers(components, m_imageList);
     }
 
     #endregion

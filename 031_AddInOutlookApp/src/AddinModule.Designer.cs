@@ -127,7 +127,7 @@ namespace AddinOutlookApp
         {
             // allow groupware integration when GroupwareSyncMethodByServer is not set, GroupWareAutoEnabled is set and GroupwareLocalSyncType is not NotCollected
 
-            AccessCheck.AllowSyncUsage = !m_aupClient.UserConfig.GroupWareSyncMethodeByServer && m_aupClient.UserConfig.GroupWareAutoEnabled && m_aupClient.UserConfig.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.NotCollected;
+            AccessCheck.AllowSyncUsage = !m_aupClient.UserConfig.GroupWareSyncMethodeByServer && m_aupClient.UserConfig.GroupWareAutoEnabled && m_aupClient.UserConfig.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.NoSync;
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace AddinOutlookApp
         /// <param name="a_e">connection state</param>
         private void ConnectionChanged(object a_sender, ATConnectionStateChangedEventArgs a_e)
         {
-            if (a_e.State == ATConnectionState.CONNECTED)
+            if (a_e.State == ATConnectionState.Connected)
             {
                 AddinExpress.MSO.ADXAddinModule.CurrentInstance.SendMessage(WM_CONNECTION_CHANGED_TO_CONNECTED);
                 m_getDependency.GetLogger().INFO(string.Format("Enable Gui Controls - ConnectionState = {0}", a_e.State));
@@ -168,7 +168,7 @@ namespace AddinOutlookApp
                     // Clear before processing so new incoming states can queue again
                     m_pendingConnectionState = null;
 
-                    await HandleControlsOnConnectionState(latestState);
+                    await GuiControlEnable(latestState);
                 }
             }
             catch (Exception ex)

@@ -105,7 +105,7 @@ namespace AddinOutlookApp
                 this.MainRibbonTabGuiControlVisibility();
             }
             catch (Exception ex)
-            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DEBUG2); }
+            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DebugHigh); }
         }
         internal void ShowNewConferenceButtonInOpenAppointment()
         {
@@ -116,7 +116,7 @@ namespace AddinOutlookApp
                 this.MainRibbonTabGuiControlVisibility();
             }
             catch (Exception ex)
-            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DEBUG2); }
+            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DebugHigh); }
         }
 
         internal void HideConferenceOptionsButtonInOpenAppointment()
@@ -128,7 +128,7 @@ namespace AddinOutlookApp
                 this.MainRibbonTabGuiControlVisibility();
             }
             catch (Exception ex)
-            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DEBUG2); }
+            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DebugHigh); }
         }
         internal void ShowConferenceOptionsButtonInOpenAppointment()
         {
@@ -139,7 +139,7 @@ namespace AddinOutlookApp
                 this.MainRibbonTabGuiControlVisibility();
             }
             catch (Exception ex)
-            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DEBUG2); }
+            { m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", null, ATLogLevel.DebugHigh); }
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace AddinOutlookApp
             }
             catch (Exception ex)
             {
-                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", methodName: "MainRibbonTabGuiControlVisibility");
+                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", a_memberName: "MainRibbonTabGuiControlVisibility");
             }
         }
 
@@ -236,7 +236,7 @@ namespace AddinOutlookApp
             }
             catch (Exception ex)
             {
-                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", methodName: "RibbonGuiControl");
+                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", a_memberName: "RibbonGuiControl");
             }
 
             return l_DicARName;
@@ -333,7 +333,7 @@ namespace AddinOutlookApp
             }
             catch (Exception ex)
             {
-                m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", methodName: "Set_Controls_Caption");
+                m_getDependency.GetLogger().INFO($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", a_memberName: "Set_Controls_Caption");
             }
         }
         #endregion CONNECTION
@@ -406,7 +406,7 @@ namespace AddinOutlookApp
             }
             catch (Exception ex)
             {
-                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", methodName: "Set_Controls_Caption_No_Connection");
+                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", a_memberName: "Set_Controls_Caption_No_Connection");
             }
         }
 
@@ -443,7 +443,7 @@ namespace AddinOutlookApp
             }
             catch (Exception ex)
             {
-                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", methodName: "Set_Controls_Caption_Win10_ManifestProblem");
+                m_getDependency.GetLogger().ERROR($"{LogPrefix}.{MethodBase.GetCurrentMethod().Name} {ex}", a_memberName: "Set_Controls_Caption_Win10_ManifestProblem");
             }
         }
         #endregion SET-CAPTION

@@ -227,6 +227,7 @@ namespace CALBEREL.Atlas.ClientConfig
 		#endregion Commander
 
 		#region Settings
+		public int ExtendedCallForwardingTimes { get { return Get(nameof(ExtendedCallForwardingTimes), 0); } }
 		public bool SettingPagesFaxVisible { get { return GetBool("SettingPages/FaxVisible", true); } }
 		public bool SettingPagesGeneralVisible { get { return GetBool("SettingPages/GeneralVisible", true); } }
 		public bool SettingPagesHotkeyVisible { get { return GetBool("SettingPages/HotkeyVisible", true); } }

@@ -93,7 +93,7 @@ namespace CALBEREL.XPhone.ViewModel
         /// The observer gets the current SynchronizationContext, so the view model must be created
         /// on the UI thread for the handlers to run there.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.NotSave,SynchronizationContext.Current, true, true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak,SynchronizationContext.Current, true, true);
         private string m_lastUsernameForModelRestartCheck;
         private string m_lastServerUriForModelRestartCheck;
         private string m_connectionSettingsTimeStamp;
@@ -160,7 +160,7 @@ namespace CALBEREL.XPhone.ViewModel
             {
                 // In pop-out mode the hidden main window is only shown minimized when the latest
                 // journal counter update was for messages.
-                if(!Instance.ClientConfiguration.IsConfiguredPopOut || Instance.Journal.NewEntriesCounter.LastUpdatedCounter == XPJournalMainFilterType.Messages)
+                if(!Instance.ClientConfiguration.IsConfiguredPopOut || Instance.Journal.NewEntriesCounter.LastUpdatedCounter == XPJournalMainFilterType.Chat)
                 {
                     mainWindow.Show();
                     mainWindow.WindowState = WindowState.Minimized;
@@ -287,7 +287,7 @@ namespace CALBEREL.XPhone.ViewModel
 
             // The model is marked as shutting down before the other parts are torn down;
             // StartTeamPanel checks this state and does nothing.
-            this.Model.ClientProcessState = XPClientProcessState.InShutdown;
+            this.Model.ClientProcessState = XPClientProcessState.Terminating;
             this.ApplicationController?.Dispose();
 
             PresenceExternalClientConnect.Instance.Cleanup();
@@ -422,8 +422,8 @@ namespace CALBEREL.XPhone.ViewModel
             CreateModel();
             // Configuration and Contacts only exist once the model has been created, so the
             // sources can only be added after CreateModel.
-            m_observer.AddSource(Configuration, ATPropertyObserver.SourceReference.Save);
-            m_observer.AddSource(Contacts.ContactList, ATPropertyObserver.SourceReference.Save);
+            m_observer.AddSource(Configuration, ATPropertyObserver.SourceReference.Strong);
+            m_observer.AddSource(Contacts.ContactList, ATPropertyObserver.SourceReference.Strong);
             RegisterClientConnectionStateInfoEvents();
             RegisterExitApplication();
 
@@ -468,14 +468,14 @@ namespace CALBEREL.XPhone.ViewModel
 
             this.DatevIntegration = new XPDatevIntegrationManager();
 
-            Messenger.Default.Register<bool>(this, MessengerToken.DashboardLoggingEnabled, a_dashboadLoggingEnabled => this.IsDashboardLoggingEnabled = a_dashboadLoggingEnabled);
+            Messenger.Default.Register<bool>(this, MessengerToken.DashboardLoggingChanged, a_dashboadLoggingEnabled => this.IsDashboardLoggingEnabled = a_dashboadLoggingEnabled);
         }
 
         private void RegisterObserver()
         {
             this.m_observer.RegisterHandler(XPComponentConfiguration.CheckClientLicenseProperty, (XPComponentConfiguration a_configuration, System.ComponentModel.PropertyChangedEventArgs a_args) => this.CheckLicence());
             this.m_observer.RegisterHandler(XPComponentConfiguration.ClientTemplateProperty, (XPComponentConfiguration a_configuration, System.ComponentModel.PropertyChangedEventArgs a_args) => this.CheckDashboardWebSecurity());
-            this.m_observer.RegisterHandler(XPContactList.IsTeamListPopulatedProperty, (XPContactList a_contactList, System.ComponentModel.PropertyChangedEventArgs a_e) =>
+            this.m_observer.RegisterHandler(XPContactList.HasLoadedProperty, (XPContactList a_contactList, System.ComponentModel.PropertyChangedEventArgs a_e) =>
             {
                 // Waits 2 s after the team list is filled before starting the team panel;
                 // StartTeamPanel starts it only once.
@@ -498,7 +498,7 @@ namespace CALBEREL.XPhone.ViewModel
             this.Logger.TRACE("Application default frame rate: {0} (category: {1})", frameRate, AnimationHelper.FrameRateCategory);
         }
 
-        private readonly ATClientInfo m_clientInfo = new ATClientInfo(ATClientType.XPhone, ATAssemblyInfo.InformationalVersion);
+        private readonly ATClientInfo m_clientInfo = new ATClientInfo(ATClientType.Desktop, ATAssemblyInfo.InformationalVersion);
 
         private void CreateClientConnector(IUnityContainer a_unityContainer)
         {
@@ -643,7 +643,7 @@ namespace CALBEREL.XPhone.ViewModel
 
             try
             {
-                if(a_args.State == ATConnectionState.Connected || a_args.State == ATConnectionState.Open)
+                if(a_args.State == ATConnectionState.Connected)
                 {
                     // SetRunning is called only on the first Connected or Open state in the
                     // process lifetime.
@@ -666,7 +666,7 @@ namespace CALBEREL.XPhone.ViewModel
         {
             var newTimeStamp = this.ClientConnector?.ConnectionSettingsTimeStamp ?? string.Empty;
 
-            if(a_args.State == ATConnectionState.Open)
+            if(a_args.State == ATConnectionState.Connected)
             {
                 // Connection settings changed since the last connect (a timestamp was stored
                 // before and differs): stop the model and forget the last user and server so the
@@ -740,7 +740,7 @@ namespace CALBEREL.XPhone.ViewModel
                 ATServerInfoForClientEx serverInfo = null;
                 // Extended server info, with control flags and update data, is only requested from
                 // servers of version V7 or later.
-                if (stateInfo.ClientVersion >= ATClientVersion.V7)
+                if (stateInfo.ClientVersion >= ATClientVersionInfo.Version_7)
                 {
                     var serviceBaseContract = connector.Unity.Resolve<IATServiceBaseContract>();
                     serverInfo = serviceBaseContract.GetServerInfoForClient() as ATServerInfoForClientEx;
@@ -755,17 +755,16 @@ namespace CALBEREL.XPhone.ViewModel
 
                 switch(compareResult)
                 {
-                    case ATClientVersionCompareResult.ServerIsNewer:
+                    case ATClientVersionCompareResult.ServerIsTooNew:
                         message = Resource.ServerVersionCheck_ServerIsTooNew + Environment.NewLine + Environment.NewLine +
-                                    "   " + Resource.ServerVersionCheck_ClientVersion + "  " + ((int)ATClientVersion.V6_0_BarV850).ToString() + Environment.NewLine +
+                                    "   " + Resource.ServerVersionCheck_ClientVersion + "  " + ((int)ATClientVersionInfo.Version_Current).ToString() + Environment.NewLine +
                                     "   " + Resource.ServerVersionCheck_ServerVersion + "  " + ((int)stateInfo.ClientVersion).ToString();
 
                         closeConnection = true;
                         break;
-                    case ATClientVersionCompareResult.ServerIsOlder:
-                    case ATClientVersionCompareResult.ServerHasLegacyV5Reconnect:
+                    case ATClientVersionCompareResult.ServerIsTooOld:
                         message = Resource.ServerVersionCheck_ServerIsTooOld + Environment.NewLine + Environment.NewLine +
-                                    "   " + Resource.ServerVersionCheck_ClientVersion + "  " + ((int)ATClientVersion.V6_0_BarV850).ToString() + Environment.NewLine +
+                                    "   " + Resource.ServerVersionCheck_ClientVersion + "  " + ((int)ATClientVersionInfo.Version_Current).ToString() + Environment.NewLine +
                                     "   " + Resource.ServerVersionCheck_ServerVersion + "  " + ((int)stateInfo.ClientVersion).ToString();
                         closeConnection = true;
                         break;
@@ -775,9 +774,9 @@ namespace CALBEREL.XPhone.ViewModel
 
                 if(serverInfo != null)
                 {
-                    // DisableClientLog wins over FlushClientLog: all categories go to Off;
+                    // DisableLogging wins over EnableLogging: all categories go to Off;
                     // otherwise they go to Verbose.
-                    if((serverInfo.ClientControlFlags & (ATClientControlFlags.FlushClientLog | ATClientControlFlags.DisableClientLog)) != 0)
+                    if((serverInfo.ClientControlFlags & (ATClientControlFlags.EnableLogging | ATClientControlFlags.DisableLogging)) != 0)
                     {
                         try
                         {
@@ -787,7 +786,7 @@ namespace CALBEREL.XPhone.ViewModel
 
                             foreach (var logInfo in logInfoList)
                             {
-                                if ((serverInfo.ClientControlFlags & ATClientControlFlags.DisableClientLog) != 0)
+                                if ((serverInfo.ClientControlFlags & ATClientControlFlags.DisableLogging) != 0)
                                 {
                                     if (logInfo.Value.LogLevel != TraceLevel.Off)
                                     {
@@ -799,11 +798,11 @@ namespace CALBEREL.XPhone.ViewModel
                                 {
                                     if (logInfo.Value.LogLevel != TraceLevel.Verbose)
                                     {
-                                        // The Log category is only raised to Verbose when
-                                        // ReducedLogLevel is set as well; the other categories
+                                        // The ClientServerCommunication category is only raised to Verbose when
+                                        // WCFLogging is set as well; the other categories
                                         // always are.
-                                        if (logInfo.Key != ATLogLevelCategory.Log || (serverInfo.ClientControlFlags &
-                                             ATClientControlFlags.ReducedLogLevel) != 0)
+                                        if (logInfo.Key != ATLogLevelCategory.ClientServerCommunication || (serverInfo.ClientControlFlags &
+                                             ATClientControlFlags.WCFLogging) != 0)
                                         {
                                             logInfo.Value.LogLevel = TraceLevel.Verbose;
                                             changed = true;
@@ -827,9 +826,9 @@ namespace CALBEREL.XPhone.ViewModel
                     // A server-sent update notice only applies when the version check did not
                     // already close the connection; only CloseConnectionUpdate cancels the
                     // connection.
-                    if(!closeConnection && (serverInfo.ClientControlFlags & (ATClientControlFlags.AlertClientUpdate | ATClientControlFlags.CloseConnectionUpdate)) != 0)
+                    if(!closeConnection && (serverInfo.ClientControlFlags & (ATClientControlFlags.ClientUpdateRecommended | ATClientControlFlags.ClientUpdateNecessary)) != 0)
                     {
-                        closeConnection = (serverInfo.ClientControlFlags & ATClientControlFlags.CloseConnectionUpdate) != 0;
+                        closeConnection = (serverInfo.ClientControlFlags & ATClientControlFlags.ClientUpdateNecessary) != 0;
 
                         message = serverInfo.ClientUpdateMessage;
                         if (string.IsNullOrWhiteSpace(message))
@@ -1243,12 +1242,12 @@ namespace CALBEREL.XPhone.ViewModel
         private bool AllowClientConnection()
         {
             // A missing configuration, workplace or licence counts as not allowed.
-            return this.Configuration?.Workplace?.HasFeature(ATFeature.XPhone) ?? false;
+            return this.Configuration?.Workplace?.HasFeature(ATFeature.LoginByDesktopClients) ?? false;
         }
 
         private bool HasLicense()
         {
-            return this.Configuration?.License?.HasFeature(ATFeature.XPhone) ?? false;
+            return this.Configuration?.License?.HasFeature(ATFeature.LoginByDesktopClients) ?? false;
         }
 
         private async void ShowErrorMessageAndCloseApplication(string a_message)
@@ -1311,11 +1310,11 @@ namespace CALBEREL.XPhone.ViewModel
 
             try
             {
-                // Runs through WaitingForConnect and InStartup with a 1 s pause; finally always
-                // ends in Operational, even after an error.
-                model.ClientProcessState = XPClientProcessState.WaitingForConnect;
+                // Runs through Starting and Running_DisableBackgroundTasks with a 1 s pause; finally always
+                // ends in Running_EnableBackgroundTasks, even after an error.
+                model.ClientProcessState = XPClientProcessState.Starting;
                 await Task.Delay(1000);
-                model.ClientProcessState = XPClientProcessState.InStartup;
+                model.ClientProcessState = XPClientProcessState.Running_DisableBackgroundTasks;
             }
             catch(Exception e)
             {
@@ -1323,7 +1322,7 @@ namespace CALBEREL.XPhone.ViewModel
             }
             finally
             {
-                model.ClientProcessState = XPClientProcessState.Operational;
+                model.ClientProcessState = XPClientProcessState.Running_EnableBackgroundTasks;
             }
         }
 
@@ -1343,7 +1342,7 @@ namespace CALBEREL.XPhone.ViewModel
                     await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle,
                         new Action(() =>
                         {
-                            Messenger.Default.Send(e.GetDetailedMessage(), MessengerToken.ConnectionLostMessage);
+                            Messenger.Default.Send(e.GetDetailedMessage(), MessengerToken.ShowError);
                         }));
                 }
                 this.Logger.ERROR(e);
@@ -1362,7 +1361,7 @@ namespace CALBEREL.XPhone.ViewModel
                 }
 
                 var model = this.Model;
-                if(model == null || model.ClientProcessState == XPClientProcessState.InShutdown)
+                if(model == null || model.ClientProcessState == XPClientProcessState.Terminating)
                 {
                     return;
                 }
@@ -1385,13 +1384,13 @@ namespace CALBEREL.XPhone.ViewModel
 
                 // With NoTeamPanelInitialStartup = 1, a user who has never chosen a start mode
                 // does not get the panel started automatically.
-                var noInitalStartup = model.GetComponent<XPComponentConfiguration>().ClientTemplate.Get("NoTeamPanelInitialStartup", 0) == 1 && appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode._undefined;
+                var noInitalStartup = model.GetComponent<XPComponentConfiguration>().ClientTemplate.Get("NoTeamPanelInitialStartup", 0) == 1 && appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.FirstStart;
                 if(noInitalStartup)
                 {
                     return;
                 }
 
-                if(appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.ThroughXPhoneConnectClient || appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode._undefined)
+                if(appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.StartWithConnectClient || appRoaming.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.FirstStart)
                 {
                     this.Logger.INFO("TryStartTeamPanel: Autostart TeamPanel with Connect Client");
 

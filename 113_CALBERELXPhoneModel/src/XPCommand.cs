@@ -16,7 +16,7 @@ namespace CALBEREL.XPhone.Model
 	/// <summary>
 	/// Base class for any XPhone commands, may be used anywhere where <see cref="ICommand"/> can be used
 	/// </summary>
-	public abstract class XPCommand : ATPropertyChangedBase, ICommand, IATCommandData, IATSmartDisposable
+	public abstract class XPCommand : ATPropertyChangedBase, ICommand, IATCommandData, IATSmartDisposable, IDisposable
 	{
 		public enum DropDownTypeEnum
 		{
@@ -1053,6 +1053,8 @@ namespace CALBEREL.XPhone.Model
 		{
 			RaiseFeaturesChanged();
 		}
+
+		public void Dispose() => SmartDispose();
 
 		public void SmartDispose()
 		{

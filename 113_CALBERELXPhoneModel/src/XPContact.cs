@@ -517,6 +517,9 @@ namespace CALBEREL.XPhone.Model
         /// <summary>The first number that can be dialed by CTI, office first.</summary>
         public XPCallNumber DefaultCTINumber => CallNumbers.FirstOrDefault(n => n.IsCTI);
 
+        /// <summary>The voicemail number of the contact (xp_voicemailnumber), else null.</summary>
+        public XPCallNumber DefaultVoicemailNumber => CallNumbers.FirstOrDefault(n => n.Type == XPCallNumberType.Voicemail);
+
         /// <summary>The picture; other self contacts show the user's own picture.</summary>
         [ATSupportPropertyChanged(true)]
         public byte[] Picture

@@ -1,10 +1,14 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.TPL;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Fmc;
 
 namespace CALBEREL.XPhone.Model
 {
@@ -58,6 +62,88 @@ namespace CALBEREL.XPhone.Model
             var snapshot = section.GetSnapshot();
             snapshot.DeviceList = list;
             snapshot.CommitChangesAsync(true).Forget();
+        }
+
+        private XPComponentTelephony Telephony => m_config.Root?.GetComponent<XPComponentTelephony>();
+
+        /// <summary>The devices can be saved while the telephony server is connected.</summary>
+        public bool CanSaveDevices => Telephony?.IsConnected == true;
+
+        public bool HasSoftphoneDesktopDevice => GetDevices().Any(d => d.ID == XPDevice.WellknownID_Softphone);
+
+        public bool HasSoftphoneMobileDevice => GetDevices().Any(d => d.ID == XPDevice.WellknownID_SoftphoneMobile);
+
+        public bool HasFMCDevice => GetDevices().Any(d => d.Type == XPDeviceType.FMC);
+
+        public bool HasCTIDevice => GetDevices().Any(d => d.Type == XPDeviceType.CTI);
+
+        /// <summary>The FMC one-number service: null when unknown.</summary>
+        public bool? OneNumberServiceDisabled
+        {
+            get
+            {
+                var service = Telephony?.GetOneNumberService() ?? ATTFmcOneNumberService.Unknown;
+                return service == ATTFmcOneNumberService.Unknown ? (bool?)null : service == ATTFmcOneNumberService.Disabled;
+            }
+        }
+
+        public bool? SoftphoneParallelRinging => Telephony?.GetSoftphoneParallelRinging();
+
+        public ATTFmcAutoDeviceSelection? SoftphoneAutoDeviceSelection => Telephony?.GetSoftphoneAutoDeviceSelection();
+
+        public bool IsFmcSipSoftphoneConfigAvailable => Telephony?.Client?.IsFmcSipSoftphoneConfigAvailable == true;
+
+        /// <summary>Forwarding rules of the FMC line and the modes it supports, else null.</summary>
+        public Tuple<ATTForwardDataList, enumFeatureForwardFlags> GetFMCForwarding()
+        {
+            var telephony = Telephony;
+            var device = telephony?.Devices?.FirstOrDefault(d => d is XPDevice x && x.Type == XPDeviceType.FMC);
+            return device == null ? null : telephony.GetAdvancedForwarding(device);
+        }
+
+        public Task SaveFMCForwardingAsync(ATTForwardDataList a_forwarding)
+        {
+            var telephony = Telephony;
+            var device = telephony?.Devices?.FirstOrDefault(d => d is XPDevice x && x.Type == XPDeviceType.FMC);
+            return device == null ? Task.CompletedTask : telephony.SetAdvancedForwardingAsync(device, a_forwarding);
+        }
+
+        public async Task<ATTFmcSipSoftphoneData> GetFMCSipSoftphoneDataAsync(bool a_throw)
+        {
+            try
+            {
+                var client = Telephony?.Client;
+                return client == null ? null : await client.GetFmcSipSoftphoneDataAsync();
+            }
+            catch (Exception) when (!a_throw)
+            {
+                return null;
+            }
+        }
+
+        public async Task SaveFMCSipSoftphoneDataAsync(ATTFmcSipSoftphoneData a_data, bool a_throw)
+        {
+            try
+            {
+                var client = Telephony?.Client;
+                if (client != null)
+                    await client.SetFmcSipSoftphoneDataAsync(a_data);
+            }
+            catch (Exception) when (!a_throw)
+            {
+            }
+        }
+
+        /// <summary>Hands the edited devices and FMC options to the telephony component and remembers them.</summary>
+        public Task SaveDeviceConfigAsync(IEnumerable<XPDevice> a_devices, bool? a_oneNumberServiceDisabled, bool? a_softphoneParallelRinging, ATTFmcAutoDeviceSelection? a_softphoneAutoDeviceSelection)
+        {
+            var oneNumberService = a_oneNumberServiceDisabled == null ? ATTFmcOneNumberService.Unknown
+                : a_oneNumberServiceDisabled.Value ? ATTFmcOneNumberService.Disabled : ATTFmcOneNumberService.Enabled;
+            return Task.Run(() =>
+            {
+                Telephony?.UpdateDeviceConfiguration(a_devices, oneNumberService, a_softphoneParallelRinging, a_softphoneAutoDeviceSelection);
+                SaveDevices(a_devices);
+            });
         }
     }
 }

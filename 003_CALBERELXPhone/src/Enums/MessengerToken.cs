@@ -29,5 +29,13 @@ public enum MessengerToken
     OpenPresenceStatusDropDown,
     CreateReminderDialog,
     DashboardCallStateChanged,
-    ActiveDeviceChanged
+    ActiveDeviceChanged,
+    ShowError,
+    ShowBusyLight,
+    ClientIsTerminating,
+    CommandLineSearchRequest,
+    AppointmentChanged,
+    RemovePhoneCallEvent,
+    ResetAppModeToActive,
+    ViewModule
 }

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace CALBEREL.XPhone.Extensions {
@@ -7,6 +9,28 @@ namespace CALBEREL.XPhone.Extensions {
   /// Visual tree searches and screen placement of elements.
   /// </summary>
   public static class DependencyObjectExtensions {
+    /// <summary>
+    /// Removes all bindings of the element (BindingOperations.ClearAllBindings).
+    /// </summary>
+    public static void ClearAllBindings(this DependencyObject a_element) {
+      BindingOperations.ClearAllBindings(a_element);
+    }
+
+    /// <summary>
+    /// Takes the logical and the keyboard focus away from the element.
+    /// </summary>
+    public static void ClearFocus(this DependencyObject a_element) {
+      FocusManager.SetFocusedElement(FocusManager.GetFocusScope(a_element), null);
+      Keyboard.ClearFocus();
+    }
+
+    /// <summary>
+    /// Cleans up the element's view model (MvvmLight ICleanup) once its view is done.
+    /// </summary>
+    public static void CleanUpViewModel(this FrameworkElement a_element) {
+      (a_element.DataContext as GalaSoft.MvvmLight.ICleanup)?.Cleanup();
+    }
+
     /// <summary>
     /// The nearest ancestor of type T; starts at the parent, so the element itself never counts.
     /// </summary>

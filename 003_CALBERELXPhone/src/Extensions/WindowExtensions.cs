@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace CALBEREL.XPhone.Extensions {
@@ -12,6 +13,35 @@ namespace CALBEREL.XPhone.Extensions {
       double bottom = SystemParameters.VirtualScreenTop + SystemParameters.VirtualScreenHeight;
       a_window.Left = Math.Max(SystemParameters.VirtualScreenLeft, Math.Min(a_window.Left, right - a_window.ActualWidth));
       a_window.Top = Math.Max(SystemParameters.VirtualScreenTop, Math.Min(a_window.Top, bottom - a_window.ActualHeight));
+    }
+
+    /// <summary>
+    /// Shows the window (restored when minimized) in front of all others and activates it.
+    /// </summary>
+    public static void BringToTop(this Window a_window) {
+      if (a_window.WindowState == WindowState.Minimized) {
+        a_window.WindowState = WindowState.Normal;
+      }
+      a_window.Show();
+      a_window.Activate();
+      a_window.Topmost = true;
+      a_window.Topmost = false;
+    }
+
+    /// <summary>
+    /// Brings the window to the top, gives it the keyboard focus and then runs the given action.
+    /// </summary>
+    public static void BringToTopAndSetFocus(this Window a_window, Action a_afterFocus = null) {
+      a_window.BringToTop();
+      a_window.Focus();
+      a_afterFocus?.Invoke();
+    }
+
+    /// <summary>
+    /// Brings the window to the top on its own dispatcher.
+    /// </summary>
+    public static Task BringToTopAsync(this Window a_window) {
+      return a_window.Dispatcher.InvokeAsync(a_window.BringToTop).Task;
     }
   }
 

@@ -100,39 +100,39 @@ namespace CALBEREL.XPhone.ViewModels
       this.m_currentInputLevelMonitor.ProgressChanged += this.m_currentInputLevelHandler;
 
       // do real stuff if softphone config changed
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.SelectedDeviceProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.SelectedDeviceProperty, (s, c) =>
       {
         this.StartMicrophoneMonitor();
         this.RefreshPlaySpeakerAudioSample();
       });
 
       // do real stuff if softphone config changed
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.SelectedCustomCaptureDeviceProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.SelectedCustomCaptureDeviceProperty, (s, c) =>
       {
         this.StartMicrophoneMonitor();
       });
 
       // do real stuff if softphone config changed
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.SelectedCustomRenderDeviceProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.SelectedCustomRenderDeviceProperty, (s, c) =>
       {
         this.RefreshPlaySpeakerAudioSample();
       });
 
       // do real stuff if softphone config changed
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.SelectedRingDeviceProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.SelectedRingDeviceProperty, (s, c) =>
       {
         this.RefreshPlayRingtoneAudioSample();
       });
 
       // check if register and import have the same value -> then update UI
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.EnableHIDPhoneProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.EnableHIDPhoneProperty, (s, c) =>
       {
         this.SetEnableHIDPhone();
         this.SetEnableExtendedIntegration();
       });
 
       // check if register and import have the same value -> then update UI
-      this.m_observer.RegisterHandler(ATTSoftphoneClientConfigModel.HIDPhoneFlagsProperty, (s, c) =>
+      this.m_observer.RegisterHandler<ATTSoftphoneClientConfigModel>(ATTSoftphoneClientConfigModel.HIDPhoneFlagsProperty, (s, c) =>
       {
         this.SetEnableHIDPhone();
         this.SetEnableExtendedIntegration();
@@ -300,10 +300,10 @@ namespace CALBEREL.XPhone.ViewModels
     {
       // The extended integration is on when the NoExtendedIntegration flag is cleared. The event
       // fires only on a real change.
-      if (this.m_enableExtendedIntegration == ((this.SoftphoneConfig.HIDPhoneFlags & ATTHIDPhoneFlags.NoExtendedIntegration) == 0))
+      if (this.m_enableExtendedIntegration == ((this.SoftphoneConfig.HIDPhoneFlags & ATTHIDPhoneFlags.DisableExternalPhone) == 0))
         return;
 
-      this.m_enableExtendedIntegration = (this.SoftphoneConfig.HIDPhoneFlags & ATTHIDPhoneFlags.NoExtendedIntegration) == 0;
+      this.m_enableExtendedIntegration = (this.SoftphoneConfig.HIDPhoneFlags & ATTHIDPhoneFlags.DisableExternalPhone) == 0;
       this.RaisePropertyChanged(() => this.EnableExtendedHeadsetIntegration);
     }
 
@@ -371,8 +371,8 @@ namespace CALBEREL.XPhone.ViewModels
         // change is raised only after the write.
         Task.Delay(500).ContinueWith(t =>
                 {
-                  if (value) this.SoftphoneConfig.HIDPhoneFlags &= ~ATTHIDPhoneFlags.NoExtendedIntegration;
-                  else this.SoftphoneConfig.HIDPhoneFlags |= ATTHIDPhoneFlags.NoExtendedIntegration;
+                  if (value) this.SoftphoneConfig.HIDPhoneFlags &= ~ATTHIDPhoneFlags.DisableExternalPhone;
+                  else this.SoftphoneConfig.HIDPhoneFlags |= ATTHIDPhoneFlags.DisableExternalPhone;
                   this.RaisePropertyChanged(() => this.EnableExtendedHeadsetIntegration);
                 });
       }
@@ -863,10 +863,10 @@ namespace CALBEREL.XPhone.ViewModels
       {
         // Both options are left null unless the client template enables them. Null lets Start use
         // its own default.
-        if (configuration.ClientTemplate.GetBool("Telephony.SoftphoneStreamDump"))
+        if (configuration.ClientTemplate.GetBool("Telephony.SoftphoneStreamDump", false))
           streamDump = true;
 
-        if (configuration.ClientTemplate.GetBool("Telephony.SoftphoneEchoCanceller"))
+        if (configuration.ClientTemplate.GetBool("Telephony.SoftphoneEchoCanceller", false))
           echoCancellation = true;
       }
       this.SoftphoneConfig.Start(streamDump: streamDump, echoCanceller: echoCancellation);

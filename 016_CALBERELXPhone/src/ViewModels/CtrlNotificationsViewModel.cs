@@ -295,12 +295,12 @@ namespace CALBEREL.XPhone.ViewModels
                // Calls are brought to the front only when CommanderBringToFrontOnPhoneCall is set.
                // The toast flag then chooses between the notification center and the popup window.
                SpeechConversationBehavior = config.ClientTemplate.CommanderShowToastOnPhoneCall
-                                               ? SpeechConversationBehaviorType.NotificationCenter
-                                               : SpeechConversationBehaviorType.PopupWindow;
+                                               ? SpeechConversationBehaviorType.ShowToastAndBringAcceptedConversationToFront
+                                               : SpeechConversationBehaviorType.ShowConversationInsteadOfToast;
             }
             else
             {
-               SpeechConversationBehavior = SpeechConversationBehaviorType.None;
+               SpeechConversationBehavior = SpeechConversationBehaviorType.ShowToastAndKeepAcceptedConversationInBackground;
             }
 
             SetChatBehavior(config.ClientTemplate.ChatBehaviour);
@@ -317,7 +317,7 @@ namespace CALBEREL.XPhone.ViewModels
 
             if (config.Workplace != null)
             {
-               IsTelephonyFeatureEnabled = config.Workplace.HasFeature(ATFeature.Telephony);
+               IsTelephonyFeatureEnabled = config.Workplace.HasFeature(ATFeature.CtiAndTeamPanel);
             }
 
             if (config.TelephonyTemplate != null)
@@ -371,13 +371,13 @@ namespace CALBEREL.XPhone.ViewModels
          switch (a_busylightPresence)
          {
             case 0:
-               return BusylightUsage.Never;
+               return BusylightUsage.Deactivated;
             case 1:
-               return BusylightUsage.Always;
+               return BusylightUsage.PhoneAndPresence;
             case 2:
-               return BusylightUsage.NotOnDND;
+               return BusylightUsage.Phone;
             default:
-               return BusylightUsage.Never;
+               return BusylightUsage.Deactivated;
          }
       }
 
@@ -388,11 +388,11 @@ namespace CALBEREL.XPhone.ViewModels
       {
          switch (this.BusylightUsage)
          {
-            case BusylightUsage.Never:
+            case BusylightUsage.Deactivated:
                return 0;
-            case BusylightUsage.Always:
+            case BusylightUsage.PhoneAndPresence:
                return 1;
-            case BusylightUsage.NotOnDND:
+            case BusylightUsage.Phone:
                return 2;
             default:
                return 0;
@@ -477,15 +477,15 @@ namespace CALBEREL.XPhone.ViewModels
             // front is false.
             switch (SpeechConversationBehavior)
             {
-               case SpeechConversationBehaviorType.NotificationCenter:
+               case SpeechConversationBehaviorType.ShowToastAndBringAcceptedConversationToFront:
                   clientTemplateSnapshot.CommanderBringToFrontOnPhoneCall = true;
                   clientTemplateSnapshot.CommanderShowToastOnPhoneCall = true;
                   break;
-               case SpeechConversationBehaviorType.None:
+               case SpeechConversationBehaviorType.ShowToastAndKeepAcceptedConversationInBackground:
                   clientTemplateSnapshot.CommanderBringToFrontOnPhoneCall = false;
                   clientTemplateSnapshot.CommanderShowToastOnPhoneCall = true;
                   break;
-               case SpeechConversationBehaviorType.PopupWindow:
+               case SpeechConversationBehaviorType.ShowConversationInsteadOfToast:
                   clientTemplateSnapshot.CommanderBringToFrontOnPhoneCall = true;
                   clientTemplateSnapshot.CommanderShowToastOnPhoneCall = false;
                   break;
@@ -496,7 +496,7 @@ namespace CALBEREL.XPhone.ViewModels
             clientTemplateSnapshot.ChatBehaviour = GetChatBehavior();
             if (SuppressNewChatMessagesWhileOnDnD)
             {
-               clientTemplateSnapshot.ChatBehaviour |= ATChatBehaviourEnum.Deactivated;
+               clientTemplateSnapshot.ChatBehaviour |= ATChatBehaviourEnum.DoNotDisturb;
             }
 
             clientTemplateSnapshot.NotificationSound = NotificationSound;
@@ -712,7 +712,7 @@ namespace CALBEREL.XPhone.ViewModels
       private void SetChatBehavior(ATChatBehaviourEnum a_chatBehaviour)
       {
          ChatConversationBehavior = GetChatBehaviorType(a_chatBehaviour);
-         SuppressNewChatMessagesWhileOnDnD = ((a_chatBehaviour & ATChatBehaviourEnum.Deactivated) != 0);
+         SuppressNewChatMessagesWhileOnDnD = ((a_chatBehaviour & ATChatBehaviourEnum.DoNotDisturb) != 0);
       }
 
       /// <summary>
@@ -726,22 +726,22 @@ namespace CALBEREL.XPhone.ViewModels
          // Popup on top: 1
          // Blinking: 2
          // No Friendly Window: 4
-         if ((a_chatBehaviour & ATChatBehaviourEnum.BringOnTopPopup) != 0)
+         if ((a_chatBehaviour & ATChatBehaviourEnum.ShowToast) != 0)
          {
-            return ChatConversationBehaviorType.PopUpOnTop;
+            return ChatConversationBehaviorType.DontHideToastAutomatically;
          }
 
-         if ((a_chatBehaviour & ATChatBehaviourEnum.Blinking) != 0)
+         if ((a_chatBehaviour & ATChatBehaviourEnum.ShowAndHideToast) != 0)
          {
-            return ChatConversationBehaviorType.Blinking;
+            return ChatConversationBehaviorType.HideToastAfterShortTime;
          }
 
-         if ((a_chatBehaviour & ATChatBehaviourEnum.NoFriendlyWindow) != 0)
+         if ((a_chatBehaviour & ATChatBehaviourEnum.ShowConversation) != 0)
          {
-            return ChatConversationBehaviorType.Silent;
+            return ChatConversationBehaviorType.NoToastAndBringToFront;
          }
 
-         return ChatConversationBehaviorType.Blinking;
+         return ChatConversationBehaviorType.HideToastAfterShortTime;
       }
 
       /// <summary>
@@ -756,14 +756,14 @@ namespace CALBEREL.XPhone.ViewModels
          // No Friendly Window: 4
          switch (ChatConversationBehavior)
          {
-            case ChatConversationBehaviorType.PopUpOnTop:
-               return ATChatBehaviourEnum.BringOnTopPopup;
-            case ChatConversationBehaviorType.Blinking:
-               return ATChatBehaviourEnum.Blinking;
-            case ChatConversationBehaviorType.Silent:
-               return ATChatBehaviourEnum.NoFriendlyWindow;
+            case ChatConversationBehaviorType.DontHideToastAutomatically:
+               return ATChatBehaviourEnum.ShowToast;
+            case ChatConversationBehaviorType.HideToastAfterShortTime:
+               return ATChatBehaviourEnum.ShowAndHideToast;
+            case ChatConversationBehaviorType.NoToastAndBringToFront:
+               return ATChatBehaviourEnum.ShowConversation;
          }
-         return ATChatBehaviourEnum.Blinking;
+         return ATChatBehaviourEnum.ShowAndHideToast;
       }
 
       private async void PlayBusyLightRingtone(Window a_window)

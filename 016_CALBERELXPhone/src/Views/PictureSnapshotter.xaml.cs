@@ -25,6 +25,7 @@ using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;
 using System.Windows.Controls;
 using System.Windows.Automation;
+using MessageBox = System.Windows.MessageBox;
 
 namespace CALBEREL.XPhone.Views
 {

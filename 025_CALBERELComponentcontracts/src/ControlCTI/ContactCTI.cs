@@ -32,7 +32,9 @@ namespace CALBEREL.Component.contracts.ControlCTI
     public enum ContactCTIHandling
     {
         CreateXMLToSearch,
-        CreateXMLToShow
+        CreateXMLToShow,
+        EditSmtp,
+        PhoneBook
     }
 }
 

@@ -281,7 +281,8 @@ namespace AddinOutlookApp.CTI
                                                         AddinModule.CurrentInstance._build_Menue_Seperator.In_Execute(a_outAddMenueItem);
                                                     }
                                                 }
-                                            });
+                                            },
+                                            a_x => Out_Log_Debug?.Invoke(a_x));
              });
                 return;
             }
@@ -293,7 +294,8 @@ namespace AddinOutlookApp.CTI
                                                                                         {
                                                                                             a_adxMenue.OnCreate += menuItemWithName_OnCreate;
                                                                                             a_outAddMenueItem(a_adxMenue);
-                                                                                        }));
+                                                                                        },
+                                                                                        a_x => Out_Log_Debug?.Invoke(a_x)));
         }
 
 

@@ -708,9 +708,9 @@ namespace AddinOutlookApp.Conference
                     // A room number that parses as an ATUri is passed as a URI; anything else is
                     // passed as the raw string.
                     if (ATUri.TryParse(a_roomNr, ref uri))
-                        await commanderApi.UIAutomationAsync(CommanderUIElements.FocusMainWindow, uri).ContinueWithThreadPool();
+                        await commanderApi.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, uri).ContinueWithThreadPool();
                     else
-                        await commanderApi.UIAutomationAsync(CommanderUIElements.FocusMainWindow, a_roomNr).ContinueWithThreadPool();
+                        await commanderApi.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, a_roomNr).ContinueWithThreadPool();
                 }
             }
             catch (Exception ex)

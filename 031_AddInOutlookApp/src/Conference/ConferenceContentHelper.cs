@@ -101,7 +101,7 @@ namespace AddInOutlookApp.Conference
             }
             catch (System.Exception e)
             {
-                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(SetLocationAndBody)} {e}", scope: nameof(SetLocationAndBody));
+                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(SetLocationAndBody)} {e}", a_memberName: nameof(SetLocationAndBody));
             }
         }
 
@@ -681,7 +681,7 @@ namespace AddInOutlookApp.Conference
             }
             catch (System.Exception e)
             {
-                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(ReplaceOldCALBERELTextInBody)} {e}", scope: nameof(ReplaceOldCALBERELTextInBody));
+                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(ReplaceOldCALBERELTextInBody)} {e}", a_memberName: nameof(ReplaceOldCALBERELTextInBody));
             }
 
             // Reached only after an exception was logged. It inserts the text in front of the last
@@ -734,7 +734,7 @@ namespace AddInOutlookApp.Conference
             }
             catch (System.Exception e)
             {
-                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(ReplaceTextWithHyperlink)} {e}", scope: nameof(ReplaceTextWithHyperlink));
+                AddinModule.CurrentInstance.DI.GetLogger().ERROR($"Conference.{nameof(ReplaceTextWithHyperlink)} {e}", a_memberName: nameof(ReplaceTextWithHyperlink));
             }
         }
 

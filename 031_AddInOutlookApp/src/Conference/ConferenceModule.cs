@@ -146,7 +146,7 @@ namespace AddinOutlookApp.Conference
                 // check MeetingService authentication instead.
                 if (CALBEREL.GetUMSettings.Atlas.ClientConnection.ClientConnector.State != CALBEREL.Atlas.Connection.ATConnectionState.Connected)
                 {
-                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {AddInOutlookApp.ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -167,7 +167,7 @@ namespace AddinOutlookApp.Conference
             {
                 if (!m_conferenceManager.MeetingService.IsAuthenticated())
                 {
-                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {AddInOutlookApp.ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -224,7 +224,7 @@ namespace AddinOutlookApp.Conference
 
                 if (!m_conferenceManager.MeetingService.IsAuthenticated())
                 {
-                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show($"{ResX.Err_User_NoServerConnection} {AddInOutlookApp.ResX.Err_Technical_NoServerConnection1}", "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 

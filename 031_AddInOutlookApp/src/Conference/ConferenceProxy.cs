@@ -121,13 +121,13 @@ namespace AddinOutlookApp.Conference
 			ConferenceProxyResult conference = new ConferenceProxyResult();
 			try
 			{
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return conference;
 				}
@@ -135,23 +135,23 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return conference;
 				}
 				// State is still OK at this point, so the following check never returns early.
 				conference.Data = a_confereceObject;
-				if (conference.State != enConferenceState.OK)
+				if (conference.State != enConferenceState.Success)
 				{
 					return conference;
 				}
 
 				ATUri member_userId = new ATUri(
 					ClientConnection.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername,
-					ATUri.UriKind.UserXMPP);
+					ATUri.UriKind.XMPP);
 				// The signed-in user joins as Myself. The server can choose to call from mobile,
 				// phone, home or home-office numbers, added in that order.
-				ATTSetupConferenceMember member1 = new ATTSetupConferenceMember(null, member_userId, ATTSetupConferenceUser.Myself);
+				ATTSetupConferenceMember member1 = new ATTSetupConferenceMember(null, member_userId, ATTSetupConferenceUser.XPhoneOwner);
 				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.MobileNumber));
 				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.PhoneNumber));
 				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeNumber));
@@ -170,8 +170,8 @@ namespace AddinOutlookApp.Conference
 				// A null or empty moderator address adds no second member.
 				if (!string.IsNullOrEmpty(a_principalModerator))
 				{
-					ATUri moderator_userId = new ATUri(a_principalModerator, ATUri.UriKind.Email);
-					ATTSetupConferenceMember member2 = new ATTSetupConferenceMember(null, moderator_userId, ATTSetupConferenceUser.ExternalModer);
+					ATUri moderator_userId = new ATUri(a_principalModerator, ATUri.UriKind.Mailto);
+					ATTSetupConferenceMember member2 = new ATTSetupConferenceMember(null, moderator_userId, ATTSetupConferenceUser.XPhoneModerator);
 					conference1.Members.Add(member2);
 				}
 
@@ -191,7 +191,7 @@ namespace AddinOutlookApp.Conference
 				// ErrorMessage carries the reason.
 				if (result.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = result.ErrorMessage;
 					return conference;
 				}
@@ -223,7 +223,7 @@ namespace AddinOutlookApp.Conference
 			catch (Exception ex)
 			{
 				ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-				conference.State = enConferenceState.ERR;
+				conference.State = enConferenceState.Error;
 				conference.StateMessage = ex.ToString();
 
 			}
@@ -241,27 +241,27 @@ namespace AddinOutlookApp.Conference
 			try
 			{
 				conference.Data = a_confereceObject;
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 				
 				// Only the organizer may update. This check and the empty-guid check run before
 				// any connection is opened.
 				if (conference.Data.InviterData.Guid != ClientConnection.ClientConnector.ConnectionStateInfo.UserInfo.Guid)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrNoOwnerRights;
 					return conference;
 				}
 				if (conference.Data.Guid == ATGuid.EmptyGuid())
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrInvalidConferenceGUID;
 					return conference;
 				}
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return conference;
 				}
@@ -269,7 +269,7 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return conference;
 				}
@@ -279,14 +279,14 @@ namespace AddinOutlookApp.Conference
 				var result = await conferenceModule.GetConferenceAsync(conference.Data.Guid).ContinueWithThreadPool();
 				if (result == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = "Conference not found.";
 					return conference;
 				}
 				// A conference that has already started is not changed.
 				if (result.ATTSetupConference.Started)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.MeetingAlreadyStarted;
 					return conference;
 				}
@@ -318,7 +318,7 @@ namespace AddinOutlookApp.Conference
 				var updateResult = await conferenceModule.SetConferenceAsync(result.ATTSetupConference).ContinueWithThreadPool();
 				if (updateResult.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = updateResult.ErrorMessage;
 					return conference;
 				}
@@ -328,7 +328,7 @@ namespace AddinOutlookApp.Conference
 			catch (Exception ex)
 			{
 				ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-				conference.State = enConferenceState.ERR;
+				conference.State = enConferenceState.Error;
 				conference.StateMessage = ex.ToString();
 			}
 			return conference;
@@ -344,19 +344,19 @@ namespace AddinOutlookApp.Conference
 			try
 			{
 				conference.Data = a_confereceObject;
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 
 				if (conference.Data.InviterData.Guid != ClientConnection.ClientConnector.ConnectionStateInfo.UserInfo.Guid)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrNoOwnerRights;
 					return conference;
 				}
 
 				if (conference.Data.Guid == ATGuid.EmptyGuid())
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrInvalidConferenceGUID;
 					return conference;
 				}
@@ -364,7 +364,7 @@ namespace AddinOutlookApp.Conference
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return conference;
 				}
@@ -373,7 +373,7 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return conference;
 				}
@@ -381,14 +381,14 @@ namespace AddinOutlookApp.Conference
 				var result = await conferenceModule.GetConferenceAsync(conference.Data.Guid).ContinueWithThreadPool();
 				if (result == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = "Conference not found.";
 					return conference;
 				}
 				
 				if (result.ATTSetupConference.Started)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.MeetingAlreadyStarted;
 					return conference;
 				}
@@ -415,7 +415,7 @@ namespace AddinOutlookApp.Conference
 
 				// Only Myself members survive. Every other member is rebuilt from the recipients
 				// below.
-				result.ATTSetupConference.Members.RemoveAll(a_x => a_x.User != ATTSetupConferenceUser.Myself);
+				result.ATTSetupConference.Members.RemoveAll(a_x => a_x.User != ATTSetupConferenceUser.XPhoneOwner);
 
 				foreach(var member in CreateConferenceMembersFromRecipients(conference.Data.Receipients))
 				{
@@ -427,7 +427,7 @@ namespace AddinOutlookApp.Conference
 						var cm = conferenceMembers.Find(a_x => a_x.UserId.Equals(member.UserId));
 						// A recipient who was an external moderator on the server is re-added as
 						// that server member, so the role is kept.
-						if(cm != null && cm.User == ATTSetupConferenceUser.ExternalModer)
+						if(cm != null && cm.User == ATTSetupConferenceUser.XPhoneModerator)
 						{
 							ConferenceProxyLog.Log_On_Debug(string.Format("{0}.UpdateConferenceAsync - Keeping conference member at conference.member collection: {1}", _moduleName, cm.UserId));
 							result.ATTSetupConference.Members.Add(cm);
@@ -446,19 +446,19 @@ namespace AddinOutlookApp.Conference
 				{
 					try
 					{
-						if (member.User == ATTSetupConferenceUser.ExternalModer && member.User != ATTSetupConferenceUser.Myself)
+						if (member.User == ATTSetupConferenceUser.XPhoneModerator && member.User != ATTSetupConferenceUser.XPhoneOwner)
 						{
 							try
 							{
 								// First throws when no server member has this UserId. The inner
 								// catch sets State to ERR, but the loop continues and the update
 								// below is still sent.
-								System.Linq.Enumerable.First(result.ATTSetupConference.Members.Select(a_y => a_y).Where(a_x => a_x.UserId.Equals(member.UserId))).User = ATTSetupConferenceUser.ExternalModer;
+								System.Linq.Enumerable.First(result.ATTSetupConference.Members.Select(a_y => a_y).Where(a_x => a_x.UserId.Equals(member.UserId))).User = ATTSetupConferenceUser.XPhoneModerator;
 							}
 							catch (Exception ex)
 							{
 								ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-								conference.State = enConferenceState.ERR;
+								conference.State = enConferenceState.Error;
 								conference.StateMessage = ex.ToString();
 							}
 						}
@@ -466,7 +466,7 @@ namespace AddinOutlookApp.Conference
 					catch (Exception ex)
 					{
 						ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-						conference.State = enConferenceState.ERR;
+						conference.State = enConferenceState.Error;
 						conference.StateMessage = ex.ToString();
 					}
 				}
@@ -474,7 +474,7 @@ namespace AddinOutlookApp.Conference
 				var updateResult = await conferenceModule.SetConferenceAsync(result.ATTSetupConference).ContinueWithThreadPool();
 				if (updateResult.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = updateResult.ErrorMessage;
 					return conference;
 				}
@@ -483,7 +483,7 @@ namespace AddinOutlookApp.Conference
 			catch (Exception ex)
 			{
 				ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-				conference.State = enConferenceState.ERR;
+				conference.State = enConferenceState.Error;
 				conference.StateMessage = ex.ToString();
 			}
 			return conference;
@@ -499,13 +499,13 @@ namespace AddinOutlookApp.Conference
 			ConferenceProxyResult conference = new ConferenceProxyResult();
 			try
 			{
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return conference;
 				}
@@ -514,7 +514,7 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return conference;
 				}
@@ -522,7 +522,7 @@ namespace AddinOutlookApp.Conference
 				var result = await conferenceModule.GetConferenceAsync(a_confereceObject.Guid).ContinueWithThreadPool();
 				if (result.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = result.ErrorMessage;
 					return null;
 				}
@@ -552,7 +552,7 @@ namespace AddinOutlookApp.Conference
 
 				// After this line, only Myself entries remain, so the moderator check below looks
 				// only at the user's own entries.
-				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.User != ATTSetupConferenceUser.Myself);
+				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.User != ATTSetupConferenceUser.XPhoneOwner);
 
 				//Check if I am moderator
 				foreach (var thisMember in result.ATTSetupConference.Members) {
@@ -562,7 +562,7 @@ namespace AddinOutlookApp.Conference
 						ClientConnection.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername.Equals(thisMember.XpXmppAddress)) {
 						conference.Data.DialInId = thisMember.DialInId;
 
-						if (thisMember.User == ATTSetupConferenceUser.ExternalModer) {
+						if (thisMember.User == ATTSetupConferenceUser.XPhoneModerator) {
 							conference.Data.IsModerator = true;
 						} else {
 							conference.Data.IsModerator = false;
@@ -594,7 +594,7 @@ namespace AddinOutlookApp.Conference
 			catch (Exception ex)
 			{
 				ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-				conference.State = enConferenceState.ERR;
+				conference.State = enConferenceState.Error;
 				conference.StateMessage = ex.ToString();
 			}
 			return conference;
@@ -612,16 +612,16 @@ namespace AddinOutlookApp.Conference
 			{
 				if (a_ownerGuid != ClientConnection.ClientConnector.ConnectionStateInfo.UserInfo.Guid)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrNoOwnerRights;
 					return;
 				}
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return;
 				}
@@ -630,7 +630,7 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return;
 				}
@@ -652,13 +652,13 @@ namespace AddinOutlookApp.Conference
 			ConferenceProxyResult conference = new ConferenceProxyResult();
 			try
 			{
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return conference;
 				}
@@ -667,30 +667,30 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return conference;
 				}
 				var result = await conferenceModule.GetConferenceAsync(a_conferenceGuid).ContinueWithThreadPool();
 				if (result == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = "Conference not found.";
 					return conference;
 				}
 				if (result.ATTSetupConference.Started)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.MeetingAlreadyStarted;
 					return conference;
 				}
 				
-				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.EmailAddresses.Contains(new ATUri(a_memberEmailaddress, ATUri.UriKind.Email)));
+				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.EmailAddresses.Contains(new ATUri(a_memberEmailaddress, ATUri.UriKind.Mailto)));
 
 				var updateResult = await conferenceModule.SetConferenceAsync(result.ATTSetupConference).ContinueWithThreadPool();
 				if (updateResult.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = updateResult.ErrorMessage;
 					return conference;
 				}
@@ -712,8 +712,8 @@ namespace AddinOutlookApp.Conference
 				List<ATTSetupConferenceMember> members = new List<ATTSetupConferenceMember>();
 				foreach (string item in a_recipients)
 				{
-					ATUri uri = new CALBEREL.Atlas.ATUri(item, ATUri.UriKind.Email);
-					ATTSetupConferenceMember member = new ATTSetupConferenceMember(null, uri, ATTSetupConferenceUser.InternalAttendee)
+					ATUri uri = new CALBEREL.Atlas.ATUri(item, ATUri.UriKind.Mailto);
+					ATTSetupConferenceMember member = new ATTSetupConferenceMember(null, uri, ATTSetupConferenceUser.XPhone)
 					{
 						DisplayName = item
 					};
@@ -749,10 +749,10 @@ namespace AddinOutlookApp.Conference
 			{
 				foreach (string item in a_recipients)
 				{
-					ATTSetupConferenceMember conferenceMember = new ATTSetupConferenceMember(null, null, ATTSetupConferenceUser.InternalAttendee)
+					ATTSetupConferenceMember conferenceMember = new ATTSetupConferenceMember(null, null, ATTSetupConferenceUser.XPhone)
 					{
 						DisplayName = item,
-						UserId = new ATUri(item, ATUri.UriKind.Email)
+						UserId = new ATUri(item, ATUri.UriKind.Mailto)
 					};
 					members.Add(conferenceMember);
 				}
@@ -762,7 +762,7 @@ namespace AddinOutlookApp.Conference
 				if (serverMembers == null || serverMembers.Count == 0) { return members; }
 
 				//myself
-				var myselfMember = serverMembers.Find((a_x) => a_x.User == ATTSetupConferenceUser.Myself);
+				var myselfMember = serverMembers.Find((a_x) => a_x.User == ATTSetupConferenceUser.XPhoneOwner);
 				// The server's Myself member is added so callers that replace the member list keep
 				// the organizer.
 				if (myselfMember != null) members.Add(myselfMember);
@@ -794,13 +794,13 @@ namespace AddinOutlookApp.Conference
 			ConferenceProxyResult conference = new ConferenceProxyResult();
 			try
 			{
-				conference.State = enConferenceState.OK;
+				conference.State = enConferenceState.Success;
 				conference.StateMessage = "";
 
 				bool connected = ConnectTelephony().Result;
 				if (!connected)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = AddInOutlookApp.ResX.Err_Technical_NoServerConnection1;
 					return null;
 				}
@@ -809,7 +809,7 @@ namespace AddinOutlookApp.Conference
 				string errMsg = conferenceModule.Create();
 				if (!string.IsNullOrEmpty(errMsg))
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = errMsg;
 					return null;
 				}
@@ -817,7 +817,7 @@ namespace AddinOutlookApp.Conference
 				var result = await conferenceModule.GetConferenceAsync(a_conferenceGuid).ContinueWithThreadPool();
 				if (result.ATTSetupConference == null)
 				{
-					conference.State = enConferenceState.ERR;
+					conference.State = enConferenceState.Error;
 					conference.StateMessage = result.ErrorMessage;
 					return null;
 				}
@@ -826,7 +826,7 @@ namespace AddinOutlookApp.Conference
 			catch (Exception ex)
 			{
 				ConferenceProxyLog.Log_On_Error(string.Format("{0}.{1} {2}", _moduleName, MethodBase.GetCurrentMethod().Name, ex));
-				conference.State = enConferenceState.ERR;
+				conference.State = enConferenceState.Error;
 				conference.StateMessage = ex.ToString();
 			}
 			return null;

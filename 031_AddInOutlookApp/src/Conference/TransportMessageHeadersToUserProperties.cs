@@ -1,3 +1,4 @@
+using AddInOutlookApp.UM.MailItems;
 using CALBEREL.Atlas;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;

@@ -77,9 +77,9 @@ namespace AddinOutlookApp.Sync
                 {
                     Out_Log_Error?.Invoke("Setting RegisterForms to '0' to enable automatic calendar sync, OutlookForms might not be installed correctly!");
                     
-                    if (FormsRegistrySettings.Try_Write(FormsRegistryValues.RetryCounter, "0", ex => { Out_Log_Error?.Invoke($"{LogPrefix} Write HKCU\\RegisterForm Value '0' Exception: {ex}"); }))
+                    if (FormsRegistrySettings.Try_Write(FormsRegistryValues.RegisterForms, "0", ex => { Out_Log_Error?.Invoke($"{LogPrefix} Write HKCU\\RegisterForm Value '0' Exception: {ex}"); }))
                     {
-                        Out_Log_Debug?.Invoke($"{LogPrefix} Outlook Sync: Registry Flag '{FormsRegistryValues.RetryCounter}' set successfully to '0'");
+                        Out_Log_Debug?.Invoke($"{LogPrefix} Outlook Sync: Registry Flag '{FormsRegistryValues.RegisterForms}' set successfully to '0'");
                     }
 
                     value = "0";

@@ -141,7 +141,7 @@ namespace AddinOutlookApp.Sync
                     return;
                 }
                 this.Out_Log_Debug?.Invoke($"{LogPrefix}Begin to start sync");
-                syncExe.Start(a_showUI ? EnCALBERELGroupWareSyncFlags.C4BGWSF_BRINGTOFOREGROUND : EnCALBERELGroupWareSyncFlags.C4BGWSF_NONE, null);
+                syncExe.Start(a_showUI ? EnCALBERELGroupWareSyncFlags.ShowExistingUI : EnCALBERELGroupWareSyncFlags.Empty, null);
                 this.Out_Log_Debug?.Invoke($"{LogPrefix}Sync started");
             }
             catch (Exception ex)

@@ -72,7 +72,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     cmdManager.RegisterCommandProvider<XPCToast>(dashboardWdsCommandProvider);
                     // </WDS>
 
-                    m_observer.RegisterHandler<XPCommandManager>(XPCommandManager.CommandLongRunningProperty, (a_cmdManager, a_args) => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.LongRunningAction, cmdManager.CommandLongRunning)));
+                    m_observer.RegisterHandler<XPCommandManager>(XPCommandManager.CommandLongRunningProperty, (a_cmdManager, a_args) => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.ProcessLongRunningExecutionNotification, cmdManager.CommandLongRunning)));
                     m_observer.AddSource(cmdManager, ATPropertyObserver.SourceReference.Default);
                 }
 			}
@@ -87,9 +87,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			// Requests sent through the messenger may come from any thread, so they are handed to
 			// the UI dispatcher before OnAction touches windows.
 			Messenger.Default.Register<ApplicationControllerArgs>(this, a_arg => DispatcherHelper.CheckBeginInvokeOnUI(() => OnAction(a_arg)));
-			Messenger.Default.Register<Tuple<XPContact, XPUserPresence, Window>>(this, a_arg => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.OpenContactUserPresence, a_arg)));
-			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog, a_selector => ProcessConfiguration(ConfigurationOption.ConfigurationPages));
-			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage, a_selector => ProcessConfiguration(ConfigurationOption.InterpreterExtension));
+			Messenger.Default.Register<Tuple<XPContact, XPUserPresence, Window>>(this, a_arg => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.OpenContactPresenceInfo, a_arg)));
 		}
 
 		#endregion
@@ -122,11 +120,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				switch (a_arg.State)
 				{
-					// ShutDown is the only case that is awaited, so any code after the switch
+					// Exit is the only case that is awaited, so any code after the switch
 					// would run after the client has shut down.
-					case ApplicationControllerState.ShutDown: await MasterViewModel.Instance.ShutdownClientAndDisableAppbarMode(); break;
-					case ApplicationControllerState.Principal: ProcessPrincipal(a_arg); break;
-					case ApplicationControllerState.Configuration:
+					case ApplicationControllerState.Exit: await MasterViewModel.Instance.ShutdownClientAndDisableAppbarMode(); break;
+					case ApplicationControllerState.OpenPrincipal: ProcessPrincipal(a_arg); break;
+					case ApplicationControllerState.OpenConfiguration:
 						if (a_arg.Value is ConfigurationOption)
 						{
 							var option = (ConfigurationOption)a_arg.Value;
@@ -137,26 +135,25 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							ProcessConfiguration(ConfigurationOption.All);
 						}
 						break;
-					case ApplicationControllerState.ShowConfigurationDialog: ProcessConfiguration(ConfigurationOption.ConfigurationPages); break;
 					case ApplicationControllerState.OpenContactCard: ProcessOpenContactCard(a_arg); break;
-					case ApplicationControllerState.OpenFederationContactRequest: ProcessOpenFederationContactRequest(a_arg); break;
-					case ApplicationControllerState.OpenContactUserPresence: ProcessOpenContactPresenceInfo(a_arg); break;
-					case ApplicationControllerState.BringConversationToTop: ConversationsViewManager.BringToTop(a_arg.Value); break;
-					case ApplicationControllerState.LongRunningAction: ProcessLongRunningExecutionNotification(a_arg); break;
+					case ApplicationControllerState.FederationOpenContactRequest: ProcessOpenFederationContactRequest(a_arg); break;
+					case ApplicationControllerState.OpenContactPresenceInfo: ProcessOpenContactPresenceInfo(a_arg); break;
+					case ApplicationControllerState.BringIntoFront: ConversationsViewManager.BringToTop(a_arg.Value); break;
+					case ApplicationControllerState.ProcessLongRunningExecutionNotification: ProcessLongRunningExecutionNotification(a_arg); break;
 					case ApplicationControllerState.StartTeamPanel: ProcessStartTeamPanel(a_arg.Value); break;
-					case ApplicationControllerState.TeamPanelShutDown: ProcessTeamPanelShutDown(a_arg.Value); break;
+					case ApplicationControllerState.ExitTeamPanel: ProcessTeamPanelShutDown(a_arg.Value); break;
 				}
 			}
 			catch (Exception ex)
 			{
 				MasterViewModel.Instance.Logger.ERROR(ex);
-				Messenger.Default.Send<Exception>(ex, MessengerToken.ShowErrorDialog);
+				Messenger.Default.Send<Exception>(ex, MessengerToken.ShowError);
 			}
 		}
 
 		private static void ProcessPrincipal(ApplicationControllerArgs a_arg)
 		{
-			if (a_arg.State == ApplicationControllerState.Principal)
+			if (a_arg.State == ApplicationControllerState.OpenPrincipal)
 			{
 				var wnd = Application.Current.MainWindow;
 				if (wnd != null)
@@ -263,11 +260,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			    var userSettings =
 			        MasterViewModel.Instance.Configuration?.AppDataRoaming;
 			    if (userSettings != null) {
-			        // Any start mode other than Never is stored as Always.
+			        // Any start mode other than StartByRequest is stored as StartWithConnectClient.
 			        Messenger.Default.Send(TeamPanelMessage.SaveTeamPanelSettings(TeamPanelHelper.IsAppBarModeActive,
-			            userSettings.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.Never
-			                ? ATUserTeamPanelStartMode.Never
-			                : ATUserTeamPanelStartMode.Always));
+			            userSettings.StartTeamPanelWithXPhoneClient == ATUserTeamPanelStartMode.StartByRequest
+			                ? ATUserTeamPanelStartMode.StartByRequest
+			                : ATUserTeamPanelStartMode.StartWithConnectClient));
 			    }
 			}
 		}
@@ -403,8 +400,6 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             Messenger.Default.Unregister<ApplicationControllerArgs>(this);
 			Messenger.Default.Unregister<Tuple<XPContact, XPUserPresence, Window>>(this);
-			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog);
-			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage);
 
 			MasterViewModel.Instance.Logger.TRACE("ApplicationController disposed");
 		}

@@ -261,7 +261,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				// Idle is the only state treated as call end. Any other state, including ringing
 				// and connected, goes through the start-call logic.
-				if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Idle)
+				if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_IDLE)
 				{
 					SM_OnEndCall(a_xpCallChangeEventArgs);
 				}
@@ -288,7 +288,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				if (IsSoftphoneLineCallEvent(a_xpCallChangeEventArgs))
 				{
 					bool bUpdateRequired = false;
-					if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Idle)
+					if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_IDLE)
 					{	
 						if (a_xpCallChangeEventArgs.Call.Guid != null)
 						{

@@ -92,7 +92,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (snapshot == null) return;
             snapshot.PopoutWindowWidth = a_width;
             snapshot.PopoutWindowHeight = a_height;
-            await snapshot.CommitChangesAsync(ignoreFileLock: true);
+            await snapshot.CommitChangesAsync();
             MasterViewModel.Instance.Logger.TRACE("Pop-out window width and height stored [{0}, {1}]", new object[] { snapshot.PopoutWindowWidth, snapshot.PopoutWindowHeight });
         }
 
@@ -106,11 +106,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         }
 
         /// <summary>
-        /// Both the ShowChat behaviour flag and the conversation's Chat media flag must be set.
+        /// Both the ShowConversation behaviour flag and the conversation's Chat media flag must be set.
         /// </summary>
         public bool ShowConversationInsteadOfToastOnNewChat(XPConversation a_conversation)
         {
-            return ChatBehaviour.HasFlag(ATChatBehaviourEnum.ShowChat) && a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat);
+            return ChatBehaviour.HasFlag(ATChatBehaviourEnum.ShowConversation) && a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat);
         }
    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.XPhone.Enums;
@@ -99,7 +100,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // dispatcher after pending work, whatever thread the failure came from.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(
                     () => Messenger.Default.Send(ex.GetDetailedMessage(), MessengerToken.ErrorMessage)
-                )).Forget();
+                )).Task.Forget();
             }
         }
 

@@ -18,7 +18,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {}
 
         [ATSupportPropertyChanged]
-        public XPConversation Conversation { get => AutoGet<XPConversation>(null); set => AutoSet(value); }
+        public XPConversation Conversation { get => AutoGet<XPConversation>(); set => AutoSet(value); }
         
         [ATSupportPropertyChanged]
         public int TalkCount{ get => AutoGet(0); set => AutoSet(value); }
@@ -34,31 +34,31 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         /// their own.
         /// </summary>
         [ATSupportPropertyChanged]
-        public ATTQoSSnapshot QoSSnapshot{ get => AutoGet<ATTQoSSnapshot>(null); set => AutoSet(value); }
+        public ATTQoSSnapshot QoSSnapshot{ get => AutoGet<ATTQoSSnapshot>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public string SoftphoneQualityDescription { get => AutoGet<string>(null); set => AutoSet(value); }
+        public string SoftphoneQualityDescription { get => AutoGet<string>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush SoftphoneQualityIcon { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush SoftphoneQualityIcon { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush SoftphoneQualityHoverIcon { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush SoftphoneQualityHoverIcon { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush MosQualityIndicator { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush MosQualityIndicator { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush JitterQualityIndicator { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush JitterQualityIndicator { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush RttQualityIndicator { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush RttQualityIndicator { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush BufferSizeIndicator { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush BufferSizeIndicator { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public Brush PacketLossQualityIndicator { get => AutoGet<Brush>(null); set => AutoSet(value); }
+        public Brush PacketLossQualityIndicator { get => AutoGet<Brush>(); set => AutoSet(value); }
 
         /// <summary>
         /// Plain notifying flag.

@@ -92,7 +92,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         [ATSupportPropertyChanged]
         public string ForwardNumber
         {
-            get => AutoGet<string>(null, nameof(ForwardNumber));
+            get => AutoGet<string>(a_propertyName: nameof(ForwardNumber));
             set
             {
                 // The bound text is stored exactly as typed before conversion; only the forwarding

@@ -494,7 +494,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 // Errors are shown to the user and logged rather than thrown, so that a bad
                 // configuration does not break the messenger callback.
-                Messenger.Default.Send(exception.GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowErrorDialog);
+                Messenger.Default.Send(exception.GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowError);
                 MasterViewModel.Instance.Logger.ERROR(exception);
             }
         }

@@ -104,7 +104,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -146,7 +146,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 				}
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -168,7 +168,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetReminderToolbarCommands(a_param.listBox, entry, true);
 				m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -195,7 +195,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetReminderToolbarCommandsMulti(a_param.listBox, entries);
 				m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -227,7 +227,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -275,7 +275,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					if(!Process.GetProcesses().Any(a_process => a_process.ProcessName.ToLower().Equals("nlnotes") ||
 					                                                     a_process.ProcessName.ToLower().Equals("nlnotes.exe")))
 					{
-						Messenger.Default.Send(CALBEREL.XPhone.Properties.Resource.Msg_StartNotes, MessengerToken.DisplayException);
+						Messenger.Default.Send(CALBEREL.XPhone.Properties.Resource.Msg_StartNotes, MessengerToken.ShowError);
 					}
 				}
 			}
@@ -431,7 +431,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetJournalToolbarCommands(listbox, selectedEntry, false, false);
 				m_commandsMenuHelper.SetCommandsMenuItemsSource(a_param.Item1, selectedToolbar);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -449,7 +449,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetReminderToolbarCommands(listbox, selectedEntry.Item2, false);
 				m_commandsMenuHelper.SetCommandsMenuItemsSource(a_param.Item1, selectedToolbar);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -480,7 +480,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				ShowAppointmentGroupToolbar(a_param, firstListEntry);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 		}
 
 
@@ -565,7 +565,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetMeetingToolbarCommands(listbox, selectedEntry.Item2, false);
 				m_commandsMenuHelper.SetCommandsMenuItemsSource(a_param.Item1, selectedToolbar);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -583,7 +583,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				selectedToolbar = GetAppointmentToolbarCommands(listbox, selectedEntry.Item2);
 				m_commandsMenuHelper.SetCommandsMenuItemsSource(a_param.Item1, selectedToolbar);
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 			finally { selectedToolbar?.SmartDispose(); }
 		}
 
@@ -829,7 +829,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			catch (Exception ex)
 			{
 				MasterViewModel.Instance.Logger.WARNING(ex);
-				Messenger.Default.Send(ex, MessengerToken.DisplayException);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 			finally
 			{
@@ -867,7 +867,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			catch(Exception ex)
 			{
 				MasterViewModel.Instance.Logger.WARNING(ex);
-				Messenger.Default.Send(ex, MessengerToken.DisplayException);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 			finally
 			{
@@ -911,7 +911,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			catch(Exception ex)
 			{
 				MasterViewModel.Instance.Logger.WARNING(ex);
-				Messenger.Default.Send(ex, MessengerToken.DisplayException);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 			finally
 			{
@@ -945,7 +945,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			catch(Exception ex)
 			{
 				MasterViewModel.Instance.Logger.WARNING(ex);
-				Messenger.Default.Send(ex, MessengerToken.DisplayException);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 			finally
 			{
@@ -1219,7 +1219,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					if(jEntryList3.Any()) { ExecuteDeleteReminderEntries(listBox, jEntryList3.Where(a_m => a_m.Item2 != null).Select(a_m => a_m.Item2).ToList()); }
 				}
 			}
-			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.DisplayException); }
+			catch(Exception ex) { Messenger.Default.Send(ex, MessengerToken.ShowError); }
 		}
 
 

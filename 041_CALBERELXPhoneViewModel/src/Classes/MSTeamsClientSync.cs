@@ -67,7 +67,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 m_clientObserver.RegisterHandler<XPComponentPresence>(XPComponentPresence.MsTeamsSyncTypeProperty, OnConfigChanged);
                 m_clientObserver.RegisterHandler<XPComponentPresence>(XPComponentPresence.MsTeamsRememberAccountProperty, OnConfigChanged);
                 m_clientObserver.CompleteRegistration();
-                m_clientObserver.TryAddSource(MasterViewModel.Instance.Presence, ATPropertyObserver.SourceReference.Global);
+                m_clientObserver.TryAddSource(MasterViewModel.Instance.Presence, ATPropertyObserver.SourceReference.Default);
                 MasterViewModel.Instance.Logger.TRACE("Registered Ms Teams settings observers.");
             }
             catch (Exception e)

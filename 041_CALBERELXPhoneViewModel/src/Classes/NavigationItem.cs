@@ -25,19 +25,22 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         public string AutomationPropertiesHelpText { get; }
 
         [ATSupportPropertyChanged]
-        public string Entry { get => AutoGet<string>(null); set => AutoSet(value); }
+        public string Entry { get => AutoGet<string>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public FrameworkElement View { get => AutoGet<FrameworkElement>(null); set => AutoSet(value); }
+        public FrameworkElement View { get => AutoGet<FrameworkElement>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public string Icon { get => AutoGet<string>(null); set => AutoSet(value); }
+        public string Icon { get => AutoGet<string>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
-        public string IconChecked { get => AutoGet<string>(null); set => AutoSet(value); }
+        public string IconChecked { get => AutoGet<string>(); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
         public int Count { get => AutoGet(0); set => AutoSet(value); }
+
+        [ATSupportPropertyChanged]
+        public bool HasCount { get => AutoGet(false); set => AutoSet(value); }
 
         [ATSupportPropertyChanged]
         public bool IsSelected { get => AutoGet(false); set => AutoSet(value); }

@@ -282,7 +282,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                             busylightArgs = "BUSYLIGHT=flash_blue;";
                         break;
 
-                    case AUPStatusIcon.Dnd:
+                    case AUPStatusIcon.DoNotDisturb:
                         busylightArgs = "BUSYLIGHT=blue;";
                         if (journalEntriesCount > 0)
                             busylightArgs = "BUSYLIGHT=flash_blue;";

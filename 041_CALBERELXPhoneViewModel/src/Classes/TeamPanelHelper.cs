@@ -114,15 +114,15 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return;
 
             // Any dock other than Left or Right, including Bottom, maps to the top edge.
-            var abEdge = ABEdge.ABE_TOP;
+            var abEdge = ABEdge.Top;
             switch (a_dock)
             {
                 case Dock.Left:
-                    abEdge = ABEdge.ABE_LEFT;
+                    abEdge = ABEdge.Left;
                     break;
 
                 case Dock.Right:
-                    abEdge = ABEdge.ABE_RIGHT;
+                    abEdge = ABEdge.Right;
                     break;
             }
 
@@ -139,14 +139,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         /// <summary>
         ///     Removes the appbar mode.
-        ///     4 = ABEdge.ABE_NONE
+        ///     4 = ABEdge.None
         /// </summary>
         public static void RemoveAppBar(bool a_allowsTransparency)
         {
             // No null check on the window or screen, unlike SetAppBar; callers must ensure the
             // window exists.
             var screen = GetCurrentScreen();
-            AppBarFunctions.SetAppBar(TeamPanelWindow, ABEdge.ABE_NONE, a_allowsTransparency, screen.Bounds);
+            AppBarFunctions.SetAppBar(TeamPanelWindow, ABEdge.None, a_allowsTransparency, screen.Bounds);
 
             IsAppBarModeActive = false;
         }

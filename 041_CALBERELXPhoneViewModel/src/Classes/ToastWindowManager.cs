@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
   internal class ToastWindowManager : IDisposable
   {
     private bool? m_isAnimationValid;
-    private readonly ATPropertyObserver m_toasterObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Global, SynchronizationContext.Current);
+    private readonly ATPropertyObserver m_toasterObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Default, SynchronizationContext.Current);
     /// <summary>
     /// Keyed by the toast data object, so one window exists per toast; TryAdd in ShowToastWindow
     /// drops a second window for the same key.

@@ -34,7 +34,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			get
 			{
-				return AutoGet<string>(null);
+				return AutoGet<string>();
 			}
 			private set
 			{
@@ -59,7 +59,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			get
 			{
-				return AutoGet<string>(null);
+				return AutoGet<string>();
 			}
 			private set
 			{

@@ -242,10 +242,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return;
 
             // 4 windows created on Left, Top, Right, Bottom
-            CreateWindow(ref s_leftwnd, ABEdge.ABE_LEFT, "WdsLeft", a_sharedScreenInfo);
-            CreateWindow(ref s_topwnd, ABEdge.ABE_TOP, "WdsTop", a_sharedScreenInfo);
-            CreateWindow(ref s_rightwnd, ABEdge.ABE_RIGHT, "WdsRight", a_sharedScreenInfo);
-            CreateWindow(ref s_bottomwnd, ABEdge.ABE_BOTTOM, "WdsBottom", a_sharedScreenInfo);
+            CreateWindow(ref s_leftwnd, ABEdge.Left, "WdsLeft", a_sharedScreenInfo);
+            CreateWindow(ref s_topwnd, ABEdge.Top, "WdsTop", a_sharedScreenInfo);
+            CreateWindow(ref s_rightwnd, ABEdge.Right, "WdsRight", a_sharedScreenInfo);
+            CreateWindow(ref s_bottomwnd, ABEdge.Bottom, "WdsBottom", a_sharedScreenInfo);
         }
 
         /// <summary>

@@ -454,7 +454,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static Task ExecuteUserConfiguration(IATCommandData a_data)
         {
-            App.ApplicationController.Send(null, ApplicationControllerState.Configuration);
+            App.ApplicationController.Send(null, ApplicationControllerState.OpenConfiguration);
             return Task.FromResult(true);
         }
 

@@ -232,7 +232,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             {
                 // Unlike the save path, failures here are shown to the user rather than only
                 // traced.
-                Messenger.Default.Send(exc.GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowErrorMessageBox);
+                Messenger.Default.Send(exc.GetDetailedMessage(MasterViewModel.Instance.Logger), MessengerToken.ShowError);
             }
         }
 

@@ -141,11 +141,11 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         private static OpenContactCardArgs CreateContactCardArgs(XPContactCard model, IATCommandData commandData)
         {
             Window owner = commandData.GetCommandData("CommandOwnerWindow", Application.Current.MainWindow);
-            CommonDeclarations.CommandExecutionSource source = commandData.GetCommandData("CommandExecutionSource", CommonDeclarations.CommandExecutionSource.Default);
+            CommandExecutionSource source = commandData.GetCommandData("CommandExecutionSource", CommandExecutionSource.Default);
             return new OpenContactCardArgs
             {
                 Model = model,
-                ExecutedFromTeamPanel = source == CommonDeclarations.CommandExecutionSource.ConversationView,
+                ExecutedFromTeamPanel = source == CommandExecutionSource.ConversationView,
                 Owner = owner
             };
         }

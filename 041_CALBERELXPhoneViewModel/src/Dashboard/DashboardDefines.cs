@@ -25,8 +25,8 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
                     },
                     { typeof(string), new List<ATCommandId>
                                           {
-                                              ATCommandId.SendIM,
-                                              ATCommandId.SendSMS
+                                              ATCommandId.ChatStart,
+                                              ATCommandId.UmNewSms
                                           }
                     }
                 };

@@ -1267,7 +1267,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         }
         catch (Exception ex)
         {
-            Messenger.Default.Send(ex, MessengerToken.ExceptionOccured);
+            Messenger.Default.Send(ex, MessengerToken.ShowError);
         }
     }
 
@@ -1313,7 +1313,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         }
         catch (Exception ex)
         {
-            Messenger.Default.Send(ex, MessengerToken.ExceptionOccured);
+            Messenger.Default.Send(ex, MessengerToken.ShowError);
         }
     }
 }

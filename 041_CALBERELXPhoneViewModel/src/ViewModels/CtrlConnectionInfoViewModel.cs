@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         // two is still delivered and not missed.
                         m_stateInfo.ConnectionStateChanged += ConnectionStateInfoOnConnectionStateChanged;
 
-                        if (m_stateInfo.ConnectionState != ATConnectionState.CONNECTED && m_stateInfo.ConnectionState != ATConnectionState.DISCONNECTED)
+                        if (m_stateInfo.ConnectionState != ATConnectionState.Connected && m_stateInfo.ConnectionState != ATConnectionState.DISCONNECTED)
                         {
                             ShowConnectionInfo = true;
                         }
@@ -117,7 +117,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     // Both end states are final for this notice, so the handler unsubscribes
                     // itself after the first one.
-                    case ATConnectionState.CONNECTED:
+                    case ATConnectionState.Connected:
                     case ATConnectionState.DISCONNECTED:
                         ShowConnectionInfo = false;
                         if (m_stateInfo != null)

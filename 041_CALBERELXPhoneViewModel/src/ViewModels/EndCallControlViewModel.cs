@@ -358,7 +358,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 return;
             }
             // Are there speech members?
-            if( a_conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) && a_conversation.State != XPCState.Disconnected )
+            if( a_conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) && a_conversation.State != XPCState.Terminated )
             {
                 // Is conversation terminating?
                 if( a_conversation.Reason.HasFlag( XPCReason.Terminating ) )
@@ -561,7 +561,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Closing happens only after the data has been refreshed for the disconnected state.
             // The window is fetched through a message callback. If nobody answers the message,
             // endCallControlWindow stays null and nothing is closed.
-            if( a_conversation.State == XPCState.Disconnected )
+            if( a_conversation.State == XPCState.Terminated )
             {
                 Window endCallControlWindow = null;
                 Messenger.Default.Send( ViewFactoryCallbackMessage.GetEndCallControlWindow( a_wnd => endCallControlWindow = a_wnd ) );

@@ -127,8 +127,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Only failures whose command data is tagged with this dialog as
             // CommandExecutionSource are shown, so errors from other windows are not repeated
             // here.
-            if (l_ex != null && l_cmdData != null && l_cmdData.GetCommandData<CommonDeclarations.CommandExecutionSource>("CommandExecutionSource", out var l_source)
-                                             && l_source == CommonDeclarations.CommandExecutionSource.FederationContactRequestDialog)
+            if (l_ex != null && l_cmdData != null && l_cmdData.GetCommandData<CommandExecutionSource>("CommandExecutionSource", out var l_source)
+                                             && l_source == CommandExecutionSource.FederationContactRequestDialog)
             {
                 GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(l_ex.Message, MessengerToken.ErrorMessage);
             }
@@ -600,7 +600,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                             var addToGroupCommand = GetAddToGroupCommand(SelectedGroup, l_contactToSave);
                             if (addToGroupCommand != null)
                             {
-                                addToGroupCommand.SetCommandData("CommandExecutionSource", CommonDeclarations.CommandExecutionSource.FederationContactRequestDialog);
+                                addToGroupCommand.SetCommandData("CommandExecutionSource", CommandExecutionSource.FederationContactRequestDialog);
                                 await addToGroupCommand.ExecuteAsync();
                             }
                         }
@@ -628,7 +628,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     m_selectedRelationShip = IsSharePresenceRelationshipSelected ? SelectedCanExchangePresenceCommand : SelectedCanNotExchangePresenceCommand;
                     if (m_selectedRelationShip != null)
                     {
-                        m_selectedRelationShip.SetCommandData("CommandExecutionSource", CommonDeclarations.CommandExecutionSource.FederationContactRequestDialog);
+                        m_selectedRelationShip.SetCommandData("CommandExecutionSource", CommandExecutionSource.FederationContactRequestDialog);
                         m_selectedRelationShip.SetCommandData("execution-source-name", "FederationContactRequestDialog");
                         await m_selectedRelationShip.ExecuteAsync();
                     }

@@ -428,7 +428,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// Tags each command as run from the event dialog, so exception handlers can tell its
 			// source apart from the toast's.
-			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventDialog);
+			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommandExecutionSource.EventDialog);
 		}
 		private static string GetPrefilledSubject (XPContact a_xpContact)
 		{

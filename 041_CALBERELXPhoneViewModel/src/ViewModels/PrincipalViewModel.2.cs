@@ -202,11 +202,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // is put into the message, so the format string always gets an argument.
                 var (_, auRecord) = EvaluatePauseHIDPhone(m_lyncMonitor);
 
-                Messenger.Default.Send(string.Format(Resource.Principal_PauseHIDPhoneNotification, auRecord ?? "?"), MessengerToken.SetNotificationMessage);
+                Messenger.Default.Send(string.Format(Resource.Principal_PauseHIDPhoneNotification, auRecord ?? "?"), MessengerToken.NotificationMessage);
             }
             else
             {
-                Messenger.Default.Send(Resource.Principal_ResumeFromPauseHIDPhoneNotification, MessengerToken.SetNotificationMessage);
+                Messenger.Default.Send(Resource.Principal_ResumeFromPauseHIDPhoneNotification, MessengerToken.NotificationMessage);
             }
         }
 
@@ -290,7 +290,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             get
             {
                 return m_openHelpCommand
-                    ?? (m_openHelpCommand = new RelayCommand(this.OpenHelp));
+                    ?? (m_openHelpCommand = new RelayCommand(OpenHelp));
             }
         }
 
@@ -546,7 +546,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     else
                     {
                         //Bring Commander to Foreground
-                        ActivateApplicationWindow(a_window);
+                        ActivateApplicationWindow(a_window, false);
                     }
                     break;
 
@@ -588,7 +588,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// <summary>Retrieves presence status from model. </summary>
         public AUPAppointmentInfo GetPresenceStatus()
         {
-            return MasterViewModel.Instance.Presence.UserPresence;
+            return MasterViewModel.Instance.Presence.UserPresence.CurrentInfo;
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // conversation item whose conversation is neither collapsed nor popped out, so the
             // index matches what the user sees. The view's DataContext must be a
             // CtrlConversationViewModel, or the cast throws.
-            var list = NavigationItems.Where(a_n => a_n.Type != NavigationItemType.Category ? (a_n as ConversationNavigationItem) != null && !((a_n as ConversationNavigationItem).Conversation.IsCollapsed || ((CtrlConversationViewModel)a_n.View.DataContext).IsPoppedOut) : true).ToList();
+            var list = NavigationItems.Where(a_n => a_n.Type != NavigationItemType.RootNavigation ? (a_n as ConversationNavigationItem) != null && !((a_n as ConversationNavigationItem).Conversation.IsCollapsed || ((CtrlConversationViewModel)a_n.View.DataContext).IsPoppedOut) : true).ToList();
             // An index past the end of the visible list is ignored, and the selection stays
             // unchanged.
             if (list.Count > a_index)
@@ -707,7 +707,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private void OpenSettings()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenSettings);
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenConfiguration);
         }
 
         private async void CreateNewAdhocMeeting()
@@ -727,7 +727,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private void CreateNewReminder()
         {
-            using (var reminderNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.ReminderEditNew))
+            using (var reminderNewCommand = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommand<XPEmptyContext>(ATCommandId.ReminderAdd))
             {
                 if (reminderNewCommand == null)
                     return;
@@ -745,7 +745,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             // The first forwarding entry that can be activated and has the do-not-disturb mode is
             // used. If there is none, the method does nothing.
-            var dnditem = ConsolidatedForwardingList.FirstOrDefault(x => x.Item1.CanSetActive && x.Item1.ForwardMode == ATTSimpleForwardMode.DO_NOT_DISTURB);
+            var dnditem = ConsolidatedForwardingList.FirstOrDefault(x => x.Item1.CanSetActive && x.Item1.ForwardMode == ATTSimpleForwardMode.DoNotDisturb);
             if (dnditem == null)
                 return;
             try
@@ -785,7 +785,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // A null contact is ignored, so the dialog opens only for a real contact.
             if (a_contact != null)
             {
-                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenSetPresence, Tuple.Create(a_contact, MasterViewModel.Instance.Presence.Create(a_contact.Uri, true), Application.Current.MainWindow));
+                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactPresenceInfo, Tuple.Create(a_contact, MasterViewModel.Instance.Presence.Create(a_contact.Uri, true), Application.Current.MainWindow));
             }
         }
 

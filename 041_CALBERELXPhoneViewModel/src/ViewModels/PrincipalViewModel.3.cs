@@ -72,7 +72,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
             m_clientObserver.RegisterHandler<ATReadOnlyObservableCollection<IXPDevice>>(ATReadOnlyObservableCollection<IXPDevice>.ItemProperty, (ATReadOnlyObservableCollection<IXPDevice> devices, PropertyChangedEventArgs args) => UpdateConsolidatedDeviceCollection("XPComponentTelephony.Devices"));
             // Both a change to the authentication collection and a change to IsNoticed on any
             // entry start the full walk of unnoticed authentications.
-            m_clientObserver.RegisterAutoObservableCollectionHandler<XPComponentTelephony, XPDeviceAuthentication>(XPComponentTelephony.DeviceAuthenticationProperty, null, (s, o, c) => ShowDeviceAuthentications(false), onAutoObserverCreation: a => {
+            m_clientObserver.RegisterAutoObservableCollectionHandler<XPComponentTelephony, XPDeviceAuthentication>(XPComponentTelephony.DeviceAuthenticationProperty, null, (s, o, c) => ShowDeviceAuthentications(false), a_registerItemObserver: a => {
                 a.RegisterHandler<XPDeviceAuthentication>(XPDeviceAuthentication.IsNoticedProperty, (s, c) => ShowDeviceAuthentications(false));
             });
             m_clientObserver.RegisterHandler<XPhoneClient>(XPhoneClient.StateProperty, XPhoneClient_StateChanged);
@@ -90,7 +90,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
         /// </summary>
         private void XPhoneClient_StateChanged(XPhoneClient a_arg1, PropertyChangedEventArgs a_arg2) {
             // Runs on every change of the client state but acts only when it reaches Running.
-            if (MasterViewModel.Instance.Model.State == XPClientState.Running) {
+            if (MasterViewModel.Instance.Model.State == XPClientState.OnlineAndRunning) {
                 ValidateDateTime();
                 // Checked only once per instance; see the m_webView2AvailabilityChecked guard
                 // inside.
@@ -147,20 +147,20 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
             // ShowError accepts both a plain string and an Exception; both go to
             // ErrorMessageProcessing.
             Messenger.Default.Register<Exception>(this, MessengerToken.ShowError, ErrorMessageProcessing);
-            Messenger.Default.Register<string>(this, MessengerToken.ShowNotification, a_s => {
+            Messenger.Default.Register<string>(this, MessengerToken.NotificationMessage, a_s => {
                 NotificationMessage = a_s;
             });
             Messenger.Default.Register<bool>(this, MessengerToken.ApplicationExit, ApplicationExit);
-            Messenger.Default.Register<ATTSoftphoneClientConfigModel>(this, MessengerToken.SoftphoneConfigChanged, SoftphoneConfig_Changed);
+            Messenger.Default.Register<ATTSoftphoneClientConfigModel>(this, MessengerToken.SoftphoneConfig, SoftphoneConfig_Changed);
             Messenger.Default.Register<string>(this, MessengerToken.SoftphoneTestCall, SoftphoneTestCall);
-            Messenger.Default.Register<string>(this, MessengerToken.SoftphonePauseHIDPhone, RaisePauseHIDPhone);
-            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveDevice, SetActiveDeviceAsync);
-            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveAudioDevice, SetActiveAudioDevice);
-            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SelectActiveDeviceWithLastUsedAudioDevice, SetActiveDeviceWithLastUsedAudioDevice);
+            Messenger.Default.Register<string>(this, MessengerToken.PauseHIDPhone, RaisePauseHIDPhone);
+            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SetActiveConsolidateDevice, SetActiveDeviceAsync);
+            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SetActiveAudioDeviceForConsolidatedDevice, SetActiveAudioDevice);
+            Messenger.Default.Register<ConsolidatedDevice>(this, ApplicationControllerState.SetActiveConsolidatedDeviceWithLastUsedAudioDevice, SetActiveDeviceWithLastUsedAudioDevice);
             Messenger.Default.Register<bool>(this, MessengerToken.CreateReminderDialog, a_b => ShowReminderDialog());
             // The same ShowNotification token also carries messages with a hyperlink; the plain
             // string handler leaves link text and command unchanged.
-            Messenger.Default.Register<MessageWithHyperLink>(this, MessengerToken.ShowNotification, a_s => {
+            Messenger.Default.Register<MessageWithHyperLink>(this, MessengerToken.NotificationMessage, a_s => {
                 NotificationMessage = a_s.Message;
                 NotificationMessageLinkText = a_s.HyperLinkText;
                 NotificationMessageHyperLinkCommand = a_s.HyperLinkCommand;
@@ -225,7 +225,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels {
         private void RaisePauseHIDPhone(string a_cmd = null) {
             // The device list is refreshed before the pause state is evaluated and sent.
             UpdateConsolidatedDeviceCollection("RaisePauseHIDPhone");
-            Messenger.Default.Send(EvaluatePauseHIDPhone(m_lyncMonitor), MessengerToken.SoftphonePauseHIDPhone);
+            Messenger.Default.Send(EvaluatePauseHIDPhone(m_lyncMonitor), MessengerToken.PauseHIDPhone);
         }
         /// <summary>
         /// Zeigen der Abfragen für das Codieren des privaten Schlüssels für Telefonieservice Cloud

@@ -52,7 +52,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 return;
             }
 
-            Logger.TRACE(() => "Called from " + a_memberName, ATLogEventType.METHODS, ATLogLevel.FULL);
+            Logger.TRACE(() => "Called from " + a_memberName, ATLogEventType.Auto, ATLogLevel.DebugHigh);
             // The list starts as one entry per telephony device, in the same order as Devices, so
             // indices taken from Devices match positions in this list.
             var list = Devices.Select(a_x => new ConsolidatedDevice(a_x)).ToList();
@@ -251,12 +251,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
             if (server != null)
             {
-                if (server.ConnectionState != ATConnectionState.CONNECTED)
+                if (server.ConnectionState != ATConnectionState.Connected)
                 {
                     IsConnected = false;
                     // The server's own state description is shown to the user while disconnected.
                     ConnectivityErrorMessage = server.ConnectionStateDescription;
-                    Logger.TRACE("Not connected: {0}", ConnectivityErrorMessage);
+                    Logger.TRACE("Not connected: {0}", new object[] { ConnectivityErrorMessage });
                 }
                 else
                 {
@@ -285,7 +285,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     SelectedDevice = telephony.ActiveDevice;
                 });
-                Logger.TRACE("InitConnectivity: set device {0}", telephony.ActiveDevice);
+                Logger.TRACE("InitConnectivity: set device {0}", new object[] { telephony.ActiveDevice });
 
                 var consolidatedList = new List<Tuple<XPForwarding, string>>();
                 foreach (var forwarding in telephony.Forwarding)
@@ -303,7 +303,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     // entries, with an empty string, so it can be compared with them.
                     ActiveForwarding = Tuple.Create(telephony.ActiveForwarding, "");
                 });
-                Logger.TRACE("InitConnectivity: set active forwarding {0}", telephony.ActiveForwarding);
+                Logger.TRACE("InitConnectivity: set active forwarding {0}", new object[] { telephony.ActiveForwarding });
             }
             else
             {
@@ -319,7 +319,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Presence counts as online when presence is disabled, so a disabled feature does not
             // show as offline. A missing presence object counts as offline.
             IsPresenceOnline = presence != null && (presence.IsOnline || !presence.IsEnabled);
-            Logger.TRACE("Presence is {0}", IsPresenceOnline ? "online" : "offline");
+            Logger.TRACE("Presence is {0}", new object[] { IsPresenceOnline ? "online" : "offline" });
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                 switch (args.State)
                 {
-                    case ViewControllerMessageState.GET_SELECTED_CONSOLIDATED_DEVICE:
+                    case ViewControllerMessageState.GetSelectedDevice:
                         {
                             // The reply is given through the message's callback rather than a
                             // return value.
@@ -430,13 +430,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                 switch (args.State)
                 {
-                    case ViewControllerMessageState.CLOSE_WINDOW:
-                        {
-                            CloseWindow();
-                        }
-                        break;
-
-                    case ViewControllerMessageState.NAVIGATE_TO_HELP_TOPIC:
+                    case ViewControllerMessageState.OpenHelp:
                         {
                             // The help topic ID comes from the message.
                             DocumentationHelper.Open(MasterViewModel.Instance.DocumentationUrl, args.HelpTopicID);
@@ -470,7 +464,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     // The app-bar mode is switched off and team member status is suspended
                     // whenever the team list is not available after a workplace change.
                     TeamPanelHelper.DisableAppBarModeOnExit();
-                    MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.SUSPEND_TEAM_MEMBER_STATUS, true);
+                    MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ExitTeamPanel, true);
                 }
             }
             catch (Exception a_e)

@@ -210,7 +210,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         private void ComponentTelephony_AgentStateChanged(XPComponentTelephony a_arg1,
             PropertyChangedEventArgs a_arg2)
         {
-            IsAcdStatusControlVisible = (a_arg1.AgentState != ATTAgentState.Offline);
+            IsAcdStatusControlVisible = (a_arg1.AgentState != enumAgentStates.AGENTSTATE_LOGGEDOFF);
         }
 
         private void ComponentTelephony_AgentProviderChanged(XPComponentTelephony a_arg1, PropertyChangedEventArgs a_arg2)
@@ -280,10 +280,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         m_hidPhoneStateEnabled = false;
                         HIDPhoneState = ATTHIDPhoneState.Closed;
 
-                        Messenger.Default.Send(false, MessengerToken.SoftphoneConfigurationChanged);
+                        Messenger.Default.Send(false, MessengerToken.SoftphoneConfig);
                         // Passing null reports the pause state as if no meeting app monitor
                         // existed, because the monitor is disposed a few lines below.
-                        Messenger.Default.Send(EvaluatePauseHIDPhone(null), MessengerToken.PauseHIDPhoneChanged);
+                        Messenger.Default.Send(EvaluatePauseHIDPhone(null), MessengerToken.PauseHIDPhone);
 
                         // trigger refresh audio devices
                         refreshAudioDevices = true;
@@ -365,13 +365,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     {
                         m_softphoneConfig.Start(false);
 
-                        Messenger.Default.Send("GetRemoteConfig", MessengerToken.AtlasSoftphone_ConfigChanged);
+                        Messenger.Default.Send("GetRemoteConfig", MessengerToken.SoftphoneConfig);
                     }
 
                     ResetSoftphoneTestCall();
 
                     Messenger.Default.Send(m_softphone.CanMakeTestCall,
-                        MessengerToken.SoftphoneConfigurationChanged);
+                        MessengerToken.SoftphoneConfig);
 
                     var config = MasterViewModel.Instance.Model.GetComponent<XPComponentConfiguration>();
 
@@ -410,7 +410,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                             // releases the lock and refreshes devices.
                             m_softphone.PauseHIDPhone = m_lyncMonitor.IsLyncRunning;
                             Messenger.Default.Send(EvaluatePauseHIDPhone(m_lyncMonitor),
-                                MessengerToken.PauseHIDPhoneChanged);
+                                MessengerToken.PauseHIDPhone);
 
                             m_hidPhoneStateEnabled = true;
                             HIDPhoneState = m_softphone.HIDPhoneState;
@@ -459,9 +459,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 m_lyncMonitor.SafeDispose();
                 m_lyncMonitor = null;
 
-                Messenger.Default.Send(false, MessengerToken.SoftphoneConfigurationChanged);
-                Messenger.Default.Send(0, MessengerToken.SoftphoneConfigurationChanged);
-                Messenger.Default.Send(EvaluatePauseHIDPhone(null), MessengerToken.PauseHIDPhoneChanged);
+                Messenger.Default.Send(false, MessengerToken.SoftphoneConfig);
+                Messenger.Default.Send(0, MessengerToken.SoftphoneConfig);
+                Messenger.Default.Send(EvaluatePauseHIDPhone(null), MessengerToken.PauseHIDPhone);
 
                 ErrorMessage = e.Message;
                 MasterViewModel.Instance.SoftphoneLogger.ERROR(e);
@@ -494,7 +494,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // null-conditional covers the case where the lookup failed and activeConversation
                 // is null.
                 if (!m_softphoneQoSConversationCache.TryGetValue(a_callGuid, out XPConversation activeConversation) || 
-                    activeConversation.State == XPCState.Disconnected || 
+                    activeConversation.State == XPCState.Terminated || 
                     a_disconnected != null ||
                     (activeConversation?.PrimaryMember.FindMediaSource<XPCall>(a_call => a_call.Guid == a_callGuid) == null))
                 {

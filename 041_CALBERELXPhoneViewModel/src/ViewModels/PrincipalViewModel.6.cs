@@ -12,6 +12,7 @@ using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.XPhone.Classes;
+using CALBEREL.XPhone.Classes.CommonDeclarations;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Converters;
 using CALBEREL.XPhone.Enums;
@@ -141,7 +142,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			try
 			{
-				ViewModel.Logger.INFO(nameof(ComponentTelephony_ActiveForwardingChanged), null, ATLogLevel.Method);
+				ViewModel.Logger.INFO(nameof(ComponentTelephony_ActiveForwardingChanged), null, ATLogLevel.Debug);
 
 				DispatcherHelper.CheckBeginInvokeOnUI(() =>
 				{
@@ -193,14 +194,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// The toast is shown only when the status changes into or out of do-not-disturb.
 				// Changes between two other statuses are ignored. Null args, meaning the event
 				// carried no appointment info, also return early.
-				if ((a_args == null) || ((a_args.OldValue.Status?.Icon != AUPStatusIcon.Dnd) && (a_args.NewValue.Status?.Icon != AUPStatusIcon.Dnd)))
+				if ((a_args == null) || ((a_args.OldValue.Status?.Icon != AUPStatusIcon.DoNotDisturb) && (a_args.NewValue.Status?.Icon != AUPStatusIcon.DoNotDisturb)))
 					return;
 				// Chat notifications are suppressed only when the client template has the
 				// do-not-disturb chat behaviour flag set.
-				if ((MasterViewModel.Instance.Configuration.ClientTemplate.ChatBehaviour & ATChatBehaviourEnum.DoNotDistrubEnum) == 0)
+				if ((MasterViewModel.Instance.Configuration.ClientTemplate.ChatBehaviour & ATChatBehaviourEnum.DoNotDisturb) == 0)
 					return;
 
-				Messenger.Default.Send(Resource.Principal_NoChatNotifications, MessengerToken.ShowToast);
+				Messenger.Default.Send(Resource.Principal_NoChatNotifications, MessengerToken.NotificationMessage);
 			}
 			catch (Exception ex2)
 			{
@@ -215,9 +216,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			{
 				return;
 			}
-			exceptionWithCommandData.Item2.GetCommandData("CommandExecutionSource", out CommonDeclarations.CommandExecutionSource commandExecutionSource);
-			if (commandExecutionSource != CommonDeclarations.CommandExecutionSource.View &&
-				commandExecutionSource != CommonDeclarations.CommandExecutionSource.None)
+			exceptionWithCommandData.Item2.GetCommandData("CommandExecutionSource", out CommandExecutionSource commandExecutionSource);
+			if (commandExecutionSource != CommandExecutionSource.View &&
+				commandExecutionSource != CommandExecutionSource.None)
 			{
 				return;
 			}
@@ -303,10 +304,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			{
 				return;
 			}
-			Messenger.Default.Send((int)a_softPhoneTestCall.State, MessengerToken.TestCallButtonChanged);
+			Messenger.Default.Send((int)a_softPhoneTestCall.State, MessengerToken.SoftphoneTestCall);
 			// Once the test call returns to Idle it is disposed and unregistered, so the next test
 			// starts from a fresh instance.
-			if (a_softPhoneTestCall.State == enumCallStates.Idle)
+			if (a_softPhoneTestCall.State == enumCallStates.CS_IDLE)
 			{
 				ResetSoftphoneTestCall();
 			}
@@ -323,7 +324,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			{
 				// Activations that arrive during termination are dropped, so a closing
 				// conversation does not get a new tab.
-				if (a_args.Conversation.State == XPCState.Terminating)
+				if (a_args.Conversation.State == XPCState.Terminated)
 				{
 					return;
 				}
@@ -414,11 +415,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// A new chat that arrives while the user is in do-not-disturb and the template enables
 			// that behaviour gets no tab at all. Calls and existing chats are still added.
-			if ((MasterViewModel.Instance.Configuration.ClientTemplate.ChatBehaviour & ATChatBehaviourEnum.DoNotDistrubEnum) != ATChatBehaviourEnum.None &&
-				a_conversation.MediaState == XPCMediaState.ChatMediaState &&
+			if ((MasterViewModel.Instance.Configuration.ClientTemplate.ChatBehaviour & ATChatBehaviourEnum.DoNotDisturb) != ATChatBehaviourEnum.Unknown &&
+				a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat) &&
 				a_conversation.Chat != null &&
 				a_newConversation &&
-				MasterViewModel.Instance.Presence.UserPresence.Status?.Icon == AUPStatusIcon.Dnd)
+				MasterViewModel.Instance.Presence.UserPresence.Status?.Icon == AUPStatusIcon.DoNotDisturb)
 			{
 				return;
 			}
@@ -449,7 +450,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 
 			bool isMainWindowActivationNeeded = false;
-			if (a_conversation.MediaState == XPCMediaState.ChatMediaState)
+			if (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat))
 			{
 				if (MasterViewModel.Instance.ClientConfiguration.ShowConversationInsteadOfToastOnPhoneCall(a_conversation) ||
 					(MasterViewModel.Instance.ClientConfiguration.ShowConversationInsteadOfToastOnNewChat(a_conversation) && Application.Current.MainWindow != null && !Application.Current.MainWindow.IsActive))
@@ -484,7 +485,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		private void CreateEndCallControl(ConversationNavigationItem a_navigationItem,
 			XPConversation a_conversation)
 		{
-			if (a_conversation.Reason.HasFlag(XPCReason.Offering))
+			if (a_conversation.Reason.HasFlag(XPCReason.Incoming))
 			{
 				return;
 			}

@@ -84,8 +84,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     // media cannot be selected yet. All three conditions must hold before
                     // selection is refused.
                     if (conversation.Reason.HasFlag(XPCReason.Prepared)
-                     && conversation.State == XPCState.Initial
-                     && conversation.MediaState == XPCMediaState.Initial)
+                     && conversation.State == XPCState.Inactive
+                     && conversation.MediaState == XPCMediaState.Unknown)
                     {
                         return false;
                     }
@@ -100,8 +100,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private void CloseConversationToast(XPConversation a_conversation)
         {
-            // Toast windows are only closed for conversations that are not outbound.
-            if (!a_conversation.Flags.HasFlag(XPCFlags.Outbound))
+            // Toast windows are only closed for incoming conversations.
+            if (a_conversation.Reason.HasFlag(XPCReason.Incoming))
             {
                 MasterViewModel.Instance.ApplicationController.ConversationsViewManager.CloseToastWindow(
                     a_conversation);
@@ -202,7 +202,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
             }
         }
 
@@ -212,13 +212,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 // Clearing sends an empty status text to presence rather than restoring the
                 // previous one.
-                MasterViewModel.Instance.Presence.SetCompanyStatusTextAsync(string.Empty);
+                MasterViewModel.Instance.Presence.UserPresence.SetCompanyStatusTextAsync(string.Empty);
                 a_focussedControl.ClearFocus();
             }
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
             }
         }
 
@@ -245,7 +245,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     if (a_info.Item1 is XTextBox txtbox)
                     {
-                        await MasterViewModel.Instance.Presence.SetCompanyStatusTextAsync(txtbox.Text);
+                        await MasterViewModel.Instance.Presence.UserPresence.SetCompanyStatusTextAsync(txtbox.Text);
                         txtbox.ClearFocus();
                     }
                 }
@@ -262,7 +262,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
             }
         }
 
@@ -277,7 +277,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
             }
             return false;
         }
@@ -285,7 +285,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         [SuppressMessage("Usage", "MEN003:Method is too long", Justification = "Code block is deliberate")]
         private void OpenDeviceManager()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.DeviceManagement);
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenDeviceManager);
         }
 
         [SuppressMessage("Usage", "MEN003:Method is too long", Justification = "Code block is deliberate")]
@@ -299,7 +299,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
             }
         }
 
@@ -365,7 +365,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
                 SetConsolidatedDeviceSelection();
             }
         }
@@ -402,7 +402,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
                 SetConsolidatedDeviceSelection();
             }
         }
@@ -449,7 +449,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
-                Messenger.Default.Send(ex.Message, MessengerToken.VM);
+                Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
                 SetConsolidatedDeviceSelection();
             }
         }
@@ -529,9 +529,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             try
             {
-                AppointmentPatternBreak = SearchAppointmentPattern(AUPStatusFlags.Break);
-                AppointmentPatternAvailable = SearchAppointmentPattern(AUPStatusFlags.Available);
-                AppointmentPatternDoNotDisturb = SearchAppointmentPattern(AUPStatusFlags.DoNotDisturb);
+                AppointmentPatternBreak = SearchAppointmentPattern(AUPStatusFlags.Pause);
+                AppointmentPatternAvailable = SearchAppointmentPattern(AUPStatusFlags.Present);
+                AppointmentPatternDoNotDisturb = SearchAppointmentPattern(AUPStatusFlags.DontMindMe);
             }
             catch (Exception ex)
             {
@@ -541,7 +541,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         private IAUPAppointmentPattern SearchAppointmentPattern(AUPStatusFlags a_flags)
         {
-            var patterns = MasterViewModel.Instance.Presence.SelectablePatternsByUser;
+            var patterns = MasterViewModel.Instance.Presence.UserPresence.Patterns;
             // The first selectable pattern whose status flags include the requested flag is
             // returned. When no pattern matches, or the list is null, the result is null, which
             // leaves the thumb button without a pattern.
@@ -563,7 +563,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     return;
                 }
                 // Presence set from a thumb button lasts until tomorrow.
-                await MasterViewModel.Instance.Presence.SetPresenceAsync(a_pattern, AUPStatusDurations.UntilTomorrow);
+                await MasterViewModel.Instance.Presence.UserPresence.SetPresenceAsync(a_pattern, AUPStatusDurations.Today);
             }
             catch (Exception ex)
             {
@@ -730,7 +730,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             // Only this command id opens the reminder dialog; other toolbar commands pass through
             // unchanged.
-            if (a_command.CommandId == XPCommandType.AdlerCashAction)
+            if (a_command.CommandId == ATCommandId.ReminderAdd)
             {
                 ShowReminderDialog();
             }

@@ -95,7 +95,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 m_devices?.SmartDispose();
                 m_consolidatedForwardingList?.SmartDispose();
                 // removeAll: true closes every open conversation, not just a subset.
-                TidyUpConversations(removeAll: true);
+                TidyUpConversations(a_removeAll: true);
 
                 Logger.TRACE("PrincipalViewModel cleaned up");
             }

@@ -162,7 +162,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 InitPresence();
                 // The toolbar is created with the current SynchronizationContext, so its updates
                 // are marshalled to the UI thread that builds this view model.
-                m_mainToolbar = CommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.MainToolbar, MainToolbar_OnNewContext, null, null, null, SynchronizationContext.Current);
+                m_mainToolbar = CommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.MainWindow, MainToolbar_OnNewContext, null, null, null, SynchronizationContext.Current);
                 m_mainToolbar.GetCommands(XPEmptyContext.Instance, true);
                 // Collection can still be null after GetCommands. In that case MainToolbarCommands
                 // keeps its previous value, which is null at construction.
@@ -185,7 +185,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // reach no listener.
                 Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() =>
                 {
-                    Messenger.Default.Send(e.Message, MessengerToken.ShowErrorMessage);
+                    Messenger.Default.Send(e.Message, MessengerToken.ShowError);
                 }));
             }
 
@@ -343,7 +343,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 m_selectedconsolidateddevice = value;
                 RaisePropertyChanged(() => SelectedConsolidatedDevice);
                 Logger.TRACE("Selected mix device: {0} ", new[] { value });
-                Messenger.Default.Send(SelectedConsolidatedDevice, MessengerToken.SelectedConsolidatedDeviceChanged);
+                Messenger.Default.Send(SelectedConsolidatedDevice, MessengerToken.ActiveDeviceChanged);
             }
         }
 

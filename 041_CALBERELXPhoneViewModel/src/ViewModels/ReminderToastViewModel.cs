@@ -50,8 +50,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 				if ( commandExecuteException != null && commandData != null )
 				{
-					if ( commandData.GetCommandData<XPhone.Classes.CommonDeclarations.CommandExecutionSource> ("CommandExecutionSource", out var source)
-						&& source == XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventToast )
+					if ( commandData.GetCommandData<XPhone.Classes.CommandExecutionSource> ("CommandExecutionSource", out var source)
+						&& source == XPhone.Classes.CommandExecutionSource.EventToast )
 					{
 						Messenger.Default.Send (commandExecuteException.Message, MessengerToken.ReminderNotificationMessage);
 					}
@@ -200,7 +200,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// Sets the source tag that the exception handler in the constructor filters on. The
 			// two must use the same key and value.
-			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventToast);
+			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommandExecutionSource.EventToast);
 		}
 
 		private void CloseToastWindow ()

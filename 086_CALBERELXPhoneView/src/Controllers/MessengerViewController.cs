@@ -143,11 +143,11 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CheckIsDashboardLoggingEnabled:
+                    case ViewControllerMessageState.IsDashboardLoggingEnabled:
                         a_message.CallBack(MasterViewModel.Instance.IsDashboardLoggingEnabled);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CheckIsCallFromDatev:
+                    case ViewControllerMessageState.IsCallInitiatedFromDatev:
                         bool isCallInitiatedFromDatev = false;
                         // When no DATEV integration is present, the answer is false and not an
                         // error.
@@ -158,7 +158,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         a_message.CallBack(isCallInitiatedFromDatev);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CheckIfMeetingWindowExists:
+                    case ViewControllerMessageState.IsMeetingWindowVisible:
                         a_message.CallBack(WindowExists(a_message.MeetingId));
                         break;
                 }
@@ -178,11 +178,11 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CheckIfPopOutConversation:
+                    case ViewControllerMessageState.CheckTypeIsPopOutConversation:
                         a_message.CallBack(a_message.TypeToCheck == typeof(PopOutConversation));
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CheckIfPrincipal:
+                    case ViewControllerMessageState.CheckTypeIsPrincipal:
                         a_message.CallBack(a_message.TypeToCheck == typeof(Principal));
                         break;
                 }
@@ -215,15 +215,15 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_FindConnectionInfoUserControl:
+                    case ViewControllerMessageState.FindCtrlConnectionInfoControl:
                         a_message.CallBack(Application.Current.MainWindow.FindVisualChild<CtrlConnectionInfo>());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_FindContactsUserControl:
+                    case ViewControllerMessageState.FindCtrlContactControl:
                         a_message.CallBack(a_message.Parent.FindVisualChild<CtrlContacts>());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_FindConversationTextBox:
+                    case ViewControllerMessageState.FindCtrlChatTextBox:
                         a_message.CallBack(a_message.Parent.FindVisualChild<CtrlChatTextBox>());
                         break;
                 }
@@ -338,19 +338,19 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateConversationUserControlMessage:
+                    case ViewControllerMessageState.CreateCtrlConversation:
                         a_message.CallBack(new CtrlConversation());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateContactsUserControlMessage:
+                    case ViewControllerMessageState.CreateCtrlContacts:
                         a_message.CallBack(new CtrlContacts());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateJournalUserControlMessage:
+                    case ViewControllerMessageState.CreateCtrlJournal:
                         a_message.CallBack(new CtrlJournal());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateAppointmentsUserControlMessage:
+                    case ViewControllerMessageState.CreateCtrlAppointments:
                         a_message.CallBack(new CtrlAppointments());
                         break;
                 }
@@ -795,7 +795,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         break;
 
                     // PTEL3-962 Create Outlook Meeting.
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateOffice365Meeting:
+                    case ViewControllerMessageState.CreateOffice365Meeting:
                         Office365MeetingHelper.CreateXphoneMeetingAsync();
                         break;
                 }
@@ -812,43 +812,43 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateContactFinderPopup:
+                    case ViewControllerMessageState.CreateContactFinder:
                         CreateContactFinder(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_ShowDialPadWindow:
+                    case ViewControllerMessageState.CreatePopOutDialPad:
                         CreateDialPad(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateCallCenterAssigningOptions:
+                    case ViewControllerMessageState.CreateCallCenterAssigningOptions:
                         CreateCallCenterAssigningOptions(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateAddContactToGroup:
+                    case ViewControllerMessageState.CreateAddContactToGroup:
                         CreateAddContactToGroup(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateProcessingWindow:
+                    case ViewControllerMessageState.CreateWaitingInfo:
                         a_message.CallBack(new WaitingInfo());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateGroupsManager:
+                    case ViewControllerMessageState.CreateGroupsManager:
                         a_message.CallBack(new GroupsManager { Tag = a_message.Command });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateContactDetails:
+                    case ViewControllerMessageState.CreateContactDetails:
                         CreateContactDetails(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateCallCenterQueueDetails:
+                    case ViewControllerMessageState.CreateCallCenterQueueDetails:
                         CreateCallCenterQueueDetails(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateTeamPanel:
+                    case ViewControllerMessageState.CreateTeamPanelMain:
                         a_message.CallBack(new TeamPanelMain());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreatePictureSnapshotter:
+                    case ViewControllerMessageState.CreatePictureSnapshotter:
                         Window pictureSnapShotter = new PictureSnapshotter(false)
                         {
                             WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -857,7 +857,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         a_message.CallBack(new PictureSnapshotter(a_message.ArrangeWindow));
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateEndCallControlWindow:
+                    case ViewControllerMessageState.CreateEndCallControl:
                         if (!m_endcallcontrolenabled)
                         {
                             return;
@@ -870,7 +870,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         a_message.CallBack(m_endCallControlWindow);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_ShowEndCallControlWindow:
+                    case ViewControllerMessageState.GetEndCallControlWindow:
                         if (!m_endcallcontrolenabled)
                         {
                             return;
@@ -881,73 +881,73 @@ namespace CALBEREL.XPhone.View.Controllers
                         a_message.CallBack(m_endCallControlWindow);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_OpenForwardingDialog:
+                    case ViewControllerMessageState.CreateForwardingConfiguration:
                         a_message.CallBack(new ForwardingConfiguration { Owner = Application.Current.MainWindow });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateInfoToaster:
+                    case ViewControllerMessageState.CreateInfoToaster:
                         a_message.CallBack(new InfoToaster { DataContext = a_message.DataContext });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateInfoWhenAvailableToaster:
+                    case ViewControllerMessageState.CreateInfoWhenAvailableToaster:
                         a_message.CallBack(new InfoWhenAvailableToaster { DataContext = a_message.DataContext });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateContactCard:
+                    case ViewControllerMessageState.CreateContactCard:
                         CreateContactCard(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateFederationContactRequestDialog:
+                    case ViewControllerMessageState.CreateFederationContactRequestDialog:
                         CreateFederationContactRequestDialog(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateJournalToaster:
+                    case ViewControllerMessageState.CreateJournalToaster:
                         // These two cases use a null-safe callback, so a message without a
                         // callback gets no error.
                         a_message.CallBack?.Invoke(new JournalToaster { DataContext = a_message.DataContext });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateReminderToast:
+                    case ViewControllerMessageState.CreateReminderToast:
                         a_message.CallBack?.Invoke(new ReminderToast { DataContext = a_message.DataContext });
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateGroupCreator:
+                    case ViewControllerMessageState.CreateGroupCreator:
                         CreateGroupCreator(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateGroupRenamer:
+                    case ViewControllerMessageState.CreateGroupRenamer:
                         CreateGroupRenamer(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateLabelCreator:
+                    case ViewControllerMessageState.CreateLabelCreator:
                         CreateLabelCreator(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateCallCenterMaintainMembersWindow:
+                    case ViewControllerMessageState.CreateCallCenterMaintainMembersWindow:
                         CreateCallCenterMaintainMembersWindow(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateConfigurationDialog:
+                    case ViewControllerMessageState.CreateConfigurationDialog:
                         CreateConfigurationDialog(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateCloudPbxPasswordManagementDialog:
+                    case ViewControllerMessageState.CreateCloudPbxPasswordManagementDialog:
                         CreateCloudPbxPasswordManagementDialog(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateEditAdapterSelector:
+                    case ViewControllerMessageState.CreateEditAdapterSelector:
                         CreateEditAdapterSelector(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateAcdLogin:
+                    case ViewControllerMessageState.CreateAcdLoginDialog:
                         a_message.CallBack(new AcdLogin());
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateValidationPeriodDialog:
+                    case ViewControllerMessageState.CreateValidationPeriodDialog:
                         CreateValidationPeriodDialog(a_message);
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_CreateVideoPanel:
+                    case ViewControllerMessageState.CreateVideoPanel:
                         CreateVideoPanel(a_message);
                         break;
                 }

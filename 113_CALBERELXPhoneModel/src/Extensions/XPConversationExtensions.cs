@@ -781,6 +781,11 @@ namespace CALBEREL.XPhone.Model.Extensions
 
         #region XPConferenceMeetingExtensions
 
+        /// <summary>
+        /// True when the conversation carries speech (a phone call).
+        /// </summary>
+        public static bool IsSpeechConversation(this XPConversation a_conversation) => (a_conversation.MediaFlags & XPCMediaFlags.Speech) != 0;
+
         // Ticket #537675, Ticket #537703
         public static bool IsMeetingV2(this XPConversation a_conversation)
         {

@@ -112,9 +112,9 @@ internal class AUPConnection
 #if XPHONE_SETTINGS_DIALOG
 			ConfigurationDialog configurationDialog = new ConfigurationDialog(null)
 			{
-				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.All, XPComponentFlags.OutlookIntegration | XPComponentFlags.BasicConfiguration | XPComponentFlags.DisableNonOutlookComponents, (TimeZoneInfo)null)
+				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.Default_Commander, XPComponentFlags.Default_Config, (TimeZoneInfo)null)
 			};
-			((IConfigurationDialog)configurationDialog).ShowDialog(ConfigurationOption.User, a_syncForm.Handle);
+			((IConfigurationDialog)configurationDialog).ShowDialog(ConfigurationOption.Outlook, a_syncForm.Handle);
 #endif
 			return true;
 		}

@@ -622,7 +622,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
         window.Model = new XPhoneClient(ClientConnector.Unity,
           (XPComponentType)0x0FFFFFFF, (XPComponentFlags)0x1677FF, null);
 
-        ((IConfigurationDialog)window).ShowDialog(ConfigurationOption.Sync, s_frmSync.Handle);
+        ((IConfigurationDialog)window).ShowDialog(ConfigurationOption.Outlook, s_frmSync.Handle);
 #endif
       }
       catch (Exception e)

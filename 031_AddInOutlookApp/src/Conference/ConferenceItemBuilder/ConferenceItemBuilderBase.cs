@@ -69,7 +69,7 @@ namespace AddinOutlookApp.Conference.ConferenceItemBuilder
                         XsDnRecipient recipient = new XsDnRecipient();
                         this.Assign_Values_Common(contact, recipient);
                         recipient.EMail = emailaddress;
-                        recipient.RecipientType = XsDnRecipientType.TO;
+                        recipient.RecipientType = XsDnRecipientType.To;
                         this.Fire_Out_Log_Debug(string.Format("{0}Add Recipient: {1}, Emailadress: {2}", this.LogPrefix,
                             recipient, emailaddress));
                         recipients.Add(recipient);

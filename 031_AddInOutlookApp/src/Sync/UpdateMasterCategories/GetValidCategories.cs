@@ -35,7 +35,7 @@ namespace AddinOutlookApp.Sync.UpdateMasterCategories
             try
             {
                 var connectionState = CALBEREL.GetUMSettings.Atlas.ClientConnection.ClientConnector.ConnectionStateInfo.ConnectionState;
-                if (ATConnectionState.Online != connectionState)
+                if (ATConnectionState.Connected != connectionState)
                 {
                     return null; //cancel
                 }

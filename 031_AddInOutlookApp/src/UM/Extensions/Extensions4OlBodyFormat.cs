@@ -14,15 +14,15 @@ namespace AddInOutlookApp.UM.Extensions
             switch (a_olBodyFormat)
             {
                 case OlBodyFormat.olFormatHTML:
-                    return XsDnBodyFormats.OLFORMAT_HTML;
+                    return XsDnBodyFormats.Html;
                 case OlBodyFormat.olFormatPlain:
-                    return XsDnBodyFormats.OLFORMAT_PLAIN;
+                    return XsDnBodyFormats.Plain;
                 case OlBodyFormat.olFormatRichText:
-                    return XsDnBodyFormats.OLFORMAT_RICH_TEXT;
+                    return XsDnBodyFormats.RichText;
                 case OlBodyFormat.olFormatUnspecified:
-                    return XsDnBodyFormats.OLFORMAT_UNSPECIFIED;
+                    return XsDnBodyFormats.Unspecified;
                 default:
-                    return XsDnBodyFormats.OLFORMAT_PLAIN;
+                    return XsDnBodyFormats.Plain;
             }
         }
     }

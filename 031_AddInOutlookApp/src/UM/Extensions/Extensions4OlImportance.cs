@@ -13,12 +13,12 @@ namespace AddInOutlookApp.UM.Extensions
             switch (a_olImportance)
             {
                 case OlImportance.olImportanceLow:
-                    return XsDnImportance.importance_low;
+                    return XsDnImportance.Low;
                 case OlImportance.olImportanceHigh:
-                    return XsDnImportance.importance_high;
+                    return XsDnImportance.High;
                 case OlImportance.olImportanceNormal:
                 default:
-                    return XsDnImportance.importance_normal;
+                    return XsDnImportance.Normal;
             }
         }
     }

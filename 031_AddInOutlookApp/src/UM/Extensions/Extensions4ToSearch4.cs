@@ -10,7 +10,7 @@ namespace AddInOutlookApp.UM.Extensions
         /// </summary>
         public static UMType ToUMType(this ToSearch4 a_toSearch)
         {
-            if (a_toSearch == ToSearch4.Fax)
+            if (a_toSearch == ToSearch4.FAX)
                 return Fax;
             else
                 return Sms;

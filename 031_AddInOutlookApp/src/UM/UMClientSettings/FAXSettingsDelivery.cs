@@ -9,6 +9,17 @@ namespace AddInOutlookApp.UM.UMClientSettings
     /// </summary>
     internal class FAXSettingsDelivery
     {
+        /// <summary>
+        /// Names that DeliveryType holds.
+        /// </summary>
+        public enum DeliveryTypes
+        {
+            Directly,
+            LowCost,
+            DateTime,
+            Retain,
+        }
+
         public string DeliveryType  { get; set; }
         public DateTime Time2Deliver { get; set; }
         public ATGuid CoverPageGuid { get; set; }

@@ -4,6 +4,7 @@ using AddInOutlookApp.UM.Extensions;
 using CALBEREL.AddIn.Common;
 using Microsoft.Office.Interop.Outlook;
 using Action = Microsoft.Office.Interop.Outlook.Action;
+using Headers = AddInOutlookApp.UM.MailItems.ParseTransportMessageHeaders.Headers;
 
 namespace AddInOutlookApp.UM.WatchDogs
 {
