@@ -96,7 +96,7 @@ namespace CALBEREL.XPhone.Controls
         private void OnUnloaded(object a_sender, RoutedEventArgs a_args)
         {
             IsUnloaded = true;
-            m_logger.LogMessage("CommandsMenu~{0}.Unloaded", Name);
+            m_logger.TRACE("CommandsMenu~{0}.Unloaded", Name);
         }
 
         #region happy users properties
@@ -383,7 +383,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 // Counts visible root commands other than separators; the result is sent to
                 // handlers even when it is true.
-                bool isVisible = m_commands.Any(a_c => a_c.IsVisible && a_c.IsRoot && a_c.CommandId != CommandId.None);
+                bool isVisible = m_commands.Any(a_c => a_c.IsVisible && a_c.IsRoot && a_c.CommandId != ATCommandId.None);
                 handler(this, new CommandsMenuEventArgs(isVisible));
             }
         }
@@ -628,10 +628,10 @@ namespace CALBEREL.XPhone.Controls
                 bool isVisible = itemsSource.Any(a_c =>
                     a_c.IsVisible
                     && a_c.IsRoot
-                    && a_c.CommandId != CommandId.None
+                    && a_c.CommandId != ATCommandId.None
                     && (ConsiderDropDownCommands || !a_c.IsDropDownVisible));
 
-                m_logger.LogMessage("CommandsMenu~{0}.OnItemsChanged: {1}", Name, isVisible);
+                m_logger.TRACE("CommandsMenu~{0}.OnItemsChanged: {1}", Name, isVisible);
 
                 if (!isVisible)
                 {
@@ -674,7 +674,7 @@ namespace CALBEREL.XPhone.Controls
                         }
 
                         WeakCollection<IXPContactDataProvider> dataProviders =
-                            commandDropDown.Context as WeakCollection<IXPContactDataProvider>;
+                            commandDropDown.CommandContext as WeakCollection<IXPContactDataProvider>;
                         // When the drop-down has no context, the menu's Tag is given to it as the
                         // only contact data provider.
                         if (dataProviders == null
@@ -682,7 +682,7 @@ namespace CALBEREL.XPhone.Controls
                         {
                             dataProviders = new WeakCollection<IXPContactDataProvider>();
                             dataProviders.AddObjectReference(this.Tag as IXPContactDataProvider);
-                            commandDropDown.Context = dataProviders;
+                            commandDropDown.CommandContext = dataProviders;
                         }
                     }
 
@@ -741,7 +741,7 @@ namespace CALBEREL.XPhone.Controls
 
             // A ringing-phone command takes the free width (Star) and all others size to content;
             // this rule takes priority over the drop-down layout.
-            if (commands.Any(a_c => a_c.Command.CommandId == CommandId.IwRingingPhone))
+            if (commands.Any(a_c => a_c.Command.CommandId == ATCommandId.DialInfoWhenAvailableToast))
             {
                 AdjustInfoWhenAvailableGrid(a_grid, commands);
             }
@@ -785,7 +785,7 @@ namespace CALBEREL.XPhone.Controls
             foreach ((MenuItem menuItem, XPCommand command) in a_commands)
             {
                 GridUnitType gridUnitType = GridUnitType.Auto;
-                if (command.CommandId == CommandId.IwRingingPhone)
+                if (command.CommandId == ATCommandId.DialInfoWhenAvailableToast)
                 {
                     gridUnitType = GridUnitType.Star;
                 }
@@ -803,7 +803,7 @@ namespace CALBEREL.XPhone.Controls
                 GridUnitType gridUnitType = GridUnitType.Star;
                 // Drop-downs and separators size to content, and normal commands share the rest
                 // equally.
-                if (command.IsDropDown || command.CommandId == CommandId.None)
+                if (command.IsDropDown || command.CommandId == ATCommandId.None)
                 {
                     gridUnitType = GridUnitType.Auto;
                 }
@@ -911,7 +911,7 @@ namespace CALBEREL.XPhone.Controls
             // = 129.
             if (ActualWidth > a_tempWidth + 5
                 && a_lastCommand != null
-                && a_lastCommand.CommandId != CommandId.None
+                && a_lastCommand.CommandId != ATCommandId.None
                 && !FreezeSize)
             {
                 a_lastMenuItem.Width = a_lastMenuItem.ActualWidth + ActualWidth - a_tempWidth - 1;
@@ -1061,10 +1061,10 @@ namespace CALBEREL.XPhone.Controls
                 .ThenBy(a_c => a_c.Order)
                 .ToList();
 
-            // A separator (CommandId.None) is never shown as the first item, so a leading
+            // A separator (ATCommandId.None) is never shown as the first item, so a leading
             // separator left after sorting is dropped.
             XPCommand firstItem = itemsSource.FirstOrDefault();
-            if (firstItem != null && firstItem.CommandId == CommandId.None)
+            if (firstItem != null && firstItem.CommandId == ATCommandId.None)
             {
                 itemsSource.Remove(firstItem);
             }
@@ -1081,7 +1081,7 @@ namespace CALBEREL.XPhone.Controls
 
         private void OnIsVisibleChanged(object a_sender, DependencyPropertyChangedEventArgs a_args)
         {
-            m_logger.LogMessage("CommandsMenu~{0}.OnIsVisibleChanged to {1}", Name, a_args.NewValue);
+            m_logger.TRACE("CommandsMenu~{0}.OnIsVisibleChanged to {1}", Name, a_args.NewValue);
             bool isVisible = (bool)a_args.NewValue;
             // Hiding the menu drops all observed sources and commands when unmonitoring is
             // enabled; becoming visible after an unload rebuilds them instead.
@@ -1089,17 +1089,17 @@ namespace CALBEREL.XPhone.Controls
             {
                 m_observer.ClearSource();
                 m_commands.Clear();
-                m_logger.LogMessage($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.ClearSource(), _commands.Clear()");
+                m_logger.TRACE($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.ClearSource(), _commands.Clear()");
             }
             else if (isVisible && IsUnloaded)
             {
-                m_logger.LogMessage($"CommandsMenu~{Name}.WAS UNLOADED");
+                m_logger.TRACE($"CommandsMenu~{Name}.WAS UNLOADED");
                 if (m_commands.Count > 0)
                 {
                     // After an unload the observer sources are rebuilt from the kept root
                     // commands, so property changes reach this menu again.
                     m_observer.ClearSource();
-                    m_logger.LogMessage($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.ClearSource()");
+                    m_logger.TRACE($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.ClearSource()");
 
                     // Walks backwards so that removing items does not skip the next element.
                     for (int i = m_commands.Count - 1; i >= 0; i--)
@@ -1123,22 +1123,22 @@ namespace CALBEREL.XPhone.Controls
                             if (collection != null)
                             {
                                 m_observer.AddSource(collection);
-                                m_logger.LogMessage($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource(toolbar)");
+                                m_logger.TRACE($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource(toolbar)");
                             }
 
                             isRootToolbarAdded = true;
                         }
 
-                        if (command.CommandId != CommandId.None)
+                        if (command.CommandId != ATCommandId.None)
                         {
                             m_observer.AddSource(command);
-                            m_logger.LogMessage($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource({command.CommandId}: IsVisible {command.IsVisible}, IsEnabled {command.IsEnabled})");
+                            m_logger.TRACE($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource({command.CommandId}: IsVisible {command.IsVisible}, IsEnabled {command.IsEnabled})");
                         }
 
                         if (command.IsDropDownVisible)
                         {
                             m_observer.AddSource(command.GetDropDownToolbar());
-                            m_logger.LogMessage($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource(drop-down toolbar)");
+                            m_logger.TRACE($"CommandsMenu~{Name}.OnIsVisibleChanged: _observer.AddSource(drop-down toolbar)");
                         }
                     }
 
@@ -1173,7 +1173,7 @@ namespace CALBEREL.XPhone.Controls
 
         private void Command_PropertyChanged(XPCommand a_command, PropertyChangedEventArgs a_args)
         {
-            m_logger.LogMessage("CommandsMenu~{0}.OnCommandPropertyChanged: {1} => {2} (IsVisible={3}, IsEnabled={4})",
+            m_logger.TRACE("CommandsMenu~{0}.OnCommandPropertyChanged: {1} => {2} (IsVisible={3}, IsEnabled={4})",
                 Name, a_command.CommandId, a_args.PropertyName, a_command.IsVisible, a_command.IsEnabled);
             UpdateMenuItems();
         }
@@ -1200,7 +1200,7 @@ namespace CALBEREL.XPhone.Controls
                 return;
             }
 
-            m_logger.LogMessage("CommandsMenu~{0}.OnToolbarCollectionChanged", Name);
+            m_logger.TRACE("CommandsMenu~{0}.OnToolbarCollectionChanged", Name);
             // Skips commands already held by reference or by CommandId, so a repeated collection
             // change adds no duplicates.
             foreach (XPCommand command in a_toolbar.Collection.Where(a_command => !CommandContains(a_command)))
@@ -1212,25 +1212,25 @@ namespace CALBEREL.XPhone.Controls
                     m_commands.Add(command);
                 }
 
-                if (command.CommandId != CommandId.None)
+                if (command.CommandId != ATCommandId.None)
                 {
                     m_observer.TryAddSource(command);
                 }
 
-                m_logger.LogMessage(
+                m_logger.TRACE(
                     "CommandsMenu~{0}.OnToolbarCollectionChanged: _observer.TryAddSource({1}, Visible:{2}, Enabled:{3})",
                     Name, command.CommandId, command.IsVisible, command.IsEnabled);
 
                 if (command.IsDropDownVisible)
                 {
                     m_observer.TryAddSource(command.GetDropDownToolbar());
-                    m_logger.LogMessage($"CommandsMenu~{Name}.OnToolbarCollectionChanged: _observer.TryAddSource(drop-down toolbar)");
+                    m_logger.TRACE($"CommandsMenu~{Name}.OnToolbarCollectionChanged: _observer.TryAddSource(drop-down toolbar)");
                 }
             }
 
             // A trailing separator is taken out and no longer observed, and it is marked as last.
             XPCommand lastCommand = m_commands.LastOrDefault();
-            if (lastCommand == null || lastCommand.CommandId != CommandId.None)
+            if (lastCommand == null || lastCommand.CommandId != ATCommandId.None)
             {
                 return;
             }
@@ -1256,11 +1256,11 @@ namespace CALBEREL.XPhone.Controls
                 if (string.IsNullOrWhiteSpace(a_command.CommandText.ToString()) || !IsItemTextVisible)
                 {
                     // these should always have application defined orientation
-                    if (a_command.CommandId != CommandId.IcInternalQueue
-                        && a_command.CommandId != CommandId.ChMe
-                        && a_command.CommandId != CommandId.CmChatHistory)
+                    if (a_command.CommandId != ATCommandId.CallCenterQueueDetailsOpen
+                        && a_command.CommandId != ATCommandId.DropDownPresence
+                        && a_command.CommandId != ATCommandId.ConversationChatRecentToggle)
                     {
-                        return !a_command.CommandId.Equals(CommandId.IdBuddyDropDown);
+                        return !a_command.CommandId.Equals(ATCommandId.ContactMoreDropDown);
                     }
                 }
             }
@@ -1292,7 +1292,7 @@ namespace CALBEREL.XPhone.Controls
 
         private static bool IsSeparator(FrameworkElement a_target)
         {
-            return a_target is { DataContext: XPCommand command } && command.CommandId == CommandId.None;
+            return a_target is { DataContext: XPCommand command } && command.CommandId == ATCommandId.None;
         }
 
         private void InitializeCommands(IReadOnlyList<XPCommand> a_newValues)
@@ -1335,9 +1335,9 @@ namespace CALBEREL.XPhone.Controls
                 }
                 m_commands.Add(command);
 
-                // Separators (CommandId.None) are held in the list but not observed, since they
+                // Separators (ATCommandId.None) are held in the list but not observed, since they
                 // have no state to follow.
-                if (command.CommandId != CommandId.None)
+                if (command.CommandId != ATCommandId.None)
                 {
                     m_observer.AddSource(command);
                 }

@@ -4,11 +4,9 @@ using System.Windows.Forms;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence;
-#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Views;
-#endif
 using System.Threading.Tasks;
 using CALBEREL.Atlas.TPL;
 
@@ -100,7 +98,6 @@ namespace CALBEREL.XpSyncNotesDotNet
             try
             {
                 InitClientConnection(a_syncForm);
-#if XPHONE_SETTINGS_DIALOG
                 IConfigurationDialog setupDialog = new CALBEREL.XPhone.Views.ConfigurationDialog()
                 {
                     Model = new XPhone.Model.XPhoneClient(ClientConnector.Unity)
@@ -109,7 +106,6 @@ namespace CALBEREL.XpSyncNotesDotNet
                 // Modal dialog owned by the sync form's window handle, so this call blocks until
                 // the dialog is closed.
                 setupDialog.ShowDialog(ConfigurationOption.All, a_syncForm.Handle);
-#endif
                 return true;
             }
             catch (Exception ex)

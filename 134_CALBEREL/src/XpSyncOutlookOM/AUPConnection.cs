@@ -6,12 +6,10 @@ using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UserPresence;
-#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Views;
-#endif
 
 namespace CALBEREL.XpSyncOutlookOM;
 internal class AUPConnection
@@ -109,13 +107,11 @@ internal class AUPConnection
 			// The return value is ignored; if the connection failed, ClientConnector may be null
 			// and the dialog construction throws, ending in false.
 			InitClientConnection(a_syncForm);
-#if XPHONE_SETTINGS_DIALOG
 			ConfigurationDialog configurationDialog = new ConfigurationDialog(null)
 			{
 				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.Default_Commander, XPComponentFlags.Default_Config, (TimeZoneInfo)null)
 			};
 			((IConfigurationDialog)configurationDialog).ShowDialog(ConfigurationOption.Outlook, a_syncForm.Handle);
-#endif
 			return true;
 		}
 		catch (Exception ex)

@@ -12,12 +12,10 @@ using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas.UserPresence;
 using CALBEREL.Atlas.XPhoneConnector;
 using CALBEREL.AddIn.Outlook.Common;
-#if XPHONE_SETTINGS_DIALOG
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Views;
-#endif
 
 using Microsoft.Win32;
 using Timer=System.Windows.Forms.Timer;
@@ -617,13 +615,11 @@ namespace CALBEREL.XpSyncOutlookDotNet
           ClientConnector = await ConnectClient(true).ContinueWithThreadPool();
         }
 
-#if XPHONE_SETTINGS_DIALOG
         var window = new ConfigurationDialog(null);
         window.Model = new XPhoneClient(ClientConnector.Unity,
           (XPComponentType)0x0FFFFFFF, (XPComponentFlags)0x1677FF, null);
 
         ((IConfigurationDialog)window).ShowDialog(ConfigurationOption.Outlook, s_frmSync.Handle);
-#endif
       }
       catch (Exception e)
       {
