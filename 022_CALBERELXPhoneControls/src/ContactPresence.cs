@@ -19,7 +19,7 @@ namespace CALBEREL.XPhone.Controls
     using CALBEREL.XPhone.Extensions;
     using CALBEREL.XPhone.Model;
 
-    using Properties;
+    using CALBEREL.XPhone.Properties;
     using System.Windows.Automation;
     using System.Windows.Automation.Peers;
 

@@ -165,7 +165,7 @@ namespace CALBEREL.XPhone.Controls
             get
             {
                 // Evaluates to false when there is no conversation.
-                return Conversation?.Flags.HasFlag(XPCFlags.AdHocConference) == true;
+                return Conversation?.Flags.HasFlag(XPCFlags.AdHocMeeting) == true;
             }
         }
 
@@ -289,7 +289,7 @@ namespace CALBEREL.XPhone.Controls
                 // never creates it.
                 if (e.Property == AlternativeContactsSelectionProperty && m_alternativeContactsModel != null)
                 {
-                    m_alternativeContactsModel.Contact = e.NewValue as XPContact;
+                    m_alternativeContactsModel.SelectContact(e.NewValue as XPContact);
                 }
 
                 if (e.Property == ConversationProperty)
@@ -367,7 +367,7 @@ namespace CALBEREL.XPhone.Controls
                 // on at most once per card model. Reading AlternativeContactsModel here creates
                 // the card model on first use, and that throws when the conversation or its
                 // primary member is null; the empty catch swallows it.
-                if (((m_conversation?.MediaFlags).GetValueOrDefault() & XPCMediaFlags.Call) != 0 &&
+                if (((m_conversation?.MediaFlags).GetValueOrDefault() & XPCMediaFlags.Speech) != 0 &&
                     AlternativeContactsModel?.AutoSearchAlternativeContacts == false)
                 {
                     // Waits until the initial contact has loaded. The ContactIsLoading handler
@@ -639,7 +639,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 if (Conversation.Subject != a_subject)
                 {
-                    Conversation.Subject = a_subject;
+                    Conversation.SetSubject(a_subject);
                 }
             }
         }

@@ -605,12 +605,12 @@ namespace CALBEREL.XPhone.Controls
 				UpdateAccessibilityProperties();
 				AnnounceToScreenReader(string.Format(Resource.ScreenReader_DeviceChanged, consolidatedDevice.TelephonyDevice.DisplayName));
 
-				Messenger.Default.Send(m_activeDevice, ApplicationControllerState.DeviceSelected);
+				Messenger.Default.Send(m_activeDevice, ApplicationControllerState.SetActiveConsolidateDevice);
 			}
 			catch (Exception ex)
 			{
 				ex.GetDetailedMessage(Log.Control) ;
-				Messenger.Default.Send(ex.Message, MessengerToken.ErrorInfo);
+				Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
 			}
 		}
 		#endregion //Events
@@ -646,11 +646,11 @@ namespace CALBEREL.XPhone.Controls
 					{
 						if (!consolidatedDevice.IsHeaderRow)
 						{
-							Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SaveAndClearParallelRinging);
+							Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveAudioDeviceForConsolidatedDevice);
 						}
 						else
 						{
-							Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetParallelRinging);
+							Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveConsolidatedDeviceWithLastUsedAudioDevice);
 						}
 
 						e.Handled = true;
@@ -724,16 +724,16 @@ namespace CALBEREL.XPhone.Controls
 									{
 										if (!consolidatedDevice.IsHeaderRow)
 										{
-											Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SaveAndClearParallelRinging);
+											Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveAudioDeviceForConsolidatedDevice);
 										}
 										else
 										{
-											Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetParallelRinging);
+											Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveConsolidatedDeviceWithLastUsedAudioDevice);
 										}
 									}
 									else
 									{
-										Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.DeviceSelected);
+										Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveConsolidateDevice);
 									}
 
 									a_args.Handled = true;
@@ -1142,7 +1142,7 @@ namespace CALBEREL.XPhone.Controls
 			catch (Exception ex)
 			{
 				ex.GetDetailedMessage(Log.Control);
-				Messenger.Default.Send(ex.Message, MessengerToken.ErrorInfo);
+				Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
 			}
 		}
 
@@ -1155,7 +1155,7 @@ namespace CALBEREL.XPhone.Controls
 			catch (Exception ex)
 			{
 				ex.GetDetailedMessage(Log.Control);
-				Messenger.Default.Send(ex.Message, MessengerToken.ErrorInfo);
+				Messenger.Default.Send(ex.Message, MessengerToken.ShowError);
 			}
 		}
 

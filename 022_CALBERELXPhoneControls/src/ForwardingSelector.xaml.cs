@@ -767,8 +767,8 @@ namespace CALBEREL.XPhone.Controls {
                 // Items whose forwarding cannot be set active are left selected but nothing is
                 // sent or activated for them.
                 if (selectedForwarding.Item1.CanSetActive) {
-                    Messenger.Default.Send(selectedForwarding.Item1, ApplicationControllerState.ForwardingRequested);
-                    // The ForwardingRequested message goes out first, and activation follows after
+                    Messenger.Default.Send(selectedForwarding.Item1, ApplicationControllerState.ResetActiveForwarding);
+                    // The ResetActiveForwarding message goes out first, and activation follows after
                     // a fixed 1100 ms pause. Moving the await before the Send, or dropping the
                     // delay, changes what listeners see before the forwarding actually switches.
                     await Task.Delay(1100);
@@ -1038,7 +1038,7 @@ namespace CALBEREL.XPhone.Controls {
                 
                 // Try to cast to tuple
                 if (selectedObject is Tuple<XPForwarding, string> selectedForwarding) {
-                    Messenger.Default.Send(selectedForwarding.Item1, ApplicationControllerState.ForwardingRequested);
+                    Messenger.Default.Send(selectedForwarding.Item1, ApplicationControllerState.ResetActiveForwarding);
                     await Task.Delay(1100);
                     await selectedForwarding.Item1.SetActiveAsync();
                     
@@ -1075,11 +1075,11 @@ namespace CALBEREL.XPhone.Controls {
                 if (device == null)
                     return;
 
-                // Only open if not already in configuration or hunt group mode
+                // Only open if the line lets the forwarding be changed (forward features not read-only)
                 IATTLine line = device.Line as IATTLine;
                 if (line != null && 
-                    !line.FeaturesReadonly.HasFlag(enumFeatures.inConfiguration) && 
-                    !line.FeaturesReadonly.HasFlag(enumFeatures.inHuntGroup)) {
+                    !line.FeaturesReadonly.HasFlag(enumFeatures.FEATURE_FORWARD) && 
+                    !line.FeaturesReadonly.HasFlag(enumFeatures.FEATURE_MXP_FORWARD)) {
                     W.Window configuration = null;
                     // The view factory fills in the window through the callback while the message
                     // is sent, so the window is set by the time ShowDialog runs.

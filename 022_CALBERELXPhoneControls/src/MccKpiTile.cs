@@ -104,14 +104,10 @@ namespace CALBEREL.XPhone.Controls
 
         private ATPropertyObserver m_observer = ATPropertyObserver.Create(
             ATPropertyObserver.SourceReference.Strong,
-            System.Threading.SynchronizationContext.Current,
-            writeExceptions: true,
-            autoReset: true);
+            System.Threading.SynchronizationContext.Current);
         private ATPropertyObserver m_connectionObserver = ATPropertyObserver.Create(
             ATPropertyObserver.SourceReference.Weak,
-            System.Threading.SynchronizationContext.Current,
-            writeExceptions: true,
-            autoReset: true);
+            System.Threading.SynchronizationContext.Current);
 
         private Brush m_kpiBackground = (SolidColorBrush)new BrushConverter().ConvertFrom(Grey);
         /// <summary>
@@ -453,16 +449,12 @@ namespace CALBEREL.XPhone.Controls
             if (m_observer == null)
                 m_observer = ATPropertyObserver.Create(
                     ATPropertyObserver.SourceReference.Strong,
-                    System.Threading.SynchronizationContext.Current,
-                    writeExceptions: true,
-                    autoReset: true);
+                    System.Threading.SynchronizationContext.Current);
             
             if (m_connectionObserver == null)
                 m_connectionObserver = ATPropertyObserver.Create(
                     ATPropertyObserver.SourceReference.Weak,
-                    System.Threading.SynchronizationContext.Current,
-                    writeExceptions: true,
-                    autoReset: true);
+                    System.Threading.SynchronizationContext.Current);
 
             try
             {
@@ -545,28 +537,28 @@ namespace CALBEREL.XPhone.Controls
                             // must be called after registration of observer!!!
                             GetLongestWaitingCallKpi();
                             break;
-                        case CallCenterInfoCategory.WaitingCalls:
+                        case CallCenterInfoCategory.AmountOfWaitingCalls:
                             GetAmountOfWaitingCallsKpi();
                             break;
-                        case CallCenterInfoCategory.AvailableAgents:
+                        case CallCenterInfoCategory.AvailableAgentsCount:
                             GetAvailableAgentsCountKpi();
                             break;
-                        case CallCenterInfoCategory.AgentsInCall:
+                        case CallCenterInfoCategory.AgentsInCallCount:
                             GetAgentsInCallCountKpi();
                             break;
-                        case CallCenterInfoCategory.MyDistibutionState:
+                        case CallCenterInfoCategory.MyCumulatedQueueState:
                             GetMyCumulatedQueueState();
                             break;
-                        case CallCenterInfoCategory.MissedDistibutionStrategy:
+                        case CallCenterInfoCategory.DistributionStrategy:
                             GetStrategy();
                             break;
                         case CallCenterInfoCategory.BusinessHours:
                         case CallCenterInfoCategory.ReachabilityToday:
-                        case CallCenterInfoCategory.NotReachableTimes:
+                        case CallCenterInfoCategory.ExcludingBusinessHours:
                             GetBusinessHours();
                             break;
                         
-                        case CallCenterInfoCategory.SupervisedQueuesState:
+                        case CallCenterInfoCategory.MyRole:
                             GetMyCumulatedQueueState();
                             break;
                     }
@@ -700,8 +692,8 @@ namespace CALBEREL.XPhone.Controls
             try
             {
                 Log.Control.INFO("ConnectionState changed to " + a_server.ConnectionState);
-                m_isServerConnected = a_server.ConnectionState == (ATConnectionState.Online);
-                // Only the switch to Online triggers a refresh. Losing the connection leaves the
+                m_isServerConnected = a_server.ConnectionState == (ATConnectionState.Connected);
+                // Only the switch to Connected triggers a refresh. Losing the connection leaves the
                 // last figures on the tile.
                 if (m_isServerConnected)
                     RefreshKpi();
@@ -729,27 +721,27 @@ namespace CALBEREL.XPhone.Controls
                     case CallCenterInfoCategory.LongestWaitingCall:
                         GetLongestWaitingCallKpi();
                         break;
-                    case CallCenterInfoCategory.WaitingCalls:
+                    case CallCenterInfoCategory.AmountOfWaitingCalls:
                         GetAmountOfWaitingCallsKpi();
                         break;
-                    case CallCenterInfoCategory.AvailableAgents:
+                    case CallCenterInfoCategory.AvailableAgentsCount:
                             GetAvailableAgentsCountKpi();
                         break;
-                    case CallCenterInfoCategory.AgentsInCall:
+                    case CallCenterInfoCategory.AgentsInCallCount:
                         GetAgentsInCallCountKpi();
                         break;
-                    case CallCenterInfoCategory.MyDistibutionState:
+                    case CallCenterInfoCategory.MyCumulatedQueueState:
                         GetMyCumulatedQueueState();
                         break;
-                    case CallCenterInfoCategory.MissedDistibutionStrategy:
+                    case CallCenterInfoCategory.DistributionStrategy:
                         GetStrategy();
                         break;
                     case CallCenterInfoCategory.BusinessHours:
                     case CallCenterInfoCategory.ReachabilityToday:
-                    case CallCenterInfoCategory.NotReachableTimes:
+                    case CallCenterInfoCategory.ExcludingBusinessHours:
                         GetBusinessHours();
                         break;
-                    case CallCenterInfoCategory.SupervisedQueuesState:
+                    case CallCenterInfoCategory.MyRole:
                         GetMyCumulatedQueueState();
                         break;
                 }
@@ -760,7 +752,7 @@ namespace CALBEREL.XPhone.Controls
         {
             // A missing contact, info or queue makes both comparisons false, so the tile then
             // counts as available.
-            if (Contact?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Deleted ||
+            if (Contact?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Offline ||
                 Contact?.CallCenterInfo?.Queue?.State == ATCallCenterQueueState.Unavailable)
             {
                 IsQueueOfflineOrUnavailable = true;
@@ -919,7 +911,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 reachableColl.Add(new Tuple<string, string>(day, time));
             }
-            ReachableTimes = new ATReadOnlyObservableCollection<Tuple<string, string>>(reachableColl, writeExceptions: true);
+            ReachableTimes = new ATReadOnlyObservableCollection<Tuple<string, string>>(reachableColl);
 
             // create exclusions
             var exclusionColl = new ATObservableCollection<Tuple<string, string>>(true);
@@ -927,7 +919,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 exclusionColl.Add(new Tuple<string, string>(day, time));
             }
-            ExclusionTimes = new ATReadOnlyObservableCollection<Tuple<string, string>>(exclusionColl, writeExceptions: true);
+            ExclusionTimes = new ATReadOnlyObservableCollection<Tuple<string, string>>(exclusionColl);
         }
 
         /// <summary>
@@ -1159,10 +1151,10 @@ namespace CALBEREL.XPhone.Controls
             XPContact ctx = Contact;
             var self = m_selfUser;
 
-            var selfAgentAvailable = self?.Agent?.State == ATCallCenterAgentSimpleState.LoggedIn;
-            var queueLoggedIn = ctx?.PresenceCallCenterState?.QueueState == ATCallCenterQueueState.LoggedIn &&
+            var selfAgentAvailable = self?.Agent?.State == ATCallCenterAgentSimpleState.Available;
+            var queueLoggedIn = ctx?.PresenceCallCenterState?.QueueState == ATCallCenterQueueState.Available &&
                                 ctx?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Online;
-            var queueDeleted = ctx?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Deleted;
+            var queueDeleted = ctx?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Offline;
             // All three conditions must hold: the user's own agent is logged in, the contact is
             // logged into the queue while the queue object is online, and the queue is not
             // deleted.
@@ -1180,7 +1172,7 @@ namespace CALBEREL.XPhone.Controls
                 // resulting precedence is: deleted queue, then busy, then no agent, then agent not
                 // logged in. A missing agent also fails the logged-in check; the next check
                 // overrides that.
-                if (m_selfUser?.Agent?.State != ATCallCenterAgentSimpleState.LoggedIn)
+                if (m_selfUser?.Agent?.State != ATCallCenterAgentSimpleState.Available)
                     HotlineReachabilityToolTip = Resource.TeamDeskHotlineToolTipStatus;
                 if (m_selfUser?.Agent == null)
                     HotlineReachabilityToolTip = Resource.TeamDeskHotlineToolTipAgent;
@@ -1372,7 +1364,7 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.WaitingCalls:
+                case CallCenterInfoCategory.AmountOfWaitingCalls:
                     accessibleName.Append(Resource.ScreenReader_MccKpiTileWaitingCalls);
                     if (!string.IsNullOrEmpty(KpiValue))
                     {
@@ -1387,7 +1379,7 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.AvailableAgents:
+                case CallCenterInfoCategory.AvailableAgentsCount:
                     accessibleName.Append(Resource.ScreenReader_MccKpiTileAvailableAgents);
                     if (!string.IsNullOrEmpty(KpiValue))
                     {
@@ -1399,7 +1391,7 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.AgentsInCall:
+                case CallCenterInfoCategory.AgentsInCallCount:
                     accessibleName.Append(Resource.ScreenReader_MccKpiTileAgentsInCall);
                     if (!string.IsNullOrEmpty(KpiValue))
                     {
@@ -1407,8 +1399,8 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.MyDistibutionState:
-                case CallCenterInfoCategory.SupervisedQueuesState:
+                case CallCenterInfoCategory.MyCumulatedQueueState:
+                case CallCenterInfoCategory.MyRole:
                     if (IsSelfSupervisor)
                     {
                         accessibleName.Append(Resource.ScreenReader_MccKpiTileSupervisor);
@@ -1423,7 +1415,7 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.MissedDistibutionStrategy:
+                case CallCenterInfoCategory.DistributionStrategy:
                     accessibleName.Append(Resource.ScreenReader_MccKpiTileDistributionStrategy);
                     // Reads the template part named StrategyText. Before the template is applied,
                     // or when that part is absent, only the label is spoken.
@@ -1458,7 +1450,7 @@ namespace CALBEREL.XPhone.Controls
                     }
                     break;
                     
-                case CallCenterInfoCategory.NotReachableTimes:
+                case CallCenterInfoCategory.ExcludingBusinessHours:
                     accessibleName.Append(Resource.ScreenReader_MccKpiTileExclusions);
                     if (ExclusionTimes != null && ExclusionTimes.Count > 0)
                     {

@@ -34,10 +34,10 @@ namespace CALBEREL.XPhone.Controls
 		public static readonly DependencyProperty IsNarrowProperty = DependencyProperty.Register("IsNarrow", typeof(bool), typeof(PresenceViewer), new PropertyMetadata(false));
 
 		/// <summary>
-		/// Default CAPS_NOT_AVAILABLE means a fresh control shows the not-available icon until a
+		/// Default Offline means a fresh control shows the not-available icon until a
 		/// state arrives.
 		/// </summary>
-		public static readonly DependencyProperty PresenceStateProperty = DependencyProperty.Register("PresenceState", typeof(XPContactAdvancedPresenceState), typeof(PresenceViewer), new PropertyMetadata(XPContactAdvancedPresenceState.CAPS_NOT_AVAILABLE, OnPresenceStateChanged));
+		public static readonly DependencyProperty PresenceStateProperty = DependencyProperty.Register("PresenceState", typeof(XPContactAdvancedPresenceState), typeof(PresenceViewer), new PropertyMetadata(XPContactAdvancedPresenceState.Offline, OnPresenceStateChanged));
 
 		static PresenceViewer()
 		{
@@ -220,7 +220,7 @@ namespace CALBEREL.XPhone.Controls
 					case AUPStatusIcon.Offline:
 						image.SetResourceReference(Image.SourceProperty, "StatusNotAvailable" + imageSourceExtension);
 						break;
-					case AUPStatusIcon.DND:
+					case AUPStatusIcon.DoNotDisturb:
 						image.SetResourceReference(Image.SourceProperty, "StatusDoNotDisturb" + imageSourceExtension);
 						break;
 					case AUPStatusIcon.Busy:
@@ -254,7 +254,7 @@ namespace CALBEREL.XPhone.Controls
 			{
 				// Every non-call state clears the Opacity binding, stopping the pulse and dropping
 				// the cached border.
-				case XPContactAdvancedPresenceState.CAPS_AVAILABLE:
+				case XPContactAdvancedPresenceState.Online:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusAvailable" + imageSourceExtension);
 
@@ -264,7 +264,7 @@ namespace CALBEREL.XPhone.Controls
 						m_cachedBorder = null;
 					}
 					break;
-				case XPContactAdvancedPresenceState.CAPS_NOT_AVAILABLE:
+				case XPContactAdvancedPresenceState.Offline:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusNotAvailable" + imageSourceExtension);
 
@@ -274,7 +274,7 @@ namespace CALBEREL.XPhone.Controls
 						m_cachedBorder = null;
 					}
 					break;
-				case XPContactAdvancedPresenceState.CAPS_DND:
+				case XPContactAdvancedPresenceState.DoNotDisturb:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusDoNotDisturb" + imageSourceExtension);
 
@@ -284,9 +284,8 @@ namespace CALBEREL.XPhone.Controls
 						m_cachedBorder = null;
 					}
 					break;
-				case XPContactAdvancedPresenceState.CAPS_BUSY:
-				case XPContactAdvancedPresenceState.CAPS_ON_PHONE:
-				case XPContactAdvancedPresenceState.CAPS_IN_A_CONFERENCE_CALL:
+				case XPContactAdvancedPresenceState.Busy:
+				case XPContactAdvancedPresenceState.SpeakingInternal:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusBusy" + imageSourceExtension);
 
@@ -296,7 +295,7 @@ namespace CALBEREL.XPhone.Controls
 						m_cachedBorder = null;
 					}
 					break;
-				case XPContactAdvancedPresenceState.CAPS_AWAY:
+				case XPContactAdvancedPresenceState.Away:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusAbsent" + imageSourceExtension);
 
@@ -308,8 +307,9 @@ namespace CALBEREL.XPhone.Controls
 					break;
 				// While ringing or in an external call the icon is hidden and the border pulses
 				// instead.
-				case XPContactAdvancedPresenceState.CAPS_PHONE_IS_RINGING:
-				case XPContactAdvancedPresenceState.CAPS_IN_AN_EXTERNAL_CALL:
+				case XPContactAdvancedPresenceState.RingingInternal:
+				case XPContactAdvancedPresenceState.RingingExternal:
+				case XPContactAdvancedPresenceState.SpeakingExternal:
 					image.Visibility = Visibility.Collapsed;
 
 					if (border != null)

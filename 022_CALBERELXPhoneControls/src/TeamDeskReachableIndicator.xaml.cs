@@ -38,7 +38,7 @@ namespace CALBEREL.XPhone.Controls {
     /// Both observers capture SynchronizationContext.Current when the control is constructed, so
     /// the control must be created on the UI thread for handlers to be marshalled there.
     /// </summary>
-    private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Static, System.Threading.SynchronizationContext.Current);
+    private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, System.Threading.SynchronizationContext.Current);
 
     private readonly ATPropertyObserver m_connectionObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, System.Threading.SynchronizationContext.Current);
 
@@ -97,8 +97,8 @@ namespace CALBEREL.XPhone.Controls {
           m_connectionObserver.CompleteRegistration();
         }
         
-        m_connectionObserver.AddSource(m_model.GetComponent<XPComponentServer>(), ATPropertyObserver.SourceReference.None);
-        m_connectionObserver.AddSource(m_model.GetComponent<XPComponentTelephony>(), ATPropertyObserver.SourceReference.None);
+        m_connectionObserver.AddSource(m_model.GetComponent<XPComponentServer>(), ATPropertyObserver.SourceReference.Default);
+        m_connectionObserver.AddSource(m_model.GetComponent<XPComponentTelephony>(), ATPropertyObserver.SourceReference.Default);
 
         m_observeduser = contact?.CallCenterInfo?.FindContainerUser(group);
 
@@ -107,7 +107,7 @@ namespace CALBEREL.XPhone.Controls {
           return;
         }
 
-        m_observeduser.Extensions.GetOrAddExtension<XPContactListObserver>(() => new XPContactListObserver(contactList, m_observeduser.XmppAddress));
+        m_observeduser.Extensions.GetOrAddExtension(() => new XPContactListObserver(contactList, m_observeduser.XmppAddress));
 
         // The queue is matched by comparing its container ID with the second item of the group's
         // provider info. If that info is null, the comparison is against null.
@@ -140,7 +140,7 @@ namespace CALBEREL.XPhone.Controls {
           m_observer.TryAddSource(m_observeduser.Agent);
         }
 
-        m_observer.AddSource(m_queue, ATPropertyObserver.SourceReference.None);
+        m_observer.AddSource(m_queue, ATPropertyObserver.SourceReference.Default);
         
         m_initialized = true;
       } catch (Exception ex) {
@@ -234,16 +234,16 @@ namespace CALBEREL.XPhone.Controls {
       }
 
       try {
-        if (m_queue.ObjectState == ATCallCenterObjectState.Deleted) {
+        if (m_queue.ObjectState == ATCallCenterObjectState.Offline) {
           ToolTip = ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.QueueDeleted);
           Icon = Application.Current.Resources["TeamDeskCanNotReceiveCallKpiDrawingBrush"];
         } else  {
           var queueState = m_queue.State;
        
-          if (queueState == ATCallCenterQueueState.Inactive) {
+          if (queueState == ATCallCenterQueueState.Unavailable) {
             ToolTip = ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.QueueInactive);
             Icon = Application.Current.Resources["TeamDeskCanNotReceiveCallKpiDrawingBrush"];
-          } else if (queueState == ATCallCenterQueueState.NoAgents) {
+          } else if (queueState == ATCallCenterQueueState.NoAgentsAvailable) {
             // The supervisor text is chosen only when a user is passed. Agent-state events pass an
             // agent and always get the plain no-agents text.
             if (a_callCenterUserOrAgent is ATCallCenterUser { IsSuperVisor: true }) {
@@ -254,7 +254,7 @@ namespace CALBEREL.XPhone.Controls {
             Icon = Application.Current.Resources["TeamDeskCanNotReceiveCallKpiDrawingBrush"];
           } else {
             bool queueAvailable = queueState == ATCallCenterQueueState.Available
-                               && m_queue.ObjectState == ATCallCenterObjectState.Ready;
+                               && m_queue.ObjectState == ATCallCenterObjectState.Online;
 
             switch (a_callCenterUserOrAgent) {
               case ATCallCenterUser callCenterUser: {
@@ -270,8 +270,8 @@ namespace CALBEREL.XPhone.Controls {
 
                 var callCenterAgent = callCenterUser.Agent;
                 var userState = callCenterUser?.Agent.State;
-                if (userState == ATCallCenterAgentSimpleState.Ready
-                    && callCenterUser?.Agent?.ObjectState == ATCallCenterObjectState.Ready
+                if (userState == ATCallCenterAgentSimpleState.Available
+                    && callCenterUser?.Agent?.ObjectState == ATCallCenterObjectState.Online
                     && queueAvailable) {
                   ToolTip = ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.Present);
                   Icon = Application.Current.Resources["TeamDeskCanReceiveCallKpiDrawingBrush"];
@@ -287,8 +287,8 @@ namespace CALBEREL.XPhone.Controls {
               }
               case ATCallCenterAgent callCenterAgent: {
                 var state = callCenterAgent?.State;
-                if (state == ATCallCenterAgentSimpleState.Ready
-                    && callCenterAgent?.ObjectState == ATCallCenterObjectState.Ready
+                if (state == ATCallCenterAgentSimpleState.Available
+                    && callCenterAgent?.ObjectState == ATCallCenterObjectState.Online
                     && queueAvailable) {
                   ToolTip = ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.Present);
                   Icon = Application.Current.Resources["TeamDeskCanReceiveCallKpiDrawingBrush"];
@@ -317,23 +317,23 @@ namespace CALBEREL.XPhone.Controls {
     }
 
     /// <summary>
-    /// Ready reaches this mapping when the agent is ready but the queue or an object state is not,
+    /// Available reaches this mapping when the agent is available but the queue or an object state is not,
     /// so the tooltip reads Present beside the cannot-receive icon. Unmapped states yield the
     /// string "-1" as the tooltip.
     /// </summary>
     private object ProcessState(ATCallCenterAgentSimpleState a_state) {
       switch (a_state) {
-        case ATCallCenterAgentSimpleState.AfterCallWork:
+        case ATCallCenterAgentSimpleState.WrapUp:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.AfterCallWork);
-        case ATCallCenterAgentSimpleState.Announcement:
+        case ATCallCenterAgentSimpleState.Receiving:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.Announcement);
-        case ATCallCenterAgentSimpleState.InCall:
+        case ATCallCenterAgentSimpleState.InAQueueCall:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.InCall);
-        case ATCallCenterAgentSimpleState.ExtensionNotReachable:
+        case ATCallCenterAgentSimpleState.LoggedOut:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.ExtensionNotReachable);
-        case ATCallCenterAgentSimpleState.Melody:
+        case ATCallCenterAgentSimpleState.OnBreak:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.Melody);
-        case ATCallCenterAgentSimpleState.Ready:
+        case ATCallCenterAgentSimpleState.Available:
           return ConsolidatedTeamDeskStateHelper.ProcessTeamDeskState(ConsolidatedTeamDeskState.Present);
         default:
           Log.Control.ERROR($"TeamDeskReachableIndicator returns -1:  ProcessState = {a_state}");

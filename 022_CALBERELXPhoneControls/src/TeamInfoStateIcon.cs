@@ -110,14 +110,14 @@ namespace CALBEREL.XPhone.Controls
 
          switch (a_state)
          {
-            case XPContactTeamState.OriginalForwardingAndSecretaryRedirectionActive:
-            case XPContactTeamState.IntermediateForwardingActive:
+            case XPContactTeamState.Forward:
+            case XPContactTeamState.ForwardFollowMe:
             {
                Icon = s_dictionary["TransferOnHoverDrawingBrush"] as DrawingBrush;
                Visibility = Visibility.Visible;
                break;
             }
-            case XPContactTeamState.CallProtectionActive:
+            case XPContactTeamState.DoNotDisturb:
             {
                Icon = s_dictionary["StatusCallProtectionDrawingBrush"] as DrawingBrush;
                Visibility = Visibility.Visible;
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.Controls
                Visibility = Visibility.Visible;
                break;
             }
-            case XPContactTeamState.ACDSignedOff:
+            case XPContactTeamState.ACDNotReady:
             {
                Icon = s_dictionary["TeamDeskACDStateSignedOffContactDrawingBrush"] as DrawingBrush;
                Visibility = Visibility.Visible;
@@ -141,13 +141,13 @@ namespace CALBEREL.XPhone.Controls
                Visibility = Visibility.Visible;
                break;
             }
-            case XPContactTeamState.ACDPostProcessing:
+            case XPContactTeamState.ACDWorkingAfterCall:
             {
                Icon = s_dictionary["TeamDeskACDStatePostprocessingContactDrawingBrush"] as DrawingBrush;
                Visibility = Visibility.Visible;
                break;
             }
-            case XPContactTeamState.ForwardedCallWaitsForAccept:
+            case XPContactTeamState.PickUpIsPossible:
             {
                Icon = s_dictionary["AcceptForwardedCallGreenDrawingBrush"] as DrawingBrush;
                Visibility = Visibility.Visible;
@@ -174,9 +174,9 @@ namespace CALBEREL.XPhone.Controls
                break;
             }
             case XPContactTeamState.Busy:
-            case XPContactTeamState.Offline:
+            case XPContactTeamState.BusyExternal:
             {
-               // Busy and Offline show the same busy icon, and only when ConsiderBusy is set.
+               // Busy and BusyExternal show the same busy icon, and only when ConsiderBusy is set.
                // Otherwise they are treated like having no state.
                if (ConsiderBusy)
                {

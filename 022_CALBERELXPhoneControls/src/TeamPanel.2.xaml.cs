@@ -388,7 +388,7 @@ namespace CALBEREL.XPhone.Controls
 								if (dataTuple != null)
 								{
 									var group = dataTuple.Item1;
-									var commandToolbar = GetCommandToolbar(group, XPCommandToolbarId.TeamListGroupSelected, "group", group);
+									var commandToolbar = GetCommandToolbar(group, XPCommandToolbarId.TeamPanelTabContextMenu, "group", group);
 									commandsMenu.Initialize();
 									commandsMenu.ItemsSource = commandToolbar?.Collection != null && commandToolbar.Collection.Count > 0
 										? new ObservableCollection<XPCommand>(commandToolbar.Collection)
@@ -523,7 +523,7 @@ namespace CALBEREL.XPhone.Controls
 											var tuple = new Tuple<CLSGroup, XPContact>(selectedTeamGroup, selectedTeamItem.Contact);
 											commandToolbar = GetCommandToolbar(
 												selectedTeamItem.Contact,
-												isSearchResult ? XPCommandToolbarId.TeamSearchResult : XPCommandToolbarId.TeamParticipant,
+												isSearchResult ? XPCommandToolbarId.TeamPanelContactFromSearchResultContextMenu : XPCommandToolbarId.TeamPanelContactItemMenu,
 												"selected_contact_tuple",
 												tuple);
 										}
@@ -535,7 +535,7 @@ namespace CALBEREL.XPhone.Controls
 											var dataContext = new Tuple<CLSGroup, List<Tuple<CLSGroup, XPContact>>>(selectedTeamGroup, contactTuples);
 											commandToolbar = GetCommandToolbar(
 												contactTuples,
-												isSearchResult ? XPCommandToolbarId.TeamSearchResultMulti : XPCommandToolbarId.TeamParticipantMulti,
+												isSearchResult ? XPCommandToolbarId.TeamPanelContactFromSearchResultMultiSelectContextMenu : XPCommandToolbarId.TeamPanelContactMultiSelectContextMenu,
 												"selected_contact_tuple",
 												dataContext);
 										}

@@ -50,7 +50,7 @@ namespace CALBEREL.XPhone.Controls
                         if (firstContactItem != null)
                         {
                             firstContactItem.Focus();
-                            AnnounceToScreenReader(Properties.Resource.ScreenReader_TeamContactsListFocused);
+                            AnnounceToScreenReader(XPhone.Properties.Resource.ScreenReader_TeamContactsListFocused);
                             return true;
                         }
                     }
@@ -71,7 +71,7 @@ namespace CALBEREL.XPhone.Controls
                         if (firstTeamItem != null)
                         {
                             firstTeamItem.Focus();
-                            AnnounceToScreenReader(Properties.Resource.ScreenReader_TeamGroupsListFocused);
+                            AnnounceToScreenReader(XPhone.Properties.Resource.ScreenReader_TeamGroupsListFocused);
                             return true;
                         }
                     }
@@ -83,7 +83,7 @@ namespace CALBEREL.XPhone.Controls
                     if (m_searchBox != null && m_searchBox.IsVisible)
                     {
                         m_searchBox.Focus();
-                        AnnounceToScreenReader(Properties.Resource.ScreenReader_TeamSearchBoxFocused);
+                        AnnounceToScreenReader(XPhone.Properties.Resource.ScreenReader_TeamSearchBoxFocused);
                         return true;
                     }
                     else if (m_contactsListBox != null && m_contactsListBox.HasItems)
@@ -98,7 +98,7 @@ namespace CALBEREL.XPhone.Controls
                         if (firstContactItem != null)
                         {
                             firstContactItem.Focus();
-                            AnnounceToScreenReader(Properties.Resource.ScreenReader_TeamContactsListFocused);
+                            AnnounceToScreenReader(XPhone.Properties.Resource.ScreenReader_TeamContactsListFocused);
                             return true;
                         }
                     }
@@ -118,7 +118,7 @@ namespace CALBEREL.XPhone.Controls
                         if (firstTeamItem != null)
                         {
                             firstTeamItem.Focus();
-                            AnnounceToScreenReader(Properties.Resource.ScreenReader_TeamGroupsListFocused);
+                            AnnounceToScreenReader(XPhone.Properties.Resource.ScreenReader_TeamGroupsListFocused);
                             return true;
                         }
                     }
@@ -231,7 +231,7 @@ namespace CALBEREL.XPhone.Controls
                 if (commandsMenu != null)
                 {
                     // Build the menu first
-                    var commandToolbar = this.GetCommandToolbar(group, XPCommandToolbarId.RibbonTabCustom2, "group", group);
+                    var commandToolbar = this.GetCommandToolbar(group, XPCommandToolbarId.TeamPanelTabContextMenuDropDown, "group", group);
                     
                     // Initialize menu
                     commandsMenu.Initialize();
@@ -531,7 +531,7 @@ namespace CALBEREL.XPhone.Controls
                 if (componentContacts != null)
                 {
                     componentContacts.TeamList.LastSelectedTeamPanelTab = value;
-                    Log.Team.LogMessage("LastSelectedTab: {0}", value);
+                    Log.Team.TRACE("LastSelectedTab: {0}", value);
                 }
             }
         }
@@ -556,7 +556,7 @@ namespace CALBEREL.XPhone.Controls
                 // Set last selected team item on startup.
                 if (m_teamsCount < a_collection.Count)
                 {
-                    Log.Team.LogMessage("OnTeamsCountChanged (is team loaded: {0})", m_isTeamLoaded);
+                    Log.Team.TRACE("OnTeamsCountChanged (is team loaded: {0})", m_isTeamLoaded);
                     if (m_isTeamLoaded)
                     {
                         TrySelectTeam(a_collection.LastOrDefault());
@@ -613,7 +613,7 @@ namespace CALBEREL.XPhone.Controls
 
             // This lambda dereferences Item1, so every tuple is expected to carry a group.
             var item = a_collection.FirstOrDefault(a_item => a_item.Item1.Id == LastSelectedTab);// LoadTeamTabIfFirstStart happens only once.
-            Log.Team.LogMessage("LoadTeamTabIfFirstStart: selected group={0}", item?.Item1 != null ? item.Item1.ToString() : "NULL");
+            Log.Team.TRACE("LoadTeamTabIfFirstStart: selected group={0}", item?.Item1 != null ? item.Item1.ToString() : "NULL");
             // m_isTeamLoaded is set only when a group was actually selected. A missing match
             // leaves it false, so a later call retries.
             if (TrySelectTeam(item))

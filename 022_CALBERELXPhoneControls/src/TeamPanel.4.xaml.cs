@@ -88,7 +88,7 @@ namespace CALBEREL.XPhone.Controls
                             {
                                 var selectedContactTuple = new Tuple<CLSGroup, XPContact>(selectedTeamGroup, highlightedItem.Contact);
 
-                                commandToolbar = GetCommandToolbar(highlightedItem.Contact, isSearchMode ? XPCommandToolbarId.Contact_Search : XPCommandToolbarId.Contact, "selected_contact_tuple", selectedContactTuple);
+                                commandToolbar = GetCommandToolbar(highlightedItem.Contact, isSearchMode ? XPCommandToolbarId.TeamPanelContactFromSearchResultContextMenu : XPCommandToolbarId.TeamPanelContactContextMenu, "selected_contact_tuple", selectedContactTuple);
                             }
                             else if (selectedItems.Count > 1)
                             {
@@ -99,7 +99,7 @@ namespace CALBEREL.XPhone.Controls
                                 selectedContacts.AddRange(selectedItems.Cast<XPTeamItem>().Select(item => Tuple.Create(selectedTeamGroup, item.Contact)));
                                 var selectedContactsTuple = new Tuple<CLSGroup, List<Tuple<CLSGroup, XPContact>>>(selectedTeamGroup, selectedContacts);
 
-                                commandToolbar = GetCommandToolbar(selectedContacts, isSearchMode ? XPCommandToolbarId.ContactMulti_Search : XPCommandToolbarId.ContactMulti, "selected_contact_tuple", selectedContactsTuple);
+                                commandToolbar = GetCommandToolbar(selectedContacts, isSearchMode ? XPCommandToolbarId.TeamPanelContactFromSearchResultMultiSelectContextMenu : XPCommandToolbarId.TeamPanelContactMultiSelectContextMenu, "selected_contact_tuple", selectedContactsTuple);
                             }
 
                             #endregion // selectedItems handling
@@ -217,7 +217,7 @@ namespace CALBEREL.XPhone.Controls
                             // hidden.
                             if (selectedItems.Count <= 1)
                             {
-                                commandToolbar = GetCommandToolbar(highlightedItem, XPCommandToolbarId.Label);
+                                commandToolbar = GetCommandToolbar(highlightedItem, XPCommandToolbarId.TeamPanelLabelContextMenu);
                             }
 
                             #endregion // selectedItems handling
@@ -327,7 +327,7 @@ namespace CALBEREL.XPhone.Controls
 
                             // Without a selected team group the toolbar stays null, and the menu
                             // is hidden below.
-                            commandToolbar = GetCommandToolbar(selectedTeamGroup, XPCommandToolbarId.FreePositioningLabel, "FreePositioningContextMousePositionForLabel", mousePosition);
+                            commandToolbar = GetCommandToolbar(selectedTeamGroup, XPCommandToolbarId.TeamPanelFreePositioningContextMenu, "FreePositioningContextMousePositionForLabel", mousePosition);
                         }
 
                         #endregion // commandToolbar

@@ -49,7 +49,7 @@ namespace CALBEREL.XPhone.Controls
 				if (m_isSplitterActive == false)
 				{
 					// execute the default action (= calling).
-					XPCommandToolbar ct = this.GetCommandToolbar(a_contact, XPCommandToolbarId.ContactsInTeamsGeneral);
+					XPCommandToolbar ct = this.GetCommandToolbar(a_contact, XPCommandToolbarId.DblClickContactToolbar);
 					if (ct != null && ct.Collection != null && ct.Collection.Count > 0)
 					{
 						// The command that runs is the first one in the toolbar that can execute.
@@ -110,8 +110,8 @@ namespace CALBEREL.XPhone.Controls
 				{
 					return;     // there might be a race condition without explicit memory fencings
 				}
-				m_search = ComponentContacts.CreateSearch(new SearchRequest { RequestMode = VDCRequestMode.AllReduced }, XPContactExtensions.GeneralShowFlags, ContactSortMode.DisplayName, "View.TeamPanel");
-				m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Action | XPContactSearch.AdapterMode.Pattern;
+				m_search = ComponentContacts.CreateSearch(new SearchRequest { RequestMode = VDCRequestMode.Optimized }, XPhone.Model.XPContactExtensions.Default, ContactSortMode.Auto, "View.TeamPanel");
+				m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Default;
 				// Any earlier wrapper is cleared before it is replaced by a new read-only view
 				// over m_search.Contacts.
 				m_contactsSearchSource?.Clear();
@@ -202,9 +202,9 @@ namespace CALBEREL.XPhone.Controls
 				{
 					filter = CLSAdapter.CreateSearchFilterForGroups(m_teamsListBox.Items.Cast<Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>>>().Select(item => item.Item1.Id).ToList());
 				}
-				VDCSearchResponse r = await m_search.SearchFulltextAsync(searchString, adapter.Item2, XPContactSearch.SearchFlags.WildcardsInPatterns | XPContactSearch.SearchFlags.QueryInAdapters, null, filter);
+				VDCSearchResponse r = await m_search.SearchFulltextAsync(searchString, adapter.Item2, XPContactSearch.SearchFlags.Default, null, filter);
 				// check the search response for error messages
-				if (r.State != VDCSearchState.Normal)
+				if (r.State != VDCSearchState.Success)
 				{
 					var sb = new System.Text.StringBuilder();
 					if (r.AdapterMessages != null)
@@ -340,6 +340,19 @@ namespace CALBEREL.XPhone.Controls
 			}
 		}
 
+		/// <summary>
+		/// Hands the current sources to the observer again and re-reads the telephony state (the panel
+		/// may have been out of the visual tree, e.g. after re-docking).
+		/// </summary>
+		private void ResetSource()
+		{
+			m_observer.AddOrReplaceSource(Teams);
+			m_observer.AddOrReplaceSource(CommandManager);
+			m_observer.AddOrReplaceSource(ComponentTelephony);
+			UpdateActiveForwarding(ComponentTelephony);
+			UpdateActiveDevice(ComponentTelephony);
+		}
+
 		private void UpdateActiveForwarding(XPComponentTelephony a_componentTelephony)
 		{
 			if (a_componentTelephony != null)
@@ -369,7 +382,7 @@ namespace CALBEREL.XPhone.Controls
 
 		private void ConstructTeamPanelMainToolbar()
 		{
-			XPCommandToolbar ct = this.GetCommandToolbar<XPEmptyContext>(null, XPCommandToolbarId.TeamPanelMain);
+			XPCommandToolbar ct = this.GetCommandToolbar<XPEmptyContext>(null, XPCommandToolbarId.TeamPanelMainToolbar);
 			if (ct != null && ct.Collection != null && ct.Collection.Count > 0)
 			{
 				var cm = TeamPanelCommandsMenu;
@@ -431,14 +444,14 @@ namespace CALBEREL.XPhone.Controls
 
 		private void OnBeforeExecute(XPCommandToolbar a_commandToolbar, XPCommand a_command)
 		{
-			a_command.SetCommandData("CommandExecutionSource", CommonDeclarations.CommandExecutionSource.MyColleagues);
+			a_command.SetCommandData("CommandExecutionSource", XPhone.Classes.CommonDeclarations.CommandExecutionSource.MyColleagues);
 			try
 			{
 				switch (a_command.CommandId)
 				{
-					case ATCommandId.TeamPanelDisplayOptionsArrange:
-					case ATCommandId.TeamPanelDisplayOptionsSort:
-					case ATCommandId.TeamPanelDisplayOptionsGroup:
+					case ATCommandId.ContactTeamDisplayOptionSet:
+					case ATCommandId.ContactTeamSortByName:
+					case ATCommandId.ContactTeamSortByNumber:
 						IsInteractionInProgress = true;
 						// With customized free positioning, the user is asked before display
 						// options are applied. Answering No sets a flag in the command data
@@ -479,8 +492,8 @@ namespace CALBEREL.XPhone.Controls
 			{
 				switch (a_command.CommandId)
 				{
-					case ATCommandId.TeamPanelContactMoveTo:
-					case ATCommandId.TeamPanelContactsMoveTo:
+					case ATCommandId.ContactMoveExistingToGroup:
+					case ATCommandId.ContactMoveExistingToGroupMultiselect:
 						if (a_command.GetCommandData("second_context", out object secondContext))
 						{
 							a_command.CommandContext = secondContext;
@@ -488,18 +501,18 @@ namespace CALBEREL.XPhone.Controls
 						}
 						break;
 
-					case ATCommandId.TeamPanelGroupRemove:
+					case ATCommandId.ContactGroupRemove:
 						var tg = (CLSGroup)a_command.CommandContext;
 						// The favorites and other-contacts groups cannot be removed. The user is
 						// told so and the command is refused.
-						if (tg.Features.HasFlag(CLSGroup.Feature.WellKnownFavorites))
+						if (tg.Features.HasFlag(CLSGroup.Feature.IsFavourites))
 						{
 							string message = string.Format(Resource.Principal_CannotRemoveWellKnownGroup, Resource.Principal_Favorites);
 							string title = a_command.CommandText.ToString();
 							ShowMessageDialog(message, title, MessageBoxButton.OKCancel);
 							return Task.FromResult(false);
 						}
-						if (tg.Features.HasFlag(CLSGroup.Feature.WellKnownOtherContacts))
+						if (tg.Features.HasFlag(CLSGroup.Feature.IsDefault))
 						{
 							string message = string.Format(Resource.Principal_CannotRemoveWellKnownGroup, Resource.Principal_OtherContacts);
 							string title = a_command.CommandText.ToString();
@@ -522,7 +535,7 @@ namespace CALBEREL.XPhone.Controls
 						}
 						return Task.FromResult(false);
 
-					case ATCommandId.TeamPanelContactRemove:
+					case ATCommandId.ContactRemoveFromGroup:
 						IsInteractionInProgress = true;
 						// Any answer other than No counts as consent, so closing the dialog still
 						// removes.
@@ -530,20 +543,20 @@ namespace CALBEREL.XPhone.Controls
 						IsInteractionInProgress = false;
 						return Task.FromResult(doRemove);
 
-					case ATCommandId.TeamPanelContactsRemove:
+					case ATCommandId.ContactRemoveFromGroupMultiselect:
 						IsInteractionInProgress = true;
 						bool doRemoveAll = ShowMessageDialog(Resource.Principal_ContactsContactsRemovalConfirmation, Resource.Principal_ContactsRemoveContactFromGroup, MessageBoxButton.YesNo) != MessageBoxResult.No;
 						IsInteractionInProgress = false;
 						return Task.FromResult(doRemoveAll);
 
-					case ATCommandId.TeamPanelContactAdd:
+					case ATCommandId.ContactGroupAddNewContact:
 						IsInteractionInProgress = true;
 						var completionSource = new TaskCompletionSource<bool>();
 						Window win = this.FindVisualAncestor<Window>();
 						var toolbar = a_commandToolbar.ParentToolbar as XPCommandToolbar;
 						// The owner control is read from the parent toolbar's bulk add command
 						// when there is one, otherwise from this command.
-						var cmdAdd = toolbar?.Collection.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.TeamPanelContactsAdd) ?? a_command;
+						var cmdAdd = toolbar?.Collection.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.ContactGroupAddNewContact) ?? a_command;
 						cmdAdd.GetCommandData(OwnerKey, out Control owner);
 						Window addContactToGroupdlg = null;
 						GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(ViewFactoryCallbackMessage.CreateAddContactToGroup(
@@ -572,7 +585,7 @@ namespace CALBEREL.XPhone.Controls
 						IsInteractionInProgress = false;
 						return Task.FromResult(false);
 
-					case ATCommandId.TeamPanelCommandLogin:
+					case ATCommandId.AgentLogin:
 						return AgentLogin(a_command);
 
 					case ATCommandId.TeamPanelCommandAvailable:
@@ -582,14 +595,14 @@ namespace CALBEREL.XPhone.Controls
 					case ATCommandId.TeamPanelCommandNotAvailableTainingOrTeambuilding:
 						return AgentNotReady(a_command);
 
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelNone:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelDisplayNameFirstNameFirst:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelFirstNameFirst:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelDisplayNameLastNameFirst:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelLastNameFirst:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelFirstNameLastInitial:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabelFirstLastName:
-					case ATCommandId.TeamPanelDisplayOptionsDisplayLabeLastFirstName:
+					case ATCommandId.ContactTeamViewDisplayname:
+					case ATCommandId.TeamSetFirstNameLastName:
+					case ATCommandId.TeamSetFirstNameLongLastNameShort:
+					case ATCommandId.TeamSetLastNameLongFirstNameLong:
+					case ATCommandId.TeamSetLastNameLongFirstNameShort:
+					case ATCommandId.TeamSetLastNameShortFirstNameLong:
+					case ATCommandId.TeamSetOnlyFirstName:
+					case ATCommandId.TeamSetOnlyLastName:
 
 						a_command.GetCommandData("teampanel_view", out CLSContactDisplayNameType view);
 
@@ -597,11 +610,11 @@ namespace CALBEREL.XPhone.Controls
 						ReloadSearchResults();
 						return Task.FromResult(true);
 
-					case ATCommandId.TeamPanelDisplayOptionsInfoTextPrimaryFirst:
-					case ATCommandId.TeamPanelDisplayOptionsInfoTextPrimaryLast:
-					case ATCommandId.TeamPanelDisplayOptionsInfoTextLastCallFirst:
-					case ATCommandId.TeamPanelDisplayOptionsInfoTextLastCallLast:
-					case ATCommandId.TeamPanelDisplayOptionsInfoTextFirstCallFirst:
+					case ATCommandId.TeamSetInfoTextToHideInfo:
+					case ATCommandId.TeamSetInfoTextToDepartment:
+					case ATCommandId.TeamSetInfoTextToPosition:
+					case ATCommandId.TeamSetInfoTextToCountryCity:
+					case ATCommandId.TeamSetInfoTextToCompany:
 
 						a_command.GetCommandData("teampanel_infotexttype", out CLSContactInfoTextType view2);
 
@@ -614,10 +627,10 @@ namespace CALBEREL.XPhone.Controls
 						a_command.SetCommandData("CommandOwnerWindow", this.FindVisualAncestor<Window>());
 						return Task.FromResult(true);
 
-					case ATCommandId.TeamPanelGroupRename:
+					case ATCommandId.ContactGroupRename:
 						return ContactGroupRename(a_command);
 
-					case ATCommandId.TeamPanelGroupManagement:
+					case ATCommandId.ContactTeamGroupManagement:
 						a_command.SetCommandData("group", SelectedTeamItem.Item1);
 						// When group management returns false, control breaks out of the switch
 						// and the command result is false.
@@ -653,10 +666,10 @@ namespace CALBEREL.XPhone.Controls
 						reminderDialog.Show();
 						return Task.FromResult(false);
 
-					case ATCommandId.TeamPanelGroupLabelRename:
+					case ATCommandId.TeamPanelLabelRename:
 						return GroupLabelRename(a_command);
 
-					case ATCommandId.TeamPanelGroupLabelAdd:
+					case ATCommandId.TeamPanelLabelAdd:
 						Point position = new Point();
 						// The position defaults to (0,0) when the toolbar has no stored mouse
 						// position.

@@ -48,7 +48,7 @@ namespace CALBEREL.XPhone.Controls
       }, Application.Current.MainWindow ) );
       if( validationPerioddlg == null ) return Task.FromResult( false );
 
-      var dataforNexContext = a_command.GetCommandData<IAUPAppointmentPattern>( "DataForNewContextOnExecute", null, false );
+      var dataforNexContext = a_command.GetCommandData<IAUPAppointmentPattern>( "DataForNewContextOnExecute", (IAUPAppointmentPattern)null, false );
       validationPerioddlg.Tag = Tuple.Create( this.Tag as XPContact, dataforNexContext );
       validationPerioddlg.WindowStartupLocation = WindowStartupLocation.CenterOwner; //if the Start Position propoerty in XAML is not set
 
@@ -84,7 +84,7 @@ namespace CALBEREL.XPhone.Controls
       // reports false, and the interaction flag is cleared only in that null case.
       a_command.SetCommandData( "LabelName", renameDlg.Tag as string );
       // A non-null Tag keeps IsInteractionInProgress set until OnAfterExecute for
-      // ODNote_RenameLabel clears it.
+      // TeamPanelLabelRename clears it.
       if( renameDlg.Tag == null )
         IsInteractionInProgress = false;
       return Task.FromResult( !string.IsNullOrWhiteSpace( renameDlg.Tag as string ) );
@@ -104,7 +104,7 @@ namespace CALBEREL.XPhone.Controls
       // The tuple is stored even on cancel, with a null name, so consumers must check Item1 before
       // using the group and mouse position.
       a_command.SetCommandData( "LabelAdd", Tuple.Create( renameDlg.Tag as string, a_group, a_mousePosition ) );
-      // On success the flag stays set until OnAfterExecute for ODNote_AddLabel clears it at
+      // On success the flag stays set until OnAfterExecute for TeamPanelLabelAdd clears it at
       // background priority.
       if( renameDlg.Tag == null )
         IsInteractionInProgress = false;
@@ -116,12 +116,12 @@ namespace CALBEREL.XPhone.Controls
     {
       //Any of the well-known groups cannot be renamed except Contact folders.
       CLSGroup selectedGroup = (CLSGroup)a_command.CommandContext;
-      if( selectedGroup.Features.HasFlag( CLSGroup.Feature.Favorites ) )
+      if( selectedGroup.Features.HasFlag( CLSGroup.Feature.IsFavourites ) )
       {
         ShowMessageDialog( string.Format( Resource.Principal_CannotRenameWellKnownGroup, Resource.Principal_Favorites ), a_command.CommandText.ToString(), MessageBoxButton.OKCancel );
         return Task.FromResult( false );
       }
-      if( selectedGroup.Features.HasFlag( CLSGroup.Feature.Others ) )
+      if( selectedGroup.Features.HasFlag( CLSGroup.Feature.IsDefault ) )
       {
         ShowMessageDialog( string.Format( Resource.Principal_CannotRenameWellKnownGroup, Resource.Principal_OtherContacts ), a_command.CommandText.ToString(), MessageBoxButton.OKCancel );
         return Task.FromResult( false );
@@ -188,14 +188,14 @@ namespace CALBEREL.XPhone.Controls
       switch( a_command.CommandId )
       {
       // remove contact from group
-      case ATCommandId.ODContactCompatibleKeys4_DeleteContactFromGroup:
+      case ATCommandId.ContactRemoveFromGroup:
         if( contactGroupTuple?.Item1 != null && contactGroupTuple.Item2 != null )
         {
           // The switch matches only the exact single flag value, so a group carrying Favorites
           // together with other flags falls through to its Name.
           var groupName = contactGroupTuple.Item1.Features switch {
-              CLSGroup.Feature.Favorites => CALBEREL.XPhone.Properties.Resource.Principal_Favorites,
-              CLSGroup.Feature.Others => CALBEREL.XPhone.Properties.Resource.Principal_OtherContacts,
+              CLSGroup.Feature.IsFavourites => CALBEREL.XPhone.Properties.Resource.Principal_Favorites,
+              CLSGroup.Feature.IsDefault => CALBEREL.XPhone.Properties.Resource.Principal_OtherContacts,
               _ => contactGroupTuple.Item1.Name
           };
           NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactsRemovedFromGroup2, contactGroupTuple.Item2.DisplayName, groupName );
@@ -204,18 +204,18 @@ namespace CALBEREL.XPhone.Controls
         break;
 
       // add contact to group
-      case ATCommandId.ODContactCompatibleKeys7_AddContactToGroup:
-      case ATCommandId.ODContact_AddContactToFavorites:
-      case ATCommandId.ODContact_AddContactToOtherContacts:
+      case ATCommandId.ContactAddExistingToGroup:
+      case ATCommandId.ContactAddExistingToGroupFavourites:
+      case ATCommandId.ContactAddExistingToGroupOther:
         if( contactGroupTuple?.Item2 != null && a_command.GetCommandData( "group_name", out string addGroupName ) )
         {
           NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactsAddedToGroup, contactGroupTuple.Item2.DisplayName, addGroupName );
         }
         break;
 
-      case ATCommandId.ODContactCompatibleKeys8_MoveContactToGroup:
-      case ATCommandId.ODContact_MoveContactToFavorites:
-      case ATCommandId.ODContact_MoveContactToOtherContacts:
+      case ATCommandId.ContactMoveExistingToGroup:
+      case ATCommandId.ContactMoveExistingToGroupFavourites:
+      case ATCommandId.ContactMoveExistingToGroupOther:
         if( contactGroupTuple?.Item2 != null && a_command.GetCommandData( "group_name", out string groupNameMove ) )
         {
           NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactsMovedToGroup, contactGroupTuple.Item2.DisplayName, groupNameMove );
@@ -224,21 +224,21 @@ namespace CALBEREL.XPhone.Controls
 
       case ATCommandId.OKPersonDetail_MoveFavoriteToEnd:
       case ATCommandId.OKPersonDetail_MoveFavoriteToFront:
-      case ATCommandId.ODContactCompatibleKeys3_AddContactsToGroup:
+      case ATCommandId.ContactAddExistingToGroupMultiselect:
         IsInteractionInProgress = false;
         break;
 
-      case ATCommandId.ODContact_MoveContactNewGroup:
+      case ATCommandId.AddContactToGroup:
         IsInteractionInProgress = false;
 
         if( a_commandToolbar.ToolbarData.GetValue( "group", out CLSGroup groupData ) )
         {
           switch( groupData.Features )
           {
-            case CLSGroup.Feature.Favorites:
+            case CLSGroup.Feature.IsFavourites:
               NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactAddedToGroup, CALBEREL.XPhone.Properties.Resource.Principal_Favorites );
               break;
-            case CLSGroup.Feature.Others:
+            case CLSGroup.Feature.IsDefault:
               NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactAddedToGroup, CALBEREL.XPhone.Properties.Resource.Principal_OtherContacts );
               break;
             default:
@@ -251,10 +251,10 @@ namespace CALBEREL.XPhone.Controls
         {
           switch( contextGroupData.Features )
           {
-            case CLSGroup.Feature.Favorites:
+            case CLSGroup.Feature.IsFavourites:
               NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactAddedToGroup, CALBEREL.XPhone.Properties.Resource.Principal_Favorites );
               break;
-            case CLSGroup.Feature.Others:
+            case CLSGroup.Feature.IsDefault:
               NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.Principal_ContactAddedToGroup, CALBEREL.XPhone.Properties.Resource.Principal_OtherContacts );
               break;
             default:
@@ -269,7 +269,7 @@ namespace CALBEREL.XPhone.Controls
         // nlnotes is running. The comparison is case-insensitive via ToLower.
         if( GetDefaultMailClient.Execute() == EnDefaultMailClient.Notes && !Process.GetProcesses().Any( a_process => a_process.ProcessName.ToLower().Equals( "nlnotes" ) || a_process.ProcessName.ToLower().Equals( "nlnotes.exe" ) ) )
         {
-          Messenger.Default.Send( Resource.Msg_StartNotes, MessengerToken.MailNotesDialog );
+          Messenger.Default.Send( Resource.Msg_StartNotes, MessengerToken.NotificationMessage );
         }
         break;
       case ATCommandId.ODBase_Reload:
@@ -283,7 +283,7 @@ namespace CALBEREL.XPhone.Controls
         // handling after a reload. The timestamp 0 is just a placeholder for the event args.
         ti.RaiseEvent( new MouseButtonEventArgs( Mouse.PrimaryDevice, 0, MouseButton.Left ) { RoutedEvent = Mouse.MouseDownEvent } );
         break;
-      case ATCommandId.ODNote_AddLabel:
+      case ATCommandId.TeamPanelLabelAdd:
         // Clearing the flag at Background priority waits until pending layout and render work has
         // run, then resets it. Invoke still blocks this method until that point.
         Application.Current.Dispatcher.Invoke( () => IsInteractionInProgress = false, DispatcherPriority.Background );
@@ -292,20 +292,20 @@ namespace CALBEREL.XPhone.Controls
         CollectionViewSourceUpdateTrigger = !CollectionViewSourceUpdateTrigger;
         NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.TeamPanelLabelAdded );
         break;
-      case ATCommandId.ODNote_DeleteLabel:
+      case ATCommandId.TeamPanelLabelDelete:
         CollectionViewSourceUpdateTrigger = !CollectionViewSourceUpdateTrigger;
         NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.TeamPanelLabelRemoved );
         break;
-      case ATCommandId.ODNote_RenameLabel:
+      case ATCommandId.TeamPanelLabelRename:
         // reset IsInteractionInProgress
         Application.Current.Dispatcher.Invoke( () => IsInteractionInProgress = false, DispatcherPriority.Background );
         CollectionViewSourceUpdateTrigger = !CollectionViewSourceUpdateTrigger;
         NotificationMessage = string.Format( CALBEREL.XPhone.Properties.Resource.TeamPanelLabelRenamed );
         break;
-      case ATCommandId.OKCommon_InfoWhenAvailable_Act:
+      case ATCommandId.ContactInfoWhenAvailable:
         this.SendInfoWhenAvailableFeedback( a_command, CALBEREL.XPhone.Properties.Resource.ContactInfoWhenAvailableActivated );
         break;
-      case ATCommandId.OKCommon_InfoWhenAvailable_DeAct:
+      case ATCommandId.ContactInfoWhenAvailableRemove:
         this.SendInfoWhenAvailableFeedback( a_command, CALBEREL.XPhone.Properties.Resource.ContactInfoWhenAvailableDeActivated );
         break;
       }
@@ -519,14 +519,14 @@ namespace CALBEREL.XPhone.Controls
       // Each call with decrement enabled moves the index one step back toward zero and never below
       // it. This side effect runs on every call, so a single read can change the stored value.
       if( m_lastSelectedIndex > 0 && a_decreaseIndex ) m_lastSelectedIndex--;
-      Log.Team.LogMessage( "GetLastSelectedIndex: {0}", new object[] { m_lastSelectedIndex } );
+      Log.Team.TRACE( "GetLastSelectedIndex: {0}", new object[] { m_lastSelectedIndex } );
       return m_lastSelectedIndex;
     }
     private void SetLastSelectedIndex( int a_val )
     {
       // Preset, if there are no tabs
       m_lastSelectedIndex = a_val >= 0 ? a_val : 0;
-      Log.Team.LogMessage( "SetLastSelectedIndex: {0}", new object[] { m_lastSelectedIndex } );
+      Log.Team.TRACE( "SetLastSelectedIndex: {0}", new object[] { m_lastSelectedIndex } );
     }
     #endregion private methods
 

@@ -46,7 +46,7 @@ namespace CALBEREL.XPhone.Controls
 		/// The synchronization context is the one current on the thread that constructs the
 		/// control. Construct the panel on the UI thread.
 		/// </summary>
-		private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create( ATPropertyObserver.SourceReference.All, SynchronizationContext.Current, true, true );
+		private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create( ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current, true, true );
 		private readonly object m_lockSync = new object();
 
 		private ICommand m_openContactPresenceSetterCommand;
@@ -330,11 +330,11 @@ namespace CALBEREL.XPhone.Controls
 
 			m_observer.RegisterHandler(
 				XPComponentTelephony.ActiveForwardingProperty,
-				( XPComponentTelephony a_ct, PropertyChangedEventArgs a_args ) => ComponentTelephony_ActiveForwardingChanged( a_ct ) );
+				( XPComponentTelephony a_ct, PropertyChangedEventArgs a_args ) => ComponentTelephony_PropertyChanged( a_ct, a_args ) );
 
 			m_observer.RegisterHandler(
 				XPComponentTelephony.ActiveDeviceProperty,
-				( XPComponentTelephony a_ct, PropertyChangedEventArgs a_args ) => ComponentTelephony_ActiveDeviceChanged( a_ct ) );
+				( XPComponentTelephony a_ct, PropertyChangedEventArgs a_args ) => ComponentTelephony_ActiveDeviceId_PropertyChanged( a_ct, a_args ) );
 
 			m_observer.RegisterHandler< XPComponentTelephony >(
 				XPComponentTelephony.AgentProviderProperty,
@@ -348,12 +348,12 @@ namespace CALBEREL.XPhone.Controls
 				ATReadOnlyObservableCollectionVM< Tuple< CLSGroup, ATReadOnlyObservableCollection< XPTeamItem > > >.CountProperty,
 				OnTeamsCountChanged );
 
-			// Any exception the command manager reports is converted to a user-friendly text and
-			// shown in the error box. That also sets IsInteractionInProgress through
+			// An exception the command manager reports for a CommandContext execution is shown in
+			// the error box. That also sets IsInteractionInProgress through
 			// OnErrorMessageChanged.
 			m_observer.RegisterHandler(
 				XPCommandManager.CommandExecuteExceptionProperty,
-				( XPCommandManager c, PropertyChangedEventArgs e ) => { ShowErrorMessage( ErrorMessageProcessor.Instance.ToUserFriendlyMessage( c.CommandExecuteException ), true ); } );
+				( XPCommandManager c, PropertyChangedEventArgs e ) => CommandManager_PropertyChanged( c, e ) );
 
 			// Loaded can fire more than once, for example when the panel is removed from the
 			// visual tree and added back after re-docking. ResetSource then runs each time.
@@ -376,7 +376,7 @@ namespace CALBEREL.XPhone.Controls
 			// The new teams collection, which may be null, is handed to the observer before
 			// first-start loading and image pre-conversion, so count change handling applies to
 			// the current collection.
-			self.m_observer.AddOrReplaceSource( _value, ATPropertyObserver.SourceReference.First );
+			self.m_observer.AddOrReplaceSource( _value, ATPropertyObserver.SourceReference.Default );
 
 			self.LoadTeamTabIfFirstStart(_value);
 
@@ -419,7 +419,7 @@ namespace CALBEREL.XPhone.Controls
 			// stop being turned into error messages until a new manager is set.
 			if( _value != null )
 			{
-				_this.m_observer.AddSource( _value, ATPropertyObserver.SourceReference.First );
+				_this.m_observer.AddSource( _value, ATPropertyObserver.SourceReference.Default );
 			}
 			else // == null
 			{
@@ -493,7 +493,7 @@ namespace CALBEREL.XPhone.Controls
 			// The component is added to the observer only after the current forwarding, device and
 			// agent provider have been read. Its change handlers therefore cover later changes,
 			// while the initial state comes from the lines above.
-			_this.m_observer.AddSource( _value, ATPropertyObserver.SourceReference.First );
+			_this.m_observer.AddSource( _value, ATPropertyObserver.SourceReference.Default );
 		}
 
 		/// <summary>

@@ -177,7 +177,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 var teamItem = SelectedTeamItem?.Item1;
                 return this
-                    .GetCommandToolbar(teamItem, XPCommandToolbarId.Group, "group", teamItem)
+                    .GetCommandToolbar(teamItem, XPCommandToolbarId.TeamPanelTabContextMenu, "group", teamItem)
                     ?.Collection;
             }
         }
@@ -358,7 +358,7 @@ namespace CALBEREL.XPhone.Controls
                     throw new Exception("Null MessengerViewControllerState argument on HandleMessages(...) call.");
                 }
 
-                if (a_args.State == ViewControllerMessageState.BringSelectedTeamItemIntoView)
+                if (a_args.State == ViewControllerMessageState.TeamPanelBringSelectedGroupIntoView)
                 {
                     BringSelectedGroupIntoView();
                 }

@@ -100,7 +100,7 @@ namespace CALBEREL.XPhone.Controls {
                     if (dataContext == null)
                         return;
                     var groupId = dataContext.Item1;
-                    var commandToolbar = teamPanel.GetCommandToolbar(groupId, XPCommandToolbarId.TeamGroup, "group", groupId);
+                    var commandToolbar = teamPanel.GetCommandToolbar(groupId, XPCommandToolbarId.TeamPanelTabContextMenu, "group", groupId);
                     commandsMenu.Initialize();
                     // An empty or null command collection sets ItemsSource to null rather than an
                     // empty list; the menu gets a fresh copy, so later changes to the toolbar
@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.Controls {
                     if (dataContext == null)
                         return;
                     var groupId = dataContext.Item1;
-                    var commandToolbar = teamPanel.GetCommandToolbar(groupId, XPCommandToolbarId.TeamGroup, "group", groupId);
+                    var commandToolbar = teamPanel.GetCommandToolbar(groupId, XPCommandToolbarId.TeamPanelTabContextMenu, "group", groupId);
                     pnlCommandsMenu.Initialize();
                     pnlCommandsMenu.ItemsSource = (commandToolbar.Collection != null && commandToolbar.Collection.Count > 0)
                         ? new ObservableCollection<XPCommand>(commandToolbar.Collection) : null;
@@ -136,7 +136,7 @@ namespace CALBEREL.XPhone.Controls {
             catch (Exception exc) {
                 // Any failure while building the menu is sent on the error channel instead of
                 // escaping the mouse handler.
-                Messenger.Default.Send(exc, MessengerToken.ErrorOccured);
+                Messenger.Default.Send(exc, MessengerToken.ShowError);
             }
         }
     }

@@ -10,5 +10,9 @@ namespace CALBEREL.XPhone.Controls
     [Category("CALBEREL Additional")]
     public class XButton : Button
     {
+        /// <summary>
+        /// The result a message dialog returns when this button closes it.
+        /// </summary>
+        public System.Windows.MessageBoxResult MessageBoxResult { get; set; }
     }
 }

@@ -270,6 +270,24 @@ namespace CALBEREL.XPhone.Controls
                 SetNormalWindowState();
             }
         }
+
+        // Used around full screen (meeting window): leave and re-enter the own maximized state,
+        // keep the normal bounds while the system maximizes the window.
+        public bool Maximized => m_isMaximized;
+
+        public void SetMaximized() => SetMaximizeWindowState();
+
+        public void RestoreWindowState() => SetNormalWindowState();
+
+        public void SaveRestoreBounds() => m_windowRestorationInfo = new WindowRestorationInfo( Left, Top, MinWidth, MinHeight, ActualWidth, ActualHeight );
+
+        public void RestoreWindowBounds() => SetNormalWindowState();
+
+        public void CenterOwner( Window a_owner )
+        {
+            Owner ??= a_owner;
+            CenterToOwner();
+        }
         #endregion
 
         protected virtual IntPtr WindowProc( IntPtr a_hwnd, int a_msg, IntPtr a_wParam, IntPtr a_lParam, ref bool a_handled )

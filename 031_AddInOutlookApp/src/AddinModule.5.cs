@@ -232,7 +232,7 @@ namespace AddinOutlookApp {
             m_getDependency.GetLogger().INFO("Show ConfigurationDlg in the context from ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
               new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
-            configuration.ShowDialog(ConfigurationOption.Outlook);
+            configuration.ShowDialog(ConfigurationOption.Outlook, IntPtr.Zero);
           }));
 
           if (m_xphoneModel.IsStarted==false)

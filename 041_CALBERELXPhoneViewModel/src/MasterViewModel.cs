@@ -1147,8 +1147,8 @@ namespace CALBEREL.XPhone.ViewModel
 
             foreach(var conversation in Instance.Model.Main.ConversationManager.Conversations)
             {
-                // The first conversation that reports Moderator ends the loop.
-                if(await conversation.QueryCloseAsync(false) == XPCQueryClose.Moderator)
+                // The first conversation that reports MeetingClosed ends the loop.
+                if(await conversation.QueryCloseAsync(false) == XPCQueryClose.MeetingClosed)
                 {
                     return true;
                 }

@@ -91,6 +91,25 @@ namespace CALBEREL.Dashboard.Client
       }
     }
 
+    /// <summary>
+    /// Bits of CtxCall.State as the client sets them; the first ones are CtxCall's constants.
+    /// </summary>
+    [Flags]
+    public enum CtxCallState
+    {
+      Outgoing = CtxCall.OUTGOING,
+      Ringing = CtxCall.RINGING,
+      Call = CtxCall.CONNECTED,
+      UcExtern = CtxCall.INTERNAL,
+      Softphone = CtxCall.SOFTPHONE,
+      InConference = CtxCall.CONFERENCE,
+      ConferenceDialIn = CtxCall.CONFERENCE_DIALIN,
+      Cti = CtxCall.ANYDEVICE,
+      Disconnected = 0x100,
+      Wrongnr = 0x200,
+      WaitingForSecondCall = 0x400
+    }
+
     public class CtxUser
     {
       public string Email;

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
@@ -11,13 +12,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using CALBEREL.Atlas.CommonDef.Log;
-using CALBEREL.Atlas.DirClt.Log;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Configuration;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
@@ -28,7 +26,7 @@ using CALBEREL.XPhone.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;
-using Microsoft.Practices.Unity;
+using Unity;
 using Forms = System.Windows.Forms;
 
 namespace CALBEREL.XPhone.Commander
@@ -65,7 +63,7 @@ namespace CALBEREL.XPhone.Commander
         {
             try
             {
-                Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPhone.Commander", ATLogLevelCategory.Default);
+                Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPhone.Commander", ATLogLevelCategory.Common);
             }
             catch (Exception ex)
             {

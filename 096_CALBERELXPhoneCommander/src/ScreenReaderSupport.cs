@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Journal;
@@ -159,15 +160,16 @@ namespace CALBEREL.XPhone.Commander
             {
                 if (IsCalledFromScreenReader())
                 {
-                    var subject = __instance.Subject?.ToString();
+                    // Subject, end and organizer come from the meeting's conference setup.
+                    var subject = __instance.SetupConference?.Subject;
                     var startTime = __instance.StartTime;
-                    var endTime = __instance.EndTime;
-                    var timeZone = __instance.Root?.LocalTimeZone;
-                    var organizer = __instance.Organizer?.ToString();
+                    var endTime = __instance.SetupConference?.ExpectedEndTime;
+                    TimeZoneInfo timeZone = null;
+                    var organizer = __instance.SetupConference?.GetOwner()?.DisplayName;
 
                     var converter = new JournalMeetingTimeStringConverter();
                     // The converter expects start, end and time zone in exactly this order in the
-                    // values array. A missing Root passes a null time zone into it.
+                    // values array. StartTime is already the model's local time, so no time zone is passed.
                     var timeString = converter.Convert(new object[] { startTime, endTime, timeZone }, null, null, null);
 
                     return subject + "  " + timeString + "  " + Resource.ScreenReader_Organizer + " " + organizer;
@@ -296,7 +298,7 @@ namespace CALBEREL.XPhone.Commander
         public class XPJournalEntry_Patch
         {
             /// <summary>
-            /// Only calls, ghost entries and chats get new text. Any other com type, or an entry
+            /// Only calls, voice mail/fax/SMS entries and chats get new text. Any other com type, or an entry
             /// without BaseEntry (state null), falls through to the original result.
             /// </summary>
             static string Postfix(string result, XPJournalEntry __instance) //If you want to change the result, return a new value. Otherwise no need to return anything
@@ -316,25 +318,26 @@ namespace CALBEREL.XPhone.Commander
                     // branch then checks the detailed state again to choose its wording.
                     switch (state?.GetComType())
                     {
-                        case ATComType.Incoming:
-                        case ATComType.Outgoing:
-                        case ATComType.Missed:
+                        case ATComType.Phone:
+                        case ATComType.Conference:
                             {
                                 return partner1 + " " + partner2 + " " + timeAndDuration + " ";
                             }
-                        case ATComType.Ghost:
+                        case ATComType.VoiceMail:
+                        case ATComType.Fax:
+                        case ATComType.Sms:
                             {
-                                // Ghost entries read the additional state description in place of
+                                // Voice mail, fax and SMS entries read the additional state description in place of
                                 // the second partner name.
                                 return partner1 + " " + state2 + " " + timeAndDuration + " ";
                             }
-                        case ATComType.Mail:
+                        case ATComType.Chat:
                             {
-                                // For chats, OutFailed and InUnread get the group chat label, and
+                                // For chats, the group chat states get the group chat label, and
                                 // every other chat state gets the plain chat label. Both forms end
                                 // with the last message text, which is empty when BaseEntry has no
                                 // Message.
-                                if (state == ATComStateEnum.OutFailed || state == ATComStateEnum.InUnread)
+                                if (state == ATComStateEnum.InChat_Group || state == ATComStateEnum.OutChat_Group)
                                 {
                                     return Resource.ScreenReader_GroupChat + ": " + partner1 + " " + timeAndDuration + " " + Resource.ScreenReader_LastChatMessage + ": " + message;
                                 }

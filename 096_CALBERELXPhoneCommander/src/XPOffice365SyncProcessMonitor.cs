@@ -110,7 +110,7 @@ namespace CALBEREL.XPhone.Commander
             try
             {
                 var model = m_model;
-                if( model == null || model.ClientProcessState != XPClientProcessState.Available)
+                if( model == null || model.ClientProcessState != XPClientProcessState.Running_EnableBackgroundTasks)
                     return;
 
                 // This blocks the timer thread on the config session; the tick is one-shot, so
@@ -325,7 +325,7 @@ namespace CALBEREL.XPhone.Commander
                 if(userConfig == null)
                     return false;
 
-                if (userConfig.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.Outlook365 && userConfig.GroupWareAutoEnabled)
+                if (userConfig.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.SyncWithOutlook365 && userConfig.GroupWareAutoEnabled)
                     return true;
             }
             catch ( Exception ex )
@@ -385,7 +385,7 @@ namespace CALBEREL.XPhone.Commander
             {
                 switch( a_message.State )
                 {
-                    case ViewControllerMessageState.O365HandleCallNotification:
+                    case ViewControllerMessageState.CreateOffice365CallNotification:
                         if( a_message.Office365CallNotificationData == null )
                         {
                             m_logger.ERROR("CallNotification Data is null");
@@ -394,7 +394,7 @@ namespace CALBEREL.XPhone.Commander
 
                         if(!TryStartClientSync(false))
                         {
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ConnectionFailed, MessengerToken.ShowMessageBox);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ConnectionFailed, MessengerToken.ShowError);
                             break;
                         }
 
@@ -404,7 +404,7 @@ namespace CALBEREL.XPhone.Commander
                             await Task.Factory.StartNew(() => ShowOffice365MessageItemInBrowser(mailIdRes));
                         
                         break;
-                    case ViewControllerMessageState.O365HandleMeetingData:
+                    case ViewControllerMessageState.CreateOffice365Meeting:
                         if (a_message.Office365XPhoneMeetingData == null)
                         {
                             m_logger.ERROR("Meeting Data is null");
@@ -414,7 +414,7 @@ namespace CALBEREL.XPhone.Commander
 
                         if (!TryStartClientSync(false))
                         {
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365PrepareMeetingFailed, MessengerToken.ShowMessageBox);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365PrepareMeetingFailed, MessengerToken.ShowError);
                             break;
                         }
 
@@ -422,10 +422,10 @@ namespace CALBEREL.XPhone.Commander
                         if( !string.IsNullOrEmpty( appointmentIdRes ) )
                         {
                             await Task.Factory.StartNew(() => ShowOffice365AppointmentItemInBrowser(appointmentIdRes));
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365PrepareMeetingSuccessfull, MessengerToken.ShowInfoMessageBox);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365PrepareMeetingSuccessfull, MessengerToken.NotificationMessage);
                         }
                         break;
-                    case ViewControllerMessageState.O365TriggerCalendarSync:
+                    case ViewControllerMessageState.StartO365ClientCalendarSync:
                         // A second manual trigger is ignored while one is running. The flag is set
                         // before starting so the timer tick does not stop the new helper.
                         if (m_triggeredManually)
@@ -435,22 +435,22 @@ namespace CALBEREL.XPhone.Commander
 
                         if (!TryStartClientSync(true))
                         {
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ManualSyncStartFailed, MessengerToken.ShowMessageBox);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ManualSyncStartFailed, MessengerToken.ShowError);
                             break;
                         }
 
                         break;
-                    case ViewControllerMessageState.O365KillProcess:
+                    case ViewControllerMessageState.StopO365ClientCalendarSync:
                         m_processConnector?.KillProcess();
                         break;
-                    case ViewControllerMessageState.O365RestartSync:
+                    case ViewControllerMessageState.RestartOffice365Sync:
                         // Only flags the restart; the next timer tick performs it.
                         m_restartRequired = true;
                         break;
-                    case ViewControllerMessageState.O365ReloadCategories:
+                    case ViewControllerMessageState.Office365SyncCategories:
                         if (!TryStartClientSync(false))
                         {
-                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ConnectionFailed, MessengerToken.ShowMessageBox);
+                            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ConnectionFailed, MessengerToken.ShowError);
                             break;
                         }
                         await Task.Factory.StartNew( SyncCategories);
@@ -471,7 +471,7 @@ namespace CALBEREL.XPhone.Commander
         {
             try
             {
-                if(a_message.State == ViewControllerMessageState.O365IsSyncInitalizedAndConnected)
+                if(a_message.State == ViewControllerMessageState.IsOffice365ClientCalendarSyncProcessRunning)
                     a_message.CallBack(SyncInitializedAndConnected());
             }
             catch ( Exception ex )
@@ -555,9 +555,8 @@ namespace CALBEREL.XPhone.Commander
 
                 foreach (AUPAppointmentStatus status in appointmentStatusList)
                 {
-                    // Example: Flags = Deleted | other gives a non-zero value here, so that status
-                    // is skipped.
-                    if (Convert.ToInt32(status.Flags & AUPStatusFlags.Deleted) != 0)
+                    // An inactive status is skipped.
+                    if (!status.Active)
                         continue;
                     
                     statusList.Add(status.StatusGuid);

@@ -82,10 +82,10 @@ namespace CALBEREL.XPhone.Commander
                 // yields null.
                 switch (a_uri.Kind)
                 {
-                    case ATUri.UriKind.Email:
-                    case ATUri.UriKind.Number:
+                    case ATUri.UriKind.Mailto:
+                    case ATUri.UriKind.Tel:
                         return Search.Contacts.FirstOrDefault(c => c.UriEquals(a_uri));
-                    case ATUri.UriKind.DistinguishedName:
+                    case ATUri.UriKind.VDir:
                         return Search.Contacts.FirstOrDefault(c => string.Equals(a_uri.Value, c.BaseContact.DistinguishedName.GetValueOrDefault(""), StringComparison.InvariantCultureIgnoreCase));
                     default:
                         return null;
@@ -132,7 +132,7 @@ namespace CALBEREL.XPhone.Commander
 
                 tmpContact.FieldsChanged += contact_FieldsChanged;
 
-                tmpContact.GetOrAdd().AddMonitor(this);
+                VDCContactMonitorSwitchExtension.GetOrAdd(tmpContact).AddMonitor(this);
 
                 return true;
             }
@@ -166,7 +166,7 @@ namespace CALBEREL.XPhone.Commander
 
                 // Monitoring and the change handler are detached before the contact leaves the
                 // set, so no change event arrives for a contact the observer no longer holds.
-                tmpContact.GetOrAdd().RemoveMonitor(this);
+                VDCContactMonitorSwitchExtension.GetOrAdd(tmpContact).RemoveMonitor(this);
 
                 tmpContact.FieldsChanged -= contact_FieldsChanged;
 
@@ -178,7 +178,7 @@ namespace CALBEREL.XPhone.Commander
                 // The unhook loop works on a snapshot, not the live contact collection.
                 foreach (var tmpContact in Search.BaseContactSet.Contacts.ToList())
                 {
-                    tmpContact.GetOrAdd().RemoveMonitor(this);
+                    VDCContactMonitorSwitchExtension.GetOrAdd(tmpContact).RemoveMonitor(this);
                     tmpContact.FieldsChanged -= contact_FieldsChanged;
                 }
 
@@ -294,9 +294,9 @@ namespace CALBEREL.XPhone.Commander
 
         private List<IVDCAdapter> FindAdapters(VDCCategory a_category)
         {
-            // None, or a category containing every AllUsers bit, means no adapter restriction
+            // Unknown, or a category containing every category bit, means no adapter restriction
             // (null). Otherwise an adapter qualifies if it shares any bit with the category.
-            if ((a_category == VDCCategory.None) || ((a_category & VDCCategory.AllUsers) == VDCCategory.AllUsers))
+            if ((a_category == VDCCategory.Unknown) || ((a_category & (VDCCategory.Private | VDCCategory.Public | VDCCategory.Common)) == (VDCCategory.Private | VDCCategory.Public | VDCCategory.Common)))
                 return null;
 
             return GetModel().GetComponentThrow<XPComponentContacts>().Adapters.Where(a => (a.Category & a_category) > 0).ToList();
@@ -320,7 +320,7 @@ namespace CALBEREL.XPhone.Commander
                     var tmpCall = await tmpTel.MakeCallAsync(a_number).ContinueWithThreadPool(false);
 
                     //Send command to activate the main window
-                    MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.CloseOpenShifter, tmpCall);
+                    MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.BringIntoFront, tmpCall);
                 }
                 else
                     throw new ApplicationException("Telephony offline");
@@ -341,83 +341,83 @@ namespace CALBEREL.XPhone.Commander
         public async Task<VDCSearchResponse> SearchAsync(ATUri a_searchValue, VDCRequest a_request = null, List<ATGuid> a_adapters = null, CancellationToken? a_cancellationToken = null)
         {
             // If the conversion yields null, a default request is used.
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
             // API searches run at Immediate priority; contact observers use Background.
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
                            .SearchAsync(a_searchValue, FindAdapters(a_adapters), a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
         public async Task<VDCSearchResponse> SearchAsync(ATUri[] a_searchValue, VDCRequest a_request = null, List<ATGuid> a_adapters = null, CancellationToken? a_cancellationToken = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
                            .SearchAsync(a_searchValue, FindAdapters(a_adapters), a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
         public async Task<VDCSearchResponse> SearchFulltextAsync(string a_text, VDCRequest a_request = null, List<ATGuid> a_adapters = null, CancellationToken? a_cancellationToken = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
-                           .SearchFulltextAsync(a_text, FindAdapters(a_adapters), XPContactSearch.SearchFlags.None, a_cancellationToken);
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
+                           .SearchFulltextAsync(a_text, FindAdapters(a_adapters), XPContactSearch.SearchFlags.Empty, a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
 
 
         public async Task<VDCSearchResponse> SearchAsync(ATUri a_searchValue, VDCRequest a_request, VDCCategory a_category, CancellationToken? a_cancellationToken = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
                            .SearchAsync(a_searchValue, FindAdapters(a_category), a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
         public async Task<VDCSearchResponse> SearchAsync(ATUri[] a_searchValue, VDCRequest a_request, VDCCategory a_category, CancellationToken? a_cancellationToken = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
                            .SearchAsync(a_searchValue, FindAdapters(a_category), a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
         public async Task<VDCSearchResponse> SearchFulltextAsync(string a_text, VDCRequest a_request, VDCCategory a_category, CancellationToken? a_cancellationToken = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Immediate; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.High; //Commander API
 
             var tmpList = await GetModel().GetComponentThrow<XPComponentContacts>()
-                           .CreateSearch(tmpRequest, XPContactExtensions.None, ContactSortMode.None /* the caller sorts */, "XPhoneApi")
-                           .SearchFulltextAsync(a_text, FindAdapters(a_category), XPContactSearch.SearchFlags.None, a_cancellationToken);
+                           .CreateSearch(tmpRequest, XPContactExtensions.Disabled, ContactSortMode.Off /* the caller sorts */, "XPhoneApi")
+                           .SearchFulltextAsync(a_text, FindAdapters(a_category), XPContactSearch.SearchFlags.Empty, a_cancellationToken);
 
-            return tmpList.ToWellKnown();
+            return VDCSearchResponse.ToWellKnown(tmpList);
         }
 
 
@@ -434,7 +434,7 @@ namespace CALBEREL.XPhone.Commander
                 case CommanderUIElements.ShutdownServer:
 
                     //Logout after 0.5 sec. delay.
-                    Task.Delay(500).ContinueWith(t => MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.Logout));
+                    Task.Delay(500).ContinueWith(t => MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.Exit));
                     break;
 
                 case CommanderUIElements.ActivateMainWindow:
@@ -443,7 +443,7 @@ namespace CALBEREL.XPhone.Commander
                     {
                         //Activate main window and switch to contacts view
                         Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
-                        Messenger.Default.Send((string)null, MessengerToken.IsSearchMade);
+                        Messenger.Default.Send((string)null, MessengerToken.CommandLineSearchRequest);
 
                     }
                     else if (a_input is string tmpText && tmpText.IsValidPhoneNumber())
@@ -453,7 +453,7 @@ namespace CALBEREL.XPhone.Commander
                     }
                     else if (a_input is ATUri tmpUri)
                     {
-                        if (tmpUri.SchemeKind == ATUri.UriKind.Number)
+                        if (tmpUri.SchemeKind == ATUri.UriKind.Tel)
                         {
                             //Make call
                             return MakeCallAsync(tmpUri.Value);
@@ -462,14 +462,14 @@ namespace CALBEREL.XPhone.Commander
                         {
                             //Activate main window and switch to contacts view
                             Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
-                            Messenger.Default.Send(tmpUri.Uri, MessengerToken.IsSearchMade);
+                            Messenger.Default.Send(tmpUri.Uri, MessengerToken.CommandLineSearchRequest);
                         }
                     }
                     else if (a_input is string tmpSearchValue)
                     {
                         //Activate main window and switch to contacts view
                         Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
-                        Messenger.Default.Send(tmpSearchValue, MessengerToken.IsSearchMade);
+                        Messenger.Default.Send(tmpSearchValue, MessengerToken.CommandLineSearchRequest);
                     }
                     break;
 
@@ -479,17 +479,17 @@ namespace CALBEREL.XPhone.Commander
                     // configuration; only the main window is activated.
                     if (a_input == null)
                     {
-                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.ConfigurationOpen);
+                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenConfiguration);
                     }
                     else if (a_input is Int32)
                     {
                         // The value is narrowed to Int16 before the enum cast, so values outside
                         // that range wrap. For example, 65537 becomes 1.
-                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.ConfigurationOpen, (ConfigurationOption)(Int16)(Int32)a_input);
+                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenConfiguration, (ConfigurationOption)(Int16)(Int32)a_input);
                     }
                     else if( a_input is string tmpOption && Int32.TryParse(tmpOption, out Int32 a_value))
                     {
-                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.ConfigurationOpen, (ConfigurationOption)(Int16)a_value);
+                        MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenConfiguration, (ConfigurationOption)(Int16)a_value);
                     }
 
                     Application.Current.Dispatcher.InvokeAsync(ActivateMainWindow);
@@ -500,18 +500,18 @@ namespace CALBEREL.XPhone.Commander
                     if (a_input == null)
                     {
                         Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
-                        Messenger.Default.Send((string)null, MessengerToken.IsSearchMade);
+                        Messenger.Default.Send((string)null, MessengerToken.CommandLineSearchRequest);
                     }
                     else if (a_input is Tuple<string, ATUri[]>)
                     {
                         Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
-                        Messenger.Default.Send((Tuple<string, ATUri[]>)a_input, MessengerToken.ExternalSearch);
+                        Messenger.Default.Send((Tuple<string, ATUri[]>)a_input, MessengerToken.CommandLineSearchRequest);
                     }
                     else if (a_input is ATUri[])
                     {
                         Application.Current.Dispatcher.InvokeAsync(ActivateMainWindowAndSwitchToContacts);
                         // A bare URI array gets a fixed search title.
-                        Messenger.Default.Send(new Tuple<string, ATUri[]>("External Search", (ATUri[])a_input), MessengerToken.ExternalSearch);
+                        Messenger.Default.Send(new Tuple<string, ATUri[]>("External Search", (ATUri[])a_input), MessengerToken.CommandLineSearchRequest);
                     }
                     // Other input types open nothing.
                     break;
@@ -556,13 +556,13 @@ namespace CALBEREL.XPhone.Commander
         /// </summary>
         public Task<CommanderContactObserverId> CreateContactObserverAsync(VDCRequest a_request = null, List<ATGuid> a_adapters = null)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Background; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Low; //Commander API
 
             var tmpObserver = new ContactObserver(
                         GetModel().GetComponentThrow<XPComponentContacts>()
-                        .CreateSearch(tmpRequest, XPContactExtensions.Data, ContactSortMode.None, "XPhoneApi.CreateContactObserver"),
+                        .CreateSearch(tmpRequest, XPContactExtensions.Default, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
                         a_adapters,
                         null,
                         m_callback);
@@ -576,13 +576,13 @@ namespace CALBEREL.XPhone.Commander
 
         public Task<CommanderContactObserverId> CreateContactObserverAsync(VDCRequest a_request, VDCCategory a_category)
         {
-            var tmpRequest = a_request.Convert<SearchRequest>();
+            var tmpRequest = SearchRequest.Convert<SearchRequest>(a_request);
             tmpRequest ??= new SearchRequest();
-            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Background; //Commander API
+            tmpRequest.SchedulerPrio = SearchSchedulerPrio.Low; //Commander API
 
             var tmpObserver = new ContactObserver(
                         GetModel().GetComponentThrow<XPComponentContacts>()
-                        .CreateSearch(tmpRequest, XPContactExtensions.Data, ContactSortMode.None, "XPhoneApi.CreateContactObserver"),
+                        .CreateSearch(tmpRequest, XPContactExtensions.Default, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
                         null,
                         a_category,
                         m_callback);
@@ -624,8 +624,8 @@ namespace CALBEREL.XPhone.Commander
             var tmpResult = await GetModel().GetComponentThrow<XPComponentContacts>()
                     .SearchFirstAsync(a_searchValue, 
                                       tmpAdapters, 
-                                      XPContactExtensions.None, 
-                                      SearchSchedulerPrio.Immediate, 
+                                      XPContactExtensions.Disabled, 
+                                      SearchSchedulerPrio.High, 
                                       null, 
                                       true, 
                                       "XPhoneApi.SearchForContactObserver", 
@@ -635,7 +635,7 @@ namespace CALBEREL.XPhone.Commander
                 return Tuple.Create<VDCContact, CommanderContactObserverFlags>(null, CommanderContactObserverFlags.None);
 
             // The copy keeps only the user service fields.
-            var tmpCopy = tmpResult.BaseContact.ToWellKnown(true, UserServiceFields.Fields);
+            var tmpCopy = VDCContact.ToWellKnown(tmpResult.BaseContact, true, UserServiceFields.Fields);
             var tmpObserverCopy = tmpObserver.AddContact(tmpCopy);
 
             var tmpFlags = CommanderContactObserverFlags.None;
@@ -693,7 +693,7 @@ namespace CALBEREL.XPhone.Commander
             // The count is of resolved contacts, which may be fewer than the members passed in.
             if (tmpContacts.Count == 1)
             {
-                tmpCmd = tmpCM.CreateCommand(XPCommandIds.IMStart, tmpContacts[0]);
+                tmpCmd = tmpCM.CreateCommand(ATCommandId.ConversationStartChat, tmpContacts[0]);
                 if (tmpCmd != null)
                 {
                     var tmpConversation = await tmpCmd.ExecuteAsync<XPConversation>();
@@ -705,7 +705,7 @@ namespace CALBEREL.XPhone.Commander
             }
             else
             {
-                tmpCmd = tmpCM.CreateCommand(XPCommandIds.IMStartConference, tmpContacts);
+                tmpCmd = tmpCM.CreateCommand(ATCommandId.ConversationStartConference, tmpContacts);
                 if (tmpCmd != null)
                 {
                     tmpCmd.SetCommandData<XPCReason>("ConversationReason", XPCReason.UserRequest);
@@ -731,7 +731,7 @@ namespace CALBEREL.XPhone.Commander
             // the empty list goes to the conference command, and the method still returns true.
             if (tmpContacts.Count == 1)
             {
-                tmpCmd = tmpCM.CreateCommand(XPCommandIds.IMStartConference, tmpContacts[0]);
+                tmpCmd = tmpCM.CreateCommand(ATCommandId.ConversationStartConference, tmpContacts[0]);
                 if (tmpCmd != null)
                 {
                     await tmpCmd.ExecuteAsync<XPConversation>();
@@ -740,7 +740,7 @@ namespace CALBEREL.XPhone.Commander
             }
             else
             {
-                tmpCmd = tmpCM.CreateCommand(XPCommandIds.IMStartConference, tmpContacts);
+                tmpCmd = tmpCM.CreateCommand(ATCommandId.ConversationStartConference, tmpContacts);
                 if (tmpCmd != null)
                 {
                     await tmpCmd.ExecuteAsync<XPConversation>();
@@ -786,7 +786,7 @@ namespace CALBEREL.XPhone.Commander
 
             var tmpCPS = tmpModel.ClientProcessState;
             // The process counts as running both in normal mode and in configuration-only mode.
-            if ((tmpCPS == XPClientProcessState.Main) || (tmpCPS == XPClientProcessState.ConfigurationOnly))
+            if ((tmpCPS == XPClientProcessState.Running_EnableBackgroundTasks) || (tmpCPS == XPClientProcessState.Running_DisableBackgroundTasks))
                 tmpState |= CommanderApiClientStateFlags.ProcessRunning;
 
             var tmpTel = tmpModel.GetComponent<XPComponentTelephony>();
@@ -809,7 +809,7 @@ namespace CALBEREL.XPhone.Commander
                 return Task.FromResult(tmpServer.ConnectionState);
 
             // Without a server component the state is reported as Unknown.
-            return Task.FromResult(ATConnectionState.Unknown);
+            return Task.FromResult(ATConnectionState.NotConnected);
         }
 
         #endregion
@@ -832,7 +832,7 @@ namespace CALBEREL.XPhone.Commander
             foreach (var tmpUri in a_uris)
             {
                 // Searches run one after another, one per URI.
-                var tmpContact = await tmpSearch.SearchFirstAsync(tmpUri, null, XPContactExtensions.None, default(SearchSchedulerPrio), null, true, "XPhoneApi.SearchContacts", nameof(SearchContacts));
+                var tmpContact = await tmpSearch.SearchFirstAsync(tmpUri, null, XPContactExtensions.Disabled, default(SearchSchedulerPrio), null, true, "XPhoneApi.SearchContacts", nameof(SearchContacts));
                 if (tmpContact == null)
                     tmpContact = ContactObserver.FindXPContact(tmpUri, m_contactObservers.Values);
                 if (tmpContact == null && a_tryCreateTemporaryContacts)
@@ -850,7 +850,7 @@ namespace CALBEREL.XPhone.Commander
         /// </summary>
         private void ActivateMainWindowAndSwitchToContacts()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.CloseOpenShifter, "MainWindowWithContacts");
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenPrincipal, "MainWindowWithContacts");
         }
 
         /// <summary>
@@ -858,7 +858,7 @@ namespace CALBEREL.XPhone.Commander
         /// </summary>
         private void ActivateMainWindow()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.CloseOpenShifter, Application.Current.MainWindow);
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenPrincipal, Application.Current.MainWindow);
         }
 
 

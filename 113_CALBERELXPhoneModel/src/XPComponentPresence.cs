@@ -14,7 +14,7 @@ namespace CALBEREL.XPhone.Model
     /// Presence component: the presence (team status, appointments) of the own user, kept up to
     /// date by the presence server's status events, and presence clients for other users.
     /// </summary>
-    public class XPComponentPresence : XPComponent
+    public partial class XPComponentPresence : XPComponent
     {
         public static readonly ATPropertyInfo UserPresenceProperty = ATPropertyInfo.Create<XPComponentPresence>(c => c.UserPresence);
         public static readonly ATPropertyInfo IsOnlineProperty = ATPropertyInfo.Create<XPComponentPresence>(c => c.IsOnline);
@@ -125,6 +125,7 @@ namespace CALBEREL.XPhone.Model
             var presence = UserPresence;
             presence?.Reset();
             presence?.UpdatePatterns();
+            UpdateUserConfigValues();
         }
 
         /// <summary>Takes connection and current presence of the own user again.</summary>
@@ -134,6 +135,7 @@ namespace CALBEREL.XPhone.Model
             IsOnline = presence?.IsOnline ?? false;
             presence?.UpdateCurrentInfo();
             SelfPresence.RaisePresenceChanged();
+            UpdateUserConfigValues();
         }
     }
 }

@@ -517,6 +517,9 @@ namespace CALBEREL.XPhone.Model
         /// <summary>The first number that can be dialed by CTI, office first.</summary>
         public XPCallNumber DefaultCTINumber => CallNumbers.FirstOrDefault(n => n.IsCTI);
 
+        /// <summary>The first fax number of the contact.</summary>
+        public XPCallNumber DefaultFaxNumber => CallNumbers.FirstOrDefault(n => n.IsFax);
+
         /// <summary>The voicemail number of the contact (xp_voicemailnumber), else null.</summary>
         public XPCallNumber DefaultVoicemailNumber => CallNumbers.FirstOrDefault(n => n.Type == XPCallNumberType.Voicemail);
 

@@ -27,6 +27,7 @@ namespace CALBEREL.XPhone.Model
         private readonly XPComponentContacts m_component;
         private readonly XPContactCardInitData m_initData;
         private bool m_disposed;
+        private readonly ATObservableCollection<XPContact> m_alternativeContacts = new ATObservableCollection<XPContact>();
 
         internal XPContactCard(XPComponentContacts a_component, XPContactCardInitData a_initData, bool a_loadData = true)
         {
@@ -38,6 +39,8 @@ namespace CALBEREL.XPhone.Model
             FederationContactRequest = a_initData.FederationContactRequest;
             Contact = a_initData.OfflineContact;
             m_initData.CardReinit += InitData_CardReinit;
+            AlternativeContacts = new ATReadOnlyObservableCollection<XPContact>(m_alternativeContacts);
+            LoadAlternativeContactsCommand = new ATCommand(default(ATCommandId), a_cd => LoadAlternativeContactsAsync(), a_cd => IsAlternativeContactSelectionAllowed);
 
             if ((Flags & XPContactCardFlags.EditModeOnly) != 0 && Contact != null)
                 StartEdit();
@@ -83,8 +86,61 @@ namespace CALBEREL.XPhone.Model
 
         public bool ShowVoiceMailPlayer => (Flags & XPContactCardFlags.ShowVoiceMailPlayer) != 0;
 
+        /// <summary>Window size of the card; 0 while none is stored, the view then takes its default.</summary>
+        public int WindowWidth { get; set; }
+
+        public int WindowHeight { get; set; }
+
+        /// <summary>A card opened from a journal entry shows its details; a missed call shows the missed-call details.</summary>
+        public bool AreCallDetailsAvailable => JournalEntry != null && !AreMissedCallDetailsAvailable;
+
+        public bool AreMissedCallDetailsAvailable => JournalEntry != null && XPJournalFilterHelper.IsMissedCall(JournalEntry);
+
         /// <summary>Another contact can be chosen while the card searches alternatives for a uri.</summary>
         public bool IsAlternativeContactSelectionAllowed => m_initData.SearchAlternativeContactsBaseUri != null && m_initData.SelectedContactChanged != null;
+
+        /// <summary>The contacts the alternative-contacts uri stands for, filled by LoadAlternativeContactsAsync.</summary>
+        public ATReadOnlyObservableCollection<XPContact> AlternativeContacts { get; }
+
+        public ATCommand LoadAlternativeContactsCommand { get; }
+
+        /// <summary>Switching it on searches the alternative contacts at once (cards opened with
+        /// DisableAutoSearchAlternativeContacts start with it off).</summary>
+        [ATSupportPropertyChanged(true)]
+        public bool AutoSearchAlternativeContacts
+        {
+            get => AutoGet((Flags & XPContactCardFlags.DisableAutoSearchAlternativeContacts) == 0 && m_initData.SearchAlternativeContactsBaseUri != null);
+            set
+            {
+                if (AutoSet(value) && value)
+                    LoadAlternativeContactsAsync().Forget();
+            }
+        }
+
+        /// <summary>Lists the contacts for the alternative-contacts uri: through the card's external search
+        /// where it was given one, else through a contact search.</summary>
+        public async Task LoadAlternativeContactsAsync()
+        {
+            var uri = m_initData.SearchAlternativeContactsBaseUri;
+            if (ATUri.IsUriNullOrEmpty(uri))
+                return;
+            var found = new List<XPContact>();
+            if (m_initData.ExternalContactSearch != null)
+            {
+                foreach (var result in await m_initData.ExternalContactSearch((uri, m_initData.ContactBaseUri)).ContinueWithThreadPool())
+                    found.Add(m_component.CreateContact(result.contact));
+            }
+            else
+            {
+                using (var search = m_component.CreateSearch(a_reason: "XPContactCard"))
+                {
+                    await search.SearchAsync(uri).ContinueWithThreadPool();
+                    found.AddRange(search.Contacts);
+                }
+            }
+            m_alternativeContacts.Clear();
+            m_alternativeContacts.AddRange(found);
+        }
 
         /// <summary>Searches the complete contact for the contact the card was opened with.</summary>
         public async Task LoadAndDisplayInitContactInBackground()

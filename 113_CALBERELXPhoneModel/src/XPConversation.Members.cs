@@ -207,7 +207,7 @@ namespace CALBEREL.XPhone.Model
             return chat == null ? m_commands : m_commands.Concat(chat.GetNativeCommands()).ToList();
         }
 
-        internal void SetSubject(string a_subject, bool a_onlyIfEmpty = false, bool a_updateMedia = true)
+        public void SetSubject(string a_subject, bool a_onlyIfEmpty = false, bool a_updateMedia = true)
         {
             if (a_subject == null || (a_onlyIfEmpty && !string.IsNullOrEmpty(Subject))) return;
             if (Subject == a_subject) return;
@@ -464,7 +464,10 @@ namespace CALBEREL.XPhone.Model
             return tag;
         }
 
-        internal async Task<XPChatSession> GetOrCreateChatAsync()
+        /// <summary>Tells the chat partners that the user is typing (no-op without a chat).</summary>
+        public void StartChatComposing() => Manager.Root.GetComponent<XPComponentChat>()?.StartComposingAsync(this).Forget();
+
+        public async Task<XPChatSession> GetOrCreateChatAsync()
         {
             return Chat ?? await Manager.Root.GetComponentThrow<XPComponentChat>().GetOrCreateChatAsync(this).ContinueWithThreadPool();
         }
@@ -694,6 +697,19 @@ namespace CALBEREL.XPhone.Model
             if (!CanCloseMedia) return;
             if (a_bySelf) CloseBySelfPending = true;
             await TerminateLocalMediaAsync(XPCMediaFlags.TypeMask, true).ContinueWithThreadPool();
+        }
+
+        /// <summary>
+        /// Tells what closing would end: nothing that needs asking (Closed: a_force, no active media),
+        /// a meeting or conference, the chat, or the conversation with its call media.
+        /// </summary>
+        public Task<XPCQueryClose> QueryCloseAsync(bool a_force = false)
+        {
+            var active = MediaFlags & XPCMediaFlags.ActiveTypeMask;
+            if (a_force || active == 0) return Task.FromResult(XPCQueryClose.Closed);
+            if (IsConference && (MeetingRoom != null || ConferenceRoom != null)) return Task.FromResult(XPCQueryClose.MeetingClosed);
+            if (active == XPCMediaFlags.ChatActive) return Task.FromResult(XPCQueryClose.ChatClosed);
+            return Task.FromResult(XPCQueryClose.ConversationClosed);
         }
 
         private Task CallNotificationAsync()

@@ -61,6 +61,12 @@ namespace CALBEREL.XPhone.Model
 
         public XPJournalEntry JournalEntry { get; }
 
+        /// <summary>The entry id of the groupware item the meeting was set up from, or null.</summary>
+        public string OriginItemId => SetupConference?.EntryID;
+
+        /// <summary>The conference names no groupware: an entry id is taken as an Outlook item (Notes items are not told apart).</summary>
+        public XPAppointmentType OriginItemSource => string.IsNullOrEmpty(OriginItemId) ? XPAppointmentType.None : XPAppointmentType.Outlook;
+
         /// <summary>The id of the meeting: the conference, the conversation or the journal entry.</summary>
         public Guid Id
         {

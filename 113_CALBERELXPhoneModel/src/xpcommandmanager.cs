@@ -181,7 +181,7 @@ namespace CALBEREL.XPhone.Model
                 IReadOnlyList<ATCommandId> supported;
                 try
                 {
-                    supported = provider.Item3(contextType);
+                    supported = provider.Item3(provider.Item1);
                 }
                 catch (Exception e)
                 {

@@ -135,6 +135,20 @@ namespace CALBEREL.XPhone.Model
         VideoTypeMask = Video | VideoActive | VideoConnected | VideoOffering | VideoConnecting,
         DesktopSharingTypeMask = DesktopSharing | DesktopSharingActive | DesktopSharingConnected | DesktopSharingSharer |
                                  DesktopSharingOffering | DesktopSharingConnecting,
+        // Flags the toast handling reads; no model code sets them yet.
+        UserNotified = 1L << 40,
+        DeviceChat = 1L << 41,
+        WantsDeviceChat = 1L << 42,
+        MeetingV2Client = 1L << 43,
+        // Flags the conversation view handling reads; no model code sets them yet.
+        IsSkypeChat = 1L << 44,
+        Email = 1L << 45,
+        IsHolding = 1L << 46,
+        ConsultationCallIncoming = 1L << 47,
+        ConsultationCallOutgoing = 1L << 48,
+        AssistedCallIncoming = 1L << 49,
+        AssistedCallOutgoing = 1L << 50,
+        RequestedAssistedCall = 1L << 51,
     }
 
     public enum XPCMediaProperty
@@ -205,6 +219,7 @@ namespace CALBEREL.XPhone.Model
         Video,
         DesktopSharing,
         Meeting,
+        Skype, // read by the conversation view handling; no model code creates such media yet
     }
 
     /// <summary>
@@ -274,8 +289,17 @@ namespace CALBEREL.XPhone.Model
         Meeting = 1 << 10,
         Journal = 1 << 11,
         Scheduled = 1 << 12,
+        // Reasons the view models and the Commander API read; no model code sets them yet.
+        Progressing = 1 << 13,
+        Prepared = 1 << 14,
+        ModalityUpdated = 1 << 15,
+        ReferringConsultation = 1 << 16,
+        ConsultationFailed = 1 << 17,
+        UserRequest = 1 << 18,
 
         ExternalInit = 1 << 20,
+        MainLineCongested = 1 << 21,
+        WaitingForHubCall = 1 << 22,
     }
 
     /// <summary>

@@ -22,12 +22,16 @@ namespace AddinExpress.MSO
 
     public class ADXSendMessageEventArgs : EventArgs
     {
-        public ADXSendMessageEventArgs(int a_message)
+        public ADXSendMessageEventArgs(int a_message, IntPtr a_wParam = default, IntPtr a_lParam = default)
         {
             Message = a_message;
+            WParam = a_wParam;
+            LParam = a_lParam;
         }
 
         public int Message { get; }
+        public IntPtr WParam { get; }
+        public IntPtr LParam { get; }
     }
 
     public class ADXRibbonBeforeLoadEventArgs : EventArgs
@@ -102,6 +106,11 @@ namespace AddinExpress.MSO
         public void SendMessage(int Msg)
         {
             OnSendMessage?.Invoke(this, new ADXSendMessageEventArgs(Msg));
+        }
+
+        public void SendMessage(int Msg, IntPtr wParam, IntPtr lParam)
+        {
+            OnSendMessage?.Invoke(this, new ADXSendMessageEventArgs(Msg, wParam, lParam));
         }
 
         /// <summary>The host loads the add-in: connects the components to it and raises AddinInitialize.</summary>

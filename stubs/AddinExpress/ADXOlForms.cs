@@ -61,10 +61,12 @@ namespace AddinExpress.OL
         {
             public ADXSplitterMoveEventArgs(int a_height)
             {
-                Height = a_height;
+                NewRegionSize = new System.Drawing.Size(0, a_height);
             }
 
-            public int Height { get; }
+            /// <summary>Size the form region would get; Cancel keeps the old one.</summary>
+            public System.Drawing.Size NewRegionSize { get; }
+            public bool Cancel { get; set; }
         }
 
         public event BeforeFormShow_EventHandler ADXBeforeFormShow;

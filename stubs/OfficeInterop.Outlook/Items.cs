@@ -184,12 +184,14 @@ namespace Microsoft.Office.Interop.Outlook
 
         public object Move(MAPIFolder DestFldr)
         {
-            OwnerItems?.Removed(this);
+            // As in Outlook, the source folder's ItemRemove comes when the item already lies in the destination.
+            var source = OwnerItems;
             Parent = DestFldr;
-            if (EntryID != null)
+            if (EntryID != null && source != DestFldr.Items)
             {
                 OwnerItems = DestFldr.Items;
                 DestFldr.Items.Added(this);
+                source?.Removed(this);
             }
             return this;
         }

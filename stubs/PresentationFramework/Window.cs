@@ -8,3 +8,10 @@ namespace System.Windows
     {
     }
 }
+
+namespace System.Windows.Controls
+{
+    public class Label
+    {
+    }
+}

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Threading;
 using CALBEREL.XPhone.Commander;
+using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.ViewControllerMessages;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
@@ -71,6 +73,25 @@ namespace MainClient.Tests
                                  HandleCommandLineArgsMessage.Type.ReminderNew, HandleCommandLineArgsMessage.Type.MeetingNew }, m_messages.Select(a_m => a_m.ArgsType).ToArray());
             Assert.Equal(new[] { "tel:+49 711 4711", "tel:0711 12" }, m_messages.Take(2).Select(a_m => a_m.AllArgs));
             Assert.Equal("tel:", m_messages[0].TelhandlerPrefix);
+        }
+
+        [Fact]
+        public void The_main_window_turns_status_and_reminder_requests_into_the_status_dropdown_and_the_reminder_dialog()
+        {
+            var requests = new List<MessengerToken>();
+            Messenger.Default.Register<bool>(this, MessengerToken.OpenPresenceStatusDropDown, a_b => requests.Add(MessengerToken.OpenPresenceStatusDropDown));
+            Messenger.Default.Register<bool>(this, MessengerToken.CreateReminderDialog, a_b => requests.Add(MessengerToken.CreateReminderDialog));
+
+            // The handler as PrincipalViewModel creates it; after Dispose the requests are no longer taken.
+            Type helperType = typeof(CALBEREL.XPhone.ViewModel.MasterViewModel).Assembly.GetType("CALBEREL.XPhone.ViewModel.Classes.CommandLineHelper", true);
+            using ((IDisposable)Activator.CreateInstance(helperType, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { null }, null))
+            {
+                CommandLineArgsEvaluator.Evaluate(new[] { "/statusNew" });
+                CommandLineArgsEvaluator.Evaluate(new[] { "/reminderNew" });
+            }
+            CommandLineArgsEvaluator.Evaluate(new[] { "/statusNew" });
+
+            Assert.Equal(new List<MessengerToken> { MessengerToken.OpenPresenceStatusDropDown, MessengerToken.CreateReminderDialog }, requests);
         }
 
         [Fact]

@@ -23,5 +23,6 @@ public enum ApplicationControllerState : byte
     SetActiveConsolidateDevice,
     SetActiveAudioDeviceForConsolidatedDevice,
     SetActiveConsolidatedDeviceWithLastUsedAudioDevice,
-    FederationOpenContactRequest
+    FederationOpenContactRequest,
+    OpenNewCallProtectionDialog
 }

@@ -18,5 +18,6 @@ public enum Hotkeys
     ShiftNavigationItems,
     SwapHold,
     TeamDeskAvailableNotAvailable,
-    TeamDeskWrapUp
+    TeamDeskWrapUp,
+    MakeHangup
 }

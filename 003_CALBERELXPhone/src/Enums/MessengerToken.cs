@@ -37,5 +37,7 @@ public enum MessengerToken
     AppointmentChanged,
     RemovePhoneCallEvent,
     ResetAppModeToActive,
-    ViewModule
+    ViewModule,
+    DashboardEnqueueDequeue,
+    MinimizeTabs
 }

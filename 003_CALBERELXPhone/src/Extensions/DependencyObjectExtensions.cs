@@ -64,6 +64,22 @@ namespace CALBEREL.XPhone.Extensions {
     }
 
     /// <summary>
+    /// All descendants of type T, depth-first in child order.
+    /// </summary>
+    public static System.Collections.Generic.IEnumerable<T> FindVisualChilds<T>(this DependencyObject a_parent) where T : DependencyObject {
+      int childCount = a_parent == null ? 0 : VisualTreeHelper.GetChildrenCount(a_parent);
+      for (int i = 0; i < childCount; i++) {
+        var child = VisualTreeHelper.GetChild(a_parent, i);
+        if (child is T result) {
+          yield return result;
+        }
+        foreach (var descendant in child.FindVisualChilds<T>()) {
+          yield return descendant;
+        }
+      }
+    }
+
+    /// <summary>
     /// The element's bounds in screen coordinates.
     /// </summary>
     public static Rect GetAbsolutePlacement(this FrameworkElement a_element) {

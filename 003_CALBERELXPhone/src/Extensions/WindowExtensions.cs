@@ -38,6 +38,24 @@ namespace CALBEREL.XPhone.Extensions {
     }
 
     /// <summary>
+    /// True when another top-level window lies over the centre of the window.
+    /// </summary>
+    public static bool IsOverlapped(this Window a_window) {
+      var hwnd = new System.Windows.Interop.WindowInteropHelper(a_window).Handle;
+      var centre = new POINT { X = (int)(a_window.Left + a_window.ActualWidth / 2), Y = (int)(a_window.Top + a_window.ActualHeight / 2) };
+      var top = GetAncestor(WindowFromPoint(centre), 2 /* GA_ROOT */);
+      return hwnd != IntPtr.Zero && top != IntPtr.Zero && top != hwnd;
+    }
+
+    private struct POINT { public int X; public int Y; }
+
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern IntPtr WindowFromPoint(POINT a_point);
+
+    [System.Runtime.InteropServices.DllImport("user32.dll")]
+    private static extern IntPtr GetAncestor(IntPtr a_hwnd, uint a_flags);
+
+    /// <summary>
     /// Brings the window to the top on its own dispatcher.
     /// </summary>
     public static Task BringToTopAsync(this Window a_window) {

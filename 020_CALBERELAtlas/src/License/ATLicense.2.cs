@@ -103,6 +103,14 @@ namespace CALBEREL.Atlas.License
 
         [EnumMember]
         Federation = 103,
+
+        // Busylight features the client checks; no server feature list known here carries them,
+        // so negative values keep them from matching any granted feature.
+        [EnumMember]
+        BusyLight = -1,
+
+        [EnumMember]
+        UseBusylight = -2,
     }
 
     #endregion

@@ -57,7 +57,9 @@ namespace CALBEREL.Atlas.Model
             /// <summary>Places a command may be offered in (context menu, search panel, member list of a conference room); outside <see cref="All"/>.</summary>
             Context = 0x1000,
             SearchPanel = 0x2000,
-            ConferenceRoomMemberList = 0x4000
+            ConferenceRoomMemberList = 0x4000,
+            Toast = 0x8000,
+            TextBoxContextMenu = 0x10000
         }
 
         #endregion

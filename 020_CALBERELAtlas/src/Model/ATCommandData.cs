@@ -20,6 +20,9 @@ namespace CALBEREL.Atlas.Model
        NewContextOnExecute     = 0x0001,
        DisabledToUnvisible     = 0x0002,
 	   ProtectReentrace        = 0x0004,
+       Main                    = 0x0008,
+       Secondary               = 0x0010,
+       PreferredRefresh        = 0x0020,
     }
 
     /// <summary>

@@ -490,5 +490,24 @@ namespace CALBEREL.Atlas.Model
 
         // Client controls (CALBEREL.XPhone.Controls)
         ClearMessageText,
+        TeamPanelCommandAvailable,
+        TeamPanelCommandNotAvailableMeals,
+        TeamPanelCommandNotAvailableMeeting,
+        TeamPanelCommandNotAvailablePausedByMyself,
+        TeamPanelCommandNotAvailableTainingOrTeambuilding,
+        TeamPanelShowOptions,
+        TeamPanelNotify,
+        TeamPanelMore,
+        TeamPanelShowMyCalls,
+        TeamPanelCommandsCollapseAll,
+        TeamPanelMainMore,
+        TeamPanelDeactivateForwarding,
+        OKPersonDetail_MoveFavoriteToEnd,
+        OKPersonDetail_MoveFavoriteToFront,
+        OSystemMenu_About,
+        ODBase_Reload,
+        ODBase_Reload_NotConnected,
+        GenericDashboardCommand,
+        ATCancel,
     }
 }

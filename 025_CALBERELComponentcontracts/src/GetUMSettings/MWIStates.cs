@@ -6,6 +6,9 @@ namespace CALBEREL.Component.contracts.GetUMSettings
 	public enum MWIStates
 	{
 		On,
-		Off
+		Off,
+		// Raised by the Outlook add-in when a voicemail is opened or voicemails are selected in the preview.
+		Voice,
+		HasMailsPreselected
 	}
 }

@@ -469,6 +469,51 @@ namespace AddinOutlookApp.Conference
             catch { }
         }
 
+        private void AttachToEventSave()
+        {
+            DetachToEventSave();
+            ((ItemEvents_10_Event)m_olAppointmentItem).Write += _olAppointmentItem_Saved;
+        }
+
+        private void DetachToEventSave()
+        {
+            try
+            {
+                ((ItemEvents_10_Event)m_olAppointmentItem).Write -= _olAppointmentItem_Saved;
+            }
+            catch { }
+        }
+
+        private void AttachToEventBeforeDelete()
+        {
+            DetachFromEventBeforeDelete();
+            ((ItemEvents_10_Event)m_olAppointmentItem).BeforeDelete += _olAppointmentItem_BeforeDelete;
+        }
+
+        private void DetachFromEventBeforeDelete()
+        {
+            try
+            {
+                ((ItemEvents_10_Event)m_olAppointmentItem).BeforeDelete -= _olAppointmentItem_BeforeDelete;
+            }
+            catch { }
+        }
+
+        private void AttachToEventClose()
+        {
+            DetachFromEventClose();
+            ((ItemEvents_10_Event)m_olAppointmentItem).Close += _olAppointmentItem_Close;
+        }
+
+        private void DetachFromEventClose()
+        {
+            try
+            {
+                ((ItemEvents_10_Event)m_olAppointmentItem).Close -= _olAppointmentItem_Close;
+            }
+            catch { }
+        }
+
         private void _olAppointmentItem_Saved(ref bool a_cancel)
         {
             try
@@ -707,7 +752,7 @@ namespace AddinOutlookApp.Conference
                     ATUri uri = default;
                     // A room number that parses as an ATUri is passed as a URI; anything else is
                     // passed as the raw string.
-                    if (ATUri.TryParse(a_roomNr, ref uri))
+                    if (ATUri.TryParse(a_roomNr, out uri))
                         await commanderApi.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, uri).ContinueWithThreadPool();
                     else
                         await commanderApi.UIAutomationAsync(CommanderUIElements.ActivateMainWindow, a_roomNr).ContinueWithThreadPool();

@@ -72,7 +72,7 @@ namespace AddinOutlookApp.Conference
                 m_conferenceManager.OutLogDebug += (string x) => Out_Log_Debug?.Invoke(x);
                 m_conferenceManager.OutLogError += (string x) => Out_Log_Error?.Invoke(x);
 
-                m_outlookCalendarWatchDog = new OutlookCalendarWatchDog(m_meetingService);
+                m_outlookCalendarWatchDog = new OutlookCalendarWatchDog(m_conferenceManager);
                 m_outlookCalendarWatchDog.OutLogDebug += (string x) => Out_Log_Debug?.Invoke(x);
                 m_outlookCalendarWatchDog.OutLogError += (string x) => Out_Log_Error?.Invoke(x);
 

@@ -43,9 +43,9 @@ namespace AddinOutlookApp.Conference
 			bool retValue = false;
 			try
 			{
-				// Clients at or below v20_05 build the connection through
+				// Clients at or below Version_10 build the connection through
 				// TelephonyConnection.CreateAsync. Newer clients reuse the shared ClientConnector.
-				if (ClientConnection.ClientVersion <= ATClientConnector.Version.v20_05)
+				if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_10)
 				{
 					// The timeout only limits how long this method waits. It does not cancel
 					// connTask, which may still finish later.
@@ -158,8 +158,8 @@ namespace AddinOutlookApp.Conference
 				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeOfficeNumber));
 
 				ATTSetupConference conference1 = new ATTSetupConference(null, null);
-				conference1.Sender = ATTSetupConferenceSender.OpenmeetingsPlugin;
-				conference1.SendMailFlags = ATTSetupConferenceSendMail.ModeratorActivationNotification;
+				conference1.Sender = ATTSetupConferenceSender.EmailClient;
+				conference1.SendMailFlags = ATTSetupConferenceSendMail.Owner;
 				conference1.StartTime = conference.Data.StartTime;
 				conference1.ExpectedEndTime = conference.Data.ExpectedEndTime;
 				conference1.Culture = conference.Data.Culture;
@@ -195,7 +195,7 @@ namespace AddinOutlookApp.Conference
 					conference.StateMessage = result.ErrorMessage;
 					return conference;
 				}
-				conference.Data.Guid = result.ATTSetupConference.DBGuid;
+				conference.Data.MeetingId = result.ATTSetupConference.DBGuid;
 				if (result.ATTSetupConference.Members.Count > 0)
 				{
 					// Dial-in data comes from the first returned member. AlternativeDialInData is
@@ -203,7 +203,7 @@ namespace AddinOutlookApp.Conference
 					conference.Data.DialInData = result.ATTSetupConference.Members[0].AlternativeDialInData ?? result.ATTSetupConference.Members[0].DialInData;
 					conference.Data.Members = result.ATTSetupConference.Members;
 				}
-				conference.Data.Sender = ATTSetupConferenceSender.OpenmeetingsPlugin;
+				conference.Data.Sender = ATTSetupConferenceSender.EmailClient;
 				conference.Data.ActivationDeltaPre = result.ATTSetupConference.ActivationDeltaPre;
 				conference.Data.PIN = result.ATTSetupConference.Password;
 				conference.Data.MasterPIN = result.ATTSetupConference.ModeratorPassword;
@@ -252,7 +252,7 @@ namespace AddinOutlookApp.Conference
 					conference.StateMessage = ResX.ErrNoOwnerRights;
 					return conference;
 				}
-				if (conference.Data.Guid == ATGuid.EmptyGuid())
+				if (conference.Data.MeetingId == ATGuid.EmptyGuid())
 				{
 					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrInvalidConferenceGUID;
@@ -275,8 +275,8 @@ namespace AddinOutlookApp.Conference
 				}
 				// The merge runs before the server copy is fetched. It makes its own server call
 				// through GetMembers.
-				List<ATTSetupConferenceMember> mergedMembers = MergeRecipientsWithMembers(conference.Data.Receipients, conference.Data.Guid);
-				var result = await conferenceModule.GetConferenceAsync(conference.Data.Guid).ContinueWithThreadPool();
+				List<ATTSetupConferenceMember> mergedMembers = MergeRecipientsWithMembers(conference.Data.Receipients, conference.Data.MeetingId);
+				var result = await conferenceModule.GetConferenceAsync(conference.Data.MeetingId).ContinueWithThreadPool();
 				if (result == null)
 				{
 					conference.State = enConferenceState.Error;
@@ -290,7 +290,7 @@ namespace AddinOutlookApp.Conference
 					conference.StateMessage = ResX.MeetingAlreadyStarted;
 					return conference;
 				}
-				result.ATTSetupConference.SendMailFlags = ATTSetupConferenceSendMail.ModeratorActivationNotification;
+				result.ATTSetupConference.SendMailFlags = ATTSetupConferenceSendMail.Owner;
 				result.ATTSetupConference.Sender = conference.Data.Sender;
 				result.ATTSetupConference.Culture = conference.Data.Culture;
 				result.ATTSetupConference.ExpectedEndTime = conference.Data.ExpectedEndTime;
@@ -354,7 +354,7 @@ namespace AddinOutlookApp.Conference
 					return conference;
 				}
 
-				if (conference.Data.Guid == ATGuid.EmptyGuid())
+				if (conference.Data.MeetingId == ATGuid.EmptyGuid())
 				{
 					conference.State = enConferenceState.Error;
 					conference.StateMessage = ResX.ErrInvalidConferenceGUID;
@@ -378,7 +378,7 @@ namespace AddinOutlookApp.Conference
 					return conference;
 				}
 
-				var result = await conferenceModule.GetConferenceAsync(conference.Data.Guid).ContinueWithThreadPool();
+				var result = await conferenceModule.GetConferenceAsync(conference.Data.MeetingId).ContinueWithThreadPool();
 				if (result == null)
 				{
 					conference.State = enConferenceState.Error;
@@ -393,7 +393,7 @@ namespace AddinOutlookApp.Conference
 					return conference;
 				}
 
-				result.ATTSetupConference.SendMailFlags = ATTSetupConferenceSendMail.ModeratorActivationNotification;
+				result.ATTSetupConference.SendMailFlags = ATTSetupConferenceSendMail.Owner;
 				result.ATTSetupConference.Sender = conference.Data.Sender;
 				result.ATTSetupConference.Culture = conference.Data.Culture;
 				result.ATTSetupConference.ExpectedEndTime = conference.Data.ExpectedEndTime;
@@ -519,7 +519,7 @@ namespace AddinOutlookApp.Conference
 					return conference;
 				}
 				conference.Data = a_confereceObject;
-				var result = await conferenceModule.GetConferenceAsync(a_confereceObject.Guid).ContinueWithThreadPool();
+				var result = await conferenceModule.GetConferenceAsync(a_confereceObject.MeetingId).ContinueWithThreadPool();
 				if (result.ATTSetupConference == null)
 				{
 					conference.State = enConferenceState.Error;
@@ -529,8 +529,8 @@ namespace AddinOutlookApp.Conference
 
 				// Uses the conference guid passed in, before Data.Guid is overwritten with the
 				// server DBGuid below.
-				List<ATTSetupConferenceMember> mergedMembers = MergeRecipientsWithMembers(a_confereceObject.Receipients, a_confereceObject.Guid);
-				conference.Data.Guid = result.ATTSetupConference.DBGuid;
+				List<ATTSetupConferenceMember> mergedMembers = MergeRecipientsWithMembers(a_confereceObject.Receipients, a_confereceObject.MeetingId);
+				conference.Data.MeetingId = result.ATTSetupConference.DBGuid;
 
 				if (result.ATTSetupConference.Members.Count > 0)
 				{

@@ -34,7 +34,7 @@ namespace AddInOutlookApp.Conference
                 StartTime = a_olAppointment.Start.ToUniversalTime(),
                 Subject = a_olAppointment.Subject ?? string.Empty,
                 Culture = ConferenceHelper.GetLanguage(a_olAppointment),
-                Guid = ATGuid.Parse(ConferenceHelper.GetConferenceId(a_olAppointment)),
+                MeetingId = ATGuid.Parse(ConferenceHelper.GetConferenceId(a_olAppointment)),
                 OwnerGuid = ATGuid.Parse(ConferenceHelper.GetOwnerGuid(a_olAppointment)),
                 InviterData = conferenceInviterData,
                 Receipients = GetRecipients(a_olAppointment),

@@ -35,6 +35,40 @@ namespace AddInOutlookApp.Conference
         public event Action<string> OutLogDebug;
 
         /// <summary>
+        /// Watches the items of the default calendar until Dispose.
+        /// </summary>
+        public OutlookCalendarWatchDog(AddinOutlookApp.Conference.IConferenceManager a_conferenceManager)
+        {
+            m_conferenceManager = a_conferenceManager;
+
+            NameSpace ns = null;
+            MAPIFolder calendar = null;
+            try
+            {
+                ns = AddinModule.CurrentInstance.OutlookApp.GetNamespace("MAPI");
+                calendar = ns.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
+                m_olCalendarItems = calendar.Items;
+                m_olCalendarItems.ItemAdd += _calendarItems_ItemAdd;
+                m_olCalendarItems.ItemChange += _calendarItems_ItemChange;
+                m_olCalendarItems.ItemRemove += _calendarItems_ItemRemove;
+            }
+            finally
+            {
+                ATMarshalHelper.ReleaseComObjectSafe(calendar, ns);
+            }
+        }
+
+        public void Dispose()
+        {
+            if (m_olCalendarItems == null) return;
+
+            m_olCalendarItems.ItemAdd -= _calendarItems_ItemAdd;
+            m_olCalendarItems.ItemChange -= _calendarItems_ItemChange;
+            m_olCalendarItems.ItemRemove -= _calendarItems_ItemRemove;
+            ATMarshalHelper.ReleaseComObjectSafe(m_olCalendarItems);
+        }
+
+        /// <summary>
         /// Async void, so the outer catch is the only place errors from the background work are
         /// seen; callers cannot await it.
         /// </summary>

@@ -247,7 +247,7 @@ namespace AddinOutlookApp.Sync
 
                 // SyncServerSided is static, so it stays shared by all instances and outlives
                 // DisposeSyncModule.
-                SyncServerSided = UserPresence.UserConfig.GroupWareFlags.HasFlag(AUPGroupWareFlags.AutoOL2OL);
+                SyncServerSided = UserPresence.UserConfig.GroupWareFlags.HasFlag(AUPGroupWareFlags.GroupWareSyncMethodeByServer);
 
                 AddinModule.CurrentInstance.m_getDependency.GetLogger().TRACE($"########### {LogPrefix} - AutoSync = {m_autoSync} ");
                 AddinModule.CurrentInstance.m_getDependency.GetLogger().TRACE($"########### {LogPrefix} - Serverseitige Synchronisation = {SyncServerSided} ");
@@ -509,6 +509,40 @@ namespace AddinOutlookApp.Sync
         }
 
 
+
+        private void Ol_CalendarItems_Attach_2_Events()
+        {
+            NameSpace nSpace = null;
+            MAPIFolder calendarFolder = null;
+            try
+            {
+                nSpace = AddinModule.CurrentInstance.OutlookApp.Session;
+                calendarFolder = nSpace.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
+
+                m_olCalendarItems = calendarFolder.Items;
+                m_olCalendarItems.ItemAdd += _calendarItems_Common4_Add_Remove_Delete;
+                m_olCalendarItems.ItemChange += _calendarItems_Common4_Add_Remove_Delete;
+                m_olCalendarItems.ItemRemove += _calendarItems_Common4_Add_Remove_Delete;
+            }
+            finally
+            {
+                ReleaseComObjectSafe.Execute(nSpace, calendarFolder);
+            }
+        }
+
+        private void Ol_CalendarItems_DetachFromEvents_And_ReleaseCOMObject()
+        {
+            if (m_olCalendarItems == null)
+            {
+                return;
+            }
+
+            m_olCalendarItems.ItemAdd -= _calendarItems_Common4_Add_Remove_Delete;
+            m_olCalendarItems.ItemChange -= _calendarItems_Common4_Add_Remove_Delete;
+            m_olCalendarItems.ItemRemove -= _calendarItems_Common4_Add_Remove_Delete;
+            ReleaseComObjectSafe.Execute(m_olCalendarItems);
+            m_olCalendarItems = null;
+        }
 
         void _calendarItems_Common4_Add_Remove_Delete(Object a_item)
         {

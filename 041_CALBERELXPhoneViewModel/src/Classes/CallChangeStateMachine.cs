@@ -249,7 +249,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				// This is sent for every accepted event, before the Enabled check, so the
 				// dashboard JS context is refreshed even when no start or end action is
 				// configured.
-				Messenger.Default.Send(new NotificationMessage("CallContextToDashboardJavaScript"), MessengerToken.DashboardGenericJsFunctionCall);
+				Messenger.Default.Send(new NotificationMessage("CallContextToDashboardJavaScript"), MessengerToken.DashboardCallStateChanged);
 				CheckActiveSoftphoneCalls(a_xpCallChangeEventArgs, a_updateExternalPresence);
 
 				// Softphone presence tracking above must still run when the dashboard is disabled,
@@ -422,7 +422,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							entry = new CacheEntry()
 							{
 								State = CacheEntry.EnState.WaitPartnerNumber,
-								CallConnected = a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected,
+								CallConnected = a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED,
                             };
 							m_cache[guid] = entry;
 
@@ -454,7 +454,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								entry = new CacheEntry()
 								{
 									State = CacheEntry.EnState.WaitPartnerContact,
-									CallConnected = a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected,
+									CallConnected = a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED,
 								};
 								m_cache[guid] = entry;
 
@@ -475,7 +475,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							}
 							else
 							{	// have partner contact or not found but not pending, execute connected
-								if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected)
+								if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
 								{
 									entry = new CacheEntry()
 									{
@@ -511,7 +511,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 						}
 						if (entry.State == CacheEntry.EnState.NewCallExecuted)
 						{
-							if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected)
+							if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
 							{	// if call gets connected, the entry has to be changed
 								XPContact partnerContact;
 								bool searchPending;
@@ -548,7 +548,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 									if (partnerContact == null && searchPending)
 									{
 										entry.State = CacheEntry.EnState.WaitPartnerContact;
-										if (!entry.CallConnected && a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected)
+										if (!entry.CallConnected && a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
 										{
 											entry.CallConnected = true;
                                         }
@@ -570,7 +570,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 									}
 									else
 									{	// have partner contact or not found but not pending, execute connected
-										if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected)
+										if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
 										{
 											entry.State = CacheEntry.EnState.ConnectedExecuted;
 											entry.CallConnected = true;
@@ -601,7 +601,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								}
 								else
 								{	// have partner contact or not found but not pending, execute connected
-									if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.Connected)
+									if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
 									{
 										entry.State = CacheEntry.EnState.ConnectedExecuted;
 										entry.CallConnected = true;

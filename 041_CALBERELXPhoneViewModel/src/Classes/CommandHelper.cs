@@ -1,3 +1,4 @@
+using CALBEREL.Atlas.Model;
 using System.Threading.Tasks;
 using System.Windows;
 using CALBEREL.XPhone.Model;
@@ -17,27 +18,27 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         public static async Task<bool> ConversationTerminate_NewContext(XPConversation a_conversation, XPCommandToolbar a_commandToolbar, XPCommand a_command, Window a_owner)
         {
             if (a_conversation == null) return true;
-            if ((XPCommandIdEnum)a_command.CommandId != XPCommandIdEnum.ConversationTerminate) return true;
+            if (a_command.CommandId != ATCommandId.ConversationTerminate) return true;
             if (a_conversation.Flags.IsClosedOrScheduled()) return true;
 
             string captionPart = a_command.CommandText.ToString();
             string message = Resource.Principal_ConversationTerminateConfirm;
             string secondButtonText = null;
             bool force = a_command.GetCommandData("force", false);
-            // CloseConversation and CancelConversation need no confirmation; any other result
+            // Closed and Collapsed need no confirmation; any other result
             // falls through to the dialog, using the generic text unless it is a meeting or chat.
             XPCQueryClose close = await a_conversation.QueryCloseAsync(force);
             switch (close)
             {
-                case XPCQueryClose.CloseConversation:
-                case XPCQueryClose.CancelConversation:
+                case XPCQueryClose.Closed:
+                case XPCQueryClose.Collapsed:
                     return true;
-                case XPCQueryClose.CancelMeeting:
+                case XPCQueryClose.MeetingClosed:
                     captionPart = Resource.Principal_ConversationTerminateMeetingCaption;
                     message = Resource.Principal_ConversationTerminateMeeting;
                     secondButtonText = Resource.Principal_ConversationTerminateMeetingConfirm;
                     break;
-                case XPCQueryClose.CancelChat:
+                case XPCQueryClose.ChatClosed:
                     captionPart = Resource.Principal_ConversationTerminateChatCaption;
                     message = Resource.Principal_ConversationTerminateChat;
                     secondButtonText = Resource.Principal_ConversationTerminateChatConfirm;

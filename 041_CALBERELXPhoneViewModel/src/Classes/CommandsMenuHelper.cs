@@ -52,7 +52,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         public bool FindToolbarAndSetItemSource(object a_source, out XPCommandToolbarId a_toolbarId, out int a_itemsCount)
         {
             a_itemsCount = 0;
-            a_toolbarId = XPCommandToolbarId.None;
+            a_toolbarId = XPCommandToolbarId.Unknown;
 
             if (a_source is XPCommandToolbar<XPFederationContactRequest> toolbarFederationContactRequest)
             {
@@ -133,7 +133,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         private bool SetCommandsMenuItemsource(ATCommandDataContainer a_toolbarData, IReadOnlyList<XPCommand> a_toolbarCollection)
         {
             // A missing entry or a collected menu returns false.
-            var commandMenuWeakRef = a_toolbarData.GetValue<WeakReference<CommandsMenu>>(ToolbarDataCommandsMenuStr, default, false);
+            var commandMenuWeakRef = a_toolbarData.GetValue<WeakReference<CommandsMenu>>(ToolbarDataCommandsMenuStr, default(WeakReference<CommandsMenu>), false);
             if (commandMenuWeakRef != null && commandMenuWeakRef.TryGetTarget(out var commandMenu))
             {
                 // prevent updating command menu as long as it has a mouse on it (command are having a callflyout, if this updates the commands, the callflyout may be hidden away again)

@@ -21,17 +21,17 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         internal static bool IsMeetingEnabledButNotAvailable()
         {
-            return IsMeetingEnabled() && !Dashboard.Client.WebView2Extensions.IsWebView2Available();
+            return IsMeetingEnabled() && !WebView2Extensions.IsWebView2Available();
         }
 
         internal static bool IsDashboardAllowed()
         {
-            return IsDashboardEnabled() && Dashboard.Client.WebView2Extensions.IsWebView2Available();
+            return IsDashboardEnabled() && WebView2Extensions.IsWebView2Available();
         }
 
         internal static bool IsDashboardEnabledButNotAvailable()
         {
-            return IsDashboardEnabled() && !Dashboard.Client.WebView2Extensions.IsWebView2Available();
+            return IsDashboardEnabled() && !WebView2Extensions.IsWebView2Available();
         }
 
         private static bool IsMeetingEnabled()
@@ -41,7 +41,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             var CollaborationTemplate = Configuration.CollaborationTemplate;
             // All three switches must be set: the server flag, the workplace feature and the
             // collaboration template flag.
-            bool enableWebMeeting = CommonServer.EnableWebMeeting && workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.Feature_10) && CollaborationTemplate.EnableWebMeeting;
+            bool enableWebMeeting = CommonServer.EnableWebMeeting && workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.Screensharing) && CollaborationTemplate.EnableWebMeeting;
             return enableWebMeeting;
         }
 
@@ -51,7 +51,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // enabled", so callers never see it.
             try
             {
-                if (!Configuration.License.HasFeature(Atlas.License.ATFeature.Feature_14))
+                if (!Configuration.License.HasFeature(Atlas.License.ATFeature.Dashboard))
                 {
                     Logger.TRACE($"No license for dashboard.");
                     return false;
@@ -59,7 +59,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 // The feature must be granted both by the licence and by the workplace; either one
                 // missing disables the dashboard.
-                if (!Configuration.Workplace.HasFeature(Atlas.License.ATFeature.Feature_14))
+                if (!Configuration.Workplace.HasFeature(Atlas.License.ATFeature.Dashboard))
                 {
                     Logger.TRACE($"No workplace for dashboard.");
                     return false;

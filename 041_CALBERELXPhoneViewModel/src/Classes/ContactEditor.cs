@@ -143,7 +143,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				object obj = m_picture;
 				if (obj == null)
 				{
-					obj = XPContactToImageConverter.ToBitmapImage(m_editor.EditableContact.Picture, bCache: true);
+					obj = XPContactToImageConverter.ToBitmapImage(m_editor.EditableContact.Picture);
 					m_picture = (BitmapImage)obj;
 				}
 				return (ImageSource)obj;
@@ -182,7 +182,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			// First throws when the list has no favourite group, so a non-null Groups must contain
 			// one; a null list leaves the selection unchanged.
-			CLSGroup cLSGroup = m_groups?.First((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroupFeatures.Favourite));
+			CLSGroup cLSGroup = m_groups?.First((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroup.Feature.IsFavourites));
 			if (cLSGroup != null)
 			{
 				SelectedGroup = cLSGroup;

@@ -14,6 +14,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
     using CALBEREL.XPhone.ViewModel.ViewModels;
     using GalaSoft.MvvmLight.Messaging;
     using System;
+    using CALBEREL.Atlas;
+    using CALBEREL.XPhone.Model.Extensions;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
@@ -214,7 +216,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return null;
             }
 
-            XPCMedia media = a_conversation.PrimaryMember.Media.FirstOrDefault(a_m => a_m.Type == XPCMediaType.Telephony && !a_m.IsActiveDevice);
+            XPCMedia media = a_conversation.PrimaryMember.Media.FirstOrDefault(a_m => a_m.Type == XPCMediaType.CTI && !a_m.IsActiveDevice);
 
             // When the client template enables hiding, a conversation whose primary member has any
             // telephony media on an inactive device gets no view at all.
@@ -261,7 +263,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             }
 
             // Assisted calls always take the outgoing path, even when an incoming flag is set.
-            if (!isAssistedCall && (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.ConsultationCallIncoming) || a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming) ||
+            if (!isAssistedCall && (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.ConsultationCallIncoming) || a_conversation.Reason.HasFlag(XPCReason.Incoming) ||
                     a_conversation.MediaFlags.HasFlag(XPCMediaFlags.AssistedCallIncoming)))
             {
                 CreateIncomingConversation(a_conversation);
@@ -269,7 +271,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // Blinking marks tabs that are not brought to the front: consultation or assisted
                 // incoming calls, or conferences. It is suppressed when the view is popped out and
                 // a toast is configured for phone calls.
-                if ((!a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming) || a_conversation.IsConference)
+                if ((!a_conversation.Reason.HasFlag(XPCReason.Incoming) || a_conversation.IsConference)
                     && !(viewModel.IsPoppedOut && MasterViewModel.Instance.ClientConfiguration.CommanderShowToastOnPhoneCall))
                 {
                     ((CtrlConversationViewModel)conversationNavigationItem.View.DataContext).StartBlinking();
@@ -355,7 +357,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
              *    chat able conversation like e-mail or skype chat
              *  - It is a simulated call (and not real phone call)
              */
-            if (call == null || !call.Flags.HasFlag(XPCallFlags.IsTelephony))
+            if (call == null)
             {
                 MoveNext(a_conversation, TransitionCommand.Activate);
             }
@@ -542,14 +544,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
              * window. Conference toast click is already
              * handled by its own method
              */
-            if (a_conversation.IsConference && a_reason != XPCReason.CallAdd)
+            if (a_conversation.IsConference && a_reason != XPCReason.Call)
             {
                 return false;
             }
 
-            if (a_reason != XPCReason.CallAdd && !ShouldActivateConversation(a_conversation))
+            if (a_reason != XPCReason.Call && !ShouldActivateConversation(a_conversation))
             {
-                if (a_conversation.IsCollapsed || !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Active) || !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.IsHolding))
+                if (a_conversation.IsCollapsed || (a_conversation.MediaFlags & XPCMediaFlags.ActiveTypeMask) == 0 || !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.IsHolding))
                 {
                     return false;
                 }
@@ -679,14 +681,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 || a_conversation.MediaFlags.HasFlag(XPCMediaFlags.AssistedCallOutgoing)
                 || a_conversation.MediaFlags.HasFlag(XPCMediaFlags.RequestedAssistedCall)
                 || (
-                    a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Outgoing) && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming)
+                    !a_conversation.Reason.HasFlag(XPCReason.Incoming) && !a_conversation.Reason.HasFlag(XPCReason.Incoming)
                 )
                 || (
-                    a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Active) && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming)
+                    (a_conversation.MediaFlags & XPCMediaFlags.ActiveTypeMask) != 0 && !a_conversation.Reason.HasFlag(XPCReason.Incoming)
                 )
                 || (
-                    a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Active)
-                    && a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming)
+                    (a_conversation.MediaFlags & XPCMediaFlags.ActiveTypeMask) != 0
+                    && a_conversation.Reason.HasFlag(XPCReason.Incoming)
                     && MasterViewModel.Instance.ClientConfiguration.ShowConversationInsteadOfToastOnPhoneCall(a_conversation)
                 );
         }
@@ -794,7 +796,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         private bool IsOutGoingConversation(XPConversation a_conversation)
         {
             return !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.ConsultationCallIncoming)
-                   && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Incoming)
+                   && !a_conversation.Reason.HasFlag(XPCReason.Incoming)
                    && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.AssistedCallIncoming);
         }
 
@@ -885,7 +887,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         private static bool IsNotConnectedChatConversation(XPConversation a_conversation)
         {
             // Despite the name, this is true for an Active conversation without the Chat flag.
-            return a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Active) && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat);
+            return (a_conversation.MediaFlags & XPCMediaFlags.ActiveTypeMask) != 0 && !a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Chat);
         }
 
         private static bool IsConversationHiddenForInactiveDevice()

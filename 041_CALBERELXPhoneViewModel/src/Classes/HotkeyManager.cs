@@ -9,6 +9,8 @@
 #endregion Coding rules
 
 using System;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Model;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -77,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             // The int payload is ignored; the message only triggers a reload of the current client
             // template.
-            Messenger.Default.Register<int>(this, MessengerToken.SendClientConfig, (a_o) =>
+            Messenger.Default.Register<int>(this, MessengerToken.Configuration, (a_o) =>
             {
                 ClientConfigurationChanged();
             });
@@ -393,28 +395,20 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 foreach (var conversation in a_conversations)
                 {
                     //NOTE: use only active calls
-                    if (conversation.PrimaryMember?.Media?.FirstOrDefault(a_md => a_md.Type == XPCMediaType.Call) != null)
+                    if (conversation.PrimaryMember?.Media?.FirstOrDefault(a_md => a_md.Type == XPCMediaType.CTI) != null)
                     {
                         switch (conversation.State)
                         {
-                            case XPCState.Alerting:
-                                // An alerting call with remote media state is incoming, so it can
-                                // be answered. Any other alerting state is treated as an outgoing
+                            case XPCState.Progress:
+                                // A progressing call with offering media state is incoming, so it can
+                                // be answered. Any other progressing state is treated as an outgoing
                                 // call that can only be hung up.
-                                legalHotkeys = conversation.MediaState == XPCMediaState.Remote ? XPHotkeyCommand.AnswerCall : XPHotkeyCommand.HangupCall;
+                                legalHotkeys = conversation.MediaState == XPCMediaState.Offering ? XPHotkeyCommand.AnswerCall : XPHotkeyCommand.DropCall;
                                 break;
 
-                            case XPCState.Connected:
-                                legalHotkeys = XPHotkeyCommand.HangupCall;
-                                break;
-
-                            // A Held conversation yields Unhold only if the media itself is held.
-                            // Otherwise the command stays MakeCall.
-                            case XPCState.Held:
-                                if (conversation.MediaState == XPCMediaState.Held)
-                                {
-                                    legalHotkeys = XPHotkeyCommand.Unhold;
-                                }
+                            // An active conversation yields UnHoldCall when its media is on hold.
+                            case XPCState.Active:
+                                legalHotkeys = conversation.MediaState == XPCMediaState.OnHold ? XPHotkeyCommand.UnHoldCall : XPHotkeyCommand.DropCall;
                                 break;
                         }
 
@@ -544,33 +538,33 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.AnswerCall);
                 }
-                else if (m_isDropCallHotkeyActive && m_dropCallModifiers == a_modifiers && m_dropCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.HangupCall)
+                else if (m_isDropCallHotkeyActive && m_dropCallModifiers == a_modifiers && m_dropCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.DropCall)
                 {
-                    callInProgress = await ProcessHotkey(XPHotkeyCommand.HangupCall);
+                    callInProgress = await ProcessHotkey(XPHotkeyCommand.DropCall);
                 }
-                else if (m_isHoldCallHotkeyActive && m_holdCallModifiers == a_modifiers && m_holdCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.HangupCall)
+                else if (m_isHoldCallHotkeyActive && m_holdCallModifiers == a_modifiers && m_holdCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.DropCall)
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.HoldCall);
                 }
-                else if (m_isHoldCallHotkeyActive && m_holdCallModifiers == a_modifiers && m_holdCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.Unhold)
+                else if (m_isHoldCallHotkeyActive && m_holdCallModifiers == a_modifiers && m_holdCallKey == a_key && a_hotkeyCommand == XPHotkeyCommand.UnHoldCall)
                 {
-                    callInProgress = await ProcessHotkey(XPHotkeyCommand.Unhold);
+                    callInProgress = await ProcessHotkey(XPHotkeyCommand.UnHoldCall);
                 }
-                else if (m_isBlindTransferHotkeyActive && m_blindTransferModifiers == a_modifiers && m_blindTransferKey == a_key && a_hotkeyCommand == XPHotkeyCommand.HangupCall)
+                else if (m_isBlindTransferHotkeyActive && m_blindTransferModifiers == a_modifiers && m_blindTransferKey == a_key && a_hotkeyCommand == XPHotkeyCommand.DropCall)
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.BlindTransfer);
                 }
-                else if (m_isConsultationHotkeyActive && m_consultationModifiers == a_modifiers && m_consultationKey == a_key && a_hotkeyCommand == XPHotkeyCommand.HangupCall)
+                else if (m_isConsultationHotkeyActive && m_consultationModifiers == a_modifiers && m_consultationKey == a_key && a_hotkeyCommand == XPHotkeyCommand.DropCall)
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.Consultation);
                 }
                 else if (m_isSwapHoldHotkeyActive && m_swapHoldModifiers == a_modifiers && m_swapHoldKey == a_key &&
-                         ( a_hotkeyCommand == XPHotkeyCommand.Unhold || a_hotkeyCommand == XPHotkeyCommand.HangupCall ) )
+                         ( a_hotkeyCommand == XPHotkeyCommand.UnHoldCall || a_hotkeyCommand == XPHotkeyCommand.DropCall ) )
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.SwapHold);
                 }
                 else if (m_isConsultationConferenceHotkeyActive && m_consultationConferenceModifiers == a_modifiers && m_consultationConferenceKey == a_key &&
-                         ( a_hotkeyCommand == XPHotkeyCommand.Unhold || a_hotkeyCommand == XPHotkeyCommand.HangupCall ) )
+                         ( a_hotkeyCommand == XPHotkeyCommand.UnHoldCall || a_hotkeyCommand == XPHotkeyCommand.DropCall ) )
                 {
                     callInProgress = await ProcessHotkey(XPHotkeyCommand.ConsultationConference);
                 }
@@ -696,14 +690,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         }
                         else
                         {
-                            Messenger.Default.Send(parsedText.Item2, MessengerToken.ShowPopup);
+                            Messenger.Default.Send(parsedText.Item2, MessengerToken.NotificationMessage);
                         }
                         break;
 
                     case XPHotkeyCommand.AnswerCall:
-                    case XPHotkeyCommand.HangupCall:
+                    case XPHotkeyCommand.DropCall:
                     case XPHotkeyCommand.HoldCall:
-                    case XPHotkeyCommand.Unhold:
+                    case XPHotkeyCommand.UnHoldCall:
                         // These commands go straight to telephony. The target call is not passed,
                         // so telephony picks it.
                         await MasterViewModel.Instance.Telephony.ExecuteHotkeyAsync(a_hotkeyCommand, null);
@@ -756,9 +750,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // CommandLine :CC-122 has to be executed, get conversation and navigation item
                 var conversation = MasterViewModel.Instance.Model.Main.ConversationManager.Conversations
                                                   .Where(x =>
-                                                             x.State == XPCState.Connected &&
-                                                             x.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)).First();
-                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)) return;
+                                                             x.State == XPCState.Active &&
+                                                             x.MediaFlags.HasFlag(XPCMediaFlags.Speech)).First();
+                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech)) return;
 
                 var navigationItem = MasterViewModel.Instance.ApplicationController.ConversationsViewManager.GetConversationNavigationItem(conversation);
 
@@ -768,7 +762,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 if (controller is null) return;
 
-                var swapButton = controller.CallControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == XPCommandId.SwapHoldCall);
+                var swapButton = controller.CallControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.Swaphold);
                 if (swapButton != null && swapButton.IsVisible)
                 {
                     await swapButton.ExecuteAsync();
@@ -791,9 +785,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // CommandLine :CC-022 has to be executed, getconversation and navigation item
                 var conversation = MasterViewModel.Instance.Model.Main.ConversationManager.Conversations
                                                   .Where(x =>
-                                                             x.State == XPCState.Connected &&
-                                                             x.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)).First();
-                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)) return;
+                                                             x.State == XPCState.Active &&
+                                                             x.MediaFlags.HasFlag(XPCMediaFlags.Speech)).First();
+                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech)) return;
 
                 var navigationItem = MasterViewModel.Instance.ApplicationController.ConversationsViewManager.GetConversationNavigationItem(conversation);
 
@@ -826,9 +820,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // CommandLine :CC-123 has to be executed, getconversation and navigation item
                 var conversation = MasterViewModel.Instance.Model.Main.ConversationManager.Conversations
                                                   .Where(x =>
-                                                             x.State == XPCState.Connected &&
-                                                             x.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)).First();
-                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)) return;
+                                                             x.State == XPCState.Active &&
+                                                             x.MediaFlags.HasFlag(XPCMediaFlags.Speech)).First();
+                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech)) return;
 
                 var navigationItem = MasterViewModel.Instance.ApplicationController.ConversationsViewManager.GetConversationNavigationItem(conversation);
 
@@ -836,7 +830,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 if (controller is null) return;
 
-                var consultationButton = controller.MediaControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == XPCommandId.ConsultationMediaCallConsultation);
+                var consultationButton = controller.MediaControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.Consultation);
 
                 if (consultationButton != null && consultationButton.IsVisible)
                 {
@@ -859,9 +853,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 var conversation = MasterViewModel.Instance.Model.Main.ConversationManager.Conversations
                                                   .Where(x =>
-                                                             x.State == XPCState.Connected &&
-                                                             x.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)).First();
-                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.IsPhone)) return;
+                                                             x.State == XPCState.Active &&
+                                                             x.MediaFlags.HasFlag(XPCMediaFlags.Speech)).First();
+                if (conversation is null && conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech)) return;
 
                 var navigationItem = MasterViewModel.Instance.ApplicationController.ConversationsViewManager.GetConversationNavigationItem(conversation);
 
@@ -869,7 +863,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 if (controller is null) return;
 
-                var consultationButton = controller.CallControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == XPCommandId.ConsultationConference);
+                var consultationButton = controller.CallControlToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.ConsultationConference);
 
                 if (consultationButton != null && consultationButton.IsVisible)
                 {

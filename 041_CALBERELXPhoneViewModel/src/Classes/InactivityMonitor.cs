@@ -120,7 +120,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             XPComponentPresence pres = GetComponentPresence();
             // Triggers are only set while the presence component is initialized; a later state
             // change calls this again through the observer.
-            if (pres == null || pres.State != XPComponentState.Initialized)
+            if (pres == null || pres.State != XPComponentState.Running)
             {
                 return;
             }
@@ -195,11 +195,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (ConsoleLockMonitor.IsStarted &&
                 ConsoleLockMonitor.CurrentState == ConsoleLockMonitor.State.Locked)
             {
-                clientUserState = XPClientUserState.Locked;
+                clientUserState = XPClientUserState.Inactive_ScreenSaver;
             }
             else if (m_lastInputMonitor.IsStarted)
             {
-                clientUserState = m_lastInputMonitor.CurrentState == LastInputMonitor.State.Active ? XPClientUserState.Running : XPClientUserState.Inactive;
+                clientUserState = m_lastInputMonitor.CurrentState == LastInputMonitor.State.Active ? XPClientUserState.Active : XPClientUserState.Inactive;
             }
             m_model.ClientUserState = clientUserState;
         }

@@ -124,7 +124,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				if(appointmentEntry == null) { return; }
 
 				// Meetings need their matching meeting entry, reminders use their own reminder
-				// menu, and activity or external appointments the appointment menu; other types
+				// menu, and groupware (Outlook, Office 365, Notes) appointments the appointment menu; other types
 				// open no menu.
 				if (appointmentEntry.Type == XPAppointmentType.Meeting)
 				{
@@ -140,7 +140,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					selectedToolbar = GetReminderToolbarCommands(a_param.listBox, appointmentEntry.Reminder, true);
 					m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
 				}
-				else if (appointmentEntry.Type == XPAppointmentType.Activity || appointmentEntry.Type == XPAppointmentType.External)
+				else if (appointmentEntry.Type == XPAppointmentType.Outlook || appointmentEntry.Type == XPAppointmentType.Office365 || appointmentEntry.Type == XPAppointmentType.Notes)
 				{
 					selectedToolbar = GetAppointmentToolbarCommands(a_param.listBox, appointmentEntry);
 					m_commandsMenuHelper.OpenContextMenu(selectedToolbar, a_param.listBox, selectedItem, a_param.placementMode);
@@ -216,7 +216,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 				// Past meetings are handled as journal entries, so their menu comes from the
 				// journal toolbar and includes the multi-selection delete path.
-				if(a_param.selectedEntry.Item2.Group == XPMeetingEntry.MeetingGroup.PastMeetings)
+				if(a_param.selectedEntry.Item2.Group == XPMeetingEntry.MeetingGroup.Past)
 				{
 					selectedToolbar = GetJournalToolbarCommands(a_param.listBox, entry.JournalEntry, true, true);
 				}
@@ -265,7 +265,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			//
 			// Notes starten wenn gewählt und nicht gestartet ist daher vor der Kommando-Ausführung
 			//
-			if(a_command.CommandId == ATCommandId.CMDID_CALL_MAIL)
+			if(a_command.CommandId == ATCommandId.Email)
 			{
 				// For Notes as the default mail client, the user is told to start the client when
 				// no nlnotes process is running; this runs before the mail command executes.
@@ -296,12 +296,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			a_command.SetCommandData("CommandExecutionSource", CommandExecutionSource.XPCommandToolbarViewModels);
 			switch(a_command.CommandId)
 			{
-				case ATCommandId.CMDID_APPOINTMENT_NEW:
-				case ATCommandId.CMDID_APPOINTMENT_EDIT:
-				case ATCommandId.CMDID_CONFERENCE_INVITE_TO_MEETING:
-				case ATCommandId.CMDID_CALENDAR_CLIENT_SHOW:
-				case ATCommandId.CMDID_MEETINGAGENDA_WIZARD_SHOW:
-				case ATCommandId.CMDID_CALENDAR_EXPORT:
+				case ATCommandId.ConversationMeetingNew:
+				case ATCommandId.JournalOpenOutlookAppointment:
+				case ATCommandId.SetupMeeting:
+				case ATCommandId.PresenceShowAppointments:
 					a_command.SetCommandData("CommandOwnerWindow", Application.Current.MainWindow);
 					a_command.SetCommandData("CommandExecutionSource", CommandExecutionSource.XPCommandToolbarViewModels);
 					break;
@@ -316,7 +314,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			switch(a_command.CommandId)
 			{
-				case ATCommandId.CMDID_CONTACTS_EDIT_CONTACT:
+				case ATCommandId.JournalCreateContact:
 				{
 					a_command.GetCommandData("ContactShowAdapters", out IList<IVDCAdapter> adapters);
 					Window selectorDlg = null;
@@ -343,20 +341,15 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					}
 				}
 
-				case ATCommandId.CMDID_CONVERSATION_SHORT_NOTE:
-				{
-					return Task.FromResult(true);
-				}
-
-				case ATCommandId.CMDID_REMOVE_FROM_CALLHISTORY:
-				case ATCommandId.CMDID_CALL_CLEAR_HISTORY:
+				case ATCommandId.JournalRemoveEntry:
+				case ATCommandId.JournalRemoveEntryMultiselect:
 				{
 					// A deletion goes ahead only if the user confirms; returning false cancels the
 					// command before it runs.
 					return Task.FromResult(AskForCanDeleteJournalEntry(a_command.CommandId));
 				}
 
-				case ATCommandId.CMDID_APPOINTMENT_CREATE:
+				case ATCommandId.ConversationMeetingNew:
 				{
 					// The owner window lets the appointment dialog open modal over the main
 					// window.
@@ -365,12 +358,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				}
 				
 
-				case ATCommandId.CMDID_CALL_MAIL:
+				case ATCommandId.Email:
 				{
 					return Task.FromResult(true);
 				}
 
-				case ATCommandId.CMDID_CREATE_REMINDER:
+				case ATCommandId.ReminderAdd:
 				{
 					XPJournalEntry entry = a_command.CommandContext as XPJournalEntry;
 					if(entry == null)
@@ -407,7 +400,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			// Opening the journal entry's own drop-down does not mark it as read; every other
 			// toolbar's drop-down does.
-			if(a_toolbar.ToolbarId != XPCommandToolbarId.JournalEntryDropDown)
+			if(a_toolbar.ToolbarId != XPCommandToolbarId.DropDownJournal)
 			{
 				TryExecuteSetToRead(a_toolbar);
 			}
@@ -490,8 +483,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			if (first == null) { return; }
 			XPMeetingGroup meetingGroup = first.Item1;
 			if (meetingGroup == null) {return; }
-			// Meeting groups offer a group menu only for today's position.
-			if (meetingGroup.Position != XPMeetingGroup.Positions.Today){return;}
+			// Meeting groups offer a group menu only for the active and scheduled position.
+			if (meetingGroup.Position != XPMeetingGroup.Positions.ActiveAndScheduled){return;}
 
 			XPCommandToolbar selectedToolbar = null;
 			try
@@ -601,7 +594,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			// several items selected or no list box, null is returned and no menu opens.
 			if(a_listbox == null || a_listbox.SelectedItems.Count > 1) { return null; }
 
-			XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.MeetingContextMenu : XPCommandToolbarId.MeetingActionsEntry;
+			XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.JournalMeetingItemMenu : XPCommandToolbarId.JournalMeetingItem;
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPMeetingEntry>(
 				id, JournalMeetingToolbar_NewContext, null, AppointmentToolbar_BeforeExecute, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_entry, true);
@@ -613,7 +606,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			if(a_listbox == null || a_listbox.SelectedItems.Count > 1) { return null; }
 
-			XPCommandToolbarId id = XPCommandToolbarId.AppointmentContextMenu;
+			XPCommandToolbarId id = XPCommandToolbarId.JournalAppointmentItem;
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPAppointmentEntry>(
 				id, null, AppointmentToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_entry, true);
@@ -658,7 +651,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			//
 			if(a_listbox == null || a_listbox.SelectedItems.Count <= 1)
 			{
-				XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.JournalEntryContextMenu : XPCommandToolbarId.DefaultEntry;
+				XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.JournalItemMenu : XPCommandToolbarId.JournalItem;
 				var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPJournalEntry>(
 					id, OnNewContext, OnBeforeExecute, OnAfterExecute, OnDropDown, SynchronizationContext.Current);
 				toolbar.GetCommands(a_entry, true);
@@ -671,7 +664,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				// A past-meeting context menu uses the plain delete toolbar id instead of the
 				// journal context-menu id.
-				XPCommandToolbarId id = a_isContextMenu && !a_isPastMeeting ? XPCommandToolbarId.DeleteJournalEntriesContextMenu : XPCommandToolbarId.DeleteJournalEntries;
+				XPCommandToolbarId id = a_isContextMenu && !a_isPastMeeting ? XPCommandToolbarId.JournalItemMultiselectMenu : XPCommandToolbarId.JournalItemMultiselect;
 				var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<List<XPJournalEntry>>(
 					id, OnNewContext, OnBeforeExecute, null, null, SynchronizationContext.Current);
 				var entryList = new List<XPJournalEntry>(a_listbox.SelectedItems.Count);
@@ -707,7 +700,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		/// </summary>
 		XPCommandToolbar GetMeetingGroupToolbarCommands(XPMeetingGroup a_group)
 		{
-			XPCommandToolbarId id = XPCommandToolbarId.AllMeetingActionsEntry;
+			XPCommandToolbarId id = XPCommandToolbarId.MeetingGroupItem;
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPMeetingGroup>(
 				id, null, null, null, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_group, false);
@@ -728,7 +721,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			if(a_listbox == null || a_listbox.SelectedItems.Count > 1) { return null; }
 
-			XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.ReminderContextMenu : XPCommandToolbarId.ReminderActionsEntry;
+			XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.ReminderEntryMenu : XPCommandToolbarId.ReminderEntryToolbar;
 			XPCommandToolbar<XPReminderEntry> toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>(
 				id, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, ReminderToolbar_AfterExecute, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_entry, true);
@@ -744,7 +737,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		XPCommandToolbar GetReminderGroupToolbarCommands(XPReminderGroup a_group)
 		{
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderGroup>(
-				XPCommandToolbarId.AllReminderActionsEntry, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
+				XPCommandToolbarId.ReminderGroupItem, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_group, false);
 			return toolbar;
 		}
@@ -760,7 +753,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			// Appointment groups reuse the all-reminder toolbar id and reminder callbacks, so
 			// their commands open the reminder dialogs.
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPAppointmentGroup>(
-				XPCommandToolbarId.AllReminderActionsEntry, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
+				XPCommandToolbarId.ReminderGroupItem, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_group, false);
 			//Set the started information in XPCommand
 			foreach(var command in toolbar.Collection)
@@ -786,7 +779,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			if(a_listbox == null || a_listbox.SelectedItems.Count < 2 || a_entries.Count < 2) { return null; }
 
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<List<XPReminderEntry>>(
-				XPCommandToolbarId.ReminderActionsEntries, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, ReminderToolbar_AfterExecute, null, SynchronizationContext.Current);
+				XPCommandToolbarId.ReminderEntryMultiMenu, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, ReminderToolbar_AfterExecute, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_entries, true);
 			return toolbar;
 		}
@@ -815,16 +808,15 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				MasterViewModel.Instance.Logger.INFO("Execute default action for JournalEntry: {0}", a_journalEntry.BaseEntry.Guid);
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPJournalEntry>(
-					XPCommandToolbarId.DefaultEntry, null, OnBeforeExecute, null, null, a_synchronizationContext);
+					XPCommandToolbarId.JournalItem, null, OnBeforeExecute, null, null, a_synchronizationContext);
 				if(toolbar == null)
 				{
 					MasterViewModel.Instance.Logger.INFO("Execute default action for JournalEntry: {0}: Toolbar is EMPTY!!!", a_journalEntry.BaseEntry.Guid);
 					return;
 				}
 
-				// With no default command, TryExecuteCommandAsync is called on null; the resulting
-				// exception is logged and shown below.
-				await toolbar.GetDefaultCommand(a_journalEntry, true).TryExecuteCommandAsync();
+				// With no default command nothing is executed.
+				await (toolbar.GetDefaultCommand(a_journalEntry, true)?.ExecuteAsync() ?? Task.CompletedTask);
 			}
 			catch (Exception ex)
 			{
@@ -850,18 +842,18 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			try
 			{
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPMeetingEntry>(
-					XPCommandToolbarId.MeetingActionsEntry, null, null, null, null, a_synchronizationContext);
+					XPCommandToolbarId.JournalMeetingItem, null, null, null, null, a_synchronizationContext);
 				if(toolbar == null) { return; }
 				toolbar.GetCommands(a_meetingEntry, true);
 
 				//Show "MeetingJournalEntries" window instead of "EditAppointment" window
-				if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.TodayMeetings)
+				if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.Active)
 				{
-					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.CMDID_MEETINGJOURNALENTRIES_SHOW).TryExecuteCommandAsync();
+					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenActiveMeeting)?.ExecuteAsync() ?? Task.CompletedTask);
 				}
-				else if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.Appointments)
+				else if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.Scheduled)
 				{
-					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.CMDID_APP_EDIT).TryExecuteCommandAsync();
+					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenScheduledMeeting)?.ExecuteAsync() ?? Task.CompletedTask);
 				}
 			}
 			catch(Exception ex)
@@ -889,23 +881,23 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			try
 			{
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPAppointmentEntry>(
-					XPCommandToolbarId.AppointmentContextMenu, null, null, null, null, a_synchronizationContext);
+					XPCommandToolbarId.JournalAppointmentItem, null, null, null, null, a_synchronizationContext);
 				if(toolbar == null) { return; }
 				toolbar.GetCommands(a_appointmentEntry, true);
 
-				// Activity shows the appointment, conference the meeting, and external the
-				// reminder; other types do nothing.
-				if(a_appointmentEntry.Type == XPAppointmentType.Activity)
+				// An Outlook, Office 365 or Notes appointment opens in its own client; other types do
+				// nothing.
+				if(a_appointmentEntry.Type == XPAppointmentType.Outlook)
 				{
-					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.CMDID_APPOINTMENT_SHOW).TryExecuteCommandAsync();
+					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOutlookAppointment)?.ExecuteAsync() ?? Task.CompletedTask);
 				}
-				else if (a_appointmentEntry.Type == XPAppointmentType.Conference)
+				else if (a_appointmentEntry.Type == XPAppointmentType.Office365)
 				{
-					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.CMDID_MEETING_SHOW).TryExecuteCommandAsync();
+					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOffice365Appointment)?.ExecuteAsync() ?? Task.CompletedTask);
 				}
-				else if (a_appointmentEntry.Type == XPAppointmentType.External)
+				else if (a_appointmentEntry.Type == XPAppointmentType.Notes)
 				{
-					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.CMDID_REMINDER_SHOW).TryExecuteCommandAsync();
+					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenNotesAppointment)?.ExecuteAsync() ?? Task.CompletedTask);
 				}
 			}
 			catch(Exception ex)
@@ -933,14 +925,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				MasterViewModel.Instance.Logger.INFO("Execute default action for ReminderEntry: {0}", a_reminderEntry.Id);
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>(
-					XPCommandToolbarId.ReminderContextMenu, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, ReminderToolbar_AfterExecute, null, a_synchronizationContext);
+					XPCommandToolbarId.ReminderEntryMenu, ReminderToolbar_NewContext, ReminderToolbar_BeforeExecute, ReminderToolbar_AfterExecute, null, a_synchronizationContext);
 				if(toolbar == null)
 				{
 					MasterViewModel.Instance.Logger.INFO("Execute default action for ReminderEntry: {0}: Toolbar is EMPTY!!!", a_reminderEntry.Id);
 					return;
 				}
 
-				await toolbar.GetDefaultCommand(a_reminderEntry, true).TryExecuteCommandAsync();
+				await (toolbar.GetDefaultCommand(a_reminderEntry, true)?.ExecuteAsync() ?? Task.CompletedTask);
 			}
 			catch(Exception ex)
 			{
@@ -962,10 +954,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			Window reminderDialog = null;
 			switch(a_command.CommandId)
 			{
-				case ATCommandId.CMDID_REMINDER_DELETE:
+				case ATCommandId.ReminderDelete:
 					return Task.FromResult(AskForCanDeleteReminder(a_command.CommandId));
 
-				case ATCommandId.CMDID_REMINDER_EDIT:
+				case ATCommandId.ReminderEdit:
 				{
 					// The cast assumes edit is offered only on single-reminder toolbars; a list
 					// context would throw here.
@@ -977,7 +969,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					//We handle showing on our own
 					return Task.FromResult(false);
 				}
-				case ATCommandId.CMDID_CREATE_REMINDER:
+				case ATCommandId.ReminderAdd:
 				{
 					DateTime? createReminderParam = null;	//Bug 2621: Reminder calendar create at clicked time
 					// The group toolbar stores the group value under this key; a date is read only
@@ -1032,13 +1024,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				string messageFormat = "";
 				switch (a_command.CommandId)
 				{
-					case ATCommandId.CMDID_REMINDER_DELETE:
+					case ATCommandId.ReminderDelete:
 					messageFormat = CALBEREL.XPhone.Properties.Resource.ReminderMessage_Deleted;
 					break;
-					case ATCommandId.CMDID_REMINDER_SET_DONE:
+					case ATCommandId.ReminderSetDone:
 					messageFormat = CALBEREL.XPhone.Properties.Resource.ReminderMessage_SetDone;
 					break;
-					case ATCommandId.CMDID_REMINDER_RESET_DONE:
+					case ATCommandId.ReminderSetNotDone:
 					messageFormat = CALBEREL.XPhone.Properties.Resource.ReminderMessage_SetNotDone;
 					break;
 				}
@@ -1064,7 +1056,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				{
 					// Commands other than delete, set done and reset done leave the format empty
 					// and show no status message.
-					Messenger.Default.Send(message, MessengerToken.DisplayStatusMessage);	//Only for Status-Bar
+					Messenger.Default.Send(message, MessengerToken.NotificationMessage);	//Only for Status-Bar
 				}
 			}
 			catch(Exception a_e)
@@ -1125,13 +1117,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			var result = MessageBoxResult.None;
 			switch(a_commandId)
 			{
-				case ATCommandId.CMDID_REMOVE_FROM_CALLHISTORY:
+				case ATCommandId.JournalRemoveEntry:
 					Messenger.Default.Send(new MessageDialogMessage(CALBEREL.XPhone.Properties.Resource.Journal_DeleteEntryMessage, CALBEREL.XPhone.Properties.Resource.Journal_DeleteEntryTitle,
 						MessageBoxButton.YesNoCancel, a_result => result = a_result));
 					// Only an explicit Yes allows the delete; No and Cancel both abort the
 					// command.
 					return result == MessageBoxResult.Yes;
-				case ATCommandId.CMDID_CALL_CLEAR_HISTORY:
+				case ATCommandId.JournalRemoveEntryMultiselect:
 					Messenger.Default.Send(new MessageDialogMessage(CALBEREL.XPhone.Properties.Resource.Journal_DeleteMultiEntryMessage, CALBEREL.XPhone.Properties.Resource.Journal_DeleteMultiEntryTitle,
 						MessageBoxButton.YesNoCancel, a_result => result = a_result));
 					return result == MessageBoxResult.Yes;
@@ -1153,7 +1145,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			var result = MessageBoxResult.None;
 			switch(a_commandId)
 			{
-				case ATCommandId.CMDID_REMINDER_DELETE:
+				case ATCommandId.ReminderDelete:
 					Messenger.Default.Send(new MessageDialogMessage(CALBEREL.XPhone.Properties.Resource.Reminder_DeleteEntryMessage, CALBEREL.XPhone.Properties.Resource.Reminder_DeleteEntryTitle,
 						MessageBoxButton.YesNoCancel, a_result => result = a_result));
 					return result == MessageBoxResult.Yes;
@@ -1229,11 +1221,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			try
 			{
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPJournalEntry>(
-					XPCommandToolbarId.JournalEntryContextMenu, OnNewContext, OnBeforeExecute, OnAfterExecute, null, SynchronizationContext.Current);
+					XPCommandToolbarId.JournalItemMenu, OnNewContext, OnBeforeExecute, OnAfterExecute, null, SynchronizationContext.Current);
 				toolbar.GetCommands(a_entryToDelete, true);
 				// The delete goes through the context-menu command so OnNewContext asks for
 				// confirmation first.
-				var cmd = toolbar.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.CMDID_REMOVE_FROM_CALLHISTORY);
+				var cmd = toolbar.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.JournalRemoveEntry);
 				TryExecuteCommand(cmd, a_entryToDelete);
 			}
 			finally
@@ -1249,10 +1241,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			try
 			{
 				toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<List<XPJournalEntry>>(
-					XPCommandToolbarId.DeleteJournalEntries, OnNewContext, OnBeforeExecute, OnAfterExecute, null, SynchronizationContext.Current);
+					XPCommandToolbarId.JournalItemMultiselect, OnNewContext, OnBeforeExecute, OnAfterExecute, null, SynchronizationContext.Current);
 				toolbar.GetCommands(a_entriesToDelete, true);
 				// Clear-history on the selected list asks with the multi-entry confirmation text.
-				var cmd = toolbar.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.CMDID_CALL_CLEAR_HISTORY);
+				var cmd = toolbar.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.JournalRemoveEntryMultiselect);
 				TryExecuteCommand(cmd, a_entriesToDelete);
 			}
 			finally
@@ -1269,7 +1261,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				toolbar = GetReminderToolbarCommands(a_listBox, a_entryToDelete, false);
 				//Fire Delete command item, if exists in collection
-				var cmd = toolbar?.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.CMDID_REMINDER_DELETE);
+				var cmd = toolbar?.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.ReminderDelete);
 				TryExecuteCommand(cmd, a_entryToDelete);
 			}
 			finally
@@ -1286,7 +1278,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				toolbar = GetReminderToolbarCommandsMulti(a_listBox, a_entriesToDelete);
 				//Fire Delete command item, if exists in collection
-				var cmd = toolbar?.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.CMDID_REMINDER_DELETE);
+				var cmd = toolbar?.Collection.FirstOrDefault(a_command => a_command.CommandId == ATCommandId.ReminderDelete);
 				TryExecuteCommand(cmd, a_entriesToDelete);
 			}
 			finally

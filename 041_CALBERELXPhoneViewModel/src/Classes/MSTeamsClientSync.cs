@@ -63,7 +63,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     return;
                 }
 
-                m_clientObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Local, SynchronizationContext.Current);
+                m_clientObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current);
                 m_clientObserver.RegisterHandler<XPComponentPresence>(XPComponentPresence.MsTeamsSyncTypeProperty, OnConfigChanged);
                 m_clientObserver.RegisterHandler<XPComponentPresence>(XPComponentPresence.MsTeamsRememberAccountProperty, OnConfigChanged);
                 m_clientObserver.CompleteRegistration();
@@ -173,7 +173,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             if (!string.IsNullOrEmpty(a_config.TeamsConnectionToken))
             {
-                return a_config.TeamsConnectionToken.FromBinaryString() as byte[];
+                return CALBEREL.Atlas.Serialisation.ATSerialisationServices.FromBinaryString(a_config.TeamsConnectionToken) as byte[];
             }
 
             return Array.Empty<byte>();
@@ -249,14 +249,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             switch (m_msTeamsSyncType)
             {
-                case AUPMsTeamsSyncType.SetSrsOnlyWhenDeviceIsDnd:
-                    return XP4TeamsSyncModel.SyncFlags.SynchronizeStateFromTeamsToXPhone;
-                
-                case AUPMsTeamsSyncType.SyncBothDirections:
-                    return XP4TeamsSyncModel.SyncFlags.SynchronizeStateBidirectional;
-                
+                case AUPMsTeamsSyncType.SyncTelephonyOnly:
+                    return XP4TeamsSyncModel.SyncFlags.SyncPhoneState;
+
                 default:
-                    return XP4TeamsSyncModel.SyncFlags.SynchronizeStateFromXPhoneToTeams;
+                    return XP4TeamsSyncModel.SyncFlags.SyncAll;
             }
         }
 
@@ -344,12 +341,12 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         private async void SendErrorMessageWithDelay(int a_delay)
         {
             await Task.Delay(a_delay);
-            Messenger.Default.Send(m_errorMessage, (object) MessengerToken.MSTeamsLogInInfo);
+            Messenger.Default.Send(m_errorMessage, (object) MessengerToken.NotificationMessage);
         }
 
         private bool IsTeamsAndXPhoneConnected()
         {
-            return m_xp4TeamsSyncModel.TeamsConnectionState == ATConnectionState.LoggedIn && m_xp4TeamsSyncModel.XPhoneConnectionState == ATConnectionState.LoggedIn;
+            return m_xp4TeamsSyncModel.TeamsConnectionState == ATConnectionState.Connected && m_xp4TeamsSyncModel.XPhoneConnectionState == ATConnectionState.Connected;
         }
 
         private void Xp4TeamsSyncModel_TeamsUserInformationChanged(object a_sender, ATEventArg<(byte[] dataUserToken, string teamsUserName)> a_e)
@@ -377,7 +374,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 return;
             }
 
-            string dataUserTokenString = (a_dataUserToken ?? Array.Empty<byte>()).ToBinaryString();
+            string dataUserTokenString = CALBEREL.Atlas.Serialisation.ATSerialisationServices.ToBinaryString(a_dataUserToken ?? Array.Empty<byte>());
             
             if (string.Equals(configLocal.TeamsConnectionToken, dataUserTokenString, StringComparison.Ordinal))
             {

@@ -437,7 +437,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 else
                 {
                     await MasterViewModel.Instance.Presence
-                        .SetPresenceAsync(appointment, oneShot: false);
+                        .SetPresenceAsync(appointment, false);
                 }
             }
         }
@@ -465,14 +465,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     && pattern is AUPAppointmentPattern microphoneUsageSyncPattern)
                 {
                     a_appointment = new AUPAppointment(microphoneUsageSyncPattern,
-                        AUPPeriod.NewPeriod(AUPStatusDurations.OneMinute));
+                        AUPPeriod.NewPeriod(DateTime.Now.AddMinutes(1)));
                 }
                 else if (TryGetDefaultOrFirstActivePattern(out var busyPattern, busyStatusGuid)
                          && busyPattern is AUPAppointmentPattern busyAppointmentPattern)
                 {
                     // the pattern will be created seperately for the appointment
                     a_appointment = new AUPAppointment(busyAppointmentPattern,
-                        AUPPeriod.NewPeriod(AUPStatusDurations.OneMinute));
+                        AUPPeriod.NewPeriod(DateTime.Now.AddMinutes(1)));
                 }
                 else
                 {
@@ -489,7 +489,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                         // no pattern found
                         a_appointment = new AUPAppointment
                         {
-                            ValidityPeriod = AUPPeriod.NewPeriod(AUPStatusDurations.OneMinute),
+                            ValidityPeriod = AUPPeriod.NewPeriod(DateTime.Now.AddMinutes(1)),
                             StatusGuid = busyStatusGuid
                         };
                     }
@@ -502,7 +502,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                     // Every appointment built here is tagged with OriginName. That tag is the only
                     // thing DeleteMicrophoneUsageAppointments uses to find it again.
-                    a_appointment.Priority = AUPAppointmentPriority.CommCenter;
+                    a_appointment.Priority = AUPAppointmentPriority.High;
 
                     // A null or empty team text leaves the appointment without any team status
                     // data.

@@ -39,7 +39,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 if (!isOffice365ClientCalendarSyncProcessRunning)
                 {
-                    Messenger.Default.Send(Resource.Principal_Office365ClientCalendarSyncProcessNotStarted, MessengerToken.ToolTipBalloon);
+                    Messenger.Default.Send(Resource.Principal_Office365ClientCalendarSyncProcessNotStarted, MessengerToken.NotificationMessage);
                     return;
                 }
 
@@ -51,10 +51,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 DateTime.TryParse($"{dtStartDate.Date.ToShortDateString()} {dtStartDate.Hour}:00:00", out var timeAvailable);
 
                 // 2. XPhone Conferenz anlegen
-                var ucUri = new ATUri(MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername, ATUri.UriKind.XPhoneUser);
+                var ucUri = new ATUri(MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername);
 
                 // 2.1 Create conferenz member
-                var member = new ATTSetupConferenceMember(null, ucUri, ATTSetupConferenceUser.Host, null, null, null, null);
+                var member = new ATTSetupConferenceMember(null, ucUri, ATTSetupConferenceUser.XPhoneOwner, null, null, null, null);
 
                 // Add possible call numbers from home and mobile dependend from location and network line availabilty!
                 // Important: this setting is only transfered to the XPhone PIMService Office365 ClientSync
@@ -68,8 +68,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 // 2.2 Conference daten anlegen
                 var conferenceData = new ATTSetupConference(null, null)
                 {
-                    Sender = ATTSetupConferenceSender.PIMService,
-                    SendMailFlags = ATTSetupConferenceSendMail.OwnerInvite,
+                    Sender = ATTSetupConferenceSender.Other,
+                    SendMailFlags = ATTSetupConferenceSendMail.Owner,
                     StartTime = timeAvailable,
                     ExpectedEndTime = timeAvailable.AddMinutes(30),
                     Culture = new CultureInfo(MasterViewModel.Instance.Configuration.MasterData.Language),
@@ -80,7 +80,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 conferenceData.Members.Add(member);
 
                 // 3. Conference anlegen, hole ConferenzeDaten
-                if (MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.ConnectionState == ATConnectionState.Online)
+                if (MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.ConnectionState == ATConnectionState.Connected)
                 {
                     // May yield null when the contract cannot be resolved, in which case nothing
                     // is created and no message is shown.
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 s_log.ERROR(e);
 
-                Messenger.Default.Send(e.Message, MessengerToken.ToolTipBalloon);
+                Messenger.Default.Send(e.Message, MessengerToken.NotificationMessage);
             }
         }
 
@@ -305,7 +305,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // last.
             return MasterViewModel.Instance.Configuration.CommonServer.EnableWebMeeting &&
                MasterViewModel.Instance.Configuration.CollaborationTemplate.EnableWebMeeting &&
-               MasterViewModel.Instance.Configuration.Workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.WebMeeting) &&
+               MasterViewModel.Instance.Configuration.Workplace.HasFeature(CALBEREL.Atlas.License.ATFeature.WebMeetings) &&
                   !string.IsNullOrEmpty(url);
         }
 

@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             this.Initialized = false;
             this.BusylightSettingsSwitchedOff = false;
-            this.BusylightSettingsLast = (int) BusyLightPresence.Off;
+            this.BusylightSettingsLast = (int) BusylightUsage.Deactivated;
 
             this.m_busylightCtrlExePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XPhoneBusylightCtrl.exe");
         }
@@ -171,7 +171,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 // Only a change from a non-Off value to Off sets the flag. It stays set until
                 // UpdateExternalPresence(..) builds no command and consumes it.
-                if (currentBusylightSetting == (int) BusyLightPresence.Off && this.BusylightSettingsLast != (int) BusyLightPresence.Off)
+                if (currentBusylightSetting == (int) BusylightUsage.Deactivated && this.BusylightSettingsLast != (int) BusylightUsage.Deactivated)
                 {
                     this.BusylightSettingsSwitchedOff = true;
                 }
@@ -194,7 +194,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 this.m_callChangeStateMachine.ReadServerSettings();
                 var currentBusylightSetting = MasterViewModel.Instance.Configuration.AppDataRoaming.BusylightPresence;
-                if (currentBusylightSetting == (int) BusyLightPresence.Off && this.BusylightSettingsLast != (int) BusyLightPresence.Off)
+                if (currentBusylightSetting == (int) BusylightUsage.Deactivated && this.BusylightSettingsLast != (int) BusylightUsage.Deactivated)
                 {
                     this.BusylightSettingsSwitchedOff = true;
                 }
@@ -233,11 +233,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             var externalClientStatus = ExternalClientStatusUpdate.Unknown;
             var busyLightPresence = MasterViewModel.Instance.Configuration.AppDataRoaming.BusylightPresence;
 
-            if (busyLightPresence == (int) BusyLightPresence.BusyLightTelephonyState)
+            if (busyLightPresence == (int) BusylightUsage.PhoneAndPresence)
             {
                 externalClientStatus |= ExternalClientStatusUpdate.BusylightTelephony | ExternalClientStatusUpdate.BusylightPresence;
             }
-            else if (busyLightPresence == (int) BusyLightPresence.OnlyTelephonyState)
+            else if (busyLightPresence == (int) BusylightUsage.Phone)
             {
                 externalClientStatus |= ExternalClientStatusUpdate.BusylightTelephony;
             }
@@ -247,7 +247,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         /// <summary>
         /// Later assignments win: presence colour first, then red for the first two telephone
-        /// flags, then bl_red for the DND and Visible flags. An icon outside the switch leaves the
+        /// flags, then bl_red for the ringing flags. An icon outside the switch leaves the
         /// string empty, and no command is sent.
         /// </summary>
         private string GetBusylightArgs(ExternalClientStatusUpdate externalUpdate, AUPStatusIcon status, USMDataTelephoneState statusTelephone, int journalEntriesCount)
@@ -262,21 +262,21 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony) &&
                 externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightPresence))
             {
-                // Visible and Dnd produce the same blue, flashing while there are new journal
+                // Busy and DoNotDisturb produce the same blue, flashing while there are new journal
                 // entries.
                 switch (status)
                 {
-                    case AUPStatusIcon.NoStatus:
+                    case AUPStatusIcon.Offline:
                         busylightArgs = "BUSYLIGHT=off;";
                         break;
 
-                    case AUPStatusIcon.Available:
+                    case AUPStatusIcon.Online:
                         busylightArgs = "BUSYLIGHT=green;";
                         if (journalEntriesCount > 0)
                             busylightArgs = "BUSYLIGHT=flash_green;";
                         break;
 
-                    case AUPStatusIcon.Visible:
+                    case AUPStatusIcon.Busy:
                         busylightArgs = "BUSYLIGHT=blue;";
                         if (journalEntriesCount > 0)
                             busylightArgs = "BUSYLIGHT=flash_blue;";
@@ -296,23 +296,23 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
 
                 // This replaces the presence colour, and any flashing, with steady red.
-                if (statusTelephone.HasFlag(USMDataTelephoneState.Available) || statusTelephone.HasFlag(USMDataTelephoneState.Away))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Busy) || statusTelephone.HasFlag(USMDataTelephoneState.BusyExternal))
                 {
                     busylightArgs = "BUSYLIGHT=red;";
                 }
 
-                if (statusTelephone.HasFlag(USMDataTelephoneState.DNDOnline))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Ringing))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
-                else if (statusTelephone.HasFlag(USMDataTelephoneState.Dnd) || statusTelephone.HasFlag(USMDataTelephoneState.Visible))
+                else if (statusTelephone.HasFlag(USMDataTelephoneState.RingingMultible) || statusTelephone.HasFlag(USMDataTelephoneState.RingingExternal))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
             }
             else if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony))
             {
-                if (statusTelephone.HasFlag(USMDataTelephoneState.Available) || statusTelephone.HasFlag(USMDataTelephoneState.Away))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Busy) || statusTelephone.HasFlag(USMDataTelephoneState.BusyExternal))
                 {
                     busylightArgs = "BUSYLIGHT=red;";
                 }
@@ -323,11 +323,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     busylightArgs = "BUSYLIGHT=off;";
                 }
 
-                if (statusTelephone.HasFlag(USMDataTelephoneState.DNDOnline))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Ringing))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
-                else if (statusTelephone.HasFlag(USMDataTelephoneState.Dnd) || statusTelephone.HasFlag(USMDataTelephoneState.Visible))
+                else if (statusTelephone.HasFlag(USMDataTelephoneState.RingingMultible) || statusTelephone.HasFlag(USMDataTelephoneState.RingingExternal))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
@@ -336,7 +336,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // Any of these three telephone flags also chose bl_red above, so sound is only ever
             // added to a bl_red command.
             if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony) &&
-                (statusTelephone & (USMDataTelephoneState.Dnd | USMDataTelephoneState.Visible | USMDataTelephoneState.DNDOnline)) != 0 &&
+                (statusTelephone & (USMDataTelephoneState.RingingMultible | USMDataTelephoneState.RingingExternal | USMDataTelephoneState.Ringing)) != 0 &&
                 busylightArgs.Length > 0)
             {
                 string strBusyLightSignalTune = GetBusyLightSignalTune();
@@ -385,7 +385,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 var activeDevice = MasterViewModel.Instance.Telephony.ActiveDevice;
                 // Ringing here means the softphone is the active device on an IATTLine and the
                 // state machine holds at least one active call. A null count compares as false.
-                if (activeDevice?.ID == (int)XPDeviceID.XPDEVICE_SOFTPHONE && activeDevice?.Line is IATTLine)
+                if (activeDevice?.ID == XPDevice.WellknownID_Softphone && activeDevice?.Line is IATTLine)
                 {
                     var nActiveCalls = this.m_callChangeStateMachine?.ActiveCalls?.Count;
                     var bSoftPhoneIsRinging = (nActiveCalls > 0);

@@ -235,7 +235,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
 
       // do not show toast for other devices if we have setting set.
-      if (toast.Media.Type == XPCMediaType.Device && !toast.Media.IsActiveDevice && IsToastHiddenForInactiveDevice())
+      if (toast.Media.Type == XPCMediaType.CTI && !toast.Media.IsActiveDevice && IsToastHiddenForInactiveDevice())
       {
         MasterViewModel.Instance.Logger.INFO("Skipped Toast: {0} for conversation: {1} due to Setting 'Telephony.HideToastOnInactiveDevice'", toast, toast.Conversation);
 
@@ -277,7 +277,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         MasterViewModel.Instance.Logger.INFO("Skipped Toast: {0} ClientTemplate.ChatBehaviour == ATChatBehaviourEnum.ShowConversation", toast);
         if (MasterViewModel.Instance.ApplicationController.ConversationsViewManager.GetConversationNavigationItem(toast.Conversation) != null)
         {
-          MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.SetActiveConversation, toast.Conversation);
+          MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.BringIntoFront, toast.Conversation);
         }
 
         return null;
@@ -302,7 +302,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                                                                                                                     toastWindow = a_wnd;
                                                                                                                   }));
       // The layout is told of the new toast even when the window callback returned null.
-      Messenger.Default.Send(new ApplicationControllerArgs(this, ApplicationControllerState.AssignToasterInLayout, System.Tuple.Create(System.Collections.Specialized.NotifyCollectionChangedAction.Add, new[] { toast })));
+      Messenger.Default.Send(new ApplicationControllerArgs(this, ApplicationControllerState.Toaster, System.Tuple.Create(System.Collections.Specialized.NotifyCollectionChangedAction.Add, new[] { toast })));
 
       return toastWindow;
     }
@@ -322,10 +322,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
 
       bool isMeetingWindowVisible = false;
-      Messenger.Default.Send(new BoolCallbackMessage(BoolCallbackMessage.IsMeetingWindowVisible(a_toast.Conversation.MeetingRoom.Container.Access.CommonId, a_value =>
+      Messenger.Default.Send(BoolCallbackMessage.IsMeetingWindowVisible(a_toast.Conversation.MeetingRoom.Container.Access.CommonId, a_value =>
                                                                                                                                            {
                                                                                                                                              isMeetingWindowVisible = a_value;
-                                                                                                                                           })));
+                                                                                                                                           }));
       // No toast while the meeting window is already on screen.
       if (isMeetingWindowVisible)
       {
@@ -411,7 +411,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       try
       {
         // Only Add and Remove are handled; Reset, Replace and Move change no windows.
-        if (a_args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add && !a_args.NewItems.IsNull())
+        if (a_args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add && a_args.NewItems != null)
         {
           // add toasts
           foreach (object item in a_args.NewItems)
@@ -420,7 +420,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             await CreateAndAddToastView(a_createToastViewCallback, item);
           }
         }
-        else if (a_args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove && !a_args.OldItems.IsNull())
+        else if (a_args.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove && a_args.OldItems != null)
         {
           // remove toasts
           XPCToast[] removedToasts = a_args.OldItems.OfType<XPCToast>().ToArray();
@@ -430,7 +430,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
           {
             MasterViewModel.Instance.ApplicationController.ConversationsViewManager.RemoveToasts(removedToasts);
 
-            Messenger.Default.Send(new ApplicationControllerArgs(this, ApplicationControllerState.AssignToasterInLayout, System.Tuple.Create(a_args.Action, removedToasts)));
+            Messenger.Default.Send(new ApplicationControllerArgs(this, ApplicationControllerState.Toaster, System.Tuple.Create(a_args.Action, removedToasts)));
           }
 
           foreach (object item in a_args.OldItems)
@@ -449,7 +449,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
       catch (Exception a_ex)
       {
-        Messenger.Default.Send(a_ex.Message, MessengerToken.LogException);
+        Messenger.Default.Send(a_ex.Message, MessengerToken.ErrorMessage);
         MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }

@@ -86,7 +86,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         private static bool DroppedXPhoneCall(USMDataTelephoneState a_statusTelephone, bool a_isXPhoneTelephoneStateUpdate)
         {
-            // A call counts as dropped only on a telephone state update that shows neither a high
+            // A call counts as dropped only on a telephone state update that shows neither a busy
             // nor a ringing line.
             bool result = !IsInXPhoneCall(a_statusTelephone) && a_isXPhoneTelephoneStateUpdate;
             MasterViewModel.Instance.Logger.TRACE($"droppedXPhoneCall = {result}");
@@ -117,7 +117,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     break;
 
                 case PresenceTransitionState.DND_InCall:
-                    icon = AUPStatusIcon.OnThePhone;
+                    icon = AUPStatusIcon.Busy;
                     break;
 
                 case PresenceTransitionState.Available:
@@ -169,7 +169,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     break;
 
                 case PresenceTransitionState.DND_InCall:
-                    icon = AUPStatusIcon.OnThePhone;
+                    icon = AUPStatusIcon.Busy;
                     break;
 
                 case PresenceTransitionState.Available:
@@ -203,17 +203,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         private static bool IsInXPhoneCall(USMDataTelephoneState a_statusTelephone)
         {
-            // Both an active (High) line and a ringing line count as being in a call.
-            return a_statusTelephone.HasFlag(USMDataTelephoneState.High) || a_statusTelephone.HasFlag(USMDataTelephoneState.Ringing);
+            // Both an active (busy) line and a ringing line count as being in a call.
+            return a_statusTelephone.HasFlag(USMDataTelephoneState.Busy) || a_statusTelephone.HasFlag(USMDataTelephoneState.Ringing);
         }
 
         private static PresenceTransitionState IconToPresenceTransitionState(AUPStatusIcon a_statusIcon)
         {
             switch (a_statusIcon)
             {
-                case AUPStatusIcon.None:
-                    return PresenceTransitionState.None;
-
                 case AUPStatusIcon.Offline:
                     return PresenceTransitionState.Offline;
 
@@ -223,7 +220,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 case AUPStatusIcon.DoNotDisturb:
                     return PresenceTransitionState.DND;
 
-                case AUPStatusIcon.OnThePhone:
+                case AUPStatusIcon.Busy:
                     return PresenceTransitionState.DND_InCall;
 
                 // Any icon without its own mapping is treated as Available.

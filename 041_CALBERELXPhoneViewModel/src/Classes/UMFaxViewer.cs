@@ -19,7 +19,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         [ATSupportPropertyChanged(true)]
         public string ErrorMessage
         {
-            get { return AutoGet<string>(null, nameof(ErrorMessage)); }
+            get { return AutoGet<string>((string)null, nameof(ErrorMessage)); }
             private set { AutoSet<string>(value, nameof(ErrorMessage)); }
         }
 
@@ -51,7 +51,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         public static bool HasFax(XPJournalEntry a_journalEntry)
         {
             // Only fax entries with a positive IMAP id have a downloadable fax.
-            if (a_journalEntry.BaseEntry.ComState.GetComType() != ATComType.ComTypeFax)
+            if (a_journalEntry.BaseEntry.ComState.GetComType() != ATComType.Fax)
                 return false;
 
             if (a_journalEntry.BaseEntry.ImapId is int imapId && imapId > 0)

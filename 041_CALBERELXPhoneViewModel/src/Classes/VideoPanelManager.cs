@@ -145,17 +145,17 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             switch (a_dataType)
             {
                 // video local
-                case CustomViewData.VideoLocalType:
+                case CustomViewData.IceLink_GetViewType:
                     return typeof(System.Windows.Controls.Image);
-                case CustomViewData.VideoLocalSink:
+                case CustomViewData.IceLink_GetLocalViewSink:
                     return CreateLocalViewSink();
 
                 // video remote
-                case CustomViewData.VideoRemoteSink:
+                case CustomViewData.IceLink_GetRemoteViewSink:
                     return CreateRemoteViewSink();
 
                 // video source: screen
-                case CustomViewData.VideoSourceScreen:
+                case CustomViewData.IceLink_GetScreenVideoSource:
                     {
                         // The caller must pass the frame rate boxed as ValueTuple<int>; any other
                         // type throws InvalidCastException.
@@ -164,7 +164,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     }
             }
 
-            // Types not listed here are rejected, including set-only types such as VideoLocalSet.
+            // Types not listed here are rejected, including set-only types such as IceLink_SetLocalView.
             throw new ArgumentOutOfRangeException(nameof(a_dataType));
         }
 
@@ -182,11 +182,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             switch (a_dataType)
             {
                 // video set local
-                case CustomViewData.VideoLocalSet:
+                case CustomViewData.IceLink_SetLocalView:
                     return (SetLocalView(a_data), null);
 
                 // video set remote
-                case CustomViewData.VideoRemoteAdd:
+                case CustomViewData.IceLink_SetRemoteView:
                     {
                         // a_data must be a (string id, object view) tuple; the cast throws for
                         // anything else.

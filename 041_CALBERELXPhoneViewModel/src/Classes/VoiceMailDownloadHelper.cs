@@ -167,7 +167,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 						MasterViewModel.Instance.Logger.TRACE("Voicemail (Guid: " + m_journalEntry.BaseEntry.Guid.ToString() + " / ImapId: " + m_journalEntry.BaseEntry.ImapId.Value.ToString() + ") saved: " + fullname + "  MoveFileExResult: " + moveFileExResult.ToString());
 					}
 					// The entry is marked read both for a cached file and for a fresh download.
-					await MasterViewModel.Instance.Journal.SetEntriesReadStateAsync(m_journalEntry, isRead: true);
+					await MasterViewModel.Instance.Journal.SetEntriesReadStateAsync(m_journalEntry, true);
 					IsLoading = false;
 					VoiceMailFilename = fullname;
 				}

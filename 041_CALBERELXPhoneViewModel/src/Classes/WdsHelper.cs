@@ -228,7 +228,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // OnWdsSharerOpenWindow logs that.
             wdsSharer.SetAppBarVisible(true);
 
-            bool isRemoteApp = ATParentProcessInfo.IsRemoteApp == true;
+            bool isRemoteApp = ATSystemInfo.IsRemoteApp;
             MasterViewModel.Instance.Logger.TRACE(string.Format("isRemoteApp={0}", isRemoteApp));
 
             // In a remote app session no frame windows are created, though the sharer still

@@ -166,7 +166,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 if (IsUserAnalyticsTeamleader())
                 {
                     string url;
-                    if (App.ClientConnector.ClientLoginData.LoginMode == ATClientLoginMode.Basic)
+                    if (App.ClientConnector.ClientLoginData.LoginMode == ATClientLoginMode.Atlas)
                     {
                         string username = App.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername;
                         int passwordHash = App.ClientConnector.ClientLoginData.Password.GetHashCode();
@@ -227,7 +227,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 // This does nothing when the team list is not available.
                 if (IsUserAllowedToStartTeamPanel())
                 {
-                    App.ApplicationController.Send(null, ApplicationControllerState.TeamPanel, true);
+                    App.ApplicationController.Send(null, ApplicationControllerState.StartTeamPanel, true);
                 }
             }
             catch (Exception ex)
@@ -265,7 +265,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 }
                 else
                 {
-                    Messenger.Default.Send(Properties.Resource.Principal_StartOutlookApp, MessengerToken.XPhoneApp);
+                    Messenger.Default.Send(Properties.Resource.Principal_StartOutlookApp, MessengerToken.NotificationMessage);
                 }
             }
             catch (Exception ex)
@@ -407,11 +407,11 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                             }
                             if (notesAgentNotFound)
                             {
-                                Messenger.Default.Send(Properties.Resource.Principal_CannotStartNotesAgent_NotFound, MessengerToken.XPhoneApp);
+                                Messenger.Default.Send(Properties.Resource.Principal_CannotStartNotesAgent_NotFound, MessengerToken.NotificationMessage);
                             }
                             else
                             {
-                                Messenger.Default.Send(Properties.Resource.Principal_CannotStartNotesAgent_Repeat, MessengerToken.XPhoneApp);
+                                Messenger.Default.Send(Properties.Resource.Principal_CannotStartNotesAgent_Repeat, MessengerToken.NotificationMessage);
                             }
                         }
                         finally
@@ -442,7 +442,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 }
                 else
                 {
-                    Messenger.Default.Send(Properties.Resource.Principal_StartNotesApp, MessengerToken.XPhoneApp);
+                    Messenger.Default.Send(Properties.Resource.Principal_StartNotesApp, MessengerToken.NotificationMessage);
                 }
             }
             catch (Exception ex)
@@ -464,7 +464,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // The owner window is optional. If it is absent, null is passed along with the contact
             // and a new presence object for its URI.
             a_data.GetCommandData("CommandOwnerWindow", out Window ownerWindow);
-            App.ApplicationController.Send(null, ApplicationControllerState.XPhoneSetContactPresent, Tuple.Create(a_contact, App.Presence.Create(a_contact.Uri, true), ownerWindow));
+            App.ApplicationController.Send(null, ApplicationControllerState.OpenContactPresenceInfo, Tuple.Create(a_contact, App.Presence.Create(a_contact.Uri, true), ownerWindow));
             return null;
         }
 

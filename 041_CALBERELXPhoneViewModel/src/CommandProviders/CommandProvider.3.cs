@@ -109,7 +109,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
             catch (Exception e)
             {
-                Messenger.Default.Send(e.Message, MessengerToken.Log);
+                Messenger.Default.Send(e.Message, MessengerToken.ShowError);
             }
 
             return false;
@@ -146,7 +146,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
             catch (Exception e)
             {
-                Messenger.Default.Send(e.Message, MessengerToken.Log);
+                Messenger.Default.Send(e.Message, MessengerToken.ShowError);
             }
 
             return returnValue;
@@ -191,7 +191,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
             catch (Exception e)
             {
-                Messenger.Default.Send(e.Message, MessengerToken.Log);
+                Messenger.Default.Send(e.Message, MessengerToken.ShowError);
             }
         }
 
@@ -239,7 +239,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // checks already see the chat as open.
             ConversationViewState.GetOrAdd(a_conversation).IsChatVisible = true;
 
-            Messenger.Default.Send(Tuple.Create(a_conversation, true), MessengerToken.ChatShow);
+            Messenger.Default.Send(Tuple.Create(a_conversation, true), MessengerToken.Chat);
 
             // Showing the chat closes the dashboard for the same conversation, so only one panel
             // is shown at a time.
@@ -267,7 +267,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
 
             //No IM commands in onlinemeetings and consultation calls
-            if (a_conversation.MeetingRoom == null && a_conversation.MeetingInfo != null && a_conversation.Flags.HasFlag(XPCFlags.OnlineMeetingOpsession))
+            if (a_conversation.MeetingRoom == null && a_conversation.MeetingInfo != null && a_conversation.Flags.HasFlag(XPCFlags.Meeting))
             {
                 return false;
             }
@@ -283,13 +283,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             var config = App.Configuration;
 
-            if (!config.License.HasFeature(ATFeature.ChatAndPresence))
+            if (!config.License.HasFeature(ATFeature.Chat))
             {
                 App.Logger.TRACE("Chat is not allowed: no license for chat.");
                 return false;
             }
 
-            if (!config.Workplace.HasFeature(ATFeature.ChatAndPresence))
+            if (!config.Workplace.HasFeature(ATFeature.Chat))
             {
                 App.Logger.TRACE("Chat is not allowed: no workplace for chat.");
                 return false;
@@ -306,7 +306,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                     return false;
                 }
 
-                if (member.Uri.Kind != ATUri.UriKind.Sip && member.Uri.Kind != ATUri.UriKind.WebMeetingUri)
+                if (member.Uri.Kind != ATUri.UriKind.Sip && member.Uri.Kind != ATUri.UriKind.Sip_Secure)
                 {
                     return false;
                 }
@@ -340,14 +340,14 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // register conversation
             ConversationViewState.GetOrAdd(a_conversation).IsChatVisible = false;
             
-            Messenger.Default.Send(Tuple.Create(a_conversation, false), MessengerToken.ChatShow);
+            Messenger.Default.Send(Tuple.Create(a_conversation, false), MessengerToken.Chat);
 
             var command = a_data as XPCommand;
 
             // Only chat-open commands update the last executed command; other hides leave the
             // record unchanged.
-            if (command != null && (command.CommandId == ATCommandId.ConversationChatOpen
-                                    || command.CommandId == ATCommandId.MemberDetailsChatOpen
+            if (command != null && (command.CommandId == ATCommandId.ConversationStartChat
+                                    || command.CommandId == ATCommandId.ContactCardMediaButtonOpenChat
                                     || command.CommandId == ATCommandId.ChatOpen))
                 {
                     UpdateLastExecutedCommand(a_conversation, a_data);
@@ -367,13 +367,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             var config = App.Configuration;
 
-            if (!config.License.HasFeature(ATFeature.ChatAndPresence))
+            if (!config.License.HasFeature(ATFeature.Chat))
             {
                 App.Logger.TRACE("Chat is not allowed: no license for chat.");
                 return false;
             }
 
-            if (!config.Workplace.HasFeature(ATFeature.ChatAndPresence))
+            if (!config.Workplace.HasFeature(ATFeature.Chat))
             {
                 App.Logger.TRACE("Chat is not allowed: no workplace for chat.");
                 return false;
@@ -475,12 +475,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             if (lastExecutedItem != null)
             {
-                if (lastExecutedItem.Item2 == ATCommandId.ConversationChatOpen || lastExecutedItem.Item2 == ATCommandId.MemberDetailsChatOpen) // USC20517 - to adjust in case of hide or open dashboard
+                if (lastExecutedItem.Item2 == ATCommandId.ConversationStartChat || lastExecutedItem.Item2 == ATCommandId.ContactCardMediaButtonOpenChat) // USC20517 - to adjust in case of hide or open dashboard
                 {
-                    if (a_conversation.State != XPCState.Idle && a_conversation.MediaState != XPCMediaState.Idle)
+                    if (a_conversation.State != XPCState.Inactive && a_conversation.MediaState != XPCMediaState.Disconnected)
                     {
                         ConversationViewState.GetOrAdd(a_conversation).IsChatVisible = true;
-                        Messenger.Default.Send(Tuple.Create(a_conversation, true), MessengerToken.ChatShow);
+                        Messenger.Default.Send(Tuple.Create(a_conversation, true), MessengerToken.Chat);
                     }
                 }
             }
@@ -530,10 +530,10 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             // All four commands are refreshed together because each show or hide changes the
             // visibility of its opposite.
-            DashboardOpenCommand.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-            DashboardCloseCommand.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-            ChatShowCommand.RaiseFeaturesChanged(ATCommand.Feature.Visible);
-            ChatHideCommand.RaiseFeaturesChanged(ATCommand.Feature.Visible);
+            DashboardOpenCommand.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+            DashboardCloseCommand.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+            ChatShowCommand.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
+            ChatHideCommand.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
         }
 
         #endregion
@@ -568,7 +568,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             // Only queued calls can be submitted, and only while the accounting integration
             // reports a connection.
-            if (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Queued))
+            if (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech))
             {
                 return true;
 
@@ -672,7 +672,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
             catch (Exception e)
             {
-                App.Logger.ERROR(e, null, ATLogLevel.Critical, null, null, 0);
+                App.Logger.ERROR(e, null, ATLogLevel.Error, null, null, 0);
                 return Task.FromResult(false);
             }
         }
@@ -708,7 +708,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                     if (callNumber != null)
                     {
                         var number = callNumber.FormatWithActiveDevice(App.Telephony).CallNumberAttachedToActiveDevice
-                            .GetCallNumber(enumCallNumberFormat.RfcClick2dial);
+                            .GetCallNumber(enumCallNumberFormat.CNFMT_DIALABLE);
 
                         return (true, protocol, number);
                     }
@@ -716,7 +716,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             }
             catch (Exception e)
             {
-                App.Logger.ERROR(e, null, ATLogLevel.Critical, null, null, 0);
+                App.Logger.ERROR(e, null, ATLogLevel.Error, null, null, 0);
             }
             return (false, null, null);
 
@@ -726,7 +726,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         
         private static bool IsDefaultEmailClient(EnDefaultMailClient a_client)
         {
-            if (MailClientHelper.GetDefault() != a_client)
+            if (GetDefaultMailClient.Execute() != a_client)
             {
                 return false;
             }
@@ -738,7 +738,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 return false;
             }
 
-            if (component.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.Contact)
+            if (MasterViewModel.Instance.UserPresence.UserConfig.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.SyncWithMapiOrNotes)
             {
                 return true;
             }
@@ -778,9 +778,9 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             // With contact sync it is always available; with auto groupware it is available unless
             // sync is set to calendar only.
-            if (component.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.Contact
+            if (MasterViewModel.Instance.UserPresence.UserConfig.GroupWareLocalSyncType == AUPGroupWareLocalSyncType.SyncWithMapiOrNotes
                 ||(MasterViewModel.Instance.UserPresence.UserConfig.GroupWareAutoEnabled 
-                && component.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.Calendar))
+                && MasterViewModel.Instance.UserPresence.UserConfig.GroupWareLocalSyncType != AUPGroupWareLocalSyncType.NoSync))
             {
                 return true;
             }

@@ -41,13 +41,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 			{
 				// Delete is added without a mode, unlike rename and add, which are placed as Main
 				// commands.
-				case ATCommandId.XPhoneTeamPanelDeleteLabel:
+				case ATCommandId.TeamPanelLabelDelete:
 					a_toolbar.AddCommand(TeamPanelDeleteLabelCommand, a_context);
 					break;
-				case ATCommandId.XPhoneTeamPanelRenameLabel:
+				case ATCommandId.TeamPanelLabelRename:
 					a_toolbar.AddCommand(TeamPanelRenameLabelCommand, a_context, ATCommandMode.Main);
 					break;
-				case ATCommandId.XPhoneTeamPanelAddLabel:
+				case ATCommandId.TeamPanelLabelAdd:
 					a_toolbar.AddCommand(TeamPanelAddLabelCommand, a_context, ATCommandMode.Main);
 					break;
 			}
@@ -73,12 +73,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			switch(a_commandId)
 			{
-				case ATCommandId.XPhoneContactPresenceSetPresence:
+				case ATCommandId.SetContactPresence:
 					// The observer on PresenceFlagsProperty lets the command refresh when the
 					// contact's presence changes after the toolbar was built.
 					a_toolbar.AddCommand(SetContactPresenceCommand, a_context, ATCommandMode.Main).AddContextObserver(XPContact.PresenceFlagsProperty);
 					break;
-				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				case ATCommandId.ContactCardOpen:
 				{
 					// Temporary contacts get no card command; the card is skipped rather than
 					// shown empty.
@@ -89,25 +89,25 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
 					break;
 				}
-				case ATCommandId.XPhoneUmSendFax:
+				case ATCommandId.UmSendFax:
 					AddUmSendFaxCommand(a_context, a_toolbar);
 					break;
-				case ATCommandId.XPhoneUmSendSms:
+				case ATCommandId.UmSendSms:
 					AddUmSendSmsCommand(a_context, a_toolbar);
 					break;
-				case ATCommandId.XPhoneUmSendFaxWithDropdown:
+				case ATCommandId.UmSendFaxDropDown:
 					AddUmSendFaxDropDownCommand(a_context, a_toolbar);
 					break;
-				case ATCommandId.XPhoneUmSendFaxWithDropdownCommandSet:
+				case ATCommandId.UmSendFaxDropDownSet:
 					AddUmSendFaxDropDownCommandSet(a_context, a_toolbar);
 					break;
-				case ATCommandId.XPhoneUmSendVcfFile:
+				case ATCommandId.SendContactAsVcf:
 					AddSendContactAsVcfCommandIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneChatColleagueSendConfrontation:
+				case ATCommandId.ContactDblClickSend:
 					a_toolbar.AddCommand(ContactDblClickSendCommand, a_context);
 					break;
-				case ATCommandId.XPhoneCallcenterQueueDetails:
+				case ATCommandId.CallCenterQueueDetailsOpen:
 				// to check if cc function is enabled look if callcenter container has user
 				{
 					// The queue details command is offered only when the current user appears in
@@ -135,12 +135,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 			switch(a_commandId)
 			{
 				// colleagues
-				case ATCommandId.XPhoneContactCreateGroup:
+				case ATCommandId.OpenCreateGroup:
 					// Group creation comes from the colleagues context.
 					a_toolbar.AddCommand(OpenCreateGroupCommand, a_context, ATCommandMode.Main);
 					break;
 				// team view main menue
-				case ATCommandId.XPhoneTeamPanelAddLabel:
+				case ATCommandId.TeamPanelLabelAdd:
 					// The group context uses a separate main-menu command for adding labels,
 					// distinct from the one used with a Label context.
 					a_toolbar.AddCommand(TeamPanelAddLabelMainCommand, a_context, ATCommandMode.Main);
@@ -155,7 +155,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			switch(a_commandId)
 			{
-				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				case ATCommandId.ContactCardOpen:
 				{
 					//"aller" anrufenden ist es evtl. gar kein Partner
 					bool groupChat = a_context.BaseEntry.ComState.IsGroupChat();
@@ -164,7 +164,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 					bool partner = (a_context.BaseEntry.PartnerComIdUri != null) && a_context.BaseEntry.PartnerComIdUri.IsValid;
 					// Fax, SMS and visual voicemail entries still get the card without a valid
 					// partner URI; the check is on the entry's com type only.
-					bool selfClient = (a_context.BaseEntry.ComState.GetComType() == ATComType.Fax) || (a_context.BaseEntry.ComState.GetComType() == ATComType.Sms) || (a_context.BaseEntry.ComState.GetComType() == ATComType.VisualVoiceMail);
+					bool selfClient = (a_context.BaseEntry.ComState.GetComType() == ATComType.Fax) || (a_context.BaseEntry.ComState.GetComType() == ATComType.Sms) || (a_context.BaseEntry.ComState.GetComType() == ATComType.VoiceMail);
 					// Group chats never get a contact card here, even when a partner URI is
 					// present.
 					if(!groupChat && (partner || selfClient))
@@ -176,25 +176,25 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 				}
 				// The IfPossible helpers decide themselves whether the entry qualifies; this
 				// switch only routes the id.
-				case ATCommandId.XPhoneOpenFax:
+				case ATCommandId.JournalOpenFaxViewer:
 					AddOpenFaxCommandIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneOpenVoiceFile:
+				case ATCommandId.JournalOpenVoiceMail:
 					AddOpenVoiceMailCommandIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneInfoCreateContact:
+				case ATCommandId.JournalCreateContact:
 					AddCreateContactCommandIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneUmSendVcfFile:
+				case ATCommandId.SendContactAsVcf:
 					AddSendContactAsVcfCommandIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneCopyCallNumber:
+				case ATCommandId.JournalCopyCallNumber:
 					AddCopyCallNumberIfPossible(a_toolbar, a_context);
 					break;
-				case ATCommandId.XPhoneJournalSubmitEntryToDatev:
+				case ATCommandId.JournalSubmitEntryToDatev:
 					// DATEV submission is offered for voice entries only; other com types silently
 					// add nothing.
-					if(a_context.BaseEntry.ComState.GetComType() == ATComType.Voice)
+					if(a_context.BaseEntry.ComState.GetComType() == ATComType.Phone)
 					{
 						AddJournalSubmitEntryToDatevIfPossible(a_toolbar, a_context);
 					}
@@ -213,15 +213,15 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			switch(a_commandId)
 			{
-				case ATCommandId.XPhoneGlobalOpenVoiceMail:
+				case ATCommandId.JournalAnswerToastVoiceMail:
 					// add command to play a voicemail
-					if(a_context.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.VisualVoiceMail)
+					if(a_context.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.VoiceMail)
 					{
 						a_toolbar.AddCommand(JournalAnswerToastVoiceMailCommand, a_context);
 					}
 
 					break;
-				case ATCommandId.XPhoneGlobalOpenFax:
+				case ATCommandId.JournalAnswerToastFax:
 					// add command to open a fax
 					if(a_context.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax)
 					{
@@ -242,7 +242,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			switch(a_commandId)
 			{
-				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				case ATCommandId.ContactCardOpen:
 					// Members always get the card command, with no temporary or partner check as
 					// for contacts and journal entries.
 					a_toolbar.AddCommand(OpenContactCardWithXPCMemberCommand, a_context, ATCommandMode.Main);
@@ -260,7 +260,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			switch(a_commandId)
 			{
-				case ATCommandId.XPhoneGlobalChatShowWindow:
+				case ATCommandId.ChatShow:
 					a_toolbar.AddCommand(ChatShowCommand, a_context);
 					// The chat show command depends on state of both the conversation and its
 					// primary member, so both are watched. Weak references let the observer drop
@@ -268,29 +268,29 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 					PropertyObserverForChatShow.TryAddSource(a_context, ATPropertyObserver.SourceReference.Weak);
 					PropertyObserverForChatShow.TryAddSource(a_context.PrimaryMember, ATPropertyObserver.SourceReference.Weak);
 					break;
-				case ATCommandId.XPhoneGlobalChatHideWindow:
+				case ATCommandId.ChatHide:
 					a_toolbar.AddCommand(ChatHideCommand, a_context);
 					break;
-				case ATCommandId.XPhoneGlobalOpenCardByContact:
+				case ATCommandId.ContactCardOpen:
 					a_toolbar.AddCommand(OpenContactCardWithXPConversationCommand, a_context, ATCommandMode.Main);
 					// Same pattern as chat show, but on the shared PropertyObserver; a
 					// conversation added under both ids is registered with both observers.
 					PropertyObserver.TryAddSource(a_context, ATPropertyObserver.SourceReference.Weak);
 					PropertyObserver.TryAddSource(a_context.PrimaryMember, ATPropertyObserver.SourceReference.Weak);
 					break;
-				case ATCommandId.XPhoneGlobalDashboardOpenTile:
+				case ATCommandId.DashboardOpen:
 					a_toolbar.AddCommand(DashboardOpenCommand, a_context);
 					break;
-				case ATCommandId.XPhoneGlobalDashboardCloseTile:
+				case ATCommandId.DashboardClose:
 					a_toolbar.AddCommand(DashboardCloseCommand, a_context);
 					break;
-				case ATCommandId.XPhoneConversationOpenDailpad:
+				case ATCommandId.OpenDialPad:
 					a_toolbar.AddCommand(OpenDialPadCommand, a_context, ATCommandMode.Main);
 					break;
-				case ATCommandId.XPhoneConversationCopyCallNumber:
+				case ATCommandId.ConversationCopyCallNumber:
 					a_toolbar.AddCommand(ConversationCopyCallNumberCommand, a_context);
 					break;
-				case ATCommandId.XPhoneConversationSubmitToDatev:
+				case ATCommandId.ConversationSubmitToDatev:
 					a_toolbar.AddCommand(ConversationSubmitToDatevCommand, a_context);
 					break;
 			}
@@ -308,7 +308,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 			{
 				// The tuple carries a contact with an extra string, routed to the fax overload
 				// that accepts it.
-				case ATCommandId.XPhoneUmSendFax:
+				case ATCommandId.UmSendFax:
 					AddUmSendFaxCommand(a_context, a_toolbar);
 					break;
 			}
@@ -317,7 +317,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		public void AddCommand(ATCommandId a_commandId, string a_context, IXPCommandToolbar a_toolbar)
 		{
 			// The string context is passed unchanged to the help command.
-			if(a_commandId == ATCommandId.XPhoneGlobalHelp)
+			if(a_commandId == ATCommandId.Help)
 			{
 				a_toolbar.AddCommand(HelpStringCommand, a_context);
 			}

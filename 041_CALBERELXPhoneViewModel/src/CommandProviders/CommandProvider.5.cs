@@ -43,7 +43,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                         AddUmNewSmsCommand(a_toolbar);
                         return;
                     }
-                case ATCommandId.UmSendNewSmsToPhone:
+                case ATCommandId.NewEmptySms:
                     {
                         // The visibility check is called without a contact or command data, so it
                         // can only depend on global state. If it fails, the command is left out of
@@ -56,7 +56,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                         a_toolbar.AddCommand(NewSmsCommand, a_context);
                         return;
                     }
-                case ATCommandId.UmSendNewFaxToPhone:
+                case ATCommandId.NewEmptyFax:
                     {
                         if (!IsVisibleUmSendFax(null, null))
                         {
@@ -132,32 +132,32 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 case ATCommandId.DeleteImage:
                     a_toolbar.AddCommand(DeleteImageCommand, a_context);
                     break;
-                case ATCommandId.UploadVoicemailFile:
+                case ATCommandId.UploadVoicemailFileCommand:
                     // Voicemail file commands are registered with PreferredRefresh mode, unlike
                     // the other commands in this method.
                     a_toolbar.AddCommand(UploadVoicemailFileCommand, a_context, ATCommandMode.PreferredRefresh);
                     break;
-                case ATCommandId.DownloadVoicemailFile:
+                case ATCommandId.DownloadVoicemailFileCommand:
                     a_toolbar.AddCommand(DownloadVoicemailFileCommand, a_context, ATCommandMode.PreferredRefresh);
                     break;
-                case ATCommandId.MainWindowDropDownCommand:
+                case ATCommandId.MainWindowDropDown:
                     // The main window entry is a drop-down bound to its own toolbar id, so its
                     // sub-commands come from that toolbar and not from this switch.
                     a_toolbar.AddDropDownCommand(MainWindowDropDownCommand, XPCommandToolbarId.MainWindowDropDown, a_context);
                     break;
-                case ATCommandId.UserConfigurationCommand:
+                case ATCommandId.UserConfiguration:
                     a_toolbar.AddCommand(UserConfigurationCommand, a_context);
                     break;
-                case ATCommandId.VideoTutorialsCommand:
+                case ATCommandId.VideoTutorials:
                     a_toolbar.AddCommand(VideoTutorialsCommand, a_context);
                     break;
-                case ATCommandId.FeedbackCommand:
+                case ATCommandId.Feedback:
                     a_toolbar.AddCommand(FeedbackCommand, a_context);
                     break;
-                case ATCommandId.HelpCommand:
+                case ATCommandId.Help:
                     a_toolbar.AddCommand(HelpCommand, a_context);
                     break;
-                case ATCommandId.ApplicationCloseCommand:
+                case ATCommandId.ApplicationClose:
                     a_toolbar.AddCommand(ApplicationCloseCommand, a_context);
                     break;
             }
@@ -173,7 +173,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 case ATCommandId.JoinWebMeeting:
                     a_toolbar.AddCommand(JoinWebMeetingCommand, a_context);
                     break;
-                case ATCommandId.CopyWebUrlMeeting:
+                case ATCommandId.CopyWebMeetingUrl:
                     // The copy-URL entry follows a meeting setting that is read each time the
                     // toolbar is built. Changing the setting therefore only affects toolbars built
                     // afterwards.

@@ -1,6 +1,8 @@
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.IM;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.UserService;
 using CALBEREL.Common;
@@ -46,7 +48,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// it is shown only while the toast's conversation has a meeting being offered or in
         /// progress.
         /// </summary>
-        public static readonly ATCommand<XPCToast> JoinWebMeetingCommand = new ATCommand<XPCToast>(ATCommandId.XPCommandProvider_JoinWebMeeting, ExecuteJoinWebMeeting,
+        public static readonly ATCommand<XPCToast> JoinWebMeetingCommand = new ATCommand<XPCToast>(ATCommandId.JoinWebMeeting, ExecuteJoinWebMeeting,
             null,
             (a_toast, a_data) =>
             {
@@ -63,7 +65,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// command is therefore hidden, and does nothing, when the conversation, its meeting info
         /// or the URL is missing or empty.
         /// </summary>
-        public static readonly ATCommand<XPCToast> CopyWebMeetingUrlCommand = new ATCommand<XPCToast>(ATCommandId.XPCommandProvider_CopyWebMeetingUrl, (c, cd) =>
+        public static readonly ATCommand<XPCToast> CopyWebMeetingUrlCommand = new ATCommand<XPCToast>(ATCommandId.CopyWebMeetingUrl, (c, cd) =>
         {
             // Clipboard.SetText can throw when another process holds the clipboard open. The error
             // is logged and returned as a faulted task instead of escaping from the command
@@ -99,7 +101,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// unlocalised identifier, which fits a command that is triggered in code rather than shown
         /// to the user. It is always enabled and always visible.
         /// </summary>
-        public static readonly ATCommand<IEnumerable<XPContact>> CreateWebMeetingHiddenCommand = new ATCommand<IEnumerable<XPContact>>(ATCommandId.XPCommandProvider_CreateWebMeetingHidden, (c, cd) =>
+        public static readonly ATCommand<IEnumerable<XPContact>> CreateWebMeetingHiddenCommand = new ATCommand<IEnumerable<XPContact>>(ATCommandId.CreateWebMeetingHidden, (c, cd) =>
             {
                 // The CreateMeetingMessage goes to its recipients on the UI thread, so they can
                 // touch WPF objects even when the command runs on a worker thread.
@@ -123,7 +125,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// Journal entries get a create-contact entry. Its visibility is decided by
         /// IsVisibleCreateContact; it has no separate enabled check.
         /// </summary>
-        public static readonly ATCommand<XPJournalEntry> CreateContactCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_ContactCreate, (xpContact, commandData) => ExecuteNewContact(xpContact, commandData),
+        public static readonly ATCommand<XPJournalEntry> CreateContactCommand = new ATCommand<XPJournalEntry>(ATCommandId.JournalCreateContact, (xpContact, commandData) => ExecuteNewContact(xpContact, commandData),
             null, (xpContact, commandData) => IsVisibleCreateContact(xpContact, commandData),
             null,
             (a_c, a_d) => Properties.Resource.Contact_CreateContact,
@@ -135,13 +137,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// application. The journal variant also requires the entry to be resolved, while the
         /// contact variant instead requires ContainsRequiredValues.
         /// </summary>
-        public static readonly ATCommand<XPJournalEntry> SendContactAsVcfJournalCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_SendAsVcf, (a_j, a_d) => ExecuteSendContactAsVcf(a_j, a_d),
+        public static readonly ATCommand<XPJournalEntry> SendContactAsVcfJournalCommand = new ATCommand<XPJournalEntry>(ATCommandId.SendContactAsVcf, (a_j, a_d) => ExecuteSendContactAsVcf(a_j, a_d),
             null, (journalEntry, data) => CheckDefaultMailApp() && IsResolved(journalEntry),
             null,
             (a_c, a_d) => Properties.Resource.Contact_SendAsVcf,
             (a_c, a_d) => Properties.Resource.Contact_SendAsVcf_Tooltip);
 
-        public static readonly ATCommand<XPContact> SendContactAsVcfContactCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_SendAsVcf, (a_j, a_d) => ExecuteSendContactAsVcf(a_j, a_d),
+        public static readonly ATCommand<XPContact> SendContactAsVcfContactCommand = new ATCommand<XPContact>(ATCommandId.SendContactAsVcf, (a_j, a_d) => ExecuteSendContactAsVcf(a_j, a_d),
             null, (contact, data) => CheckDefaultMailApp() && ContainsRequiredValues(contact),
             null,
             (a_c, a_d) => Properties.Resource.Contact_SendAsVcf,
@@ -152,27 +154,27 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// member and conversation variants have a visibility check; the contact and journal
         /// variants have none.
         /// </summary>
-        public static readonly ATCommand<XPContact> OpenContactCardWithXPContactCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_OpenContactCard, (contact, commandData) => ExecuteOpenContactCardWithXPContact(contact, commandData),
+        public static readonly ATCommand<XPContact> OpenContactCardWithXPContactCommand = new ATCommand<XPContact>(ATCommandId.ContactCardOpen, (contact, commandData) => ExecuteOpenContactCardWithXPContact(contact, commandData),
             null, null, null,
             (c, d) => Properties.Resource.ContactCard_Open,
-            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.None);
+            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.Empty);
 
-        public static readonly ATCommand<XPJournalEntry> OpenContactCardWithXPJournalEntryCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_OpenContactCard, (contact, commandData) => ExecuteOpenContactCardWithXPJournalEntry(contact, commandData),
+        public static readonly ATCommand<XPJournalEntry> OpenContactCardWithXPJournalEntryCommand = new ATCommand<XPJournalEntry>(ATCommandId.ContactCardOpen, (contact, commandData) => ExecuteOpenContactCardWithXPJournalEntry(contact, commandData),
             null, null, null,
             (c, d) => Properties.Resource.ContactCard_Open,
-            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.None);
+            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.Empty);
 
-        public static readonly ATCommand<XPCMember> OpenContactCardWithXPCMemberCommand = new ATCommand<XPCMember>(ATCommandId.XPCommandProvider_OpenContactCard, (member, commandData) => ExecuteOpenContactCardWithXPCMember(member, commandData),
+        public static readonly ATCommand<XPCMember> OpenContactCardWithXPCMemberCommand = new ATCommand<XPCMember>(ATCommandId.ContactCardOpen, (member, commandData) => ExecuteOpenContactCardWithXPCMember(member, commandData),
             null, (member, commandData) => CanExecuteOpenContactCardWithXPCMember(member, commandData),
             null,
             (c, d) => Properties.Resource.ContactCard_Open,
-            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.None);
+            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.Empty);
 
-        public static readonly ATCommand<XPConversation> OpenContactCardWithXPConversationCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_OpenContactCard,
+        public static readonly ATCommand<XPConversation> OpenContactCardWithXPConversationCommand = new ATCommand<XPConversation>(ATCommandId.ContactCardOpen,
             (c, d) => ExecuteOpenContactCardWithXPConversation(c, d),
             null, (c, d) => CanExecuteOpenContactCardWithXPConversation(c, d), null,
             (c, d) => Properties.Resource.ContactCard_Open,
-            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.None);
+            (c, d) => Properties.Resource.ContactCard_Open, null, ATCommand.Feature.Empty);
         #endregion
 
         /// <summary>
@@ -186,87 +188,87 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 		{
 			{
 				typeof(XPContact), new List<ATCommandId> {
-					ATCommandId.XPCommandProvider_ContactChangeState,
-					ATCommandId.XPCommandProvider_ContactPresence,
-					ATCommandId.XPCommandProvider_ShowQueueDetails,
-					ATCommandId.XPCommandProvider_OpenContactCard,
-					ATCommandId.XPCommandProvider_UmSendFax,
-					ATCommandId.XPCommandProvider_UmDropDown,
-					ATCommandId.XPCommandProvider_UmSendSmsDropDown,
-					ATCommandId.XPCommandProvider_UmSendSms,
-					ATCommandId.XPCommandProvider_SendAsVcf,
-					ATCommandId.XPCommandProvider_ContactDblClickSend
+					ATCommandId.PresenceSetStatus,
+					ATCommandId.SetContactPresence,
+					ATCommandId.CallCenterQueueDetailsOpen,
+					ATCommandId.ContactCardOpen,
+					ATCommandId.UmSendFax,
+					ATCommandId.UmSendFaxDropDown,
+					ATCommandId.UmSendFaxDropDownSet,
+					ATCommandId.UmSendSms,
+					ATCommandId.SendContactAsVcf,
+					ATCommandId.ContactDblClickSend
 				}
 			},
 			{
 				typeof(XPJournalEntry), new List<ATCommandId> {
-					ATCommandId.XPCommandProvider_OpenContactCard,
-					ATCommandId.XPCommandProvider_OpenFax,
-					ATCommandId.XPCommandProvider_OpenVoicemail,
-					ATCommandId.XPCommandProvider_ContactCreate,
-					ATCommandId.XPCommandProvider_SendAsVcf,
-					ATCommandId.XPCommandProvider_CopyCallNumber,
-					ATCommandId.XPCommandProvider_SubmitEntryToDatev
+					ATCommandId.ContactCardOpen,
+					ATCommandId.JournalOpenFaxViewer,
+					ATCommandId.JournalOpenVoiceMail,
+					ATCommandId.JournalCreateContact,
+					ATCommandId.SendContactAsVcf,
+					ATCommandId.JournalCopyCallNumber,
+					ATCommandId.JournalSubmitEntryToDatev
 				}
 			},
-			{ typeof(XPCMember), new List<ATCommandId> { ATCommandId.XPCommandProvider_OpenContactCard } },
+			{ typeof(XPCMember), new List<ATCommandId> { ATCommandId.ContactCardOpen } },
 			{
 				typeof(XPConversation), new List<ATCommandId> {
-					ATCommandId.XPCommandProvider_OpenContactCard,
-					ATCommandId.XPCommandProvider_ChatShow,
-					ATCommandId.XPCommandProvider_ChatHide,
-					ATCommandId.XPCommandProvider_DashboardOpen,
-					ATCommandId.XPCommandProvider_DashboardClose,
-					ATCommandId.XPCommandProvider_OpenDialPad,
-					ATCommandId.XPCommandProvider_SubmitToDatev,
-					ATCommandId.XPCommandProvider_ConversationCopyCallNumber
+					ATCommandId.ContactCardOpen,
+					ATCommandId.ChatShow,
+					ATCommandId.ChatHide,
+					ATCommandId.DashboardOpen,
+					ATCommandId.DashboardClose,
+					ATCommandId.OpenDialPad,
+					ATCommandId.ConversationSubmitToDatev,
+					ATCommandId.ConversationCopyCallNumber
 				}
 			},
-			{ typeof(Tuple<XPContact, string>), new List<ATCommandId> { ATCommandId.XPCommandProvider_UmSendFax } },
+			{ typeof(Tuple<XPContact, string>), new List<ATCommandId> { ATCommandId.UmSendFax } },
 			{
 				typeof(CLSGroup), new List<ATCommandId> {
-					ATCommandId.XPCommandProvider_OpenCreateGroup,
-					ATCommandId.XPCommandProvider_TeamPanelAddLabelCommand
+					ATCommandId.OpenCreateGroup,
+					ATCommandId.TeamPanelLabelAdd
 				}
 			},
 			{
 				typeof(XPEmptyContext), new List<ATCommandId> {
-					ATCommandId.XPCommandProvider_NewCall,
-					ATCommandId.XPCommandProvider_NewChat,
-					ATCommandId.XPCommandProvider_NewFax,
-					ATCommandId.XPCommandProvider_NewSms,
-					ATCommandId.XPCommandProvider_OpenAnalyticsWebsite,
-					ATCommandId.XPCommandProvider_StartTeamPanel,
-					ATCommandId.XPCommandProvider_CreateOutlookMeeting,
-					ATCommandId.XPCommandProvider_CreateOffice365Meeting,
-					ATCommandId.XPCommandProvider_CreateNotesMeeting,
-					ATCommandId.XPCommandProvider_UserConfigurarion,
-					ATCommandId.XPCommandProvider_MainWindowDropDown,
-					ATCommandId.XPCommandProvider_VideoTutorials,
-					ATCommandId.XPCommandProvider_Help,
-					ATCommandId.XPCommandProvider_Feedback,
-					ATCommandId.XPCommandProvider_ApplicationClose,
-					ATCommandId.XPCommandProvider_Undo,
-					ATCommandId.XPCommandProvider_Cut,
-					ATCommandId.XPCommandProvider_Copy,
-					ATCommandId.XPCommandProvider_Paste,
-					ATCommandId.XPCommandProvider_PasteExecute,
-					ATCommandId.XPCommandProvider_Delete,
-					ATCommandId.XPCommandProvider_SelectAll,
-					ATCommandId.XPCommandProvider_CutImage,
-					ATCommandId.XPCommandProvider_CopyImage,
-					ATCommandId.XPCommandProvider_PasteImage,
-					ATCommandId.XPCommandProvider_DeleteImage,
-					ATCommandId.XPCommandProvider_DownloadVoicemailFileCommand,
-					ATCommandId.XPCommandProvider_UploadVoicemailFileCommand
+					ATCommandId.ConversationNew,
+					ATCommandId.ChatStart,
+					ATCommandId.NewEmptyFax,
+					ATCommandId.NewEmptySms,
+					ATCommandId.OpenAnalyticsWebsite,
+					ATCommandId.StartTeamPanel,
+					ATCommandId.CreateOutlookMeeting,
+					ATCommandId.CreateOffice365Meeting,
+					ATCommandId.CreateNotesMeeting,
+					ATCommandId.UserConfiguration,
+					ATCommandId.MainWindowDropDown,
+					ATCommandId.VideoTutorials,
+					ATCommandId.Help,
+					ATCommandId.Feedback,
+					ATCommandId.ApplicationClose,
+					ATCommandId.Undo,
+					ATCommandId.Cut,
+					ATCommandId.Copy,
+					ATCommandId.Paste,
+					ATCommandId.PasteExecute,
+					ATCommandId.Delete,
+					ATCommandId.SelectAll,
+					ATCommandId.CutImage,
+					ATCommandId.CopyImage,
+					ATCommandId.PasteImage,
+					ATCommandId.DeleteImage,
+					ATCommandId.DownloadVoicemailFileCommand,
+					ATCommandId.UploadVoicemailFileCommand
 				}
 			},
-			{ typeof(XPJournalToast), new List<ATCommandId> { ATCommandId.XPCommandProvider_JournalAnswerToastVoicemail, ATCommandId.XPCommandProvider_JournalAnswerToastFax } },
-			{ typeof(XPFederationContactRequest), new List<ATCommandId> { ATCommandId.XPCommandProvider_FederationContractRequest } },
-			{ typeof(XPCToast), new List<ATCommandId> { ATCommandId.XPCommandProvider_JoinWebMeeting, ATCommandId.XPCommandProvider_CopyWebMeetingUrl } },
-			{ typeof(string), new List<ATCommandId> { ATCommandId.XPCommandProvider_Help} },
-			{ typeof(Label), new List<ATCommandId> { ATCommandId.XPCommandProvider_TeamPanelRenameLabelCommand, ATCommandId.XPCommandProvider_TeamPanelDeleteLabelCommand, ATCommandId.XPCommandProvider_TeamPanelAddLabelCommand} },
-			{ typeof(IEnumerable<XPContact>), new List<ATCommandId> { ATCommandId.XPCommandProvider_CreateWebMeetingHidden } }
+			{ typeof(XPJournalToast), new List<ATCommandId> { ATCommandId.JournalAnswerToastVoiceMail, ATCommandId.JournalAnswerToastFax } },
+			{ typeof(XPFederationContactRequest), new List<ATCommandId> { ATCommandId.FederationOpenContactRequest } },
+			{ typeof(XPCToast), new List<ATCommandId> { ATCommandId.JoinWebMeeting, ATCommandId.CopyWebMeetingUrl } },
+			{ typeof(string), new List<ATCommandId> { ATCommandId.Help} },
+			{ typeof(Label), new List<ATCommandId> { ATCommandId.TeamPanelLabelRename, ATCommandId.TeamPanelLabelDelete, ATCommandId.TeamPanelLabelAdd} },
+			{ typeof(IEnumerable<XPContact>), new List<ATCommandId> { ATCommandId.CreateWebMeetingHidden } }
         };
 
         /// <summary>
@@ -286,19 +288,19 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             App = MasterViewModel.Instance;
             // Presence can only be set for a contact whose presence flags include online.
             // Call-center queue contacts are excluded.
-            SetContactPresenceCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_ContactPresence, ExecuteSetContactPresence,
-                null, (c, d) => c.PresenceFlags.HasFlag(USMPresenceState.USM_PRESENCE_ONLINE) && !c.IsCallCenterQueue(), null,
+            SetContactPresenceCommand = new ATCommand<XPContact>(ATCommandId.SetContactPresence, ExecuteSetContactPresence,
+                null, (c, d) => c.PresenceFlags.HasFlag(USMPresenceState.Status) && !c.IsCallCenterQueue(), null,
                 (c, d) => Properties.Resource.Principal_ContactsChangePresenceAndTeamInfo,
                 (c, d) => Properties.Resource.Principal_ContactsChangePresenceAndTeamInfo);
-            TeamPanelRenameLabelCommand = new ATCommand<Label>(ATCommandId.XPCommandProvider_TeamPanelRenameLabelCommand, ExecuteTeamPanelLabelRename, null,
+            TeamPanelRenameLabelCommand = new ATCommand<Label>(ATCommandId.TeamPanelLabelRename, ExecuteTeamPanelLabelRename, null,
                 (c, d) => true, null,
                 (c, d) => Properties.Resource.TeamPanelRenameLabel,
                 (c, d) => Properties.Resource.TeamPanelRenameLabel);
-            TeamPanelDeleteLabelCommand = new ATCommand<Label>(ATCommandId.XPCommandProvider_TeamPanelDeleteLabelCommand, ExecuteTeamPanelLabelDelete, null,
+            TeamPanelDeleteLabelCommand = new ATCommand<Label>(ATCommandId.TeamPanelLabelDelete, ExecuteTeamPanelLabelDelete, null,
                                 (c, d) => true, null,
                                 (c, d) => Properties.Resource.TeamPanelRemoveLabel,
                                 (c, d) => Properties.Resource.TeamPanelRemoveLabel);
-            TeamPanelAddLabelCommand = new ATCommand<Label>(ATCommandId.XPCommandProvider_TeamPanelAddLabelCommand, ExecuteTeamPanelLabelAdd, null,
+            TeamPanelAddLabelCommand = new ATCommand<Label>(ATCommandId.TeamPanelLabelAdd, ExecuteTeamPanelLabelAdd, null,
                                 (c, d) => true, null,
                                 (c, d) => Properties.Resource.TeamPanelAddLabel,
                                 (c, d) => Properties.Resource.TeamPanelAddLabel);
@@ -306,61 +308,61 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // variant listed under CLSGroup in ProviderCommands, and its visibility depends on
             // IsTeamPanelAddLabelMainCommandVisible, whereas the Label variants are always
             // visible.
-            TeamPanelAddLabelMainCommand = new ATCommand<CLSGroup>(ATCommandId.XPCommandProvider_TeamPanelAddLabelCommand, ExecuteTeamPanelLabelAdd, null,
+            TeamPanelAddLabelMainCommand = new ATCommand<CLSGroup>(ATCommandId.TeamPanelLabelAdd, ExecuteTeamPanelLabelAdd, null,
                                 (c, d) => IsTeamPanelAddLabelMainCommandVisible(c, d), null,
                                 (c, d) => Properties.Resource.TeamPanelAddLabel,
                                 (c, d) => Properties.Resource.TeamPanelAddLabel);
             // Enabled only when the contact carries call-center info with a queue. Visibility is
             // decided separately, so the entry can be shown but greyed out.
-            m_cmdShowQueueDetails = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_ShowQueueDetails, QueueDetailsOpen_Execute,
+            m_cmdShowQueueDetails = new ATCommand<XPContact>(ATCommandId.CallCenterQueueDetailsOpen, QueueDetailsOpen_Execute,
                 (a_group, a_data) => a_group.CallCenterInfo?.Queue != null,
                 (a_group, a_data) => IsShowQueueDetailsVisible(a_group, a_data),
                 null, (a_group, a_data) => Properties.Resource.TeamDeskShowHotlineDetails,
-                (a_group, a_data) => Properties.Resource.TeamDeskShowHotlineDetails, null, ATCommand.Feature.None);
-            ChatShowCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_ChatShow, ExecuteChatShow, IsEnabledChatShow, IsVisibleChatShow, null,
+                (a_group, a_data) => Properties.Resource.TeamDeskShowHotlineDetails, null, ATCommand.Feature.Empty);
+            ChatShowCommand = new ATCommand<XPConversation>(ATCommandId.ChatShow, ExecuteChatShow, IsEnabledChatShow, IsVisibleChatShow, null,
                 (c, d) => Properties.Resource.Principal_ConversationShowChat, (c, d) => Properties.Resource.Principal_ConversationShowChatTooltip);
-            ChatHideCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_ChatHide, ExecuteChatHide, null, IsVisibleChatHide, null,
+            ChatHideCommand = new ATCommand<XPConversation>(ATCommandId.ChatHide, ExecuteChatHide, null, IsVisibleChatHide, null,
                 (c, d) => Properties.Resource.Principal_ConversationHideChat, (c, d) => Properties.Resource.Principal_ConversationHideChatTooltip);
-            DashboardOpenCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_DashboardOpen, ExecuteDashboardOpen, null, IsVisibleDashboardOpen, null,
+            DashboardOpenCommand = new ATCommand<XPConversation>(ATCommandId.DashboardOpen, ExecuteDashboardOpen, null, IsVisibleDashboardOpen, null,
                 (c, d) => Properties.Resource.Principal_ConversationDashboardOpen, (c, d) => Properties.Resource.Principal_ConversationDashboardOpenTooltip);
-            DashboardCloseCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_DashboardClose, ExecuteDashboardClose, null, IsVisibleDashboardClose, null,
+            DashboardCloseCommand = new ATCommand<XPConversation>(ATCommandId.DashboardClose, ExecuteDashboardClose, null, IsVisibleDashboardClose, null,
                 (c, d) => Properties.Resource.Principal_ConversationDashboardClose, (c, d) => Properties.Resource.Principal_ConversationDashboardCloseTooltip);
-            OpenCreateGroupCommand = new ATCommand<CLSGroup>(ATCommandId.XPCommandProvider_OpenCreateGroup, ExecuteOpenCreateGroup, null,
+            OpenCreateGroupCommand = new ATCommand<CLSGroup>(ATCommandId.OpenCreateGroup, ExecuteOpenCreateGroup, null,
                 (c, d) => true, null, (c, d) => Properties.Resource.Principal_ContactsCreateNewGroupTooltip,
                 (c, d) => Properties.Resource.Principal_ContactsCreateNewGroupTooltip);
             // No execute delegate is given for the voicemail upload and download commands. They
             // are always enabled and visible and take no typed context, which matches their
             // listing under XPEmptyContext.
-            UploadVoicemailFileCommand = new ATCommand(ATCommandId.XPCommandProvider_UploadVoicemailFileCommand, null,
+            UploadVoicemailFileCommand = new ATCommand(ATCommandId.UploadVoicemailFileCommand, null,
                 (c) => { return true; },
                 (c) => { return true; }, null,
                 (c) => Properties.Resource.ConfigurationVoicemail_OwnNameRecorderUploadBtn, (c) => Properties.Resource.ConfigurationVoicemail_OwnNameRecorderUploadBtn);
-            DownloadVoicemailFileCommand = new ATCommand(ATCommandId.XPCommandProvider_DownloadVoicemailFileCommand, null,
+            DownloadVoicemailFileCommand = new ATCommand(ATCommandId.DownloadVoicemailFileCommand, null,
                 (c) => { return true; },
                 (c) => { return true; }, null,
                 (c) => Properties.Resource.ConfigurationVoicemail_OwnNameRecorderDownloadBtn, (c) => Properties.Resource.ConfigurationVoicemail_OwnNameRecorderDownloadBtn);
             // The dial-pad execute only returns a completed task. The command is visible only
             // while the conversation can dial digits.
-            OpenDialPadCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_OpenDialPad, (c, d) => Task.FromResult(true),
+            OpenDialPadCommand = new ATCommand<XPConversation>(ATCommandId.OpenDialPad, (c, d) => Task.FromResult(true),
                 (c, d) => true,
                 (c, d) => c.CanDialDigits(),
                 null,
                 (c, d) => Properties.Resource.Principal_ConversationOpenDialPad,
                 (c, d) => Properties.Resource.Principal_ConversationOpenDialPadTooltip);
             // Copying the call number is offered only for speech conversations.
-            ConversationCopyCallNumberCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_ConversationCopyCallNumber, (c, d) => ExecuteConversationCopyCallNumber(c, d),
+            ConversationCopyCallNumberCommand = new ATCommand<XPConversation>(ATCommandId.ConversationCopyCallNumber, (c, d) => ExecuteConversationCopyCallNumber(c, d),
                 (c, d) => true,
                 (c, d) => c.IsSpeechConversation(),
                 null,
                 (c, d) => Properties.Resource.Principal_ConversationCopyCallNumber,
                 (c, d) => Properties.Resource.Principal_ConversationCopyCallNumberToolTip);
-            ConversationSubmitToDatevCommand = new ATCommand<XPConversation>(ATCommandId.XPCommandProvider_SubmitToDatev, (c, d) => ExecuteConversationSubmitToDatev(c, d),
+            ConversationSubmitToDatevCommand = new ATCommand<XPConversation>(ATCommandId.ConversationSubmitToDatev, (c, d) => ExecuteConversationSubmitToDatev(c, d),
                 (c, d) => true,
                 (c, d) => IsVisibleConversationSubmitToDatev(c, d),
                 null,
                 (c, d) => Properties.Resource.Journal_SubmitToDatev,
                 (c, d) => Properties.Resource.Journal_SubmitToDatev);
-            MainWindowDropDownCommand = new ATCommand(ATCommandId.XPCommandProvider_MainWindowDropDown, null,
+            MainWindowDropDownCommand = new ATCommand(ATCommandId.MainWindowDropDown, null,
                 (data) => { return true; },
                 (data) => { return true; }, null,
                 (data) => Properties.Resource.Principal_DropDown,
@@ -368,13 +370,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
             // The video tutorials label is a fixed string, not a localised resource like its
             // neighbours.
-            VideoTutorialsCommand = new ATCommand(ATCommandId.XPCommandProvider_VideoTutorials, (data) => ExecuteVideoTutorials(data),
+            VideoTutorialsCommand = new ATCommand(ATCommandId.VideoTutorials, (data) => ExecuteVideoTutorials(data),
                 (data) => { return true; },
                 (data) => IsVideoTutorialVisible(), null,
                 (data) => "Video-Tutorials",
                 (data) => "Video-Tutorials"
             );
-            FeedbackCommand = new ATCommand(ATCommandId.XPCommandProvider_Feedback, (data) => ExecuteFeedback(data),
+            FeedbackCommand = new ATCommand(ATCommandId.Feedback, (data) => ExecuteFeedback(data),
                 (data) => { return true; },
                 (data) => IsFeedbackVisible(), null,
                 (data) => Properties.Resource.Principal_Feedback,
@@ -382,13 +384,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
             // Help exists twice under one id. HelpCommand is untyped, for XPEmptyContext, and
             // HelpStringCommand takes a string context. Both are always enabled and visible.
-            HelpCommand = new ATCommand(ATCommandId.XPCommandProvider_Help, (data) => ExecuteHelp(data),
+            HelpCommand = new ATCommand(ATCommandId.Help, (data) => ExecuteHelp(data),
                 (data) => { return true; },
                 (data) => { return true; }, null,
                 (data) => Properties.Resource.Principal_Help,
                 (data) => Properties.Resource.Principal_HelpTooltip
             );
-            HelpStringCommand = new ATCommand<string>(ATCommandId.XPCommandProvider_Help, (str, data) => ExecuteHelpString(str, data),
+            HelpStringCommand = new ATCommand<string>(ATCommandId.Help, (str, data) => ExecuteHelpString(str, data),
                 (s, data) => { return true; },
                 (s, data) => { return true; }, null,
                 (s, data) => Properties.Resource.Principal_Help,
@@ -396,12 +398,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
 
             // Only menu text is supplied here, with no tooltip argument.
-            ApplicationCloseCommand = new ATCommand(ATCommandId.XPCommandProvider_ApplicationClose, (data) => ExecuteApplicationClose(data),
+            ApplicationCloseCommand = new ATCommand(ATCommandId.ApplicationClose, (data) => ExecuteApplicationClose(data),
                 (data) => { return true; },
                 (data) => { return true; }, null,
                 (data) => Properties.Resource.Principal_ApplicationClose
             );
-            UserConfigurationCommand = new ATCommand(ATCommandId.XPCommandProvider_UserConfigurarion, (data) => ExecuteUserConfiguration(data),
+            UserConfigurationCommand = new ATCommand(ATCommandId.UserConfiguration, (data) => ExecuteUserConfiguration(data),
                 (data) => { return true; },
                 (data) => { return true; }, null,
                 (data) => Properties.Resource.Principal_OpenConfiguration,
@@ -410,26 +412,26 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // The new SMS and new fax commands check visibility with a null contact and null data.
             // IsVisibleUmSendSms and IsVisibleUmSendFax must therefore accept nulls and answer
             // from global state alone. The same result is used for both enabled and visible.
-            NewSmsCommand = new ATCommand(ATCommandId.XPCommandProvider_NewSms, (data) => ExecuteNewSms(data),
+            NewSmsCommand = new ATCommand(ATCommandId.NewEmptySms, (data) => ExecuteNewSms(data),
                 (data) => { return IsVisibleUmSendSms(null, null); },
                 (data) => { return IsVisibleUmSendSms(null, null); }, null,
                 (data) => Properties.Resource.Principal_ContactsSendSms,
                 (data) => Properties.Resource.Principal_ContactsSendSms
             );
-            NewFaxCommand = new ATCommand(ATCommandId.XPCommandProvider_NewFax, (data) => ExecuteNewFax(data),
+            NewFaxCommand = new ATCommand(ATCommandId.NewEmptyFax, (data) => ExecuteNewFax(data),
                 (data) => { return IsVisibleUmSendFax(null, null); },
                 (data) => { return IsVisibleUmSendFax(null, null); }, null,
                 (data) => Properties.Resource.Principal_ContactsSendFax,
                 (data) => Properties.Resource.Principal_ContactsSendFax
             );
             // Enabled and visible only for analytics team leaders.
-            OpenAnalyticsWebsiteCommand = new ATCommand(ATCommandId.XPCommandProvider_OpenAnalyticsWebsite, (data) => ExecuteOpenAnalyticsWebsite(data),
+            OpenAnalyticsWebsiteCommand = new ATCommand(ATCommandId.OpenAnalyticsWebsite, (data) => ExecuteOpenAnalyticsWebsite(data),
                 (data) => { return IsUserAnalyticsTeamleader(); },
                 (data) => { return IsUserAnalyticsTeamleader(); }, null,
                 (data) => Properties.Resource.Principal_OpenAnalyticsWebsite,
                 (data) => Properties.Resource.Principal_OpenAnalyticsWebsite
             );
-            StartTeamPanelCommand = new ATCommand(ATCommandId.XPCommandProvider_StartTeamPanel, (data) => ExecuteStartTeamPanel(data),
+            StartTeamPanelCommand = new ATCommand(ATCommandId.StartTeamPanel, (data) => ExecuteStartTeamPanel(data),
                 (data) => { return IsUserAllowedToStartTeamPanel(); },
                 (data) => { return IsUserAllowedToStartTeamPanel(); }, null,
                 (data) => Properties.Resource.Principal_StartTeamPanel,
@@ -437,7 +439,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
             // One predicate serves as both the enabled and visible check, and one text delegate
             // serves as both label and tooltip.
-            ContactDblClickSendCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_ContactDblClickSend, 
+            ContactDblClickSendCommand = new ATCommand<XPContact>(ATCommandId.ContactDblClickSend, 
                 ExecuteContactDblClickSend, 
                 ContactDblClickSendCommandCanExecute,
                 ContactDblClickSendCommandCanExecute, 
@@ -445,16 +447,16 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 ContactDblClickSendCommandText,
                 ContactDblClickSendCommandText,
                 null,
-                ATCommand.Feature.None
+                ATCommand.Feature.Empty
                 );
             // The meeting commands split their conditions. Visibility needs meetings enabled in
             // the collaboration template; a missing configuration or template counts as disabled,
             // because null == true is false. Being enabled additionally needs at least one headset
             // among the telephony devices. So the entry can show but stay disabled when no headset
             // is attached.
-            CreateOutlookMeetingCommand = new ATCommand(ATCommandId.XPCommandProvider_CreateOutlookMeeting, (data) => ExecuteCreateOutlookMeeting(data), (data) =>
+            CreateOutlookMeetingCommand = new ATCommand(ATCommandId.CreateOutlookMeeting, (data) => ExecuteCreateOutlookMeeting(data), (data) =>
             {
-                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.XPDT_HEADSET) && CanShowExecuteCreateOutlookMeeting())
+                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.CTI) && CanShowExecuteCreateOutlookMeeting(EnDefaultMailClient.Outlook))
                 {
                     return true;
                 }
@@ -462,7 +464,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             },
             (data) =>
             {
-                if (CanShowExecuteCreateOutlookMeeting() && App.Configuration?.CollaborationTemplate?.MeetingEnabled == true)
+                if (CanShowExecuteCreateOutlookMeeting(EnDefaultMailClient.Outlook) && App.Configuration?.CollaborationTemplate?.MeetingEnabled == true)
                 {
                     return true;
                 }
@@ -472,9 +474,9 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             (data) => Properties.Resource.Principal_CreateOutlookMeeting,
             (data) => Properties.Resource.Principal_CreateOutlookMeeting
             );
-            CreateOffice365MeetingCommand = new ATCommand(ATCommandId.XPCommandProvider_CreateOffice365Meeting, (data) => ExecuteCreateOffice365Meeting(data), (data) =>
+            CreateOffice365MeetingCommand = new ATCommand(ATCommandId.CreateOffice365Meeting, (data) => ExecuteCreateOffice365Meeting(data), (data) =>
             {
-                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.XPDT_HEADSET) && CanShowExecuteCreateOffice365Meeting())
+                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.CTI) && CanShowExecuteCreateOffice365Meeting())
                     return true;
                 return false;
             },
@@ -492,15 +494,15 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
             // The Notes meeting variant also requires the default mail client to be the lotus
             // client, for both the enabled and visible checks.
-            CreateNotesMeetingCommand = new ATCommand(ATCommandId.XPCommandProvider_CreateNotesMeeting, (data) => ExecuteCreateNotesMeeting(data), (data) =>
+            CreateNotesMeetingCommand = new ATCommand(ATCommandId.CreateNotesMeeting, (data) => ExecuteCreateNotesMeeting(data), (data) =>
             {
-                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.XPDT_HEADSET) && IsDefaultEmailClient(EnDefaultMailClient.lotus) && CanShowExecuteCreateNotesMeeting())
+                if (App.Telephony.Devices.Any(x => x.Type == XPDeviceType.CTI) && IsDefaultEmailClient(EnDefaultMailClient.Notes) && CanShowExecuteCreateNotesMeeting())
                     return true;
                 return false;
             },
             (data) =>
             {
-                if (CanShowExecuteCreateNotesMeeting() && IsDefaultEmailClient(EnDefaultMailClient.lotus) && App.Configuration?.CollaborationTemplate?.MeetingEnabled == true)
+                if (CanShowExecuteCreateNotesMeeting() && IsDefaultEmailClient(EnDefaultMailClient.Notes) && App.Configuration?.CollaborationTemplate?.MeetingEnabled == true)
                 {
                     return true;
                 }
@@ -512,92 +514,92 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             );
             // The copy-number and submit-entry journal commands have neither an enabled nor a
             // visibility check.
-            CopyCallNumberCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_CopyCallNumber, ExecuteCopyCallNumber, null, null, null,
+            CopyCallNumberCommand = new ATCommand<XPJournalEntry>(ATCommandId.JournalCopyCallNumber, ExecuteCopyCallNumber, null, null, null,
                 (a_group, a_data) => Properties.Resource.Journal_CopyCallNumber,
                 (a_group, a_data) => Properties.Resource.Journal_CopyCallNumberToolTip);
-            JournalSubmitEntryToDatevCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_SubmitEntryToDatev, ExecuteJournalSubmitEntryToDatev, null, null, null,
+            JournalSubmitEntryToDatevCommand = new ATCommand<XPJournalEntry>(ATCommandId.JournalSubmitEntryToDatev, ExecuteJournalSubmitEntryToDatev, null, null, null,
                 (a_group, a_data) => Properties.Resource.Journal_SubmitEntryToDatev,
                 (a_group, a_data) => Properties.Resource.Journal_SubmitEntryToDatevToolTip);
-            UmSendFaxDropDown = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_UmDropDown, ExecuteOpenFaxDropDown, null,
+            UmSendFaxDropDown = new ATCommand<XPContact>(ATCommandId.UmSendFaxDropDown, ExecuteOpenFaxDropDown, null,
                 (a_contact, a_data) => IsVisibleUmSendFax(a_contact, a_data), null,
                 (a_group, a_data) => Properties.Resource.Um_SendFax, (a_group, a_data) => Properties.Resource.Um_SendFax);
             // For SMS and fax the menu text is a tuple of a resource string and the number taken
             // from the command data, not a plain string. The tooltip formats the same number into
             // a resource template. If GetNumber returns null, it is inserted into the tooltip as
             // an empty string, because string.Format renders null arguments that way.
-            UmSendSmsCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_UmSendSms, ExecuteSendSmsAsync,
+            UmSendSmsCommand = new ATCommand<XPContact>(ATCommandId.UmSendSms, ExecuteSendSmsAsync,
                 CanExecuteSendSms,
                 IsVisibleUmSendSms, null,
                 (a_c, a_d) => new Tuple<string, string>(Properties.Resource.Um_SendSmsTo, GetNumber(a_d)),
                 (a_c, a_d) => string.Format(Properties.Resource.Um_SendSms_ToolTip, GetNumber(a_d)));
 
-            UmSendFaxCommand = new ATCommand<XPContact>(ATCommandId.XPCommandProvider_UmSendFax, ExecuteSendFaxAsync,
+            UmSendFaxCommand = new ATCommand<XPContact>(ATCommandId.UmSendFax, ExecuteSendFaxAsync,
                 CanExecuteSendFax,
                 IsVisibleUmSendFax, null,
                 (a_c, a_d) => new Tuple<string, string>(Properties.Resource.Um_SendFaxTo, GetNumber(a_d)),
                 (a_c, a_d) => string.Format(Properties.Resource.Um_SendFax_ToolTip, GetNumber(a_d)));
-            OpenFaxViewerCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_OpenFax, ExecuteOpenFax, null, null, null,
+            OpenFaxViewerCommand = new ATCommand<XPJournalEntry>(ATCommandId.JournalOpenFaxViewer, ExecuteOpenFax, null, null, null,
                 (a_c, a_d) => Properties.Resource.Um_OpenFax, (a_c, a_d) => Properties.Resource.Um_OpenFax_ToolTip);
-            OpenVoiceMailCommand = new ATCommand<XPJournalEntry>(ATCommandId.XPCommandProvider_OpenVoicemail, ExecuteOpenVoiceMail, null, null, null,
+            OpenVoiceMailCommand = new ATCommand<XPJournalEntry>(ATCommandId.JournalOpenVoiceMail, ExecuteOpenVoiceMail, null, null, null,
                 (a_c, a_d) => Properties.Resource.Um_OpenVoicemail, (a_c, a_d) => Properties.Resource.Um_OpenVoicemail_ToolTip);
             // Toast commands are marked with Feature.Toast and have only a label, with no tooltip.
-            JournalAnswerToastVoiceMailCommand = new ATCommand<XPJournalToast>(ATCommandId.XPCommandProvider_JournalAnswerToastVoicemail, ExecuteOpenVoiceMailByToast, null, null, null,
+            JournalAnswerToastVoiceMailCommand = new ATCommand<XPJournalToast>(ATCommandId.JournalAnswerToastVoiceMail, ExecuteOpenVoiceMailByToast, null, null, null,
                 (a_c, a_d) => Properties.Resource.JournalToast_Show, null, null, ATCommand.Feature.Toast);
 
-            JournalAnswerToastFaxCommand = new ATCommand<XPJournalToast>(ATCommandId.XPCommandProvider_JournalAnswerToastFax, ExecuteOpenFaxByToast, null, null, null,
+            JournalAnswerToastFaxCommand = new ATCommand<XPJournalToast>(ATCommandId.JournalAnswerToastFax, ExecuteOpenFaxByToast, null, null, null,
                 (a_c, a_d) => Properties.Resource.JournalToast_Show, null, null, ATCommand.Feature.Toast);
 
             // The clipboard commands are marked as text-box context menu entries. Only Undo and
             // PasteExecute reuse their enabled check as the visibility check; the others pass null
             // for visibility.
-            CutImageCommand = new ATCommand(ATCommandId.XPCommandProvider_CutImage, (d) => ExecuteCutImage(d),
+            CutImageCommand = new ATCommand(ATCommandId.CutImage, (d) => ExecuteCutImage(d),
                 (d) => { return CanExecuteCutImage(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Cut, null, null, ATCommand.Feature.TextBoxContextMenu);
-            CopyImageCommand = new ATCommand(ATCommandId.XPCommandProvider_CopyImage, (d) => ExecuteCopyImage(d),
+            CopyImageCommand = new ATCommand(ATCommandId.CopyImage, (d) => ExecuteCopyImage(d),
                 (d) => { return CanExecuteCopyImage(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Copy, null, null, ATCommand.Feature.TextBoxContextMenu);
-            PasteImageCommand = new ATCommand(ATCommandId.XPCommandProvider_PasteImage, (d) => ExecutePasteImage(d),
+            PasteImageCommand = new ATCommand(ATCommandId.PasteImage, (d) => ExecutePasteImage(d),
                 (d) => { return CanExecutePasteImage(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Paste, null, null, ATCommand.Feature.TextBoxContextMenu);
-            DeleteImageCommand = new ATCommand(ATCommandId.XPCommandProvider_DeleteImage, (d) => ExecuteDeleteImage(d),
+            DeleteImageCommand = new ATCommand(ATCommandId.DeleteImage, (d) => ExecuteDeleteImage(d),
                 (d) => { return CanExecuteDeleteImage(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Delete, null, null, ATCommand.Feature.TextBoxContextMenu);
 
-            UndoCommand = new ATCommand(ATCommandId.XPCommandProvider_Undo, (d) => ExecuteUndo(d),
+            UndoCommand = new ATCommand(ATCommandId.Undo, (d) => ExecuteUndo(d),
                 (d) => { return CanExecuteUndo(d); }, (d) => { return CanExecuteUndo(d); }, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Undo, null, null, ATCommand.Feature.TextBoxContextMenu);
 
-            CutCommand = new ATCommand(ATCommandId.XPCommandProvider_Cut, (d) => ExecuteCut(d),
+            CutCommand = new ATCommand(ATCommandId.Cut, (d) => ExecuteCut(d),
                 (d) => { return CanExecuteCut(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Cut, null, null, ATCommand.Feature.TextBoxContextMenu);
-            CopyCommand = new ATCommand(ATCommandId.XPCommandProvider_Copy, (d) => ExecuteCopy(d),
+            CopyCommand = new ATCommand(ATCommandId.Copy, (d) => ExecuteCopy(d),
                 (d) => { return CanExecuteCopy(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Copy, null, null, ATCommand.Feature.TextBoxContextMenu);
-            PasteCommand = new ATCommand(ATCommandId.XPCommandProvider_Paste, (d) => ExecutePaste(d),
+            PasteCommand = new ATCommand(ATCommandId.Paste, (d) => ExecutePaste(d),
                 (d) => { return CanExecutePaste(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Paste, null, null, ATCommand.Feature.TextBoxContextMenu);
-            PasteExecuteCommand = new ATCommand(ATCommandId.XPCommandProvider_PasteExecute, (d) => ExecutePasteExecute(d),
+            PasteExecuteCommand = new ATCommand(ATCommandId.PasteExecute, (d) => ExecutePaste(d),
                 (d) => { return CanExecutePasteExecute(d); }, (d) => { return CanExecutePasteExecute(d); }, null,
                 (d) => Properties.Resource.TextBoxContextMenu_PasteExecute, null, null, ATCommand.Feature.TextBoxContextMenu);
-            DeleteCommand = new ATCommand(ATCommandId.XPCommandProvider_Delete, (d) => ExecuteDelete(d),
+            DeleteCommand = new ATCommand(ATCommandId.Delete, (d) => ExecuteDelete(d),
                 (d) => { return CanExecuteDelete(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_Delete, null, null, ATCommand.Feature.TextBoxContextMenu);
-            SelectAllCommand = new ATCommand(ATCommandId.XPCommandProvider_SelectAll, (d) => ExecuteSelectAll(d),
+            SelectAllCommand = new ATCommand(ATCommandId.SelectAll, (d) => ExecuteSelectAll(d),
                 (d) => { return CanExecuteSelectAll(d); }, null, null,
                 (d) => Properties.Resource.TextBoxContextMenu_SelectAll, null, null, ATCommand.Feature.TextBoxContextMenu);
 
             // A federation contact request can be opened only while the server connection state is
             // AT_CONNECTED. This is checked each time the enabled state is queried.
             FederationOpenContactRequestCommand = new ATCommand<XPFederationContactRequest>(
-                ATCommandId.XPCommandProvider_FederationContractRequest,
+                ATCommandId.FederationOpenContactRequest,
                 ExecuteOpenFederationRequest,
-                (a_request, a_d) => MasterViewModel.Instance.Server.ConnectionState == ATConnectionState.AT_CONNECTED,
+                (a_request, a_d) => MasterViewModel.Instance.Server.ConnectionState == ATConnectionState.Connected,
                 null,
                 null,
                 (c, d) => Properties.Resource.FederationContactRequest_Open,
                 (c, d) => Properties.Resource.FederationContactRequest_Open,
                 null,
-                ATCommand.Feature.None);
+                ATCommand.Feature.Empty);
         }
 
 #endregion

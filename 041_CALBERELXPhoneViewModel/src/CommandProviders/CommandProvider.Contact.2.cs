@@ -32,7 +32,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             EnDefaultMailClient defaultClient = GetDefaultMailClient.Execute();
 
-            if (defaultClient == EnDefaultMailClient.LotusNotes)
+            if (defaultClient == EnDefaultMailClient.Notes)
             {
                 return ExecuteSendContractAsVcfViaNotes(a_contact.BaseContact);
             }
@@ -67,7 +67,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 // the thrown exception only serves to reach the outer catch, which logs it.
                 if (!isNotesRunning)
                 {
-                    Messenger.Default.Send(Resource.Contact_StartNotes, MessengerToken.ApplicationController);
+                    Messenger.Default.Send(Resource.Contact_StartNotes, MessengerToken.NotificationMessage);
                     throw new Exception(Resource.Contact_StartNotes);
                 }
 
@@ -182,7 +182,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // propagates to the caller instead of being logged here.
             if (IsOutlookNotRunning())
             {
-                Messenger.Default.Send(Resource.Contact_StartOutlook, MessengerToken.ApplicationController);
+                Messenger.Default.Send(Resource.Contact_StartOutlook, MessengerToken.NotificationMessage);
                 ThrowExceptionStartOutlook();
             }
 

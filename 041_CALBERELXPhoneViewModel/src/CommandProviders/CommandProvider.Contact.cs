@@ -78,7 +78,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 {
                     // The partner display name is used as the call number, which is why the create
                     // command is offered only when that name contains a digit.
-                    var cNo = new ATUri(a_journalEntry.PartnerDisplayNameFirst, ATUri.UriKind.CallNumber);
+                    var cNo = new ATUri(a_journalEntry.PartnerDisplayNameFirst, ATUri.UriKind.Tel);
                     // Fax states take precedence over SMS states, and anything else is stored as
                     // the company number.
                     if (IsFaxNumber(a_journalEntry))
@@ -192,7 +192,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 }
 
                 // Only local groups are offered, and server groups are excluded.
-                var groups = MasterViewModel.Instance.Contacts.ContactList.Groups.Where(g => !g.IsServerGroup());
+                var groups = MasterViewModel.Instance.Contacts.ContactList.GetAllMergedGroups().Where(g => !g.IsServerGroup());
 
                 var viewModel = new ContactCardViewModel(contactCardModel) { ContactEditor = { Groups = groups } };
                 Window contactCardWindow = null;
@@ -213,7 +213,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 // closes.
                 Dictionary<Tuple<VDCProvider, IVDCAdapter>, object> providerInfo = new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>
                         {
-                            {new Tuple<VDCProvider, IVDCAdapter> (VDCProvider.ContactList,
+                            {new Tuple<VDCProvider, IVDCAdapter> (VDCProvider.Roster,
                                     adapter), viewModel.ContactEditor.SelectedGroup}
                         };
 
@@ -238,17 +238,17 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static bool IsFaxNumber(XPJournalEntry a_journalEntry)
         {
-            return a_journalEntry.BaseEntry.ComState == CLComState.incomingFaxFinishedFailed
-                                                            || a_journalEntry.BaseEntry.ComState == CLComState.incomingFaxFinished
-                                                            || a_journalEntry.BaseEntry.ComState == CLComState.incomingFaxNotMyDevice
-                                                            || a_journalEntry.BaseEntry.ComState == CLComState.incomingFaxRinging;
+            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
+                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
+                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
+                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success;
         }
 
         private static bool IsSmsNumber(XPJournalEntry a_journalEntry)
         {
-            return a_journalEntry.BaseEntry.ComState == CLComState.incomingSms
-                    || a_journalEntry.BaseEntry.ComState == CLComState.incomingSmsReport
-                    || a_journalEntry.BaseEntry.ComState == CLComState.outgoingSmsReply;
+            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Success
+                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Sending
+                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Error;
         }
         #endregion
 
@@ -300,8 +300,8 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         private static bool CheckDefaultMailApp()
         {
             var defaultMailApp = Common.GetDefaultMailClient.Execute();
-            if (defaultMailApp == Common.EnDefaultMailClient.MicrosoftOutlook
-                 || defaultMailApp == Common.EnDefaultMailClient.IBMNotesClient)
+            if (defaultMailApp == Common.EnDefaultMailClient.Outlook
+                 || defaultMailApp == Common.EnDefaultMailClient.Notes)
             {
                 return true;
             }
@@ -384,7 +384,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                         {
                             MasterViewModel.Instance.Logger.TRACE(exc);
                         }
-                    }), ATCommandId.CmdJournalCreateContact);
+                    }), ATCommandId.JournalCreateContact);
             }
             catch (Exception exc)
             {
@@ -395,8 +395,8 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         private static bool DoesProviderSupportsCreateContact(IVDCAdapter a)
         {
             // Provider filter applied before the per-adapter installation checks.
-            return a.Provider == VDCProvider.Notes || a.Provider == VDCProvider.LocalMail
-                    || a.Provider == VDCProvider.ContactList;
+            return a.Provider == VDCProvider.Notes || a.Provider == VDCProvider.Outlook
+                    || a.Provider == VDCProvider.Roster;
         }
 
         private static bool IsAdapterNotes(IVDCAdapter adapter)
@@ -418,7 +418,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             try
             {
-                a_toolbar.AddCommand(a_command, a_context, ATCommandMode.Secondary, null, ATCommandId.CmdContactSendAsVcf);
+                a_toolbar.AddCommand(a_command, a_context, ATCommandMode.Secondary, null, ATCommandId.SendContactAsVcf);
             }
             catch (Exception exc)
             {
@@ -483,11 +483,11 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             Common.EnDefaultMailClient defaultMailApp = Common.GetDefaultMailClient.Execute();
             // Notes is checked first. Any client other than Notes or Outlook yields a null Task,
             // so a caller that awaits it will throw.
-            if(defaultMailApp == Common.EnDefaultMailClient.IBMNotesClient)
+            if(defaultMailApp == Common.EnDefaultMailClient.Notes)
             {
                 return ExecuteSendContractAsVcfViaNotes(createContact);
             }
-            if (defaultMailApp == Common.EnDefaultMailClient.MicrosoftOutlook)
+            if (defaultMailApp == Common.EnDefaultMailClient.Outlook)
             {
                 return DoExecuteSendContactAsVcfViaOutlook(createContact);
             }

@@ -10,6 +10,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.VDir.Contacts;
 
 using CALBEREL.XPhone.Classes;
+using CALBEREL.XPhone.Classes.CommonDeclarations;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
@@ -48,7 +49,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             try
             {
-                ChatShowCommand.RaiseFeaturesChanged(ATCommand.Feature.Visible);
+                ChatShowCommand.RaiseFeaturesChanged(ATCommand.Feature.IsVisible);
             }
             catch
             {
@@ -92,7 +93,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             XPContactCard contactCardModel = App.Contacts.CreateContactCardModel(a_contact);
             OpenContactCardArgs args = CreateContactCardArgs(contactCardModel, a_atCommandData);
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactViewAndInitContent, args);
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
             LoadContactCardContent(contactCardModel);
             return null;
         }
@@ -101,7 +102,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             XPContactCard contactCardModel = App.Journal.CreateContactCardModel(a_journalEntry);
             OpenContactCardArgs args = CreateContactCardArgs(contactCardModel, a_atCommandData);
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactViewAndInitContent, args);
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
             LoadContactCardContent(contactCardModel);
             return null;
         }
@@ -117,7 +118,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             {
                 XPContactCard contactCardModel = primary.CreateContactCardModel();
                 OpenContactCardArgs args = CreateContactCardArgs(contactCardModel, a_atCommandData);
-                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactViewAndInitContent, args);
+                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
                 LoadContactCardContent(contactCardModel);
             }
 
@@ -128,7 +129,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             XPContactCard contactCardModel = App.Contacts.CreateContactCardModel(a_xpcMember.Contact);
             OpenContactCardArgs args = CreateContactCardArgs(contactCardModel, a_atCommandData);
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactViewAndInitContent, args);
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
             LoadContactCardContent(contactCardModel);
             return null;
         }
@@ -158,7 +159,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             ThreadPool.QueueUserWorkItem((object a_state) =>
             {
-                a_contactCard.StopRaiseEvents();
+                var suspended = a_contactCard.SuspendPropertyChanged();
                 a_contactCard.LoadAndDisplayInitContactInBackground();
 
                 // When animations run, the extra 100 ms pause keeps events suppressed a little
@@ -168,7 +169,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                     Thread.Sleep(100);
                 }
 
-                a_contactCard.StartRaiseEvents();
+                suspended.Dispose();
             });
         }
 
@@ -178,12 +179,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         /// </summary>
         private static void OnConversationContactChanged(XPCMember a_member, System.ComponentModel.PropertyChangedEventArgs a_args)
         {
-            OpenContactCardWithXPConversationCommand.RaiseFeaturesChanged(ATCommand.Feature.Enabled);
+            OpenContactCardWithXPConversationCommand.RaiseFeaturesChanged(ATCommand.Feature.CanExecute);
         }
 
         private static void OnConversationConferenceChanged(XPConversation a_conversation, System.ComponentModel.PropertyChangedEventArgs a_args)
         {
-            OpenContactCardWithXPConversationCommand.RaiseFeaturesChanged(ATCommand.Feature.Enabled);
+            OpenContactCardWithXPConversationCommand.RaiseFeaturesChanged(ATCommand.Feature.CanExecute);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         
             var args = CreateFederationRequestEditorArgs(a_contactRequest, a_atCommandData);
         
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactRequest, args);
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.FederationOpenContactRequest, args);
 
             return Task.FromResult(true);
         }

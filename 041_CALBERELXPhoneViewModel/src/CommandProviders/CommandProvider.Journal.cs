@@ -58,7 +58,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             switch (a_journalEntry.BaseEntry.ComState.GetComType())
             {
                 case ATComType.Phone:
-                case ATComType.Voicemail:
+                case ATComType.VoiceMail:
                 case ATComType.Chat:
                     {
                         var callNumber = a_journalEntry.BaseEntry.GetPartnerCallNumber();
@@ -124,7 +124,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private void AddOpenVoiceMailCommandIfPossible(IXPCommandToolbar a_toolbar, XPJournalEntry a_context)
         {
-            if (a_context.BaseEntry.ComState.GetComType() == ATComType.Voicemail)
+            if (a_context.BaseEntry.ComState.GetComType() == ATComType.VoiceMail)
             {
                 a_toolbar.AddCommand(OpenVoiceMailCommand, a_context);
             }

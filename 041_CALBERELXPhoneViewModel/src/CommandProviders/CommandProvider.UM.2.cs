@@ -55,7 +55,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
             // HasFlag means the Client flag may be combined with other integration types; only its
             // presence matters.
-            if (!MasterViewModel.Instance.Configuration.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.Client))
+            if (!MasterViewModel.Instance.Configuration.Workplace.IntegrationTypeSms.HasFlag(ATTemplateIntegrationTypes.Commander))
             {
                 return false;
             }
@@ -88,7 +88,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 return false;
             }
 
-            if (!MasterViewModel.Instance.Configuration.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.Client))
+            if (!MasterViewModel.Instance.Configuration.Workplace.IntegrationTypeFax.HasFlag(ATTemplateIntegrationTypes.Commander))
             {
                 return false;
             }
@@ -141,7 +141,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 // The close callback goes through the window's Dispatcher, so the viewer may
                 // invoke it from a non-UI thread. Errors on close are swallowed, so a window that
                 // is already closed does not throw.
-                var xvm = new ViewModel.Classes.UMFaxViewer(() =>
+                var xvm = new Classes.UMFaxViewer(() =>
                 {
                     CoreContact.Dispatcher.Invoke(() =>
                     {
@@ -208,7 +208,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                     Model = cardModel
                 };
 
-                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactCard, args);
+                MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
             }
             catch (Exception ex)
             {

@@ -99,7 +99,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static string GetNumber(IATCommandData a_atCommandData)
         {
-            return a_atCommandData.GetCommandData<string>("UmSendNumber", null);
+            return a_atCommandData.GetCommandData<string>("UmSendNumber", (string)null);
         }
 
         #endregion
@@ -108,14 +108,14 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static bool CanExecuteSendSms(XPContact a_contact, IATCommandData a_atCommandData)
         {
-            return !String.IsNullOrWhiteSpace(a_atCommandData.GetCommandData<string>("UmSendNumber", null));
+            return !String.IsNullOrWhiteSpace(a_atCommandData.GetCommandData<string>("UmSendNumber", (string)null));
         }
 
         private static bool CanExecuteSendFax(XPContact a_contact, IATCommandData a_atCommandData)
         {
             // An empty or whitespace number disables the command before the visibility check is
             // asked.
-            if (String.IsNullOrWhiteSpace(a_atCommandData.GetCommandData<string>("UmSendNumber", null)))
+            if (String.IsNullOrWhiteSpace(a_atCommandData.GetCommandData<string>("UmSendNumber", (string)null)))
             {
                 return false;
             }
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             // returned is always already completed.
             try
             {
-                string number = a_atCommandData.GetCommandData<string>("UmSendNumber", null);
+                string number = a_atCommandData.GetCommandData<string>("UmSendNumber", (string)null);
                 UmExternalTool.OpenSendSmsDialog(a_contact, number);
             }
             catch (Exception exception)
@@ -144,7 +144,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
         {
             try
             {
-                string number = a_atCommandData.GetCommandData<string>("UmSendNumber", null);
+                string number = a_atCommandData.GetCommandData<string>("UmSendNumber", (string)null);
                 UmExternalTool.OpenSendFaxDialog(a_contact, number);
             }
             catch (Exception exception)

@@ -73,7 +73,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
             _observer.RegisterHandler<XPConversation>(XPConversation.StateProperty, OnConversationStateChanged);
             _observer.CompleteRegistration();
 
-            Messenger.Default.Register<Tuple<XPConversation, int>>(this, MessengerToken.ProcessDashboardRequest, ProcessDashboardRequest);
+            Messenger.Default.Register<Tuple<XPConversation, int>>(this, MessengerToken.DashboardEnqueueDequeue, ProcessDashboardRequest);
         }
         
         #region Help and Feedback

@@ -19,13 +19,13 @@ namespace CALBEREL.XPhone.ViewModel.Converters
         /// Any value that is not an AppointmentFilterType, including null, selects the index of
         /// Appointment, so the control always gets a usable index.
         /// </summary>
-        public Object Convert(Object a_value, Type a_targetType, Object a_parameter, CultureInfo a_culture) => a_value is ViewModel.Classes.AppointmentFilterType v ? (int) v : (int) ViewModel.Classes.AppointmentFilterType.Appointment;
+        public Object Convert(Object a_value, Type a_targetType, Object a_parameter, CultureInfo a_culture) => a_value is Classes.AppointmentFilterType v ? (int) v : (int) Classes.AppointmentFilterType.Appointment;
 
         /// <summary>
         /// A non-int value falls back to 0, and the result is cast without a range check. An
         /// out-of-range index becomes an undefined enum value.
         /// </summary>
-        public Object ConvertBack(Object a_value, Type a_targetType, Object a_parameter, CultureInfo a_culture) => (ViewModel.Classes.AppointmentFilterType) (a_value is int v ? v : 0);
+        public Object ConvertBack(Object a_value, Type a_targetType, Object a_parameter, CultureInfo a_culture) => (Classes.AppointmentFilterType) (a_value is int v ? v : 0);
 
         #endregion
     }

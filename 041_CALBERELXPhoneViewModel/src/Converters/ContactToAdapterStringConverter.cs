@@ -16,25 +16,23 @@ namespace CALBEREL.XPhone.ViewModel.Converters
         /// Provides the caption for the contact: the text of the first URL command, else the name of the
         /// contact's original adapter, else the name of its adapter.
         /// </summary>
-        /// <param name="a_value">An XPContInfo object</param>
+        /// <param name="a_value">An XPContact object</param>
         /// <param name="a_targetType">Unused</param>
         /// <param name="a_parameter">Unused</param>
         /// <param name="a_culture">Unused</param>
         /// <returns>The caption to get displayed.</returns>
         public object Convert(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)
         {
-            var contInfo = a_value as XPContInfo;
+            var contInfo = a_value as XPContact;
             if (contInfo == null)
                 return null;
 
             string dataStore = null;
 
-            // The toolbar is created only when the command manager is an XPDefaultCommandManager.
-            // Otherwise helper is null and the URL step is skipped. The using block disposes it
-            // after the first command text is read.
-            using (var helper =
-                MasterViewModel.Instance.Model.Main.CommandManager
-                    .TryCastTo<XPDefaultCommandManager>()?.CreateCommandToolbar<XPContact>(XPCommandToolbarId.URLToolbar))
+            // The toolbar is disposed after the first command text is read.
+            var helper = MasterViewModel.Instance.Model.Main.CommandManager
+                ?.CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactCardDetailsOpenUrl);
+            try
             {
                 // Commands have to be loaded before Collection is read, or the first entry would
                 // be missing.
@@ -42,6 +40,10 @@ namespace CALBEREL.XPhone.ViewModel.Converters
                 var firstOrDefault = helper?.Collection.FirstOrDefault();
                 if (!string.IsNullOrEmpty(firstOrDefault?.CommandText?.ToString()))
                     dataStore = firstOrDefault.CommandText.ToString();
+            }
+            finally
+            {
+                helper?.SmartDispose();
             }
 
             if (!string.IsNullOrEmpty(dataStore))

@@ -58,7 +58,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception exc)
       {
-        MasterViewModel.Instance.Logger.WARNING(exc, process: "CreateCtxUser");
+        MasterViewModel.Instance.Logger.WARNING(exc, a_memberName: "CreateCtxUser");
         return null;
       }
     }
@@ -111,7 +111,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception e)
       {
-        MasterViewModel.Instance.Logger.WARNING(e, process: "CreateCtxCall");
+        MasterViewModel.Instance.Logger.WARNING(e, a_memberName: "CreateCtxCall");
         return null;
       }
     }
@@ -126,7 +126,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     {
       try
       {
-        if (!(a_journalEntry is XPJournalEntry journalEntry) || journalEntry.BaseEntry.ComState.GetComType() != ATComType.Call)
+        if (!(a_journalEntry is XPJournalEntry journalEntry) || journalEntry.BaseEntry.ComState.GetComType() != ATComType.Phone)
           return;
 
         var callSerial = journalEntry.BaseEntry.CallSerial;
@@ -137,12 +137,12 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
         // missed-picked-up entries start with Disconnected.
         var state = 0;
         var comState = journalEntry.BaseEntry.ComState;
-        if (comState == ATComStateEnum.Missed || comState == ATComStateEnum.MissedRedirected || comState == ATComStateEnum.MissedPickedUp)
+        if (JournalEnumConverter.GetComStatesByFilter(JournalFilterType.VoiceMissed).Contains(comState))
           state = (int)CtxCallState.Disconnected;
 
         var callNumber = journalEntry.BaseEntry.GetPartnerCallNumber();
         if (callNumber == null)
-          MasterViewModel.Instance.Logger.WARNING(process: "DashboardContextConverter: XPJournalEntry.BaseEntry.GetPartnerCallNumer is null");
+          MasterViewModel.Instance.Logger.WARNING("DashboardContextConverter: XPJournalEntry.BaseEntry.GetPartnerCallNumer is null");
         var callNo = GetInternationalNumber(callNumber);
 
         var calledNo = string.Empty;
@@ -184,7 +184,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception e)
       {
-        MasterViewModel.Instance.Logger.ERROR(e, process: "GetCtxCallData");
+        MasterViewModel.Instance.Logger.ERROR(e, a_memberName: "GetCtxCallData");
       }
     }
 
@@ -198,7 +198,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       if (a_journalEntry.BaseEntry.CallSerial != null)
       {
         var state = a_journalEntry.BaseEntry.ComState;
-        if (state == ATComStateEnum.Dialout || state == ATComStateEnum.Dialin || state == ATComStateEnum.SuppressedCall)
+        if (state.GetComType() == ATComType.Phone)
           return GetInternationalNumber(a_journalEntry.BaseEntry.CallSerial.LineAddressNumber);
       }
       var usedDevice = a_journalEntry.FindUsedDevice();
@@ -216,7 +216,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     /// </summary>
     private static string GetInternationalNumber(ATTCallNumber a_call)
     {
-      return a_call?.TryGetCallNumber(enumCallNumberFormat.INTERNATIONAL).Item1 ?? string.Empty;
+      return a_call?.TryGetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL).Item1 ?? string.Empty;
     }
   
     /// <summary>
@@ -258,7 +258,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
         // Null event args give an empty string, which MergeJsonContexts leaves out.
         if (a_xpCallArgs == null)
         {
-          Common.WARNING("The XPCallChangeEventArgs are null.", process: nameof(CreateJsonCtxCall));
+          MasterViewModel.Instance.Logger.WARNING("The XPCallChangeEventArgs are null.", a_memberName: nameof(CreateJsonCtxCall));
           return string.Empty;
         }
 
@@ -276,7 +276,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
              && xpCall is null
              && member is null)
         {
-          Common.WARNING($"All required objects are empty (RedirectingParty, RedirectingContact, PartnerContact, ContactedCalledPart, Call" );
+          MasterViewModel.Instance.Logger.WARNING($"All required objects are empty (RedirectingParty, RedirectingContact, PartnerContact, ContactedCalledPart, Call" );
           return string.Empty;
         }
 
@@ -299,7 +299,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception e)
       {
-        Common.ERROR(e, process: nameof(CreateJsonCtxCall));
+        MasterViewModel.Instance.Logger.ERROR(e, a_memberName: nameof(CreateJsonCtxCall));
       }
 
       return jsonCall;
@@ -330,27 +330,27 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     /// </summary>
     private static bool TryGetRedirectData(XPCallChangeEventArgs a_xpCallArgs, out (string, string) data)
     {
-      Common.INFO("Tries to get the redirect data from XpcMember");
+      MasterViewModel.Instance.Logger.INFO("Tries to get the redirect data from XpcMember");
       data = (string.Empty, string.Empty);
 
       var xpcMember = a_xpCallArgs.Member;
       if (xpcMember == null || xpcMember.IsSelf)
       {
-        Common.INFO("Failed to get redirect data, because Member is null OR Member is self");
+        MasterViewModel.Instance.Logger.INFO("Failed to get redirect data, because Member is null OR Member is self");
         return false;
       }
 
       var tupleHistory = xpcMember.CallHistory;
       if (tupleHistory == null)
       {
-        Common.INFO("Failed to get redirect data, because history is not available");
+        MasterViewModel.Instance.Logger.INFO("Failed to get redirect data, because history is not available");
         return false;
       }
 
       var redirectCallNo = GetInternationalNumber(tupleHistory.Item4.Number);
       var redirectDisplayName = GetRedirectDisplayName(tupleHistory.Item1);
       data = (redirectCallNo, redirectDisplayName);
-      Common.INFO($"Succeeded to get redirect data #2. Number: '{redirectCallNo}' DisplayName: '{redirectDisplayName}'");
+      MasterViewModel.Instance.Logger.INFO($"Succeeded to get redirect data #2. Number: '{redirectCallNo}' DisplayName: '{redirectDisplayName}'");
 
       return true;
     }
@@ -433,7 +433,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     private static string GetGuid(XPCall a_call)
     {
       // A missing call or an empty GUID is left out of the JSON rather than written as all zeros.
-      return a_call?.Guid == null || a_call.Guid.IsEmptyGuid ? string.Empty : a_call.Guid.ToString();
+      return a_call?.Guid == null || a_call.Guid.Value.IsEmptyGuid ? string.Empty : a_call.Guid.ToString();
     }
 
     /// <summary>
@@ -443,13 +443,13 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     /// </summary>
     private static string GetCalledNo(XPCMediaParty a_calledMediaParty, XPCall a_xpCall)
     {
-      if (a_xpCall.Flags.HasFlag(enumCallStateFlags.MisdialedIncoming))
+      if (a_xpCall.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_INCALL))
         return !(a_xpCall?.Device?.IsSoftphoneDevice() ?? false) && (a_xpCall?.Device?.IsAnyDevice() ?? false)
         ? GetInternationalNumber(a_xpCall?.Device?.Line?.AddressNumber) //Misdialed incoming but Cti
         : GetInternationalNumber(a_xpCall?.Device?.DisplayNumber?.CallNumber); //Misdialed incoming
 
-      return (a_xpCall.Flags.HasFlag(enumCallStateFlags.MisdialedOutgoing)
-            || a_xpCall.Flags.HasFlag(enumCallStateFlags.MisdialedUnknown))
+      return (a_xpCall.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_OUTCALL)
+            || a_xpCall.Flags.HasFlag(enumCallStateFlags.CSA_FAILED))
 #pragma warning disable MA0003, CS0618 // Add parameter name to improve readability (or C# 7.0 feature discards and/or inbuilt nullable reference type support)
           ? GetInternationalNumber(a_xpCall.GetDialedOrPartnerNumber(true))
 #pragma warning restore MA0003, CS0618 // Add parameter name to improve readability (or C# 7.0 feature discards and/or inbuilt nullable reference type support)
@@ -463,9 +463,9 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
     /// </summary>
     private static string GetCallNo(XPCall a_call)
     {
-      return a_call.Flags.HasFlag(enumCallStateFlags.MisdialedIncoming)
+      return a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_INCALL)
         ? GetNumber(a_call, a_getNumberCall => a_getNumberCall.PartnerNumber, GetInternationalNumber)
-        : (a_call.Flags.HasFlag(enumCallStateFlags.MisdialedOutgoing) || a_call.Flags.HasFlag(enumCallStateFlags.MisdialedUnknown))
+        : (a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_OUTCALL) || a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED))
         ? GetNumber(a_call, a_getNumberCall => a_getNumberCall.Device.Line.AddressNumber, GetInternationalNumber)
         : string.Empty;
     }
@@ -509,24 +509,24 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
      //check call-State
       if (a_call != null)
       {
-        if (a_call.Flags.HasFlag(enumCallStateFlags.MisdialedIncoming))
+        if (a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_INCALL))
         {
           state |= (int)CtxCallState.Disconnected;
         }
-        else if (!a_call.Flags.HasFlag(enumCallStateFlags.MisdialedOutgoing) && (a_call.IsAssisted || !a_call.IsDevIndep
-                 && (a_call.State == enumCallStates.CONNECTED || a_call.State == enumCallStates.PROCEEDING
-                     || a_call.State == enumCallStates.ALERTING || a_call.State == enumCallStates.INITIATED
-                     || a_call.State == enumCallStates.HOLD)))
+        else if (!a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED | enumCallStateFlags.CSA_OUTCALL) && (a_call.IsAssisted || !a_call.Device.IsAnyDevice()
+                 && (a_call.State == enumCallStates.CS_CONNECTED || a_call.State == enumCallStates.CS_DIALING
+                     || a_call.State == enumCallStates.CS_SIGNALLING || a_call.State == enumCallStates.CS_DIALTONE
+                     || a_call.State == enumCallStates.CS_ONHOLD)))
         {
           state |= (int)CtxCallState.Disconnected;
         }
         // Connected takes precedence, so a call that is both connected and alerting sets only Call
         // and not Ringing.
-        if (a_call.State.HasFlag(enumCallStates.CONNECTED))
+        if (a_call.State.HasFlag(enumCallStates.CS_CONNECTED))
         {
           state |= (int)CtxCallState.Call;
         }
-        else if (a_call.State.HasFlag(enumCallStates.ALERTING))
+        else if (a_call.State.HasFlag(enumCallStates.CS_SIGNALLING))
         {
           state |= (int)CtxCallState.Ringing;
         }
@@ -539,7 +539,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
           state |= (int)CtxCallState.Softphone;
         }
         // Either misdial direction adds Wrongnr. Misdialed unknown does not.
-        if ((a_call.Flags & (enumCallStateFlags.MisdialedOutgoing | enumCallStateFlags.MisdialedIncoming)) != enumCallStateFlags.None)
+        if (a_call.Flags.HasFlag(enumCallStateFlags.CSA_FAILED) && (a_call.Flags & (enumCallStateFlags.CSA_OUTCALL | enumCallStateFlags.CSA_INCALL)) != enumCallStateFlags.CSF_EMPTY)
           state |= (int)CtxCallState.Wrongnr;
       }
       //check Member-State
@@ -604,7 +604,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       sb.AppendLine();
       sb.AppendFormat("Time: '{0}'", a_time.HasValue ? a_time.Value.ToString("o") : string.Empty);
 
-      Common.INFO(sb.ToString);
+      MasterViewModel.Instance.Logger.INFO(sb.ToString);
     }
 
     private static string WriteCallByJsonTextWriter(string a_guid, string a_displayName, string a_callNo,
@@ -654,7 +654,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception e)
       {
-        Common.ERROR(e, process: nameof(CreateJsonCtxCall));
+        MasterViewModel.Instance.Logger.ERROR(e, a_memberName: nameof(CreateJsonCtxCall));
       }
 
       return jsonCall;
@@ -902,7 +902,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
       }
       catch (Exception e)
       {
-        Common.ERROR(e, process: nameof(UseJsonTextWriter));
+        MasterViewModel.Instance.Logger.ERROR(e, a_memberName: nameof(UseJsonTextWriter));
       }
 
       return jsonCall;

@@ -64,7 +64,7 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
 
                 // Any field that is not a URI is read as a string, with null as the fallback
                 // value.
-                return field.TryGetValueOrDefault<string>(null);
+                return field.TryGetValueOrDefault<string>((string)null);
             }
             catch (Exception ex)
             {

@@ -46,7 +46,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             m_forceSubmition = a_forceSubmition;
             m_conversation = a_conversation;
             ActiveCall = a_callData;
-            ActiveCall.Direction = CallDirection.eCDout;
+            ActiveCall.Direction = CallDirection.eDirOutgoing;
 
             MasterViewModel.Instance.Logger.INFO(ActiveCall?.ToString());
             CallInitiatedFromDatev = true;
@@ -106,7 +106,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             {
                 // The observer posts to the current SynchronizationContext, so it must be built on
                 // the thread whose context should run the handlers.
-                m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.StrongRef, SynchronizationContext.Current, true, true);
+                m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current, true, true);
 
                 // Use type-safe handlers to avoid manual type checks.
                 m_observer.RegisterHandler<XPConversation>(XPConversation.PrimaryMemberProperty, PrimaryMemberChanged);
@@ -284,9 +284,9 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 // A connect time above DateTime.MinValue means the call was answered. The field
                 // keeps that default until then, so it serves as the "connected" marker throughout
                 // this class.
-                ActiveCall.CallState = a_call.TimeConnected > DateTime.MinValue ? CallState.eCSConnected : CallState.eCSNew;
-                ActiveCall.Direction = a_call.Flags.HasFlag(enumCallStateFlags.Incoming) ? CallDirection.eCDin : CallDirection.eCDout;
-                ActiveCall.CalledNumber = a_call.GetDialedOrPartnerNumber(true).GetCallNumber(enumCallNumberFormat.XPhoneNumber);
+                ActiveCall.CallState = a_call.TimeConnected > DateTime.MinValue ? CallState.eCSConnected : CallState.eCSOffered;
+                ActiveCall.Direction = a_call.Flags.HasFlag(enumCallStateFlags.CSA_INCALL) ? CallDirection.eDirIncoming : CallDirection.eDirOutgoing;
+                ActiveCall.CalledNumber = a_call.GetDialedOrPartnerNumber(true).GetCallNumber(enumCallNumberFormat.CNFMT_CANONICAL);
             }
             catch (Exception ex)
             {
@@ -305,7 +305,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 
                 MasterViewModel.Instance.Logger.INFO($@"XPCallOnStateChanged: call.State = {a_call.State}");
 
-                if (a_call.State == enumCallStates.ESTABLISHED || a_call.State == enumCallStates.JOINED)
+                if (a_call.State == enumCallStates.CS_CONNECTED)
                 {
                     VDCContact baseContactTemp = null;
                     if (ActiveCallPrimaryMember != null)
@@ -350,7 +350,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         }
                     }
                 }
-                if (a_call.State == enumCallStates.HOLD)
+                if (a_call.State == enumCallStates.CS_ONHOLD)
                 {
                     VDCContact baseContactTemp = null;
                     if (ActiveCallPrimaryMember != null)
@@ -378,10 +378,10 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                     TriggerNewCall(a_call);
                 }
                 // The final state follows the same rule as SetActiveCallObject. With a connect
-                // time the call is eCSTerminated, without one it is eCSLost. An update is sent
+                // time the call is eCSFinished, without one it is eCSAbsence. An update is sent
                 // only if NewCall already went out, so DATEV never gets an end for a call it does
                 // not know.
-                if (a_call.State == enumCallStates.INCOMING || a_call.State == enumCallStates.DROPPED || a_call.State == enumCallStates.TERMINATED)
+                if (a_call.State == enumCallStates.CS_IDLE || a_call.State == enumCallStates.CS_IDLED || a_call.State == enumCallStates.CS_IDLEC)
                 {
                     if (ActiveCallPrimaryMember != null && ActiveCall != null)
                     {
@@ -399,9 +399,9 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                             SetActiveCallAdapterDetails(baseContactTemp);
 
                             if (a_call.TimeConnected > DateTime.MinValue)
-                                ActiveCall.CallState = CallState.eCSTerminated;
+                                ActiveCall.CallState = CallState.eCSFinished;
                             else
-                                ActiveCall.CallState = CallState.eCSLost;
+                                ActiveCall.CallState = CallState.eCSAbsence;
 
                             ActiveCall.End = a_call.TimeFinished;
 
@@ -417,7 +417,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         }
                     }
                 }
-                if (a_call.State == enumCallStates.ACD_BARGEIN)
+                if (a_call.State == enumCallStates.CS_CONNECTED)
                 {
                     if (ActiveCallPrimaryMember == null || ActiveCall == null)
                         return;
@@ -439,7 +439,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                     ActiveCall.Begin = a_call.TimeConnected;
                     ActiveCall.CallState = CallState.eCSConnected;
 
-                    ActiveCall.CalledNumber = a_call.GetDialedOrPartnerNumber(true).GetCallNumber(enumCallNumberFormat.XPhoneNumber);
+                    ActiveCall.CalledNumber = a_call.GetDialedOrPartnerNumber(true).GetCallNumber(enumCallNumberFormat.CNFMT_CANONICAL);
 
                     // With TransferOnlyWhenDialConnected, NewCall is held back in every earlier
                     // state. Barge-in counts as connected, so this is where that delayed NewCall
@@ -498,7 +498,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         {
                             TriggerNewCall(call);
                         }
-                        else if (call?.State == enumCallStates.ACD_BARGEIN || ((call?.TimeConnected).GetValueOrDefault() > DateTime.MinValue))
+                        else if (call?.State == enumCallStates.CS_CONNECTED || ((call?.TimeConnected).GetValueOrDefault() > DateTime.MinValue))
                         {
                             TriggerNewCall(call);
                         }
@@ -512,7 +512,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         MasterViewModel.Instance.Logger.INFO("XPCMemberContactChanged: CallState = CallState.eCSConnected");
                         TriggerAdressatChanged(call);
                     }
-                    else if (ActiveCall.CallState == CallState.eCSTerminated && call != null && call.TimeConnected > DateTime.MinValue)
+                    else if (ActiveCall.CallState == CallState.eCSFinished && call != null && call.TimeConnected > DateTime.MinValue)
                     {
                         if ((m_forceSubmition || XPDatevIntegrationSettingsHelper.AutomaticSubmitionEnabled))
                         {
@@ -549,26 +549,26 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             {
                 // This covers conversations that end without a DROPPED or TERMINATED call event.
                 // It is skipped once a final state was set, so the end is not reported twice. Only
-                // a connect time seen on the last observed call decides between eCSTerminated and
-                // eCSLost.
-                if (NewCallSentToDatev && ((ActiveCall.CallState != CallState.eCSTerminated) && (ActiveCall.CallState != CallState.eCSLost)))
+                // a connect time seen on the last observed call decides between eCSFinished and
+                // eCSAbsence.
+                if (NewCallSentToDatev && ((ActiveCall.CallState != CallState.eCSFinished) && (ActiveCall.CallState != CallState.eCSAbsence)))
                 {
                     if (m_callTemp != null)
                     {
                         if (m_callTemp.TimeConnected > DateTime.MinValue)
                         {
-                            ActiveCall.CallState = CallState.eCSTerminated;
+                            ActiveCall.CallState = CallState.eCSFinished;
                         }
                         else
                         {
-                            ActiveCall.CallState = CallState.eCSLost;
+                            ActiveCall.CallState = CallState.eCSAbsence;
                         }
 
                         // End is set to the current time, converted from UTC into the configured
                         // time zone. This happens only when no end time came from the call.
                         if (ActiveCall.End == DateTime.MinValue || ActiveCall.End == null)
                         {
-                            ActiveCall.End = DateTime.Now.ToUniversalTime().ConvertTimeFromUtc(XPDatevIntegrationSettingsHelper.LocalTimeZone);
+                            ActiveCall.End = TimeZoneInfo.ConvertTimeFromUtc(DateTime.Now.ToUniversalTime(), XPDatevIntegrationSettingsHelper.LocalTimeZone);
                         }
                     }
 
@@ -785,7 +785,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
         {
             // Only a contact whose "adapterType" data equals "DATEV" counts. A null or missing
             // value returns false.
-            if (a_baseContact?.GetData("adapterType") != null && a_baseContact.GetData("adapterType").TryGetValueOrDefault<string>(null).Equals("DATEV"))
+            if (a_baseContact?.GetData("adapterType") != null && a_baseContact.GetData("adapterType").TryGetValueOrDefault<string>((string)null).Equals("DATEV"))
             {
                 return true;
             }
@@ -801,7 +801,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
         {
             if (a_baseContact?.GetData("dbNativeId") != null)
             {
-                return a_baseContact.GetData("dbNativeId").TryGetValueOrDefault<string>(null);
+                return a_baseContact.GetData("dbNativeId").TryGetValueOrDefault<string>((string)null);
             }
 
             return string.Empty;
@@ -816,7 +816,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 
             // Only the listed "dbEntityType" values map to a data source name. Any other value, or
             // a missing one, gives an empty string.
-            switch (a_baseContact.GetData("dbEntityType").TryGetValueOrDefault<string>(null))
+            switch (a_baseContact.GetData("dbEntityType").TryGetValueOrDefault<string>((string)null))
             {
                 case "0":
                 case "1":

@@ -55,8 +55,8 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 		/// Both observers get the SynchronizationContext that is current when the manager is
 		/// constructed, and they hold their sources by weak reference.
 		/// </summary>
-		private readonly ATPropertyObserver m_connectionObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakRef, SynchronizationContext.Current);
-		private readonly ATPropertyObserver m_settingsObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.WeakRef,SynchronizationContext.Current);
+		private readonly ATPropertyObserver m_connectionObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current);
+		private readonly ATPropertyObserver m_settingsObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak,SynchronizationContext.Current);
 
 		private List<JournalEntryContactAdapterInfo> m_journalEntryContactAdapterInfoList;
 		private List<XPDatevCallObserverHelper> m_observedDatevCalls;
@@ -164,7 +164,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 				}
 				catch (Exception x)
 				{
-					MasterViewModel.Instance.Logger.ERROR(x, "Stop");
+					MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Stop");
 				}
 			}
 		}
@@ -193,7 +193,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "IsCallInitiatedFromDatev");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "IsCallInitiatedFromDatev");
 			}
 			return false;
 		}
@@ -222,11 +222,11 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 // serial guid.
                 XPCallData callData = CreateCallDataFromJournalEntry(a_journalEntry, datevAdressatenId, datevDatasource, string.Empty);
                 XPDatevIntegrationSettingsHelper.DatevIntegrationBuddy?.NewJournalEntry(callData, XPDatevIntegrationSettingsHelper.UserGuid);
-                Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.DatevNotification);
+                Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.NotificationMessage);
             }
             catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "SubmitJournalEntryToDatev");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "SubmitJournalEntryToDatev");
 			}
 		}
 
@@ -255,7 +255,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			            {
                             MasterViewModel.Instance.Logger.INFO("ExistingObservedDatevCall = " + existingObservedDatevCall?.ActiveCallGuid);
                             existingObservedDatevCall.AttachToObservedCall();
-                            Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.DatevNotification);
+                            Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.NotificationMessage);
 			                return;
 			            }
 		            }
@@ -263,11 +263,11 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 
                 // Only reached when no existing observer matched the call.
                 m_observedDatevCalls.Add(new XPDatevCallObserverHelper(a_conversation, true));
-                Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.DatevNotification);
+                Messenger.Default.Send(Properties.Resource.DatevSubmitionSuccessfull, MessengerToken.NotificationMessage);
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.ERROR(x, "SubmitConversationToDatev");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "SubmitConversationToDatev");
             }
         }
 
@@ -337,7 +337,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 					}
 					catch (Exception x)
 					{
-						MasterViewModel.Instance.Logger.ERROR(x, "Start");
+						MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Start");
 					}
 				}
 			}
@@ -367,7 +367,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "OnServerConnectionStateChanged");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "OnServerConnectionStateChanged");
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.ERROR(x, "OnTelephonyActiveDeviceOnlineChanged");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "OnTelephonyActiveDeviceOnlineChanged");
             }
         }
 
@@ -419,7 +419,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             {
 				// DATEV counts as installed when its type library key exists under
 				// HKEY_CLASSES_ROOT. Any failure counts as not installed.
-				RegistryAccess.Try_SubKey_Exists(Registry.ClassesRoot, DatevTypeLibGuidInRegistry, a_x => datevInstalled = a_x);
+				RegistryAccess.Try_SubKey_Exists(Registry.ClassesRoot, DatevTypeLibGuidInRegistry, a_x => datevInstalled = a_x, a_err => { });
             }
             catch (Exception x)
             {
@@ -444,15 +444,15 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             var ccSectionClientTemplate = m_model.GetComponent<XPComponentConfiguration>().ClientTemplate;
             var ccSectionClientData = m_model.GetComponent<XPComponentConfiguration>().ClientData;
             // A missing key gives Disable, so DATEV is switched off unless it is configured.
-            XPDatevFlags datevFlags = ccSectionClientTemplate.Get<XPDatevFlags>("Datev.Enable", XPDatevFlags.Disable);
+            XPDatevFlags datevFlags = ccSectionClientTemplate.Get<XPDatevFlags>("Datev.Enable", XPDatevFlags.Disabled);
 
-            if (datevFlags.HasFlag(XPDatevFlags.Disable))
+            if (datevFlags.HasFlag(XPDatevFlags.Disabled))
                 XPDatevIntegrationSettingsHelper.DatevEnabled = false;
             if (datevFlags.HasFlag(XPDatevFlags.TransferCallDataExternal))
                 XPDatevIntegrationSettingsHelper.TransferCallDataExternal = true;
             if (datevFlags.HasFlag(XPDatevFlags.TransferCallDataInternal))
                 XPDatevIntegrationSettingsHelper.TransferCallDataInternal = true;
-			if (datevFlags.HasFlag(XPDatevFlags.TransferOnlyWhenAdressatenIdExists))
+			if (datevFlags.HasFlag(XPDatevFlags.TransferOnlyWhenAdressatenIDExists))
 				XPDatevIntegrationSettingsHelper.TransferOnlyWhenAdressatenIdExists = true;
 			if (datevFlags.HasFlag(XPDatevFlags.TransferOnlyWhenDialConnected))
 				XPDatevIntegrationSettingsHelper.TransferOnlyWhenDialConnected = true;
@@ -508,7 +508,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 					if (!XPDatevIntegrationSettingsHelper.UserGuid.Equals(Guid.Empty))
 					{
 						// Only call entries are read.
-						var journalEntries = journal.FindAllEntries(null, new[] { XPJournalMainFilterType.Calls }, false);
+						var journalEntries = journal.FindAllEntries(null, new[] { XPJournalMainFilterType.Voice }, false);
 
 					    // If the journal is still empty, waits 5 s once and runs again. The flag
 					    // stops any further recursion and is reset after a pass.
@@ -661,7 +661,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 								{
 									// StateHistory is a flag set, so a call that was connected at
 									// any time passes.
-									if (!callSerial.StateHistory.HasFlag(enumCallStates.CS_Connected))
+									if (!callSerial.StateHistory.HasFlag(enumCallStates.CS_CONNECTED))
 										continue;
 								}
 								
@@ -686,7 +686,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "GetLastJournalVoiceEntries");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "GetLastJournalVoiceEntries");
 			}
 		}
 
@@ -820,32 +820,28 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 switch (callSerial.State)
 				{
 					// incoming/outgoing wenn soeben angeklungen
-					case enumCallStates.CS_Alerting:
-                    case enumCallStates.CS_Connecting:
-					case enumCallStates.CS_Talking:
+					case enumCallStates.CS_SIGNALLING:
+                    case enumCallStates.CS_DIALING:
 						// A call still alerting, connecting or talking is reported as Finished if
 						// it was ever connected, and otherwise as Ringing.
-						if (callSerial.StateHistory.HasFlag(enumCallStates.CS_Connected))
+						if (callSerial.StateHistory.HasFlag(enumCallStates.CS_CONNECTED))
 						{
-							journalCallData.CallState = CallState.Finished;
+							journalCallData.CallState = CallState.eCSFinished;
 						}
 						else
 						{
-							journalCallData.CallState = CallState.Ringing;
+							journalCallData.CallState = CallState.eCSOffered;
 						}
 						break;
-					case enumCallStates.CS_Missed:
-						journalCallData.CallState = CallState.Missed;
-						break;
-					case enumCallStates.CS_Connected:
-						journalCallData.CallState = CallState.Connected;
+					case enumCallStates.CS_CONNECTED:
+						journalCallData.CallState = CallState.eCSConnected;
 						break;
 				}
 
 				// Direction comes from the history, so a call is Outgoing if it was ever outgoing.
-				journalCallData.Direction = callSerial.StateHistory.HasFlag(enumCallStates.CS_Outgoing)
-					? CallDirection.Outgoing
-					: CallDirection.Incoming;
+				journalCallData.Direction = callSerial.StateHistory.HasFlag(enumCallStates.CS_DIALING)
+					? CallDirection.eDirOutgoing
+					: CallDirection.eDirIncoming;
 
                 // Year 1 means the time was never set (DateTime.MinValue). Begin then falls back
                 // to the entry's start time, and End stays default.
@@ -871,7 +867,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.ERROR(x, "CreateCallDataFromJournalEntry");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "CreateCallDataFromJournalEntry");
             }
             return journalCallData;
         }
@@ -895,7 +891,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 					var conversation = a_xpConversationActivatedEventArgs.Conversation;
 
 					// return if conversation is a conference or call is no audio call
-					if (conversation.IsConference || !(conversation.MediaFlags.HasFlag(XPCMediaFlags.Audio)))
+					if (conversation.IsConference || !(conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech)))
 						return;
 
                     var callInitiatedFromInterface = false;
@@ -935,7 +931,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "ConversationManagerOnOnConversationActivated");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "ConversationManagerOnOnConversationActivated");
 			}
 		}
 
@@ -979,7 +975,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 }
                 catch (Exception x)
                 {
-                    MasterViewModel.Instance.Logger.ERROR(x, "ReadPersistedJournalContactAdapterInfoList");
+                    MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "ReadPersistedJournalContactAdapterInfoList");
                 }
                 return adapterInfos;
             }
@@ -1005,7 +1001,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 }
                 catch (Exception x)
                 {
-                    MasterViewModel.Instance.Logger.ERROR(x, "SaveJournalContactAdapterInfoListToFile");
+                    MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "SaveJournalContactAdapterInfoListToFile");
                 }
             }
         }
@@ -1029,7 +1025,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 }
                 catch (Exception x)
                 {
-                    MasterViewModel.Instance.Logger.ERROR(x, "AddEntryToJournalContactAdapterInfoMap");
+                    MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "AddEntryToJournalContactAdapterInfoMap");
                 }
             }
         }
@@ -1045,7 +1041,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 				var xpComponentContacts = m_model.GetComponent<XPComponentContacts>();
 				if (xpComponentContacts != null)
                 {
-					var pureDnUri = new ATUri(a_baseContact.OriginalDistinguishedName, ATUri.UriKind.DistinguishedName);
+					var pureDnUri = new ATUri(a_baseContact.OriginalDistinguishedName, ATUri.UriKind.VDir);
 					// An empty URI cannot be searched and gives no contact.
 					if (pureDnUri == ATUri.Empty)
 						return null;
@@ -1060,7 +1056,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.ERROR(x, "GetJournalContactThroughSearch");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "GetJournalContactThroughSearch");
             }
 
 
@@ -1164,7 +1160,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             {
                 // A failed creation is released, so the next Start tries again from scratch.
                 Release_DatevIntegrationBuddy();
-                MasterViewModel.Instance.Logger.ERROR(x, "ConnectToDatevBuddy");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "ConnectToDatevBuddy");
                 result = false;
             }
 
@@ -1195,7 +1191,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
             catch (Exception x)
             {
-                MasterViewModel.Instance.Logger.ERROR(x, "Release_DatevIntegrationBuddy");
+                MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Release_DatevIntegrationBuddy");
                 // Cleared even when release fails, so the next connect creates a new buddy.
                 XPDatevIntegrationSettingsHelper.DatevIntegrationBuddy = null;
             }
@@ -1220,16 +1216,16 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 				// dial number from datev
 				ActiveCall = a_callData;
 				// A call from DATEV is always outgoing.
-				ActiveCall.Direction=CallDirection.Outgoing;
+				ActiveCall.Direction=CallDirection.eDirOutgoing;
 				MasterViewModel.Instance.Logger.INFO(ActiveCall.ToString());
 			    // Set before dialling, so the new conversation can see it when it is activated.
 			    CallInitiatedFromDatev = true;
 
 			    // GetResult below blocks until the call is made.
 			    var dialTask = m_model.GetComponentThrow<XPComponentTelephony>().MakeCallAsync(a_callData.CalledNumber, null, true).ContinueWithThreadPool();
-                MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.Activated, dialTask);
+                MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenPrincipal, dialTask);
 				var call = dialTask.GetResult();
-				var currentConversations = m_model.Main.ConversationManager.Conversations.Where(a_conversation => !a_conversation.IsConference && a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Audio));
+				var currentConversations = m_model.Main.ConversationManager.Conversations.Where(a_conversation => !a_conversation.IsConference && a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech));
 				if (call.Guid != null)
 				{
 					ActiveCall.CallGuid = call.Guid.Value.Guid;
@@ -1259,7 +1255,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
             }
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "Dial");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Dial");
 			}
 		}
 
@@ -1269,13 +1265,13 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 			{
 				// Hangs up through the hotkey on the UI thread. The call data is only used for
 				// logging, so the call currently in focus is the one dropped.
-				DispatcherHelper.CheckBeginInvokeOnUI(async () => await MasterViewModel.Instance.Telephony.ExecuteHotkeyAsync(XPHotkeyCommand.Hangup));
+				DispatcherHelper.CheckBeginInvokeOnUI(async () => await MasterViewModel.Instance.Telephony.ExecuteHotkeyAsync(XPHotkeyCommand.DropCall));
 				
 					Console.WriteLine("Dropping Call {0}", a_callData.CalledNumber);
 			}
 			catch (Exception x)
 			{
-				MasterViewModel.Instance.Logger.ERROR(x, "Drop");
+				MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Drop");
 			}
 		}
 		#endregion
@@ -1321,7 +1317,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 				// Logging happens only on explicit disposal. From the finalizer the logger may
 				// already be gone.
 				if (a_disposing)
-					MasterViewModel.Instance.Logger.ERROR(x, "Dispose");
+					MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Dispose");
 			}
 		}
 		#endregion        

@@ -83,7 +83,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 contactCardViewModel.ContactEditor.Editor.ProviderInfo =
                         new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>
                         {
-                            { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.XPTemporaryContacts, VDCAdapter.Temporary), Group }
+                            { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.Temporary, VDCAdapter.Temporary), Group }
                         };
                 contactCardViewModel.ContactEditor.Editor.EditModeLeft += editorOnEditModeLeft;
 
@@ -106,7 +106,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Messenger.Default.Send(ex.GetDetailedMessage(Logger), MessengerToken.Warning);
+                Messenger.Default.Send(ex.GetDetailedMessage(Logger), MessengerToken.ShowError);
             }
         }
 
@@ -121,16 +121,16 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 if (a_args.ExceptionWhileSaving != null)
                 {
-                    Messenger.Default.Send(a_args.ExceptionWhileSaving.GetDetailedMessage(Logger), MessengerToken.Warning);
+                    Messenger.Default.Send(a_args.ExceptionWhileSaving.GetDetailedMessage(Logger), MessengerToken.ShowError);
                 }
-                else if(a_args.ExceptionWhileSaving == null && a_args.State == CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.SavedWithSuccess)
+                else if(a_args.ExceptionWhileSaving == null && a_args.State == CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.Save)
                 {
                     SendSavedWithSuccess(a_group());
                 }
                 // DialogResult may only be set on the window's dispatcher thread. Setting it ends
                 // ShowDialog with the save outcome.
                 Action action = () =>
-                    a_contactCardWindow.DialogResult = a_args.State.HasFlag(CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.SavedWithSuccess);
+                    a_contactCardWindow.DialogResult = a_args.State.HasFlag(CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.Save);
                 if (a_contactCardWindow.Dispatcher.CheckAccess())
                 {
                     action.Invoke();
@@ -147,18 +147,18 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Group must not be null here, or reading Features throws inside the event handler.
             switch (a_group.Features)
             {
-                case CLSGroup.Feature.UserFavoritePrivate:
+                case CLSGroup.Feature.IsFavourites:
                     Messenger.Default.Send(string.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_Favorites),
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
-                case CLSGroup.Feature.UserContact:
+                case CLSGroup.Feature.IsDefault:
                     Messenger.Default.Send(
                         $"{string.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_OtherContacts)}",
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
                 default:
                     Messenger.Default.Send(string.Format(Resource.Principal_ContactAddedToGroup, a_group.Name),
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
             }
         }

@@ -39,10 +39,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels;
 public sealed class CallCenterQueueDetailsViewModel : ViewModel
 {
     private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(
-        ATPropertyObserver.SourceReference.StrongRefAutoDetach, SynchronizationContext.Current, true, true);
+        ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current, true, true);
 
     private readonly ATPropertyObserver m_toolbarObserver = ATPropertyObserver.Create(
-        ATPropertyObserver.SourceReference.WeakRefAutoDetach, SynchronizationContext.Current, true, true);
+        ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current, true, true);
     private readonly Window m_hostWindow;
     private CLSGroup m_group;
     private XPContact m_queue;
@@ -146,8 +146,8 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 {
                     s.Calls.ForEach(UpdateCallerDisplayName);
                 },
-                ATPropertyObserver.SourceReference.WeakRef,
-                ATPropertyObserver.SourceReference.StrongRef);
+                ATPropertyObserver.SourceReference.Weak,
+                ATPropertyObserver.SourceReference.Strong);
 
             m_observer.RegisterHandler<ATCallCenterCall>(
                 ATCallCenterCall.NameProperty,
@@ -206,8 +206,8 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
 
                     s.User.ForEach(UpdateCallCenterUserOrAgent);
                 },
-                ATPropertyObserver.SourceReference.WeakRef,
-                ATPropertyObserver.SourceReference.StrongRef);
+                ATPropertyObserver.SourceReference.Weak,
+                ATPropertyObserver.SourceReference.Strong);
 
 
             m_observer.RegisterHandler<ATCallCenterQueue>(
@@ -218,8 +218,8 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 ATCallCenterQueue.StateProperty,
                 OnQueueStateChanged);
 
-            m_observer.AddSource(Queue.CallCenterInfo, ATPropertyObserver.SourceReference.WeakRef);
-            m_observer.AddOrReplaceSource(Queue.CallCenterInfo.Queue, ATPropertyObserver.SourceReference.WeakRef);
+            m_observer.AddSource(Queue.CallCenterInfo, ATPropertyObserver.SourceReference.Weak);
+            m_observer.AddOrReplaceSource(Queue.CallCenterInfo.Queue, ATPropertyObserver.SourceReference.Weak);
 
             // Register for commands
             m_toolbarObserver.RegisterHandler<XPCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>>(
@@ -230,7 +230,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 XPCommandToolbar.CollectionProperty,
                 OnContactToolbarChanged);
 
-            m_observer.AddSource(Queue.CallCenterInfo.Queue.Container, ATPropertyObserver.SourceReference.WeakRef);
+            m_observer.AddSource(Queue.CallCenterInfo.Queue.Container, ATPropertyObserver.SourceReference.Weak);
 
             RaisePropertyChanged(() => QueueTuple);
 
@@ -630,7 +630,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
 
     public bool ShowTabExclusions => SelectedTab == CallCenterQueueDetailsTabs.Exclusions;
 
-    public bool ShowSupervisorHistory => SelectedTab == CallCenterQueueDetailsTabs.SupervisorHistory;
+    public bool ShowSupervisorHistory => SelectedTab == CallCenterQueueDetailsTabs.Supervisor;
 
     public bool OpenAnalyticsBtnVisible => !string.IsNullOrEmpty(MasterViewModel.Instance.Configuration.CommonServer.UrlAnalytics);
 
@@ -684,7 +684,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 return;
             }
 
-            m_observer.TryAddSource(a_call, ATPropertyObserver.SourceReference.WeakRef);
+            m_observer.TryAddSource(a_call, ATPropertyObserver.SourceReference.Weak);
         }
         catch (Exception dE)
         {
@@ -698,7 +698,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         {
             if (a_atCallCenterUser?.Agent != null)
             {
-                m_observer.TryAddSource(a_atCallCenterUser.Agent, ATPropertyObserver.SourceReference.WeakRef);
+                m_observer.TryAddSource(a_atCallCenterUser.Agent, ATPropertyObserver.SourceReference.Weak);
             }
         }
         catch (Exception dE)
@@ -794,9 +794,9 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         //Get self user
         Self = Queue?.CallCenterInfo?.Queue?.FindSelfUser();
 
-        var isOnTheQueue = Self?.Agent?.State == ATCallCenterAgentSimpleState.Ready;
-        var isQueueOpened = Queue?.PresenceCallCenterState?.QueueState == ATCallCenterQueueState.Open &&
-            Queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Valid;
+        var isOnTheQueue = Self?.Agent?.State == ATCallCenterAgentSimpleState.Available;
+        var isQueueOpened = Queue?.PresenceCallCenterState?.QueueState == ATCallCenterQueueState.Available &&
+            Queue?.CallCenterInfo?.Queue?.ObjectState == ATCallCenterObjectState.Online;
     }
 
     public void CreateMemberListSnapshot()
@@ -820,7 +820,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
             ProspectiveAgentsEditList = new(true);
 
             var p = 0;
-            users.ToList().OrderBy(a_t => a_t.Contact().Contact?.BaseContact.BuildSortString()).ForEach(a_user =>
+            users.ToList().OrderBy(a_t => ContactExtensionSet.BuildSortString(a_t.Contact().Contact?.BaseContact)).ForEach(a_user =>
             {
                 if (!agents.Contains(a_user) && a_user.IsProspectiveAgent)
                 {
@@ -925,11 +925,11 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
 
             var toolbar = MasterViewModel.Instance.Model.Main.CommandManager
                 .CreateCommandToolbar<Tuple<IEnumerable<ATCallCenterUser>, ATCallCenterQueue>>(
-                    XPCommandToolbarId.ApplyAgentOrder);
+                    XPCommandToolbarId.CallCenterQueueCommands);
 
             toolbar.GetCommands(tuple, false);
 
-            toolbar.Collection.Where(cmd => cmd.CommandId == XPCommandId.ApplyAgentOrder).ToList().ForEach(
+            toolbar.Collection.Where(cmd => cmd.CommandId == ATCommandId.CallCenterSetQueueAgents).ToList().ForEach(
                 cmd =>
                 {
                     cmd.Execute(tuple);
@@ -998,7 +998,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
     {
         if (a_contact != null)
         {
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.SetPresence,
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactPresenceInfo,
                 Tuple.Create(a_contact, MasterViewModel.Instance.Presence.Create(a_contact.Uri, true), m_hostWindow), false);
         }
     }
@@ -1010,7 +1010,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
             var queueId = Queue.CallCenterInfo.Queue.ID.ToString();
             string url;
 
-            if (MasterViewModel.Instance.ClientConnector.ClientLoginData.LoginMode == ATClientLoginMode.DirectPassword)
+            if (MasterViewModel.Instance.ClientConnector.ClientLoginData.LoginMode == ATClientLoginMode.Atlas)
             {
                 var ucUsername =
                     MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername;
@@ -1055,7 +1055,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         else
         {
             Queue?.CallCenterInfo?
-                .Queue?.Agents?.ToList().OrderBy(a_t => a_t.Contact().Contact?.BaseContact.BuildSortString())
+                .Queue?.Agents?.ToList().OrderBy(a_t => ContactExtensionSet.BuildSortString(a_t.Contact().Contact?.BaseContact))
                 .ForEach(a_user =>
                 {
                     m_agents.Add(Tuple.Create(a_user, a_user.Contact()));
@@ -1070,7 +1070,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
         m_prospectiveAgents = new();
 
         Queue?.CallCenterInfo?.Queue?.Container?.ProspectiveAgents?.ToList().OrderBy(a_t =>
-                a_t.Contact().Contact?.BaseContact.BuildSortString())
+                ContactExtensionSet.BuildSortString(a_t.Contact().Contact?.BaseContact))
             .ForEach(a_user =>
             {
                 if (!a_user.IsAgent)
@@ -1086,7 +1086,7 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
     {
         m_supervisors = new();
 
-        Queue?.CallCenterInfo?.Queue?.Container?.User?.OrderBy(a_t => a_t.Contact().Contact?.BaseContact.BuildSortString()).Where(p => p.IsSuperVisor).ForEach(a_user =>
+        Queue?.CallCenterInfo?.Queue?.Container?.User?.OrderBy(a_t => ContactExtensionSet.BuildSortString(a_t.Contact().Contact?.BaseContact)).Where(p => p.IsSuperVisor).ForEach(a_user =>
         {
             {
                 m_supervisors.Add(Tuple.Create(a_user, a_user.Contact()));
@@ -1251,11 +1251,11 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 return;
             }
 
-            var toolbar = CommandManager.CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId.XPhoneCallCenterContact);
+            var toolbar = CommandManager.CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId.CallCenterAgentListItem);
 
             var param = Tuple.Create(user, Queue.CallCenterInfo.Queue);
             m_commandsMenuHelper.SetToolbarDataWeakReference(a_param, toolbar);
-            m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.WeakRef);
+            m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.Weak);
             toolbar.GetCommands(param, false);
 
             Logger.TRACE("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
@@ -1299,10 +1299,10 @@ public sealed class CallCenterQueueDetailsViewModel : ViewModel
                 return;
             }
 
-            var toolbar = CommandManager.CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId.XPhoneCallCenterSupervisorFlyIn);
+            var toolbar = CommandManager.CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId.CallCenterSupervisorOnlyListMenu);
             var param = Tuple.Create(user, Queue.CallCenterInfo.Queue);
             m_commandsMenuHelper.SetToolbarDataWeakReference(a_param, toolbar);
-            m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.WeakRef);
+            m_toolbarObserver.AddSource(toolbar, ATPropertyObserver.SourceReference.Weak);
             toolbar.GetCommands(param, false);
             Logger.TRACE("CommandsMenu {0} constructed (1 contact)", new object[] { toolbar.ToolbarId });
 

@@ -47,7 +47,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
     private ATReadOnlyObservableCollectionVM<XPJournalEntry> m_journalEntriesHistory;
 
-    private ContactCardTabs m_visibleTabs = ContactCardTabs.SelectContact | ContactCardTabs.CallDetails | ContactCardTabs.VoiceMailPlayer | ContactCardTabs.MessageDetails | ContactCardTabs.FaxDetails | ContactCardTabs.Dashboard;
+    private ContactCardTabs m_visibleTabs = ContactCardTabs.Contact | ContactCardTabs.CallDetails | ContactCardTabs.Voicemail | ContactCardTabs.MessageDetails | ContactCardTabs.FaxDetails | ContactCardTabs.Dashboard;
 
     private readonly DispatcherTimer m_timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(2000) };
 
@@ -55,7 +55,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     /// Captures SynchronizationContext.Current at construction, so the view model must be created
     /// on the UI thread for handlers to be marshalled there.
     /// </summary>
-    private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.StrongModelReferences | ATPropertyObserver.SourceReference.LazyRegistration, SynchronizationContext.Current, true, true);
+    private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Strong, SynchronizationContext.Current, true, true);
 
     private IReadOnlyList<XPCommand> m_mediaButtons;
 
@@ -67,7 +67,6 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     public ContactCardViewModel(XPContactCard a_contactCard)
     {
       Model = a_contactCard;
-      Model.SetDashboardLoggingEnabled(MasterViewModel.Instance.IsDashboardLoggingEnabled);
 
       // Runs whenever the model's contact changes, including when AlternativeContactsSelection
       // writes Model.Contact. The selection setter returns early on an equal value, so this round
@@ -160,7 +159,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         m_alternativeContactsSelection = value;
         RaisePropertyChanged(() => AlternativeContactsSelection);
-        Model.Contact = value;
+        Model.SelectContact(value);
       }
     }
 
@@ -276,7 +275,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     /// </summary>
     public VoiceMailDownloadHelper VoiceMailPlayer { get; private set; }
 
-    public bool ShowVoiceMailPlayer => Model.Flags.HasFlag(XPContactCardFlags.HasVoiceMailContent);
+    public bool ShowVoiceMailPlayer => Model.Flags.HasFlag(XPContactCardFlags.ShowVoiceMailPlayer);
 
     // Cached parsed transcription result for performance
     private TranscriptionResult m_cachedTranscriptionResult;
@@ -340,9 +339,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
       }
     }
 
-    private bool IsCallCenterCall => Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.CallCenterIncoming ||
-                                     Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.CallCenterOutgoing ||
-                                     Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.CallCenterMissed;
+    private bool IsCallCenterCall => Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.Incall_CallCenter_Connect_Self ||
+                                     Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.Incall_CallCenter_Connect_Others ||
+                                     Model.JournalEntry?.BaseEntry?.ComState == ATComStateEnum.Incall_CallCenter_NoConnect;
 
     public bool HasCallCenterTranscription => IsCallCenterCall && ParsedTranscriptionResult != null;
 
@@ -460,7 +459,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
     public bool HasTranscriptionError => !string.IsNullOrEmpty(TranscriptionError);
 
-    public bool ShowFaxSubject => Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax && Model.JournalEntry.BaseEntry.ComState != ATComStateEnum.FaxAttachment;
+    public bool ShowFaxSubject => Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax && Model.JournalEntry.BaseEntry.ComState != ATComStateEnum.OutFax_Error;
 
     public ContactEditor ContactEditor
     {
@@ -528,9 +527,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     /// <summary>
     /// Without a tab strip, the contact view is always shown.
     /// </summary>
-    public bool ShowTabContact => (ShowTabSelection && SelectedTab == ContactCardTabs.SelectContact) || !ShowTabSelection;
+    public bool ShowTabContact => (ShowTabSelection && SelectedTab == ContactCardTabs.Contact) || !ShowTabSelection;
 
-    public bool ShowTabVoiceMailPlayer => ShowVoiceMailPlayer && SelectedTab == ContactCardTabs.VoiceMailPlayer;
+    public bool ShowTabVoiceMailPlayer => ShowVoiceMailPlayer && SelectedTab == ContactCardTabs.Voicemail;
 
     public bool ShowTabDashboard => SelectedTab == ContactCardTabs.Dashboard;
 
@@ -573,7 +572,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
     public XPCommand CreateOpenOriginalContactCommand()
     {
-      var commandToolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.SearchContact, null, OnBeforeExecuteOpenOriginalContact, null, null, SynchronizationContext.Current);
+      var commandToolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.TestDashboardContact, null, OnBeforeExecuteOpenOriginalContact, null, null, SynchronizationContext.Current);
 
       commandToolbar.GetCommands(Model.Contact);
 
@@ -630,7 +629,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
       {
         switch (Model.JournalEntry.BaseEntry.ComState.GetComType())
         {
-          case ATComType.Call:
+          case ATComType.Phone:
           {
             tabs.Add(ContactCardTabs.CallDetails);
             break;
@@ -640,7 +639,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             tabs.Add(ContactCardTabs.FaxDetails);
             break;
           }
-          case ATComType.Message:
+          case ATComType.Sms:
           {
             tabs.Add(ContactCardTabs.MessageDetails);
             break;
@@ -652,13 +651,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
               break;
             }
 
-            tabs.Add(ContactCardTabs.VoiceMailPlayer);
+            tabs.Add(ContactCardTabs.Voicemail);
             break;
           }
         }
       }
 
-      tabs.Add(ContactCardTabs.SelectContact);
+      tabs.Add(ContactCardTabs.Contact);
       if (m_dashboardHasFoundContact)
       {
         tabs.Add(ContactCardTabs.Dashboard);
@@ -687,7 +686,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         return;
       }
 
-      if (!Model.HasVoiceMailContent)
+      if (!Model.ShowVoiceMailPlayer)
       {
         return;
       }
@@ -696,7 +695,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
       // The player is created only for incoming or outgoing voicemails that have an IMAP id. The
       // download starts on a thread-pool thread so the constructor does not block the UI.
-      if ((Model.JournalEntry != null) && ((Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.VoiceMailIncoming) || (Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.VoiceMailOutgoing)))
+      if ((Model.JournalEntry != null) && ((Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.InVM_Success) || (Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.InVM_RepresentativeConnected)))
       {
         if (Model.JournalEntry.BaseEntry.ImapId.HasValue && ShowVoiceMailPlayer)
         {
@@ -710,7 +709,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     {
       // Entries with voicemail content and chat entries are left out here; every other journal
       // entry is marked read when the card opens.
-      if (Model.HasVoiceMailContent == false && Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() != ATComType.Chat)
+      if (Model.ShowVoiceMailPlayer == false && Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() != ATComType.Chat)
       {
         Task.Run(() => MasterViewModel.Instance.Journal.SetEntriesReadStateAsync(Model.JournalEntry, true));
       }
@@ -829,7 +828,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
     private Task ExecuteStartEditContact(IATCommandData a_commandData)
     {
-      Model.StartEditContactCommand.Execute();
+      Model.StartEdit();
       ContactEditor = new ContactEditor(Model.ContactEditor);
       return Task.FromResult(true);
     }
@@ -842,7 +841,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
       }
 
       MasterViewModel.Instance.ApplicationController.Send(null,
-        ApplicationControllerState.StartContactPresenceState,
+        ApplicationControllerState.OpenContactPresenceInfo,
         Tuple.Create(a_contact, MasterViewModel.Instance.Presence.Create(a_contact.Uri, true), Window));
     }
 
@@ -876,7 +875,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         return new List<XPCommand>().AsReadOnly();
       }
 
-      var commandToolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPContactCard>(XPCommandToolbarId.HeaderMiddlePart, null, null, null, null, SynchronizationContext.Current);
+      var commandToolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPContactCard>(XPCommandToolbarId.ContactCardMediaButtons, null, null, null, null, SynchronizationContext.Current);
 
       commandToolbar.GetCommands(Model);
 
@@ -889,7 +888,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     {
       // The journal entry is attached only for the open-original-contact command and only when the
       // card has an entry.
-      if ((a_command.CommandId == XPCommandId.OpenOriginalContact) && (Model.JournalEntry != null))
+      if ((a_command.CommandId == ATCommandId.DashboardOpenOriginalContact) && (Model.JournalEntry != null))
       {
         a_command.SetCommandData("JournalEntry", Model.JournalEntry);
       }

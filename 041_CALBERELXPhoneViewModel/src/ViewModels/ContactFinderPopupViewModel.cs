@@ -29,7 +29,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				return;
 
 			Messenger.Default.Register<ContactSelectedMessage>( this, HandleMessages );
-			Messenger.Default.Register<XPConversation>( this, MessengerToken.CleanUpViewModels, a_conversation =>
+			Messenger.Default.Register<XPConversation>( this, MessengerToken.ContactFinderDisposer, a_conversation =>
 			{
 				try
 				{
@@ -43,7 +43,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				}
 				catch( Exception tempException )
 				{
-					Messenger.Default.SendError( tempException.GetDetailedMessage( Logger ) );
+					Messenger.Default.Send( tempException.GetDetailedMessage( Logger ), MessengerToken.ShowError );
 					Logger.ERROR( tempException );
 				}
 			});
@@ -60,7 +60,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				if( a_args == null )
 					throw new Exception( "Null MessengerViewControllerState argument on HandleMessages(...) call." );
 
-				if( a_args.State == ViewControllerMessageState.Return )
+				if( a_args.State == ViewControllerMessageState.ContactSelected )
 				{
 					if( a_args is ContactSelectedMessage tempReturnMessage )
 					{
@@ -140,7 +140,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			}
 			catch( Exception tempException )
 			{
-				Messenger.Default.SendError( tempException.GetDetailedMessage( Logger ) );
+				Messenger.Default.Send( tempException.GetDetailedMessage( Logger ), MessengerToken.ShowError );
 				Logger.ERROR( tempException );
 			}
 		}
@@ -162,7 +162,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// Unregister both handlers first so no message reaches this instance after its window
 			// and conversation are cleared.
-			Messenger.Default.Unregister<XPConversation>( this, MessengerToken.CleanUpViewModels );
+			Messenger.Default.Unregister<XPConversation>( this, MessengerToken.ContactFinderDisposer );
 			Messenger.Default.Unregister<ContactSelectedMessage>( this, HandleMessages );
 			Conversation = null;
 			ParentWindow = null;

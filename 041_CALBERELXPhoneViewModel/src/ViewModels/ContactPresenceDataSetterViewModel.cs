@@ -101,7 +101,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 						// dirty and the first-time flag is consumed here.
 						SelectedPresenceStatus = Contact.PresenceStatus;
 
-						SelectedCallForwardingAction = AUPCallForwardingAction.None;
+						SelectedCallForwardingAction = AUPCallForwardingAction.NoChange;
 						// Setting StartDate already calls RefreshTimeStamps, but only when the
 						// value changes, so the explicit call below makes sure the list is built.
 						StartDate = DateTime.Now;
@@ -149,12 +149,6 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 						if (!a_status.Active)
 							return false;
 
-						if (a_status.Flags.HasFlag (AUPStatusFlags.NotSettable))
-							return false;
-
-						if (a_status.Flags.HasFlag (AUPStatusFlags.Cascading))
-							return false;
-
 						return true;
 					});
 					// Wrapped with the current synchronization context, so this setter is expected
@@ -162,8 +156,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					PresenceStatusList = new ATReadOnlyObservableCollectionVM<AUPAppointmentStatus> (activeStatusList, SynchronizationContext.Current);
 
 					// Adjust list of call forwarding caps to wrap in other ViewModels
-					CallForwardingActions = new List<AUPCallForwardingAction> (m_userPresence.CallForwardingCaps.Where (
-						a_c => a_c != AUPCallForwardingAction.SimultaneousRinging && a_c != AUPCallForwardingAction.HuntGroup));
+					CallForwardingActions = new List<AUPCallForwardingAction> (m_userPresence.CallForwardingCaps);
 				}
 				catch (Exception exc)
 				{
@@ -522,6 +515,60 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		/// others report none.
 		/// </summary>
 		public string this [string a_columnName] => a_columnName == nameof (ErrorMessage) ? ErrorMessage : null;
+
+		#endregion
+
+		#region TimeStamps
+
+		/// <summary>
+		/// Offers the durations first, then the half hours left of the start day as end times.
+		/// </summary>
+		private void RefreshTimeStamps ()
+		{
+			var timeStamps = new List<object> ();
+			foreach (AUPStatusDurations duration in Enum.GetValues (typeof (AUPStatusDurations)))
+			{
+				if (duration != AUPStatusDurations.Unspecified)
+					timeStamps.Add (duration);
+			}
+
+			var dayEnd = StartDate.Date.AddDays (1);
+			for (var time = StartDate.Date.AddMinutes (((int)StartDate.TimeOfDay.TotalMinutes / 30 + 1) * 30); time < dayEnd; time = time.AddMinutes (30))
+				timeStamps.Add (time);
+
+			TimeStamps = timeStamps;
+		}
+
+		/// <summary>
+		/// Turns the shown time range into a duration or an end time.
+		/// </summary>
+		private static class PresenceDisplayHelper
+		{
+			/// <summary>
+			/// The selected entry is taken while its text is shown unchanged; a typed text must be a
+			/// time of day after a_startDate (on its day).
+			/// </summary>
+			public static bool TryParsePeriod (DateTime a_startDate, string a_displayTimeStamp, object a_timeStamp, out object a_endTimeOrDuration, out string a_errorMessage)
+			{
+				a_errorMessage = null;
+				a_endTimeOrDuration = null;
+
+				if (a_timeStamp != null && (new XPPresenceDurationToStringConverter ().Convert (a_timeStamp, a_timeStamp.GetType (), null, null) as string) == a_displayTimeStamp)
+				{
+					a_endTimeOrDuration = a_timeStamp is DateTime time ? a_startDate.Date + time.TimeOfDay : a_timeStamp;
+					return true;
+				}
+
+				if (DateTime.TryParse (a_displayTimeStamp, out var parsed) && a_startDate.Date + parsed.TimeOfDay > a_startDate)
+				{
+					a_endTimeOrDuration = a_startDate.Date + parsed.TimeOfDay;
+					return true;
+				}
+
+				a_errorMessage = Resource.ScreenReader_PresenceDataSetterTimeComboBoxHelp;
+				return false;
+			}
+		}
 
 		#endregion
 

@@ -71,7 +71,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 		private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create
 		(
-				ATPropertyObserver.SourceReference.Any,
+				ATPropertyObserver.SourceReference.Default,
 				SynchronizationContext.Current
 		);
 
@@ -400,7 +400,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			m_toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPCToast>
 			(
-				XPCommandToolbarId.ToastView,
+				XPCommandToolbarId.Toast,
 				OnToastNewContext,
 				OnToastBeforeExecute,
 				OnToastAfterExecute,
@@ -410,7 +410,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			// The commands are built for this toast before the chat handler is put into the
 			// toolbar data and the collection is published to the view.
 			m_toolbar.GetCommands(Toaster, true);
-			m_toolbar.ToolbarData.TrySetValue("DataAddNewChatMessageHandler", m_actionChatMessage);
+			m_toolbar.ToolbarData.SetValue("DataAddNewChatMessageHandler", m_actionChatMessage);
 			MediaToolbarCommands = m_toolbar.Collection;
 		}
 
@@ -538,7 +538,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					return;
 				}
 
-				var chatMessage = a_chat.Messages.LastOrDefault(a_m => a_m.Member != null && !a_m.Member.IsSelf) ?? a_chat.Toast;
+				var chatMessage = a_chat.Messages.LastOrDefault(a_m => a_m.Member != null && !a_m.Member.IsSelf)?.BaseMessage ?? a_chat.Toast;
 
 				IsAttachmentMessage = chatMessage.IsAttachmentMessage;
 
@@ -547,12 +547,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					// Only the first attachment's text is used. For example, text "report" gives
 					// the attachment caption + ": report", while empty text gives just the
 					// caption.
-					var message = chatMessage.Attachments[0].BaseAttachment.Message;
+					var message = chatMessage.Attachments[0].Message;
 					LastChatMessage = Resource.ChatMessage_AttachmentImage + (string.IsNullOrEmpty(message) ? "" : ": ") + message;
 				}
 				else
 				{
-					LastChatMessage = chatMessage.BaseMessage.Message;
+					LastChatMessage = chatMessage.Message;
 				}
 			}
 			catch (Exception ex)
@@ -591,7 +591,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 			if (conv != null)
 			{
-				ConversationToasterViewModel.Logger.TRACE("Message to be send via toast {0}: {1}", toast, Message);
+				ConversationToasterViewModel.Logger.TRACE("Message to be send via toast {0}: {1}", new object[] { toast, Message });
 
 				await conv.SendChatMessageAsync(Message);
 
@@ -620,13 +620,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 		try
 		{
-			if (a_command.CommandId == XPCommandId.CTIToast2Transfer)
+			if (a_command.CommandId == ATCommandId.Redirect)
 			{
 				var tcs = new TaskCompletionSource<bool>();
 
 				// Prefers the parent toolbar's dial-and-transfer command as the owner control
 				// source. If there is none, the transfer command itself is used.
-				var target = (a_commandToolbar.ParentToolbar as XPCommandToolbar)?.Collection.FirstOrDefault(a_c => a_c.CommandId == XPCommandId.CTIDialAndTransfer) ?? a_command;
+				var target = (a_commandToolbar.ParentToolbar as XPCommandToolbar)?.Collection.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.DropDownToast) ?? a_command;
 
 				System.Windows.Controls.Control controlTransfer;
 				target.GetCommandData("Owner", out controlTransfer);
@@ -671,7 +671,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			if (toast == null)
 				return;
 
-			if (a_command.CommandId == XPCommandId.CTIChatAccept)
+			if (a_command.CommandId == ATCommandId.ChatAccept)
 			{
 				var conv = toast.Conversation;
 
@@ -707,7 +707,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 			switch (a_command.CommandId)
 			{
-					case XPCommandId.CTIChatAccept:
+					case ATCommandId.ChatAccept:
 					{
 						if (toast.Conversation == null)
 							return;
@@ -721,8 +721,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 						break;
 					}
-					case XPCommandId.HelpdeskAddTopic:
-					case XPCommandId.MissedCallCallback:
+					case ATCommandId.Answer:
+					case ATCommandId.DialCTIDefault:
 						{
 						Executed = true;
 
@@ -753,7 +753,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			var conv = Toaster.Conversation;
 			if (conv != null)
 			{
-				if (conv.MediaFlags.HasFlag(XPCMediaFlags.NotificationRemains) || (conv.MediaFlags.HasFlag(XPCMediaFlags.Notification) && conv.Reason == XPCReason.Waiting && conv.State == XPCState.Wait))
+				if (conv.MediaFlags.HasFlag(XPCMediaFlags.ChatActive) || (conv.MediaFlags.HasFlag(XPCMediaFlags.ChatOffering) && conv.Reason == XPCReason.Chat && conv.State == XPCState.Progress))
 				{
 					conv.TakeNotice();
 					TookNotice = true;
@@ -806,7 +806,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 	{
 		try
 		{
-			await MediaToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == XPCommandId.CTIChatAccept).TryExecuteCommandAsync();
+			await MediaToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == ATCommandId.ChatAccept).ExecuteAsync();
 		}
 		catch (Exception ex)
 		{
@@ -855,7 +855,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 	/// </summary>
 	public override void Cleanup()
 	{
-		ConversationToasterViewModel.Logger.TRACE("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", Toaster?.Conversation, ATLogHelper.GetStackTraceSafe());
+		ConversationToasterViewModel.Logger.TRACE("ConversationToasterViewModel is cleaning up for {0} | StackTrace: {1}", new object[] { Toaster?.Conversation, ATLogHelper.GetStackTraceSafe() });
 
 		if (m_dispatcherTimer != null)
 		{

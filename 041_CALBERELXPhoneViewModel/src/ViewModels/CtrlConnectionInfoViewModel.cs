@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         // two is still delivered and not missed.
                         m_stateInfo.ConnectionStateChanged += ConnectionStateInfoOnConnectionStateChanged;
 
-                        if (m_stateInfo.ConnectionState != ATConnectionState.Connected && m_stateInfo.ConnectionState != ATConnectionState.DISCONNECTED)
+                        if (m_stateInfo.ConnectionState != ATConnectionState.Connected && m_stateInfo.ConnectionState != ATConnectionState.NotConnected)
                         {
                             ShowConnectionInfo = true;
                         }
@@ -118,14 +118,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     // Both end states are final for this notice, so the handler unsubscribes
                     // itself after the first one.
                     case ATConnectionState.Connected:
-                    case ATConnectionState.DISCONNECTED:
+                    case ATConnectionState.NotConnected:
                         ShowConnectionInfo = false;
                         if (m_stateInfo != null)
                         {
                             m_stateInfo.ConnectionStateChanged -= ConnectionStateInfoOnConnectionStateChanged;
                         }
                         break;
-                    case ATConnectionState.CONNECTING:
+                    case ATConnectionState.ConnectionPending:
                         ShowConnectionInfo = true;
                         break;
                 }

@@ -90,13 +90,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 m_search = componentContacts.CreateSearch(
                     new SearchRequest
                     {
-                        RequestMode = VDCRequestMode.SearchInteractive
+                        RequestMode = VDCRequestMode.Optimized
                     }
-                    , CALBEREL.XPhone.Model.XPContactExtensions.ContactFields
-                    , ContactSortMode.Name
+                    , CALBEREL.XPhone.Model.XPContactExtensions.Default
+                    , ContactSortMode.Auto
                     , "View.ContactFinderViewModel");
 
-                m_search.AutoAdapterMode = XPContactSearch.AdapterMode.RosterFastAndDelayedNamesearch;
+                m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Default;
 
                 // Initial fill, then the handler keeps the adapter list current when the
                 // component's Adapters property changes.
@@ -104,7 +104,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 m_observer.RegisterHandler<XPComponentContacts>(XPComponentContacts.AdaptersProperty, (a_s, a_c) => UpdateAdapters(a_s));
                 // Weak source reference so the observer does not keep the shared contacts
                 // component tied to this view model's lifetime.
-                m_observer.AddSource(MasterViewModel.Instance.Contacts, ATPropertyObserver.SourceReference.WeakDangerous);
+                m_observer.AddSource(MasterViewModel.Instance.Contacts, ATPropertyObserver.SourceReference.Weak);
 
                 UpdateContactsCollection();
             }
@@ -491,16 +491,16 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
             // An extension number is tried first; only if it is not valid is the text read as a
             // telephone number.
-            var uri = new ATUri(Filter, ATUri.UriKind.ExtNumber);
-            if (!ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.ExtNumber))
+            var uri = new ATUri(Filter, ATUri.UriKind.Tel_Internal);
+            if (!ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Tel_Internal))
             {
                 isPhoneNumberValid = false;
             }
 
             if (!isPhoneNumberValid)
             {
-                uri = new ATUri(Filter, ATUri.UriKind.TelNumber);
-                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.TelNumber))
+                uri = new ATUri(Filter, ATUri.UriKind.Tel);
+                if (ATUri.IsUriValidAndNotEmpty(uri, ATUri.UriKind.Tel))
                 {
                     isPhoneNumberValid = true;
                 }
@@ -549,7 +549,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// </summary>
         private static void HandleSearchResponse(VDCSearchResponse a_response)
         {
-            if (a_response.State != VDCSearchState.OK)
+            if (a_response.State != VDCSearchState.Success)
             {
                 var sb = new StringBuilder();
                 if (a_response.AdapterMessages != null)
@@ -575,7 +575,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             else
             {
-                Messenger.Default.Send(true, MessengerToken.SearchSucceeded);
+                Messenger.Default.Send(true, MessengerToken.ContactFinder);
             }
         }
         #endregion

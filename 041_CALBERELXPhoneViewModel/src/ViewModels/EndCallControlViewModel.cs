@@ -140,7 +140,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // collection handler reports only later additions.
                 GetConversationInformation(xpConversation);
             }
-            var toolbar = m_model.Main.CommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.XPCTB_SpeechModeInCall, 
+            var toolbar = m_model.Main.CommandManager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.ConversationCallControl, 
                                                                                             null, 
                                                                                             null, 
                                                                                             null, 
@@ -361,7 +361,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             if( a_conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) && a_conversation.State != XPCState.Terminated )
             {
                 // Is conversation terminating?
-                if( a_conversation.Reason.HasFlag( XPCReason.Terminating ) )
+                if( a_conversation.State == XPCState.Terminated )
                 {
                     return;
                 }
@@ -386,7 +386,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                         AttachToConferenceMemberStateObserver( member );
                         // This path only ever sets the flag to true. Leaving speech is reported
                         // later by OnConferenceMemberStateChanged.
-                        if( member.State == enumConferenceMemberStates.INSPEECH )
+                        if( member.State == enumConferenceMemberStates.CFMS_CONNECTED )
                         {
                             HasSpeechFlag = true;
                         }
@@ -400,7 +400,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 var call = a_conversation.PrimaryMember?.FindMediaSource<XPCall>();
                 if( call != null )
                 {
-                    CallNumber = call.GetDialedOrPartnerNumber().GetCallNumber( enumCallNumberFormat.SOURCE );
+                    CallNumber = call.GetDialedOrPartnerNumber().GetCallNumber( enumCallNumberFormat.CNFMT_DISPLAY );
                 }
 
                 // When there is no contact, the member description is shown instead. Contact keeps
@@ -410,7 +410,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 {
                     if( a_conversation.PrimaryMember?.Description != null )
                     {
-                        ContactDisplayName = a_conversation.PrimaryMember.Description;
+                        ContactDisplayName = a_conversation.PrimaryMember.Description?.ToString();
                     }
                     return;
                 }
@@ -450,7 +450,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // Both conditions are required: the user must be in speech in the conference room
                 // and the conversation must still carry speech media. Any other state of the own
                 // member clears the flag.
-                if( a_arg1.State == enumConferenceMemberStates.INSPEECH && Conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) )
+                if( a_arg1.State == enumConferenceMemberStates.CFMS_CONNECTED && Conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) )
                 {
                     HasSpeechFlag = true;
                 }
@@ -527,7 +527,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     var call = a_member.FindMediaSource<XPCall>();
                     if( call != null )
                     {
-                        CallNumber = call.GetDialedOrPartnerNumber().GetCallNumber( enumCallNumberFormat.SOURCE );
+                        CallNumber = call.GetDialedOrPartnerNumber().GetCallNumber( enumCallNumberFormat.CNFMT_DISPLAY );
                     }
                     var contact = a_member.Contact;
                     if( contact != null )

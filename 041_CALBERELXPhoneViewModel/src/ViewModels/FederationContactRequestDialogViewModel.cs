@@ -14,6 +14,7 @@ using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.UserService;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.Classes;
+using CALBEREL.XPhone.Classes.CommonDeclarations;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.ViewControllerMessages;
@@ -64,10 +65,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
         public FederationContactRequestDialogViewModel(XPFederationContactRequest a_request, XPComponentFederation a_model)
         {
-            // Both observers use manualUpdateCall and capture the synchronization context current
+            // Both observers capture the synchronization context current
             // at construction, so construct this on the UI thread.
-            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Model, System.Threading.SynchronizationContext.Current, manualUpdateCall: true);
-            m_toolbarObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.ViewModel, System.Threading.SynchronizationContext.Current, manualUpdateCall: true);
+            m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, System.Threading.SynchronizationContext.Current);
+            m_toolbarObserver = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, System.Threading.SynchronizationContext.Current);
 
             // The observers are created before this check, so they already exist when the
             // constructor throws.
@@ -81,9 +82,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // to save when no alternative contact is used.
             m_editedContact = CreateEditContact(ContactRequest);
 
-            Groups = MasterViewModel.Instance.Contacts?.ContactList?.Groups?.ToList() ?? new List<CLSGroup>();
+            Groups = MasterViewModel.Instance.Contacts?.ContactList?.GetAllMergedGroups()?.ToList() ?? new List<CLSGroup>();
             // The Favorite group is the default until a selected contact brings its own group.
-            SelectedGroup = Groups?.FirstOrDefault(x => x?.Features.HasFlag(CLSGroup.Feature.Favorite) == true); 
+            SelectedGroup = Groups?.FirstOrDefault(x => x?.Features.HasFlag(CLSGroup.Feature.IsFavourites) == true); 
             SetContactPresenceCommand = new RelayCommand<XPContact>(SetContactPresence);
             // The window closes as soon as the save has started; the returned task still completes
             // afterwards, and save errors are reported through the messenger.
@@ -92,10 +93,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 var l_saveTask = DoSaveAsync();
                 Window.Close();
                 return l_saveTask;
-            }, isEnabled: data => true);
+            }, a_canExecute: data => true);
             StartEditContactCommand = new ATCommand(default(ATCommandId), ExecuteStartEditContact);
             OpenContactCardCommand = new ATCommand(default(ATCommandId), OpenContactCard);
-            CancelCommand = new ATCommand(default(ATCommandId), data => DoCancel(), isEnabled: data => true);
+            CancelCommand = new ATCommand(default(ATCommandId), data => DoCancel(), a_canExecute: data => true);
             // The search runs on a pool thread; its result reaches the view only through the
             // AlternativeContacts and IsUseAlternativeContact setters.
             Task.Run(SearchAlternativeContacts);
@@ -106,9 +107,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 TaskScheduler.FromCurrentSynchronizationContext());
             // Opening the dialog counts as seeing the request, so only a Received request moves to
             // Seen.
-            if (ContactRequest.State == FederationContactRequestState.Received)
+            if (ContactRequest.State == FederationContactRequestState.New)
             {
-                ContactRequest.ChangeState(FederationContactRequestState.Seen);
+                ContactRequest.ChangeState(FederationContactRequestState.Unprocessed);
             }
 
             // Command failures from the shared command manager reach this handler; it filters them
@@ -141,8 +142,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             try
             {
-                var l_contactSearch = MasterViewModel.Instance.Contacts.CreateSearch(extensions: XPContactExtensions.Image | XPContactExtensions.Presence, searchDuration: ContactSortMode.Standard);
-                l_contactSearch.Request.SchedulerMatchMode = SearchSchedulerMatchMode.Off;
+                var l_contactSearch = MasterViewModel.Instance.Contacts.CreateSearch(null, CALBEREL.XPhone.Model.XPContactExtensions.RequestPicture_Enabled | CALBEREL.XPhone.Model.XPContactExtensions.RequestUserServiceInfos_Enabled, ContactSortMode.Auto);
+                l_contactSearch.Request.SchedulerMatchMode = SearchSchedulerMatchMode.Default;
                 await SearchUriAsync(ContactRequest.Contact?.Uri, l_contactSearch);
             }
             catch (Exception ex)
@@ -156,7 +157,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             List<XPContact> contacts = null;
             var response = await a_search.SearchAsync(a_uri);
             // A timed-out search still counts, so partial results can be offered.
-            if (response.State == VDCSearchState.Done || response.State == VDCSearchState.Timeout)
+            if (response.State == VDCSearchState.Success || response.State == VDCSearchState.Error)
             {
                 if (response.Contacts != null && response.Contacts.Count > 0)
                 {
@@ -181,7 +182,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 var userInfo = await MasterViewModel.Instance.Model.Main.FindUserInfoAsync(ContactRequest.Contact);
                 if (userInfo != null)
                 {
-                    IsFederationContact = userInfo.Value.StatusFlags.HasFlag(USMUserStatusFlags.External);
+                    IsFederationContact = userInfo.Value.Item4.HasFlag(USMUserStatusFlags.ExternalUser);
                 }
             }
             catch (Exception ex)
@@ -387,7 +388,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 GroupsOfContact = MasterViewModel.Instance.Contacts?.ContactList?.GetGroupsOfContact(m_selectedAlternativeContact?.BaseContact?.DistinguishedName?.GetValueOrDefault(""));
                 // This preselects the first group the contact already belongs to and otherwise
                 // falls back to Favorite, which may give null.
-                SelectedGroup = Groups.FirstOrDefault(x => GroupsOfContact?.Any(y => y.Equals(x.Id)) == true) ?? Groups?.FirstOrDefault(x =>x?.Features.HasFlag(CLSGroup.Feature.Favorite) == true);
+                SelectedGroup = Groups.FirstOrDefault(x => GroupsOfContact?.Any(y => y.Equals(x.Id)) == true) ?? Groups?.FirstOrDefault(x =>x?.Features.HasFlag(CLSGroup.Feature.IsFavourites) == true);
                 RaisePropertyChanged(() => GroupsOfContact);
                 RaisePropertyChanged(() => SelectedContact);
                 RaisePropertyChanged(() => UseAternativeContactExistsContactTitle2);
@@ -452,13 +453,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // The toolbar is bound to the current synchronization context; call this on the UI
                 // thread.
                 var l_relationShipCommand = MasterViewModel.Instance
-                    .Model.Main.CommandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.FederationContactCardRelationShip,
+                    .Model.Main.CommandManager.CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactRelationshipDropDown,
                         synchronizationContext: System.Threading.SynchronizationContext.Current);
 
                 l_relationShipCommand.GetCommands(a_contact);
                 // Entries with the Unknown id are not real relationships and are left out of both
                 // lists.
-                AllRelationshipCommands = l_relationShipCommand.Collection.Where(x => x.CommandId != ATCommandId.Unknown).ToList();
+                AllRelationshipCommands = l_relationShipCommand.Collection.Where(x => x.CommandId != ATCommandId.None).ToList();
                 SetCommands(l_relationShipCommand);
             }
             catch (Exception ex)
@@ -490,7 +491,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             var l_defaultCommand = AllRelationshipCommands
                 .FirstOrDefault(x => x.IsChecked)?.IsEnabled == true
                 ? AllRelationshipCommands.FirstOrDefault(x => x.IsChecked)
-                : AllRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.UnknownPersonOrDefault);
+                : AllRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.ContactRelationshipSetDefault);
 
             // Without a default the selections keep their previous values.
             if (l_defaultCommand == null)
@@ -502,11 +503,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // The side that does not hold the default gets its UnknownPersonOrDefault entry, or
             // its first entry, so both radio options have a command.
             SelectedCanExchangePresenceCommand = !CanExchangePresence(l_defaultCommand?.CommandId, isDefaultCommandForSharePresence)
-                ? CanExchangeRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.UnknownPersonOrDefault) ?? CanExchangeRelationshipCommands.FirstOrDefault()
+                ? CanExchangeRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.ContactRelationshipSetDefault) ?? CanExchangeRelationshipCommands.FirstOrDefault()
                 : l_defaultCommand;
 
             SelectedCanNotExchangePresenceCommand = CanExchangePresence(l_defaultCommand?.CommandId, isDefaultCommandForSharePresence)
-                ? CanNotExchangeRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.UnknownPersonOrDefault) ?? CanNotExchangeRelationshipCommands.FirstOrDefault()
+                ? CanNotExchangeRelationshipCommands.FirstOrDefault(x => x.CommandId == ATCommandId.ContactRelationshipSetDefault) ?? CanNotExchangeRelationshipCommands.FirstOrDefault()
                 : l_defaultCommand;
 
             // This setter also sets m_selectedRelationShip, so it must run after both selected
@@ -521,18 +522,18 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             switch (a_commandId)
             {
-                case ATUserRelationshipType.Unknown:
-                case ATUserRelationshipType.Boss:
-                case ATUserRelationshipType.Employee:
+                case ATUserRelationshipType.UnknownPerson:
+                case ATUserRelationshipType.BlockedPerson:
+                case ATUserRelationshipType.None:
                     return false;
-                case ATUserRelationshipType.Secretary:
-                case ATUserRelationshipType.Confidant:
-                case ATUserRelationshipType.Teamexternal:
-                case ATUserRelationshipType.Colleague:
-                case ATUserRelationshipType.External:
-                case ATUserRelationshipType.Project:
-                case ATUserRelationshipType.Defaultexternal:
-                case ATUserRelationshipType.Company:
+                case ATUserRelationshipType.Assistant:
+                case ATUserRelationshipType.AssistantPlus:
+                case ATUserRelationshipType.ExternalPerson:
+                case ATUserRelationshipType.Coworker:
+                case ATUserRelationshipType.Friend:
+                case ATUserRelationshipType.TeamMember:
+                case ATUserRelationshipType.Observer:
+                case ATUserRelationshipType.ObservedUser:
                     return true;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(a_commandId), a_commandId, null);
@@ -550,10 +551,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 // Whether UnknownPersonOrDefault shares depends on what the server's default
                 // relationships do.
-                case ATCommandId.UnknownPersonOrDefault:
+                case ATCommandId.ContactRelationshipSetDefault:
                     return a_isDefaultCommandForSharePresence;
-                case ATCommandId.BasicStatus:
-                case ATCommandId.FreeRelationship:
+                case ATCommandId.ContactRelationshipSetBlockedPerson:
+                case ATCommandId.ContactRelationshipSetUnknownPerson:
                     return false;
                 default:
                     return true;
@@ -567,7 +568,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 return;
             }
 
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenOwnCard,
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactPresenceInfo,
                              Tuple.Create(a_contact, MasterViewModel.Instance.Presence.Create(a_contact.Uri, forceUpdate: true), Window));
         }
 
@@ -610,14 +611,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     {
                         switch (SelectedGroup?.Features)
                         {
-                            case CLSGroup.Feature.Favorite:
-                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_Favorites), MessengerToken.OpenLogBar);
+                            case CLSGroup.Feature.IsFavourites:
+                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_Favorites), MessengerToken.NotificationMessage);
                                 break;
-                            case CLSGroup.Feature.Other:
-                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_OtherContacts), MessengerToken.OpenLogBar);
+                            case CLSGroup.Feature.IsDefault:
+                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_OtherContacts), MessengerToken.NotificationMessage);
                                 break;
                             default:
-                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, SelectedGroup?.Name), MessengerToken.OpenLogBar);
+                                Messenger.Default.Send(String.Format(Resource.Principal_ContactAddedToGroup, SelectedGroup?.Name), MessengerToken.NotificationMessage);
                                 break;
                         }
                     }
@@ -651,7 +652,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // The contact has to be put into edit mode before SaveAsync.
             a_contact.BeginEdit();
             return IsAddToGroupSelected && a_addToGroup
-                ? a_contact.SaveAsync(new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>() { { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.GroupFile, VDCAdapter.Temporary), SelectedGroup } })
+                ? a_contact.SaveAsync(new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>() { { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.Roster, VDCAdapter.Temporary), SelectedGroup } })
                 : a_contact.SaveAsync(null);
         }
 
@@ -670,19 +671,19 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
 
             //default
-            ATCommandId commandId = ATCommandId.RelationshipManage;
-            if (a_group?.Features.HasFlag(CLSGroup.Feature.Favorite) == true)
+            ATCommandId commandId = ATCommandId.ContactAddExistingToGroup;
+            if (a_group?.Features.HasFlag(CLSGroup.Feature.IsFavourites) == true)
             {
-                commandId = ATCommandId.UserToFavorites;
+                commandId = ATCommandId.ContactAddExistingToGroupFavourites;
             }
-            else if (a_group?.Features.HasFlag(CLSGroup.Feature.Other) == true)
+            else if (a_group?.Features.HasFlag(CLSGroup.Feature.IsDefault) == true)
             {
-                commandId = ATCommandId.UserToOther;
+                commandId = ATCommandId.ContactAddExistingToGroupOther;
             }
     
 
             var l_contextMenu = MasterViewModel.Instance.Model.Main.CommandManager
-                .CreateCommandToolbar<XPContact>(XPCommandToolbarId.FederationContactRequestDialogAddToGroup,
+                .CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactAddToGroupDropDown,
                     synchronizationContext: System.Threading.SynchronizationContext.Current);
             l_contextMenu.GetCommands(a_contact, true);
 
@@ -714,8 +715,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             try
             {
                 // The new contact opens in edit mode, named by the sender's SIP address.
-                l_contactCard = MasterViewModel.Instance.Contacts.CreateContactCardModel(m_editedContact, XPContactCardFlags.Edit | XPContactCardFlags.New, true,
-                    m_editedContact.BaseContact.SipAddress.Name);
+                l_contactCard = MasterViewModel.Instance.Contacts.CreateContactCardModel(m_editedContact, XPContactCardFlags.EditModeOnly, true,
+                    new[] { m_editedContact.BaseContact.SipAddress.Name });
                 viewModel = new ContactCardViewModel(l_contactCard);
 
                 // create window and show as dialog (modal mode)
@@ -756,8 +757,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             var l_model = MasterViewModel.Instance.Contacts;
             // .Result blocks the constructing thread until the contact is created.
             return l_model.CreateNewContactAsync(
-                    l_model.Adapters.FirstOrDefault(a_adapter => a_adapter.Provider == VDCProvider.GroupFile),
-                    a_request.Contact.BaseContact, false, XPContactExtensions.None)
+                    l_model.Adapters.FirstOrDefault(a_adapter => a_adapter.Provider == VDCProvider.Roster),
+                    a_request.Contact.BaseContact, false, CALBEREL.XPhone.Model.XPContactExtensions.Disabled)
                 .Result;
         }
 
@@ -832,7 +833,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.ERROR(ex, "OpenHelp");
+                Logger.ERROR(ex, new object[] { "OpenHelp" });
             }
         }
 

@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 contactCardViewModel.ContactEditor.Editor.ProviderInfo =
                         new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>
                         {
-                            { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.XPTemporaryContacts, VDCAdapter.Temporary), Group }
+                            { new Tuple<VDCProvider, IVDCAdapter>(VDCProvider.Temporary, VDCAdapter.Temporary), Group }
                         };
                 contactCardViewModel.ContactEditor.Editor.EditModeLeft += editorOnEditModeLeft;
 
@@ -101,7 +101,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception ex)
             {
-                Messenger.Default.Send(ex.GetDetailedMessage(Logger), MessengerToken.Warning);
+                Messenger.Default.Send(ex.GetDetailedMessage(Logger), MessengerToken.ShowError);
             }
         }
 
@@ -116,16 +116,16 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             {
                 if (a_args.ExceptionWhileSaving != null)
                 {
-                    Messenger.Default.Send(a_args.ExceptionWhileSaving.GetDetailedMessage(Logger), MessengerToken.Warning);
+                    Messenger.Default.Send(a_args.ExceptionWhileSaving.GetDetailedMessage(Logger), MessengerToken.ShowError);
                 }
-                else if (a_args.ExceptionWhileSaving == null && a_args.State == CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.SavedWithSuccess)
+                else if (a_args.ExceptionWhileSaving == null && a_args.State == CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.Save)
                 {
                     SendSavedWithSuccess(a_group());
                 }
                 // Setting DialogResult closes the modal window and becomes the return value of
                 // ShowDialog. It is true only if State has the SavedWithSuccess flag.
                 Action action = () =>
-                    a_contactCardWindow.DialogResult = a_args.State.HasFlag(CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.SavedWithSuccess);
+                    a_contactCardWindow.DialogResult = a_args.State.HasFlag(CALBEREL.XPhone.Model.XPContactCardContactEditorLeftEventArgs.ResultState.Save);
                 // DialogResult must be set on the window's own thread, so a call from another
                 // thread is marshalled through the Dispatcher.
                 if (a_contactCardWindow.Dispatcher.CheckAccess())
@@ -145,18 +145,18 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // other group is announced by its own Name.
             switch (a_group.Features)
             {
-                case CLSGroup.Feature.UserFavoritePrivate:
+                case CLSGroup.Feature.IsFavourites:
                     Messenger.Default.Send(string.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_Favorites),
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
-                case CLSGroup.Feature.UserContact:
+                case CLSGroup.Feature.IsDefault:
                     Messenger.Default.Send(
                         $"{string.Format(Resource.Principal_ContactAddedToGroup, Resource.Principal_OtherContacts)}",
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
                 default:
                     Messenger.Default.Send(string.Format(Resource.Principal_ContactAddedToGroup, a_group.Name),
-                        MessengerToken.Information);
+                        MessengerToken.NotificationMessage);
                     break;
             }
         }

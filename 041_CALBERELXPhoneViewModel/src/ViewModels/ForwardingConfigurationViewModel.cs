@@ -11,6 +11,7 @@ using System.Windows.Input;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
@@ -47,7 +48,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// <summary>
         /// The property observer
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current, applyToKnown: true, register: true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current, true, true);
         /// <summary>
         /// Converter to convert device to display name
         /// </summary>
@@ -139,7 +140,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
             // Options is assigned before the try, so it is never null even when loading the
             // devices throws.
-            Options = new ATObservableCollection<ForwardingConfigurationOption>(applyToKnown: true);
+            Options = new ATObservableCollection<ForwardingConfigurationOption>(true);
             try
             {
                 var telephonyComponent = MasterViewModel.Instance.Telephony;
@@ -170,7 +171,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 ErrorMessage = ex.GetDetailedMessage(Logger);
                 // Besides setting the inline error, the message is also sent to the user
                 // information channel so the failure is shown even if the dialog is not.
-                Messenger.Default.Send(ErrorMessage, MessengerToken.UserInformation);
+                Messenger.Default.Send(ErrorMessage, MessengerToken.ShowError);
             }
         }
 
@@ -201,8 +202,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == activeForwarding.ForwardMode);
             // A Busy forwarding is shown as the Immediate type, overriding the mode match made
             // just above.
-            if (activeForwarding.ForwardMode == ATTSimpleForwardMode.Busy)
-                option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == ATTSimpleForwardMode.Immediate);
+            if (activeForwarding.ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
+                option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == ATTSimpleForwardMode.Unconditional);
 
             option.ForwardMode = GetForwardModeString(activeForwarding);
 
@@ -356,11 +357,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         private void RetrieveDesignModeData()
         {
             var converter = new XPForwardingModeToStringConverter();
-            Options = new ATObservableCollection<ForwardingConfigurationOption>(applyToKnown: true)
+            Options = new ATObservableCollection<ForwardingConfigurationOption>(true)
                       {
                           new ForwardingConfigurationOption
                           {
-                              ForwardMode = converter.Convert(ATTSimpleForwardMode.Immediate, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture) as string,
+                              ForwardMode = converter.Convert(ATTSimpleForwardMode.Unconditional, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture) as string,
                               DisplayNumber = "3263",
                               IsEdited = true,
                           },

@@ -117,7 +117,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                     // The name is trimmed before the group is created, so leading and trailing
                     // spaces never reach the contact list.
-                    await contacts.ContactList.AddGroupAsync(NewGroupName?.Trim());
+                    await contacts.ContactList.ContactList.AddGroupAsync(NewGroupName?.Trim(), contacts.ContactList.GetAllMergedGroups().Count);
                 }
 
                 // Reached after a successful add or when no contact list exists; on an exception

@@ -25,7 +25,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// The observer is tied to the synchronization context of the constructing thread, so the
         /// instance should be created on the UI thread.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Explicit, System.Threading.SynchronizationContext.Current);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, System.Threading.SynchronizationContext.Current);
         #region fields
 
         private XPCommand m_command;
@@ -360,7 +360,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             var command = a_tag as XPCommand;
             if (command != null)
             {
-                if (command.ParentToolbar.ToolbarId == XPCommandToolbarId.TeamsContacts || command.ParentToolbar.ToolbarId == XPCommandToolbarId.TeamsContactsAddressBook)
+                if (command.GetCommandData("is_team_context", false))
                 {
                     IsTeam = true;
                     Title = Resource.GroupsManager_TitleTeamPanel;

@@ -40,9 +40,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		public XPJournalToast Toast { get; }
 
 		/// <summary>
-		/// Falls back to None when Toast is null.
+		/// Falls back to Unknown when Toast is null.
 		/// </summary>
-		public ATComType ComType => Toast?.JournalEntry.BaseEntry.ComState.GetComType() ?? ATComType.None;
+		public ATComType ComType => Toast?.JournalEntry.BaseEntry.ComState.GetComType() ?? ATComType.Unknown;
 
 		#region [DP] Methoden
 
@@ -53,7 +53,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			try
 			{
-				const XPCommandToolbarId l_toolbarId	= XPCommandToolbarId.JournalToastMediaContent;
+				const XPCommandToolbarId l_toolbarId	= XPCommandToolbarId.JournalToast;
 				var l_commandToolbar					= MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPJournalToast>(
 					l_toolbarId, null, null, OnAfterExecute, null, System.Threading.SynchronizationContext.Current);
 				l_commandToolbar.GetCommands(Toast, true);

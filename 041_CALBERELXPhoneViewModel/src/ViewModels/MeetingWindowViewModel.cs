@@ -256,11 +256,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         private string GetUrlFromConfig()
         {
             var cmp = MasterViewModel.Instance.Model.GetComponent<XPComponentConfiguration>();
-            // Web meetings need the server switch, the WebCollaboration feature, the template
+            // Web meetings need the server switch, the WebMeetings feature, the template
             // switch and a non-empty URL; if any is missing, MeetingUri stays null.
             if (cmp?.CommonServer == null ||
                 !cmp.CommonServer.EnableWebMeeting ||
-                !cmp.Workplace.HasFeature(ATFeature.WebCollaboration) ||
+                !cmp.Workplace.HasFeature(ATFeature.WebMeetings) ||
                 !cmp.CollaborationTemplate.EnableWebMeeting ||
                 string.IsNullOrEmpty(cmp.CommonServer.UrlWebMeeting))
                 return null;

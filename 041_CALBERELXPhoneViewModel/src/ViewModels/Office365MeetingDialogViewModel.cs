@@ -62,7 +62,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		private string m_subject;
 
 		readonly ATPropertyObserver m_observer
-		= ATPropertyObserver.Create (ATPropertyObserver.SourceReference.WeakReference);
+		= ATPropertyObserver.Create (ATPropertyObserver.SourceReference.Weak);
 
 		#endregion Fields
 
@@ -78,7 +78,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			// otherwise.
 			StartTimeStamps = new List<string> (CreateTimestamps ());
 			EndTimeStamps = new List<string> (CreateTimestamps ());
-			Language = Languages.DE;
+			Language = Languages.German;
 		}
 
 		#endregion Ctor.
@@ -110,7 +110,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		public string Subject
 		{
 			get => m_subject;
-			set => RaisePropertyChanged (() => Subject, ref m_subject, value);
+			set => Set (() => Subject, ref m_subject, value);
 		}
 
 		public IReadOnlyList<object> StartTimeStamps
@@ -186,13 +186,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		public string StartDate
 		{
 			get => m_startDate;
-			set => RaisePropertyChanged (() => StartDate, ref m_startDate, value);
+			set => Set (() => StartDate, ref m_startDate, value);
 		}
 
 		public string EndDate
 		{
 			get => m_endDate;
-			set => RaisePropertyChanged (() => EndDate, ref m_endDate, value);
+			set => Set (() => EndDate, ref m_endDate, value);
 		}
 
 		public object SelectedStartTimeInDropdown
@@ -203,7 +203,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// The incoming value is replaced by a slot from the list, so the stored selection
 				// is always a list entry.
 				var time = FindNextAvailableStartTime (value);
-				RaisePropertyChanged (() => SelectedStartTimeInDropdown, ref m_selectedStartTimeInDropdown, time);
+				Set (() => SelectedStartTimeInDropdown, ref m_selectedStartTimeInDropdown, time);
 			}
 		}
 
@@ -213,14 +213,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			set
 			{
 				var time = FindNextAvailableEndTime (value);
-				RaisePropertyChanged (() => SelectedEndTimeInDropdown, ref m_selectedEndTimeInDropdown, time);
+				Set (() => SelectedEndTimeInDropdown, ref m_selectedEndTimeInDropdown, time);
 			}
 		}
 
 		public string ErrorMessage
 		{
 			get => m_errorMessage;
-			set => RaisePropertyChanged (() => ErrorMessage, ref m_errorMessage, value);
+			set => Set (() => ErrorMessage, ref m_errorMessage, value);
 		}
 
 		public ICommand CreateMeetingCommand
@@ -257,13 +257,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 				switch ( Language )
 				{
-					case Languages.DE:
+					case Languages.German:
 						culture = new CultureInfo ("de");
 						break;
-					case Languages.FR:
+					case Languages.French:
 						culture = new CultureInfo ("fr");
 						break;
-					case Languages.IT:
+					case Languages.Italian:
 						culture = new CultureInfo ("it");
 						break;
 					default:
@@ -272,7 +272,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				}
 
 				ATUri uri = new ATUri (MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.UserInfo.UcUsername);
-				ATTSetupConferenceMember conferenceMember = new ATTSetupConferenceMember (null, uri, ATTSetupConferenceUser.IsOrganizer, null, null, null, null);
+				ATTSetupConferenceMember conferenceMember = new ATTSetupConferenceMember (null, uri, ATTSetupConferenceUser.XPhoneOwner, null, null, null, null);
 				conferenceMember.PossibleFromNumbers.Add (new ATTCallNumber (MasterViewModel.Instance.Configuration.MasterData.TelephoneNumber));
 				conferenceMember.PossibleFromNumbers.Add (new ATTCallNumber (MasterViewModel.Instance.Configuration.MasterData.MobileTelephoneNumber));
 				conferenceMember.PossibleFromNumbers.Add (new ATTCallNumber (MasterViewModel.Instance.Configuration.MasterData.HomeOfficeNumber));
@@ -291,8 +291,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// Nothing checks that end is after start, so the values are passed through as
 				// parsed.
 				ATTSetupConference conference = new ATTSetupConference (null, null);
-				conference.Sender = ATTSetupConferenceSender.Office365;
-				conference.SendMailFlags = ATTSetupConferenceSendMail.Invitations;
+				conference.Sender = ATTSetupConferenceSender.XPhoneClient;
+				conference.SendMailFlags = ATTSetupConferenceSendMail.All;
 				conference.StartTime = start;
 				conference.ExpectedEndTime = end;
 				conference.Culture = culture;
@@ -300,7 +300,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				conference.Members.Add (conferenceMember);
 
 				// When not authenticated, the conference is silently not sent.
-				if ( MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.ConnectionState == ATConnectionState.AuthenticationSucceeded )
+				if ( MasterViewModel.Instance.ClientConnector.ConnectionStateInfo.ConnectionState == ATConnectionState.Connected )
 				{
 					var conferenceContract = ATContractWrapper<IConferenceContract>.Create (MasterViewModel.Instance.ClientConnector.Unity);
 					if ( conferenceContract != null )
@@ -412,7 +412,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			{
 				var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>
 				(
-					XPCommandToolbarId.EventDialog,
+					XPCommandToolbarId.ReminderWindow,
 					beforeExecute: ReminderDialogToolbar_BeforeExecute
 				);
 
@@ -428,7 +428,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// Tags each command as run from the event dialog, so exception handlers can tell its
 			// source apart from the toast's.
-			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommandExecutionSource.EventDialog);
+			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventDialog);
 		}
 		private static string GetPrefilledSubject (XPContact a_xpContact)
 		{
@@ -469,7 +469,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		public IReadOnlyList<XPCommand> ToolbarCommands
 		{
 			get { return m_toolbarCommands; }
-			private set { RaisePropertyChanged (() => ToolbarCommands, ref m_toolbarCommands, value); }
+			private set { Set (() => ToolbarCommands, ref m_toolbarCommands, value); }
 		}
 
 		async Task TryExecuteCommandAsync (ATCommandId a_cmdId)
@@ -477,7 +477,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			var cmd = ToolbarCommands.FirstOrDefault (a_c => a_c.CommandId == a_cmdId);
 			// If no toolbar command has this id, cmd is null and the call throws
 			// NullReferenceException.
-			await cmd.TryExecuteCommandAsync ();
+			await cmd.ExecuteAsync ();
 		}
 
 		#endregion Properties

@@ -803,10 +803,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                 var line = lineModel.Line as IATTLine;
                 // The configuration dialog is opened only when the line is an IATTLine and neither
-                // the CONF nor the CFG_ONLY_FW_DND feature flag is set.
+                // the FEATURE_FORWARD nor the FEATURE_BUSY flag is read-only.
                 if (line != null &&
-                    !line.FeaturesReadonly.HasFlag(enumFeatures.CONF) &&
-                    !line.FeaturesReadonly.HasFlag(enumFeatures.CFG_ONLY_FW_DND))
+                    !line.FeaturesReadonly.HasFlag(enumFeatures.FEATURE_FORWARD) &&
+                    !line.FeaturesReadonly.HasFlag(enumFeatures.FEATURE_BUSY))
                 {
                     Window configuration = null;
                     // The view factory hands back the window through the callback. The code

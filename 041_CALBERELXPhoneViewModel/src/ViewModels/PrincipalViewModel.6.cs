@@ -389,6 +389,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 			TidyUpConversations(false);
 		}
 
+		/// <summary>
+		/// Items without a conversation have nothing to remove.
+		/// </summary>
+		private static bool RemoveConversationFilter(XPConversation a_conversation) => a_conversation != null;
+
 		private void TidyUpConversations(bool a_removeAll)
 		{
 			try

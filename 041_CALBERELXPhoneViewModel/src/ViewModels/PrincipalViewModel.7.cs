@@ -485,7 +485,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             try
             {
-                DocumentationHelper.Open(MasterViewModel.Instance.DocumentationUrl, DocumentType.DesktopClient);
+                DocumentationHelper.Open(MasterViewModel.Instance.DocumentationUrl, 0xB0);
 
             }
             catch (Exception ex)

@@ -224,14 +224,14 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     {
                         // The availability monitor is created only once and then reused for later
                         // contacts. Cleanup disposes it.
-                        m_contactMonitor = MasterViewModel.Instance.Model.GetComponentThrow<XPComponentContacts>().CreateExtensionSet(XPContactExtensions.Availability, true);
+                        m_contactMonitor = MasterViewModel.Instance.Model.GetComponentThrow<XPComponentContacts>().CreateExtensionSet(XPContactExtensions.RequestUserServiceInfos_Enabled, true);
                     }
                     else
                     {
                         m_contactMonitor?.Clear();
                     }
 
-                    m_contactMonitor?.AddContact(value, XPContactExtensionSet.UpdateMonitor.UpdateIMData);
+                    m_contactMonitor?.AddContact(value, XPContactExtensionSet.UpdateMonitor.Enabled);
 
                     SetIsPresenceAvailable();
 
@@ -491,9 +491,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             switch (a_availability)
             {
-                case PresenceAvailability.NoApproval:
-                case PresenceAvailability.NoContent: return Resource.Reminder_PresenceNotAvailableReason_PresenceNotSupportedByContact;
-                case PresenceAvailability.Unrecognized: return Resource.Reminder_PresenceNotAvailableReason_PresenceFeatureNotActivated;
+                case PresenceAvailability.NoSubscriptions:
+                case PresenceAvailability.ContactTypeDoesNotSupportPresence: return Resource.Reminder_PresenceNotAvailableReason_PresenceNotSupportedByContact;
+                case PresenceAvailability.FeatureNotActivatedOnServer: return Resource.Reminder_PresenceNotAvailableReason_PresenceFeatureNotActivated;
                 default: return null;
             }
         }
@@ -574,9 +574,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     return;
                 }
 
-                await TryExecuteCommandAsync(XPCommandId.ReminderDelete);
+                await TryExecuteCommandAsync(ATCommandId.ReminderDelete);
                 a_window?.Close();
-                Messenger.Default.Send(string.Format(Resource.ReminderMessage_Deleted, ReminderModel.Subject), MessengerToken.StatusMessage);
+                Messenger.Default.Send(string.Format(Resource.ReminderMessage_Deleted, ReminderModel.Subject), MessengerToken.NotificationMessage);
             }
             catch (USMException e)
             {
@@ -599,12 +599,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 ReminderModel.IsRecognized = false;
                 UpdateModel();
 
-                await TryExecuteCommandAsync(XPCommandId.ReminderChange);
+                await TryExecuteCommandAsync(ATCommandId.ReminderAdd);
 
                 Logger.TRACE(() => $"Reminder saved: {ReminderModel.Subject} {ReminderModel.Description} {ReminderModel.ContactDisplayName}");
                 a_window?.Close();
                 var text = string.Format(ReminderModel.IsNewReminder ? Resource.ReminderMessage_Created : Resource.ReminderMessage_Saved, ReminderModel.Subject);
-                Messenger.Default.Send(text, MessengerToken.StatusMessage);
+                Messenger.Default.Send(text, MessengerToken.NotificationMessage);
             }
             catch (InvalidOperationException e)
             {
@@ -630,11 +630,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // The edits are saved with ReminderChange before the done or not-done command
                 // runs, so field changes are not lost when the status changes.
                 UpdateModel();
-                await TryExecuteCommandAsync(XPCommandId.ReminderChange);
-                await TryExecuteCommandAsync(XPCommandId.ReminderDone);
+                await TryExecuteCommandAsync(ATCommandId.ReminderAdd);
+                await TryExecuteCommandAsync(ATCommandId.ReminderSetDone);
 
                 a_window?.Close();
-                Messenger.Default.Send(string.Format(Resource.ReminderMessage_SetDone, ReminderModel.Subject), MessengerToken.StatusMessage);
+                Messenger.Default.Send(string.Format(Resource.ReminderMessage_SetDone, ReminderModel.Subject), MessengerToken.NotificationMessage);
             }
             catch (InvalidOperationException e)
             {
@@ -658,11 +658,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             try
             {
                 UpdateModel();
-                await TryExecuteCommandAsync(XPCommandId.ReminderChange);
-                await TryExecuteCommandAsync(XPCommandId.ReminderNotDone);
+                await TryExecuteCommandAsync(ATCommandId.ReminderAdd);
+                await TryExecuteCommandAsync(ATCommandId.ReminderSetNotDone);
 
                 a_window?.Close();
-                Messenger.Default.Send(string.Format(Resource.ReminderMessage_SetNotDone, ReminderModel.Subject), MessengerToken.StatusMessage);
+                Messenger.Default.Send(string.Format(Resource.ReminderMessage_SetNotDone, ReminderModel.Subject), MessengerToken.NotificationMessage);
             }
             catch (InvalidOperationException e)
             {
@@ -883,7 +883,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 Model = contactCard
             };
 
-            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.ContactCardLoaded, args);
+            MasterViewModel.Instance.ApplicationController.Send(null, ApplicationControllerState.OpenContactCard, args);
         }
 
         /// <summary>
@@ -949,7 +949,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             try
             {
-                var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>(XPCommandToolbarId.ReminderEntry, beforeExecute: ReminderDialogToolbar_BeforeExecute);
+                var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>(XPCommandToolbarId.ReminderWindow, beforeExecute: ReminderDialogToolbar_BeforeExecute);
                 toolbar.GetCommands(ReminderModel);
                 ToolbarCommands = toolbar.Collection;
             }
@@ -1020,7 +1020,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         {
             // The command is looked up in the toolbar built by CreateToolbar. Any exception this
             // raises reaches the callers' catch blocks.
-            await ToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == a_cmdId).TryExecuteCommandAsync();
+            await ToolbarCommands.FirstOrDefault(a_c => a_c.CommandId == a_cmdId).ExecuteAsync();
         }
 
         private static void OpenHelp()
@@ -1031,7 +1031,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
             catch (Exception e)
             {
-                Messenger.Default.Send(e, MessengerToken.PresentAlertWindow);
+                Messenger.Default.Send(e, MessengerToken.ShowError);
             }
         }
 

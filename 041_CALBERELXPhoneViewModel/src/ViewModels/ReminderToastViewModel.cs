@@ -27,7 +27,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		ICommand m_editCommand;
 
 		readonly ATPropertyObserver m_observer
-		= ATPropertyObserver.Create (ATPropertyObserver.SourceReference.WeakReference);
+		= ATPropertyObserver.Create (ATPropertyObserver.SourceReference.Weak);
 
 		#endregion Fields
 
@@ -50,10 +50,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 				if ( commandExecuteException != null && commandData != null )
 				{
-					if ( commandData.GetCommandData<XPhone.Classes.CommandExecutionSource> ("CommandExecutionSource", out var source)
-						&& source == XPhone.Classes.CommandExecutionSource.EventToast )
+					if ( commandData.GetCommandData<XPhone.Classes.CommonDeclarations.CommandExecutionSource> ("CommandExecutionSource", out var source)
+						&& source == XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventToast )
 					{
-						Messenger.Default.Send (commandExecuteException.Message, MessengerToken.ReminderNotificationMessage);
+						Messenger.Default.Send (commandExecuteException.Message, MessengerToken.ShowError);
 					}
 				}
 			});
@@ -73,7 +73,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		public IReadOnlyList<XPCommand> ToolbarCommands
 		{
 			get { return m_toolbarCommands; }
-			private set { RaisePropertyChanged (() => ToolbarCommands, ref m_toolbarCommands, value); }
+			private set { Set (() => ToolbarCommands, ref m_toolbarCommands, value); }
 		}
 
 		public XPReminderEntry ReminderEntry { get; }
@@ -100,8 +100,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// Click-to-call actions are offered only when a contact was found and has a
 				// non-empty default CTI number.
 				var toolbarId = (ReminderEntry.Contact != null && !ReminderEntry.Contact.DefaultCTINumber.IsEmpty)
-					? XPCommandToolbarId.ReminderToastClient
-					: XPCommandToolbarId.ReminderToastClientNoClickToCall;
+					? XPCommandToolbarId.ReminderToastWithContact
+					: XPCommandToolbarId.ReminderToastWithoutContact;
 
 				var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>
 				(
@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		/// </summary>
 		private Task<bool> OnToastNewContext (XPCommandToolbar a_commandToolbar, XPCommand a_command)
 		{
-			if ( a_command.CommandId == XPOutlookRemToastCommandId.OPEN_CONTACT_DETAILS_DLG )
+			if ( a_command.CommandId == ATCommandId.ReminderEdit )
 			{
 				Window reminderDialog = null;
 				var callbackMsg = new ReminderCallbackMessage(Application.Current.MainWindow, (XPReminderEntry)a_command.CommandContext, a_wnd => reminderDialog = a_wnd);
@@ -143,11 +143,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			var cmd = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPReminderEntry>
 			(
-				XPCommandToolbarId.ReminderDefaultCallback,
+				XPCommandToolbarId.ReminderEntryToolbar,
 				OnToastNewContext
 			).GetDefaultCommand (ReminderEntry);
 
-			await cmd.TryExecuteCommandAsync ();
+			await cmd.ExecuteAsync ();
 		}
 
 		private void OnAfterExecute (XPCommandToolbar a_xpCommandToolbar, XPCommand a_xpCommand)
@@ -166,16 +166,16 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 				switch ( a_xpCommand.CommandId )
 				{
-					case XPOutlookRemToastCommandId.SET_EVENT_AS_DONE:
+					case ATCommandId.ReminderSetDone:
 						reminderToastInfo = Res.ReminderMessage_SetDone;
 						break;
-					case XPOutlookRemToastCommandId.DELETE_EVENT:
+					case ATCommandId.ReminderDelete:
 						reminderToastInfo = Res.ReminderMessage_Deleted;
 						break;
-					case XPOutlookRemToastCommandId.POSTPONE_EVENT_15_MINUTES:
-					case XPOutlookRemToastCommandId.POSTPONE_EVENT_30_MINUTES:
-					case XPOutlookRemToastCommandId.POSTPONE_EVENT_1_HOURS:
-					case XPOutlookRemToastCommandId.POSTPONE_EVENT_TOMORROW:
+					case ATCommandId.ReminderDelayBy15Minutes:
+					case ATCommandId.ReminderDelayBy30Minutes:
+					case ATCommandId.ReminderDelayBy60Minutes:
+					case ATCommandId.ReminderDelayTillTomorrow:
 						reminderToastInfo = Res.ReminderMessage_Postponed;
 						break;
 				}
@@ -187,7 +187,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 				// Commands outside the listed done, delete and postpone ids produce no message.
 				if ( !string.IsNullOrEmpty (msg) )
-					Messenger.Default.Send (msg, MessengerToken.ReminderNotificationMessage);
+					Messenger.Default.Send (msg, MessengerToken.NotificationMessage);
 			} catch (Exception exc)
 			{
 				// Failures while building the message are only traced, so the command's result is
@@ -200,7 +200,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 		{
 			// Sets the source tag that the exception handler in the constructor filters on. The
 			// two must use the same key and value.
-			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommandExecutionSource.EventToast);
+			a_command.SetCommandData ("CommandExecutionSource", XPhone.Classes.CommonDeclarations.CommandExecutionSource.EventToast);
 		}
 
 		private void CloseToastWindow ()

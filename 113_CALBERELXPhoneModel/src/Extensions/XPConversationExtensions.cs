@@ -786,6 +786,16 @@ namespace CALBEREL.XPhone.Model.Extensions
         /// </summary>
         public static bool IsSpeechConversation(this XPConversation a_conversation) => (a_conversation.MediaFlags & XPCMediaFlags.Speech) != 0;
 
+        /// <summary>
+        /// True for a conference that carries speech.
+        /// </summary>
+        public static bool IsSpeechConference(this XPConversation a_conversation) => a_conversation.IsConference && a_conversation.IsSpeechConversation();
+
+        /// <summary>
+        /// True while the speech of the conversation is connected, so digits can be sent.
+        /// </summary>
+        public static bool CanDialDigits(this XPConversation a_conversation) => (a_conversation.MediaFlags & XPCMediaFlags.SpeechConnected) != 0;
+
         // Ticket #537675, Ticket #537703
         public static bool IsMeetingV2(this XPConversation a_conversation)
         {

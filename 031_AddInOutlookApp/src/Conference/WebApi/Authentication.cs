@@ -70,9 +70,9 @@ namespace AddInOutlookApp.Conference.WebApi
                 // reinitializes the service.
                 var (authenticationReply, _) = await MeetingService.GetResponse<AuthenticateReply>(response.EnsureSuccessStatusCode());
 
-                ATAuthenticateResult atAuthenticateResult = authenticationReply.Result;
+                AuthenticationResult atAuthenticateResult = authenticationReply.Result;
 
-                if (atAuthenticateResult == ATAuthenticateResult.Success)
+                if (atAuthenticateResult == AuthenticationResult.Succeeded)
                 {
                     m_authenticated = true;
                     m_authenticatedUserGuid = authenticationReply.UserData.Guid;
@@ -138,9 +138,9 @@ namespace AddInOutlookApp.Conference.WebApi
 
                 var (updateTokenDataReply, _) = await MeetingService.GetResponse<UpdateTokenDataReply>(response.EnsureSuccessStatusCode());
 
-                ATAuthenticateResult atAuthenticateResult = updateTokenDataReply.Result;
+                UpdateTokenDataResult atAuthenticateResult = updateTokenDataReply.Result;
 
-                if (atAuthenticateResult == ATAuthenticateResult.Success)
+                if (atAuthenticateResult == UpdateTokenDataResult.Succeeded)
                 {
                     m_authenticated = true;
                     AddinModule.CurrentInstance.ConferenceGuiControlVisibility(true);

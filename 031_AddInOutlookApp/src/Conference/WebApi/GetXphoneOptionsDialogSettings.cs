@@ -34,7 +34,7 @@ namespace AddInOutlookApp.Conference.WebApi
 
                 var (getXphoneOptionsDialogSettingsReply, _) = await MeetingService.GetResponse<GetXphoneOptionsDialogSettingsReply>(response.EnsureSuccessStatusCode());
 
-                if (getXphoneOptionsDialogSettingsReply.Result == CALBEREL.ClientSDK.ClientSDKResult.Success)
+                if (getXphoneOptionsDialogSettingsReply.Result == GetXphoneOptionsDialogSettingsResult.Succeeded)
                 {
                     return getXphoneOptionsDialogSettingsReply;
                 }

@@ -1,4 +1,5 @@
 using AddinExpress.OL;
+using AddinOutlookApp;
 using CALBEREL.AddIn.Common;
 using Microsoft.Office.Interop.Outlook;
 using Exception = System.Exception;

@@ -19,7 +19,7 @@ namespace AddInOutlookApp.UM.Extensions
             }
             catch (Exception exc)
             {
-                GetDependency.Logger.ERROR(exc, null, ERROR);
+                GetDependency.Logger.ERROR(exc, null, Error);
             }
         }
 
@@ -35,7 +35,7 @@ namespace AddInOutlookApp.UM.Extensions
             }
             catch (Exception exc)
             {
-                GetDependency.Logger.ERROR(exc, null, ERROR);
+                GetDependency.Logger.ERROR(exc, null, Error);
             }
         }
     }

@@ -150,6 +150,61 @@ namespace AddInOutlookApp.UM.MailItems
 
         #endregion
 
+        #region Constructor
+        /// <summary>
+        /// Hooks the events of the item; Release unhooks them.
+        /// </summary>
+        protected MailItemWrapperBase(Outlook.Inspector a_inspector, Outlook.MailItem a_item, UMType a_umType, MailItemWrappers a_container)
+        {
+            Inspector = a_inspector;
+            Item = a_item;
+            UMType = a_umType;
+            Container = a_container;
+            Id = Guid.NewGuid().ToString();
+            Additional_Delayed_CleanUp_Actions = new List<ProcessDelayedActions>();
+            m_resolvedAdr2UmAddInContact = new Dictionary<string, UMAddInContact>();
+            m_origValues = new OrigValues();
+            Item_Events_Attach(true);
+        }
+
+        private void Item_Events_Attach(bool a_attach)
+        {
+            var events = (Outlook.ItemEvents_10_Event)Item;
+            if (a_attach)
+            {
+                events.Open += Item_Open;
+                events.Send += Item_Send;
+                events.Close += Item_Close;
+                events.PropertyChange += Item_PropertyChange;
+                events.CustomPropertyChange += Item_CustomPropertyChange;
+                events.BeforeCheckNames += Item_BeforeCheckNames;
+                events.AttachmentAdd += Item_AttachmentAdd;
+                events.BeforeDelete += OnBeforeDelete;
+            }
+            else
+            {
+                events.Open -= Item_Open;
+                events.Send -= Item_Send;
+                events.Close -= Item_Close;
+                events.PropertyChange -= Item_PropertyChange;
+                events.CustomPropertyChange -= Item_CustomPropertyChange;
+                events.BeforeCheckNames -= Item_BeforeCheckNames;
+                events.AttachmentAdd -= Item_AttachmentAdd;
+                events.BeforeDelete -= OnBeforeDelete;
+            }
+        }
+
+        /// <summary>
+        /// Called by the container when the wrapper is dropped.
+        /// </summary>
+        public void Release()
+        {
+            Item_Events_Attach(false);
+            ReleaseSpecificObjects();
+            FinalReleaseComObject(Item);
+        }
+        #endregion
+
         #region resp. Item Events (fired by proxy class)
         /// <summary>
         /// Only records the request and never cancels it, so the delete proceeds and the following
@@ -596,11 +651,11 @@ namespace AddInOutlookApp.UM.MailItems
             try
             {
                 RegistryAccess.Try_SetValue(
-                                a_hive: Registry.CurrentUser,
-                                a_regPath: "Software\\CALBEREL\\XPhone50\\Outlook",
-                                a_key: Get_RegValName_4_InspectorSize(),
-                                a_value: $"{Inspector.Width};{Inspector.Height}",
-                                onFailAction: (errMg) => Fire_Out_Log_Error($"{LogPrefix}Save_Inspector_Size Err: {errMg}"));
+                                Registry.CurrentUser,
+                                "Software\\CALBEREL\\XPhone50\\Outlook",
+                                Get_RegValName_4_InspectorSize(),
+                                $"{Inspector.Width};{Inspector.Height}",
+                                (errMg) => Fire_Out_Log_Error($"{LogPrefix}Save_Inspector_Size Err: {errMg}"));
             }
             catch (Exception ex)
             {
@@ -636,12 +691,12 @@ namespace AddInOutlookApp.UM.MailItems
             try
             {
                 string val = string.Empty;
-                RegistryAccess.Try_GetValue(
-                    a_hive: Registry.CurrentUser,
-                    a_regPath: "Software\\CALBEREL\\XPhone50\\Outlook",
-                    a_key: Get_RegValName_4_InspectorSize(),
-                    onSuccessAction: (x) => val = x,
-                    onFailAction: (errMsg) => Fire_Out_Log_Debug($"MailItemWrapperBase - Set_Inspector_Size Err: {errMsg}"));
+                RegistryAccess.Try_GetValue<string>(
+                    Registry.CurrentUser,
+                    "Software\\CALBEREL\\XPhone50\\Outlook",
+                    Get_RegValName_4_InspectorSize(),
+                    (x) => val = x,
+                    (errMsg) => Fire_Out_Log_Debug($"MailItemWrapperBase - Set_Inspector_Size Err: {errMsg}"));
 
                 if (val == string.Empty)
                 {

@@ -386,7 +386,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
 
                 // Headers are copied to user properties before the message is looked up, so later
                 // processing can see them.
-                m_smtpheaderToUserProps.TryTransportMessageHeadersToUserProperties(Item, isAddItem: true);
+                m_smtpheaderToUserProps.TryTransportMessageHeadersToUserProperties(Item, true);
                 m_getRdmpMsgItem.In_Execute(Item);
             }
             finally

@@ -139,7 +139,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
             {
                 mapiUtil = Activator.CreateInstance(Type.GetTypeFromProgID(RedemptionProgIDs.MAPIUtils));
 
-                mapiUtil.Try_MAPIUtils_GetItemFromID(a_olMailItem_EntryID,
+                Redemption.Try_MAPIUtils_GetItemFromID(mapiUtil, a_olMailItem_EntryID,
                                                      a_storeId,
                                                      x=> rdmpMailItem = x,
                                                      ex=>Fire_Out_Log_Error($"{LogPrefix}Try_MAPIUtils_GetItemFromID Exception: {ex}"));
@@ -173,7 +173,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                 rdmpSession = Activator.CreateInstance(Type.GetTypeFromProgID(RedemptionProgIDs.RDOSession));
                 rdmpSession.GetType().InvokeMember("MAPIOBJECT", BindingFlags.SetProperty, null, rdmpSession, new [] { mapiObject });
 
-                rdmpSession.Try_RDOSession_GetMessageFromID(a_olMailItem_EntryID,
+                Redemption.Try_RDOSession_GetMessageFromID(rdmpSession, a_olMailItem_EntryID,
                                                             a_storeId,
                                                             x=>rdmpMailItem =x,
                                                             ex=>Fire_Out_Log_Error($"{LogPrefix}Try_RDOSession_GetMessageFromID Exception: {ex}"));

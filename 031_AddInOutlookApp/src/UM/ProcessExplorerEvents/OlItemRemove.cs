@@ -55,7 +55,8 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                     ReleaseComObjectSafe.Execute(new object[] { existingMailItem });
 
                     bool errOccured = false;
-                    if (!mapiUtil.Try_MAPIUtils_GetItemFromID(
+                    if (!Redemption.Try_MAPIUtils_GetItemFromID(
+                        mapiUtil,
                         entryID,
                         x => existingMailItem = x,
                         ex =>

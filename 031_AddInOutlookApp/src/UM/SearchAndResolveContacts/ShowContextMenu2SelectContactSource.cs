@@ -5,6 +5,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
     using System;
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
+    using Consts = AddInOutlookApp.UM.Consts;
 
     /// <summary>
     /// Shows a menu to choose Outlook or XPhone as contact source; without XPhone Commander

@@ -167,7 +167,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
                     nmb =>
                     {
                         a_recipient.Number = nmb;
-                        a_recipient.RecipientType = XsDnRecipientType.Phone;
+                        a_recipient.RecipientType = XsDnRecipientType.To;
                     });
 
                 m_counter++;
@@ -177,7 +177,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
             if (Try_Get_FaxNumber(a_olContactItem, nmb =>
             {
                 a_recipient.Number = nmb;
-                a_recipient.RecipientType = XsDnRecipientType.Phone;
+                a_recipient.RecipientType = XsDnRecipientType.To;
             }))
             {
                 return;
@@ -186,7 +186,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
             Try_Get_EMail(a_olContactItem, eMail =>
             {
                 a_recipient.EMail = eMail;
-                a_recipient.RecipientType = XsDnRecipientType.Email;
+                a_recipient.RecipientType = XsDnRecipientType.Cc;
             });
         }
 

@@ -42,7 +42,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
         {
             // RecipientType is set to Phone even if no number was accepted and Number stays unset.
             Get_PhoneNumber(a_olContactItem, x => { a_recipient.Number = x; });
-            a_recipient.RecipientType = XsDnRecipientType.Phone;
+            a_recipient.RecipientType = XsDnRecipientType.To;
         }
 
         /// <summary>

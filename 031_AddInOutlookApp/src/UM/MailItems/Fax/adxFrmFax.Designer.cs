@@ -82,7 +82,7 @@ namespace AddInOutlookApp.UM.MailItems.Fax
             this.SuspendLayout();
 
             // faxPreview
-            _faxPreview.AvailableSaveFileTypes = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.FaxTiff | CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.Pdf;
+            _faxPreview.AvailableSaveFileTypes = CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.TiffForFax | CALBEREL.XpFaxViewDotNet.XpFaxView.SaveFileTypes.Pdf;
             _faxPreview.Changed = false;
             _faxPreview.Dock = System.Windows.Forms.DockStyle.Fill;
             _faxPreview.EnableAnnotations = true;

@@ -613,8 +613,8 @@ namespace AddInOutlookApp.UM.MailItems.Fax
             _faxPreview.EnableOptionFaxTransmissionPriority = false;
             // These modes are set directly on the control rather than through the designer
             // settings.
-            _faxPreview.OpenFileMode = XpFaxView.OpenFileModes.Fax;
-            _faxPreview.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.FaxTxCplt;
+            _faxPreview.OpenFileMode = XpFaxView.OpenFileModes.AppendOrReplaceKeepCoverPage;
+            _faxPreview.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.Complete;
         }
 
 
@@ -875,7 +875,7 @@ namespace AddInOutlookApp.UM.MailItems.Fax
                         return XpFaxView.SaveFileTypes.Pdf;
                     case ".tif":
                     case ".tiff":
-                        return XpFaxView.SaveFileTypes.FaxTiff;
+                        return XpFaxView.SaveFileTypes.TiffForFax;
                     default:
                         return null;
                 }
@@ -892,7 +892,7 @@ namespace AddInOutlookApp.UM.MailItems.Fax
 
         public bool Try_SaveFile(Action<string> out_path)
         {
-            return Try_SaveFile(XpFaxView.SaveFileTypes.Faxdrv, out_path);
+            return Try_SaveFile(XpFaxView.SaveFileTypes.TiffForFax, out_path);
         }
 
         public bool Try_SaveFile(XpFaxView.SaveFileTypes a_saveFileType, Action<string> out_path)
@@ -934,7 +934,7 @@ namespace AddInOutlookApp.UM.MailItems.Fax
             var oldMode = _faxPreview.SaveFileModeNonInteractive;
             // The sent-item save uses the job mode only for this one call. The finally block
             // restores the previous mode even when the save throws.
-            _faxPreview.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.FaxTxJob;
+            _faxPreview.SaveFileModeNonInteractive = XpFaxView.SaveFileModes.WithoutCoverPage;
 
             try {
                 return Try_SaveFile(a_saveFileType, out_path);
