@@ -11,7 +11,7 @@ namespace CALBEREL.XPhone.View
         {
             // Created once in the static constructor so that every class in this assembly shares
             // the same client log.
-            Write = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPhone.View", ATLogLevelCategory.ALC_Standard);
+            Write = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPhone.View", ATLogLevelCategory.Common);
         }
         internal static IATLog Write { get; }
     }

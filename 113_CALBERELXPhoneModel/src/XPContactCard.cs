@@ -84,6 +84,12 @@ namespace CALBEREL.XPhone.Model
         [ATSupportPropertyChanged(true)]
         public bool IsInEditMode => ContactEditor != null;
 
+        /// <summary>What the card shows (its journal entry, else its contact); a second card for the same content replaces the first.</summary>
+        public string ContentId => JournalEntry?.BaseEntry != null ? JournalEntry.BaseEntry.Guid.ToString() : Contact?.Uri.ToString();
+
+        /// <summary>Only the own contact card lets the user change the picture.</summary>
+        public bool CanEditPicture => Contact?.IsSelf == true;
+
         public bool ShowVoiceMailPlayer => (Flags & XPContactCardFlags.ShowVoiceMailPlayer) != 0;
 
         /// <summary>Window size of the card; 0 while none is stored, the view then takes its default.</summary>

@@ -23,7 +23,8 @@ namespace Microsoft.Office.Interop.Outlook
             Stores.List.Add(new Store(this, "Mailbox"));
             AddressLists = new AddressLists();
             Categories = new Categories();
-            CurrentUser = new Recipient(this, "User") { Address = "user@example.invalid" };
+            CurrentUser = new Recipient(this, "User") { Address = "user@example.invalid", Resolved = true };
+            CurrentUser.AddressEntry = new AddressEntry { Name = CurrentUser.Name, Address = CurrentUser.Address };
         }
 
         public NameSpace Session => this;

@@ -123,6 +123,7 @@ namespace AddInOutlookApp.UM
             GetFaxSettingsFromOlForm = new GetFaxSettingsFromOlForm();
 
             AddinModule.CurrentInstance.OnSendMessage += AddinModule_OnSendMessage;
+            AddinModule.CurrentInstance.AttachEventsToUmControls();
         }
 
         public void DisposeUmModule()
@@ -130,6 +131,7 @@ namespace AddInOutlookApp.UM
             IsDisposeInProgress = true;
             try
             {
+                AddinModule.CurrentInstance.DetachEventsToUmControls();
                 AddinModule.CurrentInstance.OnSendMessage -= AddinModule_OnSendMessage;
                 WatchDogs.Close();
                 MarshalRendering2Sta.CloseAsync().Wait();

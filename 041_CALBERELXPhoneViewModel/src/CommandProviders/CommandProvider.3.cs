@@ -566,7 +566,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 return false;
             }
 
-            // Only queued calls can be submitted, and only while the accounting integration
+            // Only speech conversations can be submitted, and only while the accounting integration
             // reports a connection.
             if (a_conversation.MediaFlags.HasFlag(XPCMediaFlags.Speech))
             {

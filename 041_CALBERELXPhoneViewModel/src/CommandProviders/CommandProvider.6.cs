@@ -451,8 +451,8 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 );
             // The meeting commands split their conditions. Visibility needs meetings enabled in
             // the collaboration template; a missing configuration or template counts as disabled,
-            // because null == true is false. Being enabled additionally needs at least one headset
-            // among the telephony devices. So the entry can show but stay disabled when no headset
+            // because null == true is false. Being enabled additionally needs at least one CTI line
+            // among the telephony devices. So the entry can show but stay disabled when no CTI line
             // is attached.
             CreateOutlookMeetingCommand = new ATCommand(ATCommandId.CreateOutlookMeeting, (data) => ExecuteCreateOutlookMeeting(data), (data) =>
             {

@@ -740,8 +740,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 	}
 
 	/// <summary>
-	/// Notice is taken only for notifications that persist, or for a notification that is still
-	/// waiting (Reason Waiting and State Wait). Any other conversation state is left alone.
+	/// Notice is taken only for an active chat, or for a chat that is still offered
+	/// (Reason Chat and State Progress). Any other conversation state is left alone.
 	/// </summary>
 	private void TakeNotice()
 	{

@@ -692,6 +692,20 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             }
         }
 
+        /// <summary>
+        /// Size of the shared desktop scaled to the available height, keeping its aspect ratio (never enlarged).
+        /// </summary>
+        public static Size GetScreenSize(Size a_desktopSize, double a_availableHeight)
+        {
+            if (a_desktopSize.IsEmpty || a_desktopSize.Height <= 0)
+            {
+                return Size.Empty;
+            }
+
+            double height = Math.Min(a_availableHeight, a_desktopSize.Height);
+            return new Size(a_desktopSize.Width * height / a_desktopSize.Height, height);
+        }
+
         public Window Owner
         {
             get => m_owner;

@@ -200,7 +200,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // "Mobile | 3263"; otherwise only the number is shown.
             option.DisplayNumber = String.IsNullOrEmpty(findCallNumberDescription) ? forwardNumberDisplayString : $"{findCallNumberDescription} | {forwardNumberDisplayString}";
             option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == activeForwarding.ForwardMode);
-            // A Busy forwarding is shown as the Immediate type, overriding the mode match made
+            // A DoNotDisturb forwarding is shown as the Unconditional type, overriding the mode match made
             // just above.
             if (activeForwarding.ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
                 option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == ATTSimpleForwardMode.Unconditional);

@@ -20,7 +20,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     /// Weak observer, so watched commands do not keep this behaviour alive; handlers run on the
     /// creating thread's synchronization context.
     /// </summary>
-    private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Source, SynchronizationContext.Current, true, true);
+    private readonly ATPropertyObserver m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Default, SynchronizationContext.Current, true, true);
 
     public CommandsMenuListBoxItemBehavior()
     {

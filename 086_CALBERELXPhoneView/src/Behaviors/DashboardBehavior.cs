@@ -22,7 +22,6 @@ using CALBEREL.XPhone.ViewModel.Dashboard;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Log = CALBEREL.XPhone.View.ViewTracer;
 using MessageBox = CALBEREL.XPhone.Controls.MessageBox;
 using Microsoft.Xaml.Behaviors;
 using static CALBEREL.Dashboard.Client.ClientMessage;
@@ -168,7 +167,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       // Register for call notifications.
       Messenger.Default.Register<NotificationMessage>(
         this,
-        MessengerToken.CallStateChanged,
+        MessengerToken.DashboardCallStateChanged,
         this.OnCallStateChanged);
     }
 
@@ -237,11 +236,11 @@ namespace CALBEREL.XPhone.View.Behaviors
       {
         switch (a_e.Error)
         {
-          case DashboardErrorEventArgs.ErrorType.InitializeException:
-            Messenger.Default.Send(a_e.Exception, MessengerToken.InformationMessageClose);
+          case DashboardErrorEventArgs.ErrorType.Exception:
+            Messenger.Default.Send(a_e.Exception, MessengerToken.NotificationMessage);
             break;
-          case DashboardErrorEventArgs.ErrorType.DetectRuntimeFailed:
-            Messenger.Default.Send(Resource.Principal_NoWebViewDashboard, MessengerToken.InformationMessageClose);
+          case DashboardErrorEventArgs.ErrorType.WebView2:
+            Messenger.Default.Send(Resource.Principal_NoWebViewDashboard, MessengerToken.NotificationMessage);
             break;
         }
       }
@@ -275,7 +274,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       // Unregister for call notifications
       Messenger.Default.Unregister<NotificationMessage>(
         this,
-        MessengerToken.CallStateChanged,
+        MessengerToken.DashboardCallStateChanged,
         this.OnCallStateChanged);
 
       if (AssociatedObject != null)
@@ -475,7 +474,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 var l_resp = new ClientMessage()
                 {
                   Command = l_msg.Command,
-                  State = ClientMessage.CommandState.Error,
+                  State = ClientMessage.CommandState.Failed,
                   Type = ClientMessage.CommandType.Response
                 };
                 try
@@ -500,7 +499,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 var l_resp = new ClientMessage()
                 {
                   Command = l_msg.Command,
-                  State = ClientMessage.CommandState.Error,
+                  State = ClientMessage.CommandState.Failed,
                   Type = ClientMessage.CommandType.Response
                 };
                 try
@@ -514,21 +513,21 @@ namespace CALBEREL.XPhone.View.Behaviors
                     {
                       l_ret.Add(new Commands.SoftphoneCallAudioInfo()
                       {
-                        SampleCount = l_quality.Value.SampleCount,
-                        Codec = l_quality.Value.PredominantCodec,
-                        MOSAvg = l_quality.Value.Avg.MOSAvg,
-                        MOSMin = l_quality.Value.Min.MOSMin,
-                        MOSExcellent = l_quality.Value.Buckets.MOSExcellent,
-                        MOSGood = l_quality.Value.Buckets.MOSGood,
-                        MOSFair = l_quality.Value.Buckets.MOSFair,
-                        MOSPoor = l_quality.Value.Buckets.MOSPoor,
-                        MOSBad = l_quality.Value.Buckets.MOSBad,
-                        JitterAvg = l_quality.Value.Avg.JitterAvg,
-                        JitterMax = l_quality.Value.Max.JitterMax,
-                        RoundTripTimeAvg = l_quality.Value.Avg.RoundTripTimeAvg,
-                        RoundTripTimeMax = l_quality.Value.Max.RoundTripTimeMax,
-                        PacketLossRateRXAvg = l_quality.Value.Avg.PacketLossRateRXAvg,
-                        PacketLossRateRXMax = l_quality.Value.Max.PacketLossRateRXMax
+                        SampleCount = l_quality.Value.count,
+                        Codec = l_quality.Value.codecName,
+                        MOSAvg = l_quality.Value.averages.avgMOS,
+                        MOSMin = l_quality.Value.lows.lowMOS,
+                        MOSExcellent = l_quality.Value.percents.excellent,
+                        MOSGood = l_quality.Value.percents.good,
+                        MOSFair = l_quality.Value.percents.fair,
+                        MOSPoor = l_quality.Value.percents.poor,
+                        MOSBad = l_quality.Value.percents.bad,
+                        JitterAvg = l_quality.Value.averages.avgJitter,
+                        JitterMax = l_quality.Value.highs.highJitter,
+                        RoundTripTimeAvg = l_quality.Value.averages.avgRTT,
+                        RoundTripTimeMax = l_quality.Value.highs.highRTT,
+                        PacketLossRateRXAvg = l_quality.Value.averages.avgLossRate,
+                        PacketLossRateRXMax = l_quality.Value.highs.highLossRate
                       });
                     }
 
@@ -571,7 +570,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 var l_resp = new ClientMessage()
                 {
                   Command = l_msg.Command,
-                  State = ClientMessage.CommandState.Error,
+                  State = ClientMessage.CommandState.Failed,
                   Type = ClientMessage.CommandType.Response
                 };
                 try
@@ -609,7 +608,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 var l_resp = new ClientMessage()
                 {
                   Command = l_msg.Command,
-                  State = ClientMessage.CommandState.Error,
+                  State = ClientMessage.CommandState.Failed,
                   Type = ClientMessage.CommandType.Response
                 };
                 try
@@ -738,7 +737,7 @@ namespace CALBEREL.XPhone.View.Behaviors
     {
       string l_clientTag;
       bool l_forceCallnoSearch = false;
-      DashboardConfig.DashboardFmtNumber l_forceCallnoSearchFmt = DashboardConfig.DashboardFmtNumber.DisplayInternal;
+      DashboardConfig.DashboardFmtNumber l_forceCallnoSearchFmt = DashboardConfig.DashboardFmtNumber.FMT_DISPLAYNUMBERINTERNAL;
       var l_dashboardCallnoFmt = MasterViewModel.Instance.DashboardConfig.CallnoFmt;
       var l_forceEmptySearch = false;
       var l_conversation = this.Conversation;
@@ -778,7 +777,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       // stays false.
       if (l_forceCallnoSearch)
       {
-        if (l_conversation != null && l_conversation.MediaFlags.HasFlag(XPCMediaFlags.V_Main_Media_Curr))
+        if (l_conversation != null && l_conversation.MediaFlags.HasFlag(XPCMediaFlags.SpeechActive))
         {
           // Get the Context Contact
           var l_ctxContact = SetContactContextFromCallno(l_conversation, l_forceCallnoSearchFmt);
@@ -803,7 +802,7 @@ namespace CALBEREL.XPhone.View.Behaviors
       {
         // An empty search, with no contact data, is allowed only when configured, while main media
         // is current, and when a call context can be built.
-        if (l_forceEmptySearch && l_conversation != null && l_conversation.MediaFlags.HasFlag(XPCMediaFlags.V_Main_Media_Curr))
+        if (l_forceEmptySearch && l_conversation != null && l_conversation.MediaFlags.HasFlag(XPCMediaFlags.SpeechActive))
         {
           // Get the Context Call
           var l_ctxCall = SetCallContext(l_conversation, l_dashboardCallnoFmt);
@@ -887,7 +886,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         {
           XPCall l_call = l_member.FindMediaSource<XPCall>();
           // An idle call gives no context, and CallInfo then answers with the Error state.
-          if (l_call != null && l_call.State != enumCallState.Idle)
+          if (l_call != null && l_call.State != enumCallStates.CS_IDLE)
           {
             string l_redirect = null;
             string l_redirectCallNo = null;
@@ -896,7 +895,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             {
               if (l_callHistory.Item1 != null)
               {
-                l_redirect = XPCMediaToStringConverter.Instance.Convert(l_callHistory.Item1, XPCMediaToStringConverter.Parameter.DisplayName) as string;
+                l_redirect = XPCMediaToStringConverter.Instance.Convert(l_callHistory.Item1, XPCMediaToStringConverter.Parameter.Default) as string;
               }
               if (l_callHistory.Item4 != null && l_callHistory.Item4.Number != null)
               {
@@ -907,7 +906,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             l_ctxCall = new DashboardExtendedCtrl.CtxCall
             {
               Guid = GetCallGuid(l_call.Guid),
-              DisplayName = XPConversationToDisplayConverter.Instance.Convert(a_conversation, XPConversationToDisplayConverter.Parameter.Default) as string,
+              DisplayName = XPConversationToDisplayConverter.Instance.Convert(a_conversation, XPConversationToDisplayConverter.Parameter.Description) as string,
               CallNo = FormatNumber(l_call.GetDialedOrPartnerNumber(true), a_dashboardCallnoFmt),
               CalledNo = FormatNumber(l_call.Device.DisplayNumber.CallNumber, a_dashboardCallnoFmt),
               Time = l_call.TimeStarted,
@@ -942,15 +941,15 @@ namespace CALBEREL.XPhone.View.Behaviors
     {
       switch (a_nFormat)
       {
-        case DashboardConfig.DashboardFmtNumber.Display:
+        case DashboardConfig.DashboardFmtNumber.FMT_DISPLAYNUMBER:
           return a_cno.DisplayNumber;
-        case DashboardConfig.DashboardFmtNumber.Number:
-          return a_cno.GetCallNumber(enumCallNumberFormat.Flags_DisplayDTMFs);   // Planned trust number, planned or cleaned number. DTMFs are not removed by default
-        case DashboardConfig.DashboardFmtNumber.Search:
+        case DashboardConfig.DashboardFmtNumber.FMT_DISPLAYNUMBERINTERNATIONAL:
+          return a_cno.GetCallNumber(enumCallNumberFormat.CNFMT_INTERNATIONAL);   // Planned trust number, planned or cleaned number. DTMFs are not removed by default
+        case DashboardConfig.DashboardFmtNumber.FMT_GETSEARCHNUMBER:
           return a_cno.GetSearchNumber();  // Planned trust number, search number or cleaned number. Unicode Control Chars ans PhoneWd are automatically removed
-        case DashboardConfig.DashboardFmtNumber.Hash:
+        case DashboardConfig.DashboardFmtNumber.FMT_HASHCODE:
           return a_cno.GetCnoHash();  // Hash of search number, has to be used internally, no PII information, removes calleridpresentationinfo, which is incompatible with the dashboard.
-        // This branch also covers DisplayInternal and any value not listed above.
+        // This branch also covers FMT_DISPLAYNUMBERINTERNAL and any value not listed above.
         default:
           return a_cno.DisplayNumberInternal;   // Trusted number, original number, displayed number (which includes calleridpresentationinfo), no DTMFs
       }
@@ -1222,9 +1221,9 @@ namespace CALBEREL.XPhone.View.Behaviors
       }
       else
       {
-        Messenger.Default.Send(a_e.GetDetailedMessage(), MessengerToken.InformationMessageClose);
+        Messenger.Default.Send(a_e.GetDetailedMessage(), MessengerToken.NotificationMessage);
       }
-      Log.Write.ERROR(a_e, a_memberName, a_filePath, a_lineNumber);
+      Log.Write.ERROR(a_e, a_memberName: a_memberName, a_filePath: a_filePath, a_lineNumber: a_lineNumber);
     }
 
     #endregion Implementation

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
@@ -129,7 +130,7 @@ namespace CALBEREL.XPhone.View.Behaviors
                 var dateString = XPDateTimeToDisplayStringConverter.GetLongDateString(
                     XPDateTimeToDisplayStringConverter.ConvertToLocalDateTime(entry.BaseEntry.TimeStarted,
                         MasterViewModel.Instance.Model.LocalTimeZone),
-                    convertDateToTodayOrYesterday: false, includeDayOfWeek: true);
+                    false, true);
 
                 m_scrollingDateIndicator.Text = dateString;
                 m_scrollingDateIndicator.Visibility = Visibility.Visible;
@@ -142,7 +143,7 @@ namespace CALBEREL.XPhone.View.Behaviors
             {
                 // Exceptions are logged rather than thrown, so a bad lookup only skips the
                 // indicator.
-                Log.Write.ERROR(e, null, ATLogLevel.CompilerError);
+                Log.Write.ERROR(e, null, ATLogLevel.Error);
             }
         }
 

@@ -179,7 +179,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 	        catch (Exception ex) {
 		        // Failures are reported through the messenger and not rethrown, so a broken menu
 		        // never ends the input event with an exception.
-		        Messenger.Default.Send(ex, MessengerToken.ExceptionOccurred);
+		        Messenger.Default.Send(ex, MessengerToken.ShowError);
 	        }
         }
 
@@ -274,14 +274,14 @@ namespace CALBEREL.XPhone.View.Behaviors {
                             .Model
                             .Main
                             .CommandManager
-                            .CreateCommandToolbar<Tuple<IEnumerable<ATCallCenterUser>, ATCallCenterQueue>>(XPCommandToolbarId.MultCCQueueUserSupervisorMenu);
+                            .CreateCommandToolbar<Tuple<IEnumerable<ATCallCenterUser>, ATCallCenterQueue>>(XPCommandToolbarId.CallCenterSupervisorOnlyListMenu);
                     } else {
                         commandToolbar = MasterViewModel
                             .Instance
                             .Model
                             .Main
                             .CommandManager
-                            .CreateCommandToolbar<Tuple<IEnumerable<ATCallCenterUser>, ATCallCenterQueue>>(XPCommandToolbarId.CCQueueUserAgentMenu);
+                            .CreateCommandToolbar<Tuple<IEnumerable<ATCallCenterUser>, ATCallCenterQueue>>(XPCommandToolbarId.CallCenterAgentListMenu);
                     }
 
                     commandToolbar.GetCommands(parameter);
@@ -297,7 +297,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
                             .Main
                             .CommandManager
                             .CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId
-                                .CCQueueUserSupervisorMenu);
+                                .CallCenterSupervisorOnlyListMenu);
                     }
                     else {
                         commandToolbarSingle = MasterViewModel
@@ -306,7 +306,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
                             .Main
                             .CommandManager
                             .CreateCommandToolbar<Tuple<ATCallCenterUser, ATCallCenterQueue>>(XPCommandToolbarId
-                                .CCQueueUserAgentMenu);
+                                .CallCenterAgentListMenu);
                     }
 
                     commandToolbarSingle.GetCommands(Tuple.Create<ATCallCenterUser, ATCallCenterQueue>(user, viewModelCallCenter?.Queue?.CallCenterInfo?.Queue));
@@ -329,7 +329,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
                 }
             }
             catch (Exception ex) {
-                Messenger.Default.Send(ex, MessengerToken.ExceptionOccurred);
+                Messenger.Default.Send(ex, MessengerToken.ShowError);
             }
         }
 
@@ -389,7 +389,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 							.Model
 							.Main
 							.CommandManager
-							.CreateCommandToolbar<List<Tuple<CLSGroup, XPContact>>>(XPCommandToolbarId.MultiContactsWithWaitingQueue,
+							.CreateCommandToolbar<List<Tuple<CLSGroup, XPContact>>>(XPCommandToolbarId.ContactListWithHotlineMultiselectMenu,
 								viewModelContactsList.OnNewContext, viewModelContactsList.OnBeforeExecute, viewModelContactsList.OnAfterExecuteMulti);
 					}
 					else {
@@ -398,7 +398,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 							.Model
 							.Main
 							.CommandManager
-							.CreateCommandToolbar<List<Tuple<CLSGroup, XPContact>>>(XPCommandToolbarId.MultiContacts,
+							.CreateCommandToolbar<List<Tuple<CLSGroup, XPContact>>>(XPCommandToolbarId.ContactListMultiselectMenu,
 								viewModelContactsList.OnNewContext, viewModelContactsList.OnBeforeExecute, viewModelContactsList.OnAfterExecuteMulti);
                     }
                     // Commands can read the raw selected tuples, group included, under
@@ -415,7 +415,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 							.Main
 							.CommandManager
                             .CreateCommandToolbar<XPContact>(
-								XPCommandToolbarId.SingleContact,
+								XPCommandToolbarId.ContactListItemMenu,
 								viewModelContactsList.OnNewContext, viewModelContactsList.OnBeforeExecute,
 								viewModelContactsList.OnAfterExecute);
                     // In single selection the same key holds one tuple instead of the
@@ -435,7 +435,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 				}
 			}
 			catch (Exception ex) {
-				Messenger.Default.Send(ex, MessengerToken.ExceptionOccurred);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 							.Model
 							.Main
 							.CommandManager
-							.CreateCommandToolbar<List<XPFederationContactRequest>>(XPCommandToolbarId.MultipleContactRequests,
+							.CreateCommandToolbar<List<XPFederationContactRequest>>(XPCommandToolbarId.FederationContactRequestsMultiSelectToolbar,
 								viewModelContactsList.OnNewContext, viewModelContactsList.OnBeforeExecute, viewModelContactsList.OnAfterExecute);
                     List<XPFederationContactRequest> selectedItems = new List<XPFederationContactRequest>(a_listBox.SelectedItems.Count);
                     // Only the request part of each selected tuple is passed on; the federation
@@ -501,7 +501,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 						  .Model
 						  .Main
 						  .CommandManager
-						  .CreateCommandToolbar<XPFederationContactRequest>(XPCommandToolbarId.SingleContactRequest,
+						  .CreateCommandToolbar<XPFederationContactRequest>(XPCommandToolbarId.FederationContactRequestsToolbar,
 							  viewModelContactsList.OnNewContext, viewModelContactsList.OnBeforeExecute, viewModelContactsList.OnAfterExecute);
 					// selectedItem is not null here, because contactRequest was checked above.
 					commandToolbarSingle.GetCommands(selectedItem.Item2);
@@ -518,7 +518,7 @@ namespace CALBEREL.XPhone.View.Behaviors {
 				}
 			}
 			catch (Exception ex) {
-				Messenger.Default.Send(ex, MessengerToken.ExceptionOccurred);
+				Messenger.Default.Send(ex, MessengerToken.ShowError);
 			}
 		}
 

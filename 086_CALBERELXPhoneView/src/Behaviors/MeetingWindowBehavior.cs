@@ -17,10 +17,9 @@ using CALBEREL.XPhone.Properties;
 using GalaSoft.MvvmLight.Messaging;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.ViewModel;
-using CALBEREL.XPhone.View.Classes.MeetingHelper;
+using static CALBEREL.XPhone.View.Classes.MeetingHelper;
 using CALBEREL.XPhone.View.Views;
 using CALBEREL.XPhone.ViewControllerMessages;
-using Log = CALBEREL.XPhone.Common.LogWrapper;
 using MeetingWindow = CALBEREL.XPhone.View.Views.MeetingWindow;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Xaml.Behaviors;
@@ -52,7 +51,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 		public MeetingWindowBehavior()
 		{
 			//Register to active device change notification
-			Messenger.Default.Register<ConsolidatedDevice>(this, MessengerToken.ActiveDeviceChangeInTeamsApp, ActiveDeviceChanged);
+			Messenger.Default.Register<ConsolidatedDevice>(this, MessengerToken.ActiveDeviceChanged, ActiveDeviceChanged);
 		}
 
 		/// <summary>
@@ -73,7 +72,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 		/// </summary>
 		protected override void OnDetaching()
 		{
-			Messenger.Default.Unregister<ConsolidatedDevice>(this, MessengerToken.ActiveDeviceChangeInTeamsApp, ActiveDeviceChanged);
+			Messenger.Default.Unregister<ConsolidatedDevice>(this, MessengerToken.ActiveDeviceChanged, ActiveDeviceChanged);
 			if (AssociatedObject != null)
 			{
 				AssociatedObject.Closing -= AssociatedObject_Closing;
@@ -172,7 +171,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 				else
 				{
 					Log.Write.ERROR(a_e.InitializationException);
-					Messenger.Default.Send(Resource.Principal_NoWebViewMeetings, MessengerToken.SetStatusBarText);
+					Messenger.Default.Send(Resource.Principal_NoWebViewMeetings, MessengerToken.NotificationMessage);
 				}
 			}
 			catch (Exception e)
@@ -373,7 +372,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 			ShowContactSearchMessage message = JsonConvert.DeserializeObject<ShowContactSearchMessage>(a_json);
 			Point fromLogicalToDeviceUnits = AssociatedObject.WebView.PointToScreen(new Point(message.X, message.Y));
 			FindContactPopup popup = new FindContactPopup(ContactSelected, fromLogicalToDeviceUnits, message.Width, message.Height + 200,
-				a_useXPhoneIconOnNullphotoContacts: true, a_useGroupContactSwitch: true)
+				false, false)
 			{
 				PlacementTarget = AssociatedObject.WebView,
 				Owner = AssociatedObject,
@@ -509,7 +508,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 					ExecutedFromTeamPanel = false,
 					Owner = AssociatedObject
 				};
-				MasterViewModel.Instance.ApplicationController.Send(AssociatedObject, ApplicationControllerState.ContactCard, contactCard, executeFromNextQueue: false);
+				MasterViewModel.Instance.ApplicationController.Send(AssociatedObject, ApplicationControllerState.OpenContactCard, contactCard, false);
 				model.LoadAndDisplayInitContactInBackground();
 			}
 			catch (Exception e)
@@ -531,7 +530,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 			{
 				if (!string.IsNullOrEmpty(a_contactGuid) && Guid.TryParse(a_contactGuid, out Guid contactGuid) && contactGuid != Guid.Empty)
 				{
-					ATUri atUri = new ATUri(a_contactGuid, ATUri.UriKind.ContactGuid);
+					ATUri atUri = new ATUri(a_contactGuid, ATUri.UriKind.UserGuid);
 					return await MasterViewModel.Instance.Contacts.SearchFirstAsync(atUri);
 				}
 			}
@@ -543,7 +542,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 			// If contact was not found by contact guid, search by distinguished name
 			try
 			{
-				ATUri atUri = new ATUri(a_distinguishedName, ATUri.UriKind.DistinguishedName);
+				ATUri atUri = new ATUri(a_distinguishedName, ATUri.UriKind.VDir);
 				return await MasterViewModel.Instance.Contacts.SearchFirstAsync(atUri);
 			}
 			catch (Exception e)

@@ -1,4 +1,3 @@
-using CALBEREL.XPhone.Logging;
 using Microsoft.Xaml.Behaviors;
 using System.Threading.Tasks;
 using System.Windows;

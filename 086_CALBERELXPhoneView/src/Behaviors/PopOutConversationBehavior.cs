@@ -1,5 +1,4 @@
 using CALBEREL.XPhone.Extensions;
-using CALBEREL.XPhone.Logging;
 using CALBEREL.XPhone.View.Views;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using Microsoft.Xaml.Behaviors;

@@ -116,7 +116,7 @@ public class PrincipalBehavior : Behavior<Principal>
         Messenger.Default.Register<SavePrincipalWindowSettingsCallbackMessage>(this, SavePrincipalWindowSettings);
         Messenger.Default.Register<ViewControllerMessage>(this, HandleMessages);
         Messenger.Default.Register<MainWindowTaskBarBlinkingArgs>(this, MainWindowTaskBarBlinking);
-        Messenger.Default.Register<bool>(this, MessengerToken.BadgeCounter, TaskBarBadgeCounter);
+        Messenger.Default.Register<bool>(this, MessengerToken.TaskBarBadgeCounter, TaskBarBadgeCounter);
         Messenger.Default.Register<bool>(this, MessengerToken.OpenPresenceStatusDropDown, OpenPresenceStatusDropDown);
 
         //Observer
@@ -164,7 +164,7 @@ public class PrincipalBehavior : Behavior<Principal>
     {
         Messenger.Default.Unregister<ViewControllerMessage>(this, HandleMessages);
         Messenger.Default.Unregister<MainWindowTaskBarBlinkingArgs>(this, MainWindowTaskBarBlinking);
-        Messenger.Default.Unregister<bool>(this, MessengerToken.BadgeCounter, TaskBarBadgeCounter);
+        Messenger.Default.Unregister<bool>(this, MessengerToken.TaskBarBadgeCounter, TaskBarBadgeCounter);
         Messenger.Default.Unregister<bool>(this, MessengerToken.OpenPresenceStatusDropDown, OpenPresenceStatusDropDown);
         if (AssociatedObject != null)
         {
@@ -220,7 +220,7 @@ public class PrincipalBehavior : Behavior<Principal>
         catch (Exception ex)
         {
             MasterViewModel.Instance.Logger.ERROR(ex);
-            Messenger.Default.Send(ex, MessengerToken.Exception);
+            Messenger.Default.Send(ex, MessengerToken.ShowError);
         }
     }
 
@@ -618,7 +618,7 @@ public class PrincipalBehavior : Behavior<Principal>
 
             // The balloon tip is shown only on the first minimize. The flag is saved with the
             // window settings, so it survives restarts.
-            if (a_args.State == ViewControllerMessageState.Minimized && !m_alreadyMinimizedToTray)
+            if (a_args.State == ViewControllerMessageState.ClientHidden && !m_alreadyMinimizedToTray)
             {
                 m_trayIcon.ShowBalloonTip();
                 m_alreadyMinimizedToTray = true;
@@ -790,7 +790,7 @@ public class PrincipalBehavior : Behavior<Principal>
 
         var presenceTask = new JumpTask
                            {
-                               Title = MasterViewModel.Instance.Presence.UserPresence.InfoDisplay,
+                               Title = MasterViewModel.Instance.Presence.UserPresence.CurrentInfo?.InfoDisplay,
                                Arguments = "/statusNew",
                                Description = MasterViewModel.Instance.Presence.UserPresence.Status.Name,
                                CustomCategory = Resource.Application_Title,
@@ -803,11 +803,11 @@ public class PrincipalBehavior : Behavior<Principal>
 
     private void CreateReminderNewJumpTask(Assembly a_commander, Assembly a_ressource, JumpList a_jumpList)
     {
-        JumpListIcon.IconIndex iconIndex = JumpListIcon.IconIndex.Reminder;
+        JumpListIcon.IconIndex iconIndex = JumpListIcon.IconIndex.ReminderNewWhite;
         // Windows versions before 10 use the legacy icon set.
         if (Environment.OSVersion.Version.Major < 10)
         {
-            iconIndex = JumpListIcon.IconIndex.ReminderLegacy;
+            iconIndex = JumpListIcon.IconIndex.ReminderNew;
         }
 
         var reminderNewTask = new JumpTask
@@ -833,10 +833,10 @@ public class PrincipalBehavior : Behavior<Principal>
             return;
         }
 
-        JumpListIcon.IconIndex iconIndex = JumpListIcon.IconIndex.Meeting;
+        JumpListIcon.IconIndex iconIndex = JumpListIcon.IconIndex.MeetingNewWhite;
         if (Environment.OSVersion.Version.Major < 10)
         {
-            iconIndex = JumpListIcon.IconIndex.MeetingLegacy;
+            iconIndex = JumpListIcon.IconIndex.MeetingNew;
         }
 
         var meetingNewTask = new JumpTask

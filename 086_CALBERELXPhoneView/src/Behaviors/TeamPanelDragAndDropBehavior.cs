@@ -356,7 +356,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 							// box and nothing is added.
 							if (a_teamPanel.SelectedTeamItem.Item1.IsServerGroup())
 							{
-								Messenger.Default.Send(Properties.Resource.Principal_ServerGroupInvalidOperation, MessengerToken.MessageBox);
+								Messenger.Default.Send(Properties.Resource.Principal_ServerGroupInvalidOperation, MessengerToken.ShowError);
 								return;
 							}
 							// This handler is async void, so the catch here is the only place an

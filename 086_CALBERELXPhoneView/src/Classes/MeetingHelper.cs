@@ -7,7 +7,6 @@ using CALBEREL.XPhone.Model;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 
-using ATLog = CALBEREL.Atlas.Log;
 
 namespace CALBEREL.XPhone.View.Classes
 {
@@ -101,7 +100,7 @@ namespace CALBEREL.XPhone.View.Classes
 				// Carries the contact as data-contract XML; when building the member fails, the
 				// XML is that of a null object.
 				SerializedContact = GetSetupConferenceMemberAsString(a_contact);
-				IsInternalUser = a_contact.Uri.Kind == ATUri.UriKind.XP;
+				IsInternalUser = a_contact.Uri.Kind == ATUri.UriKind.UserGuid;
 				DistinguishedName = a_contact.BaseContact.DistinguishedName.Value;
 				// Takes the first of the three e-mail fields whose value is non-null; an empty
 				// string still counts and stops the search.
@@ -132,12 +131,12 @@ namespace CALBEREL.XPhone.View.Classes
 				{
 					// Contacts of this application's own kind are referenced by their URI alone;
 					// all others carry addresses, CTI numbers and company details.
-					if (a_contact.Uri.Kind == ATUri.UriKind.XP)
+					if (a_contact.Uri.Kind == ATUri.UriKind.UserGuid)
 					{
 						setupConferenceMember = new Atlas.Telephony.Conference.ATTSetupConferenceMember
 						{
 							UserId = a_contact.Uri,
-							User = Atlas.Telephony.Conference.ATTSetupConferenceUser.User
+							User = Atlas.Telephony.Conference.ATTSetupConferenceUser.XPhone
 						};
 					}
 					else
@@ -149,9 +148,9 @@ namespace CALBEREL.XPhone.View.Classes
 
 						var callNumbers = a_contact.CallNumbers.Where(a_n => !XPCallNumber.IsNullOrEmpty(a_n) && a_n.IsCTI).Select(a_n => a_n.CallNumber);
 
-						setupConferenceMember = new Atlas.Telephony.Conference.ATTSetupConferenceMember(null, null, Atlas.Telephony.Conference.ATTSetupConferenceUser.UnknowXPhoneMemberOrUndefinedContact, callNumbers, null, emailAddresses)
+						setupConferenceMember = new Atlas.Telephony.Conference.ATTSetupConferenceMember(null, null, Atlas.Telephony.Conference.ATTSetupConferenceUser.External, callNumbers, null, emailAddresses)
 						{
-							User = Atlas.Telephony.Conference.ATTSetupConferenceUser.UnknowXPhoneMemberOrUndefinedContact,
+							User = Atlas.Telephony.Conference.ATTSetupConferenceUser.External,
 							XpXmppAddress = a_contact.BaseContact.IMAddress.GetValueOrDefault(ATUri.Empty).Value,
 							Company = a_contact.BaseContact.Company.GetValueOrDefault(""),
 							DisplayName = a_contact.DisplayName,
@@ -161,7 +160,7 @@ namespace CALBEREL.XPhone.View.Classes
 				}
 				catch (Exception ex)
 				{
-					ATLog.Write.ERROR(ex);
+					Log.Write.ERROR(ex);
 					setupConferenceMember = null;
 				}
 

@@ -109,15 +109,15 @@ namespace CALBEREL.XPhone.View.Classes
         {
             switch (a_iconType)
             {
-                case AUPStatusIcon.IncomingBlue:
+                case AUPStatusIcon.Offline:
                     return "StatusNotAvailableMin.jpg";
-                case AUPStatusIcon.IncomingGreen:
+                case AUPStatusIcon.Online:
                     return "StatusAvailableMin.jpg";
-                case AUPStatusIcon.IncomingRed:
+                case AUPStatusIcon.DoNotDisturb:
                     return "StatusDoNotDisturbMin.jpg";
-                case AUPStatusIcon.IncomingYellow:
+                case AUPStatusIcon.Busy:
                     return "StatusBusyMin.jpg";
-                case AUPStatusIcon.IncomingAbsent:
+                case AUPStatusIcon.Away:
                     return "StatusAbsentMin.jpg";
                 default:
                     return null;
@@ -176,7 +176,7 @@ namespace CALBEREL.XPhone.View.Classes
             catch (Exception a_exception)
             {
                 // Failures are only logged; the tray keeps whatever icon it had.
-                MasterViewModel.Instance.Logger.ERROR(a_exception, level: ATLogLevel.XP_INFO);
+                MasterViewModel.Instance.Logger.ERROR(a_exception, null, ATLogLevel.Information);
             }
         }
 
@@ -215,7 +215,7 @@ namespace CALBEREL.XPhone.View.Classes
 
         private void ChangePresenceStatusMenuItem_Click(object a_sender, EventArgs a_e)
         {
-            Messenger.Default.Send(true, MessengerToken.ShowUcChangePresenceStatusDialog);
+            Messenger.Default.Send(true, MessengerToken.OpenPresenceStatusDropDown);
         }
 
         private async void ExitMenuItem_Click(object a_sender, EventArgs a_e)

@@ -12,8 +12,6 @@ using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel;
 using CALBEREL.XPhone.ViewModel.Classes;
 using CALBEREL.XPhone.ViewModel.ViewModels;
-using CALBEREL.XPhone.ViewModel.ViewModels.Office365.Login;
-using CALBEREL.XPhone.ViewModel.ViewModels.Office365.Meeting;
 using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
@@ -293,7 +291,7 @@ namespace CALBEREL.XPhone.View.Controllers
                 {
                     string errorMessage = $"{Resource.ConfigurationAdressbooks_ErrorConfig} - WebMeeting not available / not enabled";
 
-                    Messenger.Default.Send(errorMessage, MessengerToken.StatusBarMessage);
+                    Messenger.Default.Send(errorMessage, MessengerToken.NotificationMessage);
 
                     return;
                 }
@@ -661,7 +659,7 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 string errorMessage = $"{Resource.ConfigurationAdressbooks_ErrorConfig} - WebMeeting not available / not enabled";
 
-                Messenger.Default.Send(errorMessage, MessengerToken.StatusBarMessage);
+                Messenger.Default.Send(errorMessage, MessengerToken.NotificationMessage);
 
                 return null;
             }
@@ -766,7 +764,7 @@ namespace CALBEREL.XPhone.View.Controllers
             {
                 switch (a_message.State)
                 {
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_ConversationModeChanged:
+                    case ViewControllerMessageState.ConversationPoppedOut:
                         // These cases return instead of break when the end-call control is
                         // disabled. The effect is the same because nothing follows the switch.
                         if (!m_endcallcontrolenabled)
@@ -781,7 +779,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         }
                         break;
 
-                    case ViewControllerMessageState.XPhone_Io_Messages_ViewControllerMessageState_PopOutConversationClosing:
+                    case ViewControllerMessageState.ConversationPoppedIn:
                         if (!m_endcallcontrolenabled)
                         {
                             return;
@@ -963,7 +961,7 @@ namespace CALBEREL.XPhone.View.Controllers
         {
             ContactFinderPopup contactFinderPopup = new(a_message.Tcs, a_message.Command)
             {
-                PlacementTarget = a_message.PlacementTarget,
+                PlacementTarget = a_message.PlacementTarget as FrameworkElement,
                 Owner = a_message.Owner,
                 Tag = a_message.Command
             };
@@ -994,7 +992,7 @@ namespace CALBEREL.XPhone.View.Controllers
                 {
                     Owner = a_message.Owner,
                     DataContext = a_message.DataContext,
-                    PlacementTarget = a_message.PlacementTarget,
+                    PlacementTarget = a_message.PlacementTarget as FrameworkElement,
                     DialPadBehaviorObj =
                     {
                         PressKeyCommand = (a_message.DataContext as CtrlContactsViewModel)?.PressKeyCommand
@@ -1015,7 +1013,7 @@ namespace CALBEREL.XPhone.View.Controllers
             AddContactToGroup addContactToGroup = new(a_message.Tcs, a_message.Command, a_message.Group, a_message.Host)
             {
                 Tag = a_message.Tag,
-                PlacementTarget = a_message.PlacementTarget,
+                PlacementTarget = a_message.PlacementTarget as FrameworkElement,
                 Owner = a_message.Owner
             };
             a_message.CallBack(addContactToGroup);
@@ -1121,7 +1119,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         }
                         catch (Exception ex)
                         {
-                            Messenger.Default.Send(ex.InnerException ?? ex, MessengerToken.ExceptionNotification);
+                            Messenger.Default.Send(ex.InnerException ?? ex, MessengerToken.ShowError);
                         }
                     }));
                 }

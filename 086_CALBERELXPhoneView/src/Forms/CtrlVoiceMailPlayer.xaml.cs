@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using System.Windows.Interop;
 using AxHost = System.Windows.Forms.AxHost;
-using Log = CALBEREL.XPhone.Common.Logging.Log;
 
 namespace CALBEREL.XPhone.View.Forms
 {

@@ -48,7 +48,7 @@ namespace CALBEREL.XPhone.View.Views
                 {
                     Log.Write.INFO("OnSelectedNumberChanged:  self != null && self.SelectedNumber != null");
 
-                    if (self.ActionDialogSelectedNumber.Type != XPCallNumberType.Invalid)
+                    if (self.ActionDialogSelectedNumber.Type != XPCallNumberType.Any)
                     {
 
                         Log.Write.INFO("OnSelectedNumberChanged:  self.DialogResult = true");
@@ -118,11 +118,11 @@ namespace CALBEREL.XPhone.View.Views
 
             if (ctrlContactFinderViewModel != null)
             {
-                // Only QuickViewOnly is passed on to the finder's view model; other filter values
+                // Only Callable is passed on to the finder's view model; other filter values
                 // leave the view model's own filter unchanged.
-                if (this.Filter == CtrlContactFinderViewModel.PhoneNumberType.QuickViewOnly)
+                if (this.Filter == CtrlContactFinderViewModel.PhoneNumberType.Callable)
                 {
-                    ctrlContactFinderViewModel.PhoneNumberTypeFilter = CtrlContactFinderViewModel.PhoneNumberType.QuickViewOnly;
+                    ctrlContactFinderViewModel.PhoneNumberTypeFilter = CtrlContactFinderViewModel.PhoneNumberType.Callable;
                 }
             }
             var myWindowHelper = new WindowInteropHelper(this);
@@ -149,7 +149,7 @@ namespace CALBEREL.XPhone.View.Views
                     throw new Exception("Null MessengerViewControllerState argument on HandleMessages(...) call.");
                 }
 
-                if (a_args.State == Enums.ViewControllerMessageState.Close)
+                if (a_args.State == Enums.ViewControllerMessageState.ContactSelected)
                 {
                     var contactSelectedMessage = a_args as ContactSelectedMessage;
                     if (contactSelectedMessage != null)

@@ -16,7 +16,6 @@ using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Modules.ViewController;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel;
@@ -78,7 +77,7 @@ namespace CALBEREL.XPhone.View.Views
             m_host = a_host;
 
             // When adding to a team, hotlines are hidden from the finder.
-            if (m_command.CommandId == CommandEnum.AddContactToTeam)
+            if (m_command.CommandId == Atlas.Model.ATCommandId.ContactGroupAddNewContact)
             {
                 CtrlContactFinder.HideHotlines = true;
             }
@@ -267,7 +266,7 @@ namespace CALBEREL.XPhone.View.Views
 
                 // Setting Contact raises OnContactChanged, which attaches the contact to the
                 // command and closes the popup.
-                if (a_args.State == ViewControllerMessageState.Execute
+                if (a_args.State == ViewControllerMessageState.ContactSelected
                     && a_args is ContactSelectedMessage contactSelectedMsg)
                 {
                     Contact = contactSelectedMsg.SelectedContact;

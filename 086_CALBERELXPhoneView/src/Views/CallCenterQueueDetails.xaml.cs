@@ -402,7 +402,7 @@ namespace CALBEREL.XPhone.View.Views
             {
                 switch (tabType)
                 {
-                    case CallCenterQueueDetailsTabs.Strategy:
+                    case CallCenterQueueDetailsTabs.Overview:
                         if (TabContentOverview != null && TabContentOverview.Visibility == Visibility.Visible)
                         {
                             // Deferred to Input priority so the newly selected content has become
@@ -411,15 +411,15 @@ namespace CALBEREL.XPhone.View.Views
                         }
                         break;
                         
-                    case CallCenterQueueDetailsTabs.MemberList:
+                    case CallCenterQueueDetailsTabs.Member:
                         FocusFirstElementInContent(TabContentMember);
                         break;
                         
-                    case CallCenterQueueDetailsTabs.SupervisorList:
+                    case CallCenterQueueDetailsTabs.Supervisor:
                         FocusFirstElementInContent(TabContentSupervisor);
                         break;
                         
-                    case CallCenterQueueDetailsTabs.ExclusionList:
+                    case CallCenterQueueDetailsTabs.Exclusions:
                         FocusFirstElementInContent(TabContentExclusions);
                         break;
                 }

@@ -8,14 +8,13 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Dashboard.Client;
 using CALBEREL.XPhone.Classes;
-using CALBEREL.XPhone.Configuration;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
+using CALBEREL.XPhone.ViewModel;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using CALBEREL.XPhone.View.Classes;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
-using Log = CALBEREL.Atlas.Log.Log;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Automation.Peers;
@@ -598,27 +597,27 @@ namespace CALBEREL.XPhone.View.Views
                 
                 switch (selectedTab)
                 {
-                    case ContactCardTabs.TabVoiceMailPlayer:
+                    case ContactCardTabs.Voicemail:
                         tabName = ResourceScreenReader.ContactCard_TabVoicemail;
                         break;
 
-                    case ContactCardTabs.TabCallDetails:
+                    case ContactCardTabs.CallDetails:
                         tabName = ResourceScreenReader.ContactCard_TabCallDetails;
                         break;
 
-                    case ContactCardTabs.TabFaxDetails:
+                    case ContactCardTabs.FaxDetails:
                         tabName = ResourceScreenReader.ContactCard_TabFaxDetails;
                         break;
 
-                    case ContactCardTabs.TabMessageDetails:
+                    case ContactCardTabs.MessageDetails:
                         tabName = ResourceScreenReader.ContactCard_TabMessage;
                         break;
 
-                    case ContactCardTabs.TabContact:
+                    case ContactCardTabs.Contact:
                         tabName = ResourceScreenReader.ContactCard_TabContact;
                         break;
 
-                    case ContactCardTabs.TabDashboard:
+                    case ContactCardTabs.Dashboard:
                         tabName = ResourceScreenReader.ContactCard_TabDashboard;
                         break;
                 }

@@ -2,7 +2,6 @@ using System.Windows;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.Contacts;
 using CALBEREL.XPhone.ViewModel;
 
 namespace CALBEREL.XPhone.View.Views

@@ -2,7 +2,6 @@ using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
-using CALBEREL.XPhone.Model.Contacts;
 using CALBEREL.XPhone.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -32,7 +31,7 @@ namespace CALBEREL.XPhone.View.Views
 
             // Registration is tied to this instance and removed in OnClosed; any CallNumber
             // message sent while the popup is open closes it with that number.
-            Messenger.Default.Register<XPCallNumber>(this, MessengerToken.CallNumber, this.MakeCall);
+            Messenger.Default.Register<XPCallNumber>(this, MessengerToken.ContactFinder, this.MakeCall);
         }
 
         public bool IsEnhancedAccessibility { get; }
@@ -65,7 +64,7 @@ namespace CALBEREL.XPhone.View.Views
             var messenger = Messenger.Default;
             // Unregistered first so no further CallNumber message reaches a closed window, even
             // when there is no task to complete.
-            messenger.Unregister<XPCallNumber>(this, MessengerToken.CallNumber);
+            messenger.Unregister<XPCallNumber>(this, MessengerToken.ContactFinder);
             // Without a task there is nobody to notify, so the command context is not set and the
             // view model is not cleaned up.
             if (this.m_tcs == null)

@@ -8,7 +8,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using CALBEREL.UC.Logging;
 using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Controls;
 using CALBEREL.XPhone.Extensions;

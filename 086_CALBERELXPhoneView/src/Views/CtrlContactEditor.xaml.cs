@@ -134,7 +134,7 @@ public sealed partial class CtrlContactEditor : UserControl
         {
             // Failures are logged and swallowed, so one bad element does not stop the editor from
             // being built.
-            MasterViewModel.Instance.Logger.WARNING(ex, (IEnumerable<object>) null, ATLogLevel.ERROR, "AddContextMenuToTextBox", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Clients\\XPhoneCommander\\XPhoneView\\Views\\CtrlContactEditor.xaml.cs", 119);
+            MasterViewModel.Instance.Logger.WARNING(ex, (IEnumerable<object>) null, ATLogLevel.Error, "AddContextMenuToTextBox", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Clients\\XPhoneCommander\\XPhoneView\\Views\\CtrlContactEditor.xaml.cs", 119);
         }
     }
 
@@ -167,7 +167,7 @@ public sealed partial class CtrlContactEditor : UserControl
         catch (Exception ex)
         {
             // A failure here is logged and does not interrupt unloading.
-            MasterViewModel.Instance.Logger.WARNING(ex, (IEnumerable<object>) null, ATLogLevel.ERROR, "CleanupContextMenuHandlers", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Clients\\XPhoneCommander\\XPhoneView\\Views\\CtrlContactEditor.xaml.cs", 147);
+            MasterViewModel.Instance.Logger.WARNING(ex, (IEnumerable<object>) null, ATLogLevel.Error, "CleanupContextMenuHandlers", "E:\\SRC\\CALBEREL UC\\Publish\\V10\\V10.1\\Applications\\XPhone Clients\\XPhoneCommander\\XPhoneView\\Views\\CtrlContactEditor.xaml.cs", 147);
         }
     }
 

@@ -279,7 +279,7 @@ namespace CALBEREL.XPhone.View.Views
 				}
 				catch (Exception exc)
 				{
-					Log.Write.ERROR(exc, null, ATLogLevel.ERROR, "Dispose");
+					Log.Write.ERROR(exc, null, ATLogLevel.Error, "Dispose");
 				}
 			}
 

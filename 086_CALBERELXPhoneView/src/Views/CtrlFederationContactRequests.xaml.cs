@@ -131,20 +131,20 @@ public partial class CtrlFederationContactRequests
         {
             switch( e.PropertyName )
             {
-                case nameof(ViewModel.CtrlFederationContactRequestsVM.Data):
+                case nameof(ViewModel.ViewModels.CtrlFederationContactRequestsViewModel.Data):
                     // Data changed - announce count
                     AnnounceDataChange();
                     UpdateAccessibilityProperties();
                     break;
 
-                case nameof(ViewModel.CtrlFederationContactRequestsVM.IsControlVisible):
+                case nameof(ViewModel.ViewModels.CtrlFederationContactRequestsViewModel.IsControlVisible):
                     // Control visibility changed - announce when visible
                     if( DataContext is INotifyPropertyChanged viewModel )
                     {
                         // The property is read through reflection, so this works for any
                         // DataContext that exposes a property with this name. If the property is
                         // missing, nothing is announced.
-                        var isVisibleProperty = viewModel.GetType().GetProperty(nameof(ViewModel.CtrlFederationContactRequestsVM.IsControlVisible));
+                        var isVisibleProperty = viewModel.GetType().GetProperty(nameof(ViewModel.ViewModels.CtrlFederationContactRequestsViewModel.IsControlVisible));
                         if( isVisibleProperty?.GetValue(viewModel) is true )
                         {
                             AnnounceToScreenReader(Resource.ScreenReader_FederationRequestsViewActive);
@@ -153,11 +153,11 @@ public partial class CtrlFederationContactRequests
 
                     break;
 
-                case nameof(ViewModel.CtrlFederationContactRequestsVM.FederationInfoVisible):
+                case nameof(ViewModel.ViewModels.CtrlFederationContactRequestsViewModel.FederationInfoVisible):
                     // Federation info visibility changed
                     if( DataContext is INotifyPropertyChanged viewModel2 )
                     {
-                        var infoVisibleProperty = viewModel2.GetType().GetProperty(nameof(ViewModel.CtrlFederationContactRequestsVM.FederationInfoVisible));
+                        var infoVisibleProperty = viewModel2.GetType().GetProperty(nameof(ViewModel.ViewModels.CtrlFederationContactRequestsViewModel.FederationInfoVisible));
                         if( infoVisibleProperty != null && infoVisibleProperty.GetValue(viewModel2) is true )
                         {
                             AnnounceToScreenReader(Resource.ScreenReader_FederationInfoShown);

@@ -222,7 +222,7 @@ namespace CALBEREL.XPhone.View.Views
 
                 // Only Execute messages that carry a selected contact are acted on; setting
                 // Contact then triggers OnContactChanged.
-                if (a_args.State == ViewControllerMessageState.Execute
+                if (a_args.State == ViewControllerMessageState.ContactSelected
                     && a_args is ContactSelectedMessage contactSelectedMsg)
                 {
                     Contact = contactSelectedMsg.SelectedContact;

@@ -117,8 +117,8 @@ namespace CALBEREL.XPhone.View.Views
             // other group speaks its own name.
             switch (a_groupItem.Group.Features)
             {
-                case CLSGroup.Feature.AllContacts: return Resource.Principal_Favorites;
-                case CLSGroup.Feature.OtherContacts: return Resource.Principal_OtherContacts;
+                case CLSGroup.Feature.IsFavourites: return Resource.Principal_Favorites;
+                case CLSGroup.Feature.IsDefault: return Resource.Principal_OtherContacts;
                 default: return a_groupItem.Group.Name ?? string.Empty;
             }
         }

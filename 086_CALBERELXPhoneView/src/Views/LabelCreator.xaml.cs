@@ -5,7 +5,6 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewModel;
 using CALBEREL.XPhone.ViewModel.ViewModels;
-using CALBEREL.XPhone.ViewModel.Types;
 
 namespace CALBEREL.XPhone.View.Views
 {

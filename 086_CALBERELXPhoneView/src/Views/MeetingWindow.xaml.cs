@@ -105,7 +105,7 @@ namespace CALBEREL.XPhone.View.Views
         private void CloseMeetingWindowAndSendMessage()
         {
             // Tells the user meetings need WebView2 before closing this window.
-            Messenger.Default.Send(Resource.Principal_NoWebViewMeetings, MessengerToken.Notification);
+            Messenger.Default.Send(Resource.Principal_NoWebViewMeetings, MessengerToken.NotificationMessage);
             this.Close();
         }
 

@@ -6,7 +6,6 @@ using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Interfaces;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Conversations;
-using CALBEREL.XPhone.Model.Settings;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel;
@@ -308,7 +307,7 @@ namespace CALBEREL.XPhone.View.Views
         if (viewModel?.CloseConversationCommand != null &&
             viewModel.CloseConversationCommand.CanExecute(null) &&
             viewModel.NavigationItem.Conversation != null &&
-            (!viewModel.NavigationItem.Conversation.State.HasFlag(XPCState.DESTROYED)) &&
+            (!viewModel.NavigationItem.Conversation.State.HasFlag(XPCState.Terminated)) &&
             !(Tag != null && Tag.Equals(true)))
         {
           Log.Write.TRACE("OnClosing: execute CloseConversationCommand");
@@ -413,7 +412,7 @@ namespace CALBEREL.XPhone.View.Views
       // In terminal server or RemoteApp sessions, the arrange call is repeated after input
       // processing, because the first arrange may place the window off-screen after a log off and
       // log on.
-      if (ATSystemInfo.IsTerminalServerSession || (ATParentProcessInfo.IsRemoteApp ?? false))
+      if (ATSystemInfo.IsTerminalServerSession || ATSystemInfo.IsRemoteApp)
       {
         // Try to bring the window back to a visible location when TS-user logs off/on
         Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Input,
@@ -489,10 +488,10 @@ namespace CALBEREL.XPhone.View.Views
       }
 
       var commandInfo = a_conversation.Extensions.Find<XPConversationCommandInfo>();
-      CommonDeclarations.CommandExecutionSource source = default;
-      if (commandInfo?.CommandData != null && commandInfo.CommandData.GetCommandData("CommandExecutionSource", ref source))
+      XPhone.Classes.CommonDeclarations.CommandExecutionSource source = default;
+      if (commandInfo?.CommandData != null && commandInfo.CommandData.GetCommandData("CommandExecutionSource", out source))
       {
-        IsExecutedFromTeamPanel = source == CommonDeclarations.CommandExecutionSource.TEAM_PANEL;
+        IsExecutedFromTeamPanel = source == XPhone.Classes.CommonDeclarations.CommandExecutionSource.TeamPanel;
       }
 
       // The referring window is the team panel only when the command came from there, and the main
@@ -500,7 +499,7 @@ namespace CALBEREL.XPhone.View.Views
       ReferringWindow = IsExecutedFromTeamPanel ? TeamPanelHelper.TeamPanelWindow : Application.Current.MainWindow;
 
       // A conversation that is already destroyed closes its registered window right away.
-      if (a_conversation.State == XPCState.DESTROYED)
+      if (a_conversation.State == XPCState.Terminated)
       {
         ConversationViewState.GetOrAdd(a_conversation)?.ConversationWindow?.Close();
       }
@@ -653,8 +652,8 @@ namespace CALBEREL.XPhone.View.Views
         height += CtrlConversation.InvitationsPanel.ActualHeight;
       }
 
-      if (a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.CHAT) ||
-          a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.DASHBOARD))
+      if (a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.ChatView) ||
+          a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.Dashboard))
       {
         height += MinChatHeight;
       }
@@ -663,11 +662,11 @@ namespace CALBEREL.XPhone.View.Views
       // user has never resized it. A window the user enlarged by hand keeps its size.
       if (initialHeight < height || !m_isTouched)
       {
-        if (a_args.NewArea == ConversationResizeEventArgs.ConversationArea.NONE)
+        if (a_args.NewArea == ConversationResizeEventArgs.ConversationArea.None)
         {
           // Closing the chat area leaves the height alone, so returning null skips both the
           // animation and the MinHeight change.
-          if (a_args.OldArea == ConversationResizeEventArgs.ConversationArea.CHAT)
+          if (a_args.OldArea == ConversationResizeEventArgs.ConversationArea.ChatView)
           {
             // No further adjustments are required
             return null;
@@ -677,8 +676,8 @@ namespace CALBEREL.XPhone.View.Views
           animateHeight = true;
           finalHeight = height;
         }
-        else if (a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.CHAT) ||
-                 a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.DASHBOARD))
+        else if (a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.ChatView) ||
+                 a_args.NewArea.HasFlag(ConversationResizeEventArgs.ConversationArea.Dashboard))
         {
           // MinHeight excludes the chat reserve, so the user can still shrink the chat area down
           // to the header and controls.
@@ -719,7 +718,7 @@ namespace CALBEREL.XPhone.View.Views
           animateHeight = true;
 
           // If user has not downsized the window, restore to the minheight
-          if (!m_isTouched && a_args.NewArea == ConversationResizeEventArgs.ConversationArea.PARTICIPANT)
+          if (!m_isTouched && a_args.NewArea == ConversationResizeEventArgs.ConversationArea.MediaControlBar)
           {
             finalHeight = height;
           }

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Input;
+using CALBEREL.Atlas.ContactList;
+using CALBEREL.Atlas.Model;
+using CALBEREL.XPhone.Classes.CommonDeclarations;
+using CALBEREL.XPhone.Enums;
+using CALBEREL.XPhone.Model;
+using GalaSoft.MvvmLight.Command;
+
+namespace CALBEREL.XPhone.ViewModel.ViewModels
+{
+    /// <summary>
+    /// ViewModel of the contact list of the main window (CtrlContacts): the entries (group, contact) of
+    /// the contact list, narrowed by the filter text.
+    /// </summary>
+    public sealed class CtrlContactsViewModel : ViewModel
+    {
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, SynchronizationContext.Current, true, true);
+        private IReadOnlyList<Tuple<CLSGroup, XPContact>> m_data;
+        private string m_filter;
+        private CtrlContactTabs m_selectedTab = CtrlContactTabs.Contact;
+        private bool m_isSearchInProgress;
+
+        public CtrlContactsViewModel()
+        {
+            // Keys of the dial pad are typed into the filter.
+            PressKeyCommand = new RelayCommand<string>(a_key => Filter = (Filter ?? string.Empty) + a_key);
+            if (IsInDesignMode)
+                return;
+
+            m_observer.RegisterHandler(XPContactList.ContactsProperty, (XPContactList a_list, PropertyChangedEventArgs a_args) => RefreshData());
+            m_observer.AddSource(MasterViewModel.Instance.Contacts.ContactList, ATPropertyObserver.SourceReference.Strong);
+            RefreshData();
+        }
+
+        /// <summary>
+        /// gets the shown entries for binding purpose
+        /// </summary>
+        public IReadOnlyList<Tuple<CLSGroup, XPContact>> Data
+        {
+            get { return m_data; }
+            private set { Set(() => Data, ref m_data, value); }
+        }
+
+        /// <summary>
+        /// gets or sets the filter text; only contacts whose display name contains it are shown
+        /// </summary>
+        public string Filter
+        {
+            get { return m_filter; }
+            set
+            {
+                if (Set(() => Filter, ref m_filter, value))
+                    RefreshData();
+            }
+        }
+
+        public CtrlContactTabs SelectedTab
+        {
+            get { return m_selectedTab; }
+            set { Set(() => SelectedTab, ref m_selectedTab, value); }
+        }
+
+        public bool IsSearchInProgress
+        {
+            get { return m_isSearchInProgress; }
+            private set { Set(() => IsSearchInProgress, ref m_isSearchInProgress, value); }
+        }
+
+        public ICommand PressKeyCommand { get; }
+
+        /// <summary>
+        /// Callbacks of the context menus of the list (single and multiple selection).
+        /// </summary>
+        public Task<bool> OnNewContext(XPCommandToolbar a_toolbar, XPCommand a_command) => Task.FromResult(true);
+
+        public void OnBeforeExecute(XPCommandToolbar a_toolbar, XPCommand a_command)
+        {
+            a_command.SetCommandData("CommandExecutionSource", CommandExecutionSource.Principal);
+            a_command.SetCommandData("CommandOwnerWindow", Application.Current?.MainWindow);
+        }
+
+        /// <summary>
+        /// The list follows the model by itself, so nothing is left to do after a command.
+        /// </summary>
+        public void OnAfterExecute(XPCommandToolbar a_toolbar, XPCommand a_command)
+        {
+        }
+
+        public void OnAfterExecuteMulti(XPCommandToolbar a_toolbar, XPCommand a_command) => OnAfterExecute(a_toolbar, a_command);
+
+        public override void Cleanup()
+        {
+            m_observer.SmartDispose();
+            base.Cleanup();
+        }
+
+        private void RefreshData()
+        {
+            IsSearchInProgress = true;
+            try
+            {
+                var entries = MasterViewModel.Instance.Contacts?.ContactList?.Contacts;
+                var filter = Filter?.Trim();
+                Data = string.IsNullOrEmpty(filter) || entries == null
+                    ? entries
+                    : entries.Where(a_e => a_e.Item2?.DisplayName?.IndexOf(filter, StringComparison.CurrentCultureIgnoreCase) >= 0).ToList();
+            }
+            finally
+            {
+                IsSearchInProgress = false;
+            }
+        }
+    }
+}

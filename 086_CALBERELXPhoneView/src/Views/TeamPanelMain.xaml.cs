@@ -1,0 +1,29 @@
+using CALBEREL.XPhone.Interfaces;
+
+namespace CALBEREL.XPhone.View.Views
+{
+    /// <summary>
+    /// Window of the team panel; AnimateLeft/AnimateTop move it while it slides in or out.
+    /// </summary>
+    public partial class TeamPanelMain : ITeamPanelMain
+    {
+        public TeamPanelMain()
+        {
+            InitializeComponent();
+        }
+
+        public bool TeamPanelIsStarted { get; set; }
+
+        public double AnimateLeft
+        {
+            get => Left;
+            set => Left = value;
+        }
+
+        public double AnimateTop
+        {
+            get => Top;
+            set => Top = value;
+        }
+    }
+}
