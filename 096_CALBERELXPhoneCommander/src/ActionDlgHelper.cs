@@ -28,7 +28,7 @@ namespace CALBEREL.XPhone.Commander
             try
             {
                 // Tag and HideCallNumbers are set before the window exists; only ClickToCallFax
-                // filters on fax numbers, every other mode on work numbers.
+                // filters on fax numbers, every other mode on callable numbers.
                 ActionDlg _addContactDlg = new ActionDlg( a_displayText, a_hWndParent )
                 {
                     Topmost = true,
@@ -36,7 +36,7 @@ namespace CALBEREL.XPhone.Commander
                     Tag = false,
                     Filter = a_mode.Flags.Equals( CommanderActionDialogModeFlags.ClickToCallFax )
                         ? CtrlContactFinderViewModel.PhoneNumberType.Fax
-                        : CtrlContactFinderViewModel.PhoneNumberType.Work,
+                        : CtrlContactFinderViewModel.PhoneNumberType.Callable,
                     HideCallNumbers = false
                 };
 

@@ -66,11 +66,19 @@ namespace CALBEREL.XPhone.Model
             private set
             {
                 if (AutoSet(value))
+                {
                     RaisePropertyChanged<object>(ContactHeaderDisplayNameProperty);
+                    RaisePropertyChanged<object>(ContactDetailsProperty);
+                }
             }
         }
 
         public string ContactHeaderDisplayName => Contact?.DisplayName;
+
+        public static readonly ATPropertyInfo ContactDetailsProperty = ATPropertyInfo.Create<XPContactCard>(c => c.ContactDetails);
+
+        /// <summary>The detail lines of the contact shown on the card's contact tab.</summary>
+        public IReadOnlyList<XPContactCardContactDetailItem> ContactDetails => new XPContactCardDetailBuilder(m_component.Root, System.Threading.SynchronizationContext.Current).GetContactDetailsList(Contact);
 
         [ATSupportPropertyChanged(true)]
         public bool ContactIsLoading { get => AutoGet(false); private set => AutoSet(value); }

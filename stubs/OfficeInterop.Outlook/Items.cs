@@ -254,10 +254,13 @@ namespace Microsoft.Office.Interop.Outlook
         public FormDescription FormDescription { get; }
         public string To { get => Get<string>(); set => Set(value); }
         public string CC { get => Get<string>(); set => Set(value); }
+        /// <summary>COM dispatch names are case-insensitive: a late-bound "Cc" reaches CC.</summary>
+        public string Cc { get => CC; set => CC = value; }
         public string BCC { get => Get<string>(); set => Set(value); }
         public string HTMLBody { get => Get<string>(); set => Set(value); }
-        public OlBodyFormat BodyFormat { get => Get<OlBodyFormat>(); set => Set(value); }
-        public OlImportance Importance { get => Get<OlImportance>(); set => Set(value); }
+        // Late-bound callers set these with plain numbers, which COM converts to the enum; so does the setter.
+        public object BodyFormat { get => Get<OlBodyFormat>(); set => Set((OlBodyFormat)Convert.ToInt32(value)); }
+        public object Importance { get => Get<OlImportance>(); set => Set((OlImportance)Convert.ToInt32(value)); }
         public string SenderName { get => Get<string>(); set => Set(value); }
         public string SenderEmailAddress { get => Get<string>(); set => Set(value); }
         public string SenderEmailType { get => Get<string>(); set => Set(value); }

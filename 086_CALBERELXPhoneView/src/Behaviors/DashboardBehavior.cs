@@ -237,7 +237,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         switch (a_e.Error)
         {
           case DashboardErrorEventArgs.ErrorType.Exception:
-            Messenger.Default.Send(a_e.Exception, MessengerToken.NotificationMessage);
+            Messenger.Default.Send(a_e.Exception, MessengerToken.ShowError);
             break;
           case DashboardErrorEventArgs.ErrorType.WebView2:
             Messenger.Default.Send(Resource.Principal_NoWebViewDashboard, MessengerToken.NotificationMessage);

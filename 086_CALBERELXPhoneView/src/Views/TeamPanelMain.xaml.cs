@@ -1,4 +1,5 @@
 using CALBEREL.XPhone.Interfaces;
+using CALBEREL.XPhone.ViewModel.Classes;
 
 namespace CALBEREL.XPhone.View.Views
 {
@@ -10,6 +11,7 @@ namespace CALBEREL.XPhone.View.Views
         public TeamPanelMain()
         {
             InitializeComponent();
+            TeamPanelHelper.Initialize(this);
         }
 
         public bool TeamPanelIsStarted { get; set; }

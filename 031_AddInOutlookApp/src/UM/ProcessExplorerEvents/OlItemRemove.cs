@@ -67,7 +67,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                         errOccured = true;
                     }
                     else
-                        if (existingMailItem != null)
+                        if (existingMailItem == null)
                     {
                         errOccured = true;
                     }

@@ -36,6 +36,11 @@ namespace AddInOutlookApp.UM.MailItems
             IsSent = true;
         }
 
+        protected override void OnItemClose_CleanUp()
+        {
+            Form?.Clean_Up();
+        }
+
         public void Try_Get_FaxCoverPageGuid(Action<ATGuid> out_guid)
         {
             Item.Get_Selected_CoverPage((x, y) => { if (x) out_guid(y); });

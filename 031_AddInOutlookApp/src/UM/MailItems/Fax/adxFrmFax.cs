@@ -85,6 +85,31 @@ namespace AddInOutlookApp.UM.MailItems.Fax
         private readonly UpdateCoverPage.UpdateCoverPage m_updateCoverPage;
         private bool m_alreadyShownInInspector;
 
+        public adxFrmFax()
+        {
+            InitializeComponent();
+            Init_FaxCtrl();
+
+            m_sync_FaxCoverPageData = new object();
+            m_lastShownFaxCoverPageData = new ShownFaxCoverPageData();
+            _faxPreview.CoverPageUpdating += _faxPreview_CoverPageUpdating;
+            m_updateCoverPage = new UpdateCoverPage.UpdateCoverPage();
+            m_updateCoverPage.Out_Log_Error += OnUpdateCoverPageLogError;
+            m_updateCoverPage.Out_Update += Fax_UpdateCoverPage;
+
+            ADXSplitterMove += adxFrmFax_ADXSplitterMove;
+            ADXFolderSwitch += adxFrmFax_ADXFolderSwitch;
+            // A size the user gives the pane is kept (width share in the inspector, height in the explorer); a pane
+            // that shows again gets its size and its draft's cover page back.
+            SizeChanged += On_Store_FrmFaxWidth_Percent;
+            SizeChanged += On_Save_Height;
+            VisibleChanged += On_Restore_Size;
+            VisibleChanged += On_Restore_CoverPageGuid;
+
+            // Clean_Up decrements it.
+            AdxFrmInstanceCounter.Fax_Counter++;
+        }
+
         public enum AppendFile
         {
             Yes,
