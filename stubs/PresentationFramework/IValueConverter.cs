@@ -1,4 +1,5 @@
-// Runtime stand-in for WPF's IValueConverter (see Window.cs): the model's converters implement it.
+// Runtime stand-in for WPF's IValueConverter and IMultiValueConverter (see Window.cs): the model's and the view
+// helpers' converters implement them.
 using System.Globalization;
 
 namespace System.Windows.Data
@@ -7,5 +8,11 @@ namespace System.Windows.Data
     {
         object Convert(object value, Type targetType, object parameter, CultureInfo culture);
         object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+
+    public interface IMultiValueConverter
+    {
+        object Convert(object[] values, Type targetType, object parameter, CultureInfo culture);
+        object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture);
     }
 }
