@@ -33,8 +33,9 @@ namespace AddIns.Tests
         {
             // Each run starts from a new user profile: no client settings cached by an earlier run.
             foreach (var folder in new[] { Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData })
-                foreach (var dir in System.IO.Directory.GetDirectories(Environment.GetFolderPath(folder), "AddIns.Tests*", System.IO.SearchOption.AllDirectories))
-                    System.IO.Directory.Delete(dir, true);
+                if (System.IO.Directory.Exists(Environment.GetFolderPath(folder)))
+                    foreach (var dir in System.IO.Directory.GetDirectories(Environment.GetFolderPath(folder), "AddIns.Tests*", System.IO.SearchOption.AllDirectories))
+                        System.IO.Directory.Delete(dir, true);
         }
 
         private static ADXAddinModule s_started;
