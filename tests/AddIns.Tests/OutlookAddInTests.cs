@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using AddinExpress.MSO;
+using AddinOutlookApp.Conference;
+using AddInOutlookApp.Conference;
+using AddInOutlookApp.Conference.WebApi;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.ClientConfig.Wcf;
@@ -12,6 +16,7 @@ using CALBEREL.GetUMSettings.Atlas;
 using Microsoft.Win32;
 using Unity;
 using Xunit;
+using static CALBEREL.ClientSDK.Model.MeetingPlanningService;
 using Ol = Microsoft.Office.Interop.Outlook;
 
 namespace AddIns.Tests
@@ -19,7 +24,7 @@ namespace AddIns.Tests
     /// <summary>
     /// Plays Outlook's part for the Outlook add-in, as Outlook does through Add-in Express: creates the module by its
     /// ProgID, connects it to Outlook, completes the startup and loads the explorer ribbon. The XPhone server is played
-    /// by a connector whose configuration manager answers with Settings.
+    /// by a connector whose configuration manager answers with Settings. Outlook loads an add-in once per process.
     /// </summary>
     public static class OutlookHost
     {
@@ -38,21 +43,8 @@ namespace AddIns.Tests
                         System.IO.Directory.Delete(dir, true);
         }
 
-        private static ADXAddinModule s_started;
-
         public static ADXAddinModule Start(Ol.Application a_outlook)
         {
-            // Outlook was closed after the previous test: its add-in shut down (and closed its connection) first.
-            if (s_started != null)
-            {
-                var previous = ClientConnection.ClientConnector;
-                Array none = new object[0];
-                s_started.OnBeginShutdown(ref none);
-                s_started.OnDisconnection(1, ref none);
-                for (int i = 0; i < 100 && previous.State == ATConnectionState.Connected; i++)
-                    System.Threading.Thread.Sleep(100);
-                System.Threading.Thread.Sleep(500);
-            }
             var unity = new UnityContainer();
             unity.RegisterInstance<ATContractWrapper<ICCConfigManagerContract, ICCConfigManagerCallbackContract>>(new ConfigServer());
             unity.RegisterInstance<ATContractWrapper<IUMSOutlookClient, object>>(new UmsServer());
@@ -72,7 +64,7 @@ namespace AddIns.Tests
             module.OnConnection(a_outlook, 0, null, ref custom);
             module.OnStartupComplete(ref custom);
             module.RaiseRibbonLoad("Microsoft.Outlook.Explorer", "<customUI/>", null);
-            return s_started = module;
+            return module;
         }
 
         private static void HostFileVersion(ref string a_fileVersionInfo)
@@ -123,13 +115,15 @@ namespace AddIns.Tests
         }
     }
 
-    [Collection("Registry")]
-    public class OutlookAddInTests
+    /// <summary>
+    /// Outlook as the user has it for all the tests of a class: XPhone installed (server licence and workplace with CTI,
+    /// fax, SMS and voicemail; fax through Outlook), started once with the add-in loaded and both modules up.
+    /// </summary>
+    public sealed class RunningOutlook : IDisposable
     {
-        private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        private readonly TestRegistry m_registry = new TestRegistry();
 
-        /// <summary>Server licence and workplace with CTI, fax, SMS and voicemail; XPhone installed (HKLM).</summary>
-        private static TestRegistry Installed()
+        public RunningOutlook()
         {
             foreach (var section in new[] { "lic", "wp" })
             {
@@ -140,9 +134,47 @@ namespace AddIns.Tests
             }
             foreach (var type in new[] { "Fax", "Sms", "Voicemail", "Telephony" })
                 OutlookHost.Settings["wp/IntegrationType" + type] = "2";
-            var registry = new TestRegistry();
-            registry.Set(Registry.LocalMachine, @"SOFTWARE\Wow6432Node\CALBEREL\XPhone50", "InstallPath", @"C:\XPhone\CALBEREL.XPhone.Commander.exe");
-            return registry;
+            m_registry.Set(Registry.LocalMachine, @"SOFTWARE\Wow6432Node\CALBEREL\XPhone50", "InstallPath", @"C:\XPhone\CALBEREL.XPhone.Commander.exe");
+            m_registry.Set(Registry.LocalMachine, @"Software\CALBEREL\XPhone50\Outlook", "FeatureFax", "1");
+            m_registry.Set(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Workplace", "Outlook_Fax", "1");
+            m_registry.Set(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Workplace", "XPhone_Fax", "0");
+            m_registry.Track(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Outlook");
+            m_registry.Set(Registry.CurrentUser, @"Software\Clients\Mail", "", "Microsoft Outlook");
+
+            Ol.Application.Reset();
+            GC.KeepAlive(typeof(Redemption64CALBEREL.RDOSession));
+            GC.KeepAlive(typeof(RedemptionCALBEREL.RDOSession));
+            Outlook = new Ol.Application();
+            AddIn = OutlookHost.Start(Outlook);
+            // With a new profile no settings are cached: the add-in retries for the server's master data (5 x 10 s)
+            // before it loads its modules.
+            OutlookAddInTests.Until(() => OutlookAddInTests.Field<bool>(AddIn, "m_isCtiModuleInitialized") && OutlookAddInTests.Field<bool>(AddIn, "m_isUmModuleInitialized"), 180);
+        }
+
+        public Ol.Application Outlook { get; }
+        public ADXAddinModule AddIn { get; }
+
+        /// <summary>Outlook closes: the add-in shuts down.</summary>
+        public void Dispose()
+        {
+            Array none = new object[0];
+            AddIn.OnBeginShutdown(ref none);
+            AddIn.OnDisconnection(1, ref none);
+            m_registry.Dispose();
+        }
+    }
+
+    [Collection("Registry")]
+    public class OutlookAddInTests : IClassFixture<RunningOutlook>
+    {
+        private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        private readonly Ol.Application m_outlook;
+        private readonly ADXAddinModule m_addin;
+
+        public OutlookAddInTests(RunningOutlook a_running)
+        {
+            m_outlook = a_running.Outlook;
+            m_addin = a_running.AddIn;
         }
 
         /// <summary>A service of the add-in's dependencies (AddinModule.DI).</summary>
@@ -153,9 +185,10 @@ namespace AddIns.Tests
         }
 
         /// <summary>Waits for the add-in as Outlook's UI thread does: pumping its window messages.</summary>
-        private static void Until(Func<bool> a_condition)
+        internal static void Until(Func<bool> a_condition, int a_seconds = 60)
         {
-            for (int i = 0; i < 600 && !a_condition(); i++)
+            var end = DateTime.Now.AddSeconds(a_seconds);
+            while (DateTime.Now < end && !a_condition())
             {
                 System.Windows.Forms.Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
@@ -163,119 +196,94 @@ namespace AddIns.Tests
             Assert.True(a_condition());
         }
 
-        private static T Field<T>(object a_object, string a_name) => (T)a_object.GetType().GetField(a_name, Private).GetValue(a_object);
+        internal static T Field<T>(object a_object, string a_name) => (T)a_object.GetType().GetField(a_name, Private).GetValue(a_object);
 
         [Fact]
         public void Dial_menu_of_the_selected_contact_lists_its_numbers_and_a_click_dials()
         {
-            using (Installed())
-            {
-                Ol.Application.Reset();
-                var outlook = new Ol.Application();
-                var contacts = outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderContacts);
-                var contact = (Ol.ContactItem)contacts.Items.Add(Ol.OlItemType.olContactItem);
-                contact.FirstName = "Anna";
-                contact.LastName = "Berg";
-                contact.BusinessTelephoneNumber = "+49 30 1234";
-                contact.MobileTelephoneNumber = "+49 171 5678";
-                contact.Save();
-                var explorer = outlook.Explorers.Add(contacts);
-                explorer.AddToSelection(contact);
+            var contacts = m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderContacts);
+            var contact = (Ol.ContactItem)contacts.Items.Add(Ol.OlItemType.olContactItem);
+            contact.FirstName = "Anna";
+            contact.LastName = "Berg";
+            contact.BusinessTelephoneNumber = "+49 30 1234";
+            contact.MobileTelephoneNumber = "+49 171 5678";
+            contact.Save();
+            var explorer = m_outlook.Explorers.Add(contacts);
+            explorer.AddToSelection(contact);
+            var dialed = new List<string>();
+            var cti = Dependency<CALBEREL.Component.contracts.ControlCTI.IControlCTI>(m_addin, "GetControlCTI");
+            cti.Out_Log_Debug += x => { lock (dialed) dialed.Add(x); };
 
-                var addin = OutlookHost.Start(outlook);
-                Until(() => Field<bool>(addin, "m_isCtiModuleInitialized"));
-                var dialed = new List<string>();
-                var cti = Dependency<CALBEREL.Component.contracts.ControlCTI.IControlCTI>(addin, "GetControlCTI");
-                cti.Out_Log_Debug += x => { lock (dialed) dialed.Add(x); };
+            // Outlook asks for the dial menu's content when the user opens it, then for the contact's submenu.
+            var dialMenu = Field<ADXRibbonMenu>(m_addin, "adxRbnMenu_exp_dial_contact");
+            dialMenu.RaiseOnCreate(explorer);
+            var nameMenu = dialMenu.Controls.OfType<ADXRibbonMenu>().Single();
+            nameMenu.RaiseOnCreate(explorer);
+            var numbers = nameMenu.Controls.OfType<ADXRibbonButton>().ToList();
+            Assert.Equal(2, numbers.Count);
 
-                // Outlook asks for the dial menu's content when the user opens it, then for the contact's submenu.
-                var dialMenu = Field<ADXRibbonMenu>(addin, "adxRbnMenu_exp_dial_contact");
-                dialMenu.RaiseOnCreate(explorer);
-                var nameMenu = dialMenu.Controls.OfType<ADXRibbonMenu>().Single();
-                nameMenu.RaiseOnCreate(explorer);
-                var numbers = nameMenu.Controls.OfType<ADXRibbonButton>().ToList();
-                Assert.Equal(2, numbers.Count);
-
-                numbers.First(x => x.Caption.Contains("171")).RaiseOnClick(explorer);
-                for (int i = 0; i < 50 && !dialed.Any(x => x.Contains("In_Execute")); i++)
-                    System.Threading.Thread.Sleep(100);
-                Assert.Contains(dialed, x => x.Contains("In_DialOrSearch.In_Execute called with") && x.Contains("171"));
-            }
+            numbers.First(x => x.Caption.Contains("171")).RaiseOnClick(explorer);
+            for (int i = 0; i < 50 && !dialed.Any(x => x.Contains("In_Execute")); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Contains(dialed, x => x.Contains("In_DialOrSearch.In_Execute called with") && x.Contains("171"));
+            explorer.Close();
         }
 
         [Fact]
         public void New_fax_for_the_selected_contact_opens_the_fax_compose_form_region()
         {
-            using (var registry = Installed())
-            {
-                registry.Set(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Workplace", "Outlook_Fax", "1");
-                registry.Set(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Workplace", "XPhone_Fax", "0");
-                registry.Track(Registry.CurrentUser, @"Software\CALBEREL\XPhone50\Outlook");
-                registry.Set(Registry.CurrentUser, @"Software\Clients\Mail", "", "Microsoft Outlook");
-                registry.Set(Registry.LocalMachine, @"Software\CALBEREL\XPhone50\Outlook", "FeatureFax", "1");
-                Ol.Application.Reset();
-                var outlook = new Ol.Application();
-                var contacts = outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderContacts);
-                var contact = (Ol.ContactItem)contacts.Items.Add(Ol.OlItemType.olContactItem);
-                contact.FirstName = "Anna";
-                contact.LastName = "Berg";
-                contact.BusinessFaxNumber = "+49 30 1299";
-                contact.Save();
-                outlook.Explorers.Add(contacts).AddToSelection(contact);
+            var contacts = m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderContacts);
+            var contact = (Ol.ContactItem)contacts.Items.Add(Ol.OlItemType.olContactItem);
+            contact.FirstName = "Anna";
+            contact.LastName = "Berg";
+            contact.BusinessFaxNumber = "+49 30 1299";
+            contact.Save();
+            var explorer = m_outlook.Explorers.Add(contacts);
+            explorer.AddToSelection(contact);
+            int inspectors = m_outlook.Inspectors.Count;
 
-                var addin = OutlookHost.Start(outlook);
-                Until(() => Field<bool>(addin, "m_isUmModuleInitialized"));
+            Field<ADXRibbonButton>(m_addin, "adxRbnBtn_exp_contact_fax").RaiseOnClick(m_outlook.ActiveExplorer());
 
-                Field<ADXRibbonButton>(addin, "adxRbnBtn_exp_contact_fax").RaiseOnClick(outlook.ActiveExplorer());
+            Until(() => m_outlook.Inspectors.Count == inspectors + 1);
+            var fax = (Ol.MailItem)m_outlook.ActiveInspector().CurrentItem;
+            Assert.Equal("IPM.Note.CALBEREL.FAX", fax.MessageClass);
+            Assert.Contains("301299", fax.To);
+            var form = Field<AddinExpress.OL.ADXOlFormsCollectionItem>(m_addin, "adxOlFrmColItem_fax").FormInstances.Last();
+            Assert.Same(m_outlook.ActiveInspector(), form.InspectorObj);
+            // The form region found the new fax's wrapper: a new fax starts with the default cover page.
+            Assert.True(((AddInOutlookApp.UM.MailItems.Fax.adxFrmFax)form).Fax_DisplayDefaultCoverPageOnStartup);
 
-                Until(() => outlook.Inspectors.Count == 1);
-                var fax = (Ol.MailItem)outlook.ActiveInspector().CurrentItem;
-                Assert.Equal("IPM.Note.CALBEREL.FAX", fax.MessageClass);
-                Assert.Contains("301299", fax.To);
-                var form = Field<AddinExpress.OL.ADXOlFormsCollectionItem>(addin, "adxOlFrmColItem_fax").FormInstances.Single();
-                Assert.Same(outlook.ActiveInspector(), form.InspectorObj);
-                // The form region found the new fax's wrapper: a new fax starts with the default cover page.
-                Assert.True(((AddInOutlookApp.UM.MailItems.Fax.adxFrmFax)form).Fax_DisplayDefaultCoverPageOnStartup);
-
-                // Outlook's UI thread goes on pumping: the fax view still takes the settings it asked the server for.
-                var end = DateTime.Now.AddSeconds(3);
-                Until(() => DateTime.Now > end);
-                form.Dispose();
-            }
+            // Outlook's UI thread goes on pumping: the fax view still takes the settings it asked the server for.
+            var end = DateTime.Now.AddSeconds(3);
+            Until(() => DateTime.Now > end);
+            form.Dispose();
+            explorer.Close();
         }
 
-        /// <summary>A voicemail selected in the inbox explorer, then the given item deleted (by the user).</summary>
-        private static List<bool> Mwi_after_deleting(Func<Ol.MailItem, Ol.MailItem, Ol.MailItem> a_which)
+        /// <summary>A voicemail selected in an explorer of its own folder, then the given item deleted (by the user).</summary>
+        private List<bool> Mwi_after_deleting(Func<Ol.MailItem, Ol.MailItem, Ol.MailItem> a_which)
         {
-            using (Installed())
-            {
-                Ol.Application.Reset();
-                GC.KeepAlive(typeof(Redemption64CALBEREL.RDOSession));
-                GC.KeepAlive(typeof(RedemptionCALBEREL.RDOSession));
-                var outlook = new Ol.Application();
-                var inbox = outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderInbox);
-                var voicemail = (Ol.MailItem)inbox.Items.Add(Ol.OlItemType.olMailItem);
-                voicemail.MessageClass = "IPM.Note.CALBEREL.VoiceIn";
-                voicemail.Subject = "Voicemail";
-                voicemail.Save();
-                var mail = (Ol.MailItem)inbox.Items.Add(Ol.OlItemType.olMailItem);
-                mail.Subject = "Mail";
-                mail.Save();
+            var folder = m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderInbox).Folders.Add("Voicemail " + Guid.NewGuid());
+            var voicemail = (Ol.MailItem)folder.Items.Add(Ol.OlItemType.olMailItem);
+            voicemail.MessageClass = "IPM.Note.CALBEREL.VoiceIn";
+            voicemail.Subject = "Voicemail";
+            voicemail.Save();
+            var mail = (Ol.MailItem)folder.Items.Add(Ol.OlItemType.olMailItem);
+            mail.Subject = "Mail";
+            mail.Save();
 
-                var addin = OutlookHost.Start(outlook);
-                Until(() => Field<bool>(addin, "m_isUmModuleInitialized"));
-                // The user opens the inbox and selects the voicemail.
-                var explorer = outlook.Explorers.Add(inbox);
-                explorer.AddToSelection(voicemail);
-                System.Threading.Thread.Sleep(1500);
-                lock (OutlookHost.Mwi)
-                    OutlookHost.Mwi.Clear();
+            // The user opens the folder and selects the voicemail.
+            var explorer = m_outlook.Explorers.Add(folder);
+            explorer.AddToSelection(voicemail);
+            System.Threading.Thread.Sleep(1500);
+            lock (OutlookHost.Mwi)
+                OutlookHost.Mwi.Clear();
 
-                a_which(voicemail, mail).Delete();
-                System.Threading.Thread.Sleep(1500);
-                lock (OutlookHost.Mwi)
-                    return OutlookHost.Mwi.ToList();
-            }
+            a_which(voicemail, mail).Delete();
+            System.Threading.Thread.Sleep(1500);
+            explorer.Close();
+            lock (OutlookHost.Mwi)
+                return OutlookHost.Mwi.ToList();
         }
 
         [Fact]
@@ -289,6 +297,46 @@ namespace AddIns.Tests
         {
             Assert.Empty(Mwi_after_deleting((voicemail, mail) => mail));
         }
+
+        /// <summary>The meeting server (REST API) can't be had: the test answers the conference manager's server calls.</summary>
+        private class MeetingServer : IConferenceManager
+        {
+            public bool Accept;
+            public ConferenceMeetingData Updated;
+            public MeetingService MeetingService => null;
+            public Task<ConferenceMeetingData> GetMeetingAsync(ConferenceMeetingData a_data) => Task.FromResult(a_data);
+            public Task<bool> UpdateMeetingAsync(ConferenceMeetingData a_data) { Updated = a_data; return Task.FromResult(Accept); }
+            public void ReleaseConference(string a_conferenceId) { }
+            public void CheckDeletedConferenceCollection() { }
+        }
+
+        [Fact]
+        public async Task Saved_meeting_options_reach_the_appointment_only_when_the_server_accepts_them()
+        {
+            var appointment = (Ol.AppointmentItem)m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderCalendar).Items.Add(Ol.OlItemType.olAppointmentItem);
+            appointment.Save();
+            var start = new DateTimeOffset(2030, 5, 6, 8, 0, 0, TimeSpan.Zero);
+            var data = new ConferenceMeetingData
+            {
+                MeetingGuid = "M-1", OwnerGuid = "O-1", Language = "de",
+                FormSettings = new PlannedMeetingFormSettings { PlannedStartTime = start.ToUnixTimeMilliseconds(), PlannedEndTime = start.AddHours(1).ToUnixTimeMilliseconds() },
+                XphoneSettings = new PlannedMeetingXphoneSettings { Language = "fr" },
+            };
+            var server = new MeetingServer();
+
+            Assert.False(await Conference.UpdateConferenceAppointment(server, appointment, data, false));
+            Assert.Null(appointment.UserProperties.Find("x-c4bisconference"));
+
+            server.Accept = true;
+            Assert.True(await Conference.UpdateConferenceAppointment(server, appointment, data, false));
+            Assert.False(server.Updated.IsActivated); // not sent yet
+            Assert.Equal(start.UtcDateTime, appointment.StartUTC);
+            Assert.Equal(start.AddHours(1).UtcDateTime, appointment.EndUTC);
+            Assert.Equal(true, appointment.UserProperties.Find("x-c4bisconference").Value);
+            Assert.Equal("M-1", ConferenceHelper.GetConferenceId(appointment));
+            Assert.Equal("O-1", ConferenceHelper.GetOwnerGuid(appointment));
+            Assert.Equal("fr", ConferenceHelper.GetLanguage(appointment).Name);
+            Assert.Equal(appointment.EntryID, ConferenceHelper.GetOriginalEntryId(appointment));
+        }
     }
 }
-
