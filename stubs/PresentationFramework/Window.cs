@@ -15,3 +15,26 @@ namespace System.Windows.Controls
     {
     }
 }
+
+namespace System.Windows.Documents
+{
+    public class InlineCollection
+    {
+    }
+}
+
+namespace System.Windows.Shapes
+{
+    public class Rectangle
+    {
+    }
+}
+
+namespace System.Windows.Navigation
+{
+    public delegate void RequestNavigateEventHandler(object sender, RequestNavigateEventArgs e);
+
+    public class RequestNavigateEventArgs
+    {
+    }
+}
