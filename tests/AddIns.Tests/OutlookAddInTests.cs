@@ -275,12 +275,14 @@ namespace AddIns.Tests
             // The user opens the folder and selects the voicemail.
             var explorer = m_outlook.Explorers.Add(folder);
             explorer.AddToSelection(voicemail);
-            System.Threading.Thread.Sleep(1500);
+            // Selecting a voicemail in the preview sets the indicator (HasMailsPreselected) on a task of its own.
+            Until(() => { lock (OutlookHost.Mwi) return OutlookHost.Mwi.Count > 0; });
             lock (OutlookHost.Mwi)
                 OutlookHost.Mwi.Clear();
 
             a_which(voicemail, mail).Delete();
-            System.Threading.Thread.Sleep(1500);
+            for (int i = 0; i < 50 && OutlookHost.Mwi.Count == 0; i++)
+                System.Threading.Thread.Sleep(100);
             explorer.Close();
             lock (OutlookHost.Mwi)
                 return OutlookHost.Mwi.ToList();
