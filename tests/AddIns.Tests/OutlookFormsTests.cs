@@ -25,6 +25,7 @@ namespace AddIns.Tests
         public OutlookFormsTests()
         {
             GC.KeepAlive(typeof(Redemption64CALBEREL.RDOSession));
+            ExitedProcessName.Enable();
             Ol.Application.Reset();
             Directory.CreateDirectory(m_dir);
             // LocalApplicationData (forms cache, XPhoneUM temp folder) lies in the test's folder.
@@ -129,6 +130,33 @@ namespace AddIns.Tests
             if (o == null || Marshal.IsComObject(o)) return true;
             __result = 0;
             return false;
+        }
+    }
+
+    /// <summary>
+    /// Windows reads a process's name from the snapshot of Process.GetProcesses; Mono reads it afterwards and throws
+    /// for a process of a side-by-side test run that ended in between. The forms programs' Outlook check
+    /// (RegisterForms.Is_Ol_Running) then gets the name of such a process as empty, as on Windows it never fails.
+    /// </summary>
+    internal static class ExitedProcessName
+    {
+        private static Harmony s_harmony;
+
+        public static void Enable()
+        {
+            lock (typeof(ExitedProcessName))
+            {
+                if (s_harmony != null) return;
+                s_harmony = new Harmony("tests.exitedprocessname");
+                s_harmony.Patch(typeof(System.Diagnostics.Process).GetProperty("ProcessName").GetGetMethod(), finalizer: new HarmonyMethod(typeof(ExitedProcessName), nameof(Exited)));
+            }
+        }
+
+        private static System.Exception Exited(System.Exception __exception, ref string __result)
+        {
+            if (!(__exception is InvalidOperationException)) return __exception;
+            __result = string.Empty;
+            return null;
         }
     }
 }
