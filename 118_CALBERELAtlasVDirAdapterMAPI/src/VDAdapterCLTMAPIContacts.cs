@@ -101,6 +101,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 					m_operabilityKind = VDHealthState.ErrorOutlookMissing;
 					return;
 				}
+
+				// Resolves the default folder (store and folder id); throws on a MAPI failure, and
+				// the catch below then clears the configuration so IsValid reports it as invalid.
+				initConfig();
 			}
 			catch ( Exception x ) {
 				String err = x.Message;
