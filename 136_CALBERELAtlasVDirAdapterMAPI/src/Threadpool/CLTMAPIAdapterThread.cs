@@ -658,10 +658,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
         return false;
       }
 
-      // Continues only on 0 (S_OK) or 0x80070057 (E_INVALIDARG). An invalid query is therefore
-      // skipped instead of ending the thread, and any other code stops the loop.
+      // Continues on 0 (S_OK), 0x80070057 (E_INVALIDARG) and 0x8004010F (MAPI_E_NOT_FOUND). An
+      // invalid query, or one whose entry is no longer in the folder (an index hit read back
+      // after the item was removed), is therefore skipped instead of ending the thread; any other
+      // code stops the loop.
       if (a_rc != 0x00000000 &&
-          a_rc != 0x80070057)
+          a_rc != 0x80070057 &&
+          a_rc != (UInt32)eMapiError.NotFound)
       {
         // false...
         return false;
