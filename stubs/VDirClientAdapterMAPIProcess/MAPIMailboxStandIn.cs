@@ -1,7 +1,8 @@
 // Stand-in for the out-of-process MAPI server VDirClientAdapterMAPIProcess (Outlook MAPI; a COM server, not served):
 // answers IMAPIMailbox from a small mailbox the caller gives it. Folders hold items as property tag -> value
 // (strings; binary values as hex), and the search calls answer with the items of the configured folder in the
-// protocol messages of 136, through the connection point of _IMAPIMailboxEvents.
+// protocol messages of 136, through the connection point of _IMAPIMailboxEvents; SearchEntry answers one item.
+// The default profile and the default folders (store, contacts folder) are the ones the caller names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,9 +33,16 @@ namespace VDirClientAdapterMAPIProcess
         public void Close() { lock (m_sinks) m_sinks.Clear(); }
         public int AddAdapterTask(int TaskType) { return 0; }
 
+        /// <summary>The mailbox's store and its default contacts folder (hex entry ids) that GetDefaultFolders names.</summary>
+        public static string StoreId, ContactsFolderId;
+        /// <summary>The user's default profile (GetDefaultProfile task).</summary>
+        public static string DefaultProfile = "Outlook";
+
+        /// <summary>The single item asked for (hexEntryId), as one search result; none when the folder has no such item.</summary>
         public void SearchEntry(byte[] pMsgSearchConfig, out byte[] ppMsgSearchResult)
         {
-            MAPIMessageSearchResultSet.Serialize(search(MAPIMessageSearchConfig.Deserialize(pMsgSearchConfig)), out ppMsgSearchResult);
+            MAPIMessageSearchResult result = search(MAPIMessageSearchConfig.Deserialize(pMsgSearchConfig)).SearchResults.FirstOrDefault();
+            ppMsgSearchResult = result == null ? null : result.Serialize();
         }
 
         public void SearchEntriesAsync(byte[] pMsgSearchConfig)
@@ -77,11 +85,23 @@ namespace VDirClientAdapterMAPIProcess
         public byte[] GetFolders(byte[] pMsgFolders) { return null; }
         public byte[] GetSubFolders(byte[] pMsgFolders) { return null; }
         public byte[] GetParentFolders(byte[] pMsgFolders) { return null; }
-        public byte[] GetDefaultFolders(byte[] pMsgFolders) { return null; }
+        public byte[] GetDefaultFolders(byte[] pMsgFolders)
+        {
+            MAPIMessageFolders request = MAPIMessageFolders.Deserialize(pMsgFolders);
+            if (request == null || string.IsNullOrEmpty(ContactsFolderId)) return null;
+            return new MAPIMessageFolders { ProfileName = request.ProfileName, hexStoreEntryId = StoreId, IPMContactId = ContactsFolderId }.Serialize();
+        }
         public byte[] GetMailboxFolders(byte[] pMsgFolders) { return null; }
         public byte[] GetSampleColumns(byte[] pMsgSearchConfig) { return null; }
         public byte[] GetSampleRecords(byte[] pMsgSearchConfig) { return null; }
-        public void ExecuteTask(int MsgType, byte[] pMsg, out byte[] ppMsgResult) { ppMsgResult = null; }
+        public void ExecuteTask(int MsgType, byte[] pMsg, out byte[] ppMsgResult)
+        {
+            ppMsgResult = null;
+            MAPIMessageTask task = MAPIMessageTask.Deserialize(pMsg);
+            if (task == null || task.TaskMessageType != MAPITaskMessageType.GetDefaultProfile || string.IsNullOrEmpty(DefaultProfile)) return;
+            var answer = new MAPIMessageTask { TaskMessageType = task.TaskMessageType, WStringValue = DefaultProfile, BoolValue = true };
+            ppMsgResult = new MAPIMessageTaskList { ResultList = new List<MAPIMessageTask> { answer } }.Serialize();
+        }
         public byte[] GetWBLinks(byte[] pMsgMessage) { return null; }
 
         private List<_IMAPIMailboxEvents> sinks() { lock (m_sinks) return m_sinks.Values.ToList(); }

@@ -76,6 +76,8 @@ namespace MapiAdapters.Tests
             try
             {
                 MAPIMailboxStandIn.Mailbox = new Dictionary<string, List<Dictionary<int, string>>> { { "000000001A447390AA6611CD9BC800AA002FC45A", a_folderItems } };
+                MAPIMailboxStandIn.StoreId = "0000000038A1BB1005E5101AA1BB08002B2A56C2";
+                MAPIMailboxStandIn.ContactsFolderId = "000000001A447390AA6611CD9BC800AA002FC45A";
                 var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
                 var factory = new VDAdapterFactory();
                 var adapter = factory.CreateAdapter(a_adapterType, vdir);

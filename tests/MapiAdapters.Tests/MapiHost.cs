@@ -55,7 +55,7 @@ namespace MapiAdapters.Tests
         }
 
         /// <summary>Hash code of a number: its last nine digits.</summary>
-        private static string HashCode(string a_number)
+        internal static string HashCode(string a_number)
         {
             string digits = new string((a_number ?? string.Empty).Where(char.IsDigit).ToArray());
             return digits.Length > 9 ? digits.Substring(digits.Length - 9) : digits;
