@@ -242,7 +242,7 @@ namespace CALBEREL.Dashboard.Actions.Batch
                     JValue value = token as JValue;
                     // An array element's variable name is the owning property's path plus the
                     // running counter. For example, "tags": ["a","b"] gives tags0=a and tags1=b.
-                    string newPath = PreparePathForEnviromentVarialbe(((JProperty)value.Parent).Path+arrayItemCounter);
+                    string newPath = PreparePathForEnviromentVarialbe(value.Parent.Path+arrayItemCounter);
                     addNameAndValue(newPath, value.Value.ToString());
                     arrayItemCounter = arrayItemCounter + 1;
                     continue;

@@ -57,5 +57,15 @@ namespace Dashboard.Tests
             Assert.Throws<ArgumentException>(() => executor().Execute(@"name=C:\Windows\contact.bat"));
             Assert.Throws<ArgumentException>(() => executor().Execute("name=missing.bat"));
         }
+
+        [Fact]
+        public void BatchGetsArrayElementsOfTheContextDataAsNumberedVariables()
+        {
+            File.WriteAllText(Path.Combine(AppLink.Folder, "tags.bat"), "#!/bin/bash\nprintenv XP.Contact.TAGS0\nprintenv XP.Contact.TAGS1\nprintenv XP.Contact.NAME\n");
+            Process.Start("chmod", "+x " + Path.Combine(AppLink.Folder, "tags.bat")).WaitForExit();
+
+            DashboardActionExecutorResult result = AppLink.Factory().GetActionExecutor("BATCH", "RUN").Execute("name=tags.bat", "{\"XP.Contact\":{\"TAGS\":[\"a\",\"b\"],\"NAME\":\"Bob\"}}", 10000);
+            Assert.Equal(new[] { "a", "b", "Bob" }, result.Response.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
     }
 }
