@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
+using CALBEREL.Atlas.Telephony.Softphone.IceLinkV3;
 using Interop.Plantronics;
 using JabraSDK;
 using Moq;
@@ -61,6 +64,42 @@ namespace Headsets.Tests
                 Eventually(() => m_call.Verify(c => c.DropAsync(null)));
                 // The ringing call reached the headset as its ringer.
                 Assert.True(ServiceFactory.Devices[0].IsRinging);
+            }
+        }
+
+        [Fact]
+        public async Task The_softphone_opens_the_attached_headset_it_names_no_device_for()
+        {
+            // The headset is attached: a HID device of the machine and a device of its vendor's SDK.
+            var devices = Path.GetTempFileName();
+            File.WriteAllText(devices, @"\\?\hid#vid_046d&pid_c52b#mouse|046D|C52B|Receiver" + Environment.NewLine + @"\\?\hid#vid_0b0e&pid_2456#headset|0B0E|2456|Headset");
+            Environment.SetEnvironmentVariable("HID_STANDIN_DEVICES", devices);
+            ServiceFactory.Devices.Clear();
+            ServiceFactory.Devices.Add(new JabraSDK.Device { DeviceId = 7, ProductId = 0x2456, IsHookStateSupported = true, IsMicrophoneMuteSupported = true });
+            var softphone = new Mock<IATTSoftphone>();
+            softphone.Setup(s => s.Line).Returns(m_line.Object);
+            try
+            {
+                using (var engine = new SoftphoneIceLink(null, true))
+                using (var hid = new ATTHIDPhone())
+                {
+                    // InitAsync loads the HID phone and OpenAsync keeps the connection; neither runs without core audio.
+                    typeof(SoftphoneIceLink).GetField("m_hidPhone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, hid);
+                    typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, softphone.Object);
+                    var open = typeof(SoftphoneIceLink).GetMethod("OpenHIDPhoneAsync", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(long) }, null);
+                    await (Task)open.Invoke(engine, new object[] { 1L });
+
+                    Assert.True(hid.IsOpen);
+                    Assert.Equal(@"\\?\hid#vid_0b0e&pid_2456#headset", hid.DevicePath);
+                    DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.Mute, null));
+                    Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null)));
+                    typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, null);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HID_STANDIN_DEVICES", null);
+                File.Delete(devices);
             }
         }
 

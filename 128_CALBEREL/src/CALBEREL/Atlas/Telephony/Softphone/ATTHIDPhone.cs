@@ -36,7 +36,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		public void SetEnableCommand(Func<(ATGuid? callId, string json), bool> a_enableCommand) { m_enableCommand = a_enableCommand; }
 
 		/// <summary>
-		/// Opens the device of a_hidDeviceInfo (DevicePath, VID, PID in hex, Config, Flags) for the line.
+		/// Opens the device of a_hidDeviceInfo (DevicePath, VID, PID in hex, Config, Flags) for the line. Without a
+		/// DevicePath and VID+PID the attached HID devices are tried in turn, and the first that opens is used.
 		/// </summary>
 		public Task<bool> OpenAsync(IATTLine a_line, IReadOnlyDictionary<string, string> a_hidDeviceInfo, IATLog a_log = null)
 		{
@@ -54,20 +55,24 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				HIDInfoSet info = null;
 				if (a_hidDeviceInfo.TryGetValue(ATTHIDPhoneDefines.VendorID, out var vid) && a_hidDeviceInfo.TryGetValue(ATTHIDPhoneDefines.ProductID, out var pid))
 					info = new HIDInfoSet(null, null, null, devicePath, Convert.ToUInt16(vid, 16), Convert.ToUInt16(pid, 16), 0);
+				var devices = string.IsNullOrEmpty(devicePath) && info == null ? HIDManager.GetInfoSets() : new List<HIDInfoSet> { info };
 
 				var regLog = new RegistryLog(this);
 				HIDPhone phone = null;
-				if ((flags & ATTHIDPhoneFlags.DisableExternalPhone) == 0)
+				foreach (var device in devices)
 				{
-					phone = new HIDPhoneExternal(flags, Log, regLog);
-					if (!phone.Open(devicePath, info, serverConfig))
-						phone = null;
-				}
-				if (phone == null && (flags & ATTHIDPhoneFlags.DisableInternalPhone) == 0)
-				{
-					phone = new HIDPhoneInternal(flags, Log, regLog);
-					if (!phone.Open(devicePath, info, serverConfig))
-						phone = null;
+					if (phone == null && (flags & ATTHIDPhoneFlags.DisableExternalPhone) == 0)
+					{
+						phone = new HIDPhoneExternal(flags, Log, regLog);
+						if (!phone.Open(devicePath, device, serverConfig))
+							phone = null;
+					}
+					if (phone == null && (flags & ATTHIDPhoneFlags.DisableInternalPhone) == 0)
+					{
+						phone = new HIDPhoneInternal(flags, Log, regLog);
+						if (!phone.Open(devicePath, device, serverConfig))
+							phone = null;
+					}
 				}
 				if (phone == null)
 					return false;
