@@ -28,6 +28,10 @@ namespace CALBEREL.Atlas.Telephony
       FEATURE_MXP_FORWARD = 0x02000000,
       FEATURE_MXP_SERVICE = 0x04000000,
       /// <summary>
+      /// The network connection of the MXP server.
+      /// </summary>
+      FEATURE_MXP_NETWORK = 0x08000000,
+      /// <summary>
       /// Covers handset through headset mode, volume, waiting, display, lamp and phone event.
       /// </summary>
       FEATURE_MASK_PHONE = 0x00F0F00F,

@@ -10,6 +10,10 @@ namespace CALBEREL.Atlas.Telephony
       LS_ONHOOK = 0x00000001,
       LS_OFFHOOK = 0x00000002,
       LS_CONNECTED = 0x00000003,
+      /// <summary>
+      /// The line is worked in stimulus mode (its device's own keys control it).
+      /// </summary>
+      LS_STIMULUS = 0x00000004,
       LS_MASK = 0x0000000F,
       LSA_CAMPEDON = 0x00000010,
       LSA_CONSULTATION = 0x00000020,
@@ -20,6 +24,10 @@ namespace CALBEREL.Atlas.Telephony
       LSA_OUTOFSERVICE = 0x00000400,
       LSA_ASSISTED = 0x00000800,
       LSA_OUTOFSERVICE_CALLCONTROL = 0x00001000,
+      /// <summary>
+      /// The calls of the line need no local ringback tone.
+      /// </summary>
+      LSA_IGNORERINGBACK = 0x00002000,
       /// <summary>
       /// Attribute bits sit between the state nibble and the capability bits.
       /// </summary>

@@ -62,7 +62,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     // cut off by a device change. Otherwise a line in Stimulus state blocks
                     // softphone calls even if the device is allowed.
                     if (!HasActiveCalls(false))
-                        CanHaveActiveSoftphoneCalls = (unselected == 0 || (unselected & SoftphoneTypes) != 0) ? (((Connection as IATTPhone)?.Line.State != enumLineStates.LS_UNKNOWN)) : false;
+                        CanHaveActiveSoftphoneCalls = (unselected == 0 || (unselected & SoftphoneTypes) != 0) ? (((Connection as IATTPhone)?.Line.State != enumLineStates.LS_STIMULUS)) : false;
                     else
                         CanHaveActiveSoftphoneCalls = true;
 

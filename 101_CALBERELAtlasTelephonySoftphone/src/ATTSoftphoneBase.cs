@@ -728,7 +728,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				AutoConnectSignalling();
 			}
 			// Server network connect
-			else if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE))
+			else if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK))
 			{
 				AutoConnectSignalling();
 			}
@@ -737,7 +737,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			{
 				CancelAllCalls();
 			}
-			if (lineChanged.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE) || lineChanged.HasFlag(enumLineStates.LSC_CAPSCHANGED))
+			if (lineChanged.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK) || lineChanged.HasFlag(enumLineStates.LSC_CAPSCHANGED))
 			{
 				DoUpdateFmcData();
 			}
