@@ -313,6 +313,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             if (ret == null && 0 < new AForge.Video.DirectShow.FilterInfoCollection(AForge.Video.DirectShow.FilterCategory.VideoInputDevice).Count)
             {
                 ret = new CameraSource(m_cameraConfig);
+                Root.m_webcamSource = (CameraSource)ret;
             }
             if (ret == null)
             {

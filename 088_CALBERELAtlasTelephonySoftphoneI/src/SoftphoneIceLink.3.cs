@@ -22,7 +22,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	public sealed partial class SoftphoneIceLink : ATTSoftphoneBase<FMCall>, IATTSoftphoneClient, IATTSoftphoneBase, INotifyPropertyChanged
 	{
 	  /// <summary>
-	  /// Reduces the negotiation and busy entries to one tone state; the highest CallState seen
+	  /// Reduces the signalling, dialling and busy entries to one tone state; the highest CallState seen
 	  /// wins, so a later, lower entry never downgrades it. Returns null on null or when no entry
 	  /// maps to a tone.
 	  /// </summary>
@@ -50,11 +50,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	          if (ring.GetValueOrDefault() < CallState.Connecting)
 	            ring = CallState.Connecting;   // at least ringtone
 	        }
-	        // mute has priority
+	        // ringback has priority
 	        if ((flags & enumCallStateFlags.CSA_RINGBACK) != 0)
 	        {
-	          // Muted negotiation maps to Ringback; since the checks only ever raise the value, a
-	          // muted entry can lift an incoming Alerting state up to Ringback.
+	          // A ringback entry maps to ConnectingRingback; since the checks only ever raise the
+	          // value, it lifts an incoming Connecting state up to ConnectingRingback.
 	          if (ring.GetValueOrDefault() < CallState.ConnectingRingback)
 	            ring = CallState.ConnectingRingback;
 	        }
@@ -64,8 +64,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	        }
 	        break;
 	      case enumCallStates.CS_BUSY:
-	        // Busy announcement is applied with the same "only raise" rule, so its rank in
-	        // CallState decides whether it beats ringback.
+	        // Busy is applied with the same "only raise" rule, so its rank in CallState decides
+	        // whether it beats ringback.
 	        if (ring.GetValueOrDefault() < CallState.Busy)
 	          ring = CallState.Busy;
 	        break;
@@ -92,8 +92,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 	    CallState? ring = null;
 	    foreach (var state in a_states)
 	    {
-	      // Only Ringing, Ringback and BusyAnnounce take part; every other state is ignored, and
-	      // the highest of these by enum order wins.
+	      // Only Ringing, ConnectingRingback and Busy take part; every other state is ignored,
+	      // and the highest of these by enum order wins.
 	      switch (state)
 	      {
 	      case CallState.Ringing:
@@ -170,12 +170,12 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
 	                  case CallState.Ringing:
 	                    // Bits of AudioSignalFlags suppress single tones: 8 for Ringing, 2 for
-	                    // Ringback and 4 for BusyAnnounce. A set bit leaves ringbackSource null,
+	                    // ConnectingRingback and 4 for Busy. A set bit leaves ringbackSource null,
 	                    // so nothing plays, but m_ringbackState is still updated.
 	                    if (((int)ConfigInternal.AudioSignalFlags & 8) == 0)
 	                      ringbackSource = TelephonySoftphoneIceLinkV3.ringback_clean_1;
-	                    // Ringing uses the ringback sound and is stored as Ringback, so a later
-	                    // switch between Ringing and Ringback does not restart the tone.
+	                    // Ringing uses the ringback sound and is stored as ConnectingRingback, so a
+	                    // later switch between the two does not restart the tone.
 	                    m_ringbackState = CallState.ConnectingRingback;
 	                    break;
 	                  case CallState.ConnectingRingback:

@@ -114,11 +114,15 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     await OpenHIDPhoneAsync(counter);
                     OnHIDStatusChanged(null);
 
-                    // The connection may have been disabled while the open was running.
+                    // The connection may have been disabled while the open was running. In that
+                    // case the device is not activated for the current calls.
                     if (!IsActiveServerConnectionEnabled)
                         return;
 
                     Log.TRACE("Opened HIDPhone #" + counter + ", CloseRequested is " + (m_hidPhone?.IsOpen != true), a_type: ATLogEventType.Auto, a_level: ATLogLevel.DebugHigh);
+
+                    // Activates the HID phone only while at least one call exists.
+                    InvokeHIDActivate(GetCalls().Count() > 0);
                 }
                 catch (Exception ex)
                 {
@@ -445,7 +449,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
             // XOR gives the bits that changed in either direction.
             var changedFlags = a_nNewState ^ a_nOldState;
-            if((changedFlags & (enumLineStates.LS_CONNECTED | enumLineStates.LSA_SIGNALLING)) != 0)
+            if((changedFlags & (enumLineStates.LS_CONNECTED | enumLineStates.LSA_IGNORERINGBACK)) != 0)
                 RefreshRinging();
 
             // Compares the idle part of the state as ordered values. The on-hook signal fires only

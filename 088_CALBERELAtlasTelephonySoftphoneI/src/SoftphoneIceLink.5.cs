@@ -333,6 +333,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 /* Update the internal configuration... */
                 ConfigInternal.Update(ServerConfig, Log);
             }
+
+            if (EnableVideo)
+            {
+                // We need to restart sliders
+                if (m_webcamSource != null)
+                    m_webcamSource.ResetForSliders = true;
+            }
         }
 
         private async Task RefreshRinging()

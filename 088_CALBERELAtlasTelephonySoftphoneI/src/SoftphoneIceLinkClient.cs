@@ -20,6 +20,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
   /// </summary>
   public sealed partial class SoftphoneIceLink
   {
+    /// <summary>
+    /// The camera of the local media created last (null: none).
+    /// </summary>
+    internal VALMEBEX.IceLink.AForge.CameraSource m_webcamSource;
+
     #region ATTSoftphoneBase
 
     protected override FMCall CreateCall(ATGuid a_callId)
@@ -512,6 +517,19 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         var info = new Dictionary<String, String> { { ATTHIDPhoneDefines.PhoneFlags, ((Int32)ActiveHIDPhoneFlags).ToString(CultureInfo.InvariantCulture) } };
         var opened = await phone.OpenAsync(connection.Line, info, Log).ContinueWithThreadPool();
         Log.TRACE(() => $"HIDPhone #{a_counter} opened={opened}");
+      }
+    }
+
+    /// <summary>
+    /// Activates the opened HID phone for the calls that exist: it is handed its ringing and active state gates again and
+    /// so shows their state at once, not only with the next change of the line. Without calls there is nothing to show.
+    /// </summary>
+    private void InvokeHIDActivate(Boolean a_activate)
+    {
+      if (a_activate && m_hidPhone is IATTHIDPhone3 phone && phone.IsOpen)
+      {
+        phone.SetEnableRingingState(HIDEnableRingingState);
+        phone.SetEnableActiveState(HIDEnableActiveState);
       }
     }
 

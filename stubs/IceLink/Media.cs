@@ -603,6 +603,12 @@ namespace VALMEBEX.IceLink.AForge
 
         public VideoConfig Config { get; private set; }
 
+        /// <summary>
+        /// Set: the camera's controls (the sliders of a video settings view) are read from the device again at the next
+        /// start that opens it. The stand-in has no camera, so it stays set.
+        /// </summary>
+        public bool ResetForSliders { get; set; }
+
         public override string Label
         {
             get { return "AForge Camera Source"; }

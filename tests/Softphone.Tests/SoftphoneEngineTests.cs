@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
+using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.Telephony.Softphone.IceLinkV3;
+using Moq;
 using Xunit;
 
 namespace Softphone.Tests
@@ -26,6 +29,50 @@ namespace Softphone.Tests
             for (var i = 0; i < 100 && a_call.State != a_state; i++)
                 await Task.Delay(50);
             Assert.Equal(a_state, a_call.State);
+        }
+
+        private static Mock<IATTSoftphone> Connection(enumLineStates a_lineState)
+        {
+            var line = new Mock<IATTLine>();
+            line.Setup(l => l.State).Returns(a_lineState);
+            var connection = new Mock<IATTSoftphone>();
+            connection.Setup(c => c.Line).Returns(line.Object);
+            connection.Setup(c => c.Messenger).Returns(new ATSimpleMessenger());
+            return connection;
+        }
+
+        [Fact]
+        public void OnlyALineInStimulusModeKeepsSoftphoneCallsOff()
+        {
+            var field = typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic);
+            var update = typeof(SoftphoneIceLink).GetMethod("UpdateFmcData", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (var state in new[] { enumLineStates.LS_UNKNOWN, enumLineStates.LS_STIMULUS })
+            {
+                using (var engine = new SoftphoneIceLink(null, true))
+                {
+                    field.SetValue(engine, Connection(state).Object);
+                    update.Invoke(engine, new object[] { new ATTFmcData(enumFeatureStates.FEATURESTATE_ON, null, null, false, true) });
+                    Assert.Equal(state != enumLineStates.LS_STIMULUS, engine.CanHaveActiveSoftphoneCalls);
+                    field.SetValue(engine, null);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task OpeningWithVideoResetsTheSlidersOfTheWebcam()
+        {
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                // InitAsync, which needs core audio, would have run.
+                typeof(ATTSoftphoneBase).GetProperty("IsInitialized").SetValue(engine, true);
+                var webcam = new VALMEBEX.IceLink.AForge.CameraSource(new VALMEBEX.IceLink.VideoConfig(640, 480, 30));
+                typeof(SoftphoneIceLink).GetField("m_webcamSource", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, webcam);
+                engine.EnableVideo = true;
+
+                await engine.OpenAsync(Connection(enumLineStates.LS_ONHOOK).Object);
+                Assert.True(webcam.ResetForSliders);
+                await engine.CloseAsync();
+            }
         }
 
         [Fact]

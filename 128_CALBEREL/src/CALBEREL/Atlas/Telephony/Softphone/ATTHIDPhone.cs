@@ -31,8 +31,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		public ATTHIDPhoneCaps Caps => m_hidPhone?.Config?.Caps ?? ATTHIDPhoneCaps.Empty;
 		internal HIDPhoneConfig Config => m_hidPhone?.Config;
 
-		public void SetEnableRingingState(Func<bool> a_enableRingingState) { m_enableRingingState = a_enableRingingState; }
-		public void SetEnableActiveState(Func<bool> a_enableActiveState) { m_enableActiveState = a_enableActiveState; }
+		/// <summary>
+		/// A gate handed over applies to an open device at once.
+		/// </summary>
+		public void SetEnableRingingState(Func<bool> a_enableRingingState) { m_enableRingingState = a_enableRingingState; UpdateOutput(); }
+		public void SetEnableActiveState(Func<bool> a_enableActiveState) { m_enableActiveState = a_enableActiveState; UpdateOutput(); }
 		public void SetEnableCommand(Func<(ATGuid? callId, string json), bool> a_enableCommand) { m_enableCommand = a_enableCommand; }
 
 		/// <summary>
