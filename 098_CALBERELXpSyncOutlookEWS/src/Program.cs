@@ -43,6 +43,11 @@ namespace CALBEREL.XpSyncOutlookEWS
 
                     if (syncOptions != null)
                     {
+                        if (syncOptions.HelpRequested)
+                        {
+                            syncOptions.ShowHelp(System.Console.Out);
+                            return;
+                        }
                         eAppointmentOption = syncOptions.AppointmentOption;
                         debugTestMode = syncOptions.DebugTestMode;
                         // Once options are parsed, their day count always wins, including the 0
