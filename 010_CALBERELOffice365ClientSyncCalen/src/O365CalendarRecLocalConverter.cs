@@ -139,13 +139,11 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                     return null;
                 }
 
-                // A null zone name is passed on to the conversion rather than rejected here.
-                string? tzName = null;
-                if (calTZ != null) tzName = calTZ.KeyName;
-
+                // The blob holds each deleted occurrence as its local midnight in the pattern's
+                // zone, so the date is taken as it stands (no machine-local reading).
                 return GetDeletedExceptions((calInstanceDate) =>
                 {
-                    return calInstanceDate?.Value.ConvertLocalTimeSafe(tzName, logger);
+                    return calInstanceDate?.Value;
                 },
                     deletedExceptionDates, logger);
             }
@@ -218,6 +216,8 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                 // Only the time-of-day part is stored here; the date part is carried by
                 // ChangedDate.
                 exc.ChangedStartTime_TZ = changedStartTime.TimeOfDay;
+                // The moved occurrence keeps its own length.
+                exc.ChangedDuration = calInfo.EndDateTime - changedStartTime;
 
                 return true;
             }

@@ -15,10 +15,12 @@
 //     <UserConfiguration Name="CategoryList"><categories xmlns="CategoryList.xsd">...</categories></UserConfiguration>
 //   </Calendar>
 // An appointment with a pattern is a recurring master; an Exception takes the master's values and overrides them.
-// Id defaults to a new GUID, ICalUid to the Id, the pattern's StartDate to the master's start day.
+// Id defaults to a new GUID, ICalUid to the Id, the pattern's StartDate to the master's start day, LastModifiedTime
+// to the item's creation: the time the calendar file was written (a server never answers without one).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
@@ -54,6 +56,8 @@ namespace Microsoft.Exchange.WebServices.Data
                     store.Appointments.Add(exception);
                 }
             }
+            foreach (Appointment appointment in store.Appointments.Where(a => a.LastModifiedTime == default))
+                appointment.LastModifiedTime = File.GetLastWriteTimeUtc(path);
             foreach (XElement element in calendar.Elements("UserConfiguration"))
                 store.UserConfigurations[(string)element.Attribute("Name")] = Encoding.UTF8.GetBytes(element.Elements().FirstOrDefault()?.ToString() ?? string.Empty);
             return store;

@@ -44,11 +44,9 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
                 bool isAllDayEvent = appointment.IsAllDayEvent;
 
-                string timeZoneId = appointment.StartTimeZone.GetIdSafe();
-
-
-                // Times are normalised to UTC here while TimeZoneId keeps the source zone id, so a
-                // consumer can still show local times.
+                // Times are normalised to UTC here, so the record carries no zone id (an empty
+                // TimeZoneId marks UTC times); the recurrence converters set the zone where they
+                // turn a series into its local times.
                 CalendarSourceAppointment a_calappointment = new CalendarSourceAppointment()
                 {
                     BusyState = (int)ConvertBusyState(appointment.LegacyFreeBusyStatus),
@@ -62,7 +60,6 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                     StartTime = ConvertToUTC(appointment.Start, appointment.StartTimeZone, logger),
                     EndTime = ConvertToUTC(appointment.End, appointment.EndTimeZone, logger),
         
-                    TimeZoneId = timeZoneId,
                     Private = IsSensitivityPrivate(appointment.Sensitivity),
                     Category = ConvertCategories(appointment.Categories),
                     AllDayEvent = isAllDayEvent,

@@ -140,16 +140,11 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 var excDates = GetDeletedExceptionDates(appoinmentPattern, logger);
                 if (excDates == null) return null;
 
-                string tzName = null;
-                if (calTZ != null)
-                {
-                    tzName = calTZ.KeyName;
-                }
-
-                // Each deleted occurrence date is keyed by its local-time value in the pattern's
-                // zone; a null date maps to a null key result.
+                // The blob holds each deleted occurrence as its local midnight in the pattern's
+                // zone, so the date is taken as it stands (no machine-local reading); a null date
+                // maps to a null key result.
                 var dels = GetDeletedExceptions(
-                    cd => cd?.Value.ConvertLocalTimeSafe(tzName, logger),
+                    cd => cd?.Value,
                     excDates, logger);
 
                 return dels;
@@ -212,6 +207,8 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                     exc.ChangedTimezoneName = TimeZoneName;
                 }
                 exc.ChangedStartTime_TZ = startTime.TimeOfDay;
+                // The moved occurrence keeps its own length.
+                exc.ChangedDuration = calInfo.EndDateTime - startTime;
 
                 return true;
             }
