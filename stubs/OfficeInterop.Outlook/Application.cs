@@ -1,7 +1,8 @@
 // Stand-in for the Outlook object model (Microsoft.Office.Interop.Outlook; Outlook is a host, not served).
 // One Outlook runs per machine: every new Application() reaches the same profile (its store, folders and items),
 // explorers and inspectors, as COM hands out the running instance. The profile is plain data that a test or
-// example fills through the object model itself (Items.Add, Save, Explorers.Add, AddToSelection, ...);
+// example fills through the object model itself (Items.Add, Save, Explorers.Add, AddToSelection, ...), or that the
+// first start in a process loads from the file OUTLOOK_STANDIN_PROFILE names (format in ProfileFile.cs);
 // Application.Reset() starts again from an empty profile. ProgId lets a caller that activates "Outlook.Application"
 // late-bound be pointed here.
 using System;
@@ -49,10 +50,14 @@ namespace Microsoft.Office.Interop.Outlook
             remove { s_itemSend -= value; }
         }
 
+        /// <summary>The first start in a process loads the profile file that OUTLOOK_STANDIN_PROFILE names (ProfileFile.cs).</summary>
         public Application()
         {
             if (s_session == null)
+            {
                 Reset();
+                ProfileFile.Load(s_session, Environment.GetEnvironmentVariable(ProfileFile.Setting));
+            }
         }
 
         /// <summary>Starts again from an empty profile with no explorer or inspector open.</summary>

@@ -31,6 +31,38 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void ProgramStartedWithAProfileFileWritesItsAppointments()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"))).FullName;
+            string T(DateTime a_value) => a_value.ToString("yyyy-MM-ddTHH:mm:ss");
+            DateTime day1 = OutlookCalendar.Day1;
+            File.WriteAllText(Path.Combine(dir, "profile.xml"), $@"<Profile>
+  <Appointment Subject=""Review"" Start=""{T(day1.AddHours(9))}"" End=""{T(day1.AddHours(10.5))}""/>
+  <Appointment Subject=""Holiday"" Start=""{T(day1.AddDays(1))}"" End=""{T(day1.AddDays(2))}"" AllDayEvent=""true""/>
+  <Appointment Subject=""Standup"" Start=""{T(day1.AddHours(8))}"" End=""{T(day1.AddHours(8.25))}"">
+    <RecurrencePattern RecurrenceType=""olRecursDaily"" NoEndDate=""false"" Occurrences=""5"" PatternEndDate=""{T(day1.AddDays(4))}""/>
+    <Exception OriginalDate=""{T(day1.AddDays(2))}"" Start=""{T(day1.AddDays(2).AddHours(14))}"" End=""{T(day1.AddDays(2).AddHours(14.5))}""/>
+    <Exception OriginalDate=""{T(day1.AddDays(3))}"" Deleted=""true""/>
+  </Appointment>
+</Profile>");
+            string outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
+            var start = new System.Diagnostics.ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "XpClientSyncOutlook.exe")}\" -sd=7 -of -vb -od={outDir}") { UseShellExecute = false };
+            start.EnvironmentVariables["OUTLOOK_STANDIN_PROFILE"] = Path.Combine(dir, "profile.xml");
+            using (var process = System.Diagnostics.Process.Start(start))
+                Assert.True(process.WaitForExit(120000), "sync program did not end");
+
+            string written = File.ReadAllText(Assert.Single(Directory.GetFiles(outDir)));
+            Assert.Contains("Appointments: (Count=3)", written);
+            Assert.Matches(@"Subject\(Holiday\)(.|\n)*?AllDayEvent\(true\)", written);
+            string standup = written.Substring(written.IndexOf("Subject(Standup)", StringComparison.Ordinal));
+            Assert.Contains("EndAfterNumberOfOccurrences: 5", standup);
+            Assert.Contains("ChangedStartTime_TZ: 14:00:00", standup);
+            Assert.Contains("ChangedDuration: 00:30:00", standup);
+            Assert.Contains("OriginalDate: " + day1.AddDays(3), standup); // the deleted occurrence
+            Assert.Contains("Cancelled: True", standup);
+        }
+
+        [Fact]
         public void HelpOptionPrintsTheOptionsInsteadOfSyncing()
         {
             var output = new StringWriter();

@@ -3,7 +3,8 @@
 // MAPIOBJECT is set to an Outlook session, sees the same store, folders and items. RDO objects are views over those
 // items; properties by tag come from the item's typed values (subject, message class, entry id, the appointment's
 // named properties) or from its MAPI properties. Members are reached typed and late-bound alike (method and
-// property names as the library's); ProgId lets a caller that activates the library's ProgIDs be pointed here.
+// property names as the library's); ProgId lets a caller that activates the library's ProgIDs be pointed here. Its
+// objects are released as COM objects are (ComRelease.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,6 +34,11 @@ namespace RedemptionCALBEREL
 #endif
     public class RDOSession
     {
+        static RDOSession()
+        {
+            ComRelease.Enable();
+        }
+
         internal Outlook.NameSpace Profile { get; private set; }
 
         public bool LoggedOn => Profile != null;
