@@ -24,6 +24,11 @@ namespace CALBEREL.Atlas.Telephony
 		PSA_INSERVICE			= 0x0400,
 		PSA_OUTOFSERVICE		= 0x0800,
 		/// <summary>
+		/// In service for the owner of the line only (named by other client versions; the first
+		/// free attribute bit).
+		/// </summary>
+		PHONE_STATE_INSERVICE_OWNER	= 0x1000,
+		/// <summary>
 		/// PSA_MASK covers bits 4 to 19 (0x00010 through 0x80000), so the attributes never overlap
 		/// the state nibble or the PSC_ bits from 0x100000 upward.
 		/// </summary>
@@ -51,6 +56,10 @@ namespace CALBEREL.Atlas.Telephony
 		PC_CAPS					= 0x0004,
 		PC_DISPLAY				= 0x0008,
 		PC_FEATURES				= 0x0010,
+		/// <summary>
+		/// The softphone of the phone was closed (named by other client versions; the next free bit).
+		/// </summary>
+		PHONE_CHANGE_CLOSE		= 0x0020,
 	}
 
 	// Property flags
@@ -97,6 +106,14 @@ namespace CALBEREL.Atlas.Telephony
 		VLTYPE_DYNAMIC					= 0x02,
 		VLTYPE_REMOTE					= 0x04,
 		VLTYPE_SYSTEM					= 0x08,
+		/// <summary>
+		/// Line types that other client versions name and that have no bit of their own above; the
+		/// next free bits. Their dynamic user child lines are VLTYPE_DYNAMIC.
+		/// </summary>
+		Group							= 0x10,
+		Family							= 0x20,
+		ChildLinesAggregate				= 0x40,
+		Conference						= 0x80,
 	}
 
 	// Virtual Line flags
@@ -116,6 +133,11 @@ namespace CALBEREL.Atlas.Telephony
 		VLFLAGS_ANYDEVICE				= 0x40,
 		VLFLAGS_ANYDEVICE_STANDALONE	= 0x80,
 		VLFLAGS_CONFERENCE				= 0x100,
+		/// <summary>
+		/// A child virtual line, which takes name and main-line state from its parent (named by
+		/// other client versions; the next free bit).
+		/// </summary>
+		ChildVLine						= 0x200,
 	}
 
 	// TAPI Errors

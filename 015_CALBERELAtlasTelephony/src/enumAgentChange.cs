@@ -11,5 +11,9 @@ namespace CALBEREL.Atlas.Telephony
       AC_ACTIVITY = 2,
       AC_GROUPS = 4,
       AC_QUEUEINFO = 8,
+      /// <summary>
+      /// The agent's capabilities changed (named by other client versions; the next free bit).
+      /// </summary>
+      Capabilities = 16,
    }
 }

@@ -19,6 +19,13 @@ namespace CALBEREL.Atlas.Telephony
       /// </summary>
       CC_CN_MASK = 0x00000070,
       CC_CALLINFOS = 0x00000080,
+      /// <summary>
+      /// Changes of the redirecting, original called and redirection parties, which other client
+      /// versions report on their own; the next free bits (not part of CC_CN_MASK).
+      /// </summary>
+      NewRedirectingPartyFlag = 0x00000100,
+      NewOriginalCalledPartyFlag = 0x00000200,
+      NewRedirectionPartyFlag = 0x00000400,
       CC_NEWCALL = 0x10000000,
    }
 }

@@ -10,6 +10,11 @@ namespace CALBEREL.Atlas.Telephony
       CN_PARTNER = 0x00000002,
       CN_REDIRECTING = 0x00000004,
       CN_REDIRECTION = 0x00000008,
+      /// <summary>
+      /// A number whose kind is found automatically without guessing a dial format (named by other
+      /// client versions; the next free kind bit). CN_UNKNOWN is the plain automatic kind.
+      /// </summary>
+      AUTOBLIND = 0x00000010,
       CN_MASK = 0x000000FF,
       CN_TRANSFER_FIRST = 0x00000100,
       /// <summary>

@@ -55,5 +55,19 @@ namespace CALBEREL.Atlas.Telephony
       /// Holds only the CSC_TRANSFER bit.
       /// </summary>
       CSC_SIG_MASK = 0x01000000,
+      /// <summary>
+      /// Flags that other client versions name and that have no bit of their own above. They take
+      /// the bits this layout leaves free: 0x00040000 and 0x00080000 among the attributes, then
+      /// 0x02000000 upward above CSC_TRANSFER (CSC_MASK is used nowhere to split them off).
+      /// </summary>
+      ddcCallStateFlag_International = 0x00040000,
+      ddcCallStateFlag_ExternalName = 0x00080000,
+      ddcCallStateFlag_ExternalNameNotAvailable = 0x02000000,
+      CALLSTATEFLAG_SET_CALLING_PARTY = 0x04000000,
+      CALLSTATEFLAG_SET_CALLED_PARTY = 0x08000000,
+      CALLSTATEFLAG_PHYSICAL = 0x10000000,
+      CALLSTATEFLAG_VOICE = 0x20000000,
+      CALLSTATEFLAG_ANNOUNCEMENT = 0x40000000,
+      ddcCallStateFlag_Established = unchecked((int)0x80000000),
    }
 }

@@ -16,5 +16,12 @@ namespace CALBEREL.Atlas.Telephony
       CSA2_ORIGIN_UNKNOWN = 0x00000100,
       CSA2_LOCAL_CONNECT_PENDING = 0x00000200,
       CSA2_EARLY_MEDIA = 0x00000400,
+      /// <summary>
+      /// The local softphone device the call is on (named by other client versions, which kept
+      /// them with the call states); the next free flag bits.
+      /// </summary>
+      CALL_FLAG_SOFTPHONE_HANDSET = 0x00000800,
+      CALL_FLAG_SOFTPHONE_HEADSET = 0x00001000,
+      CALL_FLAG_SOFTPHONE_SPEAKER = 0x00002000,
    }
 }

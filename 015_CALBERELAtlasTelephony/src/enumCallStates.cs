@@ -16,6 +16,16 @@ namespace CALBEREL.Atlas.Telephony
       CS_BUSY = 0x00000080,
       CS_IDLED = 0x00000100,
       CS_NEW = 0x00000200,
+      /// <summary>
+      /// States that other client versions name and that have no bit of their own above; they take
+      /// free bits. Queued and QueueActive name the same state. CALLSTATE_CONFSP_CONFERENCED lies
+      /// above CS_MASK: it is the key of the conferenced row in ATTCltRoot's call-state weights
+      /// (2097152), not a state the server reports.
+      /// </summary>
+      Queued = 0x00000400,
+      QueueActive = Queued,
+      ddcCallState_Empty = 0x00000800,
+      CALLSTATE_CONFSP_CONFERENCED = 0x00200000,
       CS_MASK = 0x000FFFFF,
    }
 }

@@ -11,5 +11,10 @@ namespace CALBEREL.Atlas.Telephony
       CFRS_HIDDEN = 0x00000040,
       CFRS_CLOSING = 0x00000020,
       CFRS_CLOSED = 0x00000001,
+      /// <summary>
+      /// Scheduled but not yet in service (named by other client versions; a free bit above
+      /// CFRS_IDLE).
+      /// </summary>
+      Scheduled = 0x00000200,
    }
 }

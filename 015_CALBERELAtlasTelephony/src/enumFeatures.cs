@@ -22,6 +22,11 @@ namespace CALBEREL.Atlas.Telephony
       FEATURE_VOL_SPEAKER = 0x00002000,
       FEATURE_MSG_WAITING = 0x00004000,
       FEATURE_DISPLAY = 0x00008000,
+      /// <summary>
+      /// Makes the virtual line the user's main line (named by other client versions; the first
+      /// free bit of the line mask).
+      /// </summary>
+      SetMainLine = 0x00010000,
       FEATURE_LAMP = 0x00100000,
       FEATURE_PHONE_EVENT = 0x00200000,
       FEATURE_MXP_POPUP = 0x01000000,

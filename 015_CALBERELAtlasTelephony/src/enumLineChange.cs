@@ -13,5 +13,9 @@ namespace CALBEREL.Atlas.Telephony
       LC_CHARGE = 0x00000008,
       LC_LINECAPS = 0x00000010,
       LC_FEATURES = 0x00000020,
+      /// <summary>
+      /// The line's activity changed (named by other client versions; the next free bit).
+      /// </summary>
+      ActivityFlag = 0x00000040,
    }
 }

@@ -587,7 +587,13 @@ namespace CALBEREL.Atlas.Connection {
         Version_43 = 43,
         Version_44 = 44,
         Version_45 = 45,
+        /// <summary>
+        /// Releases that other client versions name (XPhone x.y is number xy, as Version_51 is 5.1
+        /// and Version_92 is 9.2); they take their numbers from the gaps.
+        /// </summary>
+        XPhone4_6 = 46,
         Version_49 = 49,
+        Version_50 = 50,
         Version_51 = 51,
         Version_52 = 52,
         Version_53 = 53,
@@ -607,6 +613,8 @@ namespace CALBEREL.Atlas.Connection {
         Version_67 = 67,
         Version_68 = 68,
         Version_69 = 69,
+        XPhone7_1 = 71,
+        XPhone7_5 = 75,
         Version_81 = 81,
         Version_82 = 82,
         Version_83 = 83,
@@ -627,6 +635,14 @@ namespace CALBEREL.Atlas.Connection {
         Version_98 = 98,
         Version_99 = 99,
         Version_100 = 100,
+        /// <summary>
+        /// Contact-list endpoint versions that other client versions name without telling their
+        /// release: the paged full sync (SyncerVersion) and the team groups (V2130). Both take the
+        /// first free number above Version_100, so only servers of the 11x series and later are
+        /// asked for those calls and older ones keep the calls they all know.
+        /// </summary>
+        SyncerVersion = 101,
+        V2130 = 101,
         Version_110 = 110,
         Version_111 = 111,
         Version_112 = 112,
@@ -654,8 +670,8 @@ namespace CALBEREL.Atlas.Connection {
         [CALBEREL.Atlas.Connection.WcfExtensions.ATDefaultEnumValue]
         Version_Current = 124,
         /// <summary>
-        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 46 to 48, 50, 70 to
-        /// 80, 101 to 109), so a cast from an int in a gap gives an unnamed value that is still
+        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 70, 72 to 74,
+        /// 76 to 80, 102 to 109), so a cast from an int in a gap gives an unnamed value that is still
         /// within range.
         /// </summary>
         Version_Min = 7

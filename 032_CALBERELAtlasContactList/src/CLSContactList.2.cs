@@ -27,7 +27,7 @@ namespace CALBEREL.Atlas.ContactList
         private async Task<CLSFullSyncData> GetAllData(bool a_bFireEventToClients)
         {
             CLSFullSyncData fullData;
-            if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
+            if (ServerAccess.ClientVersion >= ATClientVersionInfo.V2130)
             {
                 var requestId = Guid.NewGuid().ToString();
                 // Endpoints from V2130 on send the full list in pages tied to one request id;
@@ -233,7 +233,7 @@ namespace CALBEREL.Atlas.ContactList
                 {
                     throw new CLSException(ResX.Ids_GroupExistsObj(groupName)); // Group name '{0}' exists already!
                 }
-                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.V2130)
                 {
                     // V2130 and later take the team index; older endpoints only know the normal
                     // position, so a_teamIndex is dropped on that path.
@@ -283,7 +283,7 @@ namespace CALBEREL.Atlas.ContactList
                 {
                     throw ATConnectionException.ServerNotAvailable();
                 }
-                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.V2130)
                 {
                     var removeResult = await ServerAccess.Interface.RemoveGroup2(a_group.Id).ContinueWithThreadPool();
                     await DoRemoveGroup(removeResult).ContinueWithThreadPool();
@@ -326,7 +326,7 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 // Endpoints older than V2130 do not have this call; on them the method finishes
                 // without error and without changing anything.
-                if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
+                if (ServerAccess.ClientVersion >= ATClientVersionInfo.V2130)
                 {
                     var result = await ServerAccess.Interface.ChangeServerGroupsVisibility(a_changeServerGroupsVisibility).ContinueWithThreadPool();
                     await DoChangeServerGroupVisibility(result).ContinueWithThreadPool();
@@ -495,7 +495,7 @@ namespace CALBEREL.Atlas.ContactList
                 // Endpoints older than V2130 have no separate team move, so the normal MoveGroup
                 // call is used. Its result is still handled as a team order because true is passed
                 // below.
-                var teamGroupOrder = ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min ?
+                var teamGroupOrder = ServerAccess.ClientVersion >= ATClientVersionInfo.V2130 ?
                     await ServerAccess.Interface.MoveTeamGroup(a_group.Id, a_newIndex).ContinueWithThreadPool()
                     :
                     await ServerAccess.Interface.MoveGroup(a_group.Id, a_newIndex).ContinueWithThreadPool();

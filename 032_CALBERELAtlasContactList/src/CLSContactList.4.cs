@@ -92,7 +92,7 @@ namespace CALBEREL.Atlas.ContactList
 					throw ATConnectionException.ServerNotAvailable();
 				// Clients older than this version report the server as not available, even when it
 				// is connected.
-				if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_Min)
+				if (ServerAccess.ClientVersion < ATClientVersionInfo.Version_35)
 					throw ATConnectionException.ServerNotAvailable();
 
 				return await ServerAccess.Interface.RelationshipDiagnostic(a_user1, a_user2).ContinueWithThreadPool();
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.ContactList
 
 				// Older clients get nothing sent to the server. The merged set is still built and
 				// logged, but it is never stored.
-				if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_Min)
+				if (ServerAccess.ClientVersion >= ATClientVersionInfo.Version_32)
 				{
 					CLSKnownServerGroupsChangedResult result = await ServerAccess.Interface.SetKnownServerGroupsChanged(kgString).ContinueWithThreadPool();
 					await DoChangeKnownServerGroupsChanged(result).ContinueWithThreadPool();

@@ -370,7 +370,7 @@ namespace CALBEREL.Atlas.ContactList {
             CLSFullSyncData fullSyncData;
             // Older servers only know the single-call Synchronize, which returns the whole result
             // at once.
-            if(ServerAccess.ClientVersion < ATClientVersionInfo.Version_Min) {
+            if(ServerAccess.ClientVersion < ATClientVersionInfo.SyncerVersion) {
                 fullSyncData = await ServerAccess.Interface.Synchronize(a_clientTimestamp).ContinueWithThreadPool(false);
             } else {
                 // Synchronize2 is different from Synchronize, because the result can be splitted into more than one chunk, 

@@ -45,7 +45,7 @@ namespace CALBEREL.Atlas.Conference
 		/// </summary>
 		public ATCChatSessionTag()
 		{
-			ClientVersion = ATClientVersionInfo.Version_49;
+			ClientVersion = ATClientVersionInfo.XPhone4_6;
 		}
 		/// <summary>
 		/// Ctor for call conference chat.
@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.Conference
 		public ATCChatSessionTag(Guid? a_clientKey)
 		{
 			ClientKey = a_clientKey;
-			ClientVersion = ATClientVersionInfo.Version_49;
+			ClientVersion = ATClientVersionInfo.XPhone4_6;
 		}
 
 		public ATClientVersionInfo ClientVersion

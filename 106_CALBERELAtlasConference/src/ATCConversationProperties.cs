@@ -137,20 +137,20 @@ namespace CALBEREL.Atlas.Conference
 		/// Client caps related changes during conversation session tracking.
 		/// </summary>
 		/// <param name="a_clientVersion">Send feature flags independent of server notification.</param>
-		public ATCConversationCaps(ATClientVersionInfo a_clientVersion = ATClientVersionInfo.Version_49)
+		public ATCConversationCaps(ATClientVersionInfo a_clientVersion = ATClientVersionInfo.XPhone4_6)
 		{
 			// Starts empty so that only the version checks below can grant features; unknown
 			// versions are treated as the oldest baseline and get no Func_ bits.
 			Features = FeatureFlags.Empty;
-			if (a_clientVersion == ATClientVersionInfo.Unknown) a_clientVersion = ATClientVersionInfo.Version_49;
+			if (a_clientVersion == ATClientVersionInfo.Unknown) a_clientVersion = ATClientVersionInfo.XPhone4_6;
 
 			// The version checks are cumulative: a 7.5 client passes both tests and gets all four
 			// Func_ bits, while a 4.6 client stays Empty.
-			if (a_clientVersion >= ATClientVersionInfo.Version_81)
+			if (a_clientVersion >= ATClientVersionInfo.XPhone7_1)
 			{
 				Features |= FeatureFlags.Func_CloseConversation | FeatureFlags.Func_ShowConversation | FeatureFlags.Func_SetConversationMemberRole;
 			}
-			if (a_clientVersion >= ATClientVersionInfo.Version_81)
+			if (a_clientVersion >= ATClientVersionInfo.XPhone7_5)
 			{
 				Features |= FeatureFlags.Func_RemoveConversationMember;
 			}

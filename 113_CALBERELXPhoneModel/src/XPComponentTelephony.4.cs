@@ -68,7 +68,7 @@ namespace CALBEREL.XPhone.Model
 					Culture       = ConferenceService.UserLanguage,
 					StartTime     = DateTime.MinValue,
 					SendMailFlags = ATTSetupConferenceSendMail.All,
-					IsActive      = (((int)a_confRoom.State & (int)(Atlas.Telephony.enumConferenceRoomStates.CFRS_ACTIVE | Atlas.Telephony.enumConferenceRoomStates.CFRS_IDLE | Atlas.Telephony.enumConferenceRoomStates.CFRS_IDLE)) == 0),
+					IsActive      = (((int)a_confRoom.State & (int)(Atlas.Telephony.enumConferenceRoomStates.CFRS_ACTIVE | Atlas.Telephony.enumConferenceRoomStates.Scheduled | Atlas.Telephony.enumConferenceRoomStates.CFRS_IDLE)) == 0),
 				};
 
 				if (a_conversation.Flags.IsMeetingCti())
@@ -170,7 +170,7 @@ namespace CALBEREL.XPhone.Model
 					// setup update
 					var updSetup = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, activeConferenceRoom.DBGuid, activeConferenceRoom.Guid, null)
 					{
-						Flags = ATTSetupConferenceFlags.Hidden,
+						Flags = ATTSetupConferenceFlags.DontSetup,
 						SendMailFlags = ATTSetupConferenceSendMail.Neither,
 						IsActive = a_activate,
 					};
@@ -224,7 +224,7 @@ namespace CALBEREL.XPhone.Model
 				}
 
 				template.Subject = a_conversation.Subject;
-				template.Flags = ATTSetupConferenceFlags.Empty;
+				template.Flags = ATTSetupConferenceFlags.InService;
 				if (a_hideAudio)
 				{
 					template.Flags |= ATTSetupConferenceFlags.Hidden;

@@ -90,7 +90,7 @@ internal                            XPComponentTelephony                        
 
     // Calls, conference and agent features are always requested; main-line sync is added only when
     // the root enables it.
-    var features = ATTClient.Feature.Empty | ATTClient.Feature.Empty | ATTClient.Feature.AgentEnabled;
+    var features = ATTClient.Feature.Calls | ATTClient.Feature.Conference | ATTClient.Feature.AgentEnabled;
     if (Root.ComponentFlags.HasFlag(XPComponentFlags.EnableMainLineSync))
         features |= ATTClient.Feature.FmcSetMainLine;
 

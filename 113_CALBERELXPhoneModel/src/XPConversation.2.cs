@@ -247,7 +247,7 @@ namespace CALBEREL.XPhone.Model
                {
                   setup = info.Setup;
                }
-               if (setup == null || (setup.Flags&ATTSetupConferenceFlags.Empty) != 0)
+               if (setup == null || (setup.Flags&ATTSetupConferenceFlags.Creator) != 0)
                {
                   // only apply for telephony
                   if (MeetingRoom == null && (ConferenceRoom == null || ConferenceRoom.IsConferenceCTI()))

@@ -743,7 +743,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           
           bUpdate = false;
           }
-        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.CN_UNKNOWN))
+        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.AUTOBLIND))
           {
           // Telefonnummer (auto)
           SetCallNumber (m_cnoService.PhoneToDisplay(a_sNumber, a_bIncCall), null, a_cnoType, false);
@@ -966,7 +966,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
           m_number   = DoGetCallNumber (format, null, null, true);
           m_cnoFormat = format;
           }
-        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.CN_UNKNOWN))
+        else if ((m_cnoType != enumCallNumbers.CN_UNKNOWN) && (m_cnoType != enumCallNumbers.AUTOBLIND))
           {
           // Telefonnummer (auto)
           var format = CnoService.DefaultPhoneToDisplayFmt;

@@ -44,6 +44,12 @@ namespace CALBEREL.Atlas.Telephony
             FmcSipSoftphoneDataEventsEnabled = 4,
 
             /// <summary>
+            /// Requests the calls of the lines (named by the callers of other client versions; the
+            /// client handles calls whether or not it is set).
+            /// </summary>
+            Calls = 8,
+
+            /// <summary>
             /// Enables the agent.
             /// </summary>
             AgentEnabled = 16,
@@ -52,6 +58,12 @@ namespace CALBEREL.Atlas.Telephony
             /// Enables the SoftphoneConnection.
             /// </summary>
             SoftphoneConnectionEnabled = 32,
+
+            /// <summary>
+            /// Requests the conference lines (named by the callers of other client versions; the
+            /// client opens conference lines whether or not it is set).
+            /// </summary>
+            Conference = 64,
         }
 
         /// <summary>
@@ -1221,7 +1233,7 @@ namespace CALBEREL.Atlas.Telephony
             Log.INFO("OnPhoneChange: {0}, {1}", sender, e);
             // Only state changes or changed properties are forwarded; other phone notifications
             // are logged only.
-            if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.PC_STATE)) != 0 || e.ChangedProperties?.Count > 0)
+            if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.PHONE_CHANGE_CLOSE)) != 0 || e.ChangedProperties?.Count > 0)
             {
                 IATTLine line = e.Phone.Line;
                 ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags, null, enumLineChange.LC_EMPTY, enumFeatures.FEATURE_UNKNOWN, false, e));

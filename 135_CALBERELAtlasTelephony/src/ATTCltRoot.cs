@@ -298,7 +298,7 @@ namespace CALBEREL.Atlas.Telephony {
             // callPartyCalled. Because && binds tighter than ||, the bracket reads "no redirection
             // party, or (SET_CALLED_PARTY is set and the redirection number differs from the
             // caller)".
-            if (callPartyCaller != null && callPartyCaller != callPartyCalled && callPartyCalled.Number != callPartyCaller.Number && (callPartyRedirection == null || (a_callFlags & enumCallStateFlags.CSF_EMPTY) != 0 && !Object.Equals(callPartyRedirection.Number, callPartyCaller.Number))) {
+            if (callPartyCaller != null && callPartyCaller != callPartyCalled && callPartyCalled.Number != callPartyCaller.Number && (callPartyRedirection == null || (a_callFlags & enumCallStateFlags.CALLSTATEFLAG_SET_CALLED_PARTY) != 0 && !Object.Equals(callPartyRedirection.Number, callPartyCaller.Number))) {
                 // The real caller may be known, but has not yet been set as redirection party (i.e. the final destination of the call).
                 // If the final destination has not been set, use its number. Set its reason to "no reason" (for outgoing calls, nobody redirected it).
                 callPartyRedirection = new ATTCallParty(enumCallNumbers.CN_REDIRECTION, callPartyCaller.Number, callPartyCaller.Name, FindReasonTo(a_callFlags, enumCallStateFlags.CSF_EMPTY)) {ExternalName = callPartyCaller.ExternalName};
@@ -340,22 +340,22 @@ namespace CALBEREL.Atlas.Telephony {
         /// from the "from" side.
         /// </summary>
         private static enumCallStateFlags FindReasonFrom(enumCallStateFlags a_callFlags, enumCallStateFlags a_partyReason) {
-            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CSA_REASON_MASK ^ enumCallStateFlags.CSF_EMPTY);
+            enumCallStateFlags reason = a_partyReason & ( (enumCallStateFlags.CSA_REASON_MASK | enumCallStateFlags.CSA_REASON2_MASK) ^ enumCallStateFlags.CSA_REASON2_MASK);
             if (reason == 0) {
-                reason = a_callFlags & (enumCallStateFlags.CSA_REASON_MASK ^ enumCallStateFlags.CSF_EMPTY);
+                reason = a_callFlags & ((enumCallStateFlags.CSA_REASON_MASK | enumCallStateFlags.CSA_REASON2_MASK) ^ enumCallStateFlags.CSA_REASON2_MASK);
             }
-            return reason | enumCallStateFlags.CSF_EMPTY;
+            return reason | enumCallStateFlags.CALLSTATEFLAG_SET_CALLING_PARTY;
         }
         /// <summary>
         /// Mirror of FindReasonFrom for the destination side: the party's reason first, then the
         /// call flags, always combined with SET_CALLED_PARTY.
         /// </summary>
         private static enumCallStateFlags FindReasonTo(enumCallStateFlags a_callFlags, enumCallStateFlags a_partyReason) {
-            enumCallStateFlags reason = a_partyReason & ( enumCallStateFlags.CSA_REASON2_MASK ^ enumCallStateFlags.CSF_EMPTY);
+            enumCallStateFlags reason = a_partyReason & ( (enumCallStateFlags.CSA_REASON_MASK | enumCallStateFlags.CSA_REASON2_MASK) ^ enumCallStateFlags.CSA_REASON_MASK);
             if (reason == 0) {
-                reason = a_callFlags & (enumCallStateFlags.CSA_REASON2_MASK ^ enumCallStateFlags.CSF_EMPTY);
+                reason = a_callFlags & ((enumCallStateFlags.CSA_REASON_MASK | enumCallStateFlags.CSA_REASON2_MASK) ^ enumCallStateFlags.CSA_REASON_MASK);
             }
-            return reason | enumCallStateFlags.CSF_EMPTY;
+            return reason | enumCallStateFlags.CALLSTATEFLAG_SET_CALLED_PARTY;
         }
 
         /// <summary>
@@ -844,7 +844,7 @@ namespace CALBEREL.Atlas.Telephony {
             // A connected call that is also conferenced is ranked by the CONFSP_CONFERENCED row,
             // e.g. 110 instead of 115 in PreferSignalling mode.
             if (a_state == enumCallStates.CS_CONNECTED && a_flags.HasFlag( enumCallStateFlags.CSA_CONF_CHILD)) {
-                state = (int) enumCallStates.CS_CONNECTED;
+                state = (int) enumCallStates.CALLSTATE_CONFSP_CONFERENCED;
             }
             // Unknown states weigh 0. The mode value is used directly as the array index, so every
             // row must keep exactly one entry per mode.
@@ -854,11 +854,11 @@ namespace CALBEREL.Atlas.Telephony {
             // with ANNOUNCEMENT instead of MOH it gives 115 + 1 - 2 = 114.
             if (weight > 2) {
                 // Voice and Physical are connected, i.e. not moh/announcement: increase weight
-                if ((a_flags & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)) != 0) weight++;
+                if ((a_flags & (enumCallStateFlags.CALLSTATEFLAG_PHYSICAL | enumCallStateFlags.CALLSTATEFLAG_VOICE)) != 0) weight++;
                 // MOH takes precedence: a call flagged with both MOH and ANNOUNCEMENT loses only
                 // 1.
                 if ((a_flags & (enumCallStateFlags.CSA_PARTNERHOLD)) != 0) weight--;
-                else if ((a_flags & ( enumCallStateFlags.CSF_EMPTY)) != 0) weight-= 2;
+                else if ((a_flags & ( enumCallStateFlags.CALLSTATEFLAG_ANNOUNCEMENT)) != 0) weight-= 2;
             }
             return weight;
         }

@@ -546,7 +546,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 // The version check also throws synchronously. The exception names
                 // a_advancedForwardData even when only a_cnoFormat was given.
-                if (m_service.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                if (m_service.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_91)
                     throw new ArgumentOutOfRangeException(nameof(a_advancedForwardData), "Advanced forward data (AnyDevice) not supported by this server-version");
 
                 // This option is added whenever the block runs, so it is sent as false when only a

@@ -370,7 +370,7 @@ namespace CALBEREL.Atlas.Telephony
 							}
 							else
 							{
-								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.CN_PARTNER, tByteOffset), lNumber, null, (GetFlags(false) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)));
+								lParty = new ATTCallParty(ATTCallParty.MakeTransferParty(enumCallNumbers.CN_PARTNER, tByteOffset), lNumber, null, (GetFlags(false) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable)));
 							}
 							lSnap.SetCallParty(lParty);
 							// Checked before the increment, so index 239 is the last one written.
@@ -693,7 +693,7 @@ namespace CALBEREL.Atlas.Telephony
 			}
 			// Empty (not Unknown) means the read failed, while Unknown means there is no snapshot
 			// at all.
-			return enumCallStates.CS_UNKNOWN;
+			return enumCallStates.ddcCallState_Empty;
 		}
 
 		/// <summary>
@@ -714,7 +714,7 @@ namespace CALBEREL.Atlas.Telephony
 					throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 				}
 			}
-			return enumCallStates.CS_UNKNOWN;
+			return enumCallStates.ddcCallState_Empty;
 		}
 
 		/// <summary>
@@ -772,7 +772,7 @@ namespace CALBEREL.Atlas.Telephony
 				return ATTCallNumber.Empty;
 			}
 
-			return new ATTCallNumber(tCallNumber, m_line.CnoService, enumCallNumbers.CN_PARTNER, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
+			return new ATTCallNumber(tCallNumber, m_line.CnoService, enumCallNumbers.CN_PARTNER, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
 		}
 
 		/// <summary>
@@ -789,13 +789,13 @@ namespace CALBEREL.Atlas.Telephony
 					enumCallStateFlags tFlags = m_activeSnapShot.CallFlags[m_hCall];
 					ATTCallNumber lNumber;
 
-					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_LINE], m_line.CnoService, enumCallNumbers.CN_LINE, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
+					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_LINE], m_line.CnoService, enumCallNumbers.CN_LINE, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
 					// The opposition number is skipped when it is this line's own address.
 					if (lNumber.GetCallNumber().Length > 0 && lNumber != m_line.AddressNumber)
 					{
 						lNumbers.Add(lNumber);
 					}
-					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_REDIRECTING], m_line.CnoService, enumCallNumbers.CN_REDIRECTING, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0);
+					lNumber = new ATTCallNumber(m_activeSnapShot.CallNumber[m_hCall, enumCallNumbers.CN_REDIRECTING], m_line.CnoService, enumCallNumbers.CN_REDIRECTING, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0);
 					if (lNumber.GetCallNumber().Length > 0)
 					{
 						lNumbers.Add(lNumber);
@@ -1051,7 +1051,7 @@ namespace CALBEREL.Atlas.Telephony
 
 			// An established call that has never been connected searches the oldest entries first,
 			// since digits are still being dialled; every other call searches newest first.
-			return ((Flags & enumCallStateFlags.CSA_CONSULTATION) != 0) &&
+			return ((Flags & enumCallStateFlags.ddcCallStateFlag_Established) != 0) &&
 				   ((StateHistory & enumCallStates.CS_CONNECTED) == 0)
 				? FilterForwardSearchHistory(m_partnerNumberHistory.ToList())
 				: m_partnerNumberHistory.Reverse().ToList();
@@ -1100,7 +1100,7 @@ namespace CALBEREL.Atlas.Telephony
 				Tuple<ATTCallNumber, bool?> lTuple = m_partnerNumberHistory.FirstOrDefault(n => n.Item1.Equals(a_number));
 				if (lTuple != null)
 				{
-					lParty = new ATTCallParty(enumCallNumbers.CN_PARTNER, lTuple.Item1, null, (GetFlags(false) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY)));
+					lParty = new ATTCallParty(enumCallNumbers.CN_PARTNER, lTuple.Item1, null, (GetFlags(false) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable)));
 				}
 			}
 
@@ -1140,7 +1140,7 @@ namespace CALBEREL.Atlas.Telephony
 				throw new ATTCallException(Services.CreateFormatString(lEx.Message), lEx);
 			}
 
-			return new ATTCallNumber(lrawCallNumber, m_line.CnoService, a_nType, (GetFlags(true) & enumCallStateFlags.CSF_EMPTY) != 0);
+			return new ATTCallNumber(lrawCallNumber, m_line.CnoService, a_nType, (GetFlags(true) & enumCallStateFlags.ddcCallStateFlag_International) != 0);
 		}
 
 		/// <summary>
@@ -1269,7 +1269,7 @@ namespace CALBEREL.Atlas.Telephony
 					switch (a_nParty)
 					{
 						case enumCallNumbers.CN_PARTNER:
-							lReason = GetFlags(true) & (enumCallStateFlags.CSF_EMPTY | enumCallStateFlags.CSF_EMPTY);
+							lReason = GetFlags(true) & (enumCallStateFlags.ddcCallStateFlag_ExternalName | enumCallStateFlags.ddcCallStateFlag_ExternalNameNotAvailable);
 							break;
 						case enumCallNumbers.CN_REDIRECTING:
 							lReason = m_activeSnapShot.GetCallInfo<enumCallStateFlags>(m_hCall, enumCallInfo.CALLINFO_REDIRECTING_REASON);
@@ -1331,7 +1331,7 @@ namespace CALBEREL.Atlas.Telephony
 			}
 
 			// Numbers are marked read-only so callers cannot change the party they got back.
-			ATTCallNumber lNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumber, m_line.CnoService, tBaseParty, (tFlags & enumCallStateFlags.CSF_EMPTY) != 0));
+			ATTCallNumber lNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumber, m_line.CnoService, tBaseParty, (tFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0));
 			return new ATTCallParty(tResultParty, lNumber, lName, lReason);
 		}
 
@@ -1908,7 +1908,7 @@ namespace CALBEREL.Atlas.Telephony
 							// The transfer index is zero based, measured from the lower bound of
 							// the number array.
 							enumCallNumbers lTransferParty = ATTCallParty.MakeTransferParty(lPartyType, (i - lCallNumberArray.GetLowerBound(0)));
-							ATTCallNumber lTransferNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumberArray[i], m_line.CnoService, lPartyType, (lFlags & enumCallStateFlags.CSF_EMPTY) != 0));
+							ATTCallNumber lTransferNumber = ATTCallNumber.ReadOnly(new ATTCallNumber(lCallNumberArray[i], m_line.CnoService, lPartyType, (lFlags & enumCallStateFlags.ddcCallStateFlag_International) != 0));
 
 							lTransferParties.AddSorted(new ATTCallParty(lTransferParty, lTransferNumber, lTransferName, lTransferReason));
 						}

@@ -537,7 +537,7 @@ namespace CALBEREL.Atlas.Telephony
                 catch { }
                 // With no service or on error the oldest version is assumed, so version-gated
                 // calls take their older path.
-                return CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
+                return CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_60;
             }
         }
         internal ATClientUserInfo ClientUserInfo
@@ -577,7 +577,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 if (!IsCltConnection)
                     return TimeSpan.Zero;
-                if (ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                if (ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_91)
                     return null;
 
                 lock (m_clientToServerClockDifferenceLock)
@@ -668,7 +668,7 @@ namespace CALBEREL.Atlas.Telephony
                         int tModifyTime;
                         // From ServerVersion630 on, the server also gets the known ModifyTime (0
                         // when nothing is cached) and the stream version as an option.
-                        if (ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                        if (ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_63)
                         {
                             string strOpt = null;
                             if (cnoService.CnoServiceCurrentStreamVersion() > 0)
@@ -1481,7 +1481,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns></returns>
         public ArrayList Query(string a_LineAddress, enumVirtualLineType a_typeMask)
         {
-            if ((a_typeMask & enumVirtualLineType.VLTYPE_DYNAMIC) != 0)
+            if ((a_typeMask & enumVirtualLineType.Conference) != 0)
                 throw new NotSupportedException();
 
             // Refreshed first so that lines without a primary line so far can still match. The
@@ -1514,7 +1514,7 @@ namespace CALBEREL.Atlas.Telephony
         /// <returns></returns>
         public ArrayList Query(ATTCallNumber a_number, bool a_bCompareEnd, enumVirtualLineType a_typeMask)
         {
-            if ((a_typeMask & enumVirtualLineType.VLTYPE_DYNAMIC) != 0)
+            if ((a_typeMask & enumVirtualLineType.Conference) != 0)
                 throw new NotSupportedException();
 
             // Refreshed first for the same reason as the address query. One ATTCallNumber is
@@ -1605,7 +1605,7 @@ namespace CALBEREL.Atlas.Telephony
                         return a_virtualLine.PrimaryLine.IsConfernceLine() ?
                                         (a_filter & ATTQueryFilter.Conference) != ATTQueryFilter.Empty :
                                         (a_filter & ATTQueryFilter.CTI) != ATTQueryFilter.Empty;
-                    case enumVirtualLineType.VLTYPE_DYNAMIC:
+                    case enumVirtualLineType.Conference:
                         return (a_filter & ATTQueryFilter.CTI_Dynamic) != ATTQueryFilter.Empty;
                     case enumVirtualLineType.VLTYPE_REMOTE:
                         if ((a_virtualLine.Flags & enumVirtualLineFlags.VLFLAGS_ANYDEVICE) != 0)

@@ -1823,7 +1823,7 @@ namespace CALBEREL.Atlas.Telephony
                     if (bNewAgent)
                     {
                         ATTEventFilter newFilter = EventFilter;
-                        newFilter.AgentChangeFilter |= enumAgentChange.AC_STATE | enumAgentChange.AC_STATE;
+                        newFilter.AgentChangeFilter |= enumAgentChange.AC_STATE | enumAgentChange.Capabilities;
                         newFilter.EventFilter |= enumEventFilter.EVTFLT_AGENTCHANGE;
                         if (!ReferenceEquals(newFilter, m_eventFilter))
                         {

@@ -98,7 +98,7 @@ namespace CALBEREL.Atlas.Telephony
 
                 IsSoftphoneOpen = false;
 
-                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PC_STATE, 0, null));
+                ATCSServices.SaveInvoke(OnPhoneChange, this, () => new ATTPhoneEventArgs(this, State, State, enumPhoneChange.PHONE_CHANGE_CLOSE, 0, null));
             }
         }
 
@@ -451,7 +451,7 @@ namespace CALBEREL.Atlas.Telephony
                 return false;
 
             /// call can be answered by another local softphone
-            return (a_call.Flags & enumCallStateFlags.CSF_EMPTY) == 0 || IsSelectedSoftphoneType;
+            return (a_call.Flags2 & (enumCallStateFlags2.CALL_FLAG_SOFTPHONE_HANDSET | enumCallStateFlags2.CALL_FLAG_SOFTPHONE_HEADSET | enumCallStateFlags2.CALL_FLAG_SOFTPHONE_SPEAKER)) == 0 || IsSelectedSoftphoneType;
         }
 
         public bool IsSoftphoneEnabled
@@ -483,7 +483,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     // Needs the line in service and the phone in service, either as a plain phone
                     // or as owner. It also needs FMC data that is enabled and marked as softphone.
-                    if (IsValid && IsSoftphone && m_line.IsInService && (ActiveSnapShot.PhoneState & (enumPhoneStates.PSA_INSERVICE | enumPhoneStates.PSA_INSERVICE)) != 0)
+                    if (IsValid && IsSoftphone && m_line.IsInService && (ActiveSnapShot.PhoneState & (enumPhoneStates.PSA_INSERVICE | enumPhoneStates.PHONE_STATE_INSERVICE_OWNER)) != 0)
                     {
                         ATTFmcData fmcData = m_line.GetFeatureFmc();
                         return fmcData != null && fmcData.State == enumFeatureStates.FEATURESTATE_ON && fmcData.Softphone;
@@ -502,7 +502,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     // Needs a server version of at least NET_UC_VERSION_50. Any exception counts
                     // as not a softphone.
-                    return IsValid && m_line.IsFmcLine() && (m_line.LineFlags & enumLineFlags.FLAG_SOFTPHONE) != 0 && m_root.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
+                    return IsValid && m_line.IsFmcLine() && (m_line.LineFlags & enumLineFlags.FLAG_SOFTPHONE) != 0 && m_root.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_50;
                 }
                 catch { /*no exception*/ }
                 return false;

@@ -395,7 +395,7 @@ namespace CALBEREL.Atlas.Telephony
 							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Reject;
 							if ( ( fsT & enumTransferModes.TRANSFER_REDIRECT ) != 0 ) caps |= ATTSCap.Redirect;
 							break;
-						case enumCallStates.CS_UNKNOWN:
+						case enumCallStates.QueueActive:
 							if ( ( fs & enumCallStateFlags.CSA_OUTCALL ) != 0 ) caps |= ATTSCap.Drop;
 							if ( ( call.CompleteModes & enumCompleteModes.COMPLETE_BUSY_CALLBACK ) != 0 ) caps |= ATTSCap.RequestCallbackOnBusy;
 							break;
@@ -547,12 +547,12 @@ namespace CALBEREL.Atlas.Telephony
 				ATTCallList calls;
 				if ( call == null ) // when no call ID is given we drop the newest dialing, active, queued or disconnected call
 				{
-					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.CS_UNKNOWN );
+					calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.QueueActive );
 					if ( calls.Count > 0 ) call = calls[0];
 				}
 				if ( call != null )
 				{
-					if ( 0 == ( call.State & ( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.CS_UNKNOWN | enumCallStates.CS_CONNECTED ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
+					if ( 0 == ( call.State & ( enumCallStates.CS_DIALTONE | enumCallStates.CS_IDLED | enumCallStates.CS_CONNECTED | enumCallStates.QueueActive | enumCallStates.CS_CONNECTED ) ) ) throw new ATTCallException( ResX.Ids_Ex_call_InvalidStateObj );
 					callDropped = call.Guid;
 					// Recall or conference calls are dropped directly; for an inbound or dialing
 					// call a held call is picked up instead, preferring one that requested a
@@ -635,7 +635,7 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				ATGuid callHeld = ATGuid.EmptyGuid();
 				IATTLine line = FindLine( a_lineID, null, true );
-				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.CS_UNKNOWN );
+				ATTCallList calls = line.Calls( (enumSortMode.SORTEMODE_TIME | enumSortMode.SORTEMODE_SIGNALLING | enumSortMode.SORTEMODE_CONNECTED), true ).Filter( enumCallStates.QueueActive );
 				if ( calls.Count > 0 )
 				{
 					callHeld = calls[0].Guid;
@@ -1379,7 +1379,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			if ( m_enableEvents )
 			{
-				if ( ( a_nLineChange & ( enumLineChange.LC_STATE | enumLineChange.LC_ATTRIBUTES | enumLineChange.LC_ATTRIBUTES ) ) != 0 )
+				if ( ( a_nLineChange & ( enumLineChange.LC_STATE | enumLineChange.ActivityFlag | enumLineChange.LC_ATTRIBUTES ) ) != 0 )
 				{
 					try
 					{
@@ -1406,7 +1406,7 @@ namespace CALBEREL.Atlas.Telephony
 		{
 			if ( m_enableEvents )
 			{
-				if ( ( a_nCallChange & ( enumCallChange.CC_STATE | enumCallChange.CC_ATTRIBUTES | enumCallChange.CC_CN_LINE | enumCallChange.CC_CN_PARTNER | enumCallChange.CC_CN_TRANSFERS | enumCallChange.CC_CN_TRANSFERS | enumCallChange.CC_CN_TRANSFERS ) ) != 0
+				if ( ( a_nCallChange & ( enumCallChange.CC_STATE | enumCallChange.CC_ATTRIBUTES | enumCallChange.CC_CN_LINE | enumCallChange.CC_CN_PARTNER | enumCallChange.NewRedirectingPartyFlag | enumCallChange.NewOriginalCalledPartyFlag | enumCallChange.NewRedirectionPartyFlag ) ) != 0
 				     || ( ( a_nChangedInfos & ( enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_LINE_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME | enumCallInfo.CALLINFO_PARTNER_NAME ) ) != 0 ) )
 				{
 					try

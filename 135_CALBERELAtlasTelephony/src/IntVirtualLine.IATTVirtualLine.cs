@@ -97,7 +97,7 @@ namespace CALBEREL.Atlas.Telephony
     /// Gets the index of the virtual line in the parent.
     /// </summary>
     /// <remarks>
-    /// Only valid for Type == <see cref="enumVirtualLineType.VLTYPE_DYNAMIC"/>.
+    /// Only valid for Type == <see cref="enumVirtualLineType.Group"/>.
     /// </remarks>
     public int ChildIndex { get { return m_nChildIndex; } }
 
@@ -116,10 +116,10 @@ namespace CALBEREL.Atlas.Telephony
       // Child virtual lines take their main-line state from their parent, so the call is refused
       // for them.
       ThrowValid();
-      if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
+      if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
         throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("SetUserMainLine"));
 
-      m_root.ACSetFeatureForward(Guid, enumFeatures.FEATURE_UNKNOWN);
+      m_root.ACSetFeatureForward(Guid, enumFeatures.SetMainLine);
 
       // The template stays null when no auto-reset index is given, so the server gets no
       // AutoMainLine option.
@@ -145,7 +145,7 @@ namespace CALBEREL.Atlas.Telephony
           return;
 
         // try to update the main line flags directly
-        ArrayList listChildVlines = m_root.Query(Parent, enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC);
+        ArrayList listChildVlines = m_root.Query(Parent, enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.ChildLinesAggregate);
         foreach (var cvline in listChildVlines)
         {
           var vline = cvline as IntVirtualLine;
@@ -168,7 +168,7 @@ namespace CALBEREL.Atlas.Telephony
     public void SetName(string a_newName)
     {
       ThrowValid();
-      if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
+      if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
         throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("SetName"));
 
       m_root.ACOwner(m_guid, true);
@@ -183,10 +183,10 @@ namespace CALBEREL.Atlas.Telephony
       get
       {
         // Child virtual lines skip the monitor access check here, as they do in ActiveLines.
-        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) == 0)
+        if ((Flags & enumVirtualLineFlags.ChildVLine) == 0)
           m_root.ACMonitor(m_guid, true);
 
-        if (Type == enumVirtualLineType.VLTYPE_DYNAMIC)
+        if (Type == enumVirtualLineType.Group)
           return null;
 
         lock (m_lines)
@@ -268,8 +268,8 @@ namespace CALBEREL.Atlas.Telephony
             throw new ATTSecurityException(ResX.Ids_Ex_sec_FailedObj);
         }
 
-        enumVirtualLineType nValidTypes = enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC;
-        enumVirtualLineType nUserFamily = enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.VLTYPE_DYNAMIC;
+        enumVirtualLineType nValidTypes = enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.Group | enumVirtualLineType.Family;
+        enumVirtualLineType nUserFamily = enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.ChildLinesAggregate;
         // Types other than Basic, Group and Family are rejected. ChildLinesUser and
         // ChildLinesAggregate are checked below but never pass this test.
         if ((m_nType & ~nValidTypes) != 0)
@@ -370,7 +370,7 @@ namespace CALBEREL.Atlas.Telephony
                 AddLine(line);
             }
 
-            if (m_lines.Count > 0 && Type != enumVirtualLineType.VLTYPE_DYNAMIC && m_lines[0] as IATTLine != null)
+            if (m_lines.Count > 0 && Type != enumVirtualLineType.Group && m_lines[0] as IATTLine != null)
             {
               // the current primary line
               // => only alive during the life of this instance
@@ -464,7 +464,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       get
       {
-        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) != 0)
+        if ((Flags & enumVirtualLineFlags.ChildVLine) != 0)
           throw new ATTCltException(ResX.Ids_Ex_InvalidOperationObj("ActiveClients"));
 
         m_root.ACMonitor(m_guid, true);
@@ -484,7 +484,7 @@ namespace CALBEREL.Atlas.Telephony
     {
       get
       {
-        if ((Flags & enumVirtualLineFlags.VLFLAGS_NONE) == 0)
+        if ((Flags & enumVirtualLineFlags.ChildVLine) == 0)
           m_root.ACMonitor(m_guid, true);
 
         m_root.TelephonyClient.GetActiveLines(GuidStr, out string[] lineGuids, out string[] lineNames, out string[] lineAdds, out string[] lineProviderTypes);

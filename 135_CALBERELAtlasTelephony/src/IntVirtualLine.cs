@@ -414,7 +414,7 @@ namespace CALBEREL.Atlas.Telephony
 
       lock (m_lines)
       {
-        if (Type != enumVirtualLineType.VLTYPE_DYNAMIC && IsInitialized && m_lines.Count > 0 && m_lines[0] as IATTLine != null)
+        if (Type != enumVirtualLineType.Group && IsInitialized && m_lines.Count > 0 && m_lines[0] as IATTLine != null)
         {
           // Example: if line 0 is a conference line (not IATTLine), m_activePrimaryLine becomes
           // null and PrimaryLine will ask the server again.

@@ -1548,9 +1548,30 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// </summary>
         [EnumMember]Hidden = 8,
         /// <summary>
-        /// PreDeleted (16) is the highest bit, and 31 sets every flag.
+        /// PreDeleted (16) is the highest of the bits above; the flags below are the ones that
+        /// other client versions set, in the next free bits.
         /// </summary>
-        [EnumMember]PreDeleted = 16
+        [EnumMember]PreDeleted = 16,
+        /// <summary>
+        /// Set up from a plain meeting appointment.
+        /// </summary>
+        [EnumMember]ConfInitiated_1 = 32,
+        /// <summary>
+        /// Set up from a webinar appointment.
+        /// </summary>
+        [EnumMember]Webinar_2 = 64,
+        /// <summary>
+        /// Updates an existing conference without setting it up again.
+        /// </summary>
+        [EnumMember]DontSetup = 128,
+        /// <summary>
+        /// The conference template is in service.
+        /// </summary>
+        [EnumMember]InService = 256,
+        /// <summary>
+        /// The setup comes from the creator of the conference.
+        /// </summary>
+        [EnumMember]Creator = 512
     }
 
 

@@ -193,6 +193,10 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
     {
         [EnumMember] AdHoc = 0,
         [EnumMember] Single,
+        /// <summary>
+        /// A webinar appointment (named by other client versions; the next value).
+        /// </summary>
+        [EnumMember] Webinar,
     }
 
     [DataContract]

@@ -110,10 +110,10 @@ namespace CALBEREL.XPhone.Model.Extensions
                 attConference.Sender = ATTSetupConferenceSender.XPhoneServer;
                 attConference.SendMailFlags = ATTSetupConferenceSendMail.Neither;
                 attConference.Flags = a_appointment.Type == ATCMeetingAppointmentType.Single
-                    ? ATTSetupConferenceFlags.AdHoc
+                    ? ATTSetupConferenceFlags.ConfInitiated_1
                     :
-                    a_appointment.Type == ATCMeetingAppointmentType.Single
-                        ? ATTSetupConferenceFlags.Empty
+                    a_appointment.Type == ATCMeetingAppointmentType.Webinar
+                        ? ATTSetupConferenceFlags.Webinar_2
                         : ATTSetupConferenceFlags.Empty;
             }
 

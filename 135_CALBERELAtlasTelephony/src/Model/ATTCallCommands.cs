@@ -59,7 +59,7 @@ namespace CALBEREL.Atlas.Telephony.Model
                     ATCommandId.Redirect
                 }
             },
-            {enumCallStates.CS_UNKNOWN ,  new List<ATCommandId>
+            {enumCallStates.Queued ,  new List<ATCommandId>
                 {
                     ATCommandId.Drop
                 }
@@ -151,7 +151,7 @@ namespace CALBEREL.Atlas.Telephony.Model
             CmdDrop = new ATCommand(ATCommandId.Drop,
                 cd => Owner.DropAsync(),
                 cd => Owner.CanDrop,
-                cd => Owner != null && Owner.AnyState(enumCallStates.CS_ONHOLD, enumCallStates.CS_BUSY, enumCallStates.CS_CONNECTED, enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING, enumCallStates.CS_UNKNOWN, enumCallStates.CS_NEW) && !CmdConferenceMemberRemove.IsVisible(null, cd),
+                cd => Owner != null && Owner.AnyState(enumCallStates.CS_ONHOLD, enumCallStates.CS_BUSY, enumCallStates.CS_CONNECTED, enumCallStates.CS_DIALTONE, enumCallStates.CS_DIALING, enumCallStates.Queued, enumCallStates.CS_NEW) && !CmdConferenceMemberRemove.IsVisible(null, cd),
                 null,
                 a_commandText: cd => ResX.Ids_Cmd_DropObj,
                 a_toolTipText: cd => Owner?.State == enumCallStates.CS_ONHOLD && Owner?.CanDrop == false ? ResX.Ids_Cmd_DropHoldTTObj : ResX.Ids_Cmd_DropTTObj,
