@@ -997,6 +997,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
                                 }
 
                                 break;
+                            case ATCMeetingDataResult.Removed:
                             case ATCMeetingDataResult.Deleted:
                                 if (_membersById.TryGetValue(it.Item1.Id, out roomMember))
                                 {

@@ -40,12 +40,17 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
         [EnumMember] Member,
     }
 
+    /// <summary>
+    /// The values are those of the int constants of ATCMeetingDataResult, which converts between
+    /// the two by value.
+    /// </summary>
     [DataContract]
     public enum ATCMeetingDataResultState
     {
         [EnumMember] Success = 0,
-        [EnumMember] Deleted,
-        [EnumMember] AccessDenied,
-        [EnumMember] Failed,
+        [EnumMember] Failed = 1,
+        [EnumMember] Deleted = 2,
+        [EnumMember] AccessDenied = 3,
+        [EnumMember] Removed = 4,
     }
 }

@@ -16,6 +16,10 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
         public const int Failed = 1;
         public const int Deleted = 2;
         public const int AccessDenied = 3;
+        /// <summary>
+        /// A member taken out of a room, which the room handles like a deleted one.
+        /// </summary>
+        public const int Removed = 4;
 
         /// <summary>
         /// Shared instances with no error, used where only the state matters.

@@ -68,5 +68,10 @@ namespace CALBEREL.Atlas.Log
         Common = 0,
         ClientServerCommunication = 1,
         Exceptions = 2,
+        /// <summary>
+        /// Debug output of a component, switched on its own (named by other client versions; the
+        /// next value).
+        /// </summary>
+        Debug = 3,
     }
 }

@@ -55,7 +55,7 @@ namespace XPDatevIntegration
         {
             // Replaces the process-wide log manager each time an instance is created.
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();
-            Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.DatevIntegration", ATLogLevelCategory.Common);
+            Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.DatevIntegration", ATLogLevelCategory.Debug);
         }
 
         public bool Register(IDatevIntegrationCTIClient ctiClient)
