@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
+using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.ContactList.Wcf;
 using CALBEREL.Atlas.VDir.Contacts;
@@ -115,6 +116,32 @@ namespace Sdk.Tests
                 // The server asks for a reload without sending data.
                 callback.OnGetAll(null);
                 TestConnectionState.WaitFor(() => server.Calls.Count(c => c.Item1 == "GetAll2Start") == 2);
+            }
+        }
+
+        /// <summary>Connected wrapper of a server of XPhone 3.2.</summary>
+        public class Server32 : CurrentWrapper<ICLContactListManagerContract, ICLContactListManagerCallbackContract>
+        {
+            public Server32(ICLContactListManagerCallbackContract a_callback, ICLContactListManagerContract a_contract) : base(a_callback, a_contract) { }
+            public override ATClientVersionInfo ClientVersion => ATClientVersionInfo.Version_32;
+        }
+
+        [Fact]
+        public async Task AnOldServerIsSynchronizedInOneCallAndNotAskedWhatItCannotAnswer()
+        {
+            var server = new ContractFake<ICLContactListManagerContract>();
+            server.Handlers["Synchronize"] = a => Task.FromResult(Server("T1", new CLSGroup(Team, "Team")));
+            var unity = TestConnectionState.Container<ICLContactListManagerContract, ICLContactListManagerCallbackContract>(server);
+            unity.RegisterType<ATContractWrapper<ICLContactListManagerContract, ICLContactListManagerCallbackContract>, Server32>();
+
+            using (var list = await Synced(unity, new CCUserSettings()))
+            {
+                Assert.Equal(new[] { "Team" }, Names(list));
+                await Assert.ThrowsAnyAsync<ATConnectionException>(() => list.RelationshipDiagnostic(new ATUri("xmpp:anna@example.com"), new ATUri("xmpp:bert@example.com")));
+                var calls = server.Calls.Select(c => c.Item1).ToList();
+                Assert.Contains("Synchronize", calls);
+                Assert.DoesNotContain("Synchronize2Start", calls);
+                Assert.DoesNotContain("RelationshipDiagnostic", calls);
             }
         }
 
