@@ -1246,10 +1246,10 @@ namespace CALBEREL.XPhone.DesktopSharing
           a_toolbar.AddCommand(m_cmdWdsViewerHideArea, a_context);
           break;
         case ATCommandId.WdsViewerSmartSizingOn:
-          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOn, a_context, ATCommandMode.Default);
+          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOn, a_context, ATCommandMode.CheckBox);
           break;
         case ATCommandId.WdsViewerSmartSizingOff:
-          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOff, a_context, ATCommandMode.Default);
+          a_toolbar.AddCommand(m_cmdWdsViewerSmartSizingOff, a_context, ATCommandMode.CheckBox);
           break;
 
         // Conversation members commands

@@ -23,6 +23,10 @@ namespace CALBEREL.Atlas.Model
        Main                    = 0x0008,
        Secondary               = 0x0010,
        PreferredRefresh        = 0x0020,
+       /// <summary>
+       /// The command is shown as a check box (named by other client versions; the next free bit).
+       /// </summary>
+       CheckBox                = 0x0040,
     }
 
     /// <summary>
