@@ -76,7 +76,7 @@ namespace CALBEREL.Atlas.MessageStore
       public MailTemplateLoader( string a_baseFilename )
       {
         // Log is static, so each new instance replaces the logger all instances share.
-        Log = ATLogFactory.GetOrCreateClientLog("MessageStoreCltExport.MailTemplateLoader", ATLogLevelCategory.Common);
+        Log = ATLogFactory.GetOrCreateClientLog("MessageStoreCltExport.MailTemplateLoader", ATLogLevelCategory.Unqualified);
 
         m_baseFileName = a_baseFilename;
 

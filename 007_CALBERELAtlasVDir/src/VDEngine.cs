@@ -209,10 +209,10 @@ namespace CALBEREL.Atlas.VDir
                         response2.LicensedMode = VDLicensedMode.Basic;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseMode.Standard:
-                        response2.LicensedMode = VDLicensedMode.Advanced;
+                        response2.LicensedMode = VDLicensedMode.Standard;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseMode.Unlimited:
-                        response2.LicensedMode = VDLicensedMode.Advanced;
+                        response2.LicensedMode = VDLicensedMode.Unlimited;
                         break;
                     default:
                         // should never happen, but anyway
@@ -245,7 +245,7 @@ namespace CALBEREL.Atlas.VDir
                         response2.LicenseState = VDLicenseState.Expired;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.InactiveTenant:
-                        response2.LicenseState = VDLicenseState.Stale;
+                        response2.LicenseState = VDLicenseState.InactiveTenant;
                         break;
                     case CALBEREL.Nephele.ContactsByXPhone.Proto.VDirLicenseState.Undefined:
                         response2.LicenseState = VDLicenseState.Unknown;

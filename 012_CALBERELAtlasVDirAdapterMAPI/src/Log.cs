@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         private static Object m_csMAPI = 0x1;
         static private IATLoggingEx m_logMAPI;
         private static readonly IATLoggingEx CltLogBridge = new ATLogBridgeToATLoggingEx(
-            ATLogFactory.GetOrCreateSharedLog("VDir", "CLTMAPI", "VDirCLTMAPI", ATLogLevelCategory.Common));
+            ATLogFactory.GetOrCreateSharedLog("VDir", "CLTMAPI", "VDirCLTMAPI", ATLogLevelCategory.Stable));
 
         public static IATLoggingEx CLTMAPI
         {

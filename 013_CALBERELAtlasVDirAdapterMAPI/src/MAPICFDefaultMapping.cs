@@ -46,14 +46,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                    addPidLidEntry(a_schema, a_mapping, "mail", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail1EmailAddress,  MAPITAGS.PT_STRING8) &
                    addPidLidEntry(a_schema, a_mapping, "mail2", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail2EmailAddress, MAPITAGS.PT_STRING8) &
                    addPidLidEntry(a_schema, a_mapping, "mail3", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail3EmailAddress, MAPITAGS.PT_STRING8) &
-                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  VDMappingEntryFlags.None, createHasPictureColumn());
+                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  VDMappingEntryFlags.IsCacheOnly, createHasPictureColumn());
                
 
                 IVDColumn col = MAPIMappingInitializer.createPictureDataColumn();
 
                 VDImageTransferStrategySettings vdimts = new VDImageTransferStrategySettings(true);
 
-            addMappingEntry(a_schema, a_mapping, "jpegPhoto",  VDMappingEntryFlags.None, col, vdimts);
+            addMappingEntry(a_schema, a_mapping, "jpegPhoto",  VDMappingEntryFlags.IsSync, col, vdimts);
             return 0;
         }
     }

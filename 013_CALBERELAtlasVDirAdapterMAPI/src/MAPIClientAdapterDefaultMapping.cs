@@ -47,11 +47,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                    addPidLidEntry(a_schema, a_mapping, "mail2", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail2EmailAddress, MAPITAGS.PT_STRING8) &
                    addPidLidEntry(a_schema, a_mapping, "mail3", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidEmail3EmailAddress, MAPITAGS.PT_STRING8) &
                    addPidLidEntry(a_schema, a_mapping, "xmppAddress", MAPIPids.Guids.PSETID_Address, MAPIPids.PidLidInstantMessagingAddress, MAPITAGS.PT_STRING8) &
-                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  0x7FFF000Bu, VDMappingEntryFlags.None);
+                      addMappingEntry(a_schema, a_mapping, "hasPhoto",  0x7FFF000Bu, VDMappingEntryFlags.IsCacheOnly);
 
             VDImageTransferStrategySettings vdimts = new VDImageTransferStrategySettings(true);
 
-            addMappingEntry(a_schema, a_mapping, "jpegPhoto", 0x7FFF0102u,  VDMappingEntryFlags.None, vdimts);
+            addMappingEntry(a_schema, a_mapping, "jpegPhoto", 0x7FFF0102u,  VDMappingEntryFlags.IsSync, vdimts);
             return 0;
         }
     }

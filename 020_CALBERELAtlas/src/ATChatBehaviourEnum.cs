@@ -19,6 +19,10 @@ namespace CALBEREL.Atlas
 
         ShowConversation = 1 << 2,
 
-        DoNotDisturb = 1 << 3
+        DoNotDisturb = 1 << 3,
+
+        AlwaysBeginNewChat = 1 << 4,
+
+        LoadIfNoActiveChat = 1 << 5
     }
 }

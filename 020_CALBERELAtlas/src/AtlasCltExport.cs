@@ -706,7 +706,8 @@ namespace CALBEREL.Atlas.Connection {
         Online,
         ClientChangedToTemporaryOffline,
         ConnectionCurrentlyNotAvailable,
-        Offline
+        Offline,
+        AllowConnectionOncePerDay
     }
 
     /// <summary>

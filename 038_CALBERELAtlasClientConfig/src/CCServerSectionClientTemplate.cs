@@ -187,13 +187,13 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATChatBehaviourEnum ChatBehaviour { get { 
 				try
                 {
-					// The default is a flag combination: ShowConversation and ShowToast
+					// The default is a flag combination: AlwaysBeginNewChat and LoadIfNoActiveChat
 					// ORed together.
-					return (ATChatBehaviourEnum)GetInt("Commander/ChatBehaviour", (int)ATChatBehaviourEnum.ShowConversation | (int)ATChatBehaviourEnum.ShowToast); 
+					return (ATChatBehaviourEnum)GetInt("Commander/ChatBehaviour", (int)ATChatBehaviourEnum.AlwaysBeginNewChat | (int)ATChatBehaviourEnum.LoadIfNoActiveChat); 
 				}
                 catch
                 {
-					return (ATChatBehaviourEnum)((int)ATChatBehaviourEnum.ShowConversation | (int)ATChatBehaviourEnum.ShowToast);
+					return (ATChatBehaviourEnum)((int)ATChatBehaviourEnum.AlwaysBeginNewChat | (int)ATChatBehaviourEnum.LoadIfNoActiveChat);
                 }
             } 
 				set { if (this.IsReadOnly) throw new InvalidOperationException("Section is read only."); Set("Commander/ChatBehaviour", (int)value); }

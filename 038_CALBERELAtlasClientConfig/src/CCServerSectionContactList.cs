@@ -68,8 +68,8 @@ namespace CALBEREL.Atlas.ClientConfig
         public ATUserRelationshipType DefaultRelationshipForOwnBranch { get { return (ATUserRelationshipType)GetInt("DefaultRelationshipForOwnBranch", (int)ATUserRelationshipType.None); } }
         public ATUserRelationshipType DefaultRelationshipForExternal { get { return (ATUserRelationshipType)GetInt("DefaultRelationshipForExternal", (int)ATUserRelationshipType.None); } }
         /// <summary>
-        /// Defaults to Unknown when the key is absent.
+        /// Defaults to UserSetOnly when the key is absent.
         /// </summary>
-        public ATUserRelationshipMode DefaultRelationshipMode { get { return (ATUserRelationshipMode)GetInt("DefaultRelationshipMode", (int)ATUserRelationshipMode.Unknown); } }
+        public ATUserRelationshipMode DefaultRelationshipMode { get { return (ATUserRelationshipMode)GetInt("DefaultRelationshipMode", (int)ATUserRelationshipMode.UserSetOnly); } }
 	}
 }

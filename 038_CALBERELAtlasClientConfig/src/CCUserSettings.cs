@@ -406,7 +406,7 @@ namespace CALBEREL.Atlas.ClientConfig
       CltLog = ATLogFactory.GetOrCreateSharedLog("ClientConfig",
                        "ClientConfig.LogCategory.Client",
                        "ClientConfig.LogCategory.Client",
-                       ATLogLevelCategory.Common);
+                       ATLogLevelCategory.Application);
     }
 
     public void Dispose()

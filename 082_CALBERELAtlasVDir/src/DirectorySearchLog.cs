@@ -9,6 +9,6 @@ namespace CALBEREL.Atlas.VDir
             string.Empty,
             string.Empty,
             "VDirDirectorySearch",
-            CALBEREL.Atlas.Log.ATLogLevelCategory.Common);
+            CALBEREL.Atlas.Log.ATLogLevelCategory.Application);
     }
 }

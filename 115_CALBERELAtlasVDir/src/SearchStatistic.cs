@@ -64,7 +64,17 @@ namespace CALBEREL.Atlas.VDir
 
         public VDSearchStatistic GetSearchStatistic()
         {
-            return new VDSearchStatistic();
+            lock (m_sync)
+            {
+                return new VDSearchStatistic
+                {
+                    CacheEnabled = CacheEnabled,
+                    SearchCount = m_searchCount,
+                    ResultCount = m_resultCount,
+                    CacheResultCount = m_cacheResultCount,
+                    DurationTotal = m_durationTotal
+                };
+            }
         }
     }
 }

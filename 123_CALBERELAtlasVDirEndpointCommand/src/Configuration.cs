@@ -113,7 +113,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("providerInfo") },
                 Destination = new VDColumn("providerInfo"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
             };   
   
             Mapping.AddMappingEntry(providerInfoEntry);
@@ -133,7 +133,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             // Flags must match this exact combination; any extra or missing flag causes the entry
             // to be rebuilt.
             if (attributeName != "xmppAddress" ||
-                xmppAddressMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required))
+                xmppAddressMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty))
             {
                 Mapping.RemoveMappingEntry("xmppAddress");
                 AddXmppAddressToMapping(a_schema);
@@ -147,7 +147,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("xmppAddress") },
                 Destination = new VDColumn("xmppAddress"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
             };   
   
             Mapping.AddMappingEntry(xmppAddressEntry);
@@ -165,7 +165,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
             // The xmppAccount destination is fed from the internalXmppAddress attribute, not from
             // an attribute of the same name.
             if (attributeName != "internalXmppAddress" ||
-                xmppAccountMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required))
+                xmppAccountMappingEntry.Flags != (VDMappingEntryFlags.Hidden | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty))
             {
                 Mapping.RemoveMappingEntry("xmppAccount");
                 AddXmppAccountToMapping(a_schema);
@@ -179,7 +179,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 Source = new IVDColumn[] { a_schema.GetAttribute("internalXmppAddress") },
                 Destination = new VDColumn("xmppAccount"),
                 TransferStrategySettings = new VDCopyTransferStrategySettings(),
-                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.ReadonlyTransferStrategy | VDMappingEntryFlags.Required
+                Flags = VDMappingEntryFlags.Hidden | VDMappingEntryFlags.WriteOnly | VDMappingEntryFlags.AllowEmpty
             };   
   
             Mapping.AddMappingEntry(xmppAccountEntry);
@@ -235,7 +235,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                                              : VDCommanderMapping.CreateDefaultMapping();
 
             m_baseData.DialParamGuid = VDTelephonyServices.GetDefaultDialParamGuid();
-            m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Unknown;
+            m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Networkformat;
 
             CountToWaitBeforeInterimResultIsSend = 20;
             MsecToWaitBeforeInterimResultIsSend = 300;
@@ -246,9 +246,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
 
         private void CheckPhoneNumberFormat()
         {
-            if (PhoneNumberFormat != VDPhoneNumberFormat.Unknown)
+            if (PhoneNumberFormat != VDPhoneNumberFormat.Networkformat)
             {
-                m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Unknown;
+                m_baseData.PhoneNumberFormat = VDPhoneNumberFormat.Networkformat;
             }
         }
 

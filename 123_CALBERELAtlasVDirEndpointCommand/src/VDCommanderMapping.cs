@@ -153,8 +153,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
                 DefaultTransferStrategySettings);
 
             // From this point on, entries are write-only, invisible and allow empty values.
-            defaultFlags = VDMappingEntryFlags.Required | VDMappingEntryFlags.Hidden |
-                           VDMappingEntryFlags.ReadonlyTransferStrategy;
+            defaultFlags = VDMappingEntryFlags.AllowEmpty | VDMappingEntryFlags.Hidden |
+                           VDMappingEntryFlags.WriteOnly;
             AddMappingEntry("providerInfo", "providerInfo", defaultFlags,
                 DefaultTransferStrategySettings);
             // internalXmppAddress feeds the xmppAccount field; Configuration.UpdateXmppAccount

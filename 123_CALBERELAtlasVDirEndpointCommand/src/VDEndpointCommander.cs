@@ -166,11 +166,11 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
         {
             // The format is forced here on every load, which overrides any value set through the
             // admin configuration.
-            if (m_configuration.PhoneNumberFormat != VDPhoneNumberFormat.Unknown)
+            if (m_configuration.PhoneNumberFormat != VDPhoneNumberFormat.CommTerminal)
             {
                 //set to commterminal
                 m_configuration.PhoneNumberFormat 
-                    = VDPhoneNumberFormat.Unknown;
+                    = VDPhoneNumberFormat.CommTerminal;
             }
         }
 

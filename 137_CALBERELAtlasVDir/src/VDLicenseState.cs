@@ -24,6 +24,11 @@ namespace CALBEREL.Atlas.VDir
 		/// <summary>
 		/// No license found or expired, running in demo
 		/// </summary>
-		Expired
+		Expired,
+
+		/// <summary>
+		/// The tenant of the license is inactive
+		/// </summary>
+		InactiveTenant
 	}
 }

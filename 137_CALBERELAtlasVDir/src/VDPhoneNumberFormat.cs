@@ -44,6 +44,14 @@ namespace CALBEREL.Atlas.VDir
 		/// <summary>
 		/// Dialable phone number format, for instance 'OL0'
 		/// </summary>
-		Dialable = 8
+		Dialable = 8,
+		/// <summary>
+		/// Format of the communication terminal: the Commander endpoint hands numbers on as the source holds them
+		/// </summary>
+		CommTerminal = 9,
+		/// <summary>
+		/// Network format, which the Commander endpoint's configuration forces: numbers as the source holds them
+		/// </summary>
+		Networkformat = 10
 	}
 }

@@ -10,5 +10,20 @@ namespace CALBEREL.Atlas.VDir
     [DataContract]
     public class VDSearchStatistic
     {
+        [DataMember]
+        public bool CacheEnabled { get; set; }
+
+        [DataMember]
+        public long SearchCount { get; set; }
+
+        [DataMember]
+        public long ResultCount { get; set; }
+
+        [DataMember]
+        public long CacheResultCount { get; set; }
+
+        /// <summary>Summed duration of the counted searches in milliseconds.</summary>
+        [DataMember]
+        public long DurationTotal { get; set; }
     }
 }

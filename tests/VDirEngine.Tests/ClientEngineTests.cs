@@ -20,7 +20,7 @@ namespace VDirEngine.Tests
         /// configuration is served by the factory that MEF finds in VDirClientSearch.dll, which
         /// builds the engine (directory LOCAL, the stored local adapter, the COMMANDER endpoint).
         /// A full-text search and a search by phone number return the local adapter's contacts in
-        /// the fields of the COMMANDER endpoint's mapping.
+        /// the fields of the COMMANDER endpoint's mapping; the adapter's statistic counts them.
         /// </summary>
         [Fact]
         public void ClientEngineFindsLocalContactsThroughTheCommanderEndpoint()
@@ -33,13 +33,16 @@ namespace VDirEngine.Tests
             var adapterId = ATGuid.NewGuid();
             string configDirectory = Path.Combine(localData, "CALBEREL", "VDirClient");
             Directory.CreateDirectory(configDirectory);
-            File.WriteAllText(Path.Combine(configDirectory, adapterId + ".xml"),
-                new XElement("Configuration",
-                    new XElement("Datasource", new XAttribute("type", TestLocalAdapter.Type),
-                        new XElement("Name", "Local"),
-                        new XElement("Displayname", "Lokale Kontakte"),
-                        new XElement("Autostart", "true"),
-                        new XElement("AdapterClassification", "private"))).ToString());
+            foreach (var stored in new[] { Tuple.Create(adapterId, "Local", "Lokale Kontakte", "private"), Tuple.Create(ATGuid.NewGuid(), "Other", "Andere", "other") })
+            {
+                File.WriteAllText(Path.Combine(configDirectory, stored.Item1 + ".xml"),
+                    new XElement("Configuration",
+                        new XElement("Datasource", new XAttribute("type", TestLocalAdapter.Type),
+                            new XElement("Name", stored.Item2),
+                            new XElement("Displayname", stored.Item3),
+                            new XElement("Autostart", "true"),
+                            new XElement("AdapterClassification", stored.Item4))).ToString());
+            }
 
             VDClientConfig config = TestEnvironment.CreateClientConfig();
             using (var search = new ContactSearch())
@@ -50,6 +53,9 @@ namespace VDirEngine.Tests
 
                 var adapters = search.GetAdaptersAsync().Result;
                 Assert.Contains(adapters, a => a.Name == "Lokale Kontakte");
+                // An address book outside the three classifications is a group, which searches over all
+                // categories leave out.
+                Assert.Equal(VDCCategory.Group, adapters.Single(a => a.Name == "Andere").Category);
 
                 var full = new SearchRequest { RequestMode = VDCRequestMode.Full };
                 VDCSearchResponse byText = WaitForContacts(() => search.SearchFulltextAsync("Schulz", full).Result);
@@ -60,6 +66,11 @@ namespace VDirEngine.Tests
                 VDCSearchResponse byNumber = search.SearchAsync(new ATUri("089 1234567", ATUri.UriKind.Tel), full).Result;
                 VDCContact hans = Assert.Single(byNumber.Contacts);
                 Assert.Equal("Meier", hans.GetData("sn").GetValueOrDefault((string)null, VDCStringDisplay.Native));
+
+                // The adapter's search statistic counts the contacts its searches found.
+                ATGuid vdirId = config.VDirAdminConfig.GetVDirGuids().Cast<ATGuid>().First();
+                VDSearchStatistic statistic = config.VDirAdminConfig.GetAdapter(vdirId, adapterId).GetSearchStatistic();
+                Assert.True(statistic.ResultCount >= 2, "results counted: " + statistic.ResultCount);
             }
         }
 

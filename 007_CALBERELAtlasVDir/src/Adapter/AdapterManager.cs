@@ -263,7 +263,8 @@ namespace CALBEREL.Atlas.VDir.Adapter
 
                 switch (licensedMode)
                 {
-                    case VDLicensedMode.Demo:
+                    case VDLicensedMode.Express:
+                    case VDLicensedMode.Professional:
                         // The count excludes adapters already marked for the licensing stop, so
                         // one over the limit means this activation is too many; e.g. limit 3 with
                         // 4 running stops this one.
@@ -289,7 +290,7 @@ namespace CALBEREL.Atlas.VDir.Adapter
                             }
                         }
                         break;
-                    case VDLicensedMode.Basic:
+                    case VDLicensedMode.XPhoneEnterprise:
                         if (RunningAdapterCount > maxAdapterCount)
                         {
                             newTask = VDTask.Deactivate;

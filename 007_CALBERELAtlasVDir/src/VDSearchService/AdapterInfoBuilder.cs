@@ -42,7 +42,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                 case "public": return VDCCategory.Public;
                 // Any classification other than the three exact lowercase values, including null,
                 // maps to Group.
-                default:  return VDCCategory.Unknown;
+                default:  return VDCCategory.Group;
             }
         }
 

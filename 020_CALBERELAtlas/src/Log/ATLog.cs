@@ -68,5 +68,10 @@ namespace CALBEREL.Atlas.Log
         Common = 0,
         ClientServerCommunication = 1,
         Exceptions = 2,
+        XPUms = 3,
+        Unqualified = 4,
+        Application = 5,
+        Info = 6,
+        Stable = 7,
     }
 }

@@ -66,7 +66,9 @@ namespace CALBEREL.Atlas.User
         [EnumMember()]
         AllowIncrease = 1,
         [EnumMember()]
-        AllowIncreaseAndDecrease = 2
+        AllowIncreaseAndDecrease = 2,
+        [EnumMember()]
+        UserSetOnly = 3
     }
 
     /// <summary>

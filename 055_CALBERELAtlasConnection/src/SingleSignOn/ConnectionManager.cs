@@ -41,8 +41,8 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
 		{
 			try
 			{
-				// A successful connection turns a mode not yet set into Online.
-				if (a_newConnectionState == ATConnectionState.Connected && ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.Undefined)
+				// A successful connection turns the once-per-day mode into permanent Online.
+				if (a_newConnectionState == ATConnectionState.Connected && ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient == ATAllowedConnectionMode.AllowConnectionOncePerDay)
 				{
 					ATClientConnectorUcSsoConfigManager.Instance.AllowConnectionModeFromClient = ATAllowedConnectionMode.Online;
 				}
@@ -128,7 +128,7 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
 				a_allowConnection = ATAllowedConnectionMode.Offline;
 				ATClientConnectorUcSsoConfigManager.Instance.IsConnectionAllowedByUser = false;
 			}
-			else if (a_allowConnection == ATAllowedConnectionMode.Undefined)
+			else if (a_allowConnection == ATAllowedConnectionMode.AllowConnectionOncePerDay)
 			{
 				// this mode nether set nor changed by client(lib)
 			}

@@ -90,7 +90,7 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
                 return new RfcLdapDN(string.Format("adapter={0},{1}", adapterName, a_vdirDn));
             }
 
-            return new RfcLdapDN(GetBaseDn(a_vdirDn, VDCCategory.Unknown));
+            return new RfcLdapDN(GetBaseDn(a_vdirDn, VDCCategory.All));
         }
 
         private bool IsSearchAlreadyCanceled(SearchParametersBase a_searchParameters)

@@ -33,7 +33,7 @@ namespace CALBEREL.XpUmsShared.Log
             else
                 assemblyName = assemblyFullName.FullName.Split(',').First();
 
-            logger = ATLogFactory.GetOrCreateClientLog(assemblyName, ATLogLevelCategory.Common);
+            logger = ATLogFactory.GetOrCreateClientLog(assemblyName, ATLogLevelCategory.XPUms);
         }
 
         private void Log(string level, string message)

@@ -7,6 +7,6 @@ namespace CALBEREL.Atlas.VDir.Contacts
     /// </summary>
     internal class ContactLog
     {
-        public static readonly IATLog Common = ATLogFactory.GetOrCreateClientLog("Contacts", ATLogLevelCategory.Common);
+        public static readonly IATLog Common = ATLogFactory.GetOrCreateClientLog("Contacts", ATLogLevelCategory.Info);
     }
 }

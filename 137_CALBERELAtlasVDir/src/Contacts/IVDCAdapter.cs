@@ -17,7 +17,11 @@ namespace CALBEREL.Atlas.VDir.Contacts
         [EnumMember]
         Public = 2,
         [EnumMember]
-        Common = 4
+        Common = 4,
+        [EnumMember]
+        Group = 8,
+        [EnumMember]
+        All = Private | Public | Common | Group
     }
 
     /// <summary>
