@@ -109,13 +109,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 				m_configuration = VDAdapterConfiguration<CLTMAPIConfigurationSerial>.Deserialize( a_configuration);
 				m_config = new CLTMAPIConfig(m_configuration);
 
-				// When Outlook is missing, health becomes Error and the method returns before
+				// When Outlook is missing, health becomes ErrorOutlookMissing and the method returns before
 				// initConfig and initIndex, so m_indexStrategy may stay null for a first-time
 				// configuration.
 				rc = checkForOutlook(m_config.Name);
 				if (0 != rc)
 				{
-					m_operabilityKind = VDHealthState.ErrorConfig;
+					m_operabilityKind = VDHealthState.ErrorOutlookMissing;
 					return;
 				}
 
@@ -156,8 +156,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					}
 				}
 
-				// An invalid configuration leaves health at Warning rather than Error, so
-				// CheckOperability reports it without probing for Outlook again.
+				// An invalid configuration leaves health at ErrorConfig, so CheckOperability
+				// reports it without probing for Outlook again.
 				m_operabilityKind = VDHealthState.ErrorConfig;
 				return;
 			}
@@ -680,7 +680,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			if (m_operabilityKind != VDHealthState.Ok) { return new VDHealthStateResult(m_operabilityKind); }
 
 			var rc = checkForOutlook(string.Empty);
-			VDHealthState state = 0 == rc ? VDHealthState.Ok : VDHealthState.ErrorConfig;
+			VDHealthState state = 0 == rc ? VDHealthState.Ok : VDHealthState.ErrorOutlookMissing;
 
 			return new VDHealthStateResult(state);
 		}
