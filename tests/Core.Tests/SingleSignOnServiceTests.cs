@@ -39,5 +39,30 @@ namespace Core.Tests
             }
             Assert.False(manager.IsLocked);
         }
+
+        /// <summary>
+        /// The once-per-day mode is never set by a client; the first successful connection turns it into Online.
+        /// </summary>
+        [Fact]
+        public void Once_per_day_mode_turns_online_on_the_first_connection()
+        {
+            var manager = ConnectionManager.Instance;
+            var config = ATClientConnectorUcSsoConfigManager.Instance;
+            config.AllowConnectionModeFromClient = ATAllowedConnectionMode.AllowConnectionOncePerDay;
+            int lockId = manager.Lock(CancellationToken.None);
+            try
+            {
+                manager.SetConnectionAllowed(lockId, ATAllowedConnectionMode.AllowConnectionOncePerDay);
+                manager.RefreshConnectionState(ATConnectionState.NotConnected);
+                Assert.Equal(ATAllowedConnectionMode.AllowConnectionOncePerDay, manager.GetConnectionAllowed());
+                manager.RefreshConnectionState(ATConnectionState.Connected);
+                Assert.Equal(ATAllowedConnectionMode.Online, manager.GetConnectionAllowed());
+            }
+            finally
+            {
+                manager.Unlock(lockId);
+                config.SetAllowConnectionByMenu(true);
+            }
+        }
     }
 }

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
+using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.User;
 using CALBEREL.Atlas.Template;
 using CALBEREL.Component.contracts.GetClientSettings;
 using Microsoft.Win32;
@@ -42,6 +46,34 @@ namespace Settings.Tests
             var again = new CCUserSettings();
             again.Init(TestConnectionState.Container(user, "Srv01"), CCUserSettings.InitFlag.Offline);
             Assert.Equal(@"C:\wall.png", again.AppDataLocal.DesktopWallPaper);
+        }
+
+        /// <summary>
+        /// Template settings the server has not sent keep their defaults: a chat always begins new and is loaded
+        /// when none is active, relationships are set by the user only. The settings log under the Application
+        /// category.
+        /// </summary>
+        [Fact]
+        public void TemplateSettingsWithoutServerValuesKeepTheirDefaults()
+        {
+            var settings = new CCUserSettings();
+            settings.Init(TestConnectionState.Container("JRoe", "Srv02"), CCUserSettings.InitFlag.Offline);
+            Assert.Equal(ATChatBehaviourEnum.AlwaysBeginNewChat | ATChatBehaviourEnum.LoadIfNoActiveChat, settings.ClientTemplate.ChatBehaviour);
+            Assert.Equal(ATUserRelationshipMode.UserSetOnly, settings.ContactList.DefaultRelationshipMode);
+
+            var manager = ATLogManagerBase.Instance;
+            var saved = manager.GetConfiguration();
+            try
+            {
+                var levels = ATClientLogCategoryInfoList.CreateList();
+                levels[ATLogLevelCategory.Application].LogLevel = TraceLevel.Verbose;
+                manager.SaveConfiguration(levels);
+                Assert.True(ATLogFactory.GetOrCreateClientLog("ClientConfig.LogCategory.Client").IsLogEnabled(ATLogLevel.Warning));
+            }
+            finally
+            {
+                manager.SaveConfiguration(saved);
+            }
         }
 
         [Fact]
