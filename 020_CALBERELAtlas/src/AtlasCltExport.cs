@@ -722,7 +722,8 @@ namespace CALBEREL.Atlas.Connection {
         Online,
         ClientChangedToTemporaryOffline,
         ConnectionCurrentlyNotAvailable,
-        Offline
+        Offline,
+        AllowConnectionOncePerDay
     }
 
     /// <summary>

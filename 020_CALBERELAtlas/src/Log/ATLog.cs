@@ -68,10 +68,15 @@ namespace CALBEREL.Atlas.Log
         Common = 0,
         ClientServerCommunication = 1,
         Exceptions = 2,
+        XPUms = 3,
+        Unqualified = 4,
+        Application = 5,
+        Info = 6,
+        Stable = 7,
         /// <summary>
         /// Debug output of a component, switched on its own (named by other client versions; the
         /// next value).
         /// </summary>
-        Debug = 3,
+        Debug = 8,
     }
 }
