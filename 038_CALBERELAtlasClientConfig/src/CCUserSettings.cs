@@ -2217,6 +2217,15 @@ namespace CALBEREL.Atlas.ClientConfig
       /// Asynchronous, as Init checks.
       /// </summary>
       Web = Online | Synchronous | SaveOnlyOnServer, // o.k.
+
+      /// <summary>
+      /// A client without local storage that is told when master data, client template or client
+      /// data change outside it (on the server): each is Web plus a bit of its own (0x40, 0x80,
+      /// 0x100), so any combination of them initialises like Web.
+      /// </summary>
+      NotifyMasterDataExternalChange = Web | 0x40,
+      NotifyClientTemplateExternalChange = Web | 0x80,
+      NotifyClientDataExternalChange = Web | 0x100,
     }
   }
 }

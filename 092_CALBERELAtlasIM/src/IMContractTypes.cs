@@ -366,6 +366,18 @@ namespace CALBEREL.Atlas.IM
 		/// </summary>
 		[EnumMemberAttribute]
       CreateGroupChatByWebApiClient = 32,
+
+      /// <summary>
+      /// A session the user does not see (e.g. the conversation's control session).
+      /// </summary>
+      [EnumMemberAttribute]
+      Hidden = 0x40,
+
+      /// <summary>
+      /// The session stays open on the server while no member is connected.
+      /// </summary>
+      [EnumMemberAttribute]
+      Persistent = 0x80,
    } // enum IMSessionFlags
    #endregion enum IMSessionFlags
    #region enum IMSessionEventsResult

@@ -16,6 +16,10 @@ namespace CALBEREL.Atlas.UserPresence
         ReadAppointmentPattern = (uint) 16,
         WriteAppointmentPattern = (uint) 32,
         DeleteAppointmentPattern = (uint) 64,
+        /// <summary>
+        /// The user may synchronise with the groupware (calendar and contacts).
+        /// </summary>
+        ContactListSync = (uint) 128,
         SetCompanyStatusText = (uint) 256,
         SetTeamStatusText = (uint) 512,
         SetCallForwarding = (uint) 1024,

@@ -215,6 +215,9 @@ namespace CALBEREL.Atlas.UserPresence
 
         switch (a_durations)
         {
+          case AUPStatusDurations.Permanent:
+            result.EndTime = DateTime.MaxValue;
+            break;
           case AUPStatusDurations.Minutes_5:
             result.EndTime = RoundToMinutes(now.AddMinutes(5), 0);
             break;

@@ -105,6 +105,12 @@ namespace CALBEREL.Atlas.UserPresence
 		FwdAll = 5,
 		FwdBusy = 6,
 		FwdTime = 7,
+		/// <summary>
+		/// Ringing on several devices at once and forwarding to a hunt group: actions a caps list
+		/// may carry that the own presence dialog does not offer.
+		/// </summary>
+		SimultaneousRinging = 8,
+		HuntGroup = 9,
 	}
 
 	/// <summary>
@@ -139,6 +145,11 @@ namespace CALBEREL.Atlas.UserPresence
 		Voicemail_Private = 3,
 		Voicemail_Company = 4,
 		HomeOffice = 5,
+		/// <summary>
+		/// A number of the user's own that none of the templates above stands for (given with the
+		/// forwarding).
+		/// </summary>
+		Override = 6,
 	}
 
 	public enum   AUPStatusIcon : int
@@ -148,6 +159,12 @@ namespace CALBEREL.Atlas.UserPresence
 		DoNotDisturb = 2,
 		Busy = 3,
 		Away = 4,
+		/// <summary>
+		/// In a call, in a web conference, and no status icon at all.
+		/// </summary>
+		InCall = 5,
+		InWebConf = 6,
+		None = 7,
 	}
 
 	public enum   AUPSkypeForBusinessSyncType : uint
@@ -223,7 +240,7 @@ namespace CALBEREL.Atlas.UserPresence
 
 	/// <summary>
 	/// Each member is a single bit, so a set of offered durations can be combined. For example,
-	/// Minutes_5 | Hours_1 = 1 + 2048 = 2049. The highest member, Unlimited, is bit 30.
+	/// Minutes_5 | Hours_1 = 1 + 2048 = 2049. The highest member, Permanent, is bit 31.
 	/// </summary>
 	[Flags]
 	public enum   AUPStatusDurations : ulong
@@ -260,6 +277,10 @@ namespace CALBEREL.Atlas.UserPresence
 		ThisMonth = (ulong)268435456,
 		ThisYear = (ulong)536870912,
 		Unlimited = (ulong)1073741824,
+		/// <summary>
+		/// From now on without end (unlike Unlimited, whose period also has no start).
+		/// </summary>
+		Permanent = (ulong)2147483648,
 	}
 
 	[Flags]
@@ -267,18 +288,27 @@ namespace CALBEREL.Atlas.UserPresence
 	{
 		Empty = 0,
 		/// <summary>
-		/// Presence states use bits 0x1 to 0x10, and the sign-on markers start at 0x100. Bits 0x20
-		/// to 0x80 are unused.
+		/// Presence states use bits 0x1 to 0x10, and the sign-on markers start at 0x100. Bit 0x80
+		/// is unused.
 		/// </summary>
 		Present = 0x1,
 		Booked = 0x2,
 		Away = 0x4,
 		DontMindMe = 0x8,
 		Pause = 0x10,
+		/// <summary>
+		/// A status the user cannot set himself, and one that cascades from another status.
+		/// </summary>
+		NotSettable = 0x20,
+		Cascading = 0x40,
 		DefaultSignedOn = 0x100,
 		DefaultSignedOff = 0x200,
 		AutoSignedOff = 0x400,
 		PriorityOverAway = 0x800,
+		/// <summary>
+		/// A status that never ends (the status list leaves it out).
+		/// </summary>
+		Endless = 0x1000,
 	}
 
 	[Flags]

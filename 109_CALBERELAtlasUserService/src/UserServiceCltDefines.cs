@@ -110,7 +110,11 @@ namespace CALBEREL.Atlas.UserService
         CompanyInfo = 0x04,
         MayCreateAppointment = 0x08,
         MayShowUserLocation = 0x10,
-        MayShowUserPicture = 0x20
+        MayShowUserPicture = 0x20,
+        /// <summary>
+        /// The contact's telephone presence may be shown (needed to be told when he is present).
+        /// </summary>
+        PhonePresent = 0x40
     }
 
     /// <summary>

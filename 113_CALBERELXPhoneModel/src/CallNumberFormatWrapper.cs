@@ -246,10 +246,10 @@ namespace CALBEREL.XPhone.Model
                 case XPCallNumberDisplayFormat.Journal:
                 case XPCallNumberDisplayFormat.Team:
                 case XPCallNumberDisplayFormat.ContactCard:
-                    return enumCallNumbers.CN_REDIRECTING;
+                    return enumCallNumbers.CN_PARTNER;
 
                 case XPCallNumberDisplayFormat.Device:
-                    return enumCallNumbers.CN_REDIRECTION;
+                    return enumCallNumbers.CN_LINE;
 
                 case XPCallNumberDisplayFormat.Forwarding:
                     return enumCallNumbers.CN_REDIRECTION;

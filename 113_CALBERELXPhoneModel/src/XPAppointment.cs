@@ -64,12 +64,13 @@ namespace CALBEREL.XPhone.Model
 					return;
 				}
 
-				// With local storage, only the local cache is read; otherwise Outlook and Office
-				// 365 are the sources. OR-ing with None adds nothing.
+				// With local storage, the list is kept in the local cache as well; otherwise it
+				// comes from the server only, from Outlook and Office 365. OR-ing with None adds
+				// nothing.
 				var flag =
 					m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ?
-					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.SaveOnlyOnServer | USMAppointmentClient.InitFlag.Offline :
-					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.SaveOnlyOnServer | USMAppointmentClient.InitFlag.Online | USMAppointmentClient.InitFlag.Web;
+					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseLocalCache :
+					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseOutlook | USMAppointmentClient.InitFlag.UseOffice365;
 
 				// The list is loaded once after init, so it reflects the cache even if no change
 				// event follows. Errors are only logged, so awaiting callers never see a failure.

@@ -622,7 +622,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Conversation status uses a hidden session without history; TimeSpan.Zero is
                     // passed as session timeout.
-                    await SendChannelMessageAsync<XPConversationSession, IMConversationMember>(a_conversation.Session, a_conversation, IMChannels.Conversation, a_message, IMSessionFlags.DisableMessageHistory | IMSessionFlags.DisableMessageHistory, IMMessageFlags.SystemMessage, TimeSpan.Zero, SendMessageFlags.Default, s =>
+                    await SendChannelMessageAsync<XPConversationSession, IMConversationMember>(a_conversation.Session, a_conversation, IMChannels.Conversation, a_message, IMSessionFlags.Hidden | IMSessionFlags.DisableMessageHistory, IMMessageFlags.SystemMessage, TimeSpan.Zero, SendMessageFlags.Default, s =>
                     {
                         if (!a_conversation.AttachSession(s))
                         {
@@ -815,7 +815,7 @@ namespace CALBEREL.XPhone.Model
 
                 // Control channel sessions are always conference and persistent regardless of
                 // member count.
-                Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), a_message, a_messageFlags, a_conversation.Subject, a_channel, IMSessionFlags.ForceMUC | IMSessionFlags.AllowMultipleActiveClients | a_sessionFlags, null, a_sessionTimeout, membertags, sessionTag, sessionKey, a_messageKey).ContinueWithThreadPool();
+                Tuple<IMChatSession, List<Tuple<ATUri, object>>> ret = await m_client.CreateSessionAsync(membertagsXMPP.Select(x => x.Result), a_message, a_messageFlags, a_conversation.Subject, a_channel, IMSessionFlags.ForceMUC | IMSessionFlags.Persistent | a_sessionFlags, null, a_sessionTimeout, membertags, sessionTag, sessionKey, a_messageKey).ContinueWithThreadPool();
                 // If the conversation refuses the new session it is closed without leaving the
                 // server.
                 if (!a_attachSession(ret.Item1))

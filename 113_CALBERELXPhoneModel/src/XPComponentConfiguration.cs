@@ -290,13 +290,13 @@ namespace CALBEREL.XPhone.Model
 
 
         /// <summary>
-        /// Template integration type (native if not initialized)
+        /// Template integration type (None if not initialized)
         /// </summary>
         public ATTemplateIntegrationTypes TemplateIntegrationType
         {
             get
             {
-                // Native is reported until InitTemplateIntegrationType has been called.
+                // None is reported until InitTemplateIntegrationType has been called.
                 return m_templateIntegrationType ?? ATTemplateIntegrationTypes.None;
             }
         }
@@ -431,7 +431,7 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         public void InitTemplateIntegrationType(ATTemplateIntegrationTypes a_type)
         {
-            // Unknown is rejected. A second call throws even with the same value, so the type can
+            // None is rejected. A second call throws even with the same value, so the type can
             // be set only once.
             if (a_type == ATTemplateIntegrationTypes.None)
                 throw new ArgumentOutOfRangeException(nameof(a_type));
@@ -483,9 +483,9 @@ namespace CALBEREL.XPhone.Model
                 {
                     // Without local storage, the settings report external changes to master data,
                     // client template and client data.
-                    flag = CCUserSettings.InitFlag.Online |
-                           CCUserSettings.InitFlag.Online |
-                           CCUserSettings.InitFlag.Online;
+                    flag = CCUserSettings.InitFlag.NotifyMasterDataExternalChange |
+                           CCUserSettings.InitFlag.NotifyClientTemplateExternalChange |
+                           CCUserSettings.InitFlag.NotifyClientDataExternalChange;
                 }
 
                 m_settings.Init(this.Root.Unity, flag);

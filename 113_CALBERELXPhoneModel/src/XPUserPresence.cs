@@ -230,7 +230,7 @@ namespace CALBEREL.XPhone.Model
     /// </summary>
     public Boolean CanGroupWareSync
     {
-      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ReadAppointmentPattern); }
+      get { return this.IsOnline && this.UserCaps.AccessRights.HasFlag(AUPAccessRights.ContactListSync); }
     }
 
     /// <summary>
@@ -595,7 +595,7 @@ namespace CALBEREL.XPhone.Model
         if (statusList == null && this.PresenceClient.IsConnected)
         {
           // Statuses flagged Endless are left out, so they are never offered through StatusList.
-          statusList = this.PresenceClient.UserCaps.StatusList.Cast<AUPAppointmentStatus>().Where(x => !x.Flags.HasFlag(AUPStatusFlags.DefaultSignedOn)).ToList();
+          statusList = this.PresenceClient.UserCaps.StatusList.Cast<AUPAppointmentStatus>().Where(x => !x.Flags.HasFlag(AUPStatusFlags.Endless)).ToList();
           Interlocked.CompareExchange(ref this.m_statusList, statusList, null);
         }
       }

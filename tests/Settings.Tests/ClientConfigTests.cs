@@ -54,6 +54,20 @@ namespace Settings.Tests
         }
 
         [Fact]
+        public void AClientWithoutLocalStorageTakesItsSettingsFromTheServer()
+        {
+            var server = new TestConfigServer();
+            server.Settings["md/FirstName"] = "Anna";
+
+            // The model's flags for a client without local storage (its master data, client template and client data changes are reported).
+            var settings = new CCUserSettings();
+            settings.Init(server.Container(), CCUserSettings.InitFlag.NotifyMasterDataExternalChange | CCUserSettings.InitFlag.NotifyClientTemplateExternalChange | CCUserSettings.InitFlag.NotifyClientDataExternalChange);
+            settings.Start();
+
+            Assert.Equal("Anna", settings.MasterData.FirstName);
+        }
+
+        [Fact]
         public void ServerSectionsArriveAndTheClientSettingsAnswerFromTheWorkplace()
         {
             var server = new TestConfigServer();

@@ -117,7 +117,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     break;
 
                 case PresenceTransitionState.DND_InCall:
-                    icon = AUPStatusIcon.Busy;
+                    icon = AUPStatusIcon.InCall;
                     break;
 
                 case PresenceTransitionState.Available:
@@ -169,7 +169,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     break;
 
                 case PresenceTransitionState.DND_InCall:
-                    icon = AUPStatusIcon.Busy;
+                    icon = AUPStatusIcon.InCall;
                     break;
 
                 case PresenceTransitionState.Available:
@@ -211,6 +211,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         {
             switch (a_statusIcon)
             {
+                case AUPStatusIcon.None:
+                    return PresenceTransitionState.None;
+
                 case AUPStatusIcon.Offline:
                     return PresenceTransitionState.Offline;
 
@@ -220,7 +223,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 case AUPStatusIcon.DoNotDisturb:
                     return PresenceTransitionState.DND;
 
-                case AUPStatusIcon.Busy:
+                case AUPStatusIcon.InCall:
                     return PresenceTransitionState.DND_InCall;
 
                 // Any icon without its own mapping is treated as Available.

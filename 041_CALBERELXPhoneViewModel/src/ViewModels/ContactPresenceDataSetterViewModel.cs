@@ -149,6 +149,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 						if (!a_status.Active)
 							return false;
 
+						if (a_status.Flags.HasFlag (AUPStatusFlags.NotSettable))
+							return false;
+
+						if (a_status.Flags.HasFlag (AUPStatusFlags.Cascading))
+							return false;
+
 						return true;
 					});
 					// Wrapped with the current synchronization context, so this setter is expected
@@ -156,7 +162,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 					PresenceStatusList = new ATReadOnlyObservableCollectionVM<AUPAppointmentStatus> (activeStatusList, SynchronizationContext.Current);
 
 					// Adjust list of call forwarding caps to wrap in other ViewModels
-					CallForwardingActions = new List<AUPCallForwardingAction> (m_userPresence.CallForwardingCaps);
+					CallForwardingActions = new List<AUPCallForwardingAction> (m_userPresence.CallForwardingCaps.Where (
+						a_c => a_c != AUPCallForwardingAction.SimultaneousRinging && a_c != AUPCallForwardingAction.HuntGroup));
 				}
 				catch (Exception exc)
 				{

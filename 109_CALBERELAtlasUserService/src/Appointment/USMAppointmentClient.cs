@@ -5,6 +5,7 @@ using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Serialization;
 using CALBEREL.Atlas.TPL;
+using CALBEREL.Atlas.UserPresence.CalendarSync;
 using Unity;
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,12 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		/// <summary>
 		/// Offline may only be used alone, as InitAsync checks. Commander and Web are named
 		/// presets: Online, and Online plus SaveOnlyOnServer.
+		/// DontUseContainer, UseLocalCache, UseOutlook and UseOffice365 name an online client by
+		/// its sources: UseLocalCache keeps the list in the local settings section as well (like
+		/// Commander); without it the list comes from the server only (like Web). UseOutlook and
+		/// UseOffice365 take only the appointments the Outlook or the Office 365 calendar sync put
+		/// on the server (none of them: every source). DontUseContainer: the client is not put
+		/// into the Unity container (it never is).
 		/// </summary>
 		[Flags]
 		public enum InitFlag : uint
@@ -34,9 +41,15 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			Offline = 1u,
 			Online = 2u,
 			SaveOnlyOnServer = 16u,
+			DontUseContainer = 64u,
+			UseLocalCache = 128u,
+			UseOutlook = 256u,
+			UseOffice365 = 512u,
 			Commander = Online,
 			Web = Online | SaveOnlyOnServer
 		}
+
+		private const InitFlag SourceFlags = InitFlag.DontUseContainer | InitFlag.UseLocalCache | InitFlag.UseOutlook | InitFlag.UseOffice365;
 
 		internal readonly IATLog CltLog;
 
@@ -116,6 +129,14 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				if (a_flag.HasFlag(InitFlag.Offline) && a_flag != InitFlag.Offline)
 				{
 					throw new ArgumentOutOfRangeException("a_flag");
+				}
+				if ((a_flag & SourceFlags) != 0)
+				{
+					a_flag |= InitFlag.Online;
+					if (!a_flag.HasFlag(InitFlag.UseLocalCache))
+					{
+						a_flag |= InitFlag.SaveOnlyOnServer;
+					}
 				}
 				using (base.SuspendPropertyChanged())
 				{
@@ -760,7 +781,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					// Stopped while the collection changes. The finally block always restarts it,
 					// also after an exception; dtNext is then MinValue and means end of day.
 					m_timerAppointmentExpired.Stop();
-					foreach (USMAppointmentEntry appointment in a_syncData.AppointmentsChanged)
+					foreach (USMAppointmentEntry appointment in a_syncData.AppointmentsChanged.Where(IsFromTakenSource))
 					{
 						// Existing entries are updated in place with CopyData, so objects already
 						// handed to listeners stay current.
@@ -830,7 +851,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 						// Except is evaluated lazily, during the removal loop below. Keys added by
 						// the loop above all come from a_cache, so they are never in this result.
 						IEnumerable<Guid> removedKeys = Cache.AppointmentCollection.Keys.Except(a_cache.AppointmentCollection.Keys);
-						foreach (USMAppointmentEntry appointmentNew in a_cache.AppointmentCollection.Values)
+						foreach (USMAppointmentEntry appointmentNew in a_cache.AppointmentCollection.Values.Where(IsFromTakenSource))
 						{
 							Cache.AppointmentCollection.AddOrUpdate(appointmentNew.Id, appointmentNew, delegate(Guid k, USMAppointmentEntry oldValue)
 							{
@@ -857,6 +878,17 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			{
 				StartTimer(dtNext);
 			}
+		}
+
+		/// <summary>
+		/// With UseOutlook or UseOffice365 only entries of those origins are taken.
+		/// </summary>
+		private bool IsFromTakenSource(USMAppointmentEntry a_entry)
+		{
+			InitFlag sources = Flags & (InitFlag.UseOutlook | InitFlag.UseOffice365);
+			return sources == InitFlag.None
+				|| (sources.HasFlag(InitFlag.UseOutlook) && a_entry.OriginType == CalendarSyncSource.Outlook)
+				|| (sources.HasFlag(InitFlag.UseOffice365) && a_entry.OriginType == CalendarSyncSource.Office365);
 		}
 
 		/// <summary>

@@ -87,6 +87,10 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				{
 					throw new ArgumentOutOfRangeException( nameof(a_flag) );
 				}
+				if( (a_flag & (InitFlag.CreateCacheOnNoConfiguration | InitFlag.InitFromLocalConfigSectionAfterStartUp | InitFlag.UpdateLocalConfigSectionAndCompare))!=0 )
+				{
+					a_flag |= InitFlag.Online;
+				}
 
 				// Property-changed notices are held back until the using block ends, so listeners
 				// never see UserId and ServerId half updated.
@@ -116,8 +120,11 @@ namespace CALBEREL.Atlas.UserService.Reminder
 							//-------------------------------------
 							//  load remindlist from config file
 							//-------------------------------------
-							this.ReadFromConfigFile(
-								a_userSettings.ReminderAppDataLocal, a_userSettings.UserId, a_userSettings.ServerId );
+							if( !Flags.HasFlag(InitFlag.UpdateLocalConfigSectionAndCompare) || Flags.HasFlag(InitFlag.InitFromLocalConfigSectionAfterStartUp) )
+							{
+								this.ReadFromConfigFile(
+									a_userSettings.ReminderAppDataLocal, a_userSettings.UserId, a_userSettings.ServerId );
+							}
 
 							//-------------------------------------
 							//  watch config file
@@ -214,6 +221,17 @@ namespace CALBEREL.Atlas.UserService.Reminder
 			Online					= 1<<1,
 
 			SaveOnlyOnServer		= 1<<4,
+
+			/// <summary>
+			/// Modes of an online client that keeps its list in the local settings section:
+			/// CreateCacheOnNoConfiguration starts from an empty cache when the section holds
+			/// none (the client always keeps one); InitFromLocalConfigSectionAfterStartUp reads the
+			/// section at start; UpdateLocalConfigSectionAndCompare does not read it at start, but
+			/// compares with the server and keeps the section up to date.
+			/// </summary>
+			CreateCacheOnNoConfiguration			= 1<<6,
+			InitFromLocalConfigSectionAfterStartUp	= 1<<7,
+			UpdateLocalConfigSectionAndCompare		= 1<<8,
 
 			/// <summary>
 			/// Commander is another name for Online, and Web means Online plus SaveOnlyOnServer.

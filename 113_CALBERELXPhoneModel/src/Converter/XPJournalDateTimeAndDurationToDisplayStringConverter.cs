@@ -25,10 +25,14 @@ namespace CALBEREL.XPhone.Model.Converter
             var dateString = GetDateString(dateTime);
             var timeString = GetTimeString(dateTime);
             var secondsDuration = a_journalEntry.SecondsConnected;
+            // The type carries no direction here: missed and outgoing calls are told by the state.
+            var missed = JournalEnumConverter.GetComStatesByFilter(JournalFilterType.VoiceMissed)?.Contains(a_journalEntry.ComState) == true;
+            var outgoing = a_journalEntry.ComState == ATComStateEnum.Outcall_Connect || a_journalEntry.ComState == ATComStateEnum.Outcall_NoConnect
+                || a_journalEntry.ComState == ATComStateEnum.Outcall_NoConnect_Callback;
 
             // Missed calls and voicemails with a recorded length use Duration, since the connected
             // seconds do not describe them.
-            if (comType == ATComType.Phone || (comType == ATComType.VoiceMail && a_journalEntry.Duration > 0))
+            if (missed || (comType == ATComType.VoiceMail && a_journalEntry.Duration > 0))
             {
                 secondsDuration = a_journalEntry.Duration;
             }
@@ -36,7 +40,7 @@ namespace CALBEREL.XPhone.Model.Converter
             var durationString = XPDurationToDisplayStringConverter.GetDurationStringShort(secondsDuration);
             // Only outgoing and missed entries show a duration. Example: "Yesterday 14:05,
             // Duration 2:30".
-            var dateAndDurationString = (comType == ATComType.Phone || comType == ATComType.Phone) ?
+            var dateAndDurationString = (outgoing || missed) ?
                 string.Format("{0} {1}, {2} {3}", dateString, timeString, ResX.Ids_Duration, durationString)
                 : string.Format("{0} {1}", dateString, timeString);
             var description = XPJournalDisplayHelper.GetComStateDescription(a_journalEntry.ComState);

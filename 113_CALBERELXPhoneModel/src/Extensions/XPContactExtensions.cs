@@ -159,7 +159,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 			return a_contact.PresenceImState.GetMediaStatusChat();
 		}
 		/// <summary>
-		/// Chat is reported as Disabled only when the NotAvailable flag is set; otherwise it is
+		/// Chat is reported as Disabled only when the Unregistered flag is set; otherwise it is
 		/// Hidden, never enabled.
 		/// </summary>
 		internal static XPCMediaStatus GetMediaStatusChat(this IMState a_usState) {
@@ -175,8 +175,11 @@ namespace CALBEREL.XPhone.Model.Extensions {
 			}
 			return a_contact.PresenceImState.GetMediaStatusDesktopSharing();
 		}
+		/// <summary>
+		/// Desktop sharing is not available (Disabled) while no end-point has registered its channel.
+		/// </summary>
 		internal static XPCMediaStatus GetMediaStatusDesktopSharing(this IMState a_usState) {
-			if (a_usState.HasFlag(IMState.AnyDesktopSharingChannelRegistered)) {
+			if (!a_usState.HasFlag(IMState.AnyDesktopSharingChannelRegistered)) {
 				return XPCMediaStatus.Disabled;
 			}
 			return XPCMediaStatus.Hidden;
@@ -461,7 +464,7 @@ namespace CALBEREL.XPhone.Model.Extensions {
 				a_presenceAvailability = PresenceAvailability.NoSubscriptions;
 				return false;
 			}
-			if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.TeamInfo)) {
+			if (!a_xpContact.PresenceFlags.HasFlag(USMPresenceState.PhonePresent)) {
 				a_presenceAvailability = PresenceAvailability.ContactTypeDoesNotSupportPresence;
 				return false;
 			}

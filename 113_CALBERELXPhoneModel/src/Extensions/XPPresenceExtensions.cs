@@ -11,8 +11,10 @@ namespace CALBEREL.XPhone.Model.Extensions
             switch (a_icon)
             {
                 case AUPStatusIcon.Offline: return ATCommandId.UserStatus_Cm;
+                case AUPStatusIcon.InCall: return ATCommandId.UserStatus_CmTalk;
                 case AUPStatusIcon.Busy: return ATCommandId.UserStatus_CmBusy;
-                case AUPStatusIcon.Online: return ATCommandId.UserStatus_CmHome;
+                case AUPStatusIcon.InWebConf: return ATCommandId.UserStatus_CmWeb;
+                case AUPStatusIcon.None: return ATCommandId.UserStatus_CmHome;
                 default:
                     return ATCommandId.UserStatus_CmOutlook;
             }
@@ -31,7 +33,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                 case XPCallNumberType.Voicemail:
                     return AUPNumberTemplate.Voicemail_Company;
                 default:
-                    return AUPNumberTemplate.Private;
+                    return AUPNumberTemplate.Override;
             }
         }
 

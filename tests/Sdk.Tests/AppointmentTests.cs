@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using CALBEREL.Atlas.ClientConfig;
+using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.UserPresence;
+using CALBEREL.Atlas.UserPresence.CalendarSync;
+using CALBEREL.Atlas.UserService.Appointment;
+using Xunit;
+
+namespace Sdk.Tests
+{
+    public class AppointmentTests
+    {
+        static USMAppointmentEntry Entry(CalendarSyncSource a_origin) => new USMAppointmentEntry(Guid.NewGuid()) { Subject = a_origin.ToString(), OriginType = a_origin, EndTime = DateTime.UtcNow.AddHours(2) };
+
+        [Fact]
+        public async Task TheModelsSourceFlagsChooseServerOrLocalCacheAndTheSyncedCalendars()
+        {
+            var server = new ContractFake<IUSMAppointmentContract>();
+            var all = new USMAppointmentFullSyncData { Timestamp = "T1" };
+            foreach (var entry in new[] { Entry(CalendarSyncSource.Outlook), Entry(CalendarSyncSource.Office365), Entry(CalendarSyncSource.Notes) })
+                all.AppointmentCollection.TryAdd(entry.Id, entry);
+            server.Handlers["GetAppointmentListAsync"] = a => Task.FromResult(TestConnectionState.Wire(all));
+            server.Handlers["SynchronizeAsync"] = a => Task.FromResult(TestConnectionState.Wire(all));
+            var unity = TestConnectionState.Container<IUSMAppointmentContract, IUSMAppointmentCallbackContract>(server);
+
+            // Without local storage the list comes from the server only, with the Outlook and Office 365 appointments.
+            using (var client = new USMAppointmentClient(ATLogFactory.GetOrCreateClientLog("Appointment")))
+            {
+                await client.InitAsync(unity, new CCUserSettings(), USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseOutlook | USMAppointmentClient.InitFlag.UseOffice365);
+                Assert.Equal(new[] { "Office365", "Outlook" }, client.Cache.AppointmentCollection.Values.Select(a_e => a_e.Subject).OrderBy(a_s => a_s));
+                Assert.Equal(new[] { "GetAppointmentListAsync" }, server.Calls.Select(a_c => a_c.Item1));
+            }
+
+            // With the local cache the client compares its cache with the server and takes every calendar.
+            server.Calls.Clear();
+            using (var client = new USMAppointmentClient(ATLogFactory.GetOrCreateClientLog("Appointment")))
+            {
+                await client.InitAsync(unity, new CCUserSettings(), USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseLocalCache);
+                Assert.Equal(3, client.Cache.AppointmentCollection.Count);
+                Assert.Equal(new[] { "SynchronizeAsync" }, server.Calls.Select(a_c => a_c.Item1));
+            }
+        }
+
+        [Fact]
+        public void APermanentStatusStartsNowAndNeverEnds()
+        {
+            var period = AUPPeriod.NewPeriod(AUPStatusDurations.Permanent);
+            Assert.Equal(DateTime.MaxValue, period.EndTime);
+            Assert.True(DateTime.UtcNow - period.StartTime < TimeSpan.FromMinutes(2));
+        }
+    }
+}
