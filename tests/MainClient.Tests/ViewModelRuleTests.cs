@@ -37,6 +37,13 @@ namespace MainClient.Tests
         }
 
         [Fact]
+        public void A_call_during_do_not_disturb_is_passed_to_the_other_chat_client_as_the_in_call_icon()
+        {
+            Assert.True(TransitionStateConverter.TryConvertFromPresenceTransitionState(CALBEREL.Dashboard.SkypeClientSync.PresenceTransitionState.DND_InCall, out var status));
+            Assert.Equal(CALBEREL.Atlas.UserPresence.AUPStatusIcon.InCall, status.Item1);
+        }
+
+        [Fact]
         public void The_dial_hotkey_takes_the_number_at_the_end_of_the_selected_text()
         {
             var found = HotkeyPhoneNumberConverter.TryGetPhoneNumber("Anna Meier\r\nTel. 089 / 123\u201345");
