@@ -534,7 +534,11 @@ namespace CALBEREL.Atlas.Connection {
         Unknown,
         Ok,
         ServerIsTooNew,
-        ServerIsTooOld
+        ServerIsTooOld,
+        /// <summary>
+        /// An old server whose reconnect works the legacy way (treated like a server that is too old).
+        /// </summary>
+        ServerHasLegacyV5Reconnect
     }
 
     /// <summary>

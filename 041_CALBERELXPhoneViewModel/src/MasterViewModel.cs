@@ -763,6 +763,7 @@ namespace CALBEREL.XPhone.ViewModel
                         closeConnection = true;
                         break;
                     case ATClientVersionCompareResult.ServerIsTooOld:
+                    case ATClientVersionCompareResult.ServerHasLegacyV5Reconnect:
                         message = Resource.ServerVersionCheck_ServerIsTooOld + Environment.NewLine + Environment.NewLine +
                                     "   " + Resource.ServerVersionCheck_ClientVersion + "  " + ((int)ATClientVersionInfo.Version_Current).ToString() + Environment.NewLine +
                                     "   " + Resource.ServerVersionCheck_ServerVersion + "  " + ((int)stateInfo.ClientVersion).ToString();

@@ -345,7 +345,7 @@ namespace CALBEREL.XPhone.Model
 
                 // The first page is loaded with a_forcechangeStatetoUnNew false, so just getting
                 // the list on startup or reconnect leaves requests New. Only explicit further page
-                // loads queue New requests as UnNew.
+                // loads queue New requests as Unprocessed (seen, no longer new).
                 l_requests?.Item1?.ForEach(i =>
                 {
                     XPFederationContactRequest l_contactRequest = CreateXpContact(i);
@@ -421,8 +421,8 @@ namespace CALBEREL.XPhone.Model
         /// <param name="a_state">State, to change to.</param>
         internal void ChangeContactRequestsState(long a_requestId, FederationContactRequestState a_state)
         {
-            // New is the starting state and is never sent back to the server. Only moves to UnNew,
-            // Display or Deleted are queued.
+            // New is the starting state and is never sent back to the server. Only moves to
+            // Unprocessed (seen), Processed or Deleted are queued.
             if (a_state == FederationContactRequestState.New)
             {
                 return;
@@ -445,8 +445,8 @@ namespace CALBEREL.XPhone.Model
             ModifyListSync(() =>
             {
                 // For a request that is already queued, the state may only stay or rise in enum
-                // order; a lower state is dropped. If Display is queued and a later UnNew comes
-                // in, Display is kept, so a request is never moved back.
+                // order; a lower state is dropped. If Processed is queued and a later Unprocessed
+                // comes in, Processed is kept, so a request is never moved back.
                 if (this.m_toChangeStateLists.ContainsKey(a_requestId))
                 {
                     if (this.m_toChangeStateLists[a_requestId] <= a_state)
@@ -724,7 +724,7 @@ namespace CALBEREL.XPhone.Model
         {
             if (XPFederationGroup.Unprocessed == a_group)
             {
-                // These are flags combined, so a single request fetches both New and UnNew entries
+                // These are flags combined, so a single request fetches both New and Unprocessed entries
                 // for the unprocessed group.
                 return FederationContactRequestState.New | FederationContactRequestState.Unprocessed;
             }

@@ -583,6 +583,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_agentState)
 			{
 				case ATCallCenterAgentSimpleState.LoggedOut:
+				case ATCallCenterAgentSimpleState.NotActive:
 					return null;
 
 				case ATCallCenterAgentSimpleState.Available:

@@ -149,6 +149,11 @@ namespace CALBEREL.Atlas.CallCenter.API
         WrapUp,
         [EnumMember]
         InAQueueCall,
+        /// <summary>
+        /// An agent who is logged in but not active in any queue.
+        /// </summary>
+        [EnumMember]
+        NotActive,
     }
     #endregion ATCallCenterAgentSimpleState
 }
