@@ -267,7 +267,7 @@ namespace CALBEREL.XPhone.Model
             }
 
             // Sonderfälle entfernen
-            clearFlags &= ~(XPCMemberFlags.InitialContactSelection | XPCMemberFlags.Empty);
+            clearFlags &= ~(XPCMemberFlags.InitialContactSelection | XPCMemberFlags.OrganizerSet);
 
             // Flags setzen und löschen
             XPCMemberFlags mergedFlags = (origFlags | newFlags) & ~clearFlags;

@@ -301,7 +301,7 @@ namespace CALBEREL.XPhone.Model
 						return default(TResult);
 					}
 				}
-				else if (CommandMode == ATCommandMode.Default)
+				else if (CommandMode == ATCommandMode.DropDown)
 				{
 					bool beginExecute = true;
 					if (GetCommandExecuteWithAwaitAndContinueWithThreadPool(a_continueOnCapturedContext))

@@ -31,30 +31,30 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderEdit:
-					XPCommand command = a_toolbar.AddCommand(m_cmdReminderEdit, a_context, ATCommandMode.Default);
+					XPCommand command = a_toolbar.AddCommand(m_cmdReminderEdit, a_context, ATCommandMode.ToolbarIcon);
 					// On reminder toasts the edit command is labelled "Open". Other toolbars keep
 					// the edit command's default text.
 					if(a_toolbar.ToolbarId == XPCommandToolbarId.ReminderToastWithContact || a_toolbar.ToolbarId == XPCommandToolbarId.ReminderToastWithoutContact)
 						command.ChangeCommandText(ResX.Ids_ReminderOpen);
 					break;
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromReminderWindow, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromReminderWindow, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderCloseWindow:
-					a_toolbar.AddCommand(m_cmdReminderCloseWindow, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderCloseWindow, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderSetDone:
 					// Done, not done and delete work on lists, so a single entry is wrapped in a
 					// one-element list. The same commands then serve both single entries and
 					// multi-selection.
-					a_toolbar.AddCommand(m_cmdReminderSetDone, new List<XPReminderEntry> { a_context }, ATCommandMode.Default)
+					a_toolbar.AddCommand(m_cmdReminderSetDone, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon)
 							.ChangeCommandText(ResX.Ids_ReminderDone);
 					break;
 				case ATCommandId.ReminderSetNotDone:
-					a_toolbar.AddCommand(m_cmdReminderSetNotDone, new List<XPReminderEntry> { a_context }, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderSetNotDone, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelete:
-					a_toolbar.AddCommand(m_cmdReminderDelete, new List<XPReminderEntry> { a_context }, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelete, new List<XPReminderEntry> { a_context }, ATCommandMode.ToolbarIcon);
 					break;
 
 				case ATCommandId.ReminderEntryToolbarDropDown:
@@ -63,19 +63,19 @@ namespace CALBEREL.XPhone.Model
 					a_toolbar.AddDropDownCommand(m_cmdReminderEntryToolbarDropdown, XPCommandToolbarId.ReminderEntryToolbarDropDown, a_context);
 					break;
 				case ATCommandId.ReminderDelayBy15Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy15Minutes, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy15Minutes, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelayBy30Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy30Minutes, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy30Minutes, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelayBy60Minutes:
-					a_toolbar.AddCommand(m_cmdReminderDelayBy60Minutes, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelayBy60Minutes, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelayTillTomorrow:
-					a_toolbar.AddCommand(m_cmdReminderDelayTillTomorrow, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelayTillTomorrow, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelayUntilAvailable:
-					a_toolbar.AddCommand(m_cmdReminderDelayUntilAvailable, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelayUntilAvailable, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				
 				case ATCommandId.ReminderContactAdd:
@@ -165,13 +165,13 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderSetDone:
-					a_toolbar.AddCommand(m_cmdReminderSetDone, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderSetDone, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderSetNotDone:
-					a_toolbar.AddCommand(m_cmdReminderSetNotDone, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderSetNotDone, a_context, ATCommandMode.ToolbarIcon);
 					break;
 				case ATCommandId.ReminderDelete:
-					a_toolbar.AddCommand(m_cmdReminderDelete, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderDelete, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}
@@ -197,7 +197,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromContact, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromContact, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}
@@ -207,7 +207,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromJournalEntry, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromJournalEntry, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}
@@ -217,7 +217,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromEmptyContext, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromEmptyContext, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}
@@ -227,7 +227,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromReminderGroup, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromReminderGroup, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}
@@ -237,7 +237,7 @@ namespace CALBEREL.XPhone.Model
 			switch (a_commandId)
 			{
 				case ATCommandId.ReminderAdd:
-					a_toolbar.AddCommand(m_cmdReminderAddFromAppointmentGroup, a_context, ATCommandMode.Default);
+					a_toolbar.AddCommand(m_cmdReminderAddFromAppointmentGroup, a_context, ATCommandMode.ToolbarIcon);
 					break;
 			}
 		}

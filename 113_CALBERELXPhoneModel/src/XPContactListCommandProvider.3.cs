@@ -107,7 +107,7 @@ namespace CALBEREL.XPhone.Model
                 null,
                 (a_c, a_cd) => { return ResX.Ids_Journal_CallNotificationObj; },
                 (a_c, a_cd) => { return ResX.Ids_Journal_CallNotificationTTObj; },
-                a_staticFeatures: ATCommand.Feature.Empty | ATCommand.Feature.Empty);
+                a_staticFeatures: ATCommand.Feature.Telephony | ATCommand.Feature.Presence);
 
             // Acts as a disabled label inside the sort menu; it is always visible and never
             // checked.

@@ -516,7 +516,7 @@ namespace CALBEREL.XPhone.Model
 
             // Remove runs in PostDialog mode and carries the source tuple so Execute knows which
             // group entry to drop.
-            a_toolbar.AddCommand(m_cmdContactRemoveFromGroup, a_xpContact, ATCommandMode.Default,
+            a_toolbar.AddCommand(m_cmdContactRemoveFromGroup, a_xpContact, ATCommandMode.PostDialog,
                 (a_contact, a_container) =>
                 {
                     a_container.SetValue("selected_contact_tuple", tupleSourceGroup);

@@ -40,12 +40,12 @@ namespace CALBEREL.XPhone.Model
                 // Group management is offered only when the client version reaches the client-sync
                 // minimum. The final argument is false for the plain variant and true for the plus
                 // drop-down.
-                case ATCommandId.ContactGroupManagement:   if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.Default, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
-                case ATCommandId.ContactTeamGroupManagement: if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.Default, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
-                case ATCommandId.ContactGroupRemove:               a_toolbar.AddCommand(m_cmdContactGroupRemove, a_context, ATCommandMode.Default);    break;
-                case ATCommandId.ContactGroupRename:               a_toolbar.AddCommand(m_cmdContactGroupRename, a_context, ATCommandMode.Default);    break;
-                case ATCommandId.ContactGroupAdd:                  a_toolbar.AddCommand(m_cmdContactGroupAdd,    a_context, ATCommandMode.Default);    break;
-                case ATCommandId.ContactGroupAddNewContact:        a_toolbar.AddCommand(m_cmdContactGroupAddNewContact,    a_context, ATCommandMode.Default);    break;
+                case ATCommandId.ContactGroupManagement:   if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
+                case ATCommandId.ContactTeamGroupManagement: if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
+                case ATCommandId.ContactGroupRemove:               a_toolbar.AddCommand(m_cmdContactGroupRemove, a_context, ATCommandMode.ShortcutButton);    break;
+                case ATCommandId.ContactGroupRename:               a_toolbar.AddCommand(m_cmdContactGroupRename, a_context, ATCommandMode.ShortcutButton);    break;
+                case ATCommandId.ContactGroupAdd:                  a_toolbar.AddCommand(m_cmdContactGroupAdd,    a_context, ATCommandMode.ShortcutButton);    break;
+                case ATCommandId.ContactGroupAddNewContact:        a_toolbar.AddCommand(m_cmdContactGroupAddNewContact,    a_context, ATCommandMode.ShortcutButton);    break;
                 case ATCommandId.ContactTeamSortHeader:                     a_toolbar.AddCommand(m_cmdTeamSortHeader,     a_context);           break;
                 case ATCommandId.ContactTeamSortByName:                       a_toolbar.AddCommand(m_cmdTeamSortByName,     a_context);           break;
                 // The sort-by-number label names whatever the team's info text currently shows.

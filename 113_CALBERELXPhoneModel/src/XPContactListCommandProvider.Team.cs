@@ -501,7 +501,7 @@ namespace CALBEREL.XPhone.Model
             }
 
             // The command is added with ATCommandMode.Off, unlike the team-group variants.
-            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsView, a_context, ATCommandMode.Default, 
+            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsView, a_context, ATCommandMode.Off, 
                 (a_contact, a_container) => a_container.SetValue("teampanel_view", type),
                 a_commandid); 
         }
@@ -530,7 +530,7 @@ namespace CALBEREL.XPhone.Model
             }
 
 
-            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsInfoTextType, a_context, ATCommandMode.Default,
+            a_toolbar.AddCommand(m_cmdTeamSetSearchResultsInfoTextType, a_context, ATCommandMode.Off,
                 (a_contact, a_container) => a_container.SetValue("teampanel_infotexttype", type),
                 a_commandid);
         }

@@ -366,7 +366,7 @@ namespace CALBEREL.XPhone.Model
             if ((newSet & XPCFlags.Organizer) != 0)
             {
                 newSet |= XPCFlags.Moderator;
-                newReset &= ~XPCFlags.Empty;
+                newReset &= ~XPCFlags.UserModeratorOverridenBit;
             }
 
             // If a close by this client is pending, a remote-removal close is recorded as
@@ -391,7 +391,7 @@ namespace CALBEREL.XPhone.Model
             }
 
             // Bits in NotUserOverridenBits are never cleared through this method.
-            newReset &= ~XPCFlags.Empty;
+            newReset &= ~XPCFlags.NotUserOverridenBits;
 
             var newFlags = oldFlags | newSet;
             newFlags &= ~newReset;

@@ -2340,7 +2340,7 @@ namespace CALBEREL.XPhone.Model
                     return;
                 }
 
-                a_toolbar.AddCommand(CmdAddContact, a_context, ATCommandMode.Default)
+                a_toolbar.AddCommand(CmdAddContact, a_context, ATCommandMode.Extended)
                          .AddContextObserver(XPConversation.MediaFlagsProperty, XPConversation.ConferenceRoomProperty, XPConversation.FlagsProperty, XPConversation.IsConferenceProperty);
 
             }
@@ -2352,10 +2352,10 @@ namespace CALBEREL.XPhone.Model
                     switch (cmd.CommandId)
                     {
                         case ATCommandId.ConversationJoin:
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Label);
                             break;
                         case ATCommandId.ConversationLeaveMeeting:
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Extended);
                             break;
                         case ATCommandId.DropDownConversationMember:
                             a_toolbar.AddDropDownCommand(cmd, XPCommandToolbarId.DropDownConversationMember, a_context);

@@ -77,7 +77,7 @@ namespace CALBEREL.XPhone.Model
             // to the toolbar.
             if (a_commandId == ATCommandId.FederationContactRequestDeleteMulti)
             {
-                a_toolbar.AddCommand(m_cmdDeleteContactRequestMulti, a_context, ATCommandMode.Default, null, ATCommandId.FederationContactRequestDeleteMulti, false);
+                a_toolbar.AddCommand(m_cmdDeleteContactRequestMulti, a_context, ATCommandMode.Button, null, ATCommandId.FederationContactRequestDeleteMulti, false);
             }
         }
 
@@ -87,7 +87,7 @@ namespace CALBEREL.XPhone.Model
             // nothing.
             if (a_commandId == ATCommandId.FederationContactRequestDelete)
             {
-                a_toolbar.AddCommand(m_cmdDeleteContactRequest, a_context, ATCommandMode.Default, null, ATCommandId.FederationContactRequestDelete, false);
+                a_toolbar.AddCommand(m_cmdDeleteContactRequest, a_context, ATCommandMode.Button, null, ATCommandId.FederationContactRequestDelete, false);
             }
         }
     }

@@ -291,7 +291,7 @@ namespace CALBEREL.XPhone.Model
             // The drop-down has no context of its own. It asks the device command with a null
             // number and a new-context mode, so it only reflects whether dialing is possible at
             // all.
-            CmdDropDownDial = new ATCommand(ATCommandId.DropDownDial, (cd) => null, (cd) => CmdDialDevice.CanExecute(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsVisible(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsChecked(null, ATCommandData.EmptyWithNewContextMode), (cd) => ResX.Ids_Cmd_DropDownDialObj, (cd) => ResX.Ids_Cmd_DropDownDialTTObj, (cd) => CmdDialDevice.GetOrder(null, ATCommandData.EmptyWithNewContextMode), ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+            CmdDropDownDial = new ATCommand(ATCommandId.DropDownDial, (cd) => null, (cd) => CmdDialDevice.CanExecute(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsVisible(null, ATCommandData.EmptyWithNewContextMode), (cd) => CmdDialDevice.IsChecked(null, ATCommandData.EmptyWithNewContextMode), (cd) => ResX.Ids_Cmd_DropDownDialObj, (cd) => ResX.Ids_Cmd_DropDownDialTTObj, (cd) => CmdDialDevice.GetOrder(null, ATCommandData.EmptyWithNewContextMode), ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             // main dialing points
             CmdXPDial = new ATCommand<Tuple<XPCallNumber, XPCMember>>(CmdDialNumber,
@@ -387,7 +387,7 @@ namespace CALBEREL.XPhone.Model
                         // A null context is only accepted in one-time-observable mode, where the
                         // number is supplied at execution time. In every other mode, a missing
                         // context hides the command.
-                        if (c == null && (cd.CommandMode & ATCommandMode.NewContextOnExecute) == 0)
+                        if (c == null && (cd.CommandMode & ATCommandMode.OneTimeObservable) == 0)
                             return false;
                         var res = CmdDialNumber.IsVisible(ConvertToNumber(c), cd);
                         // In a conversation toolbar, dialing is offered only while the member's
@@ -418,7 +418,7 @@ namespace CALBEREL.XPhone.Model
                 a_commandText: (c, cd) => ResX.Ids_Cmd_TeamCallPickupObj,
                 a_canExecute: (c, cd) => FindTeamPickupCall(c) != null,
                 a_toolTipText: (c, cd) => ResX.Ids_Cmd_TeamCallPickupTTObj,
-                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             CmdSetupConference = new ATCommand<XPConversation>(ATCommandId.SetupConference,
                 a_execute: (c, cd) => Component.SetupConferenceAsync(c, true, false, !cd.GetCommandData<bool>("ReturnBool", false), false),
@@ -426,7 +426,7 @@ namespace CALBEREL.XPhone.Model
                 a_isVisible: (c, cd) => Component.IsOnline && c != null,
                 a_commandText: (c, cd) => ResX.Ids_Cmd_SetupConferenceObj,
                 a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupConferenceTTObj,
-                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             CmdSetupMeeting = new ATCommand<XPConversation>(ATCommandId.SetupMeeting,
                 a_execute: (c, cd) =>
@@ -450,7 +450,7 @@ namespace CALBEREL.XPhone.Model
                 a_isVisible: (c, cd) => Component.IsOnline && c != null,
                 a_commandText: (c, cd) => ResX.Ids_Cmd_SetupMeetingObj,
                 a_toolTipText: (c, cd) => ResX.Ids_Cmd_SetupMeetingTTObj,
-                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             CmdConversationMeetingNew = new ATCommand(ATCommandId.ConversationMeetingNew,
                 a_execute: (cd) =>
@@ -478,7 +478,7 @@ namespace CALBEREL.XPhone.Model
                                             ?.CollaborationTemplate?.MeetingEnabled ?? false),
                 a_commandText: (cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
                 a_toolTipText: (cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
-                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             CmdConversationMeetingNewFromContacts = new ATCommand<IEnumerable<XPContact>>(ATCommandId.ConversationMeetingNew,
                 a_execute: (c, cd) =>
@@ -501,11 +501,11 @@ namespace CALBEREL.XPhone.Model
                     ?.CollaborationTemplate?.MeetingEnabled ?? false),
                 a_commandText: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewObj,
                 a_toolTipText: (c, cd) => ResX.Ids_Cmd_ConversationMeetingNewTTObj,
-                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+                a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
 
             CmdDropDownCallControl = new ATCommand<XPConversation>(ATCommandId.DropDownConversationMediaControl, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true,
                 a_isVisible: (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.CanPhoneHandover ?? false,
-                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText, a_commandText: (c, cd) => string.Empty,
+                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.Icon, a_commandText: (c, cd) => string.Empty,
                 a_toolTipText: (c, cd) => ResX.Ids_Cmd_DropDownCallControlTTObj);
 
             // drop down
@@ -515,7 +515,7 @@ namespace CALBEREL.XPhone.Model
                 a_commandText: (c, cd) => ResX.Ids_ContactList_MoreDropDownCmdTextObj, a_toolTipText: (c, cd) => ResX.Ids_ContactList_MoreDropDownTooltipTextObj, a_staticFeatures: ATCommand.Feature.All);
             CmdDropDownDrop = new ATCommand<XPConversation>(ATCommandId.DropDownDrop, a_execute: (c, cd) => null, a_canExecute: (c, cd) => true,
                 a_isVisible: (c, cd) => c.PrimaryMember?.FindMediaSource<XPCall>()?.BaseCall?.FindCommand(ATCommandId.Drop)?.CanExecute(null, cd) == true,
-                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText, a_commandText: (c, cd) => string.Empty, a_toolTipText: (c, cd) => string.Empty);
+                a_staticFeatures: ATCommand.Feature.CommandText | ATCommand.Feature.CanExecute | ATCommand.Feature.Icon, a_commandText: (c, cd) => string.Empty, a_toolTipText: (c, cd) => string.Empty);
         }
 
         public IReadOnlyList<ATCommandId> GetSupportedCommands(Type a_contextType)
@@ -583,7 +583,7 @@ namespace CALBEREL.XPhone.Model
                                         // The CTI presence drop-down takes a string pair chosen at
                                         // execution time, so it is added with a null context in
                                         // one-time-observable mode.
-                                        a_toolbar.AddCommand<Tuple<string, string>>(model, null, ATCommandMode.Default, (t, cd) => { });
+                                        a_toolbar.AddCommand<Tuple<string, string>>(model, null, ATCommandMode.OneTimeObservable, (t, cd) => { });
                                     }
                                     else
                                     {
@@ -752,14 +752,14 @@ namespace CALBEREL.XPhone.Model
                         {
                             // Button to push conference, runs with XPConversation instead of XPCMember 
                             // If there is a toolbar, that is not the conference dropdown, create Button with XPConversation as context
-                            a_toolbar.AddCommand(a_context.GetCmdSetupConference(CmdSetupConference), a_context, ATCommandMode.Default);
+                            a_toolbar.AddCommand(a_context.GetCmdSetupConference(CmdSetupConference), a_context, ATCommandMode.ActionTargetCmd);
                         }
                     }
                     break;
                 case ATCommandId.SetupMeeting:
                     {
                         // Button to create new meeting, runs with XPConversation instead of XPCMember, same as conference
-                        a_toolbar.AddCommand(a_context.GetCmdSetupMeeting(CmdSetupMeeting), a_context, ATCommandMode.Default);
+                        a_toolbar.AddCommand(a_context.GetCmdSetupMeeting(CmdSetupMeeting), a_context, ATCommandMode.ActionTargetCmd);
                     }
                     break;
                 case ATCommandId.xpCmd_NewCall:
@@ -780,7 +780,7 @@ namespace CALBEREL.XPhone.Model
                                         if (cmd != null)
                                         {
                                             a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                                                ATCommandMode.Default,
+                                                ATCommandMode.OneTimeObservable,
                                                 (c, cd) => cd.SetValue("native", cmd), a_strongReference: true)
                                                 .AddContextObserver(a_context, XPConversation.MediaFlagsProperty, XPConversation.ConferenceRoomProperty);
                                         }
@@ -963,7 +963,7 @@ namespace CALBEREL.XPhone.Model
                         var cmd = call.BaseCall.FindCommand(a_commandId);
                         if (cmd != null)
                         {
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd);
                         }
                     }
                     break;
@@ -983,7 +983,7 @@ namespace CALBEREL.XPhone.Model
                                     a_toolTipText: cd => ResX.Ids_Cmd_DropSignallingAssistedTTObj);
                                 isXun = true;
                             }
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: isXun);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, a_strongReference: isXun);
                         }
                     }
                     break;
@@ -1003,7 +1003,7 @@ namespace CALBEREL.XPhone.Model
                                 cmd = new ATCommand(cmd, null, a_canExecute: cd => false);
                                 isXun = true;
                             }
-                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: isXun);
+                            a_toolbar.AddCommand(cmd, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, a_strongReference: isXun);
                         }
                     }
                     break;
@@ -1026,7 +1026,7 @@ namespace CALBEREL.XPhone.Model
                                 var answerWithSoftphone = new ATCommand(answerCmd, ATCommandId.AnswerWithLocalSoftphone,
                                     a_commandText: _ => new Tuple<object, XPCallNumber>(ResX.Ids_Cmd_AnswerWithLocalSoftphoneObj(localSoftphone.DisplayName), localSoftphone.LineAddress.ChangeType(XPCallNumberType.Any)),
                                     a_toolTipText: _ => ResX.Ids_Cmd_AnswerWithLocalSoftphoneTTObj(localSoftphone.DisplayName));
-                                a_toolbar.AddCommand(answerWithSoftphone, XPEmptyContext.Instance, ATCommandMode.Default, a_strongReference: true);
+                                a_toolbar.AddCommand(answerWithSoftphone, XPEmptyContext.Instance, ATCommandMode.ActionTargetCmd, a_strongReference: true);
                             }
                         }
                     }
@@ -1108,7 +1108,7 @@ namespace CALBEREL.XPhone.Model
                             a_toolbar.AddCommand<XPCallNumber>(
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert),
                                 null,
-                                ATCommandMode.Default,
+                                ATCommandMode.OneTimeObservable,
                                 a_strongReference: true
                             );
                         else
@@ -1130,7 +1130,7 @@ namespace CALBEREL.XPhone.Model
                                 new ATCommand<XPCallNumber>(cmd, XPCallNumber.Convert,
                                     a_commandText: (c, cd) => ResX.Ids_Cmd_RedirectSearchObj),
                                 null,
-                                ATCommandMode.Default,
+                                ATCommandMode.OneTimeObservable,
                                 a_strongReference: true
                             );
                         else
@@ -1222,7 +1222,7 @@ namespace CALBEREL.XPhone.Model
                             }
                         };
                         a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                            ATCommandMode.Default,
+                            ATCommandMode.OneTimeObservable,
                             (c, cd) =>
                             {
                                 // "native" tells the wrapper which line command to execute. The
@@ -1240,7 +1240,7 @@ namespace CALBEREL.XPhone.Model
                         var cmd = call.BaseCall.FindCommand(a_commandId) as ATCommand<ATTCallNumber>;
                         if (cmd != null)
                             a_toolbar.AddCommand<Tuple<XPCallNumber, XPContact>>(CreateNewCallCommand(cmd, true), null,
-                                ATCommandMode.Default,
+                                ATCommandMode.OneTimeObservable,
                                 (c, cd) =>
                                 {
                                     cd.SetValue("native", cmd);
@@ -1282,7 +1282,7 @@ namespace CALBEREL.XPhone.Model
                     {
                         var cmd = call.BaseCall.FindCommand(a_commandId);
                         if (cmd != null)
-                            a_toolbar.AddCommand<string>(cmd, null, ATCommandMode.Default);
+                            a_toolbar.AddCommand<string>(cmd, null, ATCommandMode.ActionTargetCmd);
                     }
                     break;
                 case ATCommandId.DropDownConversationMediaControl:
@@ -1607,7 +1607,7 @@ namespace CALBEREL.XPhone.Model
                                 new ATCommand<ATCallCenterUser>(model,
                                 ctx => Tuple.Create(ctx, (ATCallCenterQueue)null)),
                                 a_context,
-                                a_cmdMode: ATCommandMode.Default);
+                                a_cmdMode: ATCommandMode.OneTimeObservable);
                         }
                     }
                     break;
@@ -1639,7 +1639,7 @@ namespace CALBEREL.XPhone.Model
                                 new ATCommand<ATCallCenterQueue>(model,
                                 ctx => Tuple.Create((ATCallCenterUser)null, ctx)),
                                 a_context,
-                                a_cmdMode: ATCommandMode.Default);
+                                a_cmdMode: ATCommandMode.OneTimeObservable);
                         }
                     }
                     break;
@@ -1762,7 +1762,7 @@ namespace CALBEREL.XPhone.Model
         {
             // The conversation context is converted to the same fixed number every time, so the
             // split button takes its states from the native command without a real target.
-            return new ATCommand<XPConversation>(a_native, c => m_dummyNumber, a_commandText: (c, cd) => "ResX:SetupTransferOrConference", a_toolTipText: (c, cd) => string.Empty, a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.CommandText);
+            return new ATCommand<XPConversation>(a_native, c => m_dummyNumber, a_commandText: (c, cd) => "ResX:SetupTransferOrConference", a_toolTipText: (c, cd) => string.Empty, a_staticFeatures: ATCommand.Feature.CanExecute | ATCommand.Feature.Icon);
         }
 
         private void AddDialCommands(IEnumerable<XPCallNumber> a_numbers, IXPCommandToolbar a_toolbar, XPCMember a_member = null, bool a_addDisabledCommand = true)

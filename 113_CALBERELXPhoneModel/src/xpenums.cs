@@ -53,6 +53,13 @@ namespace CALBEREL.XPhone.Model
         MemberRolesDisabled = 1 << 12,
 
         MeetingCti = 1 << 13,
+
+        /// <summary>
+        /// The user changed the moderator role himself. SetFlags never clears the bits of
+        /// NotUserOverridenBits, and setting Organizer keeps this one.
+        /// </summary>
+        UserModeratorOverridenBit = 1 << 14,
+        NotUserOverridenBits = UserModeratorOverridenBit,
     }
 
     public enum XPCIcon
@@ -248,6 +255,10 @@ namespace CALBEREL.XPhone.Model
         Member = 1 << 1,
         Moderator = 1 << 2,
         Organizer = 1 << 3,
+        /// <summary>
+        /// The organizer role was given explicitly; merging flags never clears it.
+        /// </summary>
+        OrganizerSet = 1 << 4,
 
         MeetingCreator = 1 << 8,
         AudioActivator = 1 << 9,

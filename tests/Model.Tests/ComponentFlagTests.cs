@@ -22,6 +22,22 @@ namespace Model.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task OnlyDropDownModeCommandsAskTheToolbarForANewContextFirst()
+        {
+            var manager = Model.Create(XPComponentType.Main).Main.CommandManager;
+            var asked = 0;
+            var toolbar = manager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.MainWindow, (a_t, a_c) => { asked++; return System.Threading.Tasks.Task.FromResult(true); });
+            var run = 0;
+            var command = new CALBEREL.Atlas.Model.ATCommand<XPEmptyContext>(CALBEREL.Atlas.Model.ATCommandId.Help, (a_c, a_d) => { run++; return System.Threading.Tasks.Task.FromResult(true); });
+
+            await toolbar.AddCommand(command, XPEmptyContext.Instance, CALBEREL.Atlas.Model.ATCommandMode.ToolbarIcon, null, null, true).ExecuteAsync();
+            Assert.Equal(0, asked);
+            await toolbar.AddCommand(command, XPEmptyContext.Instance, CALBEREL.Atlas.Model.ATCommandMode.DropDown, null, CALBEREL.Atlas.Model.ATCommandId.Copy, true).ExecuteAsync();
+            Assert.Equal(1, asked);
+            Assert.Equal(2, run);
+        }
+
+        [Fact]
         public void OnlyMissedAndOutgoingCallsShowTheirDuration()
         {
             string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(

@@ -45,6 +45,13 @@ namespace CALBEREL.Atlas.Model
             /// <summary>Order used for sorting.</summary>
             Order = 0x20,
 
+            /// <summary>Command icon.</summary>
+            Icon = 0x40,
+
+            /// <summary>The command depends on telephony and on presence.</summary>
+            Telephony = 0x80,
+            Presence = 0x100,
+
             /// <summary>Execute.</summary>
             Execute = 0x400,
 

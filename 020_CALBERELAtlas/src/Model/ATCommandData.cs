@@ -23,6 +23,24 @@ namespace CALBEREL.Atlas.Model
        Main                    = 0x0008,
        Secondary               = 0x0010,
        PreferredRefresh        = 0x0020,
+       /// <summary>
+       /// How a toolbar offers the command: as drop-down, toolbar icon, shortcut button, button,
+       /// label or in the extended part; Off: not offered; PostDialog: runs after a dialog.
+       /// </summary>
+       DropDown                = 0x0040,
+       ToolbarIcon             = 0x0080,
+       ShortcutButton          = 0x0100,
+       Button                  = 0x0200,
+       Label                   = 0x0400,
+       Extended                = 0x0800,
+       Off                     = 0x1000,
+       PostDialog              = 0x2000,
+       /// <summary>
+       /// The context is observed once (for this toolbar entry only); ActionTargetCmd: the command
+       /// acts on the toolbar's action target.
+       /// </summary>
+       OneTimeObservable       = 0x4000,
+       ActionTargetCmd         = 0x8000,
     }
 
     /// <summary>
