@@ -1,0 +1,51 @@
+using System;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Connection;
+using CALBEREL.Atlas.Journal;
+using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.Model.Converter;
+using Xunit;
+
+namespace Model.Tests
+{
+    public class ComponentFlagTests
+    {
+        [Fact]
+        public void AClientWithoutLocalStorageGetsItsSettings()
+        {
+            CALBEREL.Atlas.Model.ATWeakEventManagerServices.UseWPFImplementation = false;
+            var unity = ATClientConnector.CreateWithCustomLogin(new ATClientConnectorWithCustomLoginParam(typeof(IATServiceBaseContract)) { ServerHost = "localhost" }).Unity;
+            var root = new XPhoneClient(unity, XPComponentType.Main | XPComponentType.Configuration, XPComponentFlags.Default_Web);
+
+            // The settings were initialised (their sections exist) instead of failing at Init.
+            Assert.NotNull(root.GetComponent<XPComponentConfiguration>().AppointmentAppDataLocal);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task OnlyDropDownModeCommandsAskTheToolbarForANewContextFirst()
+        {
+            var manager = Model.Create(XPComponentType.Main).Main.CommandManager;
+            var asked = 0;
+            var toolbar = manager.CreateCommandToolbar<XPEmptyContext>(XPCommandToolbarId.MainWindow, (a_t, a_c) => { asked++; return System.Threading.Tasks.Task.FromResult(true); });
+            var run = 0;
+            var command = new CALBEREL.Atlas.Model.ATCommand<XPEmptyContext>(CALBEREL.Atlas.Model.ATCommandId.Help, (a_c, a_d) => { run++; return System.Threading.Tasks.Task.FromResult(true); });
+
+            await toolbar.AddCommand(command, XPEmptyContext.Instance, CALBEREL.Atlas.Model.ATCommandMode.ToolbarIcon, null, null, true).ExecuteAsync();
+            Assert.Equal(0, asked);
+            await toolbar.AddCommand(command, XPEmptyContext.Instance, CALBEREL.Atlas.Model.ATCommandMode.DropDown, null, CALBEREL.Atlas.Model.ATCommandId.Copy, true).ExecuteAsync();
+            Assert.Equal(1, asked);
+            Assert.Equal(2, run);
+        }
+
+        [Fact]
+        public void OnlyMissedAndOutgoingCallsShowTheirDuration()
+        {
+            string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(
+                new JournalEntry { ComState = a_state, TimeStarted = DateTime.UtcNow, SecondsConnected = 150 });
+
+            Assert.DoesNotContain("ids_Duration", Line(ATComStateEnum.Incall_Connect));
+            Assert.Contains("ids_Duration", Line(ATComStateEnum.Outcall_Connect));
+            Assert.Contains("ids_Duration", Line(ATComStateEnum.Incall_NoConnect));
+        }
+    }
+}
