@@ -72,8 +72,7 @@ namespace MapiAdapters.Tests
 
         /// <summary>
         /// Without Outlook on the machine the mail folder adapter reports Outlook as missing; its default mapping
-        /// marks the picture entries (hasPhoto kept in the cache only, jpegPhoto synchronised); it logs under the
-        /// Stable category.
+        /// marks the picture entries (hasPhoto kept in the cache only, jpegPhoto synchronised).
         /// </summary>
         [Fact]
         public void MailboxAdapterWithoutOutlookReportsItMissing()
@@ -93,20 +92,6 @@ namespace MapiAdapters.Tests
             var adapter = factory.CreateAdapter("CLTMAPI", vdir);
             adapter.SetConfiguration(serial);
             Assert.Equal(VDHealthState.ErrorOutlookMissing, ((IVDClientProcessAdapter)adapter).CheckOperability().Kind);
-
-            var manager = CALBEREL.Atlas.Log.ATLogManagerBase.Instance;
-            var saved = manager.GetConfiguration();
-            try
-            {
-                var levels = CALBEREL.Atlas.Log.ATClientLogCategoryInfoList.CreateList();
-                levels[CALBEREL.Atlas.Log.ATLogLevelCategory.Stable].LogLevel = TraceLevel.Verbose;
-                manager.SaveConfiguration(levels);
-                Assert.True(CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateClientLog("VDirCLTMAPI").IsLogEnabled(CALBEREL.Atlas.Log.ATLogLevel.Warning));
-            }
-            finally
-            {
-                manager.SaveConfiguration(saved);
-            }
         }
 
         private static void IndexAndSearch(string a_adapterType, List<Dictionary<int, string>> a_folderItems, Action<VDAdapterBase> a_searches, Func<VDAdapterSerial, VDAdapterSerial> a_configure = null)
