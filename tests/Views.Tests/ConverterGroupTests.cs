@@ -18,14 +18,14 @@ namespace Views.Tests
             new ConverterGroupConverter { new ConverterParameterToPropertyConverter(), new XPCMediaStatusToStringConverter() }
                 .Convert(a_value, typeof(string), a_parameter, CultureInfo.InvariantCulture);
 
-        // The model's resource table holds each key as its text, so the key names the entry the rules picked.
+        // The model's resource table holds the text the first commit states for a key ("Microphone locked"), else the key itself.
         [Fact]
         public void Each_converter_gets_its_own_parameter_segment_and_the_status_rules_pick_the_media_text()
         {
             var speaking = Tuple.Create("member", XPCMediaStatus.Speaking);
 
             Assert.Equal("ids_MediaStatus_Speech_Speaking", Convert(speaking, "Item2|Speech"));
-            Assert.Equal("ids_MediaStatus_Speech_Muted", Convert(Tuple.Create("member", XPCMediaStatus.Muted), "Item2|AUDIO"));
+            Assert.Equal("Microphone locked", Convert(Tuple.Create("member", XPCMediaStatus.Muted), "Item2|AUDIO"));
             // Chat has no "speaking" text; an unknown media name leaves the binding unset.
             Assert.Equal(string.Empty, Convert(speaking, "Item2|Chat"));
             Assert.Same(DependencyProperty.UnsetValue, Convert(speaking, "Item2|Fax"));

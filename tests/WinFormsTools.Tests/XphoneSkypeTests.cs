@@ -44,9 +44,9 @@ namespace WinFormsTools.Tests
                 {
                     var tree = (TreeView)typeof(SelectPhoneNumberForm).GetField("treeViewNumbers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                     Assert.Equal(new[] { "Anna Berg", "Bert Roth", "Cora Lind" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
-                    Assert.Equal(new[] { "ids_workPhone: +49 30 1234567", "ids_mobilePhone: +49 170 7654321" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
-                    Assert.Equal(new[] { "ids_homePhone: +49 40 555123" }, tree.Nodes[1].Nodes.Cast<TreeNode>().Select(n => n.Text));
-                    Assert.Equal(new[] { "ids_startXPhoneSearch" }, tree.Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    Assert.Equal(new[] { "Office: +49 30 1234567", "Mobile: +49 170 7654321" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    Assert.Equal(new[] { "Private: +49 40 555123" }, tree.Nodes[1].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    Assert.Equal(new[] { "Start search" }, tree.Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.Text));
                     Assert.Same(tree.Nodes[0].Nodes[0], tree.SelectedNode);
                 }
             }
