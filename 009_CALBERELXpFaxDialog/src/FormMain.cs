@@ -571,7 +571,7 @@ namespace CALBEREL.XpFaxDialog
 				if (this.recipients.RecipientInfos.Length.Equals(1))
 				{
 					// With a single recipient only the first collected message is shown.
-					sendErrorMsg = string.Format(this.sendAbort ? Resource.SendFaxResult_Aborted_Error : Resource.SendFaxResult_Error, this.sendErrorMsgs[0]);
+					sendErrorMsg = string.Format(this.sendAbort ? Resource.SendFaxResult_Aborted_Error : Resource.SendFaxResult_Error, this.textBoxSenderSubject.Text.Trim(), this.sendErrorMsgs[0]);
 				}
 				// Sammelversand oder Einzelanschreibenversand?
 				else
@@ -579,7 +579,7 @@ namespace CALBEREL.XpFaxDialog
 					// Alle Versende fehlgeschlagen
 					if (this.recipients.RecipientInfos.Length.Equals(this.sendErrorMsgs.Count))
 					{
-						sendErrorMsg = string.Format(this.sendAbort ? Resource.SendFaxResult_Aborted_Errors_All : Resource.SendFaxResult_Errors_All, string.Join("\n", this.sendErrorMsgs.ToArray()));
+						sendErrorMsg = string.Format(this.sendAbort ? Resource.SendFaxResult_Aborted_Errors_All : Resource.SendFaxResult_Errors_All, this.textBoxSenderSubject.Text.Trim(), string.Join("\n", this.sendErrorMsgs.ToArray()));
 					}
 					// nicht alle Versende fehlgeschlagen
 					else

@@ -130,7 +130,7 @@ namespace CALBEREL.AddIn.Word.Fax.Execute
                         wordDoc.Activate();
 
                         // Fortschritt zurücksetzen
-                        RaiseProgressData(new ProgressData { ProgressText = string.Format(AddInWordFax.ids_ProgressForm_SendOneOfX, i, records) });
+                        RaiseProgressData(new ProgressData { ProgressText = string.Format(AddInWordFax.ids_ProgressForm_SendOneOfX, i, records, GetFieldValue(mergeDataSource, m_faxSettings.FieldFaxNumber)) });
                         // Lets the progress form repaint and lets a cancel request reach Cancel
                         // before this record is merged.
                         Application.DoEvents();
