@@ -12,6 +12,8 @@ using Microsoft.Office.Interop.Outlook;
 
 namespace AddInOutlookApp.Conference
 {
+    using ResX = AddinOutlookApp.Conference.ResX;
+
     /// <summary>
     /// Builds the conference invitation as raw RTF fragments and splices it into an appointment's
     /// RTFBody. Every body string is turned into bytes with the ISO-8859-2 encoding, so text that
