@@ -688,7 +688,11 @@ namespace CALBEREL.Atlas.Connection {
         Desktop,
         Mobile,
         DesktopOutlook,
-        Mac
+        Mac,
+        /// <summary>
+        /// Another program that exports client data through the SDK (e.g. the Teams presence sync).
+        /// </summary>
+        OtherExport
     }
 
     public enum ATConnectionState

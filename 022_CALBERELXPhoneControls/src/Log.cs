@@ -14,11 +14,11 @@ namespace CALBEREL.XPhone.Controls
         /// <summary>
         /// Log access instance.
         /// </summary>
-        public static readonly IATLog Control = ATLogFactory.GetOrCreateClientLog("XPhone.Controls", ATLogLevelCategory.Common);
+        public static readonly IATLog Control = ATLogFactory.GetOrCreateClientLog("XPhone.Controls", ATLogLevelCategory.Undefined);
 
         /// <summary>
         /// Log access instance.
         /// </summary>
-        public static readonly IATLog Team = ATLogFactory.GetOrCreateClientLog("XPhone.Controls.TeamPanel", ATLogLevelCategory.Common);
+        public static readonly IATLog Team = ATLogFactory.GetOrCreateClientLog("XPhone.Controls.TeamPanel", ATLogLevelCategory.Undefined);
     }
 }

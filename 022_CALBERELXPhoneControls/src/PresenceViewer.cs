@@ -286,6 +286,7 @@ namespace CALBEREL.XPhone.Controls
 					break;
 				case XPContactAdvancedPresenceState.Busy:
 				case XPContactAdvancedPresenceState.SpeakingInternal:
+				case XPContactAdvancedPresenceState.CAPS_IN_A_CONFERENCE_CALL:
 					image.Visibility = Visibility.Visible;
 					image.SetResourceReference(Image.SourceProperty, "StatusBusy" + imageSourceExtension);
 

@@ -174,9 +174,9 @@ namespace CALBEREL.XPhone.Controls
                break;
             }
             case XPContactTeamState.Busy:
-            case XPContactTeamState.BusyExternal:
+            case XPContactTeamState.Offline:
             {
-               // Busy and BusyExternal show the same busy icon, and only when ConsiderBusy is set.
+               // Busy and Offline show the same busy icon, and only when ConsiderBusy is set.
                // Otherwise they are treated like having no state.
                if (ConsiderBusy)
                {

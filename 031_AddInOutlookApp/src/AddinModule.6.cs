@@ -150,7 +150,7 @@ namespace AddinOutlookApp
             // The log manager instance is set before the logger is created, since the logger is
             // obtained through the log manager.
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();
-            Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.Outlook.Integration", ATLogLevelCategory.Common);
+            Logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.Outlook.Integration", ATLogLevelCategory.UiAccessible);
         }
 
         public IGetClientSettings GetClientSettings()

@@ -20,7 +20,7 @@ namespace CALBEREL.XPGraphAPILibrary
                         // The second check stops two threads that both passed the outer check from
                         // creating two loggers.
                         if (s_logger is null)
-                            s_logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPGraphAPI", ATLogLevelCategory.Common);
+                            s_logger = ATLogFactory.GetOrCreateClientLog("CALBEREL.XPGraphAPI", ATLogLevelCategory.Trace);
                     }
                 }
                 return s_logger;

@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.MsTeams
         {
             m_useInXp4Teams = true;
             m_clientConnector = CreateClientConnector(a_unityContainer, a_dispatcher);
-            m_clientConnector.SetClientInfo(new ATClientInfo(ATClientType.Unknown, ATAssemblyInfo.InformationalVersion));
+            m_clientConnector.SetClientInfo(new ATClientInfo(ATClientType.OtherExport, ATAssemblyInfo.InformationalVersion));
             m_xPhoneModel = new XPhoneClient(m_clientConnector.Unity);
         }
 

@@ -16,7 +16,7 @@ namespace Outlook.ForceAddInLoad.App
             // call follows it and the log stores its settings in the user registry.
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();
             Write = ATLogFactory.GetOrCreateClientLog(
-                   "Outlook.ForceAddInLoad.App", ATLogLevelCategory.Common);
+                   "Outlook.ForceAddInLoad.App", ATLogLevelCategory.Everything);
         }
 
         /// <summary>

@@ -8,10 +8,10 @@ namespace CALBEREL.XpNotesCOMClient
     /// </summary>
     internal class Log
     {
-        public static readonly IATLog Common = ATLogFactory.GetOrCreateClientLog( "XpNotesCOMClient.Common", ATLogLevelCategory.Common);
-        public static readonly IATLog Cti = ATLogFactory.GetOrCreateClientLog("XpNotesCOMClient.CTI", ATLogLevelCategory.Common);
-        public static readonly IATLog Um = ATLogFactory.GetOrCreateClientLog("XpNotesCOMClient.UM", ATLogLevelCategory.Common);
+        public static readonly IATLog Common = ATLogFactory.GetOrCreateClientLog( "XpNotesCOMClient.Common", ATLogLevelCategory.Disabled);
+        public static readonly IATLog Cti = ATLogFactory.GetOrCreateClientLog("XpNotesCOMClient.CTI", ATLogLevelCategory.Disabled);
+        public static readonly IATLog Um = ATLogFactory.GetOrCreateClientLog("XpNotesCOMClient.UM", ATLogLevelCategory.Disabled);
         
-        public static readonly IATLog Conference = ATLogFactory.GetOrCreateClientLog( "XpNotesCOMClient.Conference", ATLogLevelCategory.Common);
+        public static readonly IATLog Conference = ATLogFactory.GetOrCreateClientLog( "XpNotesCOMClient.Conference", ATLogLevelCategory.Disabled);
     }
 }

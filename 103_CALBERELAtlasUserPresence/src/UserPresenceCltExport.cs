@@ -148,6 +148,12 @@ namespace CALBEREL.Atlas.UserPresence
 		DoNotDisturb = 2,
 		Busy = 3,
 		Away = 4,
+		/// <summary>
+		/// In a call, in a web conference, and no status icon at all.
+		/// </summary>
+		InCall = 5,
+		InWebConf = 6,
+		None = 7,
 	}
 
 	public enum   AUPSkypeForBusinessSyncType : uint

@@ -10,7 +10,11 @@ namespace CALBEREL.AddIn.Outlook.Common {
         FormVersionSMS,
         FormVersionVoice,
         InstallForms,
-        RegisterForms
+        RegisterForms,
+        /// <summary>
+        /// The temp directory the forms use; resetting the user's forms settings keeps it.
+        /// </summary>
+        ValTempDir2Use
     }
 
     public static class FormsRegistryValue_InstallForms_Values {

@@ -17,6 +17,10 @@ namespace CALBEREL.XPhone.Model
 		RingingInternal = 20,
 		RingingExternal = 21,
 		SpeakingInternal = 22,
-		SpeakingExternal = 23
+		SpeakingExternal = 23,
+		/// <summary>
+		/// In a conference call (named by other client versions; the next telephony state).
+		/// </summary>
+		CAPS_IN_A_CONFERENCE_CALL = 24
 	}
 }

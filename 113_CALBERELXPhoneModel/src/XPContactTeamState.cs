@@ -78,6 +78,11 @@ namespace CALBEREL.XPhone.Model
 		/// <summary>
 		/// The operator has set a follow me number and all his calls are switched to this number independent of his interval monitoring state (follow me).
 		/// </summary>
-		ForwardFollowMe
+		ForwardFollowMe,
+
+		/// <summary>
+		/// The operator is offline (named by other client versions).
+		/// </summary>
+		Offline
 	}
 }

@@ -36,7 +36,7 @@ namespace CALBEREL.XpSendDotNet
 
         public XpSendDotNet()
         {
-            _logger = ATLogFactory.GetOrCreateClientLog("XpSendDotNet", ATLogLevelCategory.Common);
+            _logger = ATLogFactory.GetOrCreateClientLog("XpSendDotNet", ATLogLevelCategory.Undefined);
             _getSendStrategy = new GetSendStrategy();
 
             _getSendStrategyKey = new GetSendStrategyKey();

@@ -13,7 +13,7 @@ namespace CALBEREL.XPhone.Classes
 	/// </summary>
 	public static class AddInHelper
 	{
-		private static readonly IATLog s_log = ATLogFactory.GetOrCreateClientLog("XPhoneClient", ATLogLevelCategory.Common);
+		private static readonly IATLog s_log = ATLogFactory.GetOrCreateClientLog("XPhoneClient", ATLogLevelCategory.Info);
 
 		private const string ForceAddInLoadExe = "Outlook.ForceAddInLoad.App.exe";
 

@@ -5,6 +5,6 @@ namespace CALBEREL.XPhone.Classes
 	internal static class Log
 	{
 		public static readonly IATLog Common =
-			ATLogFactory.GetOrCreateClientLog("XPhone.Common", ATLogLevelCategory.Common);
+			ATLogFactory.GetOrCreateClientLog("XPhone.Common", ATLogLevelCategory.Info);
 	}
 }

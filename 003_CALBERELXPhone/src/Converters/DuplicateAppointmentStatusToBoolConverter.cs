@@ -31,7 +31,7 @@ namespace CALBEREL.XPhone.Converters
                 if (statusList != null)
                 {
                     // Only entries without an icon count as pure appointment entries.
-                    var pureAppointmentList = statusList.Where(a_p => a_p.Icon == AUPStatusIcon.Offline).ToList();
+                    var pureAppointmentList = statusList.Where(a_p => a_p.Icon == AUPStatusIcon.None).ToList();
                     // With at most one such entry no duplicate exists, so the result stays false.
                     if (pureAppointmentList.Count > 1)
                     {

@@ -7,7 +7,7 @@ using CALBEREL.Atlas.Telephony;
 namespace CALBEREL.XPhone.Converters
 {
     /// <summary>
-    /// Hides forwarding details for Off and Disable and for any value that is not a forward mode;
+    /// Hides forwarding details for Off and DoNotDisturb and for any value that is not a forward mode;
     /// every other mode is visible.
     /// </summary>
     public sealed class ForwardingModeToVisibilityConverter : IValueConverter
@@ -21,7 +21,7 @@ namespace CALBEREL.XPhone.Converters
                 switch (mode)
                 {
                     case ATTSimpleForwardMode.Off:
-                    case ATTSimpleForwardMode.Unknown:
+                    case ATTSimpleForwardMode.DoNotDisturb:
                         {
                             return Visibility.Collapsed;
                         }

@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
         }
 
         /// <summary>
-        /// Free maps to None along with any unlisted status, so None means both free and unknown.
+        /// Free is also the answer for any unlisted status, so Free means both free and unknown.
         /// </summary>
         public static eCalendarBusyState ConvertBusyState(LegacyFreeBusyStatus a_freeBusyStatus)
         {

@@ -418,6 +418,7 @@ namespace CALBEREL.XPhone.ViewModels
 								break;
 
 							case Atlas.Template.ATTemplateIntegrationTypes.Commander:
+							case Atlas.Template.ATTemplateIntegrationTypes.CommanderLight:
 								this.FaxClient = Properties.Resource.ConfigurationFax_FaxClientCommander;
 								break;
 						}

@@ -378,7 +378,7 @@ namespace CALBEREL.XPhone.ViewModels
                     a_featurenames.Add(pluspack.Name,
                       a_serverInfo.UserLicenses
                         .Where(a_x => a_x.Value.Code.Equals(a_produktcode.Key) || a_x.Value.Code.Equals(pluspack.Code)).Select(a_t => a_t.Key)
-                        .Where(a_feature => !a_feature.Equals(ATFeature.Unknown)).ToList());
+                        .Where(a_feature => !a_feature.Equals(ATFeature.PluginExtension)).ToList());
                   }
                   else if (!a_featurenames.ContainsKey(a_produktcode.Value))
                   {
@@ -389,7 +389,7 @@ namespace CALBEREL.XPhone.ViewModels
                       a_serverInfo.UserLicenses
                       .Where(a_x => a_x.Value.Code.Equals(a_produktcode.Key))
                       .Select(a_t => a_t.Key)
-                      .Where(a_feature => !a_feature.Equals(ATFeature.Unknown)).ToList());
+                      .Where(a_feature => !a_feature.Equals(ATFeature.PluginExtension)).ToList());
                   }
                 }
               }

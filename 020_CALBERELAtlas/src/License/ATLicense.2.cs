@@ -90,6 +90,12 @@ namespace CALBEREL.Atlas.License
         WebApiMcp = 22,
 
         /// <summary>
+        /// A licensed extension of a plug-in; the client's license list leaves it out.
+        /// </summary>
+        [EnumMember]
+        PluginExtension = 23,
+
+        /// <summary>
         /// Starts a separate range at 100; values in between are unassigned.
         /// </summary>
         [EnumMember]

@@ -68,5 +68,15 @@ namespace CALBEREL.Atlas.Log
         Common = 0,
         ClientServerCommunication = 1,
         Exceptions = 2,
+        Info = 6,
+        /// <summary>
+        /// Categories of single programs and libraries (named by other client versions); each gets
+        /// its own switch, which stays off while the configuration does not name it.
+        /// </summary>
+        Everything = 8,
+        Trace = 9,
+        UiAccessible = 10,
+        Disabled = 11,
+        Undefined = 12,
     }
 }

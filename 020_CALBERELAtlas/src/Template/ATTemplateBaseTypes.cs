@@ -44,6 +44,11 @@ namespace CALBEREL.Atlas.Template
         [EnumMember()]
         Commander                   = 1,
         [EnumMember()]
-        Groupware                   = 2
+        Groupware                   = 2,
+        /// <summary>
+        /// The light Commander integration (named by other client versions; the next flag).
+        /// </summary>
+        [EnumMember()]
+        CommanderLight              = 4
     }
 }

@@ -42,7 +42,7 @@ namespace XpClientSyncOutlook
         static ATLog()
         {
             ATLogManagerBase.Instance = new ATClientLogManagerUserRegistry();
-            _logger = ATLogFactory.GetOrCreateClientLog("XpSyncOutlookRedemption64", ATLogLevelCategory.Common);
+            _logger = ATLogFactory.GetOrCreateClientLog("XpSyncOutlookRedemption64", ATLogLevelCategory.Undefined);
         }
 
         static IATLog _logger;

@@ -24,7 +24,8 @@ namespace CALBEREL.Outlook.Forms.Core.Unregister
     #endregion
 
     /// <summary>
-    /// Resetting all registry settings found in "FormsRegistryValues" and deleting the temp directory.
+    /// Resetting all registry settings found in "FormsRegistryValues" (except the temp directory setting)
+    /// and deleting the temp directory.
     /// </summary>
     public void In_Execute()
     {
@@ -37,13 +38,14 @@ namespace CALBEREL.Outlook.Forms.Core.Unregister
     }
 
     /// <summary>
-    /// Writes string.Empty to every FormsRegistryValues member (the temp directory has no entry there).
-    /// A failed write marks the result false but the remaining values are still reset.
+    /// Writes string.Empty to every FormsRegistryValues member except ValTempDir2Use. A failed
+    /// write marks the result false but the remaining values are still reset.
     /// </summary>
     private bool Try_Reset_User_Forms_Registry_Settings()
     {
       bool success = true;
       Enum.GetValues(typeof(AddIn.Outlook.Common.FormsRegistryValues)).Cast<AddIn.Outlook.Common.FormsRegistryValues>().ToList()
+                                                                      .Where(frmRegVal => frmRegVal != AddIn.Outlook.Common.FormsRegistryValues.ValTempDir2Use).ToList()
                                                                       .ForEach(regVal => 
                                                                       {
                                                                         if(AddIn.Outlook.Common.FormsRegistrySettings.Try_Write(regVal, string.Empty, ex => { Out_Log_Error($"{LogPrefix}Reset '{regVal}' in HKCU Exception: {ex}" ); }) == false)
@@ -84,7 +86,8 @@ namespace CALBEREL.Outlook.Forms.Core.Unregister
     }
 
     /// <summary>
-    /// Fixed folder under the user's local application data.
+    /// Fixed folder under the user's local application data. It does not depend on the
+    /// ValTempDir2Use setting.
     /// </summary>
     private static string Temp_Directory
     {
