@@ -30,6 +30,8 @@ namespace AddIns.Tests
                 Assert.Equal(3, TestRegistry.Get(Registry.CurrentUser, AddIn, "LoadBehavior"));
                 Assert.Null(Registry.CurrentUser.OpenSubKey(Resiliency + @"\DisabledItems"));
                 Assert.Equal(1, TestRegistry.Get(Registry.CurrentUser, Resiliency + @"\DoNotDisableAddinList", "AddinOutlookApp.AddinModule"));
+                // Its log is switched on by a category of its own.
+                Assert.Equal("Everything", TestSupport.LogCategory.Of(CALBEREL.Atlas.Log.ATLogFactory.GetOrCreateClientLog("Outlook.ForceAddInLoad.App")));
             }
         }
     }

@@ -198,6 +198,11 @@ namespace AddIns.Tests
 
         internal static T Field<T>(object a_object, string a_name) => (T)a_object.GetType().GetField(a_name, Private).GetValue(a_object);
 
+        // Its log is switched on apart from the client's common log.
+        [Fact]
+        public void Addin_logs_under_the_ui_accessible_category() =>
+            Assert.Equal("UiAccessible", TestSupport.LogCategory.Of(Dependency<object>(m_addin, "GetLogger")));
+
         [Fact]
         public void Dial_menu_of_the_selected_contact_lists_its_numbers_and_a_click_dials()
         {

@@ -70,7 +70,7 @@ namespace AddIns.Tests
         }
 
         [Fact]
-        public void Unregister_App_removes_the_CALBEREL_forms_and_resets_the_user_settings()
+        public void Unregister_App_removes_the_CALBEREL_forms_and_resets_the_user_settings_but_the_temp_directory_setting()
         {
             OutlookInstalled();
             foreach (var messageClass in new[] { "IPM.Note.CALBEREL.Fax", "IPM.Note.Other" })
@@ -80,12 +80,14 @@ namespace AddIns.Tests
                 form.PublishForm(OlFormRegistry.olPersonalRegistry);
             }
             m_registry.Set(Registry.CurrentUser, FormsSettings, "FormVersionFax", "2.0");
+            m_registry.Set(Registry.CurrentUser, FormsSettings, "ValTempDir2Use", @"D:\XPhoneUM");
             var tempDir = Directory.CreateDirectory(m_dir + @"\XPhoneUM").FullName;
 
             CALBEREL.Outlook.Forms.Unregister.App.Program.Main(new string[0]);
 
             Assert.Equal(new[] { "IPM.Note.Other" }, PublishedForms());
             Assert.Equal("", TestRegistry.Get(Registry.CurrentUser, FormsSettings, "FormVersionFax"));
+            Assert.Equal(@"D:\XPhoneUM", TestRegistry.Get(Registry.CurrentUser, FormsSettings, "ValTempDir2Use"));
             Assert.False(Directory.Exists(tempDir));
         }
 

@@ -1,0 +1,41 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.UserPresence;
+using CALBEREL.XPhone.Converters;
+using Xunit;
+
+namespace Views.Tests
+{
+    /// <summary>
+    /// The forwarding and status converters of the main client's views.
+    /// </summary>
+    public class PresenceConverterTests
+    {
+        [Fact]
+        public void Forwarding_details_are_hidden_when_forwarding_is_off_or_do_not_disturb()
+        {
+            var converter = new ForwardingModeToVisibilityConverter();
+            object Convert(ATTSimpleForwardMode a_mode) => converter.Convert(a_mode, typeof(Visibility), null, CultureInfo.InvariantCulture);
+
+            Assert.Equal(Visibility.Collapsed, Convert(ATTSimpleForwardMode.Off));
+            Assert.Equal(Visibility.Collapsed, Convert(ATTSimpleForwardMode.DoNotDisturb));
+            Assert.Equal(Visibility.Visible, Convert(ATTSimpleForwardMode.Unconditional));
+        }
+
+        // Icon id 0 is no icon the server knows; the status reads the offline icon for it.
+        [Fact]
+        public void Statuses_with_the_offline_icon_are_no_pure_appointment_entries()
+        {
+            AUPAppointmentStatus Status(int a_index) => new AUPAppointmentStatus(ATGuid.NewGuid(), true, true, 0, AUPStatusFlags.Empty,
+                new Hashtable { ["default"] = "Meeting" }, AUPStatusDurations.Unspecified, a_index, false);
+            var list = new List<AUPAppointmentStatus> { Status(2), Status(5) };
+
+            Assert.Equal(AUPStatusIcon.Offline, list[1].Icon);
+            Assert.Equal(false, new DuplicateAppointmentStatusToBoolConverter().Convert(new object[] { list[1], list }, typeof(bool), null, CultureInfo.InvariantCulture));
+        }
+    }
+}
