@@ -78,5 +78,14 @@ namespace CALBEREL.Atlas.Log
         /// next value).
         /// </summary>
         Debug = 8,
+        /// <summary>
+        /// Categories of single programs and libraries (named by other client versions); each gets
+        /// its own switch, which stays off while the configuration does not name it.
+        /// </summary>
+        Everything = 9,
+        Trace = 10,
+        UiAccessible = 11,
+        Disabled = 12,
+        Undefined = 13,
     }
 }
