@@ -430,6 +430,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
                 switch (args.State)
                 {
+                    case ViewControllerMessageState.HideMainWindow:
+                        {
+                            CloseWindow();
+                        }
+                        break;
+
                     case ViewControllerMessageState.OpenHelp:
                         {
                             // The help topic ID comes from the message.
