@@ -12,6 +12,7 @@ using CALBEREL.XPhone.Classes.CommonDeclarations;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {
@@ -34,6 +35,13 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             if (IsInDesignMode)
                 return;
 
+            // A search handed in from outside (a tel: link that is no number, the Commander API) becomes the filter; an
+            // empty one leaves the filter as it is.
+            Messenger.Default.Register<string>(this, MessengerToken.CommandLineSearchRequest, a_search =>
+            {
+                if (!string.IsNullOrWhiteSpace(a_search))
+                    Filter = a_search;
+            });
             m_observer.RegisterHandler(XPContactList.ContactsProperty, (XPContactList a_list, PropertyChangedEventArgs a_args) => RefreshData());
             m_observer.AddSource(MasterViewModel.Instance.Contacts.ContactList, ATPropertyObserver.SourceReference.Strong);
             RefreshData();
