@@ -88,6 +88,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			// the UI dispatcher before OnAction touches windows.
 			Messenger.Default.Register<ApplicationControllerArgs>(this, a_arg => DispatcherHelper.CheckBeginInvokeOnUI(() => OnAction(a_arg)));
 			Messenger.Default.Register<Tuple<XPContact, XPUserPresence, Window>>(this, a_arg => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.OpenContactPresenceInfo, a_arg)));
+			// The device selector asks for the device settings with this token.
+			Messenger.Default.Register<bool>(this, ApplicationControllerState.OpenDeviceManager, a_open => Send(this, ApplicationControllerState.OpenDeviceManager));
 		}
 
 		#endregion
@@ -124,6 +126,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					// would run after the client has shut down.
 					case ApplicationControllerState.Exit: await MasterViewModel.Instance.ShutdownClientAndDisableAppbarMode(); break;
 					case ApplicationControllerState.OpenPrincipal: ProcessPrincipal(a_arg); break;
+					case ApplicationControllerState.OpenDeviceManager: ProcessConfiguration(ConfigurationOption.DeviceManager); break;
 					case ApplicationControllerState.OpenConfiguration:
 						if (a_arg.Value is ConfigurationOption)
 						{
@@ -400,6 +403,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             Messenger.Default.Unregister<ApplicationControllerArgs>(this);
 			Messenger.Default.Unregister<Tuple<XPContact, XPUserPresence, Window>>(this);
+			Messenger.Default.Unregister<bool>(this);
 
 			MasterViewModel.Instance.Logger.TRACE("ApplicationController disposed");
 		}

@@ -2,8 +2,10 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.XPhone.Classes;
+using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.ViewModel.Classes;
+using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,6 +74,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             m_chatObserver.CompleteRegistration();
             m_conversationObserver.RegisterAnyChangeHandler(a_source => UpdateConversationState(a_source as XPConversation));
             m_conversationObserver.CompleteRegistration();
+            // The chat commands (CommandProvider) show or hide the chat of a conversation.
+            Messenger.Default.Register<Tuple<XPConversation, bool>>(this, MessengerToken.Chat, a_chat =>
+            {
+                if (a_chat.Item1 != null && a_chat.Item1 == m_navigationItem?.Conversation)
+                    IsChatVisible = a_chat.Item2;
+            });
         }
 
         public void SetOwner(Window a_owner) => Owner = a_owner;
@@ -208,6 +216,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             CloseConversationCommand?.SmartDispose();
             m_toolbars.ForEach(a_t => a_t.SmartDispose());
             m_isDisposed = true;
+            Messenger.Default.Unregister<Tuple<XPConversation, bool>>(this);
             ATCSServices.SafeDispose(m_toolbarCallControlCommandsObserver);
             ATCSServices.SafeDispose(m_chatObserver);
             ATCSServices.SafeDispose(m_conversationObserver);
