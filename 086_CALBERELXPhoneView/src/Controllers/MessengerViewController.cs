@@ -793,7 +793,7 @@ namespace CALBEREL.XPhone.View.Controllers
                         break;
 
                     // PTEL3-962 Create Outlook Meeting.
-                    case ViewControllerMessageState.CreateOffice365Meeting:
+                    case ViewControllerMessageState.PrepareOffice365Meeting:
                         Office365MeetingHelper.CreateXphoneMeetingAsync();
                         break;
                 }
