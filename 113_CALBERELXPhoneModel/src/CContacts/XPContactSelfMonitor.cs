@@ -78,7 +78,12 @@ namespace CALBEREL.XPhone.Model.CContacts
                 {
                     if(x.TryGetTarget(out var contact))
                     {
-                        contact.RaisePictureChanged(oldValue, newValue);
+                        // The user's own contact is where the change comes from; raising it there
+                        // again would come straight back here.
+                        if(!ReferenceEquals(contact, Component.Self))
+                        {
+                            contact.RaisePictureChanged(oldValue, newValue);
+                        }
                     }
                     else
                     {
