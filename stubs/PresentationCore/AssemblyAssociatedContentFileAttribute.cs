@@ -1,6 +1,6 @@
 // Stand-in for WPF's PresentationCore (not in Mono): only the assembly attribute that the WPF build writes into a
 // program with content files (the Commander exe), so that its attributes can be read in tests under Mono, and the
-// Brush type that the chat message parser carries in its fields.
+// Brush and Visibility types that the chat message parser and the view models carry in their fields.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows.Resources
@@ -14,6 +14,16 @@ namespace System.Windows.Resources
         }
 
         public string RelativeContentFilePath { get; }
+    }
+}
+
+namespace System.Windows
+{
+    public enum Visibility : byte
+    {
+        Visible,
+        Hidden,
+        Collapsed
     }
 }
 

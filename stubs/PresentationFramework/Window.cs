@@ -1,11 +1,30 @@
 // Stand-in for WPF's PresentationFramework (not in Mono): only the types that project classes carry in their
-// fields, so that these classes load in tests under Mono. Nothing here draws anything.
+// fields, and the members that the message handlers run in tests touch, so that these classes load in tests under
+// Mono. Nothing here draws anything.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows
 {
-    public class Window
+    public class FrameworkElement
     {
+        public object DataContext { get; set; }
+    }
+
+    public class Window : FrameworkElement
+    {
+    }
+
+    /// <summary>As in WPF, the application created is the current one (none until a test creates it).</summary>
+    public class Application : System.Windows.Threading.DispatcherObject
+    {
+        public Application()
+        {
+            Current = this;
+        }
+
+        public static Application Current { get; private set; }
+
+        public Window MainWindow { get; set; }
     }
 }
 
