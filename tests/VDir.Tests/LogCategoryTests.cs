@@ -7,13 +7,12 @@ using Xunit;
 namespace VDir.Tests
 {
     /// <summary>
-    /// The directory search module and the contacts write their shared logs under their own log level categories:
-    /// switching on only that category turns the log on.
+    /// The contacts write their log under their own log level category: switching on only that category turns the log
+    /// on. (The directory search log is shared under one name by 082, 115 and 137, whichever comes first.)
     /// </summary>
     public class LogCategoryTests
     {
         [Theory]
-        [InlineData("CALBEREL.Atlas.VDir.DirectorySearchLog, VDirServerSearch", "VDirDirectorySearch", ATLogLevelCategory.Application)]
         [InlineData("CALBEREL.Atlas.VDir.Contacts.ContactLog, VDirClt", "Contacts", ATLogLevelCategory.Info)]
         public void ModuleLogIsOnWithItsCategory(string a_logClass, string a_logName, ATLogLevelCategory a_category)
         {
