@@ -24,7 +24,8 @@ namespace Dialog.Tests
             Assert.Equal(Resource.ConfigurationGeneral_Adressbooks, converter.ConvertToString(ConfigurationOption.AdressBooks));
             foreach (ConfigurationOption option in Enum.GetValues(typeof(ConfigurationOption)))
             {
-                if (option == ConfigurationOption.None || option == ConfigurationOption.All || option == ConfigurationOption.Outlook)
+                // The interpreter extension is no page of this dialog and has no page text.
+                if (option == ConfigurationOption.None || option == ConfigurationOption.All || option == ConfigurationOption.Outlook || option == ConfigurationOption.InterpreterExtension)
                 {
                     continue;
                 }
@@ -36,6 +37,21 @@ namespace Dialog.Tests
             string combined = converter.ConvertToString(ConfigurationOption.General | ConfigurationOption.Fax);
             Assert.Equal("General, Fax", combined);
             Assert.Throws<NotSupportedException>(() => converter.ConvertFromString(combined));
+        }
+
+        [Fact]
+        public void The_configuration_dialog_request_lists_every_page_and_the_interpreter_request_only_the_extension()
+        {
+            // The main window's show-configuration request opens the dialog on ConfigurationPages,
+            // the switch-interpreter-language request on InterpreterExtension.
+            var viewModel = new ConfigurationDialogViewModel();
+            viewModel.Initialize(ConfigurationOption.ConfigurationPages);
+            Assert.Equal(15, viewModel.Options.Count);
+            Assert.Equal(ConfigurationOption.General, viewModel.Options[0]);
+            Assert.Equal(ConfigurationOption.Info, viewModel.Options[14]);
+
+            viewModel.Initialize(ConfigurationOption.InterpreterExtension);
+            Assert.Equal(ConfigurationOption.InterpreterExtension, Assert.Single(viewModel.Options));
         }
 
         [Fact]

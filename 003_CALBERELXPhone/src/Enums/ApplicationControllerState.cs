@@ -24,5 +24,13 @@ public enum ApplicationControllerState : byte
     SetActiveAudioDeviceForConsolidatedDevice,
     SetActiveConsolidatedDeviceWithLastUsedAudioDevice,
     FederationOpenContactRequest,
-    OpenNewCallProtectionDialog
+    OpenNewCallProtectionDialog,
+    /// <summary>
+    /// Opens the configuration dialog with its pages.
+    /// </summary>
+    ShowConfigurationDialog,
+    /// <summary>
+    /// Opens the configuration dialog on the interpreter extension.
+    /// </summary>
+    SwitchInterpreterLanguage
 }

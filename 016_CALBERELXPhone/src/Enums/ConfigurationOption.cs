@@ -15,8 +15,9 @@ namespace CALBEREL.XPhone.Enums
     public enum ConfigurationOption : System.Int16
     {
         /// <summary>
-        /// Each category is one bit so that sets can be combined. The Int16 backing type leaves
-        /// room for bits 0 to 14 only.
+        /// Each category is one bit so that sets can be combined. The Int16 backing type (the COM
+        /// interface and the client API pass it as a 16-bit value) leaves room for bits 0 to 14 for
+        /// the pages and the sign bit 15 for the interpreter extension.
         /// </summary>
         None = 0,
         General = 1,
@@ -35,10 +36,19 @@ namespace CALBEREL.XPhone.Enums
         Logging = 8192,
         Info = 16384,
         /// <summary>
-        /// All is 32767, which sets every defined bit. Outlook removes 4096 + 1024 + 256 + 16 + 8 =
+        /// All is 32767, which sets every page bit (0 to 14). Outlook removes 4096 + 1024 + 256 + 16 + 8 =
         /// 5400, which gives 27367.
         /// </summary>
         All = Int16.MaxValue,
-        Outlook = All & ~(Accessibility | Hotkey | AdressBooks | Notifications | Audio)
+        Outlook = All & ~(Accessibility | Hotkey | AdressBooks | Notifications | Audio),
+        /// <summary>
+        /// The pages of the configuration dialog, every category page (the interpreter extension
+        /// is no page of it).
+        /// </summary>
+        ConfigurationPages = All,
+        /// <summary>
+        /// The interpreter (language) extension, bit 15; All leaves it out.
+        /// </summary>
+        InterpreterExtension = Int16.MinValue
     }
 }

@@ -88,6 +88,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			// the UI dispatcher before OnAction touches windows.
 			Messenger.Default.Register<ApplicationControllerArgs>(this, a_arg => DispatcherHelper.CheckBeginInvokeOnUI(() => OnAction(a_arg)));
 			Messenger.Default.Register<Tuple<XPContact, XPUserPresence, Window>>(this, a_arg => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.OpenContactPresenceInfo, a_arg)));
+			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog, a_selector => ProcessConfiguration(ConfigurationOption.ConfigurationPages));
+			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage, a_selector => ProcessConfiguration(ConfigurationOption.InterpreterExtension));
 		}
 
 		#endregion
@@ -135,6 +137,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							ProcessConfiguration(ConfigurationOption.All);
 						}
 						break;
+					case ApplicationControllerState.ShowConfigurationDialog: ProcessConfiguration(ConfigurationOption.ConfigurationPages); break;
 					case ApplicationControllerState.OpenContactCard: ProcessOpenContactCard(a_arg); break;
 					case ApplicationControllerState.FederationOpenContactRequest: ProcessOpenFederationContactRequest(a_arg); break;
 					case ApplicationControllerState.OpenContactPresenceInfo: ProcessOpenContactPresenceInfo(a_arg); break;
@@ -400,6 +403,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             Messenger.Default.Unregister<ApplicationControllerArgs>(this);
 			Messenger.Default.Unregister<Tuple<XPContact, XPUserPresence, Window>>(this);
+			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog);
+			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage);
 
 			MasterViewModel.Instance.Logger.TRACE("ApplicationController disposed");
 		}
