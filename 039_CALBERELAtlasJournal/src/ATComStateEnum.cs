@@ -123,6 +123,10 @@ namespace CALBEREL.Atlas.Journal
         [EnumMember]
         InVM_RepresentativeConnected = 101,
 
+        [EnumMember]
+        // voicemail left by the user at the partner
+        VoiceMailOutgoing = 110,
+
         // XPhone Conference
         [EnumMember]
         // Conference an der man selbst aktiv beteiligt war (optional Modifikation)
@@ -162,6 +166,19 @@ namespace CALBEREL.Atlas.Journal
         // sent sms has error
         OutSms_Error = 182,
 
+        [EnumMember]
+        // reply sent to a received sms
+        OutSms_Reply = 183,
+
+        // incoming SMS
+        [EnumMember]
+        // received sms
+        InSms_Success = 190,
+
+        [EnumMember]
+        // received delivery report of a sent sms
+        InSms_Report = 191,
+
         // incoming FAX
         [EnumMember]
         InFax_Success = 200,
@@ -175,6 +192,23 @@ namespace CALBEREL.Atlas.Journal
 
         [EnumMember]
         OutFax_Error = 203,
+
+        // incoming FAX, states besides the received one
+        [EnumMember]
+        // receiving the fax failed
+        InFax_Error = 204,
+
+        [EnumMember]
+        // fax received at another device than the user's
+        InFax_NotMyDevice = 205,
+
+        [EnumMember]
+        // fax call still ringing
+        InFax_Ringing = 206,
+
+        [EnumMember]
+        // attachment of a fax (no fax subject of its own)
+        FaxAttachment = 207,
 
         // InChat
         [EnumMember]

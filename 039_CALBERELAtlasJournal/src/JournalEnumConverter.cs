@@ -459,17 +459,20 @@ namespace CALBEREL.Atlas.Journal
             var comTypeVoicemail = new HashSet<ATComStateEnum>
                                                    {
                                                         ATComStateEnum.InVM_Success,
-                                                        ATComStateEnum.InVM_RepresentativeConnected
+                                                        ATComStateEnum.InVM_RepresentativeConnected,
+                                                        ATComStateEnum.VoiceMailOutgoing
                                                    };
 
             stateDictionaryInit.Add(ATComType.VoiceMail, comTypeVoicemail);
 
-            // The SMS set holds only outgoing states.
             var comTypeMessage = new HashSet<ATComStateEnum>
                                                    {
                                                        ATComStateEnum.OutSms_Sending,
                                                        ATComStateEnum.OutSms_Success,
                                                        ATComStateEnum.OutSms_Error,
+                                                       ATComStateEnum.OutSms_Reply,
+                                                       ATComStateEnum.InSms_Success,
+                                                       ATComStateEnum.InSms_Report,
                                                    };
 
             stateDictionaryInit.Add(ATComType.Sms, comTypeMessage);
@@ -477,6 +480,10 @@ namespace CALBEREL.Atlas.Journal
             var comTypeFax = new HashSet<ATComStateEnum>
                                                    {
                                                         ATComStateEnum.InFax_Success,
+                                                        ATComStateEnum.InFax_Error,
+                                                        ATComStateEnum.InFax_NotMyDevice,
+                                                        ATComStateEnum.InFax_Ringing,
+                                                        ATComStateEnum.FaxAttachment,
                                                         ATComStateEnum.OutFax_Sending,
                                                         ATComStateEnum.OutFax_Success,
                                                         ATComStateEnum.OutFax_Error                                                        

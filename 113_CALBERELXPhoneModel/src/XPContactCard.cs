@@ -118,6 +118,11 @@ namespace CALBEREL.XPhone.Model
 
         public ATCommand LoadAlternativeContactsCommand { get; }
 
+        /// <summary>Whether the dashboard searches made for this card are logged; set from the client's setting when the card opens.</summary>
+        public bool IsDashboardLoggingEnabled { get; private set; }
+
+        public void SetDashboardLoggingEnabled(bool a_enabled) => IsDashboardLoggingEnabled = a_enabled;
+
         /// <summary>Switching it on searches the alternative contacts at once (cards opened with
         /// DisableAutoSearchAlternativeContacts start with it off).</summary>
         [ATSupportPropertyChanged(true)]

@@ -238,17 +238,17 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static bool IsFaxNumber(XPJournalEntry a_journalEntry)
         {
-            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
+            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Error
                                                             || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
-                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success
-                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Success;
+                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_NotMyDevice
+                                                            || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InFax_Ringing;
         }
 
         private static bool IsSmsNumber(XPJournalEntry a_journalEntry)
         {
-            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Success
-                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Sending
-                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Error;
+            return a_journalEntry.BaseEntry.ComState == ATComStateEnum.InSms_Success
+                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.InSms_Report
+                    || a_journalEntry.BaseEntry.ComState == ATComStateEnum.OutSms_Reply;
         }
         #endregion
 

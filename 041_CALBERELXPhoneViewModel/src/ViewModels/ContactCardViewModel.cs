@@ -67,6 +67,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
     public ContactCardViewModel(XPContactCard a_contactCard)
     {
       Model = a_contactCard;
+      Model.SetDashboardLoggingEnabled(MasterViewModel.Instance.IsDashboardLoggingEnabled);
 
       // Runs whenever the model's contact changes, including when AlternativeContactsSelection
       // writes Model.Contact. The selection setter returns early on an equal value, so this round
@@ -459,7 +460,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
     public bool HasTranscriptionError => !string.IsNullOrEmpty(TranscriptionError);
 
-    public bool ShowFaxSubject => Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax && Model.JournalEntry.BaseEntry.ComState != ATComStateEnum.OutFax_Error;
+    public bool ShowFaxSubject => Model.JournalEntry != null && Model.JournalEntry.BaseEntry.ComState.GetComType() == ATComType.Fax && Model.JournalEntry.BaseEntry.ComState != ATComStateEnum.FaxAttachment;
 
     public ContactEditor ContactEditor
     {
@@ -695,7 +696,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
       // The player is created only for incoming or outgoing voicemails that have an IMAP id. The
       // download starts on a thread-pool thread so the constructor does not block the UI.
-      if ((Model.JournalEntry != null) && ((Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.InVM_Success) || (Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.InVM_RepresentativeConnected)))
+      if ((Model.JournalEntry != null) && ((Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.InVM_Success) || (Model.JournalEntry.BaseEntry.ComState == ATComStateEnum.VoiceMailOutgoing)))
       {
         if (Model.JournalEntry.BaseEntry.ImapId.HasValue && ShowVoiceMailPlayer)
         {
