@@ -183,5 +183,11 @@ namespace CALBEREL.XPhone.Model
         /// A web meeting drop-down that is hidden.
         /// </summary>
         WebMeetingDropDownHidden, //V10.0 WebMeetings
+
+        /// <summary>
+        /// The URL commands offered for a contact; the text of the first one names the contact's data
+        /// store.
+        /// </summary>
+        URLToolbar,
     }
 }

@@ -509,5 +509,19 @@ namespace CALBEREL.Atlas.Model
         ODBase_Reload_NotConnected,
         GenericDashboardCommand,
         ATCancel,
+
+        // Client view models (CALBEREL.XPhone.ViewModel)
+        /// <summary>Relationship that shares the basic status only, no presence.</summary>
+        BasicStatus,
+        /// <summary>Relationship without presence sharing that the user chose freely.</summary>
+        FreeRelationship,
+        /// <summary>Short note on a conversation's journal entry.</summary>
+        ConversationShortNote,
+        /// <summary>Shows the reminder of an appointment.</summary>
+        ReminderShow,
+        /// <summary>Opens the meeting agenda wizard.</summary>
+        MeetingAgendaWizardShow,
+        /// <summary>Exports the calendar.</summary>
+        CalendarExport,
     }
 }

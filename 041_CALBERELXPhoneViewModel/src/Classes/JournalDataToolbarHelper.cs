@@ -300,6 +300,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				case ATCommandId.JournalOpenOutlookAppointment:
 				case ATCommandId.SetupMeeting:
 				case ATCommandId.PresenceShowAppointments:
+				case ATCommandId.MeetingAgendaWizardShow:
+				case ATCommandId.CalendarExport:
 					a_command.SetCommandData("CommandOwnerWindow", Application.Current.MainWindow);
 					a_command.SetCommandData("CommandExecutionSource", CommandExecutionSource.XPCommandToolbarViewModels);
 					break;
@@ -339,6 +341,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					{
 						return Task.FromResult(false);
 					}
+				}
+
+				case ATCommandId.ConversationShortNote:
+				{
+					return Task.FromResult(true);
 				}
 
 				case ATCommandId.JournalRemoveEntry:
@@ -815,8 +822,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					return;
 				}
 
-				// With no default command nothing is executed.
-				await (toolbar.GetDefaultCommand(a_journalEntry, true)?.ExecuteAsync() ?? Task.CompletedTask);
+				// With no default command, ExecuteAsync is called on null; the resulting
+				// exception is logged and shown below.
+				await toolbar.GetDefaultCommand(a_journalEntry, true).ExecuteAsync();
 			}
 			catch (Exception ex)
 			{
@@ -849,11 +857,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				//Show "MeetingJournalEntries" window instead of "EditAppointment" window
 				if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.Active)
 				{
-					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenActiveMeeting)?.ExecuteAsync() ?? Task.CompletedTask);
+					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenActiveMeeting).ExecuteAsync();
 				}
 				else if(a_meetingEntry.Group == XPMeetingEntry.MeetingGroup.Scheduled)
 				{
-					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenScheduledMeeting)?.ExecuteAsync() ?? Task.CompletedTask);
+					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenScheduledMeeting).ExecuteAsync();
 				}
 			}
 			catch(Exception ex)
@@ -885,19 +893,19 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				if(toolbar == null) { return; }
 				toolbar.GetCommands(a_appointmentEntry, true);
 
-				// An Outlook, Office 365 or Notes appointment opens in its own client; other types do
-				// nothing.
+				// An Outlook or Office 365 appointment opens in its own client, a Notes appointment shows
+				// the reminder; other types do nothing.
 				if(a_appointmentEntry.Type == XPAppointmentType.Outlook)
 				{
-					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOutlookAppointment)?.ExecuteAsync() ?? Task.CompletedTask);
+					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOutlookAppointment).ExecuteAsync();
 				}
 				else if (a_appointmentEntry.Type == XPAppointmentType.Office365)
 				{
-					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOffice365Appointment)?.ExecuteAsync() ?? Task.CompletedTask);
+					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenOffice365Appointment).ExecuteAsync();
 				}
 				else if (a_appointmentEntry.Type == XPAppointmentType.Notes)
 				{
-					await (toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.JournalOpenNotesAppointment)?.ExecuteAsync() ?? Task.CompletedTask);
+					await toolbar.Collection.FirstOrDefault(a_cmd => a_cmd.CommandId == ATCommandId.ReminderShow).ExecuteAsync();
 				}
 			}
 			catch(Exception ex)
@@ -932,7 +940,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 					return;
 				}
 
-				await (toolbar.GetDefaultCommand(a_reminderEntry, true)?.ExecuteAsync() ?? Task.CompletedTask);
+				await toolbar.GetDefaultCommand(a_reminderEntry, true).ExecuteAsync();
 			}
 			catch(Exception ex)
 			{

@@ -31,7 +31,7 @@ namespace CALBEREL.XPhone.ViewModel.Converters
 
             // The toolbar is disposed after the first command text is read.
             var helper = MasterViewModel.Instance.Model.Main.CommandManager
-                ?.CreateCommandToolbar<XPContact>(XPCommandToolbarId.ContactCardDetailsOpenUrl);
+                ?.CreateCommandToolbar<XPContact>(XPCommandToolbarId.URLToolbar);
             try
             {
                 // Commands have to be loaded before Collection is read, or the first entry would

@@ -721,7 +721,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 
 						break;
 					}
-					case ATCommandId.Answer:
+					case ATCommandId.xpCreateTopic:
 					case ATCommandId.DialCTIDefault:
 						{
 						Executed = true;
