@@ -115,6 +115,21 @@ namespace CALBEREL.Atlas.User
         Observer = 9,
         [EnumMember()]
         ObservedUser = 10,
+        // Relationship kinds the federation contact request dialog names besides the ones above.
+        [EnumMember()]
+        Boss = 11,
+        [EnumMember()]
+        Employee = 12,
+        [EnumMember()]
+        Confidant = 13,
+        [EnumMember()]
+        Teamexternal = 14,
+        [EnumMember()]
+        Project = 15,
+        [EnumMember()]
+        Defaultexternal = 16,
+        [EnumMember()]
+        Company = 17,
     }
 
     public enum ATUserSecurityMode

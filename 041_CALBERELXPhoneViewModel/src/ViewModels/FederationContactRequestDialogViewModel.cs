@@ -523,17 +523,17 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             switch (a_commandId)
             {
                 case ATUserRelationshipType.UnknownPerson:
-                case ATUserRelationshipType.BlockedPerson:
-                case ATUserRelationshipType.None:
+                case ATUserRelationshipType.Boss:
+                case ATUserRelationshipType.Employee:
                     return false;
                 case ATUserRelationshipType.Assistant:
-                case ATUserRelationshipType.AssistantPlus:
-                case ATUserRelationshipType.ExternalPerson:
+                case ATUserRelationshipType.Confidant:
+                case ATUserRelationshipType.Teamexternal:
                 case ATUserRelationshipType.Coworker:
-                case ATUserRelationshipType.Friend:
-                case ATUserRelationshipType.TeamMember:
-                case ATUserRelationshipType.Observer:
-                case ATUserRelationshipType.ObservedUser:
+                case ATUserRelationshipType.ExternalPerson:
+                case ATUserRelationshipType.Project:
+                case ATUserRelationshipType.Defaultexternal:
+                case ATUserRelationshipType.Company:
                     return true;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(a_commandId), a_commandId, null);
@@ -553,8 +553,8 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 // relationships do.
                 case ATCommandId.ContactRelationshipSetDefault:
                     return a_isDefaultCommandForSharePresence;
-                case ATCommandId.ContactRelationshipSetBlockedPerson:
-                case ATCommandId.ContactRelationshipSetUnknownPerson:
+                case ATCommandId.BasicStatus:
+                case ATCommandId.FreeRelationship:
                     return false;
                 default:
                     return true;
