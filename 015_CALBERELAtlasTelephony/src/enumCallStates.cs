@@ -25,6 +25,16 @@ namespace CALBEREL.Atlas.Telephony
       Queued = 0x00000400,
       QueueActive = Queued,
       ddcCallState_Empty = 0x00000800,
+      /// <summary>
+      /// States the DATEV call observer of the view models names (joined to a conference, an incoming
+      /// call, a supervisor barging into an agent call) and the journal's talking and missed states;
+      /// free bits from the top of the mask.
+      /// </summary>
+      JOINED = 0x00080000,
+      INCOMING = 0x00040000,
+      ACD_BARGEIN = 0x00020000,
+      CS_Talking = 0x00010000,
+      CS_Missed = 0x00008000,
       CALLSTATE_CONFSP_CONFERENCED = 0x00200000,
       CS_MASK = 0x000FFFFF,
    }

@@ -305,7 +305,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 
                 MasterViewModel.Instance.Logger.INFO($@"XPCallOnStateChanged: call.State = {a_call.State}");
 
-                if (a_call.State == enumCallStates.CS_CONNECTED)
+                if (a_call.State == enumCallStates.CS_CONNECTED || a_call.State == enumCallStates.JOINED)
                 {
                     VDCContact baseContactTemp = null;
                     if (ActiveCallPrimaryMember != null)
@@ -381,7 +381,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 // time the call is eCSFinished, without one it is eCSAbsence. An update is sent
                 // only if NewCall already went out, so DATEV never gets an end for a call it does
                 // not know.
-                if (a_call.State == enumCallStates.CS_IDLE || a_call.State == enumCallStates.CS_IDLED || a_call.State == enumCallStates.CS_IDLEC)
+                if (a_call.State == enumCallStates.INCOMING || a_call.State == enumCallStates.CS_IDLED || a_call.State == enumCallStates.CS_IDLEC)
                 {
                     if (ActiveCallPrimaryMember != null && ActiveCall != null)
                     {
@@ -417,7 +417,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         }
                     }
                 }
-                if (a_call.State == enumCallStates.CS_CONNECTED)
+                if (a_call.State == enumCallStates.ACD_BARGEIN)
                 {
                     if (ActiveCallPrimaryMember == null || ActiveCall == null)
                         return;
@@ -498,7 +498,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                         {
                             TriggerNewCall(call);
                         }
-                        else if (call?.State == enumCallStates.CS_CONNECTED || ((call?.TimeConnected).GetValueOrDefault() > DateTime.MinValue))
+                        else if (call?.State == enumCallStates.ACD_BARGEIN || ((call?.TimeConnected).GetValueOrDefault() > DateTime.MinValue))
                         {
                             TriggerNewCall(call);
                         }

@@ -822,6 +822,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 					// incoming/outgoing wenn soeben angeklungen
 					case enumCallStates.CS_SIGNALLING:
                     case enumCallStates.CS_DIALING:
+					case enumCallStates.CS_Talking:
 						// A call still alerting, connecting or talking is reported as Finished if
 						// it was ever connected, and otherwise as Ringing.
 						if (callSerial.StateHistory.HasFlag(enumCallStates.CS_CONNECTED))
@@ -832,6 +833,9 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 						{
 							journalCallData.CallState = CallState.eCSOffered;
 						}
+						break;
+					case enumCallStates.CS_Missed:
+						journalCallData.CallState = CallState.eCSAbsence;
 						break;
 					case enumCallStates.CS_CONNECTED:
 						journalCallData.CallState = CallState.eCSConnected;
