@@ -90,6 +90,11 @@ namespace CALBEREL.Atlas.UserPresence
 		/// </summary>
 		Low = 100,
 		High = 900,
+		/// <summary>
+		/// Appointments the client itself sets for its communication state (e.g. the microphone in
+		/// use); ranks between Low and High.
+		/// </summary>
+		CommCenter = 500,
 	}
 
 	public enum   AUPCallForwardingAction : int

@@ -311,6 +311,10 @@ namespace CALBEREL.XPhone.Model
         ExternalInit = 1 << 20,
         MainLineCongested = 1 << 21,
         WaitingForHubCall = 1 << 22,
+        /// <summary>
+        /// The conversation is being terminated (named by the end-call control of the view models).
+        /// </summary>
+        Terminating = 1 << 23,
     }
 
     /// <summary>

@@ -502,7 +502,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                     // Every appointment built here is tagged with OriginName. That tag is the only
                     // thing DeleteMicrophoneUsageAppointments uses to find it again.
-                    a_appointment.Priority = AUPAppointmentPriority.High;
+                    a_appointment.Priority = AUPAppointmentPriority.CommCenter;
 
                     // A null or empty team text leaves the appointment without any team status
                     // data.

@@ -361,7 +361,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             if( a_conversation.MediaFlags.HasFlag( XPCMediaFlags.Speech ) && a_conversation.State != XPCState.Terminated )
             {
                 // Is conversation terminating?
-                if( a_conversation.State == XPCState.Terminated )
+                if( a_conversation.Reason.HasFlag( XPCReason.Terminating ) )
                 {
                     return;
                 }

@@ -2021,8 +2021,8 @@ namespace XpMessenger
             return (ret);
         }
         /// <summary>
-        /// Precedence: the XMPP address, read as a Sip uri, wins; then the DN as Hcl; then the
-        /// email as Unknown. A conversion that throws yields null.
+        /// Precedence: the XMPP address, read as a Sip uri, wins; then the DN as VDir; then the
+        /// email as Mailto. A conversion that throws yields null.
         /// </summary>
         CALBEREL.Atlas.ATUri convertToUri(WCFAddressData addr) {
             if (null == (Object)(addr)) {
@@ -2109,11 +2109,11 @@ namespace XpMessenger
         }
         /// <summary>
         /// Only a non-negative value that is a defined member of the enum is accepted. Anything
-        /// else leaves the output at unknown and returns false.
+        /// else leaves the output at None (no icon) and returns false.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         private bool tryGetIconId(int nIconId, ref CALBEREL.Atlas.UserPresence.AUPStatusIcon asi) {
-            asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.Offline;
+            asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.None;
             if (nIconId < 0) {
                 return (false);
             }
@@ -2129,7 +2129,7 @@ namespace XpMessenger
                 }
             } catch (Exception) {
                 bRet = false;
-                asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.Offline;
+                asi = CALBEREL.Atlas.UserPresence.AUPStatusIcon.None;
             }
         GC.KeepAlive(this);
         return (bRet);
