@@ -1830,5 +1830,8 @@ namespace CALBEREL.Atlas.Telephony
 
         /// <summary>No incoming call signaling but forward on card.</summary>
         DoNotDisturb = 1 << 4,
+
+        /// <summary>Forward calls while busy (named by the forwarding configuration of the view models).</summary>
+        Busy = 1 << 5,
     }
 }

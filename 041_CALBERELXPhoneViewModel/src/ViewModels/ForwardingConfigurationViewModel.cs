@@ -200,9 +200,9 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // "Mobile | 3263"; otherwise only the number is shown.
             option.DisplayNumber = String.IsNullOrEmpty(findCallNumberDescription) ? forwardNumberDisplayString : $"{findCallNumberDescription} | {forwardNumberDisplayString}";
             option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == activeForwarding.ForwardMode);
-            // A DoNotDisturb forwarding is shown as the Unconditional type, overriding the mode match made
+            // A Busy forwarding is shown as the Unconditional type, overriding the mode match made
             // just above.
-            if (activeForwarding.ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
+            if (activeForwarding.ForwardMode == ATTSimpleForwardMode.Busy)
                 option.ForwardingType = availableForwardings.FirstOrDefault(a_f => a_f.Forwarding.ForwardMode == ATTSimpleForwardMode.Unconditional);
 
             option.ForwardMode = GetForwardModeString(activeForwarding);
