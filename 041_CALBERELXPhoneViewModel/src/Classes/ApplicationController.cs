@@ -90,6 +90,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			Messenger.Default.Register<Tuple<XPContact, XPUserPresence, Window>>(this, a_arg => OnAction(new ApplicationControllerArgs(this, ApplicationControllerState.OpenContactPresenceInfo, a_arg)));
 			// The device selector asks for the device settings with this token.
 			Messenger.Default.Register<bool>(this, ApplicationControllerState.OpenDeviceManager, a_open => Send(this, ApplicationControllerState.OpenDeviceManager));
+			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog, a_selector => ProcessConfiguration(ConfigurationOption.ConfigurationPages));
+			Messenger.Default.Register<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage, a_selector => ProcessConfiguration(ConfigurationOption.InterpreterExtension));
 		}
 
 		#endregion
@@ -138,6 +140,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							ProcessConfiguration(ConfigurationOption.All);
 						}
 						break;
+					case ApplicationControllerState.ShowConfigurationDialog: ProcessConfiguration(ConfigurationOption.ConfigurationPages); break;
 					case ApplicationControllerState.OpenContactCard: ProcessOpenContactCard(a_arg); break;
 					case ApplicationControllerState.FederationOpenContactRequest: ProcessOpenFederationContactRequest(a_arg); break;
 					case ApplicationControllerState.OpenContactPresenceInfo: ProcessOpenContactPresenceInfo(a_arg); break;
@@ -403,7 +406,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
             Messenger.Default.Unregister<ApplicationControllerArgs>(this);
 			Messenger.Default.Unregister<Tuple<XPContact, XPUserPresence, Window>>(this);
-			Messenger.Default.Unregister<bool>(this);
+			Messenger.Default.Unregister<bool>(this, ApplicationControllerState.OpenDeviceManager);
+			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.ShowConfigurationDialog);
+			Messenger.Default.Unregister<Boolean>(this, ApplicationControllerState.SwitchInterpreterLanguage);
 
 			MasterViewModel.Instance.Logger.TRACE("ApplicationController disposed");
 		}
