@@ -617,8 +617,24 @@ namespace CALBEREL.Atlas.Connection {
         Version_67 = 67,
         Version_68 = 68,
         Version_69 = 69,
+        /// <summary>
+        /// Telephony releases that other client versions name by date or feature and whose number no
+        /// code states. They take free numbers of the 7x gap in the order their dates and the gates
+        /// give: Live2020_06 (softphones added to a line, beyond the softphone of Version_50),
+        /// Version_2008_21 (FMC device settings of a virtual line), Version_2209_36 (FMC SIP
+        /// softphone settings; V30_0 names the same release) and AST_7_7 (7.7 as x.y: the FMC device
+        /// selection, after Version_2008_21 because the device settings fall back to the older
+        /// device calls below it). Auth (account authentications of the telephony user service) has
+        /// no gate that tells its place and takes the first free number of the gap.
+        /// </summary>
+        Auth = 70,
         XPhone7_1 = 71,
+        Live2020_06 = 72,
+        Version_2008_21 = 73,
+        Version_2209_36 = 74,
+        V30_0 = 74,
         XPhone7_5 = 75,
+        AST_7_7 = 77,
         Version_81 = 81,
         Version_82 = 82,
         Version_83 = 83,
@@ -674,8 +690,8 @@ namespace CALBEREL.Atlas.Connection {
         [CALBEREL.Atlas.Connection.WcfExtensions.ATDefaultEnumValue]
         Version_Current = 124,
         /// <summary>
-        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 70, 72 to 74,
-        /// 76 to 80, 102 to 109), so a cast from an int in a gap gives an unnamed value that is still
+        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 76, 78 to 80,
+        /// 102 to 109), so a cast from an int in a gap gives an unnamed value that is still
         /// within range.
         /// </summary>
         Version_Min = 7

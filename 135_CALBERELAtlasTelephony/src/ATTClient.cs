@@ -637,7 +637,7 @@ namespace CALBEREL.Atlas.Telephony
                     IntCltConnection conn = Connection as IntCltConnection;
                     // Connections of another type are treated as supporting it; IntCltConnection
                     // requires client version 30.0 or later.
-                    return conn == null || conn.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min;
+                    return conn == null || conn.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.V30_0;
                 }
                 return false;
             }

@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.Telephony
         /// Authentication calls are only made when the connected client version is at least the
         /// Auth feature level; below it the list stays empty.
         /// </summary>
-        public bool IsFeatureAuthenticationSupported => (m_service.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min);
+        public bool IsFeatureAuthenticationSupported => (m_service.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Auth);
 
         [ATSupportPropertyChanged(true)]
         public bool IsStarted

@@ -1717,7 +1717,7 @@ namespace CALBEREL.Atlas.Telephony
                 {
                     throw new ATTCltException(ResX.Ids_Ex_InternalErrorFunctionObj("AddSoftphone"));
                 }
-                else if (!currPhone.IsSoftphoneEnabled || currPhone.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                else if (!currPhone.IsSoftphoneEnabled || currPhone.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Live2020_06)
                 {
                     throw new ATTCltException(ResX.Ids_Ex_InvalidStateFunctionObj("AddSoftphone"));
                 }

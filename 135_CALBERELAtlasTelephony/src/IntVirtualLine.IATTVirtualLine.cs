@@ -680,7 +680,7 @@ namespace CALBEREL.Atlas.Telephony
         if (m_fmcConfig == null)
         {
           // check service capacities
-          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_2008_21)
             return null;
 
           // create config object
@@ -701,7 +701,7 @@ namespace CALBEREL.Atlas.Telephony
         if (m_fmcSipSoftphoneConfig == null)
         {
           // check service capacities
-          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+          if (m_root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_2209_36)
             return null;
 
           // create config object

@@ -138,7 +138,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
                     ATTFmcDeviceSelection activeDevice = null;
                     // Older servers return a type and follow-me tuple, which is converted to a
                     // selection.
-                    if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                    if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.AST_7_7)
                     {
                         Tuple<ATTFmcDeviceTypes, bool> device;
                         Root.TelephonyClient.GetFmcDevice(m_virtualLine.GuidStr, out device);
@@ -180,7 +180,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
             if (activeDevice != null)
                 return activeDevice;
 
-            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.AST_7_7)
             {
                 return ATTFmcDeviceSelection.Convert(GetDevice());
             }
@@ -208,7 +208,7 @@ namespace CALBEREL.Atlas.Telephony.Fmc
 
             ATTFmcDeviceSelection activeDevice;
             ATGuid? newUserMainLine;
-            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+            if (Root.ClientVersion < CALBEREL.Atlas.Connection.ATClientVersionInfo.AST_7_7)
             {
                 Tuple<ATTFmcDeviceTypes, bool> device;
                 Root.TelephonyClient.SetFmcDevice(m_virtualLine.GuidStr, a_fmcDevice, a_followMe, opts, null, out device, out newUserMainLine, null);
