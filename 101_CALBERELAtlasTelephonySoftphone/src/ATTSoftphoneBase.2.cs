@@ -66,9 +66,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     else
                         CanHaveActiveSoftphoneCalls = true;
 
-                    // Clients from 5.2.3 on get the full device type set. Older clients get only
-                    // softclient, and only while the phone is in service.
-                    if (Connection?.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_Min)
+                    // Clients from 5.2.3 on (the 5.2 release, number 52) get the full device type
+                    // set. Older clients get only softclient, and only while the phone is in service.
+                    if (Connection?.ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_52)
                         Connection?.Messenger?.Send(a_fmcData.SoftphoneDeviceTypes, "phone.ActiveServerSoftphoneTypes");
                     else if ((Connection as IATTPhone)?.IsInService == true)
                         Connection?.Messenger?.Send(Telephony.Fmc.ATTFmcDeviceTypes.SOFTPHONE, "phone.ActiveServerSoftphoneTypes");

@@ -707,7 +707,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		protected virtual void signalling_OnLineChange(IATTLine a_line, enumLineStates a_nNewState, enumLineStates a_nOldState, enumLineChange a_nLineChange, enumFeatures a_nChangedFeatures)
 		{
 			// Server config changed
-			if ((a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && !a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) ||
+			if ((a_nNewState.HasFlag(enumLineStates.LSA_INSERVICE) && !a_nOldState.HasFlag(enumLineStates.LSA_INSERVICE)) ||
 				a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_SERVICE))
 			{
 				var newServerConfig = GetServerConfig();
@@ -723,21 +723,21 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			// Holds the state flags that flipped between the old and new state.
 			var lineChanged = a_nNewState ^ a_nOldState;
 			// Server is in service
-			if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && !a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL))
+			if (a_nNewState.HasFlag(enumLineStates.LSA_INSERVICE) && !a_nOldState.HasFlag(enumLineStates.LSA_INSERVICE))
 			{
 				AutoConnectSignalling();
 			}
 			// Server network connect
-			else if (a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK))
+			else if (a_nNewState.HasFlag(enumLineStates.LSA_INSERVICE) && a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK))
 			{
 				AutoConnectSignalling();
 			}
 			// Server is out of service
-			else if (!a_nNewState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) && a_nOldState.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL))
+			else if (!a_nNewState.HasFlag(enumLineStates.LSA_INSERVICE) && a_nOldState.HasFlag(enumLineStates.LSA_INSERVICE))
 			{
 				CancelAllCalls();
 			}
-			if (lineChanged.HasFlag(enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK) || lineChanged.HasFlag(enumLineStates.LSC_CAPSCHANGED))
+			if (lineChanged.HasFlag(enumLineStates.LSA_INSERVICE) || a_nChangedFeatures.HasFlag(enumFeatures.FEATURE_MXP_NETWORK) || lineChanged.HasFlag(enumLineStates.LSC_CAPSCHANGED))
 			{
 				DoUpdateFmcData();
 			}

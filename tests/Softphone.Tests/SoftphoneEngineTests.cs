@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
+using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.Telephony.Softphone;
 using CALBEREL.Atlas.Telephony.Softphone.IceLinkV3;
 using Moq;
@@ -55,6 +57,46 @@ namespace Softphone.Tests
                     Assert.Equal(state != enumLineStates.LS_STIMULUS, engine.CanHaveActiveSoftphoneCalls);
                     field.SetValue(engine, null);
                 }
+            }
+        }
+
+        [Fact]
+        public void ServersBefore52GetOnlyTheSoftclientAsActiveServerType()
+        {
+            var field = typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic);
+            var update = typeof(SoftphoneIceLink).GetMethod("UpdateFmcData", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (var version in new[] { ATClientVersionInfo.Version_51, ATClientVersionInfo.Version_52 })
+            {
+                using (var engine = new SoftphoneIceLink(null, true))
+                {
+                    var connection = Connection(enumLineStates.LS_ONHOOK);
+                    connection.Setup(c => c.ClientVersion).Returns(version);
+                    connection.Setup(c => c.IsInService).Returns(true);
+                    var sent = new List<ATTFmcDeviceTypes>();
+                    connection.Object.Messenger.Register<ATTFmcDeviceTypes>(this, sent.Add, "phone.ActiveServerSoftphoneTypes");
+                    field.SetValue(engine, connection.Object);
+                    update.Invoke(engine, new object[] { new ATTFmcData(enumFeatureStates.FEATURESTATE_ON, null, null, false, true) });
+                    var expected = version < ATClientVersionInfo.Version_52 ? ATTFmcDeviceTypes.SOFTPHONE : ATTFmcDeviceTypes.EMPTY;
+                    Assert.Equal(expected, Assert.Single(sent));
+                    field.SetValue(engine, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void ALineLeavingServiceCancelsTheSoftphoneCalls()
+        {
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                var id = Guid.NewGuid();
+                typeof(SoftphoneIceLink).BaseType.GetMethod("GetOrAddCall", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Guid), typeof(bool), typeof(bool) }, null)
+                    .Invoke(engine, new object[] { id, true, true });
+                var lineChange = typeof(ATTSoftphoneBase).GetMethod("signalling_OnLineChange", BindingFlags.Instance | BindingFlags.NonPublic);
+
+                lineChange.Invoke(engine, new object[] { null, enumLineStates.LS_ONHOOK | enumLineStates.LSA_INSERVICE, enumLineStates.LS_ONHOOK, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN });
+                Assert.NotNull(engine.GetCall(id, false));
+                lineChange.Invoke(engine, new object[] { null, enumLineStates.LS_ONHOOK, enumLineStates.LS_ONHOOK | enumLineStates.LSA_INSERVICE, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN });
+                Assert.Null(engine.GetCall(id, false));
             }
         }
 
