@@ -162,7 +162,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
                     break;
 
                 case (int)RfcLdapMessage.ResultCode.ADMIN_LIMIT_EXCEEDED:
-                    reason = VDCSearchFinishedReason.ContactLimitExceeded;
+                    reason = VDCSearchFinishedReason.AsyncSearchAdminLimitExceeded;
                     break;
 
                 default:

@@ -2226,6 +2226,17 @@ namespace CALBEREL.Atlas.ClientConfig
       NotifyMasterDataExternalChange = Web | 0x40,
       NotifyClientTemplateExternalChange = Web | 0x80,
       NotifyClientDataExternalChange = Web | 0x100,
+
+      /// <summary>
+      /// A client that reads the server's settings right after Start and names the sections it
+      /// needs: the access info (Workplace, CommonServer), the templates (client, telephony, IM and
+      /// collaboration) and the license. Each is Online | Synchronous plus a bit of its own (0x200,
+      /// 0x400, 0x800), so any combination of them initialises online and loads while Start runs;
+      /// Start loads all sections, which hold these.
+      /// </summary>
+      AccessInfo = Online | Synchronous | 0x200,
+      Template = Online | Synchronous | 0x400,
+      License = Online | Synchronous | 0x800,
     }
   }
 }

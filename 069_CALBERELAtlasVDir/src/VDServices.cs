@@ -401,7 +401,12 @@ namespace CALBEREL.Atlas.VDir
             /// <summary>
             ///Canceled
             /// </summary>
-            Canceled
+            Canceled,
+            /// <summary>
+            /// The directory's administrative limit ended the search, not the size limit the
+            /// search asked for (named by other versions; the next value).
+            /// </summary>
+            AsyncSearchAdminLimitExceeded
         }
 
         ///////////////////////////////////

@@ -675,7 +675,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 				ATContractWrapper<IUMSOutlookClient> uCOutlook = null;
 				// Servers at version 5.0 or below get a separate services connection just for this
 				// call, closed afterwards. Newer ones reuse the shared ClientConnection.
-				if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_Min) // 5.0
+				if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_50) // 5.0
 				{
 					Out_Log_Debug?.Invoke($@"{LogPrefix}.{System.Reflection.MethodBase.GetCurrentMethod().Name} {"Using the multiple connection implementation for MWI"}");
 					useExtraConnection = true;
@@ -783,7 +783,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 		/// </summary>
 		~SetMWI()
 		{
-			if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_Min) // 5.0
+			if (ClientConnection.ClientVersion <= ATClientVersionInfo.Version_50) // 5.0
 				CloseConnection();
 		}
 	}

@@ -333,9 +333,9 @@ namespace CALBEREL.GetUMSettings.Atlas
             {
                 Out_Log_Debug?.Invoke("CreateSettings");
 
-                // Online and synchronous: Start loads all sections from the server before the first
-                // build, and the license section is read by IsLicenseAvailable.
-                m_settings.Init(a_serverConnection.Unity, CCUserSettings.InitFlag.Online | CCUserSettings.InitFlag.Synchronous);
+                // The access info, template and license parts are initialised, and the license
+                // part is read by IsLicenseAvailable.
+                m_settings.Init(a_serverConnection.Unity, CCUserSettings.InitFlag.AccessInfo | CCUserSettings.InitFlag.Template | CCUserSettings.InitFlag.License);
                 m_settings.Start();
                 Out_Log_Debug?.Invoke("GetUMSettings.Atlas => Settings Initialized and started");
 

@@ -57,8 +57,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 {
                     try
                     {
-                        // Uninitialized may only be entered from Deinitializing or ConfigError.
-                        // Setting it again while already Uninitialized is a silent no-op.
+                        // Created may only be entered from Deinitializing or Config_Error.
+                        // Setting it again while already Created is a silent no-op.
                         if (value == VDEndpointState.Created)
                         {
                             if (value == m_state)
@@ -73,8 +73,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         }
                         else if (value == VDEndpointState.Initializing)
                         {
-                            // Initializing may only be entered from Uninitialized or
-                            // ConfigErrorInitializing. Repeating it throws, because there is no
+                            // Initializing may only be entered from Created or
+                            // Deinitializing_Because_Of_Error. Repeating it throws, because there is no
                             // same-state shortcut here.
                             if (m_state != VDEndpointState.Created &&
                                 m_state != VDEndpointState.Deinitializing_Because_Of_Error)
@@ -88,7 +88,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             {
                                 return; // Dieses Event kann mehrfach vorkommen, also keine Exception
                             }
-                            // Inactive may be entered from Initializing (initialization finished)
+                            // Initialized may be entered from Initializing (initialization finished)
                             // or from Active (deactivation).
                             if (m_state != VDEndpointState.Initializing &&
                                 m_state != VDEndpointState.Active)
@@ -102,8 +102,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             {
                                 return; // Dieses Event kann mehrfach vorkommen, also keine Exception
                             }
-                            // Active is reachable only from Inactive, so an endpoint must always
-                            // pass through Inactive before it can serve.
+                            // Active is reachable only from Initialized, so an endpoint must always
+                            // pass through Initialized before it can serve.
                             if (m_state != VDEndpointState.Initialized)
                             {
                                 throw new InvalidOperationException();
@@ -111,8 +111,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         }
                         else if (value == VDEndpointState.Deinitializing)
                         {
-                            // Deinitializing may be entered from Inactive or
-                            // ConfigErrorInitializing. Active must therefore be deactivated first.
+                            // Deinitializing may be entered from Initialized or
+                            // Deinitializing_Because_Of_Error. Active must therefore be deactivated first.
                             if (m_state != VDEndpointState.Initialized &&
                                 m_state != VDEndpointState.Deinitializing_Because_Of_Error)
                             {
@@ -121,7 +121,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         }
                         else if (value == VDEndpointState.Error)
                         {
-                            // Error may only be entered from Inactive or Active. No task loop in
+                            // Error may only be entered from Initialized or Active. No task loop in
                             // this class handles Error, so only code outside this class moves the
                             // endpoint out of it.
                             if (m_state != VDEndpointState.Initialized &&
@@ -136,7 +136,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             {
                                 return; // Dieses Event kann mehrfach vorkommen, also keine Exception
                             }
-                            // ConfigErrorInitializing is entered when initialization fails (from
+                            // Deinitializing_Because_Of_Error is entered when initialization fails (from
                             // Initializing) or from Error.
                             if (m_state != VDEndpointState.Initializing &&
                                 m_state != VDEndpointState.Error)
@@ -150,7 +150,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             {
                                 return; // Dieses Event kann mehrfach vorkommen, also keine Exception
                             }
-                            // ConfigError is reachable only from Uninitialized. An initialized
+                            // Config_Error is reachable only from Created. An initialized
                             // endpoint has to be torn down before it can be marked as
                             // misconfigured.
                             if (m_state != VDEndpointState.Created)
@@ -158,8 +158,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 throw new InvalidOperationException();
                             }
                         }
-                        // Any state other than ConfigError clears the error flags. Entering
-                        // ConfigError keeps the flags the caller has set.
+                        // Any state other than Config_Error clears the error flags. Entering
+                        // Config_Error keeps the flags the caller has set.
                         if (value != VDEndpointState.Config_Error)
                         {
                             ConfigErrorFlags = VDEndpointConfigErrorFlags.Unspecified;
@@ -311,10 +311,10 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         private VDEndpointSerial NewConfiguration { get; set; }
 
         /// <summary>
-        /// Only allowed in Uninitialized or ConfigError. A null configuration moves the endpoint to
-        /// ConfigError, which is accepted only from Uninitialized, and then throws
-        /// ArgumentNullException. A valid configuration taken in ConfigError returns the endpoint
-        /// to Uninitialized.
+        /// Only allowed in Created or Config_Error. A null configuration moves the endpoint to
+        /// Config_Error, which is accepted only from Created, and then throws
+        /// ArgumentNullException. A valid configuration taken in Config_Error returns the endpoint
+        /// to Created.
         /// </summary>
         public virtual void SetConfiguration(VDEndpointSerial a_configuration)
         {
@@ -434,7 +434,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                     switch (State)
                     {
                         case VDEndpointState.Created:
-                            // Without Autostart, the start task ends at Uninitialized and does not
+                            // Without Autostart, the start task ends at Created and does not
                             // initialize.
                             if (Autostart)
                             {
@@ -457,7 +457,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             }
                             break;
 
-                        // Active is the goal. The ConfigError states end the task because starting
+                        // Active is the goal. The Config_Error states end the task because starting
                         // cannot get past them.
                         case VDEndpointState.Active:
                         case VDEndpointState.Deinitializing_Because_Of_Error:
@@ -477,7 +477,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         }
 
         /// <summary>
-        /// This runs in two phases. First it walks down to Uninitialized or ConfigError, where
+        /// This runs in two phases. First it walks down to Created or Config_Error, where
         /// SetConfiguration is allowed. It then applies the new configuration and walks back
         /// towards the state it had before.
         /// </summary>
@@ -494,8 +494,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 
             // The prior state is captured once at the start and serves as the target for the
             // second phase. Example: an Active endpoint goes
-            // Active→Inactive→Deinitializing→Uninitialized, the configuration is set, then it goes
-            // back up through Initializing and Inactive to Active.
+            // Active→Initialized→Deinitializing→Created, the configuration is set, then it goes
+            // back up through Initializing and Initialized to Active.
             VDEndpointState l_priorState = this.State;
             while (!l_stopLoop)
             {
@@ -507,7 +507,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         switch (State)
                         {
                             case VDEndpointState.Created:
-                                // If the endpoint started out Uninitialized, it stays there after
+                                // If the endpoint started out Created, it stays there after
                                 // the new configuration is set.
                                 if (l_priorState == VDEndpointState.Created)
                                 {
@@ -520,7 +520,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                                 break;
 
                             case VDEndpointState.Initialized:
-                                // If the endpoint started out Inactive, it stops there instead of
+                                // If the endpoint started out Initialized, it stops there instead of
                                 // activating.
                                 if (l_priorState == VDEndpointState.Initialized)
                                 {
@@ -556,7 +556,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
 
                             case VDEndpointState.Initialized:
                             case VDEndpointState.Deinitializing_Because_Of_Error:
-                                // ConfigErrorInitializing is torn down the same way as Inactive,
+                                // Deinitializing_Because_Of_Error is torn down the same way as Initialized,
                                 // because both allow Deinitializing.
                                 BeginDeinitialize();
                                 break;
@@ -583,7 +583,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         }
 
         /// <summary>
-        /// Walks Active→Inactive→Deinitializing until the endpoint is Uninitialized or in a
+        /// Walks Active→Initialized→Deinitializing until the endpoint is Created or in a
         /// config-error state. It then raises ShutdownTaskDone before clearing the task.
         /// </summary>
         private void Shuttingdown(object a_obj)
@@ -609,7 +609,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             break;
 
                         // Deinitializing has no case, so the loop keeps polling until the
-                        // deinitialization finishes and the state becomes Uninitialized.
+                        // deinitialization finishes and the state becomes Created.
                         case VDEndpointState.Created:
                         case VDEndpointState.Deinitializing_Because_Of_Error:
                         case VDEndpointState.Config_Error:
@@ -682,8 +682,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         }
 
         /// <summary>
-        /// Drives the endpoint down to Uninitialized and then into ConfigError, because ConfigError
-        /// is reachable only from Uninitialized.
+        /// Drives the endpoint down to Created and then into Config_Error, because Config_Error
+        /// is reachable only from Created.
         /// </summary>
         private void GotoConfigErrorState(object a_obj)
         {
@@ -714,7 +714,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                         case VDEndpointState.Deinitializing_Because_Of_Error:
                         case VDEndpointState.Config_Error:
                             // The flags are set after the state change, because entering any state
-                            // other than ConfigError clears them. In ConfigErrorInitializing they
+                            // other than Config_Error clears them. In Deinitializing_Because_Of_Error they
                             // stay set until the next state change.
                             ConfigErrorFlags = VDEndpointConfigErrorFlags.Params;
                             l_stopLoop = true;
@@ -732,9 +732,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint
         }
 
         /// <summary>
-        /// The first phase clears any config-error state: ConfigErrorInitializing is deinitialized,
-        /// and ConfigError is reset to Uninitialized. The second phase climbs
-        /// Uninitialized→Initializing→Inactive→Active. Autostart is not consulted here.
+        /// The first phase clears any config-error state: Deinitializing_Because_Of_Error is deinitialized,
+        /// and Config_Error is reset to Created. The second phase climbs
+        /// Created→Initializing→Initialized→Active. Autostart is not consulted here.
         /// </summary>
         private void Activating(object a_obj)
         {
@@ -820,7 +820,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
             VDEndpointState l_stateGoaleDeactivation = VDEndpointState.Initialized;
             // The target is decided once, from the state at task start. Without Autostart, or when
             // the endpoint has a configuration error, deactivation continues down to
-            // Uninitialized. Otherwise it stops at Inactive.
+            // Created. Otherwise it stops at Initialized.
             if (!Autostart || State == VDEndpointState.Deinitializing_Because_Of_Error ) {
                 l_stateGoaleDeactivation = VDEndpointState.Created;
             }
@@ -853,7 +853,7 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                             BeginDeinitialize();
                             break;
 
-                        // ConfigError is already inactive, so it is left as it is.
+                        // Config_Error is already inactive, so it is left as it is.
                         case VDEndpointState.Config_Error:
                             l_stop = true;
                             break;

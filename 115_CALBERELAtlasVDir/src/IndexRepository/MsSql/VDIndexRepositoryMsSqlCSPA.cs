@@ -53,7 +53,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                     if (!ret.Contains(schemaAttribute.AttributeName))
                     {
                         ret.Add(schemaAttribute.AttributeName);
-                        // Transliterated attributes get an extra hash column next to them;
+                        // Phone-number attributes get an extra hash column next to them;
                         // duplicate attribute names are added only once.
                         if ((schemaAttribute.Flags & AttributeFlags.PhoneNumberSearch) != 0)  
                         {
