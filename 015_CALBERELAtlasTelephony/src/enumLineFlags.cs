@@ -30,5 +30,12 @@ namespace CALBEREL.Atlas.Telephony
       FLAG_PABX = 0x00800000,
       FLAG_NO_EXTDIALPREFIX = 0x01000000,
       FLAG_CDRCENTRAL = 0x02000000,
+      /// <summary>
+      /// The line's authentication takes a code, or a device name (named by other client
+      /// versions). They take the free bit below FLAG_PABX and the next bit above
+      /// FLAG_CDRCENTRAL.
+      /// </summary>
+      LineSupportsAuthenticationCode = 0x00400000,
+      LineSupportsAuthenticationDeviceName = 0x04000000,
    }
 }

@@ -37,7 +37,11 @@ namespace CALBEREL.Atlas.ContactList
         Department,
         Position,
         City,
-        Company
+        Company,
+        /// <summary>
+        /// The mobile number (PhoneMobil in other client versions); added at the end.
+        /// </summary>
+        MobileNumber,
     }
 
     // NOTE: RS values must not be changed in this enum because it is used to store the sort order settings !!!
@@ -54,6 +58,13 @@ namespace CALBEREL.Atlas.ContactList
         ByCity,
         ByCompany,
         NoneOrCustom,
+        /// <summary>
+        /// Orders other client versions name, added at the end: by mobile number
+        /// (WorkplaceMobilephone) and by presence, then name (sort_by_presence_or_name_ascending
+        /// and _descending; this enum keeps no direction).
+        /// </summary>
+        ByMobileNumber,
+        ByPresence,
     }
 
     // Use as bit flag !!

@@ -27,6 +27,7 @@ namespace CALBEREL.Atlas.ContactList
             IsDefault = 1 << 1, // standard group created
             IsSharedServerGroup = 1 << 2, // group restored from server or a new shared group
             IsCallCenterContainer = 1 << 3, // group container for call center
+            EntraSynchronization = 1 << 4, // group synchronized from Entra (named by other client versions; the next bit)
         }
 
         public CLSGroup(Guid a_id,

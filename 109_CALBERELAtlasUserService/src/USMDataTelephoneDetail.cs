@@ -37,7 +37,13 @@ namespace CALBEREL.Atlas.UserService
             /// <summary>
             /// This line is ringing on an external call
             /// </summary>
-            RingingExternal
+            RingingExternal,
+            /// <summary>
+            /// This line holds a call for a consultation or for a conference (named by other
+            /// client versions; added at the end)
+            /// </summary>
+            ConsultedOnHold,
+            ConferenceOnHold,
         }
 
         /// <summary>

@@ -65,6 +65,11 @@ namespace CALBEREL.Atlas.UserService
         Ringing = 0x0010,
         RingingMultible = 0x0020,
         RingingExternal = 0x0040,
+        /// <summary>
+        /// A call held on an internal line (named by other client versions; the call-state bit
+        /// left free below Forward).
+        /// </summary>
+        HoldInternal = 0x0080,
         Forward = 0x0100,
         ForwardMailbox = 0x0200,
         DoNotDisturb = 0x0400,

@@ -179,6 +179,7 @@ namespace CALBEREL.XPhone.Model
                 case enumConferenceMemberStates.CFMS_SIGNALLING: return XPCMediaState.Prepared;
                 case enumConferenceMemberStates.CFMS_KICKED: return XPCMediaState.Disconnecting;
                 case enumConferenceMemberStates.CFMS_IDLE: return XPCMediaState.Disconnected;
+                case enumConferenceMemberStates.Alerting: return XPCMediaState.Notified;
                 case enumConferenceMemberStates.CFMS_CONNECTED: return XPCMediaState.Connected;
             }
 

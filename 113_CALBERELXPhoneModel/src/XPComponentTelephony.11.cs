@@ -79,13 +79,13 @@ namespace CALBEREL.XPhone.Model
 				// a code or device name is actually required.
 				string authData = null;
 				line.GetFeatureData(
-					enumFeatures.FEATURE_MXP_SERVICE,
+					enumFeatures.enumFeatureAuthentication,
 					out authData);
 
 				// LineSupportsAuthentication alone is not enough; without code or device name
 				// support there is nothing for the user to enter.
-				if (!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION) &&
-					!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION))
+				if (!line.LineFlags.HasFlag(enumLineFlags.LineSupportsAuthenticationCode) &&
+					!line.LineFlags.HasFlag(enumLineFlags.LineSupportsAuthenticationDeviceName))
 				{
 					XPLog.Telephony.TRACE(() => $@"Authentication not necessary");
 					ActiveDeviceAuthentication = default;

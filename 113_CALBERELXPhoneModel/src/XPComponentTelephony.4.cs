@@ -256,7 +256,7 @@ namespace CALBEREL.XPhone.Model
 					// SetupConferenceMemberAsync returns null are dropped.
 					var members = await Task.WhenAll(a_conversation.Members.Select(m=>m.SetupConferenceMemberAsync(a_activate, GetDefaultDialParam(), organizer, existing))).ContinueWithThreadPool();
 					template.Members.AddRange(members.Where(x => x != null));
-					template.Members.Sort((a, b) => string.Compare(a.DisplayName, b.DisplayName, StringComparison.CurrentCulture));
+					template.Members.Sort(ATTSetupConferenceMember.CompareDefault);
 
 					// mark when meeting invitation were sent
 					a_conversation.ConferenceRoomPending = template.Guid;
@@ -327,12 +327,13 @@ namespace CALBEREL.XPhone.Model
 		}
 		
 		/// <summary>
-		/// Waits for the configured delay, then emails only the Teilnehmer members that have not
-		/// noticed the conference by then. A zero delay disables the email entirely.
+		/// Waits for the configured delay, then emails only the external members that have not
+		/// noticed the conference by then. A zero delay disables the email entirely, and so does a
+		/// setup that sends no mail (Neither).
 		/// </summary>
 		private async Task SendConferenceEmailAsync(XPConversation a_conversation, ATTSetupConference a_conference)
 		{
-			if (a_conference == null || ((a_conference.SendMailFlags & ATTSetupConferenceSendMail.Neither) != 0) || !a_conference.IsActive)
+			if (a_conference == null || (a_conference.SendMailFlags == ATTSetupConferenceSendMail.Neither) || !a_conference.IsActive)
 			{
 				return;
 			}

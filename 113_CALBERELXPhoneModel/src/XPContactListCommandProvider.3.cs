@@ -133,9 +133,8 @@ namespace CALBEREL.XPhone.Model
                  (a_group, a_data) => { return ResX.Ids_TeamList_SortByName; },
                  (a_group, a_data) => { return ResX.Ids_TeamList_SortByNameToolTip; });
 
-            // The number option stays checked for presence-based and directory-number orders as
-            // well, so every sort order other than the two name orders shows as "by number" unless
-            // customized positioning is active.
+            // The number option stays checked for the presence order as well (number and
+            // directory-number orders are both ByNumber), unless customized positioning is active.
             m_cmdTeamSortByNumber = new ATCommand<CLSGroup>(
                  ATCommandId.ContactTeamSortByNumber,
                  ExecuteSortByNumber,
@@ -143,7 +142,8 @@ namespace CALBEREL.XPhone.Model
                  (a_group, a_data) => { return true; },
                  (a_group, a_data)
                     => { return !Parent.TeamList.GetIsCustomizedTeamPositioning(a_group) && 
-                                a_group.TeamContactSortOrder == CLSContactSortOrder.ByNumber; },
+                                (a_group.TeamContactSortOrder == CLSContactSortOrder.ByNumber ||
+                                a_group.TeamContactSortOrder == CLSContactSortOrder.ByPresence); },
                  (a_group, a_data) 
                     => { return ResX.Ids_TeamList_SortByCallnumber(ResX.Ids_TeamList_ContactInfoTextDisplayNumber); },
                  (a_group, a_data) 

@@ -56,7 +56,7 @@ namespace CALBEREL.XPhone.Model
 
             // Groups synchronized from the server or from Entra get the second tooltip text.
             if (a_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsSharedServerGroup) ||
-                a_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsSharedServerGroup))
+                a_group.Features.HasFlag(ContactList.CLSGroup.Feature.EntraSynchronization))
             {
                 return ResX.Ids_ContactList_GroupAddNewContactTooltipText2;
             }

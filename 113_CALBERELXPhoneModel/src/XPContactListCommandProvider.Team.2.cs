@@ -77,7 +77,7 @@ namespace CALBEREL.XPhone.Model
 
             a_toolbar.AddCommand<CLSGroup>(m_cmdTeamSetDisplayOptions, a_context, null, (a_contact, a_container) =>
             {
-                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.Default);
+                a_container.SetValue("teampanel_displayoptions", CLSDisplayOptions.OneLine);
             });
         }
 
@@ -119,10 +119,9 @@ namespace CALBEREL.XPhone.Model
             CLSDisplayOptions displayOptions;
             a_data.GetCommandData("teampanel_displayoptions", out displayOptions);
 
-            // The text names the layout being switched to: the entry carrying OptionTwoLineDisplay
-            // shows the one-line label, and every other value, including TeamDefault, shows the
-            // two-line label.
-            if (displayOptions == CLSDisplayOptions.Default)
+            // The text names the layout being switched to: the entry carrying OneLine shows the
+            // one-line label, and every other value, including Default, shows the two-line label.
+            if (displayOptions == CLSDisplayOptions.OneLine)
             {
                 return ResX.Ids_TeamList_ContactOption_OneLine;
             }
@@ -140,7 +139,7 @@ namespace CALBEREL.XPhone.Model
             CLSDisplayOptions displayOptions;
             a_data.GetCommandData("teampanel_displayoptions", out displayOptions);
 
-            if (displayOptions == CLSDisplayOptions.Default)
+            if (displayOptions == CLSDisplayOptions.OneLine)
             {
                 return ResX.Ids_TeamList_ContactOption_OneLine_ToolTip;
             }
@@ -158,16 +157,16 @@ namespace CALBEREL.XPhone.Model
             CLSDisplayOptions displayOptions;
             a_data.GetCommandData("teampanel_displayoptions", out displayOptions);
 
-            // Checked reflects the group's current flags: the two-line entry is checked only while
-            // TeamDisplayOptions holds OptionTwoLineDisplay, and every other entry is checked only
-            // while it does not.
-            if (displayOptions == CLSDisplayOptions.Default)
+            // Checked reflects the group's current flags: the one-line entry is checked only while
+            // TeamDisplayOptions holds OneLine, and every other entry is checked only while it does
+            // not.
+            if (displayOptions == CLSDisplayOptions.OneLine)
             {
-                return a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.Default);
+                return a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.OneLine);
             }
             else
             {
-                return !a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.Default);
+                return !a_group.TeamDisplayOptions.HasFlag(CLSDisplayOptions.OneLine);
             }
         }
 

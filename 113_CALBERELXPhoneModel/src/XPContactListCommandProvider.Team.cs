@@ -413,8 +413,8 @@ namespace CALBEREL.XPhone.Model
         //VU#114130
         private void ContactTeam_AddSetInfoTextTypeCommand(CLSGroup a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
-            // Unknown ids map to None. GetContactInfoTextTypeCommandText shows None, like any
-            // unmapped type, as the display-number text.
+            // Unknown ids (hide info) map to TeamDisplayNumber, the type without extra info text:
+            // the team then shows its display number, and the labels name the display number.
             CLSContactInfoTextType type;
             switch (a_commandid)
             {

@@ -566,7 +566,7 @@ namespace CALBEREL.XPhone.Model
 			{
 				a_stateIcon=XPContactTeamState.RingingExternal; // #3
 			}
-			else if ((a_phoneState&USMDataTelephoneState.Ringing)==USMDataTelephoneState.Ringing || (a_phoneState&USMDataTelephoneState.Busy)==USMDataTelephoneState.Busy)
+			else if ((a_phoneState&USMDataTelephoneState.Ringing)==USMDataTelephoneState.Ringing || (a_phoneState&USMDataTelephoneState.HoldInternal)==USMDataTelephoneState.HoldInternal)
 			{
 				a_stateIcon=XPContactTeamState.Ringing; // #4
 			}
@@ -697,7 +697,7 @@ namespace CALBEREL.XPhone.Model
 				{
 					// A main line without the call forwarding flag, or one held for consultation
 					// or conference, counts as not ready.
-					if (!bestLine.CallForwardingEnabled || bestLine.CallState==USMDataTelephoneDetail.CallStates.External || bestLine.CallState==USMDataTelephoneDetail.CallStates.Internal)
+					if (!bestLine.CallForwardingEnabled || bestLine.CallState==USMDataTelephoneDetail.CallStates.ConsultedOnHold || bestLine.CallState==USMDataTelephoneDetail.CallStates.ConferenceOnHold)
 					{
 						a_stateIcon=XPContactTeamState.ACDNotReady;
 						a_stateInfo=ResX.Ids_ContactTeamInfo_ACD_NotReadyObj;

@@ -146,7 +146,7 @@ namespace CALBEREL.XPhone.Model
         var call = a_journalEntry.BaseEntry.CallSerial;
         // Only entries flagged as call notifications are rewritten. The LineParty (called) check
         // runs first, so it wins over the redirecting-party check when both apply.
-        if ((call.Flags & enumCallStateFlags.CSA_REMINDER) != 0)
+        if ((call.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_REMINDER)
         {
           // The third party counts only when it has a number that differs from the own line
           // address; otherwise the entry would show the user's own line.
@@ -154,8 +154,8 @@ namespace CALBEREL.XPhone.Model
                == 0) && !ATTCallNumber.IsNullOrEmpty(call.LineParty.Number) &&
               !call.LineAddressNumber.Equals(call.LineParty.Number))
           {
-            // A CppOccured bit in the state history turns the simulated state into a CPP variant,
-            // e.g. CPP_CALLED instead of MISSED_CALLED.
+            // A connected state in the state history turns the simulated state into its connected
+            // variant, e.g. Incall_RedirectFrom_Connect instead of Incall_RedirectFrom_NoConnect.
             a_journalEntry.BaseEntry.ComState = (call.StateHistory & enumCallStates.CS_CONNECTED) != 0
               ? ATComStateEnum.Incall_RedirectFrom_Connect
               : ATComStateEnum.Incall_RedirectFrom_NoConnect;
@@ -374,6 +374,7 @@ namespace CALBEREL.XPhone.Model
 
           break;
         case ATComStateEnum.Incall_NoConnect_ForwardTo:
+        case ATComStateEnum.Incall_NoConnect_ForwardTo_Missed:
         case ATComStateEnum.Incall_NoConnect_RedirectTo:
         case ATComStateEnum.Incall_NoConnect_RedirectTo_Missed:
         case ATComStateEnum.Incall_Connect_TransferTo:
@@ -573,13 +574,14 @@ namespace CALBEREL.XPhone.Model
 
           break;
         case ATComStateEnum.Incall_NoConnect_ForwardTo:
+        case ATComStateEnum.Incall_NoConnect_ForwardTo_Missed:
         case ATComStateEnum.Incall_NoConnect_RedirectTo:
         case ATComStateEnum.Incall_PickupFrom_Connect:
         case ATComStateEnum.Incall_NoConnect_RedirectTo_Missed:
         case ATComStateEnum.Incall_Connect_TransferTo:
         case ATComStateEnum.Incall_Connect_TransferTo_Missed:
         case ATComStateEnum.Incall_NoConnect_PickupTo:
-        // MISSED_CALLQUEUE_BUSOUT is listed here, but GetAdditionalCallStateDescriptionPhone
+        // Incall_CallCenter_Connect_Others is listed here, but GetAdditionalCallStateDescriptionPhone
         // handles that state with its own queue caption, so it never calls this method for it.
         case ATComStateEnum.Incall_CallCenter_Connect_Others:
           if (a_journalEntry.BaseEntry.CallSerial != null)

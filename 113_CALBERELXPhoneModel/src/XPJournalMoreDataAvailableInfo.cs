@@ -235,7 +235,7 @@ namespace CALBEREL.XPhone.Model
         #region private members
 
         private const bool DefaultValue = true;
-        private static readonly Atlas.Journal.JournalFilterType[] s_defaultFilterType = { Atlas.Journal.JournalFilterType.None, Atlas.Journal.JournalFilterType.GroupVoice, Atlas.Journal.JournalFilterType.Chat, Atlas.Journal.JournalFilterType.GroupFax };
+        private static readonly Atlas.Journal.JournalFilterType[] s_defaultFilterType = { Atlas.Journal.JournalFilterType.None, Atlas.Journal.JournalFilterType.GroupVoice, Atlas.Journal.JournalFilterType.GroupMessage, Atlas.Journal.JournalFilterType.GroupFax };
         private readonly ConcurrentDictionary<string, AvailableInfo> m_moreDataAvailable;
 
         #endregion

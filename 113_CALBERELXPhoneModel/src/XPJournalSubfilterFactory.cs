@@ -90,7 +90,7 @@ namespace CALBEREL.XPhone.Model
         {
             return new List<XPJournalSubFilter>
             {
-                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Chat, ResX.Ids_JournalFilter_All),
+                new XPJournalSubFilter(Atlas.Journal.JournalFilterType.GroupMessage, ResX.Ids_JournalFilter_All),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Chat, ResX.Ids_JournalFilter_Chat),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.Sms, ResX.Ids_JournalFilter_SMS),
                 new XPJournalSubFilter(Atlas.Journal.JournalFilterType.MessageUnread, ResX.Ids_JournalFilter_Unread)

@@ -404,6 +404,10 @@ namespace CALBEREL.XPhone.Model
                         contactSortOrder = CLSContactSortOrder.ByNumber;
                         break;
 
+                    case CLSContactInfoTextType.MobileNumber:
+                        contactSortOrder = CLSContactSortOrder.ByMobileNumber;
+                        break;
+
                     case CLSContactInfoTextType.City:
                         contactSortOrder = CLSContactSortOrder.ByCity;
                         break;

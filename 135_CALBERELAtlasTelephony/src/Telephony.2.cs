@@ -1705,11 +1705,22 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// </summary>
         [EnumMember]
         UpdateRoom = 8,
+        /// <summary>
+        /// Server: Conference to set up as a whole (named by other client versions; the next bit)
+        /// </summary>
+        [EnumMember]
+        Setup = 16,
+        /// <summary>
+        /// Server: The message reports a fault (named by other client versions; the next bit)
+        /// </summary>
+        [EnumMember]
+        Fault = 32,
     }
 
 
     /// <summary>
-    /// The values are implicit: External = 0, XPhoneOwner = 1, XPhone = 2, XPhoneModerator = 3.
+    /// The values are implicit: External = 0, XPhoneOwner = 1, XPhone = 2, XPhoneModerator = 3,
+    /// Secretary = 4.
     /// These are exclusive roles, not flags. Inserting a member shifts every int value after it.
     /// </summary>
     [DataContract]
@@ -1736,6 +1747,12 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// </summary>
         [EnumMember]
         XPhoneModerator,
+        /// <summary>
+        /// XPhone member who manages the conference for others (named by other client versions;
+        /// added at the end).
+        /// </summary>
+        [EnumMember]
+        Secretary,
     }
 
 

@@ -16,6 +16,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         [EnumMember] Internal = 0x02,
         [EnumMember] Moderator = 0x06,
         [EnumMember] Organizer = 0x0E,
+        /// <summary>
+        /// A member who manages the meeting for others (named by other client versions). It
+        /// carries Internal's bit, in the next free bit above Organizer's.
+        /// </summary>
+        [EnumMember] Admin = 0x12,
     }
 
     public enum ATCRoleValidationType

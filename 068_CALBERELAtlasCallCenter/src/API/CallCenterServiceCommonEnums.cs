@@ -154,6 +154,16 @@ namespace CALBEREL.Atlas.CallCenter.API
         /// </summary>
         [EnumMember]
         NotActive,
+        /// <summary>
+        /// States other client versions name and this service does not report (added at the
+        /// end): logged in but not ready, in a meeting, do not disturb.
+        /// </summary>
+        [EnumMember]
+        NotReady,
+        [EnumMember]
+        Meeting,
+        [EnumMember]
+        DoNotDisturb,
     }
     #endregion ATCallCenterAgentSimpleState
 }

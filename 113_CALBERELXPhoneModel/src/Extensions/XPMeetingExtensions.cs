@@ -57,9 +57,12 @@ namespace CALBEREL.XPhone.Model.Extensions
             return new ATCMeetingMember.AddRequest
             {
                 UserId = a_member.Uri,
+                // The creator is the organizer, an internal moderator a moderator (its role carries
+                // Internal's bit), a temporary XPhone user a plain internal member and anyone else
+                // an external guest.
                 Role = a_member.IsSelf ? ATCMeetingMemberRole.Organizer :
-                    a_internalModerator ? ATCMeetingMemberRole.Organizer :
-                    xpPhoneUserUri?.Item2 == true ? ATCMeetingMemberRole.Organizer : ATCMeetingMemberRole.External,
+                    a_internalModerator ? ATCMeetingMemberRole.Moderator :
+                    xpPhoneUserUri?.Item2 == true ? ATCMeetingMemberRole.Internal : ATCMeetingMemberRole.External,
             };
         }
 
@@ -94,11 +97,13 @@ namespace CALBEREL.XPhone.Model.Extensions
 
             var attConference = new ATTSetupConference(ATTSetupConferenceSender.XPhoneClient, a_appointment.Id, room?.MediaIdAudioVideo)
             {
-                ServerMsg = ATTSetupConferenceServerMsg.AddMember
+                ServerMsg = ATTSetupConferenceServerMsg.Setup
             };
-            if (attConference.ServerMsg is ATTSetupConferenceServerMsg.AddMember or ATTSetupConferenceServerMsg.Unknown)
+            if (attConference.ServerMsg is ATTSetupConferenceServerMsg.Setup or ATTSetupConferenceServerMsg.Fault)
             {
-                attConference.Started = room != null || a_appointment.State == ATCMeetingAppointmentState.Started;
+                // An activated appointment has started its life (its media may start); it runs
+                // while its media runs.
+                attConference.Started = room != null || a_appointment.State == ATCMeetingAppointmentState.Activated;
                 attConference.IsActive = a_appointment.State == ATCMeetingAppointmentState.Started;
                 attConference.Culture = settings.Language;
                 attConference.StartTime = a_appointment.StartTime;
@@ -169,18 +174,21 @@ namespace CALBEREL.XPhone.Model.Extensions
 
             switch (a_member.Role)
             {
-                case ATCMeetingMemberRole.Internal:
-                    attMember.User = ATTSetupConferenceUser.XPhoneOwner;
-                    break;
-                case ATCMeetingMemberRole.Organizer:
-                case ATCMeetingMemberRole.External:
-                    attMember.User = ATTSetupConferenceUser.XPhone;
-                    break;
                 case ATCMeetingMemberRole.Moderator:
                     attMember.User = ATTSetupConferenceUser.XPhoneModerator;
                     break;
-                case ATCMeetingMemberRole.None:
+                case ATCMeetingMemberRole.Internal:
+                case ATCMeetingMemberRole.External:
+                    attMember.User = ATTSetupConferenceUser.XPhone;
+                    break;
+                case ATCMeetingMemberRole.Admin:
+                    attMember.User = ATTSetupConferenceUser.Secretary;
+                    break;
+                case ATCMeetingMemberRole.Organizer:
                     attMember.User = ATTSetupConferenceUser.XPhoneOwner;
+                    break;
+                // A member without a role yet keeps the default user.
+                case ATCMeetingMemberRole.None:
                     break;
             }
 

@@ -20,7 +20,7 @@ namespace CALBEREL.XPhone.Model.Extensions
     {
         /// <summary>
         /// Maps only Office, Mobile and HomeOffice to a device symbol; every other number type
-        /// yields ATTDeviceSymbol.None.
+        /// yields the generic ATTDeviceSymbol.Custom.
         /// </summary>
         public static ATTDeviceSymbol DeviceSymbol( this XPCallNumberType a_this )
         {
@@ -171,9 +171,11 @@ namespace CALBEREL.XPhone.Model.Extensions
         /// </summary>
         public static bool ForwardNumberRequired( this ATTSimpleForwardMode a_this )
         {
-            // True when any NumberValid bit is set in the mode, so a combined mode needs a number
-            // as soon as one such bit is present.
-            return (a_this & ATTSimpleForwardMode.Unconditional) != ATTSimpleForwardMode.Off;
+            // True when any bit of a mode that forwards to a number (all, internal or external
+            // calls) is set, so a combined mode needs a number as soon as one such bit is present.
+            // Off and do-not-disturb need none.
+            return (a_this & (ATTSimpleForwardMode.Unconditional | ATTSimpleForwardMode.UnconditionalInternal |
+                              ATTSimpleForwardMode.UnconditionalExternal)) != ATTSimpleForwardMode.Unknown;
         }
 
         public static IXPDevice GetActiveDevice( this XPComponentTelephony a_this )
@@ -433,22 +435,28 @@ namespace CALBEREL.XPhone.Model.Extensions
         /// </summary>
         public static enumAgentStates ToAgentState( this ATCallCenterAgentSimpleState a_state )
         {
-            // Ready, NotReady and Working all count as Available; Break is reported as WrapUp, and
-            // any unlisted state becomes Other.
+            // Ready (Available or Receiving), NotReady and Working (WrapUp) all count as
+            // Available; Break (OnBreak) is reported as WrapUp (working after call), and any
+            // unlisted state becomes Other (unknown).
             switch ( a_state )
             {
             case ATCallCenterAgentSimpleState.Available:
             case ATCallCenterAgentSimpleState.Receiving:
+            case ATCallCenterAgentSimpleState.NotReady:
+            case ATCallCenterAgentSimpleState.WrapUp:
                 return enumAgentStates.AGENTSTATE_READY;
 
             case ATCallCenterAgentSimpleState.LoggedOut:
                 return enumAgentStates.AGENTSTATE_LOGGEDOFF;
 
-            case ATCallCenterAgentSimpleState.WrapUp:
+            case ATCallCenterAgentSimpleState.OnBreak:
                 return enumAgentStates.AGENTSTATE_WORKINGAFTERCALL;
 
-            case ATCallCenterAgentSimpleState.OnBreak:
-                return enumAgentStates.AGENTSTATE_NOTREADY;
+            case ATCallCenterAgentSimpleState.Meeting:
+                return enumAgentStates.Meeting;
+
+            case ATCallCenterAgentSimpleState.DoNotDisturb:
+                return enumAgentStates.DoNotDisturb;
 
             default:
                 return enumAgentStates.AGENTSTATE_UNKNOWN;
