@@ -647,6 +647,18 @@ namespace CALBEREL.Atlas.Connection {
         /// </summary>
         SyncerVersion = 101,
         V2130 = 101,
+        /// <summary>
+        /// Relationship requests to the contact list, by contact id and by XMPP address, that other
+        /// client versions gate without telling their release. They take the last free numbers
+        /// below Version_110 (the one by address the higher), so only servers of the 11x series
+        /// and later are asked.
+        /// </summary>
+        RelationshipRequestMinVersion = 108,
+        RelationshipRequestXMPPMinVersion = 109,
+        /// <summary>
+        /// XPhone 3.4.5 (SDK 12) of other client versions: number 34 by the x.y rule above.
+        /// </summary>
+        ClientXP345_SDK12 = Version_34,
         Version_110 = 110,
         Version_111 = 111,
         Version_112 = 112,
@@ -675,7 +687,7 @@ namespace CALBEREL.Atlas.Connection {
         Version_Current = 124,
         /// <summary>
         /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 70, 72 to 74,
-        /// 76 to 80, 102 to 109), so a cast from an int in a gap gives an unnamed value that is still
+        /// 76 to 80, 102 to 107), so a cast from an int in a gap gives an unnamed value that is still
         /// within range.
         /// </summary>
         Version_Min = 7

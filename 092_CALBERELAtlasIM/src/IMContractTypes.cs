@@ -71,7 +71,23 @@ namespace CALBEREL.Atlas.IM
       /// Mask for all registered channels only.
       /// </summary>
       [EnumMemberAttribute]
-      MaskChannel = AnyChatChannelRegistered | AnyVideoChannelRegistered | AnyDesktopSharingChannelRegistered | AnyConversationChannelRegistered
+      MaskChannel = AnyChatChannelRegistered | AnyVideoChannelRegistered | AnyDesktopSharingChannelRegistered | AnyConversationChannelRegistered,
+
+      /// <summary>
+      /// The user has a mailbox, can receive SMS (named by other client versions; the next bits
+      /// above the channel mask).
+      /// </summary>
+      [EnumMemberAttribute]
+      HasMailbox = 0x100,
+
+      [EnumMemberAttribute]
+      HasSMS = 0x200,
+
+      /// <summary>
+      /// Every bit (named by other client versions), e.g. as a filter that lets every state pass.
+      /// </summary>
+      [EnumMemberAttribute]
+      Max = 0xFFFFFFFF
    } // enum IMState
    #endregion enum IMState
    #region enum IMChannels
@@ -111,6 +127,15 @@ namespace CALBEREL.Atlas.IM
       /// </summary>
       [EnumMemberAttribute]
       Conversation = 8,
+
+      /// <summary>
+      /// Mail and SMS messages are supported (named by other client versions; the next bits).
+      /// </summary>
+      [EnumMemberAttribute]
+      Mail = 16,
+
+      [EnumMemberAttribute]
+      SMS = 32,
    } // enum IMChannels
    #endregion enum IMChannels
    #region enum IMCaps

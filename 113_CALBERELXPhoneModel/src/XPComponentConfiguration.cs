@@ -290,14 +290,14 @@ namespace CALBEREL.XPhone.Model
 
 
         /// <summary>
-        /// Template integration type (None if not initialized)
+        /// Template integration type (native, the client's own Commander UI, if not initialized)
         /// </summary>
         public ATTemplateIntegrationTypes TemplateIntegrationType
         {
             get
             {
-                // None is reported until InitTemplateIntegrationType has been called.
-                return m_templateIntegrationType ?? ATTemplateIntegrationTypes.None;
+                // Native (Commander) is reported until InitTemplateIntegrationType has been called.
+                return m_templateIntegrationType ?? ATTemplateIntegrationTypes.Commander;
             }
         }
 

@@ -1643,16 +1643,16 @@ namespace CALBEREL.XPhone.Model
         private IMState EvaluateIMFilter()
         {
             var chat = this.Root.GetComponent<XPComponentChat>();
-            var filter = IMState.MaskChannel;
+            var filter = IMState.Max;
 
-            if (chat == null || !chat.Channels.HasFlag(IMChannels.Conversation))
+            if (chat == null || !chat.Channels.HasFlag(IMChannels.Mail))
             {
-                filter &= ~IMState.AnyConversationChannelRegistered;
+                filter &= ~IMState.HasMailbox;
             }
 
-            if (chat == null || !chat.Channels.HasFlag(IMChannels.Video))
+            if (chat == null || !chat.Channels.HasFlag(IMChannels.SMS))
             {
-                filter &= ~IMState.AnyVideoChannelRegistered;
+                filter &= ~IMState.HasSMS;
             }
             return filter;
         }

@@ -40,8 +40,8 @@ namespace CALBEREL.XPhone.Model
                 // Group management is offered only when the client version reaches the client-sync
                 // minimum. The final argument is false for the plain variant and true for the plus
                 // drop-down.
-                case ATCommandId.ContactGroupManagement:   if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
-                case ATCommandId.ContactTeamGroupManagement: if (GetClientVersionInfo() >= ATClientVersionInfo.Version_Min) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
+                case ATCommandId.ContactGroupManagement:   if (GetClientVersionInfo() >= ATClientVersionInfo.SyncerVersion) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, false)); break;
+                case ATCommandId.ContactTeamGroupManagement: if (GetClientVersionInfo() >= ATClientVersionInfo.SyncerVersion) a_toolbar.AddCommand(m_cmdContactGroupManagement, a_context, ATCommandMode.ShortcutButton, (a_group, a_container) => SetGroupManagementItems(a_group, a_container, true));  break;
                 case ATCommandId.ContactGroupRemove:               a_toolbar.AddCommand(m_cmdContactGroupRemove, a_context, ATCommandMode.ShortcutButton);    break;
                 case ATCommandId.ContactGroupRename:               a_toolbar.AddCommand(m_cmdContactGroupRename, a_context, ATCommandMode.ShortcutButton);    break;
                 case ATCommandId.ContactGroupAdd:                  a_toolbar.AddCommand(m_cmdContactGroupAdd,    a_context, ATCommandMode.ShortcutButton);    break;
@@ -167,7 +167,7 @@ namespace CALBEREL.XPhone.Model
                 // ReadOnlyMode. A read-only role continues, so the relationship can still be
                 // shown.
                 if (!Parent.Root.GetComponent<XPComponentConfiguration>().ContactList.AllowChangingRelationship &&
-                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.Normal))
+                    !Parent.Root.GetComponent<XPComponentConfiguration>().MasterData.RelationshipRole.HasFlag(ATUserRelationshipRoleEnum.ReadOnlyMode))
                 {
                     XPLog.ContactList.TRACE("Changing of the relationship is not allowed");
 
@@ -211,9 +211,9 @@ namespace CALBEREL.XPhone.Model
                     return;
                 }
 
-                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
+                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.RelationshipRequestMinVersion)
                 {
-                    XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.Version_Min, contactId);
+                    XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.RelationshipRequestMinVersion, contactId);
                     a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                     a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                     return;
@@ -229,9 +229,9 @@ namespace CALBEREL.XPhone.Model
                 else
                 {
                     // contactId cannot be determined, so use xmppAddress, but consider the server version first
-                    if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
+                    if (Parent.ContactList.ClientVersion < ATClientVersionInfo.RelationshipRequestXMPPMinVersion)
                     {
-                        XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.Version_Min, contactId);
+                        XPLog.ContactList.TRACE("Wrong server version < {0}, contactId={1}", ATClientVersionInfo.RelationshipRequestXMPPMinVersion, contactId);
                         a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                         a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                         return;

@@ -86,9 +86,9 @@ namespace CALBEREL.XPhone.Model
                 // The relationship commands need a server client version of at least
                 // ClientXP345_SDK12. The connection check comes first, so this version is only
                 // compared while connected.
-                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.Version_Min)
+                if (Parent.ContactList.ClientVersion < ATClientVersionInfo.ClientXP345_SDK12)
                 {
-                    XPLog.ContactList.TRACE("Wrong server version < {0}", ATClientVersionInfo.Version_Min);
+                    XPLog.ContactList.TRACE("Wrong server version < {0}", ATClientVersionInfo.ClientXP345_SDK12);
                     a_dropDownToolbar.ToolbarData.SetValue("has_relationship", false);
                     a_dropDownToolbar.ToolbarData.SetValue("default_cmd_text", new XPRelationshipData(ResX.Ids_Relationship_NoneCmdDescription, ResX.Ids_Relationship_WrongServerVersionCmdText));
                     return;

@@ -617,7 +617,7 @@ namespace CALBEREL.XPhone.Model
             }
             else
             {
-                this.SetLineAddress(new XPCallNumber(a_line.AddressNumber, a_fmcType.IsSoftphoneType() ? XPCallNumberType.UserMainLine : XPCallNumberType.UserMainLine, XPCallNumberDisplayFormat.Device) { NumberFormat = a_telephony.NumberFormat });
+                this.SetLineAddress(new XPCallNumber(a_line.AddressNumber, a_fmcType.IsSoftphoneType() ? XPCallNumberType.AnyDevice : XPCallNumberType.UserMainLine, XPCallNumberDisplayFormat.Device) { NumberFormat = a_telephony.NumberFormat });
             }
 
             // A softphone's display number is its own line address, so the server value always

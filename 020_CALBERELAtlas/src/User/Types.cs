@@ -83,7 +83,13 @@ namespace CALBEREL.Atlas.User
         [EnumMember()]
         Vip = 1 << 0,
         [EnumMember()]
-        Assistant = 1 << 1
+        Assistant = 1 << 1,
+        /// <summary>
+        /// May see relationships without changing them (named by other client versions; the next
+        /// bit).
+        /// </summary>
+        [EnumMember()]
+        ReadOnlyMode = 1 << 2
     }
 
     /// <summary>

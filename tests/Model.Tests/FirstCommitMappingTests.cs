@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using CALBEREL.Atlas.CallCenter.API;
+using CALBEREL.Atlas.ContactList;
+using CALBEREL.Atlas.Journal;
+using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.Telephony;
+using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.Model.Extensions;
+using Xunit;
+
+namespace Model.Tests
+{
+    /// <summary>States and options the model maps between its own and the SDK's values.</summary>
+    public class FirstCommitMappingTests
+    {
+        [Fact]
+        public void AgentStatesOfTheTeamDeskKeepTheirTelephonyState()
+        {
+            Assert.Equal(enumAgentStates.AGENTSTATE_READY, ATCallCenterAgentSimpleState.WrapUp.ToAgentState());
+            Assert.Equal(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL, ATCallCenterAgentSimpleState.OnBreak.ToAgentState());
+            Assert.Equal(enumAgentStates.DoNotDisturb, ATCallCenterAgentSimpleState.DoNotDisturb.ToAgentState());
+        }
+
+        [Fact]
+        public void OnlyForwardingToANumberNeedsANumber()
+        {
+            Assert.False(ATTSimpleForwardMode.Off.ForwardNumberRequired());
+            Assert.False(ATTSimpleForwardMode.DoNotDisturb.ForwardNumberRequired());
+            Assert.True(ATTSimpleForwardMode.UnconditionalExternal.ForwardNumberRequired());
+        }
+
+        [Fact]
+        public void AMissedCallForwardedOnNamesWhereItWent()
+        {
+            var journal = Model.Create(XPComponentType.Journal).GetComponent<XPComponentJournal>();
+            var server = (JournalClient)typeof(XPComponentJournal).GetField("m_journalClient", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(journal);
+            var call = new ATTCallSerial();
+            call.SetCallParty(new ATTCallNumber("+49 7031 500"), enumCallNumbers.CN_REDIRECTION);
+            var entry = new JournalEntry { Guid = Guid.NewGuid(), TimeStarted = DateTime.UtcNow, ComState = ATComStateEnum.Incall_NoConnect_ForwardTo_Missed, CallSerial = call };
+
+            server.NewJournalEntry(Tuple.Create(entry, (JournalContact)null));
+
+            XPJournalEntry shown = null;
+            for (var i = 0; i < 100 && (shown = journal.FindFirstEntry(e => e.BaseEntry.Guid == entry.Guid)) == null; i++)
+                System.Threading.Thread.Sleep(50);
+            Assert.Contains("500", shown.AdditionalCallStateDescription);
+        }
+
+        [Fact]
+        public void TheOneLineTeamLayoutIsCheckedForAOneLineGroup()
+        {
+            var root = Model.Create(XPComponentType.Contacts);
+            var provider = (IXPCommandProvider<CLSGroup>)typeof(XPComponentContacts).GetField("m_contactListCommandProvider", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(root.GetComponent<XPComponentContacts>());
+            var group = new CLSGroup(Guid.NewGuid(), "Team") { TeamDisplayOptions = CLSDisplayOptions.OneLine };
+            var toolbar = root.Main.CommandManager.CreateCommandToolbar<CLSGroup>(XPCommandToolbarId.TeamPanelDisplayDropDown);
+
+            provider.AddCommand(ATCommandId.ContactTeamDisplayOptionSet, group, toolbar);
+
+            // two lines, one line
+            Assert.Equal(new[] { false, true }, toolbar.Collection.Select(e => e.IsChecked).ToArray());
+        }
+    }
+}
