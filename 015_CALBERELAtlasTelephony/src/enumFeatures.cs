@@ -27,11 +27,6 @@ namespace CALBEREL.Atlas.Telephony
       /// free bit of the line mask).
       /// </summary>
       SetMainLine = 0x00010000,
-      /// <summary>
-      /// The line's authentication data, e.g. the account to sign in with (named by other client
-      /// versions; the next free bit of the line mask).
-      /// </summary>
-      enumFeatureAuthentication = 0x00020000,
       FEATURE_LAMP = 0x00100000,
       FEATURE_PHONE_EVENT = 0x00200000,
       FEATURE_MXP_POPUP = 0x01000000,

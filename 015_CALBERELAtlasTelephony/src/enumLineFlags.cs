@@ -37,5 +37,10 @@ namespace CALBEREL.Atlas.Telephony
       /// </summary>
       LineSupportsAuthenticationCode = 0x00400000,
       LineSupportsAuthenticationDeviceName = 0x04000000,
+      /// <summary>
+      /// The line's basic forwarding overrides its calls (named by other client versions; the
+      /// next free bit).
+      /// </summary>
+      SERV_BASIC_FORWARD_OVERRIDE = 0x08000000,
    }
 }

@@ -36,14 +36,14 @@ namespace CALBEREL.XPhone.Model
                 (s, c) => { UpdateNumber(); }
                 );
             m_observer.RegisterHandler<ATCallCenterObservableBase>(ATCallCenterObservableBase.ObjectStateProperty,
-                (s, c) => { if (s.ObjectState == ATCallCenterObjectState.Offline) Detach((ATCallCenterCall)s); }
+                (s, c) => { if (s.ObjectState == ATCallCenterObjectState.Idle) Detach((ATCallCenterCall)s); }
                 );
             m_observer.AddSource(a_call);
 
             UpdateNumber();
             // A call that was already removed when wrapped is dropped at once, because its removal
             // event will not fire again.
-            if (BaseCall?.ObjectState == ATCallCenterObjectState.Offline) Detach(BaseCall);
+            if (BaseCall?.ObjectState == ATCallCenterObjectState.Idle) Detach(BaseCall);
         }
 
         #endregion

@@ -333,7 +333,7 @@ namespace CALBEREL.XPhone.Model
 					// Only servers at Version6000 or later are asked to return the Xmpp account.
 					if (userServiceSearch.ClientVersion >= ATClientVersionInfo.Version_60)
 					{
-						sType |= USMOneUserSearchType.Flag_UserStatus;
+						sType |= USMOneUserSearchType.ReturnXmppAccount;
 					}
 					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(a_uris, sType));
 					CacheUserInfo(uSMUserInfo);

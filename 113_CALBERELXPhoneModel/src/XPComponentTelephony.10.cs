@@ -381,7 +381,7 @@ namespace CALBEREL.XPhone.Model
                 // container changes from adding a second one.
                 s.User.ForEach(x => x.Extensions.GetOrAddExtension(() => new XPContactListObserver(contactList, x.XmppAddress)));
 
-                if (((s.SelfUser as ATCallCenterObservableBase)?.ObjectState ?? ATCallCenterObjectState.Offline) != ATCallCenterObjectState.Offline) m_observer.TryAddSource(s.SelfUser);
+                if (((s.SelfUser as ATCallCenterObservableBase)?.ObjectState ?? ATCallCenterObjectState.Idle) != ATCallCenterObjectState.Idle) m_observer.TryAddSource(s.SelfUser);
                 UpdateCallCenterSelfAgent(CallCenter);
             }
         }

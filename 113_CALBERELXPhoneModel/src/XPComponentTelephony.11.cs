@@ -79,7 +79,7 @@ namespace CALBEREL.XPhone.Model
 				// a code or device name is actually required.
 				string authData = null;
 				line.GetFeatureData(
-					enumFeatures.enumFeatureAuthentication,
+					enumFeatures.FEATURE_MXP_SERVICE,
 					out authData);
 
 				// LineSupportsAuthentication alone is not enough; without code or device name

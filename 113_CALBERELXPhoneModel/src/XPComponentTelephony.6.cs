@@ -95,7 +95,7 @@ namespace CALBEREL.XPhone.Model {
 			// Reached only for calls that were already published and kept or changed their
 			// conference role. The forwarding-override flag keeps the call out of the FS
 			// conference even while connected.
-			if (e.Call.State == enumCallStates.CS_CONNECTED && (e.Call.Line.LineFlags & enumLineFlags.FLAG_PABX) == 0) {
+			if (e.Call.State == enumCallStates.CS_CONNECTED && (e.Call.Line.LineFlags & enumLineFlags.SERV_BASIC_FORWARD_OVERRIDE) == 0) {
 				AttachFsConference(xpf);
 				return;
 			}

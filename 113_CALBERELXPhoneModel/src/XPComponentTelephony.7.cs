@@ -219,7 +219,7 @@ namespace CALBEREL.XPhone.Model
       // its CTI media is removed from the member, so the member can take the new call.
       if (member_call != null && member_call != a_call && member_call.State != enumCallStates.CS_UNKNOWN)
       {
-        Root.Main.ConversationManager.AddOrCreate(member_call, member_call.BaseCall.HasFlags(enumCallStateFlags.CSA_OUTCALL), c => member.RemoveMedia(XPCMediaType.CTI));
+        Root.Main.ConversationManager.AddOrCreate(member_call, member_call.BaseCall.HasFlags(enumCallStateFlags.CSA_CONF_MASTER), c => member.RemoveMedia(XPCMediaType.CTI));
       }
 
       var conversation = answer.Member?.Conversation;
@@ -262,7 +262,7 @@ namespace CALBEREL.XPhone.Model
       // Invalid (ended) calls get no new conversation.
       if (a_call != null && a_call.State != enumCallStates.CS_UNKNOWN)
       {
-        XPConversation conversation = Root.Main.ConversationManager.AddOrCreate(a_call, a_call.BaseCall.HasFlags(enumCallStateFlags.CSA_OUTCALL), c => member.RemoveMedia(XPCMediaType.CTI));
+        XPConversation conversation = Root.Main.ConversationManager.AddOrCreate(a_call, a_call.BaseCall.HasFlags(enumCallStateFlags.CSA_CONF_MASTER), c => member.RemoveMedia(XPCMediaType.CTI));
 
         XPLog.Telephony.INFO(() => $"New conversation after detaching call {a_call} from conference member: {conversation}");
       }

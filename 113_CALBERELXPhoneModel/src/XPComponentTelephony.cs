@@ -170,12 +170,12 @@ internal                            XPComponentTelephony                        
     m_observer.RegisterHandler<ATCallCenterAgent>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
         if (CallCenter != null) {
             SetAgentState(s.GetAgentStateOnline(true).ToAgentState(), XPAgentProvider.TeamDesk);
-            if (s.ObjectState == ATCallCenterObjectState.Offline)
+            if (s.ObjectState == ATCallCenterObjectState.Idle)
                 UpdateCallCenterSelfAgent(CallCenter);
         }
         // Deleted agents and users are dropped from the observer whether or not a call-center
         // service is still set, so deleted objects do not stay observed.
-        if (s.ObjectState == ATCallCenterObjectState.Offline)
+        if (s.ObjectState == ATCallCenterObjectState.Idle)
             m_observer.RemoveSource(s);
     });
     m_observer.RegisterHandler<ATCallCenterUser>(ATCallCenterUser.AgentProperty, (s, c) => {
@@ -183,7 +183,7 @@ internal                            XPComponentTelephony                        
             UpdateCallCenterSelfAgent(CallCenter);
     });
     m_observer.RegisterHandler<ATCallCenterUser>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
-        if (s.ObjectState == ATCallCenterObjectState.Offline)
+        if (s.ObjectState == ATCallCenterObjectState.Idle)
             m_observer.RemoveSource(s);
     });
 

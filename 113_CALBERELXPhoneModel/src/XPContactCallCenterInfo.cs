@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.Model
 
               // Returning here keeps the existing temporary queue instance rather than replacing
               // it on every refresh.
-              if (Queue?.ObjectState == ATCallCenterObjectState.Idle)
+              if (Queue?.ObjectState == ATCallCenterObjectState.Unknown)
                 return; // Temporary queue already exists
 
               Queue = ATCallCenterQueue.CreateTemporary(uri, 
@@ -175,7 +175,7 @@ namespace CALBEREL.XPhone.Model
                 m_observer.RegisterHandler<ATCallCenterQueue>(ATCallCenterQueue.ObjectStateProperty,
                     (s, c) =>
                     {
-                      if(s.ObjectState == ATCallCenterObjectState.Offline)
+                      if(s.ObjectState == ATCallCenterObjectState.Idle)
                       {
                         // re-add on next instantiation on CallCenter component
                         m_observer.RemoveSource(s);
@@ -193,9 +193,9 @@ namespace CALBEREL.XPhone.Model
               m_observer.AddOrReplaceSource(newQueue);
 
               // Edge case: Queue was removed before was fetched - don't if it has already been removed
-              if (newQueue.ObjectState == ATCallCenterObjectState.Offline)
+              if (newQueue.ObjectState == ATCallCenterObjectState.Idle)
               {
-                // A queue already marked Removed raises no state change, so it is detached and
+                // A queue already closed (removed) raises no state change, so it is detached and
                 // cleared here directly.
                 m_observer.RemoveSource(newQueue);
 

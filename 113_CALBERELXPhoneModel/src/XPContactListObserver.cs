@@ -44,7 +44,7 @@ namespace CALBEREL.XPhone.Model {
             // When an attached user or queue reports Deleted, the observer disposes itself, which
             // also detaches the call-center info from the contact.
             m_observer.RegisterHandler<ATCallCenterObservableBase>(ATCallCenterObservableBase.ObjectStateProperty, (s, c) => {
-                if(s.ObjectState == ATCallCenterObjectState.Offline) {
+                if(s.ObjectState == ATCallCenterObjectState.Idle) {
                     Dispose();
                 }
             });
@@ -129,7 +129,7 @@ namespace CALBEREL.XPhone.Model {
 
             // An owner that is already Deleted disposes the observer at once, but the owner is
             // still stored and a refresh is attempted, which the disposed flag then skips.
-            if(a_owner.ObjectState == ATCallCenterObjectState.Offline) {
+            if(a_owner.ObjectState == ATCallCenterObjectState.Idle) {
                 Dispose();
             }
 
@@ -161,7 +161,7 @@ namespace CALBEREL.XPhone.Model {
 
             m_observer.AddOrReplaceSource(a_owner, ATPropertyObserver.SourceReference.Weak);
 
-            if(a_owner.ObjectState == ATCallCenterObjectState.Offline) {
+            if(a_owner.ObjectState == ATCallCenterObjectState.Idle) {
                 Dispose();
             }
 

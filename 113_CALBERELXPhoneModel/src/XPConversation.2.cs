@@ -540,7 +540,7 @@ namespace CALBEREL.XPhone.Model
          // first XPCState value when no default is given.
          if (!state.HasValue || a_force) state = a_default ?? default(XPCState);
 
-         // A terminated state becomes Disconnected unless an external terminate is pending, so the
+         // A terminated state becomes Inactive unless an external terminate is pending, so the
          // conversation stays visible when auto-terminate is off or when a closed or scheduled
          // conversation should still be shown.
          if (m_externalTerminatePending == 0 && state == XPCState.Terminated)

@@ -26,6 +26,10 @@ namespace CALBEREL.Atlas.UserService.Search
 
 		// Flag defined behaviour
 		Flag_UserStatus = USMAllUsersSearchType.Flag_UserStatus,
+		/// <summary>
+		/// Returns the user's XMPP account as well (named by other client versions).
+		/// </summary>
+		ReturnXmppAccount = USMAllUsersSearchType.Flag_ReturnXmppAccount,
 
 		// Masks
 		TypeMask = USMAllUsersSearchType.TypeMask,
@@ -58,6 +62,11 @@ namespace CALBEREL.Atlas.UserService.Search
 
 		// Flag defined behaviour
 		Flag_UserStatus = 0x0000100,
+		/// <summary>
+		/// Returns the user's XMPP account as well (named by other client versions; the next flag
+		/// bit).
+		/// </summary>
+		Flag_ReturnXmppAccount = 0x0000200,
 
 		// Masks
 		TypeMask = 0x000000FF,
