@@ -108,7 +108,7 @@ namespace CALBEREL.XPhone.Model
 			if (ConferenceDbGuid.HasValue)
 				Type = XPAppointmentType.Meeting;
 			else
-			if (a_appointment.OriginType == CalendarSyncSource.Unknown)
+			if (a_appointment.OriginType == CalendarSyncSource.Notes)
 				Type = XPAppointmentType.Notes;
 			else
 			if (a_appointment.OriginType == CalendarSyncSource.Outlook)

@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.CallCenter.API;
+using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Model;
@@ -21,6 +24,18 @@ namespace Model.Tests
             Assert.Equal(enumAgentStates.AGENTSTATE_READY, ATCallCenterAgentSimpleState.WrapUp.ToAgentState());
             Assert.Equal(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL, ATCallCenterAgentSimpleState.OnBreak.ToAgentState());
             Assert.Equal(enumAgentStates.DoNotDisturb, ATCallCenterAgentSimpleState.DoNotDisturb.ToAgentState());
+        }
+
+        [Fact]
+        public async Task AnInternalModeratorIsInvitedToAMeetingAsModerator()
+        {
+            var root = Model.Create(XPComponentType.Contacts);
+            var uri = new ATUri("xmpp:bob@example.test");
+            var member = (XPCMember)Activator.CreateInstance(typeof(XPCMember), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { XPContact.CreateFromUri(root, uri), uri, null }, null);
+
+            Assert.Equal(ATCMeetingMemberRole.Moderator, (await member.ToMeetingMemberRequestAsync(true)).Role);
+            Assert.Equal(ATCMeetingMemberRole.External, (await member.ToMeetingMemberRequestAsync()).Role);
         }
 
         [Fact]
