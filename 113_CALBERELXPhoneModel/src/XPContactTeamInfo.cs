@@ -403,7 +403,7 @@ namespace CALBEREL.XPhone.Model
 		{
 			// - 1. priority has CallCenter
 			ATCallCenterQueueState callCenterState=Contact.PresenceCallCenterState?.QueueState??ATCallCenterQueueState.Unknown;
-			// A configured queue counts even when the queue state is NoEntry; that case falls to
+			// A configured queue counts even when the queue state is Unknown; that case falls to
 			// the default branch and yields Offline.
 			if (callCenterState != ATCallCenterQueueState.Unknown || 
 			    Contact.CallCenterInfo?.Queue!=null)

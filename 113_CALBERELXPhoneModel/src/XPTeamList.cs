@@ -385,7 +385,7 @@ namespace CALBEREL.XPhone.Model
                                                           null).ContinueWithThreadPool(false);
                 
                 // Manual ordering is kept when the info text changes. Any other order follows the
-                // new info text, and types with no case here fall back to DisplayName.
+                // new info text, and types with no case here fall back to ByName.
                 if (a_group.TeamContactSortOrder == CLSContactSortOrder.NoneOrCustom)
                 {
                     return;
