@@ -84,8 +84,8 @@ namespace CALBEREL.XPhone.Model
 
 				// LineSupportsAuthentication alone is not enough; without code or device name
 				// support there is nothing for the user to enter.
-				if (!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION) &&
-					!line.LineFlags.HasFlag(enumLineFlags.FLAG_AUTHENTICATION))
+				if (!line.LineFlags.HasFlag(enumLineFlags.LineSupportsAuthenticationCode) &&
+					!line.LineFlags.HasFlag(enumLineFlags.LineSupportsAuthenticationDeviceName))
 				{
 					XPLog.Telephony.TRACE(() => $@"Authentication not necessary");
 					ActiveDeviceAuthentication = default;
