@@ -434,7 +434,7 @@ namespace CALBEREL.XPhone.Model
 
                 XPForwarding oldActiveForwarding = a_list?.FirstOrDefault(x => x?.IsActive ?? false);
                 for (XPForwarding x = oldActiveForwarding; x != null; x = (a_list?.FirstOrDefault(y => y?.IsActive ?? false)))
-                    if (x.IsFollowMe && x.ForwardMode == ATTSimpleForwardMode.Unconditional && a_item.ForwardMode != ATTSimpleForwardMode.Unconditional)
+                    if (x.IsFollowMe && x.ForwardMode == ATTSimpleForwardMode.Off && a_item.ForwardMode != ATTSimpleForwardMode.Off)
                         x.SetFollowMeOff(false);
                     else
                         return;
@@ -508,13 +508,13 @@ namespace CALBEREL.XPhone.Model
                     }
                     else if (activeFwding != null)
                     {
-                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.Unconditional));
+                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.Off));
                     }
 
                     if (activeFwding != null)
                     {
                         AddDefaultForwarding(ref mergedList, a_device, config);
-                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.Unconditional));
+                        AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, a_device, ATTSimpleForwardMode.ForwardQueue));
                         AddForwarding(ref mergedList, XPForwarding.SeperatorRecentForwarding); // sep
                         AddForwarding(ref mergedList, activeFwding, false, true);
                         AddForwarding(ref mergedList, XPForwarding.CreateRecentForwarding(this, a_device, config?.ClientData.RecentForwarding));
@@ -526,7 +526,7 @@ namespace CALBEREL.XPhone.Model
                     // custom
                     if (activeFwding != null)
                     {
-                        var customFwding = XPForwarding.CreateCustomForwarding(this, a_device, activeFwding.ForwardMode != ATTSimpleForwardMode.Unconditional);
+                        var customFwding = XPForwarding.CreateCustomForwarding(this, a_device, activeFwding.ForwardMode != ATTSimpleForwardMode.Off);
                         if (customFwding != null)
                         {
                             AddForwarding(ref mergedList, customFwding);
@@ -553,7 +553,7 @@ namespace CALBEREL.XPhone.Model
                         if (activeFwding != null)
                         {
                             AddDefaultForwarding(ref mergedList, cti, config);
-                            AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, cti, ATTSimpleForwardMode.Unconditional));
+                            AddForwarding(ref mergedList, XPForwarding.CreateCTIForwarding(this, cti, ATTSimpleForwardMode.ForwardQueue));
                             AddForwarding(ref mergedList, XPForwarding.SeperatorRecentForwarding); // sep
                             AddForwarding(ref mergedList, activeFwding, false, true);
                             AddForwarding(ref mergedList, XPForwarding.CreateRecentForwarding(this, cti, config?.ClientData.RecentForwarding));

@@ -1833,5 +1833,9 @@ namespace CALBEREL.Atlas.Telephony
 
         /// <summary>Forward calls while busy (named by the forwarding configuration of the view models).</summary>
         Busy = 1 << 5,
+
+        /// <summary>Forward calls to a queue (named by the model's default forwarding list); no line
+        /// capability of this layout offers it.</summary>
+        ForwardQueue = 1 << 6,
     }
 }

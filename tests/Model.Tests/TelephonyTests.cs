@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.Telephony;
@@ -61,7 +65,28 @@ namespace Model.Tests
 
             line.Verify();
         }
-    
+
+        [Fact]
+        public void AnActiveLineForwardingTakesOverFromTheFollowMeOffEntry()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            var telephony = Model.Create(XPComponentType.Telephony).GetComponent<XPComponentTelephony>();
+            var fmc = new Mock<IXPDevice>();
+            fmc.SetupGet(d => d.Type).Returns(XPDeviceType.FMC);
+            // mobile on / mobile off; with no FMC device at the client the Off entry is the active one
+            var list = (List<XPForwarding>)typeof(XPForwarding).GetMethod("CreateFMCForwarding", flags)
+                .Invoke(null, new object[] { telephony, fmc.Object, typeof(XPComponentTelephony).GetProperty("Client", flags).GetValue(telephony), false });
+            var lineForwarding = (XPForwarding)Activator.CreateInstance(typeof(XPForwarding), flags, null, new object[] { Device(Line().Object), null }, null);
+            typeof(XPForwarding).GetProperty("ForwardMode").SetValue(lineForwarding, ATTSimpleForwardMode.Unconditional);
+            typeof(XPForwarding).GetProperty("IsActive").SetValue(lineForwarding, true);
+
+            var args = new object[] { list, lineForwarding, false, true };
+            typeof(XPComponentTelephony).GetMethod("AddForwarding", flags, null,
+                new[] { typeof(List<XPForwarding>).MakeByRefType(), typeof(XPForwarding), typeof(bool), typeof(bool) }, null).Invoke(null, args);
+
+            Assert.Equal(new[] { false, false, true }, ((List<XPForwarding>)args[0]).Select(f => f.IsActive).ToArray());
+        }
+
         [Fact]
         public async Task NoCallOnALineOutOfService()
         {
