@@ -656,9 +656,9 @@ namespace CALBEREL.XPhone.Model
             {
                 XPComponentTelephony telephony = m_root.GetComponent<XPComponentTelephony>();
 
-                // With DefaultSort the contacts keep the order they were added in, which follows
-                // the contact order of a_contacts.
-                if (a_group.TeamContactSortOrder != CLSContactSortOrder.ByName)
+                // With NoneOrCustom (no sort order, or the user's own) the contacts keep the order
+                // they were added in, which follows the contact order of a_contacts.
+                if (a_group.TeamContactSortOrder != CLSContactSortOrder.NoneOrCustom)
                 {
                     XPContactTeamContactComparer comparer = new XPContactTeamContactComparer(a_group, telephony);
                     a_contacts.Sort(comparer);

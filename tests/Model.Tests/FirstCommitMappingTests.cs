@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -9,6 +10,7 @@ using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Journal;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using Xunit;
@@ -76,6 +78,21 @@ namespace Model.Tests
 
             // two lines, one line
             Assert.Equal(new[] { false, true }, toolbar.Collection.Select(e => e.IsChecked).ToArray());
+        }
+
+        [Fact]
+        public void ATeamSortedByNameShowsItsContactsByName()
+        {
+            var root = Model.Create(XPComponentType.Contacts);
+            XPTeamItem Item(string a_first, string a_last) => new XPTeamItem(XPContact.Create(root,
+                new VDCContact(VDCAdapter.Temporary, new Dictionary<string, object> { { "givenName", a_first }, { "sn", a_last } })));
+            var team = new ATThreadSafeList<XPTeamItem> { Item("Zora", "Zorn"), Item("Anna", "Berg") };
+            var teamList = Activator.CreateInstance(typeof(XPTeamList), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { root }, null);
+
+            typeof(XPTeamList).GetMethod("SortContacts", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(teamList, new object[] { new CLSGroup(Guid.NewGuid(), "Team") { TeamContactSortOrder = CLSContactSortOrder.ByName }, team });
+
+            Assert.Equal(new[] { "Anna Berg", "Zora Zorn" }, team.Select(t => t.Contact.DisplayName).ToArray());
         }
     }
 }
