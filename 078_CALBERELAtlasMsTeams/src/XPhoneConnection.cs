@@ -422,13 +422,13 @@ namespace CALBEREL.Atlas.MsTeams
                 {
                     // Preferred choice is an active pattern named "ms teams". When it is used, no
                     // team status text is set, so the pattern's own text applies.
-                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
+                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unlimited, null));
                     teamsPresence = true;
                     SetupInATeamsCallAppointment(inACallAppointment);
                 }
                 else if (TryGetPattern(out pattern, XPhoneAvailabilityStatus.Busy))
                 {
-                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
+                    inACallAppointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unlimited, null));
                     SetupInATeamsCallAppointment(inACallAppointment, ResX.IdsAppointmentStatusText);
                 }                   
                 else
@@ -477,7 +477,7 @@ namespace CALBEREL.Atlas.MsTeams
                 if (TryGetPattern(out var pattern, a_status))
                 {
                     Log.LogInfo($"Create new XPhone appointment with pattern {pattern}");
-                    appointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unspecified, null));
+                    appointment = new AUPAppointment(pattern as AUPAppointmentPattern, AUPPeriod.NewPeriod(AUPStatusDurations.Unlimited, null));
                 }
                 else
                 {
