@@ -191,6 +191,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// 全て
         /// </summary>
         All,
+
+        /// <summary>
+        /// Message store query (named by the search queue): queued in the message queue, where it
+        /// cancels the waiting MAPI store queries of the search queue.
+        /// </summary>
+        MessageStoreQueryType,
+
+        /// <summary>
+        /// MAPI store query (named by the search queue): an "open folder" query of the search queue.
+        /// </summary>
+        MAPIStoreQueryType,
     }
 
     /// <summary>

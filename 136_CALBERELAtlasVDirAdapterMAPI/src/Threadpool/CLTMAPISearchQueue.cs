@@ -132,7 +132,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
 
       // a_query must not be null, because QueryType is read here. MessageStoreQueryType entries go
       // to the message queue and all other types to the search queue.
-      if (MAPIQueryType.None == a_query.QueryType)
+      if (MAPIQueryType.MessageStoreQueryType == a_query.QueryType)
       {
         result = AddMessage(a_query, a_priority);
       }
@@ -200,9 +200,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
         if (query != null)
         {
           // A correction in order that ALL "open folder"-calls are executed first and only one time (in case of a unit extent)....
-          if (MAPIQueryType.None == query.QueryType)
+          if (MAPIQueryType.MessageStoreQueryType == query.QueryType)
           {
-            cancelQueries(MAPIQueryType.None, ref m_searchQueue);
+            cancelQueries(MAPIQueryType.MAPIStoreQueryType, ref m_searchQueue);
           }
           else
           {
