@@ -29,6 +29,10 @@ namespace CALBEREL.Atlas.ContactList
         LastNameShortFirstNameLong,
         FirstName,
         LastName,
+        /// <summary>
+        /// Last name and first name both short (named by other client versions); added at the end.
+        /// </summary>
+        LastNameShortFirstNameShort,
     }
 
     public enum CLSContactInfoTextType

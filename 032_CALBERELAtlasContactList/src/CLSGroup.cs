@@ -209,10 +209,11 @@ namespace CALBEREL.Atlas.ContactList
             {
                 case CLSContactDisplayNameType.LastNameLongFirstNameLong:
                 case CLSContactDisplayNameType.LastNameShortFirstNameLong:
+                case CLSContactDisplayNameType.LastNameShortFirstNameShort:
                 case CLSContactDisplayNameType.LastNameLongFirstNameShort:
                     return TeamContactDisplayName;
             }
-            // Any stored value outside the three recognised name formats, including one with no
+            // Any stored value outside the four recognised name formats, including one with no
             // enum member, falls back to LastNameLongFirstNameLong, so the result is always one of
             // the cases above.
             return CLSContactDisplayNameType.LastNameLongFirstNameLong;
