@@ -477,7 +477,7 @@ namespace CALBEREL.XPhone.Model
             foreach (var x in numbers)
             {
                 if (added.Add(x.CallNumber.GetCnoHash(a_device.Line)))
-                    AddForwarding(ref a_list, XPForwarding.CreateDefaultForwarding(this, a_device, ATTSimpleForwardMode.DoNotDisturb, x, true));
+                    AddForwarding(ref a_list, XPForwarding.CreateDefaultForwarding(this, a_device, ATTSimpleForwardMode.Busy, x, true));
             }
         }
 
@@ -502,7 +502,7 @@ namespace CALBEREL.XPhone.Model
                 if (a_default)
                 {
                     // default
-                    if (followMeFwding != null && followMeFwding[0].ForwardMode == ATTSimpleForwardMode.DoNotDisturb)
+                    if (followMeFwding != null && followMeFwding[0].ForwardMode == ATTSimpleForwardMode.Busy)
                     {
                         AddForwarding(ref mergedList, followMeFwding);
                     }

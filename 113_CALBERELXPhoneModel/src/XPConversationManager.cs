@@ -672,7 +672,7 @@ namespace CALBEREL.XPhone.Model
             // For a comfort call on a conversation with an open session, the CTI session is added
             // again so that chat keeps working after the self member was dropped and the
             // conversation recreated.
-            if (ret.Session is { } session && (a_call.Flags & enumCallStateFlags.CSA_COMPLETION) != 0)
+            if (ret.Session is { } session && (a_call.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_COMPLETION)
             {
                 // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
                 if (session.Execute(s => !s.IsClosed, false))
@@ -738,7 +738,7 @@ namespace CALBEREL.XPhone.Model
                 a_executeAfterAdd?.Invoke(ret);
             }
 
-            if (ret.Session is { } session && a_media.GetSource<XPCall>()?.Flags.HasFlag(enumCallStateFlags.CSA_COMPLETION) == true)
+            if (ret.Session is { } session && (a_media.GetSource<XPCall>()?.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_COMPLETION)
             {
                 // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
                 if (session.Execute(s => !s.IsClosed, false))

@@ -5,8 +5,9 @@ using System.Linq;
 namespace CALBEREL.Atlas.ExternalProcess
 {
     /// <summary>
-    /// Where this code runs: in the server process (its AtlasSrvExport assembly is loaded or beside
-    /// the program), in an external adapter process started by the server, or in a client program.
+    /// Where this code runs: in the server process (the server host's loader has its configuration
+    /// file), in an external adapter process started by the server, or in a client program. A client
+    /// that merely has the loader assembly beside it or loaded stays a client.
     /// </summary>
     public static class ATProcessInfo
     {
@@ -14,8 +15,8 @@ namespace CALBEREL.Atlas.ExternalProcess
         {
             try
             {
-                return AppDomain.CurrentDomain.GetAssemblies().Any(a => string.Equals(a.GetName().Name, "AtlasSrvExport", StringComparison.OrdinalIgnoreCase))
-                    || System.IO.File.Exists(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AtlasSrvExport.dll"));
+                var loader = Type.GetType("CALBEREL.Atlas.Loader.ATLoaderServices, atlassrvexport");
+                return loader != null && loader.GetProperty("ConfigFilePath")?.GetValue(null) != null;
             }
             catch (Exception)
             {
