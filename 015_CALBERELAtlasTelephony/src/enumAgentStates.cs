@@ -13,11 +13,12 @@ namespace CALBEREL.Atlas.Telephony
       AGENTSTATE_BUSY = 0x00000008,
       AGENTSTATE_NOTREADY = 0x00000010,
       /// <summary>
-      /// States other client versions name (in a meeting, do not disturb); they take the next
-      /// free state bits.
+      /// States other client versions name (in a meeting, do not disturb, a known state other
+      /// than the ones above); they take the next free state bits.
       /// </summary>
       Meeting = 0x00000020,
       DoNotDisturb = 0x00000040,
+      Other = 0x00000080,
       /// <summary>
       /// State values are single bits within this byte.
       /// </summary>

@@ -46,6 +46,11 @@ namespace CALBEREL.Atlas.ContactList
         /// The mobile number (PhoneMobil in other client versions); added at the end.
         /// </summary>
         MobileNumber,
+        /// <summary>
+        /// No info text chosen (hide info; named by other client versions); added at the end. It
+        /// shows like TeamDisplayNumber.
+        /// </summary>
+        None,
     }
 
     // NOTE: RS values must not be changed in this enum because it is used to store the sort order settings !!!

@@ -413,8 +413,8 @@ namespace CALBEREL.XPhone.Model
         //VU#114130
         private void ContactTeam_AddSetInfoTextTypeCommand(CLSGroup a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
-            // Unknown ids (hide info) map to TeamDisplayNumber, the type without extra info text:
-            // the team then shows its display number, and the labels name the display number.
+            // Unknown ids map to None. GetContactInfoTextTypeCommandText shows None, like any
+            // unmapped type, as the display-number text.
             CLSContactInfoTextType type;
             switch (a_commandid)
             {
@@ -431,7 +431,7 @@ namespace CALBEREL.XPhone.Model
                     type = CLSContactInfoTextType.Company;
                     break;
                 default:
-                    type = CLSContactInfoTextType.TeamDisplayNumber;
+                    type = CLSContactInfoTextType.None;
                     break;
             }
 
@@ -525,7 +525,7 @@ namespace CALBEREL.XPhone.Model
                     type = CLSContactInfoTextType.Company;
                     break;
                 default:
-                    type = CLSContactInfoTextType.TeamDisplayNumber;
+                    type = CLSContactInfoTextType.None;
                     break;
             }
 

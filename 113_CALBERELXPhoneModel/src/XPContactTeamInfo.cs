@@ -591,6 +591,7 @@ namespace CALBEREL.XPhone.Model
 				case ATCallCenterAgentSimpleState.Unknown:
 					return XPContactTeamState.ACDReady;
 
+				case ATCallCenterAgentSimpleState.NotReady:
 				case ATCallCenterAgentSimpleState.OnBreak:
 					return XPContactTeamState.ACDNotReady;
 

@@ -26,6 +26,8 @@ namespace Model.Tests
             Assert.Equal(enumAgentStates.AGENTSTATE_READY, ATCallCenterAgentSimpleState.WrapUp.ToAgentState());
             Assert.Equal(enumAgentStates.AGENTSTATE_WORKINGAFTERCALL, ATCallCenterAgentSimpleState.OnBreak.ToAgentState());
             Assert.Equal(enumAgentStates.DoNotDisturb, ATCallCenterAgentSimpleState.DoNotDisturb.ToAgentState());
+            // a known state without its own telephony state is not an unknown (non-agent) state
+            Assert.Equal(enumAgentStates.Other, ATCallCenterAgentSimpleState.InAQueueCall.ToAgentState());
         }
 
         [Fact]
@@ -78,6 +80,19 @@ namespace Model.Tests
 
             // two lines, one line
             Assert.Equal(new[] { false, true }, toolbar.Collection.Select(e => e.IsChecked).ToArray());
+        }
+
+        [Fact]
+        public void HidingTheInfoTextIsNotCheckedForATeamShowingItsDisplayNumber()
+        {
+            var root = Model.Create(XPComponentType.Contacts);
+            var provider = (IXPCommandProvider<CLSGroup>)typeof(XPComponentContacts).GetField("m_contactListCommandProvider", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(root.GetComponent<XPComponentContacts>());
+            var toolbar = root.Main.CommandManager.CreateCommandToolbar<CLSGroup>(XPCommandToolbarId.TeamPanelDisplayDropDown);
+
+            provider.AddCommand(ATCommandId.TeamSetInfoTextToHideInfo, new CLSGroup(Guid.NewGuid(), "Team"), toolbar);
+
+            Assert.False(toolbar.Collection.Single().IsChecked);
         }
 
         [Fact]

@@ -21,6 +21,14 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         /// carries Internal's bit, in the next free bit above Organizer's.
         /// </summary>
         [EnumMember] Admin = 0x12,
+        /// <summary>
+        /// Members asked to take part who have no role of their own yet (named by other client
+        /// versions): invited, invited ahead of the meeting, requested. They carry no Internal
+        /// bit and take the next free bits.
+        /// </summary>
+        [EnumMember] Invited = 0x20,
+        [EnumMember] PreInvited = 0x40,
+        [EnumMember] Requested = 0x80,
     }
 
     public enum ATCRoleValidationType

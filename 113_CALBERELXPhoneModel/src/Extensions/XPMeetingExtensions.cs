@@ -189,6 +189,9 @@ namespace CALBEREL.XPhone.Model.Extensions
                     break;
                 // A member without a role yet keeps the default user.
                 case ATCMeetingMemberRole.None:
+                case ATCMeetingMemberRole.Invited:
+                case ATCMeetingMemberRole.PreInvited:
+                case ATCMeetingMemberRole.Requested:
                     break;
             }
 

@@ -437,7 +437,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         {
             // Ready (Available or Receiving), NotReady and Working (WrapUp) all count as
             // Available; Break (OnBreak) is reported as WrapUp (working after call), and any
-            // unlisted state becomes Other (unknown).
+            // unlisted state becomes Other.
             switch ( a_state )
             {
             case ATCallCenterAgentSimpleState.Available:
@@ -459,7 +459,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                 return enumAgentStates.DoNotDisturb;
 
             default:
-                return enumAgentStates.AGENTSTATE_UNKNOWN;
+                return enumAgentStates.Other;
             }
         }
 
