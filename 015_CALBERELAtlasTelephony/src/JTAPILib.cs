@@ -29,6 +29,11 @@ namespace CALBEREL.Atlas.Telephony
 		/// </summary>
 		PHONE_STATE_INSERVICE_OWNER	= 0x1000,
 		/// <summary>
+		/// The treatment of the phone's properties changed, so its device data is read again
+		/// (named by other client versions; the next free attribute bit).
+		/// </summary>
+		PropertyTreatment		= 0x2000,
+		/// <summary>
 		/// PSA_MASK covers bits 4 to 19 (0x00010 through 0x80000), so the attributes never overlap
 		/// the state nibble or the PSC_ bits from 0x100000 upward.
 		/// </summary>

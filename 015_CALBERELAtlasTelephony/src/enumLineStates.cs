@@ -29,6 +29,12 @@ namespace CALBEREL.Atlas.Telephony
       /// </summary>
       LSA_IGNORERINGBACK = 0x00002000,
       /// <summary>
+      /// The line is about to be opened again after its virtual line's states changed (named by
+      /// other client versions; the next free attribute bit). Only the client sets it, on the line
+      /// events it raises itself.
+      /// </summary>
+      ePENDING_OPEN = 0x00004000,
+      /// <summary>
       /// Attribute bits sit between the state nibble and the capability bits.
       /// </summary>
       LSA_MASK = 0x000FFFF0,

@@ -698,7 +698,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 				AutoConnectSignalling();
 			}
 
-			if (e.ChangedAttributes.HasFlag(enumPhoneStates.PSA_INSERVICE))
+			if (e.ChangedAttributes.HasFlag(enumPhoneStates.PropertyTreatment))
 			{
 				DoUpdateFmcData();
 			}

@@ -1152,7 +1152,7 @@ namespace CALBEREL.Atlas.Telephony
                     // lines it received through OnLineAdd.
                     if (line.IsOpen && m_lines.Contains(line))
                     {
-                        ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags | enumLineStates.LS_UNKNOWN));
+                        ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags | enumLineStates.ePENDING_OPEN));
                     }
                 }
             }
@@ -1231,8 +1231,8 @@ namespace CALBEREL.Atlas.Telephony
         private void phone_OnPhoneChange(object sender, ATTPhoneEventArgs e)
         {
             Log.INFO("OnPhoneChange: {0}, {1}", sender, e);
-            // Only state changes or changed properties are forwarded; other phone notifications
-            // are logged only.
+            // Only state changes, a closed softphone or changed properties are forwarded; other
+            // phone notifications are logged only.
             if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.PHONE_CHANGE_CLOSE)) != 0 || e.ChangedProperties?.Count > 0)
             {
                 IATTLine line = e.Phone.Line;

@@ -1080,7 +1080,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 return true;
             }
-            if (HideDialtoneCalls && ((a_call.State == enumCallStates.CS_DIALTONE) || (a_call.State == enumCallStates.CS_DIALTONE)))
+            if (HideDialtoneCalls && ((a_call.State == enumCallStates.CS_DIALTONE) || (a_call.State == enumCallStates.CS_DIALING)))
             {
                 return false; // do not create dialtone and alerting-out calls in public mode
             }

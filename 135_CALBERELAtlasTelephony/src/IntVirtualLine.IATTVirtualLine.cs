@@ -316,7 +316,7 @@ namespace CALBEREL.Atlas.Telephony
               {
                 if (OnQueryConfigSelect != null)
                 {
-                  OnQueryConfigSelect(this, enumConfigChangeReason.CCR_UNKNOWN, lines, out nConfigChangeMode, out ATGuid defaultLine);
+                  OnQueryConfigSelect(this, enumConfigChangeReason.InitLine, lines, out nConfigChangeMode, out ATGuid defaultLine);
                   // An empty guid from the handler means the user made no choice, so the code
                   // falls back to OnQueryConfig below.
                   if (!defaultLine.IsEmptyGuid)
@@ -335,7 +335,7 @@ namespace CALBEREL.Atlas.Telephony
             try
             {
               if (OnQueryConfig != null)
-                OnQueryConfig(this, enumConfigChangeReason.CCR_UNKNOWN, out nConfigChangeMode, out sConfigKey);
+                OnQueryConfig(this, enumConfigChangeReason.InitLine, out nConfigChangeMode, out sConfigKey);
             }
             catch (Exception e)
             {

@@ -36,6 +36,20 @@ namespace Telephony.Tests
             Assert.Equal(enumCallStateFlags.ddcCallStateFlag_ExternalName, partner.Reason);
         }
 
+        [Theory]
+        [InlineData(enumCallStates.CS_DIALTONE, false)]
+        [InlineData(enumCallStates.CS_DIALING, false)]
+        [InlineData(enumCallStates.CS_CONNECTED, true)]
+        public void PublicLinesHoldBackDialtoneAndOutgoingAlertingCalls(enumCallStates a_state, bool a_published)
+        {
+            var snapshot = new PhoneSnapShotClass();
+            snapshot.set_CallState(1, a_state);
+            var call = Call(snapshot);
+
+            var canPublish = call.Line.GetType().GetMethod("CanPublishCall", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(a_published, (bool)canPublish.Invoke(call.Line, new object[] { call }));
+        }
+
         [Fact]
         public void ConferencedVoiceCallsWeighAsConferencedAndAnnouncementsLess()
         {
