@@ -635,6 +635,15 @@ namespace CALBEREL.Atlas.Connection {
         V30_0 = 74,
         XPhone7_5 = 75,
         AST_7_7 = 77,
+        /// <summary>
+        /// Calls of the service base contract that other client versions gate by a name of their
+        /// own without telling the release: the identity token and the authorization token for the
+        /// current user. The contract lists both, in this order, before the server clock (gated at
+        /// Version_91 where the telephony measures the clock difference); they take the last free
+        /// numbers below Version_81.
+        /// </summary>
+        IdentityToken = 79,
+        AuthorizationTokenForCurrentUser = 80,
         Version_81 = 81,
         Version_82 = 82,
         Version_83 = 83,
@@ -663,6 +672,14 @@ namespace CALBEREL.Atlas.Connection {
         /// </summary>
         SyncerVersion = 101,
         V2130 = 101,
+        /// <summary>
+        /// Calls of the configuration manager (the problem report, then the check of the client's
+        /// date and time) that other client versions gate without telling their release. They take
+        /// the first free numbers after SyncerVersion; below them a problem report is refused and
+        /// the client's date and time count as valid.
+        /// </summary>
+        SendDiagnosticData = 102,
+        ValidateDateTime = 103,
         /// <summary>
         /// Relationship requests to the contact list, by contact id and by XMPP address, that other
         /// client versions gate without telling their release. They take the last free numbers
@@ -702,8 +719,8 @@ namespace CALBEREL.Atlas.Connection {
         [CALBEREL.Atlas.Connection.WcfExtensions.ATDefaultEnumValue]
         Version_Current = 124,
         /// <summary>
-        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 76, 78 to 80,
-        /// 102 to 107), so a cast from an int in a gap gives an unnamed value that is still
+        /// Version_Min is 7 and aliases Version_7. Numbers are skipped (28, 29, 47, 48, 76, 78,
+        /// 104 to 107), so a cast from an int in a gap gives an unnamed value that is still
         /// within range.
         /// </summary>
         Version_Min = 7
