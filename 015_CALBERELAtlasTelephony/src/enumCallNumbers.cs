@@ -15,6 +15,12 @@ namespace CALBEREL.Atlas.Telephony
       /// client versions; the next free kind bit). CN_UNKNOWN is the plain automatic kind.
       /// </summary>
       AUTOBLIND = 0x00000010,
+      /// <summary>
+      /// An internal number taken from a directory entry (named by other client versions; the next
+      /// free kind bit). Being neither automatic nor a line's own number, a line's dial service
+      /// turns it into its phone display format.
+      /// </summary>
+      AN_INTERN = 0x00000020,
       CN_MASK = 0x000000FF,
       CN_TRANSFER_FIRST = 0x00000100,
       /// <summary>

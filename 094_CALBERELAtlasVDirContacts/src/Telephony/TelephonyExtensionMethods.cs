@@ -31,11 +31,11 @@ namespace CALBEREL.Atlas.VDir.Contacts.Telephony
             // null.
             if (ATUri.IsUriNullOrEmpty(uri))
             {
-                callNumber = new ATTCallNumber(string.Empty, enumCallNumbers.CN_UNKNOWN);
+                callNumber = new ATTCallNumber(string.Empty, enumCallNumbers.AN_INTERN);
             }
             else
             {
-                callNumber = new ATTCallNumber(uri.Number, enumCallNumbers.CN_UNKNOWN);
+                callNumber = new ATTCallNumber(uri.Number, enumCallNumbers.AN_INTERN);
             }
 
             if (a_line != null)
