@@ -22,7 +22,13 @@ namespace CALBEREL.Atlas.MessageStore
       /// Das Senden von E-Mails erfolgt intern mittels speziellen Callback Interface
       /// </summary>
       [EnumMember]
-      InternalInterface
+      InternalInterface,
+      /// <summary>
+      /// Das Senden von E-Mails erfolgt über den zentralen SMTP-Server (von anderen
+      /// Client-Versionen benannt)
+      /// </summary>
+      [EnumMember]
+      CentralSmtp
     }
 
     /// <summary>
@@ -58,7 +64,12 @@ namespace CALBEREL.Atlas.MessageStore
       /// WebMessage holt sich damit den ExternalMailserver.
       /// </summary>
       [EnumMember]
-      Other
+      Other,
+      /// <summary>
+      /// Office 365 (von anderen Client-Versionen benannt)
+      /// </summary>
+      [EnumMember]
+      Office365
     }
 
     /// <summary>

@@ -425,8 +425,8 @@ namespace CALBEREL.Atlas.ClientConfig
         /// </summary>
         public ATUserUmsMailForwardingSource FaxReceiptSource
         {
-            // With no stored value, defaults to the address from the user's master data.
-            get { return (ATUserUmsMailForwardingSource)GetInt("FaxReceiptSource", (int)ATUserUmsMailForwardingSource.UserMasterData); }
+            // With no stored value, defaults to the user's own and the manager's mail address.
+            get { return (ATUserUmsMailForwardingSource)GetInt("FaxReceiptSource", (int)ATUserUmsMailForwardingSource.OwnAndManagerMailAddress); }
             set
             {
                 if (IsReadOnly)

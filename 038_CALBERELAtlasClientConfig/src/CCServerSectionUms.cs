@@ -74,7 +74,7 @@ namespace CALBEREL.Atlas.ClientConfig
         {
             // With no stored value, defaults to the enum member's name as text, not its numeric
             // value.
-            get { return GetString("ExternalMailServerType", Enum.GetName(typeof(MessageStoreCltDefines.ExternalMailserverTypes), MessageStoreCltDefines.ExternalMailserverTypes.Exchange)); }
+            get { return GetString("ExternalMailServerType", Enum.GetName(typeof(MessageStoreCltDefines.ExternalMailserverTypes), MessageStoreCltDefines.ExternalMailserverTypes.Office365)); }
         }
         public bool InternalMailServer
         {
@@ -82,7 +82,7 @@ namespace CALBEREL.Atlas.ClientConfig
         }
         public string ClientSendMailMethod
         {
-            get { return GetString("ClientSendMailMethod", Enum.GetName(typeof(MessageStoreCltDefines.ClientSendMailMethods), MessageStoreCltDefines.ClientSendMailMethods.Email)); }
+            get { return GetString("ClientSendMailMethod", Enum.GetName(typeof(MessageStoreCltDefines.ClientSendMailMethods), MessageStoreCltDefines.ClientSendMailMethods.CentralSmtp)); }
         }
         #endregion
 

@@ -197,7 +197,13 @@ namespace CALBEREL.Atlas.User
         /// Use a independent mail address, which the user can configurate hisself
         /// </summary>
         [EnumMember()]
-        Other = 2
+        Other = 2,
+        /// <summary>
+        /// Use the e-mail addresses of the user master and of the user's manager (named by other
+        /// client versions; the next value)
+        /// </summary>
+        [EnumMember()]
+        OwnAndManagerMailAddress = 3
     }
 
     [DataContract()]
