@@ -160,8 +160,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint
                 VDConfigSchemaAttribute attrSchema = VDConfigSchema.DefaultSchema.GetAttribute(attribute.type);
                 if (attrSchema != null)
                 {
-                    // Integer attributes keep their raw bytes; every other type is read as a
-                    // string.
+                    // Image attributes (the schema's only byte-valued kind) keep their raw
+                    // bytes; every other type is read as a string.
                     if (attrSchema.AttributeType != AttributeType.Image)
                     {
                         value = attribute.GetStringValue(0);
