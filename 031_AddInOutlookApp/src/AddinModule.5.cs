@@ -232,7 +232,8 @@ namespace AddinOutlookApp {
             m_getDependency.GetLogger().INFO("Show ConfigurationDlg in the context from ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
               new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
-            configuration.ShowDialog(ConfigurationOption.Outlook, IntPtr.Zero);
+            // The add-in's pages (application, e-mail, general, phone) and the headset (audio) page.
+            configuration.ShowDialog(ConfigurationOption.Outlook | ConfigurationOption.Audio, IntPtr.Zero);
           }));
 
           if (m_xphoneModel.IsStarted==false)

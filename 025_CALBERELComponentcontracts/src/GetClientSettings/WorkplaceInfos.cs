@@ -2,7 +2,8 @@ namespace CALBEREL.Component.contracts.GetClientSettings
 {
     /// <summary>
     /// Capability keys that are queried through IGetClientSettings. The names combine a client and
-    /// a feature, for example Outlook_Fax.
+    /// a feature, for example Outlook_Fax; Workplace, IsReception and PrintServerAvailable are keys
+    /// of the workplace itself.
     /// </summary>
     public enum WorkplaceInfos
     {
@@ -20,6 +21,8 @@ namespace CALBEREL.Component.contracts.GetClientSettings
         XPhone_Fax,
         XPhone_SMS,
         XPhone_Voice,
-        Workplace
+        Workplace,
+        IsReception,
+        PrintServerAvailable
     }
 }

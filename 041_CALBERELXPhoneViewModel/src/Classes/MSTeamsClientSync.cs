@@ -251,6 +251,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             {
                 case AUPMsTeamsSyncType.SyncTelephonyOnly:
                     return XP4TeamsSyncModel.SyncFlags.SyncPhoneState;
+                
+                case AUPMsTeamsSyncType.SyncTelephonyAndPresence:
+                    return XP4TeamsSyncModel.SyncFlags.SyncAll;
 
                 default:
                     return XP4TeamsSyncModel.SyncFlags.SyncAll;

@@ -522,7 +522,9 @@ namespace CALBEREL.AddInWordFaxApp
             {
                 WorkplaceInfos[] checkWorkplaceInfoList = new List<WorkplaceInfos>
                 {
-                    WorkplaceInfos.XPhone_Fax
+                    WorkplaceInfos.IsReception,
+                    WorkplaceInfos.XPhone_Fax,
+                    WorkplaceInfos.PrintServerAvailable
                 }.ToArray();
 
                 m_getDependency.GetClientSettings().In_GetWorkplaceInformations(checkWorkplaceInfoList);
