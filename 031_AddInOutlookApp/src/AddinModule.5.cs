@@ -210,7 +210,7 @@ namespace AddinOutlookApp {
             m_getDependency.GetLogger().INFO("ActionToUseModel creates the Model. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",
               new object[] { Thread.CurrentThread.ManagedThreadId, ExistsSyncContect() });
 
-            m_xphoneModel = new XPhoneClient(ClientConnection.ClientConnector.Unity, XPComponentType.Defaul_Config, XPComponentFlags.Default_Config, null);
+            m_xphoneModel = new XPhoneClient(ClientConnection.ClientConnector.Unity, XPComponentType.Sync2OutlookApp, XPComponentFlags.NotifyErrors | XPComponentFlags.AllowDroppedCalls, null);
             await m_xphoneModel.StartAsync();
 
             m_getDependency.GetLogger().INFO("ActionToUseModel Model created. ManagedThreadId: '{0}' - Exists SynchronizationContext: '{1}'",

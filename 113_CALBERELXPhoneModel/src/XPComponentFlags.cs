@@ -129,6 +129,14 @@ namespace CALBEREL.XPhone.Model
 		///   Flags indicates whether the appointmentlist will be disabled.
 		/// </summary>
 		DisableAppointmentList = 0x400000,
+		/// <summary>
+		///   Flag asked for by the settings model of the Outlook add-in: component errors are to be reported. No component reads it.
+		/// </summary>
+		NotifyErrors = 0x800000,
+		/// <summary>
+		///   Flag asked for by the settings model of the Outlook add-in: dropped calls are allowed. No component reads it.
+		/// </summary>
+		AllowDroppedCalls = 0x1000000,
 
 		/// <summary>
 		///   Flag combination for the default settings of the commander.

@@ -80,6 +80,11 @@ namespace CALBEREL.XPhone.Model
 		/// automatically. Default_Web clears only the Meeting bit and comes to 0x0FFFFDFF. Values
 		/// in this enum must be single bits for those masks to keep working.
 		/// </summary>
-		Defaul_Config = Main | Server | Configuration | Presence
+		Defaul_Config = Main | Server | Configuration | Presence,
+
+		/// <summary>
+		///   The settings model of the Outlook add-in: the configuration components and the telephony, whose phone and headset pages it shows.
+		/// </summary>
+		Sync2OutlookApp = Defaul_Config | Telephony
 	}
 }
