@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Linq;
 
 namespace CALBEREL.Atlas.ExternalProcess
 {
