@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace CALBEREL.XPhone.Controls
@@ -7,5 +8,9 @@ namespace CALBEREL.XPhone.Controls
     /// </summary>
     public class WindowCaption : Control
     {
+        static WindowCaption()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata( typeof( WindowCaption ), new FrameworkPropertyMetadata( typeof( WindowCaption ) ) );
+        }
     }
 }
