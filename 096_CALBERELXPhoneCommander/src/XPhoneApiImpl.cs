@@ -850,7 +850,7 @@ namespace CALBEREL.XPhone.Commander
         /// </summary>
         private void ActivateMainWindowAndSwitchToContacts()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenPrincipal, "MainWindowWithContacts");
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.BringIntoFront, "MainWindowWithContacts");
         }
 
         /// <summary>
@@ -858,7 +858,7 @@ namespace CALBEREL.XPhone.Commander
         /// </summary>
         private void ActivateMainWindow()
         {
-            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.OpenPrincipal, Application.Current.MainWindow);
+            MasterViewModel.Instance.ApplicationController.Send(this, ApplicationControllerState.BringIntoFront, Application.Current.MainWindow);
         }
 
 

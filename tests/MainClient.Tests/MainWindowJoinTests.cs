@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -8,14 +9,17 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Conference;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Telephony.Conference;
+using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.ClientSync;
 using CALBEREL.XPhone.Commander;
+using CALBEREL.XPhone.Commander.Api;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.View.Controllers;
@@ -23,6 +27,7 @@ using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel;
 using CALBEREL.XPhone.ViewModel.Classes;
 using CALBEREL.XPhone.ViewModel.CommandProviders;
+using CALBEREL.XPhone.ViewModel.MessengerArgs;
 using CALBEREL.XPhone.ViewModel.ViewModels;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
@@ -42,6 +47,7 @@ namespace MainClient.Tests
         private static readonly ConferenceServer s_conferences = new ConferenceServer();
         private static MasterViewModel s_master;
         private static PrincipalViewModel s_closed;
+        private static ATUri[] s_searched;
 
         public MainWindowJoinTests()
         {
@@ -100,6 +106,51 @@ namespace MainClient.Tests
             // The client template brings the main window to the front for a search.
             Assert.Same(mainWindow, activated);
             contacts.Cleanup();
+        }
+
+        [Fact]
+        public void A_uri_list_search_of_the_commander_api_runs_the_models_uri_search_and_its_contacts_show_on_the_contacts_page()
+        {
+            new HarmonyLib.Harmony("tests.urisearch").Patch(typeof(XPContactSearch).GetMethod(nameof(XPContactSearch.SearchAsync),
+                    new[] { typeof(ATUri[]), typeof(IEnumerable<IVDCAdapter>), typeof(CancellationToken?), typeof(Dictionary<Tuple<VDCProvider, IVDCAdapter>, object>) }),
+                prefix: new HarmonyLib.HarmonyMethod(typeof(MainWindowJoinTests).GetMethod(nameof(FindInDirectories), Private)));
+            // Mono's dispatcher has no InvokeAsync: the window work runs at once.
+            new HarmonyLib.Harmony("tests.urisearch").Patch(typeof(Dispatcher).GetMethod(nameof(Dispatcher.InvokeAsync), new[] { typeof(Action) }),
+                prefix: new HarmonyLib.HarmonyMethod(typeof(MainWindowJoinTests).GetMethod(nameof(RunAtOnce), Private)));
+            var requests = new List<ApplicationControllerArgs>();
+            Messenger.Default.Register<ApplicationControllerArgs>(this, a_r => { lock (requests) requests.Add(a_r); });
+            s_master.ApplicationController = s_master.ApplicationController ?? (ApplicationController)FormatterServices.GetUninitializedObject(typeof(ApplicationController));
+            var contacts = new CtrlContactsViewModel();
+            DispatcherHelper.Initialize();
+            (Application.Current ?? new Application()).MainWindow = new Window();
+            var uris = new[] { ATUri.Parse("mailto:anna.meier@example.com"), ATUri.Parse("tel:+49 711 4711") };
+
+            // The Commander API's request (Outlook's contact search), as its WCF host hands it in.
+            var api = (XPhoneApiImpl)FormatterServices.GetUninitializedObject(typeof(XPhoneApiImpl));
+            api.UIAutomationAsync(CommanderUIElements.SearchContact, Tuple.Create("Outlook", uris)).Wait();
+
+            Assert.True(WaitFor(() => contacts.Data?.Count == 1 && !contacts.IsSearchInProgress));
+            Assert.Equal(uris, s_searched);
+            Assert.Equal("Anna Meier", contacts.Data[0].Item2.DisplayName);
+            // The main window comes to the front on the contacts page.
+            Assert.Equal(ApplicationControllerState.BringIntoFront, Assert.Single(requests).State);
+            Assert.Equal("MainWindowWithContacts", requests[0].Value);
+            contacts.Cleanup();
+        }
+
+        private static bool RunAtOnce(object[] __args)
+        {
+            ((Action)__args[0])();
+            return false;
+        }
+
+        /// <summary>The directories the model's URI search asks: one contact found, handed back as the search hands back its responses.</summary>
+        private static bool FindInDirectories(XPContactSearch __instance, ATUri[] a_searchValue, ref Task<VDCSearchResponse> __result)
+        {
+            s_searched = a_searchValue;
+            var found = new VDCSearchResponse(VDCSearchState.Success, new[] { XPContact.CreateFromUri(s_master.Model, a_searchValue[0], "Anna Meier").BaseContact });
+            __result = Task.FromResult((VDCSearchResponse)typeof(XPContactSearchResponse).GetMethod("Create", Private).Invoke(null, new object[] { found, __instance }));
+            return false;
         }
 
         [Fact]

@@ -6,11 +6,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.ContactList;
 using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.Classes.CommonDeclarations;
 using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
+using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 
@@ -27,6 +30,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         private string m_filter;
         private CtrlContactTabs m_selectedTab = CtrlContactTabs.Contact;
         private bool m_isSearchInProgress;
+        private XPContactSearch m_search;
 
         public CtrlContactsViewModel()
         {
@@ -36,12 +40,16 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 return;
 
             // A search handed in from outside (a tel: link that is no number, the Commander API) becomes the filter; an
-            // empty one leaves the filter as it is.
+            // empty one leaves the filter as it is. A URI (the Commander API's, as its text) and the URI lists of the
+            // Commander API (Outlook, Notes CTI, XpMessenger) are searched for in the directories.
             Messenger.Default.Register<string>(this, MessengerToken.CommandLineSearchRequest, a_search =>
             {
-                if (!string.IsNullOrWhiteSpace(a_search))
+                if (ATUri.TryParse(a_search, out ATUri uri) && uri.IsValid)
+                    SearchUris(new[] { uri });
+                else if (!string.IsNullOrWhiteSpace(a_search))
                     Filter = a_search;
             });
+            Messenger.Default.Register<Tuple<string, ATUri[]>>(this, MessengerToken.CommandLineSearchRequest, a_search => SearchUris(a_search.Item2));
             m_observer.RegisterHandler(XPContactList.ContactsProperty, (XPContactList a_list, PropertyChangedEventArgs a_args) => RefreshData());
             m_observer.AddSource(MasterViewModel.Instance.Contacts.ContactList, ATPropertyObserver.SourceReference.Strong);
             RefreshData();
@@ -106,7 +114,31 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         public override void Cleanup()
         {
             m_observer.SmartDispose();
+            m_search.SafeDispose();
             base.Cleanup();
+        }
+
+        /// <summary>
+        /// The contacts found for the URIs (as the contact finder runs its searches) are shown until the filter changes.
+        /// </summary>
+        private async void SearchUris(ATUri[] a_uris)
+        {
+            IsSearchInProgress = true;
+            try
+            {
+                m_search = m_search ?? MasterViewModel.Instance.Contacts.CreateSearch(new SearchRequest { RequestMode = VDCRequestMode.Optimized },
+                    CALBEREL.XPhone.Model.XPContactExtensions.Default, ContactSortMode.Auto, "View.ContactsViewModel");
+                var response = await m_search.SearchAsync(a_uris);
+                Data = XPContactSearchResponse.GetContacts(response).Select(a_c => Tuple.Create((CLSGroup)null, a_c)).ToList();
+            }
+            catch (Exception a_ex)
+            {
+                Messenger.Default.Send(a_ex.GetDetailedMessage(Logger), MessengerToken.ShowError);
+            }
+            finally
+            {
+                IsSearchInProgress = false;
+            }
         }
 
         private void RefreshData()
