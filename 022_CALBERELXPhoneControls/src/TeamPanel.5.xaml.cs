@@ -111,7 +111,7 @@ namespace CALBEREL.XPhone.Controls
 					return;     // there might be a race condition without explicit memory fencings
 				}
 				m_search = ComponentContacts.CreateSearch(new SearchRequest { RequestMode = VDCRequestMode.Optimized }, XPhone.Model.XPContactExtensions.Default, ContactSortMode.Auto, "View.TeamPanel");
-				m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Default;
+				m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Action | XPContactSearch.AdapterMode.Pattern;
 				// Any earlier wrapper is cleared before it is replaced by a new read-only view
 				// over m_search.Contacts.
 				m_contactsSearchSource?.Clear();
@@ -202,7 +202,7 @@ namespace CALBEREL.XPhone.Controls
 				{
 					filter = CLSAdapter.CreateSearchFilterForGroups(m_teamsListBox.Items.Cast<Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>>>().Select(item => item.Item1.Id).ToList());
 				}
-				VDCSearchResponse r = await m_search.SearchFulltextAsync(searchString, adapter.Item2, XPContactSearch.SearchFlags.Default, null, filter);
+				VDCSearchResponse r = await m_search.SearchFulltextAsync(searchString, adapter.Item2, XPContactSearch.SearchFlags.WildcardsInPatterns | XPContactSearch.SearchFlags.QueryInAdapters, null, filter);
 				// check the search response for error messages
 				if (r.State != VDCSearchState.Success)
 				{

@@ -87,5 +87,10 @@ namespace CALBEREL.Atlas.ContactList
         /// </summary>
         Default = 0,
         OneLine = 1,
+        /// <summary>
+        /// The team is shown at the normal (bigger) width whatever side the panel is docked to
+        /// (named by other client versions); the next free bit.
+        /// </summary>
+        Bigger = 2,
     }
 }

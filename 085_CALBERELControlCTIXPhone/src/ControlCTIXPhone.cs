@@ -122,14 +122,20 @@ namespace CALBEREL.ControlCTI.XPhone
 
             //Convert
             clientStateFlags = 0;
-            // Only these three flags are mapped. Any other Commander flag is dropped, and if none
-            // is set the result is 0.
+            // The three stages the client reports and the three state flags are mapped. Any other
+            // Commander flag is dropped, and if none is set the result is 0.
             if (returnValue.HasFlag(CommanderApiClientStateFlags.Connected))
                 clientStateFlags = clientStateFlags | ClientStateFlags.ConnectedToServer;
             if (returnValue.HasFlag(CommanderApiClientStateFlags.ProcessRunning))
                 clientStateFlags = clientStateFlags | ClientStateFlags.ModelIsStarted;
             if (returnValue.HasFlag(CommanderApiClientStateFlags.TelOnline))
                 clientStateFlags = clientStateFlags | ClientStateFlags.TelephonyIsConnected;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.NotLoggedIn))
+                clientStateFlags = clientStateFlags | ClientStateFlags.NotLoggedIn;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.PhoneActive))
+                clientStateFlags = clientStateFlags | ClientStateFlags.PhoneActive;
+            if (returnValue.HasFlag(CommanderApiClientStateFlags.IsCallOut))
+                clientStateFlags = clientStateFlags | ClientStateFlags.IsCallOut;
 
            return clientStateFlags;
         }

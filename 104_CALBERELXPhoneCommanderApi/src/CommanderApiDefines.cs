@@ -16,6 +16,10 @@ namespace CALBEREL.XPhone.Commander.Api
         [EnumMember] ProcessRunning = 1 << 1,
         [EnumMember] TelOnline = 1 << 2,
         [EnumMember] TelDeviceOnline = 1 << 3,
+        // Named by other client versions (the ControlCTI state mapping); the next free bits.
+        [EnumMember] NotLoggedIn = 1 << 4,
+        [EnumMember] PhoneActive = 1 << 5,
+        [EnumMember] IsCallOut = 1 << 6,
     }
 
     /// <summary>

@@ -29,6 +29,12 @@ namespace CALBEREL.XPhone.Model
             PrivateAndCommon,
             SearchString,
             ForceSearchString,
+            /// <summary>
+            /// Named by other client versions (the team panel sets Action | Pattern); no adapter
+            /// choice of their own, so adapters are chosen as for Default.
+            /// </summary>
+            Action,
+            Pattern,
         }
 
         [Flags]
@@ -41,6 +47,12 @@ namespace CALBEREL.XPhone.Model
             Default = 3,
             TryCreateTemporaryContacts = 1 << 0,
             EnableMultiUriSearch = 1 << 1,
+            /// <summary>
+            /// Named by other client versions (the team panel's filter search); the next free bits.
+            /// Neither creates temporary contacts.
+            /// </summary>
+            WildcardsInPatterns = 1 << 2,
+            QueryInAdapters = 1 << 3,
         }
 
         private static long m_nextId;

@@ -28,10 +28,34 @@ namespace System.Windows
     }
 }
 
+namespace System.Windows
+{
+    public class DataTemplate
+    {
+    }
+}
+
 namespace System.Windows.Controls
 {
     public class Label
     {
+    }
+
+    /// <summary>WPF's values: where a panel is docked.</summary>
+    public enum Dock
+    {
+        Left,
+        Top,
+        Right,
+        Bottom
+    }
+
+    public class DataTemplateSelector
+    {
+        public virtual DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            return null;
+        }
     }
 }
 

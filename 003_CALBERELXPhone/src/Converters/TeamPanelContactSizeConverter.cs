@@ -127,7 +127,7 @@ namespace CALBEREL.XPhone.Converters
         /// </summary>
         private static double GetWidth(Tuple<CLSGroup, ATReadOnlyObservableCollection<XPTeamItem>> a_value, Dock a_dock)
         {
-            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Default)
+            if (a_value != null && a_value.Item1.TeamDisplayOptions == CLSDisplayOptions.Bigger)
             {
                 return DefaultNormalWidth;
             }

@@ -23,7 +23,14 @@ namespace CALBEREL.Component.contracts.ControlCTI
         /// This is the combination of all three stage bits, value 7. Compare the whole state with
         /// equality to this value, because a single bit does not show that the other two are set.
         /// </summary>
-        EverythingIsOkay = ConnectedToServer | ModelIsStarted | TelephonyIsConnected /* 0000 0000 0111 */
+        EverythingIsOkay = ConnectedToServer | ModelIsStarted | TelephonyIsConnected, /* 0000 0000 0111 */
+        /// <summary>
+        /// Named by other client versions: the client is not logged in, a phone is active, a call
+        /// goes out. They are no stages, so EverythingIsOkay leaves them out.
+        /// </summary>
+        NotLoggedIn = 1 << 3,
+        PhoneActive = 1 << 4,
+        IsCallOut = 1 << 5,
     }
 
     /// <summary>
