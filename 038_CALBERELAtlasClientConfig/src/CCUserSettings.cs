@@ -2237,6 +2237,13 @@ namespace CALBEREL.Atlas.ClientConfig
       AccessInfo = Online | Synchronous | 0x200,
       Template = Online | Synchronous | 0x400,
       License = Online | Synchronous | 0x800,
+
+      /// <summary>
+      /// Likewise a client that reads the master data and common server sections (named by other
+      /// client versions): Online | Synchronous plus a bit of its own (0x1000, 0x2000).
+      /// </summary>
+      MasterData = Online | Synchronous | 0x1000,
+      CommonServer = Online | Synchronous | 0x2000,
     }
   }
 }

@@ -140,7 +140,7 @@ namespace CALBEREL.XpNotesCOMClient
       {
         // Only master data and common server sections are requested. These are the sections the
         // profile update reads.
-        UserSettings.Init(ClientConnector.Unity, CCUserSettings.InitFlag.Online | CCUserSettings.InitFlag.Synchronous);
+        UserSettings.Init(ClientConnector.Unity, CCUserSettings.InitFlag.MasterData | CCUserSettings.InitFlag.CommonServer);
         UserSettings.Start();
       }
       catch (Exception e)
