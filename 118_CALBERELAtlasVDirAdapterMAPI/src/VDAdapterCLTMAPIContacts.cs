@@ -102,9 +102,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 					return;
 				}
 
-				// Resolves the default folder (store and folder id); throws on a MAPI failure, and
-				// the catch below then clears the configuration so IsValid reports it as invalid.
-				initConfig();
+				// Resolves the default folder (store and folder id) where the configuration names no
+				// folder of its own; throws on a MAPI failure, and the catch below then clears the
+				// configuration so IsValid reports it as invalid.
+				if (String.IsNullOrEmpty(m_config.FolderId)) {
+					initConfig();
+				}
 			}
 			catch ( Exception x ) {
 				String err = x.Message;

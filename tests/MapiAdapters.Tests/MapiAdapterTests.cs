@@ -53,6 +53,35 @@ namespace MapiAdapters.Tests
             });
         }
 
+        /// <summary>
+        /// A contacts folder added in the address-book settings (a new configuration, default container Contacts,
+        /// with the chosen folder's store and folder id) indexes that folder and not the default one; a configuration
+        /// without ids, as the default Outlook contacts adapter has, still indexes the default folder.
+        /// </summary>
+        [Fact]
+        public void AnAddedContactsFolderIsIndexedAndNotTheDefaultFolder()
+        {
+            const string addedFolder = "000000001A447390AA6611CD9BC800AA002FC45B";
+            var defaultContacts = new List<Dictionary<int, string>> { Contact("0003AB", "Wagner", "Paul", "+49 40 5555555") };
+            IndexAndSearch("CLTMAPICONTACTS", defaultContacts, adapter =>
+            {
+                Assert.Equal("0001AB", EntryId(Assert.Single(Search(adapter, "(sn=Meier)"))));
+                Assert.Empty(Search(adapter, "(sn=Wagner)"));
+            }, a_serial =>
+            {
+                MAPIMailboxStandIn.Mailbox[addedFolder] = new List<Dictionary<int, string>> { Contact("0001AB", "Meier", "Hans", "+49 89 1234567"), Contact("0002AB", "Schulz", "Erika", "+49 30 7654321") };
+                var config = VDAdapterConfiguration<CLTMAPIContactsConfigurationSerial>.Deserialize(a_serial);
+                config.FolderId = addedFolder;
+                return config.Serialize();
+            });
+            IndexAndSearch("CLTMAPICONTACTS", defaultContacts, adapter => Assert.Single(Search(adapter, "(sn=Wagner)")), a_serial =>
+            {
+                var config = VDAdapterConfiguration<CLTMAPIContactsConfigurationSerial>.Deserialize(a_serial);
+                config.FolderId = config.StoreId = "";
+                return config.Serialize();
+            });
+        }
+
         /// <summary>The CLTMAPI adapter indexes a mail folder and finds a sender by name and by address.</summary>
         [Fact]
         public void MailboxAdapterFindsASenderOfAMailFolder()
