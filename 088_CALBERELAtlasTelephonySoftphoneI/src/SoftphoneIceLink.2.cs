@@ -605,6 +605,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       {
         await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(DeinitAsync(null, async () =>
         {
+          // releases what the locked init created: local media, the HID phone (the headset is closed) and the device enumerator
+          await DisposeLocalMediaAsync();
         }));
       }
       catch (Exception e)

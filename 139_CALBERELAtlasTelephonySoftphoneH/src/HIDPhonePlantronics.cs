@@ -796,8 +796,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
 				{
 					// Mute sets mute off and vice versa
 					var a_command = m_ptDeviceListener.mute ?
-						HidButtonCommand.Mute :
-						HidButtonCommand.Unmute;
+						HidButtonCommand.MuteOn :
+						HidButtonCommand.MuteOff;
 					RaiseInputReport(a_command);
 				}
 			}

@@ -58,8 +58,13 @@ namespace Headsets.Tests
             using (var hid = new ATTHIDPhone())
             {
                 Assert.True(await hid.OpenAsync(m_line.Object, Device("0B0E", "2456", 2)));
+                // a press without a value toggles: the microphone goes to the other state from the phone's current one
                 DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.Mute, null));
                 Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null)));
+                m_phone.Setup(p => p.GetFeature(enumFeatures.FEATURE_VOL_MIC)).Returns(enumFeatureStates.FEATURESTATE_ON);
+                DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.Mute, null));
+                Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_OFF, null)));
+                m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null), Times.Once());
                 DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.RejectCall, null));
                 Eventually(() => m_call.Verify(c => c.DropAsync(null)));
                 // The ringing call reached the headset as its ringer.
@@ -68,7 +73,7 @@ namespace Headsets.Tests
         }
 
         [Fact]
-        public async Task The_softphone_opens_the_attached_headset_it_names_no_device_for()
+        public async Task The_softphone_opens_the_attached_headset_it_names_no_device_for_and_closes_it_when_it_shuts_down()
         {
             // The headset is attached: a HID device of the machine and a device of its vendor's SDK.
             var devices = Path.GetTempFileName();
@@ -93,7 +98,10 @@ namespace Headsets.Tests
                     Assert.Equal(@"\\?\hid#vid_0b0e&pid_2456#headset", hid.DevicePath);
                     DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.Mute, null));
                     Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null)));
-                    typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, null);
+
+                    // the softphone shuts down: it closes and releases the headset
+                    await engine.DeinitAsync();
+                    Assert.False(hid.IsOpen);
                 }
             }
             finally
@@ -104,7 +112,7 @@ namespace Headsets.Tests
         }
 
         [Fact]
-        public async Task Plantronics_headset_answers_the_signalling_call_once()
+        public async Task Plantronics_headset_answers_the_signalling_call_once_and_reports_its_mute_state()
         {
             COMSessionManager.ActiveDevice = new COMDevice { ProductId = 0xAC27 };
             using (var hid = new ATTHIDPhone())
@@ -114,6 +122,13 @@ namespace Headsets.Tests
                 Eventually(() => Assert.Equal("IncomingCall", sent[0].Command));
                 COMSessionManager.LastSession.RaiseCallStateChanged(new COMCallEventArgs { call = sent[0].Call, CallState = CallState.CallState_AcceptCall });
                 Eventually(() => m_call.Verify(c => c.PickupAsync(), Times.Once()));
+
+                // its mute button reports the headset's mute state (absolute): a muted phone stays muted
+                m_phone.Setup(p => p.GetFeature(enumFeatures.FEATURE_VOL_MIC)).Returns(enumFeatureStates.FEATURESTATE_ON);
+                COMSessionManager.ActiveDevice.Listener.mute = true;
+                COMSessionManager.ActiveDevice.Listener.RaiseHeadsetButtonPressed(new COMDeviceListenerEventArgs { DeviceEventType = COMDeviceEventType.DeviceEventType_HeadsetButtonPressed, HeadsetButton = DeviceHeadsetButton.HeadsetButton_Mute });
+                Eventually(() => m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_ON, null)));
+                m_phone.Verify(p => p.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, enumFeatureStates.FEATURESTATE_OFF, null), Times.Never());
             }
         }
 

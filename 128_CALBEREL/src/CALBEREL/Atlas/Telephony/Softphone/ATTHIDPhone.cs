@@ -211,7 +211,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 					return signalling && !active ? HidButtonCommand.Reject : active ? HidButtonCommand.DropConnected : HidButtonCommand.Empty;
 				case HidButtonState.Mute:
 					if (on)
-						return HidButtonCommand.Mute;
+						return HidButtonCommand.MuteOn;
 					if (off)
 						return HidButtonCommand.Unmute;
 					return m_phone?.GetFeature(enumFeatures.FEATURE_VOL_MIC) == enumFeatureStates.FEATURESTATE_ON ? HidButtonCommand.Unmute : HidButtonCommand.Mute;
@@ -268,10 +268,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 					break;
 				case HidButtonCommand.Mute:
 				case HidButtonCommand.Unmute:
+				case HidButtonCommand.MuteOn:
+				case HidButtonCommand.MuteOff:
 					var phone = m_phone;
 					if (phone == null)
 						return false;
-					var state = a_command == HidButtonCommand.Mute ? enumFeatureStates.FEATURESTATE_ON : enumFeatureStates.FEATURESTATE_OFF;
+					// Mute without a state is a toggle press: the microphone goes to the other state from the phone's current one.
+					bool mute = a_command == HidButtonCommand.Mute ? phone.GetFeature(enumFeatures.FEATURE_VOL_MIC) != enumFeatureStates.FEATURESTATE_ON : a_command == HidButtonCommand.MuteOn;
+					var state = mute ? enumFeatureStates.FEATURESTATE_ON : enumFeatureStates.FEATURESTATE_OFF;
 					action = () => phone.SetFeatureAsync(enumFeatures.FEATURE_VOL_MIC, state);
 					break;
 			}

@@ -95,6 +95,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone
         // # Mask Line Commands / here follows start with 2^20
         Mute = 1 << 20,   // Mute the output signal
         Unmute = 1 << 21, // Unmute the output signal
+        MuteOn = 1 << 22,  // Mute state of the device: on (absolute, not a toggle)
+        MuteOff = 1 << 23, // Mute state of the device: off (absolute, not a toggle)
 
         /// <summary>
         /// Bits 20 to 27. Mute is 0x00100000 and Unmute 0x00200000, both inside. Bits 28 to 31
