@@ -65,7 +65,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             }
         }
 
-        private async Task RefreshActiveCaptureDeviceAsync()
+        private Task RefreshActiveCaptureDeviceAsync()
+        {
+            // Runs on m_deviceUpdateQueue, so capture and render refreshes run one after the other.
+            return m_deviceUpdateQueue.EnqueueFunc(RefreshActiveCaptureDeviceQueuedAsync);
+        }
+
+        private async Task RefreshActiveCaptureDeviceQueuedAsync()
         {
             bool deviceChanged = await Task.Run(() =>
             {
@@ -144,6 +150,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 }
             }
             await OpenHIDPhoneAsync().ContinueWithThreadPool(false);
+            UpdateActiveServerConnection();
         }
 
         /// <summary>
@@ -161,7 +168,12 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// device identifiers, then display names, against the available audio end points.
         /// If no configured device is found, the previously active device is kept.
         /// </remarks>
-        private async Task RefreshActiveRenderDeviceAsync(bool a_deviceChanged)
+        private Task RefreshActiveRenderDeviceAsync(bool a_deviceChanged)
+        {
+            return m_deviceUpdateQueue.EnqueueFunc(() => RefreshActiveRenderDeviceQueuedAsync(a_deviceChanged));
+        }
+
+        private async Task RefreshActiveRenderDeviceQueuedAsync(bool a_deviceChanged)
         {
             /* Bit 0 (1): device changed, Bit 1 (2): audio ducking changed, Bit 2 (4): communications properties changed */
             int retVal = await Task.Run(() =>
@@ -294,6 +306,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             /* Change the device for all active audio sinks... */
             if ((retVal & (1 | 4)) == 0)
                 return;
+
+            // device changed: the server connection is opened or closed to match it
+            if ((retVal & 1) != 0)
+                UpdateActiveServerConnection();
 
             foreach (var activeSink in GetActiveAudioSinks((retVal & 1) != 0))
             {

@@ -264,6 +264,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             this.IndexStrategyType = Constant.cszCyclicScan;
             // The schedule is copied out, changed by ref and assigned back, because a property
             // cannot be passed by ref.
+            // Daily: every day at interval 0, so the index runs once a night at the schedule's start (00:00).
             VDIndexSchedule schedule = this.IndexSchedule;
             DirectorySearchClient.VDIndexScheduleClientProcessInterpreter.SetServerInterval(DirectorySearchClient.VDClientUpdateInterval.Daily, ref schedule);
             this.IndexSchedule = schedule;
