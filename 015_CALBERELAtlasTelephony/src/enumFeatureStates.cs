@@ -11,5 +11,9 @@ namespace CALBEREL.Atlas.Telephony
       FEATURESTATE_TOGGLE = 0x00000004,
       FEATURESTATE_MIC = 0x00000008,
       FEATURESTATE_SPEAKER = 0x00000010,
+      /// <summary>
+      /// The feature may be used (named by other client versions; the next free bit). Not TOGGLE, which is a request.
+      /// </summary>
+      FEATURESTATE_ALLOW = 0x00000020,
    }
 }

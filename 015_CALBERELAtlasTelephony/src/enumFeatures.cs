@@ -29,6 +29,11 @@ namespace CALBEREL.Atlas.Telephony
       SetMainLine = 0x00010000,
       FEATURE_LAMP = 0x00100000,
       FEATURE_PHONE_EVENT = 0x00200000,
+      /// <summary>
+      /// The audio of the phone (named by other client versions; a free bit of the phone mask). Not the
+      /// microphone mute FEATURE_VOL_MIC, whose ON means muted.
+      /// </summary>
+      FEATURE_AUDIO = 0x00400000,
       FEATURE_MXP_POPUP = 0x01000000,
       FEATURE_MXP_FORWARD = 0x02000000,
       FEATURE_MXP_SERVICE = 0x04000000,

@@ -77,10 +77,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 if (!a_mute.HasValue)
                 {
                     a_mute = false;
-                    var audioSate = Root.Connection.GetFeatureState(CALBEREL.Atlas.Telephony.enumFeatures.FEATURE_VOL_MIC);
+                    var audioSate = Root.Connection.GetFeatureState(CALBEREL.Atlas.Telephony.enumFeatures.FEATURE_AUDIO);
                     if (audioSate != CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_UNKNOWN)
                     {
-                        if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_TOGGLE) != 0)
+                        if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_ALLOW) != 0)
                         {
                             if ((audioSate & CALBEREL.Atlas.Telephony.enumFeatureStates.FEATURESTATE_ON) != 0)
                                 a_mute = true;

@@ -128,6 +128,31 @@ namespace Softphone.Tests
             Assert.False(client.IsInitialized);
         }
 
+        /// <summary>
+        /// A new call takes its microphone from the phone: the phone reports its microphone mute (FEATURE_VOL_MIC) off,
+        /// which is no audio state of its own, so the call starts unmuted.
+        /// </summary>
+        [Fact]
+        public async Task ACallOnAnUnmutedPhoneStartsUnmuted()
+        {
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                var connection = Connection(enumLineStates.LS_ONHOOK);
+                connection.Setup(c => c.IsInService).Returns(true);
+                connection.Setup(c => c.Features).Returns(enumFeatures.FEATURE_VOL_MIC);
+                connection.Setup(c => c.GetFeature(enumFeatures.FEATURE_VOL_MIC)).Returns(enumFeatureStates.FEATURESTATE_OFF);
+                var field = typeof(ATTSoftphoneBase).GetField("m_signalling", BindingFlags.Instance | BindingFlags.NonPublic);
+                field.SetValue(engine, connection.Object);
+                var caller = NewCall(engine, ATTSoftphoneCallBase.CallOrigin.Outgoing);
+                await caller.InitOutgoingAsync();
+                var media = (Tuple<VALMEBEX.IceLink.LocalMedia, Task>)typeof(FMCall).GetField("m_localMedia", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(caller);
+                Assert.False(media.Item1.AudioMuted);
+                await caller.CancelAsync();
+                caller.Dispose();
+                field.SetValue(engine, null);
+            }
+        }
+
         [Fact]
         public async Task OutgoingCallOffersAnswerConnectsAndHangUpEnds()
         {
