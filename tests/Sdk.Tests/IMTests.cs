@@ -86,5 +86,34 @@ namespace Sdk.Tests
                 Assert.Equal(3, session.Messages.Count(m => !m.IsSystemMessage));
             }
         }
+
+        [Fact]
+        public async Task FailedSendShowsTheTablesTextWithTheServersReason()
+        {
+            var server = new ContractFake<IIMClientContract>();
+            var sessionId = new DateTime(2024, 5, 2, 10, 0, 0, 123, DateTimeKind.Utc);
+            server.Handlers["Register"] = a => Tuple.Create(Me, IMChannels.Chat);
+            server.Handlers["GetClientConfig"] = a => new IMClientConfig();
+            server.Handlers["GetSessionState"] = a => new Dictionary<ATUri, Tuple<IMChatState, string>> { [Partner] = Tuple.Create(IMChatState.Active, "bob") };
+            server.Handlers["GetMemberMessagesAsync"] = a => Task.FromResult(Tuple.Create(new List<IMMessage>(), true));
+            server.Handlers["SendMessageExAsync"] = a => Task.FromResult(new IMSendMessageInfo(0, IMMessageState.Failed_Exception, IMSendMessageProtocol.SIP, 0, "timeout"));
+
+            var unity = new UnityContainer();
+            unity.RegisterInstance(server.Contract);
+            unity.RegisterType<ATContractWrapper<IIMClientContract, IIMClientCallbackContract>, ConnectedWrapper<IIMClientContract, IIMClientCallbackContract>>();
+            using (var client = new IMClient(unity, ATLogFactory.GetOrCreateClientLog("IM"), TimeZoneInfo.Utc, IMChannels.Chat))
+            {
+                IMChatSession session = null;
+                client.OnNewChatSession += (s, e) => session = e.Session;
+                await client.RegisterAsync(null, null, IMState.Registered, IMChannels.Chat, 0);
+                ((IIMClientCallbackContract)client).NewSession(sessionId, Tuple.Create(Partner, "bob"), new IMSessionInfo(IMChannels.Chat, "subject", null, null), null, null);
+                WaitFor(() => session != null);
+
+                await session.SendMessageAsync("hi bob");
+
+                // The "InstantMessaging" table of 092 gives the text its ResX class states, with the reason filled in.
+                Assert.Equal("Message could not be sent!\nreason: SIP: timeout ", session.Messages.Last(m => m.IsSystemMessage).Message);
+            }
+        }
     }
 }
