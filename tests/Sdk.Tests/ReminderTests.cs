@@ -84,7 +84,7 @@ namespace Sdk.Tests
             using (var client = new USMReminderClient(null))
             {
                 await client.InitAsync(unity, new CCUserSettings(), USMReminderClient.InitFlag.Web);
-                Assert.Equal("ids_ReminderNotSaved", (await Assert.ThrowsAsync<USMException>(() => client.AddOrUpdateReminderAsync(Reminder("lost")))).Message);
+                Assert.Equal("Could not save reminder data in XPP.", (await Assert.ThrowsAsync<USMException>(() => client.AddOrUpdateReminderAsync(Reminder("lost")))).Message);
                 Assert.Empty(client.Cache.ReminderCollection);
             }
 
