@@ -15,6 +15,8 @@
 //     <UserConfiguration Name="CategoryList"><categories xmlns="CategoryList.xsd">...</categories></UserConfiguration>
 //   </Calendar>
 // An appointment with a pattern is a recurring master; an Exception takes the master's values and overrides them.
+// A master gets the recurrence blob and its zone's definition (0x8216, 0x8260) from its pattern, Exceptions and
+// DeletedOccurrences, as a server sends them, unless the file gives them as ExtendedProperty.
 // Id defaults to a new GUID, ICalUid to the Id, the pattern's StartDate to the master's start day, LastModifiedTime
 // to the item's creation: the time the calendar file was written (a server never answers without one).
 using System;
@@ -55,6 +57,8 @@ namespace Microsoft.Exchange.WebServices.Data
                         exception.Id = new ItemId(master.Id.UniqueId + "#" + ExchangeService.Utc(exception.OriginalStart).ToString("yyyyMMddTHHmmssZ"));
                     store.Appointments.Add(exception);
                 }
+                if (master.Recurrence != null)
+                    RecurrenceBlob.Add(master, store.Appointments.Where(a => a.AppointmentType == AppointmentType.Exception && a.ICalUid == master.ICalUid).ToList());
             }
             foreach (Appointment appointment in store.Appointments.Where(a => a.LastModifiedTime == default))
                 appointment.LastModifiedTime = File.GetLastWriteTimeUtc(path);

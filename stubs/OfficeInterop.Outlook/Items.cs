@@ -564,7 +564,7 @@ namespace Microsoft.Office.Interop.Outlook
         public int Duration => m_master.Duration;
         public Exceptions Exceptions { get; }
 
-        /// <summary>The occurrence on the given day (date and start time of the series).</summary>
+        /// <summary>The occurrence on the given day (date, start time and time zones of the series).</summary>
         public AppointmentItem GetOccurrence(DateTime StartDate)
         {
             var known = Exceptions.List.FirstOrDefault(x => x.OriginalDate.Date == StartDate.Date);
@@ -574,6 +574,8 @@ namespace Microsoft.Office.Interop.Outlook
             occurrence.Subject = m_master.Subject;
             occurrence.Location = m_master.Location;
             occurrence.AllDayEvent = m_master.AllDayEvent;
+            occurrence.StartTimeZone = m_master.StartTimeZone;
+            occurrence.EndTimeZone = m_master.EndTimeZone;
             occurrence.Start = occurrence.OriginalDate;
             occurrence.End = occurrence.Start.AddMinutes(m_master.Duration);
             occurrence.Parent = m_master.Parent;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.EWS.Logging;
@@ -14,7 +13,7 @@ namespace EwsSync.Tests
 {
     /// <summary>
     /// XpSyncOutlookEWS and its libraries against the EWS stand-in, which serves the calendar file that
-    /// EWS_STANDIN_URL names (built here in the zone Europe/Berlin: a single, an all-day and a daily meeting whose third
+    /// EWS_STANDIN_URL names (built here in its element format, in the zone Europe/Berlin: a single, an all-day and a daily meeting whose third
     /// instance moved and got longer and whose fourth is deleted, and one 10 days ahead).
     /// </summary>
     public class EwsSyncTests
@@ -29,40 +28,10 @@ namespace EwsSync.Tests
 
         static DateTime Wall(DateTime value) => DateTime.SpecifyKind(value, DateTimeKind.Unspecified);
 
-        static int R(DateTime value) => (int)(value - new DateTime(1601, 1, 1)).TotalMinutes;
-
-        /// <summary>[MS-OXOCAL] AppointmentRecurrencePattern (local times): daily 08:00-08:15, 5 times, the 3rd moved to 14:00-14:30, the 4th deleted.</summary>
-        static byte[] RecurBlob(DateTime original, DateTime moved, DateTime deleted)
-        {
-            var stream = new MemoryStream();
-            var w = new BinaryWriter(stream);
-            foreach (int v in new[] { 0x3004, 0x3004, 0x200A, 0, 0 }) w.Write((ushort)v);
-            foreach (int v in new[] { 0, 1440, 0, 0x2022, 5, 1, 2, R(original.Date), R(deleted.Date), 1, R(moved.Date), R(Day1), R(Day1.AddDays(4)), 0x3006, 0x3009, 480, 495 }) w.Write(v);
-            w.Write((ushort)1);
-            foreach (int v in new[] { R(moved), R(moved.AddMinutes(30)), R(original) }) w.Write(v);
-            w.Write((ushort)0);
-            foreach (int v in new[] { 0, 4, 0, 0, 0 }) w.Write(v); // ReservedBlock1, ChangeHighlight, ReservedBlockEE1, ReservedBlock2
-            return stream.ToArray();
-        }
-
-        /// <summary>[MS-OXOCAL] TimeZoneDefinition of Europe/Berlin (UTC+1, summer time from the last Sunday of March to the last of October).</summary>
-        static byte[] BerlinZoneBlob()
-        {
-            var stream = new MemoryStream();
-            var w = new BinaryWriter(stream);
-            w.Write((byte)2); w.Write((byte)1); w.Write((ushort)32); w.Write((ushort)2); w.Write((ushort)13); w.Write(Encoding.Unicode.GetBytes("Europe/Berlin"));
-            w.Write((ushort)1); w.Write((byte)2); w.Write((byte)1); w.Write((ushort)0x3E); w.Write((ushort)2); w.Write((ushort)2007);
-            w.Write(new byte[14]);
-            foreach (int v in new[] { -60, 0, -60 }) w.Write(v);
-            foreach (int v in new[] { 0, 10, 0, 5, 3, 0, 0, 0, 0, 3, 0, 5, 2, 0, 0, 0 }) w.Write((ushort)v); // standard, daylight date
-            return stream.ToArray();
-        }
-
         static string WriteCalendar()
         {
             Directory.CreateDirectory(Dir);
             DateTime original = Day1.AddDays(2).AddHours(8), moved = Day1.AddDays(2).AddHours(14), deleted = Day1.AddDays(3).AddHours(8);
-            const string set = "PropertySetId=\"00062002-0000-0000-c000-000000000046\"";
             string path = Path.Combine(Dir, "calendar.xml");
             File.WriteAllText(path, $@"<Calendar>
   <Appointment Id=""single1"" Subject=""Review"" Start=""{Z(Day1.AddHours(9))}"" End=""{Z(Day1.AddHours(10.5))}"" StartTimeZone=""Europe/Berlin"">
@@ -74,8 +43,6 @@ namespace EwsSync.Tests
     <DailyPattern Interval=""1"" NumberOfOccurrences=""5""/>
     <Exception OriginalStart=""{Z(original)}"" Start=""{Z(moved)}"" End=""{Z(moved.AddMinutes(30))}""/>
     <DeletedOccurrence OriginalStart=""{Z(deleted)}""/>
-    <ExtendedProperty {set} Id=""0x8216"" Type=""Binary"" Value=""{Convert.ToBase64String(RecurBlob(original, moved, deleted))}""/>
-    <ExtendedProperty {set} Id=""0x8260"" Type=""Binary"" Value=""{Convert.ToBase64String(BerlinZoneBlob())}""/>
   </Appointment>
 </Calendar>");
             Environment.SetEnvironmentVariable("EWS_STANDIN_URL", path);
@@ -109,7 +76,9 @@ namespace EwsSync.Tests
             string[] expected = new[] { 0, 1, 2, 4 }.Select(d => TimeZoneInfo.ConvertTimeToUtc(Wall(Day1.AddDays(d).AddHours(d == 2 ? 14 : 8)), Berlin) + (d == 2 ? " 30" : " 15")).ToArray();
             Assert.Equal(expected, standups);
             Assert.Contains($"StartTime({TimeZoneInfo.ConvertTimeToUtc(Wall(Day1.AddHours(9)), Berlin)} Utc)", written); // the single
-            Assert.Matches(@"Subject\(Holiday\)(.|\n)*?AllDayEvent\(true\)", written);
+            // the all-day event from Berlin's midnight to the next
+            Assert.Matches($@"Subject\(Holiday\)(.|\n)*?StartTime\({Regex.Escape(TimeZoneInfo.ConvertTimeToUtc(Wall(Day1.AddDays(1)), Berlin) + " Utc")}\)"
+                + $@"\r?\nEndTime\({Regex.Escape(TimeZoneInfo.ConvertTimeToUtc(Wall(Day1.AddDays(2)), Berlin) + " Utc")}\)(.|\n)*?AllDayEvent\(true\)", written);
         }
 
         [Fact]

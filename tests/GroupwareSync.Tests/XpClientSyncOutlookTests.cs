@@ -35,13 +35,15 @@ namespace GroupwareSync.Tests
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"))).FullName;
             string T(DateTime a_value) => a_value.ToString("yyyy-MM-ddTHH:mm:ss");
+            TimeZoneInfo berlin = TimeZoneInfo.FindSystemTimeZoneById("Europe/Berlin");
+            string Berlin(DateTime a_wall) => new DateTimeOffset(a_wall = DateTime.SpecifyKind(a_wall, DateTimeKind.Unspecified), berlin.GetUtcOffset(a_wall)).ToString("yyyy-MM-ddTHH:mm:sszzz");
             DateTime day1 = OutlookCalendar.Day1;
             File.WriteAllText(Path.Combine(dir, "profile.xml"), $@"<Profile>
   <Appointment Subject=""Review"" Start=""{T(day1.AddHours(9))}"" End=""{T(day1.AddHours(10.5))}""/>
   <Appointment Subject=""Holiday"" Start=""{T(day1.AddDays(1))}"" End=""{T(day1.AddDays(2))}"" AllDayEvent=""true""/>
-  <Appointment Subject=""Standup"" Start=""{T(day1.AddHours(8))}"" End=""{T(day1.AddHours(8.25))}"">
+  <Appointment Subject=""Standup"" Start=""{Berlin(day1.AddHours(8))}"" End=""{Berlin(day1.AddHours(8.25))}"" StartTimeZone=""Europe/Berlin"">
     <RecurrencePattern RecurrenceType=""olRecursDaily"" NoEndDate=""false"" Occurrences=""5"" PatternEndDate=""{T(day1.AddDays(4))}""/>
-    <Exception OriginalDate=""{T(day1.AddDays(2))}"" Start=""{T(day1.AddDays(2).AddHours(14))}"" End=""{T(day1.AddDays(2).AddHours(14.5))}""/>
+    <Exception OriginalDate=""{T(day1.AddDays(2))}"" Start=""{Berlin(day1.AddDays(2).AddHours(14))}"" End=""{Berlin(day1.AddDays(2).AddHours(14.5))}""/>
     <Exception OriginalDate=""{T(day1.AddDays(3))}"" Deleted=""true""/>
   </Appointment>
 </Profile>");
@@ -56,7 +58,7 @@ namespace GroupwareSync.Tests
             Assert.Matches(@"Subject\(Holiday\)(.|\n)*?AllDayEvent\(true\)", written);
             string standup = written.Substring(written.IndexOf("Subject(Standup)", StringComparison.Ordinal));
             Assert.Contains("EndAfterNumberOfOccurrences: 5", standup);
-            Assert.Contains("ChangedStartTime_TZ: 14:00:00", standup);
+            Assert.Contains("ChangedStartTime_TZ: 14:00:00", standup); // in the series' zone, whatever this machine's
             Assert.Contains("ChangedDuration: 00:30:00", standup);
             Assert.Contains("OriginalDate: " + day1.AddDays(3), standup); // the deleted occurrence
             Assert.Contains("Cancelled: True", standup);

@@ -226,17 +226,17 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
                     tmpEndIsSet = true;
                 }
 
-                // Without the extended value, the converted time is read as local machine time and
-                // shifted to UTC; for example 09:00 local at UTC+2 becomes 07:00 UTC.
+                // Without the extended value, the converted time is shifted to UTC by its own kind:
+                // the converter already gives UTC, a local time (09:00 at UTC+2) becomes 07:00 UTC.
                 if(!tmpStartIsSet)
                 {
-                    utcStartTime = DateTime.SpecifyKind(startTime, DateTimeKind.Local).ToUniversalTime();
+                    utcStartTime = startTime.ToUniversalTime();
                     a_target.StartTime = utcStartTime;
                 }
 
                 if(!tmpEndIsSet)
                 {
-                    utcEndTime = DateTime.SpecifyKind(endTime, DateTimeKind.Local).ToUniversalTime();
+                    utcEndTime = endTime.ToUniversalTime();
                     a_target.EndTime = utcEndTime;
                 }
 
