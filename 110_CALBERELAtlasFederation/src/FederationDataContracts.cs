@@ -89,6 +89,13 @@ namespace CALBEREL.Atlas.Federation
         Processed = 1 << 2,
 
         [EnumMember]
-        Deleted = 1 << 3
+        Deleted = 1 << 3,
+
+        /// <summary>
+        /// Asks the server to store the sender as a contact and process the request (named by
+        /// other client versions; the next free bit). It is sent, never a state a request is in.
+        /// </summary>
+        [EnumMember]
+        DoStore = 1 << 4
     }
 }

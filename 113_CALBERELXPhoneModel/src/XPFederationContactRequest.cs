@@ -128,7 +128,7 @@ namespace CALBEREL.XPhone.Model
 			try
 			{
 				// An empty display name falls back to the contact's current display name.
-				return m_component.UpdateContactRequestAsync(ContactRequestId, FederationContactRequestState.Processed,
+				return m_component.UpdateContactRequestAsync(ContactRequestId, FederationContactRequestState.DoStore,
 					string.IsNullOrEmpty(a_displayName) ? Contact?.DisplayName : a_displayName, a_senderDN);
 			}
 			catch (Exception ex)
