@@ -62,6 +62,12 @@ namespace CALBEREL.Atlas.Conference
 			[EnumMember]
 			Flag_AddMemberToConferenceCti = 0x4000,
 			/// <summary>
+			/// Server speaks the V11 conversation protocol, so members can be added to a CTI conference room
+			/// (named by other client versions; the next free flag bit).
+			/// </summary>
+			[EnumMember]
+			ConversationSupportV11 = 0x8000,
+			/// <summary>
 			/// All features supported by this client version. (ATCConversationCaps.Func_Mask)
 			/// </summary>
 			[EnumMember]

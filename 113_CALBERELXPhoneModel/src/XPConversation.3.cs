@@ -46,7 +46,7 @@ namespace CALBEREL.XPhone.Model
         // AddMemberMediaByClientDelay before adding.
         if (a_addMemberFlags.HasFlag(AddMemberFlags.AddByMedia))
         {
-          if (Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_SearchMemberContactsByServer))
+          if (Manager.Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_AddMemberMediaByServer))
           {
             return;
           }

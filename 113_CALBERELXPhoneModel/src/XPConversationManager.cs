@@ -2335,7 +2335,7 @@ namespace CALBEREL.XPhone.Model
                     a_toolbar.ForwardAddCommand<XPConversation>(ATCommandId.CallConference, a_context);
                     return;
                 }
-                else if (a_context.ConferenceRoom.IsConferenceCTI() && !Caps.HasFeature(ATCConversationCaps.FeatureFlags.Flag_AddMemberMediaByServer))
+                else if (a_context.ConferenceRoom.IsConferenceCTI() && !Caps.HasFeature(ATCConversationCaps.FeatureFlags.ConversationSupportV11))
                 {
                     return;
                 }
