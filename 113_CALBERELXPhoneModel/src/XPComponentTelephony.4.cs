@@ -227,7 +227,7 @@ namespace CALBEREL.XPhone.Model
 				template.Flags = ATTSetupConferenceFlags.InService;
 				if (a_hideAudio)
 				{
-					template.Flags |= ATTSetupConferenceFlags.Hidden;
+					template.Flags |= ATTSetupConferenceFlags.HideAudio;
 				}
 				template.SendMailFlags = ATTSetupConferenceSendMail.All;
 				template.IsActive = a_activate;
@@ -256,7 +256,7 @@ namespace CALBEREL.XPhone.Model
 					// SetupConferenceMemberAsync returns null are dropped.
 					var members = await Task.WhenAll(a_conversation.Members.Select(m=>m.SetupConferenceMemberAsync(a_activate, GetDefaultDialParam(), organizer, existing))).ContinueWithThreadPool();
 					template.Members.AddRange(members.Where(x => x != null));
-					template.Members.Sort(ATTSetupConferenceMember.CompareDefault);
+					template.SortMembers(a_sortIndex: true);
 
 					// mark when meeting invitation were sent
 					a_conversation.ConferenceRoomPending = template.Guid;
@@ -327,18 +327,18 @@ namespace CALBEREL.XPhone.Model
 		}
 		
 		/// <summary>
-		/// Waits for the configured delay, then emails only the external members that have not
-		/// noticed the conference by then. A zero delay disables the email entirely, and so does a
-		/// setup that sends no mail (Neither).
+		/// Waits for the configured delay, then emails only the regular XPhone members that have not
+		/// noticed the conference by then. A zero delay or the NoSendEmail flag disables the email
+		/// entirely.
 		/// </summary>
 		private async Task SendConferenceEmailAsync(XPConversation a_conversation, ATTSetupConference a_conference)
 		{
-			if (a_conference == null || (a_conference.SendMailFlags == ATTSetupConferenceSendMail.Neither) || !a_conference.IsActive)
+			if (a_conference == null || ((a_conference.SendMailFlags & ATTSetupConferenceSendMail.NoSendEmail) != 0) || !a_conference.IsActive)
 			{
 				return;
 			}
 
-			if (!a_conference.Members.Any(m => m.User == ATTSetupConferenceUser.External))
+			if (!a_conference.Members.Any(m => m.User == ATTSetupConferenceUser.XPhone))
 			{
 				return;
 			}
@@ -365,7 +365,7 @@ namespace CALBEREL.XPhone.Model
 				await Task.Delay(EMailDelay).ContinueWithThreadPool();
 
 				var membersMax = a_conference.Members.Count;
-				var members = a_conference.Members.Where(m => m.User == ATTSetupConferenceUser.External).ToList();
+				var members = a_conference.Members.Where(m => m.User == ATTSetupConferenceUser.XPhone).ToList();
 				// The conference object is reused as the email delta. After this point it holds
 				// only the members still to be notified.
 				a_conference.Members.Clear();

@@ -1518,7 +1518,7 @@ namespace CALBEREL.XPhone.Model
                 // separately afterwards.
                 var contacts = conference.Members.Where(m => !String.Equals(Root.Main.SelfXmpp.Value, m.XpXmppAddress, StringComparison.InvariantCultureIgnoreCase)).Select(m => XPContact.CreateFromConferenceMember(Root, m, true)).ToList();
                 var reason = XPCReason.Conference | XPCReason.Journal;
-                if (!conference.Started)
+                if ((conference.Flags & ATTSetupConferenceFlags.Meeting_Flag_ExistsInDB) == 0)
                 {
                     reason |= XPCReason.Scheduled;
                 }
@@ -1529,7 +1529,7 @@ namespace CALBEREL.XPhone.Model
 
                 XPMemberMeetingInfo.TryAttachMember(ret.GetOrCreateSelfMember(), conference);
 
-                if (!conference.Started)
+                if ((conference.Flags & ATTSetupConferenceFlags.Meeting_Flag_ExistsInDB) == 0)
                 {
                     ret.StartMeetingObserver(a_conference);
                 }

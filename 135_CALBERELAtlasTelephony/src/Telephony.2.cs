@@ -1571,7 +1571,17 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// <summary>
         /// The setup comes from the creator of the conference.
         /// </summary>
-        [EnumMember]Creator = 512
+        [EnumMember]Creator = 512,
+        /// <summary>
+        /// The conference is set up without its audio part, for a chat or screen-sharing meeting
+        /// (named by other client versions; the next free bit).
+        /// </summary>
+        [EnumMember]HideAudio = 1024,
+        /// <summary>
+        /// The meeting is stored in the server's database, so it is not a scheduled one still to
+        /// be observed (named by other client versions; the next free bit).
+        /// </summary>
+        [EnumMember]Meeting_Flag_ExistsInDB = 2048
     }
 
 
@@ -1612,6 +1622,12 @@ namespace CALBEREL.Atlas.Telephony.Conference
         /// </summary>
         [EnumMember]
         All = 15,
+        /// <summary>
+        /// No delayed email to the members who have not noticed the conference (named by other
+        /// client versions; the bit after All).
+        /// </summary>
+        [EnumMember]
+        NoSendEmail = 16,
     }
 
 

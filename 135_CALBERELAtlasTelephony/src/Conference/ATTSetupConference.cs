@@ -87,6 +87,19 @@ namespace CALBEREL.Atlas.Telephony.Conference
       return Members?.FirstOrDefault(m => m.User == ATTSetupConferenceUser.XPhoneOwner);
     }
 
+    /// <summary>
+    /// Sorts the members owner first, then by name (<see cref="ATTSetupConferenceMember.CompareDefault"/>);
+    /// with a_sortIndex each member also carries its place in that order as its SortIndex.
+    /// </summary>
+    public void SortMembers(bool a_sortIndex = false)
+    {
+      Members?.Sort(ATTSetupConferenceMember.CompareDefault);
+      if (a_sortIndex && Members != null)
+      {
+        for (var i = 0; i < Members.Count; i++) Members[i].SortIndex = i;
+      }
+    }
+
     public ExtensionDataObject ExtensionData { get; set; }
 
     public IExtensionCollection<ATTSetupConference> Extensions => m_extensions ?? (m_extensions = new ExtensionCollection<ATTSetupConference>(this));

@@ -278,6 +278,20 @@ namespace CALBEREL.Atlas.Telephony.Conference
     }
 
     /// <summary>
+    /// Place of the member in its setup's member order, -1 when not set (see ATTSetupConference.SortMembers).
+    /// </summary>
+    public int SortIndex
+    {
+      get { return ATTCltRoot.GetOptionInt(ExtendedData, "SortIndex", -1); }
+      set
+      {
+        var ext = ExtendedData;
+        ATTCltRoot.AddOptionInt(ref ext, "SortIndex", value);
+        ExtendedData = ext;
+      }
+    }
+
+    /// <summary>
     /// CreatingMember
     /// </summary>
     public bool CreatingMember
