@@ -35,6 +35,12 @@ namespace CALBEREL.Atlas.Telephony
       /// </summary>
       ePENDING_OPEN = 0x00004000,
       /// <summary>
+      /// The line is reached through feature access codes of the PBX (named by other client
+      /// versions; the next free attribute bit). The model counts a line with it as online, like
+      /// an in-service one.
+      /// </summary>
+      LSATTOUT_IOFAC = 0x00008000,
+      /// <summary>
       /// Attribute bits sit between the state nibble and the capability bits.
       /// </summary>
       LSA_MASK = 0x000FFFF0,

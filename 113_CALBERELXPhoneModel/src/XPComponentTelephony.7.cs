@@ -456,7 +456,7 @@ namespace CALBEREL.XPhone.Model
       }
       else
       {
-        SetIsOnline((a_change.NewStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0, (a_change.ChangedStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSA_OUTOFSERVICE_CALLCONTROL)) != 0, a_device);
+        SetIsOnline((a_change.NewStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSATTOUT_IOFAC)) != 0, (a_change.ChangedStateFlags & (enumLineStates.LSA_INSERVICE | enumLineStates.LSATTOUT_IOFAC)) != 0, a_device);
 
         var registered = a_change.NewStateFlags.HasFlag(enumLineStates.LSA_INSERVICE);
         // Only a fresh registration (the flag changed in this event) on a non-retry call restarts
