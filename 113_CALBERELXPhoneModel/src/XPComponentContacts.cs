@@ -398,7 +398,7 @@ namespace CALBEREL.XPhone.Model
                 // Sorting by match level needs exact matches ranked first, so the fuzzy priority
                 // bit is cleared and the exact one set, leaving the other match-mode bits
                 // untouched.
-                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.Default) | VDCMatchMode.DisableFuzzyMatch;
+                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.PrioFuzzy) | VDCMatchMode.DisableFuzzyMatch;
             }
             return searchVdos;
         }

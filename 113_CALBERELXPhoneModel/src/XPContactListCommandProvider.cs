@@ -208,7 +208,7 @@ namespace CALBEREL.XPhone.Model
        {
       {ATUserRelationshipType.None, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE_TOOLTIP}")},
       {ATUserRelationshipType.Coworker, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP}")},
-      {ATUserRelationshipType.Assistant, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP}")},
+      {ATUserRelationshipType.Boss, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP}")},
       {ATUserRelationshipType.ExternalPerson, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP}")},
       {ATUserRelationshipType.Friend, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP}")},
       {ATUserRelationshipType.TeamMember, new XPRelationshipData($"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE}", $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP}")},
@@ -222,7 +222,7 @@ namespace CALBEREL.XPhone.Model
         {
       {ATUserRelationshipType.None, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_NONE_TOOLTIP_XPHONE}"},
       {ATUserRelationshipType.Coworker, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_COLLEAGUE_TOOLTIP_XPHONE}"},
-      {ATUserRelationshipType.Assistant, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP_XPHONE}"},
+      {ATUserRelationshipType.Boss, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_UNTERGEBENEN_TOOLTIP_XPHONE}"},
       {ATUserRelationshipType.ExternalPerson, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_KUNDE_TOOLTIP_XPHONE}"},
       {ATUserRelationshipType.Friend, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_FAMILY_TOOLTIP_XPHONE}"},
       {ATUserRelationshipType.TeamMember, $"{XPCTStrings.CO_RELATIONSHIP}{XPCTStrings.CO_RELATIONSHIP_ARBEITSGRUPPE_TOOLTIP_XPHONE}"},

@@ -45,7 +45,10 @@ namespace CALBEREL.Atlas.VDir.Contacts
         [EnumMember]
         ImmediateProgress = 8192,
         [EnumMember]
-        SearchFulltext = 16384
+        SearchFulltext = 16384,
+        // Ranks fuzzy matches first (named by other client versions; the next free bit).
+        [EnumMember]
+        PrioFuzzy = 32768
     }
 
     [DataContract]
