@@ -109,6 +109,20 @@ namespace CALBEREL.XPhone.Model
 					authentication,
 					ResX.Ids_CtiLineAuthentication,
 					ResX.Ids_CtiLineAuthenticationDetails(authentication.Authentication.AccountDisplayName));
+
+				if (authentication.ShowOTPWorkflow)
+				{
+					ParameterlessActionCommand cmd = authentication.ResumeActionUserAuthentication;
+					if (cmd != null)
+					{
+						// Cleared before awaiting so that a second call made meanwhile cannot run the
+						// same resume command again.
+						authentication.ResumeActionUserAuthentication = null;
+						XPLog.Telephony.TRACE("RetryDeviceRegistration ...");
+						await cmd();
+						XPLog.Telephony.TRACE("RetryDeviceRegistration done.");
+					}
+				}
 			}
 			catch (Exception ex)
 			{

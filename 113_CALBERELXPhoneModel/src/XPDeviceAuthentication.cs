@@ -16,6 +16,11 @@ using System.Threading.Tasks;
 namespace CALBEREL.XPhone.Model
 {
   /// <summary>
+  /// An action with no arguments that can be awaited.
+  /// </summary>
+  public delegate Task ParameterlessActionCommand();
+
+  /// <summary>
   /// Provides a <see cref="Authentication"/> and is used to create an <see cref="IXPDevice"/> implementation.
   /// </summary>
   public sealed class XPDeviceAuthentication : ATPropertyChangedBase, IATExtensibleObject<XPDeviceAuthentication>
@@ -89,6 +94,17 @@ namespace CALBEREL.XPhone.Model
       get => AutoGet(false);
       internal set => AutoSet(value);
     }
+
+    /// <summary>
+    /// The sign-in asks for a one-time password; the action waiting for it resumes once the
+    /// authentication is the active one.
+    /// </summary>
+    public bool ShowOTPWorkflow { get; set; }
+
+    /// <summary>
+    /// The action that waits for this authentication, run once when it becomes active.
+    /// </summary>
+    public ParameterlessActionCommand ResumeActionUserAuthentication { get; set; }
 
     #endregion
     #region Domain Access
