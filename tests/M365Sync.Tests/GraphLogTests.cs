@@ -12,5 +12,14 @@ namespace M365Sync.Tests
             var log = typeof(CALBEREL.XPGraphAPILibrary.Access.GraphAccessController2).Assembly.GetType("CALBEREL.XPGraphAPILibrary.Log").GetProperty("GraphAPI").GetValue(null);
             Assert.Equal(ATLogLevelCategory.Trace.ToString(), TestSupport.LogCategory.Of(log));
         }
+
+        // A token manager used before Initialize refuses with the text of the "CALBEREL.XPGraphAPILibrary" table, its id filled in.
+        [Fact]
+        public void Uninitialized_token_manager_refuses_with_the_tables_text()
+        {
+            var manager = new CALBEREL.XPGraphAPILibrary.GraphAdminTokenManager(null, null);
+            var ex = Assert.Throws<CALBEREL.XPGraphAPILibrary.AppPoolNotInitializedException>(() => manager.ForceChangeApp("contoso.example"));
+            Assert.Equal("ids_ex_GraphAdminTokenManager_not_initialized " + manager.Guid, ex.Message);
+        }
     }
 }
