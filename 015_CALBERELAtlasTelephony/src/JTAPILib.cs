@@ -65,6 +65,11 @@ namespace CALBEREL.Atlas.Telephony
 		/// The softphone of the phone was closed (named by other client versions; the next free bit).
 		/// </summary>
 		PHONE_CHANGE_CLOSE		= 0x0020,
+		/// <summary>
+		/// The phone's previous state changed, beside PC_STATE for its new state (named by other
+		/// client versions; the next free bit).
+		/// </summary>
+		eOLD_STATE				= 0x0040,
 	}
 
 	// Property flags

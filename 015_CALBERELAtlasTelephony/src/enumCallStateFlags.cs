@@ -39,6 +39,11 @@ namespace CALBEREL.Atlas.Telephony
       CSA_NETFAILURE = 0x00006000,
       CSA_NOTRUNK = 0x00007000,
       CSA_DETACHED = 0x00008000,
+      /// <summary>
+      /// A call party whose reason is unknown, so the call's own reason is not taken for it (named
+      /// by other client versions; the next free value of the second reason field).
+      /// </summary>
+      CALLPARTYREASON_UNKNOWN = 0x00009000,
       CSA_REASON_MASK = 0x00000F00,
       CSA_REASON2_MASK = 0x0000F000,
       CSA_MASK = 0x000FFFFF,

@@ -17,5 +17,11 @@ namespace CALBEREL.Atlas.Telephony
       /// The line's activity changed (named by other client versions; the next free bit).
       /// </summary>
       ActivityFlag = 0x00000040,
+      /// <summary>
+      /// The line, or its PBX line, was opened or closed (named by other client versions; the next
+      /// free bits).
+      /// </summary>
+      aOPEN = 0x00000080,
+      aOPEN_PBX_LINE = 0x00000100,
    }
 }

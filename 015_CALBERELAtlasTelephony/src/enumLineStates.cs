@@ -35,6 +35,14 @@ namespace CALBEREL.Atlas.Telephony
       /// </summary>
       ePENDING_OPEN = 0x00004000,
       /// <summary>
+      /// The line holds a call, or a conference, on local or on remote hold (named by other client
+      /// versions; the next free attribute bits).
+      /// </summary>
+      LocalHold = 0x00008000,
+      LocalHoldConference = 0x00010000,
+      RemoteHold = 0x00020000,
+      RemoteHoldConference = 0x00040000,
+      /// <summary>
       /// Attribute bits sit between the state nibble and the capability bits.
       /// </summary>
       LSA_MASK = 0x000FFFF0,

@@ -171,9 +171,9 @@ namespace CALBEREL.Atlas.Telephony
 
             var lineStatus = a_args.Data.Item1;
             if ((lineStatus & (enumLineStates.LS_CONNECTED
-                               | enumLineStates.LS_CONNECTED | enumLineStates.LSA_CONFERENCE
+                               | enumLineStates.LocalHold | enumLineStates.LocalHoldConference
                                | enumLineStates.LS_ONHOOK | enumLineStates.LSA_SIGNALLING
-                               | enumLineStates.LS_CONNECTED | enumLineStates.LSA_CONFERENCE
+                               | enumLineStates.RemoteHold | enumLineStates.RemoteHoldConference
                                )) != 0
                )
             {

@@ -1231,9 +1231,9 @@ namespace CALBEREL.Atlas.Telephony
         private void phone_OnPhoneChange(object sender, ATTPhoneEventArgs e)
         {
             Log.INFO("OnPhoneChange: {0}, {1}", sender, e);
-            // Only state changes, a closed softphone or changed properties are forwarded; other
-            // phone notifications are logged only.
-            if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.PHONE_CHANGE_CLOSE)) != 0 || e.ChangedProperties?.Count > 0)
+            // Only state changes or changed properties are forwarded; other phone notifications
+            // are logged only.
+            if ((e.Change & (enumPhoneChange.PC_STATE | enumPhoneChange.eOLD_STATE)) != 0 || e.ChangedProperties?.Count > 0)
             {
                 IATTLine line = e.Phone.Line;
                 ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags, null, enumLineChange.LC_EMPTY, enumFeatures.FEATURE_UNKNOWN, false, e));
@@ -1249,7 +1249,7 @@ namespace CALBEREL.Atlas.Telephony
         private void line_OnLineClose(IATTLine a_line, enumTelErrors a_nError, string a_sText, enumServiceChangeReason a_nServiceChangeReason)
         {
             Log.INFO("OnLineClose: {0}, error={1}, text={2}, reason={3}", a_line, EnumTrace.Create(a_nError), a_sText, EnumTrace.Create(a_nServiceChangeReason));
-            ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(a_line, a_line.State | a_line.Flags, null, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN, true));
+            ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(a_line, a_line.State | a_line.Flags, null, enumLineChange.aOPEN_PBX_LINE, enumFeatures.FEATURE_UNKNOWN, true));
         }
 
         private void line_OnLineChange(IATTLine a_line, enumLineStates a_nNewState, enumLineStates a_nOldState, enumLineChange a_nLineChange, enumFeatures a_nChangedFeatures)
@@ -1374,7 +1374,7 @@ namespace CALBEREL.Atlas.Telephony
         private void cline_OnLineClose(object sender, ATEventArg<enumServiceChangeReason> e)
         {
             Log.INFO("OnConferenceLineClose: {0}", EnumTrace.Create(e.Data));
-            ATCSServices.SaveInvoke(OnConferenceChange, this, () => new ATTConferenceLineEventArgs(sender as ATTConferenceLine, enumLineStates.LS_UNKNOWN, enumLineStates.LS_ONHOOK, enumLineChange.LC_STATE, enumFeatures.FEATURE_UNKNOWN));
+            ATCSServices.SaveInvoke(OnConferenceChange, this, () => new ATTConferenceLineEventArgs(sender as ATTConferenceLine, enumLineStates.LS_UNKNOWN, enumLineStates.LS_ONHOOK, enumLineChange.aOPEN, enumFeatures.FEATURE_UNKNOWN));
         }
 
         private void cline_OnRoomAdd(object sender, ATEventArg<ATTConferenceRoom> e)

@@ -301,7 +301,7 @@ namespace CALBEREL.Atlas.Telephony {
             if (callPartyCaller != null && callPartyCaller != callPartyCalled && callPartyCalled.Number != callPartyCaller.Number && (callPartyRedirection == null || (a_callFlags & enumCallStateFlags.CALLSTATEFLAG_SET_CALLED_PARTY) != 0 && !Object.Equals(callPartyRedirection.Number, callPartyCaller.Number))) {
                 // The real caller may be known, but has not yet been set as redirection party (i.e. the final destination of the call).
                 // If the final destination has not been set, use its number. Set its reason to "no reason" (for outgoing calls, nobody redirected it).
-                callPartyRedirection = new ATTCallParty(enumCallNumbers.CN_REDIRECTION, callPartyCaller.Number, callPartyCaller.Name, FindReasonTo(a_callFlags, enumCallStateFlags.CSF_EMPTY)) {ExternalName = callPartyCaller.ExternalName};
+                callPartyRedirection = new ATTCallParty(enumCallNumbers.CN_REDIRECTION, callPartyCaller.Number, callPartyCaller.Name, FindReasonTo(a_callFlags, enumCallStateFlags.CALLPARTYREASON_UNKNOWN)) {ExternalName = callPartyCaller.ExternalName};
             }
 
             // The third tuple item is 1 only for an inbound call that is still dialing or offering

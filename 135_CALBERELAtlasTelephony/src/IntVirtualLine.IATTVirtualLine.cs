@@ -294,7 +294,7 @@ namespace CALBEREL.Atlas.Telephony
 
         string sSelectedLine = null;
         string sConfigKey = null;
-        enumConfigChangeMode nConfigChangeMode = enumConfigChangeMode.CCM_DEFAULT;
+        enumConfigChangeMode nConfigChangeMode = enumConfigChangeMode.Ask;
         if (bQueryConfig)
         {
           // When the DefaultLine flag is set, no PBX lines are fetched and the user is not asked
