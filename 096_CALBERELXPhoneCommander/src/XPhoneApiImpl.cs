@@ -562,7 +562,7 @@ namespace CALBEREL.XPhone.Commander
 
             var tmpObserver = new ContactObserver(
                         GetModel().GetComponentThrow<XPComponentContacts>()
-                        .CreateSearch(tmpRequest, XPContactExtensions.Default, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
+                        .CreateSearch(tmpRequest, XPContactExtensions.Data, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
                         a_adapters,
                         null,
                         m_callback);
@@ -582,7 +582,7 @@ namespace CALBEREL.XPhone.Commander
 
             var tmpObserver = new ContactObserver(
                         GetModel().GetComponentThrow<XPComponentContacts>()
-                        .CreateSearch(tmpRequest, XPContactExtensions.Default, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
+                        .CreateSearch(tmpRequest, XPContactExtensions.Data, ContactSortMode.Off, "XPhoneApi.CreateContactObserver"),
                         null,
                         a_category,
                         m_callback);

@@ -62,5 +62,15 @@ namespace CALBEREL.XPhone.Model
 		/// Flag combination for the optional enabled behavior.
 		/// </summary>
 		Enabled = RequestUserServiceInfos_Enabled | RequestPicture_Enabled | AutoLoadReferences_Enabled | Edit_Enabled,
+
+		/// <summary>
+		/// Flag indicates that only the contact fields are requested, with none of the extensions above (named by other client versions; the next free bit).
+		/// </summary>
+		ContactFields = 0x10000,
+
+		/// <summary>
+		/// Flag indicates that only the contact data is requested, with none of the extensions above (named by other client versions; the next free bit).
+		/// </summary>
+		Data = 0x20000,
 	}
 }

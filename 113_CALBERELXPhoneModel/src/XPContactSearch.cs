@@ -29,6 +29,11 @@ namespace CALBEREL.XPhone.Model
             PrivateAndCommon,
             SearchString,
             ForceSearchString,
+            /// <summary>
+            /// Roster first, then a delayed name search (named by other client versions; the next
+            /// free value). Like Default, it restricts no adapters.
+            /// </summary>
+            RosterFastAndDelayedNamesearch,
         }
 
         [Flags]

@@ -92,11 +92,11 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                     {
                         RequestMode = VDCRequestMode.Optimized
                     }
-                    , CALBEREL.XPhone.Model.XPContactExtensions.Default
+                    , CALBEREL.XPhone.Model.XPContactExtensions.ContactFields
                     , ContactSortMode.Auto
                     , "View.ContactFinderViewModel");
 
-                m_search.AutoAdapterMode = XPContactSearch.AdapterMode.Default;
+                m_search.AutoAdapterMode = XPContactSearch.AdapterMode.RosterFastAndDelayedNamesearch;
 
                 // Initial fill, then the handler keeps the adapter list current when the
                 // component's Adapters property changes.
