@@ -415,7 +415,20 @@ namespace CALBEREL.XPhone.Model
         Initializing,
         OnlineAndRunning,
         OnlineWithErrors,
-        Terminating
+        Terminating,
+        /// <summary>
+        /// States that other client versions name beside the online state and that have no member
+        /// of their own above (the next free values). The client does not enter them itself.
+        /// </summary>
+        Connecting,
+        LoggedIn,
+        PendingApproval,
+        Initialized,
+        Refreshed,
+        ConnectedToServerSyncInProgress,
+        Reconnected,
+        TryReconnect,
+        Dialing,
     }
 
     public enum XPClientUserState

@@ -214,7 +214,7 @@ namespace CALBEREL.XPhone.ViewModels
                 {
                     // Check connection status first
                     if (XPConfigModel.Instance.State != Model.XPClientState.OnlineAndRunning
-                        && XPConfigModel.Instance.State != Model.XPClientState.OnlineWithErrors)
+                        && XPConfigModel.Instance.State != Model.XPClientState.Reconnected)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
                         // Thrown so that the connection handler below reports it, leaving the

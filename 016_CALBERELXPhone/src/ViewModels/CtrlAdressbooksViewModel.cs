@@ -149,7 +149,7 @@ namespace CALBEREL.XPhone.ViewModels
                         if (o && m_isDirty)
                         {
                             if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
-                                XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+                                XPConfigModel.Instance.State != XPClientState.Initialized)
                             {
                                 XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.",
                                                          XPConfigModel.Instance.State);

@@ -899,7 +899,7 @@ namespace CALBEREL.XPhone.ViewModels
             // Saving dirty changes needs the model to be running or reconnecting. Otherwise this
             // throws ServerNotAvailable before anything is saved, and the client stays
             // initialized.
-            if (XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+            if (XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.TryReconnect)
             {
               XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", XPConfigModel.Instance.State);
               throw ATConnectionException.ServerNotAvailable();

@@ -957,7 +957,7 @@ namespace CALBEREL.XPhone.ViewModels
                                 // here is reported to the UI with the no-connection text instead
                                 // of its own message.
                                 if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning
-                                    && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+                                    && XPConfigModel.Instance.State != XPClientState.Reconnected)
                                 {
                                     XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.",
                                         XPConfigModel.Instance.State);

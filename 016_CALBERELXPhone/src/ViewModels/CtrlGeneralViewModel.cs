@@ -128,7 +128,7 @@ namespace CALBEREL.XPhone.ViewModels
                             // it fails at once with a connection exception, so no snapshot is half
                             // committed.
                             if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
-                                XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+                                XPConfigModel.Instance.State != XPClientState.LoggedIn)
                             {
                                 XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", XPConfigModel.Instance.State);
                                 throw ATConnectionException.ServerNotAvailable();

@@ -216,7 +216,7 @@ namespace CALBEREL.XPhone.ViewModels
 						{
 							// Check model state
 							if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning &&
-								XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+								XPConfigModel.Instance.State != XPClientState.Refreshed)
 							{
 								XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", new object[] { XPConfigModel.Instance.State });
 								throw ATConnectionException.ServerNotAvailable();

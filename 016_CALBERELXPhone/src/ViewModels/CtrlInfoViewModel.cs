@@ -48,7 +48,7 @@ namespace CALBEREL.XPhone.ViewModels
         {
           // Only a true payload is checked against the connection state. False, or a missing
           // model, goes straight to the update send below.
-          if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+          if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.PendingApproval)
           {
             // Im dem Fall, wo Model nicht in Verbundenem oder Ausstehenden Zustand ist
             // Anhalten und Server-Status-Frage stellen

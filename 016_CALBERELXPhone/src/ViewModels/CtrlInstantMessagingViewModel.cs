@@ -183,7 +183,7 @@ namespace CALBEREL.XPhone.ViewModels
                 // Changes are saved only on a visible signal and only after a user edit.
                 if (a_visible && m_isDirty)
                 {
-                    if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+                    if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.ConnectedToServerSyncInProgress)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
                         // Thrown to reach the connection catch below, which shows the no-server

@@ -51,7 +51,7 @@ namespace CALBEREL.XPhone.ViewModels
                 {
                     // Only a visible signal is checked; a hidden signal never raises the
                     // connection error and still sends the view model on.
-                    if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+                    if (a_o && XPConfigModel.Instance != null && XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.ConnectedToServerSyncInProgress)
                     {
                         XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
                         // Thrown only to reach the connection catch below, so the user sees the

@@ -456,7 +456,7 @@ namespace CALBEREL.XPhone.ViewModels
       {
          // Connecting is accepted as well as Online. Any other state throws ATConnectionException,
          // which the caller turns into the no-server-connection message.
-         if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+         if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.Connecting)
          {
             XPConfigLog.Main.WARNING("Model state is {0} - throwing exception.", XPConfigModel.Instance.State);
             throw ATConnectionException.ServerNotAvailable();

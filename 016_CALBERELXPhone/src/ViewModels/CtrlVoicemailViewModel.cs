@@ -801,7 +801,7 @@ namespace CALBEREL.XPhone.ViewModels
 				{
 					// Saving is refused unless the client is registered or dialing. The exception
 					// is reported as a missing server connection.
-					if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.OnlineWithErrors)
+					if (XPConfigModel.Instance.State != XPClientState.OnlineAndRunning && XPConfigModel.Instance.State != XPClientState.Dialing)
 					{
 						XPConfigLog.Main.WARNING("Model state is {0} - throwing ServerNotAvailable exception.", new object[] { XPConfigModel.Instance.State });
 						throw ATConnectionException.ServerNotAvailable();
