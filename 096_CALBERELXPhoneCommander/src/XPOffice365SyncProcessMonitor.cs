@@ -555,8 +555,9 @@ namespace CALBEREL.XPhone.Commander
 
                 foreach (AUPAppointmentStatus status in appointmentStatusList)
                 {
-                    // An inactive status is skipped.
-                    if (!status.Active)
+                    // Example: Flags = Deleted | other gives a non-zero value here, so that status
+                    // is skipped.
+                    if (Convert.ToInt32(status.Flags & AUPStatusFlags.Deleted) != 0)
                         continue;
                     
                     statusList.Add(status.StatusGuid);

@@ -170,6 +170,10 @@ namespace CALBEREL.Atlas.UserPresence
 		InCall = 5,
 		InWebConf = 6,
 		None = 7,
+		/// <summary>
+		/// Visible (named by other client versions; the next free value).
+		/// </summary>
+		Visible = 8,
 	}
 
 	public enum   AUPSkypeForBusinessSyncType : uint
@@ -293,8 +297,7 @@ namespace CALBEREL.Atlas.UserPresence
 	{
 		Empty = 0,
 		/// <summary>
-		/// Presence states use bits 0x1 to 0x10, and the sign-on markers start at 0x100. Bit 0x80
-		/// is unused.
+		/// Presence states use bits 0x1 to 0x10, and the sign-on markers start at 0x100.
 		/// </summary>
 		Present = 0x1,
 		Booked = 0x2,
@@ -306,6 +309,10 @@ namespace CALBEREL.Atlas.UserPresence
 		/// </summary>
 		NotSettable = 0x20,
 		Cascading = 0x40,
+		/// <summary>
+		/// A deleted status (named by other client versions; the free bit 0x80).
+		/// </summary>
+		Deleted = 0x80,
 		DefaultSignedOn = 0x100,
 		DefaultSignedOff = 0x200,
 		AutoSignedOff = 0x400,
