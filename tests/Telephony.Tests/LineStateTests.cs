@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.Telephony;
+using Unity;
+using Xunit;
+
+namespace Telephony.Tests
+{
+    public class LineStateTests
+    {
+        static object New(string a_type, params object[] a_args)
+            => Activator.CreateInstance(typeof(IntCltConnection).Assembly.GetType("CALBEREL.Atlas.Telephony." + a_type),
+                BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, a_args, null);
+
+        [Theory]
+        [InlineData(enumLineStates.LocalHold, true)]
+        [InlineData(enumLineStates.RemoteHoldConference, true)]
+        [InlineData(enumLineStates.LSA_CAMPEDON, false)]
+        public void OpeningALineEndsOnAHeldCallOrConference(enumLineStates a_state, bool a_completed)
+        {
+            // The open operation of a line waits for a line report of a connected, held, idle or
+            // ringing line; a hold is its own state, not the connected one.
+            var root = new IntCltConnection(new UnityContainer(), ATTLicense.Null, null);
+            object vline = New("IntVirtualLine", root, ATGuid.NewGuid(), "Line", enumVirtualLineType.VLTYPE_STATIC, enumVirtualLineFlags.VLFLAGS_NONE, ATGuid.EmptyGuid(), 0);
+            object line = New("IntLine", root, vline, ATGuid.NewGuid(), "Line", "200", "tel", true);
+            var open = (IAsyncResult)New("AsyncOpenLineOperation", null, null, "Open");
+
+            open.GetType().GetMethod("OnPreLineChange").Invoke(open, new[] { line, new ATEventArg<Tuple<enumLineStates, Exception>>(Tuple.Create(a_state, (Exception)null)) });
+
+            Assert.Equal(a_completed, open.IsCompleted);
+        }
+
+        [Fact]
+        public void TheMadeUpDestinationOfAnOutgoingCallIsNotGivenTheCallsForwardReason()
+        {
+            // Two partner numbers and no redirection party: the final destination is made up from
+            // the last partner, with a reason of its own, not the forward reason of the call.
+            var parties = new List<ATTCallParty>
+            {
+                new ATTCallParty(enumCallNumbers.CN_PARTNER, new ATTCallNumber("201"), "First", enumCallStateFlags.CSF_EMPTY),
+                new ATTCallParty(enumCallNumbers.CN_PARTNER, new ATTCallNumber("202"), "Last", enumCallStateFlags.CSF_EMPTY),
+            };
+
+            var found = ATTCltRoot.FindMostInterestingCallHistory(new ATTCallNumber("200"), enumCallStates.CS_CONNECTED,
+                enumCallStateFlags.CSA_OUTCALL | enumCallStateFlags.CSA_FORWARDED2, parties);
+
+            Assert.Equal("202", found.Item1.Number.GetCallNumber());
+            Assert.Equal(enumCallStateFlags.CALLPARTYREASON_UNKNOWN, found.Item2 & enumCallStateFlags.CSA_REASON2_MASK);
+        }
+    }
+}
