@@ -13,6 +13,7 @@ namespace Dialog.Tests
     /// The logging page reads the categories of the log manager and, when the dialog saves, writes the changed levels
     /// and answers the dialog.
     /// </summary>
+    [Collection("Settings pages")]
     public class LoggingPageTests
     {
         /// <summary>A log manager that keeps its levels in memory and records what the page saves.</summary>
