@@ -366,7 +366,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                                                                                                 // are the messages users see.
                                                                                                                 await WdsSharerStartPresentation_ExecuteAsync(a_message).ContinueWithThreadPool(false);
                                                                                                               } catch (Exception e) {
-                                                                                                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e.Message, MessengerToken.ErrorMessage);
+                                                                                                                GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(e.Message, MessengerToken.ShowError);
                                                                                                               }
                                                                                                             },
                                                                                            Options = new Dictionary<string, object> { { "Conversation", a_conversation }, { "CommandData", a_atCommandData } },

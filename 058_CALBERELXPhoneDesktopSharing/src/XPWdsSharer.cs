@@ -948,7 +948,7 @@ namespace CALBEREL.XPhone.DesktopSharing
                                       (int)a_ErrorInfo, (int)a_ErrorInfo));
                 }
 
-                Messenger.Default.Send(ResX.Ids_WdsSharer_CriticalError, MessengerToken.ErrorMessage);
+                Messenger.Default.Send(ResX.Ids_WdsSharer_CriticalError, MessengerToken.ShowError);
             }
             catch (Exception ex)
             {

@@ -256,7 +256,7 @@ namespace CALBEREL.XPhone.DesktopSharing
         {
             WdsLog.DesktopSharing.WARNING("XPWdsViewer.CancelConnecting for '{0}': {1}", Conversation, a_message);
             CloseViewer(true, true);
-            Messenger.Default.Send(a_message, MessengerToken.ErrorMessage);
+            Messenger.Default.Send(a_message, MessengerToken.ShowError);
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ErrorMessage);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ShowError);
             }
         }
     }

@@ -46,7 +46,7 @@ namespace CALBEREL.XPhone.Views
                 XPConfigLog.Main.ERROR(e);
                 // Failures are reported to the user as a modal error dialog through the messenger,
                 // with the detailed message rather than the raw exception.
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ErrorMessage);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ShowError);
             }
         }
 
@@ -90,7 +90,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ErrorMessage);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ShowError);
             }
         }
 
@@ -150,7 +150,7 @@ namespace CALBEREL.XPhone.Views
             catch (Exception e)
             {
                 XPConfigLog.Main.ERROR(e);
-                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ErrorMessage);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(XPConfigLog.Main)) { Source = nameof(MessengerToken.Configuration) }, MessengerToken.ShowError);
             }
         }
     }

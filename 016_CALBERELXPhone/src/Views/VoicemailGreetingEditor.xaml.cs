@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.Views
                 // the text or selection event.
                 Messenger.Default.Send(
                     new Exception(ex.GetDetailedMessage()) { Source = MessengerToken.Configuration.ToString() },
-                    MessengerToken.ErrorMessage);
+                    MessengerToken.ShowError);
             }
         }
 

@@ -449,7 +449,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
       }
       catch (Exception a_ex)
       {
-        Messenger.Default.Send(a_ex.Message, MessengerToken.ErrorMessage);
+        Messenger.Default.Send(a_ex.Message, MessengerToken.ShowError);
         MasterViewModel.Instance.Logger.ERROR(a_ex);
       }
     }
