@@ -357,7 +357,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
              *    chat able conversation like e-mail or skype chat
              *  - It is a simulated call (and not real phone call)
              */
-            if (call == null)
+            if (call == null || !call.Flags.HasFlag(CALBEREL.Atlas.Telephony.enumCallStateFlags.CALLSTATEFLAG_PHYSICAL))
             {
                 MoveNext(a_conversation, TransitionCommand.Activate);
             }
