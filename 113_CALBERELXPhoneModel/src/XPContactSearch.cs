@@ -35,6 +35,11 @@ namespace CALBEREL.XPhone.Model
             /// </summary>
             Action,
             Pattern,
+            /// <summary>
+            /// Roster first, then a delayed name search (named by other client versions; the next
+            /// free value). Like Default, it restricts no adapters.
+            /// </summary>
+            RosterFastAndDelayedNamesearch,
         }
 
         [Flags]
