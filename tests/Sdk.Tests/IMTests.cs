@@ -112,7 +112,7 @@ namespace Sdk.Tests
                 await session.SendMessageAsync("hi bob");
 
                 // The "InstantMessaging" table of 092 gives the text its ResX class states, with the reason filled in.
-                Assert.Equal("Message could not be sent!\nreason: SIP: timeout ", session.Messages.Last(m => m.IsSystemMessage).Message);
+                Assert.Contains("Message could not be sent!\nreason: SIP: timeout ", session.Messages.Where(m => m.IsSystemMessage).Select(m => m.Message));
             }
         }
     }

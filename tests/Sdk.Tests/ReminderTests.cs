@@ -97,7 +97,7 @@ namespace Sdk.Tests
                 // A server without a known version gets no list request and refuses changes.
                 await client.InitAsync(old, new CCUserSettings(), USMReminderClient.InitFlag.Web);
                 Assert.Equal(1, server.Calls.Count(c => c.Item1 == "GetReminderListAsync"));
-                Assert.Equal("ids_ServerVersionCheck_ServerIsTooOld", (await Assert.ThrowsAsync<USMException>(() => client.AddOrUpdateReminderAsync(Reminder("refused")))).Message);
+                Assert.Equal("Verbindung nicht möglich. Der Server ist zu alt..", (await Assert.ThrowsAsync<USMException>(() => client.AddOrUpdateReminderAsync(Reminder("refused")))).Message);
             }
         }
     }
