@@ -39,7 +39,10 @@ namespace Core.Tests
             // Without throwing, a missing key yields the message of the exception that reports it.
             var missing = Assert.Throws<System.Resources.MissingManifestResourceException>(() => ATResourceServices.GetString("AtlasClt", "ids_NoSuchKey", true));
             Assert.Equal(missing.Message, ATResourceServices.GetString("AtlasClt", "ids_NoSuchKey"));
-            Assert.Throws<ATResourceException>(() => ATResourceServices.GetString("NoSuchResourceTable", "ids_Title", true));
+            // No text is stated for these reports: they show the table, or the identifier no table is registered for.
+            Assert.Equal("ids_ATResourceLoader CALBEREL.Atlas.AtlasClt AtlasCltExport", missing.Message);
+            var unknown = Assert.Throws<ATResourceException>(() => ATResourceServices.GetString("NoSuchResourceTable", "ids_Title", true));
+            Assert.Equal("ids_ATResourceException2 NoSuchResourceTable", unknown.Message);
         }
 
         [Fact]

@@ -170,7 +170,7 @@ namespace Sdk.Tests
                 Assert.Equal("Bert Berg", offline.FindFirst(new ATUri("mailto:bert@example.com")).DisplayName.GetValueOrDefault());
                 Assert.Equal(new[] { Team }, offline.GetGroupsOfContact("cn=anna,o=vdir"));
                 var error = await Assert.ThrowsAsync<CLSException>(() => offline.InitAsync(unity, again, null, null, CLSContactList.InitFlag.Offline | CLSContactList.InitFlag.SaveOnlyOnServer));
-                Assert.Equal("ids_ContactlistReadError", error.Message);
+                Assert.Equal("ids_ContactlistReadError ", error.Message);
             }
         }
     }
