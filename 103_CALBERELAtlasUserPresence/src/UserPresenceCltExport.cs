@@ -170,10 +170,6 @@ namespace CALBEREL.Atlas.UserPresence
 		InCall = 5,
 		InWebConf = 6,
 		None = 7,
-		/// <summary>
-		/// Visible (named by other client versions; the next free value).
-		/// </summary>
-		Visible = 8,
 	}
 
 	public enum   AUPSkypeForBusinessSyncType : uint

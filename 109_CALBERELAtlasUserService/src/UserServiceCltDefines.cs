@@ -74,14 +74,7 @@ namespace CALBEREL.Atlas.UserService
         ForwardMailbox = 0x0200,
         DoNotDisturb = 0x0400,
         MainlineDoNotDisturb = 0x0800,
-        MainlineForward = 0x1000,
-        /// <summary>
-        /// Away, do-not-disturb while online and visible telephone states (named by other client
-        /// versions; the next free bits).
-        /// </summary>
-        Away = 0x2000,
-        DNDOnline = 0x4000,
-        Visible = 0x8000
+        MainlineForward = 0x1000
     }
 
     /// <summary>

@@ -16,11 +16,13 @@ namespace MainClient.Tests
                 .Invoke(PresenceExternalClientConnect.Instance, new object[] { a_update, a_status, a_telephone, 0 });
 
         [Fact]
-        public void Visible_presence_is_blue_and_a_do_not_disturb_phone_blinks_red()
+        public void Presence_colour_shows_until_the_phone_is_busy_or_rings()
         {
             var both = ExternalClientStatusUpdate.BusylightTelephony | ExternalClientStatusUpdate.BusylightPresence;
-            Assert.Equal("BUSYLIGHT=blue;", Args(both, AUPStatusIcon.Visible, USMDataTelephoneState.Unknown));
-            Assert.Equal("BUSYLIGHT=bl_red;", Args(ExternalClientStatusUpdate.BusylightTelephony, AUPStatusIcon.Offline, USMDataTelephoneState.DoNotDisturb));
+            Assert.Equal("BUSYLIGHT=green;", Args(both, AUPStatusIcon.Online, USMDataTelephoneState.Free));
+            Assert.Equal("BUSYLIGHT=blue;", Args(both, AUPStatusIcon.Busy, USMDataTelephoneState.Free));
+            Assert.Equal("BUSYLIGHT=red;", Args(both, AUPStatusIcon.Online, USMDataTelephoneState.BusyExternal));
+            Assert.Equal("BUSYLIGHT=bl_red;", Args(ExternalClientStatusUpdate.BusylightTelephony, AUPStatusIcon.Offline, USMDataTelephoneState.Ringing));
         }
     }
 }

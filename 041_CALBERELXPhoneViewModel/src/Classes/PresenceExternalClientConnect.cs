@@ -247,7 +247,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         /// <summary>
         /// Later assignments win: presence colour first, then red for the first two telephone
-        /// flags, then bl_red for the DND and Visible flags. An icon outside the switch leaves the
+        /// flags, then bl_red for the ringing flags. An icon outside the switch leaves the
         /// string empty, and no command is sent.
         /// </summary>
         private string GetBusylightArgs(ExternalClientStatusUpdate externalUpdate, AUPStatusIcon status, USMDataTelephoneState statusTelephone, int journalEntriesCount)
@@ -262,7 +262,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony) &&
                 externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightPresence))
             {
-                // Visible and Dnd produce the same blue, flashing while there are new journal
+                // Busy and DoNotDisturb produce the same blue, flashing while there are new journal
                 // entries.
                 switch (status)
                 {
@@ -276,7 +276,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                             busylightArgs = "BUSYLIGHT=flash_green;";
                         break;
 
-                    case AUPStatusIcon.Visible:
+                    case AUPStatusIcon.Busy:
                         busylightArgs = "BUSYLIGHT=blue;";
                         if (journalEntriesCount > 0)
                             busylightArgs = "BUSYLIGHT=flash_blue;";
@@ -296,23 +296,23 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 }
 
                 // This replaces the presence colour, and any flashing, with steady red.
-                if (statusTelephone.HasFlag(USMDataTelephoneState.Free) || statusTelephone.HasFlag(USMDataTelephoneState.Away))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Busy) || statusTelephone.HasFlag(USMDataTelephoneState.BusyExternal))
                 {
                     busylightArgs = "BUSYLIGHT=red;";
                 }
 
-                if (statusTelephone.HasFlag(USMDataTelephoneState.DNDOnline))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Ringing))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
-                else if (statusTelephone.HasFlag(USMDataTelephoneState.DoNotDisturb) || statusTelephone.HasFlag(USMDataTelephoneState.Visible))
+                else if (statusTelephone.HasFlag(USMDataTelephoneState.RingingMultible) || statusTelephone.HasFlag(USMDataTelephoneState.RingingExternal))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
             }
             else if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony))
             {
-                if (statusTelephone.HasFlag(USMDataTelephoneState.Free) || statusTelephone.HasFlag(USMDataTelephoneState.Away))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Busy) || statusTelephone.HasFlag(USMDataTelephoneState.BusyExternal))
                 {
                     busylightArgs = "BUSYLIGHT=red;";
                 }
@@ -323,11 +323,11 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     busylightArgs = "BUSYLIGHT=off;";
                 }
 
-                if (statusTelephone.HasFlag(USMDataTelephoneState.DNDOnline))
+                if (statusTelephone.HasFlag(USMDataTelephoneState.Ringing))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
-                else if (statusTelephone.HasFlag(USMDataTelephoneState.DoNotDisturb) || statusTelephone.HasFlag(USMDataTelephoneState.Visible))
+                else if (statusTelephone.HasFlag(USMDataTelephoneState.RingingMultible) || statusTelephone.HasFlag(USMDataTelephoneState.RingingExternal))
                 {
                     busylightArgs = "BUSYLIGHT=bl_red;";
                 }
@@ -336,7 +336,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // Any of these three telephone flags also chose bl_red above, so sound is only ever
             // added to a bl_red command.
             if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony) &&
-                (statusTelephone & (USMDataTelephoneState.DoNotDisturb | USMDataTelephoneState.Visible | USMDataTelephoneState.DNDOnline)) != 0 &&
+                (statusTelephone & (USMDataTelephoneState.RingingMultible | USMDataTelephoneState.RingingExternal | USMDataTelephoneState.Ringing)) != 0 &&
                 busylightArgs.Length > 0)
             {
                 string strBusyLightSignalTune = GetBusyLightSignalTune();
