@@ -36,13 +36,15 @@ namespace CALBEREL.XPhone.Converters
             {
                 case VDAdapterState.Active:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusActive;
-                // Errors and the temporary outage share the error text.
+                // A permanent error and the temporary outages for no internet or no server all
+                // share the error text.
                 case VDAdapterState.Error:
-                case VDAdapterState.ConfigurationError:
+                case VDAdapterState.TempDeactivatedNoInternet:
                 case VDAdapterState.Suspended:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusError;
                 case VDAdapterState.Deactivated:
-                // Any unlisted state shows as deactivated.
+                // NetCheck shows as deactivated, as does any unlisted state.
+                case VDAdapterState.NetCheck:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusDeactivated;
                 case VDAdapterState.Initializing:
                     return Resource.ConfigurationAdressbooks_GeneralSettingsStatusInitializing;

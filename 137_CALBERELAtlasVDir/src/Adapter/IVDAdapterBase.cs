@@ -194,6 +194,8 @@ namespace CALBEREL.Atlas.VDir.Adapter
         DeInitializing,
         Closing,
         ConfigurationError,
-        Error
+        Error,
+        TempDeactivatedNoInternet,
+        NetCheck
     }
 }
