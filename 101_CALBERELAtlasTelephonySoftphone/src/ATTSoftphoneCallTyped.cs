@@ -117,7 +117,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                 else if ((a_flags & enumCallStateFlags.CSA_RINGBACK) != 0)
                     this.SetState(CallState.ConnectingRingback);
             }
-            else if ((a_flags & enumCallStateFlags.CSA_INCALL) != 0 && (a_flags & enumCallStateFlags.CSA_OUTCALL) != 0)
+            else if ((a_state & enumCallStates.CS_SIGNALLING) != 0 && (a_flags & enumCallStateFlags.CSA_OUTCALL) != 0)
                 this.SetState(CallState.RingingCampedon);
 
             // Idle from the phone system schedules removal but does not change State.

@@ -153,6 +153,26 @@ namespace Softphone.Tests
             }
         }
 
+        /// <summary>
+        /// The phone system's ringing state on the caller's side lifts a call to RingingCampedon; an incoming call
+        /// rung in the same state stays Ringing.
+        /// </summary>
+        [Fact]
+        public void ARingingCallOnTheCallersSideIsRingingCampedOn()
+        {
+            var change = typeof(ATTSoftphoneCallBase<SoftphoneIceLink>).GetMethod("signalling_OnCallChange", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                foreach (var (flags, state) in new[] { (enumCallStateFlags.CSA_OUTCALL, ATTSoftphoneCallBase.CallState.RingingCampedon), (enumCallStateFlags.CSA_INCALL, ATTSoftphoneCallBase.CallState.Ringing) })
+                {
+                    var call = NewCall(engine, ATTSoftphoneCallBase.CallOrigin.Outgoing);
+                    change.Invoke(call, new object[] { null, enumCallStates.CS_SIGNALLING, enumCallStates.CS_DIALING, flags, flags, default(enumCallChange), default(enumCallNumbers), default(enumCallInfo) });
+                    Assert.Equal(state, call.State);
+                    call.Dispose();
+                }
+            }
+        }
+
         [Fact]
         public async Task OutgoingCallOffersAnswerConnectsAndHangUpEnds()
         {
