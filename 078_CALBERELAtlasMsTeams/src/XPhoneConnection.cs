@@ -454,7 +454,7 @@ namespace CALBEREL.Atlas.MsTeams
             // This origin name is what GetAllInATeamsCallAppointmentsAsync filters on when
             // deleting, so both strings must match.
             a_appointment.OriginName = "MS Teams";
-            a_appointment.Priority = AUPAppointmentPriority.Low;
+            a_appointment.Priority = AUPAppointmentPriority.Normal;
             // The appointment expires after 12 hours, so it does not stay forever if it is never
             // deleted, for example after a crash during a call.
             a_appointment.ValidityPeriod = AUPPeriod.NewPeriod(DateTime.UtcNow + DurationOfAnInATeamsCallAppointment);

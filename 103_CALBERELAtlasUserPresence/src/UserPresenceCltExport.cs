@@ -95,6 +95,11 @@ namespace CALBEREL.Atlas.UserPresence
 		/// use); ranks between Low and High.
 		/// </summary>
 		CommCenter = 500,
+		/// <summary>
+		/// The ordinary rank above Low, the default of a new appointment (the Teams in-call
+		/// appointment raises itself to it); ranks between Low and High.
+		/// </summary>
+		Normal = 300,
 	}
 
 	public enum   AUPCallForwardingAction : int

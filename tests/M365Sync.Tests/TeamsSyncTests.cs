@@ -80,6 +80,17 @@ namespace M365Sync.Tests
         }
 
         [Fact]
+        public void TeamsInACallAppointmentOutranksAnOrdinaryOne()
+        {
+            var xphone = XPhoneConnection.CreateFromXPhoneClient(null, new TeamsLog(XP4TeamsLogEntry.Sources.XPhoneConnection), null);
+            var appointment = new AUPAppointment();
+            typeof(XPhoneConnection).GetMethod("SetupInATeamsCallAppointment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(xphone, new object[] { appointment, null });
+
+            Assert.True(appointment.Priority > new AUPAppointment().Priority);
+        }
+
+        [Fact]
         public void XPhoneDndIsSentAsTeamsPresence()
         {
             Func<string[]> reports = () => s_standIn.Reports.ToArray();
