@@ -137,6 +137,18 @@ namespace CALBEREL.XPhone.Model
 		///   Flag asked for by the settings model of the Outlook add-in: dropped calls are allowed. No component reads it.
 		/// </summary>
 		AllowDroppedCalls = 0x1000000,
+		/// <summary>
+		///   Flag asked for by the settings model of the Outlook synchronization: the Outlook integration is configured. No component reads it.
+		/// </summary>
+		OutlookIntegration = 0x2000000,
+		/// <summary>
+		///   Flag asked for by the settings model of the Outlook synchronization: only the basic configuration is used. No component reads it.
+		/// </summary>
+		BasicConfiguration = 0x4000000,
+		/// <summary>
+		///   Flag asked for by the settings model of the Outlook synchronization: the components outside the Outlook integration are off. No component reads it.
+		/// </summary>
+		DisableNonOutlookComponents = 0x8000000,
 
 		/// <summary>
 		///   Flag combination for the default settings of the commander.

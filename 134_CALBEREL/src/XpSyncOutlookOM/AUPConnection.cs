@@ -109,7 +109,7 @@ internal class AUPConnection
 			InitClientConnection(a_syncForm);
 			ConfigurationDialog configurationDialog = new ConfigurationDialog(null)
 			{
-				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.Default_Commander, XPComponentFlags.Default_Config, (TimeZoneInfo)null)
+				Model = new XPhoneClient(ClientConnector.Unity, XPComponentType.Default_Commander, XPComponentFlags.OutlookIntegration | XPComponentFlags.BasicConfiguration | XPComponentFlags.DisableNonOutlookComponents, (TimeZoneInfo)null)
 			};
 			((IConfigurationDialog)configurationDialog).ShowDialog(ConfigurationOption.Outlook, a_syncForm.Handle);
 			return true;
