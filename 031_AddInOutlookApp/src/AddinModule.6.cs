@@ -41,20 +41,24 @@ namespace AddinOutlookApp
         }
         
         /// <summary>
-        /// Async void: callers cannot await or observe failures, so the model may still be stopping
-        /// when the caller continues.
+        /// Stops the model under the model semaphore, so no action uses it meanwhile (a stop leaves
+        /// the idle timer alone). UseXPhoneModelSynced is async void: callers cannot await or
+        /// observe failures, so the model may still be stopping when the caller continues.
         /// </summary>
-        private async void StopXPhoneModel()
+        private void StopXPhoneModel()
         {
-            if (m_xphoneModel != null)
+            UseXPhoneModelSynced(() =>
             {
-                m_getDependency.GetLogger().INFO($"Stop Model.");
-                // The model is disposed only after StopAsync completes, and the field is cleared
-                // afterwards so a second call skips the block.
-                await m_xphoneModel.StopAsync().ContinueWithThreadPool();
-                m_xphoneModel.Dispose();
-                m_xphoneModel = null;
-            }
+                if (m_xphoneModel != null)
+                {
+                    m_getDependency.GetLogger().INFO($"Stop Model.");
+                    // The model is disposed only after StopAsync completes, and the field is cleared
+                    // afterwards so a second call skips the block.
+                    m_xphoneModel.StopAsync().Wait();
+                    m_xphoneModel.Dispose();
+                    m_xphoneModel = null;
+                }
+            }, true);
         }
 
         /// <summary>

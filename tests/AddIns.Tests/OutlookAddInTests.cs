@@ -265,6 +265,25 @@ namespace AddIns.Tests
             explorer.Close();
         }
 
+        [Fact]
+        public void Idle_stop_waits_until_the_model_in_use_is_free()
+        {
+            // The model the settings dialog created; an action (the dialog) still holds the model semaphore.
+            CALBEREL.Atlas.Model.ATWeakEventManagerServices.UseWPFImplementation = false;
+            var unity = ATClientConnector.CreateWithCustomLogin(new ATClientConnectorWithCustomLoginParam(typeof(IATServiceBaseContract)) { ServerHost = "localhost" }).Unity;
+            var model = new CALBEREL.XPhone.Model.XPhoneClient(unity, CALBEREL.XPhone.Model.XPComponentType.Main, CALBEREL.XPhone.Model.XPComponentFlags.Empty);
+            m_addin.GetType().GetField("m_xphoneModel", Private).SetValue(m_addin, model);
+            var inUse = Field<System.Threading.SemaphoreSlim>(m_addin, "m_xphoneModelSync");
+            inUse.Wait();
+
+            m_addin.GetType().GetMethod("StopXPhoneModel", Private).Invoke(m_addin, null);
+            System.Threading.Thread.Sleep(1000);
+            Assert.Same(model, Field<object>(m_addin, "m_xphoneModel"));
+
+            inUse.Release();
+            Until(() => Field<object>(m_addin, "m_xphoneModel") == null);
+        }
+
         /// <summary>A voicemail selected in an explorer of its own folder, then the given item deleted (by the user).</summary>
         private List<bool> Mwi_after_deleting(Func<Ol.MailItem, Ol.MailItem, Ol.MailItem> a_which)
         {
