@@ -398,7 +398,7 @@ namespace CALBEREL.XPhone.Model
                 // Sorting by match level needs exact matches ranked first, so the fuzzy priority
                 // bit is cleared and the exact one set, leaving the other match-mode bits
                 // untouched.
-                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.PrioFuzzy) | VDCMatchMode.DisableFuzzyMatch;
+                searchVdos.Request.MatchMode = (searchVdos.Request.MatchMode & ~VDCMatchMode.PrioFuzzy) | VDCMatchMode.PrioExact;
             }
             return searchVdos;
         }
@@ -544,7 +544,7 @@ namespace CALBEREL.XPhone.Model
                 // Get first AND some more
                 search.Request.SizeLimit = 2;
                 search.Request.RequestMode = VDCRequestMode.Specific;
-                search.Request.MatchMode = VDCMatchMode.DisableFuzzyMatch;
+                search.Request.MatchMode = VDCMatchMode.PrioExact;
                 search.Request.SchedulerPrio = a_priority.GetValueOrDefault();
                 search.Request.SchedulerMatchMode = a_matchMode.GetValueOrDefault();
 
@@ -561,7 +561,7 @@ namespace CALBEREL.XPhone.Model
                 }
                 if (a_disableFuzzyMatch == true)
                 {
-                    search.Request.MatchMode = VDCMatchMode.DisableFuzzyMatch | VDCMatchMode.SearchFulltext;
+                    search.Request.MatchMode = VDCMatchMode.PrioExact | VDCMatchMode.SearchFulltext;
                 }
 
                 var res = await search.SearchAsync(a_searchValue, a_adapters).ContinueWithThreadPool(false);

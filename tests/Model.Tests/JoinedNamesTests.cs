@@ -42,13 +42,13 @@ namespace Model.Tests
         }
 
         [Fact]
-        public void ASearchSortedByMatchLevelDropsTheFuzzyPriority()
+        public void ASearchSortedByMatchLevelRanksExactMatchesFirstWithoutTurningFuzzyMatchingOff()
         {
             var contacts = Model.Create(XPComponentType.Contacts).GetComponent<XPComponentContacts>();
 
             var search = contacts.CreateSearch(new SearchRequest { MatchMode = VDCMatchMode.PrioFuzzy | VDCMatchMode.IMAddress });
 
-            Assert.Equal(VDCMatchMode.IMAddress | VDCMatchMode.DisableFuzzyMatch, search.Request.MatchMode);
+            Assert.Equal(VDCMatchMode.IMAddress | VDCMatchMode.PrioExact, search.Request.MatchMode);
         }
 
         [Fact]

@@ -48,7 +48,10 @@ namespace CALBEREL.Atlas.VDir.Contacts
         SearchFulltext = 16384,
         // Ranks fuzzy matches first (named by other client versions; the next free bit).
         [EnumMember]
-        PrioFuzzy = 32768
+        PrioFuzzy = 32768,
+        // Ranks exact matches first (named by other client versions; the next free bit).
+        [EnumMember]
+        PrioExact = 65536
     }
 
     [DataContract]
