@@ -70,6 +70,7 @@ namespace MainClient.Tests
             assemblies.Add(context.LoadFromAssemblyName("PresentationFramework"));
             assemblies.Add(context.LoadFromAssemblyName("PresentationCore"));
             assemblies.Add(context.LoadFromAssemblyName("WindowsBase"));
+            assemblies.Add(context.CoreAssembly);
             return new XamlTypes(context, assemblies);
         }
 

@@ -117,7 +117,7 @@ namespace CALBEREL.XPhone.View.Views
 
                 // The cast throws if the template element is not a TextBox; the catch block logs
                 // that case.
-                var textBox = (TextBox)comboBox.Template.FindName("XComboBoxTextBox", comboBox);
+                var textBox = (TextBox)comboBox.Template.FindName("PART_EditableTextBox", comboBox);
 
                 if (textBox == null || !textBox.IsEnabled)
                     return;
