@@ -49,12 +49,16 @@ namespace MainClient.Tests
         private static PrincipalViewModel s_closed;
         private static ATUri[] s_searched;
 
-        public MainWindowJoinTests()
+        public MainWindowJoinTests() => Master();
+
+        /// <summary>The master view model the tests of this collection share.</summary>
+        internal static MasterViewModel Master()
         {
             // Started off the test thread: the connector puts its container into the logical call context, which Mono
             // cannot hand across the test runner's app domains.
             if (s_master == null)
                 s_master = Task.Run(() => StartMaster(s_conferences)).Result;
+            return s_master;
         }
 
         public void Dispose() => Messenger.Default.Unregister(this);

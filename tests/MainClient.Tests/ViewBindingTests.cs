@@ -81,7 +81,7 @@ namespace MainClient.Tests
                 if (type != null)
                     return type;
             }
-            return null;
+            return m_context.CoreAssembly.GetType(a_namespace + "." + a_name, false);
         }
 
         /// <summary>The WPF type of a name in the default XAML namespace (TextBlock, ListBox, ...).</summary>
@@ -104,8 +104,9 @@ namespace MainClient.Tests
     /// <summary>
     /// Walks one XAML file and resolves each binding path on the type of its data context: the view model that the view
     /// creates (<c>&lt;X.DataContext&gt;</c>) or that its code sets (<c>d:DataContext="{d:DesignInstance ...}"</c>), a
-    /// <c>DataContext="{Binding ...}"</c> of an element, a template's <c>DataType</c>, and a list's item type for its item
-    /// template, its <c>DisplayMemberPath</c>, and the keyed templates its template selector or <c>ItemTemplate</c> names.
+    /// <c>DataContext="{Binding ...}"</c> of an element, a template's <c>DataType</c>, and a list's item type (of its items, of
+    /// the keyed CollectionViewSource it shows, or of its selected item) for its item template, its <c>DisplayMemberPath</c>,
+    /// and the keyed templates its template selector or <c>ItemTemplate</c> names.
     /// Bindings to other elements or to a relative source are left out.
     /// </summary>
     internal sealed class XamlBindingChecker
@@ -146,7 +147,7 @@ namespace MainClient.Tests
             bool isTemplateOrStyle = isTemplate || a_element.Name.LocalName == "ControlTemplate" || a_element.Name.LocalName == "Style" || a_element.Name.LocalName == "ItemsPanelTemplate";
             if (isTemplateOrStyle && IsKeyedResource(a_element))
                 context = KeyContext((string)a_element.Attribute(s_xaml + "Key"));
-            else if (a_element.Parent != null && a_element.Parent.Name.LocalName.EndsWith(".Resources"))
+            else if (a_element.Parent != null && a_element.Parent.Name.LocalName.EndsWith(".Resources") && a_element.Name.LocalName != "CollectionViewSource")
                 context = null;
             if (isTemplate && a_element.Attribute("DataType") != null)
                 context = TypeOfMarkup((string)a_element.Attribute("DataType")) ?? context;
@@ -230,9 +231,19 @@ namespace MainClient.Tests
             if (source == null || !IsBinding(source.Value) || a_context == null)
                 return null;
             Dictionary<string, string> binding = ParseMarkup(source.Value);
+            if (binding.TryGetValue("Source", out string sourceKey) && !binding.ContainsKey("Path"))
+            {
+                // A view of the keyed CollectionViewSource: the items of its Source.
+                XElement view = m_document.Descendants().FirstOrDefault(a_e => a_e.Name.LocalName == "CollectionViewSource" && (string)a_e.Attribute(s_xaml + "Key") == StaticResourceKey(sourceKey));
+                return view == null || !IsBinding((string)view.Attribute("Source")) || !m_contexts.TryGetValue(view, out Type viewContext) || viewContext == null
+                    ? null : ElementType(ResolveQuiet(viewContext, ParseMarkup((string)view.Attribute("Source")).TryGetValue("Path", out string viewPath) ? viewPath : ""));
+            }
             if (binding.Keys.Any(a_k => a_k == "ElementName" || a_k == "RelativeSource" || a_k == "Source"))
                 return null;
-            return ElementType(ResolveQuiet(a_context, binding.TryGetValue("Path", out string path) ? path : ""));
+            Type itemType = ElementType(ResolveQuiet(a_context, binding.TryGetValue("Path", out string path) ? path : ""));
+            // A collection view names no item type: the selected item, one of the items, does.
+            XAttribute selected = a_element.Attribute("SelectedItem");
+            return itemType ?? (IsBinding(selected?.Value) && ParseMarkup(selected.Value).TryGetValue("Path", out string selectedPath) ? ResolveQuiet(a_context, selectedPath) : null);
         }
 
         private Type ContentType(XElement a_element, Type a_context)
