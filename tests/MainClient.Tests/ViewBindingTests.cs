@@ -82,7 +82,7 @@ namespace MainClient.Tests
                 if (type != null)
                     return type;
             }
-            return m_context.CoreAssembly.GetType(a_namespace + "." + a_name, false);
+            return null;
         }
 
         /// <summary>The WPF type of a name in the default XAML namespace (TextBlock, ListBox, ...).</summary>
@@ -96,8 +96,6 @@ namespace MainClient.Tests
             }
             return null;
         }
-
-        public Type Object => m_context.CoreAssembly.GetType("System.Object");
 
         public void Dispose() => m_context.Dispose();
     }
