@@ -187,7 +187,8 @@ namespace MainClient.Tests
                 if (child == dataContextElement)
                     continue;
                 string local = child.Name.LocalName;
-                bool itemsProperty = local.EndsWith(".ItemTemplate") || local.EndsWith(".ItemContainerStyle");
+                // A ListView's View (GridView columns) binds each row's item.
+                bool itemsProperty = local.EndsWith(".ItemTemplate") || local.EndsWith(".ItemContainerStyle") || local.EndsWith(".View");
                 Type childContext = itemsProperty ? itemType : context;
                 if (local.EndsWith(".ContentTemplate"))
                     childContext = ContentType(a_element, context);

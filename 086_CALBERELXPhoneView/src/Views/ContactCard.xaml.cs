@@ -87,6 +87,9 @@ namespace CALBEREL.XPhone.View.Views
                 if (e.NewValue is ContactCardViewModel newViewModel)
                 {
                     newViewModel.PropertyChanged += ViewModel_PropertyChanged;
+                    // The view model parents its dialogs on the card and searches in the card's dashboard.
+                    newViewModel.Window = this;
+                    newViewModel.SetDashboardControl(DashboardCtrl);
                 }
             }
             catch (Exception ex)

@@ -67,9 +67,10 @@ namespace CALBEREL.XPhone.View.Views
 
                 if (this.DataContext is ConversationToasterViewModel vm)
                 {
-                    if (vm.CloseToasterCommand?.CanExecute(null) == true)
+                    // The close command closes the toast and the window it is handed, as the close button does.
+                    if (vm.CloseToasterCommand?.CanExecute(this) == true)
                     {
-                        vm.CloseToasterCommand.Execute(null);
+                        vm.CloseToasterCommand.Execute(this);
                     }
                 }
 
