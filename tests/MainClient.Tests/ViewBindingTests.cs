@@ -140,7 +140,7 @@ namespace MainClient.Tests
 
         private void Walk(XElement a_element, Type a_context, bool a_report)
         {
-            // An object element inside a property element (Grid.Resources, X.DataContext) is not an element of the tree.
+            // A keyed template or style takes the item type it is used with; any other resource has no data context of its own.
             Type context = a_context;
             bool isTemplate = a_element.Name.LocalName == "DataTemplate" || a_element.Name.LocalName == "HierarchicalDataTemplate";
             bool isTemplateOrStyle = isTemplate || a_element.Name.LocalName == "ControlTemplate" || a_element.Name.LocalName == "Style" || a_element.Name.LocalName == "ItemsPanelTemplate";
