@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
+using System.Windows.Input;
 using System.Xml.Linq;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.ViewModel.Classes;
@@ -50,6 +52,22 @@ namespace MainClient.Tests
             XElement login = view.Descendants().Single(a_e => (string)a_e.Attribute(s_xaml + "Name") == "LoginButton");
             Assert.Equal("{Binding LoginCommand}", (string)login.Attribute("Command"));
             Assert.Equal("{Binding RelativeSource={RelativeSource AncestorType=Window}}", (string)login.Attribute("CommandParameter"));
+        }
+
+        [Fact]
+        public void The_group_creators_create_button_enables_once_a_name_is_typed()
+        {
+            // The button asks its command again when WPF re-queries the commands after input (the stand-in's CommandManager).
+            var viewModel = (GroupCreatorViewModel)FormatterServices.GetUninitializedObject(typeof(GroupCreatorViewModel));
+            ICommand create = viewModel.CreateGroupCommand;
+            bool enabled = create.CanExecute(null);
+            create.CanExecuteChanged += (a_sender, a_e) => enabled = create.CanExecute(null);
+            Assert.False(enabled);
+
+            viewModel.NewGroupName = "Team";
+            CommandManager.InvalidateRequerySuggested();
+
+            Assert.True(enabled);
         }
     }
 }

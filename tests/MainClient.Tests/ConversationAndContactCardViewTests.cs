@@ -59,6 +59,24 @@ namespace MainClient.Tests
             }
         }
 
+        [Theory]
+        [InlineData("ConversationToaster.xaml")]
+        [InlineData("JournalToaster.xaml")]
+        [InlineData("MeetingToast.xaml")]
+        [InlineData("InfoWhenAvailableToaster.xaml")]
+        public void Hovering_a_toasts_text_reaches_the_close_button_in_the_last_column_of_its_row(string a_file)
+        {
+            // LastColumnElementOpacityBehavior changes the button of its element's row in the last column of the element's grid.
+            XDocument view = View(a_file);
+            XElement hovered = view.Descendants().Single(a_e => a_e.Name.LocalName == "LastColumnElementOpacityBehavior").Parent.Parent;
+            XElement grid = hovered.Parent;
+            XElement close = Named(view, "BtnClose");
+            Assert.Same(grid, close.Parent);
+            Assert.Equal((string)hovered.Attribute("Grid.Row") ?? "0", (string)close.Attribute("Grid.Row") ?? "0");
+            int lastColumn = grid.Elements().Single(a_e => a_e.Name.LocalName == "Grid.ColumnDefinitions").Elements().Count() - 1;
+            Assert.Equal(lastColumn.ToString(), (string)close.Attribute("Grid.Column"));
+        }
+
         [Fact]
         public void The_conversation_header_gets_the_conversation_and_the_dashboard_the_behavior_that_starts_its_search()
         {

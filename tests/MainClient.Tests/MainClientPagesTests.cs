@@ -43,6 +43,8 @@ namespace MainClient.Tests
             // JournalScrollBehavior's date indicator, and the menu that Shift+F10 opens on the list.
             Assert.Single(Named(journal, "TextBlock"), a_e => (string)a_e.Attribute(s_x + "Name") == "ScrollingDateIndicator");
             Assert.Equal("CommandsContextMenu", journalList.Elements().Single(a_e => a_e.Name.LocalName == "XListBox.ContextMenu").Elements().Single().Name.LocalName);
+            // JournalScrollBehavior adds to the list's SelectedItems, and the menu serves several selected entries at once.
+            Assert.Equal("Extended", (string)journalList.Attribute("SelectionMode"));
 
             // The appointments: one list per tab, in the order the code reads them, each grouped by Item1.
             XDocument appointments = View("CtrlAppointments");
@@ -112,7 +114,9 @@ namespace MainClient.Tests
         {
             XDocument finder = View("CtrlContactFinder");
             XElement list = Named(finder, "XListBox").Single();
-            foreach (XElement input in list.Descendants().Where(a_e => a_e.Name.LocalName == "KeyBinding" || a_e.Name.LocalName == "MouseBinding"))
+            XElement[] inputs = list.Descendants().Where(a_e => a_e.Name.LocalName == "KeyBinding" || a_e.Name.LocalName == "MouseBinding").ToArray();
+            Assert.Equal(new[] { "KeyBinding", "MouseBinding" }, inputs.Select(a_e => a_e.Name.LocalName));
+            foreach (XElement input in inputs)
             {
                 Assert.Contains("SetContactCommand", (string)input.Attribute("Command"));
                 Assert.Equal("{Binding RelativeSource={RelativeSource AncestorType=Window}}", (string)input.Attribute("CommandParameter"));

@@ -24,7 +24,7 @@ using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using MessageBox = CALBEREL.XPhone.Classes.MessageBoxEx;

@@ -675,6 +675,7 @@ namespace CALBEREL.XPhone.ViewModels
         if (value == this.m_canPlaySpeakerAudioSample) return;
         this.m_canPlaySpeakerAudioSample = value;
         this.m_playSpeakerAudioSampleCommand.RaiseCanExecuteChanged();
+        this.m_playSpeakerSignalAudioSampleCommand.RaiseCanExecuteChanged();
         this.RaisePropertyChanged(() => this.CanPlaySpeakerAudioSample);
       }
     }

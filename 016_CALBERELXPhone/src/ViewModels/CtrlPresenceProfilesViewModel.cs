@@ -16,7 +16,7 @@ using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.Views;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace CALBEREL.XPhone.ViewModels

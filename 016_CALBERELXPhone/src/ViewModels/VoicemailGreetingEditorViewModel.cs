@@ -24,7 +24,7 @@ using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.Views;
 using CALBEREL.XPhone.ViewControllerMessages;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;

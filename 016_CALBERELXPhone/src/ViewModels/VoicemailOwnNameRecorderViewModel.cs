@@ -9,7 +9,7 @@ using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Microsoft.Win32;

@@ -11,7 +11,7 @@ using CALBEREL.XPhone.Enums;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using CALBEREL.XPhone.Properties;

@@ -8,7 +8,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.XPhone.Model.Extensions;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using MasterViewModel = CALBEREL.XPhone.ViewModel.MasterViewModel;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels

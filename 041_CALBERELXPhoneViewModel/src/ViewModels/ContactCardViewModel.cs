@@ -23,7 +23,7 @@ using CALBEREL.XPhone.ViewModel.Classes;
 using CALBEREL.XPhone.ViewModel.Dashboard;
 
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 using xphone = CALBEREL.XPhone;

@@ -14,7 +14,7 @@ using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {

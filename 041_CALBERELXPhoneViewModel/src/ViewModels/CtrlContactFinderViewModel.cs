@@ -17,7 +17,7 @@ using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.ViewControllerMessages;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 

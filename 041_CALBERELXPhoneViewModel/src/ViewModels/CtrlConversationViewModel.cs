@@ -5,7 +5,7 @@ using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.ViewModel.Classes;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 using System.Collections.Generic;
 using System.Windows;

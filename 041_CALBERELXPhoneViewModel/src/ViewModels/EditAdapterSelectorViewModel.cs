@@ -3,7 +3,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using CALBEREL.Atlas.VDir.Contacts;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using CALBEREL.Atlas.Log;
 using System.Windows;
 using System.Windows.Input;

@@ -17,7 +17,7 @@ using CALBEREL.XPhone.Model.Converter;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.ViewModel.Classes;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels

@@ -11,7 +11,7 @@ using System.Windows.Input;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using Resources = CALBEREL.XPhone.Properties.Resource;
 

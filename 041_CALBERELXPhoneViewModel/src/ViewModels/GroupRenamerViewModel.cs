@@ -3,7 +3,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using CALBEREL.XPhone.Model.Extensions;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {

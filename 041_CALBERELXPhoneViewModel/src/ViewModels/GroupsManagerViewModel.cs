@@ -11,7 +11,7 @@ using CALBEREL.XPhone.Extensions;
 using CALBEREL.XPhone.Model;
 using CALBEREL.XPhone.Model.Extensions;
 using CALBEREL.XPhone.Properties;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels
 {

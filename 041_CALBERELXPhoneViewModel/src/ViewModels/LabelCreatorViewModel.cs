@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using CALBEREL.XPhone.Model.Extensions;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System;
 
 namespace CALBEREL.XPhone.ViewModel.ViewModels

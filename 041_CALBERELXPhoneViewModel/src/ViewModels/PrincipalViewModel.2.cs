@@ -25,7 +25,7 @@ using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewControllerMessages;
 using CALBEREL.XPhone.ViewModel.Classes;
 using CALBEREL.XPhone.ViewModel.MessengerArgs;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using Unity;
