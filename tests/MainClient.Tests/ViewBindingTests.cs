@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 
@@ -113,6 +114,28 @@ namespace MainClient.Tests
         private static readonly XNamespace s_presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
         private static readonly XNamespace s_xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private static readonly XNamespace s_design = "http://schemas.microsoft.com/expression/blend/2008";
+        /// <summary>The WPF properties that bind two-way by default, by the type that registers them.</summary>
+        private static readonly Dictionary<string, string[]> s_twoWayDefaults = new Dictionary<string, string[]>
+        {
+            ["System.Windows.Controls.TextBox"] = new[] { "Text" },
+            ["System.Windows.Controls.Primitives.ToggleButton"] = new[] { "IsChecked" },
+            ["System.Windows.Controls.MenuItem"] = new[] { "IsChecked" },
+            ["System.Windows.Controls.Primitives.Selector"] = new[] { "SelectedItem", "SelectedIndex", "SelectedValue" },
+            ["System.Windows.Controls.ListBoxItem"] = new[] { "IsSelected" },
+            ["System.Windows.Controls.TabItem"] = new[] { "IsSelected" },
+            ["System.Windows.Controls.TreeViewItem"] = new[] { "IsSelected", "IsExpanded" },
+            ["System.Windows.Controls.Expander"] = new[] { "IsExpanded" },
+            ["System.Windows.Controls.Primitives.Popup"] = new[] { "IsOpen" },
+            ["System.Windows.Controls.ContextMenu"] = new[] { "IsOpen" },
+            ["System.Windows.Controls.ToolTip"] = new[] { "IsOpen" },
+            ["System.Windows.Controls.ComboBox"] = new[] { "IsDropDownOpen" },
+            ["System.Windows.Controls.Primitives.RangeBase"] = new[] { "Value" },
+        };
+        /// <summary>The project's own dependency properties registered BindsTwoWayByDefault ("Owner.Property"), read from its sources.</summary>
+        private static readonly HashSet<string> s_customTwoWayDefaults = new HashSet<string>(
+            Directory.GetFiles(XamlTypes.RepositoryRoot, "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText).Where(a_text => a_text.Contains("BindsTwoWayByDefault"))
+                .SelectMany(a_text => Regex.Matches(a_text, @"Register(?:Attached)?\(\s*(?:nameof\((\w+)\)|""(\w+)"")\s*,\s*typeof\([^;]*?\)\s*,\s*typeof\((\w+)\)[^;]*?BindsTwoWayByDefault").Cast<Match>())
+                .Select(a_match => a_match.Groups[3].Value + "." + a_match.Groups[1].Value + a_match.Groups[2].Value));
 
         private readonly XamlTypes m_types;
         private readonly string m_file;
@@ -285,13 +308,30 @@ namespace MainClient.Tests
         private Type CheckBinding(XElement a_element, XAttribute a_attribute, Type a_context, bool a_report)
         {
             Dictionary<string, string> binding = ParseMarkup(a_attribute.Value);
+            CheckTwoWayWithoutPath(a_element, binding, ElementClass(a_element), a_attribute.Name.LocalName, "", a_report);
             return CheckBinding(a_element, binding, a_context, a_report);
         }
 
         private void CheckBindingElement(XElement a_element, Type a_context, bool a_report)
         {
             var binding = a_element.Attributes().Where(a_a => a_a.Name.Namespace == XNamespace.None).ToDictionary(a_a => a_a.Name.LocalName, a_a => a_a.Value);
+            // The target property: the property element holding the binding, or holding its MultiBinding (whose Mode its children don't take).
+            bool multiBindingChild = a_element.Parent.Name.LocalName == "MultiBinding";
+            XElement property = multiBindingChild ? a_element.Parent.Parent : a_element.Parent;
+            if (property.Name.LocalName.Contains("."))
+                CheckTwoWayWithoutPath(a_element, binding, ElementClass(property.Parent), property.Name.LocalName.Substring(property.Name.LocalName.LastIndexOf('.') + 1), multiBindingChild ? " (MultiBinding child)" : "", a_report);
             CheckBinding(a_element, binding, a_context, a_report);
+        }
+
+        /// <summary>A binding without Path or XPath that is two-way (its own Mode, else its target property's default) throws when the view loads.</summary>
+        private void CheckTwoWayWithoutPath(XElement a_element, Dictionary<string, string> a_binding, Type a_owner, string a_property, string a_note, bool a_report)
+        {
+            if (a_binding.ContainsKey("Path") || a_binding.ContainsKey("XPath"))
+                return;
+            bool twoWay = a_binding.TryGetValue("Mode", out string mode) ? mode == "TwoWay" : a_owner != null && new[] { a_owner }.Concat(BaseTypes(a_owner))
+                .Any(a_t => s_twoWayDefaults.TryGetValue(a_t.FullName, out string[] names) && names.Contains(a_property) || s_customTwoWayDefaults.Contains(a_t.Name + "." + a_property));
+            if (twoWay)
+                Fail(a_element, "binding without Path on " + (a_owner?.Name ?? "?") + "." + a_property + " is two-way" + a_note, a_report);
         }
 
         private Type CheckBinding(XElement a_element, Dictionary<string, string> a_binding, Type a_context, bool a_report)
