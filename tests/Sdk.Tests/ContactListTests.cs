@@ -115,7 +115,8 @@ namespace Sdk.Tests
 
                 // The server asks for a reload without sending data.
                 callback.OnGetAll(null);
-                TestConnectionState.WaitFor(() => server.Calls.Count(c => c.Item1 == "GetAll2Start") == 2);
+                // The fake adds calls under a lock while the client still runs: read them under it.
+                TestConnectionState.WaitFor(() => { lock (server.Calls) return server.Calls.Count(c => c.Item1 == "GetAll2Start") == 2; });
             }
         }
 
