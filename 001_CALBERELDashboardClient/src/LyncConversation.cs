@@ -292,9 +292,9 @@ namespace CALBEREL.Dashboard.Client
 										m.Endpoint != null)
 								{
 									primaryAudioUri = Tuple.Create (m.Endpoint.Uri, m.Endpoint.DisplayName);
-									// The endpoint pair is kept only when both the URI and the
-									// display name are non-empty.
-									if (String.IsNullOrEmpty (primaryAudioUri.Item1) ||
+									// The endpoint pair is kept when either the URI or the
+									// display name is non-empty.
+									if (String.IsNullOrEmpty (primaryAudioUri.Item1) &&
 											String.IsNullOrEmpty (primaryAudioUri.Item2))
 									{
 										primaryAudioUri = null;
