@@ -93,8 +93,7 @@ namespace CALBEREL.Xphone.Skype
                     }
                 }
 
-                // Blocks indefinitely if a search callback never completes or throws before
-                // decrementing the counter.
+                // Blocks indefinitely if a search callback never completes.
                 m_searchFinished.WaitOne();
             }
             catch (Exception ex)
@@ -195,23 +194,39 @@ namespace CALBEREL.Xphone.Skype
 
                 m_lyncClient.ContactManager.BeginSearch(a_telNumber, (ar) =>
                 {
-                    foreach (var contact in m_lyncClient.ContactManager.EndSearch(ar).Contacts)
+                    try
                     {
-                        AddToContactDictionary(contact, a_telNumber);
-                    }
-
-                    lock (m_runningSearchesSync)
-                    {
-                        m_runningSearches--;
-                        if (m_runningSearches == 0)
+                        foreach (var contact in m_lyncClient.ContactManager.EndSearch(ar).Contacts)
                         {
-                            m_searchFinished.Set();
+                            AddToContactDictionary(contact, a_telNumber);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        lock (m_runningSearchesSync)
+                        {
+                            m_runningSearches--;
+                            if (m_runningSearches == 0)
+                            {
+                                m_searchFinished.Set();
+                            }
                         }
                     }
                 }, null);
             }
             catch (Exception ex)
             {
+                lock (m_runningSearchesSync)
+                {
+                    m_runningSearches--;
+                    if (m_runningSearches == 0)
+                    {
+                        m_searchFinished.Set();
+                    }
+                }
             }
         }
 
