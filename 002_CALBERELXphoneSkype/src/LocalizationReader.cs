@@ -19,7 +19,10 @@ namespace CALBEREL.Xphone.Skype
                 // Read once and cached; later registry changes are not picked up until restart.
                 if (m_cultureInfo == null)
                 {
-                    m_cultureInfo = new CultureInfo(ReadLanguageFromReg());
+                    string language = ReadLanguageFromReg();
+                    m_cultureInfo = language != null
+                        ? new CultureInfo(language)
+                        : System.Globalization.CultureInfo.CurrentUICulture;
                 }
 
                 return m_cultureInfo;
@@ -28,9 +31,12 @@ namespace CALBEREL.Xphone.Skype
 
         internal static string ReadLanguageFromReg()
         {
-            // OpenSubKey returns null when the key is absent, so a missing key throws on the next
-            // line.
+            // OpenSubKey returns null when the key is absent, so a missing key yields no language.
             RegistryKey ucSingleSignOnRegPath = Registry.CurrentUser.OpenSubKey(UCSingleSignOnRegPath, false);
+            if (ucSingleSignOnRegPath == null)
+            {
+                return null;
+            }
             return (string)ucSingleSignOnRegPath.GetValue("Language");
         }
     }
