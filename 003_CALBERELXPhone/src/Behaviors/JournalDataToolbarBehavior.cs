@@ -395,7 +395,7 @@ namespace CALBEREL.XPhone.Behaviors
       }
       
       // Check and see if we're in the selection
-      if (listBox.SelectedItems.OfType<T>().All(a_item => !a_item.Equals(a_entry)))
+      if (listBox.SelectedItems.OfType<object>().All(a_item => !a_item.Equals(a_target.DataContext)))
       {
         // Clean out any old commands
         const string initStr = "Initialize";
@@ -430,25 +430,24 @@ namespace CALBEREL.XPhone.Behaviors
         return;
       }
 
-      // Here the Tag is read as Tuple<object, object> with the menu in Item1, not as a bare
-      // Control as in CheckAndExecuteCommand.
-      var data = a_frameworkElement.Tag as Tuple<object, object>;
-      if (data == null || data.Item1 == null)
+      // Here the Tag is read as the menu Control, as in CheckAndExecuteCommand.
+      var data = a_frameworkElement.Tag as Control;
+      if (data == null)
       {
         return;
       }
 
       const string initStr = "Initialize";
       const string itemsSourceStr = "ItemsSource";
-      var iType = data.Item1.GetType();
+      var iType = data.GetType();
       var iInit = iType.GetMethod(initStr);
       if (iInit == null)
       {
         return;
       }
-      iInit.Invoke(data.Item1, null);
+      iInit.Invoke(data, null);
       var iCmds = iType.GetProperty(itemsSourceStr, typeof(IReadOnlyList<XPCommand>));
-      iCmds?.SetValue(data.Item1, null);
+      iCmds?.SetValue(data, null);
     }
 
     private static void ExecuteCommand<T>(ICommand a_command, Control a_commandsMenu, T a_item)
