@@ -14,7 +14,7 @@ namespace CALBEREL.XPhone.Behaviors
 
     /// <summary>
     /// Re-parses whenever Message changes. Changes before attachment are skipped; OnAttached then
-    /// reads the text from Tag instead.
+    /// reads the text from Tag, or from Message when Tag is not a string.
     /// </summary>
     private static void MessageChanged(DependencyObject a_d, DependencyPropertyChangedEventArgs a_e)
     {
@@ -48,9 +48,10 @@ namespace CALBEREL.XPhone.Behaviors
 
         try
         {
-            // On attach the text comes only from Tag, not from Message. A non-string or null Tag
-            // leaves the TextBlock untouched.
-            if (!(AssociatedObject.Tag is string message))
+            // On attach the text comes from Tag, or from Message when Tag is not a string. If both
+            // are missing the TextBlock is left untouched.
+            string message = AssociatedObject.Tag as string ?? Message;
+            if (message == null)
             {
                 return;
             }
