@@ -81,7 +81,7 @@ namespace CALBEREL.XPhone.Behaviors
 					break;
 			}
 
-			a_args.Handled = true;
+			a_args.Handled = a_args.Key == Key.Escape || a_args.Key == Key.Return || a_args.Key == Key.Down;
 		}
 
 		private void OnLostFocus(object a_sender, RoutedEventArgs a_args)
