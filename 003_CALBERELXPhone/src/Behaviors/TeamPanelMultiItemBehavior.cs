@@ -62,6 +62,7 @@ namespace CALBEREL.XPhone.Behaviors
             m_defaultCursor = Mouse.OverrideCursor;
             var parent = AssociatedObject;
             AssociatedObject.Unloaded += AssociatedObjectOnUnloaded;
+            AssociatedObject.Loaded += AssociatedObjectOnLoaded;
             m_contactsGrid = (Canvas)AssociatedObject.FindName("ContactsGrid");
             // Without a canvas named "ContactsGrid" in the template, no ListBox handlers are
             // attached.
@@ -88,11 +89,33 @@ namespace CALBEREL.XPhone.Behaviors
             }
         }
 
+        private void AssociatedObjectOnLoaded(object a_sender, RoutedEventArgs a_e)
+        {
+            if (m_contactsListBox != null)
+            {
+                m_contactsListBox.PreviewMouseMove -= ContactsOnPreviewMouseMove;
+                m_contactsListBox.PreviewMouseLeftButtonUp -= ContactsOnPreviewMouseLeftButtonUp;
+                m_contactsListBox.KeyDown -= ContactsGridOnKeyDown;
+                m_contactsListBox.SelectionChanged -= ContactsListBoxOnSelectionChanged;
+                m_contactsListBox.KeyUp -= ContactsListBoxOnKeyUp;
+                m_contactsListBox.PreviewMouseMove += ContactsOnPreviewMouseMove;
+                m_contactsListBox.PreviewMouseLeftButtonUp += ContactsOnPreviewMouseLeftButtonUp;
+                m_contactsListBox.KeyDown += ContactsGridOnKeyDown;
+                m_contactsListBox.SelectionChanged += ContactsListBoxOnSelectionChanged;
+                m_contactsListBox.KeyUp += ContactsListBoxOnKeyUp;
+            }
+        }
+
         private void AssociatedObjectOnUnloaded(object a_sender, RoutedEventArgs a_e)
         {
             if (m_contactsListBox != null)
             {
                 m_contactsListBox.ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorOnStatusChanged;
+                m_contactsListBox.PreviewMouseMove -= ContactsOnPreviewMouseMove;
+                m_contactsListBox.PreviewMouseLeftButtonUp -= ContactsOnPreviewMouseLeftButtonUp;
+                m_contactsListBox.KeyDown -= ContactsGridOnKeyDown;
+                m_contactsListBox.SelectionChanged -= ContactsListBoxOnSelectionChanged;
+                m_contactsListBox.KeyUp -= ContactsListBoxOnKeyUp;
 
 
                 foreach (var item in m_contactsListBox.Items)
@@ -150,6 +173,7 @@ namespace CALBEREL.XPhone.Behaviors
         protected override void OnDetaching()
         {
             var parent = AssociatedObject;
+            AssociatedObject.Loaded -= AssociatedObjectOnLoaded;
             // The ListBox is looked up again so handlers come off the current ancestor.
             m_contactsListBox = parent?.FindVisualAncestor<ListBox>();
             if (m_contactsListBox != null)
@@ -491,7 +515,7 @@ namespace CALBEREL.XPhone.Behaviors
                 // A plain click without a drag on an already selected tile, while several are
                 // selected, reduces the selection to that tile. The press handler marked the event
                 // handled in this case so the group selection survived for a possible drag.
-                if (AssociatedObject is ListBox listBox && listBox.SelectedItems.Count > 1 &&
+                if (m_contactsListBox is ListBox listBox && listBox.SelectedItems.Count > 1 &&
                     a_e.OriginalSource is FrameworkElement itemFrameworkElement &&
                     itemFrameworkElement.FindVisualAncestor<ListBoxItem>() is ListBoxItem listBoxItem &&
                     listBoxItem.IsSelected)
@@ -560,7 +584,7 @@ namespace CALBEREL.XPhone.Behaviors
 
                     if (savedItem == null)
                     {
-                        return;
+                        continue;
                     }
 
                     //Raster beachten
