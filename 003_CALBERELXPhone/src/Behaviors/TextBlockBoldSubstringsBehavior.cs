@@ -77,6 +77,11 @@ namespace CALBEREL.XPhone.Behaviors
             {
                 ApplySubstringBold(tb, text);
             }
+            else
+            {
+                tb.Inlines.Clear();
+                tb.Inlines.Add(new Run(text));
+            }
         }
 
         //#########################################################################
@@ -143,6 +148,8 @@ namespace CALBEREL.XPhone.Behaviors
 
             if (substrings.Count == 0)
             {
+                tb.Inlines.Clear();
+                tb.Inlines.Add(new Run(text));
                 return;
             }
 
@@ -175,6 +182,8 @@ namespace CALBEREL.XPhone.Behaviors
 
             if (ranges.Count == 0)
             {
+                tb.Inlines.Clear();
+                tb.Inlines.Add(new Run(text));
                 return;
             }
 
