@@ -162,10 +162,11 @@ namespace CALBEREL.XPhone.Classes
       // Wait until enumeration has been finished.
       await Task.Delay(1000);
 
-      // Returning here skips the disposals below, so the model and client are not released on this
-      // path.
+      // Returning here skips the disposals below, so the model and client are released first.
       if (softphoneConfig.SelectedDevice == null)
       {
+        ATCSServices.SafeDispose(softphoneConfig);
+        ATCSServices.SafeDispose(softphoneConfig.Softphone);
         return audioDeviceInfo;
       }
 
