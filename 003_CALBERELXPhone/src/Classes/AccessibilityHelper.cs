@@ -29,8 +29,8 @@ namespace CALBEREL.XPhone.Classes
             IRawElementProviderSimple provider,
             int notificationKind,
             int notificationProcessing,
-            string displayString,
-            string activityId);
+            [MarshalAs(UnmanagedType.BStr)] string displayString,
+            [MarshalAs(UnmanagedType.BStr)] string activityId);
 
         [DllImport("UIAutomationCore.dll", EntryPoint = "UiaClientsAreListening")]
         private static extern bool UiaClientsAreListening();
