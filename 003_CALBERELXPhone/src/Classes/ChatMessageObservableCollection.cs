@@ -68,6 +68,11 @@ namespace CALBEREL.XPhone.Classes
 		{
 			// Walks from the end down to index 1, comparing each item with its predecessor.
 			// Senders are compared with ==.
+			if (Items.Count == 1)
+			{
+				Items[0].IsHeaderMessage = true;
+				Items[0].ChatMessageTimestamp = Items[0].LocalTimeStamp.ToString("HH:mm");
+			}
 			for (int i = Items.Count - 1; i > 0; i--)
 			{
 				ChatMessage prev = Items[i - 1];
