@@ -380,7 +380,9 @@ namespace CALBEREL.XPhone.Classes
 			{
 				try
 				{
-					var process = new System.Diagnostics.ProcessStartInfo(System.Web.HttpUtility.UrlDecode(a_e.Uri.AbsoluteUri));
+					var process = a_e.Uri.IsFile
+						? new System.Diagnostics.ProcessStartInfo("explorer.exe", "/select,\"" + a_e.Uri.LocalPath.Replace("\"", string.Empty) + "\"")
+						: new System.Diagnostics.ProcessStartInfo(System.Web.HttpUtility.UrlDecode(a_e.Uri.AbsoluteUri));
 					System.Diagnostics.Process.Start(process);
 					a_e.Handled = true;
 				}
