@@ -109,6 +109,11 @@ namespace CALBEREL.XPhone.Classes
                     else if (part.Length > 0)
                     {
                         int shortKeyIndex = part.IndexOf('@');
+                        if (shortKeyIndex > 0)
+                        {
+                            ParseHotkey(part.Substring(0, shortKeyIndex), out ModifierKeys prefixModifiers, out Key _);
+                            modifiers |= prefixModifiers;
+                        }
                         Enum.TryParse(part.Substring(shortKeyIndex + 1), true, out key);
                     }
                 }
