@@ -67,6 +67,7 @@ namespace CALBEREL.XPhone.Classes
         /// </summary>
         public async Task<string> StartDownloadAsync()
         {
+            CancellationTokenSource cancelTokenSource = null;
             try
             {
                 if(m_cancelTokenSource != null)
@@ -75,7 +76,8 @@ namespace CALBEREL.XPhone.Classes
                     m_cancelTokenSource.SafeDispose();
                 }
 
-                m_cancelTokenSource = new CancellationTokenSource();
+                cancelTokenSource = new CancellationTokenSource();
+                m_cancelTokenSource = cancelTokenSource;
                 return await DownloadFile();
             }
             catch (Exception e)
@@ -84,8 +86,11 @@ namespace CALBEREL.XPhone.Classes
             }
             finally
             {
-                m_cancelTokenSource.SafeDispose();
-                m_cancelTokenSource = null; // Setting token source to null since there are two ways to call "Cancel", one with null check, second one without 
+                if (ReferenceEquals(m_cancelTokenSource, cancelTokenSource))
+                {
+                    m_cancelTokenSource.SafeDispose();
+                    m_cancelTokenSource = null; // Setting token source to null since there are two ways to call "Cancel", one with null check, second one without 
+                }
             }
            
             return string.Empty;
@@ -192,7 +197,7 @@ namespace CALBEREL.XPhone.Classes
                 return false;
             }
             bool blnMagicValue = false;
-            using (FileStream fsFaxFile =  new FileStream(a_filename, FileMode.Open))
+            using (FileStream fsFaxFile =  new FileStream(a_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 try
                 {
