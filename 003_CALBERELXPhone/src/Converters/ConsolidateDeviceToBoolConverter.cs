@@ -34,8 +34,11 @@ namespace CALBEREL.XPhone.Converters
             }
             if (currentValue.IsHeaderRow)
             {
-                // Header rows match by telephony display name; this throws when either
-                // TelephonyDevice or its name is null.
+                // Header rows match by telephony display name; a missing name gives false.
+                if (currentValue.TelephonyDevice.DisplayName == null)
+                {
+                    return false;
+                }
                 return currentValue.TelephonyDevice.DisplayName.Equals(selectedDevice.TelephonyDevice.DisplayName);
             }
             return currentValue.Equals(selectedDevice);
