@@ -27,12 +27,13 @@ namespace CALBEREL.XPhone.Converters
             Tuple<XPForwarding, string> forwarding = a_values[0] as Tuple<XPForwarding, string>;
             bool? mouseover = a_values[1] as bool?;
             ConsolidatedDevice connectedDevice = a_values[2] as ConsolidatedDevice;
-            // This is computed before the null check, so the fourth binding must already hold a
-            // collection when Convert runs.
-            bool anyDeviceStandalone = (a_values[3] as ATReadOnlyObservableCollectionVM<IXPDevice>).Any(a => a.IsAnyDeviceStandalone());
+            // This is computed before the null check, so a missing collection is only enumerated
+            // once it is present.
+            ATReadOnlyObservableCollectionVM<IXPDevice> devices = a_values[3] as ATReadOnlyObservableCollectionVM<IXPDevice>;
+            bool anyDeviceStandalone = devices != null && devices.Any(a => a.IsAnyDeviceStandalone());
             // Bindings can deliver partial values during load. Returning null leaves the icon
             // unset until all inputs arrive.
-            if (forwarding == null || forwarding.Item1 == null || mouseover == null || connectedDevice == null)
+            if (forwarding == null || forwarding.Item1 == null || mouseover == null || connectedDevice == null || devices == null)
             {
                 return null;
             }
