@@ -34,7 +34,7 @@ namespace CALBEREL.XPhone.Converters
             var joinedDateTime = connectedTime.ToLocalTime();
 
             // Initial/zero value
-            if (joinedDateTime == DateTime.MinValue)
+            if (connectedTime == DateTime.MinValue)
             {
                 return string.Empty;
             }
