@@ -7,7 +7,7 @@ namespace CALBEREL.XPhone.Converters
 {
     /// <summary>
     /// Compares a double, int or float with the parameter parsed as the same type, using the
-    /// current culture.
+    /// invariant culture.
     /// </summary>
     public sealed class GreaterThanToBoolConverter : IValueConverter
     {
@@ -20,7 +20,7 @@ namespace CALBEREL.XPhone.Converters
                 if (a_value is double)
                 {
                     var doubleValue = (double) a_value;
-                    return doubleValue > double.Parse(a_parameter.ToString());
+                    return doubleValue > double.Parse(a_parameter.ToString(), CultureInfo.InvariantCulture);
                 }
                 if (a_value is int)
                 {
@@ -30,7 +30,7 @@ namespace CALBEREL.XPhone.Converters
                 if (a_value is float)
                 {
                     var floatValue = (float) a_value;
-                    return floatValue > float.Parse(a_parameter.ToString());
+                    return floatValue > float.Parse(a_parameter.ToString(), CultureInfo.InvariantCulture);
                 }
             }
             // Also reached for a null parameter or any other value type, so the binding fails

@@ -25,7 +25,7 @@ namespace CALBEREL.XPhone.Converters
                 if (a_value is double)
                 {
                     var doubleValue = (double)a_value;
-                    return doubleValue <= double.Parse(a_parameter.ToString())
+                    return doubleValue <= double.Parse(a_parameter.ToString(), CultureInfo.InvariantCulture)
                         ? Visibility.Collapsed
                         : Visibility.Visible;
                 }
@@ -39,7 +39,7 @@ namespace CALBEREL.XPhone.Converters
                 if (a_value is float)
                 {
                     var floatValue = (float)a_value;
-                    return floatValue <= float.Parse(a_parameter.ToString())
+                    return floatValue <= float.Parse(a_parameter.ToString(), CultureInfo.InvariantCulture)
                         ? Visibility.Collapsed
                         : Visibility.Visible;
                 }
