@@ -18,17 +18,17 @@ namespace CALBEREL.XPhone.Converters
             if (a_value == null) throw new ArgumentNullException("a_value");
             if (a_parameter == null) throw new ArgumentNullException("a_parameter");
 
-            // Parses through ToString with the current culture, so the decimal separator depends
-            // on the UI locale.
-            var inputValue = double.Parse(a_value.ToString(), NumberStyles.Float);
+            // Parses through ToString with the invariant culture, so the decimal separator does not
+            // depend on the UI locale.
+            var inputValue = double.Parse(System.Convert.ToString(a_value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture);
 
             // A leading sign selects addition, so "-1" subtracts 1 rather than scaling by -1.
             if (a_parameter.ToString().StartsWith("+") || a_parameter.ToString().StartsWith("-"))
             {
-                var addValue = double.Parse(a_parameter.ToString(), NumberStyles.Float);
+                var addValue = double.Parse(a_parameter.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
                 return inputValue + addValue;
             }
-            var mulValue = double.Parse(a_parameter.ToString(), NumberStyles.Float);
+            var mulValue = double.Parse(a_parameter.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
             return inputValue * mulValue;
         }
 
