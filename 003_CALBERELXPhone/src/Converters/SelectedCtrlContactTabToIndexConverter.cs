@@ -38,8 +38,8 @@ namespace CALBEREL.XPhone.Converters
 
         // The cast throws if the first value is another non-null type.
         CtrlContactTabs selectedTab = (CtrlContactTabs)a_values[0];
-        // The index counts visible items only, so collapsed tabs shift the positions of those
-        // after them.
+        // Only visible items are searched; the index returned is the item's position among all
+        // items of the tab control.
         var visibleTabItems = m_tabControl.Items.OfType<FrameworkElement>().Where(a_c => a_c.Visibility == Visibility.Visible).ToArray();
 
         for (int i = 0; i < visibleTabItems.Length; i++)
@@ -47,7 +47,7 @@ namespace CALBEREL.XPhone.Converters
           // Every visible item must carry a CtrlContactTabs in its Tag; another Tag makes the cast
           // throw.
           if ((CtrlContactTabs)visibleTabItems[i].Tag == selectedTab)
-            return i;
+            return m_tabControl.Items.IndexOf(visibleTabItems[i]);
         }
       }
 
