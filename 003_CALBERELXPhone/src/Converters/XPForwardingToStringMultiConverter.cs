@@ -100,11 +100,11 @@ namespace CALBEREL.XPhone.Converters
                     // forwarding.
                     if (consolidatedDevice != null && currentTransferDevice != null && !consolidatedDevice.TelephonyDevice.Equals(currentTransferDevice))
                     {
-                        // activeForward and the tuple below are dereferenced without null checks.
+                        // The tuple below is dereferenced without a null check.
                         var activeForward = GetCustomForwarding(currentTransferDevice);
 
                         // A BC that has not it's primary device as i.e. call deflection in place
-                        if (activeForward.ForwardMode == ATTSimpleForwardMode.Off)
+                        if (activeForward == null || activeForward.ForwardMode == ATTSimpleForwardMode.Off)
                         {
                             return currentTransferDevice.DisplayName;
                         }
