@@ -67,11 +67,15 @@ namespace CALBEREL.XPhone.TriggerActions
             {
                 var underlyingType = Nullable.GetUnderlyingType(propertyInfo.PropertyType);
                 if (underlyingType != null)
-                    propertyInfo.SetValue(target, Convert.ChangeType(PropertyValue, underlyingType));
+                    propertyInfo.SetValue(target,
+                        PropertyValue == null ? null : Convert.ChangeType(PropertyValue, underlyingType));
             }
             else
             {
-                propertyInfo.SetValue(target, Convert.ChangeType(PropertyValue, propertyInfo.PropertyType));
+                propertyInfo.SetValue(target,
+                    propertyInfo.PropertyType.IsInstanceOfType(PropertyValue)
+                        ? PropertyValue
+                        : Convert.ChangeType(PropertyValue, propertyInfo.PropertyType));
             }
         }
     }
