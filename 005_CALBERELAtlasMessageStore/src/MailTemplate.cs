@@ -195,8 +195,7 @@ namespace CALBEREL.Atlas.MessageStore
           var sbBody = new StringBuilder(Body);
 
           // Replacements run in dictionary order on text already substituted. A value that
-          // contains a later key is replaced again, and a value that contains its own key loops
-          // forever in ReplaceIgnoreCase.
+          // contains a later key is replaced again.
           foreach (var pair in a_placeholderDict)
           {
             sbSubject.ReplaceIgnoreCase(pair.Key, pair.Value);

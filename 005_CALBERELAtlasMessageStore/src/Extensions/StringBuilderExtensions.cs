@@ -20,9 +20,8 @@ namespace CALBEREL.Atlas.MessageStore.Extensions
         a_text.Remove(indexOf, a_oldString.Length);
         a_text.Insert(indexOf, a_newString);
 
-        // The search starts again at the beginning after every replacement. If the new text
-        // contains the old text, this never ends.
-        indexOf = a_text.ToString().IndexOf(a_oldString, StringComparison.OrdinalIgnoreCase);
+        // The search continues after the inserted text, so the new text is never searched again.
+        indexOf = a_text.ToString().IndexOf(a_oldString, indexOf + (a_newString == null ? 0 : a_newString.Length), StringComparison.OrdinalIgnoreCase);
       }
     }
   }
