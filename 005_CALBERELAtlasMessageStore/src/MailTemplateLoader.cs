@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.MessageStore
         // The test lower-cases the name, but the suffix it appends is the literal "*.xml".
         // "MissedCallMailConfig" becomes the search pattern "MissedCallMailConfig*.xml", which
         // matches files such as "MissedCallMailConfig.de.xml".
-        if ( !m_baseFileName.ToLower().EndsWith( @"*.xml" ) )
+        if ( !m_baseFileName.ToLower().EndsWith( @".xml" ) )
         {             
           m_baseFileName += @"*.xml";
         }
