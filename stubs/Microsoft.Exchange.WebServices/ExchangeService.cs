@@ -78,13 +78,8 @@ namespace Microsoft.Exchange.WebServices.Data
             Url = Autodiscover.AutodiscoverService.GetEwsUrl(emailAddress);
         }
 
-        /// <summary>Singles and recurring masters of the store that match the filter, at most view.PageSize.</summary>
-        public FindItemsResults<Item> FindItems(WellKnownFolderName parentFolderName, SearchFilter searchFilter, ItemView view)
-        {
-            return new FindItemsResults<Item>(GetStore().Appointments
-                .Where(a => a.AppointmentType != AppointmentType.Exception && (searchFilter == null || searchFilter.Matches(a)))
-                .Take(view.PageSize).Select(a => (Item)a.With(view.PropertySet)).ToList());
-        }
+        /// <summary>The calendar view of the mailbox's calendar folder (see FindAppointments(CalendarView)).</summary>
+        public FindItemsResults<Appointment> FindAppointments(WellKnownFolderName parentFolderName, CalendarView calendarView) => FindAppointments(calendarView);
 
         internal CalendarStore GetStore()
         {

@@ -58,15 +58,6 @@ namespace Microsoft.Exchange.WebServices.Data
         public PropertySet PropertySet { get; set; }
     }
 
-    public sealed class ItemView
-    {
-        public ItemView(int pageSize) { PageSize = pageSize; }
-
-        public int PageSize { get; set; }
-
-        public PropertySet PropertySet { get; set; }
-    }
-
     public sealed class FindItemsResults<TItem> : IEnumerable<TItem> where TItem : Item
     {
         private readonly List<TItem> m_items;

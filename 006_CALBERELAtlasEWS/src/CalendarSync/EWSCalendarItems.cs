@@ -65,11 +65,14 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
 						// At most NUM_APPTS items are requested in one call with no paging, so any
 						// further matches are not returned.
-						ItemView itemView = new ItemView(NUM_APPTS) { PropertySet = propertySet };
+						CalendarView itemView = new CalendarView(startTime, endTime, NUM_APPTS) { PropertySet = propertySet };
 
-						foreach (Appointment appointment in service.FindItems(WellKnownFolderName.Calendar, searchFilter, itemView))
+						foreach (Appointment appointment in service.FindAppointments(WellKnownFolderName.Calendar, itemView))
 							{
 								if (appointment == null)
+									{ continue; }
+
+								if (appointment.Start.ToUniversalTime() < startTime || appointment.End.ToUniversalTime() > endTime)
 									{ continue; }
 
 								CalendarSourceAppointment calendarAppointment = EWSAppointmentConverter.ConvertAppointment(appointment, logger);
