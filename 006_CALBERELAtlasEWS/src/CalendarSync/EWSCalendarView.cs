@@ -136,6 +136,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
 
                 // Specify a time-span for the appointments to be searched. 
                 CalendarView view = new CalendarView(start, end, NUM_APPTS);
+                view.PropertySet = theProperties;
                 // The view is capped at NUM_APPTS results, so later appointments in a busy window
                 // are not returned.
                 FindItemsResults<Appointment> findResults = calendar.FindAppointments(view);
