@@ -284,7 +284,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             // in parameter 2.
             pattern.RecurrenceTypeSpecificParameter1 = (a_pattern.DayOfMonth > 0) ? a_pattern.DayOfMonth : 1;
             pattern.RecurrenceTypeSpecificParameter2 = (int)a_pattern.Month;
-            pattern.RecurrencePeriod = (int)a_pattern.Month;
+            pattern.RecurrencePeriod = 1;
 
             return pattern;
         }
@@ -323,7 +323,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             pattern.RecurrenceTypeSpecificParameter1 = (int)ConvertWeekIndex(a_pattern.DayOfTheWeekIndex);
             pattern.RecurrenceTypeSpecificParameter2 = (int)ConvertToDayOfWeekMask(a_pattern.DayOfTheWeek);
             pattern.RecurrenceTypeSpecificParameter3 = (int)a_pattern.Month;
-            pattern.RecurrencePeriod = (int)a_pattern.Month;
+            pattern.RecurrencePeriod = 1;
 
             return pattern;
         }
