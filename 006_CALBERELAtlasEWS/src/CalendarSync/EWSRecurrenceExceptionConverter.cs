@@ -68,11 +68,12 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             {
                 RecurrenceException exception = new RecurrenceException();
 
-                // The master must be loaded first because it sets OriginalDate. LoadExceptionData
-                // then sets ChangedSubject and ChangedDate, which the comparisons below may
-                // overwrite.
+                // The master is loaded first and sets OriginalDate, which is then replaced by this
+                // instance's original start. LoadExceptionData sets ChangedSubject and ChangedDate,
+                // which the comparisons below may overwrite.
                 LoadMasterData(exception, appMaster, V_log);
                 LoadExceptionData(exception, appException, V_log);
+                exception.OriginalDate = appException.OriginalStart;
 
                 // A cancelled instance is returned with only master and exception data loaded, and
                 // the field-by-field comparison is skipped.
