@@ -107,7 +107,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
 
             try
             {
-                var category = new XElement(TagCategory);
+                var category = new XElement(XName.Get(TagCategory, a_namespace ?? string.Empty));
                 category.Add(new XAttribute(AttributeRenameOnFirstUse, 0));
                 category.Add(new XAttribute(AttributeName, categoryName));
                 // Random.Next's upper bound is exclusive, so the color is 0 to 24.
@@ -226,6 +226,7 @@ namespace CALBEREL.Atlas.EWS.CategorySync
 
                 a_xml.Elements().Where(a => a.Attribute(AttributeName) != null &&
                 a.Attribute(AttributeName).Value.StartsWith(CategoryPrefix) &&
+                !IsInExcludedCategories(a.Attribute(AttributeName).Value, logger) &&
                 !a_xPhoneCategoryNames.Contains(a.Attribute(AttributeName).Value)).Remove();
 
                 if(oldItems != a_xml.Elements().Count())
