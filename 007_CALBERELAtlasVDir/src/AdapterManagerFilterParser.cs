@@ -647,28 +647,28 @@ namespace CALBEREL.Atlas.VDir
             // If the ":dn" element is present between the extensible-match-keyword and the ":=",
             // then the element be used in the determining the matching/ relationship of the AssertionValue against each Entry.
 
-            // extensible matches are not interpreted; known adapter attributes are treated as not matching
+            // extensible matches are not interpreted; known adapter attributes are treated as unknown
             if (string.Compare(a_attrName, "adapter", true) == 0)
             {
                 // Extensible matches on known adapter attributes are never evaluated, so they
-                // count as not matching.
-                m_ops.Push(RESULT.FALSE);
+                // stay unknown.
+                m_ops.Push(RESULT.UNKNKOWN);
             }
             else if (string.Compare(a_attrName, "vdir", true) == 0)
             {
-                m_ops.Push(RESULT.FALSE);
+                m_ops.Push(RESULT.UNKNKOWN);
             }
             else if (string.Compare(a_attrName, "distinguishedName", true) == 0)
             {
-                m_ops.Push(RESULT.FALSE);
+                m_ops.Push(RESULT.UNKNKOWN);
             }
             else if (string.Compare(a_attrName, "adapterClassification", true) == 0)
             {
-                m_ops.Push(RESULT.FALSE);
+                m_ops.Push(RESULT.UNKNKOWN);
             }
             else if (string.Compare(a_attrName, "objectClass", true) == 0)
             {
-                m_ops.Push(RESULT.FALSE);
+                m_ops.Push(RESULT.UNKNKOWN);
             }
             else
             {
