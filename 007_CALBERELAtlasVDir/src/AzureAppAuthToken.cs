@@ -81,7 +81,7 @@ namespace CALBEREL.Atlas.VDir
 
         private JObject ParseToJson(string val)
         {
-            byte[] bytes = System.Convert.FromBase64String(val);
+            byte[] bytes = System.Convert.FromBase64String(val.Replace('-', '+').Replace('_', '/'));
             return JObject.Parse(System.Text.Encoding.UTF8.GetString(bytes));
         }
 
