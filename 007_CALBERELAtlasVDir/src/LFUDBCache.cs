@@ -262,7 +262,10 @@ namespace CALBEREL.Atlas.VDir
                 foreach (var item in toBeRemoved)
                 {
                     m_rwLock.EnterWriteLock();
-                    RemoveNode(item.Value);
+                    if (m_cache.ContainsKey(item.Key) && m_cache[item.Key] == item.Value)
+                    {
+                        RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
 
                     Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.LFUDBCache.RemoveExpiredElements", "Expired entry '{0}' removed from cache.", item.Key);
@@ -301,7 +304,10 @@ namespace CALBEREL.Atlas.VDir
                 foreach (var item in toBeRemoved)
                 {
                     m_rwLock.EnterWriteLock();
-                    RemoveNode(item.Value);
+                    if (m_cache.ContainsKey(item.Key) && m_cache[item.Key] == item.Value)
+                    {
+                        RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
                 }
 
@@ -344,7 +350,10 @@ namespace CALBEREL.Atlas.VDir
                 foreach (var item in toBeRemoved)
                 {
                     m_rwLock.EnterWriteLock();
-                    RemoveNode(item.Value);
+                    if (m_cache.ContainsKey(item.Key) && m_cache[item.Key] == item.Value)
+                    {
+                        RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
                 }
 
