@@ -145,9 +145,13 @@ namespace CALBEREL.Atlas.VDir
                     m_rwLock.EnterWriteLock();
                     // The entry count is reduced together with every removal so the size invariant
                     // holds.
-                    m_entriesCount -= item.Value.Data.Count;
-                    m_cache.Remove(item.Key);
-                    m_lfuList.RemoveNode(item.Value);
+                    LFUIndexCacheNode current;
+                    if (m_cache.TryGetValue(item.Key, out current) && ReferenceEquals(current, item.Value))
+                    {
+                        m_entriesCount -= item.Value.Data.Count;
+                        m_cache.Remove(item.Key);
+                        m_lfuList.RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
 
                     Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.LFUIndexCache.RemoveExpiredElements", "Expired entry '{0}' removed from cache.", item.Key);
@@ -184,9 +188,13 @@ namespace CALBEREL.Atlas.VDir
                 foreach (var item in toBeRemoved)
                 {
                     m_rwLock.EnterWriteLock();
-                    m_entriesCount -= item.Value.Data.Count;
-                    m_cache.Remove(item.Key);
-                    m_lfuList.RemoveNode(item.Value);
+                    LFUIndexCacheNode current;
+                    if (m_cache.TryGetValue(item.Key, out current) && ReferenceEquals(current, item.Value))
+                    {
+                        m_entriesCount -= item.Value.Data.Count;
+                        m_cache.Remove(item.Key);
+                        m_lfuList.RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
                 }
 
@@ -228,9 +236,13 @@ namespace CALBEREL.Atlas.VDir
                 foreach (var item in toBeRemoved)
                 {
                     m_rwLock.EnterWriteLock();
-                    m_entriesCount -= item.Value.Data.Count;
-                    m_cache.Remove(item.Key);
-                    m_lfuList.RemoveNode(item.Value);
+                    LFUIndexCacheNode current;
+                    if (m_cache.TryGetValue(item.Key, out current) && ReferenceEquals(current, item.Value))
+                    {
+                        m_entriesCount -= item.Value.Data.Count;
+                        m_cache.Remove(item.Key);
+                        m_lfuList.RemoveNode(item.Value);
+                    }
                     m_rwLock.ExitWriteLock();
                 }
 
