@@ -1042,11 +1042,14 @@ namespace CALBEREL.Atlas.VDir
             AuthenticationCallContext.DeleteContext();
 
             // After the grace period, directories still pending shutdown are dropped, so the
-            // engine can reach Shut_Down without waiting for their events. This happens outside
-            // m_rwLock.
-            if (State == VDEngineState.Shutting_Down)
+            // engine can reach Shut_Down without waiting for their events. This happens under
+            // the write lock of m_rwLock.
+            using (new ATAutoLock(m_rwLock, ATAutoLock.LockMode.WriteLock))
             {
-                m_vdirs.Clear();
+                if (State_NoLock == VDEngineState.Shutting_Down)
+                {
+                    m_vdirs.Clear();
+                }
             }
 
             if (m_timer != null)
