@@ -325,9 +325,11 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             var receivedContacts = _contactsToSend.ToList();
             // Takes at most CountToWaitBeforeInterimResultIsSend contacts from the front, e.g.
             // with 10 queued and a count of 4, items 0 to 3 are returned and 6 stay queued.
+            // A count of zero or less takes every queued contact.
             // Indexing the snapshot by i matches the front of the live list only because exactly
             // one item is removed from the front per step.
-            for (int i = 0; i < CountToWaitBeforeInterimResultIsSend; i++)
+            int countToTake = CountToWaitBeforeInterimResultIsSend > 0 ? CountToWaitBeforeInterimResultIsSend : receivedContacts.Count;
+            for (int i = 0; i < countToTake; i++)
             {
                 if (_contactsToSend.Count == 0)
                 {

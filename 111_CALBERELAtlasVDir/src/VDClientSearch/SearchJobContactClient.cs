@@ -275,7 +275,8 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
             var result = new List<VDContactClient>();
 
             var tempContactList = _sendInterimContacts.ToList();
-            for (int i = 0; i < _countToWaitUntilInterimResultIsSend; i++)
+            int countToTake = _countToWaitUntilInterimResultIsSend > 0 ? _countToWaitUntilInterimResultIsSend : tempContactList.Count;
+            for (int i = 0; i < countToTake; i++)
             {
                 if (_sendInterimContacts.Count == 0)
                 {
