@@ -483,11 +483,16 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
             lock(_sendResultTaskSync)
             {
                 // Only one sender task runs at a time. A result queued while the task is still
-                // draining is picked up by the same loop. A result queued after it finished starts
-                // a new task. This keeps FoundContacts calls from overlapping per client.
+                // draining is picked up by a run chained after the current task. A result queued
+                // after it finished starts a new task. This keeps FoundContacts calls from
+                // overlapping per client.
                 if (_sendResultTask == null || _sendResultTask.IsCompleted)
                 {
                     _sendResultTask = Task.Factory.StartNew(SendResult);
+                }
+                else
+                {
+                    _sendResultTask = _sendResultTask.ContinueWith(a_task => SendResult());
                 }
             }
         }
