@@ -512,9 +512,11 @@ namespace CALBEREL.XpFaxDialog
 			}
 			catch (Exception e)
 			{
-				// Exceptions are only logged. The finally block still restores the GUI, and the
-				// result messages below are built from whatever was counted up to that point.
+				// Exceptions are logged and recorded as an error message. The finally block still
+				// restores the GUI, and the result messages below are built from whatever was
+				// counted up to that point.
 				this.logging.LogError(e.Message);
+				this.sendErrorMsgs.Add(e.Message);
 			}
 			finally
 			{
@@ -802,7 +804,7 @@ namespace CALBEREL.XpFaxDialog
 					if (formRecipient.DialogResult == DialogResult.OK)
 					{
 						// Bedingung: Derzeitige Faxnummer muss vom Anschreiben ersetzt werden falls eine Faxnummer in  den Optionen verwendet wird
-						this.CacheRecipientAndUpdateCoverPage(!recipient.Company.Equals(formRecipient.Company) || !recipient.Department.Equals(formRecipient.Department) || !recipient.EMail.Equals(formRecipient.EMail) || !recipient.Fax.Equals(formRecipient.Fax) || !recipient.Firstname.Equals(formRecipient.Firstname) || !recipient.Phone.Equals(formRecipient.Phone) || !recipient.Salutation.Equals(formRecipient.Salutation) || !recipient.Surname.Equals(formRecipient.Surname));		
+						bool recipientChanged = !recipient.Company.Equals(formRecipient.Company) || !recipient.Department.Equals(formRecipient.Department) || !recipient.EMail.Equals(formRecipient.EMail) || !recipient.Fax.Equals(formRecipient.Fax) || !recipient.Firstname.Equals(formRecipient.Firstname) || !recipient.Phone.Equals(formRecipient.Phone) || !recipient.Salutation.Equals(formRecipient.Salutation) || !recipient.Surname.Equals(formRecipient.Surname);
 
 						// Änderungen übernehmen
 						recipient.Company = formRecipient.Company;
@@ -814,6 +816,8 @@ namespace CALBEREL.XpFaxDialog
 						recipient.Salutation = formRecipient.Salutation;
 						recipient.Surname = formRecipient.Surname;
 						e.DisplayText = recipient.DisplayText;
+
+						this.CacheRecipientAndUpdateCoverPage(recipientChanged);
 
 						// validieren
 						this.ValidateRecipient(e);

@@ -343,6 +343,7 @@ namespace CALBEREL.XpSmsDialog
          catch (Exception ex)
          {
             logging.LogError(ex.Message);
+            sendErrorMsgs.Add(ex.Message);
          }
          finally
          {
