@@ -268,6 +268,7 @@ namespace CALBEREL.XpFaxDialog
                   else
                   {
                     silentApp = true;
+                    silentFax = true;
                     logging.LogDebug("Inactive silent app mode ignored due to control word override");
                   }
                 }
@@ -684,6 +685,10 @@ namespace CALBEREL.XpFaxDialog
           {
             switch (ie.Current.Key)
             {
+              case WorkplaceInfos.Notes_Fax:
+                notesFax = ie.Current.Value;
+                break;
+
               case WorkplaceInfos.Outlook_Fax:
                 outlookFax = ie.Current.Value;
                 break;

@@ -487,6 +487,10 @@ namespace CALBEREL.XpSmsDialog
                     {
                         switch ( enumerator.Current.Key )
                         {
+                            case WorkplaceInfos.Notes_SMS:
+                                notesSMS = enumerator.Current.Value;
+                                break;
+
                             case WorkplaceInfos.Outlook_SMS:
                                 outlookSMS = enumerator.Current.Value;
                                 break;
