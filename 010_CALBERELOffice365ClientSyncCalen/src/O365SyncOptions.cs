@@ -401,7 +401,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
                         _calendarSyncMode = O365CalendarSyncMode.CmdLine;
                     }
                 },
-                { "CF|ConfigFilename", "name of config file (default=atlas.xml).", 
+                { "CF|ConfigFilename=", "name of config file (default=atlas.xml).", 
                     (String v) => 
                     {
                         if (!String.IsNullOrWhiteSpace(v))

@@ -332,7 +332,7 @@ namespace CALBEREL.XpSyncOutlookEWS
                                                         if (_syncDays > 10000) { _syncDays = 0; }
                                                     }
                 },
-                { @"CF|ConfigFilename", @"name of config file (default=" + DefaultConfigFilename + @").", v =>
+                { @"CF|ConfigFilename=", @"name of config file (default=" + DefaultConfigFilename + @").", v =>
                                                                                                             {
                                                                                                                         if (!string.IsNullOrWhiteSpace(v))
                                                                                                                         {

@@ -381,10 +381,8 @@ namespace XpClientSyncOutlook
                 v => _appointmentLoadMethod = AppointmentLoadMethod.Filter
             );
 
-            // Without a trailing "=" this option takes no value, so v is the option name, not a
-            // path.
             settings.Add(
-                "CF|ConfigFilename",
+                "CF|ConfigFilename=",
                 string.Format("name of config file (default=" + ConfigFilename + ")."),
                 v =>
                 {

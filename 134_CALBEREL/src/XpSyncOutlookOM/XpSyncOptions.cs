@@ -228,8 +228,7 @@ namespace CALBEREL.XpSyncOutlookOM
           { _syncDays = 0; }
         });
 
-      // This option takes no value, so v is the option name or null and never a file name.
-      options.Add("CF|ConfigFilename", "name of config file (default=atlas.xml).",
+      options.Add("CF|ConfigFilename=", "name of config file (default=atlas.xml).",
         v =>
         {
           if (!string.IsNullOrWhiteSpace(v))
