@@ -299,9 +299,9 @@ namespace CALBEREL.Atlas.VDir.Endpoint.XPS
                     return;
             }
 
-            // The rule OID is written here as a literal, so a_ruleId is not used and all four
-            // address kinds produce the same extensible match rule.
-            m_filter.addExtensibleMatch("1.3.6.1.4.1.453.33.338",
+            // The rule OID comes from the caller, so each of the four address kinds uses its
+            // own extensible match rule.
+            m_filter.addExtensibleMatch(a_ruleId,
                                         attributeName,
                                         uri,
                                         false);
