@@ -105,6 +105,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			int rc = 0;
 			try
 			{
+				m_operabilityKind = VDHealthState.Ok;
 				base.SetConfiguration(a_configuration);
 				m_configuration = VDAdapterConfiguration<CLTMAPIConfigurationSerial>.Deserialize( a_configuration);
 				m_config = new CLTMAPIConfig(m_configuration);
@@ -312,7 +313,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 			base.BeginDeinitialize();
 			logflow("VDAdapterCLTMAPI.BeginDeinitialize", ResX.Log_DeinitializingStartedObj(m_configuration.Name));
 
-			m_indexStrategy.Deinitialize();
+			if (null != m_indexStrategy) { m_indexStrategy.Deinitialize(); }
 			deinitialize(this);
 
 			this.State = VDAdapterState.Unitialized;

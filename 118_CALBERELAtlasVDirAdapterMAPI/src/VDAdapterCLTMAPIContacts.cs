@@ -258,7 +258,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI {
 			logflow("VDAdapterCLTMAPIContacts.BeginDeinitialize", ResX.Log_DeinitializingStartedObj(m_configuration.Name));
 
 			// The index strategy is stopped before the thread pool is closed.
-			m_indexStrategy.Deinitialize();
+			if (m_indexStrategy != null) { m_indexStrategy.Deinitialize(); }
 			deinitialize(this);
 			State = VDAdapterState.Unitialized;
 		}
