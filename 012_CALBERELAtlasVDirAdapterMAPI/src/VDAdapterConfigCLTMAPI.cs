@@ -341,11 +341,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
     {
       // The preview manager reads records through this adapter, so the admin object must exist
       // before it is called.
-      if (null == m_cltAdmin)
+      lock (m_lock)
       {
-        this.initAdmin(); //need to call this and assing m_cltAdmin with an object in order to get the record list right    
+        if (null == m_cltAdmin)
+        {
+          this.initAdmin(); //need to call this and assing m_cltAdmin with an object in order to get the record list right    
+        }
+        return m_previewMng.GetSourceData(this);
       }
-      return m_previewMng.GetSourceData(this);
     }
     #endregion
 
@@ -669,13 +672,16 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       string a_id2
     )
     {
-      // These calls run outside m_lock, unlike the other admin calls.
-      if (null == m_cltAdmin)
+      // These calls run under m_lock, like the other admin calls.
+      lock (m_lock)
       {
-        initAdmin();
-      }
+        if (null == m_cltAdmin)
+        {
+          initAdmin();
+        }
 
-      return m_cltAdmin.CompareEntryIds(a_id1, a_id2);
+        return m_cltAdmin.CompareEntryIds(a_id1, a_id2);
+      }
     }
 
     public bool CompareEntryIds2(
@@ -685,17 +691,20 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
       string a_id22
     )
     {
-      if (null == m_cltAdmin)
+      lock (m_lock)
       {
-        initAdmin();
-      }
+        if (null == m_cltAdmin)
+        {
+          initAdmin();
+        }
 
-      return m_cltAdmin.CompareEntryIds(
-        a_id11,
-        a_id12,
-        a_id21,
-        a_id22
-      );
+        return m_cltAdmin.CompareEntryIds(
+          a_id11,
+          a_id12,
+          a_id21,
+          a_id22
+        );
+      }
     }
     #endregion
 

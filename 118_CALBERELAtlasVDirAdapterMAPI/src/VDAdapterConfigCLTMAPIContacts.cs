@@ -379,12 +379,15 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// </summary>
         public override VDRecord GetNextSourceData(string a_mappingKey, string a_sid)
         {
-            // This check runs outside m_lock, unlike the other admin calls, so it can race with
-            // deactivate. The preview manager is given this whole instance rather than the admin.
-            if (null == m_cltAdmin)
-                initAdmin();
+            // This check runs under m_lock, like the other admin calls. The preview manager is
+            // given this whole instance rather than the admin.
+            lock (m_lock)
+            {
+                if (null == m_cltAdmin)
+                    initAdmin();
 
-            return m_previewMng.GetSourceData(this);
+                return m_previewMng.GetSourceData(this);
+            }
         }
 
         public string FolderId
@@ -767,10 +770,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// </summary>
         public bool CompareEntryIds(string a_id1, string a_id2)
         {
-            // initAdmin runs here without m_lock, unlike the folder and record calls, so it can
-            // overlap with deactivate on another thread.
-            initAdmin();
-            return m_cltAdmin.CompareEntryIds(a_id1, a_id2);
+            // initAdmin runs here under m_lock, like the folder and record calls.
+            lock (m_lock)
+            {
+                initAdmin();
+                return m_cltAdmin.CompareEntryIds(a_id1, a_id2);
+            }
         }
 
         /// <summary>
@@ -778,8 +783,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// </summary>
         public bool CompareEntryIds2(string a_id11, string a_id12, string a_id21, string a_id22)
         {
-            initAdmin();
-            return m_cltAdmin.CompareEntryIds(a_id11, a_id12, a_id21, a_id22);
+            lock (m_lock)
+            {
+                initAdmin();
+                return m_cltAdmin.CompareEntryIds(a_id11, a_id12, a_id21, a_id22);
+            }
         }
 
         /// <summary>
