@@ -73,6 +73,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                     using (MemoryStream ms = new MemoryStream(a_byteArray))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
+                        bf.Binder = new ColsBinder(typeof(T));
                         rval = (T)bf.Deserialize(ms);
                     }
                 }
@@ -83,6 +84,37 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             }
 
             return rval;
+        }
+
+        private sealed class ColsBinder : SerializationBinder
+        {
+            private readonly Type m_root;
+
+            public ColsBinder(Type root)
+            {
+                m_root = root;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName, false);
+                if (t == null)
+                {
+                    throw new SerializationException("Unknown type: " + typeName);
+                }
+                Type e = t;
+                while (e.IsArray)
+                {
+                    e = e.GetElementType();
+                }
+                if (e == m_root || e.IsPrimitive || e.IsEnum || e == typeof(object) || e == typeof(string)
+                    || e == typeof(decimal) || e == typeof(DateTime) || e == typeof(Guid)
+                    || e == typeof(ArrayList) || e.Assembly == typeof(MAPIColsContract).Assembly)
+                {
+                    return t;
+                }
+                throw new SerializationException("Type not permitted: " + typeName);
+            }
         }
 
         public static byte[] SerializeToByteArray(object a_object)
