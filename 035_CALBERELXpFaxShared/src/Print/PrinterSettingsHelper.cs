@@ -64,7 +64,7 @@ namespace CALBEREL.XpFaxShared.Print
 
                 // The same buffer is passed as input and output, so the edited settings end up in
                 // the structure that pPrinterInfo points to or in pDevMode linked from it.
-                if (DocumentProperties(windowHandle, pPrinter, printerName, printerInfo.pDevMode, ref printerInfo.pDevMode, DM_PROMPT |
+                if (DocumentProperties(windowHandle, pPrinter, printerName, printerInfo.pDevMode, printerInfo.pDevMode, DM_PROMPT |
                                                                         DM_IN_BUFFER |
                                                                         DM_OUT_BUFFER) == IDOK)
                 {
@@ -131,6 +131,7 @@ namespace CALBEREL.XpFaxShared.Print
                         // Linked here so the dialog and SetPrinter work on the copy; pDevMode is
                         // freed in ChangePrinterSetting.
                         printerInfo.pDevMode = pDevMode;
+                        Marshal.WriteIntPtr(pPrinterInfo, pDevMode);
                     }
                 }
                 else
@@ -221,6 +222,15 @@ namespace CALBEREL.XpFaxShared.Print
                                              [MarshalAs(UnmanagedType.LPStr)]string pDeviceNameg,
                                              IntPtr pDevModeOutput,
                                              ref IntPtr pDevModeInput,
+                                             int fMode);
+
+        [DllImport("winspool.drv", EntryPoint = "DocumentPropertiesA", ExactSpelling = true, SetLastError = true,
+        CallingConvention = CallingConvention.StdCall)]
+        static extern int DocumentProperties(IntPtr hwnd,
+                                             IntPtr hPrinter,
+                                             [MarshalAs(UnmanagedType.LPStr)]string pDeviceNameg,
+                                             IntPtr pDevModeOutput,
+                                             IntPtr pDevModeInput,
                                              int fMode);
 
         [DllImport("Winspool.drv", EntryPoint = "ClosePrinter", SetLastError = true,

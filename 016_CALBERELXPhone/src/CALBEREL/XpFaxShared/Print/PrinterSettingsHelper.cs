@@ -32,7 +32,7 @@ namespace CALBEREL.XpFaxShared.Print
                 // The same DEVMODE is both input and output. The dialog starts from the current
                 // settings and writes the result back into that buffer. Cancel or any other result
                 // leaves the printer unchanged.
-                if (DocumentProperties(windowHandle, this.pPrinter, printerName, this.printerInfo.pDevMode,ref this.printerInfo.pDevMode, DM_IN_BUFFER | DM_OUT_BUFFER | DM_PROMPT) == IDOK)
+                if (DocumentProperties(windowHandle, this.pPrinter, printerName, this.printerInfo.pDevMode, this.printerInfo.pDevMode, DM_IN_BUFFER | DM_OUT_BUFFER | DM_PROMPT) == IDOK)
                 {
                     if (SetPrinter(this.pPrinter, 9, this.pPrinterInfo, 0) == false)
                         throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -42,12 +42,15 @@ namespace CALBEREL.XpFaxShared.Print
             {
                 if (this.pDevMode != IntPtr.Zero)
                     Marshal.FreeHGlobal(this.pDevMode);
+                this.pDevMode = IntPtr.Zero;
 
                 if (this.pPrinterInfo != IntPtr.Zero)
                     Marshal.FreeHGlobal(this.pPrinterInfo);
+                this.pPrinterInfo = IntPtr.Zero;
 
                 if (this.pPrinter != IntPtr.Zero)
                     ClosePrinter(this.pPrinter);
+                this.pPrinter = IntPtr.Zero;
             }
         }
 
@@ -94,6 +97,7 @@ namespace CALBEREL.XpFaxShared.Print
                                 if (DocumentProperties(IntPtr.Zero, this.pPrinter, printerName, this.pDevMode, ref ptrZero, DM_OUT_BUFFER) >= 0)
                                 {
                                     printerInfo.pDevMode = this.pDevMode;
+                                    Marshal.WriteIntPtr(this.pPrinterInfo, this.pDevMode);
                                 }
                                 else
                                     throw new Win32Exception(Marshal.GetLastWin32Error());
@@ -187,6 +191,9 @@ namespace CALBEREL.XpFaxShared.Print
 
         [DllImport("WINSPOOL.drv", EntryPoint = "DocumentPropertiesA", SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         private static extern int DocumentProperties(IntPtr hwnd, IntPtr hPrinter, [MarshalAs(UnmanagedType.LPStr)] string pDeviceNameg, IntPtr pDevModeOutput, ref IntPtr pDevModeInput, int fMode);
+
+        [DllImport("WINSPOOL.drv", EntryPoint = "DocumentPropertiesA", SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
+        private static extern int DocumentProperties(IntPtr hwnd, IntPtr hPrinter, [MarshalAs(UnmanagedType.LPStr)] string pDeviceNameg, IntPtr pDevModeOutput, IntPtr pDevModeInput, int fMode);
 
         [DllImport("WINSPOOL.drv", EntryPoint = "ClosePrinter", SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         private static extern bool ClosePrinter(IntPtr hPrinter);
