@@ -21,7 +21,7 @@ namespace CALBEREL.XPhone.Converters
 
             if (announcementList != null)
             {
-                return announcementList.ToList().Find(a => a.Id == announcementId).Name;
+                return announcementList.ToList().Find(a => a.Id == announcementId)?.Name;
             }
 
             // Without a list of the expected type, the text "Error" is shown.
