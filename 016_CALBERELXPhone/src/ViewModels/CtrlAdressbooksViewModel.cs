@@ -305,6 +305,11 @@ namespace CALBEREL.XPhone.ViewModels
                             Resource.ConfigurationAdressbooks_AdapterPropertiesHeader,
                             m_selectedLocalAddressbook.DisplayName);
                     }
+                    else
+                    {
+                        CanEditLocalAddressbook = false;
+                        CanDeleteLocalAddressbook = false;
+                    }
 
                     AddressbookDetailsVisible = m_selectedLocalAddressbook is not null
                                                     ? Visibility.Visible
@@ -1249,8 +1254,17 @@ namespace CALBEREL.XPhone.ViewModels
                 // finishes before the next one is scheduled 3 seconds later. Stopping sets
                 // m_stopPollUpdateStatusTimer so this block does not re-arm a timer that has been
                 // disposed.
-                if (XPConfigModel.Instance is not null && !m_stopPollUpdateStatusTimer)
-                    m_pollUpdateStatusTimer.Change(m_intervall, m_intervallDisabled);
+                var timer = m_pollUpdateStatusTimer;
+                if (XPConfigModel.Instance is not null && !m_stopPollUpdateStatusTimer && timer is not null)
+                {
+                    try
+                    {
+                        timer.Change(m_intervall, m_intervallDisabled);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
 
