@@ -215,9 +215,10 @@ namespace CALBEREL.XPhone.ViewModels
             // When the user's own contact changes, the picture is reloaded at ContextIdle on the
             // dispatcher of the thread that built this view model. This keeps the update on the UI
             // thread and behind pending input.
+            var dispatcher = Dispatcher.CurrentDispatcher;
             m_observer.RegisterHandler<XPComponentContacts>(
                 XPComponentContacts.SelfProperty,
-                (a_contacts, a_args) => Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() =>
+                (a_contacts, a_args) => dispatcher.BeginInvoke(DispatcherPriority.ContextIdle, new Action(() =>
                 {
                     try
                     {
