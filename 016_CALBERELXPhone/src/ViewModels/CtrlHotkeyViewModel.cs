@@ -285,14 +285,22 @@ namespace CALBEREL.XPhone.ViewModels
 									}
 								}
 
-								// Releases the four base hotkeys before re-registering them.
+								// Releases every hotkey before re-registering them.
 								// Without this, the new combination could collide with this
 								// process's own earlier registration and be reported as already
-								// registered. The other hotkeys are not released here.
+								// registered.
 								HotkeyHandler.UnRegister(Hotkeys.MakeCall);
 								HotkeyHandler.UnRegister(Hotkeys.AnswerCall);
 								HotkeyHandler.UnRegister(Hotkeys.DropCall);
 								HotkeyHandler.UnRegister(Hotkeys.ActivateWindow);
+								HotkeyHandler.UnRegister(Hotkeys.HoldCall);
+								HotkeyHandler.UnRegister(Hotkeys.BlindTransfer);
+								HotkeyHandler.UnRegister(Hotkeys.Consultation);
+								HotkeyHandler.UnRegister(Hotkeys.ConsultationConference);
+								HotkeyHandler.UnRegister(Hotkeys.SwapHold);
+								HotkeyHandler.UnRegister(Hotkeys.ShiftNavigationItems);
+								HotkeyHandler.UnRegister(Hotkeys.TeamDeskAvailableNotAvailable);
+								HotkeyHandler.UnRegister(Hotkeys.TeamDeskWrapUp);
 								// Check make call hotkeys
 								if (this.IsMakeCallHotkeyActive)
 								{
@@ -2154,6 +2162,7 @@ namespace CALBEREL.XPhone.ViewModels
 
 				this.m_activateWindowHotkey = value;
 				this.RaisePropertyChanged(() => this.ActivateWindowHotkey);
+				this.ActivateWindowHotkeyError = null;
 				this.m_isDirty = true;
 			}
 		}
@@ -2298,7 +2307,7 @@ namespace CALBEREL.XPhone.ViewModels
         public String ActivateWindowHotkeyError
 		{
 			get { return this.m_activateWindowHotkeyError; }
-			// Private, unlike the make, answer and drop error setters. Only this class's handler
+			// Private, unlike the make, answer and drop error setters. Only this class
 			// sets or clears this error.
 			private set
 			{
