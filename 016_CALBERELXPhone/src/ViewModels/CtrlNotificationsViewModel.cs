@@ -506,7 +506,7 @@ namespace CALBEREL.XPhone.ViewModels
             await clientTemplateSnapshot.CommitChangesAsync().ContinueWithThreadPool();
          }
 
-         var telephonyTemplateSnapshot = config.TelephonyTemplate.GetSnapshot();
+         var telephonyTemplateSnapshot = config.TelephonyTemplate?.GetSnapshot();
          if (telephonyTemplateSnapshot != null)
          {
             telephonyTemplateSnapshot.NotificationEMail = AllowEmailNotification;
@@ -516,7 +516,7 @@ namespace CALBEREL.XPhone.ViewModels
             await telephonyTemplateSnapshot.CommitChangesAsync().ContinueWithThreadPool();
          }
 
-         var appdataRoamingSnapshot = config.AppDataRoaming.GetSnapshot();
+         var appdataRoamingSnapshot = config.AppDataRoaming?.GetSnapshot();
          if (appdataRoamingSnapshot != null)
          {
             XPConfigLog.Main.INFO(String.Format("BusylightData before CommitChangesAsync():  BusylightPresence = {0}, BusylightSignalTune = {1}, BusylightVolume = {2} ",
@@ -957,6 +957,8 @@ namespace CALBEREL.XPhone.ViewModels
          }
          m_speechConversationBehavior = a_speechConversationBehavior;
          RaisePropertyChanged(() => SpeechConversationBehavior);
+
+         SetDirtyWhenInitialized();
       }
 
       private void SetChatConversationBehavior(ChatConversationBehaviorType a_chatConversationBehavior)
@@ -967,6 +969,8 @@ namespace CALBEREL.XPhone.ViewModels
          }
          m_chatConversationBehavior = a_chatConversationBehavior;
          RaisePropertyChanged(() => ChatConversationBehavior);
+
+         SetDirtyWhenInitialized();
       }
 
       private void SetSuppressNewChatMessagesWhileOnDnD(bool a_value)
@@ -977,6 +981,8 @@ namespace CALBEREL.XPhone.ViewModels
          }
          m_suppressNewChatMessagesWhileOnDnD = a_value;
          RaisePropertyChanged(() => SuppressNewChatMessagesWhileOnDnD);
+
+         SetDirtyWhenInitialized();
       }
 
       private void SetBusylightUsage(BusylightUsage a_busylightUsage)
