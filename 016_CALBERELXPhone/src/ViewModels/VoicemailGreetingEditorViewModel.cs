@@ -1303,7 +1303,7 @@ namespace CALBEREL.XPhone.ViewModels
                     Prompt2NameActive = false;
 
                     _personalAnnouncement = _config.GetVoicemailDlgModifyPersonalAnnouncement(ActiveAnnouncement.Id);
-                    _personalAnnouncement.InitAsync().Wait();
+                    await _personalAnnouncement.InitAsync();
 
                     try
                     {
@@ -2574,7 +2574,7 @@ namespace CALBEREL.XPhone.ViewModels
 
         /// <summary>
         /// Adds the number to the recent list. It stores the number as the configured voicemail
-        /// number when it differs from the first recent entry.
+        /// number when it differs from the stored one.
         /// </summary>
         private async void SavePhoneNumberIfChanged(string aNumber)
         {
@@ -2584,9 +2584,9 @@ namespace CALBEREL.XPhone.ViewModels
             {
                 CCServerSectionClientData cloneClientData = _config.ClientData.GetSnapshot();
 
-                if (cloneClientData != null && PhoneNumberForAnnouncement != cloneClientData.VoicemailConfigurationNumber)
+                if (cloneClientData != null && aNumber != cloneClientData.VoicemailConfigurationNumber)
                 {
-                    cloneClientData.VoicemailConfigurationNumber = PhoneNumberForAnnouncement;
+                    cloneClientData.VoicemailConfigurationNumber = aNumber;
                     await cloneClientData.CommitChangesAsync().ContinueWithThreadPool();
                 }
             }
