@@ -767,8 +767,7 @@ namespace CALBEREL.XPhone.ViewModels
         private async void SavePhoneNumberIfChanged(string a_number)
         {
             // The number is added to the LRU first; the configuration number below is then
-            // compared against the getter, which reads the LRU head and may not yet reflect this
-            // number.
+            // compared against the given number, because the LRU head may not yet reflect it.
             this.SaveToVoicemailCalledLru(a_number);
 
             if (_config != null)
@@ -777,9 +776,9 @@ namespace CALBEREL.XPhone.ViewModels
                 // data changes only through CommitChangesAsync.
                 var clientData = _config.ClientData.GetSnapshot() as CCServerSectionClientData;
 
-                if (clientData != null && this.PhoneNumber != clientData.VoicemailConfigurationNumber)
+                if (clientData != null && a_number != clientData.VoicemailConfigurationNumber)
                 {
-                    clientData.VoicemailConfigurationNumber = this.PhoneNumber;
+                    clientData.VoicemailConfigurationNumber = a_number;
                     await clientData.CommitChangesAsync(true).ContinueWithThreadPool();
                 }
             }

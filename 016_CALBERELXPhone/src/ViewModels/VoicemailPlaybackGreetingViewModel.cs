@@ -293,7 +293,7 @@ namespace CALBEREL.XPhone.ViewModels
         private async void SavePhoneNumberIfChanged(string a_number)
         {
             // The number is added to the recent list first; the settings number is then compared
-            // against PhoneNumber, which reads from that list.
+            // against the given number, because the head of that list may not yet reflect it.
             SaveToVoicemailCalledLru(a_number);
 
 
@@ -303,9 +303,9 @@ namespace CALBEREL.XPhone.ViewModels
 
                 if (snapShot != null)
                 {
-                    if (PhoneNumber != snapShot.VoicemailConfigurationNumber) // No need to save number if its the same as previous one
+                    if (a_number != snapShot.VoicemailConfigurationNumber) // No need to save number if its the same as previous one
                     {
-                        snapShot.VoicemailConfigurationNumber = PhoneNumber;
+                        snapShot.VoicemailConfigurationNumber = a_number;
                         await snapShot.CommitChangesAsync().ContinueWithThreadPool();
                     }
                 }
