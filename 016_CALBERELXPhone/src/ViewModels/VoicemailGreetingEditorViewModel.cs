@@ -762,22 +762,30 @@ namespace CALBEREL.XPhone.ViewModels
         /// <summary>
         /// The number is added to the list read from the current client data. That list is assigned
         /// to the snapshot and committed, and only then is the local list rebuilt. Async void:
-        /// exceptions here are not caught in this method.
+        /// a failed commit is logged and reported as an error message.
         /// </summary>
         public async void SaveToVoicemailCalledLru(string aNumber)
         {
-            var clientData = _config.ClientData;
-
-            if (clientData != null)
+            try
             {
-                var cloneClientData = clientData.GetSnapshot();
-                var newLru = clientData.VmcalledLru;
-                newLru.Add(aNumber);
+                var clientData = _config.ClientData;
 
-                cloneClientData.VmcalledLru = newLru;
-                await cloneClientData.CommitChangesAsync().ContinueWithThreadPool();
+                if (clientData != null)
+                {
+                    var cloneClientData = clientData.GetSnapshot();
+                    var newLru = clientData.VmcalledLru;
+                    newLru.Add(aNumber);
 
-                UpdateLruList();
+                    cloneClientData.VmcalledLru = newLru;
+                    await cloneClientData.CommitChangesAsync().ContinueWithThreadPool();
+
+                    UpdateLruList();
+                }
+            }
+            catch (Exception x)
+            {
+                XPConfigLog.Main.ERROR(x);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SaveToVoicemailCalledLru")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -2578,17 +2586,25 @@ namespace CALBEREL.XPhone.ViewModels
         /// </summary>
         private async void SavePhoneNumberIfChanged(string aNumber)
         {
-            SaveToVoicemailCalledLru(aNumber);
-
-            if (_config != null)
+            try
             {
-                CCServerSectionClientData cloneClientData = _config.ClientData.GetSnapshot();
+                SaveToVoicemailCalledLru(aNumber);
 
-                if (cloneClientData != null && aNumber != cloneClientData.VoicemailConfigurationNumber)
+                if (_config != null)
                 {
-                    cloneClientData.VoicemailConfigurationNumber = aNumber;
-                    await cloneClientData.CommitChangesAsync().ContinueWithThreadPool();
+                    CCServerSectionClientData cloneClientData = _config.ClientData.GetSnapshot();
+
+                    if (cloneClientData != null && aNumber != cloneClientData.VoicemailConfigurationNumber)
+                    {
+                        cloneClientData.VoicemailConfigurationNumber = aNumber;
+                        await cloneClientData.CommitChangesAsync().ContinueWithThreadPool();
+                    }
                 }
+            }
+            catch (Exception x)
+            {
+                XPConfigLog.Main.ERROR(x);
+                Messenger.Default.Send(new Exception(x.GetDetailedMessage(_logger, "SavePhoneNumberIfChanged")) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

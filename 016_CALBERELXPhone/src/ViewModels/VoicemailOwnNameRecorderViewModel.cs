@@ -332,23 +332,32 @@ namespace CALBEREL.XPhone.ViewModels
         /// <param name="a_number">The number which was dialled</param>
         public async void SaveToVoicemailCalledLru(string a_number)
         {
-            var clientData = _config.ClientData;
-
-            if (clientData != null)
+            try
             {
-                // The LRU is taken from the live data, changed, and assigned to the snapshot, so
-                // the commit writes out the list with the new number added.
-                var cCServerSectionClientData = clientData.GetSnapshot() as CCServerSectionClientData;
-                var lruList = clientData.VmcalledLru;
+                var clientData = _config.ClientData;
 
-                lruList.Add(a_number);
-                cCServerSectionClientData.VmcalledLru = lruList;
+                if (clientData != null)
+                {
+                    // The LRU is taken from the live data, changed, and assigned to the snapshot, so
+                    // the commit writes out the list with the new number added.
+                    var cCServerSectionClientData = clientData.GetSnapshot() as CCServerSectionClientData;
+                    var lruList = clientData.VmcalledLru;
 
-                await cCServerSectionClientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                    lruList.Add(a_number);
+                    cCServerSectionClientData.VmcalledLru = lruList;
 
-                // The view list is rebuilt only after the commit, so PhoneNumber and the
-                // selectable numbers show the saved order.
-                UpdateLruList();
+                    await cCServerSectionClientData.CommitChangesAsync(true).ContinueWithThreadPool();
+
+                    // The view list is rebuilt only after the commit, so PhoneNumber and the
+                    // selectable numbers show the saved order.
+                    UpdateLruList();
+                }
+            }
+            catch (Exception e)
+            {
+                XPConfigLog.Main.ERROR(e);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -766,21 +775,30 @@ namespace CALBEREL.XPhone.ViewModels
         /// </summary>
         private async void SavePhoneNumberIfChanged(string a_number)
         {
-            // The number is added to the LRU first; the configuration number below is then
-            // compared against the given number, because the LRU head may not yet reflect it.
-            this.SaveToVoicemailCalledLru(a_number);
-
-            if (_config != null)
+            try
             {
-                // A snapshot is edited and committed rather than ClientData itself, so the live
-                // data changes only through CommitChangesAsync.
-                var clientData = _config.ClientData.GetSnapshot() as CCServerSectionClientData;
+                // The number is added to the LRU first; the configuration number below is then
+                // compared against the given number, because the LRU head may not yet reflect it.
+                this.SaveToVoicemailCalledLru(a_number);
 
-                if (clientData != null && a_number != clientData.VoicemailConfigurationNumber)
+                if (_config != null)
                 {
-                    clientData.VoicemailConfigurationNumber = a_number;
-                    await clientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                    // A snapshot is edited and committed rather than ClientData itself, so the live
+                    // data changes only through CommitChangesAsync.
+                    var clientData = _config.ClientData.GetSnapshot() as CCServerSectionClientData;
+
+                    if (clientData != null && a_number != clientData.VoicemailConfigurationNumber)
+                    {
+                        clientData.VoicemailConfigurationNumber = a_number;
+                        await clientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                XPConfigLog.Main.ERROR(e);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger))
+                { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 

@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -231,6 +232,21 @@ namespace CALBEREL.XPhone.ViewModels
         /// and then rebuilds the list shown in the dialog.
         /// </summary>
         public async void SaveToVoicemailCalledLru(string a_number)
+        {
+            try
+            {
+                await SaveToVoicemailCalledLruAsync(a_number);
+            }
+            catch (Exception ex)
+            {
+                XPConfigLog.Main.ERROR(ex);
+                var exception = ex.GetDetailedMessage(_logger, memberName: "SaveToVoicemailCalledLru");
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
+            }
+        }
+
+        private async Task SaveToVoicemailCalledLruAsync(string a_number)
         {
             var part01 = _config.ClientData;
             if (part01 != null)
@@ -624,22 +640,32 @@ namespace CALBEREL.XPhone.ViewModels
         }
 
         /// <summary>
-        /// Records the number as recently used, then stores the head of the list as the configured
-        /// voicemail number.
+        /// Records the number as recently used, then stores it as the configured voicemail
+        /// number.
         /// </summary>
         private async void SavePhoneNumberIfChanged(string a_number)
         {
-            SaveToVoicemailCalledLru(a_number);
-            if (_config != null)
+            try
             {
-                var part = _config.ClientData.GetSnapshot();
-                // Writes the configured number only when it differs, which avoids a commit on
-                // every assignment.
-                if (part != null && PhoneNumber != part.VoicemailConfigurationNumber)
+                await SaveToVoicemailCalledLruAsync(a_number);
+                if (_config != null)
                 {
-                    part.VoicemailConfigurationNumber = PhoneNumber;
-                    await part.CommitChangesAsync().ContinueWithThreadPool(false);
+                    var part = _config.ClientData.GetSnapshot();
+                    // Writes the configured number only when it differs, which avoids a commit on
+                    // every assignment.
+                    if (part != null && a_number != part.VoicemailConfigurationNumber)
+                    {
+                        part.VoicemailConfigurationNumber = a_number;
+                        await part.CommitChangesAsync().ContinueWithThreadPool(false);
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                XPConfigLog.Main.ERROR(ex);
+                var exception = ex.GetDetailedMessage(_logger, memberName: "SavePhoneNumberIfChanged");
+                var e = new Exception(exception) { Source = MessengerToken.ErrorMessage.ToString() };
+                Messenger.Default.Send(e, MessengerToken.ErrorMessage);
             }
         }
 

@@ -156,16 +156,24 @@ namespace CALBEREL.XPhone.ViewModels
         /// </summary>
         public async void SaveToVoicemailCalledLru(string a_number)
         {
-            var settings = _config.ClientData;
-
-            if (settings != null)
+            try
             {
-                var snapShot = settings.GetSnapshot(); 
-                var lruList = settings.VmcalledLru;
-                lruList.Add(a_number);
-                snapShot.VmcalledLru = lruList;
-                await snapShot.CommitChangesAsync().ContinueWithThreadPool();// save snapshot
-                UpdateLruList();
+                var settings = _config.ClientData;
+
+                if (settings != null)
+                {
+                    var snapShot = settings.GetSnapshot(); 
+                    var lruList = settings.VmcalledLru;
+                    lruList.Add(a_number);
+                    snapShot.VmcalledLru = lruList;
+                    await snapShot.CommitChangesAsync().ContinueWithThreadPool();// save snapshot
+                    UpdateLruList();
+                }
+            }
+            catch (Exception e)
+            {
+                XPConfigLog.Main.ERROR(e);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
             }
         }
 
@@ -292,25 +300,32 @@ namespace CALBEREL.XPhone.ViewModels
 
         private async void SavePhoneNumberIfChanged(string a_number)
         {
-            // The number is added to the recent list first; the settings number is then compared
-            // against the given number, because the head of that list may not yet reflect it.
-            SaveToVoicemailCalledLru(a_number);
-
-
-            if (_config != null)
+            try
             {
-                var snapShot = _config.ClientData.GetSnapshot();
+                // The number is added to the recent list first; the settings number is then compared
+                // against the given number, because the head of that list may not yet reflect it.
+                SaveToVoicemailCalledLru(a_number);
 
-                if (snapShot != null)
+
+                if (_config != null)
                 {
-                    if (a_number != snapShot.VoicemailConfigurationNumber) // No need to save number if its the same as previous one
+                    var snapShot = _config.ClientData.GetSnapshot();
+
+                    if (snapShot != null)
                     {
-                        snapShot.VoicemailConfigurationNumber = a_number;
-                        await snapShot.CommitChangesAsync().ContinueWithThreadPool();
+                        if (a_number != snapShot.VoicemailConfigurationNumber) // No need to save number if its the same as previous one
+                        {
+                            snapShot.VoicemailConfigurationNumber = a_number;
+                            await snapShot.CommitChangesAsync().ContinueWithThreadPool();
+                        }
                     }
                 }
             }
-
+            catch (Exception e)
+            {
+                XPConfigLog.Main.ERROR(e);
+                Messenger.Default.Send(new Exception(e.GetDetailedMessage(_logger)) { Source = MessengerToken.Configuration.ToString() }, MessengerToken.ErrorMessage);
+            }
         }
 
         private void UpdateLruList()
