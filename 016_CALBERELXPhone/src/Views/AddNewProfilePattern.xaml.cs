@@ -66,14 +66,14 @@ namespace CALBEREL.XPhone.Views
                 this.DialogResult = false;
                 e.Handled = true;
             }
-            else if(e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 // Alt+C cancels the same way as Escape, because the XWindow's own handling only
                 // works while the window has focus.
                 this.DialogResult = false;
                 e.Handled = true;
             }
-            else if (e.Key == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 // Perform the OK action if the OK button can be executed
                 if (this.OkButton?.Command?.CanExecute(this) ?? false)

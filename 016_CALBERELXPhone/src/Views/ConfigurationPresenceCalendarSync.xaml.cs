@@ -167,12 +167,12 @@ namespace CALBEREL.XPhone.Views
                 DialogResult = false;
                 e.Handled = true;
             }
-            else if (e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 DialogResult = false;
                 e.Handled = true;
             }
-            else if (e.Key == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 // Alt+O runs the OK command only when the button is enabled and CanExecute is
                 // true; the key is handled either way, so it never reaches other controls.

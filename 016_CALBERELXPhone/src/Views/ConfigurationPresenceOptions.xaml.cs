@@ -66,12 +66,12 @@ namespace CALBEREL.XPhone.Views
         DialogResult = false;
         e.Handled = true;
       }
-      else if (e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         DialogResult = false;
         e.Handled = true;
       }
-      else if (e.Key == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         // The key is marked handled even when OK is disabled or cannot run, so Alt+O never reaches
         // other controls.

@@ -86,7 +86,7 @@ namespace CALBEREL.XPhone.Views
         return;
       }
 
-      if (e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         DialogResult = false;
         e.Handled = true;
@@ -95,7 +95,7 @@ namespace CALBEREL.XPhone.Views
 
       // Alt+R runs the confirm command only when the button is enabled and the command can
       // execute, so the shortcut never bypasses the match and complexity rules.
-      if (e.Key == Key.R && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.R && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         if (BtnReset?.IsEnabled == true && BtnReset.Command?.CanExecute(BtnReset.CommandParameter) == true)
         {

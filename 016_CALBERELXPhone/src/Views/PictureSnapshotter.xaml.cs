@@ -182,28 +182,28 @@ namespace CALBEREL.XPhone.Views
 
       // The Alt shortcuts only fire while the matching button is visible, so in camera mode they
       // do nothing and the editing actions stay disabled.
-      if (e.Key == Key.L && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && SelectImageButton?.Visibility == Visibility.Visible)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.L && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && SelectImageButton?.Visibility == Visibility.Visible)
       {
         SelectImageButtonClick(this, new RoutedEventArgs());
         e.Handled = true;
         return;
       }
 
-      if (e.Key == Key.W && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && SelectImageFromCameraButton?.Visibility == Visibility.Visible)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.W && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && SelectImageFromCameraButton?.Visibility == Visibility.Visible)
       {
         SelectImageFromCameraButtonClick(this, new RoutedEventArgs());
         e.Handled = true;
         return;
       }
 
-      if (e.Key == Key.V && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && GetImageFromClipboardButton?.Visibility == Visibility.Visible)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.V && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && GetImageFromClipboardButton?.Visibility == Visibility.Visible)
       {
         GetImageFromClipboard(this, new RoutedEventArgs());
         e.Handled = true;
         return;
       }
 
-      if (e.Key == Key.D && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && DeleteImageButton?.Visibility == Visibility.Visible)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.D && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt && DeleteImageButton?.Visibility == Visibility.Visible)
       {
         DeleteImageButtonClick(this, new RoutedEventArgs());
         AnnounceToScreenReader(Resource.ScreenReader_PictureDeleted);
@@ -211,14 +211,14 @@ namespace CALBEREL.XPhone.Views
         return;
       }
 
-      if (e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         CancelButtonClick(this, new RoutedEventArgs());
         e.Handled = true;
         return;
       }
 
-      if (e.Key == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+      if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.O && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
       {
         ConfirmButtonBorderClick(this, new RoutedEventArgs());
         e.Handled = true;

@@ -196,14 +196,14 @@ namespace CALBEREL.XPhone.View.Views
     {
       try
       {
-        if (e.Key == Key.D1 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+        if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.D1 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
         {
           // Alt + 1: Focus Conversation area
           CtrlConversation.Focus();
           AnnounceToScreenReader(Resource.ScreenReader_PopOutWindowConversationFocused);
           e.Handled = true;
         }
-        else if (e.Key == Key.D2 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+        else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.D2 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
         {
           // Alt + 2: Focus Screen Sharing Toolbar (when visible)
           if (ScreenSharingToolbar.Visibility == Visibility.Visible)
@@ -213,7 +213,7 @@ namespace CALBEREL.XPhone.View.Views
             e.Handled = true;
           }
         }
-        else if (e.Key == Key.D3 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+        else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.D3 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
         {
           // Alt + 3: Focus Screen Sharing Host (when visible)
           if (ScreenSharingPanel.Visibility == Visibility.Visible)

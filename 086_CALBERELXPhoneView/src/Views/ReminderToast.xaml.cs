@@ -106,7 +106,7 @@ namespace CALBEREL.XPhone.View.Views
                 }
                 e.Handled = true;
             }
-            else if (e.Key == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.C && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 // Alt+C to close with keyboard shortcut
                 if (DataContext is ReminderToastViewModel viewModel)
@@ -118,7 +118,7 @@ namespace CALBEREL.XPhone.View.Views
                 }
                 e.Handled = true;
             }
-            else if (e.Key == Key.E && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            else if ((e.Key == Key.System ? e.SystemKey : e.Key) == Key.E && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 // Alt+E to edit reminder
                 if (DataContext is ReminderToastViewModel viewModel)
