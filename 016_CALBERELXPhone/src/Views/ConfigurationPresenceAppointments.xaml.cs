@@ -177,9 +177,8 @@ namespace CALBEREL.XPhone.Views
                 {
                     // Get localized appointment details
                     string presenceState = selectedAppointment.Status?.Name ?? Resource.ConfigurationPresenseAppointments_PresenceState;
-                    // Value throws if TeamStatusText has no value, and ToString never yields null,
-                    // so the category fallback is never reached.
-                    string category = selectedAppointment.TeamStatusText.Value.ToString() ?? Resource.ConfigurationPresenseAppointments_Category; 
+                    // The category fallback is used when TeamStatusText has no value.
+                    string category = selectedAppointment.TeamStatusText?.Value ?? Resource.ConfigurationPresenseAppointments_Category; 
                     string createdBy = selectedAppointment.OriginName ?? Resource.ConfigurationPresenseAppointments_CreatedBy;
 
                     // Format announcement using localized resource string
