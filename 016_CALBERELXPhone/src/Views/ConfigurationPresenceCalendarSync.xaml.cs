@@ -160,7 +160,7 @@ namespace CALBEREL.XPhone.Views
         // pressing ESC should close the dialog box
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && DefaultPatternComboBox?.IsDropDownOpen != true)
             {
                 // Setting DialogResult closes a window shown with ShowDialog; Alt+C below does the
                 // same as Cancel.
