@@ -63,6 +63,12 @@ namespace CALBEREL.XPhone.Views
       // Escape and Alt+C both cancel; an open combo box list handles Escape first.
       if (e.Key == Key.Escape)
       {
+        if (ProgramStartComboBox?.IsDropDownOpen == true
+          || ProgramEndComboBox?.IsDropDownOpen == true
+          || InactivityComboBox?.IsDropDownOpen == true)
+        {
+          return;
+        }
         DialogResult = false;
         e.Handled = true;
       }
