@@ -19,6 +19,8 @@ namespace CALBEREL.XPhone.Views
     /// </summary>
     internal partial class CtrlAccessibility : UserControl
     {
+        private bool _viewModelCleanedUp;
+
         public CtrlAccessibility()
         {
             InitializeComponent();
@@ -43,6 +45,14 @@ namespace CALBEREL.XPhone.Views
                 if (AccessibilityHelper.IsEnhancedAccessibilityActivated())
                 {
                     AccessibilityHelper.ApplyEnhancedFocusVisualStyleToChildren(this);
+                }
+
+                // The view model was cleaned up on the previous unload, so a new one is initialized
+                if (_viewModelCleanedUp)
+                {
+                    _viewModelCleanedUp = false;
+                    DataContext = new CtrlAccessibilityViewModel();
+                    InitializeViewModel();
                 }
 
                 // Subscribe to ViewModel PropertyChanged to observe when IsApplicationRestartMessageVisible changes to true
@@ -74,22 +84,16 @@ namespace CALBEREL.XPhone.Views
 
         /// <summary>
         /// Called when the control is unloaded.
-        /// Unsubscribes from Loaded and Unloaded events, and ViewModel PropertyChanged.
+        /// Unsubscribes from ViewModel PropertyChanged.
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            // Unsubscribe to prevent memory leaks
-            Loaded -= OnLoaded;
-            // After this the handlers are gone, so a control that is unloaded and then loaded
-            // again will not run OnLoaded or rewire the view model.
-            Unloaded -= OnUnloaded;
-            
             if (DataContext is CtrlAccessibilityViewModel viewModel)
             {
                 viewModel.PropertyChanged -= ViewModel_PropertyChanged;
-                // The view model is cleaned up on every unload, so reusing the same view model in
-                // a new control depends on it being usable after Cleanup.
+                // The view model is cleaned up on every unload and replaced on the next load.
                 viewModel.Cleanup();
+                _viewModelCleanedUp = true;
             }
         }
 
