@@ -53,12 +53,6 @@ namespace CALBEREL.XPhone.Views
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             // Unhook events and release references
-            Loaded -= this.OnLoaded;
-            Unloaded -= this.OnUnloaded;
-            // Removes the handler wired in XAML, so after an unload the folder tree is no longer
-            // rebuilt on visibility changes.
-            IsVisibleChanged -= this.OnIsVisibleChanged;
-
             if (MapiFolderTreeView?.ItemContainerGenerator != null)
             {
                 MapiFolderTreeView.ItemContainerGenerator.StatusChanged -= OnItemContainerGeneratorStatusChanged;
