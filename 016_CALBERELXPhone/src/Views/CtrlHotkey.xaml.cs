@@ -28,6 +28,7 @@ namespace CALBEREL.XPhone.Views
   public partial class CtrlHotkey : UserControl
   {
     private AutomationPeer m_announcerPeer;
+    private bool m_viewModelCleanedUp;
 
     #region Constructor
 
@@ -87,6 +88,14 @@ namespace CALBEREL.XPhone.Views
 
     private void OnLoaded(object a_sender, RoutedEventArgs a_e)
     {
+      // The view model was cleaned up on the previous unload, so a new one is initialized.
+      if (m_viewModelCleanedUp)
+      {
+        m_viewModelCleanedUp = false;
+        DataContext = new CtrlHotkeyViewModel();
+        InitializeViewModel();
+      }
+
       ApplyAccessibilitySettings();
 
       SubscribeModifierCheckBoxEvents();
@@ -103,20 +112,18 @@ namespace CALBEREL.XPhone.Views
     {
       // PS-10619 Barrierefreiheit: Event-Handler abmelden, um Memory Leaks zu verhindern
       UnsubscribeModifierCheckBoxEvents();
-      // Unloaded also detaches Loaded and Unloaded, so a control loaded again later gets no
-      // accessibility setup or key handling.
+      // Loaded and Unloaded stay attached, so a control loaded again later gets its
+      // accessibility setup and key handling back.
       HotkeyGrid.PreviewKeyDown -= HotkeyGrid_PreviewKeyDown;
 
       // PS-10619 Barrierefreiheit: AutomationPeer-Referenz freigeben
       m_announcerPeer = null;
 
-      Loaded -= OnLoaded;
-      Unloaded -= OnUnloaded;
-
       if (DataContext is CtrlHotkeyViewModel l_viewModel)
       {
         // Cleanup runs on every unload of this control.
         l_viewModel.Cleanup();
+        m_viewModelCleanedUp = true;
       }
     }
     #endregion
