@@ -190,6 +190,7 @@ namespace CALBEREL.XPhone.Views
           // message and status as they were.
           if (Password.Password != PasswordConfirmation.Password)
           {
+            BtnReset.IsEnabled = false;
             ctrlPasswordManagementModel.ArePasswordsEqual = false;
             ctrlPasswordManagementModel.PasswordComplexityMessage = "";
             ctrlPasswordManagementModel.PasswortManagementStatus = Resource.ConfigurationGeneral_PasswordsNotEqual;
