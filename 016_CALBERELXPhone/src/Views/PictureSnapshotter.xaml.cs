@@ -413,7 +413,7 @@ namespace CALBEREL.XPhone.Views
           // The pixels are copied into a new 96 dpi Bgra32 bitmap so the file's own DPI does not
           // change the displayed size. With 4 bytes per pixel a 300 px wide image has a 1200-byte
           // stride.
-          var image = new BitmapImage(new Uri(dialog.FileName));
+          var image = new FormatConvertedBitmap(new BitmapImage(new Uri(dialog.FileName)), PixelFormats.Bgra32, null, 0);
           var width = image.PixelWidth;
           var height = image.PixelHeight;
           int bytesPerPixel = 4;
@@ -580,7 +580,7 @@ namespace CALBEREL.XPhone.Views
       }
       catch (Exception video)
       {
-        TxtErrorMessage.Text = video.GetDetailedMessage();
+        Dispatcher.Invoke(() => TxtErrorMessage.Text = video.GetDetailedMessage());
       }
     }
 
