@@ -48,9 +48,9 @@ namespace CALBEREL.Atlas.DirectoryConnector
         public override void GetObjectData(SerializationInfo a_info,StreamingContext a_context)
         {
             base.GetObjectData(a_info,a_context);
-            // m_guid.GetType() needs a non-null guid, so an exception built with null cannot be
+            // The declared type is string, so an exception built with a null guid can also be
             // serialised.
-            a_info.AddValue("m_guid",m_guid,m_guid.GetType());
+            a_info.AddValue("m_guid",m_guid,typeof(string));
         }
 
         /// <summary>

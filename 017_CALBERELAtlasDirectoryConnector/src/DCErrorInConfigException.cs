@@ -41,9 +41,9 @@ namespace CALBEREL.Atlas.DirectoryConnector
         public override void GetObjectData(SerializationInfo a_info,StreamingContext a_context)
         {
             base.GetObjectData(a_info,a_context);
-            // GetType() needs a non-null connector name, so an exception built with null cannot be
-            // serialised.
-            a_info.AddValue("m_connectorName",m_connectorName,m_connectorName.GetType());
+            // The declared type is string, so an exception built with a null connector name can
+            // also be serialised.
+            a_info.AddValue("m_connectorName",m_connectorName,typeof(string));
         }
 
         /// <summary>

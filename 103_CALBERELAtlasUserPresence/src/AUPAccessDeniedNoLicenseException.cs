@@ -60,8 +60,8 @@ namespace CALBEREL.Atlas.UserPresence {
       // Base data is written first so the message and inner exception survive the round trip
       // alongside the guid.
       base.GetObjectData(a_info, a_context);
-      // Calls GetType on the guid, so a null guid throws here while serializing.
-      a_info.AddValue("m_guid", m_guid, m_guid.GetType());
+      // The declared type is string, so a null guid can also be serialized.
+      a_info.AddValue("m_guid", m_guid, typeof(string));
     }
     //-----------------------------------------------------------------------
 

@@ -59,8 +59,8 @@ namespace CALBEREL.Atlas.UserPresence {
     {
       // Writing base data first keeps the message and inner exception in the serialized form.
       base.GetObjectData(a_info, a_context);
-      // GetType is called on the guid, so serializing an instance built with a null guid throws.
-      a_info.AddValue("m_guid", m_guid, m_guid.GetType());
+      // The declared type is string, so a null guid can also be serialized.
+      a_info.AddValue("m_guid", m_guid, typeof(string));
     }
     //-----------------------------------------------------------------------
 
