@@ -75,6 +75,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 				m_scheduleTimer.AutoReset = true;
 				m_scheduleTimer.Enabled = true;
 				// add event listener
+				m_scheduleTimer.Elapsed -= new ElapsedEventHandler(DoScheduledActions);
 				m_scheduleTimer.Elapsed += new ElapsedEventHandler(DoScheduledActions);
 			}
 		}
@@ -200,15 +201,15 @@ namespace CALBEREL.Atlas.DirectoryConnector
 				ArrayList timelist = new ArrayList();
 				DateTime a = startTime;
 				// This is a do-while, so the start time is always included. Example: start 08:00,
-				// end 09:00, lag 45 gives 08:00 and 08:45. The lag must be positive for the loop
-				// to end.
+				// end 09:00, lag 45 gives 08:00 and 08:45. A lag that is not positive gives the
+				// start time only.
 				do
 				{
 					// Minute comes before hour, matching the order of the crontab fields.
 					String str = a.Minute.ToString() + " " + a.Hour.ToString();
 					timelist.Add(str);
 					a = a.AddMinutes(lag);
-				} while (a <= endTime);
+				} while (lag > 0 && a <= endTime);
 
 				DCDaysOfWeek a_daysOfWeek = a_timeProperties.DaysOfWeek;
 				// The position in DaysOfWeek becomes the crontab day field, where 0 is Sunday.
