@@ -65,7 +65,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 			}
 			set
 			{
-				if (null != value)
+				if (null != value && value.Length > 0)
 				{
 					if (value.Rank != 1)
 					{
