@@ -32,6 +32,11 @@ namespace CALBEREL.Atlas.DirectoryConnector
 				case "PBX"       : ret = new DCResourceTypes(DCResource.DCResourceType.PBX);       break;
 			}
 			ret.Mappings = new DCMappingElementCollection();
+			if (a_stream.IsEmptyElement)
+			{
+				a_stream.Read();
+				return ret;
+			}
 			// Moves onto the first child, whose depth marks where the mappings end.
 			a_stream.Read(); //Read over its name
 			int subtreeDepth = a_stream.Depth;
@@ -136,8 +141,10 @@ namespace CALBEREL.Atlas.DirectoryConnector
 				}
 				a_stream.ReadEndElement();
 
+				a_stream.MoveToContent();
+				bool noResources = a_stream.IsEmptyElement;
 				a_stream.ReadStartElement("Resourcen");
-				while (a_stream.Read()) 
+				while (!noResources && a_stream.Read()) 
 				{
 					if (a_stream.NodeType == XmlNodeType.Element)
 					{
@@ -149,20 +156,31 @@ namespace CALBEREL.Atlas.DirectoryConnector
 						break;
 					}
 				}
-				a_stream.ReadEndElement();
+				if (!noResources)
+				{
+					a_stream.ReadEndElement();
+				}
 
 				// These extra Read calls step over whitespace and end tags, so they depend on how
 				// the writer formats its output.
 				a_stream.Read(); //To avoid wide diffs to before
+				a_stream.MoveToContent();
+				bool noConfigStrings = a_stream.IsEmptyElement;
 				a_stream.ReadStartElement("SpecialConfigStrings");
-				a_stream.Read(); //To avoid wide diffs to before
+				if (!noConfigStrings)
+				{
+					a_stream.Read(); //To avoid wide diffs to before
+				}
 				while (a_stream.NodeType == XmlNodeType.Element)
 				{
 					string anonString = a_stream.ReadElementString();
 					cs.AnonymousConfigString.Add(anonString);
 					a_stream.Read();
 				}
-				a_stream.ReadEndElement();
+				if (!noConfigStrings)
+				{
+					a_stream.ReadEndElement();
+				}
 				a_stream.Read();
 				a_stream.ReadEndElement();
 			} //try
