@@ -102,8 +102,8 @@ namespace CALBEREL.Atlas.DirectoryConnector
 
 		public static void WriteLine(Object a_value)
 		{
-			// A null value throws NullReferenceException.
-			Debug.WriteLine(a_value.ToString());
+			// A null value is logged as an empty string.
+			Debug.WriteLine(a_value == null ? "" : a_value.ToString());
 		}
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 			//if a new level in heiracie, may be i must change the loop coundition
 			while (found){
 				// new StackFrame never returns null. Past the top of the stack GetMethod returns
-				// null, i is then not increased, and the loop never ends.
+				// null, and the search then ends.
 				if( (frame = new StackFrame(i)) != null){
 					MethodBase func_base = null;
 					if((func_base = frame.GetMethod()) != null){
@@ -136,6 +136,10 @@ namespace CALBEREL.Atlas.DirectoryConnector
 						}
 						i++; // Another stackframe
 					}// if (fbase ...
+					else
+					{
+						found = false; // Top of the stack reached
+					}
 				}// if frame...
 			} // While
 			return event_location;
