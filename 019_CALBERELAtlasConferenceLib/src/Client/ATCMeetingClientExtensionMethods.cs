@@ -648,8 +648,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
         /// <returns><see langword="true"/> if <paramref name="state"/> is <see cref="ATCMeetingScreenSharingState.Connected"/>, <see cref="ATCMeetingScreenSharingState.Connecting"/> or if <paramref name="connected"/> is true.</returns>
         public static bool IsActive(this ATCMeetingScreenSharingState state, bool connected = false)
         {
-            // When connected is true, Connecting is no longer active; only Connected counts.
-            return state == ATCMeetingScreenSharingState.Connecting && !connected || state == ATCMeetingScreenSharingState.Connected;
+            // Connecting and Connected are active, and a true connected counts as active too.
+            return state == ATCMeetingScreenSharingState.Connecting || state == ATCMeetingScreenSharingState.Connected || connected;
         }
 
         #endregion
