@@ -269,7 +269,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 
 		/// <summary>
 		/// Applies only the fields present in data; absent fields keep their current values.
-		/// sortKeysChanged is true only when DisplayName actually changed, because the comparer
+		/// sortKeysChanged is true only when DisplayName or Role actually changed, because the comparer
 		/// orders by role and name.
 		/// </summary>
 		internal void UpdateData(ATCMeetingMemberDto data, out bool sortKeysChanged)
@@ -301,7 +301,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 						updateCaps = this.IsSelf;
 
 				if (data.Role.HasValue)
-					this.AutoSet(data.Role.GetOptionalValueOrDefault(ATCMeetingMemberRole.None), RoleProperty);
+					if (this.AutoSet(data.Role.GetOptionalValueOrDefault(ATCMeetingMemberRole.None), RoleProperty))
+						sortKeysChanged = true;
 				if (data.Origin.HasValue)
 					this.AutoSet(data.Origin.GetOptionalValueOrDefault(ATCMeetingMemberOrigin.System), OriginProperty);
 				if (data.Access.HasValue)

@@ -1012,7 +1012,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
                     }
                 }
 
-                if (add.IsValueCreated || remove.IsValueCreated || removeAllMembers)
+                if (add.IsValueCreated || remove.IsValueCreated || removeAllMembers || hasChanges)
                 {
                     // Full replacement path: used when all members are dropped, or on the first
                     // fill of an empty list, where swapping the collection raises one reset

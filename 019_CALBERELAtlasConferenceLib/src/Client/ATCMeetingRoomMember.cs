@@ -936,7 +936,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                     hasDefault = false;
                     if (AutoSet(data.Role.GetOptionalValueNotNullOrDefault(() => { hasDefault = true; return Member.Role; }), RoleProperty))
                     {
-                        changeRaiseRoomline = true;
+                        sortKeysChanged = changeRaiseRoomline = true;
                     }
                     if (!ReferenceEquals(data, _dataUnset))
                     {
