@@ -158,6 +158,10 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
                 // into the DTO.
                 appointment.Settings = settings.MergeTo(ATGuid.Empty);
             }
+            else if (settings != null)
+            {
+                appointment.Settings = settings;
+            }
 
             try
             {
