@@ -420,9 +420,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
 
             roleDictionary = new Dictionary<ATCMeetingSettingsProperty, (HashSet<ATCMeetingMemberRole> Roles, ATCMeetingMemberRole LowestRole, ATCMeetingMemberRole HighestRole)>();
 
-            // Lowest and highest accumulate across all roles seen so far, not per property. An
-            // entry gets the running extremes as they stand when it is added, and updated entries
-            // take the latest running values.
+            // Lowest and highest accumulate across all roles seen so far, but each entry keeps the
+            // lowest and highest of only the roles that hold its property.
             ATCMeetingMemberRole? lowestRole = null, highestRole = null;
             foreach (var (role, settingsProperties, property) in Properties)
             {
@@ -463,12 +462,12 @@ namespace CALBEREL.Atlas.ConferenceLib.Client
                 if (roleDictionary.TryGetValue(property, out var value))
                 {
                     value.Roles.Add(role);
-                    value.LowestRole = lowestRole;
-                    value.HighestRole = highestRole;
+                    value.LowestRole = role < value.LowestRole ? role : value.LowestRole;
+                    value.HighestRole = role > value.HighestRole ? role : value.HighestRole;
                     roleDictionary[property] = value;
                 }
                 else
-                    roleDictionary[property] = (new HashSet<ATCMeetingMemberRole> { role }, lowestRole, highestRole);
+                    roleDictionary[property] = (new HashSet<ATCMeetingMemberRole> { role }, role, role);
         }
 
         /// <summary>
