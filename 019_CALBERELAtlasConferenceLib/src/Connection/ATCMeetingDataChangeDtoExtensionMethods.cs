@@ -144,7 +144,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
                 throw new ArgumentOutOfRangeException("Items");
 
             ATCMeetingDataChangeItemDto membersChangeItem = membersChange.Items[0];
-            obj.AddMeetingMembers(membersChangeItem.Members, merge: true);
+            if (membersChangeItem.Members != null)
+                obj.AddMeetingMembers(membersChangeItem.Members, merge: true);
 
             if (!membersChangeItem.Change.SelectedRoomsChanged() && !membersChangeItem.Change.AllRoomsChanged())
                 return obj;

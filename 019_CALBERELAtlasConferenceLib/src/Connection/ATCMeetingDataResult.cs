@@ -249,8 +249,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
             // AddMembers.
             var memberResultItem = memberResult.Items[0];
 
-            // memberResultItem.Members is passed on, and AddMeetingMembers throws if it is null.
-            obj.AddMeetingMembers(memberResultItem.Members, true);
+            // memberResultItem.Members is passed on only when it is not null.
+            if (memberResultItem.Members != null)
+                obj.AddMeetingMembers(memberResultItem.Members, true);
             
             if (memberResultItem.Rooms == null)
                 return obj;
