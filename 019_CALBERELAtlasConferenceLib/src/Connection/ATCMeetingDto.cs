@@ -116,9 +116,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Connection
             if (meetingContainer == null)
                 return true;
 
-            // Both checks always get true, so a failed check may throw even when throws is false.
-            return meetingContainer.DefaultSettings.IsValidDefault(true)
-                && meetingContainer.HasValidDefaultSettingsId(true);
+            // Both checks get throws, so a failed check throws only when throws is true.
+            return meetingContainer.DefaultSettings.IsValidDefault(throws)
+                && meetingContainer.HasValidDefaultSettingsId(throws);
         }
 
         /// <summary>
