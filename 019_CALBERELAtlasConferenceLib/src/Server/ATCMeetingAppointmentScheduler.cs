@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
@@ -26,6 +27,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
         /// </summary>
         public bool BlockScheduling { get; private set; } = true;
         internal readonly ATTimedActionScheduler AppointmentStartScheduler;
+        private readonly ConcurrentDictionary<ATGuid, (DateTime AppointmentStart, DateTime AttemptTime)> _queuedStartTimes = new ConcurrentDictionary<ATGuid, (DateTime AppointmentStart, DateTime AttemptTime)>();
 
         public ATCMeetingAppointmentScheduler(IATCMeetingServer server, IATLog log = null)
         {
@@ -76,7 +78,10 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
         private async Task<bool> TryRemoveAppointmentStartAsync(ATGuid meetingId, ATCMeetingAppointment meetingAppointment)
         {
-            var removedAppointment = await AppointmentStartScheduler.TryDequeueAsync(meetingAppointment.StartTime, meetingId).ConfigureAwait(false);
+            var dequeueTime = _queuedStartTimes.TryGetValue(meetingId, out var queued) && queued.AppointmentStart == meetingAppointment.StartTime
+                ? queued.AttemptTime
+                : meetingAppointment.StartTime;
+            var removedAppointment = await AppointmentStartScheduler.TryDequeueAsync(dequeueTime, meetingId).ConfigureAwait(false);
             Log.TRACE(() => $"Try remove appointment '{meetingAppointment}' for meeting '{meetingId}' from '{nameof(AppointmentStartScheduler)}'.");
 
             if (removedAppointment.Failed)
@@ -174,6 +179,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 
             // Queued under the meeting id, so UnscheduleAppointments can remove the start entry
             // again.
+            _queuedStartTimes[meetingId] = (meetingAppointment.StartTime, startTime);
             await AppointmentStartScheduler.EnqueueAsync(startTime, () =>
             {
                 meeting.CheckStartRoomMediaAndScheduleNextAsync(meetingAppointment, options);
