@@ -76,7 +76,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             // Replaces the verified log with a wrapper that prefixes each entry with the current
             // log source; the lambda reads _logSource on every write, so the name set later by
             // Start shows up without rebuilding the logger.
-            Log = new ATLogSourceHelper(log, () => _logSource);
+            Log = new ATLogSourceHelper(Log, () => _logSource);
 
             // A client without an owner URI is treated as the server itself; any owner given
             // becomes ExternalUser, since XPhoneUser is never chosen here.
