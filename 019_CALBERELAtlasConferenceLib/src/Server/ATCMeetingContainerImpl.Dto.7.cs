@@ -271,7 +271,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 }
 
                 // write changed data to storage
-                if (roomUpdateChangedToStore != null && deleteRoom)
+                if (roomUpdateChangedToStore != null)
                 {
                     var roomChangeStore = new ATCMeetingStorageDto(Id, ATCMeetingStorageDataOperation.Update)
                     {
