@@ -149,8 +149,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
             // New room members are created, existing ones are merged with the clone or new entry
             // built above.
             RoomMembers.AddOrUpdate(roomMember.Id,
-              x => CreateRoomMemberData(x),
+              x => { roomMembersAdded.Add(roomMember); return CreateRoomMemberData(x); },
               (guid, x) => UpdateRoomMemberData(x, roomMember));
+            roomMembersResult.Add((roomMember, ATCMeetingDataResult.Success));
           }
           var settings = Container.FindSettings(Room.Appointment);
           foreach (var item in roomMembersAdded) {
