@@ -14,9 +14,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 		private void OnMediaStates(ATGuid roomId, (ATCMeetingMediaType, object, ATCMeetingMediaState)[] roomStates, (ATCMeetingMediaType, object, ATCMeetingMediaState, ATCMeetingMediaReason, (ATGuid, ATCMeetingMemberContactInfo)?)[] memberStates, ATCMeetingOptionsDto options)
 		{
 			// The caller does not wait: the work runs on the thread pool, and an exception outside
-			// the inner try ends the task without reaching the caller.
+			// the inner try is logged and ends the task without reaching the caller.
 			_ = Task.Run(async () =>
 			{
+				try
+				{
 				// The container may have left or changed rooms since the event. The same check is
 				// repeated after each awaited room write.
 				if (Room == null || Room.Id != roomId) return;
@@ -151,6 +153,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 									if (Room.Update(roomOld, out var roomNew))
 									{
 										meetingChanges = ATCMeetingDataChangeDto.New.Single(Id).AddRoom(Room.Id, ATCMeetingDataChange.RoomChanged);
+										await Server.Storage.WriteMeetingAsync(new ATCMeetingStorageDto(Id, ATCMeetingStorageDataOperation.Update)
+										{
+											Rooms = [new ATCMeetingRoomStorageDto(Room.Id, ATCMeetingStorageDataOperation.Update) { Room = roomNew, Filter = ATCMeetingStorageDataFilter.Room }],
+											Filter = ATCMeetingStorageDataFilter.ContainerId | ATCMeetingStorageDataFilter.RoomId | ATCMeetingStorageDataFilter.RoomData,
+										}, false).ConfigureAwait(false);
 									}
 								}
 							}
@@ -231,6 +238,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 				// Broadcast changes
 				if (meetingChanges != null)
 					Server.RaiseMeetingChanged(meetingChanges);
+				}
+				catch (Exception ex)
+				{
+					Log.ERROR(() => new { ex }, ATLogLevel.Error);
+				}
 			});
 		}
 
