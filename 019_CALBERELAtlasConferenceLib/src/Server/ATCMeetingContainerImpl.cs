@@ -304,11 +304,11 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
             if (Members.TryRemove(memberId, out var removed))
             {
                 // The index entry is removed by the removed member's own UserId; if another member
-                // now owns that UserId, its entry is removed too.
+                // now owns that UserId, its entry is kept.
                 var userId = removed?.Member?.UserId.GetOptionalValueOrDefault((ATUri)null);
                 if (userId != null)
                 {
-                    MembersByUserId.TryRemove(userId, out _);
+                    ((ICollection<KeyValuePair<ATUri, ATGuid>>)MembersByUserId).Remove(new KeyValuePair<ATUri, ATGuid>(userId, memberId));
                 }
             }
         }
@@ -364,7 +364,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                         //
                         // CanMeetingPersist && ReadFromStorages
                         //
-                        ThrowValid(true);
+                        ThrowValid();
 
                         ScheduleAdHocAppointments();
 
