@@ -473,7 +473,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
                 return;
             }
 
-            if (!member.Origin.IsUnset() || forceDefault) // no origin is set => set default origin
+            if (member.Origin.IsUnset() || forceDefault) // no origin is set => set default origin
             {
                 member.Origin = defaultOrigin;
             }
