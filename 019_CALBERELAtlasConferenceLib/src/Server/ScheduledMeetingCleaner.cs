@@ -85,7 +85,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 			{
 				throw new ArgumentOutOfRangeException(nameof(maxMeetingAge), "maxMeetingAge must be a positive value.");
 			}
-			if (cleanUpTimerIntervalInHours < 0)
+			if (cleanUpTimerIntervalInHours <= 0)
 			{
 				throw new ArgumentOutOfRangeException(nameof(cleanUpTimerIntervalInHours), "cleanUpTimerIntervalInHours must be a positive value.");
 			}
