@@ -159,8 +159,8 @@ namespace CALBEREL.Atlas.ConferenceLib.Services
                     var moderatorId = NextPin(accessTuple.min, accessTuple.max).ToString();
 
                     // Neither new PIN may equal any common or moderator PIN of another meeting.
-                    // The two new PINs may still equal each other.
-                    if (Access.Values.All(x => x.Item1.CommonId != commonId
+                    // The two new PINs may not equal each other either.
+                    if (commonId != moderatorId && Access.Values.All(x => x.Item1.CommonId != commonId
                                                && x.Item1.CommonId != moderatorId
                                                && x.Item1.ModeratorId != commonId
                                                && x.Item1.ModeratorId != moderatorId))
