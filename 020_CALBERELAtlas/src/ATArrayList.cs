@@ -19,20 +19,24 @@ namespace CALBEREL.Atlas
             {
                 return false;
             }
-            // Both SyncRoots are locked, the other list first; comparing a and b on two threads in
-            // opposite order can deadlock.
+            // The other list is copied under its own SyncRoot, then this list is locked alone,
+            // so no two locks are held at once.
+            object[] a_other;
             lock (a_arrayList2.SyncRoot)
+            {
+                a_other = a_arrayList2.ToArray();
+            }
             {
                 lock (SyncRoot)
                 {
-                    if (Count != a_arrayList2.Count)
+                    if (Count != a_other.Length)
                     {
                         return false;
                     }
                     for (int i = 0; i < Count; i++)
                     {
                         object a_o1 = this[i];
-                        object a_o2 = a_arrayList2[i];
+                        object a_o2 = a_other[i];
                         if (a_o1 != null && !a_o1.Equals(a_o2))
                         {
                             return false;
