@@ -71,6 +71,7 @@ namespace CALBEREL.Atlas
         private const int c_StatePending = 0;
         private const int c_StateCompletedSynchronously = 1;
         private const int c_StateCompletedAsynchronously = 2;
+        private const int c_StateCompleting = 3;
         private int m_CompletedState = c_StatePending;
         private ManualResetEvent m_AsyncWaitHandle;
         private Exception m_exception = null;
@@ -151,7 +152,7 @@ namespace CALBEREL.Atlas
                 {
                     // A call that carries an exception goes on to completion without waiting for
                     // the rest of the count.
-                    if (Interlocked.Decrement(ref m_asyncCount) > 1 && a_exception == null)
+                    if (Interlocked.Decrement(ref m_asyncCount) > 0 && a_exception == null)
                     {
                         return false;
                     }
@@ -160,7 +161,7 @@ namespace CALBEREL.Atlas
 
                 // Only the first caller to get here moves the state off pending; later callers
                 // take the branch below.
-                int prevState = Interlocked.CompareExchange(ref m_CompletedState, a_completedSynchronouslyCount > 0 ? c_StateCompletedSynchronously : c_StateCompletedAsynchronously, c_StatePending);
+                int prevState = Interlocked.CompareExchange(ref m_CompletedState, c_StateCompleting, c_StatePending);
                 if (prevState != c_StatePending)
                 {
                     // For handles that expect several calls, a late call is ignored quietly
@@ -182,6 +183,7 @@ namespace CALBEREL.Atlas
                 // The timeout flag is kept only together with an error; HandleTimeout always
                 // supplies one.
                 CompletedWithTimeout = a_completedWithTimeout && m_exception != null;
+                Interlocked.Exchange(ref m_CompletedState, a_completedSynchronouslyCount > 0 ? c_StateCompletedSynchronously : c_StateCompletedAsynchronously);
 
                 // The subclass hook runs before the wait handle is set and before the callback, so
                 // it can prepare state that both of them read.
@@ -299,7 +301,7 @@ namespace CALBEREL.Atlas
         {
             // a_throw is false so that a timeout racing a real completion returns false instead of
             // throwing on the timer thread.
-            SetAsCompleted(new ApplicationException(string.Format("ATAsyncResultNoResult: Timeout after {0} ms while calling function '{1}'", m_timeout, Function ?? "?")), 1, true, false);
+            SetAsCompleted(new ApplicationException(string.Format("ATAsyncResultNoResult: Timeout after {0} ms while calling function '{1}'", m_timeout, Function ?? "?")), 0, true, false);
         }
 
         //--- DoTimeout ---------------------------------
@@ -410,7 +412,7 @@ namespace CALBEREL.Atlas
             }
         }
 
-        public Boolean IsCompleted { get { return Thread.VolatileRead(ref m_CompletedState) != c_StatePending; } }
+        public Boolean IsCompleted { get { int state = Thread.VolatileRead(ref m_CompletedState); return state != c_StatePending && state != c_StateCompleting; } }
         #endregion // Implementation of IAsyncResult
     }
 }
