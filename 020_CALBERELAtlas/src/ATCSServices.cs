@@ -259,9 +259,9 @@ namespace CALBEREL.Atlas
         /// Enables continuation on a wait handle.
         /// </summary>
         public static Task ContinueWith(this Task task, System.Threading.WaitHandle handle) {
-            // The returned task completes once the handle is signaled, because the handle task has
-            // no timeout.
-            return Task.WhenAny(handle.ToTask());
+            // The returned task completes once the task has finished and the handle is signaled,
+            // because the handle task has no timeout.
+            return Task.WhenAll(task, handle.ToTask());
         }
 
 
