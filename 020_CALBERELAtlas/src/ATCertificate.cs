@@ -64,7 +64,7 @@ namespace CALBEREL.Atlas
             {
                 var nameValue = nameValueString.Split(new[] { alternateNameValueDelimiter });
                 // Entries of other types, or with more than one delimiter, are skipped.
-                if (nameValue.Length == 2 && nameValue[0] == alternateNameTypeDnsName)
+                if (nameValue.Length == 2 && nameValue[0].Replace(" ", String.Empty) == alternateNameTypeDnsName)
                 {
                     AlternativeNamen.Add(nameValue[1]);
                 }
@@ -306,6 +306,9 @@ namespace CALBEREL.Atlas
 
             string left;
             left = pattern.Substring(0, idx);
+
+            if (left.Length > hostlen || hostname.IndexOf('.', left.Length, hostlen - left.Length) != -1)
+                return false;
 
             return String.Compare(hostname, 0, left, 0, left.Length, true, CultureInfo.InvariantCulture) == 0;
         }
