@@ -35,6 +35,15 @@ namespace CALBEREL.Atlas
                                              [MarshalAs(UnmanagedType.U4)] uint aipServers,
                                              ref uint queryResultsSet,
                                              [MarshalAs(UnmanagedType.U4)] uint pReserved);
+
+        /// <summary>
+        /// dnsapi.DLL
+        /// DnsRecordListFree
+        /// </summary>
+        /// <param name="pRecordList">pointer to DNS_RECORD list returned by DnsQuery</param>
+        /// <param name="FreeType">1 (DnsFreeRecordList)</param>
+        [DllImport("dnsapi.dll", EntryPoint = "DnsRecordListFree")]
+        private static extern void DnsRecordListFree(IntPtr pRecordList, int FreeType);
         #endregion
 
         #region Marshalling Structures
@@ -467,6 +476,13 @@ namespace CALBEREL.Atlas
                 // were collected before the failure.
                 AtlasCltLog.Common.TRACE(ex);
                 // log entry
+            }
+            finally
+            {
+                if (queryResultSet != 0)
+                {
+                    DnsRecordListFree(new IntPtr(queryResultSet), 1);
+                }
             }
 
             return list;
