@@ -306,7 +306,10 @@ namespace CALBEREL.Atlas
         public void GetObjectData(	SerializationInfo	info, 
                                     StreamingContext	context	)
         {
-            info.AddValue("d", new Hashtable(m_table), typeof(Hashtable));
+            lock (m_table.SyncRoot)
+            {
+                info.AddValue("d", new Hashtable(m_table), typeof(Hashtable));
+            }
         }
         #endregion
 
