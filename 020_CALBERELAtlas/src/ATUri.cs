@@ -929,7 +929,7 @@ namespace CALBEREL.Atlas
 		/// Return query value as NULL-save string by property 'Query' reference of URI when exist
 		/// </summary>
 		public String GetQuery(String a_name, String a_default)
-		{ return Kind == UriKind.VDir ? GetSplitValue(this.Query, a_name, a_default, ",") : GetSplitValue(this.Query, a_name, a_default, ";&"); }
+		{ return Kind == UriKind.VDir ? GetSplitValue(this.Query, a_name, a_default, ",&?") : GetSplitValue(this.Query, a_name, a_default, ";&"); }
 
 		/// <summary>
 		/// NULL-save property 'Number' reference for based on URI Kind type definition, not attached to Uri.Kind here
