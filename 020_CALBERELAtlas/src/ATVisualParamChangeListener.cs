@@ -246,13 +246,17 @@ namespace CALBEREL.Atlas
                 dataTable2.TableName = dataTable2.TableName + "2";
                 dataSet.Tables.Add(dataTable2);
 
+                foreach (DataColumn column in current.Columns)
+                    if (!dataTable2.Columns.Contains(column.ColumnName))
+                        dataTable2.Columns.Add(column.ColumnName, column.DataType);
+
                 System.Data.DataColumn[] dataColumnArray = new System.Data.DataColumn[keys.Count];
                 System.Data.DataColumn[] dataColumnArray1 = new System.Data.DataColumn[keys.Count];
 
                 for (int i = 0; i < (int)dataColumnArray.Length; i++)
                 {
-                    // Key columns are looked up by name in both copies, so the original table must
-                    // contain every key column.
+                    // Key columns are looked up by name in both copies; the original copy got the
+                    // missing ones above.
                     dataColumnArray[i] = dataSet.Tables[0].Columns[keys[i].ColumnName];
                     dataColumnArray1[i] = dataSet.Tables[1].Columns[keys[i].ColumnName];
                 }
@@ -478,7 +482,7 @@ namespace CALBEREL.Atlas
                     var actualKey = formated.Split(new char[] { ';' })?[0]?.Trim();
                     // An item without ';' makes index 1 throw; the catch then turns the whole list
                     // into an empty dictionary, and a duplicate key does the same.
-                    var actualValue = formated.Split(new char[] { ';' })?[1]?.Trim();
+                    var actualValue = formated.Split(new char[] { ';' }, 2)?[1]?.Trim();
 
                     // Keys are prefixed with the member name, e.g. "Member,Visual". The value
                     // fills both slots, and the formatter slot is null.
@@ -500,6 +504,7 @@ namespace CALBEREL.Atlas
         private Dictionary<string, string> GetChanges_ExtendedSettings_AsDictionary(string value)
         {
             var dictionary = new Dictionary<string, string>();
+            if (string.IsNullOrEmpty(value)) return dictionary;
 
             // The string is encoded as UTF-16 so that XPathDocument detects the encoding from the
             // byte order mark.
