@@ -160,6 +160,14 @@ namespace CALBEREL.Atlas.Collection{
                             break;
                     }
                 }
+
+                lock (m_sync)
+                {
+                    m_isThreadRunning = false;
+                }
+
+                if (m_isRunning)
+                    StartThreadIfRequired();
             }
             catch (Exception exc)
             {
