@@ -597,11 +597,10 @@ namespace CALBEREL.Atlas.Connection
                 return true;
             }
 
-            // This matches only when ReconnectOption is exactly
-            // OnlyIfNoAuthenticationErrorOccured. Combined with other flags, an authentication
-            // failure does not stop retries.
+            // This matches whenever ReconnectOption contains
+            // OnlyIfNoAuthenticationErrorOccured, also when combined with other flags.
             if (this.m_lastException is ATClientConnectorAuthenticationFailedException
-                && this.ReconnectOption == ReconnectOptions.OnlyIfNoAuthenticationErrorOccured)
+                && this.ReconnectOption.HasFlag(ReconnectOptions.OnlyIfNoAuthenticationErrorOccured))
             {
                 return false;
             }
