@@ -227,11 +227,12 @@ namespace CALBEREL.Atlas.Connection
         {
           ClientVersion = a_clientVersionInfo;
 
-          // Only on a transition into Connected can handlers cancel; the new state and version are
-          // already stored when they run.
+          // Only on a transition into Connected can handlers cancel; the new version is already
+          // stored when they run.
           BeforeConnectedStateChanged.SaveInvoke(this, newBeforeCtorEventArg);
 
-          m_stateInfo = a_eventArgs.Clone();
+          if (!newBeforeCtorEventArg.IsCanceled)
+            m_stateInfo = a_eventArgs.Clone();
         }
       }
 
