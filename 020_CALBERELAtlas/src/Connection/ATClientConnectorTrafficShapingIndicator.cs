@@ -70,6 +70,7 @@ namespace CALBEREL.Atlas.Connection
             do
             {
                 var liveInfo = m_serverInfoCache.GetServerLiveInfo(serverUri);
+                a_serverLiveInfo = liveInfo;
                 AtlasCltLog.Connection.TRACE("Server Live Info: '{0}' of server '{1}'", new object[] { liveInfo, serverUri }, ATLogEventType.Auto);
                 switch (liveInfo.LiveState)
                 {
