@@ -169,8 +169,8 @@ namespace CALBEREL.Atlas.Connection
 				}
 				if(a_contractAttribute.IsEmpty)
 				{
-					// Untagged removal always disposes and ignores a_autoDispose.
-					return a_unityInstance.RemoveInstance(a_contractType, true);
+					// Untagged removal disposes according to a_autoDispose.
+					return a_unityInstance.RemoveInstance(a_contractType, a_autoDispose);
 				}
 				else
 				{
