@@ -83,7 +83,12 @@ namespace CALBEREL.Atlas.Connection
       AtlasCltLog.Connection.TRACE("Could not found instance for contract: {0}", m_contract.FullName);
       // Already completed, so a call with no instance for the contract ends at once instead of
       // blocking the channel.
-      return new EmptyAsyncResult();
+      IAsyncResult result = new EmptyAsyncResult();
+      if (a_callback != null)
+      {
+        a_callback(result);
+      }
+      return result;
     }
 
     [DebuggerNonUserCode]
@@ -144,7 +149,7 @@ namespace CALBEREL.Atlas.Connection
         IsCompleted = true;
         AsyncWaitHandle = new ManualResetEvent(true);
         AsyncState = null;
-        CompletedSynchronously = false;
+        CompletedSynchronously = true;
       }
     }
   }
