@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.Connection {
 		public static string GetUriStringWithoutDefaults (Uri a_serverUri) {
 			var sb = new StringBuilder ();
 			if (string.Compare (a_serverUri.Scheme, Uri.UriSchemeNetTcp, StringComparison.InvariantCulture) != 0) {
-				sb.AppendFormat ("{0}://", Uri.UriSchemeNetTcp);
+				sb.AppendFormat ("{0}://", a_serverUri.Scheme);
 			}
 			sb.Append (a_serverUri.Host);
 			if (a_serverUri.Port != 2230) {
