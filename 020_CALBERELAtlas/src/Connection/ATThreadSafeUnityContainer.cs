@@ -255,7 +255,8 @@ namespace CALBEREL.Atlas.Connection
 				{
 					// Each access builds a new wrapper, so its constructor runs again against the
 					// parent container.
-					return new ATThreadSafeUnityContainer(Container.Parent);
+					var parent = Container.Parent;
+					return parent == null ? null : new ATThreadSafeUnityContainer(parent);
 				}
 				finally
 				{
