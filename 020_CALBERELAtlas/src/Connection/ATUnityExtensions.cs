@@ -108,7 +108,7 @@ namespace CALBEREL.Atlas.Connection {
 				if (!container.IsRegisteredEx(a_type, a_name))
 					return null;
 				if (String.IsNullOrEmpty(a_name)) {
-					var reg = container.Registrations.FirstOrDefault(x => x.RegisteredType == a_type);
+					var reg = container.Registrations.FirstOrDefault(x => x.RegisteredType == a_type && String.IsNullOrEmpty(x.Name));
 					if (reg != null) {
 						ret = reg.LifetimeManager.GetValueEx();
 						reg.LifetimeManager.RemoveValueEx(a_autoDispose);
@@ -201,7 +201,7 @@ namespace CALBEREL.Atlas.Connection {
 				if (!container.IsRegisteredEx(a_type, a_name))
 					return false;
 				if (String.IsNullOrEmpty(a_name)) {
-					var reg = container.Registrations.FirstOrDefault(x => x.RegisteredType == a_type);
+					var reg = container.Registrations.FirstOrDefault(x => x.RegisteredType == a_type && String.IsNullOrEmpty(x.Name));
 					if (reg != null) {
 						return reg.LifetimeManager.GetValueEx() != null;
 					}
