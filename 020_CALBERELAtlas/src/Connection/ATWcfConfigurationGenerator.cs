@@ -38,7 +38,7 @@ namespace CALBEREL.Atlas.Connection
                     throw new ATConnectionException(ResX.Ids_ConnectionInvalidConfigurationFileSectionMissingObj("Endpoint element"));
                 }
 
-                var __binding = CreateBinding(__wcfSection, __endpoint.BindingConfiguration);
+                var __binding = CreateEndpointBinding(__wcfSection, __endpoint);
 
                 EndpointIdentity __endpointIdentity;
                 if (!TryToCreateEndpointIdentity(__endpoint.Identity, out __endpointIdentity))
@@ -70,7 +70,7 @@ namespace CALBEREL.Atlas.Connection
                     throw new ATConnectionException(ResX.Ids_ConnectionInvalidConfigurationFileSectionMissingObj("Endpoint element"));
                 }
 
-                var __binding = CreateBinding(__wcfSection, __endpoint.BindingConfiguration);
+                var __binding = CreateEndpointBinding(__wcfSection, __endpoint);
 
                 EndpointIdentity __endpointIdentity;
                 if (!TryToCreateEndpointIdentity(__endpoint.Identity, out __endpointIdentity))
@@ -156,6 +156,42 @@ namespace CALBEREL.Atlas.Connection
         #endregion
 
         #region Private Functions
+
+        // --------------------------------------------------------------------
+        private static Binding CreateEndpointBinding(ServiceModelSectionGroup a_wcfSection, ChannelEndpointElement a_endpoint)
+        {
+            var __bindingsSection = a_wcfSection.Bindings.BindingCollections
+                .FirstOrDefault(a_elem => a_elem != null && a_elem.BindingName == a_endpoint.Binding);
+            if (__bindingsSection == null)
+            {
+                throw new ATConnectionException(ResX.Ids_ConnectionInvalidConfigurationFileSectionMissingObj("Inavalid Binding"));
+            }
+
+            var __bindingConfig = __bindingsSection.ConfiguredBindings
+                .FirstOrDefault(a_elem => a_elem != null && a_elem.Name == (a_endpoint.BindingConfiguration ?? string.Empty));
+            if (__bindingConfig == null && !string.IsNullOrEmpty(a_endpoint.BindingConfiguration))
+            {
+                throw new ATConnectionException(ResX.Ids_ConnectionInvalidConfigurationFileSectionMissingObj("Inavalid Binding"));
+            }
+
+            try
+            {
+                var __binding = (Binding)Activator.CreateInstance(__bindingsSection.BindingType);
+                if (__bindingConfig != null)
+                {
+                    __bindingConfig.ApplyConfiguration(__binding);
+                    if (!string.IsNullOrEmpty(__bindingConfig.Name))
+                    {
+                        __binding.Name = __bindingConfig.Name;
+                    }
+                }
+                return __binding;
+            }
+            catch (Exception __ex)
+            {
+                throw new ATConnectionException(ResX.Ids_ConnectionInvalidConfigurationFileSectionMissingObj("Inavalid Binding"), __ex);
+            }
+        }
 
         // --------------------------------------------------------------------
         private static bool TryToCreateSpnEndpointIdentity(IdentityElement a_identityElement, out EndpointIdentity a_endpointIdentity)
