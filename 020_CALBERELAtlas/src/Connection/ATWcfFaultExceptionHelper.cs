@@ -30,8 +30,12 @@ namespace CALBEREL.Atlas.Connection
       }
 
       // For a type that has neither of the two handled constructors, or that is not an
-      // ATException, this yields null, and setting HResult below then throws.
+      // ATException, this yields null, and false is returned.
       a_atException = CreateATExceptionFromFaultException(a_faultException.Code, a_faultException.Reason);
+      if (a_atException == null)
+      {
+        return false;
+      }
 
       Int32 hResult = GetHResult(a_faultException);
       a_atException.HResult = new ATHResult(hResult);
