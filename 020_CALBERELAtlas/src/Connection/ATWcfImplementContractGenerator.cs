@@ -89,7 +89,7 @@ namespace CALBEREL.Atlas.Connection {
 			var typeBuilder = moduleBuilder.DefineType(a_nameOfNewType, TypeAttributes.Public, a_baseType, a_contractTypes);
 			TryCopyCustomAttributesToTypeBuilder(a_baseType, typeBuilder);
 
-			foreach (Type t in a_contractTypes) {
+			foreach (Type t in a_contractTypes.SelectMany(a_type => new[] { a_type }.Concat(a_type.GetInterfaces())).Distinct()) {
 				// use the base interfaces to find the method that's not implemented
 				CreateMethodsOnType(typeBuilder, t, a_handleUnknownMessage);
 			}
@@ -154,17 +154,14 @@ namespace CALBEREL.Atlas.Connection {
 		}
 		
 		/// <summary>
-		/// Go through the interfaces of a_contractType and and all its interfaces and create all public methods
+		/// Go through a_contractType (its inherited interfaces are passed separately by the caller) and create all public methods
 		/// using <see cref="GenerateIlForMethod"/>
 		/// </summary>
 		/// <param name="a_typeBuilder"></param>
 		/// <param name="a_contractType"></param>
 		/// <param name="a_handleUnknownMessage">optional - specify the method which should handle the ProcessMessage wcf-part instead of the automatically generated method</param>
 		private static void CreateMethodsOnType(TypeBuilder a_typeBuilder, Type a_contractType, MethodInfo a_handleUnknownMessage) {
-			// create methods from inherited interfaces
-			foreach (Type tInterface in a_contractType.GetInterfaces()) {
-				CreateMethodsOnType(a_typeBuilder, tInterface, a_handleUnknownMessage);
-			}
+			// methods from inherited interfaces are created by the caller, each interface once
 
 			// create method from the interface itself
 			foreach (MethodInfo method in a_contractType.GetMethods()) {
