@@ -577,7 +577,7 @@ namespace CALBEREL.Atlas.Connection
             if (!retIsAlive)
             {
                this.StopKeepAliveTimer();
-               this.DoCloseConnection();
+               this.CloseConnection(false);
 
                // Server-side ATException instances are passed on as they are; any other failure,
                // including a plain false result, is reported as a generic connection exception.
