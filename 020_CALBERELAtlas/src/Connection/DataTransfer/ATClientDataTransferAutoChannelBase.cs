@@ -83,7 +83,7 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
 
         protected Task QueueTask(TransferTask a_transferTask)
         {
-            return m_taskFactory.StartNew(() => { TryDoWork(a_transferTask); }, TaskCreationOptions.HideScheduler);
+            return m_taskFactory.StartNew(() => { TryDoWork(a_transferTask); }, CancellationToken.None, TaskCreationOptions.HideScheduler, m_taskScheduler);
         }
 
         private void TryDoWork(TransferTask a_transferTask)
