@@ -14,7 +14,7 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
     /// <param name="a_content">The content.</param>
     /// <param name="a_isFinishedWriting">if set to <c>true</c> [is finished writing].</param>
     public ATReadWriteMemoryStream(byte[] a_content, bool a_isFinishedWriting = false)
-      : base(new MemoryStream(a_content), TimeSpan.FromSeconds(60))
+      : base(CreateExpandableStream(a_content), TimeSpan.FromSeconds(60))
     {
       // Content passed here counts as already written: the read position starts at zero with the
       // full length available.
@@ -22,6 +22,21 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
       {
         SetWritingFinished();
       }
+    }
+
+    /// <summary>
+    /// Creates a resizable memory stream holding the given content, positioned at its start.
+    /// </summary>
+    private static MemoryStream CreateExpandableStream(byte[] a_content)
+    {
+      if (a_content == null)
+      {
+        throw new ArgumentNullException("a_content");
+      }
+      var stream = new MemoryStream(a_content.Length);
+      stream.Write(a_content, 0, a_content.Length);
+      stream.Position = 0;
+      return stream;
     }
 
     /// <summary>
