@@ -155,14 +155,16 @@ namespace CALBEREL.Atlas.Connection.DataTransfer
       if (waitForWriter)
       {
         // The wait is outside the lock because the writer needs the lock to append and signal. A
-        // timeout is not an error: the read goes on and may return zero.
-        WaitHandle.WaitAny(m_allWaitHandles, WaitForWriterTimeout);
+        // timeout raises a read exception.
+        if (WaitHandle.WaitAny(m_allWaitHandles, WaitForWriterTimeout) == WaitHandle.WaitTimeout)
+        {
+          throw new IOException("Timed out waiting for the writer.");
+        }
       }
 
       lock (m_sync)
       {
-        // Zero bytes here means either end of data after finish, or a timeout with nothing
-        // written.
+        // Zero bytes here means end of data after finish.
         ret = InternalStream.Read(a_buffer, a_offset, a_count);
 
         if (ret == 0)
