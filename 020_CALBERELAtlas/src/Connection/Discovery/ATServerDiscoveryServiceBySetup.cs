@@ -41,17 +41,9 @@ namespace CALBEREL.Atlas.Connection.Discovery
                 string[] servers = serverValue.Split(s_separator, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string server in servers)
                 {
-                    // Only text before the first ':' is kept, e.g. "srv1:8080" gives "srv1". This
-                    // also cuts "Internal:srv1" to "Internal", so a prefixed entry never keeps its
-                    // prefix.
-                    if (server.IndexOf(':') > 0)
-                    {
-                        AddItem(result, server.Substring(0, server.IndexOf(':')));
-                    }
-                    else
-                    {
-                        AddItem(result, server);
-                    }
+                    // The whole entry, including any access-type prefix or port, is passed on so
+                    // the binding information parser can read every part of it.
+                    AddItem(result, server);
                 }
             }
             catch (Exception ex)
