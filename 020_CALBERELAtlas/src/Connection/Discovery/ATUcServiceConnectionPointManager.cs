@@ -148,13 +148,13 @@ namespace CALBEREL.Atlas.Connection.Discovery
                     return changed;
                 }
                 changed = true;
-                // A null identity counts as a failed step, so calling with only one identity
-                // always returns false even when that one succeeds.
-                if (!RemoveRight(scp, a_identityToRemove))
+                // A null identity is skipped, so calling with only one identity reports the
+                // result of that one step.
+                if (a_identityToRemove != null && !RemoveRight(scp, a_identityToRemove))
                 {
                     changed = false;
                 }
-                if (!AddRight(scp, a_identityToAdd))
+                if (a_identityToAdd != null && !AddRight(scp, a_identityToAdd))
                 {
                     changed = false;
                 }
