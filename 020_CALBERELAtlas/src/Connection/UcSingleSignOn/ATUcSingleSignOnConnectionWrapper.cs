@@ -328,6 +328,10 @@ namespace CALBEREL.Atlas.Connection.UcSingleSignOn
                         }
                     });
                 }
+                else
+                {
+                    m_allowedConnectionMode = null;
+                }
             }
             catch (Exception ex)
             {
