@@ -387,8 +387,8 @@ namespace CALBEREL.Atlas.Connection.UcSingleSignOn
         }
 
         /// <summary>
-        /// Every call sets State, so a failed attempt reports NotConnected even in the middle of a
-        /// retry series.
+        /// A failed attempt reports NotConnected even in the middle of a retry series; Connected is
+        /// set by the caller once the wrapper is initialized.
         /// </summary>
         private bool TryToOpenSsoConnection(int a_retries, bool a_writeLogMessage = true)
         {
@@ -419,7 +419,10 @@ namespace CALBEREL.Atlas.Connection.UcSingleSignOn
                 connected = false;
             }
 
-            State = connected ? ATConnectionState.Connected : ATConnectionState.NotConnected;
+            if (!connected)
+            {
+                State = ATConnectionState.NotConnected;
+            }
             return connected;
         }
 
@@ -443,14 +446,13 @@ namespace CALBEREL.Atlas.Connection.UcSingleSignOn
         {
             State = ATConnectionState.NotConnected;
             m_connectionWrapper.Deinitialize();
-            // The field is set to null before the check, so the block below never runs and the old
-            // connector is neither stopped nor disposed here.
-            m_ucSingleSignOnConnection = null;
+            // The old connector is stopped and disposed before the field is cleared.
             if (m_ucSingleSignOnConnection != null)
             {
                 m_ucSingleSignOnConnection.Stop();
                 m_ucSingleSignOnConnection.Dispose();
             }
+            m_ucSingleSignOnConnection = null;
             m_connectionWrapper.Connection = null;
         }
 
