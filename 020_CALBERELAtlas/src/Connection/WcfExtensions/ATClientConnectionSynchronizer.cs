@@ -105,8 +105,17 @@ namespace CALBEREL.Atlas.Connection.WcfExtensions
 
     private void ExecuteMethod(object a_state)
     {
-      if (a_state is WorkItem item)
-        item.CallBack();
+      var previous = Current;
+      SetSynchronizationContext(this);
+      try
+      {
+        if (a_state is WorkItem item)
+          item.CallBack();
+      }
+      finally
+      {
+        SetSynchronizationContext(previous);
+      }
     }
 
     /// <summary>
