@@ -571,7 +571,8 @@ namespace CALBEREL.Atlas.Cryptography
                                             resultCryptoStream.Write(memoryStream.GetBuffer(), (int)memoryStream.Position, cryptedLength);
                                             resultCryptoStream.FlushFinalBlock();
 
-                                            a_dst = resultStream.GetBuffer();
+                                            a_dst = new byte[length];
+                                            Array.Copy(resultStream.GetBuffer(), 0, a_dst, 0, length);
 
                                             cryptoStream.Close();
                                             resultCryptoStream.Close();
@@ -853,7 +854,7 @@ namespace CALBEREL.Atlas.Cryptography
 
                                             encryptCryptoStream.Close();
                                             cryptoStream.Close();
-                                            a_dst = messageStream.GetBuffer();
+                                            a_dst = messageStream.ToArray();
                                             return true;
                                         }
                                     }
