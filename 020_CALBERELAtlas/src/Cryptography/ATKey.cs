@@ -42,8 +42,9 @@ namespace CALBEREL.Atlas.Cryptography
 
         public static bool operator ==(ATKey a_rkey, ATKey a_lkey)
         {
-            // Compares byte by byte. A null operand throws, so a null check written with ==
-            // against null fails.
+            // Compares byte by byte. A null operand equals only another null.
+            if (ReferenceEquals(a_rkey, a_lkey)) { return true; }
+            if (ReferenceEquals(a_rkey, null) || ReferenceEquals(a_lkey, null)) { return false; }
             for (int i = 0; i < Size; i++)
                 if (a_rkey.Bytes[i] != a_lkey.Bytes[i])
                     return false;
