@@ -63,8 +63,10 @@ namespace CALBEREL.Atlas.Cryptography
         
         public static bool operator ==(ATSignature a_rsig, ATSignature a_lsig)
         {
-            // Byte-wise comparison over Size bytes. Passing null as either operand throws instead
-            // of returning false.
+            // Byte-wise comparison over Size bytes. Two nulls are equal; a single null operand
+            // compares unequal.
+            if (object.ReferenceEquals(a_rsig, a_lsig)) { return true; }
+            if (object.ReferenceEquals(a_rsig, null) || object.ReferenceEquals(a_lsig, null)) { return false; }
             for (int i = 0; i < Size; i++) 
                 if (a_rsig.Bytes[i] != a_lsig.Bytes[i])
                     return false;
