@@ -75,6 +75,7 @@ namespace CALBEREL.Atlas.ExternalProcess.Server
     {
       m_log = a_log;
       m_processStarter = a_processStarter;
+      if (m_processStarter != null) m_processStarter.ProcessAborted += m_processStarter_ProcessAborted;
       m_connector = a_connector;
 
       m_additionalArgument = a_additionalArgument;

@@ -86,13 +86,13 @@ namespace CALBEREL.XPhone.ClientSync.ExternalProcess.Client
         }
 
         /// <summary>
-        /// This overload leaves ConnectionNameAddressExtension unset and does not subscribe to
-        /// ProcessAborted, so the event never fires for connectors built this way.
+        /// This overload leaves ConnectionNameAddressExtension unset.
         /// </summary>
         public XpProcessConnector(IATLog a_log, ATProcessStarter a_processStarter, ATWcfNamedPipeConnector<TContract> a_connector, string a_additionalArgument)
         {
             m_log = ATLogVerifier.Verify(a_log);
             m_processStarter = a_processStarter;
+            if (m_processStarter != null) m_processStarter.ProcessAborted += m_processStarter_ProcessAborted;
             m_connector = a_connector;
             m_additionalArgument = a_additionalArgument;
         }
