@@ -174,9 +174,11 @@ namespace CALBEREL.Atlas.Log
                 // braces and no arguments, such as "{x}", is therefore passed through unchanged.
                 // With arguments, a mismatched placeholder throws and is swallowed by the catch
                 // below, so the message is dropped.
-                var log = FormatLog(a_logEventType, null, null, a_args?.Length > 0 ? String.Format(a_format, a_args) : a_format);
-                // This path only reaches the external handler. It is not mirrored to the file log,
-                // unlike TRACE and ASSERT.
+                var msg = a_args?.Length > 0 ? String.Format(a_format, a_args) : a_format;
+                var log = FormatLog(a_logEventType, null, null, msg);
+                // Like TRACE and ASSERT, this path writes to the file log as well as the external
+                // handler.
+                FileLog?.TRACE(() => msg, a_logEventType);
                 DoLog(a_logEventType, log, a_popup);
             }
             catch { }
