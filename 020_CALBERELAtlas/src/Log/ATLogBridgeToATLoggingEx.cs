@@ -47,13 +47,13 @@ namespace CALBEREL.Atlas.Log {
 
 		#region ロガー互換
 		/// <summary>[互換]即座にプログラムを終了させる場合に使用</summary>
-		public void Fail( string a_source, string a_msg ) { m_log.ASSERT( a_source + Environment.NewLine + a_msg, null, true ); }
+		public void Fail( string a_source, string a_msg ) { m_log.ASSERT( a_source + Environment.NewLine + a_msg, null, false ); }
 
 		/// <summary>[互換]即座にプログラムを終了させる場合に使用</summary>
-		public void Fail( string a_source, Exception a_msg ) { m_log.ASSERT( string.Format( "{0}{1}{2}", a_source, Environment.NewLine, a_msg ), null, true ); }
+		public void Fail( string a_source, Exception a_msg ) { m_log.ASSERT( string.Format( "{0}{1}{2}", a_source, Environment.NewLine, a_msg ), null, false ); }
 
 		/// <summary>[互換]即座にプログラムを終了させる場合に使用</summary>
-		public void Fail( string a_source, string a_msg, params object[] a_msgArgs ) { m_log.ASSERT( a_source + Environment.NewLine + a_msg, a_msgArgs, true ); }
+		public void Fail( string a_source, string a_msg, params object[] a_msgArgs ) { m_log.ASSERT( a_source + Environment.NewLine + a_msg, a_msgArgs, false ); }
 
 		/// <summary>[互換]変数の値、式の結果が正しいかどうかを調べる。そうでないならダイアログを表示してプログラムを終了させる場合に使用</summary>
 		public void Assert( bool a_switch, string a_source ) { m_log.ASSERT( a_source, null, a_switch ); }
