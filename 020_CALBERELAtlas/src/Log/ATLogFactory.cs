@@ -177,13 +177,13 @@ namespace CALBEREL.Atlas.Log {
     }
 
     private static string GetKey(string a_logServerModule, string a_logServerCategory, string a_logClientInstance, string a_logClientCategory) {
-      // The key uses only the fields relevant to the current process type, so the other pair of
-      // arguments never splits the cache.
+      // On a client the key uses only the client fields; on a server it also includes the client
+      // fields, so client loggers created there stay distinct per category.
       if (ATLogManagerBase.IsClientProcess) {
         return a_logClientInstance + a_logClientCategory;
       }
       else {
-        return a_logServerModule + a_logServerCategory;
+        return a_logServerModule + a_logServerCategory + a_logClientInstance + a_logClientCategory;
       }
     }
 
