@@ -749,14 +749,20 @@ namespace CALBEREL.Atlas.Connection {
     [DataContractAttribute()]
     public enum ATClientType
     {
+        [EnumMember]
         Unknown,
+        [EnumMember]
         Desktop,
+        [EnumMember]
         Mobile,
+        [EnumMember]
         DesktopOutlook,
+        [EnumMember]
         Mac,
         /// <summary>
         /// Another program that exports client data through the SDK (e.g. the Teams presence sync).
         /// </summary>
+        [EnumMember]
         OtherExport
     }
 

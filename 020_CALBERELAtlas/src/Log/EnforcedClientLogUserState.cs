@@ -14,22 +14,31 @@ namespace CALBEREL.Atlas.Log
         /// Members have no explicit values, so inserting a member in the middle shifts every later
         /// value.
         /// </summary>
+        [EnumMember]
         None,
 
+        [EnumMember]
         LogCategoryCommonActivated,
 
+        [EnumMember]
         LogCategoryCommonDeactivated,
 
+        [EnumMember]
         LogCategoryClientServerConnectionActivated,
 
+        [EnumMember]
         LogCategoryClientServerConnectionDeactivated,
 
+        [EnumMember]
         LogsRequested,
 
+        [EnumMember]
         LogsReceived,
 
+        [EnumMember]
         LogsTransferError,
 
+        [EnumMember]
         LogsRequestAborted
     }
 }

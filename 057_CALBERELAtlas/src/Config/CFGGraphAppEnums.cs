@@ -8,9 +8,13 @@ namespace CALBEREL.Atlas.Config {
   /// </summary>
   [DataContractAttribute]
   public enum CFGGraphAppPurpose {
+    [EnumMember]
     Other = 0, //!< Other
+    [EnumMember]
     ClientCalendarSync = 1, //!< Synchronization of ATLAS calendar to clients teams calender
+    [EnumMember]
     ServerCalendarSync = 2, //!< Synchronization of ATLAS calendar to server, which serves teams calendars
+    [EnumMember]
     ServerContactSync = 3, //!< Synchronization of ATLAS contact directorie to server, which serves contacts in teams
 
   }
@@ -21,8 +25,11 @@ namespace CALBEREL.Atlas.Config {
   /// </summary>
   [DataContractAttribute]
   public enum CFGGraphAppPermissionType {
+    [EnumMember]
     Undefined = 0, //!< Undefined
+    [EnumMember]
     Delegated = 1, //!< Delegated -> In context of the connected user
+    [EnumMember]
     Application = 2, //!< Application -> For background services or daemons (e.g. Webjob)
   }
 }

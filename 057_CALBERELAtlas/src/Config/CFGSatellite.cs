@@ -17,10 +17,15 @@ namespace CALBEREL.Atlas.Config
             /// <summary>
             /// Zero is the value a member gets when State is missing from the serialized data.
             /// </summary>
+            [EnumMember]
             Unknown = 0,
+            [EnumMember]
             Running,
+            [EnumMember]
             Transitioning,
+            [EnumMember]
             Updating,
+            [EnumMember]
             Error
         }
 

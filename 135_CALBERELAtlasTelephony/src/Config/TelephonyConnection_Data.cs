@@ -168,9 +168,13 @@ namespace CALBEREL.Atlas.Telephony.Config {
 	[DataContract]
 	[Flags]
 	public enum ATTPBXTapiEnumFlags {
+		[EnumMember]
 		Empty = 0,
+		[EnumMember]
 		UsePrivateEnumCache = 0x01,						// default: global enum cache; [NOT WORKING YET ON 2018-07-03]
+		[EnumMember]
 		DisableResetCache = 0x02,						// use existing cache and disable reset
+		[EnumMember]
 		DisableResetGlobalCache = 0x04					// disable clean up of global cache if not used anymore
 	}
 
