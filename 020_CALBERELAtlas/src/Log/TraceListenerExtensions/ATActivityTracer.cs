@@ -48,9 +48,9 @@ namespace CALBEREL.Atlas.Log.TraceListenerExtensions
                 return new ATTracerInternal(a_activityName, a_activityGuid.Value, oldCustomActivityGuid, a_logwriter, a_isLogEnabled);
             }
 
-            // With no log writer, the parent id is not kept, so disposing this tracer leaves the
-            // child id current in the call context.
-            return new ATTracerInternalCustomWriter(a_activityName, a_activityGuid.Value, null, a_isLogEnabled);
+            // With no log writer, the parent id is still kept, so disposing this tracer puts it
+            // back in the call context.
+            return new ATTracerInternalCustomWriter(a_activityName, a_activityGuid.Value, oldCustomActivityGuid, a_isLogEnabled);
         }
 
         /// <summary>
