@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.Log.TraceListenerExtensions
                     dataToTrace = logEntry.Xml ?? GetXml(logEntry);
                 }
 
-                if (a_data is XPathNavigator)
+                else if (a_data is XPathNavigator)
                 {
                     dataToTrace = a_data;
                 }
@@ -84,7 +84,7 @@ namespace CALBEREL.Atlas.Log.TraceListenerExtensions
         internal virtual XPathNavigator GetXml(LogEntry a_logEntry)
         {
             var stringReader = new StringReader(new ATXmlLogFormatter(m_writeTraceRecordEntry).Format(a_logEntry));
-            var readerSettings = new XmlReaderSettings { CloseInput = true };
+            var readerSettings = new XmlReaderSettings { CloseInput = true, ConformanceLevel = ConformanceLevel.Fragment };
             // The XPathDocument loads everything when built, so the navigator can still be used
             // after the reader is closed.
             using (var xmlReader = XmlReader.Create(stringReader, readerSettings))
