@@ -114,10 +114,9 @@ namespace CALBEREL.Atlas.Log.TraceListenerExtensions
 
             var eventCache = GetATTraceEventCache(a_eventCache, a_eventType);
 
+            // With no arguments a_format is written as it is, so literal braces in it are kept.
+            var message = (a_args == null || a_args.Length == 0) ? a_format : String.Format(CultureInfo.InvariantCulture, a_format, a_args);
             WriteHeader(a_source, a_eventType, a_id, eventCache);
-            // With no arguments a_format is still passed through String.Format, so literal braces
-            // in it throw.
-            var message = String.Format(CultureInfo.InvariantCulture, a_format, a_args);
             WriteToFile(GetEscaped(message));
             WriteFooter(eventCache);
         }
