@@ -146,12 +146,16 @@ namespace CALBEREL.Atlas.Mapi
             // malformed output. Null strings are written as empty elements.
             StringBuilder sb = new StringBuilder();
 
-            // The document is written with a lowercase "exchange" element and a nested
-            // profile/profile element, and puts ServerVersion and MapiType directly under mapi.
+            // The document is written with an "Exchange" element and a nested
+            // profile/profile element, and puts ServerVersion and MapiType under profile/target.
             sb.Append("<configuration>");
             // exchange.mapi.target
-            sb.Append("<exchange>");
+            sb.Append("<Exchange>");
             sb.Append("<mapi>");
+
+            sb.Append("<profile>");
+
+            sb.Append("<target>");
 
             sb.Append("<ServerVersion>");
             sb.Append(this.m_nExchangeServerVersion.ToString("d"));
@@ -161,7 +165,7 @@ namespace CALBEREL.Atlas.Mapi
             sb.Append(this.m_nMapiType.ToString("d"));
             sb.Append("</MapiType>");
 
-            sb.Append("<profile>");
+            sb.Append("</target>");
 
             // exchange.mapi.profile.default
             sb.Append("<default>");
@@ -222,7 +226,7 @@ namespace CALBEREL.Atlas.Mapi
 
 
             sb.Append("</mapi>");
-            sb.Append("</exchange>");
+            sb.Append("</Exchange>");
             sb.Append("</configuration>");
 
             return sb.ToString();
