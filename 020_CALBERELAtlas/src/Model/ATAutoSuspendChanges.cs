@@ -107,14 +107,14 @@ namespace CALBEREL.Atlas.Model
         public void Dispose()
         {
             // Tracks whether the finally block still has to release the lock. Each Dispose call
-            // releases exactly one lock entry, matching one successful Suspend.
-            bool t_exit = true;
+            // during an active suspension releases exactly one lock entry, matching one successful Suspend.
+            bool t_exit = IsSuspendChangesActive;
 
             try
             {
-                // When no suspension is active, nothing is decremented, but the finally block
-                // still exits the lock.
-                if (IsSuspendChangesActive)
+                // When no suspension is active, nothing is decremented and the finally block
+                // does not exit the lock.
+                if (t_exit)
                 {
                     // Only the outermost release (counter back to zero) raises notices. For
                     // example, after two nested Suspend calls the first Dispose goes from 2 to 1
