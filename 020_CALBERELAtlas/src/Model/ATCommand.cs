@@ -694,16 +694,20 @@ namespace CALBEREL.Atlas.Model
         /* Commands. */
 
         /// <summary>An empty command data with <see cref="CommandMode"/> set to <see cref="ATCommandMode.NewContextOnExecute"/></summary>
-        public static readonly IATCommandData EmptyWithNewContextMode = new ATCommandData(ATCommandMode.NewContextOnExecute, null)
-        {
-            IsReadOnly = true
-        };
+        public static readonly IATCommandData EmptyWithNewContextMode = CreateReadOnly(ATCommandMode.NewContextOnExecute);
 
         /// <summary>An empty command data.</summary>
-        public static readonly IATCommandData Empty = new ATCommandData(null, null)
+        public static readonly IATCommandData Empty = CreateReadOnly(null);
+
+        /// <summary>Creates a read only command data with the specified mode.</summary>
+        /// <param name="a_mode">Command mode.</param>
+        /// <returns>The read only command data.</returns>
+        private static ATCommandData CreateReadOnly(ATCommandMode? a_mode)
         {
-            IsReadOnly = true
-        };
+            var data = new ATCommandData(a_mode, null);
+            ReadOnly(data);
+            return data;
+        }
 
         /// <summary>If true the toolbar data container is owned by this instance.</summary>
         readonly bool ToolbarDataOwner;
@@ -714,8 +718,7 @@ namespace CALBEREL.Atlas.Model
         /// <param name="a_mode">Command mode.</param>
         public ATCommandData(ATCommandMode? a_mode = null, ATCommandDataContainer a_toolbarData = null)
         {
-            // New instances start writable. Only ReadOnly, or an initializer as used by the static
-            // instances, locks them.
+            // New instances start writable. Only ReadOnly locks them.
             IsReadOnly = false;
 
             if (a_mode == null)
