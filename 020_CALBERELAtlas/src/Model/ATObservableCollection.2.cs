@@ -23,7 +23,6 @@ namespace CALBEREL.Atlas.Model
         [NonSerialized] private NotifyCollectionChangedEventArgs _pendingChanges;
         [NonSerialized] private List<PropertyChangedEventArgs> _pendingPropertyChanges;
 
-        private static readonly TimeSpan m_snapshotPendingChangedTimeout = TimeSpan.FromMilliseconds(30);
         private static readonly Func<object, T> m_noconvert = (x) => (T)x;
 
         #region subclas
@@ -528,10 +527,13 @@ namespace CALBEREL.Atlas.Model
             }
 
             //snapshot last chanes...
-            if(_autoSuspend.SyncRoot.TryEnterWriteLock(m_snapshotPendingChangedTimeout)) {
+            _autoSuspend.SyncRoot.EnterWriteLock();
+            try {
                 t_pending = Tuple.Create(_pendingPropertyChanges, _pendingChanges);
                 _pendingPropertyChanges = null;
                 _pendingChanges = null;
+            }
+            finally {
                 _autoSuspend.SyncRoot.ExitWriteLock();
             }
 
