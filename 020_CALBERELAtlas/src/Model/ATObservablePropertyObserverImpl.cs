@@ -245,7 +245,7 @@ namespace CALBEREL.Atlas.Model
             try
             {
                 // Names outside the observed set are ignored; with no filter every name passes.
-                if (m_props != null && m_props.Contains(e.PropertyName) == false)
+                if (m_props != null && String.IsNullOrEmpty(e.PropertyName) == false && m_props.Contains(e.PropertyName) == false)
                 {
                     return;
                 }
@@ -299,7 +299,7 @@ namespace CALBEREL.Atlas.Model
 
         /// <summary>
         /// Merges the handlers' lists: a handler returning null is skipped, an empty list from any
-        /// later handler means all properties and ends the merge, otherwise names are added once
+        /// handler means all properties and ends the merge, otherwise names are added once
         /// each. Example: [A,B] and [B,C] give [A,B,C]; [A] and [] give []. The first handler's own
         /// list is returned and extended in place.
         /// </summary>
@@ -312,6 +312,10 @@ namespace CALBEREL.Atlas.Model
                 if (res == null)
                 {
                     res = observedProperties;
+                    if (res != null && res.Count == 0)
+                    {
+                        return res;
+                    }
                     continue;
                 }
                 if (observedProperties == null)
