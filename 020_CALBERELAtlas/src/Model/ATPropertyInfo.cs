@@ -316,7 +316,7 @@ namespace CALBEREL.Atlas.Model
 				info = GetCachedProperty(a_info.DeclaringType, a_specialName ?? a_info.Name, a_validateAttribute);
 			}
 
-			if (info == null)
+			if (info == null || ReferenceEquals(info, Empty))
 			{
 				info = new ATPropertyInfo(a_info, a_specialName);
 			}
@@ -381,14 +381,14 @@ namespace CALBEREL.Atlas.Model
 
 
 			// The value factory may run more than once under contention, and only one result is
-			// stored. A null from a failed lookup or a thrown exception is cached too, so later
-			// calls for that name return Empty without retrying.
+			// stored. A null from a failed lookup or a thrown exception is removed again, so later
+			// calls for that name retry the lookup.
 			var property = propertyCache.GetOrAdd(a_propertyName, k =>
 			{
 				try
 				{
 					// Current implementation, only static fields
-					var property1 = GetStaticReadonly(a_sourceType).FirstOrDefault(p => string.Equals(p.Name, a_propertyName));
+					var property1 = GetStaticReadonly(a_sourceType).FirstOrDefault(p => p != null && string.Equals(p.Name, a_propertyName));
 					if (property1 == null)
 					{
 						// Creates an unstatic info (for use such as DataBinding)
@@ -408,6 +408,8 @@ namespace CALBEREL.Atlas.Model
 			// Null is mapped to Empty for the same reason; this method never returns null.
 			if (property == null)
 			{
+				ATPropertyInfo removed;
+				propertyCache.TryRemove(a_propertyName, out removed);
 				property = Empty;
 			}
 
