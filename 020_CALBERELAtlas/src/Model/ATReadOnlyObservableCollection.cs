@@ -151,7 +151,11 @@ namespace CALBEREL.Atlas.Model
     m_convertSource = m_collection;
     m_collection = new ATObservableCollection<T>(true);
     if (m_convertSource != null)
+    {
+     foreach (var l_item in m_convertSource)
+      m_collection.Add(m_convert.Execute(l_item));
      ATWeakEventManager<INotifyCollectionChangedEx, NotifyCollectionChangedEventArgs>.AddHandler((INotifyCollectionChangedEx)m_convertSource, "CollectionChangedEx", new EventHandler<NotifyCollectionChangedEventArgs>(HandleCollectionSync), ATWeakEventManagerServices.ManagerType.AutoForUIThread);
+    }
    }
    ATWeakEventManager<INotifyCollectionChangedEx, NotifyCollectionChangedEventArgs>.AddHandler((INotifyCollectionChangedEx)m_collection, "CollectionChangedEx", new EventHandler<NotifyCollectionChangedEventArgs>(HandleCollectionChanged), ATWeakEventManagerServices.ManagerType.AutoForUIThread);
    // Only this manager type is kept, and SmartDispose uses it for all three removals. That works
