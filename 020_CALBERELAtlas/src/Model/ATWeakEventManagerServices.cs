@@ -47,7 +47,7 @@ namespace CALBEREL.Atlas.Model
 				{
 					// AutoForUIThread yields WPF only when called on the UI thread; otherwise
 					// Atlas is used.
-					if (a_manager == ATWeakEventManagerServices.ManagerType.Auto || (a_manager == ATWeakEventManagerServices.ManagerType.AutoForUIThread && ATModelServices.IsUIThread))
+					if (a_manager == ATWeakEventManagerServices.ManagerType.Auto || a_manager == ATWeakEventManagerServices.ManagerType.WPF || (a_manager == ATWeakEventManagerServices.ManagerType.AutoForUIThread && ATModelServices.IsUIThread))
 					{
 						a_manager = ATWeakEventManagerServices.ManagerType.WPF;
 					}
