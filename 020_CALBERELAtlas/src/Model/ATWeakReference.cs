@@ -320,6 +320,8 @@ namespace CALBEREL.Atlas.Model
     {
         private Func<T, TResult> m_staticFunc;
 
+        public override bool IsStatic { get { return m_staticFunc != null; } }
+
         public override string MethodName
         {
             get
@@ -438,6 +440,8 @@ namespace CALBEREL.Atlas.Model
     public class ATWeakFunc<T1, T2, TResult> : ATWeakFunc<TResult>
     {
         private Func<T1, T2, TResult> m_staticFunc;
+
+        public override bool IsStatic { get { return m_staticFunc != null; } }
 
         public override string MethodName
         {
