@@ -280,9 +280,9 @@ namespace CALBEREL.Atlas.Net
                         }
 
                         foreach(IPAddress ip in localIPs) {
-                            // Only IPv4 local addresses are compared, so a literal IPv6 address
-                            // that is not Any or loopback never matches, even with IPv6 accepted.
-                            if(ip.AddressFamily == AddressFamily.InterNetwork) {
+                            // IPv4 local addresses are always compared, IPv6 local addresses only
+                            // when IPv6 is accepted.
+                            if(ip.AddressFamily == AddressFamily.InterNetwork || (ip.AddressFamily == AddressFamily.InterNetworkV6 && a_acceptIPV6Address)) {
                                 if(ip.Equals(ipAddress)) {
                                     retVal = true;
                                     break;
