@@ -54,7 +54,7 @@ namespace CALBEREL.Atlas.Net {
         /// <para>Description => Adapterbezeichnung (theoretisch NULL, aber nur beim LoopBack-0-Adapter zu sehen, dann aber immer 1. Adapter)</para>
         /// <para>Loopback => TRUE|FALSE oder <code><see langword="null"/></code></para>
         /// </summary>
-        private Regex m_adapterLineDefaultPattern = new Regex(@"^(?<index>[0-9]+)[.]\s+\\Device\\(?<name>NPF_(?<loopback>Loop[bB]ack)|\S+)(?:|\s*[(](?<description>.+(?<loopback>Loop[bB]ack)\sDriver|.+)[)])$", RegexOptions.Compiled);
+        private Regex m_adapterLineDefaultPattern = new Regex(@"^(?<index>[0-9]+)[.]\s+\\Device\\(?<name>NPF_(?<loopback>Loop[bB]ack)|\S+)(?:|\s*[(][*][)]\s*(?<description>.+(?<loopback>Loop[bB]ack)\sDriver|.+)|\s*[(](?<description>.+(?<loopback>Loop[bB]ack)\sDriver|.+)[)])$", RegexOptions.Compiled);
 
         /// <summary>
         /// The log is passed through ATLogVerifier, so a null argument is allowed. The calls made
