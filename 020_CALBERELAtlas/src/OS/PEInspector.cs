@@ -219,8 +219,8 @@ namespace CALBEREL.Atlas.OS
 		/// <returns>PE Type value.</returns>
 		public static PEType GetManagedPETypeByProgId(string progId)
 		{
-			// Loading through Type.GetTypeFromProgID only describes the module of the type; an
-			// unregistered progId throws and gives Unknown.
+			// The object is created by progId, so the module of the implementing class is read;
+			// an unregistered progId throws and gives Unknown.
 			PEType pe = PEType.Unknown;
 
 			if (progId == null)
@@ -233,7 +233,7 @@ namespace CALBEREL.Atlas.OS
 				// Create object by progID
 				Type t = Type.GetTypeFromProgID(progId);
 				// Get module that implement type
-				System.Reflection.Module module = t.Module;
+				System.Reflection.Module module = Activator.CreateInstance(t).GetType().Module;
 				// Define parameters
 				System.Reflection.PortableExecutableKinds portableKind;
 				System.Reflection.ImageFileMachine iFileMachine;
