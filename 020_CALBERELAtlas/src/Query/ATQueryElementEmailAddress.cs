@@ -6,6 +6,7 @@ namespace CALBEREL.Atlas.Query
     /// Filter element that matches an attribute against an e-mail address; the visitor decides how
     /// it is matched.
     /// </summary>
+    [Serializable]
     public class ATQueryElementEmailAddress : IATQueryElement
     {
         public ATQueryElementEmailAddress(string a_attribute, object a_emailAddress)

@@ -5,6 +5,7 @@ namespace CALBEREL.Atlas.Query
     /// <summary>
     /// Filter element that matches an attribute against an IM address.
     /// </summary>
+    [Serializable]
     public class ATQueryElementImAddress : IATQueryElement
     {
         public ATQueryElementImAddress(string a_attribute, object a_imAddress)

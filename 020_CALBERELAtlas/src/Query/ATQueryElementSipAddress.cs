@@ -5,6 +5,7 @@ namespace CALBEREL.Atlas.Query
     /// <summary>
     /// Filter element that matches an attribute against a SIP address.
     /// </summary>
+    [Serializable]
     public class ATQueryElementSipAddress : IATQueryElement
     {
         public ATQueryElementSipAddress(string a_attribute, object a_sipAddress)
