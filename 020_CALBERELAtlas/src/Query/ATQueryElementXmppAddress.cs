@@ -5,6 +5,7 @@ namespace CALBEREL.Atlas.Query
     /// <summary>
     /// Filter element that matches an attribute against an XMPP address.
     /// </summary>
+    [Serializable]
     public class ATQueryElementXmppAddress : IATQueryElement
     {
         public ATQueryElementXmppAddress(string a_attribute, object a_xmppAddress)
