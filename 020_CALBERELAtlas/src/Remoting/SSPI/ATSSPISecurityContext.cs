@@ -651,6 +651,10 @@ namespace CALBEREL.Atlas.Remoting.SSPI
                 {
                     uint error = ATSecur32.QueryContextAttributes
                         (ref m_context, ATSecur32.SECPKG_ATTR_PACKAGE_INFO, pointer);
+                    if (ATSecur32.IsError(error))
+                    {
+                        throw new ATSSPIException(error);
+                    }
                     ATSecur32.SecPkgContext_PackageInfo info = (ATSecur32.SecPkgContext_PackageInfo)
                         Marshal.PtrToStructure(pointer, typeof(ATSecur32.SecPkgContext_PackageInfo));
                     ATSecur32.SecPkgInfo pkgInfo = (ATSecur32.SecPkgInfo)
