@@ -515,7 +515,7 @@ namespace CALBEREL.Atlas.Resource
             // CodeBase is a URI, which is converted to a local directory path for satellite
             // assembly lookup.
             Uri u = new Uri( a_ass.CodeBase );
-            return System.IO.Path.GetDirectoryName( u.AbsolutePath );
+            return System.IO.Path.GetDirectoryName( u.LocalPath );
         }
 
         // EDDI-39901
