@@ -333,21 +333,22 @@ namespace CALBEREL.Atlas.Resource
             {
                 for ( int i = 0; i < s_allCultureInfos.Length; ++i )
                 {
-                    // Reference comparison. The existing message is reused only when the thread
-                    // culture is the same CultureInfo instance.
-                    if ( oldCurrentUICultureInfo == s_allCultureInfos[i] )
+                    // Value comparison. The existing message is reused when the thread culture
+                    // equals this supported culture.
+                    if ( oldCurrentUICultureInfo.Equals( s_allCultureInfos[i] ) )
                     {
                         reasons[i] = new System.ServiceModel.FaultReasonText( a_ex.Message, s_allCultureInfos[i] );
                     }
                     else
                     {
                         // The UI culture is switched so that a freshly constructed exception of
-                        // the same type builds its default message in that language. The exception
-                        // type must have a public parameterless constructor, or the whole call
-                        // throws.
+                        // the same type builds its default message in that language. Without a
+                        // public parameterless constructor, the original message is used.
                         System.Threading.Thread.CurrentThread.CurrentUICulture = s_allCultureInfos[i];
-                        Exception ex = (Exception) Activator.CreateInstance( a_ex.GetType() );
-                        reasons[i] = new System.ServiceModel.FaultReasonText( ex.Message, s_allCultureInfos[i] );
+                        Exception ex = null;
+                        try { ex = (Exception) Activator.CreateInstance( a_ex.GetType() ); }
+                        catch ( MissingMethodException ) { }
+                        reasons[i] = new System.ServiceModel.FaultReasonText( ex != null ? ex.Message : a_ex.Message, s_allCultureInfos[i] );
                     }
                 }
             }
