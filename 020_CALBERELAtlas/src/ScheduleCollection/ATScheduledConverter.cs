@@ -106,10 +106,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
             {
                 foreach (var t in rl_day.Times)
                 {
+                    if (rl_counter > 1) rl_complete.AppendLine();
                     rl_complete.Append(GetTimeDesignator(t.Value.Start, a_language));
                     rl_complete.Append(" - ");
                     rl_complete.Append(GetTimeDesignator(t.Value.End, a_language));
-                    if (rl_counter < rl_day.Times.Count) rl_complete.AppendLine();
                     rl_counter++;
                 }
             }
@@ -242,10 +242,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
             {
                 foreach (var t in rl_day.Times)
                 {
+                    if (rl_counter > 1) rl_complete.AppendLine();
                     rl_complete.Append(GetTimeDesignator(t.Value.Start, a_language));
                     rl_complete.Append(" - ");
                     rl_complete.Append(GetTimeDesignator(t.Value.End, a_language));
-                    if (rl_counter < rl_day.Times.Count) rl_complete.AppendLine();
                     rl_counter++;
                 }
             }
