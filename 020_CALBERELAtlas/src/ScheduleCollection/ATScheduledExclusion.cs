@@ -207,7 +207,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
                     return false;
                 }
                 // Abwesenheit ohne Vertretung (Ausschluss an einem Tag in einem Zeitraum)
-                else if (IsReplacement())
+                else if (IsReplacement() || End > Start)
                 {
                     // muss vollständig sein. aber das sollte bereits geprüft sein!
                     if (a_now >= Start && a_now <= End)
