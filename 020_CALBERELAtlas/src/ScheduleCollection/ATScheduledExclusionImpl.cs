@@ -108,13 +108,15 @@ namespace CALBEREL.Atlas.ScheduleCollection
         }
 
         /// <summary>
-        /// Validate only ever sets the day flags to true, so flags set by an earlier call stay set.
+        /// Validate only ever sets the day flags to true, so they are cleared before the new times are set.
         /// </summary>
         internal void Update(string name, string description, bool annual, DateTime start, DateTime end)
         {
             this.Name = name;
             this.Description = description ?? "";
             this.Annual = annual;
+            this.IsForTheCompleteDay = false;
+            this.IsForMoreDays = false;
             this.SetTime(start, end);
         }
 
