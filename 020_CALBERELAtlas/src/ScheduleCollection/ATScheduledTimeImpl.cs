@@ -14,8 +14,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
         private const int _minYear = 1850;
 
         #region Properties
+        [DataMember]
         public DateTime Start { get; private set; }
 
+        [DataMember]
         public DateTime End { get; private set; }
         #endregion
 
