@@ -645,7 +645,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
 						if (a_dateTime.Date < exclusion.Start.Date || a_dateTime.Date == exclusion.Start.Date && a_dateTime.TimeOfDay < exclusion.Start.TimeOfDay)
 						{
 							a_nextDateTime = exclusion.Start;
-							a_changeReasonToInTime = true;
+							a_changeReasonToInTime = false;
 							a_exclusion = exclusion;
 							return true;
 						}
@@ -654,7 +654,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
 						{
 							a_nextDateTime = exclusion.End;
 							a_exclusion = exclusion;
-							a_changeReasonToInTime = false;
+							a_changeReasonToInTime = true;
 							return true;
 						}
 
@@ -1173,9 +1173,12 @@ namespace CALBEREL.Atlas.ScheduleCollection
 				}
 				else
 				{
-					// A partial-day exclusion is moved one more year. Example: an exclusion on
-					// 03.02 at 10:00 that is past in the current year goes to the next year.
-					exclusion.Update(exclusion.Name, exclusion.Description, exclusion.Annual, exclusion.Start.AddYears((dif + 1)), exclusion.End.AddYears((dif + 1)));
+					// A partial-day exclusion whose moved end is still past is moved one more year.
+					// Example: an exclusion on 03.02 at 10:00 that is past in the current year goes
+					// to the next year.
+					if (exclusion.End.AddYears(dif) < now)
+						dif++;
+					exclusion.Update(exclusion.Name, exclusion.Description, exclusion.Annual, exclusion.Start.AddYears(dif), exclusion.End.AddYears(dif));
 				}
 			}
 		}
