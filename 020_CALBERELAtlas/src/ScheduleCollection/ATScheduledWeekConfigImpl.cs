@@ -281,12 +281,13 @@ namespace CALBEREL.Atlas.ScheduleCollection
             }
             try
             {
+                var otherDays = scheduledWeek.GetDays();
                 lock (_syncRoot)
                 {
                     MergeDays();
                     // The comparison is by position, so both sides must be merged, which GetDays
                     // ensures, to get the same ordering.
-                    if (!EqualDays(scheduledWeek.GetDays()))
+                    if (!EqualDays(otherDays))
                     {
                         return false;
                     }
@@ -316,11 +317,13 @@ namespace CALBEREL.Atlas.ScheduleCollection
                 {
                     return false;
                 }
+                var otherDays = scheduledWeek.GetDays();
+                var otherExclusions = scheduledWeek.GetExclusions();
                 lock (_syncRoot)
                 {
                     MergeDays();
                     MergeExclusions();
-                    if (!EqualDays(scheduledWeek.GetDays()) || !EqualExclusions(scheduledWeek.GetExclusions()))
+                    if (!EqualDays(otherDays) || !EqualExclusions(otherExclusions))
                     {
                         return false;
                     }
@@ -528,9 +531,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
                     else
                     {
                         // Annual exclusions are shifted by whole years to the current year. A
-                        // single-day window with times is shifted one year further. Example: a
-                        // start in 2021 with now in 2024 gives a diff of 3, so the shift is 3
-                        // years, or 4 years for a timed window.
+                        // single-day window with times is shifted one year further when its date
+                        // this year has already passed. Example: a start in 2021 with now in 2024
+                        // gives a diff of 3, so the shift is 3 years, or 4 years for a timed
+                        // window whose date this year has passed.
                         var diff = now.Year - e.Start.Year;
                         if (e.IsForTheCompleteDay)
                         {
@@ -542,7 +546,11 @@ namespace CALBEREL.Atlas.ScheduleCollection
                         }
                         else
                         {
-                            e.Update(e.Name, e.Description, e.Annual, e.Start.AddYears(diff + 1), e.End.AddYears(diff + 1));
+                            if (e.Start.AddYears(diff).Date < now.Date)
+                            {
+                                diff++;
+                            }
+                            e.Update(e.Name, e.Description, e.Annual, e.Start.AddYears(diff), e.End.AddYears(diff));
                         }
                         continue;
                     }
@@ -583,9 +591,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
 
         private bool EqualExclusions(IReadOnlyList<IATScheduledExclusion> exclusions)
         {
-            // Only current exclusions on this side are compared. Their order must match the other
-            // side's list position by position.
-            if (_exclusions.Count != exclusions.Count)
+            // Current and ended exclusions on this side are compared, in the order GetExclusions
+            // returns them. Their order must match the other side's list position by position.
+            var own = _exclusions.Concat(_exclusionsFromPast).ToList();
+            if (own.Count != exclusions.Count)
             {
                 return false;
             }
@@ -595,13 +604,13 @@ namespace CALBEREL.Atlas.ScheduleCollection
             }
             try
             {
-                for (int i = 0; i < _exclusions.Count; i++)
+                for (int i = 0; i < own.Count; i++)
                 {
-                    if (_exclusions[i] == null || exclusions[i] == null)
+                    if (own[i] == null || exclusions[i] == null)
                     {
                         return false;
                     }
-                    if (!_exclusions[i].IsEquals(exclusions[i]))
+                    if (!own[i].IsEquals(exclusions[i]))
                     {
                         return false;
                     }
