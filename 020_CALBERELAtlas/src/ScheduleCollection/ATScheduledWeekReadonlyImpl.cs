@@ -52,9 +52,10 @@ namespace CALBEREL.Atlas.ScheduleCollection
         {
             if (timeZoneInfo == null) { throw new ArgumentNullException("timeZoneInfo"); }
 
-            // Only the base offsets are compared, so daylight saving time is ignored. Example: a
-            // base offset of +01:00 moved to -05:00 gives a diff of -6 hours.
-            TimeSpan diff = timeZoneInfo.BaseUtcOffset - _timeZoneInfo.BaseUtcOffset;
+            // The current offsets are compared, so daylight saving time is taken into account. Example: an
+            // offset of +01:00 moved to -05:00 gives a diff of -6 hours.
+            DateTime utcNow = DateTime.UtcNow;
+            TimeSpan diff = timeZoneInfo.GetUtcOffset(utcNow) - _timeZoneInfo.GetUtcOffset(utcNow);
             // When the target zone is the local zone, the local clock supplies the reference date.
             // For any other zone, UTC is used.
             DateTime now = timeZoneInfo == TimeZoneInfo.Local ? DateTime.Now : DateTime.UtcNow;
