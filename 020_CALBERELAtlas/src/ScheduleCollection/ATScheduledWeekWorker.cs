@@ -235,6 +235,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
                     // The week is kept read-only while timers are based on it. Stop makes it
                     // editable again.
                     ScheduledWeek.IsReadOnly = true;
+                    IsStarted = true;
 
                     bool isWorkingTime;
                     Guid? exclusionWindowID;
@@ -254,6 +255,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
                         m_changeReason = ChangeReason.Unknown;
                         m_exclusionID = Guid.Empty;
                         m_changeStateTimer = null;
+                        FireEventIfApplicable(changeStateEvtArgs);
                         return;
                     }
 
@@ -503,6 +505,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
                 }
 
                 ScheduledWeek.IsReadOnly = false;
+                IsStarted = false;
             }
         }
 
