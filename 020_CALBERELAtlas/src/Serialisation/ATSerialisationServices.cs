@@ -323,7 +323,7 @@ namespace CALBEREL.Atlas.Serialisation
         {
             using (MemoryStream l_memoryStream = new MemoryStream(DataContractSerializationEncoding.GetBytes(a_xml)))
             {
-                XmlDictionaryReader l_reader = XmlDictionaryReader.CreateTextReader(l_memoryStream, DataContractSerializationEncoding, new XmlDictionaryReaderQuotas(), null);
+                XmlDictionaryReader l_reader = XmlDictionaryReader.CreateTextReader(l_memoryStream, DataContractSerializationEncoding, XmlDictionaryReaderQuotas.Max, null);
                 DataContractSerializer l_dataContractSerializer = new DataContractSerializer(a_targetType);
                 return l_dataContractSerializer.ReadObject(l_reader);
             }
