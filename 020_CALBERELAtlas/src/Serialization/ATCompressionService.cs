@@ -70,7 +70,12 @@ namespace CALBEREL.Atlas.Serialization
 
                 using (GZipStream gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
                 {
-                    gZipStream.Read(buffer, 0, buffer.Length);
+                    int totalRead = 0;
+                    int bytesRead;
+                    while (totalRead < buffer.Length && (bytesRead = gZipStream.Read(buffer, totalRead, buffer.Length - totalRead)) > 0)
+                    {
+                        totalRead += bytesRead;
+                    }
                 }
                 return buffer;
             }
