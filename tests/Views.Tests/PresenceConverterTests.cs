@@ -26,6 +26,13 @@ namespace Views.Tests
             Assert.Equal(Visibility.Visible, Convert(ATTSimpleForwardMode.Unconditional));
         }
 
+        // While the view loads, the device collection binding is still unset: the icon stays unset too.
+        [Fact]
+        public void Forwarding_icon_stays_unset_while_the_device_list_is_not_bound_yet()
+        {
+            Assert.Null(new ForwardingToIconConverter().Convert(new object[] { null, null, null, null }, typeof(object), null, CultureInfo.InvariantCulture));
+        }
+
         // Icon id 0 is no icon the server knows; the status reads the offline icon for it.
         [Fact]
         public void Statuses_with_the_offline_icon_are_no_pure_appointment_entries()
