@@ -67,6 +67,39 @@ namespace Settings.Tests
         }
 
         [Fact]
+        public void ConfigurationWithEmptyListsIsReadBack()
+        {
+            var shuttle = new DCConfigShuttle { Guid = ATGuid.NewGuid(), PreliminaryGuid = ATGuid.NewGuid(), Typ = "AD" };
+            var file = Path.Combine(Path.GetTempPath(), "dc-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                // No resource types and no config strings: both lists are written as empty elements.
+                DCXMLFactory.ExportShuttle2XML(shuttle, file);
+                var back = DCXMLFactory.ImportXMLFile(file);
+                Assert.Equal(shuttle.Guid, back.Guid);
+                Assert.Empty(back.Resources);
+                Assert.Empty(back.AnonymousConfigString);
+
+                // A resource type without mappings before one with a mapping.
+                shuttle.Resources.Add(new DCResourceTypes(DCResource.DCResourceType.Line) { Mappings = new DCMappingElementCollection() });
+                var person = new DCResourceTypes(DCResource.DCResourceType.Person) { Mappings = new DCMappingElementCollection() };
+                person.Mappings.Add(new DCMappingElement { AtlasName = "LastName", Source = "sn", Default = "", Flags = DCResource.DCResourceFlags.Store });
+                shuttle.Resources.Add(person);
+                shuttle.AnonymousConfigString.Add("ldap://dc");
+                DCXMLFactory.ExportShuttle2XML(shuttle, file);
+                back = DCXMLFactory.ImportXMLFile(file);
+                Assert.Equal(new[] { DCResource.DCResourceType.Line, DCResource.DCResourceType.Person }, new[] { back.Resources[0].Type, back.Resources[1].Type });
+                Assert.Empty(back.Resources[0].Mappings);
+                Assert.Equal("sn", back.Resources[1].Mappings[0].Source);
+                Assert.Equal("ldap://dc", back.AnonymousConfigString[0]);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ScheduleRejectsInvalidHourAndMinute()
         {
             var ok = new DCScheduledEvent("di", "23", "59", "cycle");
