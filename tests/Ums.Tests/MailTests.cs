@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection.DataTransfer;
 using CALBEREL.Atlas.MessageStore;
+using CALBEREL.Atlas.MessageStore.Extensions;
 using CALBEREL.Atlas.MessageStore.MailTemplates;
 using CALBEREL.Atlas.UMS;
 using MimeKit;
@@ -44,6 +45,15 @@ namespace Ums.Tests
             Assert.True(body.IsHtml);
             Assert.Equal(ContentEncoding.QuotedPrintable, body.ContentTransferEncoding);
             Assert.Equal("<html><body><p>Jörg Müller hat um 10:15 angerufen.</p></body></html>", body.Text);
+        }
+
+        [Fact]
+        public void Placeholder_replaced_by_text_that_contains_it_in_other_case_ends()
+        {
+            var text = new StringBuilder("Hello NAME, call NAME back");
+            Task replace = Task.Run(() => text.ReplaceIgnoreCase("name", "Name"));
+            Assert.True(replace.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("Hello Name, call Name back", text.ToString());
         }
 
         [Fact]
