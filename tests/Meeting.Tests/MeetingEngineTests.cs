@@ -28,11 +28,14 @@ namespace Meeting.Tests
             new[] { (ATCMeetingMemberRole.Internal, ATCMeetingSettingsProperty.DisableAddMember, (ATCMeetingSettingsProperty?)null) }));
         public readonly Dictionary<ATGuid, (string Name, ATCMeetingMemberRole Role)> Members = new Dictionary<ATGuid, (string, ATCMeetingMemberRole)>();
         public readonly Dictionary<ATGuid, ATCMeetingAudioMuteMemberState> Mute = new Dictionary<ATGuid, ATCMeetingAudioMuteMemberState>();
+        public readonly ATCMeetingAppointment Appointment;
+        public ATCMeetingAppointmentDto[] AppointmentsSent;
 
         public FakeMeetingEngineServer(IATCMeetingClientCallbackContract a_callback)
         {
             Callback = a_callback;
             Last = this;
+            Appointment = new ATCMeetingAppointment(ATGuid.NewGuid(), "Weekly", settings: Settings, state: ATCMeetingAppointmentState.Started);
             Members[Anna] = ("Anna", ATCMeetingMemberRole.Organizer);
             Members[Bob] = ("Bob", ATCMeetingMemberRole.Internal);
             Members[Carl] = ("Carl", ATCMeetingMemberRole.External);
@@ -65,7 +68,7 @@ namespace Meeting.Tests
                 Members = members.Select(m => (Member(m), (ATCMeetingDataResult)ATCMeetingDataResult.Success)).ToList(),
                 Rooms = new List<ATCMeetingDataResultRoomItemDto>
                 {
-                    new ATCMeetingDataResultRoomItemDto(new ATCMeetingRoomDto { Id = RoomId, ActiveMedia = ATCMeetingMediaType.Audio })
+                    new ATCMeetingDataResultRoomItemDto(new ATCMeetingRoomDto { Id = RoomId, ActiveMedia = ATCMeetingMediaType.Audio, Appointment = Appointment })
                     {
                         Members = roomMembers.Select(m => (RoomMember(m), (ATCMeetingDataResult)ATCMeetingDataResult.Success)).ToList(),
                     },
@@ -107,7 +110,11 @@ namespace Meeting.Tests
         public Task<ATCMeetingDataResultDto> AddMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
         public Task<ATCMeetingDataResultDto> ReplaceMembersAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid[] appointmentIds, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
         public Task<ATCMeetingDataResultDto> RemoveMembersAsync(ATGuid meetingId, ATGuid[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
-        public Task<ATCMeetingDataResultDto> SetAppointmentsAsync(ATGuid meetingId, ATCMeetingAppointmentDto[] appointmentsAddOrUpdate, ATGuid[] appointmentsRemove, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
+        public Task<ATCMeetingDataResultDto> SetAppointmentsAsync(ATGuid meetingId, ATCMeetingAppointmentDto[] appointmentsAddOrUpdate, ATGuid[] appointmentsRemove, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null)
+        {
+            AppointmentsSent = appointmentsAddOrUpdate;
+            return Result(new ATGuid[0], new ATGuid[0]);
+        }
         public Task<ATCMeetingDataResultDto> SetRoomDataAsync(ATGuid meetingId, ATCMeetingRoomDto[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
         public Task<ATCMeetingDataResultDto> SetRoomMemberDataAsync(ATGuid meetingId, ATCMeetingMemberDto[] members, ATGuid[] rooms, ATGuid? calledFromMemberId, ATCMeetingOptionsDto[] options = null) => throw new NotSupportedException();
         public Task<(ATCMeetingSettingsTemplate[] Templates, bool IsHostedModeActive)> GetMeetingSettingsTemplatesAsync(ATUri calledFromUserId, ATCMeetingOptionsDto options) => throw new NotSupportedException();
@@ -167,6 +174,30 @@ namespace Meeting.Tests
             server.Callback.OnMeetingDataChanged(ATCMeetingDataChangeDto.Empty(ATCMeetingDataChange.MeetingsAll | ATCMeetingDataChange.MeetingChanged));
             WaitFor(() => { lock (memberChanges) return memberChanges.Any(c => c.Item1 == carl.Member && c.Item2 == nameof(ATCMeetingMember.DisplayName)); });
             Assert.Equal("Carl C.", carl.Member.DisplayName);
+        }
+
+        [Fact]
+        public async Task RoleChangeToOrganizerResortsMembersAndSettingsResetReachesTheServer()
+        {
+            var unity = new UnityContainer();
+            unity.RegisterType<ATContractWrapper<IATCMeetingClientContract, IATCMeetingClientCallbackContract>, FakeMeetingEngineServer>();
+            ATCMeetingClient client = null;
+            ATCMeetingClient.Construct(unity, null, null, c => client = c, a_sortType: ATCMeetingClientSortType.RoomMembers);
+            var server = FakeMeetingEngineServer.Last;
+            WaitFor(() => client.Meetings.Count == 1 && client.Meetings[0].Rooms.Count == 1 && client.Meetings[0].Rooms[0].Members.Count == 3);
+            var meeting = client.Meetings[0];
+            var room = meeting.Rooms[0];
+            Assert.Equal(new[] { "Anna", "Bob", "Carl" }, meeting.Members.Select(m => m.DisplayName));
+
+            // organizers come first: Carl made organizer moves before Bob in the meeting and the room
+            Assert.True(meeting.TryGetMember(server.Carl, out var carl));
+            await carl.SetRoleAsync(ATCMeetingMemberRole.Organizer);
+            Assert.Equal(new[] { "Anna", "Carl", "Bob" }, meeting.Members.Select(m => m.DisplayName));
+            WaitFor(() => room.Members.Select(m => m.DisplayName).SequenceEqual(new[] { "Anna", "Carl", "Bob" }));
+
+            // a reset of the room's settings is sent as the reset, not as the old settings
+            await room.SetSettingsAsync(ATCMeetingSettings.Reset);
+            Assert.True(server.AppointmentsSent.Single().Settings.IsReset);
         }
     }
 }
