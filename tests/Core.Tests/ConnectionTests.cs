@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -6,6 +7,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
+using CALBEREL.Atlas.Connection.DataTransfer;
 using CALBEREL.Atlas.Connection.Discovery;
 using CALBEREL.Atlas.Connection.UcSingleSignOn;
 using Xunit;
@@ -118,6 +120,39 @@ namespace Core.Tests
                 });
                 Assert.NotEqual(dialog.Shown[0].ServerAddress.ServerAddress, dialog.Shown[1].ServerAddress.ServerAddress);
             }
+        }
+
+        public interface IBaseContract { void First(); }
+        public interface IMiddleContract : IBaseContract { void Second(); }
+        public interface ITopContract : IMiddleContract { void Third(); }
+
+        [Fact]
+        public void Read_write_stream_takes_more_data_after_its_content_and_reports_a_writer_timeout()
+        {
+            using (var stream = new ATReadWriteMemoryStream(new byte[] { 1, 2 }))
+            {
+                stream.Write(new byte[] { 3 }, 0, 1);
+                stream.SetWritingFinished();
+                var read = new byte[4];
+                Assert.Equal(3, stream.Read(read, 0, 4));
+                Assert.Equal(new byte[] { 1, 2, 3, 0 }, read);
+            }
+
+            using (var stream = new ATReadWriteMemoryStream(TimeSpan.FromMilliseconds(100)))
+            {
+                Assert.Throws<IOException>(() => stream.Read(new byte[4], 0, 4));
+            }
+        }
+
+        [Fact]
+        public void Server_address_keeps_its_scheme_and_a_contract_chain_gets_one_implementation()
+        {
+            Assert.Equal("http://srv1:8080", ATServerAddressHelper.GetUriStringWithoutDefaults(new Uri("http://srv1:8080")));
+            Assert.Equal("srv1", ATServerAddressHelper.GetUriStringWithoutDefaults(new Uri("net.tcp://srv1:2230")));
+
+            var type = ATWcfImplementContractGenerator.GetOrCreateType("TopContractImpl", typeof(object), new[] { typeof(ITopContract) });
+            Assert.True(typeof(ITopContract).IsAssignableFrom(type));
+            Assert.Equal(3, type.GetMethods().Count(m => m.DeclaringType == type));
         }
     }
 }

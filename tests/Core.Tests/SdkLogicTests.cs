@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using CALBEREL.Atlas;
+using CALBEREL.Atlas.Collection;
 using CALBEREL.Atlas.Query;
 using CALBEREL.Atlas.Resource;
 using Xunit;
@@ -73,6 +75,51 @@ namespace Core.Tests
 
             // An AND needs at least two operands.
             Assert.Throws<ArgumentException>(() => new ATQueryElementAnd(new ATQueryElementPresent("cn")));
+        }
+
+        [Fact]
+        public void Async_result_waits_for_every_expected_call_and_a_timeout_is_not_synchronous()
+        {
+            int callbacks = 0;
+            var twoCalls = new ATAsyncResultVoid("Two", r => Interlocked.Increment(ref callbacks), null, 2);
+            Assert.False(twoCalls.SetAsCompleted(null, false));
+            Assert.False(twoCalls.IsCompleted);
+            Assert.Equal(0, callbacks);
+            Assert.True(twoCalls.SetAsCompleted(null, false));
+            Assert.True(twoCalls.IsCompleted);
+            Assert.Equal(1, callbacks);
+
+            var timedOut = new ATAsyncResultVoid("Slow", null, null);
+            timedOut.HandleTimeout();
+            Assert.True(timedOut.IsCompleted && timedOut.CompletedWithTimeout);
+            Assert.False(timedOut.CompletedSynchronously);
+        }
+
+        [Fact]
+        public void Timed_queue_runs_items_queued_before_a_stop_once_started_again()
+        {
+            var queue = new ATTimedAutoQueue<int>(TimeSpan.FromMilliseconds(200));
+            var executed = new List<int>();
+            var done = new ManualResetEvent(false);
+            queue.ExecuteRequested += (s, e) => { lock (executed) { executed.Add(e.Key); if (executed.Count == 2) done.Set(); } };
+            queue.Start();
+            queue.Add(1);
+            queue.Stop();
+            queue.Start();
+            queue.Add(2);
+
+            Assert.True(done.WaitOne(TimeSpan.FromSeconds(5)));
+            Assert.Equal(new[] { 1, 2 }, executed);
+            queue.Stop();
+        }
+
+        [Fact]
+        public void Certificate_wildcard_after_a_prefix_covers_one_label_only()
+        {
+            var cert = new ATCertificate("", "", "", "CN=other.example.com", "", new List<string> { "ab*.example.com" });
+            Assert.True(cert.CheckFQDNValidation("abc.example.com"));
+            Assert.False(cert.CheckFQDNValidation("abc.evil.example.com"));
+            Assert.False(cert.CheckFQDNValidation("a.example.com"));
         }
     }
 }
