@@ -5,6 +5,9 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.Collection;
 using CALBEREL.Atlas.Query;
 using CALBEREL.Atlas.Resource;
+using CALBEREL.Atlas.ScheduleCollection;
+using CALBEREL.Atlas.ScheduleCollection.Public;
+using CALBEREL.Atlas.Serialisation;
 using Xunit;
 
 namespace Core.Tests
@@ -120,6 +123,81 @@ namespace Core.Tests
             Assert.True(cert.CheckFQDNValidation("abc.example.com"));
             Assert.False(cert.CheckFQDNValidation("abc.evil.example.com"));
             Assert.False(cert.CheckFQDNValidation("a.example.com"));
+        }
+
+        [Fact]
+        public void Queries_and_large_data_round_trip_through_serialization()
+        {
+            var query = new ATQuery { Filter = new ATQueryElementOr(new ATQueryElementSipAddress("sip", "sip:a@example.test"), new ATQueryElementXmppAddress("xmpp", "a@example.test"), new ATQueryElementEmailAddress("mail", "a@example.test"), new ATQueryElementImAddress("im", "a@example.test")) };
+            var copy = (ATQuery)ATSerialisationServices.FromBinaryString(ATSerialisationServices.ToBinaryString(query));
+            Assert.Equal(query.ToString(), copy.ToString());
+
+            string text = new string('x', 100000);
+            Assert.Equal(text, ATSerialisationServices.DeserializeDataContractFromXml(ATSerialisationServices.SerializeDataContractAsXml(text), typeof(string)));
+        }
+
+        private class FaultWithMessageOnly : Exception
+        {
+            public FaultWithMessageOnly(string a_message) : base(a_message) { }
+        }
+
+        [Fact]
+        public void Fault_reasons_keep_the_message_for_any_exception_type()
+        {
+            var old = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("de");
+                var reason = ATResourceString.GetAsFaultReasons(new InvalidOperationException("Leitung belegt"));
+                Assert.Equal("Leitung belegt", reason.GetMatchingTranslation(new System.Globalization.CultureInfo("de")).Text);
+
+                reason = ATResourceString.GetAsFaultReasons(new FaultWithMessageOnly("Leitung belegt"));
+                Assert.Equal("Leitung belegt", reason.GetMatchingTranslation(new System.Globalization.CultureInfo("fr")).Text);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = old;
+            }
+        }
+
+        [Fact]
+        public void Schedules_list_each_window_and_keep_this_years_exclusions()
+        {
+            var days = new List<ATScheduledDays>
+            {
+                new ATScheduledDays(ATDaysOfWeek.Monday, new[] { new ATScheduledTime(new DateTime(2024, 1, 1, 8, 0, 0), new DateTime(2024, 1, 1, 12, 0, 0)) }),
+                new ATScheduledDays(ATDaysOfWeek.Monday | ATDaysOfWeek.Tuesday, new[] { new ATScheduledTime(new DateTime(2024, 1, 1, 13, 0, 0), new DateTime(2024, 1, 1, 17, 0, 0)) }),
+            };
+            var monday = days.GetReachabilityTimes("de")[0];
+            Assert.Equal("08:00 Uhr - 12:00 Uhr" + Environment.NewLine + "13:00 Uhr - 17:00 Uhr", monday.Item2);
+
+            // An annual overnight exclusion two years back whose date this year is still ahead.
+            var start = DateTime.UtcNow.Date.AddDays(5).AddYears(-2).AddHours(22);
+            var week = new ATScheduledWeek(null, new[] { new ATScheduledExclusion(Guid.NewGuid(), "Inventur", "", true, start, start.AddHours(8)) });
+            var expected = start;
+            while (expected.AddHours(8) < DateTime.UtcNow)
+                expected = expected.AddYears(1);
+            Assert.Equal(expected, week.Exclusions[0].Start);
+
+            // A config with an ended one-off exclusion equals its clone.
+            var config = ATScheduledWeekConfigFactory.GetAnInstance();
+            config.AddExclusion(Guid.NewGuid(), "Betriebsausflug", "", false, new DateTime(2020, 5, 4, 10, 0, 0), new DateTime(2020, 5, 4, 12, 0, 0));
+            Assert.True(config.IsEqual((IATScheduledWeekConfig)config.Clone()));
+        }
+
+        [Fact]
+        public void Worker_reports_in_schedule_when_the_week_has_no_change()
+        {
+            using (var worker = new ATScheduledWeekWorker(new ATScheduledWeek()))
+            using (var fired = new System.Threading.ManualResetEventSlim())
+            {
+                CALBEREL.Atlas.ScheduleCollection.ATScheduledTimeChangedEventArgs args = null;
+                worker.OnScheduleTimeChanged += (s, e) => { args = e; fired.Set(); };
+                worker.Start();
+                Assert.True(fired.Wait(5000));
+                Assert.IsType<CALBEREL.Atlas.ScheduleCollection.ATScheduledTimeChangedToInScheduleEventArgs>(args);
+                Assert.True(worker.IsStarted);
+            }
         }
     }
 }
