@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using CALBEREL.Atlas.Mapi;
 using Microsoft.Win32;
 using Xunit;
@@ -28,6 +30,28 @@ namespace Core.Tests
                     key?.DeleteValue(ATRpcHttpProxyMapDefines.RegValueName, false);
             }
             Assert.False(ATRpcHttpProxyMapRegistry.RegExistsProxyMap(null));
+        }
+
+        [Fact]
+        public void Profile_settings_written_as_xml_are_loaded_back()
+        {
+            var settings = new ATExtendedMapiProfileSettings { ExchangeServerVersion = 15, MapiType = ATExtendedMapiProfileSettings.MapiTypeExchange, ProfileName = "XPhone", MailboxName = "smith", UnresolvedServer = "exch01.example.test", ConnectFlags = 4 };
+            var file = Path.Combine(Path.GetTempPath(), "mapi-" + Guid.NewGuid().ToString("N") + ".xml");
+            try
+            {
+                File.WriteAllText(file, settings.ToXml());
+                var loaded = new ATExtendedMapiProfileSettings();
+                Assert.True(loaded.Load(file));
+                Assert.Equal(15, loaded.ExchangeServerVersion);
+                Assert.Equal("XPhone", loaded.ProfileName);
+                Assert.Equal("smith", loaded.MailboxName);
+                Assert.Equal("exch01.example.test", loaded.UnresolvedServer);
+                Assert.Equal(4, loaded.ConnectFlags);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

@@ -1,13 +1,25 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Text;
 using System.Threading;
+using System.Xml;
+using System.Xml.XPath;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Collection;
+using CALBEREL.Atlas.Cryptography;
+using CALBEREL.Atlas.ExternalProcess.Server;
+using CALBEREL.Atlas.Log;
+using CALBEREL.Atlas.Log.TraceListenerExtensions;
+using CALBEREL.Atlas.Model;
 using CALBEREL.Atlas.Query;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.ScheduleCollection;
 using CALBEREL.Atlas.ScheduleCollection.Public;
 using CALBEREL.Atlas.Serialisation;
+using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Xunit;
 
 namespace Core.Tests
@@ -197,6 +209,107 @@ namespace Core.Tests
                 Assert.True(fired.Wait(5000));
                 Assert.IsType<CALBEREL.Atlas.ScheduleCollection.ATScheduledTimeChangedToInScheduleEventArgs>(args);
                 Assert.True(worker.IsStarted);
+            }
+        }
+
+        [Fact]
+        public void Signed_and_encrypted_messages_come_back_as_the_same_bytes()
+        {
+            var key = new ATKey(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 });
+            byte[] message = Encoding.UTF8.GetBytes("hello");
+
+            byte[] signed = null, verified = null;
+            ATCryptographyBaseServices.SignMsg(key, ref message, ref signed);
+            Assert.True(ATCryptographyBaseServices.VerifyMsg(key, ref signed, ref verified));
+            Assert.Equal(message, verified);
+
+            byte[] encrypted = null, decrypted = null;
+            ATCryptographyBaseServices.EncryptMsg(key, ref message, ref encrypted);
+            ATCryptographyBaseServices.DecryptMsg(key, ref encrypted, ref decrypted);
+            Assert.Equal(message, decrypted);
+
+            // A key or signature compared with null is simply unequal.
+            Assert.False(key == null);
+            Assert.True(new ATSignature() != null);
+        }
+
+        [Fact]
+        public void Xml_trace_listener_writes_plain_messages_and_log_entries()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "trace-" + Guid.NewGuid().ToString("N") + ".svclog");
+            try
+            {
+                var prepared = new XPathDocument(new StringReader("<Custom>prepared</Custom>")).CreateNavigator();
+                using (var listener = new ATXmlWriterTraceListener(file))
+                {
+                    // A message without arguments, as Trace.TraceInformation passes it.
+                    listener.TraceEvent(null, "Src", TraceEventType.Information, 1, "Connected {1}", null);
+                    listener.TraceData(null, "Src", TraceEventType.Information, 2, new XmlLogEntry { Message = "first entry" });
+                    listener.TraceData(null, "Src", TraceEventType.Information, 3, new XmlLogEntry { Message = "second entry", Xml = prepared });
+                    listener.Flush();
+                }
+                var text = File.ReadAllText(file);
+                Assert.Contains("Connected {1}", text);
+                Assert.Contains("<TraceRecord", text);
+                Assert.Contains("first entry", text);
+                Assert.Contains("<Custom>prepared</Custom>", text);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Suspend_helper_is_disposed_with_and_without_an_active_suspension()
+        {
+            int raised = 0;
+            var changes = new ATAutoSuspendChanges((completed, data) => { if (completed) raised++; return null; }, null);
+            using (changes.Suspend())
+                Assert.True(changes.IsSuspendChangesActive);
+            Assert.Equal(1, raised);
+
+            // The owner disposes it at the end of its lifetime, when nothing is suspended.
+            changes.Dispose();
+            Assert.False(changes.IsSuspendChangesActive);
+            Assert.Equal(1, raised);
+        }
+
+        [Fact]
+        public void Enforced_log_state_is_transferred_by_the_data_contract_serializer()
+        {
+            var serializer = new DataContractSerializer(typeof(EnforcedClientLogUserState));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, EnforcedClientLogUserState.LogsRequested);
+                stream.Position = 0;
+                Assert.Equal(EnforcedClientLogUserState.LogsRequested, serializer.ReadObject(stream));
+            }
+        }
+
+        [Fact]
+        public void Process_connector_reports_a_worker_that_ended()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "worker-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var worker = Path.Combine(folder, "worker");
+            File.WriteAllText(worker, "#!/bin/sh\nexit 0\n");
+            Process.Start("chmod", "+x " + worker).WaitForExit();
+            try
+            {
+                var starter = new ATProcessStarter(null, folder, "worker");
+                using (var aborted = new ManualResetEventSlim())
+                using (var connector = new ATProcessConnector<IDisposable>(null, starter, null, ""))
+                {
+                    connector.ProcessAborted += (s, e) => aborted.Set();
+                    starter.Start("");
+                    Assert.True(aborted.Wait(5000));
+                    Assert.True(connector.IsProcessAborted);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }
