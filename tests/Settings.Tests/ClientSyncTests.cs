@@ -57,6 +57,32 @@ namespace Settings.Tests
             }
         }
 
+        [Fact]
+        public void Connector_built_from_a_starter_reports_a_helper_that_ended()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "clientsync-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var helper = Path.Combine(folder, "XpClientSyncOffice365Calendar");
+            File.WriteAllText(helper, "#!/bin/sh\nexit 0\n");
+            Process.Start("chmod", "+x " + helper).WaitForExit();
+            try
+            {
+                var starter = new ATProcessStarter(null, folder, "XpClientSyncOffice365Calendar");
+                using (var aborted = new ManualResetEventSlim())
+                using (var connector = new XpProcessConnector<IClientCalendarSynchronizationService>(null, starter, null, "30"))
+                {
+                    connector.ProcessAborted += (s, e) => aborted.Set();
+                    starter.Start("");
+                    Assert.True(aborted.Wait(5000));
+                    Assert.True(connector.IsProcessAborted);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         private class ProbeHost : XpProcessHost<IClientCalendarSynchronizationService>
         {
             public ProbeHost(string[] a_args) : base(null, a_args, typeof(CalendarSyncService)) { }
