@@ -14,6 +14,7 @@ using CALBEREL.Atlas.ExternalProcess.Server;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.Log.TraceListenerExtensions;
 using CALBEREL.Atlas.Model;
+using CALBEREL.Atlas.Net;
 using CALBEREL.Atlas.Query;
 using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.ScheduleCollection;
@@ -306,6 +307,30 @@ namespace Core.Tests
                     Assert.True(aborted.Wait(5000));
                     Assert.True(connector.IsProcessAborted);
                 }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void Dumpcap_adapter_list_finds_the_loopback_adapter()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "dumpcap-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var dumpcap = Path.Combine(folder, "dumpcap.exe");
+            File.WriteAllText(dumpcap, "#!/bin/sh\ncat <<'EOF'\n1. \\Device\\NPF_Loopback (*) UX Network Dispatcher Virtual Miniport Driver\n"
+                + "2. \\Device\\NPF_{5DED40E8-D965-4F53-B928-AA9C2C32EF8D} (Intel(R) I210 Gigabit Network Connection Driver)\nEOF\n");
+            Process.Start("chmod", "+x " + dumpcap).WaitForExit();
+            try
+            {
+                var infos = new ATWinDumpAdapterInfos();
+                Assert.True(infos.TryReload(out string error, null, folder), error);
+                Assert.Equal(2, infos.AdapterList.Count);
+                Assert.True(infos.TryGetDefaultLoopbackAdapter(out ATWinDumpAdapter loopback, out error), error);
+                Assert.Equal(1, loopback.Index);
+                Assert.Equal("UX Network Dispatcher Virtual Miniport Driver", loopback.Description);
             }
             finally
             {
