@@ -337,5 +337,17 @@ namespace Core.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void Converting_read_only_view_shows_the_items_already_in_its_source()
+        {
+            ATWeakEventManagerServices.UseWPFImplementation = false;
+            var source = new ATObservableCollection<int>(new[] { 1, 2 }, false);
+            var view = new ATReadOnlyObservableCollection<string>(source, false, x => "#" + x);
+            Assert.Equal(new[] { "#1", "#2" }, view.ToList());
+
+            source.Add(3);
+            Assert.Equal(new[] { "#1", "#2", "#3" }, view.ToList());
+        }
     }
 }
