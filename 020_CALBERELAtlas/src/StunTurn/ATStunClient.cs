@@ -22,7 +22,8 @@ namespace CALBEREL.Atlas.StunTurn {
         // The socket is bound to any local IPv4 address on a port chosen by the system; failures
         // here are reported through the outer catch as a completed task.
         var udpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-        udpSocket.Bind(new IPEndPoint(IPAddress.Any, 0));
+        try { udpSocket.Bind(new IPEndPoint(IPAddress.Any, 0)); }
+        catch { udpSocket.Close(); throw; }
         return Task.Run(() => {
           try {
             STUN_Message responseTest1 = null;
@@ -63,6 +64,8 @@ namespace CALBEREL.Atlas.StunTurn {
           } catch (Exception exc) {
             logger.WARNING(exc);
             return new ATStunTurnMessage(exc.Message);
+          } finally {
+            udpSocket.Close();
           }
         });
       }
