@@ -48,7 +48,7 @@ namespace CALBEREL.Atlas.TPL
             var wait = m_semaphore.WaitAsync(timeout, cancellationToken);
             // Fast path: the lock was taken synchronously, so the cached completed task is
             // returned and no continuation is allocated.
-            if (wait.IsCompleted && wait.Result) {
+            if (wait.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && wait.Result) {
                 return m_releaserTrue.Value;
             }
 
@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.TPL
             // Without a timeout, a completed wait means the slot was taken, except when the token
             // is already cancelled and the task completes as Canceled.
             var wait = m_semaphore.WaitAsync(cancellationToken);
-            if (wait.IsCompleted) {
+            if (wait.Status == System.Threading.Tasks.TaskStatus.RanToCompletion) {
                 return m_releaserTrue.Value;
             }
 
