@@ -146,25 +146,19 @@ namespace CALBEREL.Atlas.TPL
             m_lock.EnterReadLock();
             try {
                 // ConcurrentDictionary may run the add factory more than once for the same key
-                // under contention. A losing run has still created a queue and enqueued the
-                // action, and that queue is then dropped. ret holds whichever result was assigned
-                // last.
-                m_dispatcher.AddOrUpdate(a_key,
+                // under contention. A losing run has only created a queue, which is then dropped.
+                // The action is enqueued once, on the queue that is stored for the key.
+                var item = m_dispatcher.GetOrAdd(a_key,
                     (k) => {
                         var newQueue = m_queueFactory();
                         if (!newQueue.IsEnqueueActionSupported) {
-                            // The factory throws from inside AddOrUpdate, so no entry is added and
+                            // The factory throws from inside GetOrAdd, so no entry is added and
                             // the exception reaches the caller.
                             throw new InvalidOperationException("EnqueueAction not supported");
                         }
-                        var newItem = new QueueItem(newQueue);
-                        ret = newItem.EnqueueAction(a_action);
-                        return newItem;
-                    },
-                    (k, v) => {
-                        ret = v.EnqueueAction(a_action);
-                        return v;
+                        return new QueueItem(newQueue);
                     });
+                ret = item.EnqueueAction(a_action);
             }
             finally {
                 // StartTimer runs while the read lock is still held, so cleanup cannot run between
@@ -194,22 +188,17 @@ namespace CALBEREL.Atlas.TPL
 
             m_lock.EnterReadLock();
             try {
-                // The same AddOrUpdate pattern as EnqueueAction. Work is enqueued inside the
-                // factory or update delegate, so it happens under the read lock.
-                m_dispatcher.AddOrUpdate(a_key,
+                // The same GetOrAdd pattern as EnqueueAction. Work is enqueued once, under the
+                // read lock, on the queue that is stored for the key.
+                var item = m_dispatcher.GetOrAdd(a_key,
                     (k) => {
                         var newQueue = m_queueFactory();
                         if (!newQueue.IsEnqueueFuncSupported) {
                             throw new InvalidOperationException("EnqueueFunc not supported");
                         }
-                        var newItem = new QueueItem(newQueue);
-                        ret = newItem.EnqueueFunc(a_action);
-                        return newItem;
-                    },
-                    (k, v) => {
-                        ret = v.EnqueueFunc(a_action);
-                        return v;
+                        return new QueueItem(newQueue);
                     });
+                ret = item.EnqueueFunc(a_action);
             }
             finally {
                 StartTimer();
@@ -241,21 +230,16 @@ namespace CALBEREL.Atlas.TPL
                 // The queue kind comes from the factory, so the factory must produce a queue that
                 // reports IsEnqueueFunc2Supported. ATTaskQueue does not, and the add factory
                 // throws for it.
-                m_dispatcher.AddOrUpdate(a_key,
+                var item = m_dispatcher.GetOrAdd(a_key,
                     (k) => {
 
                         var newQueue = m_queueFactory();
                         if (!newQueue.IsEnqueueFunc2Supported) {
                             throw new InvalidOperationException("EnqueueFunc<TResult> not supported");
                         }
-                        var newItem = new QueueItem(newQueue);
-                        ret = newItem.EnqueueFunc2<TResult>(a_action);
-                        return newItem;
-                    },
-                    (k, v) => {
-                        ret = v.EnqueueFunc2<TResult>(a_action);
-                        return v;
+                        return new QueueItem(newQueue);
                     });
+                ret = item.EnqueueFunc2<TResult>(a_action);
             }
             finally {
                 StartTimer();
