@@ -66,10 +66,13 @@ namespace CALBEREL.Atlas.TPL
             var tcs = new TaskCompletionSource<TNewResult>(TaskContinuationOptions.DenyChildAttach);
             a_task.ContinueWith(t =>
             {
-                // This does not return. Execution falls through, and the continuation function
-                // still runs even though the result is already cancelled.
+                // Once the result is cancelled this returns, and the continuation function
+                // does not run.
                 if (a_cancellationToken.HasValue && a_cancellationToken.Value.IsCancellationRequested)
+                {
                     tcs.SetCanceled();
+                    return;
+                }
                 try
                 {
                     // The inner ContinueWith has no scheduler argument, so it runs on the
@@ -77,8 +80,7 @@ namespace CALBEREL.Atlas.TPL
                     // and the catch faults the result.
                     a_continuationFunction(t).ContinueWith(t2 =>
                     {
-                        // Try-setters are used because the result may already be cancelled from
-                        // the earlier check.
+                        // Try-setters are used so a result that is already set is left as it is.
                         if ((a_cancellationToken.HasValue && a_cancellationToken.Value.IsCancellationRequested) || t2.IsCanceled)
                             tcs.TrySetCanceled();
                         else if (t2.IsFaulted)
@@ -108,9 +110,12 @@ namespace CALBEREL.Atlas.TPL
             var tcs = new TaskCompletionSource<TNewResult>(TaskContinuationOptions.DenyChildAttach);
             a_task.ContinueWith(t =>
             {
-                // Same cancellation fall-through as the generic overload.
+                // Same cancellation handling as the generic overload.
                 if (a_cancellationToken.HasValue && a_cancellationToken.Value.IsCancellationRequested)
+                {
                     tcs.SetCanceled();
+                    return;
+                }
                 try
                 {
                     a_continuationFunction(t).ContinueWith(t2 =>
@@ -145,7 +150,10 @@ namespace CALBEREL.Atlas.TPL
             a_task.ContinueWith(t =>
             {
                 if (a_cancellationToken.HasValue && a_cancellationToken.Value.IsCancellationRequested)
+                {
                     tcs.SetCanceled();
+                    return;
+                }
                 try
                 {
                     a_continuationFunction(t).ContinueWith(t2 =>
