@@ -233,8 +233,10 @@ namespace CALBEREL.Atlas.User
                 {
                     first = first + "." + display;
                 }
-                // Keeps the last 61 characters, which may cut into the start of the name.
-                if (first.Length > 61) { first = first.Substring(first.Length - 61); }
+                // Keeps the last characters that fit beside the Guid within 61, which may cut into
+                // the start of the name.
+                var tagLen = 61 - guidString.Length - 1;
+                if (first.Length > tagLen) { first = first.Substring(first.Length - tagLen); }
             }
 
             // Normalizing again merges the doubled dots left by an empty last name.
