@@ -276,9 +276,8 @@ namespace CALBEREL.Atlas.Visualization
 			}
 			if (obj != null && obj is ATVisualListItem)
 			{
-				// Equality compares key hash codes only, so two items whose different keys share a
-				// hash code are counted as equal.
-				return ((ATVisualListItem)obj).GetHashCode().Equals(this.GetHashCode());
+				// Equality compares the keys themselves, matching the key-based hash code.
+				return string.Equals(((ATVisualListItem)obj).Key, this.Key);
 			}
 
 			return false;
