@@ -52,6 +52,7 @@ namespace CALBEREL.Atlas.Visualization
       {
         m_parameters = a_parameters;
       }
+      m_errorText = string.Empty;
       ValuesChanged = false;
     }
 
