@@ -28,17 +28,20 @@ namespace CALBEREL.Atlas.Visualization
       SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "SharedLib.Calberel.Atlas.Visualization.ATGuid.#EmptyGuid()")]
       set
       {
-        // The ID is recorded, but the old item's ID is never dropped from guidList, and the slot
-        // is written even when the ID is already present.
+        // The old item's ID is dropped from guidList and the new one recorded; a value whose ID is
+        // already held by another item is silently dropped.
         lock (guidList.SyncRoot)
         {
-          if (!guidList.ContainsKey(value.ID))
+          IATVisualObject old = base[index];
+          if (old.ID != value.ID && guidList.ContainsKey(value.ID))
           {
-            guidList.Add(value.ID, value.ID);
+            return;
           }
-        }
+          guidList.Remove(old.ID);
+          guidList[value.ID] = value.ID;
 
-        base[index] = value;
+          base[index] = value;
+        }
       }
     }
 
