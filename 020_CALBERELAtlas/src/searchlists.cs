@@ -652,7 +652,7 @@ namespace CALBEREL.Atlas
 		
 		/// <summary>
 		/// 
-		///  GetHashCode des Members m_table.
+		///  Hash-Code aus dem Inhalt des Members m_table.
 		/// 
 		/// </summary>
 		/// <returns>
@@ -663,7 +663,12 @@ namespace CALBEREL.Atlas
 		/// </returns>
 		public override int GetHashCode()
 		{
-			return m_table.GetHashCode();
+			int hash = 0;
+			foreach(string s in KeysDeepCopy)
+			{
+				hash ^= s.GetHashCode();
+			}
+			return hash;
 		}
 	} // class ATSearchListString
 } // namespace CALBEREL.Atlas
