@@ -223,7 +223,7 @@ namespace CALBEREL.XpSyncOutlookOM
                     _frmSync.CloseSafe();
                 }
 
-                if (SyncForm.Visible)
+                if (SyncForm.Visible && !StopRequested)
                 {
                     SyncForm.Invoke(new MethodInvoker(() =>
                     {

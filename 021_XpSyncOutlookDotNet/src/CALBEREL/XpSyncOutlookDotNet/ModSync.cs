@@ -33,7 +33,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
     static readonly object                 s_mylock            = new object();
     private static AUPClient               s_aupClient         = null;
 
-    private static readonly frmSync        s_frmSync           = new frmSync();
+    private static frmSync                 s_frmSync           = new frmSync();
     internal static frmSync SyncForm { get { return s_frmSync; } }
 
     internal static System.Globalization.CultureInfo Language { get; set; }
@@ -107,6 +107,8 @@ namespace CALBEREL.XpSyncOutlookDotNet
         runSyncForm.IsBackground = false;
         runSyncForm.SetApartmentState(ApartmentState.STA);
         StopRequested = false;
+        if (s_frmSync.IsDisposed)
+          s_frmSync = new frmSync();
         SyncForm.CloseWhenFinished = a_closeWhenFinished;
         var showUi = false;
         // The "StartModeApplication" path only shows the form; it neither raises OnStarted nor
@@ -230,7 +232,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
         {
           s_frmSync.Close();
         }
-        if (SyncForm.Visible)
+        if (SyncForm.Visible && !StopRequested)
           SyncForm.Invoke(new MethodInvoker(()=>
           {
             SyncForm.LblSync = ResX.RES_SyncSuccess;
@@ -634,6 +636,8 @@ namespace CALBEREL.XpSyncOutlookDotNet
     {
       try
       {
+        if (s_frmSync.IsDisposed)
+          s_frmSync = new frmSync();
         // Run it.
         Application.Run(s_frmSync);
 
