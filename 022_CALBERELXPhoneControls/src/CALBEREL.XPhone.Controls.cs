@@ -429,11 +429,10 @@ namespace CALBEREL.XPhone.Controls
                     var padRight = Padding.Right < 9 ? 9 : Padding.Right;
 
                     Padding = new Thickness(padLeft, Padding.Top, padRight, Padding.Bottom);
-                    // The font weight is recorded only in this branch. Otherwise the field keeps
-                    // its default value, and the mouse-up and mouse-leave handlers restore that
-                    // value.
-                    m_originalFontWeight = FontWeight;
                 }
+                // The font weight is recorded on every load, and the mouse-up and mouse-leave
+                // handlers restore that value.
+                m_originalFontWeight = FontWeight;
                 // Forced on every load, so it overrides any IsReadOnly value set in markup.
                 IsReadOnly = true;
 
@@ -472,6 +471,8 @@ namespace CALBEREL.XPhone.Controls
 
         private void OnUnloaded(object a_sender, RoutedEventArgs a_args)
         {
+            var dpd = DependencyPropertyDescriptor.FromProperty(IsSelectionActiveProperty, typeof(ButtonTextBox));
+            dpd?.RemoveValueChanged(this, OnIsSelectionActiveChanged);
         }
 
         private void RegisterOnExecuteChangedEvent(ICommand a_oldValue, ICommand a_newValue)
