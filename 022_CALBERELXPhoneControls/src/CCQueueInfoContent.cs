@@ -178,12 +178,8 @@ namespace CALBEREL.XPhone.Controls
         /// <param name="a_e">Event data.</param>
         private void OnUnloaded(object a_sender, RoutedEventArgs a_e)
         {
-            // Drops both handlers and all PropertyChanged subscribers, so the control holds no
-            // references after unload. Handlers are added only in the constructor.
-            IsVisibleChanged -= OnVisibleChanged;
-            Unloaded -= OnUnloaded;
-
-            PropertyChanged = null;
+            // The visibility handler and the PropertyChanged subscribers stay, so a control that is
+            // loaded again, e.g. in a popup opened again, refreshes its waiting calls when shown.
             m_showQueueDetailsCommand = null;
         }
 
