@@ -391,7 +391,7 @@ namespace CALBEREL.XPhone.Controls
                 {
                     // Enter and Space run the same code path as a left mouse click, so keyboard
                     // users can trigger whatever the click does.
-                    this.OnMouseLeftButtonUp(new System.Windows.Input.MouseButtonEventArgs(
+                    this.RaiseEvent(new System.Windows.Input.MouseButtonEventArgs(
                         System.Windows.Input.Mouse.PrimaryDevice,
                         0,
                         System.Windows.Input.MouseButton.Left)
