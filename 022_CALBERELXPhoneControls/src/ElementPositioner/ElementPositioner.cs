@@ -6,8 +6,8 @@ namespace CALBEREL.XPhone.Controls.ElementPositioner;
 
 /// <summary>
 /// Marks the first and last item containers of an ItemsControl. Each setter resets the previously
-/// marked element to Middle before marking the new one, so at most one element carries First and
-/// one carries Last.
+/// marked element to Middle before marking the new one, unless the Last setter's old element now
+/// carries First, so at most one element carries First and one carries Last.
 /// </summary>
 public class ElementPositioner : DependencyObject
 {
@@ -38,7 +38,7 @@ public class ElementPositioner : DependencyObject
         get => _lastElement;
         set
         {
-            if (_lastElement != null)
+            if (_lastElement != null && _lastElement != _firstElement)
                 _lastElement._SetElementPosition(Enum.ElementPosition.Middle);
             _lastElement = value;
             if (_lastElement != null)
