@@ -531,7 +531,8 @@ namespace CALBEREL.XPhone.Controls
                     e.Key == Key.PageUp || e.Key == Key.PageDown)
                 {
                     var headerSelector = HeaderSelector;
-                    if (headerSelector != null)
+                    if (headerSelector != null && (ReferenceEquals(e.OriginalSource, this) ||
+                        (e.OriginalSource is Visual source && headerSelector.IsAncestorOf(source))))
                     {
                         // Reuses the header's key logic so navigation also works while the tab
                         // control itself has focus.
@@ -1144,11 +1145,11 @@ namespace CALBEREL.XPhone.Controls
                     if (headerSelector != null && nextSelectedItem != null)
                     {
                         // The header is set first, and the resulting selection change moves the
-                        // marker. The index is looked up in the visible header list and is only
-                        // range-checked against Items.
+                        // marker. The index is looked up in Items and range-checked against
+                        // Items.
                         headerSelector.SelectedItem = nextSelectedItem;
                         
-                        var itemIndex = headerSelector.Items.IndexOf(nextSelectedItem);
+                        var itemIndex = Items.IndexOf(nextSelectedItem);
                         if (itemIndex >= 0 && itemIndex < Items.Count)
                         {
                             SelectedIndex = itemIndex;
