@@ -829,7 +829,16 @@ namespace CALBEREL.XPhone.Controls {
                     {
                         // In WPF, when popup is open, selection happens when ENTER is pressed with focus in popup
                         // We shouldn't handle this at the ComboBox level, let the items handle it
+                        bool wasNavigating = m_isKeyboardNavigating;
                         m_isKeyboardNavigating = false;
+                        // An item already selected by Home or End causes no further selection change,
+                        // so it is activated here.
+                        if (wasNavigating && GetHighlightedItemIndex() == SelectedIndex
+                            && SelectedItem is Tuple<XPForwarding, string> current
+                            && !current.Item1.IsActive && current.Item1.CanSetActive)
+                        {
+                            ExecuteSelectedForwarding();
+                        }
                         // Don't mark as handled - let the focused item handle selection
                     }
                     else
@@ -1021,6 +1030,13 @@ namespace CALBEREL.XPhone.Controls {
             }
         }
         
+        protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+        {
+            // Mouse input ends keyboard browsing, so a pick with the mouse activates the forwarding.
+            m_isKeyboardNavigating = false;
+            base.OnPreviewMouseDown(e);
+        }
+
         protected override AutomationPeer OnCreateAutomationPeer()
         {
             // Uses a dedicated peer for this control instead of the standard ComboBox peer.
