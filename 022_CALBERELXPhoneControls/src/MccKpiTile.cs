@@ -525,7 +525,7 @@ namespace CALBEREL.XPhone.Controls
                             }
                             // The DispatcherTimer constructor that takes a callback starts the
                             // timer at once. GetLongestWaitingCallKpi stops and restarts this
-                            // timer without a null check, so the timer has to exist before that
+                            // timer, so the timer has to exist before that
                             // method first runs.
                             if (m_longestWaitingCallTimeTimer == null)
                             {
@@ -650,12 +650,8 @@ namespace CALBEREL.XPhone.Controls
         {
             try
             {
-                // Unsubscribe event handlers
-                PreviewKeyDown -= new KeyEventHandler(OnPreviewKeyDown);
-                GotFocus -= new RoutedEventHandler(OnGotFocus);
-                IsKeyboardFocusWithinChanged -= OnIsKeyboardFocusWithinChanged;
-                IsVisibleChanged -= OnIsVisibleChanged;
-
+                // The key, focus and visibility handlers of the constructor stay attached, so a tile
+                // that is loaded again keeps its keyboard and accessibility behaviour.
                 if(m_longestWaitingCallTimeTimer!=null)
                 {
                     m_longestWaitingCallTimeTimer.Stop();
@@ -955,7 +951,7 @@ namespace CALBEREL.XPhone.Controls
             {
                 // The timer is stopped here and restarted at the end. An event-driven refresh
                 // therefore pushes the next tick a full interval out.
-                m_longestWaitingCallTimeTimer.Stop();
+                m_longestWaitingCallTimeTimer?.Stop();
                 // Offline keeps -1; the branches below set 0 or 2. Every change of this value or
                 // of KpiValue rebuilds the accessible name.
                 EscalationLevel = -1;
@@ -1024,7 +1020,7 @@ namespace CALBEREL.XPhone.Controls
                         KpiIcon = Application.Current.Resources["TeamDeskWaitingTimeKpiGreenDrawingBrush"];
                     }
                 }
-                m_longestWaitingCallTimeTimer.Start();
+                m_longestWaitingCallTimeTimer?.Start();
             }
         }
 
