@@ -18,7 +18,7 @@ namespace CALBEREL.XPhone.Controls
 	public sealed class PresenceViewer : Control
 	{
 		/// <summary>
-		/// Set only after the first OnApplyTemplate and cleared on unload; Status changes before
+		/// Set after OnApplyTemplate or when loaded again, and cleared on unload; Status changes before
 		/// that are ignored because there is no Image to update yet.
 		/// </summary>
 		private bool m_isTemplateApplied;
@@ -47,12 +47,32 @@ namespace CALBEREL.XPhone.Controls
 		public PresenceViewer()
 		{
 			Unloaded += OnUnloaded;
+			Loaded += OnLoaded;
+		}
+
+		private void OnLoaded(object sender, RoutedEventArgs e)
+		{
+			if (m_isTemplateApplied || this.FindVisualChild<Image>() == null)
+			{
+				return;
+			}
+			Unloaded -= OnUnloaded;
+			Unloaded += OnUnloaded;
+			m_isTemplateApplied = true;
+			if (Status != null)
+			{
+				UpdateControl(IsTallImage, IsNarrow);
+			}
+			else
+			{
+				UpdateDefaultStatusControl(IsTallImage, IsNarrow);
+			}
 		}
 
 		/// <summary>
 		/// Clears the Opacity binding so the unloaded border stops following the shared animation
-		/// controller. The handler detaches itself, so a control loaded again does not get this
-		/// cleanup a second time.
+		/// controller. The handler detaches itself; OnLoaded attaches it again when the control is
+		/// loaded again.
 		/// </summary>
 		private void OnUnloaded(object sender, RoutedEventArgs e)
 		{
