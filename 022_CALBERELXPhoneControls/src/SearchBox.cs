@@ -120,7 +120,7 @@ namespace CALBEREL.XPhone.Controls
 				( "ContextMenuIsOpen",
 				  typeof(bool),
 				  typeof(SearchBox),
-				  new PropertyMetadata(null));
+				  new PropertyMetadata(false));
 
 		/// <summary>
 		/// Identifies the <see cref="SearchBox.IsDropDownButtonEnabled"/> attached property.
@@ -355,8 +355,8 @@ namespace CALBEREL.XPhone.Controls
 		/// <exclude></exclude>
 		public override void OnApplyTemplate()
 		{
-			// Loaded and Unloaded are attached at most once. SearchBox_Unloaded detaches them and
-			// resets the flag, so they are attached again only when a template is applied.
+			// Loaded and Unloaded are attached at most once. They stay attached across unload and
+			// load, so the template part handlers are attached again on each load.
 			if(!m_isLoadedEventSubscribed)
 			{
 				this.Loaded += SearchBox_Loaded;
@@ -698,11 +698,7 @@ namespace CALBEREL.XPhone.Controls
 				this.m_trackedContextMenu = null;
 			}
 
-			// CommandManager is cleared here and is not restored on a later load.
-			this.Loaded -= SearchBox_Loaded;
-			this.Unloaded -= SearchBox_Unloaded;
-			this.m_isLoadedEventSubscribed = false;
-			this.CommandManager = null; 
+			// Loaded, Unloaded and CommandManager are kept so that a later load works as before.
 		}
 
 		#endregion
