@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -154,6 +155,10 @@ namespace CALBEREL.XPhone.Controls
                     // null-conditional call below tolerates a peer that still cannot be created.
                     automationPeer = UIElementAutomationPeer.CreatePeerForElement(this);
                 }
+
+                // Attach the message to this control as a live region so it is read out
+                AutomationProperties.SetName(this, a_message);
+                AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);
 
                 // Raise a live region change notification
                 automationPeer?.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
