@@ -528,11 +528,11 @@ namespace CALBEREL.XPhone.Controls
 							{
 								// The removal task is started but neither awaited nor observed.
 								// The method returns false either way, so the toolbar never runs
-								// the command itself, and IsInteractionInProgress stays true on
-								// this path.
+								// the command itself.
 								Task.FromResult(ComponentContacts.ContactList.RemoveGroupAsync(tg));
 							}
 						}
+						IsInteractionInProgress = false;
 						return Task.FromResult(false);
 
 					case ATCommandId.ContactRemoveFromGroup:
