@@ -139,12 +139,13 @@ namespace CALBEREL.XPhone.Controls
       a_command.SetCommandData( "name", groupName );
       // Trim keeps surrounding spaces out of both the stored name and the well-known check, but
       // the emptiness check below reads the untrimmed Tag. When the new name collides, this
-      // returns early and leaves IsInteractionInProgress set.
+      // returns early after clearing IsInteractionInProgress.
       if( !string.IsNullOrWhiteSpace( renameDlg.Tag as string ) && this.ComponentContacts != null &&
           this.ComponentContacts.ContactList.WellKnownGroupNamesLower.Contains( groupName.ToLower() ) )
       {
         // error: cannot rename group to well-known group
         ShowMessageDialog( CALBEREL.XPhone.Properties.Resource.Principal_CannotRenameGroupToWellKnown, a_command.CommandText.ToString(), MessageBoxButton.OK );
+        IsInteractionInProgress = false;
         return Task.FromResult( false );
       }
       IsInteractionInProgress = false;
