@@ -342,8 +342,8 @@ namespace CALBEREL.XPhone.Controls
         #region Constructor
 
         /// <summary>
-        /// The constructor subscribes to Loaded, Unloaded and generator status changes; all three
-        /// are removed again in XComboBoxUnloaded.
+        /// The constructor subscribes to Loaded, Unloaded and generator status changes; the last two
+        /// are removed in XComboBoxUnloaded and added again in XComboBoxLoaded.
         /// </summary>
         public XComboBox()
         {
@@ -370,6 +370,10 @@ namespace CALBEREL.XPhone.Controls
             // Runs the first position adjustment once the visual tree exists; before Loaded the
             // template parts cannot be measured.
             _elementPositioner.AdjustElementPositions(this);
+            ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
+            ItemContainerGenerator.StatusChanged += ItemContainerGeneratorStatusChanged;
+            Unloaded -= XComboBoxUnloaded;
+            Unloaded += XComboBoxUnloaded;
             // With no dedicated template for the chosen entry, the normal item template is used.
             // This is set again on load because ItemTemplate may have been set before any change
             // callback ran.
@@ -388,10 +392,9 @@ namespace CALBEREL.XPhone.Controls
             }
             _elementPositioner.CleanResources();
 
-            // After unload, the control no longer reacts to loading or generator events. A control
-            // that is unloaded and later loaded again will not run XComboBoxLoaded a second time.
+            // After unload, the control no longer reacts to generator events until it is loaded
+            // again; XComboBoxLoaded stays subscribed and restores these handlers.
             ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
-            Loaded -= XComboBoxLoaded;
             Unloaded -= XComboBoxUnloaded;
             EditableTextBox = null;
         }
