@@ -292,22 +292,14 @@ namespace CALBEREL.XPhone.Controls
 		}
 
 		/// <summary>
-		/// All handlers, including Loaded, are detached here and are not added back. A control that
-		/// is unloaded and then loaded again, for example by moving it to another tab, no longer
-		/// reacts to keys, selection, dropdown opening or closing, or focus.
+		/// The control's own handlers stay attached, so a control that is unloaded and then loaded
+		/// again, for example by moving it to another tab, still reacts to keys, selection, dropdown
+		/// opening or closing, and focus.
 		/// </summary>
 		private void DeviceSelector_Unloaded(object sender, RoutedEventArgs e)
 		{
 			try
 			{
-				PreviewKeyDown -= OnPreviewKeyDown;
-				SelectionChanged -= this.DeviceSelector_SelectionChanged;
-				Loaded -= DeviceSelector_Loaded;
-				Unloaded -= DeviceSelector_Unloaded;
-				DropDownOpened -= DeviceSelector_DropDownOpened;
-				DropDownClosed -= DeviceSelector_DropDownClosed;
-				GotFocus -= DeviceSelector_GotFocus;
-
 				m_activeDevice = null;
 			}
 			catch (Exception ex)

@@ -87,10 +87,9 @@ namespace CALBEREL.XPhone.Controls
 		}
 
 		/// <summary>
-		/// Every handler is detached on the first unload, including Loaded. A control that is
-		/// unloaded and loaded again, for example by a virtualizing list or a tab switch, loses
-		/// keyboard and accessibility handling. The header descriptor is also set to null, so
-		/// header changes are no longer tracked.
+		/// Releases the header descriptor subscription on unload. It is subscribed again in the
+		/// Loaded handler, so a control that is unloaded and loaded again keeps tracking header
+		/// changes. The control's own event handlers stay attached.
 		/// </summary>
 		private void XExpander_Unloaded(object sender, RoutedEventArgs e)
 		{
@@ -99,14 +98,6 @@ namespace CALBEREL.XPhone.Controls
 				m_headerPropertyDescriptor.RemoveValueChanged(this, OnHeaderChanged);
 				m_headerPropertyDescriptor = null;
 			}
-			Loaded -= XExpander_Loaded;
-			Unloaded -= XExpander_Unloaded;
-			Expanded -= XExpander_Expanded;
-			Collapsed -= XExpander_Collapsed;
-			KeyDown -= XExpander_KeyDown;
-			PreviewKeyUp -= XExpander_PreviewKeyUp;
-			GotFocus -= XExpander_GotFocus;
-			LostFocus -= XExpander_LostFocus;
 		}
 
 		private void XExpander_GotFocus(object sender, RoutedEventArgs e)
@@ -320,6 +311,12 @@ namespace CALBEREL.XPhone.Controls
 		{
 			try
 			{
+				if (m_headerPropertyDescriptor == null)
+				{
+					m_headerPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(HeaderProperty, typeof(XExpander));
+					m_headerPropertyDescriptor?.AddValueChanged(this, OnHeaderChanged);
+				}
+				
 				// Calculate initial header text for all accessibility modes
 				UpdateAccessibilityProperties();
 				
@@ -360,11 +357,7 @@ namespace CALBEREL.XPhone.Controls
 					toggleButton.ApplyTemplate();
 					
 					// Get the header text for the ToggleButton
-					string headerText = AutomationProperties.GetName(this);
-					if (string.IsNullOrWhiteSpace(headerText))
-					{
-						headerText = GetHeaderText();
-					}
+					string headerText = GetHeaderText();
 					
 					string expandedState = IsExpanded ? 
 						Resource.ScreenReader_XExpanderExpanded_Short : 
@@ -575,8 +568,13 @@ namespace CALBEREL.XPhone.Controls
 						
 					// Left collapses an expanded section. When the section is already collapsed,
 					// Left moves to the action menu instead. Right works the same way in the
-					// opposite direction. Both keys are always marked handled.
+					// opposite direction. Both keys act only when pressed on the expander itself or its
+					// header button, and are then marked handled.
 					case Key.Left:
+						if (e.OriginalSource != this && e.OriginalSource != GetTemplateChild("ExpanderButton"))
+						{
+							break;
+						}
 						if (IsExpanded)
 						{
 							// Collapse
@@ -592,6 +590,10 @@ namespace CALBEREL.XPhone.Controls
 						break;
 						
 					case Key.Right:
+						if (e.OriginalSource != this && e.OriginalSource != GetTemplateChild("ExpanderButton"))
+						{
+							break;
+						}
 						if (!IsExpanded)
 						{
 							// Expand
