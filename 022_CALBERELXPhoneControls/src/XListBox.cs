@@ -78,7 +78,7 @@ namespace CALBEREL.XPhone.Controls
         /// </summary>
         public static readonly DependencyProperty IsScrollingProperty =
             DependencyProperty.Register("IsScrolling",
-          typeof(bool), typeof(XListBox), new PropertyMetadata(null));
+          typeof(bool), typeof(XListBox), new PropertyMetadata(false));
 
         static XListBox()
         {
@@ -87,7 +87,7 @@ namespace CALBEREL.XPhone.Controls
 
 
         /// <summary>
-        /// Handlers are attached per instance here and detached again in XListBoxUnloaded.
+        /// Handlers are attached per instance here. StatusChanged is detached in XListBoxUnloaded and reattached in XListBoxLoaded.
         /// </summary>
         public XListBox()
         {
@@ -191,12 +191,14 @@ namespace CALBEREL.XPhone.Controls
 
         void XListBoxLoaded(object sender, RoutedEventArgs e)
         {
+            ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
+            ItemContainerGenerator.StatusChanged += ItemContainerGeneratorStatusChanged;
             m_elementPositioner.AdjustElementPositions(this);
         }
 
         /// <summary>
-        /// The first unload detaches the Loaded, Unloaded and StatusChanged handlers. After that,
-        /// later loads or container generation on this instance no longer adjust item positions.
+        /// An unload detaches the StatusChanged handler. A later load attaches it again and
+        /// adjusts item positions.
         /// </summary>
         void XListBoxUnloaded(object sender, RoutedEventArgs e)
         {
@@ -204,8 +206,6 @@ namespace CALBEREL.XPhone.Controls
             m_elementPositioner.CleanResources();
 
             ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
-            Loaded -= XListBoxLoaded;
-            Unloaded -= XListBoxUnloaded;
         }
 
         /// <summary>

@@ -177,7 +177,9 @@ namespace CALBEREL.XPhone.Controls
         private void XTabControlLoaded(object sender, RoutedEventArgs e)
         {
             // Positions are adjusted on load, when the template is applied and elements can be
-            // reached.
+            // reached. The generator handler detached on unload is attached again.
+            ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
+            ItemContainerGenerator.StatusChanged += ItemContainerGeneratorStatusChanged;
             _elementPositioner.AdjustElementPositions(this);
         }
 
@@ -188,14 +190,10 @@ namespace CALBEREL.XPhone.Controls
         /// <param name="e">Contains state information and event data associated with the event.</param>
         private void XTabControlUnloaded(object sender, RoutedEventArgs e)
         {
-            // Resources are released before the handlers are detached, so a handler that is still
-            // attached cannot reach a cleaned positioner afterwards.
+            // Resources are released before the generator handler is detached. Loaded and Unloaded
+            // stay attached, so loading the control again repositions its elements.
             _elementPositioner.CleanResources();
             ItemContainerGenerator.StatusChanged -= ItemContainerGeneratorStatusChanged;
-            Loaded -= XTabControlLoaded;
-            // After this runs, the control no longer reacts to Loaded, Unloaded or generator
-            // changes. Loading it again does not reposition elements.
-            Unloaded -= XTabControlUnloaded;
         }
 
         /// <summary>
