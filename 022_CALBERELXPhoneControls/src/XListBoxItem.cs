@@ -161,7 +161,7 @@ namespace CALBEREL.XPhone.Controls
         {
             if (ContentTemplateSelector != null && BindingOperations.DisconnectedSource == Content)
             {
-                ContentTemplateSelector.SelectTemplate(this, null);
+                ContentTemplateSelector.SelectTemplate(null, this);
                 ContentTemplateSelector = null;
             }
             this.ClearAllBindings();
