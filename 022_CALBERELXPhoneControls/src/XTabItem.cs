@@ -113,7 +113,7 @@ namespace CALBEREL.XPhone.Controls
             set => SetValue(BadgeProperty, value);
         }
 
-        public static readonly DependencyProperty BubbleProperty = DependencyProperty.Register("Bubble", typeof(bool), typeof(XTabItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty BubbleProperty = DependencyProperty.Register("Bubble", typeof(bool), typeof(XTabItem), new PropertyMetadata(false));
 
         [Description("Gets or sets a Bubble.")]
         [Category("CALBEREL Additional")]
