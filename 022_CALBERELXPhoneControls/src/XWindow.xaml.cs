@@ -247,8 +247,8 @@ namespace CALBEREL.XPhone.Controls
         /// </summary>
         public new void Close()
         {
-            // Only the first call reaches base.Close. Later calls, including re-entrant ones from
-            // close handlers, return early. Because the method is declared new, a call made
+            // Re-entrant calls made while base.Close runs, including those from close handlers,
+            // return early. Because the method is declared new, a call made
             // through a Window reference goes straight to Window.Close.
             m_closeCallCounter++;
 
@@ -258,6 +258,8 @@ namespace CALBEREL.XPhone.Controls
             }
 
             base.Close();
+
+            m_closeCallCounter = 0;
         }
 
         /// <summary>
