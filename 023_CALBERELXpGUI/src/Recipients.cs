@@ -429,7 +429,7 @@ namespace CALBEREL.XpGUI
 			string text = String.Empty;
 			if (null != recipientInfo)
 			{
-				text = "?";
+				text = String.IsNullOrEmpty(recipientInfo.DisplayText) ? "?" : recipientInfo.DisplayText;
 			}
 			else if (null != textBox)
 			{
