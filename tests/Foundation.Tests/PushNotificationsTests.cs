@@ -14,7 +14,8 @@ namespace Foundation.Tests
             Assert.Equal("ACME", ann.Company);
             Assert.Equal("", ann.Department);
             Assert.False(ann.IsResolved());
-            Assert.True(new PNCallAnnouncement(PNCallTypes.Incoming, null, null, null, "Anonymous").IsResolved());
+            Assert.False(new PNCallAnnouncement(PNCallTypes.Incoming, null, null, null, "Anonymous").IsResolved());
+            Assert.True(new PNCallAnnouncement(PNCallTypes.Incoming, null, null, null, "Anna").IsResolved());
             Assert.Null("{not json".GetCallAnnouncement());
         }
 

@@ -151,10 +151,12 @@ namespace CALBEREL.Atlas.PushNotifications.Dto
       {
         long phoneNumber = 0;
 
-        // The name counts as unresolved when its digits alone form a valid long, so "+49 (0) 123"
-        // is unresolved while "Anonymous" (no digits, empty string fails to parse) is resolved.
+        // The name counts as unresolved when it is the placeholder "Anonymous" or its digits alone
+        // form a valid long, so "+49 (0) 123" is unresolved while other names without digits
+        // (empty string fails to parse) are resolved.
         // More than 19 digits overflow the parse and count as resolved.
-        if (!Int64.TryParse(Regex.Replace(pnCallAnnouncement.Name, @"[^0-9]", string.Empty), out phoneNumber))
+        if (!string.Equals(pnCallAnnouncement.Name, "Anonymous", StringComparison.OrdinalIgnoreCase) &&
+          !Int64.TryParse(Regex.Replace(pnCallAnnouncement.Name, @"[^0-9]", string.Empty), out phoneNumber))
         {
           return true;
         }
