@@ -733,7 +733,13 @@ namespace CALBEREL.Dashboard.Client
 			
 			if (a_search.CallContext != null)
             {
+				int lengthBeforeCallContext = urlWithQueryString.Length;
 				AddCallContextToUrl(a_search.CallContext.Value, urlWithQueryString);
+				if (urlWithQueryString.Length > lengthBeforeCallContext)
+				{
+					urlWithQueryString[lengthBeforeCallContext] = sep[0];
+					sep = "&";
+				}
 			}
 
 			if (!string.IsNullOrEmpty(a_search.EMail))
