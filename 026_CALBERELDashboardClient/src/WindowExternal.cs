@@ -72,8 +72,8 @@ namespace CALBEREL.Dashboard.Client
 
         /// <summary>
         /// Script calls return at once because this is async void, so results reach the page only
-        /// through the two handlers. Any exception in the try block, including one thrown by a
-        /// script handler, starts the fallback run, so the action may run twice.
+        /// through the two handlers. An exception raised while the action runs starts the
+        /// fallback run, so the action may run twice.
         /// </summary>
         public async void ExecAction(string applicationID, string actionID, string param, string data, object successHanlder, object errorHandler, int timeout)
         {
@@ -85,6 +85,7 @@ namespace CALBEREL.Dashboard.Client
             if (actionExecutor != null)
             {
                 bool isInvokeWithoutTimeout = false;
+                bool actionExecuted = false;
                 Exception invokeWithTimeoutException = null;
                 try
                 {
@@ -96,6 +97,7 @@ namespace CALBEREL.Dashboard.Client
                         return actionExecutor.Execute(param, data, (int)timeout);
                     });
                     await task;
+                    actionExecuted = true;
 
                     if (task.IsCompleted && (DashboardActionExecutorResult.StateKind)task.Result.State == DashboardActionExecutorResult.StateKind.Success)
                     {
@@ -133,7 +135,8 @@ namespace CALBEREL.Dashboard.Client
                 {
                     // Kept so the fallback can log why the timed run failed.
                     invokeWithTimeoutException = invokeWithoutTimeoutException;
-                    isInvokeWithoutTimeout = true;
+                    isInvokeWithoutTimeout = !actionExecuted;
+                    if (actionExecuted) Log.Common.TRACE(invokeWithoutTimeoutException);
                 }
 
                 //fallback invoke

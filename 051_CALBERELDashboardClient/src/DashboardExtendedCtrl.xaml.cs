@@ -895,6 +895,7 @@ namespace CALBEREL.Dashboard.Client
       if(l_executor != null)
       {
         var l_isInvokeWithoutTimeout = false;
+        var l_actionExecuted = false;
         Exception l_invokeWithTimeoutException = null;
         try
         {
@@ -905,6 +906,7 @@ namespace CALBEREL.Dashboard.Client
           });
 
           await l_task;
+          l_actionExecuted = true;
 
           if(l_task.IsCompleted && l_task.Result.State == DashboardActionExecutorResult.StateKind.Ok)
           {
@@ -931,7 +933,8 @@ namespace CALBEREL.Dashboard.Client
         catch(Exception l_ex)
         {
           l_invokeWithTimeoutException = l_ex;
-          l_isInvokeWithoutTimeout = true;
+          l_isInvokeWithoutTimeout = !l_actionExecuted;
+          if(l_actionExecuted) Log.TRACE(l_ex);
         }
 
         if(l_isInvokeWithoutTimeout)
