@@ -86,8 +86,8 @@ namespace CALBEREL.Atlas.XPhoneConnector
 
             // If a sync is already running it is not restarted, and the returned task completes
             // when that running sync stops.
-            if (!service.IsStarted)
-                service.Start(syncFlags, null);
+            if (!service.IsStarted && !service.Start(syncFlags, null))
+                groupwareSyncTask.OnStartFailed();
 
             return groupwareSyncTask.Task;
         }
@@ -108,6 +108,18 @@ namespace CALBEREL.Atlas.XPhoneConnector
 
             public void OnStarted(EnCALBERELGroupWareSyncFlags a_flags, object a_options)
             {
+            }
+
+            public void OnStartFailed()
+            {
+                if (m_cookie != 0)
+                {
+                    try { m_service.Unadvise(m_cookie); }
+                    catch { }
+                    finally { m_cookie = 0; }
+                }
+
+                TrySetException(new InvalidOperationException("Failed starting the groupware sync"));
             }
 
             /// <summary>
