@@ -298,6 +298,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 if (!ConnectorConnected())
                 {
                     ClientConnector = await GetConnectorAsync(a_syncForm).ContinueWithThreadPool();
+                    _aupClient = null;
                     // Checked again because the returned connector can be non-null while its open
                     // failed. Only the Connected state counts as success.
                     if (!ConnectorConnected())
@@ -310,8 +311,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 {
                     Logger.INFO("ClientConnector is connected");
                 }
-                // Created only once and kept across later reconnects, since nothing here resets
-                // it.
+                // Created again for each new connector, and kept while the connector is reused.
                 if (_aupClient == null)
                 {
                     _aupClient = new AUPClient(ClientConnector.Unity, null, true, true);
@@ -350,6 +350,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 if (!ConnectorConnected())
                 {
                     ClientConnector = GetConnector(a_syncForm);
+                    _aupClient = null;
                     // Checked again because the returned connector can be non-null while its open
                     // failed. Only the Connected state counts as success.
                     if (!ConnectorConnected())

@@ -284,6 +284,7 @@ internal class AUPConnection
 				// The connector is always reassigned here, so a failed open leaves ClientConnector
 				// null or disconnected; the second check catches both and no AUPClient is created.
 				ClientConnector = await GetConnectorAsync(a_syncForm).ContinueWithThreadPool();
+				_aupClient = null;
 				if (!ConnectorConnected())
 				{
 					Logger.WARNING("ClientConnector == null. Unable to create ClientConnector.");
@@ -294,8 +295,7 @@ internal class AUPConnection
 			{
 				Logger.INFO("ClientConnector is connected");
 			}
-			// An existing AUPClient is kept across reconnects, so it stays bound to the Unity
-			// container of the connector it was first created with.
+			// Created again for each new connector, and kept while the connector is reused.
 			if (_aupClient == null)
 			{
 				_aupClient = new AUPClient(ClientConnector.Unity);
@@ -327,6 +327,7 @@ internal class AUPConnection
 			if (!ConnectorConnected())
 			{
 				ClientConnector = GetConnector(a_syncForm);
+				_aupClient = null;
 				if (!ConnectorConnected())
 				{
 					Logger.WARNING("ClientConnector == null. Unable to create ClientConnector.");
