@@ -50,9 +50,9 @@ namespace CALBEREL.XpSyncNotesDotNet
                     return;
                 }
 
-                // Sync is skipped only when both flags are false. Either one alone is enough to
+                // Sync is skipped when either flag is false. Both are needed to
                 // start it.
-                if (!configuration.AutoSync && !configuration.GroupwareSyncEnabled)
+                if (!configuration.AutoSync || !configuration.GroupwareSyncEnabled)
                 {
                     Log.Write.INFO("Autosync flag is not set or GroupwareSync is disabled");
                     return;
