@@ -380,6 +380,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             catch (Exception ex)
             {
                 Logger.ERROR(ex);
+                m_appointments = null;
             }
             finally
             {
@@ -394,8 +395,8 @@ namespace CALBEREL.XpSyncNotesDotNet
         protected CalendarAppointmentListData CreateAppointmentListData(
             ATGuid a_userGuid)
         {
-            // Null means loading never started or the mail database setup threw before the
-            // dictionary was created; an empty dictionary still yields a list with no
+            // Null means loading never started or threw, so no partial list is built; an empty
+            // dictionary still yields a list with no
             // appointments.
             if (m_appointments == null) { return null; }
             try
