@@ -51,7 +51,7 @@ namespace CALBEREL.XpSyncNotesDotNet
 
         private bool Try_Get_LangID_From_HKCU_Software_CALBEREL_Localization_LangID_Application_CurProzessName(out int a_langID)
         {
-            string l_path2SubKey = @"Software\CALBEREL\Localization\LangID\Application\CurProzessName";
+            string l_path2SubKey = @"Software\CALBEREL\Localization\LangID\Application\" + System.Diagnostics.Process.GetCurrentProcess().ProcessName;
             Log.Write.INFO("Try to read langId from 'HKCU\\" + l_path2SubKey);
 
             return Try_Read_From_Registry(l_path2SubKey, out a_langID);
