@@ -80,12 +80,12 @@ namespace CALBEREL.XpSyncNotesDotNet
             try
             {
                 Logger.INFO("Begin");
-                // Presence values default to empty strings and Notes values to "-1", so a missing
-                // key on either side differs from the other.
+                // The presence date defaults to an empty string, the presence language to "de" and
+                // Notes values to "-1", so a missing key on either side differs from the other.
                 string _date_pres = GetRegVal(REGISTRY_ROOT_USER_PRESENCE, REGISTRY_VALUE_MODIFICATION_DT);
                 string _date_notes = GetRegVal(REGISTRY_ROOT_NOTES, REGISTRY_VALUE_MODIFICATION_DT, "HKEY_CURRENT_USER", "-1");
 
-                string _language_pres = GetRegVal(REGISTRY_ROOT_SINGLE_SIGNON, REGISTRY_VALUE_LAGUAGE);
+                string _language_pres = GetRegVal(REGISTRY_ROOT_SINGLE_SIGNON, REGISTRY_VALUE_LAGUAGE, "HKEY_CURRENT_USER", "de");
                 string _language_notes = GetRegVal(REGISTRY_ROOT_NOTES, REGISTRY_VALUE_LAGUAGE, "HKEY_CURRENT_USER", "-1");
 
                 Logger.INFO($"Found {REGISTRY_VALUE_MODIFICATION_DT} {_date_pres} and {_date_notes}, param={a_param}");
@@ -251,7 +251,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             {
                 Logger.ERROR($"Exception: {x}");
             }
-            return "";
+            return null;
         }
 
         private static void WriteMasterCategoriesToNotes(object a_profileDoc, string a_cat)
@@ -297,6 +297,10 @@ namespace CALBEREL.XpSyncNotesDotNet
                 Logger.INFO(">>>>>>>>>>>>>> Get calender profile");
                 object l_profileDoc = a_maildb.GetType().InvokeMember("getprofiledocument", System.Reflection.BindingFlags.InvokeMethod, null, a_maildb, new object[] { "CalendarProfile" });
                 string _current_master_categories = LoadMasterCategoriesFromNotes(l_profileDoc);
+                if (_current_master_categories == null)
+                {
+                    return;
+                }
 
                 // Loesche Xphone-Kategorien
                 string _current_master_categories_without_xphone_categories = "";
