@@ -230,8 +230,8 @@ namespace CALBEREL.XpSyncNotesDotNet
                     syncForm = SyncForm;
                 }
 
-                // The flag is cleared again only on the normal path, not when an exception or
-                // early return leaves the method.
+                // The flag is cleared again on the normal path and in finally, so an exception or
+                // early return also resets it.
                 IsSyncRunning = true;
 
                 InitAUPConnection(syncForm);
@@ -304,6 +304,7 @@ namespace CALBEREL.XpSyncNotesDotNet
             }
             finally
             {
+                IsSyncRunning = false;
                 // Listeners are notified on a separate thread, so a listener that blocks or calls
                 // back into this object does not hold up the UI update below; they run under
                 // _mylock, so they wait for any AddClient or RemoveClient in progress.
