@@ -191,7 +191,24 @@ namespace AddinOutlookApp
 
 				// The model is stopped before the client connection is closed and the modules are
 				// disposed.
-				StopXPhoneModel();
+				await m_xphoneModelSync.WaitAsync().ContinueWithThreadPool();
+				try
+				{
+					if (m_xphoneModel != null)
+					{
+						m_xphoneModel.StopAsync().Wait();
+						m_xphoneModel.Dispose();
+						m_xphoneModel = null;
+					}
+				}
+				catch (Exception ex)
+				{
+					m_getDependency.GetLogger().ERROR(ex);
+				}
+				finally
+				{
+					m_xphoneModelSync.Release();
+				}
 				await ClientConnection.ClientConnector.CloseAsync("");
 				ClientConnection.ClientConnector.Dispose();
 				DisposeModules();
