@@ -81,9 +81,9 @@ namespace AddinOutlookApp
             {
                 if (a_enable)
                 {
-                    // With ConfigureAwait(false) the rest of this method can run off the UI
-                    // thread, including the later control updates.
-                    await m_conferenceModule.ConnectToServer().ConfigureAwait(false);
+                    // The await resumes on the captured context, so the later control updates
+                    // run on the calling thread.
+                    await m_conferenceModule.ConnectToServer();
                     // The module field is checked again because it can be cleared while the
                     // connection attempt is awaited.
                     if (m_conferenceModule != null && m_conferenceModule.IsAuthenticated())
