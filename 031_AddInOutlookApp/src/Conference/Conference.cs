@@ -363,6 +363,7 @@ namespace AddinOutlookApp.Conference
             {
                 m_olAppointmentItem = a_appointmentItem
             };
+            GC.SuppressFinalize(conference);
             // Only used to update an existing appointment; this object never attaches to Outlook
             // events.
             return await conference.UpdateConferenceAppointment(a_conferenceMeetingData, a_languageChanged);
@@ -376,7 +377,7 @@ namespace AddinOutlookApp.Conference
                 // The activation flag follows the appointment's sent flag before every update. An
                 // unsent appointment is therefore pushed to the server as not activated.
                 a_conferenceMeetingData.IsActivated = MeetingHasSent(m_olAppointmentItem);
-                var meetingUpdated = await m_conferenceManager.UpdateMeetingAsync(a_conferenceMeetingData).ConfigureAwait(false);
+                var meetingUpdated = await m_conferenceManager.UpdateMeetingAsync(a_conferenceMeetingData);
                 // If the server refuses the update, the method stops before touching the
                 // appointment, so the appointment never shows data the server did not accept.
                 if (!meetingUpdated)
@@ -671,6 +672,7 @@ namespace AddinOutlookApp.Conference
                     // activation starts.
                     meetingItem.Save();
                     // From now, we active the conference itself. This is only possible if we copy the conference.
+                    if (string.Equals(ConferenceHelper.GetUserPropertyValue(userProperties, "x-c4bconferenceguid"), MeetingGuid, StringComparison.OrdinalIgnoreCase))
                     Task.Run(async () =>
                     {
                         try
