@@ -389,9 +389,8 @@ namespace AddInOutlookApp.Conference
             a_stringBuilder.Append(@"\tab ");
             a_stringBuilder.Append(@"\tab ");
             a_stringBuilder.Append(@"\tab ");
-            // AppendFormat treats braces in the template text as format items. With no arguments,
-            // text that holds "{0}" or a single brace throws a FormatException.
-            a_stringBuilder.AppendFormat(a_element.Value);
+            // The template text is appended as it is, so braces in it stay literal RTF text.
+            a_stringBuilder.Append(a_element.Value);
             a_stringBuilder.Append(@"\par ");
         }
 
