@@ -101,8 +101,8 @@ namespace AddinOutlookApp.Conference.ConferenceItemBuilder
         #region Private
 
         /// <summary>
-        /// Exceptions while walking the selection are logged and swallowed, so a failing contact
-        /// ends the walk early without failing Build.
+        /// Exceptions while walking the selection are logged and mark Build as failed; a failing
+        /// contact is skipped and the walk continues with the next one.
         /// </summary>
         private void Iterate_OlContact_Items(Action<ContactItem> out_olContactItem)
         {
@@ -133,16 +133,25 @@ namespace AddinOutlookApp.Conference.ConferenceItemBuilder
                     contactItem = selection[currentSelection] as ContactItem;
                     if (contactItem != null)
                     {
-                        out_olContactItem(contactItem);
+                        try
+                        {
+                            out_olContactItem(contactItem);
+                        }
+                        catch (Exception ex)
+                        {
+                            this.BuildSucceeded = false;
+                            this.Fire_Out_Log_Error(string.Format("{0}Iterate_OlContact_Items Exception: {1}", this.LogPrefix, ex));
+                        }
                         ReleaseComObjectSafe.Execute(new object[] { contactItem });
                         // Nulled after release so the finally block does not release it a second
-                        // time; it is still set there only if the callback threw.
+                        // time; it is still set there only if the loop was interrupted.
                         contactItem = null;
                     }
                 }
             }
             catch (Exception ex)
             {
+                this.BuildSucceeded = false;
                 this.Fire_Out_Log_Error(string.Format("{0}Iterate_OlContact_Items Exception: {1}", this.LogPrefix, ex));
             }
             finally
