@@ -166,10 +166,12 @@ namespace AddInOutlookApp.Conference
                             return null;
                         }
 
-                        var start = calendarView.SelectedStartTime.ToUniversalTime();
-                        var end = calendarView.SelectedEndTime.ToUniversalTime();
+                        var start = calendarView.SelectedStartTime;
+                        var end = calendarView.SelectedEndTime;
                         if (start != correctTime && end != correctTime)
                         {
+                            start = start.ToUniversalTime();
+                            end = end.ToUniversalTime();
                             var diff = end.Subtract(start);
                             // A selection exactly one day long is turned into a 30-minute slot on
                             // the following day, starting no later than noon. For example, 22:00
