@@ -373,7 +373,7 @@ namespace AddinOutlookApp.Conference
             try
             {
 
-                AppointmentItem appointmentItem = GetOlAppointment(inspector);
+                AppointmentItem appointmentItem = TryGetAppointmentFromInspector(inspector);
                 if (ConferenceHelper.IsConference(appointmentItem))
                 {
                     // An appointment that was never saved has no EntryID, so an empty one means
