@@ -243,11 +243,17 @@ namespace AddInOutlookApp.Conference
                                         // Reads the recipient's SMTP address from the MAPI
                                         // property. This is the path for non-Exchange entries or
                                         // entries with no Exchange user.
-                                        __property = __oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
-                                        // A missing property throws here. The outer catch logs it,
-                                        // and the recipient is skipped without reaching the
-                                        // Address fallback.
-                                        string __txt = __property.ToString();
+                                        try
+                                        {
+                                            __property = __oPropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
+                                        }
+                                        catch (System.Exception)
+                                        {
+                                            __property = null;
+                                        }
+                                        // A missing property leaves __property null, and the
+                                        // recipient goes on to the Address fallback.
+                                        string __txt = __property?.ToString();
                                         if (!string.IsNullOrEmpty(__txt))
                                         {
                                             if (!string.IsNullOrEmpty(__txt))
