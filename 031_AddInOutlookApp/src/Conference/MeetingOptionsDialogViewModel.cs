@@ -155,9 +155,10 @@ namespace AddInOutlookApp.Conference
 
                 MeetingIsReadOnly = a_conferenceMeetingData.IsReadOnly;
 
-                // Returns null when no available template has the saved template type. In that
-                // case the next call changes nothing and the saved values below are still applied.
-                SelectedPermissionTemplate = AvailablePermissionTemplates.FirstOrDefault(p => p.TemplateType == a_conferenceMeetingData.XphoneSettings.PermissionTemplate.TemplateType);
+                // Falls back to the saved template when no available template has the saved
+                // template type. The saved values below are still applied.
+                SelectedPermissionTemplate = AvailablePermissionTemplates.FirstOrDefault(p => p.TemplateType == a_conferenceMeetingData.XphoneSettings.PermissionTemplate.TemplateType)
+                    ?? a_conferenceMeetingData.XphoneSettings.PermissionTemplate;
 
                 // Must run here because the SelectedPermissionTemplate setter skips it while
                 // m_initialized is false. The lines after it then overwrite the template defaults
