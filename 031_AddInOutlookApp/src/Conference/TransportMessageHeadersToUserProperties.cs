@@ -147,16 +147,13 @@ namespace AddInOutlookApp.Conference
             catch (Exception e)
             {
                 OutLogError?.Invoke($"{LogPrefix}.TryTransportMessageHeadersToUserProperties {e}");
-                // On failure both items are closed with discard so partly written properties are
-                // not kept.
-                a_olMeetingItem.Close(OlInspectorClose.olDiscard);
-
-                // The appointment is fetched again because the local reference may be unset when
-                // the failure happened earlier.
-                var appointment = a_olMeetingItem.GetAssociatedAppointment(a_addToCalendar);
-                appointment?.Close(OlInspectorClose.olDiscard);
-
-                ATMarshalHelper.ReleaseComObjectSafe(appointment);
+                // Once properties were being written, both items are closed with discard so
+                // partly written properties are not kept.
+                if (olAppointmentUserProperties != null)
+                {
+                    a_olMeetingItem.Close(OlInspectorClose.olDiscard);
+                    olAppointmentReceivedInvite.Close(OlInspectorClose.olDiscard);
+                }
             }
             finally
             {
@@ -233,9 +230,10 @@ namespace AddInOutlookApp.Conference
             catch (Exception e)
             {
                 OutLogError?.Invoke($"{LogPrefix}.TryTransportMessageHeadersToUserProperties {e}");
-                // Discards partial changes; the appointment itself is the caller's and is not
-                // released here.
-                a_olAppointment.Close(OlInspectorClose.olDiscard);
+                // Discards partial changes once properties were being written; the appointment
+                // itself is the caller's and is not released here.
+                if (olAppointmentUserProperties != null)
+                    a_olAppointment.Close(OlInspectorClose.olDiscard);
             }
             finally
             {
