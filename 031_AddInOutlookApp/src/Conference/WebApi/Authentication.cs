@@ -91,7 +91,11 @@ namespace AddInOutlookApp.Conference.WebApi
                     AddinModule.CurrentInstance.DI.GetLogger().INFO("Authentication was successful");
 
                     // The timer is created only on the first successful sign-in; later sign-ins
-                    // just update the interval and token.
+                    // re-arm it with the new interval.
+                    if (s_refreshTokenTimer != null)
+                    {
+                        s_refreshTokenTimer.Change(s_intervall, s_intervallDisabled);
+                    }
                     if (s_refreshTokenTimer == null)
                     {
                         s_refreshTokenTimer = new Timer(RefreshToken, null, s_intervall, s_intervallDisabled); 
@@ -164,6 +168,7 @@ namespace AddInOutlookApp.Conference.WebApi
             catch (Exception ex)
             {
                 AddinModule.CurrentInstance.DI.GetLogger().ERROR($"{LogPrefix}.RefreshToken {ex} URL: {authUrl}");
+                m_authenticated = false;
 
                 await m_meetingService.ReInitialize();
             }
