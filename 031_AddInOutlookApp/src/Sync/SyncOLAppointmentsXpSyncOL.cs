@@ -128,8 +128,8 @@ namespace AddinOutlookApp.Sync
         }
 
         /// <summary>
-        /// Errors here are only logged. The connection stays in place, so later starts are skipped
-        /// until In_StopSync clears it.
+        /// Errors here are logged and the connection is torn down through In_StopSync, so a later
+        /// start can connect again.
         /// </summary>
         void m_executeStart(bool a_showUI)
         {
@@ -147,6 +147,7 @@ namespace AddinOutlookApp.Sync
             catch (Exception ex)
             {
                 this.Out_Log_Error?.Invoke($"{LogPrefix}.In_StartSync {ex}");
+                this.In_StopSync();
             }
         }
 
