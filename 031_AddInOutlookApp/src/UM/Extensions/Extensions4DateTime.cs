@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace AddInOutlookApp.UM.Extensions
 {
@@ -16,8 +17,8 @@ namespace AddInOutlookApp.UM.Extensions
         {
             DateTime dt = a_time.ToUniversalTime();
             // Day and hour are written without padding, for example 3 Feb 2024 14:05 UTC gives
-            // "0232024 2:05".
-            return $"{dt:MMdyyyy h:mm}";
+            // "0232024 14:05".
+            return $"{dt:MMdyyyy H:mm}";
         }
 
         public static bool Try_ParseFromUTCFormated(this DateTime a_time, String a_utcFormatted, Action<DateTime> out_parsed, Action<String> out_errMsg)
@@ -35,12 +36,12 @@ namespace AddInOutlookApp.UM.Extensions
                 // Expects a date part and a time part split by a space; dots are removed from the
                 // date part first.
                 string[] split = a_utcFormatted!.Replace(".", "").Split(' ');
-                // The first two characters are used as the day.
+                // The first two characters are used as the month.
                 string utcFormatted_02 = a_utcFormatted.Substring(0, 2);
 
                 Func<string, bool> is_length_8 = x => x.Length == 8 ? true : false;
-                // An 8-character date part is read as ddMMyyyy with the year at index 4; any other
-                // length as ddMyyyy with the year at index 3.
+                // An 8-character date part is read as MMddyyyy with the year at index 4; any other
+                // length as MMdyyyy with the year at index 3.
                 int startIndex = is_length_8(split[0]) ? 2 + 2 : 2 + 1;
 
                 //4 digit year
@@ -59,10 +60,13 @@ namespace AddInOutlookApp.UM.Extensions
                 string utcMM = split[1].Substring(split[1].Length - 2, 2);
 
                 DateTime stagedTime = DateTime.Now;
-                // The rebuilt "M/d/yyyy H:mm" string goes through DateTime.TryParse with the
-                // current culture, and the result is not marked as UTC.
-                retVal = DateTime.TryParse(
-                    utcMonth + "/" + utcFormatted_02 + "/" + utcYear + " " + utcHH + ":" + utcMM,
+                // The rebuilt "M/d/yyyy H:mm" string goes through DateTime.TryParseExact with the
+                // invariant culture, and the result is not marked as UTC.
+                retVal = DateTime.TryParseExact(
+                    utcFormatted_02 + "/" + utcMonth + "/" + utcYear + " " + utcHH + ":" + utcMM,
+                    "M/d/yyyy H:mm",
+                    CultureInfo.InvariantCulture,
+                    DateTimeStyles.None,
                     out stagedTime
                 );
 
