@@ -261,6 +261,12 @@ namespace AddInOutlookApp.UM.MailItems.Fax
                         // width percentage when the inspector is resized. The hook is only wired
                         // to the handler when creation succeeds.
                         OlInspector.Get_WindowHandle((IntPtr handle) => {
+                            if (m_inspectorHook != null)
+                            {
+                                m_inspectorHook.Out_Msg -= _inspectorHook_Out_Msg;
+                                m_inspectorHook.ReleaseHandle();
+                                m_inspectorHook = null;
+                            }
                             if (WinProcHook.Try_Create(handle, new List<WinProcHook.Messages>() { WinProcHook.Messages.WM_SIZE }, "WM_SIZE", (WinProcHook hook) => {
                                     m_inspectorHook = hook;
                                 },
