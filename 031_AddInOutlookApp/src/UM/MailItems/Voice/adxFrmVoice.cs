@@ -33,6 +33,7 @@ namespace AddInOutlookApp.UM.MailItems.Voice {
         private readonly Panel m_panel;
         private const int Min_Height_Player = 100; 
         private bool m_isVMPlayerAttached;
+        private bool m_isCounterReleased;
         private readonly GetBodyHeight m_getBodyHeight;
         private Timer m_check_VMPlayer_Visibility_Timer;
         private System.ComponentModel.IContainer components;
@@ -261,13 +262,16 @@ namespace AddInOutlookApp.UM.MailItems.Voice {
         }
 
         /// <summary>
-        /// Each call decrements Voice_Counter, so it should run at most once per instance.
+        /// Voice_Counter is decremented only on the first call for this instance.
         /// </summary>
         public void DeInit_VoiceMailPlayer() {
             Kill_Timer();
             m_getBodyHeight.Out_Log_Error -= OnGetBodyHeightLogError;
             m_getBodyHeight.Out_Height -= SetHeight;
-            AdxFrmInstanceCounter.Voice_Counter--;
+            if (!m_isCounterReleased) {
+                m_isCounterReleased = true;
+                AdxFrmInstanceCounter.Voice_Counter--;
+            }
         }
 
         /// <summary>
