@@ -308,7 +308,14 @@ namespace AddInOutlookApp.UM.ProcessDelayed
             finally
             {
                 // restart the Timer
-                this.ChangeTimer(ProcessDelayed.TimerPeriod);
+                try
+                {
+                    this.ChangeTimer(ProcessDelayed.TimerPeriod);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // CloseAsync disposed the timer while this tick was running; nothing to restart.
+                }
             }
         }
 
