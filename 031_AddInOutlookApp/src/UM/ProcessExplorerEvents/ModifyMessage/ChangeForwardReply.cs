@@ -22,7 +22,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
         /// </summary>
         private const int PR_LAST_VERB_EXECUTED = 0x10810003;
         /// <summary>
-        /// Message flags property; bit 4 (value 16) is the unmodified flag set in
+        /// Message flags property; bit 1 (value 2) is the unmodified flag set in
         /// Set_MessageUnmodified.
         /// </summary>
         private const int PR_MESSAGE_FLAGS = 0x0E070003;
@@ -302,8 +302,8 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
             }
 
 
-            // Sets bit 4, for example flags 1 become 17; other bits are kept.
-            propValue |= 1 << 4;
+            // Sets bit 1, for example flags 1 become 3; other bits are kept.
+            propValue |= 1 << 1;
 
 
             // The result of this write is ignored, so a failure here is only logged and still
