@@ -20,6 +20,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
 
 
         private bool m_doSave;
+        private bool m_forwardReplySave;
         private readonly ChangeMessageClass m_changeMsgClass;
         private readonly ChangeForwardReply m_changeForwardReply;
         private readonly ResolveSender m_resolveSender;
@@ -41,7 +42,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
             m_changeForwardReply = new ChangeForwardReply();
             m_changeForwardReply.Out_Log_Debug += a_x => OutLogDebug?.Invoke(a_x);
             m_changeForwardReply.Out_Log_Error += a_x => OutLogError?.Invoke(a_x);
-            m_changeForwardReply.Out_DoSaveMsgItem += () => { m_doSave = true; };
+            m_changeForwardReply.Out_DoSaveMsgItem += () => { m_doSave = true; m_forwardReplySave = true; };
 
             m_resolveSender = new ResolveSender();
             m_resolveSender.Out_Log_Debug += a_x => OutLogDebug?.Invoke(a_x);
@@ -62,6 +63,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
                 }
 
                 m_doSave = false;
+                m_forwardReplySave = false;
                 m_changeMsgClass.In_Execute(a_rdmMsgItem2StoreId);
                 // Must run after the class change, since its Forward and Reply mappings start from
                 // classes the first step assigns.
@@ -135,9 +137,9 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
                     return;
                 }
 
-                // The passed item is saved only when the reopened copy does not yet carry a
-                // product class; if it already does, it is not saved here again.
-                if (msgClass.IndexOf(".CALBEREL.", StringComparison.OrdinalIgnoreCase) < 0)
+                // The passed item is saved when the reopened copy does not yet carry a
+                // product class, or when the forward/reply step asked for a save.
+                if (m_forwardReplySave || msgClass.IndexOf(".CALBEREL.", StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     OutLogDebug?.Invoke($"{LogPrefix} Message verified to be unchanged (MsgClass='{msgClass}'), save now.");
 
