@@ -230,15 +230,15 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.ModifyMessage
                 if (!string.IsNullOrEmpty(contact)) toReplace = toReplace.Replace(contact, "");
                 if (!string.IsNullOrEmpty(msg)) toReplace = toReplace.Replace(msg, "");
 
-                // With three or more blank lines neither branch runs, so newBody stays empty and
-                // the body is cleared.
+                // With two or more blank lines everything from the second blank line onward is
+                // appended as msg; beyond two, its own blank lines are kept.
                 if (emptyLines.Count == 1)
                 {
                     newBody = contact.Replace(NrNl, "") + NrNlNrNl + toReplace.Replace(NrNlNrNl, "");
                 }
-                if (emptyLines.Count == 2)
+                if (emptyLines.Count >= 2)
                 {
-                    newBody = contact.Replace(NrNl, "") + NrNlNrNl + toReplace.Replace(NrNlNrNl, "") + NrNlNrNl + msg.Replace(NrNl, "");
+                    newBody = contact.Replace(NrNl, "") + NrNlNrNl + toReplace.Replace(NrNlNrNl, "") + NrNlNrNl + (emptyLines.Count == 2 ? msg.Replace(NrNl, "") : msg.Substring(NrNlNrNl.Length));
                 }
                 Fire_Out_Log_Debug($"UpdateItemWithResolvedSender - Replace body partially");
                 Redemption.Try_MessageItem_SetBody(a_rdmpMsgItem, newBody ?? "", ex => Fire_Out_Log_Error($"{LogPrefix}Try_MessageItem_SetBody Exception: {ex}"));
