@@ -72,8 +72,8 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.SelectionChange
                 a_x => OutLogError?.Invoke(a_x);
 
             // getRdmpMsgItem reports its result through this callback rather than a return value.
-            // m_rdmpMailItem is only overwritten when the callback fires, so a value from an
-            // earlier selection can remain.
+            // m_rdmpMailItem is cleared before each lookup, so it stays null when the callback
+            // does not fire.
             Action<CALBERELTuple<object, string>> a_x1 = (a_x) =>
             {
                 m_rdmpMailItem = a_x.Component1;
@@ -125,6 +125,8 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents.SelectionChange
 
                     if (olMailItem.MessageClass == "IPM.Note")
                     {
+                        m_rdmpMailItem = null;
+                        parentStoreId = string.Empty;
                         getRdmpMsgItem.In_Execute(olMailItem);
                         if(m_rdmpMailItem != null)
                         {
