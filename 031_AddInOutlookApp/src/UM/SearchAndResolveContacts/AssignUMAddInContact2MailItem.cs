@@ -160,8 +160,8 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
 
                 cnt.OtherFields.XPSEL_EMails.ForEach(mail =>
                 {
-                    if (!mail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase)
-                        && !mail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase))
+                    if ((string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain) || !mail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase))
+                        && (string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain) || !mail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase)))
                     {
                         out_EMails.Invoke(mail);
                     }

@@ -174,8 +174,8 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
             try
             {
                 string emailAddress = olAddressEntry.Address;
-                return emailAddress.IndexOf(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase) >= 0
-                    || emailAddress.IndexOf(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase) >= 0;
+                return (!string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain) && emailAddress.IndexOf(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase) >= 0)
+                    || (!string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain) && emailAddress.IndexOf(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase) >= 0);
             }
                 catch (System.Exception)
             { }

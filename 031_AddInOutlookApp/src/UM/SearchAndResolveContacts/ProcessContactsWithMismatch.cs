@@ -81,8 +81,8 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
         {
             a_addInContacts.ForEach(cnt => 
             {
-                if (cnt.XPDB_EMail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase) 
-                    || cnt.XPDB_EMail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase))
+                if ((!string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain) && cnt.XPDB_EMail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain, StringComparison.OrdinalIgnoreCase)) 
+                    || (!string.IsNullOrEmpty(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain) && cnt.XPDB_EMail.EndsWith(AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain, StringComparison.OrdinalIgnoreCase)))
                 {
                     cnt.XPDB_EMail = string.Empty;
                 }
