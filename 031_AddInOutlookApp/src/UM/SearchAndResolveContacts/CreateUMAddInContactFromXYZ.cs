@@ -25,7 +25,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
             var umAddInContact = new UMAddInContact();
 
             umAddInContact.XPDB_Konto = GetValueSave(a_olContactItem.Account);
-            umAddInContact.XPDB_Geburtstag = GetValueSave(a_olContactItem.Birthday.ToShortDateString());
+            umAddInContact.XPDB_Geburtstag = a_olContactItem.Birthday.Year == 4501 ? string.Empty : GetValueSave(a_olContactItem.Birthday.ToShortDateString());
             umAddInContact.XPDB_Ort = GetValueSave(a_olContactItem.BusinessAddressCity);
             umAddInContact.XPDB_Ort_Privat = GetValueSave(a_olContactItem.HomeAddressCity);
             umAddInContact.XPDB_Rufnummer_Dienst = GetValueSave(a_olContactItem.BusinessTelephoneNumber);
