@@ -53,7 +53,7 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
             try
             {
                 // Outlook collections are 1-based, so the index runs from 1 to Count inclusive.
-                for (int i = 1; i <= a_olRecipients.Count; i++)
+                for (int i = 1, count = a_olRecipients.Count; i <= count; i++)
                 {
                     try
                     {
@@ -104,6 +104,8 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
                             // finally block releases it again with the address entry.
                             ReleaseComObjectSafe.Execute(olRecipient);
                             a_olRecipients.Add(ConcatenateNameAndNumber(olAddressEntry));
+                            i--;
+                            count--;
                         }
 
                         // The domain match is made on the address read before any repair, so a
