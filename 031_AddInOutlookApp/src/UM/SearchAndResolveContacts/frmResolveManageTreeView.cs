@@ -143,7 +143,20 @@ namespace AddInOutlookApp.UM.SearchAndResolveContacts
 
 		private static void DrawText(DrawTreeNodeEventArgs a_args, Rectangle a_textRect, Control a_treeView)
 		{
-			TextRenderer.DrawText(a_args.Graphics, a_args.Node.Text, a_treeView.Font, a_textRect, Color.Black, Color.White);
+			Color backColor = Color.White;
+			Color foreColor = Color.Black;
+			GetBackAndForeColor(a_args, (back, fore) =>
+			{
+				if (!back.IsEmpty)
+				{
+					backColor = back;
+				}
+				if (!fore.IsEmpty)
+				{
+					foreColor = fore;
+				}
+			});
+			TextRenderer.DrawText(a_args.Graphics, a_args.Node.Text, a_treeView.Font, a_textRect, foreColor, backColor);
 		}
 
 		private static void DrawFocusedRectangle(DrawTreeNodeEventArgs a_args, Color a_backColor, Color a_foreColor, Rectangle a_textRect)
