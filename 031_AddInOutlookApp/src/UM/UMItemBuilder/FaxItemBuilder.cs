@@ -17,9 +17,11 @@ namespace AddInOutlookApp.UM.UMItemBuilder
         #region Fields
         /// <summary>
         /// Numbers chosen in the dialog, in contact order. m_counter is the next index that
-        /// Assign_Values_Specific consumes. Both are reset before each run.
+        /// Assign_Values_Specific consumes. m_selectedCounts holds how many numbers each such
+        /// contact checked. All are reset before each run.
         /// </summary>
         private readonly List<Number> m_preparedNumbers;
+        private readonly Queue<int> m_selectedCounts;
         private int m_counter;
         #endregion
 
@@ -34,6 +36,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
         public FaxItemBuilder()
         {
           m_preparedNumbers = new List<Number>();
+          m_selectedCounts = new Queue<int>();
           m_counter = 0;
         }
 
@@ -45,10 +48,11 @@ namespace AddInOutlookApp.UM.UMItemBuilder
         {
             m_counter = 0;
             m_preparedNumbers.Clear();
+            m_selectedCounts.Clear();
         }
 
         /// <summary>
-        /// Valid when any fax number or e-mail address is present. With several fax numbers the
+        /// Valid when any fax number or SMTP e-mail address is present. With several fax numbers the
         /// dialog is shown, and cancelling makes the contact invalid.
         /// </summary>
         protected override bool Valid(Outlook.ContactItem a_olContactItem)
@@ -56,9 +60,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
             bool valid = !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.BusinessFaxNumber)) ||
             !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.OtherFaxNumber)) ||
             !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.HomeFaxNumber)) ||
-            !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.Email1Address)) ||
-            !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.Email2Address)) ||
-            !String.IsNullOrEmpty(Get_Value_Save(a_olContactItem.Email3Address));
+            Try_Get_EMail(a_olContactItem, eMail => { });
             if (!valid)
             {
                 return valid;
@@ -100,7 +102,9 @@ namespace AddInOutlookApp.UM.UMItemBuilder
 
             // All checked numbers of this contact are added, so one contact can supply several
             // entries.
-            m_preparedNumbers.AddRange(numbers.Where(nmb => nmb.Selected).ToList());
+            List<Number> selected = numbers.Where(nmb => nmb.Selected).ToList();
+            m_preparedNumbers.AddRange(selected);
+            m_selectedCounts.Enqueue(selected.Count);
             return true;
         }
 
@@ -137,7 +141,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
 
         /// <summary>
         /// A contact without any fax number still counts as one recipient, reached by e-mail. With
-        /// business and home fax this returns 2, whatever the user checked.
+        /// several fax numbers this returns how many the user checked.
         /// </summary>
         protected override int Count_Of_Recipients(Outlook.ContactItem a_olContactItem)
         {
@@ -145,7 +149,7 @@ namespace AddInOutlookApp.UM.UMItemBuilder
             {
                 return 1;
             }
-            return Count_Of_FaxNumbers(a_olContactItem);
+            return Has_Multiple_FaxNumbers(a_olContactItem) ? m_selectedCounts.Dequeue() : Count_Of_FaxNumbers(a_olContactItem);
         }
 
         private bool Has_Not_Any_FaxNumber(Outlook.ContactItem a_olContactItem)
