@@ -124,11 +124,11 @@ namespace AddInOutlookApp.UM.UMItemBuilder
                 // Outlook collections are 1-based, so the loop runs from 1 to Count inclusive.
                 for (int i = 1; i <= selection.Count; ++i)
                 {
-                    // The first selected item that is not a ContactItem ends the walk, so contacts
-                    // after a distribution list or mail item are skipped.
+                    // Selected items that are not a ContactItem, such as a distribution list or mail
+                    // item, are skipped and the walk goes on with the next item.
                     contact = selection[i] as ContactItem;
                     if (contact == null)
-                        break;
+                        continue;
                 
                     out_olContactItem(contact);
 
