@@ -445,10 +445,9 @@ namespace CALBEREL.Atlas.ContactList
                     {
                         a_contacts = a_contacts.Where(c =>
                         {
-                            // The predicate always returns true, so this Where keeps every contact
-                            // and changes neither the count nor the order.
-                            _ = c.GroupIds.FirstOrDefault(g => Equals(g, l_group.Id));
-                            return true;
+                            // The predicate keeps only members of the requested group, in their
+                            // original order.
+                            return c.GroupIds.Any(g => Equals(g, l_group.Id));
                         }).ToList();
                     }
                 }
