@@ -5,7 +5,7 @@ namespace COMRegistrator
 {
     /// <summary>
     /// Loads an assembly from a full path and writes or removes its COM registration; any failure,
-    /// including a bad path, is swallowed.
+    /// including a bad path, is passed on to the caller.
     /// </summary>
     internal class COMHelper
     {
@@ -21,6 +21,7 @@ namespace COMRegistrator
             }
             catch
             {
+                throw;
             }
         }
 
@@ -34,6 +35,7 @@ namespace COMRegistrator
             }
             catch
             {
+                throw;
             }
         }
     }

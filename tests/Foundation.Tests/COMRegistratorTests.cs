@@ -9,7 +9,7 @@ namespace Foundation.Tests
     public class COMRegistratorTests
     {
         [Fact]
-        public void Main_loads_the_assembly_only_for_a_known_switch_and_swallows_a_missing_path()
+        public void Main_loads_the_assembly_only_for_a_known_switch_and_passes_on_a_missing_path()
         {
             var main = Assembly.Load("COMRegistrator").GetType("COMRegistrator.Program")
                 .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
@@ -25,11 +25,18 @@ namespace Foundation.Tests
                 .Any(a => !a.IsDynamic && string.Equals(a.Location, a_path, StringComparison.OrdinalIgnoreCase));
             try
             {
+                // Mono has no COM registration: there the call fails after the assembly is loaded.
+                void Run(params string[] a_args)
+                {
+                    try { main.Invoke(null, new object[] { a_args }); }
+                    catch (TargetInvocationException e) when (e.InnerException is NotImplementedException) { }
+                }
                 string reg = Copy("reg"), unreg = Copy("unreg"), other = Copy("other");
-                main.Invoke(null, new object[] { new[] { reg, "/RegServer" } });
-                main.Invoke(null, new object[] { new[] { unreg, "-unregserver" } });
-                main.Invoke(null, new object[] { new[] { other, "/install" } });
-                main.Invoke(null, new object[] { new[] { Path.Combine(dir, "missing.dll"), "/regserver" } });
+                Run(reg, "/RegServer");
+                Run(unreg, "-unregserver");
+                Run(other, "/install");
+                var error = Assert.Throws<TargetInvocationException>(() => Run(Path.Combine(dir, "missing.dll"), "/regserver"));
+                Assert.IsType<FileNotFoundException>(error.InnerException);
                 Assert.True(Loaded(reg));
                 Assert.True(Loaded(unreg));
                 Assert.False(Loaded(other));
