@@ -51,8 +51,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar.Output
                     return true;
                 }
 
-                Write(a_appointmentData);
-                return true;
+                return Write(a_appointmentData);
             }
             catch (Exception e)
             {

@@ -67,8 +67,7 @@ namespace XpClientSyncOutlook.Output
 					// A null list counts as success, so the caller sees true.
 					return true;
 				}
-				Write(a_appointmentData);
-				return true;
+				return Write(a_appointmentData);
 			}
 			catch (Exception ex)
 			{

@@ -37,7 +37,7 @@ namespace CALBEREL.XpSyncOutlookOM.Output
 
         /// <summary>
         /// A null list is logged and still reported as success, so a combined output does not fail
-        /// because of it. Only an exception from writing returns false.
+        /// because of it. A failed write returns false.
         /// </summary>
         public bool SendAppointments(CalendarAppointmentListData a_appointmentData)
         {
@@ -48,8 +48,7 @@ namespace CALBEREL.XpSyncOutlookOM.Output
                     Logger.WARNING("InvalidParamter: AppointmentData == null.");
                     return true;
                 }
-                Write(a_appointmentData);
-                return true;
+                return Write(a_appointmentData);
             }
             catch (Exception e)
             {
