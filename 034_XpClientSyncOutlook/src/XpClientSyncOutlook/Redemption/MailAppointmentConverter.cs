@@ -510,9 +510,9 @@ namespace XpClientSyncOutlook.Redemption
 				for (int i = 0; i < n; i++)
 				{
 					int intPropId = (int)mapiTagsOrig[i];
-					// Only positive tags are stored, so any tag with the high bit set is left out
+					// Only non-zero tags are stored, so a tag that could not be resolved is left out
 					// of the result.
-					if (intPropId > 0)
+					if (intPropId != 0)
 					{ mapiDictionary.Add(intPropId, resultsOrig[i]); }
 				}
 				

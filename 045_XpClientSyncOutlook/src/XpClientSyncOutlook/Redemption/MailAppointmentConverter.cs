@@ -449,8 +449,9 @@ namespace XpClientSyncOutlook.Redemption
 				for (int i = 0; i < nCount; i++)
 				{
 					int tag = (int)nProps[i];
-					// Tags with the high bit set are negative as int and are skipped along with 0.
-					if (tag <= 0)
+					// Named property tags have the high bit set and are negative as int; only 0, a tag
+					// that could not be resolved, is skipped.
+					if (tag == 0)
 						continue;
 					result.Add(tag, each[i]);
 				}
