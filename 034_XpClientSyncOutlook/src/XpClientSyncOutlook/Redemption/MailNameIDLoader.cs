@@ -403,7 +403,7 @@ namespace XpClientSyncOutlook.Redemption
                 _propAppointmentAuxiliaryFlags = _propAppointmentAuxiliaryFlags | PT_LONG;
 
                 // Categories are looked up by string name under CategoryNameIdGuid and tagged as a
-                // multi-valued string8, while CategoryValue later casts the value to a single
+                // multi-valued string8, and CategoryValue later joins the values into a single
                 // string.
                 _propCategory = calendarFolder.GetIDsFromNames(CategoryNameIdGuid, NameID.CategorySID);
                 _propCategory = _propCategory | PT_MV_STRING8;
@@ -828,9 +828,14 @@ namespace XpClientSyncOutlook.Redemption
         /// </summary>
         public string CategoryValue(Dictionary<int, object> props)
         {
-            // The category tag was built as a multi-valued string8, so a multi-valued value that
-            // does not unbox as string ends in the warning path and gives null.
-            return TryGetProp<string>(props, _propCategory, null);
+            // The category tag was built as a multi-valued string8, so the array of values is
+            // joined into a single string.
+            object val = TryGetProp<object>(props, _propCategory, null);
+            if (val is string[] strArr)
+                return string.Join(", ", strArr);
+            if (val is object[] objArr)
+                return string.Join(", ", objArr);
+            return val as string;
         }
 
         public bool IsRecurringValue(Dictionary<int, object> props)
