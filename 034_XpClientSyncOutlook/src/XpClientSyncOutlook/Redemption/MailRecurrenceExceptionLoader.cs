@@ -54,18 +54,20 @@ namespace XpClientSyncOutlook.Redemption
         Dictionary<DateTime, CalendarExceptionalInstanceDate> exceptionalDates = new Dictionary<DateTime, CalendarExceptionalInstanceDate>();
         // Deleted dates are added first and modified dates second, but since flags only ever get
         // set to true, the order does not change the result.
-        addInstanceDatesMembership(exceptionalDates, deletedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
+        bool deletedAdded = addInstanceDatesMembership(exceptionalDates, deletedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
         {
           if (exceptionalInstance == null) { return true; }
           exceptionalInstance.IsMemberOfDeletedInstanceDates = true;
           return true;
         });
-        addInstanceDatesMembership(exceptionalDates, modifiedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
+        bool modifiedAdded = addInstanceDatesMembership(exceptionalDates, modifiedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
         {
           if (exceptionalInstance == null) { return true; }
           exceptionalInstance.IsMemberOfModifiedInstanceDates = true;
           return true;
         });
+
+        if (!deletedAdded || !modifiedAdded) { return null; }
 
         // An empty map is returned as null, matching the other "nothing found" results.
         if (exceptionalDates.Count < 1) { return null; }
@@ -125,8 +127,9 @@ namespace XpClientSyncOutlook.Redemption
 
         return true;
       }
-      catch
+      catch (Exception ex)
       {
+        Logger.WARNING(ex);
       }
       return false;
     }

@@ -61,19 +61,24 @@ namespace XpClientSyncOutlook.Redemption
       {
         Dictionary<DateTime, CalendarExceptionalInstanceDate> result = new Dictionary<DateTime, CalendarExceptionalInstanceDate>();
 
-        addInstanceDatesMembership(result, deletedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
+        bool deletedAdded = addInstanceDatesMembership(result, deletedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
         {
           if (exceptionalInstance == null) return true;
           exceptionalInstance.IsMemberOfDeletedInstanceDates = true;
           return true;
         });
 
-        addInstanceDatesMembership(result, modifiedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
+        bool modifiedAdded = addInstanceDatesMembership(result, modifiedInstanceDates, (CalendarExceptionalInstanceDate exceptionalInstance) =>
         {
           if (exceptionalInstance == null) return true;
           exceptionalInstance.IsMemberOfModifiedInstanceDates = true;
           return true;
         });
+
+        if (!deletedAdded || !modifiedAdded)
+        {
+          return null;
+        }
 
         // An empty dictionary is reported as null, matching the other "nothing to report" paths.
         if (result.Count < 1)
@@ -153,8 +158,10 @@ namespace XpClientSyncOutlook.Redemption
         }
         return true;
       }
-      catch
-      { }
+      catch (Exception ex)
+      {
+        Logger.WARNING(ex);
+      }
 
       return false;
     }
