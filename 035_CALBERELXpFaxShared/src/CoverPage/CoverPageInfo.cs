@@ -67,6 +67,7 @@ namespace CALBEREL.XpFaxShared.CoverPage
         /// <summary>
         ///  The bitmap that shows a preview image of the cover page.
         /// </summary>
+        [XmlIgnoreAttribute]
         public Bitmap Bitmap
         {
             get;
