@@ -29,6 +29,8 @@ namespace CALBEREL.XpFaxShared.Print
                 // A failed mapping leaves the view handle zero; MMFReadGuid then returns all zero
                 // bytes, so routing must not be relied on when creation fails.
                 MMFCreate();
+                if (this.handleFileView == IntPtr.Zero)
+                    this.routeEventsToLastActiveParentFormOnly = false;
 
                 // Routing needs a UserControl to find the parent form; with any other callback the
                 // GUID is never written by this sink.
@@ -135,9 +137,9 @@ namespace CALBEREL.XpFaxShared.Print
             {
                 SECURITY_ATTRIBUTES attributes = null;
                 // The size of 16 bytes matches the GUID written by MMFWriteGuid; 4 is read/write
-                // page protection and UInt32.MaxValue asks for a section backed by the paging
-                // file.
-                this.handleFileMapping = BiPrnDrvEventsSink.CreateFileMapping(UInt32.MaxValue, attributes, 4, 0, 16, MMF_NAME);
+                // page protection and a pointer-sized invalid handle value (-1) asks for a section
+                // backed by the paging file.
+                this.handleFileMapping = BiPrnDrvEventsSink.CreateFileMapping(new IntPtr(-1), attributes, 4, 0, 16, MMF_NAME);
                 if (this.handleFileMapping != IntPtr.Zero)
                     this.handleFileView = BiPrnDrvEventsSink.MapViewOfFile(handleFileMapping, 2, 0, 0, 16);
             }
@@ -260,7 +262,7 @@ namespace CALBEREL.XpFaxShared.Print
         private static extern Boolean CloseHandle(UInt32 hHandle);
 
         [DllImport("KERNEL32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "CreateFileMapping")]
-        private static extern IntPtr CreateFileMapping(UInt32 hFile, SECURITY_ATTRIBUTES lpAttributes, UInt32 flProtect, UInt32 dwMaximumSizeHigh, UInt32 dwMaximumSizeLow, String lpName);
+        private static extern IntPtr CreateFileMapping(IntPtr hFile, SECURITY_ATTRIBUTES lpAttributes, UInt32 flProtect, UInt32 dwMaximumSizeHigh, UInt32 dwMaximumSizeLow, String lpName);
 
         [DllImport("KERNEL32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "MapViewOfFile")]
         private static extern IntPtr MapViewOfFile(IntPtr hFileMappingObject, UInt32 dwDesiredAccess, UInt32 dwFileOffsetHigh, UInt32 dwFileOffsetLow, UInt32 dwNumberOfBytesToMap);
