@@ -824,6 +824,12 @@ namespace CALBEREL.XpFaxShared.Print
                 finally
                 {
                     logging.LogDebug("printed file internally.");
+
+                    if (imageCollection != null)
+                    {
+                        imageCollection.ClearAndDisposeItems();
+                        imageCollection.Dispose();
+                    }
                 }
             }) { IsBackground = true }.Start();
 
