@@ -26,9 +26,15 @@ namespace CALBEREL.Atlas.ClientConfig
 
     public void ReadXml(XmlReader reader)
     {
-      // Reads until the end tag named after this class, so the element wrapping the cache must
-      // carry that name or reading runs past it.
-      while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.LocalName != GetType().Name))
+      // Reads until the end tag of the element wrapping the cache, whatever that element is named.
+      var depth = reader.Depth;
+      if (reader.IsEmptyElement)
+      {
+        reader.Read();
+        return;
+      }
+
+      while (reader.Read() && (reader.NodeType != XmlNodeType.EndElement || reader.Depth != depth))
       {
         // Mono's settings reader hands on the indentation of user.config as whitespace nodes.
         if (reader.NodeType == XmlNodeType.Whitespace)
@@ -55,6 +61,8 @@ namespace CALBEREL.Atlas.ClientConfig
           this[k] = v;
         }
       }
+
+      reader.Read();
     }
 
     public void WriteXml(XmlWriter writer)
