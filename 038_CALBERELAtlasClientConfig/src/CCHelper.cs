@@ -535,13 +535,21 @@ namespace CALBEREL.Atlas.ClientConfig
                 registryView =
                     (Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
 
+            RegistryKey
+                baseKey = RegistryKey.OpenBaseKey(registryHive, registryView);
+
+            if (string.IsNullOrEmpty(keyPath))
+            {
+                return baseKey;
+            }
+
             using (
                 RegistryKey
-                    regKey = RegistryKey.OpenBaseKey(registryHive, registryView))
+                    regKey = baseKey)
             {
                 // OpenSubKey opens read only and returns null when the path does not exist. A
                 // subkey opened here is a separate handle that the caller must dispose.
-                return string.IsNullOrEmpty(keyPath) ? regKey : regKey.OpenSubKey(keyPath);
+                return regKey.OpenSubKey(keyPath);
             }
         }
 
