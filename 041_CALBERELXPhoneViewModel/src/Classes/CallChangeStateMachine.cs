@@ -538,6 +538,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								// when it expires.
 								if (partnerNumber == null || partnerNumber.IsEmpty)
 								{	// has to have the partner number, otherwise ignore new event info
+									if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
+									{
+										entry.CallConnected = true;
+									}
 									return;
 								}
 								else
@@ -597,6 +601,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								// timer, or for a later event that brings the result.
 								if (partnerContact == null && searchPending)
 								{	// wait until partner found or not found
+									if (a_xpCallChangeEventArgs.State == Atlas.Telephony.enumCallStates.CS_CONNECTED)
+									{
+										entry.CallConnected = true;
+									}
 									return;
 								}
 								else
@@ -697,7 +705,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 							var partnerNumber = call.PartnerNumber;
 							if (partnerNumber == null || partnerNumber.IsEmpty)
 							{	// no partner number within timeout, execute without it
-								entry.State = CacheEntry.EnState.NewCallExecuted;
+								if (entry.CallConnected)
+								{
+									entry.State = CacheEntry.EnState.ConnectedExecuted;
+								}
+								else
+								{
+									entry.State = CacheEntry.EnState.NewCallExecuted;
+								}
 								execute = true;
 
 								MasterViewModel.Instance.Logger.TRACE("PartnerNumber #1 {0}", new string[] { partnerNumber == null ? "<empty>" : partnerNumber.ToString() });
@@ -723,10 +738,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 								}
 								else
 								{	// have partner contact or not found but not pending, execute connected
-									// The timeout path always reports NewCallExecuted here, even
-									// for a connected call. CallConnected stays as it was, so a
-									// later Connected event can still upgrade the entry.
-									entry.State = CacheEntry.EnState.NewCallExecuted;
+									if (entry.CallConnected)
+									{
+										entry.State = CacheEntry.EnState.ConnectedExecuted;
+									}
+									else
+									{
+										entry.State = CacheEntry.EnState.NewCallExecuted;
+									}
 									execute = true;
 
 									MasterViewModel.Instance.Logger.TRACE("PartnerContact #6 {0}", new string[] { partnerContact == null ? "<empty>" : partnerContact.ToString() });
