@@ -61,6 +61,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     return;
                 }
                 m_isChatVisible = value;
+                RaisePropertyChanged();
 
                 if (value)
                 {
