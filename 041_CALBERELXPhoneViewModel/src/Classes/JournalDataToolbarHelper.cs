@@ -603,7 +603,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 			XPCommandToolbarId id = a_isContextMenu ? XPCommandToolbarId.JournalMeetingItemMenu : XPCommandToolbarId.JournalMeetingItem;
 			var toolbar = MasterViewModel.Instance.Model.Main.CommandManager.CreateCommandToolbar<XPMeetingEntry>(
-				id, JournalMeetingToolbar_NewContext, null, AppointmentToolbar_BeforeExecute, null, SynchronizationContext.Current);
+				id, JournalMeetingToolbar_NewContext, AppointmentToolbar_BeforeExecute, null, null, SynchronizationContext.Current);
 			toolbar.GetCommands(a_entry, true);
 			return toolbar;
 		}
