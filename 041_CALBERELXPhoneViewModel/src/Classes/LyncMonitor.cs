@@ -63,7 +63,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes {
 							continue;
 						}
 
-						var regMon = new ATRegistryMonitor( regProvider ) { NotifyFilter = ATRegistryMonitor.RegChangeNotifyFilter.Attribute };
+						var regMon = new ATRegistryMonitor( regProvider ) { NotifyFilter = ATRegistryMonitor.RegChangeNotifyFilter.Value };
 						regMon.RegChanged += ( s, a ) => {
 							MasterViewModel.Instance.Logger.TRACE( nameof(regMon.RegChanged) );
 							this.SetLyncRunning( this.GetLyncRunning() );
