@@ -875,9 +875,14 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 sessionManager.OnSessionCreated -= OnSessionCreated;
 
-                // The device is disposed only if this exact instance was in the list.
-                if (m_captureDevices.Remove(a_device))
+                // The listed device with the same ID is removed and disposed, together with the given instance.
+                var storedDevice = m_captureDevices.Find(captureDevice => captureDevice.ID == a_device.ID);
+                if (storedDevice != null && m_captureDevices.Remove(storedDevice))
                 {
+                    if (!ReferenceEquals(storedDevice, a_device))
+                    {
+                        storedDevice.Dispose();
+                    }
                     a_device?.Dispose();
                 }
             }
@@ -897,8 +902,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     return;
                 }
 
-                // The lookup is by ID, but UnsubscribeFromDevice then removes by instance. A
-                // freshly fetched device may therefore not be removed from the list or disposed.
+                // The lookup is by ID, and UnsubscribeFromDevice also removes the listed device by ID.
                 if (m_captureDevices.Exists(captureDevice => captureDevice.ID == captureDeviceToRemove.ID))
                 {
                     UnsubscribeFromDevice(captureDeviceToRemove);
