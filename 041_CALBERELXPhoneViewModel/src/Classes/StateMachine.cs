@@ -26,9 +26,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
         public TState GetCurrentState(object token)
         {
             TState state;
-            // This lock and AddToken's use _currentStates, while MoveNext, RemoveToken and Cleanup
-            // use _sync; the two groups do not exclude each other.
-            lock (_currentStates)
+            // This lock and those in AddToken, MoveNext, RemoveToken and Cleanup all use _sync.
+            lock (_sync)
                 return _currentStates.TryGetValue(token, out state) ? state : default(TState);
         }
 
@@ -41,7 +40,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
         public void AddToken(object token, TState initialState)
         {
-            lock (_currentStates)
+            lock (_sync)
             {
                 // Adding a token twice keeps its existing state rather than resetting it.
                 if (!_currentStates.ContainsKey(token))
