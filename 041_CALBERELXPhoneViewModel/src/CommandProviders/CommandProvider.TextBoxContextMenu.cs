@@ -237,14 +237,13 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
                 {
                     if (textBox is TextBox tbox)
                     {
-                        // Delete removes the whole content, not just the selection, even though
-                        // enablement requires an active selection.
-                        tbox.Clear();
+                        // Delete removes only the selected text.
+                        tbox.SelectedText = string.Empty;
                     }
                     else if (textBox is RichTextBox rbox)
                     {
-                        // Clearing the blocks removes all paragraphs and leaves an empty document.
-                        rbox.Document.Blocks.Clear();
+                        // Clearing the selection text removes only the selected content.
+                        rbox.Selection.Text = string.Empty;
                     }
                 }
             }
