@@ -39,13 +39,14 @@ namespace CALBEREL.XPhone.ViewModel.Converters
                 // Skips the leading RootNavigationItem entries and stops on the first non-root
                 // item or at the end. For example, with [Root, Root, A, B] it stops on A. Root
                 // items after A are not skipped.
-                while (enumerator.MoveNext() && enumerator.Current is RootNavigationItem) 
+                bool hasItem;
+                while ((hasItem = enumerator.MoveNext()) && enumerator.Current is RootNavigationItem) 
                 { }
 
-                // When every item is a root item, or the collection is empty, Current is read
-                // after MoveNext returned false. Only the first non-root item gets the one-pixel
+                // When every item is a root item, or the collection is empty, no item gets a
+                // border. Only the first non-root item gets the one-pixel
                 // top line. Items are compared by reference.
-                if (enumerator.Current == item)
+                if (hasItem && enumerator.Current == item)
                     return new Thickness(0, 1, 0, 0);
 
                 return new Thickness(0);
