@@ -282,8 +282,8 @@ namespace CALBEREL.XPhone.ViewModel.Dashboard
 
         var guid = GetGuid(xpCall);
         var duration = GetDuration(xpCall);
-        var calledNo = GetCalledNo(partyContactCalled, xpCall);
-        var callNo = GetCallNo(xpCall);
+        var calledNo = xpCall == null ? GetInternationalNumber(partyContactCalled?.NumberParty?.Number) : GetCalledNo(partyContactCalled, xpCall);
+        var callNo = xpCall == null ? string.Empty : GetCallNo(xpCall);
         // Redirect data comes from the member's call history and not from the redirecting party
         // fetched above. That party is used only for logging.
         var (redirectCallNo, redirectDisplayName) = GetRedirectData(a_xpCallArgs);
