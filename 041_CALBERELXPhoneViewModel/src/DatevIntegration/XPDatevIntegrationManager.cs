@@ -517,6 +517,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 					        Thread.Sleep(5000);
 					        m_waitedForJournalEntries = true;
 					        GetLastJournalVoiceEntries();
+					        return;
 					    }
 
                         // get last 100 journal call entries
@@ -746,11 +747,13 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 				if (string.IsNullOrEmpty(newJournalInfo.AdressatenId) && foundContact.GetData("dbNativeId") != null)
 				{
 					newJournalInfo.AdressatenId = foundContact.GetData("dbNativeId").TryGetValueOrDefault<string>();
+					datevAdressatenId = newJournalInfo.AdressatenId;
 				}
 
 				if (string.IsNullOrEmpty(newJournalInfo.DataSource) && foundContact.GetData("dataSource") != null)
 				{
 					newJournalInfo.DataSource = foundContact.GetData("dataSource").TryGetValueOrDefault<string>();
+					datevDatasource = newJournalInfo.DataSource;
 				}
 			}
 			else
@@ -1198,6 +1201,7 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
                 MasterViewModel.Instance.Logger.ERROR(x, a_memberName: "Release_DatevIntegrationBuddy");
                 // Cleared even when release fails, so the next connect creates a new buddy.
                 XPDatevIntegrationSettingsHelper.DatevIntegrationBuddy = null;
+                m_datevBuddyIsStarted = false;
             }
         }
 
