@@ -1013,12 +1013,12 @@ namespace CALBEREL.XPhone.ViewModel
                                 try
                                 {
                                     var backupInfo = new FileInfo(backup);
-                                    var logInfo = new FileInfo(path);
+                                    var logInfo = new FileInfo(localName);
 
                                     if (logInfo.Length > backupInfo.Length)
                                     {
-                                        // Copies the raw log over the backup when it is larger.
-                                        File.Copy(path, backup, true);
+                                        // Copies the local file (log or its zip) over the backup when it is larger.
+                                        File.Copy(localName, backup, true);
                                         cnt++;
                                     }
                                 }
@@ -1456,7 +1456,7 @@ namespace CALBEREL.XPhone.ViewModel
                 return;
             }
 
-            if(this.m_inactivityMonitor.IsActive)
+            if(this.m_inactivityMonitor?.IsActive != false)
             {
                 this.UpdateClientInfo(false);
                 this.m_idleTimer?.Stop();
