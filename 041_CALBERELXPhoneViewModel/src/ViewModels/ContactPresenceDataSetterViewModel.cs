@@ -273,9 +273,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// Signal dirty only if we have already been initialized
 				m_isDirty = m_isInitialized;
 
-				// Throws on a null value because GetType is called on it; the display string is
+				// A null value keeps the current display string; otherwise the display string is
 				// derived from the selected entry so TryParsePeriod gets both.
-				DisplayTimeStamp = new XPPresenceDurationToStringConverter ().Convert (value, value.GetType (), null, null) as string;
+				if (value != null)
+					DisplayTimeStamp = new XPPresenceDurationToStringConverter ().Convert (value, value.GetType (), null, null) as string;
 			}
 		}
 
@@ -370,9 +371,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
 				// Signal dirty only if we have already been initialized
 				m_isDirty = m_isInitialized;
 
-				// Throws if the selection is cleared to null; the text box is overwritten with the
+				// A null selection keeps the text box; otherwise the text box is overwritten with the
 				// chosen number, replacing any typed value.
-				DisplayNumber = m_selectedCallNumber.DisplayNumber;
+				if (m_selectedCallNumber != null)
+					DisplayNumber = m_selectedCallNumber.DisplayNumber;
 			}
 		}
 
