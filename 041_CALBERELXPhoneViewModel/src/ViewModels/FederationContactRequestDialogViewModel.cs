@@ -174,7 +174,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             IsUseAlternativeContact = AlternativeContacts?.Count > 0;
         }
 
-        private async void GetIsExternalUserFromServer()
+        private async Task GetIsExternalUserFromServer()
         {
             try
             {
