@@ -416,6 +416,10 @@ namespace CALBEREL.ClientSync.EWS.Authentication
           // If the sign-in chain fails, m_authResult may still hold the old token or be null, and
           // a null result throws into the catch below, returning null.
           TryGetAuthResult();
+          if (m_exchangeService == null)
+          {
+            m_exchangeService = CreateExchangeService(m_authResult, Logger);
+          }
           m_exchangeService.Credentials = new OAuthCredentials(m_authResult.AccessToken);
         }
 
