@@ -41,10 +41,10 @@ namespace CALBEREL.ClientSync.EWS
                     if (ebs_process_user.Item1)
                         s_emailProcessUser = ebs_process_user.Item2.ToLower();
                     else
-                        s_emailProcessUser = ProcessUser.DefaultEmailProcessUser;
+                        return ProcessUser.DefaultEmailProcessUser;
 
-                    // Once set, even to the fallback value, the address is cached for the process
-                    // lifetime and never re-resolved.
+                    // Once a mailbox is found, the address is cached for the process lifetime and
+                    // never re-resolved; the fallback value is not cached.
                     return s_emailProcessUser;
                 }
             }
@@ -188,8 +188,9 @@ namespace CALBEREL.ClientSync.EWS
                 var ewsService = new ExchangeService(Microsoft.Exchange.WebServices.Data.ExchangeVersion.Exchange2016);
                 // SetCredential already runs autodiscovery with user@domain; the next call
                 // discovers again for the process-user address. If SetCredential fails, the
-                // service proceeds without the given credential.
-                SetCredential(ewsService, credential);
+                // given credential is still assigned to the service.
+                if (!SetCredential(ewsService, credential, log))
+                    ewsService.Credentials = credential;
                 ewsService.AutodiscoverUrl(emailAddress, _onRedirectionUrlValidationCallback);
                 return ewsService;
             }
