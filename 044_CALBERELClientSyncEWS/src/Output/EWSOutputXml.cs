@@ -58,8 +58,7 @@ namespace CALBEREL.ClientSync.EWS.Output
                     return true;
                 }
 
-                Write(a_appointmentData);
-                return true;
+                return Write(a_appointmentData);
             }
             catch (Exception ex)
             {
