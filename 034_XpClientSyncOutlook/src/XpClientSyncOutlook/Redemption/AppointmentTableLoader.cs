@@ -120,7 +120,7 @@ namespace XpClientSyncOutlook.Redemption
                 calendarAppointmentListData.ComplexAppointments = new List<CalendarSourceAppointment>();
 
 
-				converter.LoadAppointments(calendarFolder
+				bool loaded = converter.LoadAppointments(calendarFolder
 											, (pStore, appData) =>
 											{ 
 												// Counted before any checks, so the total includes
@@ -171,6 +171,11 @@ namespace XpClientSyncOutlook.Redemption
                                                 return true;
                                             }
 											);
+				if (!loaded)
+				{
+					Log.WriteLine("Err: Appointment table load failed. Unable to continue.");
+					return false;
+				}
 
                 Log.WriteLine($"LoadAppointments for user {m_userEmail} retrieved { nItems}.Appointments (SyncDays: { a_syncDays }).");
 				#endregion load appointments

@@ -111,7 +111,7 @@ namespace XpClientSyncOutlook.Redemption
                 
                 // The callback returns false to stop the row walk; a null store stops it, while
                 // missing or invalid data only skips that row.
-                bridge.LoadAppointments(calendarFolder, (
+                bool loaded = bridge.LoadAppointments(calendarFolder, (
                     (RDOStore pStore, MailAppointmentData appData) =>
                     {
                         // Counted before any check, so the logged total includes skipped and
@@ -153,6 +153,11 @@ namespace XpClientSyncOutlook.Redemption
 
                         return true;
                     }));
+                if (!loaded)
+                {
+                    Log.WriteLine("Err: Appointment table load failed. Unable to continue.");
+                    return false;
+                }
                 Log.WriteLine(
                     $"LoadAppointments for user {m_userEmail} retrieved {nItems}.Appointments (SyncDays: {a_syncDays}).");
             }
