@@ -500,10 +500,10 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                 // No cached account at all: integrated Windows sign-in is tried first and
                 // interactive sign-in only if it fails. With cached accounts, the user's own
                 // account is looked up by UserToken instead.
-                if (!GetAccountsAsync().Result.Any())
+                if (!(await GetAccountsAsync()).Any())
                 {
                     Logger.INFO("Trying to acquire token with integrated windows auth.");
-                    if (AcquireTokenByIntegratedWindowsAuthAsync().Result)
+                    if (await AcquireTokenByIntegratedWindowsAuthAsync())
                     {
                         Logger.INFO("Acquireing token with integrated windows auth was successfull.");
                         return true;
@@ -514,7 +514,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                 }
                 else
                 {
-                    IAccount userAccount = TryGetAccountFromUserTokenCache(UserToken).Result;
+                    IAccount userAccount = await TryGetAccountFromUserTokenCache(UserToken);
 
                     if (userAccount != null)
                     {
@@ -532,7 +532,7 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                         {
                             Logger.INFO("Trying to acquire token silently.");
                             // 'Datei': Token light speichern, im Memory ist es Teil der Cache
-                            if (AcquireTokenSilentAsync(userAccount).Result)
+                            if (await AcquireTokenSilentAsync(userAccount))
                             {
                                 Logger.INFO("Trying to acquire token silently was successfull.");
                                 return true;
