@@ -547,14 +547,14 @@ namespace CALBEREL.XPGraphAPILibrary.Access
         {
             try
             {
-                // Same sequence as TryGetAuthResult; the synchronous .Result calls block the
-                // calling thread until each step finishes.
-                if (!GetAccountsAsync().Result.Any())
+                // Same sequence as TryGetAuthResult; each step is awaited before the next one
+                // starts.
+                if (!(await GetAccountsAsync()).Any())
                 {
                     Logger.INFO("Trying to acquire token with integrated windows auth.");
 
                     // There is no account, acquire token by integrated Windows auth.
-                    if (AcquireTokenByIntegratedWindowsAuthAsync().Result)
+                    if (await AcquireTokenByIntegratedWindowsAuthAsync())
                     {
                         Logger.INFO("AcquireTokenByIntegratedWindowsAuth was successfull.");
                         return true;
@@ -562,14 +562,14 @@ namespace CALBEREL.XPGraphAPILibrary.Access
                 }
                 else
                 {
-                    IAccount account = TryGetAccountFromUserTokenCache(UserToken).Result;
+                    IAccount account = await TryGetAccountFromUserTokenCache(UserToken);
                     if (account != null)
                     {
                         Logger.INFO("Trying to acquire token silently.");
 
                         // Acquire token silent
 
-                        if (AcquireTokenSilentAsync(account).Result)
+                        if (await AcquireTokenSilentAsync(account))
                         {
                             Logger.INFO("Trying to acquire token silently was successfull.");
                             return true;
