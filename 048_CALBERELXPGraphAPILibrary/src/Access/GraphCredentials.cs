@@ -45,12 +45,18 @@ namespace CALBEREL.XPGraphAPILibrary.Access
 
         /// <summary>
         /// The copy constructor passes only Id and DisplayName to the base; every property declared
-        /// here keeps its default value.
+        /// here is copied from the source.
         /// </summary>
         public GraphCredentials(GraphCredentials a_app)
             : base(a_app.Id, a_app.DisplayName)
         {
-
+            AppId = a_app.AppId;
+            ClientSecret = a_app.ClientSecret;
+            Description = a_app.Description;
+            PermissionsScope = a_app.PermissionsScope;
+            RedirectUrl = a_app.RedirectUrl;
+            Tenant = a_app.Tenant;
+            ThrottledUntil = a_app.ThrottledUntil;
         }
     }
 }
