@@ -101,6 +101,8 @@ namespace CALBEREL.XPGraphAPILibrary.Authorization
                     else
                     {
                         this.TokenManager = initializeTokenManager(a_credentials);
+                        if (this.TokenManager == null)
+                            return false;
                         // Success only means a client object exists. No token is requested until
                         // the first Graph call.
                         this.m_graphClient = this.initializeGraphClient(this.m_ApiVersion, a_callback);
