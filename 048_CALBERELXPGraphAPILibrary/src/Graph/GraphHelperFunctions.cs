@@ -76,7 +76,7 @@ namespace CALBEREL.XPGraphAPILibrary.Graph
 
         /// <summary>
         /// Written as a long tick count; reading it back with getValue(out DateTime) parses it as a
-        /// 32-bit int.
+        /// long.
         /// </summary>
         protected static void addNode(StringBuilder sb, string a_name, DateTime a_value)
         {
@@ -156,13 +156,11 @@ namespace CALBEREL.XPGraphAPILibrary.Graph
             if (!getValue(xNode, out sValue))
                 return false;
 
-            // Ticks are parsed through convert(out int), so only values within the int range can
-            // be read back.
-            int nValue = 0;
-            if (!convert(sValue, out nValue))
+            // Ticks are parsed as a long, matching how addNode writes them.
+            long ticks = 0;
+            if (!long.TryParse(sValue, out ticks))
                 return false;
 
-            long ticks = nValue;
             dtValue = new DateTime(ticks);
             return true;
         }

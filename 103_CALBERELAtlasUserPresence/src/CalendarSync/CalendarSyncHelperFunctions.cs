@@ -145,9 +145,8 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
         }
 
         /// <summary>
-        /// Parses through the int overload, so only tick counts that fit in 32 bits are read back.
-        /// Values written by the DateTime addNode overload are normally larger, so they fail here
-        /// and the method returns false.
+        /// Parses through the long overload, matching the tick count the DateTime addNode overload
+        /// writes.
         /// </summary>
         protected static bool getValue( XPathNavigator? xNode, out DateTime dtValue )
         {
@@ -157,11 +156,10 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
             if (false == getValue( xNode, out sValue ))
                 return false;
 
-            int nValue;
-            if (false == convert( sValue, out nValue ))
+            long lValue;
+            if (false == convert( sValue, out lValue ))
                 return false;
 
-            long lValue = nValue;
             dtValue = new DateTime( lValue );
 
             return true;
