@@ -121,7 +121,7 @@ namespace CALBEREL.XPGraphAPILibrary.Subscriptions
         private static readonly object s_sync = new object();
 
         private readonly object m_sync = new object();
-        private string m_listenerIP;
+        private string m_listenerIP = DefaultListenerIp;
         private int m_listenerPort;
         private bool m_isWebhookActive;
 
