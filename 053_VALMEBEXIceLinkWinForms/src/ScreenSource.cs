@@ -187,16 +187,17 @@ namespace VALMEBEX.IceLink.WinForms
 			
 			var api = Api;
 			// The bitmap and its graphics are reused across frames and rebuilt only when the
-			// even-rounded size changes. Device contexts taken for BitBlt must be released before
+			// even-rounded size or the API changes. Device contexts taken for BitBlt must be released before
 			// the graphics that owns them is disposed.
 			if (_bitmap != null)
 			{
-				if (_bitmap.Width != width || _bitmap.Height != height)
+				if (_bitmap.Width != width || _bitmap.Height != height || (_hdcDestPointer != IntPtr.Zero) != (api == ScreenSourceApi.BitBlt))
 				{
-					if (api == ScreenSourceApi.BitBlt)
+					if (_hdcDestPointer != IntPtr.Zero)
 					{
 						_graphics.ReleaseHdc(_hdcDestPointer);
 						ReleaseDC(0, _hdcSrc);
+						_hdcDestPointer = IntPtr.Zero;
 					}
 					
 					_graphics.Dispose();
