@@ -97,6 +97,7 @@ namespace CALBEREL.Atlas.Connection
             catch (Exception ex)
             {
                 AtlasCltLog.Connection.TRACE(ex);
+                throw;
             }
 
         }
@@ -111,6 +112,7 @@ namespace CALBEREL.Atlas.Connection
             catch (Exception ex)
             {
                 AtlasCltLog.Connection.TRACE(ex);
+                throw;
             }
         }
 

@@ -108,9 +108,9 @@ namespace CALBEREL.Atlas.Connection
             }
             catch(Exception e)
             {
-                // Save failures are logged and swallowed here, so StorePassword still returns true
-                // after a failed save.
-                AtlasCltLog.Connection.TRACE(e); // ignore any problems with credential store
+                // Save failures are logged and passed on, so StorePassword returns false.
+                AtlasCltLog.Connection.TRACE(e);
+                throw;
             }
         }
 
@@ -123,7 +123,8 @@ namespace CALBEREL.Atlas.Connection
             }
             catch(Exception e)
             {
-                AtlasCltLog.Connection.TRACE(e); // ignore any problems with credential store
+                AtlasCltLog.Connection.TRACE(e);
+                throw;
             }
         }
 
