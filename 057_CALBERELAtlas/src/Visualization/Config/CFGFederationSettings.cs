@@ -229,8 +229,10 @@ namespace CALBEREL.Atlas.Visualization.Config
 
         public CFGFederationSettings CreateDeepCopy()
         {
-            // Collections are copied into new lists but their CFGEndPoint and certificate items
-            // are shared, not cloned; null collections become empty ones.
+            // Collections are copied into new lists; CFGEndPoint items are cloned but certificate
+            // items are shared, not cloned; null collections become empty ones.
+            var remoteAddressCopy = RemoteAddressList != null ? RemoteAddressList.Select(a_remote => a_remote?.CreateDeepCopy()).ToList() : new List<CFGEndPoint>();
+            int selectedIndex = RemoteAddressList != null ? RemoteAddressList.FindIndex(a_remote => ReferenceEquals(a_remote, SelectedRemoteHost)) : -1;
             return new CFGFederationSettings
             {
                 FederationActivation = FederationActivation,
@@ -244,8 +246,8 @@ namespace CALBEREL.Atlas.Visualization.Config
                 LocalFQDN = LocalFQDN,
                 LocalhostProtocol = LocalhostProtocol,
                 LocalhostAddressList = LocalhostAddressList != null ? new ArrayList(LocalhostAddressList) : new ArrayList(),
-                RemoteAddressList = RemoteAddressList != null ? RemoteAddressList.ToList() : new List<CFGEndPoint>(),
-                SelectedRemoteHost = SelectedRemoteHost?.CreateDeepCopy(),
+                RemoteAddressList = remoteAddressCopy,
+                SelectedRemoteHost = selectedIndex >= 0 ? remoteAddressCopy[selectedIndex] : SelectedRemoteHost?.CreateDeepCopy(),
                 ActionType = ActionType,
                 ValidationMessage = ValidationMessage,
                 Hints = Hints != null ? Hints.ToList() : new List<string>(),
