@@ -255,14 +255,15 @@ namespace CALBEREL.Atlas.Visualization.Config.Connector
         [DataMember] public LoginPasswordTypes LoginPasswordType { get; set; }
 
         /// <summary>
-        /// The output includes LoginPassword in clear text.
+        /// The output shows LoginPassword only as a mask.
         /// </summary>
         public override string ToString()
         {
             return "AllowWindowsLogin = " + AllowWindowsLogin + ", AllowWindowsLoginForNewUsersOnly = " +
                    AllowWindowsLoginForNewUsersOnly + ", AllowXServerLogin = " + AllowXServerLogin +
                    ", AllowXServerLoginForNewUsersOnly = " + AllowXServerLoginForNewUsersOnly +
-                   ", LoginAccountNameType = " + LoginAccountNameType + ", LoginPassword = " + LoginPassword +
+                   ", LoginAccountNameType = " + LoginAccountNameType + ", LoginPassword = " +
+                   (string.IsNullOrEmpty(LoginPassword) ? string.Empty : "***") +
                    ", LoginPasswordType = " + LoginPasswordType + ", AllowRenameUser = " + AllowRenameUser;
         }
     }
