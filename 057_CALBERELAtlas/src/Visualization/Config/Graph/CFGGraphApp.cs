@@ -155,7 +155,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Graph
                 else
                 {
                     this.NotificationsListenerHost = value.Split(':')[0];
-                    this.NotificationsListenerPort = int.Parse(value.Split(':')[1]);
+                    this.NotificationsListenerPort = int.TryParse(value.Split(':')[1], out int listenerPort) ? listenerPort : (int?)null;
                 }
             }
         }

@@ -118,9 +118,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Graph
 						{
 							// Only the parts before the first and second colon are used, so
 							// "host:8080" gives host "host" and port 8080. A non-numeric port part
-							// throws FormatException, after the host has already been replaced.
+							// clears the port.
 							NotificationsListenerHost = value.Split(':')[0];
-							NotificationsListenerPort = int.Parse(value.Split(':')[1]);
+							NotificationsListenerPort = int.TryParse(value.Split(':')[1], out portcheck) ? portcheck : (int?)null;
 						}
 					}
 				}

@@ -167,8 +167,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
         }
         else
         {
+          int port;
           ProxyHost = value.Split(':')[0];
-          ProxyPort = Convert.ToInt32(value.Split(':')[1]);
+          ProxyPort = int.TryParse(value.Split(':')[1], out port) ? port : 0;
         }
       }
     }
@@ -218,8 +219,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
         }
         else
         {
+          int port;
           PublishedServerHost = value.Split(':')[0];
-          PublishedServerPort = Convert.ToInt32(value.Split(':')[1]);
+          PublishedServerPort = int.TryParse(value.Split(':')[1], out port) ? port : 0;
         }
       }
     }

@@ -1757,10 +1757,9 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             else
             {
                 host = binding.Split(new char[] { ':' })[0];
-                // Convert.ToInt32 throws FormatException when the text after the colon is not a
-                // number, such as "host:" or "host:abc". Each binding setter passes that exception
-                // on to its caller, and the host and port it would have set keep their old values.
-                port = System.Convert.ToInt32(binding.Split(new char[] { ':' })[1]);
+                // A text after the colon that is not a number, such as "host:" or "host:abc",
+                // gives port 0.
+                int.TryParse(binding.Split(new char[] { ':' })[1], out port);
             }
         }
         public ListDictionary GetDialParamList()
