@@ -63,10 +63,14 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             // default level.
             this.DataProtectionLevelDefault = dataProtectionLevelDefault;
             this.DataProtectionLevels = dataProtectionLevels;
+            this.AllExclusions = new List<ATScheduledExclusionDto>();
             this.DaysOfWeek = new Dictionary<string, string>();
             this.Description = null;
             this.DiscardExistingData = false;
+            this.ExclusionSounds = new List<CFGCallCenterSoundDto>();
             this.ExitSounds = new List<CFGCallCenterSoundDto>();
+            this.ForwardingSounds = new List<CFGCallCenterSoundDto>();
+            this.InBusinessSounds = new List<CFGCallCenterSoundDto>();
             this.FallbackSounds = new List<CFGCallCenterSoundDto>();
             this.GreetingSounds = new List<CFGCallCenterSoundDto>();
             this.HasFeatureAnalytics = hasFeatureAnalytics;
