@@ -176,22 +176,22 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                     case "StateInfo":
                         // A TAPI PBX whose StateID is not 3 sorts by name alone, without its state
                         // number in front.
-                        if (other.Type.IsTapi == true && other.StateInfo.StateID != 3)
+                        if (other.Type.IsTapi == true && other.StateInfo?.StateID != 3)
                         {
                             xValue = other.Name;
                         }
                         else
                         {
                             // StateID is joined as text, so 10 sorts before 9.
-                            xValue = other.StateInfo.StateID + other.Name;
+                            xValue = other.StateInfo?.StateID + other.Name;
                         }
-                        if (this.Type.IsTapi == true && this.StateInfo.StateID != 3)
+                        if (this.Type.IsTapi == true && this.StateInfo?.StateID != 3)
                         {
                             thisValue = this.Name;
                         }
                         else
                         {
-                            thisValue = this.StateInfo.StateID + this.Name;
+                            thisValue = this.StateInfo?.StateID + this.Name;
                         }
                         break;
                     case "XccEndpointHosts":
@@ -224,18 +224,17 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
                         {
                             if (sortColumn == value + "Host")
                             {
-                                // The indexer throws KeyNotFoundException if either PBX has no
-                                // endpoint of this type.
-                                xValue = other.Endpoints[(CFGPBXDataEndpointType)value].Host + other.Name;
-                                thisValue = Endpoints[(CFGPBXDataEndpointType)value].Host + Name;
+                                // A PBX with no endpoint of this type sorts with an empty host.
+                                xValue = GetEndpoint(other, (CFGPBXDataEndpointType)value).Host + other.Name;
+                                thisValue = GetEndpoint(this, (CFGPBXDataEndpointType)value).Host + Name;
                                 return CompareValues(a_sortInfo, thisValue, xValue);
                             }
                             else if (sortColumn == value + "Port")
                             {
                                 // Ports are compared as text without the name, so "80" sorts after
                                 // "443".
-                                xValue = other.Endpoints[(CFGPBXDataEndpointType)value].Port;
-                                thisValue = Endpoints[(CFGPBXDataEndpointType)value].Port;
+                                xValue = GetEndpoint(other, (CFGPBXDataEndpointType)value).Port ?? string.Empty;
+                                thisValue = GetEndpoint(this, (CFGPBXDataEndpointType)value).Port ?? string.Empty;
                                 return CompareValues(a_sortInfo, thisValue, xValue);
                             }
                         }
@@ -260,6 +259,13 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             {
                 return a_valueThis.CompareTo(a_valueX);
             }
+        }
+
+        private static CFGPBXDataEndpoint GetEndpoint(CFGPBXData a_pbx, CFGPBXDataEndpointType a_type)
+        {
+            CFGPBXDataEndpoint endpoint = default(CFGPBXDataEndpoint);
+            a_pbx.Endpoints?.TryGetValue(a_type, out endpoint);
+            return endpoint;
         }
 
         /// <summary>
@@ -294,8 +300,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
         /// <returns>String.</returns>
         public override string ToString()
         {
-            // Throws if Type is null, which is the case for configs made by the logging
-            // constructor.
+            // Type keeps its default for configs made by the logging constructor, so its name is
+            // empty then.
             return Name + " (" + Type.Name + ", " + DialParam + ")";
         }
 
