@@ -274,6 +274,10 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
 				{
 					dragTo++;
 				}
+				if (dragFrom >= alVL.Count || dragTo >= alVL.Count)
+				{
+					return;
+				}
 				CFGVirtualLineParm vlp = (CFGVirtualLineParm)alVL[dragFrom];
 				alVL.RemoveAt(dragFrom);
 				alVL.Insert(dragTo, vlp);
