@@ -71,7 +71,7 @@ using System.Text;
         public const string ParamMicrophoneUsageSyncEnabled = "MicrophoneUsageSyncEnabled";
         public const string ParamMicrophoneUsageSyncProcessWhitelist = "MicrophoneUsageSyncProcessWhitelist";
 
-        public CFGTemplatePresence(CFGTemplatePresencePresenceProfiles cFgTemplatePresencePresenceProfiles) : this(null, null, null, null, null, null, 0, null, null, null)
+        public CFGTemplatePresence(CFGTemplatePresencePresenceProfiles cFgTemplatePresencePresenceProfiles) : this(cFgTemplatePresencePresenceProfiles, null, null, null, null, null, 0, null, null, null)
         {
         }
 
@@ -1112,6 +1112,7 @@ using System.Text;
             "SyncPrefetch",
             "UseSubjectAsTeamInfo",
             "SyncCalendarModeByServer",
+            "SyncCalendarModeByClient",
             "MsTeamsNoSync",
             "MsTeamsSyncByTelephoneAndPresenceStatus",
             "MsTeamsSyncByTelephoneStatus",
