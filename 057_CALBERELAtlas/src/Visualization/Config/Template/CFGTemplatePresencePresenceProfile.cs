@@ -276,7 +276,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
 				{
 					// For icon id "3" the source becomes "graphics/presencestatus_icon3.png", with
 					// the status name as alternative text.
-					return "<img src=\"graphics/presencestatus_icon" + m_appointmentStatusIconId + ".png\" alt=\"" + m_appointmentStatusName + "\" border=\"0\" />";
+					return "<img src=\"graphics/presencestatus_icon" + System.Net.WebUtility.HtmlEncode(m_appointmentStatusIconId) + ".png\" alt=\"" + System.Net.WebUtility.HtmlEncode(m_appointmentStatusName) + "\" border=\"0\" />";
 				}
 			}
 			set { }
@@ -380,6 +380,12 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
 							case "fwd_time":
 								l_format_callForwardingString = (string)m_texts["Ids_PresenceProfileTemplatesRedirectTime"];
 								break;
+						}
+
+						if (l_format_callForwardingString == null)
+						{
+							l_callForwarding = null;
+							break;
 						}
 
 						// mobile
@@ -610,7 +616,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
 				// into an empty string.
 				if (this.TeamStatusText != "")
 				{
-					return this.TeamStatusText.Trim().Replace("\n", "<br />").Replace("\r", String.Empty);
+					return System.Net.WebUtility.HtmlEncode(this.TeamStatusText.Trim()).Replace("\n", "<br />").Replace("\r", String.Empty);
 				}
 				else
 				{
