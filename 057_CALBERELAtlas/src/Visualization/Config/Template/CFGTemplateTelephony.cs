@@ -203,7 +203,8 @@ namespace CALBEREL.Atlas.Visualization.Config.Template
 						// Overrides are keyed by the entry's language; a language with no override
 						// gets an empty string, so a removed override also clears any value merged
 						// on an earlier read.
-						ConferencingDialInOverrides.TryGetValue(dialInEntry.Language, out string dialInOverride);
+						string dialInOverride = null;
+						ConferencingDialInOverrides?.TryGetValue(dialInEntry.Language, out dialInOverride);
 						dialInEntry.DialInOverride = dialInOverride ?? string.Empty;
 					}
 
