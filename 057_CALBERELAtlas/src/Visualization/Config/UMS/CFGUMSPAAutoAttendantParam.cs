@@ -79,6 +79,7 @@ namespace CALBEREL.Atlas.Visualization.Config.UMS
             }
             this.AvailableTimes = null;
             this.AvailableWorkflows = new Dictionary<String, CFGUMSPAVisualObject>();
+            this.EMailList = null;
             this.EMailNotificationIfCallTransfer = true;
             this.EMailNotificationIfEmptyVoicemail = true;
             this.Language = null;
