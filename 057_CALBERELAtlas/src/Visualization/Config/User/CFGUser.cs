@@ -674,8 +674,8 @@ namespace CALBEREL.Atlas.Visualization.Config.User
 
         public bool RelationshipRoleAssistant
         {
-            get { return false; }
-            set { RelationshipRole &= ~ATUserRelationshipRoleEnum.Assistant; }
+            get { return (RelationshipRole & ATUserRelationshipRoleEnum.Assistant) == ATUserRelationshipRoleEnum.Assistant; }
+            set { RelationshipRole = value ? (RelationshipRole | ATUserRelationshipRoleEnum.Assistant) : (RelationshipRole & ~ATUserRelationshipRoleEnum.Assistant); }
         }
 
         public bool RelationshipRoleVip
