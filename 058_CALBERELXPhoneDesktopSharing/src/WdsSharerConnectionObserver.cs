@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.TPL;
 using System.Linq;
@@ -37,9 +38,9 @@ namespace CALBEREL.XPhone.DesktopSharing
         /// </summary>
         internal async Task<string> StartObservingAsync(ATUri a_attendee, TimeSpan a_waitTimeout)
         {
+            var tcSource = new TaskCompletionSource<string>();
             try
             {
-                var tcSource = new TaskCompletionSource<string>();
                 if (!m_pendingAttendees.TryAdd(a_attendee, tcSource))
                 {
                     WdsLog.DesktopSharing.TRACE($"Attendee {a_attendee} already observed\n{this}");
@@ -62,9 +63,9 @@ namespace CALBEREL.XPhone.DesktopSharing
             }
             finally
             {
-                // Runs on every exit, including the duplicate case. Because removal is by key, it
-                // can remove an entry that another call owns.
-                m_pendingAttendees.TryRemove(a_attendee, out TaskCompletionSource<string> attendee);
+                // Runs on every exit, including the duplicate case. Removal matches key and value,
+                // so only the entry this call added is removed.
+                ((ICollection<KeyValuePair<ATUri, TaskCompletionSource<string>>>)m_pendingAttendees).Remove(new KeyValuePair<ATUri, TaskCompletionSource<string>>(a_attendee, tcSource));
             }
         }
 
