@@ -1674,6 +1674,10 @@ namespace CALBEREL.XPhone.DesktopSharing
                 WdsLog.DesktopSharing.ERROR(
                     "OpenSharer: Cannot send invitation or sharer was closed. Exception: {0}", new object[] { ex });
 
+                // Close the session opened above, so the sharer does not stay attached.
+                if (IsSessionOpened(a_conversation))
+                    ATCSServices.Forget(CloseSessionAsync());
+
                 // The error text differs depending on whether the invitation already went out.
                 // Before the send the user sees "cannot send invitation"; after it, "cannot open".
                 if (bInvitationSend)
