@@ -107,16 +107,17 @@ namespace CALBEREL.XpFaxViewDotNet.Annotations
 				// reload as \r\n. ToString splits on \r\n.
 				settings.NewLineHandling = NewLineHandling.Entitize;
 
+				// Items are saved in list view order, and every Tag must be a
+				// StandardStampAnnotation.
+				StandardStampAnnotationRoot obj = new StandardStampAnnotationRoot(
+					new StandardStampAnnotations((from ListViewItem i in listView.Items
+												  orderby i.Index
+												  select (StandardStampAnnotation)i.Tag).ToArray()));
+
 				using (FileStream f = File.Open(Path.Combine(AnnotationsPath, @"StandardStampAnnotations.xml"),FileMode.Create,FileAccess.Write))
 				{
 					using(XmlWriter writer = XmlWriter.Create(f, settings))
 					{
-						// Items are saved in list view order, and every Tag must be a
-						// StandardStampAnnotation.
-						StandardStampAnnotationRoot obj = new StandardStampAnnotationRoot(
-							new StandardStampAnnotations((from ListViewItem i in listView.Items
-														  orderby i.Index
-														  select (StandardStampAnnotation)i.Tag)));
 						XmlSerializer ser = new XmlSerializer(typeof(StandardStampAnnotationRoot));
 						ser.Serialize(writer, obj);
 						writer.Close();
@@ -124,7 +125,10 @@ namespace CALBEREL.XpFaxViewDotNet.Annotations
 					f.Close();
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, Resource.XpFax, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 	}
 }
