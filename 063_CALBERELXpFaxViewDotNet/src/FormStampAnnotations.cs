@@ -353,15 +353,21 @@ namespace CALBEREL.XpFaxViewDotNet
 						for (Int32 n = items - 1; n >= 0; n--)
 							listView.Items.Insert(index, (ListViewItem)listView.SelectedItems[n].Clone());
 
+						Int32 before = 0;
+
+						foreach (Int32 i in listView.SelectedIndices)
+							if (i < index)
+								before++;
+
 						// Copies are inserted before the originals are removed, so the dragged
 						// items exist in the list at every step.
 						for (Int32 n = items - 1; n >= 0; n--)
 							listView.Items.Remove(listView.SelectedItems[n]);
 
-						// Selects as many items as were dragged, starting at the drop target's
-						// index.
+						// Selects as many items as were dragged, starting where the first copy
+						// ended up.
 						for (Int32 n = items - 1; n >= 0; n--)
-							listView.Items[n + dragIndex].Selected = true;
+							listView.Items[n + index - before].Selected = true;
 
 						Util.SaveStandardStampAnnotations(listView);
 					}
