@@ -487,6 +487,7 @@ namespace CALBEREL.XpFaxViewDotNet
 					if (openFiles.Count > 0)
 						openFiles.RemoveAt(0);
 				}
+				AppendFiles();
 			}
 		}
 
