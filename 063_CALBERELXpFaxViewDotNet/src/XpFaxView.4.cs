@@ -115,7 +115,7 @@ namespace CALBEREL.XpFaxViewDotNet
                 string senderMobile = string.Empty;
                 string senderPhone = string.Empty;
                 string senderFax = string.Empty;
-                string senderBody = string.Empty;
+                string senderBody = null;
                 string senderNote = string.Empty;
 
                 try
