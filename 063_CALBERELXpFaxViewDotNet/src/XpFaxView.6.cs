@@ -650,14 +650,9 @@ namespace CALBEREL.XpFaxViewDotNet
             // if printing is canceled
             if (e.Cancel)
             {
-                // On cancel the collected images are disposed and the state is reset, so the next
+                // On cancel the collected images are released and the state is reset, so the next
                 // BeginPrint starts from page zero with no collection.
-                if (imagesToPrint != null)
-                {
-                    imagesToPrint.ClearAndDisposeItems();
-                }
-                imageToPrint = 0;
-                imagesToPrint = null;
+                ReleaseImagesToPrint();
                 // close printer
                 ChangeProgressBar(null, false);
             }
@@ -777,14 +772,30 @@ namespace CALBEREL.XpFaxViewDotNet
             e.Cancel = cancelPrinting;
             // The collected images are released after every print job, whether it completed or was
             // canceled.
+            ReleaseImagesToPrint();
+            // close printer
+            ChangeProgressBar(null, false);
+        }
+
+        /// <summary>
+        /// Releases the images of a print job: images made with annotations are disposed, while the
+        /// viewer's own images are only taken out of a collection of their own, never disposed.
+        /// </summary>
+        private void ReleaseImagesToPrint()
+        {
             if (imagesToPrint != null)
             {
-                imagesToPrint.ClearAndDisposeItems();
+                if (EnableAnnotations)
+                {
+                    imagesToPrint.ClearAndDisposeItems();
+                }
+                else if (imagesToPrint != Viewer.Images)
+                {
+                    imagesToPrint.Clear();
+                }
             }
             imageToPrint = 0;
             imagesToPrint = null;
-            // close printer
-            ChangeProgressBar(null, false);
         }
 
         private void imagePrintDocument_PrintImage(object sender, PrintImageEventArgs e)
@@ -795,12 +806,7 @@ namespace CALBEREL.XpFaxViewDotNet
             // if printing is canceled
             if (e.Cancel)
             {
-                if (imagesToPrint != null)
-                {
-                    imagesToPrint.ClearAndDisposeItems();
-                }
-                imageToPrint = 0;
-                imagesToPrint = null;
+                ReleaseImagesToPrint();
                 ChangeProgressBar(null, false);
             }
             else

@@ -234,17 +234,23 @@ namespace Vintasoft.Imaging
             ImageCollectionChanged?.Invoke(this, new ImageCollectionChangeEventArgs(ImageCollectionChangeAction.Remove, images));
         }
 
-        public void ClearAndDisposeItems()
+        /// <summary>Removes every page without disposing it (the pages may belong to another collection too).</summary>
+        public void Clear()
         {
             VintasoftImage[] images = m_items.ToArray();
             ImageCollectionChanging?.Invoke(this, new ImageCollectionChangeEventArgs(ImageCollectionChangeAction.Clear, images));
             m_items.Clear();
             ImageCollectionChanged?.Invoke(this, new ImageCollectionChangeEventArgs(ImageCollectionChangeAction.Clear, images));
             foreach (VintasoftImage image in images)
-            {
                 image.Changed -= Image_Changed;
+        }
+
+        public void ClearAndDisposeItems()
+        {
+            VintasoftImage[] images = m_items.ToArray();
+            Clear();
+            foreach (VintasoftImage image in images)
                 image.Dispose();
-            }
         }
 
         public void SaveSync(string fileName, EncoderBase encoder) { Save(null, fileName, encoder); }
