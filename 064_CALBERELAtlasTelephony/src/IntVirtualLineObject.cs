@@ -581,16 +581,15 @@ namespace CALBEREL.Atlas.Telephony
         /// <summary>
         /// CHECKS:<br/>
         ///  - user has right 'RightNameForwardInternal' 
-        ///  - if feature to setup is FWD_BUSY and the target is external, user has right 'RightNameForwardExternal' instead
+        ///  - if feature to setup is FWD_ALWAYS or FWD_BUSY and the target is external, user has right 'RightNameForwardExternal' instead
         /// </summary>
         public bool ACSetFeatureForward(enumFeatures a_nFeature, ATTCallNumber a_target, bool a_bThrow)
         {
             try
             {
-                // FWD_ALWAYS needs the internal right whatever the target; only FWD_BUSY
-                // distinguishes external targets.
+                // FWD_ALWAYS and FWD_BUSY both distinguish internal and external targets.
                 if (a_nFeature == enumFeatures.FWD_ALWAYS)
-                    return AccessCheckAutoThrow("VirtualLine.SetForwardingInternal", a_bThrow);
+                    return AccessCheckAutoThrow(IsServerInternalNumber(a_target) ? "VirtualLine.SetForwardingInternal" : "VirtualLine.SetForwardingExternal", a_bThrow);
                 else if (a_nFeature == enumFeatures.FWD_BUSY)
                 {
                     if (IsServerInternalNumber(a_target))
