@@ -482,7 +482,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                 var l_qDto = a_container.Queues?.FirstOrDefault(x => x.ID == q.ID);
                 if (l_qDto == null)
                 {
-                    m_queues.Remove(q);
+                    RemoveQueue(q.ID);
                     continue;
                 }
 
@@ -575,12 +575,12 @@ namespace CALBEREL.Atlas.CallCenter.API
                     var l_superVisor
                         = l_superVisorDTOs.FirstOrDefault(x => x.XmppAddress == l_user.XmppAddress);
 
-                    // A user found in neither server list is closed and removed from m_user here,
-                    // yet it stays in m_userInternal and SetOnline below is still called on it.
+                    // A user found in neither server list is removed from the container with all
+                    // its roles, closed and not brought online.
                     if (l_prospectiveAgent == null && l_superVisor == null)
                     {
-                        l_user.Close();
-                        m_user.Remove(l_user);
+                        RemoveUser(l_user);
+                        continue;
                     }
 
                     l_user.SetOnline(l_prospectiveAgent
@@ -625,6 +625,11 @@ namespace CALBEREL.Atlas.CallCenter.API
                         l_superVisorDTOs.Remove(l_super);
                     }
                     AddUser(l_agent);
+                    m_prospectiveAgent.TryAdd(l_agent);
+                    if (l_super != null)
+                    {
+                        m_superVisor.TryAdd(l_agent.SuperVisor);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -645,6 +650,7 @@ namespace CALBEREL.Atlas.CallCenter.API
                         , Log);
                     l_super.SetSuperVisor(true);
                     AddUser(l_super);
+                    m_superVisor.TryAdd(l_super.SuperVisor);
                 }
                 catch (Exception e)
                 {
@@ -654,8 +660,8 @@ namespace CALBEREL.Atlas.CallCenter.API
 
             var l_tempQueues = m_queues.ToList();
             var l_newQueues = new List<ATCallCenterQueueDTO>();
-            // Unlike the user lists, a null Queues list here is not replaced by an empty one.
-            foreach (var l_qDto in a_updateData.Queues)
+            // As with the user lists, a null Queues list here is replaced by an empty one.
+            foreach (var l_qDto in a_updateData.Queues ?? new List<ATCallCenterQueueDTO>())
             {
                 // Existing queues are matched on both ID and XMPP address, so a queue whose
                 // address changed is removed and re-added as a new queue rather than updated in
