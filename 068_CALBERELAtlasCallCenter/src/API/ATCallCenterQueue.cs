@@ -54,7 +54,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 					// present are re-sorted by their position in AgentsOrder.
 					if(!oldValue.IsAgentOrderUsed() && value.IsAgentOrderUsed())
 					{
-						IsAutomaticAddAgentBehaviorSupported = value.IsAgentOrderUsed();
+						IsAutomaticAddAgentBehaviorSupported = !value.IsAgentOrderUsed();
 						if(m_agents.Sort(Comparer))
 						{
 							changed = true;
@@ -1009,9 +1009,12 @@ namespace CALBEREL.Atlas.CallCenter.API
 			}
 
 			var callingData = new List<ATCallCenterQueueCallingData>();
-			foreach(var number in a_queue.CallingNumberData)
+			if(a_queue.CallingNumberData != null)
 			{
-				callingData.Add(new ATCallCenterQueueCallingData(number.Item1, number.Item2));
+				foreach(var number in a_queue.CallingNumberData)
+				{
+					callingData.Add(new ATCallCenterQueueCallingData(number.Item1, number.Item2));
+				}
 			}
 
 			CallingData = callingData;
@@ -1100,7 +1103,14 @@ namespace CALBEREL.Atlas.CallCenter.API
 					var currentAgent = m_agents.FirstOrDefault(x => x.User.XmppAddress == agent.XmppAddress);
 					if(currentAgent == null)
 					{
-						AddAgent(agent);
+						try
+						{
+							AddAgent(agent);
+						}
+						catch(Exception ex)
+						{
+							Log.ERROR(ex);
+						}
 						continue;
 					}
 					agentsWithoutConfig.Remove(currentAgent);
@@ -1127,9 +1137,12 @@ namespace CALBEREL.Atlas.CallCenter.API
 				UpdateAgentAvailability();
 
 				var callingData = new List<ATCallCenterQueueCallingData>();
-				foreach(var number in a_updateData.CallingNumberData)
+				if(a_updateData.CallingNumberData != null)
 				{
-					callingData.Add(new ATCallCenterQueueCallingData(number.Item1, number.Item2));
+					foreach(var number in a_updateData.CallingNumberData)
+					{
+						callingData.Add(new ATCallCenterQueueCallingData(number.Item1, number.Item2));
+					}
 				}
 
 				CallingData = callingData;
