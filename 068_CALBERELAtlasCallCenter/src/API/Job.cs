@@ -157,7 +157,21 @@ namespace CALBEREL.Atlas.CallCenter.API
 		public void Reset()
 		{
 			lock (this.m_syncRoot)
+			{
+				foreach (KeyValuePair<Guid, Tuple<Timer, Action<ATCallCenterResultEventArgs>>> entry in this.m_jobs)
+				{
+					entry.Value.Item1.Dispose();
+
+					Action<ATCallCenterResultEventArgs> callback = entry.Value.Item2;
+					Guid jobId = entry.Key;
+					if (callback != null) //wait for result
+					{
+						//asynchroner callaback
+						Task.Run(() => callback(new ATCallCenterResultEventArgs(jobId, false, "Reset!")));
+					}
+				}
 				this.m_jobs.Clear();
+			}
 		}
 	}
 }
