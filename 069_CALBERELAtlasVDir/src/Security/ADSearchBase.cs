@@ -730,7 +730,7 @@ namespace CALBEREL.Atlas.VDir.Security {
         return null;
       }
 
-      string val = String.Format(FindUserByAttrFilter, a_attr, escapeFilterValue(a_value));
+      string val = String.Format(FindUserByAttrFilter, a_attr, escapeFilterValue(a_value).Replace("*", "\\2a"));
 
       ArrayList containersList = EnumerateDomains();
       ArrayList result = new ArrayList();
@@ -756,9 +756,9 @@ namespace CALBEREL.Atlas.VDir.Security {
         return null;
       }
 
-      string val = String.Format(FindUserByAttrFilter, a_attr, escapeFilterValue(a_value));
+      string val = String.Format(FindUserByAttrFilter, a_attr, escapeFilterValue(a_value).Replace("*", "\\2a"));
       VDAccessADPath domain = getCurrentDomain();
-      return findUsers(domain.Key, val);
+      return findUsers(domain == null ? null : domain.Key, val);
     }
 
     public static ArrayList EnumerateUsers(string a_ldapPath, string a_prefix) {
@@ -789,12 +789,12 @@ namespace CALBEREL.Atlas.VDir.Security {
 
       if (String.IsNullOrEmpty(a_ldapPath) == false) {
         if (a_ldapPath.StartsWith(CatalogMachine)) {
-          return SearchMachineUserPrincipals(a_prefix);
+          return SearchMachineUserPrincipals(prefixStr);
         }
         else {
           String netbiosDomainNameTrust;
           TryGetNetBiosNameFromLdapPath(a_ldapPath, out netbiosDomainNameTrust);
-          return getUsers(a_ldapPath, a_prefix, netbiosDomainNameTrust);
+          return getUsers(a_ldapPath, prefixStr, netbiosDomainNameTrust);
         }
       }
 
@@ -863,12 +863,12 @@ namespace CALBEREL.Atlas.VDir.Security {
 
       if (String.IsNullOrEmpty(a_ldapPath) == false) {
         if (a_ldapPath.StartsWith(CatalogMachine)) {
-          return SearchMachineGroupPrincipals(a_prefix);
+          return SearchMachineGroupPrincipals(prefixStr);
         }
         else {
           String netbiosDomainNameTrust;
           TryGetNetBiosNameFromLdapPath(a_ldapPath, out netbiosDomainNameTrust);
-          return getGroups(a_ldapPath, a_prefix, null);   // No need to pass netbios domain because user search uses property values to get this info
+          return getGroups(a_ldapPath, prefixStr, null);   // No need to pass netbios domain because user search uses property values to get this info
         }
       }
 
