@@ -83,7 +83,8 @@ namespace CALBEREL.Atlas.Connection
             {
                 if (System.Windows.Application.Current != null)
                 {
-                    m_parentWindow = System.Windows.Application.Current.MainWindow;
+                    m_parentWindow = System.Windows.Application.Current.Dispatcher.Invoke(
+                        new Func<System.Windows.Window>(() => System.Windows.Application.Current.MainWindow));
                 }
             }
 
@@ -132,7 +133,7 @@ namespace CALBEREL.Atlas.Connection
             {
                 if (m_syncContext != null)
                 {
-                    m_syncContext.Post(
+                    m_syncContext.Send(
                         a_state => result = ShowConnectionDialogAndGetConnectionDialogResult(a_initData),
                         null
                     );
@@ -148,7 +149,7 @@ namespace CALBEREL.Atlas.Connection
             else
             {
                 // The caller blocks here until DoDialogShowInForm has stored the result and set
-                // the event.
+                // the event, or until the dialog has failed.
                 var mevent = new System.Threading.ManualResetEvent(false);
 
                 var thread = new System.Threading.Thread(() =>
@@ -165,6 +166,7 @@ namespace CALBEREL.Atlas.Connection
                         {
                             // Exceptions are logged so they do not escape the worker thread.
                             AtlasCltLog.Connection.WARNING(ex);
+                            mevent.Set();
                         }
                     }));
                 });
