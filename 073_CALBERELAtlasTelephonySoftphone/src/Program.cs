@@ -20,7 +20,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                     Thread.Sleep(300);
 
                     // The helper exits once no process holds the named mutex open.
-                    if (!Mutex.TryOpenExisting(Program.MutexName, MutexRights.Synchronize, out m))
+                    if (!Mutex.TryOpenExisting(Program.MutexName, MutexRights.Synchronize | MutexRights.Modify, out m))
                     {
                         break;
                     }

@@ -52,10 +52,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 
             // If this mutex has never existed before, then we attach mutex to everybody
             MutexSecurity mutexSecurity = new MutexSecurity();
-            // Any account may wait on the mutex but gets no other right. This security is applied
-            // only when this call creates the mutex; an existing one keeps its own.
+            // Any account may wait on the mutex and release it once it owns it, as the Teams helper
+            // does, but gets no other right. This security is applied only when this call creates
+            // the mutex; an existing one keeps its own.
             MutexAccessRule allowEveryoneRule = new MutexAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                    MutexRights.Synchronize, AccessControlType.Allow);
+                    MutexRights.Synchronize | MutexRights.Modify, AccessControlType.Allow);
             mutexSecurity.AddAccessRule(allowEveryoneRule);
             m_mux = new Mutex(false, MutexName, out bool createdNew, mutexSecurity); // creates mutex new if it does not exists
 
