@@ -30,10 +30,24 @@ namespace CALBEREL.EBCPatterns
             try
             {
                 // QueueUserWorkItem only queues the work and returns at once, so the caller gets
-                // control back before Out_Process runs. The catch covers queuing only. Anything
-                // thrown later by Out_Process is raised on the pool thread and never reaches
-                // Out_Exception.
-                ThreadPool.QueueUserWorkItem((x) => { Out_Process(a_message); });
+                // control back before Out_Process runs. The outer catch covers queuing only.
+                // Anything thrown later by Out_Process is caught on the pool thread and passed
+                // to Out_Exception when a handler is subscribed.
+                ThreadPool.QueueUserWorkItem((x) =>
+                {
+                    try
+                    {
+                        var process = Out_Process;
+                        if (process != null)
+                            process(a_message);
+                    }
+                    catch (Exception e)
+                    {
+                        var report = Out_Exception;
+                        if (report != null)
+                            report(e);
+                    }
+                });
             }
             catch (Exception ex)
             {
@@ -69,8 +83,19 @@ namespace CALBEREL.EBCPatterns
             try
             {
                 // Out_Process is read when the pool thread runs the work item, not when it is
-                // queued, so the subscribers at that later moment are the ones called.
-                ThreadPool.QueueUserWorkItem((x) => { Out_Process(); });
+                // queued, so the subscribers at that later moment are the ones called. What it
+                // throws there is passed to Out_Exception, as in Asyncronize<T>.
+                ThreadPool.QueueUserWorkItem((x) =>
+                {
+                    try
+                    {
+                        Out_Process();
+                    }
+                    catch (Exception e)
+                    {
+                        Out_Exception?.Invoke(e);
+                    }
+                });
             }
             catch (Exception ex)
             {
@@ -94,9 +119,17 @@ namespace CALBEREL.EBCPatterns
                     // The boxed state is turned back into an int through ToString and int.Parse.
                     // The sleep blocks a pool thread for the whole delay. For example, 500 waits
                     // about half a second, 0 only yields, and a negative value other than -1 makes
-                    // Thread.Sleep throw on the pool thread.
-                    Thread.Sleep(int.Parse(msec_2_Wait.ToString()));
-                    Out_Process();
+                    // Thread.Sleep throw, which is passed to Out_Exception like a failure of
+                    // Out_Process.
+                    try
+                    {
+                        Thread.Sleep(int.Parse(msec_2_Wait.ToString()));
+                        Out_Process();
+                    }
+                    catch (Exception e)
+                    {
+                        Out_Exception?.Invoke(e);
+                    }
                 }, a_msec_2_Wait);
             }
             catch (Exception ex)
