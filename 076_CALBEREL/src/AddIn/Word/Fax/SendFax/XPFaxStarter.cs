@@ -178,7 +178,7 @@ namespace CALBEREL.AddIn.Word.Fax.SendFax
                     WriteSchedulingOptions(streamWriter, a_faxSettings);
 
                     streamWriter.WriteLine("Subject={0}", a_faxSettings.Subject);
-                    streamWriter.WriteLine("Memo={0}", a_faxSettings.CoverPage.Message);
+                    streamWriter.WriteLine("Memo={0}", ConvertStringToSingleLine(a_faxSettings.CoverPage.Message ?? string.Empty));
                     streamWriter.WriteLine("CoverPage={0}", a_faxSettings.CoverPage.CoverPage);
                     WriteRecipient(streamWriter, a_WordFaxItem);
                     WriteSender(streamWriter);
@@ -239,15 +239,18 @@ namespace CALBEREL.AddIn.Word.Fax.SendFax
                 xpFaxProcess.StartInfo.FileName = xpFaxFilename;
                 xpFaxProcess.StartInfo.Arguments = a_filename;
                 xpFaxProcess.StartInfo.CreateNoWindow = true;
+                xpFaxProcess.Start();
                 WriteLogDebug(@"XPFax started - now waiting for exit...");
+                xpFaxProcess.WaitForExit();
                 WriteLogDebug("XPFax Finished with Code" + xpFaxProcess.ExitCode);
 
             }
             catch (Exception e)
             {
-                // Errors here are logged and not rethrown, including the missing-tool exception.
-                // Execute therefore returns normally to its caller.
+                // Errors here are logged and rethrown, including the missing-tool exception.
+                // Execute therefore passes them on to its caller.
                 WriteLogError("Error in XPFax: " + e.ToFullString());
+                throw;
             }
         }
 
