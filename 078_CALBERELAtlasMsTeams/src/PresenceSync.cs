@@ -354,10 +354,17 @@ namespace CALBEREL.Atlas.MsTeams
                 {
                     // Nothing changed after filtering, so the active flag is released here because
                     // no task will release it.
+                    bool forceEvent;
                     lock (m_eventLock)
                     {
                         m_eventHandlingActive = false;
+                        forceEvent = m_forceEvent;
+                        m_forceEvent = false;
                     }
+
+                    // Events queued while the copy was filtered found the flag set and returned,
+                    // so they are picked up here.
+                    TriggerEventHandling(forceEvent);
                 }
             }
             finally
@@ -452,9 +459,8 @@ namespace CALBEREL.Atlas.MsTeams
                     activateEvent = await m_syncState.EnterAsync();
                 }
 
-                // Assigned again after EnterAsync, so a state switch made during EnterAsync is
-                // overwritten by a_state.
-                m_syncState = a_state;
+                // Not assigned again after EnterAsync, so a state switch made during EnterAsync is
+                // kept.
                 MergeWithWaitingEventValues(a_values);
                 TriggerEventHandling(activateEvent);
                 // Signals StopAsync only once the stopped state has been fully entered and the
