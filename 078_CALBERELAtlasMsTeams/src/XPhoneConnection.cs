@@ -30,6 +30,8 @@ namespace CALBEREL.Atlas.MsTeams
         private static readonly TimeSpan DurationOfAnInATeamsCallAppointment = TimeSpan.FromHours(12);
 
         private readonly SemaphoreSlim m_connectionSemaphore = new SemaphoreSlim(1, 1);
+        private readonly object m_stateLock = new object();
+        private long m_evaluationVersion;
         private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Weak, null, false, true);
         private ATGuid m_busyPatternGuid;
         private ATGuid m_logOffPatternGuid;
@@ -154,8 +156,10 @@ namespace CALBEREL.Atlas.MsTeams
             XPhoneAvailabilityStatus presenceState = XPhoneAvailabilityStatus.PresenceUnknown;
             USMDataTelephoneState telephoneState = USMDataTelephoneState.Unknown;
             ATConnectionState connectionState = ATConnectionState.NotConnected;
+            long version = 0;
             await EnterSemaphoreAsync(() =>
             {
+                version = ++m_evaluationVersion;
                 // When neither started nor stopping, the model is not read at all and every state
                 // is reset to its default.
                 if (!m_isStarted && !m_isStopPending)
@@ -185,11 +189,17 @@ namespace CALBEREL.Atlas.MsTeams
             });
 
             // The properties are assigned after the semaphore is released, so change events are
-            // raised outside the lock. A handler that calls back into a locked method therefore
-            // does not wait on this evaluation.
-            PresenceState = presenceState;
-            TelephonyState = telephoneState;
-            ConnectionState = connectionState;
+            // raised outside the semaphore. A handler that calls back into a locked method therefore
+            // does not wait on this evaluation. Only the most recent evaluation assigns its result.
+            lock (m_stateLock)
+            {
+                if (version == Interlocked.Read(ref m_evaluationVersion))
+                {
+                    PresenceState = presenceState;
+                    TelephonyState = telephoneState;
+                    ConnectionState = connectionState;
+                }
+            }
         }
 
         /// <summary>
