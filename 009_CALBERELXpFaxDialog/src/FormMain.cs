@@ -622,8 +622,8 @@ namespace CALBEREL.XpFaxDialog
 			int left = (screen.WorkingArea.Width - this.Width) / 2;
 			if (top < 0) top = 0;
 			if (left < 0) left = 0;
-			this.Top = top;
-			this.Left = left;
+			this.Top = screen.WorkingArea.Top + top;
+			this.Left = screen.WorkingArea.Left + left;
 
 			// Focus (siehe auch TextBox.OnGotFocus())
 			buttonSendAbort_VisibleChanged(null, null);

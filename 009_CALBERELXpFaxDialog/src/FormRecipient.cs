@@ -134,8 +134,8 @@ namespace CALBEREL.XpFaxDialog
             topVertMiddle = topVertMiddle < 0 ? 0 : topVertMiddle;
             topHoriMiddle = topHoriMiddle < 0 ? 0 : topHoriMiddle;
 
-            this.Top = topVertMiddle;
-            this.Left = topHoriMiddle;
+            this.Top = currentMonitor.WorkingArea.Top + topVertMiddle;
+            this.Left = currentMonitor.WorkingArea.Left + topHoriMiddle;
         }
 
         // -------  Aktionen -------

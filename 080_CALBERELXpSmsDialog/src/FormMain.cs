@@ -475,8 +475,8 @@ namespace CALBEREL.XpSmsDialog
          {
             left = 0;
          }
-         this.Top = top;
-         this.Left = left;
+         this.Top = s.WorkingArea.Top + top;
+         this.Left = s.WorkingArea.Left + left;
          // VisibleChanged fires only on a change, so panelSend is sized to the initially visible
          // Send button by hand.
          buttonSendAbort_VisibleChanged(null, null);

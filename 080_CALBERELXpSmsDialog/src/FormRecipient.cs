@@ -76,8 +76,8 @@ namespace CALBEREL.XpSmsDialog
             {
                 left = 0;
             }
-            this.Top = top;
-            this.Left = left;
+            this.Top = Screen.FromControl( this ).WorkingArea.Top + top;
+            this.Left = Screen.FromControl( this ).WorkingArea.Left + left;
         }
 
         /// <summary>
