@@ -28,6 +28,11 @@ namespace Outlook.ForceAddInLoad.App
 
             // do things with "Resiliency" subtree "HKCU.../<version>/Outlook/Resiliency" key
             var resiliencyPath = GetResiliencyPath();
+            if (string.IsNullOrEmpty(resiliencyPath))
+            {
+                return;
+            }
+
             // When the add-in is already marked 1 in DoNotDisableAddinList, the disabled items are
             // left untouched and nothing else is written.
             if (AddInIsForcedToLoad(resiliencyPath))
@@ -221,8 +226,7 @@ namespace Outlook.ForceAddInLoad.App
                 return x32;
             }
 
-            // An empty result makes the resiliency subkeys resolve at the HKCU root, for example
-            // "\DisabledItems".
+            // An empty result means no resiliency subkeys are read or written.
             return string.Empty;
         }
 
