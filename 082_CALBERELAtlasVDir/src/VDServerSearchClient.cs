@@ -49,8 +49,7 @@ namespace CALBEREL.Atlas.VDir
         public void Dispose()
         {
             _decoratedSearch.OnAdaptersChanged -= _decoratedSearch_OnAdaptersChanged;
-            // Instances built by CreateEditAsync set this flag, and for them the inner search is
-            // not disposed here.
+            // Instances created with this flag set do not dispose the inner search here.
             if (_isCreatedByProvider) return;
 
             _decoratedSearch.Dispose();
@@ -115,9 +114,8 @@ namespace CALBEREL.Atlas.VDir
         public Task<IVDCEdit> CreateEditAsync()
         {
             var search = _decoratedFactory.CreateSearch(_config, _unityContainer);
-            // Each edit gets a new inner search from the factory, marked with the
-            // created-by-provider flag.
-            return Task.FromResult((IVDCEdit) new VDServerSearchClient(_config, _unityContainer, search, _decoratedFactory, true));
+            // Each edit gets a new inner search from the factory, which it owns and disposes.
+            return Task.FromResult((IVDCEdit) new VDServerSearchClient(_config, _unityContainer, search, _decoratedFactory, false));
         }
 
         public Task DeleteAsync(VDCContact a_contact)
