@@ -20,6 +20,7 @@ using CALBEREL.Atlas.Resource;
 using CALBEREL.Atlas.ScheduleCollection;
 using CALBEREL.Atlas.ScheduleCollection.Public;
 using CALBEREL.Atlas.Serialisation;
+using CALBEREL.Atlas.TPL;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Xunit;
 
@@ -127,6 +128,27 @@ namespace Core.Tests
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(5)));
             Assert.Equal(new[] { 1, 2 }, executed);
             queue.Stop();
+        }
+
+        [Fact]
+        public void Async_lock_asked_with_a_cancelled_token_hands_out_no_slot()
+        {
+            var asyncLock = new ATAsyncLock();
+            var cancelled = new CancellationToken(true);
+            Assert.False(asyncLock.LockAsync(cancelled).Result.Item2);
+            Assert.False(asyncLock.LockAsync(TimeSpan.FromSeconds(1), cancelled).Result.Item2);
+            Assert.True(asyncLock.LockAsync(TimeSpan.Zero).Result.Item2);
+        }
+
+        [Fact]
+        public void Chained_continuation_does_not_run_once_its_token_is_cancelled()
+        {
+            var ran = new ManualResetEvent(false);
+            var chained = System.Threading.Tasks.Task.FromResult(1).ContinueWithTaskRun(
+                t => { ran.Set(); return System.Threading.Tasks.Task.FromResult(2); }, new CancellationToken(true));
+            Assert.True(((IAsyncResult)chained).AsyncWaitHandle.WaitOne(5000));
+            Assert.True(chained.IsCanceled);
+            Assert.False(ran.WaitOne(500));
         }
 
         [Fact]
