@@ -22,6 +22,26 @@ namespace Foundation.Tests
         }
 
         [Fact]
+        public void Asyncronize_passes_what_the_worker_throws_to_Out_Exception()
+        {
+            var reported = new System.Collections.Concurrent.BlockingCollection<string>();
+            var typed = new Asyncronize<int>();
+            typed.Out_Process += n => throw new System.InvalidOperationException("n=" + n);
+            typed.Out_Exception += e => reported.Add(e.Message);
+            typed.In_Execute(7);
+            var plain = new Asyncronize();
+            plain.Out_Process += () => throw new System.InvalidOperationException("plain");
+            plain.Out_Exception += e => reported.Add(e.Message);
+            plain.In_Execute(1);
+
+            Assert.True(reported.TryTake(out string first, 5000));
+            Assert.True(reported.TryTake(out string second, 5000));
+            var got = new[] { first, second };
+            System.Array.Sort(got, System.StringComparer.Ordinal);
+            Assert.Equal(new[] { "n=7", "plain" }, got);
+        }
+
+        [Fact]
         public void Split_forges_one_input_into_both_ports_Output1_first()
         {
             var split = new Split<string, int, string>(x => x.Length, x => x.ToUpperInvariant());
