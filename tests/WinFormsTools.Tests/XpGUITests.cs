@@ -53,6 +53,21 @@ namespace WinFormsTools.Tests
         }
 
         [Fact]
+        public void Recipients_shows_the_display_text_an_added_recipient_brings()
+        {
+            using (var form = new Form())
+            {
+                var recipients = new Recipients();
+                form.Controls.Add(recipients);
+                form.Show();
+                recipients.AddEntry(new RecipientInfo { DisplayText = "Anna Berg" });
+
+                Assert.Equal("Anna Berg", recipients.RecipientInfos.Single().DisplayText);
+                Assert.Equal("Anna Berg", ((FlowLayoutPanel)recipients.Controls[0]).Controls.OfType<Label>().Single().Text);
+            }
+        }
+
+        [Fact]
         public void TextBoxEx_shows_its_hint_while_empty_and_unfocused()
         {
             using (var form = new Form())
