@@ -266,6 +266,29 @@ namespace AddIns.Tests
         }
 
         [Fact]
+        public void New_fax_takes_the_selected_contacts_after_an_item_that_is_no_contact()
+        {
+            var task = (Ol.TaskItem)m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderTasks).Items.Add(Ol.OlItemType.olTaskItem);
+            task.Save();
+            var contacts = m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderContacts);
+            var contact = (Ol.ContactItem)contacts.Items.Add(Ol.OlItemType.olContactItem);
+            contact.LastName = "Lind";
+            contact.BusinessFaxNumber = "+49 30 1377";
+            contact.Save();
+            var explorer = m_outlook.Explorers.Add(contacts);
+            explorer.AddToSelection(task);
+            explorer.AddToSelection(contact);
+            int inspectors = m_outlook.Inspectors.Count;
+
+            Field<ADXRibbonButton>(m_addin, "adxRbnBtn_exp_contact_fax").RaiseOnClick(m_outlook.ActiveExplorer());
+
+            Until(() => m_outlook.Inspectors.Count == inspectors + 1);
+            Assert.Contains("301377", ((Ol.MailItem)m_outlook.ActiveInspector().CurrentItem).To);
+            Field<AddinExpress.OL.ADXOlFormsCollectionItem>(m_addin, "adxOlFrmColItem_fax").FormInstances.Last().Dispose();
+            explorer.Close();
+        }
+
+        [Fact]
         public void Idle_stop_waits_until_the_model_in_use_is_free()
         {
             // The model the settings dialog created; an action (the dialog) still holds the model semaphore.
