@@ -56,5 +56,22 @@ namespace MainClient.Tests
             Assert.Equal("Room 7", tooShort.Item2);
             Assert.Null(HotkeyPhoneNumberConverter.TryGetPhoneNumber("  ").Item1);
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task A_second_observation_of_an_attendee_leaves_the_first_waiting_for_the_connection()
+        {
+            var type = typeof(CALBEREL.XPhone.DesktopSharing.XPWdsSharer).Assembly.GetType("CALBEREL.XPhone.DesktopSharing.WdsSharerConnectionObserver");
+            var observer = System.Activator.CreateInstance(type, true);
+            var start = type.GetMethod("StartObservingAsync", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var attendee = new CALBEREL.Atlas.ATUri("xmpp:bob@example.test");
+
+            var first = (System.Threading.Tasks.Task<string>)start.Invoke(observer, new object[] { attendee, System.TimeSpan.FromSeconds(5) });
+            var second = (System.Threading.Tasks.Task<string>)start.Invoke(observer, new object[] { attendee, System.TimeSpan.FromSeconds(5) });
+            Assert.EndsWith("already observed", await second);
+
+            // The attendee connects: the first observation gets the message instead of running into the timeout.
+            type.GetMethod("StopObserving", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(observer, new object[] { attendee, "connected", false });
+            Assert.Equal("connected", await first);
+        }
     }
 }
