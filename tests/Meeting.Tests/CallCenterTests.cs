@@ -21,6 +21,7 @@ namespace Meeting.Tests
         public static FakeCallCenterServer Last;
         public readonly ICCServiceCallbackContract Callback;
         public readonly List<ATCallCenterAgentSimpleState> Requested = new List<ATCallCenterAgentSimpleState>();
+        public List<ATUri> Prospects = new List<ATUri> { Self };
 
         public FakeCallCenterServer(ICCServiceCallbackContract a_callback) { Callback = a_callback; Last = this; }
         public override ICCServiceContract Interface => this;
@@ -31,7 +32,7 @@ namespace Meeting.Tests
         {
             var agent = new ATCallCenterAgentDTO { XmppAddress = Self, State = ATCallCenterAgentSimpleState.LoggedOut, MaxCapabilities = (ATCallCenterAgentCaps)0x1f, Capabilities = (ATCallCenterAgentCaps)0x1f };
             var queue = new ATCallCenterQueueDTO { ID = QueueId, XmppAddress = new ATUri("hotline@example.test", ATUri.UriKind.XMPP), DisplayName = "Hotline", ScheduledWeekReadonly = new CALBEREL.Atlas.ScheduleCollection.Public.DTOs.ATScheduledWeekReadonlyDto { Days = new List<CALBEREL.Atlas.ScheduleCollection.Public.ATScheduledDaysDto>(), Exclusions = new List<CALBEREL.Atlas.ScheduleCollection.Public.DTOs.ATScheduledExclusionDto>() }, Agents = new List<ATCallCenterAgentDTO> { agent } };
-            var container = new ATCallCenterContainerDTO { ID = ContainerId, Name = "Support", ProspectiveAgents = new List<ATCallCenterBaseUserDTO> { new ATCallCenterBaseUserDTO { XmppAddress = Self } }, Queues = new List<ATCallCenterQueueDTO> { queue } };
+            var container = new ATCallCenterContainerDTO { ID = ContainerId, Name = "Support", ProspectiveAgents = Prospects.Select(a => new ATCallCenterBaseUserDTO { XmppAddress = a }).ToList(), Queues = new List<ATCallCenterQueueDTO> { queue } };
             Callback.OnInitialized(new ATCallCenterInitializedEventArgs(Self, new ATCallCenterUserDTO { XmppAddress = Self, HasLicense = true, Container = new List<ATCallCenterContainerDTO> { container } }));
         }
 
@@ -44,6 +45,8 @@ namespace Meeting.Tests
         }
 
         public void QueueChange(ATCallCenterQueueActionDetail a_detail) { }
+
+        public void Reconnect() { RaiseDisconnected("lost"); RaiseConnected(false); }
     }
 
     public class CallCenterTests
@@ -111,6 +114,27 @@ namespace Meeting.Tests
 
             callback.OnQueueChanged(new ATCallCenterQueueMemberEndEventArgs(queue.ID, cid, "Bob B.", "+49301234", "c1", DateTime.UtcNow, DateTime.UtcNow));
             Assert.Empty(queue.Calls);
+        }
+
+        [Fact]
+        public void AReconnectTakesTheProspectiveAgentsTheServerNowLists()
+        {
+            ATUri bob = new ATUri("xmpp:bob@example.test"), carol = new ATUri("xmpp:carol@example.test");
+            var unity = new UnityContainer();
+            unity.RegisterType<ATContractWrapper<ICCServiceContract, ICCServiceCallbackContract>, FakeCallCenterServer>();
+            var service = new ATCallCenterClientService(unity);
+            service.Connect();
+            var server = FakeCallCenterServer.Last;
+            server.Prospects.Add(bob);
+            server.Reconnect();
+            var container = service.Container.Single();
+            Assert.Contains(bob.Value, container.ProspectiveAgents.Select(u => u.XmppAddress.Value));
+
+            server.Prospects = new List<ATUri> { FakeCallCenterServer.Self, carol };
+            server.Reconnect();
+            var expected = new[] { FakeCallCenterServer.Self.Value, carol.Value };
+            Assert.Equal(expected, container.ProspectiveAgents.Select(u => u.XmppAddress.Value).OrderBy(a => a));
+            Assert.Equal(expected, container.User.Select(u => u.XmppAddress.Value).OrderBy(a => a));
         }
     }
 }
