@@ -120,6 +120,23 @@ namespace Sdk.Tests
             }
         }
 
+        class RosterConfig : VDCConfig
+        {
+            public RosterConfig() : base(VDCProvider.Roster, ATGuid.NewGuid(), "Roster") { }
+        }
+
+        [Fact]
+        public async Task ASearchForAGroupReturnsOnlyItsMembers()
+        {
+            var unity = TestConnectionState.Container<ICLContactListManagerContract, ICLContactListManagerCallbackContract>(SyncServer());
+            using (var list = await Synced(unity, new CCUserSettings()))
+            {
+                var request = new VDCRequest { SearchFilter = new Dictionary<Tuple<VDCProvider, IVDCAdapter>, object> { { Tuple.Create(VDCProvider.ATOS, (IVDCAdapter)null), list.GetGroupFromCache(Team) } } };
+                var response = await list.CreateSearch(new RosterConfig(), unity).SearchAsync(ATUri.Empty, request, VDCCategory.Private);
+                Assert.Equal(new[] { Anna.Id }, response.Contacts.Cast<CLSContact>().Select(c => c.Id));
+            }
+        }
+
         /// <summary>Connected wrapper of a server of XPhone 3.2.</summary>
         public class Server32 : CurrentWrapper<ICLContactListManagerContract, ICLContactListManagerCallbackContract>
         {
