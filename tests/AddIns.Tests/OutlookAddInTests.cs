@@ -352,9 +352,17 @@ namespace AddIns.Tests
         {
             public bool Accept;
             public ConferenceMeetingData Updated;
+            public readonly List<string> Activated = new List<string>();
             public MeetingService MeetingService => null;
             public Task<ConferenceMeetingData> GetMeetingAsync(ConferenceMeetingData a_data) => Task.FromResult(a_data);
-            public Task<bool> UpdateMeetingAsync(ConferenceMeetingData a_data) { Updated = a_data; return Task.FromResult(Accept); }
+            public Task<bool> UpdateMeetingAsync(ConferenceMeetingData a_data)
+            {
+                Updated = a_data;
+                lock (Activated)
+                    if (a_data.IsActivated)
+                        Activated.Add(a_data.MeetingGuid);
+                return Task.FromResult(Accept);
+            }
             public void ReleaseConference(string a_conferenceId) { }
             public void CheckDeletedConferenceCollection() { }
         }
@@ -386,6 +394,32 @@ namespace AddIns.Tests
             Assert.Equal("O-1", ConferenceHelper.GetOwnerGuid(appointment));
             Assert.Equal("fr", ConferenceHelper.GetLanguage(appointment).Name);
             Assert.Equal(appointment.EntryID, ConferenceHelper.GetOriginalEntryId(appointment));
+        }
+
+        [Fact]
+        public async Task Sending_an_invitation_activates_only_its_own_conference()
+        {
+            // Two conferences are open in Outlook; the user sends the invitation of the first.
+            var server = new MeetingServer { Accept = true };
+            var conferences = new List<Conference>();
+            foreach (var guid in new[] { "M-2", "M-3" })
+            {
+                var appointment = (Ol.AppointmentItem)m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderCalendar).Items.Add(Ol.OlItemType.olAppointmentItem);
+                appointment.Save();
+                var data = new ConferenceMeetingData { MeetingGuid = guid, OwnerGuid = "O-1", Language = "de", FormSettings = new PlannedMeetingFormSettings(), XphoneSettings = new PlannedMeetingXphoneSettings() };
+                Assert.True(await Conference.UpdateConferenceAppointment(server, appointment, data, false));
+                conferences.Add(await Conference.CreateFromExistingConference(server, appointment));
+            }
+            var invitation = new Ol.MeetingItem();
+            ConferenceHelper.AddUserProperty(invitation.UserProperties, "x-c4bisconference", true);
+            ConferenceHelper.AddUserProperty(invitation.UserProperties, "x-c4bconferenceguid", "M-2");
+
+            m_addin.GetType().GetMethod("adxOutlookEvents_ItemSend", Private).Invoke(m_addin, new object[] { invitation, new ADXOlItemSendEventArgs(invitation) });
+            Until(() => { lock (server.Activated) return server.Activated.Count > 0; });
+            System.Threading.Thread.Sleep(500);
+            conferences.ForEach(x => x.Dispose());
+            lock (server.Activated)
+                Assert.Equal(new[] { "M-2" }, server.Activated);
         }
     }
 }
