@@ -421,5 +421,25 @@ namespace AddIns.Tests
             lock (server.Activated)
                 Assert.Equal(new[] { "M-2" }, server.Activated);
         }
+
+        [Fact]
+        public void Reading_conference_headers_leaves_an_open_item_without_them_open()
+        {
+            // The user has an appointment and an invitation open; neither came with conference headers.
+            var appointment = (Ol.AppointmentItem)m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderCalendar).Items.Add(Ol.OlItemType.olAppointmentItem);
+            appointment.Save();
+            var invitation = new Ol.MeetingItem { AssociatedAppointment = appointment };
+            appointment.Display();
+            invitation.Display();
+            int inspectors = m_outlook.Inspectors.Count;
+
+            var headers = new TransportMessageHeadersToUserProperties();
+            headers.TryTransportMessageHeadersToUserProperties(appointment, true);
+            headers.TryTransportMessageHeadersToUserProperties(invitation, false);
+
+            Assert.Equal(inspectors, m_outlook.Inspectors.Count);
+            invitation.Close(Ol.OlInspectorClose.olDiscard);
+            appointment.Close(Ol.OlInspectorClose.olDiscard);
+        }
     }
 }
