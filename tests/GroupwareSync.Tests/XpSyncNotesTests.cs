@@ -74,6 +74,26 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void AnAppointmentThatCannotBeReadLeavesNoPartialListToSend()
+        {
+            TestSupport.ComActivation.Enable();
+            ComRelease.Enable();
+            DateTime day1 = DateTime.Today.AddDays(1);
+            NotesSession.MailDatabase = new NotesDatabase("", "mail.nsf");
+            Appointment("0", "Review", day1.AddHours(9), day1.AddHours(10), "CN=Ann User/O=Org");
+            // the next day's appointment has no start and end time items, so reading it fails
+            var broken = new NotesDocument();
+            broken.replaceitemvalue("Form", "Appointment");
+            broken.replaceitemvalue("AppointmentType", "0");
+            broken.replaceitemvalue("StartDate", day1.AddDays(1));
+            broken.replaceitemvalue("CalendarDateTime", day1.AddDays(1).AddHours(9));
+            NotesSession.MailDatabase.Documents.Add(broken);
+
+            var loaded = CALBEREL.XpSyncNotesDotNet.CNotesAppointments.Load(7, null);
+            Assert.Null(CALBEREL.XpSyncNotesDotNet.CNotesAppointments.CreateServerListForUser(loaded, CALBEREL.Atlas.ATGuid.EmptyGuid()));
+        }
+
+        [Fact]
         public void ForceUpdateConvertsTheNotesCalendarWithTheConferenceFields()
         {
             DateTime day1 = DateTime.Today.AddDays(1);
