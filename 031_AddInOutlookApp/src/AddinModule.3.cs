@@ -194,12 +194,7 @@ namespace AddinOutlookApp
 				await m_xphoneModelSync.WaitAsync().ContinueWithThreadPool();
 				try
 				{
-					if (m_xphoneModel != null)
-					{
-						m_xphoneModel.StopAsync().Wait();
-						m_xphoneModel.Dispose();
-						m_xphoneModel = null;
-					}
+					StopXPhoneModelUnsynced();
 				}
 				catch (Exception ex)
 				{

@@ -47,18 +47,23 @@ namespace AddinOutlookApp
         /// </summary>
         private void StopXPhoneModel()
         {
-            UseXPhoneModelSynced(() =>
+            UseXPhoneModelSynced(StopXPhoneModelUnsynced, true);
+        }
+
+        /// <summary>
+        /// Stops and disposes the model; the caller holds the model semaphore.
+        /// </summary>
+        private void StopXPhoneModelUnsynced()
+        {
+            if (m_xphoneModel != null)
             {
-                if (m_xphoneModel != null)
-                {
-                    m_getDependency.GetLogger().INFO($"Stop Model.");
-                    // The model is disposed only after StopAsync completes, and the field is cleared
-                    // afterwards so a second call skips the block.
-                    m_xphoneModel.StopAsync().Wait();
-                    m_xphoneModel.Dispose();
-                    m_xphoneModel = null;
-                }
-            }, true);
+                m_getDependency.GetLogger().INFO($"Stop Model.");
+                // The model is disposed only after StopAsync completes, and the field is cleared
+                // afterwards so a second call skips the block.
+                m_xphoneModel.StopAsync().Wait();
+                m_xphoneModel.Dispose();
+                m_xphoneModel = null;
+            }
         }
 
         /// <summary>

@@ -242,7 +242,9 @@ namespace Vintasoft.Imaging
             m_items.Clear();
             ImageCollectionChanged?.Invoke(this, new ImageCollectionChangeEventArgs(ImageCollectionChangeAction.Clear, images));
             foreach (VintasoftImage image in images)
+            {
                 image.Changed -= Image_Changed;
+            }
         }
 
         public void ClearAndDisposeItems()
@@ -250,7 +252,9 @@ namespace Vintasoft.Imaging
             VintasoftImage[] images = m_items.ToArray();
             Clear();
             foreach (VintasoftImage image in images)
+            {
                 image.Dispose();
+            }
         }
 
         public void SaveSync(string fileName, EncoderBase encoder) { Save(null, fileName, encoder); }
