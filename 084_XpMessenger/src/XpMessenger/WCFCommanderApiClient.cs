@@ -799,6 +799,12 @@ namespace XpMessenger
                 contact = null;
                 WCFLogger.Log(e);
             }
+            catch (AggregateException e)
+            {
+                failed = e.Flatten().InnerExceptions.Any(x => x is FaultException);
+                contact = null;
+                WCFLogger.Log(e);
+            }
             catch (Exception e)
             {
                 contact = null;
@@ -1934,9 +1940,16 @@ namespace XpMessenger
         /// </summary>
         static public void startIMSessionThreadProc(Object stateInfo)
         {
+            try
+            {
         IMSessionThreadHelper helper = stateInfo as IMSessionThreadHelper;
         List<ATUri> liUri = helper.refUriList as List<ATUri>;
         helper.refInstance.m_observerChannel.StartIMSessionAsync(liUri).Wait(10000);
+            }
+            catch (Exception e)
+            {
+                WCFLogger.Log("WCFCommanderApiClient::startIMSessionThreadProc  exception {0}", e.ToString());
+            }
         }
         #endregion Public methods
 
