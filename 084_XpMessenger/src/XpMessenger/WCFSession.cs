@@ -574,8 +574,7 @@ namespace XpMessenger
 		{
 			WCFCommanderApiClient cliRecreateRequired;
 			// The old client is detached from this session before it is closed, so it cannot
-			// report back into it. The new client is created without Session being set to this,
-			// unlike in OpenConnection.
+			// report back into it. The new client is linked to this session, as in OpenConnection.
 			lock (m_lock)
 			{
 				cliRecreateRequired = m_commanderClient;
@@ -587,7 +586,17 @@ namespace XpMessenger
 					cliRecreateRequired.Close();
 				}
 
-				m_commanderClient = WCFCommanderApiClient.Create();
+				try
+				{
+					m_commanderClient = WCFCommanderApiClient.Create();
+					if (m_commanderClient != null)
+						m_commanderClient.Session = this;
+				}
+				catch (Exception ex)
+				{
+					m_commanderClient = null;
+					WCFLogger.Log(ex);
+				}
 				System.GC.KeepAlive(this);
 			}
 			return true;
