@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 
 namespace CALBEREL.ControlCTI.XPhone
 {
@@ -11,7 +12,7 @@ namespace CALBEREL.ControlCTI.XPhone
     {
         /// <summary>
         /// Expects at least eight characters in yyyyMMdd form after trimming. For example,
-        /// "20240315" is rebuilt as "15/03/2024" and parsed with the current culture. Shorter input
+        /// "20240315" is rebuilt as "15/03/2024" and parsed as day/month/year. Shorter input
         /// throws inside the try block and is reported. A failed TryParse returns empty without a
         /// report.
         /// </summary>
@@ -29,7 +30,7 @@ namespace CALBEREL.ControlCTI.XPhone
                 var day = fmtUTCval.Substring(6, 2);
 
                 // The parsed value has Kind Unspecified, and ToLocalTime treats that as UTC.
-                if (DateTime.TryParse($"{day}/{month}/{year}", out DateTime utc2Local)) {
+                if (DateTime.TryParseExact($"{day}/{month}/{year}", "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime utc2Local)) {
                     ret = utc2Local.ToLocalTime().ToShortDateString();
                 }
             }
@@ -53,7 +54,7 @@ namespace CALBEREL.ControlCTI.XPhone
                 var hour = a_val.Substring(0, 2);
                 var minute = a_val.Substring(2, 2);
                 var seconds = a_val.Substring(4, 2);
-                var utc2Local = DateTime.Parse($"{DateTime.Now.Day}/{DateTime.Now.Month}/{DateTime.Now.Year} {hour}:{minute}:{seconds}");
+                var utc2Local = DateTime.ParseExact($"{DateTime.Now.Day}/{DateTime.Now.Month}/{DateTime.Now.Year} {hour}:{minute}:{seconds}", "d/M/yyyy H:m:s", CultureInfo.InvariantCulture);
                 ret = utc2Local.ToLocalTime().ToString("HH:mm:ss");
             }
             catch (Exception ex) {
@@ -84,7 +85,7 @@ namespace CALBEREL.ControlCTI.XPhone
                 var year = fmtUTCval.Substring(0, 4);
                 var month = fmtUTCval.Substring(4, 2);
                 var day = fmtUTCval.Substring(6, 2);
-                var utcDateTime = DateTime.Parse($"{day}/{month}/{year} {hour}:{minute}:{seconds}");
+                var utcDateTime = DateTime.ParseExact($"{day}/{month}/{year} {hour}:{minute}:{seconds}", "d/M/yyyy H:m:s", CultureInfo.InvariantCulture);
                 var utc2Local = utcDateTime.ToLocalTime();
                 var dateTimeDifference = utc2Local - utcDateTime;
                 // The "hh" format drops the sign of a negative TimeSpan, so the sign is added
