@@ -140,7 +140,12 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
 
           // Handed over outside the lock so handlers can call In_JobFinished or In_Execute without
           // deadlock. If Dequeue failed, job is null.
-          Out_Execute_Job(job);
+          try { Out_Execute_Job(job); }
+          catch (Exception ex)
+          {
+            Out_Log_Error($"{LogPrefix}Out_Execute_Job Exception: {ex}");
+            lock (_sync) { if (_currentJob == job) { _currentJob = null; } }
+          }
         }
       }
       catch (Exception ex) { Out_Log_Error($"{LogPrefix}.{System.Reflection.MethodBase.GetCurrentMethod().Name} {ex}"); }
