@@ -132,6 +132,7 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
             /// </summary>
             private async void SearchInCommander(Job aResolveContactRequest)
             {
+                bool jobFinished = false;
                 try
                 {
                     using (var commanderApiChannel = new CommanderApiChannel(GetAutoStart()))
@@ -187,6 +188,7 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
                         Out_Log_Debug(String.Format("{0}Done", LogPrefix));
                         // Tells the job list the current job is done before the contact is raised,
                         // so the next job can start.
+                        jobFinished = true;
                         _jobList.In_JobFinished();
                         // A null result is still passed to the mapper; a non-null result with no
                         // contacts raises nothing.
@@ -199,6 +201,10 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
                 catch (Exception ex)
                 {
                     Out_Log_Error(String.Format("{0}.{1} {2}", LogPrefix, System.Reflection.MethodBase.GetCurrentMethod().Name, ex));
+                    if (!jobFinished)
+                    {
+                        _jobList.In_JobFinished();
+                    }
                 }
             }
 
