@@ -409,7 +409,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 		}
 
 		/// <summary>
-		/// Posts an selected consolidated device (audio and video device) to the web view
+		/// Posts an selected consolidated device (microphone and speaker) to the web view
 		/// </summary>
 		private void PostSelectedConsolidatedDevice()
 		{
@@ -417,8 +417,8 @@ namespace CALBEREL.XPhone.View.Behaviors
 				return;
 
 			string selectedAudioDevice = vm.SelectedConsolidatedDevice?.AudioDevice?.DisplayName;
-			string selectedVideoDevice = vm.SelectedConsolidatedDevice?.AudioDevice?.DisplayName;
-			SelectedConsolidatedDeviceEvent consolidatedDeviceEvent = new SelectedConsolidatedDeviceEvent(selectedAudioDevice, selectedVideoDevice);
+			string selectedSpeakerDevice = vm.SelectedConsolidatedDevice?.AudioDevice?.RenderName;
+			SelectedConsolidatedDeviceEvent consolidatedDeviceEvent = new SelectedConsolidatedDeviceEvent(selectedAudioDevice, selectedSpeakerDevice);
 
 			PostWebMessage(consolidatedDeviceEvent);
 		}
