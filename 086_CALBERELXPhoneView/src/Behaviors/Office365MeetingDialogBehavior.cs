@@ -285,7 +285,7 @@ namespace CALBEREL.XPhone.View.Behaviors
 
     private void EditableTextBox_TextChanged(object a_sender, EventArgs a_e)
     {
-      if (!(a_sender is XComboBox comboBox) || comboBox.EditableTextBox == null)
+      if (!((a_sender as FrameworkElement)?.TemplatedParent is XComboBox comboBox) || comboBox.EditableTextBox == null)
       {
         return;
       }
