@@ -199,8 +199,7 @@ namespace CALBEREL.XPhone.View.Behaviors
         private void EditableTextBox_TextChanged( object    a_sender,
                                                   EventArgs a_e )
         {
-            if( !( a_sender is XComboBox time ) )
-                return;
+            XComboBox time = AssociatedObject.SelectTimeBox;
             if( time.EditableTextBox == null )
                 return;
 
