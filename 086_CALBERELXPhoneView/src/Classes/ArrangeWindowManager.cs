@@ -291,11 +291,10 @@ namespace CALBEREL.XPhone.View.Classes
             {
                 if (windowReference.TryGetTarget(out var window))
                 {
-                    // Any auto-closing window met in the list ends the whole check as free, even
-                    // if later entries would collide.
+                    // Auto-closing windows are skipped; later entries are still checked.
                     if (window.IsAutoClosingAfterDeactivation)
                     {
-                        return false;
+                        continue;
                     }
 
                     try
