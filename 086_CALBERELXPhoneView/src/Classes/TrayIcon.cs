@@ -137,7 +137,10 @@ namespace CALBEREL.XPhone.View.Classes
             {
                 if (stream != null)
                 {
-                    return new Bitmap(stream);
+                    using (var source = new Bitmap(stream))
+                    {
+                        return new Bitmap(source);
+                    }
                 }
             }
 
