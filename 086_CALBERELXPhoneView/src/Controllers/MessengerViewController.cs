@@ -17,6 +17,7 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -545,6 +546,12 @@ namespace CALBEREL.XPhone.View.Controllers
                     return;
                 }
 
+                // A notice already on screen belongs to the delegate that showed it.
+                if (m_notificationWindow.IsLoaded)
+                {
+                    return;
+                }
+
                 // ShowDialog blocks this delegate until the notice closes. It is skipped when the
                 // count has already dropped back to zero, when the notice is already on screen
                 // from an earlier request, or when the application is exiting.
@@ -719,14 +726,13 @@ namespace CALBEREL.XPhone.View.Controllers
         /// </summary>
         private Window GetOrAddWindow<T>(T a_id, Func<Window> a_func)
         {
-            return m_openWindows.AddOrUpdate(a_id,
+            Window result = m_openWindows.AddOrUpdate(a_id,
                                              a_key =>
                                              {
                                                  Window window = a_func();
                                                  // If the factory returns null, for example when
-                                                 // meetings are unavailable, null is stored under the
-                                                 // id. WindowExists then reports true for that id
-                                                 // until it is removed.
+                                                 // meetings are unavailable, the null entry is
+                                                 // removed again after AddOrUpdate returns.
                                                  if (window is null)
                                                  {
                                                      return null;
@@ -747,6 +753,11 @@ namespace CALBEREL.XPhone.View.Controllers
                                                  a_value.BringToTopAndSetFocus();
                                                  return a_value;
                                              });
+            if (result is null)
+            {
+                ((ICollection<KeyValuePair<object, Window>>)m_openWindows).Remove(new KeyValuePair<object, Window>(a_id, null));
+            }
+            return result;
         }
 
         /// <summary>
