@@ -250,9 +250,12 @@ namespace CALBEREL.XPhone.View.Views
                 return;
             }
 
-            // SelectedIndex counts all tabs, while the list holds only visible ones, so an index
-            // out of range is reset to 0 before stepping.
-            var currentIndex = TabControl.SelectedIndex;
+            // SelectedIndex counts all tabs, while the list holds only visible ones, so the selected
+            // button is looked up in the list; if it is not found, 0 is used before stepping.
+            var selectedIndex = TabControl.SelectedIndex;
+            var currentIndex = selectedIndex >= 0 && selectedIndex < TabControl.Items.Count
+                ? visibleButtons.IndexOf(TabControl.Items[selectedIndex] as Button)
+                : -1;
             if (currentIndex < 0 || currentIndex >= visibleButtons.Count)
             {
                 currentIndex = 0;
