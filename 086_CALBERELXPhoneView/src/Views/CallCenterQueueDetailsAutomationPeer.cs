@@ -47,7 +47,8 @@ namespace CALBEREL.XPhone.View.Views
                 return XPhone.Properties.Resource.ScreenReader_CallCenterQueueDetailsHelpText;
             }
             // Uses the explicit help text when one is set, otherwise the default resource text.
-            return AutomationProperties.GetHelpText(window) ?? XPhone.Properties.Resource.ScreenReader_CallCenterQueueDetailsHelpText;
+            var helpText = AutomationProperties.GetHelpText(window);
+            return string.IsNullOrEmpty(helpText) ? XPhone.Properties.Resource.ScreenReader_CallCenterQueueDetailsHelpText : helpText;
         }
     }
 }
