@@ -153,7 +153,7 @@ namespace CALBEREL.XPhone.View.Views
             // i.e. it has a model, is pinned or shows the voicemail player. A null DataContext, no
             // match or an auto-closing card leaves existing cards open.
             if (DataContext is not ContactCardViewModel contactCardViewModel
-                || !TryGetWindowWithContactCard(contactCardViewModel.Model.ContentId,
+                || !TryGetWindowWithContactCard(contactCardViewModel.Model?.ContentId,
                 out var existingContactCard)
                 || IsAutoClosingAfterDeactivation)
             {
@@ -189,7 +189,7 @@ namespace CALBEREL.XPhone.View.Views
                 // The first live card with the same ContentId wins; if this window is already
                 // registered, it can match itself.
                 if (contactCard.DataContext is ContactCardViewModel contactCardViewModel
-                    && contactCardViewModel.Model.ContentId == a_contactCardId)
+                    && contactCardViewModel.Model?.ContentId == a_contactCardId)
                 {
                     a_existingContactCard = contactCard;
                     return true;
