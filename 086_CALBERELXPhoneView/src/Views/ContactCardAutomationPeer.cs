@@ -57,10 +57,9 @@ namespace CALBEREL.XPhone.View.Views
                     // Create a composite name for better accessibility
                     var contactName = contact.DisplayName ?? "Contact";
 
-                    // The label and contact name are concatenated before formatting with no
-                    // arguments, so a brace in either string makes string.Format throw a
-                    // FormatException.
-                    return string.Format(Resource.ScreenReader_ContactCardLabel + " " + contactName, Array.Empty<object>());
+                    // Only the label is formatted; the contact name is appended afterwards, so
+                    // braces in the contact name are kept as plain text.
+                    return string.Format(Resource.ScreenReader_ContactCardLabel ?? "", Array.Empty<object>()) + " " + contactName;
                 }
             }
 
@@ -95,12 +94,12 @@ namespace CALBEREL.XPhone.View.Views
         /// <returns>The pattern interface that corresponds to the specified pattern interface.</returns>
         public override object GetPattern(PatternInterface patternInterface)
         {
-            // For window pattern, return this peer to maintain proper window semantics
+            // For window pattern, defer to the base peer to maintain proper window semantics
             if (patternInterface == PatternInterface.Window)
             {
-                // Returning the peer itself for the Window pattern relies on WindowAutomationPeer
-                // implementing the window pattern interface.
-                return this;
+                // The base peer supplies the Window pattern, because this peer does not
+                // implement the window pattern interface itself.
+                return base.GetPattern(patternInterface);
             }
             return base.GetPattern(patternInterface);
         }
