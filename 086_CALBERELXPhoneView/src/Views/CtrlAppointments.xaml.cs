@@ -58,12 +58,11 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 	}
 
 	/// <summary>
-	/// Detaches every handler attached in the constructor and in SearchBox_Loaded. The control is
-	/// not reattached on a later Loaded, because this method also removes the Loaded handler.
+	/// Detaches every handler attached in the constructor and in SearchBox_Loaded. The Loaded
+	/// handler is kept so that a later Loaded attaches them again.
 	/// </summary>
 	private void CtrlAppointments_Unloaded(object sender, RoutedEventArgs e)
 	{
-		base.Loaded -= CtrlAppointments_Loaded;
 		base.Unloaded -= CtrlAppointments_Unloaded;
 		base.IsVisibleChanged -= CtrlAppointments_IsVisibleChanged;
 		base.PreviewKeyDown -= CtrlAppointments_PreviewKeyDown;
@@ -107,6 +106,7 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 			TextBox textBox = FindVisualChild<TextBox>(searchBox, "EditArea");
 			if (textBox != null)
 			{
+				textBox.PreviewKeyDown -= EditArea_PreviewKeyDown;
 				textBox.PreviewKeyDown += EditArea_PreviewKeyDown;
 			}
 		}
@@ -321,10 +321,50 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 		return false;
 	}
 
+	private void AttachHandlers()
+	{
+		base.Unloaded -= CtrlAppointments_Unloaded;
+		base.Unloaded += CtrlAppointments_Unloaded;
+		base.IsVisibleChanged -= CtrlAppointments_IsVisibleChanged;
+		base.IsVisibleChanged += CtrlAppointments_IsVisibleChanged;
+		base.PreviewKeyDown -= CtrlAppointments_PreviewKeyDown;
+		base.PreviewKeyDown += CtrlAppointments_PreviewKeyDown;
+		if (TabControlFilterSelection != null)
+		{
+			TabControlFilterSelection.SelectionChanged -= TabControl_SelectionChanged;
+			TabControlFilterSelection.SelectionChanged += TabControl_SelectionChanged;
+			TabControlFilterSelection.PreviewKeyDown -= TabControl_PreviewKeyDown;
+			TabControlFilterSelection.PreviewKeyDown += TabControl_PreviewKeyDown;
+		}
+		if (PinButton != null)
+		{
+			PinButton.PreviewKeyDown -= PinButton_PreviewKeyDown;
+			PinButton.PreviewKeyDown += PinButton_PreviewKeyDown;
+		}
+		SearchBox searchBox = FindName("SearchBox") as SearchBox;
+		if (searchBox != null)
+		{
+			searchBox.Loaded -= SearchBox_Loaded;
+			searchBox.Loaded += SearchBox_Loaded;
+			searchBox.DropDownOpened -= SearchBox_DropDownOpened;
+			searchBox.DropDownOpened += SearchBox_DropDownOpened;
+			searchBox.DropDownClosed -= SearchBox_DropDownClosed;
+			searchBox.DropDownClosed += SearchBox_DropDownClosed;
+			searchBox.ApplyTemplate();
+			TextBox textBox = FindVisualChild<TextBox>(searchBox, "EditArea");
+			if (textBox != null)
+			{
+				textBox.PreviewKeyDown -= EditArea_PreviewKeyDown;
+				textBox.PreviewKeyDown += EditArea_PreviewKeyDown;
+			}
+		}
+	}
+
 	private void CtrlAppointments_Loaded(object sender, RoutedEventArgs e)
 	{
 		try
 		{
+			AttachHandlers();
 			AnnounceToScreenReader(Resource.ScreenReader_AppointmentsViewLoaded);
 			if (TabControlFilterSelection?.IsVisible ?? false)
 			{
