@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Automation;
 using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
 using CALBEREL.XPhone.Properties;
 
 namespace CALBEREL.XPhone.View.Views;
@@ -8,7 +9,7 @@ namespace CALBEREL.XPhone.View.Views;
 /// <summary>
 /// Reports the appointments control as a Pane with a fixed class name, name and help text.
 /// </summary>
-public class CtrlAppointmentsAutomationPeer : UserControlAutomationPeer
+public class CtrlAppointmentsAutomationPeer : UserControlAutomationPeer, IItemContainerProvider
 {
 	public CtrlAppointmentsAutomationPeer(CtrlAppointments owner)
 		: base(owner)
@@ -50,5 +51,31 @@ public class CtrlAppointmentsAutomationPeer : UserControlAutomationPeer
 			return this;
 		}
 		return base.GetPattern(patternInterface);
+	}
+
+	IRawElementProviderSimple IItemContainerProvider.FindItemByProperty(IRawElementProviderSimple startAfter, int propertyId, object value)
+	{
+		var children = GetChildren();
+		if (children == null)
+		{
+			return null;
+		}
+		AutomationPeer startPeer = startAfter != null ? PeerFromProvider(startAfter) : null;
+		bool started = startPeer == null;
+		foreach (AutomationPeer child in children)
+		{
+			if (!started)
+			{
+				started = child == startPeer;
+				continue;
+			}
+			if (propertyId == 0
+				|| (propertyId == AutomationElementIdentifiers.NameProperty.Id && Equals(child.GetName(), value))
+				|| (propertyId == AutomationElementIdentifiers.AutomationIdProperty.Id && Equals(child.GetAutomationId(), value)))
+			{
+				return ProviderFromPeer(child);
+			}
+		}
+		return null;
 	}
 }
