@@ -1011,7 +1011,7 @@ namespace CALBEREL.XPhone.Controls {
             if (AutomationPeer.ListenerExists(AutomationEvents.LiveRegionChanged))
             {
                 var peer = UIElementAutomationPeer.CreatePeerForElement(this);
-                if (peer?.EventsSource != null)
+                if (peer != null)
                 {
                     // Force update of live region
                     AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);

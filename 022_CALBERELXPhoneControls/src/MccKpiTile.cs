@@ -1311,7 +1311,7 @@ namespace CALBEREL.XPhone.Controls
                     // tile, so only the focused tile is announced.
                     var peer = UIElementAutomationPeer.FromElement(this) 
                               ?? UIElementAutomationPeer.CreatePeerForElement(this);
-                    if (peer?.EventsSource != null)
+                    if (peer != null)
                     {
                         // Raise property changed event for enhanced screen reader announcement
                         peer.RaisePropertyChangedEvent(

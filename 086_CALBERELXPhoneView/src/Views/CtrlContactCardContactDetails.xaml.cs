@@ -38,6 +38,24 @@ namespace CALBEREL.XPhone.View.Views
 
             // Bereinigungshandler für Unload
             this.Unloaded += OnControlUnloaded;
+            this.Loaded += OnControlLoaded;
+        }
+
+        private void OnControlLoaded(object sender, RoutedEventArgs e)
+        {
+            // Remove first so handlers are never attached twice
+            OnControlUnloaded(sender, e);
+            this.Unloaded += OnControlUnloaded;
+            this.PreviewKeyDown += OnControlPreviewKeyDown;
+            this.GotFocus += OnControlGotFocus;
+
+            if (DetailsListBox != null)
+            {
+                DetailsListBox.PreviewKeyDown += OnListBoxPreviewKeyDown;
+                DetailsListBox.KeyDown += OnListBoxKeyDown;
+                DetailsListBox.SelectionChanged += OnSelectionChanged;
+                DetailsListBox.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
+            }
         }
 
         private void OnControlUnloaded(object sender, RoutedEventArgs e)
@@ -357,8 +375,8 @@ namespace CALBEREL.XPhone.View.Views
                 return;
 
             var peer = UIElementAutomationPeer.CreatePeerForElement(this);
-            // Without an events source there is no UI Automation element to raise events from.
-            if (peer?.EventsSource != null)
+            // Without a peer there is no UI Automation element to raise events from.
+            if (peer != null)
             {
                 AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);
 

@@ -304,9 +304,8 @@ namespace CALBEREL.XPhone.View.Views
 
             // Find the automation peer for this control
             var peer = UIElementAutomationPeer.CreatePeerForElement(this);
-            // Nothing is raised when the peer has no EventsSource, so notifications only go out
-            // once this control has an automation peer.
-            if (peer?.EventsSource != null)
+            // Without a peer there is no UI Automation element to raise events from.
+            if (peer != null)
             {
                 // Set up live region if needed for this user control
                 AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);
