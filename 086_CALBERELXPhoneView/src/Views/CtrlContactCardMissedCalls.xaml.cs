@@ -16,7 +16,7 @@ namespace CALBEREL.XPhone.View.Views
     {
         /// <summary>
         /// Wires the list's key, selection and container-generation handlers once per instance;
-        /// OnControlUnloaded removes all of them, so a reload does not re-attach them.
+        /// OnControlUnloaded removes all of them, and OnControlLoaded attaches them again on reload.
         /// </summary>
         public CtrlContactCardMissedCalls()
         {
@@ -37,6 +37,28 @@ namespace CALBEREL.XPhone.View.Views
 
             // Clean up event handlers when control is unloaded
             this.Unloaded += OnControlUnloaded;
+            this.Loaded += OnControlLoaded;
+        }
+
+        private void OnControlLoaded(object sender, RoutedEventArgs e)
+        {
+            // Handlers removed on unload are attached again; each is removed first so none is doubled.
+            this.Unloaded -= OnControlUnloaded;
+            this.Unloaded += OnControlUnloaded;
+            this.PreviewKeyDown -= OnControlPreviewKeyDown;
+            this.PreviewKeyDown += OnControlPreviewKeyDown;
+            this.GotFocus -= OnControlGotFocus;
+            this.GotFocus += OnControlGotFocus;
+
+            if (JournalAllList != null)
+            {
+                JournalAllList.PreviewKeyDown -= OnListBoxPreviewKeyDown;
+                JournalAllList.PreviewKeyDown += OnListBoxPreviewKeyDown;
+                JournalAllList.SelectionChanged -= OnSelectionChanged;
+                JournalAllList.SelectionChanged += OnSelectionChanged;
+                JournalAllList.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+                JournalAllList.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
+            }
         }
 
         private void OnControlUnloaded(object sender, RoutedEventArgs e)
