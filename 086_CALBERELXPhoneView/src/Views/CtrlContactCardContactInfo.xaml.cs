@@ -29,9 +29,8 @@ namespace CALBEREL.XPhone.View.Views
 
         private void CtrlContactCardContactInfo_Unloaded(object sender, RoutedEventArgs e)
         {
-            // The handlers are detached after the first unload, so a control that is loaded again
-            // will not refresh its automation properties.
-            Loaded -= CtrlContactCardContactInfo_Loaded;
+            // Loaded stays attached, so a control that is loaded again refreshes its automation
+            // properties; SmartDispose detaches it.
             Unloaded -= CtrlContactCardContactInfo_Unloaded;
         }
 

@@ -30,6 +30,8 @@ public sealed partial class CtrlContactEditor : UserControl
 
     private void OnControlLoaded(object a_sender, RoutedEventArgs a_e)
     {
+        this.PreviewKeyDown -= new KeyEventHandler(this.OnPreviewKeyDown);
+        this.PreviewKeyDown += new KeyEventHandler(this.OnPreviewKeyDown);
         if (this.IsEnhancedAccessibility)
         {
             AccessibilityHelper.ApplyEnhancedFocusVisualStyleToChildren((DependencyObject) this);
@@ -38,11 +40,9 @@ public sealed partial class CtrlContactEditor : UserControl
 
     private void OnControlUnloaded(object a_sender, RoutedEventArgs a_e)
     {
-        // Unloaded detaches everything it attached, itself included. A later load therefore starts
-        // without the Loaded hookup.
+        // Unloaded detaches the key and menu handlers. A later load attaches the key handler
+        // again.
         this.PreviewKeyDown -= new KeyEventHandler(this.OnPreviewKeyDown);
-        this.Loaded -= new RoutedEventHandler(this.OnControlLoaded);
-        this.Unloaded -= new RoutedEventHandler(this.OnControlUnloaded);
         this.CleanupContextMenuHandlers(this.Content as FrameworkElement);
     }
 
