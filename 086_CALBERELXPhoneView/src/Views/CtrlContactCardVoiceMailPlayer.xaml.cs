@@ -34,8 +34,7 @@ namespace CALBEREL.XPhone.View.Views
         {
             // Unhooking events to prevent memory leaks
             Unloaded -= CtrlContactCardVoiceMailPlayer_Unloaded;
-            // After unloading, DataContext changes are no longer tracked, so a reloaded control
-            // stops announcing loading state until a new instance is created.
+            // Loaded attaches these again, so a reloaded control keeps announcing loading state.
             DataContextChanged -= CtrlContactCardVoiceMailPlayer_DataContextChanged;
             var observable = DataContext as INotifyPropertyChanged;
             if (observable != null)
@@ -51,6 +50,12 @@ namespace CALBEREL.XPhone.View.Views
         {
             try
             {
+                Unloaded -= CtrlContactCardVoiceMailPlayer_Unloaded;
+                Unloaded += CtrlContactCardVoiceMailPlayer_Unloaded;
+                DataContextChanged -= CtrlContactCardVoiceMailPlayer_DataContextChanged;
+                DataContextChanged += CtrlContactCardVoiceMailPlayer_DataContextChanged;
+                CtrlContactCardVoiceMailPlayer_DataContextChanged(this, default(DependencyPropertyChangedEventArgs));
+
                 // Announce that the voice mail player is ready for interaction
                 AnnounceToScreenReader(Properties.Resource.ScreenReader_VoicemailPlayerLoaded);
             }

@@ -25,7 +25,7 @@ namespace CALBEREL.XPhone.View.Views
 
         /// <summary>
         /// The change callback copies the value into the current view model. A value set while
-        /// DataContext is not a CtrlContactFinderViewModel is not forwarded later when one is
+        /// DataContext is not a CtrlContactFinderViewModel is forwarded later when one is
         /// assigned.
         /// </summary>
         public static readonly DependencyProperty HideHotlinesProperty =
@@ -164,17 +164,18 @@ namespace CALBEREL.XPhone.View.Views
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
+            DataContextChanged -= OnDataContextChanged;
+            DataContextChanged += OnDataContextChanged;
+            OnDataContextChanged(this, default(DependencyPropertyChangedEventArgs));
             SetupAccessibility();
         }
 
         void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            // Unloaded also removes the Loaded and DataContextChanged handlers, so a control that
-            // is unloaded and then reloaded, for example on a tab switch, no longer runs
-            // SetupAccessibility or tracks view model changes.
+            // Unloaded removes the DataContextChanged handler; Loaded attaches it again, so a
+            // control that is unloaded and then reloaded, for example on a tab switch, still runs
+            // SetupAccessibility and tracks view model changes.
             DataContextChanged -= OnDataContextChanged;
-            Loaded -= OnLoaded;
-            Unloaded -= OnUnloaded;
             
             if (_viewModel != null)
             {
@@ -205,6 +206,10 @@ namespace CALBEREL.XPhone.View.Views
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged += OnViewModelPropertyChanged;
+                if (DependencyPropertyHelper.GetValueSource(this, HideHotlinesProperty).BaseValueSource != BaseValueSource.Default)
+                    _viewModel.HideHotlines = HideHotlines;
+                if (DependencyPropertyHelper.GetValueSource(this, HideEmptyEmailAddressesProperty).BaseValueSource != BaseValueSource.Default)
+                    _viewModel.HideEmptyEmailAddresses = HideEmptyEmailAddresses;
             }
         }
 
