@@ -56,9 +56,8 @@ namespace CALBEREL.XPhone.View.Views
         {
             
             // Remove all subscribed event handlers to prevent memory leaks and duplicate screen reader announcements
-            Loaded -= CtrlContacts_Loaded;
-            // Loaded and Unloaded are detached here as well, so once the control is unloaded these
-            // handlers are not attached again if it is loaded later.
+            // Loaded stays attached, so the handlers detached here are attached again by Loaded
+            // if the control is loaded later.
             Unloaded -= CtrlContacts_Unloaded;
             DataContextChanged -= CtrlContacts_DataContextChanged;
             PreviewKeyDown -= CtrlContacts_PreviewKeyDown;
@@ -90,7 +89,9 @@ namespace CALBEREL.XPhone.View.Views
                     {
                         editArea.PreviewKeyDown -= SearchBox_PreviewKeyDown;
                     }
+                    m_searchBoxTabNavigationSetup = false;
                 }
+                m_searchBoxEventsSubscribed = false;
             }
             
             // Unsubscribe from ViewModel PropertyChanged events
@@ -553,6 +554,28 @@ namespace CALBEREL.XPhone.View.Views
         {
             try
             {
+                // Handlers detached in Unloaded are attached again; removing first keeps exactly one of each.
+                Unloaded -= CtrlContacts_Unloaded;
+                Unloaded += CtrlContacts_Unloaded;
+                DataContextChanged -= CtrlContacts_DataContextChanged;
+                DataContextChanged += CtrlContacts_DataContextChanged;
+                PreviewKeyDown -= CtrlContacts_PreviewKeyDown;
+                PreviewKeyDown += CtrlContacts_PreviewKeyDown;
+                PreviewKeyUp -= CtrlContacts_PreviewKeyUp;
+                PreviewKeyUp += CtrlContacts_PreviewKeyUp;
+                if (TabControlFilterSelection != null)
+                {
+                    TabControlFilterSelection.PreviewKeyDown -= TabControl_PreviewKeyDown;
+                    TabControlFilterSelection.PreviewKeyDown += TabControl_PreviewKeyDown;
+                    TabControlFilterSelection.SelectionChanged -= TabControl_SelectionChanged;
+                    TabControlFilterSelection.SelectionChanged += TabControl_SelectionChanged;
+                }
+                if (DataContext is CtrlContactsViewModel viewModel)
+                {
+                    viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                    viewModel.PropertyChanged += ViewModel_PropertyChanged;
+                }
+                
                 // Set initial focus to search box for keyboard accessibility
                 SearchTextBox?.Focus();
                 

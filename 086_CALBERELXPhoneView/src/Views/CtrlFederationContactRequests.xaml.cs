@@ -30,9 +30,8 @@ public partial class CtrlFederationContactRequests
     
     private void CtrlFederationContactRequests_Unloaded( object sender, RoutedEventArgs e )
     {
-        // Unloaded removes every handler, including Loaded and DataContextChanged. If the control
-        // is reattached later, none of this logic runs again.
-        Loaded -= CtrlFederationContactRequests_Loaded;
+        // Unloaded removes every handler except Loaded, which attaches them again if the control
+        // is reattached later.
         Unloaded -= CtrlFederationContactRequests_Unloaded;
         IsVisibleChanged -= CtrlFederationContactRequests_IsVisibleChanged;
         DataContextChanged -= CtrlFederationContactRequests_DataContextChanged;
@@ -57,6 +56,23 @@ public partial class CtrlFederationContactRequests
     {
         try
         {
+            Unloaded -= CtrlFederationContactRequests_Unloaded;
+            Unloaded += CtrlFederationContactRequests_Unloaded;
+            IsVisibleChanged -= CtrlFederationContactRequests_IsVisibleChanged;
+            IsVisibleChanged += CtrlFederationContactRequests_IsVisibleChanged;
+            DataContextChanged -= CtrlFederationContactRequests_DataContextChanged;
+            DataContextChanged += CtrlFederationContactRequests_DataContextChanged;
+            if( UnProccessedListbox != null )
+            {
+                UnProccessedListbox.SelectionChanged -= ListBox_SelectionChanged;
+                UnProccessedListbox.SelectionChanged += ListBox_SelectionChanged;
+            }
+            if( DataContext is INotifyPropertyChanged viewModel )
+            {
+                viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            }
+
             // Announce to screen reader that the Federation Requests view is active
             AnnounceToScreenReader(Resource.ScreenReader_FederationRequestsViewLoaded);
             
