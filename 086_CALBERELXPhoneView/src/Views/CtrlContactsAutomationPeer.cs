@@ -70,11 +70,11 @@ namespace CALBEREL.XPhone.View.Views
 
 		public override object GetPattern(PatternInterface patternInterface)
 		{
-			// Selection requests are answered with this peer itself instead of deferring to the
-			// base lookup.
+			// Selection requests are answered by the base lookup, as this peer provides no
+			// selection pattern of its own.
 			if (patternInterface == PatternInterface.Selection)
 			{
-				return this;
+				return base.GetPattern(patternInterface);
 			}
 
 			return base.GetPattern(patternInterface);

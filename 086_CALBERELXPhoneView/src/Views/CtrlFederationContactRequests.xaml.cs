@@ -367,14 +367,12 @@ public class CtrlFederationContactRequestsAutomationPeer : UserControlAutomation
     {
         switch( patternInterface )
         {
-            // The peer returns itself for these patterns, so clients that request Selection or
-            // ItemContainer receive this peer object.
+            // This peer implements neither Selection nor ItemContainer itself, so these
+            // patterns come from the base peer.
             case PatternInterface.Selection:
-                // Return this peer to indicate we support selection operations
-                return this;
+                return base.GetPattern(patternInterface);
             case PatternInterface.ItemContainer:
-                // Allow finding items by name
-                return this;
+                return base.GetPattern(patternInterface);
             default:
                 return base.GetPattern(patternInterface);
         }
