@@ -95,8 +95,9 @@ namespace CALBEREL.XPhone.View.Views
 				// Alt is read from the keyboard state rather than the event, so any extra modifier
 				// held with Alt still matches.
 				bool altPressed = (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt;
+				Key key = e.Key == Key.System ? e.SystemKey : e.Key;
 
-				if (e.Key == Key.C && altPressed)
+				if (key == Key.C && altPressed)
 				{
 					// Each shortcut acts only when its target is visible; otherwise the key is
 					// left unhandled and continues routing.
@@ -107,7 +108,7 @@ namespace CALBEREL.XPhone.View.Views
 						e.Handled = true;
 					}
 				}
-				else if (e.Key == Key.V && altPressed)
+				else if (key == Key.V && altPressed)
 				{
 					// ChatViewer is used here without a null check, which only the early branch
 					// above performs.
@@ -118,7 +119,7 @@ namespace CALBEREL.XPhone.View.Views
 						e.Handled = true;
 					}
 				}
-				else if (e.Key == Key.P && altPressed)
+				else if (key == Key.P && altPressed)
 				{
 					if (ParticipantsContentControl.Visibility == Visibility.Visible)
 					{
@@ -127,7 +128,7 @@ namespace CALBEREL.XPhone.View.Views
 						e.Handled = true;
 					}
 				}
-				else if (e.Key == Key.M && altPressed && MediaToolbar.Visibility == Visibility.Visible)
+				else if (key == Key.M && altPressed && MediaToolbar.Visibility == Visibility.Visible)
 				{
 					MediaToolbar.Focus();
 					AnnounceToScreenReader(Resource.ScreenReader_MediaToolbarFocused);
