@@ -26,6 +26,7 @@ namespace CALBEREL.XPhone.View.Views
       IsEnhancedAccessibility = MasterViewModel.Instance.IsEnhancedAccessibilityActivated;
       
       this.Unloaded += CtrlDialPad_Unloaded;
+      this.Loaded += CtrlDialPad_Loaded;
     }
 
     public bool IsEnhancedAccessibility { get; }
@@ -34,6 +35,18 @@ namespace CALBEREL.XPhone.View.Views
     {
       PopOutDialPadButton.MouseLeftButtonDown += PopOutDialPadButtonOnClick;
       base.OnInitialized(e);
+    }
+
+    private void CtrlDialPad_Loaded(object sender, RoutedEventArgs e)
+    {
+      this.Unloaded -= CtrlDialPad_Unloaded;
+      this.Unloaded += CtrlDialPad_Unloaded;
+
+      if (this.PopOutDialPadButton != null)
+      {
+        this.PopOutDialPadButton.MouseLeftButtonDown -= PopOutDialPadButtonOnClick;
+        this.PopOutDialPadButton.MouseLeftButtonDown += PopOutDialPadButtonOnClick;
+      }
     }
 
     private void CtrlDialPad_Unloaded(object sender, RoutedEventArgs e)
