@@ -97,6 +97,10 @@ namespace CALBEREL.XPhone.View.Views
 
     private void CtrlEmojiSelection_Loaded(object sender, System.Windows.RoutedEventArgs e)
     {
+      this.PreviewKeyDown -= OnPreviewKeyDown;
+      this.PreviewKeyDown += OnPreviewKeyDown;
+      this.EmojiTabs.SelectionChanged -= EmojiTabs_SelectionChanged;
+      this.EmojiTabs.SelectionChanged += EmojiTabs_SelectionChanged;
       if (IsEnhancedAccessibility)
       {
         AccessibilityHelper.ApplyEnhancedFocusVisualStyleToChildren(this);
@@ -105,11 +109,9 @@ namespace CALBEREL.XPhone.View.Views
 
     private void CtrlEmojiSelection_Unloaded(object sender, System.Windows.RoutedEventArgs e)
     {
-      // Detaches every handler and stops the timer, so a pending search tick cannot fire after
-      // unload.
+      // Detaches the key and tab handlers (Loaded attaches them again) and stops the timer, so a
+      // pending search tick cannot fire after unload.
       this.PreviewKeyDown -= OnPreviewKeyDown;
-      this.Loaded -= CtrlEmojiSelection_Loaded;
-      this.Unloaded -= CtrlEmojiSelection_Unloaded;
       if (EmojiTabs != null)
       {
         this.EmojiTabs.SelectionChanged -= EmojiTabs_SelectionChanged;
