@@ -35,9 +35,8 @@ public sealed partial class CtrlJournal : UserControl
     {
         InitializeComponent();
 
-        // Loaded and Unloaded are both subscribed here, but Unloaded removes every handler
-        // including Loaded itself, so a control that is unloaded and loaded again gets none of
-        // this keyboard or announcement handling.
+        // Loaded and Unloaded are both subscribed here. Unloaded removes every handler except
+        // Loaded, and Loaded attaches them again, so a reloaded control keeps this handling.
         Loaded += CtrlJournal_Loaded;
         Unloaded += CtrlJournal_Unloaded;
         IsVisibleChanged += CtrlJournal_IsVisibleChanged;
@@ -59,12 +58,11 @@ public sealed partial class CtrlJournal : UserControl
     }
 
     /// <summary>
-    /// Detaches everything attached in the constructor and in Loaded so the control does not stay
-    /// reachable through event handlers after it leaves the tree.
+    /// Detaches everything attached in the constructor and in Loaded, except Loaded itself, which
+    /// attaches the rest again when the control returns to the tree.
     /// </summary>
     private void CtrlJournal_Unloaded(object sender, RoutedEventArgs e)
     {
-        Loaded -= CtrlJournal_Loaded;
         Unloaded -= CtrlJournal_Unloaded;
         IsVisibleChanged -= CtrlJournal_IsVisibleChanged;
         IsKeyboardFocusWithinChanged -= CtrlJournal_IsKeyboardFocusWithinChanged;
@@ -100,6 +98,7 @@ public sealed partial class CtrlJournal : UserControl
                 {
                     editArea.PreviewKeyDown -= SearchBox_PreviewKeyDown;
                 }
+                m_searchBoxTabNavigationSetup = false;
             }
         }
     }
@@ -292,6 +291,27 @@ public sealed partial class CtrlJournal : UserControl
     {
         try
         {
+            Unloaded -= CtrlJournal_Unloaded;
+            Unloaded += CtrlJournal_Unloaded;
+            IsVisibleChanged -= CtrlJournal_IsVisibleChanged;
+            IsVisibleChanged += CtrlJournal_IsVisibleChanged;
+            IsKeyboardFocusWithinChanged -= CtrlJournal_IsKeyboardFocusWithinChanged;
+            IsKeyboardFocusWithinChanged += CtrlJournal_IsKeyboardFocusWithinChanged;
+            PreviewKeyDown -= CtrlJournal_PreviewKeyDown;
+            PreviewKeyDown += CtrlJournal_PreviewKeyDown;
+            if (TabControlFilterSelection != null)
+            {
+                TabControlFilterSelection.SelectionChanged -= TabControl_SelectionChanged;
+                TabControlFilterSelection.SelectionChanged += TabControl_SelectionChanged;
+                TabControlFilterSelection.PreviewKeyDown -= TabControlFilterSelection_PreviewKeyDown;
+                TabControlFilterSelection.PreviewKeyDown += TabControlFilterSelection_PreviewKeyDown;
+            }
+            if (PinButton != null)
+            {
+                PinButton.PreviewKeyDown -= PinButton_PreviewKeyDown;
+                PinButton.PreviewKeyDown += PinButton_PreviewKeyDown;
+            }
+
             // AD 38.10: Container loaded - announce to screen reader
             AnnounceToScreenReader(Resource.ScreenReader_JournalViewLoaded);
             
