@@ -38,10 +38,10 @@ namespace CALBEREL.XPhone.View.Views
 
         public override object GetPattern(PatternInterface patternInterface)
         {
-            // Reporting ItemContainer support lets screen readers search the journal's items
-            // through this peer; all other patterns come from the base peer.
+            // This peer does not implement ItemContainer itself, so that pattern and all
+            // other patterns come from the base peer.
             if (patternInterface == PatternInterface.ItemContainer)
-                return this;
+                return base.GetPattern(patternInterface);
 
             return base.GetPattern(patternInterface);
         }
