@@ -8,6 +8,7 @@ using CALBEREL.XPhone.Properties;
 using CALBEREL.XPhone.ViewModel;
 using System;
 using System.Windows;
+using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -181,9 +182,13 @@ namespace CALBEREL.XPhone.View.Views
 					AutomationPeer peer = UIElementAutomationPeer.CreatePeerForElement(this);
 					if (peer != null)
 					{
-						// The message text itself is not passed to the peer; only the live region
-						// change is raised, and the text goes to the log.
+						// The message is given to the peer as the control's name for the live region
+						// change, and the previous name is restored once the announcement is out.
+						string previousName = AutomationProperties.GetName(this);
+						AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);
+						AutomationProperties.SetName(this, message);
 						peer.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
+						Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.ApplicationIdle, new Action(() => AutomationProperties.SetName(this, previousName)));
 					}
 					Log.Write.TRACE("CtrlConversation Accessibility announcement: " + message);
 				}

@@ -258,7 +258,11 @@ namespace CALBEREL.XPhone.View.Views
           if (peer != null)
           {
             // Use automation event to trigger screen reader announcement
+            string previousName = AutomationProperties.GetName(this);
+            AutomationProperties.SetLiveSetting(this, AutomationLiveSetting.Assertive);
+            AutomationProperties.SetName(this, message);
             peer.RaiseAutomationEvent(AutomationEvents.LiveRegionChanged);
+            Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => AutomationProperties.SetName(this, previousName)));
           }
 
           // Also log for debugging
@@ -853,6 +857,7 @@ namespace CALBEREL.XPhone.View.Views
       }
       // The flag is reset even after an error, so a later construct message can rebuild the view.
       m_presentationViewConstructed = false; // Mark as either already destructed or error.
+      m_isScreenSharingActivated = false;
       Log.Write.TRACE("WDS.OnWdsViewer: End DestructPresentationView");
 
     }
