@@ -32,11 +32,10 @@ namespace CALBEREL.XPhone.View.Views
 
         public override object GetPattern(PatternInterface patternInterface)
         {
-            // Only the Window pattern is answered by this peer itself; every other pattern goes to
-            // the base class.
+            // The Window pattern, like every other pattern, is answered by the base class.
             if (patternInterface == PatternInterface.Window)
             {
-                return this;
+                return base.GetPattern(patternInterface);
             }
             return base.GetPattern(patternInterface);
         }
