@@ -70,7 +70,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     a_log?.INFO(() => $"UnPatching IceLink...");
 
                     var harmony = new Harmony("IceLink.patch");
-                    harmony.UnpatchAll();
+                    harmony.UnpatchAll(harmony.Id);
 
                     a_log?.INFO(() => $"UnPatching IceLink finished");
                     IsPatched = false;
