@@ -369,9 +369,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 				throw new ArgumentNullException(nameof(a_subnetMask));
 			}
 
+			if (a_address.AddressFamily != a_subnetMask.AddressFamily || a_address2.AddressFamily != a_subnetMask.AddressFamily)
+			{
+				return false;
+			}
+
 			var network1 = a_address.GetNetworkAddress(a_subnetMask);
-			// Both addresses are masked with the same mask. An address family that differs from
-			// the mask's makes GetNetworkAddress throw an ArgumentException.
+			// Both addresses are masked with the same mask.
 			var network2 = a_address2.GetNetworkAddress(a_subnetMask);
 
 			return network1.Equals(network2);
