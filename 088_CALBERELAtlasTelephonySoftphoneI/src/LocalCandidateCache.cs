@@ -212,6 +212,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
           writeRegistryLocalCandidate(candidateStats);
 
           m_activeLocalCandidate = candidateStats;
+          return candidateStats;
         }
       }
       catch
