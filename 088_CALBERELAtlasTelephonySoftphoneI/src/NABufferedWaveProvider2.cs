@@ -408,7 +408,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 Log.TRACE(() => $"{nameof(NABufferedWaveProvider2)}.{nameof(AddSamples)} (max={BytesToMilliseconds(max)} ms): BufferOverflow, discarding {BytesToMilliseconds(count - written)} ms of total {BytesToMilliseconds(m_overflowCount)} ms, queued {BytesToMilliseconds(m_circularBuffer.Count)} ms, waveshrink {m_waveShrinkMilliseconds} ms");
             }
 
-            if (!DiscardOnBufferOverflow)
+            if (!DiscardOnBufferOverflow && (written < count))
             {
                 // Thrown after the lock is released and logging is done, so the buffer state stays
                 // consistent.
