@@ -276,7 +276,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 // skipPackageCount 1. offset moves one block less than each read, so the next
                 // chunk overwrites that chunk's last block; 7 blocks are written back.
                 int readPackageCount = originalPckageCount / packageCount;
-                int readCount = originalPckageCount / readPackageCount * blockSize;
+                int readCount = readPackageCount * blockSize;
                 int skipPackageCount = originalPckageCount % packageCount;
                 int dropCount = packageCount * blockSize;
 
@@ -288,7 +288,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
                 var bytes = new byte[Count];
                 int offset = 0;
-                for (int i = 0; i < readPackageCount; i++)
+                for (int i = 0; i < packageCount; i++)
                 {
                     Read(bytes, offset, readCount);
                     offset += readCount - blockSize;
