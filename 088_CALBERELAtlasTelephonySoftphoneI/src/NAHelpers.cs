@@ -162,12 +162,13 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 {
                     // For 5 or more channels the layout is taken as L, R, C, LFE, rear L, rear R
                     // (and side L/R for 8). The sum is divided by the number of terms so it stays
-                    // near 16-bit range. Counts of 5, 6 or 7 all take the 6-channel path.
+                    // near 16-bit range. Counts of 5, 6 or 7 all take the 6-channel path; with 5
+                    // channels channel 4 feeds both sides as the rear.
                     int center = ReadChannel(buffer, baseIdx, 2), lfe = ReadChannel(buffer, baseIdx, 3);
                     left += (center + lfe) / 2;
                     right += (center + lfe) / 2;
                     left += ReadChannel(buffer, baseIdx, 4);
-                    right += ReadChannel(buffer, baseIdx, 5);
+                    right += ReadChannel(buffer, baseIdx, channels > 5 ? 5 : 4);
 
                     if (channels == 8)
                     {
