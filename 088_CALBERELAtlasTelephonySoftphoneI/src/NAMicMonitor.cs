@@ -89,6 +89,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
             try
             {
                 byte[] myReadDataToPlay = null;
+                int bytesToRead = e.BytesRecorded;
                 // 32-bit capture data is taken as float samples and converted to 16-bit, because
                 // the loop below reads 16-bit little-endian values.
                 if (m_capture.WaveFormat.BitsPerSample == 32)
@@ -97,6 +98,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                     var nrOfSamples = (int)(e.BytesRecorded / 4);
                     NAHelpers.ConvertFloatDataToShortData(e.Buffer, 0, WasapiInBuffer, 0, nrOfSamples);
                     myReadDataToPlay = WasapiInBuffer.Data;
+                    bytesToRead = Math.Min(nrOfSamples * 2, WasapiInBuffer.Data.Length);
                 }
                 else
                 {
@@ -104,7 +106,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 }
 
                 //Max amplitude for 16 bit: 32768
-                for (int index = 0; index < e.BytesRecorded; index += 2)
+                for (int index = 0; index + 1 < bytesToRead; index += 2)
                 {
                     // Low byte first. Example: bytes 0x00, 0x40 give 16384, which scales to 0.5;
                     // the range is -1 to just under 1.
