@@ -246,7 +246,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
         /// <summary>
         /// With a_ignoreUsage the shared media is torn down at once. Otherwise only the usage taken
         /// by a_media is released, and a full stop is scheduled after LocalMediaStopDelay. That
-        /// later call ignores usage and stops whatever media is current at that time.
+        /// later call, made only when no calls remain, stops whatever media is current then.
         /// </summary>
         internal async Task StopLocalMediaAsync(bool a_ignoreUsage = true, LocalMedia a_media = null)
         {
@@ -290,7 +290,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 else
                 {
                     // LocalMedia Stop delayed until all calls have ended
-                    ATCSServices.Forget(Task.Delay(LocalMediaStopDelay).ContinueWith(async t => await StopLocalMediaAsync()));
+                    ATCSServices.Forget(Task.Delay(LocalMediaStopDelay).ContinueWith(async t =>
+                    {
+                        if (!GetCalls().Any())
+                            await StopLocalMediaAsync();
+                    }));
                 }
             }
             catch (Exception ex)
