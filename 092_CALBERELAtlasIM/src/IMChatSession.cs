@@ -1779,7 +1779,7 @@ namespace CALBEREL.Atlas.IM
                     {
                         state = await Client.Interface.OpenSessionAsync(Id).ContinueWithThreadPool();
                         if (state == null)
-                            return false;
+                            throw new InvalidOperationException("Session could not be opened");
                     }
                     // A close may have arrived during the open call. In that case the session is
                     // closed or disabled on the server and reported as not reconnected.
