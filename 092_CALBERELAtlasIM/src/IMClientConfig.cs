@@ -134,7 +134,7 @@ namespace CALBEREL.Atlas.IM
 
         /// <summary>
         /// Only the four properties marked DataMember are serialized; the session timeouts and Caps
-        /// fall back to their type defaults when a serialized config is read back.
+        /// fall back to the static defaults when a serialized config is read back.
         /// </summary>
         [DataMember] public TimeSpan ComposingTimeout { get; private set; }
 
@@ -234,7 +234,7 @@ namespace CALBEREL.Atlas.IM
         }
 
         /// <summary>
-        /// Not a DataMember, so it is lost on serialization like the session timeouts.
+        /// Not a DataMember, so like the session timeouts it reads back as its static default.
         /// </summary>
         public IMCaps Caps { get; private set; }
 
@@ -305,6 +305,20 @@ namespace CALBEREL.Atlas.IM
                          "SA1201:ElementsMustAppearInTheCorrectOrder",
                          Justification = "C#6: Properties with get/set-Methods.")]
         public ExtensionDataObject ExtensionData { get; set; }
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext a_context)
+        {
+            SessionTimeoutAnyChannel = DefaultSessionTimeoutAnyChannel;
+            SessionTimeoutChat1To1ToastShowAndHide = DefaultSessionTimeoutChat1To1ToastShowAndHide;
+            SessionTimeoutChat1To1ToastShow = DefaultSessionTimeoutChat1To1ToastShow;
+            SessionTimeoutChat1ToN = DefaultSessionTimeoutChat1ToN;
+            SessionStartingTimeoutToastShowAndHide = DefaultSessionStartingTimeoutToastShowAndHide;
+            SessionStartingTimeoutToastShow = DefaultSessionStartingTimeoutToastShow;
+            SessionDisabledTimeout1To1 = DefaultSessionDisabledTimeout1To1;
+            SessionDisabledTimeout1ToN = DefaultSessionDisabledTimeout1ToN;
+            Caps = DefaultCaps;
+        }
         #endregion Serialization
     }
 }
