@@ -167,10 +167,9 @@ namespace CALBEREL.Atlas.IM
 
             switch (typeof(T)) {
                 case Type type when type == typeof(String):
-                    // OnlyOnRanToCompletion cancels the continuation if the download fails or is
-                    // cancelled, so awaiting it then throws TaskCanceledException rather than the
-                    // original error.
-                    return await channel.DownloadFileAsync(dataUri, (String) a_target, a_cancellationToken, a_progress).ContinueWith(t => (T)a_target, TaskContinuationOptions.OnlyOnRanToCompletion).ContinueWithThreadPool();
+                    // Awaiting the download lets its own error or cancellation reach the caller.
+                    await channel.DownloadFileAsync(dataUri, (String) a_target, a_cancellationToken, a_progress).ContinueWithThreadPool();
+                    return (T)a_target;
 
                 case Type type when type == typeof(Byte[]):
                     if (a_target != null)
