@@ -51,8 +51,9 @@ namespace CALBEREL.Dashboard.Actions.Notes
         {
             Common.INFO("Start Notes process. NotesPath: '{0}' - Url: '{1}'", new List<object>() { notesPath, url });
             // Quotes are stripped from the link before wrapping it in quotes, so it stays a single
-            // command-line argument.
-            Process.Start(notesPath, "\"" + (url ?? string.Empty).Replace("\"", string.Empty) + "\"");
+            // command-line argument; trailing backslashes are doubled so they do not escape the closing quote.
+            string link = (url ?? string.Empty).Replace("\"", string.Empty);
+            Process.Start(notesPath, "\"" + link + new string('\\', link.Length - link.TrimEnd('\\').Length) + "\"");
             // Gives the Notes process half a second to start before logging completion.
             Thread.Sleep(500);
             Common.INFO("Finished to start Notes Process.");

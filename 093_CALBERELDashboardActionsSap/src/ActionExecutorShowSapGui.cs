@@ -351,8 +351,11 @@ namespace CALBEREL.Dashboard.Actions.Sap
             private static string Sanitize(string value)
             {
                 // Removing quotes keeps a value from closing its surrounding quotes and adding
-                // further arguments. Spaces are kept because the value stays quoted.
-                return value.Replace("\"", string.Empty);
+                // further arguments. Spaces are kept because the value stays quoted. Trailing
+                // backslashes are doubled so they do not escape the closing quote.
+                string sanitized = value.Replace("\"", string.Empty);
+                int trailing = sanitized.Length - sanitized.TrimEnd('\\').Length;
+                return sanitized + new string('\\', trailing);
             }
 
             private static string SanitizeUnquoted(string value)

@@ -51,7 +51,9 @@ namespace CALBEREL.Dashboard.Actions
             string browser;
             if (TryGetOption(OptionBrowser, out browser))
             {
-                Process.Start(browser, "\"" + a_url.Replace("\"", string.Empty) + "\"");
+                // Trailing backslashes are doubled so they do not escape the closing quote.
+                string url = a_url.Replace("\"", string.Empty);
+                Process.Start(browser, "\"" + url + new string('\\', url.Length - url.TrimEnd('\\').Length) + "\"");
                 return;
             }
             Process.Start(a_url);
