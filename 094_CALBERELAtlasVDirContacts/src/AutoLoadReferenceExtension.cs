@@ -91,6 +91,8 @@ namespace CALBEREL.Atlas.VDir.Contacts
             // at once.
             if(loadPending.Pending) return;
 
+            var cancellation = loadPending.Cancellation;
+
             try
             {
                 loadPending.Pending = true;
@@ -108,7 +110,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 {
                     // Checked before each reference, so a cancel stops the loop between searches;
                     // results already attached stay.
-                    if(loadPending.Cancellation.IsCancellationRequested) return;
+                    if(cancellation.IsCancellationRequested) return;
 
                     List<IVDCAdapter> ads = null;
                     ATUri uri             = null;
@@ -128,7 +130,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     if(uri != null)
                     {
                         var respone = await m_search.SearchAsync(uri, new SearchRequest { SchedulerPrio = SearchSchedulerPrio.Low },
-                                                                 ads, loadPending.Cancellation, null, "AutoLoadReferenceExtension").ContinueWithThreadPool();
+                                                                 ads, cancellation, null, "AutoLoadReferenceExtension").ContinueWithThreadPool();
 
                         if(respone != null)
                         {
@@ -159,7 +161,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             catch(Exception ex)
             {
                 // An error raised after a cancel is not recorded as a failure.
-                if(!loadPending.Cancellation.IsCancellationRequested) loadPending.Failed = ex;
+                if(!cancellation.IsCancellationRequested) loadPending.Failed = ex;
                 throw;
             }
             finally
