@@ -330,7 +330,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         }
         
         /// <summary>Number of managed extensions.</summary>
-        public int CountExtensions { get { return m_contactExtensions.Count; } }
+        public int CountExtensions { get { return m_contactExtensions?.Count ?? 0; } }
 
         /// <summary>Compare managed extensions.</summary>
         /// <param name="a_other">Extension-Set to compare.</param>
@@ -341,8 +341,11 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 return false;
             if (a_other == this)
                 return true;
-            if (m_contactExtensions.Count != a_other.m_contactExtensions.Count)
+            int count = m_contactExtensions?.Count ?? 0;
+            if (count != (a_other.m_contactExtensions?.Count ?? 0))
                 return false;
+            if (count == 0)
+                return true;
             foreach (var e1 in m_contactExtensions.ToList())
             {
                 // An extension matches when the other set holds the same instance or any extension
@@ -839,7 +842,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
             if (a_contact == null || !a_contact.HasExtensions || a_extension == null)
                 return;
 
-            if (!a_contact.Extensions.Remove(m_weakReference))
+            if (!a_contact.Extensions.Contains(m_weakReference))
                 return; // different ContactExtensionSet or disposed...
 
             // Same rule for a single extension: it stays while any other live set holding the
