@@ -86,11 +86,8 @@ namespace VALMEBEX.IceLink.Opus
                 // example, 0.55 gives 5.
                 var newValue = value < 0d ? 0d : value > 1d ? 1d : value;
                 codecConfig.Complexity = (int)(newValue * 10);
-                // SetCodecConfig is called only while a native encoder exists.
-                if (_Encoder != null)
-                {
-                    SetCodecConfig(codecConfig);
-                }
+                // SetCodecConfig stores the config, and applies it when a native encoder exists.
+                SetCodecConfig(codecConfig);
             }
         }
 
@@ -107,10 +104,7 @@ namespace VALMEBEX.IceLink.Opus
             {
                 var codecConfig = CodecConfig;
                 codecConfig.PacketLossPercent = value;
-                if (_Encoder != null)
-                {
-                    SetCodecConfig(codecConfig);
-                }
+                SetCodecConfig(codecConfig);
             }
         }
 
@@ -205,8 +199,11 @@ namespace VALMEBEX.IceLink.Opus
 
                 var codecConfig = CodecConfig;
                 // On each rebuild, FEC follows the remote's SDP flag, replacing the stored
-                // setting.
-                codecConfig.ForwardErrorCorrection = enableFec;
+                // setting, unless DisableFec is set: then the stored setting stays.
+                if (!DisableFec)
+                {
+                    codecConfig.ForwardErrorCorrection = enableFec;
+                }
                 SetCodecConfig(codecConfig);
 
                 // The bitrate is carried over so a rebuild keeps the current rate.
