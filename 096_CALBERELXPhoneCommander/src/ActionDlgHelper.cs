@@ -111,9 +111,11 @@ namespace CALBEREL.XPhone.Commander
             _targetDict.Add( "givenName", a_contact.BaseContact.FirstName );
             _targetDict.Add( "xmppAddress", a_contact.BaseContact.XmppAddress );
             _targetDict.Add( "sipAddress", a_contact.BaseContact.SipAddress );
-            // Dereferences DefaultFaxNumber without a null check, so a contact without one throws
-            // out of this method.
-            _targetDict.Add( "facsimileTelephoneNumber", a_contact.DefaultFaxNumber.CallNumber.ToString().Replace( " ", "" ) );
+            // The fax key is omitted when the contact has no default fax number.
+            if( a_contact.DefaultFaxNumber?.CallNumber != null )
+            {
+                _targetDict.Add( "facsimileTelephoneNumber", a_contact.DefaultFaxNumber.CallNumber.ToString().Replace( " ", "" ) );
+            }
             // Only the first mobile number is kept; the key is omitted when none exists.
             XPCallNumber callNumber = a_contact.CallNumbers.FirstOrDefault( a_n => a_n.Type == XPCallNumberType.Mobile );
             if( callNumber != null )
