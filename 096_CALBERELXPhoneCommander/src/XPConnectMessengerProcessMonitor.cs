@@ -78,9 +78,13 @@ namespace CALBEREL.XPhone.Commander
 
             if (_timer == null)
             {
-                // Created only once; calling Start again swaps the model but keeps the pending
-                // tick, and the timer is not re-armed here after Stop.
+                // Created only once; calling Start again swaps the model and re-arms the timer,
+                // so polling resumes after Stop.
                 _timer = new Timer(CheckForProcessAndStartIfNecessary, null, intervall, intervallDisabled);
+            }
+            else
+            {
+                _timer.Change(intervall, intervallDisabled);
             }
         }
 
@@ -163,9 +167,8 @@ namespace CALBEREL.XPhone.Commander
                         var exePath = GetXphoneConnectMessengerExePath();
                         if (!File.Exists(exePath))
                         {
-                            // A missing executable stops polling for good; it will not start again
-                            // until Stop and Start recreate nothing, since the timer is only
-                            // re-armed here.
+                            // A missing executable stops polling; it will not start again until
+                            // Start is called again and re-arms the timer.
                             restartInterval = false;
 
                             _logger.TRACE(new ATException(Resource.Messenger_ExecutableNotFound));
@@ -187,7 +190,13 @@ namespace CALBEREL.XPhone.Commander
                 // re-arms, so transient failures retry after 20 seconds.
                 if (_model != null && restartInterval)
                 {
-                    _timer.Change(intervall, intervallDisabled);
+                    try
+                    {
+                        _timer.Change(intervall, intervallDisabled);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
         }

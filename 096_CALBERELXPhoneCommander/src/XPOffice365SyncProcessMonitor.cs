@@ -139,7 +139,15 @@ namespace CALBEREL.XPhone.Commander
                 // The timer is re-armed only while a model is set. Stop clears m_model, so the
                 // tick already in flight does not schedule another one.
                 if (m_model != null)
-                    m_timer.Change(intervall, intervallDisabled);
+                {
+                    try
+                    {
+                        m_timer.Change(intervall, intervallDisabled);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
 
