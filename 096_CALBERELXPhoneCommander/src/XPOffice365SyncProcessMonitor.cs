@@ -82,6 +82,8 @@ namespace CALBEREL.XPhone.Commander
             m_model = a_model;
             if (m_timer == null)
                 m_timer = new Timer(CheckForProcessAndStartIfNecessary, null, intervall, intervallDisabled);
+            else
+                m_timer.Change(intervall, intervallDisabled);
         }
 
         void CurrentDomain_UnhandledException( object sender, UnhandledExceptionEventArgs e )
@@ -443,6 +445,7 @@ namespace CALBEREL.XPhone.Commander
 
                         if (!TryStartClientSync(true))
                         {
+                            m_triggeredManually = false;
                             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(Resource.Principal_Office365ManualSyncStartFailed, MessengerToken.ShowError);
                             break;
                         }
