@@ -273,8 +273,8 @@ namespace CALBEREL.XpNotesCOMClient
         {
 			try
 			{
-				// Returns an empty string when the Guid is empty, when the update ran and when it
-				// threw (after logging). Only a missing proxy returns text.
+				// Returns an empty string when the Guid is empty and when the update ran. A missing
+				// proxy or a thrown exception (after logging) returns text.
 				if (!conference.Guid.IsEmptyGuid)
 				{
 					if (m_notesProxy != null)
@@ -304,6 +304,7 @@ namespace CALBEREL.XpNotesCOMClient
 			catch (System.Exception ex)
 			{
 				CNotesCOMClient.LogException_Error(Log.Conference, ex, "UpdateConference");
+				return ex.Message;
 			}
             
             return string.Empty;
