@@ -120,13 +120,12 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                 return date;
             }
 
-            // For UTC the time of day is dropped first, then the date is read as local time and
-            // turned to UTC. Example: 2024-03-05 14:00 on a UTC+1 machine gives 2024-03-04 23:00
-            // with kind Unspecified.
+            // For UTC the date is taken in UTC and the time of day is dropped. Example:
+            // 2024-03-05 14:00 UTC gives 2024-03-05 00:00 with kind Unspecified.
             if (tzInfo.IsUTCSafe())
             {
-                DateTime utcU = DateTime.SpecifyKind(date.Date, DateTimeKind.Local);
-                return DateTime.SpecifyKind(utcU.ToUniversalTime(), DateTimeKind.Unspecified);
+                DateTime utcU = date.ToUniversalTime().Date;
+                return DateTime.SpecifyKind(utcU, DateTimeKind.Unspecified);
             }
 
             // Otherwise the date is converted into the given zone and then truncated, so
