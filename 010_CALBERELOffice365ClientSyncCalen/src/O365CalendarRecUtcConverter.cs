@@ -149,9 +149,8 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             }
             try
             {
-                // A null zone name is passed here, unlike the range conversion, which uses the
-                // pattern's zone.
-                var origStartTime = calInfo.OriginalStartDate.ConvertUTCSafe(null, Logger);
+                // The pattern's zone name is passed here, as for the range conversion.
+                var origStartTime = calInfo.OriginalStartDate.ConvertUTCSafe(_timeZoneDefinition?.KeyName, Logger);
                 // A failed conversion rejects the exception rather than keeping an unconverted
                 // date.
                 if (!origStartTime.HasValue)
@@ -189,7 +188,7 @@ namespace CALBEREL.Office365.ClientSync.Calendar
             {
                 // Modified occurrences get only their original date converted; the changed start
                 // time is not applied here.
-                var origStartTime = calInfo.OriginalStartDate.ConvertUTCSafe(null, Logger);
+                var origStartTime = calInfo.OriginalStartDate.ConvertUTCSafe(_timeZoneDefinition?.KeyName, Logger);
                 if (!origStartTime.HasValue)
                 {
                     return false;

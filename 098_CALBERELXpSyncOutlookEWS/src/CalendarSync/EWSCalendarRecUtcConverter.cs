@@ -152,9 +152,9 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
 
             try
             {
-                // The original start is converted with a null zone name, not the pattern's zone as
-                // for the deleted-occurrence keys.
-                var startTimeUTC = calInfo.OriginalStartDate.ConvertUTCSafe(null, Logger);
+                // The original start is converted with the pattern's zone name, as for the
+                // deleted-occurrence keys.
+                var startTimeUTC = calInfo.OriginalStartDate.ConvertUTCSafe(_timeZoneDefinition?.KeyName, Logger);
                 // A failed conversion leaves the exception untouched and reports false.
                 if (startTimeUTC == null) return false;
 
@@ -177,7 +177,7 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
             {
                 // Modified occurrences get only their original date here; their changed start time
                 // is not set in this variant.
-                var startTimeUTC = calInfo.OriginalStartDate.ConvertUTCSafe(null, Logger);
+                var startTimeUTC = calInfo.OriginalStartDate.ConvertUTCSafe(_timeZoneDefinition?.KeyName, Logger);
                 if (startTimeUTC == null) return false;
 
                 if (startTimeUTC != null) exc.OriginalDate = startTimeUTC.Value;
