@@ -771,23 +771,19 @@ namespace CALBEREL.Office365.ClientSync.Calendar
 					var key = exc.OriginalDate.Date;
 					// Matching is by the calendar day of OriginalDate, so at most one deleted
 					// entry per day can pair with an existing exception. Removing the entry
-					// changes the caller's dictionary, and neither the entry nor exc is added to
-					// the result.
+					// changes the caller's dictionary, and exc is added to the result in its place.
 					if (deletedExceptions.TryGetValue(key, out var _))
 					{
 						// deletedInstanceDates contains the exceptionsDates...
 						// so if modified, it can be removed and use exc instead.
 						try
 						{
-							// Remove on a key just found by TryGetValue does not throw here, and
-							// the loop continues either way.
+							// Remove on a key just found by TryGetValue does not throw here.
 							deletedExceptions.Remove(key);
-							continue;
 						}
 						catch (Exception ex)
 						{
 							logger.WARNING(ex);
-							continue;
 						}
 					}
 

@@ -756,10 +756,8 @@ namespace CALBEREL.XpSyncOutlookEWS.CalendarSync
                         {
                             logger.WARNING(excp);
                         }
-                        // A modified occurrence whose original date was also deleted is dropped.
-                        // The deletion wins, and the later loop adds it unless it was removed just
-                        // above.
-                        continue;
+                        // A modified occurrence whose original date was also deleted is kept
+                        // below in place of the deletion, which was removed just above.
                     }
                     CalExceptionInfo calInfo = GetCorrespondingInfo(exc, calInfos, logger);
 
