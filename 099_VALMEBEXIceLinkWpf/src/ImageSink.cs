@@ -272,8 +272,8 @@ namespace VALMEBEX.IceLink.Wpf
 
 		private void Render(ManagedThread thread)
 		{
-			// The flag is read before halting, so a pulse that arrives between the check and Halt
-			// may leave this frame waiting for the next pulse.
+			// The flag is read again under the lock before halting, so a frame queued after the
+			// last check is picked up without waiting for another pulse.
 			while (!_Destroying)
 			{
 				// try to render if requested
@@ -313,7 +313,10 @@ namespace VALMEBEX.IceLink.Wpf
 				// pause
 				lock (_RenderCondition)
 				{
-					_RenderCondition.Halt();
+					if (!_RenderRequested && !_Destroying)
+					{
+						_RenderCondition.Halt();
+					}
 				}
 			}
 		}
