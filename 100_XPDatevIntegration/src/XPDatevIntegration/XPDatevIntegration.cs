@@ -49,7 +49,7 @@ namespace XPDatevIntegration
         /// </summary>
         private readonly string CallDataToFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"CALBEREL\DatevIntegration");
 
-        private List<XPCallData> allCallDataList;
+        private List<XPCallData> allCallDataList = new List<XPCallData>();
 
         public XPDatevIntegration()
         {
@@ -109,11 +109,27 @@ namespace XPDatevIntegration
                         }
                     }
 
-                    this.allCallDataList = callDataListDictionary.Values.ToList();
+                    lock (this.m_allCallDataListsync)
+                    {
+                        // Entries added in memory since the file was read are kept as well,
+                        // unless they are older than 30 days.
+                        foreach (var memoryCallData in this.allCallDataList)
+                        {
+                            if (!callDataListDictionary.ContainsKey(memoryCallData.CallGuid) && !(memoryCallData.Begin <= System.DateTime.Now.AddDays(-30)))
+                            {
+                                callDataListDictionary[memoryCallData.CallGuid] = memoryCallData;
+                            }
+                        }
+
+                        this.allCallDataList = callDataListDictionary.Values.ToList();
+                    }
                 }
                 else
                 {
-                    this.allCallDataList = callDataCollection;
+                    lock (this.m_allCallDataListsync)
+                    {
+                        this.allCallDataList = callDataCollection;
+                    }
                 }
 
                 if (this.TryGetDatevClient())
@@ -329,8 +345,8 @@ namespace XPDatevIntegration
                 lock (this.m_allCallDataListsync)
                 {
                     // Rebuilt as a dictionary so that an event for a known CallGuid replaces the
-                    // entry in place. allCallDataList is null until SetLatestJournalEntries has
-                    // run, so before that this throws and the entry is only logged.
+                    // entry in place. allCallDataList starts empty, so entries added before
+                    // SetLatestJournalEntries has run are kept and saved.
                     var callDataListDictionary = this.allCallDataList.ToDictionary(p => p.CallGuid);
                     callDataListDictionary[callData.CallGuid] = callData;
                     this.allCallDataList = callDataListDictionary.Values.ToList();
