@@ -429,8 +429,14 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 						throw new InvalidOperationException("Already open");
 					}
 
-					// Requests still pending from an earlier connection are dropped.
-					m_pendingRequests.Clear();
+					// Requests still pending from an earlier connection are cancelled and dropped.
+					foreach (var pendingId in m_pendingRequests.Keys)
+					{
+						if (m_pendingRequests.TryRemove(pendingId, out var pendingRequest))
+						{
+							_ = pendingRequest.TrySetCanceled();
+						}
+					}
 
 					// Reads from a_connection because m_signalling is still null at this point.
 					ServerConfig = GetServerConfig(a_connection);
@@ -486,8 +492,8 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			IATTSoftphone signallingToClose = null;
 			try
 			{
-				// After Dispose this returns without closing.
-				if (m_disposed)
+				// After Dispose this returns without closing, unless a connection is still open.
+				if (m_disposed && m_signalling == null)
 				{
 					return;
 				}
