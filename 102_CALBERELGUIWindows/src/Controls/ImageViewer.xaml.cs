@@ -1316,7 +1316,8 @@ namespace CALBEREL.GUI.Windows.Controls
             using (Drawing.Image image = this.Image)
             {
                 // The clipboard gets the bitmap before the using block disposes the local copy.
-                Forms.Clipboard.SetImage(image);
+                if (image != default)
+                    Forms.Clipboard.SetImage(image);
             }
         }
 
