@@ -288,8 +288,8 @@ namespace CALBEREL.GUI.Windows.Controls.ImageViewerViews
                 // example, 960 × 1.0 / 24 × 0.75 / 96 gives 0.3125 in.
                 var printableTextSize = AnnotationViewer.ImageMinSizeInDIP * AnnotationViewer.ViewerZoom / 24.0f * 75.0f / 100.0f / 96.0f;
                 // The small constant subtracted here shrinks the font slightly below the computed
-                // size.
-                TextTransformer.TextBox.Font = new Font(TextFont, printableTextSize - 0.020833334f, GraphicsUnit.Inch);
+                // size, unless the computed size is too small to be reduced by it.
+                TextTransformer.TextBox.Font = new Font(TextFont, printableTextSize > 0.020833334f ? printableTextSize - 0.020833334f : printableTextSize, GraphicsUnit.Inch);
 
                 float viewerWidth = AnnotationViewer.Width;
                 float viewerHeight = AnnotationViewer.Height;
