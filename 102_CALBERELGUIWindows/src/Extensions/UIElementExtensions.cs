@@ -103,7 +103,7 @@ namespace CALBEREL.GUI.Windows.Extensions
 			if (element is FrameworkElement fElem)
 			{
 				return GetPropertyArray<T>(fElem, key)
-					.OrderBy(t => t);
+					?.OrderBy(t => t);
 			}
 
 			return null;
