@@ -202,9 +202,9 @@ namespace CALBEREL.GUI.Windows.Extensions
           ? DWMNC_NCRENDERING_POLICY_ENABLED
           : DWMNC_NCRENDERING_POLICY_USEWINDOWSTYLE;
 
-        // IntPtr.Size is passed as the attribute size, which is 4 in 32-bit processes and 8 in
-        // 64-bit ones.
-        if (DwmSetWindowAttribute(windowHandle, DWMWA_NCRENDERING_POLICY, ref attributeValue, IntPtr.Size) is 0)
+        // The attribute size is the size of the 4-byte int value in both 32-bit and 64-bit
+        // processes.
+        if (DwmSetWindowAttribute(windowHandle, DWMWA_NCRENDERING_POLICY, ref attributeValue, sizeof(int)) is 0)
         {
           var margins = new Margins
           {
