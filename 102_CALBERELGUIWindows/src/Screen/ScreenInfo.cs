@@ -266,7 +266,7 @@ namespace CALBEREL.GUI.Windows.Screen
                             // Draw mouse pointer as an icon onto it
                             if (hdc != IntPtr.Zero)
                             {
-                                DrawIcon(hdc, a_cursorInfo.ptScreenPos.x, a_cursorInfo.ptScreenPos.y, a_cursorInfo.hCursor);
+                                DrawIcon(hdc, a_cursorInfo.ptScreenPos.x - left, a_cursorInfo.ptScreenPos.y - top, a_cursorInfo.hCursor);
                             }
                         }
                     }
