@@ -61,9 +61,9 @@ namespace CALBEREL.Atlas.UserPresence
 
     public AUPAppointmentInfo(AUPAppointmentInfo a_other, Hashtable a_updateInfos ,DateTime a_modificationDateUTC)
     {
-      // Shallow copy, so the values are shared with a_other. The language is not copied and stays
-      // at its default.
+      // Shallow copy, so the values are shared with a_other. The language is copied from a_other.
       this.m_infos = (Hashtable)a_other.m_infos.Clone();
+      this.m_language = a_other.m_language;
       // copy a_updateInfos in the m_infos
       if(a_updateInfos != null)
       {
