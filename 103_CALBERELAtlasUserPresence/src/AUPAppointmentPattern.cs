@@ -691,6 +691,12 @@ namespace CALBEREL.Atlas.UserPresence
                 if (!data.CompareContent(other.GetData(data.Identifier)))
                     return false;
             }
+
+            foreach (AUPAppointmentData data in other.m_dataCol)
+            {
+                if (data != null && GetData(data.Identifier) == null)
+                    return false;
+            }
             
             return m_patternGuid == other.AppointmentPatternGuid &&
                    m_patternName == other.Name &&
