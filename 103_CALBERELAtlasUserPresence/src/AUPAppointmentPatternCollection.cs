@@ -199,7 +199,7 @@ namespace CALBEREL.Atlas.UserPresence
             AUPAppointmentPattern patternToRemove = null;
             foreach (AUPAppointmentPattern entry in this)
             {
-                if (entry.IsAdmin)
+                if (!entry.IsAdmin)
                     if (entry.AdminPatternGuid == a_adminPatternGuid)
                     {
                         patternToRemove = entry;
