@@ -44,6 +44,13 @@ namespace CALBEREL.Atlas.UserPresence {
     [NonSerialized]
     private List<StringDictionary> m_profiles = new List<StringDictionary>();
 
+    [OnDeserialized]
+    private void OnDeserializedProfiles(StreamingContext a_context) {
+      if (m_profiles == null) {
+        m_profiles = new List<StringDictionary>();
+      }
+    }
+
 
     [DataMember]
     private bool m_readonly = true;
