@@ -319,6 +319,7 @@ namespace CALBEREL.Atlas.UserPresence
                 m_patterns.Add (ap);
               }
               else if (!p.IsDirty && ap.ModificationDateUTC != p.ModificationDateUTC) {
+                ap.Extensions.Add (m_extension);
                 m_patterns.Replace (p, ap);
                 p.Extensions.Clear();
               }
