@@ -310,7 +310,7 @@ namespace CALBEREL.Atlas.UserPresence
           case AUPStatusDurations.ThisWeek:
             if (a_clientLocalUtcOffset.HasValue)
             {
-              result.EndTime = now.AddMinutes(a_clientLocalUtcOffset.Value).AddDays(((7 - (int)DateTime.Today.DayOfWeek) % 7) + 1).Date.AddMinutes(-1 * a_clientLocalUtcOffset.Value).ToUniversalTime();
+              result.EndTime = now.AddMinutes(a_clientLocalUtcOffset.Value).AddDays(((7 - (int)now.AddMinutes(a_clientLocalUtcOffset.Value).DayOfWeek) % 7) + 1).Date.AddMinutes(-1 * a_clientLocalUtcOffset.Value).ToUniversalTime();
             }
             else
             {
@@ -322,7 +322,8 @@ namespace CALBEREL.Atlas.UserPresence
 
             if (a_clientLocalUtcOffset.HasValue)
             {
-              result.EndTime = now.AddMinutes(a_clientLocalUtcOffset.Value).AddDays(DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) - DateTime.Now.Day + 1).Date.AddMinutes(-1 * a_clientLocalUtcOffset.Value).ToUniversalTime();
+              var clientNow = now.AddMinutes(a_clientLocalUtcOffset.Value);
+              result.EndTime = clientNow.AddDays(DateTime.DaysInMonth(clientNow.Year, clientNow.Month) - clientNow.Day + 1).Date.AddMinutes(-1 * a_clientLocalUtcOffset.Value).ToUniversalTime();
             }
             else
             {
@@ -549,8 +550,8 @@ namespace CALBEREL.Atlas.UserPresence
     public override int GetHashCode()
     {
       return ATCSServices.CombineHashCodes(
-          StartTime.GetHashCode(),
-          EndTime.GetHashCode());
+          (StartTime.Ticks / TimeSpan.TicksPerSecond).GetHashCode(),
+          (EndTime.Ticks / TimeSpan.TicksPerSecond).GetHashCode());
     }
 
     /// <summary>
