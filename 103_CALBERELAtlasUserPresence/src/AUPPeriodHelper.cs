@@ -65,10 +65,14 @@ namespace CALBEREL.Atlas.UserPresence
                                 // The shortest format keeps the pattern up to and including its
                                 // last date separator. This usually drops a trailing year. For
                                 // example, "dd.MM.yyyy" becomes "dd.MM." and "M/d/yyyy" becomes
-                                // "M/d/". When the year comes first, as in "yyyy-MM-dd", only the
-                                // day is dropped. If the pattern has no separator, LastIndexOf
-                                // returns -1 and the result is an empty string.
-                                string shortestDateFormat = shortDateFormat.Substring(0, shortDateFormat.LastIndexOf(culture.DateTimeFormat.DateSeparator, StringComparison.CurrentCulture) + 1);
+                                // "M/d/". When the year comes first, as in "yyyy-MM-dd", the year
+                                // and its separator are dropped instead, giving "MM-dd". If the
+                                // pattern has no separator, LastIndexOf returns -1 and the result
+                                // is an empty string.
+                                string dateSeparator = culture.DateTimeFormat.DateSeparator;
+                                string shortestDateFormat = shortDateFormat.StartsWith("y", StringComparison.Ordinal)
+                                    ? shortDateFormat.Substring(shortDateFormat.IndexOf(dateSeparator, StringComparison.CurrentCulture) + dateSeparator.Length)
+                                    : shortDateFormat.Substring(0, shortDateFormat.LastIndexOf(dateSeparator, StringComparison.CurrentCulture) + 1);
 
                                 string shortNowYearTimeFormat = shortNowYearFormat + " HH:mm";
                                 string shortestDateTimeFormat = shortestDateFormat + " HH:mm";
