@@ -172,9 +172,9 @@ namespace CALBEREL.Atlas.UserPresence
                 temp.Add(keyValuePair.Key, new List<string>(keyValuePair.Value));
             }
 
-            // Policy and AccessRights are shared references; AgentProvider and the agent flags go
-            // back to their constructor defaults, so the clone can report different AgentFlags.
-            return new AUPUserCaps(this.StatusList.Clone(), this.Policy, this.AccessRights, temp);
+            // Policy and AccessRights are shared references; AgentProvider and the agent flags are
+            // carried over, so the clone reports the same AgentFlags.
+            return new AUPUserCaps(this.StatusList.Clone(), this.Policy, this.AccessRights, temp, this.AgentProvider, this.m_agentFlags);
         }
 
         /// <summary>
