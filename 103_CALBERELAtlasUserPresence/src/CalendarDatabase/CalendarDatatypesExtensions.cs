@@ -329,7 +329,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
             // exception changes it. It is added to the date of the exception's ChangedDate, or to
             // the regular date.
             TimeSpan startTime = a_recEx?.ChangedStartTime_TZ ?? appDef.StartTime.TimeOfDay;
-            cloned.StartTime = changedDate + startTime;
+            cloned.StartTime = changedDate.Date + startTime;
             // Duration: Prefer using Duration (reliable); if Duration is unknown, 
             // fallback to EndTime - StartTime (should be in UtC due to ChangeToSQLStandard)
             TimeSpan duration = ((appDef.Duration > 0) ? TimeSpan.FromMinutes(appDef.Duration) : (appDef.EndTime - appDef.StartTime));
