@@ -179,6 +179,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
                     resultAppt.Duration = Convert.ToInt32(regularDuration.TotalMinutes);
 
                     bool isCancelled = false;
+                    bool isMoved = false;
 
                     // Treat exceptions, on ANY start time (changed or not)
                     if (a_srcItem.RecurrenceExceptions != null)
@@ -195,10 +196,12 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
                                 {
                                     // Apply the exception data
                                     resultAppt.StartTime = (exception.ChangedDate ?? exception.OriginalDate) + (exception.ChangedStartTime_TZ ?? a_srcItem.StartTime.TimeOfDay);
+                                    isMoved = exception.ChangedDate != null || exception.ChangedStartTime_TZ != null;
                                     if (exception.ChangedTimezoneName != null)
                                         resultAppt.TimeZoneId = exception.ChangedTimezoneName;
                                     if (exception.ChangedDuration.HasValue)
                                         resultAppt.Duration = Convert.ToInt32(exception.ChangedDuration.Value.TotalMinutes);
+                                    resultAppt.EndTime = resultAppt.StartTime + (exception.ChangedDuration ?? regularDuration);
 
                                     if (exception.ChangedSubject != null)
                                         resultAppt.Subject = exception.ChangedSubject;
@@ -236,9 +239,9 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase
                             (resultAppt_start_utc, resultAppt_end_utc) = resultAppt.GetUtcStartAndEndDateTimes(timezoneCache);
 
                         // Assumes occurrences come in ascending start order, so the first one
-                        // starting after the window ends the whole series. An exception that moves
-                        // an occurrence past a_latest_utc therefore also ends it early.
-                        if (resultAppt_start_utc > a_latest_utc)
+                        // starting after the window ends the whole series. An occurrence moved by an
+                        // exception does not end the series.
+                        if (resultAppt_start_utc > a_latest_utc && !isMoved)
                             yield break;
 
                         // Cancelled occurrences skip this check but still advance the date and the
