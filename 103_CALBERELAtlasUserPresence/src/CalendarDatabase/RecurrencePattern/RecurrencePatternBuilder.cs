@@ -124,11 +124,19 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern
         }
 
         /// <summary>
-        /// Hijri variants map to the same Gregorian-named pattern types. An unknown pattern type
+        /// Hijri variants map to the same Gregorian-named pattern types and switch an unknown
+        /// calendar type to Hijri. An unknown pattern type
         /// returns null and leaves the builder state unchanged.
         /// </summary>
         public RecurrencePatternBuilder withPattern(CalendarRecurrencePatternType a_patternType, int a_patternSpecific, int a_patternSpecific_Nth)
         {
+            if (m_CalendarType == CalendarType_t.UNKNOWN
+                && (a_patternType == CalendarRecurrencePatternType.HjMonth
+                    || a_patternType == CalendarRecurrencePatternType.HjMonthNth
+                    || a_patternType == CalendarRecurrencePatternType.HjMonthEnd))
+            {
+                m_CalendarType = CalendarType_t.HIJRI;
+            }
             switch (a_patternType)
             {
                 case CalendarRecurrencePatternType.Day:
