@@ -50,12 +50,12 @@ namespace CALBEREL.XPGraphAPILibrary.Graph
         }
 
         /// <summary>
-        /// The value is written unescaped, so it must not contain XML markup characters; use
-        /// addNodeNormalized for free text.
+        /// Writes the value XML-escaped, so a value holding markup characters is read back as
+        /// written.
         /// </summary>
         protected static void addNode(StringBuilder sb, string a_name, string a_value)
         {
-            string value = a_value ?? ""; // a_value could be null.
+            string value = System.Security.SecurityElement.Escape(a_value ?? ""); // a_value could be null.
             string node = string.Format("<{0}>{1}</{0}>", a_name, value);
             sb.AppendLine(node);
         }

@@ -162,8 +162,8 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
         #region Serialization
 
         /// <summary>
-        /// Values are written without XML escaping, so a mailbox or origin that contains markup
-        /// characters yields XML that FromXml may fail to parse. Dates are written as tick counts
+        /// String values are XML-escaped, so a mailbox or origin that contains markup characters
+        /// is read back by FromXml as written. Dates are written as tick counts
         /// and enums as their integer values.
         /// </summary>
         public string ToXml()
@@ -521,7 +521,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
 
         private static void addNode(StringBuilder sb, string a_name, string a_value)
         {
-            string value = a_value == null ? string.Empty : a_value;
+            string value = a_value == null ? string.Empty : System.Security.SecurityElement.Escape(a_value);
             string xml = string.Format("<{0}>{1}</{0}>", a_name, value);
             sb.AppendLine(xml);
         }

@@ -40,12 +40,12 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
         }
 
         /// <summary>
-        /// Writes the value as it stands, without escaping. A value holding markup ends up inside
-        /// the element as child markup.
+        /// Writes the value XML-escaped, so a value holding markup characters is read back as
+        /// written.
         /// </summary>
         protected static void addNode( StringBuilder sb, string a_name, string? a_value )
         {
-            string sValue = (null == a_value) ? "" : a_value;
+            string sValue = (null == a_value) ? "" : System.Security.SecurityElement.Escape( a_value );
             string sLine = string.Format( "<{0}>{1}</{0}>", a_name, sValue );
             sb.AppendLine( sLine );
         }
