@@ -355,9 +355,9 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
 			try
 			{
 				// The path starts with "//", so it matches a child with this name under any
-				// CalendarSourceAppointment element anywhere in the document. SelectSingleNode
+				// CalendarMessageRecipient element anywhere in the document. SelectSingleNode
 				// returns the first match in document order, so any later duplicates are ignored.
-				string path = string.Format("//CalendarSourceAppointment/{0}", a_nodeName);
+				string path = string.Format("//CalendarMessageRecipient/{0}", a_nodeName);
 				result = a_parent.SelectSingleNode(path);
 			}
 			catch
