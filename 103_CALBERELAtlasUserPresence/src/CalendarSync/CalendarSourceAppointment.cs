@@ -526,10 +526,12 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
                 XPathNavigator responseNode = selectSingleNode(nav, "ResponseState") ?? selectSingleNode(nav, "ReponseState");
                 getValue(responseNode, out intVal);
                 result.ResponseState = intVal;
-                // AppointmentAuxiliaryFlags is written by ToXml but not read back here, so it
-                // stays 0 after a round trip.
+                // AppointmentAuxiliaryFlags is written by ToXml and read back here, so it
+                // survives a round trip.
                 getValue(selectSingleNode(nav, "AppointmentStateFlags"), out intVal);
                 result.AppointmentStateFlags = intVal;
+                getValue(selectSingleNode(nav, "AppointmentAuxiliaryFlags"), out intVal);
+                result.AppointmentAuxiliaryFlags = intVal;
                 getValue(selectSingleNode(nav, "ConferenceGuid"), out guidAT);
                 result.ConferenceGuid = guidAT;
                 getValue(selectSingleNode(nav, "ConferenceOwnerGuid"), out guidAT);
