@@ -135,7 +135,8 @@ namespace CALBEREL.XPhone.Commander.Api
         }
 
         /// <summary>
-        /// An Opened channel is reused. Any other state discards the channel and rebuilds it.
+        /// A Created, Opening or Opened channel is reused. A closing, closed or faulted channel is
+        /// discarded and rebuilt.
         /// Autostart runs before the lock is taken, because it can block for the whole timeout.
         /// </summary>
         async Task<ICommanderApi> GetChannel()
@@ -147,7 +148,8 @@ namespace CALBEREL.XPhone.Commander.Api
 
             lock (m_lock)
             {
-                if (m_channel != null && ((ICommunicationObject)m_channel).State == CommunicationState.Opened)
+                var state = m_channel != null ? ((ICommunicationObject)m_channel).State : CommunicationState.Closed;
+                if (state == CommunicationState.Created || state == CommunicationState.Opening || state == CommunicationState.Opened)
                 {
                     return m_channel;
                 }
