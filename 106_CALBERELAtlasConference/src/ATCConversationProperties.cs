@@ -314,16 +314,16 @@ namespace CALBEREL.Atlas.Conference
 		/// <returns>True if any ID part is equal.</returns>
 		public bool EqualsAny(ATCConversationId a_other)
 		{
-			// Compares nullable values with lifted ==, so two ids that both lack the same part
-			// count as a match. For example, two ids that both have no DesktopSharingId are equal
-			// on that part even if every other part differs.
+			// Compares nullable values with lifted ==, but only parts that are set count, so two
+			// ids that both lack the same part do not match on that part. For example, two ids
+			// that both have no DesktopSharingId are not equal on that part.
 			if (ReferenceEquals(a_other, this)) return true;
 			if (a_other == null) return false;
 
-			return SessionId == a_other.SessionId
-				|| MeetingGuid == a_other.MeetingGuid
-				|| ChatId == a_other.ChatId
-				|| DesktopSharingId == a_other.DesktopSharingId;
+			return SessionId.HasValue && SessionId == a_other.SessionId
+				|| MeetingGuid.HasValue && MeetingGuid == a_other.MeetingGuid
+				|| ChatId.HasValue && ChatId == a_other.ChatId
+				|| DesktopSharingId.HasValue && DesktopSharingId == a_other.DesktopSharingId;
 		}
 
 		#region IEquatable<ATCConversationId>
