@@ -477,9 +477,9 @@ namespace CALBEREL.Atlas.Conference {
 				}
 			}
 
-			// This second pass adds every item of a_members again with TryAdd, null entries
-			// included, without setting Conversation or marking the meeting dirty.
-			a_members.ForEach(m => { m_members.TryAdd(m, ATCMeetingMember.CompareByGuid); });
+			// This second pass adds every non-null item of a_members again with TryAdd, without
+			// setting Conversation or marking the meeting dirty.
+			a_members.ForEach(m => { if (m != null) m_members.TryAdd(m, ATCMeetingMember.CompareByGuid); });
 		}
 
 		/// <summary>
