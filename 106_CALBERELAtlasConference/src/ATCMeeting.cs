@@ -705,13 +705,14 @@ namespace CALBEREL.Atlas.Conference {
 			// MemberwiseClone copies every field by reference, so the appointments, members and
 			// optional data below are replaced with new collections; without that the clone and
 			// this meeting would share them and edits on one would show on the other. m_dialInData
-			// and m_culture stay shared, and m_extensions still points at the collection owned by
-			// this instance.
+			// and m_culture stay shared; the clone creates its own extension collection on first
+			// access.
 			var clone = (ATCMeeting)MemberwiseClone();
 
 			// Unknown members read during deserialization are dropped from the copy, so a clone
 			// never carries them back out on the wire.
 			clone.ExtensionData = null;
+			clone.m_extensions = null;
 
 			// When a_readonly is null the clone keeps this meeting's IsReadonly value, so a clone
 			// of a locked meeting is also locked unless false is passed.

@@ -561,6 +561,8 @@ namespace CALBEREL.Atlas.Conference
             var r = (ATCMeetingMember)MemberwiseClone();
             // Unknown serializer data from a received contract is not carried over to the copy.
             r.ExtensionData = null;
+            // The copy creates its own extension collection on first access.
+            r.m_extensions = null;
 
             // No need to clone immutable.
             // Otherwise, clone mutable fields.
