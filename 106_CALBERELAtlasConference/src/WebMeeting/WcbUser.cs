@@ -49,10 +49,10 @@ namespace CALBEREL.Atlas.Conference.WebMeeting
         public byte[] Photo { get; set; }
         public override string ToString()
         {
-            // PersonalAudioPin is written into the ToString output, so any log of this object
-            // contains it; the photo is reduced to true or false.
+            // PersonalAudioPin and the photo are each reduced to true or false in the ToString
+            // output.
             return String.Format("WcbUser('{0}', '{1}', '{2}', {3}, {4}, {5}, photo={6})",
-                FirstName, LastName, EmailAddress, UserGuid, AccountName, PersonalAudioPin, Photo != null);
+                FirstName, LastName, EmailAddress, UserGuid, AccountName, PersonalAudioPin != null, Photo != null);
         }
     }
 }
