@@ -42,10 +42,10 @@ namespace CALBEREL.Atlas.Telephony.Softphone.HIDExternal
     private static readonly HashSet<ButtonId> s_ignoreButton = new HashSet<ButtonId>()
     {
       ButtonId.SpecialButtonDown, ButtonId.SpecialButtonUp,
-      ButtonId.OffHook, ButtonId.OnHook,
+      ButtonId.OnHook,
       ButtonId.Ring, ButtonId.Silent,
       ButtonId.RedialLast, ButtonId.Search,
-      ButtonId.PhoneMute, ButtonId.Flash
+      ButtonId.PhoneMute
     };
     private static readonly TimeSpan s_inputButtonTimeout = TimeSpan.FromSeconds(3);
     private static readonly ButtonId[] s_outputButtonLamps = new[] { ButtonId.OffHook, ButtonId.Ring, ButtonId.Flash, ButtonId.Mute };
