@@ -79,6 +79,10 @@ namespace Outlook.ForceAddInLoad.App
                 "Bitness",
                 a_x => bitness = a_x,
                 a_errMsg => Fire_Out_Log_Error(string.Concat(LogPrefix, " ", a_errMsg)));
+            if (string.IsNullOrEmpty(bitness))
+            {
+                RegistryAccess.Try_GetValue<string>(Registry.LocalMachine, string.Concat(@"SOFTWARE\Wow6432Node\Microsoft\Office\", OLVersion, @"\Outlook"), "Bitness", a_x => bitness = a_x, a_errMsg => Fire_Out_Log_Error(string.Concat(LogPrefix, " ", a_errMsg)));
+            }
             // A missing or unreadable Bitness value leaves the string empty, which maps to x64;
             // only "x86", in any case, gives x86.
             OLBitness = bitness.ToLower() == "x86" ? OutlookBitnesses.x86 : OutlookBitnesses.x64;

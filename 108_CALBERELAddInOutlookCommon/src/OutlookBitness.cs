@@ -34,6 +34,10 @@ namespace CALBEREL.AddIn.Outlook.Common
 
             string bitness = string.Empty;
             RegistryAccess.Try_GetValue<string>(Registry.LocalMachine, $"SOFTWARE\\Microsoft\\Office\\{version}\\Outlook", "Bitness", x => bitness = x, errMsg => Fire_Out_Log_Error($"{LogPrefix} {errMsg}"));
+            if (string.IsNullOrEmpty(bitness))
+            {
+                RegistryAccess.Try_GetValue<string>(Registry.LocalMachine, $"SOFTWARE\\Wow6432Node\\Microsoft\\Office\\{version}\\Outlook", "Bitness", x => bitness = x, errMsg => Fire_Out_Log_Error($"{LogPrefix} {errMsg}"));
+            }
             Fire_Out_Log_Debug($"{LogPrefix} Read Outlook Bitness from Registry: '{bitness}'");
 
 

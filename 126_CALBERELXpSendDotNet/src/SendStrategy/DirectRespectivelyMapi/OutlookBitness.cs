@@ -43,6 +43,10 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             ,   (string x) => { bitness = x; return; }
             ,   (string errMsg) => { Fire_Out_Log_Error(string.Format("{0} {1}", LogPrefix, errMsg)); return; }
             );
+            if (string.IsNullOrEmpty(bitness))
+            {
+                RegistryAccess.Try_GetValue<string>(Registry.LocalMachine, string.Format("SOFTWARE\\Wow6432Node\\Microsoft\\Office\\{0}\\Outlook", version), "Bitness", (string x) => { bitness = x; return; }, (string errMsg) => { Fire_Out_Log_Error(string.Format("{0} {1}", LogPrefix, errMsg)); return; });
+            }
             Fire_Out_Log_Debug(string.Format("{0} Read Outlook Bitness from Registry: '{1}'", LogPrefix, bitness));
 
             // Only "x86", compared case-insensitively, gives x86; a missing or unreadable value
