@@ -2323,14 +2323,14 @@ namespace CALBEREL.AddIn.Outlook.Common
                                    null,
                                    a_rdoItems,
                                    new object[] { });
-        // Each property name is passed as a separate invoke argument, because the list is
-        // flattened with Cast<object>().ToArray().
+        // All property names are passed together as one array argument, built with
+        // Cast<object>().ToArray().
         tmpMapiTable.GetType().InvokeMember(
                           "Columns",
                           BindingFlags.SetProperty,
                           null,
                           tmpMapiTable,
-                          a_propertiesToReturn.Cast<object>().ToArray());
+                          new object[] { a_propertiesToReturn.Cast<object>().ToArray() });
         tmpSuccess = true;
       }
       catch (System.Exception ex)
