@@ -27,6 +27,7 @@ namespace CALBEREL.Atlas.UserService
 		/// </summary>
 		/// <param name="a_msg"></param>
 		/// <returns></returns>
+		[OperationContract(Name = "IUserServiceAdminCallbackContract.SendData")]
 		void SendData(string a_msg);
 
 		#endregion
