@@ -115,7 +115,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
             var t_dueDate         = this.DueDate.HasValue ? $"{this.DueDate.Value}" : "null";
             var t_completed       = this.Completed.HasValue ? $"{this.Completed.Value}" : "null";
             
-            return string.Format($"USMReminderEntry:\n(Id={this.Id}\nContactDisplayName={this.ContactDisplayName}\nContactVdirRefId={this.ContactVdirRefId}\nContactUserRefGuid={this.ContactUserRefGuid}\nPresenceType={this.PresenceType}\nCompleted={t_completed}\nDueDate={t_dueDate}\nIsNotifyWhenPresent={this.IsNotifyWhenPresent}\nIsRecognized={this.IsRecognized}\nNotified={this.Notified}\nContactSubscription={t_subscriptionStr})");
+            return $"USMReminderEntry:\n(Id={this.Id}\nContactDisplayName={this.ContactDisplayName}\nContactVdirRefId={this.ContactVdirRefId}\nContactUserRefGuid={this.ContactUserRefGuid}\nPresenceType={this.PresenceType}\nCompleted={t_completed}\nDueDate={t_dueDate}\nIsNotifyWhenPresent={this.IsNotifyWhenPresent}\nIsRecognized={this.IsRecognized}\nNotified={this.Notified}\nContactSubscription={t_subscriptionStr})";
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
         {
             // The null check covers a deserialized message in which the collection was not sent.
             var t_recordCount = (this.ReminderCollection == null) ? 0 : this.ReminderCollection.Count;
-            return string.Format($"USMReminderFullSyncData:\n(Timestamp={Timestamp}\nIsSynchronized={IsSynchronized}\nCount={t_recordCount})");
+            return $"USMReminderFullSyncData:\n(Timestamp={Timestamp}\nIsSynchronized={IsSynchronized}\nCount={t_recordCount})";
         }
         #endregion
     }
@@ -265,7 +265,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
         {
             // Only the ids are logged; the change times in Item2 are left out.
             var t_reminders = string.Join(",", this.Reminders.Select(a_r => a_r.Item1).ToList());
-            return string.Format($"USMReminderIdsListSyncData:\n(CurrentTimestamp={this.CurrentTimestamp ?? "null"}\nPreviousTimestamp={this.PreviousTimestamp ?? "null"}\nUtcSaved={this.UtcSaved.ToString("dd.MM.yyyy HH:mm:ss")}\nReminderIds={t_reminders})");
+            return $"USMReminderIdsListSyncData:\n(CurrentTimestamp={this.CurrentTimestamp ?? "null"}\nPreviousTimestamp={this.PreviousTimestamp ?? "null"}\nUtcSaved={this.UtcSaved.ToString("dd.MM.yyyy HH:mm:ss")}\nReminderIds={t_reminders})";
         }
         #endregion       
     }
@@ -332,7 +332,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
         /// </returns>
         public override string ToString()
         {
-            var t_dataStr = string.Format($"USMReminderListSyncData:\n(UserGuid={this.UserGuid}\nCurrentTimestamp={this.CurrentTimestamp ?? "null"}\nPreviousTimestamp={this.PreviousTimestamp ?? "null"}\nUtcSaved={this.UtcSaved.ToString("dd.MM.yyyy HH:mm:ss")}\nReminders(Count)={this.Reminders.Count}\nRemindersRemoved(Count)={this.RemindersRemoved.Count})");
+            var t_dataStr = $"USMReminderListSyncData:\n(UserGuid={this.UserGuid}\nCurrentTimestamp={this.CurrentTimestamp ?? "null"}\nPreviousTimestamp={this.PreviousTimestamp ?? "null"}\nUtcSaved={this.UtcSaved.ToString("dd.MM.yyyy HH:mm:ss")}\nReminders(Count)={this.Reminders.Count}\nRemindersRemoved(Count)={this.RemindersRemoved.Count})";
 
             return t_dataStr;
         }
@@ -412,7 +412,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
 
             // Reminder is formatted through USMReminderEntry.ToString, and a null entry shows as
             // empty text.
-            var t_dataStr = string.Format($"USMReminderSyncData:\n(CurrentTimestamp={this.CurrentTimestamp}\nPreviousTimestamp={this.PreviousTimestamp}\nReminder={this.Reminder})");
+            var t_dataStr = $"USMReminderSyncData:\n(CurrentTimestamp={this.CurrentTimestamp}\nPreviousTimestamp={this.PreviousTimestamp}\nReminder={this.Reminder})";
 
             return t_dataStr;
         }
