@@ -101,11 +101,11 @@ namespace CALBEREL.Atlas.VDir
                 return getAdapterDummy(); // can not be shown
             }
             var admin = adapterAdmin as VDClientProcessAdapterAdminConfigProxy;
-            if (admin == null)
+            if (admin == null || !admin.HasRuntimeAdapter)
             {
                 return getAdapterDummy();
             }
-            // Unlike GetAdapterStateInfos, this does not check HasRuntimeAdapter before reading
+            // Like GetAdapterStateInfos, this checks HasRuntimeAdapter before reading
             // RuntimeAdapter.State.
             var state = admin.RuntimeAdapter.State;
             var adapter = admin.RuntimeAdapter as VDAdapterBase;
