@@ -41,7 +41,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                 CreateRfcLdapDN(((Asn1OctetString)a_vdir.DN).stringValue(), a_category, a_adaptersToSearch),
                 2, 3,
                 GetSizeLimit(a_request.SizeLimit, a_endpoint, stressTestData),
-                a_request.TimeOut.Seconds, false,
+                a_request.TimeOut == TimeSpan.MaxValue ? 0 : (int)a_request.TimeOut.TotalSeconds, false,
                 _rfcFilterBuilder.CreateFilterForFulltextSearch(searchText, a_endpoint, a_request),
                 requestedAttributes.ToArray(),
                 CreatePrincipal(a_endpoint), a_endpoint.DialParamGuid);
@@ -88,7 +88,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
                                 GetScope(a_uris[0]), // a_scope
                                 3,
                                 GetSizeLimit(a_request.SizeLimit, a_endpoint, null), // a_limit
-                                a_request.TimeOut.Seconds, // a_timelimit
+                                a_request.TimeOut == TimeSpan.MaxValue ? 0 : (int)a_request.TimeOut.TotalSeconds, // a_timelimit
                                 false, // a_filter_only
                                 filter, // a_filter
                                 requestedAttributes.ToArray(), // a_attributes
