@@ -222,15 +222,17 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
                         return;
                     }
 
-                    // A batch is reported only when the pending count reaches the batch size; the
+                    // Batches are reported while the pending count reaches the batch size; the
                     // rest waits for later results or for OnExecuteDone.
-                    if (IsCountToSendInterimResultNotAchieved(_sendInterimContacts))
+                    while (!IsCountToSendInterimResultNotAchieved(_sendInterimContacts))
                     {
-                        return;
+                        List<VDContactClient> contacts = GetContactsToSendInterimResult();
+                        _progress.Report(contacts);
+                        if (_sendInterimContacts.Count == 0)
+                        {
+                            break;
+                        }
                     }
-
-                    List<VDContactClient> contacts = GetContactsToSendInterimResult();
-                    _progress.Report(contacts);
 
                 }
             }
