@@ -574,21 +574,24 @@ namespace CALBEREL.Atlas.VDir.VDClientSearch
         #region Shutdown
         public void ReleaseClient()
         {
-            // A release with no client attached is ignored, so the counter never goes below zero.
-            if (IsNoClientAttached)
+            lock (m_sync)
             {
-                return;
-            }
+                // A release with no client attached is ignored, so the counter never goes below zero.
+                if (IsNoClientAttached)
+                {
+                    return;
+                }
 
-            // Decrement returns the new count. That value, rather than a fresh read, decides
-            // whether this caller was the last client.
-            var clientsCount = Interlocked.Decrement(ref s_clientCounter);
-            if (AreStillClientsAttached(clientsCount))
-            {
-                Log.Common.INFO("Client detached. Still '{0}' Clients attached. Do not shutdown VDir", clientsCount);
-                return;
+                // Decrement returns the new count. That value, rather than a fresh read, decides
+                // whether this caller was the last client.
+                var clientsCount = Interlocked.Decrement(ref s_clientCounter);
+                if (AreStillClientsAttached(clientsCount))
+                {
+                    Log.Common.INFO("Client detached. Still '{0}' Clients attached. Do not shutdown VDir", clientsCount);
+                    return;
+                }
+                Shutdown();
             }
-            Shutdown();
         }
 
         /// <summary>
