@@ -66,7 +66,7 @@ namespace CALBEREL.Common
                 if (kCUkey != null)
                 {
                     // Reads the default value of the key, which holds the client name.
-                    strDefaultMailClientHKCU = kCUkey.GetValue(null).ToString();
+                    strDefaultMailClientHKCU = kCUkey.GetValue(null)?.ToString() ?? String.Empty;
                 }
             }
 
@@ -81,7 +81,7 @@ namespace CALBEREL.Common
             {
                 if (lMkey != null)
                 {
-                    strDefaultMailClientHKLM = lMkey.GetValue(null).ToString();
+                    strDefaultMailClientHKLM = lMkey.GetValue(null)?.ToString() ?? String.Empty;
                 }
             }
 
