@@ -120,12 +120,12 @@ namespace CALBEREL.XPhone.Model.Converter
 		}
 
 		/// <summary>
-		/// Slot 2 is read unconditionally, so this throws for a two-value binding; the exception is
-		/// caught in Convert and the result is UnsetValue.
+		/// Slot 2 is read only when it is bound; a two-value binding falls back to
+		/// TeamDisplayNumber.
 		/// </summary>
 		private CLSContactInfoTextType GetInfoTextType(object[] a_values)
 		{
-			if (Enum.TryParse(a_values[2].ToString(), true, out CLSContactInfoTextType result))
+			if (a_values.Length > 2 && Enum.TryParse(a_values[2]?.ToString(), true, out CLSContactInfoTextType result))
 			{
 				return result;
 			}
@@ -678,20 +678,20 @@ namespace CALBEREL.XPhone.Model.Converter
 			switch (a_infoTextType)
 			{
 				case CLSContactInfoTextType.Department:
-					text = a_teamItem.Contact.BaseContact.Department?.Value;
+					text = a_teamItem?.Contact.BaseContact.Department?.Value;
 					break;
 				case CLSContactInfoTextType.Position:
-					text = a_teamItem.Contact.BaseContact.Position?.Value;
+					text = a_teamItem?.Contact.BaseContact.Position?.Value;
 					break;
 				case CLSContactInfoTextType.City:
-					text = a_teamItem.Contact.BaseContact.City?.Value;
+					text = a_teamItem?.Contact.BaseContact.City?.Value;
 					break;
 				case CLSContactInfoTextType.Company:
-					text = a_teamItem.Contact.BaseContact.Company?.Value;
+					text = a_teamItem?.Contact.BaseContact.Company?.Value;
 					break;
 				default:
-					// The default info is the team's display number, and it is the only case that
-					// tolerates a null team item.
+					// The default info is the team's display number; a null team item gives no
+					// info in every case.
 					text = a_teamItem != null ? a_teamItem.TeamDisplayNumber : string.Empty;
 					break;
 			}
