@@ -181,7 +181,7 @@ namespace CALBEREL.XPhone.Model.Converter
             // leave the result null and end as UnsetValue.
             if (l_rslt == null)
             {
-                switch (p & ~Parameter.ParticipantCount)
+                switch (p & ~(Parameter.ParticipantCount | Parameter.String))
                 {
                     case Parameter.Description: l_rslt = GetDescription(l_converation, false, (p & Parameter.ParticipantCount) == 0); break;
                     case Parameter.Initials: l_rslt = GetDescription(l_converation, true, (p & Parameter.ParticipantCount) == 0); break;
