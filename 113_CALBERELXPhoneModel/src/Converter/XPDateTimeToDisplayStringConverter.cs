@@ -75,7 +75,7 @@ namespace CALBEREL.XPhone.Model.Converter
                     break;
 
                 case DoNotGetTimeForToday:
-                    returnValue = GetLocalDateString(localDateTime, a_timeZoneInfo, false);
+                    returnValue = GetDateString(localDateTime, false);
                     break;
 
                 case OptimizedDateOnlyFuture:
@@ -90,7 +90,7 @@ namespace CALBEREL.XPhone.Model.Converter
                 default:
                     // Unknown style names, including OptimizedDate, use the relative short format
                     // with the time for today.
-                    returnValue = GetLocalDateString(localDateTime, a_timeZoneInfo, true);
+                    returnValue = GetDateString(localDateTime, true);
                     break;
             }
 
