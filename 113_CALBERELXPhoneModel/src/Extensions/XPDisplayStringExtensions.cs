@@ -11,11 +11,12 @@ namespace CALBEREL.XPhone.Model.Extensions
         private static readonly Dictionary<Regex, string>
             s_regexReplacements = new Dictionary<Regex, string>
             {
-                {new Regex(@"(?i)<(script)(.*?)>"), @"&lt;$1$2&gt;"},
-                {new Regex(@"(?i)<(form)(.*?)>"), @"&lt;$1$2&gt;"},
-                {new Regex(@"(?i)</(script)>"), @"&lt;/$1&gt;"},
-                {new Regex(@"(?i)</(form)>"), @"&lt;/$1&gt;"},
-                {new Regex(@"(?i)<(img)(.*?)>"), @"&lt;$1$2&gt;"}
+                {new Regex(@"(?is)<(script)(.*?)>"), @"&lt;$1$2&gt;"},
+                {new Regex(@"(?is)<(form)(.*?)>"), @"&lt;$1$2&gt;"},
+                {new Regex(@"(?i)</(script)\s*>"), @"&lt;/$1&gt;"},
+                {new Regex(@"(?i)</(form)\s*>"), @"&lt;/$1&gt;"},
+                {new Regex(@"(?is)<(img)(.*?)>"), @"&lt;$1$2&gt;"},
+                {new Regex(@"(?is)<([a-z][^\s/>]*)([\s/][^>]*\bon[a-z]+\s*=[^>]*)>"), @"&lt;$1$2&gt;"}
             };
 
         public static string Sanitize(this string a_input)
