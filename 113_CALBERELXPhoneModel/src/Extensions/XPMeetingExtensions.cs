@@ -33,7 +33,7 @@ namespace CALBEREL.XPhone.Model.Extensions
                 {
                     return new ATCMeetingMember.AddRequest
                     {
-                        UserId = a_member.Uri,
+                        UserId = uri,
                     };
                 }
 
