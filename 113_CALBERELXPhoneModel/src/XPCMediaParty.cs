@@ -97,6 +97,9 @@ namespace CALBEREL.XPhone.Model
             // against a contact at this point.
             this.UpdateDescription(a_description ?? a_nativeParty.DisplayName);
             this.NumberParty = a_nativeParty;
+
+            m_observer.RegisterHandler<XPContact>(XPContact.PresenceStatusProperty, (s, c) => this.UpdateDescription());
+            m_observer.RegisterHandler<XPContact>(XPContact.PresenceStatusTextProperty, (s, c) => this.UpdateDescription());
         }
 
         internal static PartyReason? ConvertReason(enumCallStateFlags a_nativeReason, PartyReason? a_reason = null)
