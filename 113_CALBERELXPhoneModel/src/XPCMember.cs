@@ -252,7 +252,7 @@ namespace CALBEREL.XPhone.Model
             if ((newFlags & memberRoleMask) != 0)
             {
                 newFlags |= XPCMemberFlags.MemberRolesActive;
-                clearFlags &= ~XPCMemberFlags.Member;
+                clearFlags &= ~XPCMemberFlags.MemberRolesActive;
                 // An organizer always carries Moderator as well, so Moderator is forced on here
                 // and kept out of the clear set even when the caller did not pass it.
                 if ((newFlags & XPCMemberFlags.Organizer) != 0)
@@ -2204,7 +2204,8 @@ namespace CALBEREL.XPhone.Model
                 var contact = a_party.Contact;
                 // The initial-selection flag is cleared once. Its old value decides whether the
                 // search result counts as a user selection.
-                bool contactSelection = SetFlags(XPCMemberFlags.InitialContactSelection, false);
+                bool contactSelection = (Flags & XPCMemberFlags.InitialContactSelection) != 0 &&
+                    this.AutoSet(Flags & ~XPCMemberFlags.InitialContactSelection, FlagsProperty);
                 if (contact != null && contact.IsSearchMatch(uri))
                 {
                     if (contact.IsTemporary() && root != null)
