@@ -186,7 +186,10 @@ namespace CALBEREL.XPhone.Model
                 return this;
             }
 
-            return new XPCallNumber(this, a_type, DisplayFormat, DescriptionOverride);
+            return new XPCallNumber(this, a_type, DisplayFormat, DescriptionOverride)
+            {
+                NumberFormat = NumberFormat,
+            };
         }
 
         public XPCallNumber FormatWithDevice(XPhoneClient a_root, XPDeviceType? a_deviceType = null, bool a_primaryDevice = false, bool a_throw = false)
