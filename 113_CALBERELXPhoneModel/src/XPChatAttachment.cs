@@ -353,6 +353,7 @@ namespace CALBEREL.XPhone.Model {
 				throw new InvalidOperationException("Upload/Download already in progress");
 			}
 
+			try {
 			if (typeof(T) == typeof(string)) {
 				var fileName = a_target as string;
 				if (string.IsNullOrWhiteSpace(fileName)) {
@@ -369,6 +370,12 @@ namespace CALBEREL.XPhone.Model {
 				}
 
 				a_target = (T) (object) fileName;
+			}
+			}
+			catch {
+				Interlocked.CompareExchange(ref m_cancel, null, cancel);
+				cancel.SafeDispose();
+				throw;
 			}
 
 			var state = State;
