@@ -186,7 +186,9 @@ namespace CALBEREL.XPhone.Model
             // on again after stop.
             m_observer.ClearSource();
             this.RequestList?.Clear();
-            this.m_delayTask?.Dispose();
+            Task l_delayTask = this.m_delayTask;
+            if (l_delayTask?.IsCompleted == true)
+                l_delayTask.Dispose();
             return base.StopAsync();
         }
 
@@ -341,7 +343,10 @@ namespace CALBEREL.XPhone.Model
                 XPLog.Federation.INFO(() => $"Federation: ${l_requests?.Item1?.Count} ContactRequest from Server received. Has more requests: ${l_requests?.Item2}");
 
                 if (l_requests?.Item1 == null)
+                {
+                    this.RequestList.SetIsLoading(a_group, false);
                     return;
+                }
 
                 // The first page is loaded with a_forcechangeStatetoUnNew false, so just getting
                 // the list on startup or reconnect leaves requests New. Only explicit further page
@@ -358,7 +363,7 @@ namespace CALBEREL.XPhone.Model
                 });
 
                 // Item2 is the server's "has more requests" flag from the returned tuple.
-                this.RequestList.SetHasMoreEntries(a_group, l_requests?.Item2 == false);
+                this.RequestList.SetHasMoreEntries(a_group, l_requests?.Item2 == true);
 
                 // The new-request count is fetched from the server, not counted locally, because
                 // the list only holds the pages loaded so far.
@@ -370,6 +375,7 @@ namespace CALBEREL.XPhone.Model
             catch (Exception ex)
             {
                 XPLog.Federation.ERROR(ex);
+                this.RequestList?.SetIsLoading(a_group, false);
             }
         }
 
@@ -503,9 +509,11 @@ namespace CALBEREL.XPhone.Model
                     }
 
                     // When the service can't be used, the snapshot has already been taken out of
-                    // the queue, so these changes are not sent by this run.
+                    // the queue, so these changes are not sent by this run and go back into the
+                    // queue.
                     if (IsPossibleToInvokeService() == false)
                     {
+                        ModifyListSync(() => toChangeStateList.ForEach(kvp => AddOrUpdateToChangeList(kvp.Key, kvp.Value)));
                         return;
                     }
 
