@@ -305,10 +305,10 @@ namespace CALBEREL.XPhone.Model
 		/// <returns>Tuple with all user uri variants and user status</returns>
 		public Task<(ATUri, ATUri, ATUri, USMUserStatusFlags)?> FindUserInfoAsync(XPContact a_contact)
 		{
-			// This returns a null Task, not a Task holding null.
+			// This returns a completed Task holding null.
 			if (a_contact == null)
 			{
-				return null;
+				return Task.FromResult<(ATUri, ATUri, ATUri, USMUserStatusFlags)?>(null);
 			}
 			return FindUserInfoAsync(a_contact.GetMonitorSubscription(includeXmppAccount: true));
 		}
@@ -487,7 +487,8 @@ namespace CALBEREL.XPhone.Model
 			{
 				return 0;
 			}
-			return obj.GetHashCode();
+			// A User uri and an Xmpp uri may compare equal, so all uris share one hash code.
+			return 0;
 		}
 
 		internal override void OnComponentsCreated()
