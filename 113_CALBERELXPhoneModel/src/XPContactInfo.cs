@@ -261,7 +261,7 @@ namespace CALBEREL.XPhone.Model
         private void RefreshContactTitle()
         {
             var config = Component.Root.GetComponent<XPComponentConfiguration>();
-            if (config.ClientTemplate != null)
+            if (config?.ClientTemplate != null)
             {
                 // Static, so the setting applies to every instance. It defaults to true when the
                 // template lacks the key. The user's own display name is rebuilt so that it picks
