@@ -43,8 +43,8 @@ namespace CALBEREL.XPhone.Model
 
         private void TryAddConversationCommandCheckForOwnNumber(XPContact a_contact, IXPCommandToolbar a_toolbar, ATCommandId a_commandId)
         {
-            // Read once before the loop; a contact with no default CTI number would fail on the
-            // comparison below as soon as a conversation has a call.
+            // Read once before the loop; a contact with no default CTI number gets no consultation
+            // or merge command.
             XPCallNumber callNumber = a_contact.DefaultCTINumber;
             foreach (XPConversation conversation in ConversationManager.Conversations)
             {
@@ -55,6 +55,7 @@ namespace CALBEREL.XPhone.Model
                 // address, so the user cannot consult or merge with their own line.
                 if(call != null 
                     && call.BaseCall != null 
+                    && callNumber != null
                     && !((IATTLineBase)call.BaseCall.Line).AddressNumber.Equals(callNumber.CallNumber))
                 {
                     IList<XPCommand> commands = a_toolbar.ForwardAddCommand<Tuple<XPConversation, XPCallNumber>>
