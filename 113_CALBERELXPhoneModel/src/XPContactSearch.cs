@@ -699,6 +699,7 @@ namespace CALBEREL.XPhone.Model
                 m_cancel.SafeDispose(a_disposing);
                 m_lockSearch.SafeDispose(a_disposing);
                 m_observer.SafeDispose(a_disposing);
+                m_autoMonitor.SafeDispose(a_disposing);
             }
         }
     }
