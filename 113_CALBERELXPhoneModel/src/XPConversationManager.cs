@@ -697,7 +697,7 @@ namespace CALBEREL.XPhone.Model
         {
             if (a_media == null) throw new ArgumentNullException(nameof(a_media));
 
-            XPConversation ret = a_media.Member.Conversation;
+            XPConversation ret = a_media.Member?.Conversation;
 
             // The media stays in its current conversation unless that conversation is missing or
             // holds active media from another source.
