@@ -146,15 +146,22 @@ namespace CALBEREL.XPhone.Model
 							// The short wait gives a chat created by another path the chance to
 							// appear first. The re-check of Conversation.Chat afterwards keeps
 							// this from creating a second chat.
-							await Task.Delay(ChatAttachFallback).ContinueWithThreadPool();
-							if (Conversation.Chat == null)
+							try
 							{
-								XPChatSession chatSession = await Conversation.GetOrCreateChatAsync().ContinueWithThreadPool();
-								if (await chatSession.ConnectAsync(Conversation.ChatRecentSessionId).ContinueWithThreadPool())
+								await Task.Delay(ChatAttachFallback).ContinueWithThreadPool();
+								if (Conversation.Chat == null)
 								{
-									xpc = chatSession;
-									await Conversation.ActivateAsync(XPCReason.Chat).ContinueWithThreadPool();
+									XPChatSession chatSession = await Conversation.GetOrCreateChatAsync().ContinueWithThreadPool();
+									if (await chatSession.ConnectAsync(Conversation.ChatRecentSessionId).ContinueWithThreadPool())
+									{
+										xpc = chatSession;
+										await Conversation.ActivateAsync(XPCReason.Chat).ContinueWithThreadPool();
+									}
 								}
+							}
+							catch (Exception a_exception)
+							{
+								XPLog.Conversation.ERROR(a_exception);
 							}
 						}
 					}
@@ -164,8 +171,15 @@ namespace CALBEREL.XPhone.Model
 					// The delay is there to let any local attach finish first. The desktop-sharing
 					// attach runs for every status that carries a session id, including in
 					// non-conference conversations.
-					await Task.Delay(DesktopSharingAttachFallback).ContinueWithThreadPool();
-					await Conversation.AttachDesktopSharingAsync(status.DesktopSharingSessionId.Value).ContinueWithThreadPool();
+					try
+					{
+						await Task.Delay(DesktopSharingAttachFallback).ContinueWithThreadPool();
+						await Conversation.AttachDesktopSharingAsync(status.DesktopSharingSessionId.Value).ContinueWithThreadPool();
+					}
+					catch (Exception a_exception)
+					{
+						XPLog.Conversation.ERROR(a_exception);
+					}
 				}
 			}
 			else
