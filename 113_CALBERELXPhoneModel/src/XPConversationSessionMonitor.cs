@@ -188,7 +188,7 @@ namespace CALBEREL.XPhone.Model
 								await a_session.AcceptAsync(true).ContinueWithThreadPool(false);
 							}
 
-							if ((int)Root.GetComponent<XPComponentServer>().GetClientVersionInfo() < 37)
+							if (component != null && (int)component.GetClientVersionInfo() < 37)
 							{
 								await a_session.DisableAsync().ContinueWithThreadPool(false);
 							}
