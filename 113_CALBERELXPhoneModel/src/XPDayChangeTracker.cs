@@ -116,7 +116,7 @@ namespace CALBEREL.XPhone.Model
 
         public void Dispose()
         {
-            m_cancelTokenSource.SafeDispose();
+            CancelTask();
         }
         #endregion System.IDisposable Impl.
     }
