@@ -396,7 +396,7 @@ namespace CALBEREL.XPhone.Model
                     // from the message fall back to these defaults.
                     memberState.DesktopSharingState = XPCMediaState.Inactive1;
 
-                    if (GetMediaState(m) == XPCMediaState.Connected)
+                    if (base.GetMediaState(m) == XPCMediaState.Connected)
                     {
                         memberState.DesktopSharingState = XPCMediaState.Inactive2;
                     }
