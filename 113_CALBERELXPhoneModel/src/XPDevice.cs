@@ -449,15 +449,15 @@ namespace CALBEREL.XPhone.Model
         {
             if (a_deviceID >= BaseID_CTI)
             {
-                // ID ranges: below 1000 gives null, 1000-1999 CTI, 2000-2999 FMC, exactly 3000
-                // Conference, above 3000 null.
+                // ID ranges: below 1000 gives null, 1000-1999 CTI, 2000-2999 FMC, 3000-3001
+                // Conference, above 3001 null.
                 if (a_deviceID >= BaseID_FMC)
                 {
-                    if (a_deviceID > XPDevice.BaseID_Conference)
+                    if (a_deviceID > XPDevice.BaseID_Conference + 1)
                     {
                         return null;
                     }
-                    if (a_deviceID == XPDevice.BaseID_Conference)
+                    if (a_deviceID >= XPDevice.BaseID_Conference)
                     {
                         return XPDeviceType.Conference;
                     }
