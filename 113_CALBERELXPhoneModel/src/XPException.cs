@@ -23,7 +23,7 @@ namespace CALBEREL.XPhone.Model
       IsSystemFail = 0x0008,  // describes failures from the system (e.g. wrong data from server)
       // message configuration
       HasDetails = 0x0010,  // message text consists of a title (message) and a detailed description
-      LinkedToHelp = HasDetails | 0x0004,  // message detail text is linked to an application help topic
+      LinkedToHelp = HasDetails | 0x0020,  // message detail text is linked to an application help topic
       // other features
       ProvidesActionOrHint = 0x0040,  // application should provide some action or hint for user 
     }
