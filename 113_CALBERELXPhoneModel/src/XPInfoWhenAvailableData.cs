@@ -50,10 +50,12 @@ namespace CALBEREL.XPhone.Model {
         }
 
         internal CCCustomData GetConfigData() {
-            // DistinguishedName is refreshed from the contact on every save, so this needs Contact
-            // to be non-null; an entry loaded from configuration only has it once a search has
-            // found the contact.
-            DistinguishedName = Contact.BaseContact.DistinguishedNameUri();
+            // DistinguishedName is refreshed from the contact on every save when a contact is
+            // present; an entry loaded from configuration only has it once a search has
+            // found the contact, and until then keeps its stored name.
+            if(Contact != null) {
+                DistinguishedName = Contact.BaseContact.DistinguishedNameUri();
+            }
             var result = new CCCustomData(null);
             result.Set(TimeStampConfigKey, TimeStamp);
             result.Set<ATUri>(DistinguishedNameConfigKey, DistinguishedName);

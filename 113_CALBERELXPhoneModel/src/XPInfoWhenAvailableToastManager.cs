@@ -95,7 +95,7 @@ namespace CALBEREL.XPhone.Model
             }
         }
 
-        /// <summary>Stores the entries whose contact is known.</summary>
+        /// <summary>Stores the entries; one whose contact is not found yet keeps its stored name.</summary>
         internal void SaveInfoWhenAvailableSettings()
         {
             try
@@ -104,7 +104,7 @@ namespace CALBEREL.XPhone.Model
                 if (section == null || !m_loaded)
                     return;
                 var snapshot = section.GetSnapshot();
-                snapshot.InfoWhenAvailable = m_entries.Where(e => e.Contact != null).Select(e => e.GetConfigData()).ToList();
+                snapshot.InfoWhenAvailable = m_entries.Select(e => e.GetConfigData()).ToList();
                 snapshot.CommitChangesAsync(true).Forget();
             }
             catch (Exception e)
