@@ -21,15 +21,22 @@ namespace CALBEREL.XPhone.Model
             if (baseEntry != null)
             {
                 AddOrMergeEntry(a_collectionToInsert, baseEntry, a_newJournalEntry);
-                // Follow-ups are attached to the base entry, not the new one, because after a
-                // merge the base is the entry that holds the call serial.
-                AddCallFollowUp(a_collectionToInsert, baseEntry);
+                // Follow-ups are attached to the list entries now headed by the base or the new
+                // entry, because a merge may have wrapped or split them.
+                AddCallFollowUp(a_collectionToInsert, FindEntryInCollection(a_collectionToInsert, baseEntry));
+                AddCallFollowUp(a_collectionToInsert, FindEntryInCollection(a_collectionToInsert, a_newJournalEntry));
             }
             else
             {
                 InsertInCorrectPosition(a_collectionToInsert, a_newJournalEntry);
                 AddCallFollowUp(a_collectionToInsert, a_newJournalEntry);
             }
+        }
+
+        static XPJournalEntry FindEntryInCollection(IList<XPJournalEntry> a_collection, XPJournalEntry a_journalEntry)
+        {
+            return a_collection.FirstOrDefault(a_entry => a_entry == a_journalEntry)
+                ?? a_collection.FirstOrDefault(a_entry => a_entry.BaseEntry == a_journalEntry.BaseEntry);
         }
 
         static void AddCallFollowUp(IList<XPJournalEntry> a_collectionToInsert, XPJournalEntry a_journalEntry)
