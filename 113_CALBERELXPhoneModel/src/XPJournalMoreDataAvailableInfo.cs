@@ -49,7 +49,7 @@ namespace CALBEREL.XPhone.Model
         }
 
         /// <summary>
-        ///     Sets the "Current" more data available state of an existing entry; a new entry starts with both states set.
+        ///     Sets the "Current" more data available state of an existing entry; a new entry starts with both states set to the passed value.
         /// </summary>
         /// <param name="a_filterType">The journal filter type</param>
         /// <param name="a_filter">The current filter</param>
@@ -59,9 +59,9 @@ namespace CALBEREL.XPhone.Model
             
             string idString = GetFilterId(a_filterType, a_filter);
             // Despite its name, only the Current flag of an existing entry changes; a new entry
-            // starts with both flags true and ignores the argument.
+            // starts with both flags set to the argument.
             m_moreDataAvailable.AddOrUpdate(idString,
-                _ => { return new AvailableInfo { MoreThanFirstEntries = true, MoreDataAvailableCurrent = true, }; },
+                _ => { return new AvailableInfo { MoreThanFirstEntries = a_moreDataAvailableCurrent, MoreDataAvailableCurrent = a_moreDataAvailableCurrent, }; },
                 (_, a_info) =>
                 {
                     a_info.MoreDataAvailableCurrent = a_moreDataAvailableCurrent;
