@@ -819,7 +819,7 @@ namespace CALBEREL.XPhone.Model
                 // next local midnight, converted back to UTC, and the next slice starts there.
                 if (day + 1 == a_days)
                 {
-                    endTime = startTime.AddDays(1).Date + a_endTime.TimeOfDay;
+                    endTime = a_endTime;
                 }
                 else
                 {
