@@ -330,7 +330,11 @@ namespace CALBEREL.XPhone.Model
 		/// <summary> Sets the contact found for the given number. </summary>
 		internal async void SetDummyContact(string a_number)
 		{
-			Contact = await SearchContactAsync(a_number).ContinueWithThreadPool();
+			XPContact contact = await SearchContactAsync(a_number).ContinueWithThreadPool();
+			if (contact != null)
+			{
+				Contact = contact;
+			}
 		}
 
 		/// <summary> Uncompletes the reminder entry and trigger movement to the <see cref="XPReminderGroup" />. </summary>
