@@ -65,8 +65,8 @@ namespace CALBEREL.XPhone.Model
                     // The observer is weak, so it does not keep this list alive through the
                     // telephony component.
                     m_observer = ATPropertyObserver.CreateWeak(ATPropertyObserver.SourceReference.Weak);
-                    m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceOnlineProperty, (s, e) => RefreshSortIfPhoneNumbers());
-                    m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceProperty, (s, e) => RefreshSortIfPhoneNumbers());
+                    m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceOnlineProperty, (s, e) => m_taskQueue.EnqueueAction(() => RefreshSortIfPhoneNumbers()));
+                    m_observer.RegisterHandler<XPComponentTelephony>(XPComponentTelephony.ActiveDeviceProperty, (s, e) => m_taskQueue.EnqueueAction(() => RefreshSortIfPhoneNumbers()));
                     m_observer.AddSource(telephony);
                 }
             }
@@ -235,15 +235,26 @@ namespace CALBEREL.XPhone.Model
                 };
 
                 // The local value is set before sorting because the comparer reads the group's
-                // sort order. The server update comes after the local re-sort.
+                // sort order. The local re-sort runs through the task queue; the server update
+                // does not wait for it.
                 a_group.TeamContactSortOrder = a_sortOrder;
 
-                Tuple<ATObservableCollection<XPTeamItem>,       // editable list
-                      ATReadOnlyObservableCollection<XPTeamItem>, // readonly version of editable list
-                      ATThreadSafeList<XPTeamItem>> editableTeam = GetEditableContactLists(a_group.Id);
-                RefreshContacts(editableTeam.Item3);
-                SortContacts(a_group, editableTeam.Item3);
-                editableTeam.Item1.Swap(editableTeam.Item3);
+                m_taskQueue.EnqueueAction(() =>
+                {
+                    try
+                    {
+                        Tuple<ATObservableCollection<XPTeamItem>,       // editable list
+                              ATReadOnlyObservableCollection<XPTeamItem>, // readonly version of editable list
+                              ATThreadSafeList<XPTeamItem>> editableTeam = GetEditableContactLists(a_group.Id);
+                        RefreshContacts(editableTeam.Item3);
+                        SortContacts(a_group, editableTeam.Item3);
+                        editableTeam.Item1.Swap(editableTeam.Item3);
+                    }
+                    catch (Exception ex)
+                    {
+                        XPLog.ContactList.ERROR(ex);
+                    }
+                });
                 await Parent.ContactList.UpdateGroupAsync(a_group,
                                                           a_teamPosition: null,
                                                           a_teamContactDisplayName: null,
