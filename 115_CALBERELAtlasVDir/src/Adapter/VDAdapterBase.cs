@@ -341,7 +341,10 @@ namespace CALBEREL.Atlas.VDir.Adapter
 				// Activation and state-change events run after the lock is released, so handlers
 				// that read State or call back into the adapter cannot deadlock on SyncRoot.
 				if( value == VDAdapterState.Active ) {
-					OnActivating( Guid );
+					var activatingHandler = OnActivating;
+					if( activatingHandler != null ) {
+						activatingHandler( Guid );
+					}
 				}
 				FireEventAdapterStateChanged( m_state );
 			}
