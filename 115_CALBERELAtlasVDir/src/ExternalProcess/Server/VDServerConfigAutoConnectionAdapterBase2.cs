@@ -227,7 +227,13 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 
                 SendActualConfigurationIfNeeded();
 
-                bool result = Connection().InitializeSourceDataConnection(a_mappingKey);
+                TAdapterAdminConfigContract channel = Connection();
+                if (channel == null)
+                {
+                    Logger.WARNING("InitializeSourceDataConnection() No channel available.");
+                    return false;
+                }
+                bool result = channel.InitializeSourceDataConnection(a_mappingKey);
                 Logger.TRACE(() => "InitializeSourceDataConnection() End.");
                 return result;
             }
