@@ -43,9 +43,12 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 					return cb.OnCheckChannel(a_channel);
 				}
 			}
-			catch { }
+			catch
+			{
+				return false;
+			}
 		
-			// With no callback, or if the callback throws, the channel is treated as good.
+			// With no callback, the channel is treated as good.
 			return true;
 		}
 		#endregion
