@@ -335,7 +335,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                 try
                 {
                     // check if there is an existing valid connection
-                    result = getExistingChannel(true);
+                    result = getExistingChannel(a_openChannelIfNecessary);
                     if (result != null)
                     {
                         if (fnInitExistingConnection != null)
@@ -347,6 +347,11 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                             fnCallOnSuccess(result);
                         }
                         return result;
+                    }
+
+                    if (!a_openChannelIfNecessary)
+                    {
+                        return null;
                     }
 
                     // no valid connection - try connect
@@ -528,7 +533,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 
             try
             {
-                return InitConnector(CallbackObject, DefaultInitConnectorTimeoutInMs, true).Item1;
+                return InitConnector(CallbackObject, DefaultInitConnectorTimeoutInMs, true).Item2 != null;
             }
             catch (Exception ex)
             {
