@@ -172,7 +172,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 
 			// Always stores the current level, so the next call compares against it.
 			m_logLevelSaved = newLevel;
-			return bChanged;
+			return !bChanged;
 		}
 		#endregion
 	}
