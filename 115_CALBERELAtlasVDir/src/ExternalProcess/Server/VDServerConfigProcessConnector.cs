@@ -630,9 +630,10 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                     WcfAddressExtension = WcfAddressExtension
                 };
 
+                CloseProcessConnectorSafe();
                 var connector = new VDServerSingleProcessConnector<TContract>(Logger, connectionInfo);
                 // The new connector replaces the field before the channel is opened. Any earlier
-                // connector is overwritten here without being disposed in this method.
+                // connector has been removed and disposed just above.
                 m_connector = connector;
 
                 Logger.TRACE(() => { return "InitConnection()  try opening channel..."; });
