@@ -741,6 +741,9 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                WcfAddressExtension = WcfAddressExtension,
             };
 
+            // release a previous connector and its process before replacing it
+            CloseProcessConnectorSafe();
+
             // initializes the controller which monitors the communication as long as the process instance is alive
             // if the instance is closed, the controller will be automatically removed and the connection instances too
             m_connector = new VDServerSingleProcessConnector<TContract>(m_log, pconInfo);
