@@ -681,8 +681,8 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
             if (a_initData == null)
                 return;
             // The result of this call is discarded. LoggingHandler comes from ProcessLogging,
-            // which may be null; this line then throws, and Activate's try block catches it.
-            a_initData.LoggingHandler.IsActive(ATLogLevel.Debug);
+            // which may be null; the call is then skipped.
+            a_initData.LoggingHandler?.IsActive(ATLogLevel.Debug);
         }
 
         /// <summary>
@@ -985,6 +985,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                         CallbackChannelContract = a_callbackObject,
                         WcfAddressExtension = "_AdapterEngine",
                     };
+                    m_connector.ConnectionStateChanged += new EventHandler<ATWcfConnectionStateEventArgs>(_onConnectionMonitor_stateChanged);
                     // The channel is requested before Start, with 30 passed to the proxy; it may
                     // still be null here, which the polling below handles.
                     channel = m_connector.ActivateChannel(true, 30);
