@@ -118,9 +118,9 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
                     return;
                 }
 
-                // m_disposed stays false, so a closed connector can be started again and
-                // IsDisposed keeps returning false.
-                m_disposed = false;
+                // m_disposed is set, so a closed connector cannot be started again and
+                // IsDisposed returns true.
+                m_disposed = true;
                 closeWcfChannel();
             }
         }
