@@ -425,9 +425,9 @@ namespace CALBEREL.Atlas.VDir.Filter
                                 if (l_schemaAttribute.AttributeType == AttributeType.Phone ||
                                     l_schemaAttribute.AttributeType == AttributeType.Fax)
                                 {
-                                    if (!l_attrNames.Contains(l_mappingEntry.Destination.ID.ToString()))
+                                    if (!l_attrNames.Contains(l_sourceColumn.ID.ToString()))
                                     {
-                                        l_attrNames.Add(l_mappingEntry.Destination.ID.ToString());
+                                        l_attrNames.Add(l_sourceColumn.ID.ToString());
                                         break;
                                     }
                                 }
@@ -447,7 +447,7 @@ namespace CALBEREL.Atlas.VDir.Filter
                 {
                     if (m_createFuzzyFilter)
                     {
-                        AddFuzzyExpression(l_attrn, a_attrValue);
+                        AddFuzzyExpression(GetDestinationAttributeName(l_attrn), a_attrValue);
                     }
                     else
                     {
@@ -657,12 +657,14 @@ namespace CALBEREL.Atlas.VDir.Filter
         {
             if (String.IsNullOrEmpty(a_attrName) || String.IsNullOrEmpty(a_attrValue))
             {
+                m_ops.Push(false);
                 return;
             }
 
             VDDirectorySerial l_virtualDirectory = m_endpoint.VirtualDirectory.GetConfiguration();
             if (l_virtualDirectory == null || l_virtualDirectory.FNSExtNrMin >= a_attrValue.Length || l_virtualDirectory.FNSExtNrMin > l_virtualDirectory.FNSExtNrMax)
             {
+                m_ops.Push(false);
                 return;
             }
 

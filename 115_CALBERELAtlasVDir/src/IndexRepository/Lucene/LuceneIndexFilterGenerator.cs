@@ -823,7 +823,14 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
         private void AddFuzzyExpressionUsingColumn(string a_columnName, string a_attrValue)
         {
+            int lCount = m_ops.Count;
             FuzzyFilterGenerator.AddFuzzyExpression(a_columnName, a_attrValue, this);
+            // A generator that adds no query (value too short or empty, invalid configuration)
+            // leaves a never-matching query, so the operator around it finds its operand.
+            if (m_ops.Count == lCount)
+            {
+                AddBooleanQueryToStack();
+            }
         }
 
         internal void AddWildcardUsingColumn(string a_columnName, string a_attrValue)

@@ -1160,7 +1160,14 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
         private void AddFuzzyExpression(string a_attrName, string a_attrValue)
         {
+            int count = m_ops.Count;
             FuzzyFilterGenerator.AddFuzzyExpression(a_attrName, a_attrValue, this);
+            // A generator that adds no expression (value too short or empty, invalid
+            // configuration) leaves a never-matching operand, as an unknown attribute does.
+            if (m_ops.Count == count)
+            {
+                m_ops.Push(false);
+            }
         }
 
         private void AddContainsExpression(List<string> a_attrNames, string a_attrValue)
