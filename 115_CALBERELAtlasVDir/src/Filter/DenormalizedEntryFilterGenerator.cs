@@ -668,8 +668,12 @@ namespace CALBEREL.Atlas.VDir.Filter
                 return;
             }
 
-            string[] l_switchBoardArray = l_virtualDirectory.FNSExtSwitchBoard.Split(new char[] { ',' });
-            if (l_switchBoardArray.Length == 0) return;
+            string[] l_switchBoardArray = l_virtualDirectory.FNSExtSwitchBoard.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            if (l_switchBoardArray.Length == 0)
+            {
+                m_ops.Push(false);
+                return;
+            }
 
             StringBuilder l_filterPart = new StringBuilder();
             l_filterPart.Append(" ");

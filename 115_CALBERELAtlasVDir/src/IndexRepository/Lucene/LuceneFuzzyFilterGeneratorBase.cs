@@ -108,7 +108,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
                 return;
 
             // The switchboard is mandatory
-            string[] swichboard = FNSExtSwitchBoard.Split(',');
+            if (string.IsNullOrEmpty(FNSExtSwitchBoard))
+                return;
+            string[] swichboard = FNSExtSwitchBoard.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (swichboard.Length == 0)
                 return;
 

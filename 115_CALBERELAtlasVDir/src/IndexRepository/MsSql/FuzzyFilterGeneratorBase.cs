@@ -104,9 +104,8 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
             }
 
             // Phone-Switchboards
-            string[] switchBoards = FNSExtSwitchBoard.Split(',');
-            // Split always returns at least one element, so an empty switchboard setting still
-            // produces one empty prefix.
+            string[] switchBoards = FNSExtSwitchBoard.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty entries are dropped, so an empty switchboard setting adds no expression.
             if (switchBoards.Length == 0)
             {
                 return;
