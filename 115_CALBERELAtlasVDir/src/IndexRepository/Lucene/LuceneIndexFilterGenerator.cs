@@ -29,8 +29,8 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 		private Stack<Query> m_ops = new Stack<Query>();
         private VDIndexRepositoryLuceneBase m_repository;
 	    /// <summary>
-	    /// Stays empty; the entryID column looked up in the constructor is discarded, so only a
-	    /// column literally named "" skips lower-casing.
+	    /// Holds the entryID column looked up in the constructor; values for that column skip
+	    /// lower-casing.
 	    /// </summary>
 	    private readonly string m_columnEntryId = "";
         public bool IsPhoneNumberSearch { get; private set; }
@@ -58,7 +58,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
             m_repository = a_repository;
             string lColumnName;
-            m_repository.TryGetIndexColumnForDefaultSearch("entryID", out lColumnName);
+            if (m_repository.TryGetIndexColumnForDefaultSearch("entryID", out lColumnName))
+            {
+                m_columnEntryId = lColumnName;
+            }
 		    m_createFuzzyFilter = a_createFuzzyFilter;
             if (!string.IsNullOrEmpty(a_additionalField) && !string.IsNullOrEmpty(a_additionalValue))
             {
@@ -225,9 +228,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             string lColumnName;
             if (m_repository.TryGetIndexColumnForDefaultSearch(a_attrName, out lColumnName))
             {
-                // Uses the attribute name, not the mapped column, as the field; "?*" needs at
+                // Uses the mapped column as the field; "?*" needs at
                 // least one character, so empty values do not count as present.
-                WildcardQuery lQuery = new WildcardQuery(new Term(a_attrName, "?*"));
+                WildcardQuery lQuery = new WildcardQuery(new Term(lColumnName, "?*"));
                 m_ops.Push(lQuery);
             }
             else
@@ -535,11 +538,12 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
         private void AddXmppSearch(string a_attrValue)
         {
-            // An empty value pushes nothing, unlike the no-column case, so the operator around it
-            // folds whatever query lies below.
+            // An empty value pushes a never-matching query, like the no-column case, so the
+            // stack stays balanced.
             if (string.IsNullOrEmpty(a_attrValue))
             {
                 // ignore expression
+                m_ops.Push(new BooleanQuery());
                 return;
             }
             a_attrValue = ToLowerAndRemovePrefix(a_attrValue, "xmpp:");
@@ -571,6 +575,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             if (string.IsNullOrEmpty(a_attrValue))
             {
                 // ignore expression
+                m_ops.Push(new BooleanQuery());
                 return;
             }
             a_attrValue = ToLowerAndRemovePrefix(a_attrValue, "sip:");
@@ -602,6 +607,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             if (string.IsNullOrEmpty(a_attrValue))
             {
                 // ignore expression
+                m_ops.Push(new BooleanQuery());
                 return;
             }
             a_attrValue = ToLowerAndRemovePrefix(a_attrValue, "mailto:");
@@ -633,6 +639,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             if (string.IsNullOrEmpty(a_attrValue))
             {
                 // ignore expression
+                m_ops.Push(new BooleanQuery());
                 return;
             }
             // Only the first matching prefix is removed, so "sip:xmpp:a" becomes "xmpp:a".
