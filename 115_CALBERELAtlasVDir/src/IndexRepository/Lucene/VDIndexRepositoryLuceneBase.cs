@@ -362,7 +362,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
             // The index counts as needing a scan unless a searcher can be acquired and its reader
             // holds at least one live document.
-            var indexSearcher = m_indexSearcherManager.Acquire();
+            var indexSearcher = m_indexSearcherManager?.Acquire();
             if (indexSearcher == null) { return; }
 
             try
