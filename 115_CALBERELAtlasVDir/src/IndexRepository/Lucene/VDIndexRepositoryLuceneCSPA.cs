@@ -120,12 +120,12 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             try
             {
                 Directory indexDir = CreateOrOpenLuceneDirectory(LuceneUsersIndexDir, true);
-                // The CREATE mode overwrites any existing users index, so all user records are
-                // lost each time the repository is created. The keyword lowercase analyzer keeps
+                // The CREATE_OR_APPEND mode keeps any existing users index, so user records are
+                // preserved when the repository is created again. The keyword lowercase analyzer keeps
                 // each UserId as a single lowercased term.
                 m_writerUsers = new IndexWriter(indexDir, new IndexWriterConfig(LuceneVersion.LUCENE_48, new KeywordLowercaseAnalyzer())
                 {                       
-                    OpenMode = OpenMode.CREATE
+                    OpenMode = OpenMode.CREATE_OR_APPEND
                 });
             }
             catch (System.Exception ex)
@@ -177,8 +177,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         public void UserScanAborted(VDIndexUserInfoCSPA a_userInfo)
         {
             // Rolls back only the users index, so contacts already added for this scan are not
-            // removed here.
+            // removed here. The rollback closes the writer, so it is opened again.
             m_writerUsers.Rollback();
+            CreateLuceneUsersIndex();
         }
 
         /// <summary>
@@ -222,12 +223,16 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
             System.Collections.Generic.List<VDIndexUserInfoCSPA> outdatedUserInfos = new System.Collections.Generic.List<VDIndexUserInfoCSPA>();
             foreach (VDIndexUserInfoCSPA info in allUserInfos)
             {
-                // The collected records are written back unchanged, nothing is deleted, and the
-                // returned list holds only entries whose ExpireDate is after today.
+                // Records whose ExpireDate is after today are written back unchanged and returned,
+                // as the known users; all other records are deleted.
                 if (info.ExpireDate > DateTime.Today)
                 {
                     this.FillLuceneUserIndex(info);
                     outdatedUserInfos.Add(info);
+                }
+                else
+                {
+                    m_writerUsers.DeleteDocuments(new Term(USER_ID, info.UserId.ToLowerInvariant()));
                 }
             }
             // Commit changes
@@ -258,7 +263,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
                     // DateTime.Parse, so both sides must run under the same culture.
                     doc.Add(new Field(EXPIRE_DATE, a_userInfo.ExpireDate.ToString(), TextField.TYPE_STORED));
 
-                    m_writerUsers.UpdateDocument(new Term(USER_ID, a_userInfo.UserId), doc);
+                    m_writerUsers.UpdateDocument(new Term(USER_ID, a_userInfo.UserId.ToLowerInvariant()), doc);
                 }
             }
             catch (System.Exception)
