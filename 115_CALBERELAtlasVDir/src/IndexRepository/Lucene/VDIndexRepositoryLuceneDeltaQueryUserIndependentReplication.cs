@@ -44,7 +44,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
 
             // add all attributes to the non-indexed dictionary since we declare all attribute values as stored, so we also should request all from the index
             // This allows returning all results for a given filter and also returns non-indexed attributes
-            if (!attribute.IsIndexed)
+            if (!m_columnsForNotIndexedAttributes.ContainsKey(attribute.AttributeName))
             {
                 m_columnsForNotIndexedAttributes.Add(attribute.AttributeName, attribute.AttributeName);
             }
