@@ -205,7 +205,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
             }
 
             // More than 1 loop
-            bool addOrBrace = Math.Min(FNSExtNrMax, a_attrValue.Length) - FNSExtNrMin > 1;
+            bool addOrBrace = Math.Min(FNSExtNrMax, a_attrValue.Length - 1) - FNSExtNrMin > 0;
             if (addOrBrace)
             {
                 a_filterGenerator.OpenOr();
