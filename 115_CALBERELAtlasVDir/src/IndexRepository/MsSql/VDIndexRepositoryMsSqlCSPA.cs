@@ -167,9 +167,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
 
         public override void DeleteRepository()
         {
-            // The users table is dropped first because the index tables hold foreign keys into it.
-            DeleteTableIfExist(UserInfoTableName);
+            // The index tables are dropped first because they hold foreign keys into the users table.
             base.DeleteRepository();
+            DeleteTableIfExist(UserInfoTableName);
         }
 
         public override void RemoveRepositoryData()
@@ -220,7 +220,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                 DataRow[] contactsToCopy = BulkDataTable.Select(String.Format("{0}='{1}'", INDEX_ID, a_userInfo.IndexId));
                 // Contacts are copied before HasIndex is set to 1, so if the copy fails the user
                 // still reads as having no index.
-                AddUserContactsToSearchTable(contactsToCopy);
+                if (!AddUserContactsToSearchTable(contactsToCopy))
+                {
+                    return;
+                }
 
                 // remove user from user info cache
                 m_adapter.ClearUserCache(a_userInfo.UserId);
@@ -331,12 +334,12 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
             return ret;
         }
 
-        void AddUserContactsToSearchTable(DataRow[] a_rows)
+        bool AddUserContactsToSearchTable(DataRow[] a_rows)
         {
             if (a_rows == null || a_rows.Length == 0)
             {
                 // nothing to do
-                return;
+                return true;
             }
 
             try
@@ -358,7 +361,9 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
             catch (Exception ex)
             {
                 Log.Common.LOG_ERROR("VDIndexRepositoryMsSqlCSPA.AddUserContactsToSearchTable", ex);
+                return false;
             }
+            return true;
         }
 
         void DeleteUserContacts(string a_userIndexId, string a_tableName)
