@@ -157,6 +157,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository
 							a_destVal.AddValue(value);
 						}
 					}
+					else
+					{
+						a_destVal.AddValue(string.Empty);
+					}
 				}
 				else
 				{
