@@ -22,6 +22,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository
 	/// <summary>
 	/// Holds only a serialization version; the strategy it selects needs no options.
 	/// </summary>
+	[Serializable]
 	public class VDBinaryToBase64TransferStrategySettings : IVDTransferStrategySettings, ISerializable
 	{
 		private int m_version = 0;
