@@ -577,6 +577,7 @@ namespace CALBEREL.Atlas.VDir
                         // new Execute.
                         m_adapterSearchWorker.Reset();
                         m_adapterSearchWorker.Execute(l_bulkRequest);
+                        l_bulkRequest = null;
                         l_workStarted = true;
                     }
                     else
