@@ -73,7 +73,8 @@ namespace CALBEREL.Atlas.VDir.LDAP.Rfc2251 {
                 return null;
             }
             Asn1Object[] elements = a_sequence.toArray();
-            RfcSortKey[] sortKeys = new RfcSortKey[elements.Length];
+            RfcSortKey[] sortKeys = new RfcSortKey[elements.Sum(e => ((Asn1Sequence)e).size())];
+            int count = 0;
 
             for (int i = 0; i < elements.Length; i++) {
                 Asn1Object[] keys = ((Asn1Sequence)elements[i]).toArray();
@@ -99,16 +100,16 @@ namespace CALBEREL.Atlas.VDir.LDAP.Rfc2251 {
                             }
                         }
                     }
-                    if (parts.Length > 2) {
-                        Asn1Tagged reverseTag = parts[2] as Asn1Tagged;
+                    if (parts.Length > 1) {
+                        Asn1Tagged reverseTag = parts[parts.Length - 1] as Asn1Tagged;
                         if (reverseTag != null && reverseTag.getIdentifier().Tag == REVERSE_ORDER) {
-                            Asn1Boolean reverseValue = reverseTag.taggedValue() as Asn1Boolean;
-                            if (reverseValue != null) {
-                                reverse = reverseValue.booleanValue();
+                            Asn1OctetString reverseValue = reverseTag.taggedValue() as Asn1OctetString;
+                            if (reverseValue != null && reverseValue.byteValue().Length > 0) {
+                                reverse = reverseValue.byteValue()[0] != 0;
                             }
                         }
                     }
-                    sortKeys[j] = new RfcSortKey(key, reverse, matchRule);
+                    sortKeys[count++] = new RfcSortKey(key, reverse, matchRule);
                 }
             }
             return sortKeys;
