@@ -106,8 +106,8 @@ namespace CALBEREL.Atlas.VDir.Security
                         return true;
                 }
 
-                // A MailboxIdentity entry grants access of either right when it matches the user's
-                // parent object guid, without checking ace.Right.
+                // A MailboxIdentity entry grants access when it matches the user's parent object guid
+                // and ace.Right allows the requested right.
                 if (ace.ACEType == VDACEType.AtlasGroup)
                 {
                     var atlasUser = AtlasUser;
@@ -115,7 +115,8 @@ namespace CALBEREL.Atlas.VDir.Security
                     {
                         if (atlasUser.ParentObjectGuid.ToString() == ace.IdentityId)
                         {
-                            return true;
+                            if (isReadAccess || ace.Right == VDAccessRight.FullAccess)
+                                return true;
                         }
                     }
                 }
