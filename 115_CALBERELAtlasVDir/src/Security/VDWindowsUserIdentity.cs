@@ -150,7 +150,10 @@ namespace CALBEREL.Atlas.VDir.Security
                     {
                         if (l_atlasUser.ParentObjectGuid.ToString() == ace.IdentityId)
                         {
-                            return true;
+                            if (l_isReading || ace.Right == VDAccessRight.FullAccess)
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
