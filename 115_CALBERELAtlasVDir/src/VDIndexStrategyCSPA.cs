@@ -247,6 +247,7 @@ namespace CALBEREL.Atlas.VDir
                     catch (Exception exc)
                     {
                         Log.Common.LOG_ERROR("VDIndexStrategyCSPA.InformAdapterOnUserScheduleEvent", exc);
+                        ScanAborted(userInfo);
                     }
                 }
             }
