@@ -27,5 +27,14 @@ namespace Meeting.Tests
             Assert.False(failed.IsSuccessOrDeleted);
             Assert.True(deleted.IsSuccessOrDeleted);
         }
+
+        [Fact]
+        public void AddMemberSkipsANullEntry()
+        {
+            var meeting = new ATCMeeting();
+            var member = new ATCMeetingMember();
+            meeting.AddMember(member, null);
+            Assert.Same(member, Assert.Single(meeting.Members));
+        }
     }
 }
