@@ -198,6 +198,16 @@ namespace MainClient.Tests
             }
         }
 
+        [Fact]
+        public void A_contact_without_a_fax_number_picked_in_the_commander_apis_dialog_is_dialled()
+        {
+            var contact = XPContact.CreateFromUri(s_master.Model, ATUri.Parse("tel:+49 711 4711"), "Anna Meier");
+
+            var picked = new ActionDlgHelper().CreateVdcContactfromActionDlg(new CommanderActionDialogMode { Flags = CommanderActionDialogModeFlags.DialNumber }, contact, "+49 711 4711");
+
+            Assert.Equal("+497114711", picked.Item2);
+        }
+
         private static bool WaitFor(Func<bool> a_condition)
         {
             for (int i = 0; i < 100 && !a_condition(); i++)
