@@ -208,6 +208,21 @@ namespace MainClient.Tests
             Assert.Equal("+497114711", picked.Item2);
         }
 
+        [Fact]
+        public void A_manual_office_365_sync_that_cannot_start_is_reported_each_time_it_is_asked_for()
+        {
+            var errors = new List<string>();
+            Messenger.Default.Register<string>(this, MessengerToken.ShowError, a_error => { lock (errors) errors.Add(a_error); });
+            // The calendar sync's monitor as the App creates it; no app id or tenant can be read.
+            using (new XPOffice365SyncProcessMonitor(ATLogFactory.GetOrCreateClientLog("CALBEREL.XPhone.Commander")))
+            {
+                Messenger.Default.Send(ViewControllerMessage.StartO365ClientCalendarSync());
+                Messenger.Default.Send(ViewControllerMessage.StartO365ClientCalendarSync());
+            }
+
+            Assert.Equal(2, errors.Count);
+        }
+
         private static bool WaitFor(Func<bool> a_condition)
         {
             for (int i = 0; i < 100 && !a_condition(); i++)
