@@ -173,6 +173,38 @@ namespace Softphone.Tests
             }
         }
 
+        /// <summary>
+        /// The calls share the local media: a call that ends leaves it to the call still going on, and the last call
+        /// to end stops it after the stop delay.
+        /// </summary>
+        [Fact]
+        public async Task TheLocalMediaStopsOnlyWhenTheLastCallHasEnded()
+        {
+            var add = typeof(SoftphoneIceLink).BaseType.GetMethod("GetOrAddCall", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Guid), typeof(bool), typeof(bool) }, null);
+            var remove = typeof(SoftphoneIceLink).BaseType.GetMethod("RemoveCall", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Guid), typeof(TimeSpan?) }, null);
+            var localMedia = typeof(SoftphoneIceLink).GetProperty("LocalMedia", BindingFlags.Instance | BindingFlags.NonPublic);
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+                foreach (var id in ids)
+                {
+                    var call = ((Tuple<FMCall, bool>)add.Invoke(engine, new object[] { id, true, true })).Item1;
+                    typeof(ATTSoftphoneCallBase).GetMethod("SetOrigin", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(call, new object[] { ATTSoftphoneCallBase.CallOrigin.Outgoing });
+                    await call.InitOutgoingAsync();
+                }
+                var media = localMedia.GetValue(engine);
+                Assert.NotNull(media);
+
+                remove.Invoke(engine, new object[] { ids[0], null });
+                await Task.Delay(3000);
+                Assert.Same(media, localMedia.GetValue(engine));
+
+                remove.Invoke(engine, new object[] { ids[1], null });
+                await Task.Delay(3000);
+                Assert.Null(localMedia.GetValue(engine));
+            }
+        }
+
         [Fact]
         public async Task OutgoingCallOffersAnswerConnectsAndHangUpEnds()
         {
