@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
@@ -202,6 +203,22 @@ namespace Softphone.Tests
                 remove.Invoke(engine, new object[] { ids[1], null });
                 await Task.Delay(3000);
                 Assert.Null(localMedia.GetValue(engine));
+            }
+        }
+
+        [Fact]
+        public void APackageDropKeepsTheRemainingBlocksInOrder()
+        {
+            using (var buffer = new NACircularBuffer(100))
+            {
+                var blocks = Enumerable.Range(1, 10).SelectMany(i => new[] { (byte)i, (byte)i }).ToArray();
+                buffer.Write(blocks, 0, blocks.Length);
+
+                // 0x1 drops whole blocks instead of stretching the audio.
+                Assert.Equal(4, buffer.WaveShrink(4, new NAudio.Wave.WaveFormat(8000, 16, 1), 0x1));
+                var left = new byte[buffer.Count];
+                buffer.Read(left, 0, left.Length);
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 6, 7, 8, 9 }, left.Where((b, i) => i % 2 == 0));
             }
         }
 
