@@ -88,6 +88,22 @@ namespace Sdk.Tests
         }
 
         [Fact]
+        public async Task AFailedDownloadToAFileReportsItsOwnError()
+        {
+            var channel = new ContractFake<CALBEREL.Atlas.Connection.DataTransfer.IATClientDataTransferAutoChannel>();
+            channel.Handlers["DownloadFileAsync"] = a => Task.FromException(new IOException("disk full"));
+            var transfer = new ContractFake<CALBEREL.Atlas.Connection.DataTransfer.IATClientDataTransferManager>();
+            transfer.Handlers["get_SharedChannel"] = a => channel.Contract;
+            var unity = new UnityContainer();
+            unity.RegisterInstance<IATClientConnectionStateInfo>(new TestConnectionState("me", "srv"));
+            unity.RegisterInstance(transfer.Contract);
+            var attachment = new IMAttachment(Encoding.UTF8.GetBytes("file content"), "notes.txt", null, "text/plain");
+
+            var error = await Assert.ThrowsAsync<IOException>(() => IMFileTransfer.DownloadAsync<string>(unity, attachment, Path.Combine(Path.GetTempPath(), "notes.txt")));
+            Assert.Equal("disk full", error.Message);
+        }
+
+        [Fact]
         public async Task FailedSendShowsTheTablesTextWithTheServersReason()
         {
             var server = new ContractFake<IIMClientContract>();
