@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using CALBEREL.Atlas.Journal;
+using CALBEREL.Atlas.UserService.Appointment;
 using System.Linq;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.XPhone.Model;
@@ -49,6 +50,18 @@ namespace Model.Tests
             server.ModifiedJournalEntries(Tuple.Create(new List<JournalEntry> { entry }, new List<JournalContact> { changed }));
             Wait(() => contact.CallNumbers.Any(n => n.Type == XPCallNumberType.Mobile) ? contact : null);
             Assert.Same(contact, journal.FindFirstEntry(e => e.BaseEntry.Guid == entry.Guid).PartnerContact);
+        }
+
+        [Fact]
+        public void AnAppointmentOverThreeDaysEndsOnItsLastDay()
+        {
+            var reminder = Model.Create(XPComponentType.Contacts).GetComponent<XPComponentContacts>().Reminder;
+            var start = DateTime.UtcNow.Date.AddDays(1).AddHours(10);
+            var appointment = new USMAppointmentEntry(Guid.NewGuid()) { OriginItemId = "1", StartTime = start, EndTime = start.AddDays(2).AddHours(2) };
+
+            typeof(XPReminder).GetMethod("LoadAppointments", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(reminder, new object[] { new[] { appointment } });
+
+            Assert.Equal(appointment.EndTime, Wait(() => reminder.AppointmentEntries.LastOrDefault(a => a.Item2 != null)).Item2.EndTime);
         }
 
         private static T Wait<T>(Func<T> a_value) where T : class
