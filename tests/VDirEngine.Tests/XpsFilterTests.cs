@@ -87,5 +87,27 @@ namespace VDirEngine.Tests
 
             Assert.Equal(new[] { "Meissner", "Schulz" }, names);
         }
+
+        /// <summary>
+        /// A phone number search without an attribute name looks in every mapped phone column.
+        /// </summary>
+        [Fact]
+        public void PhoneNumberSearchWithoutAttributeLooksInEveryPhoneColumn()
+        {
+            VDTelephonyServices.Init(TestEnvironment.CreateClientConfig());
+            var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
+            var endpoint = new XpsTableEndpoint(vdir, "sn", "telephoneNumber", "mobile");
+
+            string where = new DenormalizedEntryFilterGenerator(endpoint).Create(new RfcFilter("(:1.3.6.1.4.1.453.33.333:=0307654321)"));
+
+            var table = new DataTable();
+            table.Columns.Add("NAME");
+            table.Columns.Add("CNOCOMPANY");
+            table.Columns.Add("CNOMOBILE");
+            table.Rows.Add("Meier", "0891234567", "");
+            table.Rows.Add("Schulz", "", "0307654321");
+
+            Assert.Equal(new[] { "Schulz" }, table.Select(where).Select(r => (string)r["NAME"]).ToArray());
+        }
     }
 }
