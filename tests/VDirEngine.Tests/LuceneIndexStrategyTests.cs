@@ -65,6 +65,8 @@ namespace VDirEngine.Tests
             Assert.Equal(new[] { "2" }, byNumber.Select(EntryId).ToArray());
 
             Assert.Empty(Search(adapter, "(sn~=Zimmermann)"));
+            // An empty chat address beside a name in an OR leaves the name part in force.
+            Assert.Equal(new[] { "1" }, Search(adapter, "(|(sn=Meier)(:1.3.6.1.4.1.453.33.337:=))").Select(EntryId).ToArray());
 
             adapter.Strategy.Deactivate();
             adapter.BeginDeinitialize();
