@@ -72,6 +72,37 @@ namespace VDirEngine.Tests
             adapter.BeginDeinitialize();
         }
 
+        /// <summary>
+        /// An adapter started through its own start task, with no activating handler subscribed,
+        /// becomes active together with its index strategy, whose first scan fills the index.
+        /// </summary>
+        [Fact]
+        public void AdapterStartedWithoutActivatingHandlerIndexesItsContacts()
+        {
+            TestEnvironment.UseTempLocalData();
+            VDTelephonyServices.Init(TestEnvironment.CreateClientConfig());
+            TestContacts.Data = SampleContacts();
+
+            var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
+            var adapter = new TestLocalAdapter(vdir);
+            var serial = new TestLocalAdapterConfig(vdir).GetConfiguration();
+            serial.Name = "Local";
+            serial.Autostart = true;
+            adapter.SetConfiguration(serial);
+            adapter.ActiveTask = VDTask.StartUp;
+
+            var watch = Stopwatch.StartNew();
+            while (adapter.Strategy.LastIndexUpdate == null && watch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal(VDAdapterState.Active, adapter.State);
+            Assert.NotNull(adapter.Strategy.LastIndexUpdate);
+            Assert.Equal(3, Search(adapter, "(sn=*)").Count);
+
+            adapter.Strategy.Deactivate();
+        }
+
         internal static List<RfcSearchResultEntry> Search(VDAdapterBase a_adapter, string a_filter)
         {
             var results = new List<RfcSearchResultEntry>();
