@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CALBEREL.Atlas.ClientConfig;
@@ -49,6 +50,21 @@ namespace Sdk.Tests
             var period = AUPPeriod.NewPeriod(AUPStatusDurations.Permanent);
             Assert.Equal(DateTime.MaxValue, period.EndTime);
             Assert.True(DateTime.UtcNow - period.StartTime < TimeSpan.FromMinutes(2));
+        }
+
+        [Fact]
+        public void AnAppointmentListKeepsItsMailboxRecipientsAndFlagsThroughItsXml()
+        {
+            var appointment = new CalendarSourceAppointment { Subject = "s", StartTime = new DateTime(2024, 5, 6, 9, 0, 0), Duration = 30, AppointmentAuxiliaryFlags = 4,
+                MessageRecipients = new List<CalendarMessageRecipient> { new CalendarMessageRecipient { DisplayName = "Sales & Service", SmtpAddress = "sales@contoso.example" } } };
+            var list = new CalendarAppointmentListData { UserMailbox = "r&d@contoso.example", Appointments = new List<CalendarSourceAppointment> { appointment } };
+
+            var read = CalendarAppointmentListData.FromXml(list.ToXml());
+
+            Assert.Equal("r&d@contoso.example", read.UserMailbox);
+            var back = Assert.Single(read.Appointments);
+            Assert.Equal(4, back.AppointmentAuxiliaryFlags);
+            Assert.Equal(new[] { "Sales & Service" }, back.MessageRecipients.Select(a_r => a_r.DisplayName));
         }
     }
 }
