@@ -51,5 +51,26 @@ namespace Sdk.Tests
                 new DateTime(2024, 3, 31, 7, 0, 0), new DateTime(2024, 4, 30, 7, 0, 0),
             }, starts);
         }
+
+        [Fact]
+        public void AnOccurrenceMovedPastTheWindowKeepsTheLaterOnesAndAChangedDurationSetsTheEnd()
+        {
+            var blob = RecurrencePatternBuilder.Init(CalendarType_t.GREGORIAN, DayOfWeek.Monday, new DateTime(2024, 5, 6))
+                .withFrequency(CalendarRecurrenceFrequency.Daily, 1).withDailyPattern()
+                .withEndAfterOccurrences(4).Build();
+            var series = Series(new DateTime(2024, 5, 6, 9, 0, 0), blob);
+            series.AddRecurrenceException(new RecurrenceException { OriginalDate = new DateTime(2024, 5, 7), ChangedDate = new DateTime(2024, 6, 10) });
+            series.AddRecurrenceException(new RecurrenceException { OriginalDate = new DateTime(2024, 5, 8), ChangedDuration = TimeSpan.FromHours(1) });
+
+            // In the series' own time zone.
+            var times = CalendarSourceAppointmentSplitter.Split(series, From, To, a_changeToUtc: false).Select(a => (a.StartTime, a.EndTime)).ToList();
+
+            Assert.Equal(new[]
+            {
+                (new DateTime(2024, 5, 6, 9, 0, 0), new DateTime(2024, 5, 6, 9, 30, 0)),
+                (new DateTime(2024, 5, 8, 9, 0, 0), new DateTime(2024, 5, 8, 10, 0, 0)),
+                (new DateTime(2024, 5, 9, 9, 0, 0), new DateTime(2024, 5, 9, 9, 30, 0)),
+            }, times);
+        }
     }
 }
