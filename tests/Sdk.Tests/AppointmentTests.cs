@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Atlas.UserPresence;
@@ -65,6 +67,19 @@ namespace Sdk.Tests
             var back = Assert.Single(read.Appointments);
             Assert.Equal(4, back.AppointmentAuxiliaryFlags);
             Assert.Equal(new[] { "Sales & Service" }, back.MessageRecipients.Select(a_r => a_r.DisplayName));
+        }
+
+        [Fact]
+        public void CapsWithAStatusFromTheServerCloneWithItAndTheirAgentFlags()
+        {
+            var statuses = new AUPAppointmentStatusCollection();
+            statuses.Add(TestConnectionState.Wire(new AUPAppointmentStatus(ATGuid.NewGuid(), true, true, 0, AUPStatusFlags.Empty, new Hashtable { { "default", "Away" } }, AUPStatusDurations.Permanent, 1, true)));
+            var caps = new AUPUserCaps(statuses, AUPPolicy.Empty, AUPAccessRights.Empty, new Dictionary<string, List<string>>(), AUPAgentProvider.CallCenter, AUPAgentFlags.LoginWithAgentPIN);
+
+            var clone = caps.Clone();
+
+            Assert.Equal("Away", clone.StatusList[0].GetName());
+            Assert.Equal(AUPAgentFlags.LoginWithAgentPIN, clone.AgentFlags);
         }
     }
 }
