@@ -73,6 +73,19 @@ namespace Headsets.Tests
         }
 
         [Fact]
+        public async Task Jabra_headset_answers_the_ringing_call_with_its_hook_button()
+        {
+            ServiceFactory.Devices.Clear();
+            ServiceFactory.Devices.Add(new JabraSDK.Device { DeviceId = 7, ProductId = 0x2456, IsHookStateSupported = true, IsMicrophoneMuteSupported = true });
+            using (var hid = new ATTHIDPhone())
+            {
+                Assert.True(await hid.OpenAsync(m_line.Object, Device("0B0E", "2456", 2)));
+                DeviceService.Current.RaiseTranslatedButtonInput(new TranslatedButtonInputEventArgs(7, ButtonId.OffHook, true));
+                Eventually(() => m_call.Verify(c => c.PickupAsync()));
+            }
+        }
+
+        [Fact]
         public async Task The_softphone_opens_the_attached_headset_it_names_no_device_for_and_closes_it_when_it_shuts_down()
         {
             // The headset is attached: a HID device of the machine and a device of its vendor's SDK.
