@@ -110,5 +110,22 @@ namespace Commander.Tests
             Assert.True(Guid.TryParse(dialled.CallID, out _));
             buddy.Dispose();
         }
+
+        [Fact]
+        public void A_call_made_while_the_suite_is_not_running_is_sent_as_journal_entry_once_it_runs()
+        {
+            EnableRot();
+            var clsid = new Guid("A299D197-E7C3-43E2-8ACC-C608FC2A7806");
+            lock (s_rot) s_rot.Remove(clsid);
+            var buddy = new XPDatevIntegration.XPDatevIntegration();
+            var user = Guid.NewGuid();
+            buddy.NewCall(new XPCallData { CallGuid = Guid.NewGuid(), CallID = "c2", CalledNumber = "0815", Direction = CallDirection.eDirIncoming }, user);
+
+            var suite = new DatevSuite();
+            lock (s_rot) s_rot[clsid] = suite;
+            buddy.SetLatestJournalEntries(new List<XPCallData>(), user);
+            Assert.Equal("0815", Assert.Single(suite.Received, r => r.Item1 == "NewJournal").Item2.CalledNumber);
+            buddy.Dispose();
+        }
     }
 }
