@@ -82,6 +82,33 @@ namespace EwsSync.Tests
         }
 
         [Fact]
+        public void AllDaySeriesOfTheUtcZoneKeepsItsDaysOnAMachineEastOfUtc()
+        {
+            string path = Path.Combine(Dir, "allday-utc.xml");
+            File.WriteAllText(path, $@"<Calendar>
+  <Appointment Id=""allday2"" Subject=""Training"" Start=""{Day1:yyyy-MM-dd}T00:00:00Z"" End=""{Day1.AddDays(1):yyyy-MM-dd}T00:00:00Z"" StartTimeZone=""UTC"" IsAllDayEvent=""true"">
+    <DailyPattern Interval=""1"" NumberOfOccurrences=""3""/>
+  </Appointment>
+</Calendar>");
+            string written;
+            Environment.SetEnvironmentVariable("EWS_STANDIN_URL", path);
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                written = RunSync("-sd=7", "-vb", "-c2s");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
+                Environment.SetEnvironmentVariable("EWS_STANDIN_URL", CalendarFile);
+            }
+            string[] starts = Regex.Matches(written, @"Subject\(Training\)(.|\n)*?StartTime\(([^)]*)\)").Cast<Match>().Select(m => m.Groups[2].Value).ToArray();
+            Assert.Equal(new[] { 0, 1, 2 }.Select(d => Day1.AddDays(d) + " Utc"), starts);
+        }
+
+        [Fact]
         public void UnknownOptionIsLeftOutAndAMalformedOneFailsTheParseWithAWarning()
         {
             var log = new EWSTextLogger();
