@@ -64,6 +64,18 @@ namespace Model.Tests
             Assert.Equal(appointment.EndTime, Wait(() => reminder.AppointmentEntries.LastOrDefault(a => a.Item2 != null)).Item2.EndTime);
         }
 
+        [Fact]
+        public void ATeamViewShowsAContactWhoseInfoTypeIsNotBound()
+        {
+            var root = Model.Create(XPComponentType.Contacts);
+            var contact = XPContact.Create(root, new VDCContact(VDCAdapter.Temporary, new Dictionary<string, object> { { "givenName", "Anna" }, { "sn", "Berg" } }));
+
+            var shown = new CALBEREL.XPhone.Model.Converter.XPContactToDisplayStringConverter().Convert(
+                new object[] { contact, CALBEREL.Atlas.ContactList.CLSContactDisplayNameType.DefaultDisplayName }, typeof(object), "team", null);
+
+            Assert.Equal("Anna Berg", ((CALBEREL.XPhone.Model.Converter.XPContactUiData)shown).DisplayName);
+        }
+
         private static T Wait<T>(Func<T> a_value) where T : class
         {
             for (var i = 0; i < 100; i++)
