@@ -10,6 +10,8 @@ namespace Model.Tests
 {
     public class ComponentFlagTests
     {
+        private const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
         [Fact]
         public void AClientWithoutLocalStorageGetsItsSettings()
         {
@@ -35,6 +37,15 @@ namespace Model.Tests
             await toolbar.AddCommand(command, XPEmptyContext.Instance, CALBEREL.Atlas.Model.ATCommandMode.DropDown, null, CALBEREL.Atlas.Model.ATCommandId.Copy, true).ExecuteAsync();
             Assert.Equal(1, asked);
             Assert.Equal(2, run);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task AFederationWithAStateChangeStillWaitingStops()
+        {
+            var federation = Model.Create(XPComponentType.Contacts | XPComponentType.Federation).GetComponent<XPComponentFederation>();
+            typeof(XPComponentFederation).GetMethod("ChangeContactRequestsState", Flags).Invoke(federation, new object[] { 7L, CALBEREL.Atlas.Federation.FederationContactRequestState.Processed });
+
+            await (System.Threading.Tasks.Task)typeof(XPComponentFederation).GetMethod("StopAsync", Flags).Invoke(federation, null);
         }
 
         [Fact]
