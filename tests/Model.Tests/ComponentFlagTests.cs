@@ -49,6 +49,15 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ContactsStartWithoutTheConfiguration()
+        {
+            var contacts = Model.Create(XPComponentType.Contacts).GetComponent<XPComponentContacts>();
+            var info = typeof(XPComponentContacts).GetField("ContactInfoService", Flags).GetValue(contacts);
+
+            info.GetType().GetMethod("StartObserver", Flags).Invoke(info, null);
+        }
+
+        [Fact]
         public void OnlyMissedAndOutgoingCallsShowTheirDuration()
         {
             string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(
