@@ -58,6 +58,16 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ADateInAnotherTimeZoneIsShownOnItsDayThere()
+        {
+            var zone = TimeZoneInfo.CreateCustomTimeZone("UTC+3", TimeSpan.FromHours(3), "UTC+3", "UTC+3");
+            var time = DateTime.SpecifyKind(DateTime.UtcNow.Date.AddDays(-10).AddHours(20), DateTimeKind.Utc);
+
+            Assert.Equal(time.AddHours(3).ToShortDateString(),
+                new XPDateTimeToDisplayStringConverter().Convert(time, typeof(string), new object[] { null, zone }, null));
+        }
+
+        [Fact]
         public void OnlyMissedAndOutgoingCallsShowTheirDuration()
         {
             string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(
