@@ -94,13 +94,8 @@ namespace CALBEREL.XPhone.View.Views
         /// <returns>The pattern interface that corresponds to the specified pattern interface.</returns>
         public override object GetPattern(PatternInterface patternInterface)
         {
-            // For window pattern, defer to the base peer to maintain proper window semantics
-            if (patternInterface == PatternInterface.Window)
-            {
-                // The base peer supplies the Window pattern, because this peer does not
-                // implement the window pattern interface itself.
-                return base.GetPattern(patternInterface);
-            }
+            // The base peer supplies the Window pattern, because this peer does not implement
+            // the window pattern interface itself.
             return base.GetPattern(patternInterface);
         }
     }

@@ -72,11 +72,6 @@ namespace CALBEREL.XPhone.View.Views
 		{
 			// Selection requests are answered by the base lookup, as this peer provides no
 			// selection pattern of its own.
-			if (patternInterface == PatternInterface.Selection)
-			{
-				return base.GetPattern(patternInterface);
-			}
-
 			return base.GetPattern(patternInterface);
 		}
 	}

@@ -365,16 +365,8 @@ public class CtrlFederationContactRequestsAutomationPeer : UserControlAutomation
     
     public override object? GetPattern( PatternInterface patternInterface )
     {
-        switch( patternInterface )
-        {
-            // This peer implements neither Selection nor ItemContainer itself, so these
-            // patterns come from the base peer.
-            case PatternInterface.Selection:
-                return base.GetPattern(patternInterface);
-            case PatternInterface.ItemContainer:
-                return base.GetPattern(patternInterface);
-            default:
-                return base.GetPattern(patternInterface);
-        }
+        // This peer implements neither Selection nor ItemContainer itself, so every pattern
+        // comes from the base peer.
+        return base.GetPattern(patternInterface);
     }
 }

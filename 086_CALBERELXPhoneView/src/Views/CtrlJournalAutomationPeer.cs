@@ -40,9 +40,6 @@ namespace CALBEREL.XPhone.View.Views
         {
             // This peer does not implement ItemContainer itself, so that pattern and all
             // other patterns come from the base peer.
-            if (patternInterface == PatternInterface.ItemContainer)
-                return base.GetPattern(patternInterface);
-
             return base.GetPattern(patternInterface);
         }
     }

@@ -33,10 +33,6 @@ namespace CALBEREL.XPhone.View.Views
         public override object GetPattern(PatternInterface patternInterface)
         {
             // The Window pattern, like every other pattern, is answered by the base class.
-            if (patternInterface == PatternInterface.Window)
-            {
-                return base.GetPattern(patternInterface);
-            }
             return base.GetPattern(patternInterface);
         }
 
