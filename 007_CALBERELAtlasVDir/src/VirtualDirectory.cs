@@ -103,6 +103,11 @@ namespace CALBEREL.Atlas.VDir
                 }
                 m_jobManager.AddJob(a_job);
             }
+            catch
+            {
+                (a_job as VDJobSearch)?.SetRefused();
+                throw;
+            }
             finally
             {
                 m_rwLock.ExitWriteLock();

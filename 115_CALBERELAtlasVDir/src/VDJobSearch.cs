@@ -26,6 +26,7 @@ namespace CALBEREL.Atlas.VDir
         private List<IVDSearchWorker> m_workerList;
         private List<VDAdapterBase> m_adapterList;
         private bool m_cancelPending;
+        private volatile bool m_refused;
         private bool m_started;
         private bool m_done;
         private long m_timeInQueue;
@@ -409,14 +410,13 @@ namespace CALBEREL.Atlas.VDir
                 {
                     // Only the first Cancel does the work, so the job-queue counter in SetDone is
                     // decremented once per job.
-                    if (m_cancelPending)
+                    if (m_cancelPending && !retryOuter)
                     {
                         return;
                     }
 
-                    // m_cancelPending is set before the retry check. If the loop continues, the
-                    // next pass sees the flag and returns, so the queue item is never cancelled on
-                    // that path.
+                    // m_cancelPending is set before the retry check. If the loop continues, this
+                    // call keeps going on the next pass while other Cancel calls return.
                     m_cancelPending = true;
 
 
@@ -426,6 +426,11 @@ namespace CALBEREL.Atlas.VDir
                     {
                         if (JobManager_QueueItem == null)
                         {
+                            // A refused job never gets a queue item, so there is nothing to wait for.
+                            if (m_refused)
+                            {
+                                break;
+                            }
                             retryOuter = true;
                             continue;
                         }
@@ -469,6 +474,15 @@ namespace CALBEREL.Atlas.VDir
                 NotifyExecutionDone();
             }
 
+        }
+
+        /// <summary>
+        /// Called by the virtual directory when it does not queue this job, so a Cancel stops
+        /// waiting for the queue item.
+        /// </summary>
+        public void SetRefused()
+        {
+            m_refused = true;
         }
 
         /// <summary>
