@@ -21,6 +21,7 @@ namespace CALBEREL.Atlas.VDir
 			public long JobDurationAvgValue;
 			public long JobDurationMaxValue;
 			public long JobQueueLengthMaxValue;
+			public long JobQueueLengthValue;
 		}
 		public void Init()
 		{
@@ -130,9 +131,10 @@ namespace CALBEREL.Atlas.VDir
 				long maxLen = 0;
 				lock (st)
 				{
-					// The maximum is taken over single a_count values, not over the running queue
-					// length. Negative counts never lower it.
-					st.JobQueueLengthMaxValue = Math.Max(st.JobQueueLengthMaxValue, a_count);
+					// The maximum is taken over the running queue length. Negative counts never
+					// lower it.
+					st.JobQueueLengthValue += a_count;
+					st.JobQueueLengthMaxValue = Math.Max(st.JobQueueLengthMaxValue, st.JobQueueLengthValue);
 					maxLen = st.JobQueueLengthMaxValue;
 				}
 				// a_count may be negative, which shortens the queue. Only positive counts feed the
