@@ -157,10 +157,10 @@ namespace CALBEREL.Office365.CalendarSync
                 // stop previous sync
                 if (m_started)
                 {
-                    // Uninitialize calls Dispose, which sets m_disposed, so a second Initialize on
-                    // a started instance tears everything down but then keeps going with the
-                    // disposed flag set.
+                    // Uninitialize calls Dispose, which sets m_disposed; the flag is cleared
+                    // again so this instance can be started anew below.
                     Uninitialize();
+                    m_disposed = false;
                 }
 
 
