@@ -56,14 +56,14 @@ namespace CALBEREL.Office365.CalendarSync
         }
 
         /// <summary>
-        /// Throws NullReferenceException for an unknown guid, because GetUserData returns null in
-        /// that case.
+        /// Returns an empty string for an unknown guid, for which GetUserData returns null.
         /// </summary>
         public string GetShortUserInfo(ATGuid a_userGuid)
         {
             lock (m_lock)
             {
-                return GetUserData(a_userGuid).ToShortString();
+                GraphUser userData = GetUserData(a_userGuid);
+                return userData == null ? string.Empty : userData.ToShortString();
             }
         }
 

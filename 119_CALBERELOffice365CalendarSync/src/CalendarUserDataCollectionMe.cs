@@ -67,10 +67,11 @@ namespace CALBEREL.Office365.CalendarSync
         {
             // Calls GetUserData while already holding the lock; this works because Monitor locks
             // are reentrant for the same thread. GetUserData returns null for an unknown guid, and
-            // ToShortString is then called on that result.
+            // an empty string is then returned.
             lock (m_lock)
             {
-                return GetUserData(a_userGuid).ToShortString();
+                GraphUser userData = GetUserData(a_userGuid);
+                return userData == null ? string.Empty : userData.ToShortString();
             }
         }
 
