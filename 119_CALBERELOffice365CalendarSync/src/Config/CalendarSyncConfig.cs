@@ -337,6 +337,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
                 initTraceSerializationSettings(nav);
                 initWatchdogSettings(nav);
                 initOutputSettings(nav);
+                initMailboxCreateListing(nav);
                 initialize(nav);
                 return true;
             }
