@@ -644,9 +644,9 @@ namespace CALBEREL.Office365.CalendarSync.Config
             m_lastWrite = DateTime.UtcNow;
             try
             {
-                // Passes the mailbox-settings cap, not m_writeTimeSettingsMaxMailboxes, as the
+                // Passes the time-settings cap, m_writeTimeSettingsMaxMailboxes, as the
                 // deactivation limit.
-                var write = writeFunc(m_writeMailboxSettingsMaxMailboxes);
+                var write = writeFunc(m_writeTimeSettingsMaxMailboxes);
                 return new Tuple<bool, bool>(false, write);
             }
             catch
