@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using CALBEREL.Atlas.Log;
 using Microsoft.Graph;
@@ -177,9 +178,12 @@ namespace CALBEREL.Office365.CalendarSync.Graph
                 if (eventCollectionPage != null)
                 {
                     eventList.AddRange(eventCollectionPage);
-                    // Paging errors are logged inside GetNextRequestPages and not passed back. The
-                    // list returned here can then hold only the pages read before the error.
-                    GetNextRequestPages(eventCollectionPage, eventList, a_cancelToken, logVerifier);
+                    // Paging errors are logged inside GetNextRequestPages, and the view then
+                    // returns null instead of a partial list.
+                    if (!GetNextRequestPages(eventCollectionPage, eventList, a_cancelToken, logVerifier))
+                    {
+                        return null;
+                    }
                 }
 
                 return eventList;
@@ -214,6 +218,7 @@ namespace CALBEREL.Office365.CalendarSync.Graph
                         eventList.AddRange(eventCollection);
                     }
                 }
+                return true;
             }
             catch (Exception ex)
             {
@@ -455,12 +460,12 @@ namespace CALBEREL.Office365.CalendarSync.Graph
                 {
                     // Immutable ids from the calendar view can be passed here, since both use the
                     // same id form.
-                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(Defines.ConferenceFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(Defines.ConferenceFilter).GetAsync(a_cancelToken);
                 }
                 else
                 {
                     // the account is not me
-                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(Defines.ConferenceFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(Defines.ConferenceFilter).GetAsync(a_cancelToken);
                 }
                 result.Wait(a_cancelToken);
                 return result.Result;
@@ -518,12 +523,12 @@ namespace CALBEREL.Office365.CalendarSync.Graph
                 
                 if (isMeQuery)
                 {
-                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
                 }
                 else
                 {
                     // the account is not me
-                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
                 }
                 result.Wait(a_cancelToken);
                 return result.Result;
@@ -579,12 +584,12 @@ namespace CALBEREL.Office365.CalendarSync.Graph
                 
                 if (isMeQuery)
                 {
-                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Me.Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
                 }
                 else
                 {
                     // the account is not me
-                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request().Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
+                    result = a_serviceClient.Users[a_mail].Calendar.Events[a_eventId].Request(queryOptions.OfType<HeaderOption>()).Select(CalendarViewFilter).Expand(exFilter).GetAsync(a_cancelToken);
                 }
                 result.Wait(a_cancelToken);
                 return result.Result;
