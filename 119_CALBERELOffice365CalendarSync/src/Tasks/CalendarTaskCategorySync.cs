@@ -65,8 +65,8 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
 
         public void SyncCategories()
         {
-            // SyncRequired is cleared only after every step below ran without an exception. After
-            // a failure it stays true, so a later call repeats the whole sync.
+            // SyncRequired is cleared only after every add and remove below succeeded. After a
+            // failure it stays true, so a later call repeats the work that failed.
             if (!SyncRequired)
             {
                 return;
@@ -89,17 +89,22 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                     CategoriesToAdd = getMasterCategoriesToAdd(UserData.Profiles);
                 }
 
+                var added = true;
                 if (hasCategoriesToAdd())
                 {
-                    AddMasterCategories(CancelToken, mail, CategoriesToAdd);
+                    added = AddMasterCategories(CancelToken, mail, CategoriesToAdd);
                 }
 
+                var removed = true;
                 if (hasCategoriesToRemove())
                 {
-                    RemoveMasterCategories(CancelToken, mail);
+                    removed = RemoveMasterCategories(CancelToken, mail);
                 }
 
-                SyncRequired = false;
+                if (added && removed)
+                {
+                    SyncRequired = false;
+                }
             }
             catch (Exception e)
             {
@@ -147,8 +152,8 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
         }
 
         /// <summary>
-        /// Returns false without a cache. An exception from any remote call ends the loop, is
-        /// logged as a warning and gives false. Categories added before it stay in the cache.
+        /// Returns false without a cache or when a category was not added. An exception ends the
+        /// loop, is logged as a warning and gives false. Categories added before it stay in the cache.
         /// </summary>
         bool AddMasterCategories(CancellationToken a_cancelToken, string a_mail, List<string> a_masterCategoriesToAdd)
         {
@@ -164,7 +169,8 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
 
             try
             {
-                foreach (var categoryName in a_masterCategoriesToAdd)
+                var added = true;
+                foreach (var categoryName in a_masterCategoriesToAdd.ToList())
                 {
                     var cat = AddMasterCategory(a_cancelToken, a_mail, categoryName);
                     if (cat != null)
@@ -172,10 +178,14 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                         // Only categories the server returned go into the cache and leave
                         // CategoriesToAdd. Failed names stay for the next run.
                         GraphCategoryCache.Add(cat);
-                        CategoriesToAdd.Remove(cat.DisplayName);
+                        CategoriesToAdd.Remove(categoryName);
+                    }
+                    else
+                    {
+                        added = false;
                     }
                 }
-                return true;
+                return added;
             }
             catch (Exception e)
             {
@@ -185,7 +195,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
             return false;
         }
 
-        void RemoveMasterCategories(CancellationToken a_cancelToken, string a_mail)
+        bool RemoveMasterCategories(CancellationToken a_cancelToken, string a_mail)
         {
             try
             {
@@ -194,25 +204,33 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
                 var categoriesToRemove = GetMasterCategoriesToRemove();
                 if (categoriesToRemove == null)
                 {
-                    return;
+                    return false;
                 }
 
+                var removed = true;
                 // Substring(1) drops the "@" prefix, e.g. "@Busy" removes every "Busy" entry from
                 // CategoriesToRemove.
                 foreach (var category in categoriesToRemove)
                 {
-                    // remove at exchange
-                    RemoveMasterCategory(a_cancelToken, a_mail, category);
+                    // remove at exchange; a failed one stays in the cache and the task variable
+                    if (!RemoveMasterCategory(a_cancelToken, a_mail, category))
+                    {
+                        removed = false;
+                        continue;
+                    }
                     // and cache
                     removeFromCategoryCacheSafe(category);
                     // and task variable
                     removeAllSafe(CategoriesToRemove, category.DisplayName.Substring(1));
                 }
+                return removed;
             }
             catch (Exception e)
             {
                 Logger.WARNING(e);
             }
+
+            return false;
         }
 
         IOutlookUserMasterCategoriesCollectionPage GetMasterCategoriesToRemove()
