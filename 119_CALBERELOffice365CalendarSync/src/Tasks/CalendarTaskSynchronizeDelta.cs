@@ -68,10 +68,10 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
       System.Threading.CancellationToken cancelToken = CancelToken;
       IATLog log = Logger;
       String account;
+      GraphDeltaState deltaState = null;
       try
       {
         bool isQueryPending = false;
-        GraphDeltaState deltaState = null;
         account = Account;
 
         // The delta state is read and switched to in processing inside one update call, so a
@@ -122,7 +122,7 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
           deltaStateUpdate.ChangedEvents = null;
         }
         // Replaces whatever is stored with the new state; if the delta query returned null, null
-        // is stored. On an exception the state stays in processing.
+        // is stored. On an exception the state is cleared in the catch block.
         a_calendarService.SetDeltaState(UserGuid, (GraphDeltaState dState) =>
                 {
                   if (deltaStateUpdate != null)
@@ -138,6 +138,18 @@ namespace CALBEREL.Office365.CalendarSync.Tasks
       catch (Exception excp)
       {
         log.ERROR(excp);
+        // Clears the state this task marked as in processing so later tasks for the mailbox can run.
+        if (deltaState != null)
+        {
+          try
+          {
+            a_calendarService.SetDeltaState(UserGuid, (GraphDeltaState dState) => null);
+          }
+          catch (Exception resetExcp)
+          {
+            log.ERROR(resetExcp);
+          }
+        }
       }
 
       return false;
