@@ -62,7 +62,7 @@ namespace CALBEREL.Office365.CalendarSync.Tracing {
                 // Only fills in the directory when none was set through TraceDirectory, so a
                 // directory set before Open is kept.
                 if (string.IsNullOrEmpty(m_directory)) {
-                    m_directory = GetDefaultTraceDirectory();
+                    m_directory = m_userDirectory;
                 }
                 // Creates the directory (plus the o365 subdirectory when enabled) so that later
                 // writes need not create it.
