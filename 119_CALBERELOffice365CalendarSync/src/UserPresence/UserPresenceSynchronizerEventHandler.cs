@@ -69,10 +69,9 @@ namespace CALBEREL.Office365.CalendarSync.UserPresence
             var succeeded = false;
             try
             {
-                // UpdateAppointments returns false on its own errors, and that value is ignored
-                // here, so only an exception closes the client.
-                client.UpdateAppointments(a_appointmentList);
-                succeeded = true;
+                // UpdateAppointments returns false on its own errors; that value or an exception
+                // closes the client.
+                succeeded = client.UpdateAppointments(a_appointmentList);
             }
             catch (Exception eX)
             {
@@ -80,7 +79,7 @@ namespace CALBEREL.Office365.CalendarSync.UserPresence
             }
             if (!succeeded)
             {
-                // The client is dropped after a thrown failure so the next send reconnects.
+                // The client is dropped after a failure so the next send reconnects.
                 closeClientSynced();
                 return false;
             }
