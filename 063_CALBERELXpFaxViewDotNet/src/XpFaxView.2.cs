@@ -757,7 +757,7 @@ namespace CALBEREL.XpFaxViewDotNet
                     else
                         return DateTime.MinValue;
                 }
-                else if (RadioButtonTransTimeManual.Visible)
+                else if (displayRadioButtonTransTimeManual)
                     return null;
                 else
                     return DateTime.MinValue;
@@ -768,7 +768,7 @@ namespace CALBEREL.XpFaxViewDotNet
                 // "as soon as possible", mirroring the getter.
                 if (value == null)
                 {
-                    if (RadioButtonTransTimeManual.Visible)
+                    if (displayRadioButtonTransTimeManual)
                         RadioButtonTransTimeManual.Checked = true;
                     else
                         RadioButtonTransTimeAsSoonAsPossible.Checked = true;
@@ -780,6 +780,8 @@ namespace CALBEREL.XpFaxViewDotNet
                 else if (value.Value.Subtract(System.DateTime.Now).TotalMinutes >= 5d)
                 {
                     RadioButtonTransTime.Checked = true;
+                    if (value.Value < DateTimePickerTransTime.MinDate)
+                        DateTimePickerTransTime.MinDate = value.Value.Date;
                     DateTimePickerTransTime.Value = value.Value;
                     // The time part is written as 24-hour "HH:mm" so the getter can split it on
                     // ':' again.

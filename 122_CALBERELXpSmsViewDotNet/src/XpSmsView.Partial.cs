@@ -247,7 +247,7 @@ namespace CALBEREL.XpSmsViewDotNet
                         return DateTime.MinValue;
                     }
                 }
-                else if (this.RadioButtonTransTimeManual.Visible)
+                else if (this.displayRadioButtonTransTimeManual)
                 {
                     return null;
                 }
@@ -262,7 +262,7 @@ namespace CALBEREL.XpSmsViewDotNet
                 {
                     // A null value falls back to "as soon as possible" when the manual option is
                     // hidden, so a hidden radio button is never checked.
-                    if (this.RadioButtonTransTimeManual.Visible)
+                    if (this.displayRadioButtonTransTimeManual)
                     {
                         this.RadioButtonTransTimeManual.Checked = true;
                     }
@@ -278,6 +278,10 @@ namespace CALBEREL.XpSmsViewDotNet
                 else if (value.Value.Subtract(DateTime.Now).TotalMinutes >= 5)
                 {
                     this.RadioButtonTransTime.Checked = true;
+                    if (value.Value < this.DateTimePickerTransTime.MinDate)
+                    {
+                        this.DateTimePickerTransTime.MinDate = value.Value.Date;
+                    }
                     this.DateTimePickerTransTime.Value = value.Value;
                     this.MaskedTextBoxTransTime.Text = value.Value.ToString("HH:mm");
                 }
