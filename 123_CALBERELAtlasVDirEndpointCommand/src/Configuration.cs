@@ -217,8 +217,8 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
 
 
         /// <summary>
-        /// Without a schema the default mapping comes from VDConfigSchema.DefaultSchema. The
-        /// mapping it returns is a shared static instance.
+        /// Without a schema the default mapping comes from VDConfigSchema.DefaultSchema. Each
+        /// configuration gets its own new mapping.
         /// </summary>
         private void InitWithDefaultValues(VDConfigSchema a_configSchema=null)
         {

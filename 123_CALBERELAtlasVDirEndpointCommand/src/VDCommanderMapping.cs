@@ -16,7 +16,6 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
 
         private readonly VDConfigSchema _schema;
 
-        private static VDMapping _defaultMapping = null;
         private static readonly IVDTransferStrategySettings DefaultTransferStrategySettings = new VDCopyTransferStrategySettings();
 
 
@@ -236,25 +235,20 @@ namespace CALBEREL.Atlas.VDir.Endpoint.Commander
         }
 
         /// <summary>
-        /// The first call builds and caches the mapping. Later calls return that same shared
-        /// instance and ignore a_schema, so changes made by any caller affect all others.
+        /// Each call builds a new mapping from a_schema, so changes made by one caller do not
+        /// affect others.
         /// </summary>
         public static VDMapping CreateDefaultMapping(VDConfigSchema a_schema)
         {
-            if (_defaultMapping != null)
-            {
-                return _defaultMapping;
-            }
-
-            _defaultMapping = new VDMapping {Name = Key};
+            var mapping = new VDMapping {Name = Key};
             var fieldMappings = new VDCommanderMapping(a_schema);
             IVDMappingEnumerator en = fieldMappings.GetEnumerator();
             while (en.MoveNext())
             {
-                _defaultMapping.AddMappingEntry(en.Current);
+                mapping.AddMappingEntry(en.Current);
             }
 
-            return _defaultMapping;
+            return mapping;
         }
 
 
