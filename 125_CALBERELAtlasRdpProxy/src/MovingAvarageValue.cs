@@ -77,9 +77,9 @@ namespace CALBEREL.Atlas.RdpProxy
                     {
                         DateTime newSampleTime = DateTime.Now;
                         TimeSpan diff = newSampleTime - m_lastSampleTime;
-                        // After a gap longer than the horizon the old value is discarded; this
-                        // also applies when the horizon is TimeSpan.Zero and any time has passed.
-                        if (diff > m_horizont)
+                        // After a gap as long as the horizon or longer the old value is
+                        // discarded; with a horizon of TimeSpan.Zero every sample replaces it.
+                        if (diff >= m_horizont)
                         {
                             m_value = a_value;
                         }
