@@ -50,7 +50,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
 				/// string, 001F a Unicode string and 0102 binary.
 				/// </summary>
 				public const String EMAIL1_PR_SMTP_ADDRESS   = @"http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
-				public const String CITY2_PR_HOME_ADDRESS_CITY_W  = @"/http://schemas.microsoft.com/mapi/proptag/0x3A59001F";
+				public const String CITY2_PR_HOME_ADDRESS_CITY_W  = @"http://schemas.microsoft.com/mapi/proptag/0x3A59001F";
 				public const String CNO2_PR_HOME_TELEPHONE_NUMBER_W  = @"http://schemas.microsoft.com/mapi/proptag/0x3A09001F";
 				public const String COUNTRY1_PR_BUSINESS_ADDRESS_COUNTRY_W  = @"http://schemas.microsoft.com/mapi/proptag/0x3A26001F";
 				public const String COUNTRY2_PR_HOME_ADDRESS_COUNTRY_W  = @"http://schemas.microsoft.com/mapi/proptag/0x3A5A001F";
