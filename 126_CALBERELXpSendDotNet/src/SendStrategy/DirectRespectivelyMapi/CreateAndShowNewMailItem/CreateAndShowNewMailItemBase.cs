@@ -54,6 +54,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.CreateAndSho
     {
       object outlookApplication = null;
       object mailItem = null;
+      bool mutexOwned = false;
       this.UmItem = a_UmItem;
 
       try
@@ -61,7 +62,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.CreateAndSho
         // The named mutex is system-wide, so only one process at a time can create and show a
         // form; the wait gives up after six minutes.
         this._mutex = new Mutex(false, "XpSendDotNetShowMailItem");
-        _mutex.WaitOne(TimeSpan.FromMinutes(6));
+        mutexOwned = _mutex.WaitOne(TimeSpan.FromMinutes(6));
         Before_Start_Outlook();
 
         if (this._olAutomation.Try_StartOutlook((x) => outlookApplication = x) == false) {
@@ -95,6 +96,10 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.CreateAndSho
         if (abandonedMutexException.Mutex != null) {
           abandonedMutexException.Mutex.ReleaseMutex();
         }
+        else {
+          // The wait took the abandoned mutex, so the finally block releases it.
+          mutexOwned = true;
+        }
 
       }
       finally
@@ -108,10 +113,12 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.CreateAndSho
           // ReSharper disable once RedundantArgumentDefaultValue
           ReleaseComObjectSafe.Execute(outlookApplication, mailItem);
         }
-        // The mutex is released whenever it was created, so every path that takes it must reach
+        // The mutex is released whenever it was acquired, so every path that takes it must reach
         // this block.
         if (this._mutex != null) {
-          this._mutex.ReleaseMutex();
+          if (mutexOwned) {
+            this._mutex.ReleaseMutex();
+          }
           this._mutex.Close();
         }
 
