@@ -88,6 +88,11 @@ namespace CALBEREL.XpSendDotNet.SendViaMailItem
                     return false;
                 }
             }
+            catch (System.IO.IOException exc)
+            {
+                errorMsg = exc.Message;
+                return false;
+            }
             finally
             {
                 // Runs on every return path, including early returns and exceptions; an exception

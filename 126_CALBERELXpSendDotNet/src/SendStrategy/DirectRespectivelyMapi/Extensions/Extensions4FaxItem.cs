@@ -44,12 +44,16 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.Extensions
             }
 
             string path2AttachmentFile = string.Empty;
-            // Errors are discarded. A failed save returns a list holding one empty string, not an
-            // empty list.
+            string saveErrMsg = null;
+            // A failed save throws an IOException carrying the error message.
             a_faxItem.Save_Stream_2_File(
                 a_faxItem.AttachmentStream,
                 x => { path2AttachmentFile = x; },
-                errMsg => { });
+                errMsg => { saveErrMsg = errMsg; });
+            if (saveErrMsg != null)
+            {
+                throw new System.IO.IOException(saveErrMsg);
+            }
 
             return new List<string>() { path2AttachmentFile};
         }
@@ -67,10 +71,15 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.Extensions
             }
 
             string path2AttachmentFile = string.Empty;
+            string saveErrMsg = null;
             a_faxItem.Save_Stream_2_File(
                 a_faxItem.AttachmentStreamSentItem,
                 x => { path2AttachmentFile = x; },
-                errMsg => { });
+                errMsg => { saveErrMsg = errMsg; });
+            if (saveErrMsg != null)
+            {
+                throw new System.IO.IOException(saveErrMsg);
+            }
 
             return new List<string>() { path2AttachmentFile };
         }
