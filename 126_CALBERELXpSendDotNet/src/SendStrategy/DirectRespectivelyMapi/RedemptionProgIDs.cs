@@ -56,15 +56,13 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             get
             {
                 // The bitness is re-checked on every access, and every access logs through
-                // Out_Log_Debug. If there are no subscribers, the event invocation throws a
-                // NullReferenceException.
+                // Out_Log_Debug. If there are no subscribers, nothing is logged.
                 var retVal = 
                     OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.MAPIUtils_x86 : 
                         RedemptionProgIDs.MAPIUtils_x64;
-                // Out_Log_Debug must have a subscriber before any ProgID is read, otherwise this
-                // line throws.
-                Out_Log_Debug(obj: $"{LogPrefix} MAPIUtils: '{retVal}'");
+                // Out_Log_Debug needs no subscriber; without one this line logs nothing.
+                Out_Log_Debug?.Invoke(obj: $"{LogPrefix} MAPIUtils: '{retVal}'");
                 return retVal;
             }
         }
@@ -85,7 +83,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
                     OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.SafeMailItem_x86 : 
                         RedemptionProgIDs.SafeMailItem_x64;
-                Out_Log_Debug(obj: $"{LogPrefix} SafeMailitem: '{retVal}'");
+                Out_Log_Debug?.Invoke(obj: $"{LogPrefix} SafeMailitem: '{retVal}'");
                 return retVal;
             }
         }
@@ -106,7 +104,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
                     OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.MAPITable_x86 : 
                         RedemptionProgIDs.MAPITable_x64;
-                Out_Log_Debug(obj: $"{LogPrefix} MAPITable: '{retVal}'");
+                Out_Log_Debug?.Invoke(obj: $"{LogPrefix} MAPITable: '{retVal}'");
                 return retVal;
             }
         }
@@ -127,7 +125,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
                     OutlookBitness.Get() == OutlookBitnesses.x86 ? 
                         RedemptionProgIDs.RdoSession_x86 : 
                         RedemptionProgIDs.RdoSession_x64;
-                Out_Log_Debug(obj: $"{LogPrefix} RdoSession: '{retVal}'");
+                Out_Log_Debug?.Invoke(obj: $"{LogPrefix} RdoSession: '{retVal}'");
                 return retVal;
             }
         }
