@@ -136,11 +136,11 @@ namespace CALBEREL.AddIn.Outlook.Common {
             string a_path,
             Action<bool> out_exists,
             Action<string> out_errMsg) {
-            // out_exists is called only when the key opens, and then always with true; for a
-            // missing key it is never called and the error callback gets the message.
-            Try_OpenSubKey(a_root, a_path,
+            // A missing key reports false, and the error callback gets the message.
+            if (!Try_OpenSubKey(a_root, a_path,
                 key => out_exists(key != null),
-                out_errMsg);
+                out_errMsg))
+                out_exists(false);
             // Always returns true, whatever the open reported.
             return true;
         }

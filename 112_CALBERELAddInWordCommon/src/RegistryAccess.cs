@@ -135,11 +135,11 @@ namespace CALBEREL.AddIn.Word.Common
 
 		public static bool Try_SubKey_Exists(RegistryKey a_root, string a_path, Action<bool> out_exists, Action<string> out_errMsg)
 		{
-			// The callback runs only for a key that opened, so out_exists gets true or is not
-			// called at all; a missing key is reported through out_errMsg.
-			Try_OpenSubKey(a_root, a_path, x => {
+			// A missing key reports false to out_exists and its message through out_errMsg.
+			if (!Try_OpenSubKey(a_root, a_path, x => {
 				out_exists(x != null);
-			}, out_errMsg);
+			}, out_errMsg))
+				out_exists(false);
 
 			// Always true, even when the key is missing; callers have to look at the value given
 			// to out_exists.

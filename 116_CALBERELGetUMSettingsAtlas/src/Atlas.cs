@@ -534,9 +534,9 @@ namespace CALBEREL.GetUMSettings.Atlas
 									Action<Boolean> out_exists,
 									Action<string> out_errMsg)
 		{
-			// out_exists is called only when the key opened, and then always with true. The method
-			// returns true whatever happens.
-			Try_OpenSubKey(a_root, a_path, (RegistryKey x) => { out_exists(x != null); }, out_errMsg);
+			// A missing key reports false. The method returns true whatever happens.
+			if (false == Try_OpenSubKey(a_root, a_path, (RegistryKey x) => { out_exists(x != null); }, out_errMsg))
+				out_exists(false);
 			return true;
 		}
 

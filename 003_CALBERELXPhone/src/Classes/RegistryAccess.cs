@@ -79,11 +79,12 @@ namespace CALBEREL.XPhone.Classes
         }
 
         /// <summary>
-        /// out_exists is called only when the key opens; the result is always true.
+        /// A missing key reports false through out_exists; the result is always true.
         /// </summary>
         public static bool Try_SubKey_Exists(RegistryKey a_root, string a_path, Action<bool> out_exists, Action<string> out_errMsg)
         {
-            Try_OpenSubKey(a_root, a_path, false, a_key => out_exists(true), out_errMsg);
+            if (!Try_OpenSubKey(a_root, a_path, false, a_key => out_exists(true), out_errMsg))
+                out_exists(false);
             return true;
         }
 

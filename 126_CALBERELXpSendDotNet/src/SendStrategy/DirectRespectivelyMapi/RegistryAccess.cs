@@ -46,14 +46,22 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
         /// </summary>
         public static bool Try_SubKey_Exists(RegistryKey a_root, string a_path, Action<bool> out_exists, Action<string> out_errMsg)
         {
+            var reported = false;
+
             Try_OpenSubKey(
                 a_root: a_root,
                 a_path: a_path,
                 out_key: key =>
                 {
+                    reported = true;
                     out_exists(obj: key != null);
                 },
                 out_errMsg: out_errMsg);
+
+            if (!reported)
+            {
+                out_exists(obj: false);
+            }
 
             // hilfreiche Log-Meldungen weiter oben im Callstack
             // return true wegen Fehlerfreiheit
