@@ -32,7 +32,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SendViaMapi
         /// <summary>
         /// Each step reports a failure and stops, so later steps run only on an item whose earlier
         /// properties were set. Session, profile, logon and item-creation failures report a false
-        /// SendResult. Property and header failures return without calling out_sendResult at all.
+        /// SendResult. Property and header failures report a false SendResult as well.
         /// </summary>
         public void Execute(T a_umItem, UMSettings a_umSettings, Action<SendResult> out_sendResult)
         {
@@ -93,25 +93,25 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SendViaMapi
                 rdoMailItem,
                 "MessageClass",
                 MsgClass,
-                errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set MessageClass")); return; }
 
             if (!Redemption.Try_RDO_SetProperty(
                 rdoMailItem,
                 "Subject",
                 Subject,
-                errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set Subject")); return; }
 
             if (!Redemption.Try_RDO_SetProperty(
                 rdoMailItem,
                 "Body",
                 Body,
-                errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set Body")); return; }
 
             if (!Redemption.Try_RDO_SetSmtpHeader(
                 rdoMailItem,
                 "Importance",
                 Importance.ToSmtpHeaderImportance(),
-                errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set Importance header")); return; }
 
             // The "DateTime" option is sent as UTC date and time headers. Example: local 2:30:00
             // PM at UTC+2 gives DateUTC "yyyyMMdd" of that day and TimeUTC "123000". Any other
@@ -130,13 +130,13 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SendViaMapi
                     rdoMailItem,
                     "DateUTC",
                     utcDate,
-                    errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                    errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set DateUTC header")); return; }
 
                 if (!Redemption.Try_RDO_SetSmtpHeader(
                     rdoMailItem,
                     "TimeUTC",
                     utcTime,
-                    errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                    errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set TimeUTC header")); return; }
             }
             else
             {
@@ -144,7 +144,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SendViaMapi
                 rdoMailItem,
                 "SendOptions",
                 SendOption,
-                errMsg => { Fire_Out_Log_Error(errMsg); })) { return; }
+                errMsg => { Fire_Out_Log_Error(errMsg); })) { out_sendResult(new SendResult(false, $"Could not set SendOptions header")); return; }
             }
 
             string to = string.Empty;
