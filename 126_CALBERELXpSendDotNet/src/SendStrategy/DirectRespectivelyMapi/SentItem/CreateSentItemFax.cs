@@ -64,11 +64,11 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi.SentItem
                                                   Fire_Out_Log_Error))
                 return false;
 
-            // ConfSuccess takes the item's IsConfigFailedFax flag combined with the server's
+            // ConfSuccess takes the item's IsConfigSuccessFax flag combined with the server's
             // IsConfigSuccessFax setting.
             if (!Redemption.Try_RDO_SetSmtpHeader(a_rdoMailItem, 
                                                   "ConfSuccess", 
-                                                  GetValuePossiblyChangeableByUser.Execute(UmItem.IsConfigFailedFax, UmSettings.FaxSettings.IsConfigSuccessFax), 
+                                                  GetValuePossiblyChangeableByUser.Execute(UmItem.IsConfigSuccessFax, UmSettings.FaxSettings.IsConfigSuccessFax), 
                                                   Fire_Out_Log_Error))
                 return false;
 
