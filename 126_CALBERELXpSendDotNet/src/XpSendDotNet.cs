@@ -27,7 +27,7 @@ namespace CALBEREL.XpSendDotNet
         private readonly GetSendStrategyKey _getSendStrategyKey;
         private readonly GetClientSettings.Atlas.GetClientSettings _getClientSettings;
 
-        private static ManualResetEvent mEvent = new ManualResetEvent(false);
+        private ManualResetEvent mEvent = new ManualResetEvent(false);
         private static readonly TimeSpan WaitForSignalSettingsTimeout = TimeSpan.FromSeconds(60);
 
         private IGetUMSettings getUMSettings;
@@ -55,9 +55,8 @@ namespace CALBEREL.XpSendDotNet
             // resolver.
             _getClientSettings.Out_GetWorkplaceInformations += x => _getSendStrategyKey.In_GetWorkplaceInfos(x);
 
-            // The event is static, so this assignment replaces the one shared by all instances.
-            // Waits in any instance then depend on the settings load started by the newest
-            // instance.
+            // The event belongs to this instance, so waits in this instance depend only on the
+            // settings load started by this instance.
             mEvent = new ManualResetEvent(false);
 
             getUMSettings = new UMSettingsAtlas();
