@@ -47,7 +47,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 
         private static readonly Guid PKEY_Property1 = new Guid("b3f8fa53-0004-438e-9003-51a46e139bfc");
 
-        private static readonly Regex m_mmdevicePropertyParse = new Regex(@"vid_(?<Vid>[^&]*)&pid_(?<Pid>[^&]*)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex m_mmdevicePropertyParse = new Regex(@"vid_(?<Vid>[^&]*)&pid_(?<Pid>[^&#]*)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         private static readonly IReadOnlyList<MMDevice> m_emptyAudioEndPoints = new List<MMDevice>().AsReadOnly();
 

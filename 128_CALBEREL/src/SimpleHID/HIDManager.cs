@@ -208,7 +208,7 @@ namespace SimpleHID
         #endregion
         #region local:
         private static readonly Regex  m_regExParseProductName = new Regex( @"#(?<Name>[^&]*)", RegexOptions.Compiled);
-        private static readonly Regex  m_regExParseVidPid = new Regex( @"#vid_(?<Vid>[^&]*)&pid_(?<Pid>[^&]*)", RegexOptions.Compiled);
+        private static readonly Regex  m_regExParseVidPid = new Regex( @"#vid_(?<Vid>[^&]*)&pid_(?<Pid>[^&#]*)", RegexOptions.Compiled);
         #endregion
         #endregion
     }
