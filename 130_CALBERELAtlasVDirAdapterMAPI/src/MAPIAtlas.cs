@@ -703,10 +703,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             }
 
             char[] sep = DefaultSeparators;
-            // Split cuts at every separator, so only the first value part is kept: "-dir:C:\x"
-            // gives the value "C", and the rest is lost. "-k=" gives an empty value, and "-:v" is
+            // Split cuts at the first separator only, so the value keeps the rest: "-dir:C:\x"
+            // gives the value "C:\x". "-k=" gives an empty value, and "-:v" is
             // refused because the name is empty.
-            string[] aParts = sParse.Split(sep);
+            string[] aParts = sParse.Split(sep, 2);
             if (null == aParts)
             {
                 return false;
@@ -799,8 +799,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             }
             else
             {
-                // The same split applies as in TryParse: the value stops at the next ':' or '='.
-                string[] aParts = sParse.Split(DefaultSeparators);
+                // The same split applies as in TryParse: the value is everything after the first ':' or '='.
+                string[] aParts = sParse.Split(DefaultSeparators, 2);
                 if (null == aParts)
                 {
                     return false;

@@ -35,7 +35,7 @@ namespace MapiAdapters.Tests
             Assert.Equal(ATLogLevel.Debug, handedLevel);
         }
 
-        /// <summary>-key:value and /key=value switches; only the first part after the separator is the value.</summary>
+        /// <summary>-key:value and /key=value switches; everything after the first separator is the value.</summary>
         [Fact]
         public void CommandLineSwitchesOverrideByKey()
         {
@@ -46,7 +46,7 @@ namespace MapiAdapters.Tests
             Assert.Equal("Kontakte", parser["folder"].Value);
             Assert.Null(parser["other"]);
 
-            Assert.Equal("C", MAPICommandLineArg.Parse("-dir:C:\\x").Value);
+            Assert.Equal("C:\\x", MAPICommandLineArg.Parse("-dir:C:\\x").Value);
             Assert.Null(MAPICommandLineArg.Parse("-:v"));
         }
     }
