@@ -638,12 +638,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                         // Args is write-once, so it must be set on the fresh instance before
                         // initializeEx reads the -adn: argument through GetArgAdapterDisplayName.
                         l_tempinstance.Args = a_args;
-                        // The instance is published before initializeEx runs, so a thread passing
-                        // the unlocked check at that moment can receive an instance whose
-                        // configuration is still being read.
+                        // The instance is published only after initializeEx has run, so a thread
+                        // passing the unlocked check never receives a half-read configuration.
+                        l_tempinstance.initializeEx (a_fnSetLocalConfig);
+                        l_tempinstance.CheckProfileSettingsForConsistency ();
                         s_instance = l_tempinstance;
-                        s_instance.initializeEx (a_fnSetLocalConfig);
-                        s_instance.CheckProfileSettingsForConsistency ();
                     }
                     l_instance = s_instance;
                 }
@@ -1140,14 +1139,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                     }
                 }
                 if (null != l_navigator) {
-                    // Every child node is read, including text and comment nodes; children whose
-                    // value is empty are dropped by add().
+                    // Every child node except comments is read, including text nodes; children
+                    // whose value is empty are dropped by add().
                     XPathNodeIterator l_iterServers = l_navigator.SelectChildren (XPathNodeType.All);
                     if (null != l_iterServers) {
                         l_serverList = new Dictionary<String, String> ();
                         foreach (var node in l_iterServers) {
                             XPathNavigator l_navChild = node as XPathNavigator;
-                            if (null != l_navChild) {
+                            if (null != l_navChild && XPathNodeType.Comment != l_navChild.NodeType) {
                                 getValue (l_navChild, out sValue);
                                 add (sValue, l_serverList);
                             }
@@ -1188,7 +1187,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                         l_fileLogMailboxList = new Dictionary<String, String> ();
                         foreach (var node in l_iterFileLogMailboxes) {
                             XPathNavigator l_navChild = node as XPathNavigator;
-                            if (null != l_navChild) {
+                            if (null != l_navChild && XPathNodeType.Comment != l_navChild.NodeType) {
                                 getValue (l_navChild, out sValue);
                                 add (sValue, l_fileLogMailboxList);
                             }

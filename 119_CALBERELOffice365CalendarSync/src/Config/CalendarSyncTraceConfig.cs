@@ -158,7 +158,7 @@ namespace CALBEREL.Office365.CalendarSync.Config
                         foreach (object oNav in iterC)
                         {
                             XPathNavigator subNavC = oNav as XPathNavigator;
-                            if (subNavC != null)
+                            if (subNavC != null && subNavC.NodeType != XPathNodeType.Comment)
                             {
                                 getValue(subNavC, out valueS);
                                 add(valueS, mailboxes);
