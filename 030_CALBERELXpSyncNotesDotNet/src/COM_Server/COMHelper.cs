@@ -21,6 +21,21 @@ namespace CALBEREL.XpSyncNotesDotNet.COM_Server
             [MarshalAs(UnmanagedType.Interface)] object ptlib,
             [MarshalAs(UnmanagedType.BStr)]string szFullPath,
             [MarshalAs(UnmanagedType.BStr)]string szHelpDir);
+
+        [ComImport, Guid("00020406-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        private interface ICreateTypeLib
+        {
+            IntPtr CreateTypeInfo([MarshalAs(UnmanagedType.LPWStr)] string szName, System.Runtime.InteropServices.ComTypes.TYPEKIND tkind);
+            void SetName([MarshalAs(UnmanagedType.LPWStr)] string szName);
+            void SetVersion(short wMajorVerNum, short wMinorVerNum);
+            void SetGuid(ref Guid guid);
+            void SetDocString([MarshalAs(UnmanagedType.LPWStr)] string szDoc);
+            void SetHelpFileName([MarshalAs(UnmanagedType.LPWStr)] string szHelpFileName);
+            void SetHelpContext(int dwHelpContext);
+            void SetLcid(int lcid);
+            void SetLibFlags(uint uLibFlags);
+            void SaveAllChanges();
+        }
         #endregion
 
         private static string assemblyInGac =
@@ -203,9 +218,11 @@ namespace CALBEREL.XpSyncNotesDotNet.COM_Server
 
                 cls_TLBCreatorNotifySink sink = new cls_TLBCreatorNotifySink();
                 TypeLibConverter tLConverter = new TypeLibConverter();
-                // Generates a type library from XpSyncInterface.dll and registers it under the tlb
-                // path. The sink resolves no referenced assemblies.
-                RegisterTypeLib(tLConverter.ConvertAssemblyToTypeLib(m_asm, tlb, TypeLibExporterFlags.None, sink), tlb, null);
+                // Generates a type library from XpSyncInterface.dll, saves it to the tlb path and
+                // registers it there. The sink resolves no referenced assemblies.
+                object typeLib = tLConverter.ConvertAssemblyToTypeLib(m_asm, tlb, TypeLibExporterFlags.None, sink);
+                ((ICreateTypeLib)typeLib).SaveAllChanges();
+                Marshal.ThrowExceptionForHR(RegisterTypeLib(typeLib, tlb, null));
 
                 return true;
             }

@@ -27,6 +27,21 @@ namespace CALBEREL.XpSyncOutlookOM
               [MarshalAs(UnmanagedType.BStr)] string szFullPath,
               [MarshalAs(UnmanagedType.BStr)] string szHelpDir);
 
+        [ComImport, Guid("00020406-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+        private interface ICreateTypeLib
+        {
+            IntPtr CreateTypeInfo([MarshalAs(UnmanagedType.LPWStr)] string szName, System.Runtime.InteropServices.ComTypes.TYPEKIND tkind);
+            void SetName([MarshalAs(UnmanagedType.LPWStr)] string szName);
+            void SetVersion(short wMajorVerNum, short wMinorVerNum);
+            void SetGuid(ref Guid guid);
+            void SetDocString([MarshalAs(UnmanagedType.LPWStr)] string szDoc);
+            void SetHelpFileName([MarshalAs(UnmanagedType.LPWStr)] string szHelpFileName);
+            void SetHelpContext(int dwHelpContext);
+            void SetLcid(int lcid);
+            void SetLibFlags(uint uLibFlags);
+            void SaveAllChanges();
+        }
+
         #region x86
         public static void Register(Type t)
         {
@@ -130,7 +145,9 @@ namespace CALBEREL.XpSyncOutlookOM
                 TypeLibConverter exp = new TypeLibConverter();
                 // Exports a type library from the interface assembly and registers it with the
                 // system, writing the file to the path above.
-                RegisterTypeLib(exp.ConvertAssemblyToTypeLib(asm, path, TypeLibExporterFlags.None, sink), path, null);
+                object typeLib = exp.ConvertAssemblyToTypeLib(asm, path, TypeLibExporterFlags.None, sink);
+                ((ICreateTypeLib)typeLib).SaveAllChanges();
+                Marshal.ThrowExceptionForHR(RegisterTypeLib(typeLib, path, null));
                 RegisterInterfaceHelper(typeof(IC4BGroupWareSync));
                 RegisterInterfaceHelper(typeof(IC4BGroupWareSyncEvents));
                 RegisterInterfaceHelper(typeof(IC4BGroupWareInstall));
