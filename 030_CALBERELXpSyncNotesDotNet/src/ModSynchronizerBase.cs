@@ -233,6 +233,7 @@ namespace CALBEREL.XpSyncNotesDotNet
                 // The flag is cleared again on the normal path and in finally, so an exception or
                 // early return also resets it.
                 IsSyncRunning = true;
+                StopRequested = false;
 
                 InitAUPConnection(syncForm);
 

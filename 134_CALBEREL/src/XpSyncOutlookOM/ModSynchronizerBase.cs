@@ -156,6 +156,7 @@ namespace CALBEREL.XpSyncOutlookOM
             try
             {                
                 IsSyncRunning = true;
+                StopRequested = false;
                 var l_reRun = true;
                 frmSync l_syncForm = null;
                 if (a_showUi)

@@ -178,6 +178,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
       try
       {
         IsSyncRunning = true;
+        StopRequested = false;
         if (SyncForm.Visible)
           SyncForm.Invoke(new MethodInvoker(()=>SyncForm.SetCaptions(a_showUi)));
 
