@@ -2441,7 +2441,7 @@ namespace CALBEREL.Atlas.Telephony
                 }
             }
         }
-        IAsyncResult BeginSetFeatureForward(enumFeatures a_nFeatures, ATTForwardDataList a_listForwardData, enumFeatureForwardFlags a_reset, AsyncCallback a_callback, object a_state)
+        internal IAsyncResult BeginSetFeatureForward(enumFeatures a_nFeatures, ATTForwardDataList a_listForwardData, enumFeatureForwardFlags a_reset, AsyncCallback a_callback, object a_state)
         {
             enumFeatures nFt;
             enumFeatures[] order;

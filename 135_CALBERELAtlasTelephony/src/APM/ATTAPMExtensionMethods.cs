@@ -49,7 +49,7 @@ namespace CALBEREL.Atlas.Telephony.APM
 
         public static System.IAsyncResult BeginSetFeatureForward(this IATTLine a_this, enumFeatures a_nFeatures, ATTForwardDataList a_listForwardData, AsyncCallback a_callback, object a_state)
         {
-            return BeginSetFeatureForward((IntLine)a_this, a_nFeatures, a_listForwardData, a_callback, a_state);
+            return ((IntLine)a_this).BeginSetFeatureForward(a_nFeatures, a_listForwardData, enumFeatureForwardFlags.FWDFLAG_UNKNOWN, a_callback, a_state);
         }
         public static void EndSetFeatureForward(this IATTLine a_this, System.IAsyncResult a_result)
         {
@@ -178,7 +178,7 @@ namespace CALBEREL.Atlas.Telephony.APM
         }
         public static System.IAsyncResult BeginConferenceSetup(this IATTCall a_this, IATTCall a_otherConsultationCall, AsyncCallback a_callback, object a_state)
         {
-            return BeginConferenceSetup((IATTCall)(IntCall)a_this, a_otherConsultationCall, a_callback, a_state);
+            return ((IntCall)a_this).BeginConferenceSetup(a_otherConsultationCall, null, a_callback, a_state);
         }
         /// <summary>
         /// Returns the call produced by the setup and, through a_confMasterCall, the conference
