@@ -1629,7 +1629,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     {
     get
       {
-      // Throws when no Cno-Service is attached.
+      // Empty when no Cno-Service is attached.
       return CnoService.CnoServiceGuid();
       }
     }
@@ -1669,7 +1669,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
     // not be null here when the number has a service, because its Guid is read.
     if ((a_number == null)
         || ((a_number.CnoService == a_cnoService)
-            || (a_cnoService.CnoServiceGuid() == a_number.CnoServiceGuid)))
+            || ((a_number.CnoService != null) && (a_cnoService.CnoServiceGuid() == a_number.CnoServiceGuid))))
       {
       return a_number;
       }
