@@ -142,8 +142,12 @@ namespace CALBEREL.Atlas.Telephony
 
 				this.m_buffer[this.m_tail] = a_src[srcIndex];
 			}
-			// Size is capped at capacity. The head is not moved, so after an overflow it points
-			// into overwritten data instead of the oldest surviving item.
+			// Size is capped at capacity. After an overflow the head moves to the oldest surviving
+			// item, which is the next write slot.
+			if ( this.m_size + a_count > this.m_capacity )
+			{
+				this.m_head = this.m_tail == this.m_capacity ? 0 : this.m_tail;
+			}
 			this.m_size = Math.Min( this.m_size + a_count, this.m_capacity );
 			// Always returns a_count, even when part of the write overwrote earlier data.
 			return a_count;
@@ -162,16 +166,24 @@ namespace CALBEREL.Atlas.Telephony
 			{
 				this.m_tail = 0;
 			}
-			// Unlike the array overload, this is not capped, so an overflowing single Put makes
-			// m_size exceed m_capacity.
-			this.m_size++;
+			// An overflowing single Put keeps m_size at m_capacity and moves the head to the
+			// oldest surviving item.
+			if (this.m_size == this.m_capacity)
+			{
+				this.m_head = this.m_tail;
+			}
+			else
+			{
+				this.m_size++;
+			}
 		}
 
         public void Skip( int a_count )
         {
-            // Skip moves the head but leaves m_size unchanged, and the single subtraction wraps
+            // Skip moves the head and reduces m_size, and the single subtraction wraps
             // correctly only for counts up to the capacity.
             this.m_head += a_count;
+            this.m_size -= a_count;
             if (this.m_head >= this.m_capacity) // Wrap
             {
                 this.m_head -= this.m_capacity;
