@@ -1150,7 +1150,7 @@ namespace CALBEREL.Atlas.Telephony
 
                     // Lines not in m_lines are skipped, so the application only gets events for
                     // lines it received through OnLineAdd.
-                    if (line.IsOpen && m_lines.Contains(line))
+                    if (line != null && line.IsOpen && m_lines.Contains(line))
                     {
                         ATCSServices.SaveInvoke(OnLineChange, this, () => new ATTClientLineEventArgs(line, line.State | line.Flags | enumLineStates.ePENDING_OPEN));
                     }
