@@ -127,6 +127,8 @@ namespace CALBEREL.Atlas.Telephony
                         {
                         if (lv_match.SimpleMode != ATTSimpleForwardMode.Off)
                             {
+                            if (lv_mode == ATTSimpleForwardMode.DoNotDisturb)
+                                continue;
                             lv_match = null;
                             break;
                             }
