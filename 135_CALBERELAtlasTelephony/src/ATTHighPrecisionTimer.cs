@@ -26,6 +26,11 @@ namespace CALBEREL.Atlas.Telephony
         private int m_started;
 
         /// <summary>
+        /// Incremented on each Start; a loop runs only while it matches the value it was started with.
+        /// </summary>
+        private int m_generation;
+
+        /// <summary>
         /// Gibt an, ob der Timer läuft.
         /// </summary>
         public bool IsStarted => m_started == 1;
@@ -74,6 +79,7 @@ namespace CALBEREL.Atlas.Telephony
         {
             // This atomic 0-to-1 switch makes a second Start call a no-op while the timer runs.
             if (Interlocked.CompareExchange(ref m_started, 1, 0) != 0) return;
+            int generation = Interlocked.Increment(ref m_generation);
 
             var watch = Stopwatch.StartNew();                                                         
             long durationMs = 0;
@@ -90,7 +96,7 @@ namespace CALBEREL.Atlas.Telephony
                     try{
                         // The loop exits within about one 10 ms sleep after Stop or Dispose
                         // changes the flag.
-                        while ( m_started == 1 ) {
+                        while ( Volatile.Read(ref m_started) == 1 && Volatile.Read(ref m_generation) == generation ) {
                             // Next own tick?
                             long nextDelay = nextStop - watch.ElapsedMilliseconds;
                             if ( nextDelay <= 0 ) {
