@@ -134,8 +134,8 @@ namespace CALBEREL.Atlas.Telephony
                 if (!string.IsNullOrEmpty(lv_sMod))
                     lv_sb.Append(lv_sMod);
 
-                // For example, "12XXxx" gives ^<cc><ac><home>12[0-9]{2,2}$. Here the second number
-                // is the count of 'x', not the total. A pattern with no X or x accepts any digits
+                // For example, "12XXxx" gives ^<cc><ac><home>12[0-9]{2,4}$. Here the second number
+                // is the total count of 'X' and 'x'. A pattern with no X or x accepts any digits
                 // after the prefix.
                 if (lv_nHidden == 0 && lv_nAmbiguos == 0)
                     lv_sb.Append("[0-9]+$");
@@ -145,7 +145,7 @@ namespace CALBEREL.Atlas.Telephony
                     if (lv_nHidden >= 0)
                         lv_sb.AppendFormat("[0-9]{{{0}", lv_nHidden);
                     if (lv_nAmbiguos > 0)
-                        lv_sb.AppendFormat(",{0}", lv_nAmbiguos);
+                        lv_sb.AppendFormat(",{0}", lv_nHidden + lv_nAmbiguos);
                     lv_sb.Append("}$");
                     }
 
