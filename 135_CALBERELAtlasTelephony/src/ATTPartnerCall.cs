@@ -28,7 +28,7 @@ public class ATTPartnerCall : ICloneable, ISerializable
     {
         info.AddValue("ver", m_streamVersion);
         info.AddValue("state", (uint)m_state);
-        info.AddValue("number", m_number, m_number.GetType());
+        info.AddValue("number", m_number, m_number != null ? m_number.GetType() : typeof(ATTCallNumber));
     }
 
     protected ATTPartnerCall(SerializationInfo info, StreamingContext context)
@@ -81,7 +81,7 @@ public class ATTPartnerCall : ICloneable, ISerializable
     }
     object ICloneable.Clone()
     {
-        return new ATTPartnerCall(m_state, m_number.Clone(false));
+        return new ATTPartnerCall(m_state, m_number?.Clone(false));
     }    
 
 
