@@ -502,9 +502,10 @@ namespace CALBEREL.Atlas.Telephony.Conference
             public ATTCallNumber CallerFromNumber { get { return GetConferenceInfo<ATTCallNumber>("CallerFromNumber", ATTCallNumber.Empty, x => !string.IsNullOrEmpty(x) && !IsComputerAudioCallerFromNumber(x) ? ATTCallNumber.ReadOnly(new ATTCallNumber(x, Room.CnoService, enumCallNumbers.CN_PARTNER, true)) : ATTCallNumber.Empty); } }
 
             /// <summary>
-            /// Treats the value as computer audio when its last 36 characters parse as a Guid. For
-            /// example, "{8509d08e-9688-453b-9816-6adec10ef641}" has 38 characters, and its last 36
-            /// are checked. Values shorter than 36 characters always count as a phone number.
+            /// Treats the value as computer audio when its last 36 characters, after any closing
+            /// braces are trimmed, parse as a Guid. For example, "{8509d08e-9688-453b-9816-6adec10ef641}"
+            /// has 38 characters, and the 36 before its closing brace are checked. Values shorter
+            /// than 36 characters always count as a phone number.
             /// </summary>
             private static bool IsComputerAudioCallerFromNumber(string a_number)
             {
@@ -512,7 +513,9 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
                   // check for pattern {8509d08e-9688-453b-9816-6adec10ef641}
                   var guid = default(ATGuid);
-                  return ATGuid.TryParse(a_number.Substring(a_number.Length - 36), ref guid);
+                  var lValue = a_number.TrimEnd('}');
+                  if (lValue.Length < 36) return false;
+                  return ATGuid.TryParse(lValue.Substring(lValue.Length - 36), ref guid);
             }
             
             /// <summary>
