@@ -65,7 +65,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 
 		    // forceEnglish is computed but never read below.
 		    bool forceEnglish = a_culture.TwoLetterISOLanguageName.ToLower() != "en"
-		                        && Language.TwoLetterISOLanguageName.ToLower() != "en";
+		                        && Language?.TwoLetterISOLanguageName.ToLower() != "en";
 
 			// The lookup order is the requested culture, then the room Language, then the first
 			// non-empty address. It returns empty when nothing matches.
@@ -75,7 +75,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
 			if (number.Item1 != null)
 				return number.Item1;
 
-			number = addresses.FirstOrDefault(x => x.Item2.TwoLetterISOLanguageName == Language.TwoLetterISOLanguageName);
+			number = addresses.FirstOrDefault(x => x.Item2.TwoLetterISOLanguageName == Language?.TwoLetterISOLanguageName);
 			if (number.Item1 != null)
 				return number.Item1;
 
