@@ -460,6 +460,13 @@ namespace CALBEREL.Atlas.Telephony.Conference
       return ret;
     }
 
+    private static bool ListEqual<T>(List<T> a_first, List<T> a_second)
+    {
+      if (a_first == a_second) return true;
+      if (a_first == null || a_second == null) return false;
+      return a_first.SequenceEqual(a_second);
+    }
+
     /// <summary>
     /// Equality operator
     /// </summary>
@@ -469,7 +476,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
         return true;
       if (a_other == null)
         return false;
-      // SequenceEqual throws if either side has a null list, and list order matters.
+      // A null list equals only a null list, and list order matters.
       // RoomCallingNumber is compared with ==, which is by reference unless ATTCallNumber
       // overloads it.
       var ret = Guid == a_other.Guid
@@ -485,9 +492,9 @@ namespace CALBEREL.Atlas.Telephony.Conference
              && RoomCallingNumber == a_other.RoomCallingNumber
              && RoomCallingNumberExt == a_other.RoomCallingNumberExt
              && Capabilities == a_other.Capabilities
-             && EmailAddresses.SequenceEqual(a_other.EmailAddresses)
-             && PossibleFromNumbers.SequenceEqual(a_other.PossibleFromNumbers)
-             && DependCallGuids.SequenceEqual(a_other.DependCallGuids);
+             && ListEqual(EmailAddresses, a_other.EmailAddresses)
+             && ListEqual(PossibleFromNumbers, a_other.PossibleFromNumbers)
+             && ListEqual(DependCallGuids, a_other.DependCallGuids);
       if (!ret) return false;
       // The dial-in data can be null on either side, so it is compared separately: null equals
       // only null.
