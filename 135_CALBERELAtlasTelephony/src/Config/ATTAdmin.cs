@@ -313,6 +313,7 @@ namespace CALBEREL.Atlas.Telephony.Config
 		/// </summary>
 		public void SetObjectWatch(ICollection a_guids, ATTAdminObjectWatch a_watchAdd, ATTAdminObjectWatch a_watchRemove)
 		{
+			var removed = new Dictionary<ATTAdminObjectData, ATTAdminObjectWatch>();
 			var guids = FindGuids(a_guids);
 			lock (m_objects)
 			{
@@ -320,9 +321,15 @@ namespace CALBEREL.Atlas.Telephony.Config
 				{
 					ObjectData data;
 					if (m_objects.TryGetValue(guid, out data))
-						data.SetWatch(a_watchAdd, a_watchRemove);
+					{
+						var bits = data.SetWatch(a_watchAdd, a_watchRemove);
+						ATTAdminObjectWatch prev;
+						removed.TryGetValue(data.Data, out prev);
+						removed[data.Data] = prev | bits;
+					}
 				}
 			}
+			CloseWatch(removed);
 		}
 
 		/// <summary>
