@@ -2657,6 +2657,7 @@ namespace CALBEREL.Atlas.Telephony.Config
             public class VarKeyHidden
             {
                 public const string XccSatelliteGuid = "XccSatelliteGuid";
+                public const string XccFsLogFile = VarKey.XccFsLogFile;
                 public const string XccRtpStartPort = "Switch-rtp-start-port";
                 public const string XccRtpEndPort = "Switch-rtp-end-port";
                 public const string ScreensharingRtpStartPort = "Screensharing-rtp-start-port";
@@ -3044,8 +3045,8 @@ namespace CALBEREL.Atlas.Telephony.Config
             {
                 List<XccAclEntry> aclList = null;
                 // This returns null, not an empty list, when the string is non-empty but contains
-                // no valid entry. Only a null input gives an empty list.
-                if (null == a_aclString)
+                // no valid entry. Only a null or empty input gives an empty list.
+                if (String.IsNullOrEmpty(a_aclString))
                 {
                     aclList = new List<XccAclEntry>();
                 }
@@ -3844,10 +3845,10 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     if (null != Container)
                     {
-                        // This bypasses the wrapper maps and writes straight into the container.
-                        // Detach rebuilds the container map from the wrapper maps, so this value
-                        // is lost at the next Detach.
+                        // This writes into the container and into the visible wrapper map, so the
+                        // value survives Detach rebuilding the container map.
                         Container.VarConfig["AnyDeviceRangePattern"] = value;
+                        this.VarConfig["AnyDeviceRangePattern"] = value;
                     }
                 }
             }
@@ -4223,11 +4224,11 @@ namespace CALBEREL.Atlas.Telephony.Config
                 {
                     Extern = "";
                     String[] configList;
-                    // The entry is split on '|' with empty tokens removed. Exactly 2 or 4 tokens
-                    // are accepted, so "de|1230|+49…" with three tokens is rejected.
+                    // The entry is split on '|' with empty tokens removed. From 2 to 4 tokens
+                    // are accepted.
                     if (!String.IsNullOrEmpty(a_configString) &&
-                        ((2 == (configList = a_configString.Split(new Char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)).Length) ||
-                         (4 == (configList = a_configString.Split(new Char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)).Length)))
+                        ((2 <= (configList = a_configString.Split(new Char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)).Length) &&
+                         (4 >= configList.Length)))
                     {
                         System.Globalization.CultureInfo a_lang = new System.Globalization.CultureInfo(configList[0]);
                         // Only German, English, Italian and French are accepted. Other languages
