@@ -269,6 +269,8 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
             XmlDocument xDoc = new XmlDocument();
             var xDP = xDoc.CreateElement("DPDialParam");
             this.ToXML(xDP);
+            xDP.RemoveAttribute("Guid");
+            xDP.RemoveAttribute("LastModified");
             dpNew.FromXML(xDP, a_name);
 
             return dpNew;
@@ -1262,9 +1264,9 @@ if(n.Count + m.Count > 0) Output.AddMatchReplace(""^"" +
                 Version = (ATTDPConfigVersion)GetVarConfigInt("Version", 2);
                 //if display format is custom, keep original string in VarConfig
                 if (DefaultLineToDisplayFormat == ATTDPNumberDisplayFormat.Custom)
-                    this.VarConfigUnproteced["DefaultLineToDisplayFmt"] = a_config.GetVarConfigString("DefaultLineToDisplayFmt", "0");
+                    AddVarConfig("DefaultLineToDisplayFmt", a_config.GetVarConfigString("DefaultLineToDisplayFmt", "0"));
                 if (DefaultPhoneToDisplayFormat == ATTDPNumberDisplayFormat.Custom)
-                    this.VarConfigUnproteced["DefaultPhoneToDisplayFmt"] = a_config.GetVarConfigString("DefaultPhoneToDisplayFmt", "0");
+                    AddVarConfig("DefaultPhoneToDisplayFmt", a_config.GetVarConfigString("DefaultPhoneToDisplayFmt", "0"));
 
                 ATTDPExtensionMethods.LoadFromConfig(DisplayToDialable, a_config.RR_DisplayToDialable);
                 ATTDPExtensionMethods.LoadFromConfig(DisplayToDisplay, a_config.RR_DisplayToDisplay);
