@@ -227,7 +227,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam {
 
         #region persistence
         void IATTDPConfigInternal.FromConfig(ATTDialParamObjectSerial a_config) {
-            this.FromConfig(a_config);
+            this.FromConfig(a_config)();
         }
         internal Action FromConfig(ATTDialParamObjectSerial a_config) {
             if (a_config == null) {
