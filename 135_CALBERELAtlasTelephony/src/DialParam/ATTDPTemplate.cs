@@ -181,6 +181,8 @@ namespace CALBEREL.Atlas.Telephony.DialParam
 
             var ret = CreateNew(Root, a_name);
 
+            var newGuid = ret.Guid;
+            var newLastModified = ret.LastModified;
             var xml = new XmlDocument();
             var element = xml.CreateElement("DPTemplate");
             // Name, description and all lists travel through XML so the copy shares no list
@@ -190,6 +192,9 @@ namespace CALBEREL.Atlas.Telephony.DialParam
             // Copying carries the source's IsReadonly flag through FromXML, so it is reset here to
             // leave every copy editable even when the source is read-only.
             ret.IsReadonly = false;
+            // The copy keeps its own identity instead of the source's guid and timestamp.
+            ret.Guid = newGuid;
+            ret.LastModified = newLastModified;
 
             return ret;
         }
