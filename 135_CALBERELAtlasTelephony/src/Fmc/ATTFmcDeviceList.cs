@@ -504,42 +504,42 @@ namespace CALBEREL.Atlas.Telephony.Fmc {
                     return ATTFmcDeviceTypes.OFFICE;
                 }
             }
-            else if (Mobile != null && !string.IsNullOrEmpty(Mobile.CallNumber)) {
+            if (Mobile != null && !string.IsNullOrEmpty(Mobile.CallNumber)) {
                 var n = new ATTCallNumber(Mobile.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
                     return ATTFmcDeviceTypes.MOBILE;
                 }
             }
-            else if (HomeOffice != null && !string.IsNullOrEmpty(HomeOffice.CallNumber)) {
+            if (HomeOffice != null && !string.IsNullOrEmpty(HomeOffice.CallNumber)) {
                 var n = new ATTCallNumber(HomeOffice.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
                     return ATTFmcDeviceTypes.HOMEOFFICE;
                 }
             }
-            else if (SoftPhone != null && !string.IsNullOrEmpty(SoftPhone.CallNumber)) {
+            if (SoftPhone != null && !string.IsNullOrEmpty(SoftPhone.CallNumber)) {
                 var n = new ATTCallNumber(SoftPhone.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
                     return ATTFmcDeviceTypes.SOFTPHONE;
                 }
             }
-            else if (SoftPhoneMobile != null && !string.IsNullOrEmpty(SoftPhoneMobile.CallNumber)) {
+            if (SoftPhoneMobile != null && !string.IsNullOrEmpty(SoftPhoneMobile.CallNumber)) {
                 var n = new ATTCallNumber(SoftPhoneMobile.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
                     return ATTFmcDeviceTypes.SOFTPHONE_MOBILE;
                 }
             }
-            else if (Custom_1 != null && !string.IsNullOrEmpty(Custom_1.CallNumber)) {
+            if (Custom_1 != null && !string.IsNullOrEmpty(Custom_1.CallNumber)) {
                 var n = new ATTCallNumber(Custom_1.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
                     return ATTFmcDeviceTypes.CUSTOM_1;
                 }
             }
-            else if (Custom_2 != null && !string.IsNullOrEmpty(Custom_2.CallNumber)) {
+            if (Custom_2 != null && !string.IsNullOrEmpty(Custom_2.CallNumber)) {
                 var n = new ATTCallNumber(Custom_2.CallNumber, a_number.CnoService);
 
                 if (n == a_number) {
