@@ -395,9 +395,8 @@ namespace CALBEREL.Atlas.Telephony.Fmc
                 checkDevice();
 
                 await Task.WhenAny(Task.Delay(a_timeout.Value), tcs.Task).ContinueWithThreadPool();
-                // After the timeout the task becomes cancelled unless it already finished. The
-                // await below then throws TaskCanceledException.
-                tcs.TrySetCanceled();
+                // After the timeout the task completes with false unless it already finished.
+                tcs.TrySetResult(false);
             }
             finally
             {
