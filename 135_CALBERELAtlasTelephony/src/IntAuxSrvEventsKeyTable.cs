@@ -130,7 +130,7 @@ namespace CALBEREL.Atlas.Telephony
             prev = (ArrayList)this[nEventId];
           if (CmdEmpty(a_cmd, a_arrEventIds[n]))
           {
-            if (prev != null)
+            if (prev != null && a_cmd == CmdEnum.Remove)
               a_changed.CmdSingle(cmd, nEventId, prev);
             else
               a_changed.CmdEmpty(cmd, nEventId);
@@ -191,7 +191,7 @@ namespace CALBEREL.Atlas.Telephony
             prev = (ArrayList)this[nEventId];
           if (CmdEmpty(a_cmd, nEventId))
           {
-            if (prev != null)
+            if (prev != null && a_cmd == CmdEnum.Remove)
               a_changed.CmdSingle(cmd, nEventId, prev);
             else
               a_changed.CmdEmpty(cmd, nEventId);
