@@ -671,7 +671,7 @@ namespace CALBEREL.Atlas.Telephony
                         if (ClientVersion >= CALBEREL.Atlas.Connection.ATClientVersionInfo.Version_63)
                         {
                             string strOpt = null;
-                            if (cnoService.CnoServiceCurrentStreamVersion() > 0)
+                            if (cnoService != null && cnoService.CnoServiceCurrentStreamVersion() > 0)
                                 ATTCltRoot.AddOptionInt(ref strOpt, "DataVersion", cnoService.CnoServiceCurrentStreamVersion());
                             TelephonyClient.GetDialParamEx(a_guid.ToString(), true,
                                       cnoService != null ? cnoService.ModifyTime : 0, strOpt, out tModifyTime, out strDialParam);
@@ -1573,7 +1573,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 foreach (IntVirtualLine virtualLine in virtualLines)
                 {
-                    if (!string.Equals(virtualLine.PrimaryLine.ProviderInfo, a_provider))
+                    if (virtualLine.PrimaryLine == null || !string.Equals(virtualLine.PrimaryLine.ProviderInfo, a_provider))
                         continue;
                     // Access check (do NOT throw exception)
                     if (!ACMonitor(virtualLine.Guid, false))
@@ -1751,7 +1751,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 foreach (IntVirtualLine virtualLine in virtualLines)
                 {
-                    if (!string.Equals(virtualLine.PrimaryLine.ProviderInfo, a_provider))
+                    if (virtualLine.PrimaryLine == null || !string.Equals(virtualLine.PrimaryLine.ProviderInfo, a_provider))
                         continue;
                     // Access check (do NOT throw exception)
                     if (!ACMonitor(virtualLine.Guid, false))
