@@ -150,7 +150,7 @@ namespace CALBEREL.Atlas.Telephony
                                     // or new=3 is skipped, new=6 goes on, and new=-2 passes
                                     // because it is negative. With last=-3: new=-7 passes, because
                                     // the last ID is not positive.
-                                    if (m_lastSoftphoneEventId != 0 && m_lastSoftphoneEventId >= eventId && (m_lastSoftphoneEventId <= 0 || eventId >= 0))
+                                    if (m_lastSoftphoneEventId > 0 && m_lastSoftphoneEventId >= eventId && eventId >= 0)
                                         /// New event is older than last event. If both IDs are positive integers just ignore this new event.
                                         /// 
                                         /// Negative or zero event IDa:  May occur if this value becomes neccessary because of a client deadloop
@@ -164,10 +164,11 @@ namespace CALBEREL.Atlas.Telephony
                                     m_lastSoftphoneEventId = eventId;
                                 }
 
-                                // For the first event after open (last=0), start one below the new
-                                // ID, so only the new event itself is fetched. For new=12 the
-                                // start is 11 and the loop fetches just 12.
-                                if (lastEventId == 0)
+                                // For the first event after open (last=0), and for a new ID at or
+                                // below the last one (a negative ID), start one below the new ID,
+                                // so only the new event itself is fetched. For new=12 the start is
+                                // 11 and the loop fetches just 12.
+                                if (lastEventId == 0 || lastEventId >= eventId)
                                     lastEventId = eventId - 1;
 
                                 // Fetch every ID from the one after the last handled up to the new
@@ -241,7 +242,7 @@ namespace CALBEREL.Atlas.Telephony
                                 // Same ordering rule as for polled events. Data whose ID is at or
                                 // below the last handled ID is dropped, unless one of the two IDs
                                 // is negative.
-                                if (m_lastSoftphoneEventId != 0 && m_lastSoftphoneEventId >= a_eventId && (m_lastSoftphoneEventId <= 0 || a_eventId >= 0))
+                                if (m_lastSoftphoneEventId > 0 && m_lastSoftphoneEventId >= a_eventId && a_eventId >= 0)
                                     /// New event is older than last event. If both IDs are positive integers just ignore this event.
                                     /// 
                                     /// Negative or zero event IDa:  May occur if this value becomes neccessary because of a client deadloop
