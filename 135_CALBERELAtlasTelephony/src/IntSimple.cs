@@ -69,6 +69,7 @@ namespace CALBEREL.Atlas.Telephony
 					m_connection.OnDisconnect -= new ATTOnDisconnectEventHandler( EvtOnDisconnect );
 					m_connection.OnConnect -= new ATTOnConnectEventHandler( EvtOnConnect );					
 					if ( m_connection.IsConnected ) m_connection.Disconnect( null );
+					m_connection = null;
 				}
 			}
 			if ( m_service != null )

@@ -84,9 +84,11 @@ namespace CALBEREL.Atlas.Telephony
           m_connection.OnVirtualLineAdd-= new ATTOnVirtualLineAddEventHandler(this.EvtOnVirtualLineAdd);
           m_connection.OnVirtualLineRemove-= new ATTOnVirtualLineRemoveEventHandler(this.EvtOnVirtualLineRemove);
 
-          if (m_connection.IsConnected)
+          IATTConnection l_connection=m_connection;
+          m_connection=null;
+          if (l_connection.IsConnected)
           {
-            m_connection.Disconnect(null);
+            l_connection.Disconnect(null);
           }
         }
         // Cached wrappers are dropped so lines are rebuilt after a new connection.
