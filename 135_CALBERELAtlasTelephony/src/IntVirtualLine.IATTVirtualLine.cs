@@ -270,9 +270,9 @@ namespace CALBEREL.Atlas.Telephony
 
         enumVirtualLineType nValidTypes = enumVirtualLineType.VLTYPE_STATIC | enumVirtualLineType.Group | enumVirtualLineType.Family;
         enumVirtualLineType nUserFamily = enumVirtualLineType.VLTYPE_DYNAMIC | enumVirtualLineType.ChildLinesAggregate;
-        // Types other than Basic, Group and Family are rejected. ChildLinesUser and
-        // ChildLinesAggregate are checked below but never pass this test.
-        if ((m_nType & ~nValidTypes) != 0)
+        // Types other than Basic, Group, Family, ChildLinesUser and ChildLinesAggregate are
+        // rejected.
+        if ((m_nType & ~(nValidTypes | nUserFamily)) != 0)
           throw new NotSupportedException();
 
         string[] lineGuids = null;
