@@ -378,13 +378,13 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 
             try
             {
-                // State updates for session IDs not known here are dropped. The lookup runs before
-                // queuing, so a session only being created further down the queue is not found
-                // yet.
-                if (TryGetSession(a_sessionId, out var session))
+                // State updates for session IDs not known here are dropped. The lookup runs on the
+                // queue, so a session created earlier in the queue is found.
+                await m_eventQueue.EnqueueAction(() =>
                 {
-                    await m_eventQueue.EnqueueAction(() => session.SetState(a_state)).ContinueWithThreadPool();
-                }
+                    if (TryGetSession(a_sessionId, out var session))
+                        session.SetState(a_state);
+                }).ContinueWithThreadPool();
             }
             catch (Exception ex)
             {
@@ -399,10 +399,11 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
             try
             {
                 // Member updates for unknown sessions are ignored, like state updates.
-                if (TryGetSession(a_sessionId, out var session))
+                await m_eventQueue.EnqueueAction(() =>
                 {
-                    await m_eventQueue.EnqueueAction(() => session.AddOrUpdateMembers(a_members)).ContinueWithThreadPool();
-                }
+                    if (TryGetSession(a_sessionId, out var session))
+                        session.AddOrUpdateMembers(a_members);
+                }).ContinueWithThreadPool();
             }
             catch (Exception ex)
             {
@@ -417,10 +418,11 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
             try
             {
                 // Member removals for unknown sessions are ignored.
-                if (TryGetSession(a_sessionId, out var session))
+                await m_eventQueue.EnqueueAction(() =>
                 {
-                    await m_eventQueue.EnqueueAction(() => session.RemoveMembers(a_memberIds)).ContinueWithThreadPool();
-                }
+                    if (TryGetSession(a_sessionId, out var session))
+                        session.RemoveMembers(a_memberIds);
+                }).ContinueWithThreadPool();
             }
             catch (Exception ex)
             {
