@@ -248,6 +248,10 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 			{
 				var memberIds = new[] { a_memberId };
 
+				// The presenter can only be removed after presentation moves elsewhere.
+				if (member.IsPresenter != null)
+				{ throw new InvalidOperationException("Active presenter can not be removed!"); }
+
 				await Service.Service.RemoveMembersAsync(Id, memberIds).ContinueWithThreadPool();
 				await Service.QueueActionAsync(this, () =>
 				{
@@ -267,6 +271,10 @@ namespace CALBEREL.Atlas.Telephony.ScreenSharing
 			if (memberIds.Length == 0) { return; }
 			try
 			{
+				// The presenter can only be removed after presentation moves elsewhere.
+				if (memberIds.Any(x => TryGetMember(x, out var member) && member.IsPresenter != null))
+				{ throw new InvalidOperationException("Active presenter can not be removed!"); }
+
 				await Service.Service.RemoveMembersAsync(Id, memberIds).ContinueWithThreadPool();
 				await Service.QueueActionAsync(this, () =>
 				{
