@@ -537,9 +537,15 @@ namespace CALBEREL.Atlas.Telephony
                         return 1;
                 }
 
-                // Siblings sort by child index; equal indexes and lines of different parents fall
-                // back to the name.
-                if (vx.Parent == vy.Parent)
+                // Lines of different parents are grouped by parent; siblings sort by child index,
+                // and equal indexes fall back to the name.
+                if (vx.Parent != vy.Parent)
+                {
+                    int byParent = String.CompareOrdinal(Convert.ToString(vx.Parent), Convert.ToString(vy.Parent));
+                    if (byParent != 0)
+                        return byParent;
+                }
+                else
                 {
                     if (vx.ChildIndex < vy.ChildIndex)
                         return -1;
