@@ -377,7 +377,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             var snapshots = this.m_samples.ToList();
 
             int n = snapshots.Count;
-            var averages = (snapshots.Select(x => x.MOS).Average(), (int)Math.Round(snapshots.Select(x => x.Jitter).Average()), (int)Math.Round(snapshots.Select(x => x.RoundTripTime).Average()), (int)Math.Round(snapshots.Select(x => x.PacketLossRateRX).Average()));
+            var averages = (snapshots.Select(x => x.MOS).Average(), (int)Math.Round(snapshots.Select(x => x.Jitter).Average()), (int)Math.Round(snapshots.Select(x => x.RoundTripTime).Average()), snapshots.Select(x => x.PacketLossRateRX).Average());
             var lows = (snapshots.Select(x => x.MOS).Min(), snapshots.Select(x => x.Jitter).Min(), snapshots.Select(x => x.RoundTripTime).Min(), snapshots.Select(x => x.PacketLossRateRX).Min());
             var highs = (snapshots.Select(x => x.MOS).Max(), snapshots.Select(x => x.Jitter).Max(), snapshots.Select(x => x.RoundTripTime).Max(), snapshots.Select(x => x.PacketLossRateRX).Max());
             // The shares use the same 4.5/3.5/2.5/1.5 bands as MOSToDescription, and they sum to
