@@ -608,9 +608,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 			if (string.IsNullOrWhiteSpace(a_name))
 				throw new ArgumentNullException("a_name");
 
-			// A default value (null, 0, false) deletes the registry value instead of writing it,
-			// so writing false or 0 removes the entry.
-			if (EqualityComparer<T>.Default.Equals(a_value, default(T)))
+			// A null value deletes the registry value instead of writing it,
+			// while false or 0 are stored like any other value.
+			if (a_value == null)
 			{
 				WriteConfigToRegistry(new Dictionary<string, string> { { a_name, null } });
 			}
