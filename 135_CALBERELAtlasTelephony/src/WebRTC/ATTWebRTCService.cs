@@ -106,9 +106,15 @@ namespace CALBEREL.Atlas.Telephony.WebRTC
 
 			try
 			{
-				// A reconnect always uses Start, not StartEx, so MonitorAllSessions is not passed
-				// again after the connection comes back.
-				m_service.Interface.Start();
+				// A reconnect requests the monitored types again, like Init, on servers that support them.
+				if ((int)m_service.ClientVersion >= 117)
+				{
+					m_service.Interface.StartEx(MonitorAllSessions);
+				}
+				else
+				{
+					m_service.Interface.Start();
+				}
 			}
 			catch (Exception ex)
 			{
