@@ -335,13 +335,17 @@ namespace CALBEREL.Atlas.Telephony.WebRTC
 			// Only one connect may run at a time; a second call throws instead of waiting.
 			if (Interlocked.CompareExchange(ref m_connectPending, 1, 0) != 0)
 				throw new InvalidOperationException("Connect already pending");
+			var stateRejected = false;
 			try
 			{
 				using (DefaultPropertyLock.Lock(ATAutoLock.LockMode.WriteLock))
 				{
 					// An active session must be disconnected before connecting again.
 					if (State.State.IsActive())
+					{
+						stateRejected = true;
 						throw new InvalidOperationException($"Invalid state {State}");
+					}
 					using (SuspendPropertyChanged())
 					{
 						// Resets a previous ended state so SetActiveState accepts Connecting
@@ -372,7 +376,7 @@ namespace CALBEREL.Atlas.Telephony.WebRTC
 				SetDisconnectedState(ATTWebRTCSessionStateReason.ConnectCanceled);
 				throw;
 			}
-			catch (Exception e)
+			catch (Exception e) when (!stateRejected)
 			{
 				Log.ERROR(() => $"{this}: {e}");
 				// A failure may carry its own state reason in Exception.Data; otherwise
