@@ -171,6 +171,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
             if (mapping == null)
                 return ErrorNotInitialized;
 
+            if (m_mapi != null)
+                return ErrorInvalidState;
+
             uint ret = ErrorUnknown;
 
             // Index and search events each get their own transferer and mapping object, separate
