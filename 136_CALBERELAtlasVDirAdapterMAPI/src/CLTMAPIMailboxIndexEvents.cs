@@ -357,7 +357,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 nNewState = VDSearchWorker_State.Working;
             }
             uint uiRes = 0;
-            uint uiMapiResultCode = (uint)results.ResultCode;
+            uint uiMapiResultCode = results != null ? (uint)results.ResultCode : 0;
             // The no-more-data result code always finishes the query. The caller is then told to
             // stop with ErrorUserCancel even though the results were delivered.
             if (ErrorNoMoreData == uiMapiResultCode)
