@@ -192,6 +192,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
             uint returnHR = (uint)0;
 
+            if (null == results) return ErrorUserCancel;
+
             uint hr = (uint)results.ResultCode;
 
             // On the end-of-data code the state is forced to Result even for a first batch, so the
