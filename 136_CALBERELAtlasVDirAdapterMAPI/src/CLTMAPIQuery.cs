@@ -424,11 +424,11 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         private void setMessageIdentification()
         {
             // The id pool is shared across all queries.
-            this.m_messageId = getNextMessageId(10 /*ms*/, this.m_timestamp);
+            this.m_messageId = getNextMessageId(10 /*ms*/, ref this.m_timestamp);
             this.m_messageTimestamp = this.m_timestamp.Ticks;
         }
 
-        private static int getNextMessageId(int nMilliSecondsToSleep, DateTime timestamp)
+        private static int getNextMessageId(int nMilliSecondsToSleep, ref DateTime timestamp)
         {
             int nextId = 0;
 

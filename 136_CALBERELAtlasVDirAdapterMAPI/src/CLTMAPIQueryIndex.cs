@@ -593,16 +593,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
         private void setMessageIdentification()
         {
-            // m_timestamp is only set by clearMessageIdentification; if that was never called the
-            // ticks are those of DateTime's default value.
-            this.m_messageId = getNextMessageId(10, this.m_timestamp);
+            this.m_messageId = getNextMessageId(10, ref this.m_timestamp);
             this.m_messageTimestamp = this.m_timestamp.Ticks;
         }
 
         /// <summary>
         /// Create a server wide unique ClientId
         /// </summary>
-        private static int getNextMessageId(int nMilliSecondsToSleep, DateTime timestamp)
+        private static int getNextMessageId(int nMilliSecondsToSleep, ref DateTime timestamp)
         {
             int rc = 0;
 
@@ -632,7 +630,6 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
                 //
                 rc = s_nextId;
 
-                // This only changes the local parameter; the caller's m_timestamp keeps its value.
                 timestamp = DateTime.Now;
 
                 //
