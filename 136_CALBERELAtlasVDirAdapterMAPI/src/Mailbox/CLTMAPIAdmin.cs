@@ -433,6 +433,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
         public MAPIError GetColumns(string a_storeId, string a_folderId, out ArrayList a_al)
         {
             a_al = null;
+            if (!this.initClient())
+                return null;
             Dictionary<uint, IMAPIColumn> columns = null;
             MAPIError merr = null;
 
@@ -462,6 +464,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
         public MAPIError GetColumns(string a_storeId, string a_folderId, out IVDColumn[] a_cols)
         {
             a_cols = null;
+            if (!this.initClient())
+                return null;
             Dictionary<uint, IMAPIColumn> columns = null;
             MAPIError merr = null;
 
@@ -492,6 +496,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
         /// </summary>
         public Tuple<MAPIError, string> GetDefaultProfile()
         {
+            if (!this.initClient())
+                return Tuple.Create((MAPIError)null, (string)null);
+
             string name = null;
             bool isDefault = false;
 
@@ -536,6 +543,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
         /// </summary>
         public string GetDefaultProfile(IATLoggingEx a_logger)
         {
+            if (!this.initClient())
+                return null;
+
             string name = null;
             bool isDefault = false;
 
