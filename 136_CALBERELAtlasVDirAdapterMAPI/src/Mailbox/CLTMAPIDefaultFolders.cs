@@ -189,7 +189,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (!initClient())
             {
-                return null;
+                return new MAPIError(eMapiError.NotInitialized, "mapi client startup failed");
             }
 
             MAPIError merr = null;
@@ -309,7 +309,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Mailbox
 
             if (!initClient())
             {
-                return null;
+                return new MAPIError(eMapiError.NotInitialized, "mapi client startup failed");
             }
 
             MAPIError merr = null;
