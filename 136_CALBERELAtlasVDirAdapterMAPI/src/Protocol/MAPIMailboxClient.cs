@@ -237,7 +237,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
                         // The configuration must be applied before Startup is called on the COM
                         // object.
                         nError = setConfiguration(msgConfig);
-                        if (ErrorSuccess != nError) return nError;
+                        if (ErrorSuccess != nError) { Close(); return nError; }
                     }
 
                     // com service voodoo, no timeout parameter, Startup does not return a value. FUCK!
@@ -293,7 +293,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
                     if (msgConfig != null)
                     {
                         nError = setConfiguration(msgConfig);
-                        if (ErrorSuccess != nError) return nError;
+                        if (ErrorSuccess != nError) { Close(); return nError; }
                     }
 
                     // com service voodoo, no timeout parameter, Startup does not return a value. FUCK!
