@@ -233,9 +233,8 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
         }
 
         /// <summary>
-        /// The method recurses into both ParentFolder and every subfolder. A subfolder whose
-        /// ParentFolder is set therefore dumps its parent again inside the child, and a tree with a
-        /// cycle never returns.
+        /// The method recurses into every subfolder, and into ParentFolder only for the top-level
+        /// folder, so a subfolder whose ParentFolder points back to its owner does not loop.
         /// </summary>
         private static string toDisplayString(MAPIMessageFolders folders, int nLevel)
         {
@@ -305,10 +304,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
             sb.AppendLine(s);
 
 
-            // The parent is dumped one level deeper than the current folder. For example, the
-            // parent of a level-0 folder is labelled "base" as well.
+            // Only the parent of the top-level folder is dumped, one level deeper than it. For
+            // example, the parent of a level-0 folder is labelled "base" as well.
             MAPIMessageFolders pf = folders.ParentFolder;
-            if (pf != null)
+            if (pf != null && nLevel == 0)
             {
                 string sp = toDisplayString(pf, nLevel + 1);//<-- note recursion !!!
 
@@ -319,7 +318,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
 
                 sb.AppendLine("Parents.end");
             }
-            else
+            else if (pf == null)
             {
                 s = String.Format("ParentFolders: <null>\n");
                 sb.AppendLine(s);
