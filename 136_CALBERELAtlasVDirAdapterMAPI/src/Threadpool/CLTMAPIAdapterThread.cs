@@ -127,6 +127,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
       // Gives the state CloseSignal (6) before joining, so IsClosed and IsClosing report true
       // while the shutdown is still running.
       State = (Int32)AdapterThreadState.CloseSignal;
+      SignalThread(CLTMAPIThreadSignal.Close);
       shutdownAdapterThread();
     }
     #endregion
@@ -408,8 +409,19 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
         // Keep the program runnung this is requered to get a correct .NET Hook behaviour...
         Thread.ResetAbort();
      }
-      catch (Exception)
+      catch (Exception ex)
       {
+        State = (Int32)AdapterThreadState.AdapterDispose;
+        try
+        {
+          closeAdapter();
+        }
+        catch (Exception)
+        {
+        }
+        appendErrorDesc(CLTMAPIAdapterErrorType.Mapi, getAdapterResult(), String.Format("{0} CLTMAPIAdapterThread failed {1}", getAdapterName(), ex.Message));
+        publishError();
+        State = (Int32)AdapterThreadState.Closed;
       }
     }
 
