@@ -413,13 +413,13 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
                 {
                     addWorkerThread();
                 }
-                workers = m_workerThreads;
+                workers = new List<ICLTMAPIAdapterThread>(m_workerThreads);
             }
 
             // give thread pool time to reconstruct threads
             Thread.Sleep(50); 
             
-            // The snapshot taken under the lock is the same list instance as the field, so it is
+            // The snapshot taken under the lock is a copy of the field's list, so it is
             // iterated here without the lock.
             nWorkers = 0;
             foreach (ICLTMAPIAdapterThread t in workers)
@@ -634,6 +634,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Threadpool
                 return iError;
             }
 
+            thread.SignalThread(CLTMAPIThreadSignal.Close);
             waitCount = 0;
             do
             {
