@@ -197,6 +197,7 @@ namespace CALBEREL.Atlas.VDir.Contacts.Reference
                 }
 
                 // Only a parsable adapterId field on the reference sets OriginalAdapterRefID.
+                this.OriginalAdapterRefID = null;
                 VDCField fieldAdapterRef = r.GetData(@"adapterId");
 
                 ATGuid adapterRef;
@@ -288,6 +289,10 @@ namespace CALBEREL.Atlas.VDir.Contacts.Reference
             if (owner != null)
             {
                 owner.AssignData(fieldsAdd, true);
+                foreach (VDCField f in fieldsAdd)
+                {
+                    current.AddMergedField(f.Name);
+                }
                 owner.UpdateOriginalAdapterRef();
             }
 
