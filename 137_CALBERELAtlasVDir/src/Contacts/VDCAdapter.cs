@@ -146,7 +146,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
         {
             Provider = VDCProvider.Unknown,
             Id = new ATGuid(@"1CCA8317-1317-4AFF-B909-50D06F025F88"),
-            Category = VDCCategory.Private,
+            Category = VDCCategory.Public,
             Name = VDirCltResX.Ids_AdapterNamePublic,
             IconIndex = -1,
             AdapterDN = String.Empty,
