@@ -957,8 +957,9 @@ namespace CALBEREL.Atlas.VDir.Contacts
             }
 
             // This must stay the last step: it may recompute "imAddress" from the field just
-            // assigned, and it returns at once unless a_name is one of VDCFields.IMFieldNames.
-            UpdateIMAddress(a_name, a_changed);
+            // assigned, and it returns at once unless the field name of a_name is one of
+            // VDCFields.IMFieldNames.
+            UpdateIMAddress(ToField(a_name)?.Name ?? a_name, a_changed);
             return true;
         }
 
