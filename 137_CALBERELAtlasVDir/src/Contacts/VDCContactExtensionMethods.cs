@@ -129,13 +129,13 @@ namespace CALBEREL.Atlas.VDir.Contacts
             sb.AppendLine("TITLE"+ GetValueDecorated(a_this.GetData("personalTitle")));
             // Components are Name;FirstName;;Title. Only the first carries charset and colon.
             // Example: "N;CHARSET=utf-8:Lovelace;Ada;;Dr".
-            sb.AppendLine("N" + GetValueDecorated(a_this.Name)
+            sb.AppendLine("N;CHARSET=utf-8:" + GetValueWithoutDecoration(a_this.Name)
                               + ";" + GetValueDecorated(a_this.FirstName, false, false)
                               + ";;" + GetValueDecorated(a_this.Title, false, false));
 
             // FN puts the first name before the family name, e.g. "FN;CHARSET=utf-8:Ada Lovelace".
-            sb.AppendLine("FN" + GetValueDecorated(a_this.FirstName)
-                               + " " + GetValueDecorated(a_this.Name, false, false));
+            sb.AppendLine("FN;CHARSET=utf-8:" + GetValueWithoutDecoration(a_this.FirstName)
+                               + " " + GetValueWithoutDecoration(a_this.Name));
             
             // The raw call number is written as is. A missing field leaves nothing after the
             // colon.
