@@ -60,7 +60,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     break;
 
                 case VDCStringDisplay.Flat_Comma:
-                    a_value = a_value.VDCDisplay(VDCStringDisplay.Flat_Default).Replace(Environment.NewLine, @", ");
+                    a_value = a_value.VDCDisplay(VDCStringDisplay.Default).Replace(Environment.NewLine, @", ");
                     break;
             }
 
