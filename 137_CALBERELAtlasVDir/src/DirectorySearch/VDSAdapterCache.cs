@@ -86,14 +86,13 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
 
     public IEnumerable<IVDCAdapter> GetAdaptersWithXpsUserAdapter()
     {
-      return _lock.ProcessInReadLock(() => AdapterIdToOriginalVdcAdapter.Values);
+      return _lock.ProcessInReadLock(() => AdapterIdToOriginalVdcAdapter.Values.ToList());
     }
 
     public List<IVDCAdapter> GetAdaptersWithWellknownXpsUserAdapter()
     {
-      // Hands out the live list rather than a copy; callers see later additions made under the
-      // write lock.
-      return _lock.ProcessInReadLock(() => _adaptersWithWellKnownXpsUser);
+      // Hands out a copy taken under the read lock; later additions are not seen by callers.
+      return _lock.ProcessInReadLock(() => _adaptersWithWellKnownXpsUser.ToList());
     }
 
     public async Task<IVDCAdapter> GetAdapter(ATGuid a_adapterId)
@@ -249,10 +248,10 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
 
     public void SetAdapterPrio(ATGuid a_adapterId, int a_currentAdapterPrio)
     {
-      _lock.ProcessInWriteLock(() =>
+      bool changed = false;
+      try
       {
-        bool changed = false;
-        try
+        _lock.ProcessInWriteLock(() =>
         {
           if (!AdapterIdToOriginalVdcAdapter.TryGetValue(a_adapterId, out var loadedAdapter))
             return;
@@ -270,14 +269,14 @@ namespace CALBEREL.Atlas.VDir.DirectorySearch
               changed = true;
             adapterInfo.Priority = a_currentAdapterPrio;
           }
-        }
-        finally
-        {
-          // Runs inside the write lock, unlike GetAdapter, which notifies after releasing it.
-          if (changed)
-            _adapterLoader.AdaptersChanged();
-        }
-      });
+        });
+      }
+      finally
+      {
+        // Runs after the write lock is released, like GetAdapter.
+        if (changed)
+          _adapterLoader.AdaptersChanged();
+      }
     }
 
     public bool ContainsAnyAdapter()
