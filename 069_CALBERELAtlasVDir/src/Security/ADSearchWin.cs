@@ -14,7 +14,9 @@ namespace CALBEREL.Atlas.VDir.Security
         /// </summary>
         public static VDAccessADPath Lookup(string a_account)
         {
-            using (var principal = a_account.LookupPrincipal())
+            var principal = a_account.LookupPrincipal();
+            using (principal?.Context)
+            using (principal)
             {
                 if (principal == null)
                 {

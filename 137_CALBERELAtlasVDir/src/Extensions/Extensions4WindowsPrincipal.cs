@@ -169,7 +169,12 @@ namespace CALBEREL.Atlas.VDir.Extensions
                 }
                 finally
                 {
-                    if (_group != null) _group.Dispose();
+                    if (_group != null)
+                    {
+                        PrincipalContext _context = _group.Context;
+                        _group.Dispose();
+                        if (_context != null) _context.Dispose();
+                    }
                 }
             }
         }
@@ -340,7 +345,12 @@ namespace CALBEREL.Atlas.VDir.Extensions
                 }
                 finally
                 {
-                    if (_groupPrincipal != null) _groupPrincipal.Dispose();
+                    if (_groupPrincipal != null)
+                    {
+                        PrincipalContext _context = _groupPrincipal.Context;
+                        _groupPrincipal.Dispose();
+                        if (_context != null) _context.Dispose();
+                    }
                 }
             }
         }
@@ -405,11 +415,13 @@ namespace CALBEREL.Atlas.VDir.Extensions
             {
                 foreach (var _subEntry in _subEntrySearch)
                 {
+                    PrincipalContext _memberContext = null;
                     try
                     {
                         // Each member principal is disposed after its SID has been read.
                         using (_subEntry)
                         {
+                            if (_groupPrincipal.ContextType == ContextType.Machine) _memberContext = _subEntry.Context;
                             if (_subEntry.StructuralObjectClass == "group")
                             {
                                 if (a_groups.Add(_subEntry.Sid))
@@ -433,6 +445,10 @@ namespace CALBEREL.Atlas.VDir.Extensions
                     catch
                     {
 
+                    }
+                    finally
+                    {
+                        if (_memberContext != null) _memberContext.Dispose();
                     }
                 }
             }
