@@ -79,15 +79,18 @@ namespace CALBEREL.Atlas.VDir.Mapping
             }
 
             List<IVDEditOperation> operations = new List<IVDEditOperation>();
-            // Descendants also finds nested EditOperation elements. An unknown type adds a null
-            // entry to the array.
+            // Descendants also finds nested EditOperation elements. An unknown type is left out
+            // of the array.
             foreach (XElement operationConfig in a_xmlConfig.Descendants("EditOperation"))
             {
                 XAttribute attribute = operationConfig.Attribute("type");
                 if (attribute != null)
                 {
                     IVDEditOperation operation = CreateVDEditOperationFromXml(attribute.Value, operationConfig);
-                    operations.Add(operation);
+                    if (operation != null)
+                    {
+                        operations.Add(operation);
+                    }
                 }
             }
             result.Operations = operations.ToArray();
