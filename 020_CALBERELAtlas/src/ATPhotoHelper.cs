@@ -285,6 +285,7 @@ namespace CALBEREL.Atlas
             // The source bytes are copied into a stream that stays open for the whole lifetime of
             // the Bitmap, which GDI+ needs while it reads from the image.
             fromMs.Write(aFrom, 0, aFrom.Length);
+            fromMs.Position = 0;
             using (Bitmap fromBmp = new Bitmap(fromMs))
             {
               int width = fromBmp.Width;
@@ -391,6 +392,7 @@ namespace CALBEREL.Atlas
           using (MemoryStream fromMs = new MemoryStream())
           {
             fromMs.Write(aFrom, 0, aFrom.Length);
+            fromMs.Position = 0;
             using (Bitmap srcBmp = new Bitmap(fromMs))
             {
               int srcWidth = srcBmp.Width;

@@ -34,9 +34,10 @@ namespace CALBEREL.Atlas.VDir.Mapping
                             {
                                 using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                                 {
-                                    // The stream is left positioned at its end; the Bitmap
+                                    // The stream is rewound to its start; the Bitmap
                                     // constructor is then given this stream.
                                     ms.Write(imageData, 0, imageData.Length);
+                                    ms.Position = 0;
                                     using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(ms))
                                     {
                                         int newWidth = bitmap.Width;
