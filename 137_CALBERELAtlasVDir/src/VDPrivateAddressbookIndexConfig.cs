@@ -55,7 +55,8 @@ namespace CALBEREL.Atlas.VDir
 		/// <returns>A class of type <see cref="VDPrivateAddressbookIndexConfig"/></returns>
 		public static VDPrivateAddressbookIndexConfig CreateFromXml( XElement a_configXml )
 		{
-			// Looks for IndexSchedule and ExpirationInterval as children of a_configXml.
+			// Looks for IndexSchedule as a child of a_configXml, and for ExpirationInterval as a
+			// child of a_configXml or of IndexSchedule.
 			// CreateConfigXml puts ExpirationInterval inside IndexSchedule, so the element it
 			// returns has to be wrapped in a parent before being passed here.
 			VDPrivateAddressbookIndexConfig paIndexConfig = new VDPrivateAddressbookIndexConfig();
@@ -68,7 +69,8 @@ namespace CALBEREL.Atlas.VDir
 			}
 
 			// ExpirationPeriod
-			XElement expirationInterval = a_configXml.Element( "ExpirationInterval" );
+			XElement expirationInterval = a_configXml.Element( "ExpirationInterval" )
+				?? ( schedule != null ? schedule.Element( "ExpirationInterval" ) : null );
 			if ( expirationInterval != null )
 			{
 				// TimeSpan.Parse throws on malformed text; a missing element leaves the 30-day
