@@ -31,7 +31,7 @@ namespace CALBEREL.Atlas.Conference
   /// rides on the service's session.
   /// </summary>
   [ServiceContract(Namespace = "http://CALBEREL.Atlas.Conference")]
-  [ATContract(typeof(IConferenceServiceCallbackContract), IsCallback = true)]
+  [ATContract(typeof(IConferenceServiceContract), IsCallback = true)]
   [ATWcfShieldExceptions()]
   public interface IConferenceServiceCallbackContract : IATServiceBaseCallbackContract
   {

@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Meeting.Network.Contracts
     /// </summary>
     [ServiceContract(Namespace = NetworkConstants.Namespace)]
     [ATWcfShieldExceptions(true, true)]
-    [ATContract(typeof(IMeetingCallbackContract), IsCallback = true)]
+    [ATContract(typeof(IMeetingServiceContract), IsCallback = true)]
     public interface IMeetingServiceCallbackContract : IATServiceBaseCallbackContract, IMeetingCallbackContract
     {
         /// <summary>
