@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.APM;
 using Unity;
 using Xunit;
 
@@ -30,6 +31,17 @@ namespace Telephony.Tests
             open.GetType().GetMethod("OnPreLineChange").Invoke(open, new[] { line, new ATEventArg<Tuple<enumLineStates, Exception>>(Tuple.Create(a_state, (Exception)null)) });
 
             Assert.Equal(a_completed, open.IsCompleted);
+        }
+
+        [Fact]
+        public void TheForwardBeginExtensionHandsTheRequestToTheLine()
+        {
+            // The line itself answers: this one is not open, so it refuses the request.
+            var root = new IntCltConnection(new UnityContainer(), ATTLicense.Null, null);
+            object vline = New("IntVirtualLine", root, ATGuid.NewGuid(), "Line", enumVirtualLineType.VLTYPE_STATIC, enumVirtualLineFlags.VLFLAGS_NONE, ATGuid.EmptyGuid(), 0);
+            var line = (IATTLine)New("IntLine", root, vline, ATGuid.NewGuid(), "Line", "200", "tel", true);
+
+            Assert.Throws<ATTCltException>(() => line.BeginSetFeatureForward(enumFeatures.FEATURE_FORWARD, new ATTForwardDataList(), null, null));
         }
 
         [Fact]
