@@ -16,6 +16,16 @@ namespace Telephony.Tests
         }
 
         [Fact]
+        public void AnInternalNumberPatternTakesItsOptionalDigits()
+        {
+            // "5XXxx": a 5, two digits that must follow and two more that may
+            var cno = new CnoServiceClass();
+            var match = new ATTInternalNumberMatch(cno, "5XXxx", CALBEREL.Atlas.Telephony.Config.ATTInternalNumberType.Unknown);
+
+            Assert.True(match.IsMatch(new ATTCallNumber("5678", cno)));
+        }
+
+        [Fact]
         public async Task FilterFallsBackToTheDefaultForRejectedNumbers()
         {
             var filter = new ATTCallNumberFilter(n => Task.FromResult(n.GetCallNumber().StartsWith("+")));
