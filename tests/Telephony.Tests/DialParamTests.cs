@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Config;
 using CALBEREL.Atlas.Telephony.DialParam;
 using Xunit;
 
@@ -82,6 +84,47 @@ namespace Telephony.Tests
             Assert.Throws<ArgumentException>(() => ATTDPDialParam.CreateNew(config, "berlin"));
             Assert.Single(config.DialParams);
             Assert.Equal("Copy of Berlin", config.DialParams[0].CreateCopy().Name);
+        }
+
+        /// <summary>The objects of a_config as the server gave them back, each with its own guid.</summary>
+        private static ATTDPConfig Stored(ATTDPConfig a_config)
+        {
+            var objects = a_config.ToConfig();
+            objects.ForEach(x => { x.SetGuid(ATGuid.NewGuid()); x.ModifyTimeStamp = DateTime.UtcNow; });
+            var stored = new ATTDPConfig();
+            stored.FromConfig(objects);
+            return stored;
+        }
+
+        [Fact]
+        public void CopyOfAStoredDialParamIsANewRecord()
+        {
+            var config = new ATTDPConfig();
+            CreateBerlin(config);
+            var stored = Stored(config);
+            stored.DialParams.Single().CreateCopy();
+            Assert.Equal(2, stored.ToConfig().Select(x => x.Guid).Distinct().Count());
+        }
+
+        [Fact]
+        public void CopyOfAStoredTemplateIsANewRecord()
+        {
+            var config = new ATTDPConfig();
+            ATTDPTemplate.CreateNew(config, "Template");
+            var stored = Stored(config);
+            stored.Templates.Single().CreateCopy();
+            Assert.Equal(2, stored.ToConfig().Select(x => x.Guid).Distinct().Count());
+        }
+
+        [Fact]
+        public void StoredDialParamWithCustomDisplayFormatAndNoXmlLoads()
+        {
+            var serial = new ATTDialParamObjectSerial(ATGuid.NewGuid(), DateTime.UtcNow) { Name = "Berlin", CountryCode = "49", AreaCode = "30", HomeNumber = "1234", InternalCnoLength = 3 };
+            serial.VarConfig["DefaultLineToDisplayFmt"] = "1";
+            var config = new ATTDPConfig();
+            config.FromConfig(new[] { serial });
+            Assert.Equal(ATTDPNumberDisplayFormat.Custom, config.DialParams.Single().DefaultLineToDisplayFormat);
+            Assert.Equal("1", config.DialParams.Single().GetVarConfigString("DefaultLineToDisplayFmt"));
         }
     }
 }
