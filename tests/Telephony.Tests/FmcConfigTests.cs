@@ -3,6 +3,7 @@ using System.Reflection;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.Telephony;
+using CALBEREL.Atlas.Telephony.Fmc;
 using Unity;
 using Xunit;
 
@@ -38,6 +39,15 @@ namespace Telephony.Tests
             Assert.NotNull(line.FmcDeviceConfig);
             Assert.Null(line.FmcSipSoftphoneConfig);
             Assert.NotNull(UserLine(ATClientVersionInfo.Version_2209_36).FmcSipSoftphoneConfig);
+        }
+
+        [Fact]
+        public void DeviceTypeIsFoundForTheMobileNumberBesideAnOfficeNumber()
+        {
+            var list = new ATTFmcDeviceList(ATTFmcDeviceTypes.OFFICE | ATTFmcDeviceTypes.MOBILE,
+                new ATTFmcDeviceEntry(ATTDeviceSymbol.Custom, "Office", "+49301234", false, false),
+                new ATTFmcDeviceEntry(ATTDeviceSymbol.Custom, "Mobile", "+491701234", true, false));
+            Assert.Equal(ATTFmcDeviceTypes.MOBILE, list.GetTypeForCallNumber(new ATTCallNumber("+491701234")));
         }
     }
 }
