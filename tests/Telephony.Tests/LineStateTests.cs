@@ -1,9 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
+using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.APM;
+using CALBEREL.Atlas.Telephony.Fmc;
+using CALBEREL.Atlas.Telephony.Softphone;
 using Unity;
 using Xunit;
 
@@ -60,6 +64,25 @@ namespace Telephony.Tests
 
             Assert.Equal("202", found.Item1.Number.GetCallNumber());
             Assert.Equal(enumCallStateFlags.CALLPARTYREASON_UNKNOWN, found.Item2 & enumCallStateFlags.CSA_REASON2_MASK);
+        }
+
+        [Fact]
+        public async Task SoftphoneDataWithALowerNegativeIdAfterANegativeOneIsDelivered()
+        {
+            // Negative IDs come after a client dead loop or a regenerated database; they are always delivered.
+            var root = new IntCltConnection(new UnityContainer(), ATTLicense.Null, null);
+            object vline = New("IntVirtualLine", root, ATGuid.NewGuid(), "Line", enumVirtualLineType.VLTYPE_STATIC, enumVirtualLineFlags.VLFLAGS_NONE, ATGuid.EmptyGuid(), 0);
+            var phone = (IntPhone)((IntLine)New("IntLine", root, vline, ATGuid.NewGuid(), "Line", "200", "tel", true)).Phone;
+            typeof(IntPhone).GetProperty("IsSoftphoneOpen").SetValue(phone, true);
+            phone.Messenger.Send(ATTFmcDeviceTypes.SOFTPHONE, "phone.ActiveLocalSoftphoneTypes");
+            var delivered = new List<long>();
+            phone.OnSoftphoneData += (s, e) => delivered.Add(e.Data.Id);
+
+            phone.FireOnSoftphoneData(-3, new ATTSoftphoneData("Event", -3, "text", "a"));
+            phone.FireOnSoftphoneData(-7, new ATTSoftphoneData("Event", -7, "text", "b"));
+            await ((ATTaskQueueEx)typeof(IntPhone).GetField("m_softphoneDataQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(phone)).EnqueueAction(() => { });
+
+            Assert.Equal(new long[] { -3, -7 }, delivered);
         }
     }
 }
