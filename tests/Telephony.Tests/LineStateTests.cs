@@ -84,5 +84,19 @@ namespace Telephony.Tests
 
             Assert.Equal(new long[] { -3, -7 }, delivered);
         }
+
+        [Fact]
+        public void ALineOfAnotherParentSortsOnTheSameSideOfTwoSiblings()
+        {
+            var root = new IntCltConnection(new UnityContainer(), ATTLicense.Null, null);
+            IATTVirtualLine Line(string a_name, ATGuid a_parent, int a_childIndex) => (IATTVirtualLine)New("IntVirtualLine", root, ATGuid.NewGuid(), a_name,
+                enumVirtualLineType.VLTYPE_STATIC, enumVirtualLineFlags.VLFLAGS_NONE, a_parent, a_childIndex);
+            var parent = ATGuid.NewGuid();
+            IATTVirtualLine first = Line("C", parent, 0), second = Line("A", parent, 1), other = Line("B", ATGuid.NewGuid(), 0);
+            var compare = new Services.CompareVirtualLine(ATGuid.Empty);
+
+            Assert.True(compare.Compare(first, second) < 0);
+            Assert.Equal(Math.Sign(compare.Compare(first, other)), Math.Sign(compare.Compare(second, other)));
+        }
     }
 }
