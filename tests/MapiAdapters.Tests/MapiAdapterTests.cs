@@ -123,6 +123,22 @@ namespace MapiAdapters.Tests
             Assert.Equal(VDHealthState.ErrorOutlookMissing, ((IVDClientProcessAdapter)adapter).CheckOperability().Kind);
         }
 
+        /// <summary>A new mail folder adapter configuration names the user's default Outlook profile on its first call.</summary>
+        [Fact]
+        public void NewAdapterConfigNamesTheDefaultProfile()
+        {
+            MapiHost.Enable();
+            try
+            {
+                var config = new VDAdapterFactory().CreateAdapterConfig("CLTMAPI", new VirtualDirectory(new VDDirectorySerial("LOCAL")));
+                Assert.Equal("Outlook", ((IVDAdapterAdminConfigCLTMAPI)config).GetDefaultProfile());
+            }
+            finally
+            {
+                MapiHost.Disable();
+            }
+        }
+
         private static void IndexAndSearch(string a_adapterType, List<Dictionary<int, string>> a_folderItems, Action<VDAdapterBase> a_searches, Func<VDAdapterSerial, VDAdapterSerial> a_configure = null)
         {
             MapiHost.Enable();
