@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
 using CALBEREL.Atlas.VDir.Contacts;
+using CALBEREL.Atlas.VDir.Contacts.Reference;
 using Xunit;
 
 namespace VDir.Tests
@@ -49,6 +50,21 @@ namespace VDir.Tests
             Assert.True(contact.Equals(copy));
             Assert.Equal(Adapter.Id, copy.AdapterRef.Id);
             Assert.Equal("+49 711 4711", copy.CnoCompany.RawValue);
+        }
+
+        [Fact]
+        public void FieldsMergedFromAReferenceLeaveWithIt()
+        {
+            var owner = new VDCContact(Adapter, Data("Meier"));
+            var reference = new VDCContact(Adapter, Data("Ref"));
+            owner.AddOrUpdateReferences(new[] { reference });
+            var extension = owner.Extensions.Find<VDCContactReferenceExtension>();
+            extension.AddOrUpdateReferenceData(reference, new VDCContact(Adapter, new Dictionary<string, object> { { "title", "Dr" } }), false);
+            Assert.Equal("Dr", owner.Title.Value);
+
+            owner.AddOrUpdateReferences(new VDCContact[0]);
+
+            Assert.True(string.IsNullOrEmpty(owner.Title.GetValueOrDefault()));
         }
     }
 }
