@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Contacts.Reference;
@@ -65,6 +66,18 @@ namespace VDir.Tests
             owner.AddOrUpdateReferences(new VDCContact[0]);
 
             Assert.True(string.IsNullOrEmpty(owner.Title.GetValueOrDefault()));
+        }
+
+        [Fact]
+        public void VcfNamesAContactWithoutFirstName()
+        {
+            var contact = new VDCContact(Adapter, new Dictionary<string, object> { { "sn", "Lovelace" } });
+            var path = contact.ToVcf(Path.GetTempPath());
+
+            var fn = File.ReadAllLines(path).Single(l => l.StartsWith("FN"));
+            File.Delete(path);
+            Assert.StartsWith("FN;CHARSET=utf-8:", fn);
+            Assert.EndsWith("Lovelace", fn);
         }
     }
 }
