@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Xml.Linq;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Endpoint;
 using Xunit;
@@ -41,6 +43,16 @@ namespace VDir.Tests
             Assert.Equal("Windows", copy.GetConfigValue("AuthenticationType"));
             Assert.Single(copy.GetConfigValues().AllKeys);
             Assert.Equal("XPS", endpoint.Clone().Name);
+        }
+
+        [Fact]
+        public void PrivateAddressbookIndexConfigKeepsItsExpiration()
+        {
+            var config = new VDPrivateAddressbookIndexConfig { ExpirationPeriod = TimeSpan.FromDays(7) };
+
+            var copy = VDPrivateAddressbookIndexConfig.CreateFromXml(new XElement("Config", config.CreateConfigXml()));
+
+            Assert.Equal(TimeSpan.FromDays(7), copy.ExpirationPeriod);
         }
     }
 }
