@@ -1,6 +1,7 @@
 using System;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Office365.CalendarSync;
+using CALBEREL.Office365.CalendarSync.Config;
 using CALBEREL.Office365.CalendarSync.Tasks;
 using CALBEREL.Office365.ClientSync.Calendar;
 using CALBEREL.XPGraphAPILibrary.Authorization;
@@ -33,6 +34,24 @@ namespace M365Sync.Tests
             // a run without a Graph client fails; the next run with one reads the calendar again
             Assert.False(new CalendarTaskSynchronizeDelta(offline, user).Execute(offline, subscriptions, pushes));
             Assert.True(new CalendarTaskSynchronizeDelta(factory, user).Execute(factory, subscriptions, pushes));
+        }
+
+        [Fact]
+        public void SynchronizerStartedTwiceStaysInService()
+        {
+            var factory = SignedInFactory();
+            var synchronizer = CalendarSynchronizer.GetInstance(null);
+            var config = CalendarSyncConfig.CreateConfig(CalendarSyncOutputType.Disabled);
+            try
+            {
+                Assert.True(synchronizer.Initialize(factory, StartSyncMethod.Delta, null, () => "M365Sync", config));
+                Assert.True(synchronizer.Initialize(factory, StartSyncMethod.Delta, null, () => "M365Sync", config));
+                Assert.False(synchronizer.IsDisposed);
+            }
+            finally
+            {
+                synchronizer.Uninitialize();
+            }
         }
     }
 }
