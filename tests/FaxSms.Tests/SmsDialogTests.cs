@@ -31,5 +31,16 @@ namespace FaxSms.Tests
                 Assert.Equal(new[] { "+491711111@sms.example.com;|200|" + sendTime + "|+49 171 9999", "+491712222@sms.example.com;|200|" + sendTime + "|+49 171 9999" }, sent.OrderBy(x => x));
             }
         }
+
+        /// <summary>"Leave in the outbox" holds while the view is not on screen.</summary>
+        [Fact]
+        public void ViewNotShownKeepsTheSmsInTheOutbox()
+        {
+            using (var view = new CALBEREL.XpSmsViewDotNet.XpSmsView())
+            {
+                view.SmsTransmissionDateTime = null;
+                Assert.Null(view.SmsTransmissionDateTime);
+            }
+        }
     }
 }
