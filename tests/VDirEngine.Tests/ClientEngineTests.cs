@@ -7,6 +7,8 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;
+using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
+using CALBEREL.Atlas.VDir.VDSearchService;
 using Unity;
 using Xunit;
 
@@ -72,6 +74,35 @@ namespace VDirEngine.Tests
                 VDSearchStatistic statistic = config.VDirAdminConfig.GetAdapter(vdirId, adapterId).GetSearchStatistic();
                 Assert.True(statistic.ResultCount >= 2, "results counted: " + statistic.ResultCount);
             }
+        }
+
+        /// <summary>
+        /// A search cancelled before the job manager has handed it its queue item is taken out of the queue and
+        /// finished as soon as the item arrives, rather than run later and left waiting for its time limit.
+        /// </summary>
+        [Fact]
+        public void SearchCancelledBeforeItsQueueItemIsAssignedLeavesTheQueueAndFinishes()
+        {
+            var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
+            var job = new SearchJobAdapter(vdir, new RfcSearchRequest(vdir.DN, 1, 3, 0, 30, false, new RfcFilter("(objectClass=*)"), new[] { "1.1" }, null, ATGuid.Empty), VDCProvider.VDir);
+            var queueItem = new QueueItem();
+            // The job manager hands the item over only after the cancel has found none.
+            var cancelPending = typeof(VDJobSearch).GetField("m_cancelPending", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                while (!(bool)cancelPending.GetValue(job)) System.Threading.Thread.Sleep(1);
+                System.Threading.Thread.Sleep(50);
+                job.JobManager_QueueItem = queueItem;
+            });
+            job.Cancel();
+            Assert.True(queueItem.Cancelled);
+            Assert.True(job.FinishedNotification.WaitOne(0));
+        }
+
+        private sealed class QueueItem : IATWorkRequest
+        {
+            public bool Cancelled;
+            public bool Cancel() => Cancelled = true;
         }
 
         /// <summary>
