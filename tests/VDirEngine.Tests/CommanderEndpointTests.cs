@@ -25,5 +25,16 @@ namespace VDirEngine.Tests
             endpoint.SetConfiguration(configuration.Serialize());
             Assert.Equal(VDPhoneNumberFormat.CommTerminal, endpoint.PhoneNumberFormat);
         }
+
+        /// <summary>
+        /// Each COMMANDER configuration gets its own default mapping: an entry removed from one is still in the next.
+        /// </summary>
+        [Fact]
+        public void CommanderConfigurationsDoNotShareTheirDefaultMapping()
+        {
+            VDTelephonyServices.Init(TestEnvironment.CreateClientConfig());
+            new Configuration(VDConfigSchema.DefaultSchema).Mapping.RemoveMappingEntry("xmppAccount");
+            Assert.True(new Configuration(VDConfigSchema.DefaultSchema).Mapping.ContainsMappingEntry("xmppAccount"));
+        }
     }
 }
