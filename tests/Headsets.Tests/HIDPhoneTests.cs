@@ -154,5 +154,11 @@ namespace Headsets.Tests
                 Assert.False(hid.IsOpen);
             }
         }
+
+        [Fact]
+        public void Vid_and_pid_are_read_from_the_path_of_a_headset_that_is_not_composite()
+        {
+            Assert.Equal(Tuple.Create((ushort)0x0B0E, (ushort)0x2456), SimpleHID.HIDManager.TryParseVidPid(@"\\?\hid#vid_0b0e&pid_2456#7&1a2b3c4d&0&0000"));
+        }
     }
 }
