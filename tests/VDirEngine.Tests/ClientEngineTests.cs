@@ -99,6 +99,18 @@ namespace VDirEngine.Tests
             Assert.True(job.FinishedNotification.WaitOne(0));
         }
 
+        /// <summary>
+        /// Cancelling a search the directory refused to queue (here: not started) returns.
+        /// </summary>
+        [Fact]
+        public void SearchRefusedByTheDirectoryCanBeCancelled()
+        {
+            var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
+            var job = new SearchJobAdapter(vdir, new RfcSearchRequest(vdir.DN, 1, 3, 0, 30, false, new RfcFilter("(objectClass=*)"), new[] { "1.1" }, null, ATGuid.Empty), VDCProvider.VDir);
+            Assert.ThrowsAny<Exception>(() => vdir.AddJob(job));
+            Assert.True(System.Threading.Tasks.Task.Run(() => job.Cancel()).Wait(5000));
+        }
+
         private sealed class QueueItem : IATWorkRequest
         {
             public bool Cancelled;
