@@ -46,19 +46,14 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
         /// </summary>
         public static bool Try_SubKey_Exists(RegistryKey a_root, string a_path, Action<bool> out_exists, Action<string> out_errMsg)
         {
-            var reported = false;
-
-            Try_OpenSubKey(
+            if (!Try_OpenSubKey(
                 a_root: a_root,
                 a_path: a_path,
                 out_key: key =>
                 {
-                    reported = true;
                     out_exists(obj: key != null);
                 },
-                out_errMsg: out_errMsg);
-
-            if (!reported)
+                out_errMsg: out_errMsg))
             {
                 out_exists(obj: false);
             }
