@@ -95,6 +95,9 @@ namespace CALBEREL.Atlas.ClientConfig
           // The base reload of ApplicationSettingsBase is reached here directly, bypassing the
           // hiding Reload below that throws.
           base.Reload();
+          // The base reload only drops the values; the file is read at the next access, made here
+          // so that the read takes place under the lock as well.
+          GC.KeepAlive(CacheAccess);
         }
       }
       catch (System.Exception ex)
