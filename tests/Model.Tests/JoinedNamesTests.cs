@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Model.Tests
 {
-    /// <summary>First-commit names of another version that mean something of their own in the model.</summary>
+    /// <summary>Model names that share no value with another member: each means something of its own.</summary>
     public class JoinedNamesTests
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;

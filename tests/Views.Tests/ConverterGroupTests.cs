@@ -18,7 +18,7 @@ namespace Views.Tests
             new ConverterGroupConverter { new ConverterParameterToPropertyConverter(), new XPCMediaStatusToStringConverter() }
                 .Convert(a_value, typeof(string), a_parameter, CultureInfo.InvariantCulture);
 
-        // The model's resource table holds the text the first commit states for a key ("Microphone locked"), else the key itself.
+        // The model's resource table holds the text its generated class states for a key ("Microphone locked"), else the key itself.
         [Fact]
         public void Each_converter_gets_its_own_parameter_segment_and_the_status_rules_pick_the_media_text()
         {
