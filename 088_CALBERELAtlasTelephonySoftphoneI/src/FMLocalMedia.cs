@@ -412,7 +412,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 VALMEBEX.IceLink.Opus.EncoderConfig cfg = CodecConfig;
                 if (cfg.ForwardErrorCorrection != (minLoss > 0))
                 {
-                    // XPB-3662 Improve Opus codec FEC / lost packets handling
+                    // Improve Opus codec FEC / lost packets handling
                     cfg.ForwardErrorCorrection = (minLoss > 0);
                     changed = true;
                 }

@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
 {
-    // Solves testautomation problem -> See Jira TEL-63 / TEL-66
+    // Solves testautomation problem
     // Sometimes ICE Gathering (candidate harvesting) causes a thread abortion because the local network interface is removed after IceLink.Softphone.Account.Login(). IceLink cannot handle this exception.
     // The plan was to replace the Account creation with our platform datagram sockets. This is difficult to develop and test, so we patch IceLink to reach the same goal.
 
