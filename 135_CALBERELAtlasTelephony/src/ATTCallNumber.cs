@@ -2645,7 +2645,7 @@ public class ATTCallNumber: IComparable, ISerializable, ICloneable, IEquatable<A
         result = gis.Format (number.Item1, fmt);
         }
 
-      // #29582: nach dem Update 2017-03 wird von Google die Vorwahl immer von der Hauptnummer getrennt - außer aus Deutschland. Firmen wollen aber Leerzeichen.
+      // Nach dem Update 2017-03 wird von Google die Vorwahl immer von der Hauptnummer getrennt - außer aus Deutschland. Firmen wollen aber Leerzeichen.
       if (String.Equals("DE", number.Item2))
         {
         if (String.Equals("DE", region.Value))

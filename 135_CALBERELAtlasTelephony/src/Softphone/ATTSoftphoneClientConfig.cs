@@ -363,7 +363,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
 		public const string EnableMuteAudioStream = "EnableAudioStreamMute";
 
 		/// <summary>
-		/// Flags to change HID redmine #2704
+		/// Flags to change HID
 		/// type = <see cref="AudioMixerUnmuteFlags"/>
 		/// </summary>
 		public const string AudioMixerUnmute = "AudioMixerUnmute";
