@@ -66,7 +66,7 @@ namespace VALMEBEX.IceLink.Opus
                 // from SDP does not rebuild it.
                 _Decoder = new Native(false, Config.ClockRate, Config.ChannelCount, _PacketTime);
             }
-            List<AudioBuffer> list = new List<AudioBuffer>();
+            List<AudioBuffer> buffers = new List<AudioBuffer>();
             // When audio was lost before this packet, the in-band FEC data in this packet is tried
             // first.
             if (base.MissingDuration > 0)
@@ -74,13 +74,13 @@ namespace VALMEBEX.IceLink.Opus
                 AudioBuffer audioBuffer = DecodeFec(encodedBuffer);
                 if (audioBuffer != null)
                 {
-                    int num = SoundUtility.CalculateDuration(audioBuffer.DataBuffer.Length, Config);
+                    int recoveredMs = SoundUtility.CalculateDuration(audioBuffer.DataBuffer.Length, Config);
                     if (Log.IsVerboseEnabled)
                     {
-                        Log.Verbose($"Opus decoder recovered {num}ms of audio using forward error correction (FEC).");
+                        Log.Verbose($"Opus decoder recovered {recoveredMs}ms of audio using forward error correction (FEC).");
                     }
-                    base.MissingDuration -= num;
-                    list.Add(audioBuffer);
+                    base.MissingDuration -= recoveredMs;
+                    buffers.Add(audioBuffer);
                 }
             }
             // Whatever FEC did not cover is concealed. The loop relies on each concealment buffer
@@ -88,19 +88,19 @@ namespace VALMEBEX.IceLink.Opus
             // two 20 ms concealment passes remain.
             while (base.MissingDuration > 0)
             {
-                AudioBuffer obj = DecodePlc() ?? GeneratePlc(base.MissingDuration);
-                int num3 = SoundUtility.CalculateDuration(obj.DataBuffer.Length, Config);
+                AudioBuffer concealedBuffer = DecodePlc() ?? GeneratePlc(base.MissingDuration);
+                int concealedMs = SoundUtility.CalculateDuration(concealedBuffer.DataBuffer.Length, Config);
                 if (Log.IsVerboseEnabled)
                 {
-                    Log.Verbose($"Opus decoder generated {num3}ms of audio using packet loss concealment (PLC).");
+                    Log.Verbose($"Opus decoder generated {concealedMs}ms of audio using packet loss concealment (PLC).");
                 }
-                base.MissingDuration -= num3;
+                base.MissingDuration -= concealedMs;
                 // Concealed audio goes to the front, ahead of the FEC recovery. The normally
                 // decoded buffer is appended last.
-                list.Insert(0, obj);
+                buffers.Insert(0, concealedBuffer);
             }
-            list.Add(DecodeNormal(encodedBuffer));
-            return list;
+            buffers.Add(DecodeNormal(encodedBuffer));
+            return buffers;
         }
 
         private AudioBuffer DecodePlc()
@@ -144,12 +144,12 @@ namespace VALMEBEX.IceLink.Opus
         /// </summary>
         protected override void DoProcessFrame(AudioFrame frame, AudioBuffer inputBuffer)
         {
-            List<AudioBuffer> list = Decode(frame, inputBuffer);
-            if (list == null)
+            List<AudioBuffer> buffers = Decode(frame, inputBuffer);
+            if (buffers == null)
             {
                 return;
             }
-            foreach (AudioBuffer item in list)
+            foreach (AudioBuffer item in buffers)
             {
                 if (item == null)
                 {
@@ -157,16 +157,16 @@ namespace VALMEBEX.IceLink.Opus
                 }
                 // A single buffer reuses the incoming frame. Several buffers need clones, so each
                 // raised frame carries its own buffer and duration.
-                AudioFrame outputFrame = (list.Count != 1) ? frame.Clone() : frame;
+                AudioFrame outputFrame = (buffers.Count != 1) ? frame.Clone() : frame;
                 outputFrame.Duration = SoundUtility.CalculateDuration(item.DataBuffer.Length, base.OutputConfig);
                 outputFrame.AddBuffer(item);
                 RaiseFrame(outputFrame);
             }
             // Buffers are freed only after every frame has been raised, so downstream handlers
             // must copy any data they keep.
-            foreach (AudioBuffer item2 in list)
+            foreach (AudioBuffer item in buffers)
             {
-                item2?.DataBuffer.Free();
+                item?.DataBuffer.Free();
             }
         }
 
