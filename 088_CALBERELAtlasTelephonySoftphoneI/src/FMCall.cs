@@ -201,8 +201,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       { 
         return null;
       }
-      var active = LocalCandidateCache.Instance.SetActiveLocalCandidate(p);
-      return active;
+      return LocalCandidateCache.Instance.SetActiveLocalCandidate(p);
     }
     private void BaseCall_OnStateChange(VALMEBEX.IceLink.Connection p)
     {

@@ -308,8 +308,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
       //
       // Start play from given buffer.
       //
-      var res = new NAPlaySound(new RawSourceWaveStream(new MemoryStream(data, headerSize, data.Length - headerSize), new WaveFormat(BitConverter.ToInt32(data, 0), 16, data[sizeof(int)])), playbackDevice);
-      return res;
+      return new NAPlaySound(new RawSourceWaveStream(new MemoryStream(data, headerSize, data.Length - headerSize), new WaveFormat(BitConverter.ToInt32(data, 0), 16, data[sizeof(int)])), playbackDevice);
     }
 
     #region Internal
