@@ -118,8 +118,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam {
             }
             // The predicate compares references, so the same instance is added at most once and a
             // duplicate returns false.
-            bool ok = m_dialParams.TryAdd(a_dialparam, (ATTDPDialParam x) => { return (x == a_dialparam); });
-            return ok;
+            return m_dialParams.TryAdd(a_dialparam, (ATTDPDialParam x) => { return (x == a_dialparam); });
         }
         public bool Remove(ATTDPDialParam a_dialparam) {
             if (a_dialparam == null) {
@@ -133,8 +132,7 @@ namespace CALBEREL.Atlas.Telephony.DialParam {
             if (a_dialparam.DefaultGroup == this) {
                 a_dialparam.DefaultGroup = null;
             }
-            bool ok = m_dialParams.Remove(a_dialparam);
-            return ok;
+            return m_dialParams.Remove(a_dialparam);
         }
         public void Clear() {
             // Iterates over a copy because Remove changes the underlying collection.

@@ -661,8 +661,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             if (a_devices == null)
                 return null;
 
-            var device = a_devices.FirstOrDefault(d => string.Equals(d.CaptureID, this.CaptureID));
-            return device;
+            return a_devices.FirstOrDefault(d => string.Equals(d.CaptureID, this.CaptureID));
         }
 
         public ATTAudioDeviceInfo FindRenderDevice(IEnumerable<ATTAudioDeviceInfo> a_devices)
@@ -677,8 +676,7 @@ namespace CALBEREL.Atlas.Telephony.Softphone
             if (a_devices == null)
                 return null;
 
-            var device = a_devices.FirstOrDefault(d => string.Equals(d.RenderID, this.RenderID));
-            return device;
+            return a_devices.FirstOrDefault(d => string.Equals(d.RenderID, this.RenderID));
         }
 
         /// <summary>
