@@ -601,17 +601,16 @@ namespace CALBEREL.Atlas.Telephony
             // A null or empty list sends null arrays rather than empty arrays.
             if ((a_listForwardData != null) && (a_listForwardData.Count > 0))
             {
-                // Count is cast to int to size the arrays. Each entry is read by index as
-                // ATTForwardData.
-                int num = (int)a_listForwardData.Count;
-                arrTypes = new int[num];
-                arrStates = new int[num];
-                arrFlags = new int[num];
-                arrForwardNumbers = new string[num];
-                arrCallerNumbers = new string[num];
-                for (int a = 0; a < num; a++)
+                // Count sizes the arrays. Each entry is read by index as ATTForwardData.
+                int entryCount = a_listForwardData.Count;
+                arrTypes = new int[entryCount];
+                arrStates = new int[entryCount];
+                arrFlags = new int[entryCount];
+                arrForwardNumbers = new string[entryCount];
+                arrCallerNumbers = new string[entryCount];
+                for (int a = 0; a < entryCount; a++)
                 {
-                    ATTForwardData f = (ATTForwardData)(a_listForwardData[a]);
+                    ATTForwardData f = a_listForwardData[a];
                     arrTypes[a] = (int)(f.Type);
                     arrStates[a] = (int)(f.State);
                     // Flags and Mode are merged into one value. For example, Flags 0x1 and Mode
