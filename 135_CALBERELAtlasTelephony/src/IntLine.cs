@@ -2979,9 +2979,9 @@ namespace CALBEREL.Atlas.Telephony
         public ATTCallList Calls(enumSortMode a_nSortMode = enumSortMode.SORTEMODE_NONE, bool a_onlyPublished = true)
         {
             m_root.ACGetCallState(m_virtualLine.Guid);
-            object array = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.FC_NONE, (enumCallChange)0);
+            object callHandles = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.FC_NONE, (enumCallChange)0);
             ATTCallList list = new ATTCallList(a_nSortMode);
-            foreach (int hCall in (int[])array)
+            foreach (int hCall in (int[])callHandles)
             {
                 IntCall c = FindCall(hCall);
                 if (c != null)
