@@ -289,7 +289,7 @@ namespace CALBEREL.Atlas.Telephony
                             ss.ModifyCallCaps((enumCallStateFlags)0, (enumTransferModes)0, false);
                             // Every call in the snapshot, unfiltered, is set to Idle so listeners
                             // see each call end.
-                            var calls = (int[])ss.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, (enumCallChange)0);
+                            var calls = (int[])ss.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, enumCallChange.CC_EMPTY);
                             foreach (int hCall in calls)
                             {
                                 ss.set_CallState(hCall, enumCallStates.CS_IDLE);
@@ -970,7 +970,7 @@ namespace CALBEREL.Atlas.Telephony
             {
                 var activeSnapShot = ActiveSnapShot;
 
-                var hCalls = (int[])activeSnapShot.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, (enumCallChange)0);
+                var hCalls = (int[])activeSnapShot.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, enumCallChange.CC_EMPTY);
                 ArrayList newPublished = null;
                 foreach (int hCall in hCalls)
                 {
@@ -2979,7 +2979,7 @@ namespace CALBEREL.Atlas.Telephony
         public ATTCallList Calls(enumSortMode a_nSortMode = enumSortMode.SORTEMODE_NONE, bool a_onlyPublished = true)
         {
             m_root.ACGetCallState(m_virtualLine.Guid);
-            object callHandles = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.FC_NONE, (enumCallChange)0);
+            object callHandles = ActiveSnapShot.get_Calls(a_nSortMode, enumFilterCalls.FC_NONE, enumCallChange.CC_EMPTY);
             ATTCallList list = new ATTCallList(a_nSortMode);
             foreach (int hCall in (int[])callHandles)
             {

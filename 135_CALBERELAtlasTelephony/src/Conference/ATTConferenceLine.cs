@@ -169,7 +169,7 @@ namespace CALBEREL.Atlas.Telephony.Conference
       {
         var oldState = m_snapShot.LineState;
         m_snapShot.SerializeIn(Type.Missing, new ManagedIStream(new System.IO.MemoryStream(a_stream)));
-        var handles = (int[])m_snapShot.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, (enumCallChange)0);
+        var handles = (int[])m_snapShot.get_Calls(enumSortMode.SORTEMODE_NONE, enumFilterCalls.FC_NONE, enumCallChange.CC_EMPTY);
         var added = new List<ATTConferenceRoom>();
         lock (m_lock)
         {
