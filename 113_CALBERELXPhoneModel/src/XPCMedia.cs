@@ -94,7 +94,7 @@ namespace CALBEREL.XPhone.Model
 				if (AutoSet(value))
 				{
 					if (m_firstActiveState == false && value.IsActiveState())
-					{ // DE128171
+					{
 					  // Log all state-changes, but log the source only with the first active state
 						m_firstActiveState = true;
 						XPLog.Conversation.INFO(() => $"{this.ToString( a_withSource: true )}: State changed: {oldState}->{value}");

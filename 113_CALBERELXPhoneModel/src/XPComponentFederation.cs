@@ -585,7 +585,7 @@ namespace CALBEREL.XPhone.Model
             }
             finally
             {
-                // Sind alle Einträge gelöscht, muss trotzdem der SeeMoreNode angezeigt werden (nicht so wie CR42599)
+                // Sind alle Einträge gelöscht, muss trotzdem der SeeMoreNode angezeigt werden
                 AddFirstNode(XPFederationGroup.Processed);
                 // An empty group always gets a node, even when loading failed or returned nothing,
                 // so the group still shows in the list.

@@ -154,7 +154,7 @@ namespace CALBEREL.XPhone.Model
                     var dialparam = a_line.GetDialParam();
                     if (!string.IsNullOrEmpty(dialparam))
                     {
-                        //FIX for Platform 138278: Replace tab char with space, since DialParam is not allowed to contain tabs on Premium1
+                        //Replace tab char with space, since DialParam is not allowed to contain tabs on Premium1
                         dialparam = dialparam.Replace('\t', ' ');
 
                         // With a_syncConfig false, the cleaned dial parameter is returned without

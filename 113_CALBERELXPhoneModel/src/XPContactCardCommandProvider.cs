@@ -137,9 +137,9 @@ namespace CALBEREL.XPhone.Model
 
             // Falls back to the contact itself when no journal number was offered. With neither a
             // journal number nor a contact, no dial command is added.
-            if (!dynamicCallNumbers && contact != null)  // [XP-16303]
+            if (!dynamicCallNumbers && contact != null)
 			{
-				a_toolbar.ForwardAddCommand(ATCommandId.MakeCallSplitButtonEntry, contact);    // Fix TFS125864
+				a_toolbar.ForwardAddCommand(ATCommandId.MakeCallSplitButtonEntry, contact);
 				a_toolbar.ForwardAddCommand(ATCommandId.MakeCallMediaButtonPhone, contact);
 			}
 

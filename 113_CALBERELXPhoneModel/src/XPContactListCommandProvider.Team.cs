@@ -335,7 +335,6 @@ namespace CALBEREL.XPhone.Model
         #endregion
 
         #region TeamView
-        //VU#116234
         private void ContactTeam_AddViewCommand(CLSGroup a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
             // Unknown command ids fall back to DisplayName. The chosen type is stored in the
@@ -410,7 +409,6 @@ namespace CALBEREL.XPhone.Model
         #endregion
 
         #region TeamSetInfoTextType
-        //VU#114130
         private void ContactTeam_AddSetInfoTextTypeCommand(CLSGroup a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
             // Unknown ids map to None. GetContactInfoTextTypeCommandText shows None, like any
@@ -465,7 +463,6 @@ namespace CALBEREL.XPhone.Model
         #endregion
 
         #region TeamSearchResultsView
-        //VU#116229
         private void ContactTeam_AddSearchResultsViewCommand(XPEmptyContext a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
             // This mapping mirrors ContactTeam_AddViewCommand but targets the search-result
@@ -506,7 +503,6 @@ namespace CALBEREL.XPhone.Model
                 a_commandid); 
         }
 
-        //VU#116230
         private void ContactTeam_AddSearchResultsSetInfoTextTypeCommand(XPEmptyContext a_context, IXPCommandToolbar a_toolbar, ATCommandId a_commandid)
         {
             CLSContactInfoTextType type;
@@ -658,7 +654,6 @@ namespace CALBEREL.XPhone.Model
 
         #region TeamRegister
 
-        //VU#116176
         private void ContactTeam_AddRegisterCommand(CLSGroup a_context, IXPCommandToolbar a_toolbar)
         {
             // Any sort order other than ByNumber uses the name register characters.

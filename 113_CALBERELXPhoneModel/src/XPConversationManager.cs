@@ -674,7 +674,7 @@ namespace CALBEREL.XPhone.Model
             // conversation recreated.
             if (ret.Session is { } session && (a_call.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_COMPLETION)
             {
-                // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
+                // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again
                 if (session.Execute(s => !s.IsClosed, false))
                 {
                     ret.AddOrUpdateSession(XPCMediaType.CTI, false, false).Forget();
@@ -740,7 +740,7 @@ namespace CALBEREL.XPhone.Model
 
             if (ret.Session is { } session && (a_media.GetSource<XPCall>()?.Flags & enumCallStateFlags.CSA_REASON_MASK) == enumCallStateFlags.CSA_COMPLETION)
             {
-                // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again (DPHONE-21131)
+                // Do add chat if self-member is dropped via CSA_COMFORT_CALL, but conversation is created again
                 if (session.Execute(s => !s.IsClosed, false))
                 {
                     ret.AddOrUpdateSession(XPCMediaType.CTI, false, false).Forget();
@@ -1476,7 +1476,7 @@ namespace CALBEREL.XPhone.Model
             {
                 if (!contacts.Any(c => c.IsSelf))
                 {
-                    // create self member aftward, because self member must be added after contact for proper forward (DPHONE-14405)
+                    // create self member aftward, because self member must be added after contact for proper forward
                     createSelf = true;
                     a_reason |= XPCReason.Conference;
                 }
@@ -2331,7 +2331,6 @@ namespace CALBEREL.XPhone.Model
                 // command.
                 if (a_context.ConferenceRoom == null && a_context.IsConference && a_context.PrimaryMember?.HasMedia(XPCMediaType.CTI) == true)
                 {
-                    // DPHONE-21522, DPHONE-21291
                     a_toolbar.ForwardAddCommand<XPConversation>(ATCommandId.CallConference, a_context);
                     return;
                 }
@@ -2427,7 +2426,7 @@ namespace CALBEREL.XPhone.Model
                         var cmd = a_toolbar.ForwardAddCommand(a_commandId, a_context.Conversation).FirstOrDefault(c => c.CommandId == ATCommandId.ConversationLeaveMeeting);
                         if (cmd != null)
                         {
-                            // Show forced leave (DPHONE-10396)
+                            // Show forced leave
 
                             cmd.SetCommandData("force", true);
 

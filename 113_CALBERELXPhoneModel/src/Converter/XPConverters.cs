@@ -193,7 +193,6 @@ namespace CALBEREL.XPhone.Model.Converter
             if (l_rslt == null)
                 return DependencyProperty.UnsetValue;
 
-            // V2.2 #18537
             if (p.HasFlag(Parameter.String))
                 l_rslt = l_rslt.ToString();
 
@@ -368,7 +367,7 @@ namespace CALBEREL.XPhone.Model.Converter
 
                     var l_description2 = l_member.Description as string;
 
-                    // V2.2 #18652 can't strip TelNr
+                    // can't strip TelNr
                     if (ATUri.IsValidTelephoneNumber(l_description2))
                         return l_description2.Length > 3 ? l_description2.Remove(2) + '…' : l_description2;
 

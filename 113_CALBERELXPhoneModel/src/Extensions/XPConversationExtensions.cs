@@ -60,7 +60,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         public static XPCMediaStatus GetMemberMediaStatus(this XPCMedia a_this, XPCMediaStatus? a_offlineStatus = null)
         {
             if (a_this == null) return a_offlineStatus ?? XPCMediaStatus.Hidden;
-            // Ticket #430254: Immer ein Chat-Medium vorhanden, dann kann im XPConversationContactView das Chat-Icon gehovert werden.
+            // Immer ein Chat-Medium vorhanden, dann kann im XPConversationContactView das Chat-Icon gehovert werden.
             if (a_this.Type == XPCMediaType.Chat && a_offlineStatus != null && a_this.Status == XPCMediaStatus.Inactive && a_offlineStatus.Value == XPCMediaStatus.Disabled) return XPCMediaStatus.Disabled;
             // An inactive chat medium is reported as Disabled when the caller asks for Disabled as
             // the offline status. This keeps the chat icon present and hoverable in the contact
@@ -82,7 +82,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             switch (a_this.Type)
             {
                 case XPCMediaType.Chat: return XPCMediaFlags.Chat;
-                case XPCMediaType.CTI: // Ticket 635683
+                case XPCMediaType.CTI:
                     return XPCMediaFlags.Speech | XPCMediaFlags.SpeechActive;
                 case XPCMediaType.Conference: return a_this.State == XPCMediaState.Offline ? XPCMediaFlags.Empty : XPCMediaFlags.Speech;
                 case XPCMediaType.Video: return XPCMediaFlags.Video;
@@ -295,7 +295,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             return XPCState.Inactive;
         }
 
-        // Ticket #299603: Offering/Connecting/Conneced sollen ganz nach oben. Das klappt nur, wenn die sich ständig ändernde MediaState verwendet wird.
+        // Offering/Connecting/Conneced sollen ganz nach oben. Das klappt nur, wenn die sich ständig ändernde MediaState verwendet wird.
         private static readonly IReadOnlyDictionary<XPCState, int> m_conversationStateOrder = new Dictionary<XPCState, int>
         {
             { XPCState.Active, 0 },
@@ -462,7 +462,6 @@ namespace CALBEREL.XPhone.Model.Extensions
 
         #region XPCMember / Conversation
 
-        // Ticket 809692
         public static XPCMediaFlags GetMediaFlagsForConversation(this XPCMember a_member)
         {
             if (a_member == null) return XPCMediaFlags.Empty;
@@ -591,17 +590,11 @@ namespace CALBEREL.XPhone.Model.Extensions
             return (a_flags & XPCFlags.Closed) != 0;
         }
 
-        /// <summary>
-        /// Ticket #351728
-        /// </summary>
         public static bool IsScheduled(this XPCFlags a_flags)
         {
             return (a_flags & XPCFlags.Scheduled) != 0;
         }
 
-        /// <summary>
-        /// Ticket #351728
-        /// </summary>
         public static bool IsClosedOrScheduled(this XPCFlags a_flags)
         {
             return (a_flags & (XPCFlags.Closed | XPCFlags.Scheduled)) != 0;
@@ -733,7 +726,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         public static XPConversation FindConferenceMaster(this XPConversation a_conversation)
         {
             if (a_conversation == null) return null;
-            // Ticket 899482 - alte Variante (die nicht richtig war) rauswerfen
+            // alte Variante (die nicht richtig war) rauswerfen
             return a_conversation.ConferenceMaster;
         }
 
@@ -745,7 +738,7 @@ namespace CALBEREL.XPhone.Model.Extensions
         public static bool IsAssistedSoftphoneDialWithoutLocalToast(this XPCToast a_toast)
         {
             var call = a_toast?.Media?.GetSource<XPCall>();
-            // Ticket 818677: Voraussetzungen
+            // Voraussetzungen
             if (call == null || (call.Flags & (enumCallStateFlags.CSC_DIAL | enumCallStateFlags.CSA_OUTCALL)) == 0) return false;
             if (call.Device.IsSoftphoneDevice() == false) return false;
             var componentTelephony = a_toast.Conversation.Manager.Root.GetComponent<XPComponentTelephony>();
@@ -756,7 +749,7 @@ namespace CALBEREL.XPhone.Model.Extensions
 
         #endregion // Erweiterungsmethoden für bestehende Datentypen
 
-        #region Conference #314712 #314813
+        #region Conference
         /// <summary>
         /// Returns null, not an empty sequence, when either argument is null. The result is
         /// evaluated lazily, and members without a meeting contact are left out.
@@ -796,7 +789,6 @@ namespace CALBEREL.XPhone.Model.Extensions
         /// </summary>
         public static bool CanDialDigits(this XPConversation a_conversation) => (a_conversation.MediaFlags & XPCMediaFlags.SpeechConnected) != 0;
 
-        // Ticket #537675, Ticket #537703
         public static bool IsMeetingV2(this XPConversation a_conversation)
         {
             return a_conversation?.MeetingRoom != null;
@@ -809,7 +801,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             return (a_conversation?.MeetingRoom?.IsClosed ?? true) == false && (a_conversation?.MeetingRoom?.IsRemoved ?? true) == false && a_conversation.MediaState.IsActiveState();
         }
 
-        // Ticket #537675: XPChatListView oder XPMiniChatListView?
+        // XPChatListView oder XPMiniChatListView?
         public static bool ShowMeetingV2WebView(this XPConversation a_conversation)
         {
             // The web view is shown directly when the organizer auto-open rule applies, or when no
@@ -817,7 +809,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             return a_conversation.IsMeetingV2OfferingOrActive() && (a_conversation.ShowMeetingV2ConversationInsteadOfToast() || a_conversation.Manager.Toasters.All((t) => t.IsClosed || t.Conversation != a_conversation));
         }
 
-        // Ticket #537675: XPMeetingToastView?
+        // XPMeetingToastView?
         public static bool ShowMeetingV2Toast(this XPConversation a_conversation)
         {
             // A toast is shown only while offering, only when it is not replaced by the direct
@@ -825,7 +817,7 @@ namespace CALBEREL.XPhone.Model.Extensions
             return a_conversation.IsMeetingV2OfferingOrActive() && a_conversation.MediaState == XPCMediaState.Offering && a_conversation.ShowMeetingV2ConversationInsteadOfToast() == false && a_conversation.Manager.Toasters.Any((t) => t.Conversation == a_conversation && t.IsClosed == false);
         }
 
-        // ticket #569052: Ausnahme für Organizer -> dann direkt XPChatListView anzeigen
+        // Ausnahme für Organizer -> dann direkt XPChatListView anzeigen
         public static bool ShowMeetingV2ConversationInsteadOfToast(this XPConversation a_conversation)
         {
             // Only the organizer of the meeting room can skip the toast, and only when the meeting
