@@ -67,14 +67,14 @@ namespace CALBEREL.XPhone.Model
 				// With local storage, the list is kept in the local cache as well; otherwise it
 				// comes from the server only, from Outlook and Office 365. OR-ing with None adds
 				// nothing.
-				var flag =
+				var initFlags =
 					m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ?
 					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseLocalCache :
 					USMAppointmentClient.InitFlag.None | USMAppointmentClient.InitFlag.DontUseContainer | USMAppointmentClient.InitFlag.UseOutlook | USMAppointmentClient.InitFlag.UseOffice365;
 
 				// The list is loaded once after init, so it reflects the cache even if no change
 				// event follows. Errors are only logged, so awaiting callers never see a failure.
-				await m_appointmentClient.InitAsync(m_root.Unity, m_root.GetComponentThrow<XPComponentConfiguration>().UserSettings, flag).ContinueWithThreadPool(false);
+				await m_appointmentClient.InitAsync(m_root.Unity, m_root.GetComponentThrow<XPComponentConfiguration>().UserSettings, initFlags).ContinueWithThreadPool(false);
 				LoadAppointments();
 			}
 			catch (Exception ex)

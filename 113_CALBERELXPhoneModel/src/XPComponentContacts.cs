@@ -1556,12 +1556,12 @@ namespace CALBEREL.XPhone.Model
                     return null;
                 }
 
-                var cLSContact = this.m_contactList.ContactList.FindFirst(imAddress, VDCMatchMode.IMAddress); 
-                if (cLSContact == null || cLSContact.IsUserContact)
+                var listContact = this.m_contactList.ContactList.FindFirst(imAddress, VDCMatchMode.IMAddress); 
+                if (listContact == null || listContact.IsUserContact)
                 {
                     return null;
                 }
-                return (cLSContact.AdapterRef.AdapterDNUri(), (ATUri[])null);
+                return (listContact.AdapterRef.AdapterDNUri(), (ATUri[])null);
             }
             catch (Exception ex)
             {

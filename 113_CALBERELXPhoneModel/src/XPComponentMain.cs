@@ -197,9 +197,9 @@ namespace CALBEREL.XPhone.Model
 					case ATUri.UriKind.UserGuid:
 						if (a_uri.Kind == ATUri.UriKind.XMPP)
 						{
-							if (m_cacheXmppAddressToGuid.TryGetValue(a_uri, out var value))
+							if (m_cacheXmppAddressToGuid.TryGetValue(a_uri, out var cachedGuid))
 							{
-								return new Tuple<bool, ATUri>(true, value);
+								return new Tuple<bool, ATUri>(true, cachedGuid);
 							}
 							// A constant-form Xmpp address carries the user guid itself, so no
 							// server call is needed.
@@ -217,14 +217,14 @@ namespace CALBEREL.XPhone.Model
 							// requested.
 							if (a_toXmppAccount && UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain)
 							{
-								if (m_cacheGuidToXmppAccount.TryGetValue(a_uri, out var value2))
+								if (m_cacheGuidToXmppAccount.TryGetValue(a_uri, out var cachedAccount))
 								{
-									return new Tuple<bool, ATUri>(true, value2);
+									return new Tuple<bool, ATUri>(true, cachedAccount);
 								}
 							}
-							else if (m_cacheGuidToXmppAddress.TryGetValue(a_uri, out var value3))
+							else if (m_cacheGuidToXmppAddress.TryGetValue(a_uri, out var cachedAddress))
 							{
-								return new Tuple<bool, ATUri>(true, value3);
+								return new Tuple<bool, ATUri>(true, cachedAddress);
 							}
 						}
 						break;
@@ -245,15 +245,15 @@ namespace CALBEREL.XPhone.Model
 				ATContractWrapper<IUSMUserSearchService> userServiceSearch = Root.GetComponent<XPComponentServer>().UserServiceSearch;
 				if (userServiceSearch != null && userServiceSearch.IsConnected)
 				{
-					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(new ATUri[1] { a_uri }, USMOneUserSearchType.Default));
+					USMUserInfo userInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(new ATUri[1] { a_uri }, USMOneUserSearchType.Default));
 					// A null value makes CacheUserInfo return the guid uri. A non-null value
 					// selects the Xmpp address (false) or the account (true).
-					bool? val = (a_kind != ATUri.UriKind.UserGuid) ? new bool?(a_toXmppAccount) : ((bool?)null);
-					ATUri aTUri;
-					if ((aTUri = CacheUserInfo(uSMUserInfo, val)) != null)
+					bool? toXmppAccount = (a_kind != ATUri.UriKind.UserGuid) ? new bool?(a_toXmppAccount) : ((bool?)null);
+					ATUri convertedUri;
+					if ((convertedUri = CacheUserInfo(userInfo, toXmppAccount)) != null)
 					{
 						RemoveUriConvertFailed(a_uri);
-						return Tuple.Create(item1: true, aTUri);
+						return Tuple.Create(item1: true, convertedUri);
 					}
 					// Failures are remembered so later non-forced calls skip the server. A success
 					// for the same uri removes the entry again.
@@ -335,9 +335,9 @@ namespace CALBEREL.XPhone.Model
 					{
 						sType |= USMOneUserSearchType.ReturnXmppAccount;
 					}
-					USMUserInfo uSMUserInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(a_uris, sType));
-					CacheUserInfo(uSMUserInfo);
-					return (uSMUserInfo.UserGuidUri, uSMUserInfo.XmppAddressUri, uSMUserInfo.XmppAccount, uSMUserInfo.UserStatus.GetValueOrDefault());
+					USMUserInfo userInfo = await CALBEREL.Atlas.TPL.TaskExtensions.ContinueWithThreadPool(userServiceSearch.Interface.FindOneUserInfoAsync(a_uris, sType));
+					CacheUserInfo(userInfo);
+					return (userInfo.UserGuidUri, userInfo.XmppAddressUri, userInfo.XmppAccount, userInfo.UserStatus.GetValueOrDefault());
 				}
 			}
 			catch (Exception a_e)
@@ -448,8 +448,8 @@ namespace CALBEREL.XPhone.Model
 			{
 				return ATUri.IsUriNullOrEmpty(a_uri2);
 			}
-			bool num = a_uri1.Equals(a_uri2);
-			if (!num)
+			bool equal = a_uri1.Equals(a_uri2);
+			if (!equal)
 			{
 				// Cross-kind equality is only tried for a User/Xmpp pair. a_uri1 is converted and
 				// compared to a_uri2, which may block up to the default timeout.
@@ -458,12 +458,12 @@ namespace CALBEREL.XPhone.Model
 					Tuple<bool, ATUri> tuple = ConvertUserUri(a_uri1, (a_uri1.Kind == ATUri.UriKind.XMPP) ? ATUri.UriKind.UserGuid : ATUri.UriKind.XMPP);
 					if (tuple != null && tuple.Item1)
 					{
-						num = tuple.Item2.Equals(a_uri2);
+						equal = tuple.Item2.Equals(a_uri2);
 					}
 				}
-				return num;
+				return equal;
 			}
-			return num;
+			return equal;
 		}
 
 		int IComparer<ATUri>.Compare(ATUri x, ATUri y)
@@ -556,10 +556,10 @@ namespace CALBEREL.XPhone.Model
 			{
 				return;
 			}
-			bool flag = ATUserCltServices.IsXPhoneUserConstXmpp(xmpp, null);
+			bool isConstantXmpp = ATUserCltServices.IsXPhoneUserConstXmpp(xmpp, null);
 			// In ConstantXmpp format, a non-constant Xmpp address is an account, so it goes to the
 			// account cache instead of the address cache.
-			if (UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain && !flag)
+			if (UserXmppFormat == ATUserXmppFormat.ConstGuidAndConstDomain && !isConstantXmpp)
 			{
 				m_cacheGuidToXmppAccount.AddOrUpdate(guid, (ATUri k) => xmpp, (ATUri k, ATUri v) => v.Equals(xmpp) ? v : xmpp);
 			}
@@ -569,7 +569,7 @@ namespace CALBEREL.XPhone.Model
 			}
 			// Constant-form addresses are not stored as keys, since ConvertUserUriAsync derives
 			// their guid by parsing.
-			if (!flag)
+			if (!isConstantXmpp)
 			{
 				m_cacheXmppAddressToGuid.AddOrUpdate(xmpp, (ATUri k) => guid, (ATUri k, ATUri v) => v.Equals(guid) ? v : guid);
 			}
@@ -700,9 +700,9 @@ namespace CALBEREL.XPhone.Model
 			{
 				// Server info from the connection configuration takes precedence. Next comes the
 				// configured common server, then ConstantXmpp as the default.
-				using (XPConnectionConfiguration xPConnectionConfiguration = new XPConnectionConfiguration(Root.Unity))
+				using (XPConnectionConfiguration connectionConfiguration = new XPConnectionConfiguration(Root.Unity))
 				{
-					ATServerInfoForClientEx serverInfoForClientEx = xPConnectionConfiguration.GetServerInfoForClientEx();
+					ATServerInfoForClientEx serverInfoForClientEx = connectionConfiguration.GetServerInfoForClientEx();
 					if (serverInfoForClientEx != null)
 					{
 						UserXmppFormat = serverInfoForClientEx.UserXmppFormat;

@@ -90,12 +90,12 @@ namespace CALBEREL.XPhone.Model
             var config = m_root.GetComponentThrow<XPComponentConfiguration>();
             var telephony = m_root.GetComponent<XPComponentTelephony>();
             var cno = telephony != null ? new CnoServiceWrapper(telephony) : null;
-            var flag = m_root.HasComponent(XPComponentType.Server) ? CLSContactList.InitFlag.Online : CLSContactList.InitFlag.Offline;
+            var initFlags = m_root.HasComponent(XPComponentType.Server) ? CLSContactList.InitFlag.Online : CLSContactList.InitFlag.Offline;
 
             await ContactList.InitAsync(m_root.Unity, config.UserSettings,
                 a_number => cno == null ? null : Tuple.Create(cno.DisplayToHashCode(a_number), (long)(telephony.GetDefaultDialParam()?.ToString() ?? string.Empty).GetHashCode()),
                 a_contact => a_contact.GetDisplayName(),
-                flag).ContinueWithThreadPool(false);
+                initFlags).ContinueWithThreadPool(false);
 
             if (TeamList == null)
                 TeamList = new XPTeamList(m_root);

@@ -61,11 +61,11 @@ namespace CALBEREL.XPhone.Model
         {
             try
             {
-                XPComponentContacts xPComponentContacts = m_root.GetComponent<XPComponentContacts>();
-                if (xPComponentContacts != null)
+                XPComponentContacts componentContacts = m_root.GetComponent<XPComponentContacts>();
+                if (componentContacts != null)
                 {
                     // Failures here are only logged, so Stop never throws.
-                    xPComponentContacts.ContactList.ContactList.KnownServerGroupsChanged -= ContactListOnKnownServerGroupsChanged;
+                    componentContacts.ContactList.ContactList.KnownServerGroupsChanged -= ContactListOnKnownServerGroupsChanged;
                 }
             }
             catch (Exception ex)

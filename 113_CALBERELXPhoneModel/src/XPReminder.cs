@@ -151,8 +151,8 @@ namespace CALBEREL.XPhone.Model
                 // With local storage, the cache starts from the local config section; otherwise
                 // the local section is updated and compared with the server data. In both modes a
                 // cache is created when there is no configuration.
-                var flag = m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ? (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.InitFromLocalConfigSectionAfterStartUp) : (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.UpdateLocalConfigSectionAndCompare);
-                await m_reminderClient.InitAsync(m_root.Unity, m_root.GetComponentThrow<XPComponentConfiguration>().UserSettings, flag).ContinueWithThreadPool(false);
+                var initFlags = m_root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage) ? (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.InitFromLocalConfigSectionAfterStartUp) : (USMReminderClient.InitFlag.CreateCacheOnNoConfiguration | USMReminderClient.InitFlag.UpdateLocalConfigSectionAndCompare);
+                await m_reminderClient.InitAsync(m_root.Unity, m_root.GetComponentThrow<XPComponentConfiguration>().UserSettings, initFlags).ContinueWithThreadPool(false);
                 // Reminders must be loaded before the toasts are shown, because the toast check
                 // reads ReminderEntries.
                 LoadReminders();

@@ -303,9 +303,9 @@ namespace CALBEREL.XPhone.Model
             {
               // Only call numbers whose type maps to a template other than None are kept. The null
               // tuples produced for the others are filtered out next.
-              var num = Extensions.XPPresenceExtensions.ToAUPNumberTemplate(x.Type);
-              if (num != AUPNumberTemplate.Off)
-                return Tuple.Create(num, x);
+              var numberTemplate = Extensions.XPPresenceExtensions.ToAUPNumberTemplate(x.Type);
+              if (numberTemplate != AUPNumberTemplate.Off)
+                return Tuple.Create(numberTemplate, x);
               return null;
             }).Where(x => x != null).ToList();
             
