@@ -474,21 +474,21 @@ namespace CALBEREL.XPhone.Model
             // through the start error state.
             try
             {
-                CCUserSettings.InitFlag flag;
+                CCUserSettings.InitFlag initFlags;
                 if (Root.ComponentFlags.HasFlag(XPComponentFlags.UseLocalStorage))
                 {
-                    flag = (CCUserSettings.InitFlag)42;
+                    initFlags = CCUserSettings.InitFlag.Commander;
                 }
                 else
                 {
                     // Without local storage, the settings report external changes to master data,
                     // client template and client data.
-                    flag = CCUserSettings.InitFlag.NotifyMasterDataExternalChange |
+                    initFlags = CCUserSettings.InitFlag.NotifyMasterDataExternalChange |
                            CCUserSettings.InitFlag.NotifyClientTemplateExternalChange |
                            CCUserSettings.InitFlag.NotifyClientDataExternalChange;
                 }
 
-                m_settings.Init(this.Root.Unity, flag);
+                m_settings.Init(this.Root.Unity, initFlags);
             }
             catch (Exception ex)
             {

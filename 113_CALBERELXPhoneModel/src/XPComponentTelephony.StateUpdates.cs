@@ -237,27 +237,27 @@ namespace CALBEREL.XPhone.Model
 						int fwdId = configData.Get("Device", 0);
 						string number = configData.Get("ForwardNumber", string.Empty);
 						ATTSimpleForwardMode mode = configData.Get("ForwardMode", ATTSimpleForwardMode.Unconditional);
-						List<CCCustomData> list = recentdata.Where((CCCustomData d) => d.Get("Device", 0) == fwdId).ToList();
+						List<CCCustomData> deviceEntries = recentdata.Where((CCCustomData d) => d.Get("Device", 0) == fwdId).ToList();
 						// Nothing is written when the newest stored entry for this device already
 						// equals the new one, which avoids a commit on every repeat.
-						if (!configData.Equals(list.FirstOrDefault()))
+						if (!configData.Equals(deviceEntries.FirstOrDefault()))
 						{
 							// Drops earlier entries with the same number and mode so that one
 							// target appears only once and moves to the front.
-							list.Where((CCCustomData d) => string.Equals(d.Get("ForwardNumber", string.Empty), number) && d.Get("ForwardMode", ATTSimpleForwardMode.Unconditional) == mode).ToList().ForEach(delegate (CCCustomData d)
+							deviceEntries.Where((CCCustomData d) => string.Equals(d.Get("ForwardNumber", string.Empty), number) && d.Get("ForwardMode", ATTSimpleForwardMode.Unconditional) == mode).ToList().ForEach(delegate (CCCustomData d)
 							{
 								recentdata.Remove(d);
 							});
 							// Keeps at most 5 entries per device once the new one is inserted:
-							// with 5 already stored, num = 5 - 5 + 1 = 1, so one is removed; with
-							// 2 stored, num is negative and the loop does not run.
-							int num = list.Count - 5 + 1;
+							// with 5 already stored, removeCount = 5 - 5 + 1 = 1, so one is removed; with
+							// 2 stored, removeCount is negative and the loop does not run.
+							int removeCount = deviceEntries.Count - ForwardingMaxHistory + 1;
 							// Reversed so that First() is the oldest entry for this device;
 							// recentdata is kept newest first, since new entries go in at index 0.
-							list.Reverse();
-							for (int i = 0; i < num; i++)
+							deviceEntries.Reverse();
+							for (int i = 0; i < removeCount; i++)
 							{
-								recentdata.Remove(list.First());
+								recentdata.Remove(deviceEntries.First());
 							}
 							recentdata.Insert(0, configData);
 							CCServerSectionClientData snapshot = component.ClientData.GetSnapshot();
