@@ -25,7 +25,7 @@ namespace CALBEREL.XPhone.Model
         /// The observer reports changes of the client template so the toolbars can be rebuilt.
         /// Sources are added to it only from the Toolbars getter, not here.
         /// </summary>
-        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create((ATPropertyObserver.SourceReference)2, null, true, true);
+        private readonly ATPropertyObserver m_observer = ATPropertyObserver.Create(ATPropertyObserver.SourceReference.Strong, null, true, true);
 
         /// <summary>
         /// Creates the toolbar declaration for the given client
@@ -132,7 +132,7 @@ namespace CALBEREL.XPhone.Model
                 {
                     // register for changes after the initial evaluation of the configuration, otherwise the configuration
                     // component might not have acquired the settings from the server in time.
-                    this.m_observer.TryAddSource(this.Root.GetComponent<XPComponentConfiguration>(), (ATPropertyObserver.SourceReference)0);
+                    this.m_observer.TryAddSource(this.Root.GetComponent<XPComponentConfiguration>(), ATPropertyObserver.SourceReference.Default);
                     toolbars = this.EvaluateToolbars();
                 }
                 return toolbars;
@@ -147,590 +147,590 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         static readonly Dictionary<XPCommandToolbarId, Tuple<ATCommandId, IReadOnlyList<ATCommandId>>> m_toolbarsDefault = new Dictionary<XPCommandToolbarId, Tuple<ATCommandId, IReadOnlyList<ATCommandId>>>()
         {
-            {(XPCommandToolbarId)6, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMedia, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)115, (ATCommandId)103, (ATCommandId)118, (ATCommandId)116, (ATCommandId)102, (ATCommandId)(-4), (ATCommandId)(-4), (ATCommandId)105, (ATCommandId)101, (ATCommandId)(-4), (ATCommandId)136, (ATCommandId)135, (ATCommandId)(-4), (ATCommandId)189, (ATCommandId)187, (ATCommandId)(-4), (ATCommandId)197, (ATCommandId)198, (ATCommandId)(-4), (ATCommandId)289, (ATCommandId)290
+                    ATCommandId.Drop, ATCommandId.DropDownDrop, ATCommandId.Answer, ATCommandId.DropSignalling, ATCommandId.DropDownSignalling, ATCommandId.Grp, ATCommandId.Grp, ATCommandId.DialCTIDefault, ATCommandId.DropDownDial, ATCommandId.Grp, ATCommandId.SetupMeeting, ATCommandId.SetupConference, ATCommandId.Grp, ATCommandId.ChatHide, ATCommandId.ChatShow, ATCommandId.Grp, ATCommandId.WdsSharerStartPresentation, ATCommandId.WdsSharerStopPresentation, ATCommandId.Grp, ATCommandId.DashboardOpen, ATCommandId.DashboardClose
                 })},
-            {(XPCommandToolbarId)7, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMediaConference, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)135
+                    ATCommandId.SetupConference
                 })},
-            {(XPCommandToolbarId)8, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMediaChat, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)188
+                    ATCommandId.ChatStart
                 })},
-            {(XPCommandToolbarId)9, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMediaScreenSharing, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)197
+                    ATCommandId.WdsSharerStartPresentation
                 })},
-            {(XPCommandToolbarId)10, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMedia_Offering, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)118, (ATCommandId)116, (ATCommandId)102
+                    ATCommandId.Answer, ATCommandId.DropSignalling, ATCommandId.DropDownSignalling
                 })},
-            {(XPCommandToolbarId)11, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMediaControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)138, (ATCommandId)(-4), (ATCommandId)120, (ATCommandId)(-4), (ATCommandId)134, (ATCommandId)(-4), (ATCommandId)123, (ATCommandId)113, (ATCommandId)(-4), (ATCommandId)171, (ATCommandId)(-4), (ATCommandId)140, (ATCommandId)(-4), (ATCommandId)178
+                    ATCommandId.PhoneMute, ATCommandId.Grp, ATCommandId.Hold, ATCommandId.Grp, ATCommandId.BlindTransfer, ATCommandId.Grp, ATCommandId.Consultation, ATCommandId.DialDigits, ATCommandId.Grp, ATCommandId.ConversationAddContact, ATCommandId.Grp, ATCommandId.DropDownCallControl, ATCommandId.Grp, ATCommandId.DropDownConversationMember
                 })},
-            {(XPCommandToolbarId)12, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownConversationMediaControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)139
+                    ATCommandId.PhoneHandover
                 })},
-            {(XPCommandToolbarId)13, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationCallControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)126, (ATCommandId)127, (ATCommandId)125, (ATCommandId)121, (ATCommandId)122
+                    ATCommandId.ConsultationConference, ATCommandId.ConferenceMemberAdd, ATCommandId.ConsultationTransfer, ATCommandId.Unhold, ATCommandId.Swaphold
                 })},
-            {(XPCommandToolbarId)5, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationMember, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)175, (ATCommandId)176, (ATCommandId)(-4), (ATCommandId)141, (ATCommandId)(-4), (ATCommandId)177, (ATCommandId)(-4), (ATCommandId)115, (ATCommandId)(-4), (ATCommandId)173, (ATCommandId)(-1), (ATCommandId)(-4), (ATCommandId)207
+                    ATCommandId.ConversationMemberWdsSetCtrlLevelView, ATCommandId.ConversationMemberWdsSetCtrlLevelInteract, ATCommandId.Grp, ATCommandId.ConferenceMemberMute, ATCommandId.Grp, ATCommandId.ConversationMemberSetRoleModerator, ATCommandId.Grp, ATCommandId.Drop, ATCommandId.Grp, ATCommandId.DropDownConversationMemberRemove, ATCommandId.Separator, ATCommandId.Grp, ATCommandId.ContactCardOpen
                 })},
-            {(XPCommandToolbarId)21, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownConversationMember, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)182, (ATCommandId)(-1), (ATCommandId)(-4), (ATCommandId)370, (ATCommandId)179, (ATCommandId)180, (ATCommandId)183
+                    ATCommandId.OpenDialPad, ATCommandId.Separator, ATCommandId.Grp, ATCommandId.ReminderAdd, ATCommandId.ConversationCallNotification, ATCommandId.ConversationSubmitToDatev, ATCommandId.ConversationCopyCallNumber
                 })},
-            {(XPCommandToolbarId)36, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownSignalling, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)119, (ATCommandId)133, (ATCommandId)130, (ATCommandId)131, (ATCommandId)132, (ATCommandId)129, (ATCommandId)(-1), (ATCommandId)187
+                    ATCommandId.AnswerWithLocalSoftphone, ATCommandId.RedirectAnyDevice, ATCommandId.RedirectMobile, ATCommandId.RedirectHomeOffice, ATCommandId.RedirectVoicemail, ATCommandId.Redirect, ATCommandId.Separator, ATCommandId.ChatShow
                 })},
-            {(XPCommandToolbarId)37, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownDrop, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)115, (ATCommandId)124
+                    ATCommandId.Drop, ATCommandId.ConsultationRelease
                 })},
-            {(XPCommandToolbarId)38, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownConversationMemberRemove, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)128, (ATCommandId)193, (ATCommandId)172
+                    ATCommandId.ConferenceMemberRemove, ATCommandId.ChatMemberRemove, ATCommandId.ConversationMemberRemove
                 })},
-            {(XPCommandToolbarId)1, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)283, new List<ATCommandId>
+            {XPCommandToolbarId.ContactListItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.ContactDblClickDialOffice, new List<ATCommandId>
                 {
-                    (ATCommandId)105, (ATCommandId)101, (ATCommandId)146, (ATCommandId)192, (ATCommandId)207, (ATCommandId)208
+                    ATCommandId.DialCTIDefault, ATCommandId.DropDownDial, ATCommandId.TeamCallPickup, ATCommandId.ChatOpen, ATCommandId.ContactCardOpen, ATCommandId.ContactMoreDropDown
                 })},
-            {(XPCommandToolbarId)95, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)283, new List<ATCommandId>
+            {XPCommandToolbarId.ContactListQueueItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.ContactDblClickDialOffice, new List<ATCommandId>
                 {
-                    (ATCommandId)105, (ATCommandId)101, (ATCommandId)362, (ATCommandId)207, (ATCommandId)208
+                    ATCommandId.DialCTIDefault, ATCommandId.DropDownDial, ATCommandId.CallCenterQueueDetailsOpen, ATCommandId.ContactCardOpen, ATCommandId.ContactMoreDropDown
                 })},
-            {(XPCommandToolbarId)2, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactListItemMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)260, (ATCommandId)(-1), (ATCommandId)362, (ATCommandId)284, (ATCommandId)104, (ATCommandId)363, (ATCommandId)364, (ATCommandId)(-1), (ATCommandId)146, (ATCommandId)192, (ATCommandId)370, (ATCommandId)285, (ATCommandId)286, (ATCommandId)207, (ATCommandId)325, (ATCommandId)(-1), (ATCommandId)166, (ATCommandId)206, (ATCommandId)210, (ATCommandId)211, (ATCommandId)209, (ATCommandId)263
+                    ATCommandId.ContactTeamPhoneOneClickActionSet, ATCommandId.Separator, ATCommandId.CallCenterQueueDetailsOpen, ATCommandId.ContactDblClickSend, ATCommandId.GroupDialCTI, ATCommandId.CallCenterAddAgentToQueue, ATCommandId.CallCenterRemoveAgentFromQueue, ATCommandId.Separator, ATCommandId.TeamCallPickup, ATCommandId.ChatOpen, ATCommandId.ReminderAdd, ATCommandId.ContactInfoWhenAvailable, ATCommandId.ContactInfoWhenAvailableRemove, ATCommandId.ContactCardOpen, ATCommandId.SendContactAsVcf, ATCommandId.Separator, ATCommandId.SetContactPresence, ATCommandId.SearchJournal, ATCommandId.ContactAddToGroupDropDown, ATCommandId.ContactMoveToGroupDropDown, ATCommandId.ContactRemoveFromGroup, ATCommandId.ContactRelationshipDropDown
                 })},
-            {(XPCommandToolbarId)89, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DblClickContactToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)106, (ATCommandId)105
+                    ATCommandId.DialOffice, ATCommandId.DialCTIDefault
                 })},
-            {(XPCommandToolbarId)45, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactGroups, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)221
+                    ATCommandId.AddContactToGroup
                 })},
-            {(XPCommandToolbarId)3, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)312, new List<ATCommandId>
+            {XPCommandToolbarId.JournalItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.JournalDefaultAction, new List<ATCommandId>
                 {
-                    (ATCommandId)294, (ATCommandId)298, (ATCommandId)297, (ATCommandId)299, (ATCommandId)207, (ATCommandId)314, (ATCommandId)295
+                    ATCommandId.JournalDial, ATCommandId.JournalOpenFaxViewer, ATCommandId.JournalOpenVoiceMail, ATCommandId.JournalOpenChat, ATCommandId.ContactCardOpen, ATCommandId.JournalOpenPastMeetingOrConference, ATCommandId.JournalOpenDropDown
                 })},
-            {(XPCommandToolbarId)4, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalItemMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)294, (ATCommandId)(-1), (ATCommandId)298, (ATCommandId)297, (ATCommandId)299, (ATCommandId)370, (ATCommandId)321, (ATCommandId)207, (ATCommandId)325, (ATCommandId)314, (ATCommandId)302, (ATCommandId)(-1), (ATCommandId)296, (ATCommandId)293, (ATCommandId)306, (ATCommandId)310, (ATCommandId)311, (ATCommandId)(-1), (ATCommandId)309, (ATCommandId)313
+                    ATCommandId.JournalDial, ATCommandId.Separator, ATCommandId.JournalOpenFaxViewer, ATCommandId.JournalOpenVoiceMail, ATCommandId.JournalOpenChat, ATCommandId.ReminderAdd, ATCommandId.JournalParticipantsNewGroupChat, ATCommandId.ContactCardOpen, ATCommandId.SendContactAsVcf, ATCommandId.JournalOpenPastMeetingOrConference, ATCommandId.JournalContinueConference, ATCommandId.Separator, ATCommandId.JournalSetReadOrUnread, ATCommandId.JournalRemoveEntry, ATCommandId.JournalCallNotification, ATCommandId.JournalCopyCallNumber, ATCommandId.JournalSubmitEntryToDatev, ATCommandId.Separator, ATCommandId.JournalCreateContact, ATCommandId.JournalSearchAgain
                 })},
-            {(XPCommandToolbarId)92, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalMeetingItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)315, (ATCommandId)316, (ATCommandId)320, (ATCommandId)317, (ATCommandId)318, (ATCommandId)319
+                    ATCommandId.JournalOpenScheduledMeeting, ATCommandId.JournalOpenActiveMeeting, ATCommandId.JournalMeetingOpenDropDown, ATCommandId.JournalOpenOriginalOutlookMeeting, ATCommandId.JournalOpenOriginalOffice365Meeting, ATCommandId.JournalOpenOriginalNotesMeeting
                 })},
-            {(XPCommandToolbarId)93, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalMeetingItemMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)315, (ATCommandId)316, (ATCommandId)173, (ATCommandId)170, (ATCommandId)317, (ATCommandId)318, (ATCommandId)319
+                    ATCommandId.JournalOpenScheduledMeeting, ATCommandId.JournalOpenActiveMeeting, ATCommandId.DropDownConversationMemberRemove, ATCommandId.ConversationTerminate, ATCommandId.JournalOpenOriginalOutlookMeeting, ATCommandId.JournalOpenOriginalOffice365Meeting, ATCommandId.JournalOpenOriginalNotesMeeting
                 })},
-            {(XPCommandToolbarId)104, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalAppointmentItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)322, (ATCommandId)323, (ATCommandId)324
+                    ATCommandId.JournalOpenOutlookAppointment, ATCommandId.JournalOpenOffice365Appointment, ATCommandId.JournalOpenNotesAppointment
                 })},
-            {(XPCommandToolbarId)35, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownJournal, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)302, (ATCommandId)325, (ATCommandId)321, (ATCommandId)296, (ATCommandId)293, (ATCommandId)306, (ATCommandId)310, (ATCommandId)311, (ATCommandId)(-1), (ATCommandId)370, (ATCommandId)309, (ATCommandId)313
+                    ATCommandId.JournalContinueConference, ATCommandId.SendContactAsVcf, ATCommandId.JournalParticipantsNewGroupChat, ATCommandId.JournalSetReadOrUnread, ATCommandId.JournalRemoveEntry, ATCommandId.JournalCallNotification, ATCommandId.JournalCopyCallNumber, ATCommandId.JournalSubmitEntryToDatev, ATCommandId.Separator, ATCommandId.ReminderAdd, ATCommandId.JournalCreateContact, ATCommandId.JournalSearchAgain
                 })},
-            {(XPCommandToolbarId)94, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownJournalMeeting, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)173, (ATCommandId)170
+                    ATCommandId.DropDownConversationMemberRemove, ATCommandId.ConversationTerminate
                 })},
-            {(XPCommandToolbarId)114, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.MeetingGroupItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168
+                    ATCommandId.ConversationMeetingNew
                 })},
-            {(XPCommandToolbarId)96, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)372, new List<ATCommandId>
+            {XPCommandToolbarId.ReminderEntryToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.ReminderEdit, new List<ATCommandId>
                 {
-                    (ATCommandId)378, (ATCommandId)372, (ATCommandId)373, (ATCommandId)375, (ATCommandId)376
+                    ATCommandId.ReminderMakeCall, ATCommandId.ReminderEdit, ATCommandId.ReminderSetDone, ATCommandId.ReminderSetNotDone, ATCommandId.ReminderEntryToolbarDropDown
                 })},
-            {(XPCommandToolbarId)97, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderEntryToolbarDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)386, (ATCommandId)(-1), (ATCommandId)387, (ATCommandId)388, (ATCommandId)(-1), (ATCommandId)381, (ATCommandId)382, (ATCommandId)383, (ATCommandId)384, (ATCommandId)374
+                    ATCommandId.ReminderOpenChat, ATCommandId.Separator, ATCommandId.ReminderOpenContactCard, ATCommandId.ReminderSendContactAsVcf, ATCommandId.Separator, ATCommandId.ReminderDelayBy15Minutes, ATCommandId.ReminderDelayBy30Minutes, ATCommandId.ReminderDelayBy60Minutes, ATCommandId.ReminderDelayTillTomorrow, ATCommandId.ReminderDelete
                 })},
-            {(XPCommandToolbarId)98, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)372, new List<ATCommandId>
+            {XPCommandToolbarId.ReminderEntryMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.ReminderEdit, new List<ATCommandId>
                 {
-                    (ATCommandId)372, (ATCommandId)373, (ATCommandId)375, (ATCommandId)(-1), (ATCommandId)378, (ATCommandId)386, (ATCommandId)(-1), (ATCommandId)387, (ATCommandId)388, (ATCommandId)(-1), (ATCommandId)381, (ATCommandId)382, (ATCommandId)383, (ATCommandId)384, (ATCommandId)374
+                    ATCommandId.ReminderEdit, ATCommandId.ReminderSetDone, ATCommandId.ReminderSetNotDone, ATCommandId.Separator, ATCommandId.ReminderMakeCall, ATCommandId.ReminderOpenChat, ATCommandId.Separator, ATCommandId.ReminderOpenContactCard, ATCommandId.ReminderSendContactAsVcf, ATCommandId.Separator, ATCommandId.ReminderDelayBy15Minutes, ATCommandId.ReminderDelayBy30Minutes, ATCommandId.ReminderDelayBy60Minutes, ATCommandId.ReminderDelayTillTomorrow, ATCommandId.ReminderDelete
                 })},
-            {(XPCommandToolbarId)99, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderEntryMultiMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)373, (ATCommandId)375, (ATCommandId)374
+                    ATCommandId.ReminderSetDone, ATCommandId.ReminderSetNotDone, ATCommandId.ReminderDelete
                 })},
-            {(XPCommandToolbarId)18, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.Toast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)118, (ATCommandId)191, (ATCommandId)199, (ATCommandId)105, (ATCommandId)(-1), (ATCommandId)116, (ATCommandId)(-1), (ATCommandId)181
+                    ATCommandId.Answer, ATCommandId.ChatAccept, ATCommandId.WdsViewerOpen, ATCommandId.DialCTIDefault, ATCommandId.Separator, ATCommandId.DropSignalling, ATCommandId.Separator, ATCommandId.DropDownToast
                 })},
-            {(XPCommandToolbarId)19, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.MeetingToast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)395, (ATCommandId)(-1), (ATCommandId)397
+                    ATCommandId.JoinWebMeeting, ATCommandId.Separator, ATCommandId.CopyWebMeetingUrl
                 })},
-            {(XPCommandToolbarId)20, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownToast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)119, (ATCommandId)133, (ATCommandId)130, (ATCommandId)131, (ATCommandId)132, (ATCommandId)129, (ATCommandId)(-1), (ATCommandId)117
+                    ATCommandId.AnswerWithLocalSoftphone, ATCommandId.RedirectAnyDevice, ATCommandId.RedirectMobile, ATCommandId.RedirectHomeOffice, ATCommandId.RedirectVoicemail, ATCommandId.Redirect, ATCommandId.Separator, ATCommandId.DropSignallingPrepareChat
                 })},
-            {(XPCommandToolbarId)22, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationChatAccept, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)191
+                    ATCommandId.ChatAccept
                 })},
-            {(XPCommandToolbarId)90, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.InfoWhenAvailableToast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)105, (ATCommandId)(-1), (ATCommandId)185, (ATCommandId)(-1), (ATCommandId)184
+                    ATCommandId.DialCTIDefault, ATCommandId.Separator, ATCommandId.DummyInfoWhenAvailableToast, ATCommandId.Separator, ATCommandId.DropDownInfoWhenAvailableToast
                 })},
-            {(XPCommandToolbarId)91, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownInfoWhenAvailableToast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)192, (ATCommandId)285
+                    ATCommandId.ChatOpen, ATCommandId.ContactInfoWhenAvailable
                 })},
-            {(XPCommandToolbarId)14, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationConferenceControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)142, (ATCommandId)143, (ATCommandId)144
+                    ATCommandId.ConferenceRoomMuteAll, ATCommandId.ConferenceRoomUnmuteAll, ATCommandId.ConferenceRoomLock
                 })},
-            {(XPCommandToolbarId)15, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationChatControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)195, (ATCommandId)190
+                    ATCommandId.ChatConnect, ATCommandId.ChatClose
                 })},
-            {(XPCommandToolbarId)16, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationFrame, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)169, (ATCommandId)170
+                    ATCommandId.ConversationClose, ATCommandId.ConversationTerminate
                 })},
-            {(XPCommandToolbarId)32, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownDial, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)104
+                    ATCommandId.GroupDialCTI
                 })},
-            {(XPCommandToolbarId)33, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownPresence, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)165
+                    ATCommandId.PresenceSetProfile
                 })},
-            {(XPCommandToolbarId)34, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownPresenceSetProfile, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)165
+                    ATCommandId.PresenceSetProfile
                 })},
-            {(XPCommandToolbarId)58, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TestMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)401, (ATCommandId)402, (ATCommandId)403, (ATCommandId)398, (ATCommandId)399, (ATCommandId)400
+                    ATCommandId.TestCmd1, ATCommandId.TestCmd2, ATCommandId.TestCmd3, ATCommandId.TestSubmenu1, ATCommandId.TestSubmenu2, ATCommandId.TestSubmenu3
                 })},
-            {(XPCommandToolbarId)59, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TestSubmenu1, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)401, (ATCommandId)402, (ATCommandId)403
+                    ATCommandId.TestCmd1, ATCommandId.TestCmd2, ATCommandId.TestCmd3
                 })},
-            {(XPCommandToolbarId)60, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TestSubmenu2, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)402
+                    ATCommandId.TestCmd2
                 })},
-            {(XPCommandToolbarId)61, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TestSubmenu3, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)402, (ATCommandId)402, (ATCommandId)403
+                    ATCommandId.TestCmd2, ATCommandId.TestCmd2, ATCommandId.TestCmd3
                 })},
-            {(XPCommandToolbarId)46, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactGroupDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168, (ATCommandId)167, (ATCommandId)(-1), (ATCommandId)225, (ATCommandId)229, (ATCommandId)226, (ATCommandId)(-1), (ATCommandId)223
+                    ATCommandId.ConversationMeetingNew, ATCommandId.ConversationNew, ATCommandId.Separator, ATCommandId.ContactGroupRename, ATCommandId.ContactGroupManagement, ATCommandId.ContactGroupRemove, ATCommandId.Separator, ATCommandId.OpenCreateGroup
                 })},
-            {(XPCommandToolbarId)17, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactGroupItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)227, (ATCommandId)224
+                    ATCommandId.ContactGroupAddNewContact, ATCommandId.ContactGroupDropDown
                 })},
-            {(XPCommandToolbarId)48, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactMoreDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)370, (ATCommandId)166, (ATCommandId)206, (ATCommandId)285, (ATCommandId)286, (ATCommandId)325, (ATCommandId)210, (ATCommandId)211, (ATCommandId)209, (ATCommandId)263
+                    ATCommandId.ReminderAdd, ATCommandId.SetContactPresence, ATCommandId.SearchJournal, ATCommandId.ContactInfoWhenAvailable, ATCommandId.ContactInfoWhenAvailableRemove, ATCommandId.SendContactAsVcf, ATCommandId.ContactAddToGroupDropDown, ATCommandId.ContactMoveToGroupDropDown, ATCommandId.ContactRemoveFromGroup, ATCommandId.ContactRelationshipDropDown
                 })},
-            {(XPCommandToolbarId)47, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactRelationshipDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)264, (ATCommandId)(-1), (ATCommandId)265, (ATCommandId)(-1), (ATCommandId)273
+                    ATCommandId.ContactRelationshipSet, ATCommandId.Separator, ATCommandId.ContactRelationshipSetDefault, ATCommandId.Separator, ATCommandId.ContactRelationshipDiagnostic
                 })},
-            {(XPCommandToolbarId)49, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactAddToGroupDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)212
+                    ATCommandId.ContactAddExistingToGroup
                 })},
-            {(XPCommandToolbarId)50, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactMoveToGroupDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)213
+                    ATCommandId.ContactMoveExistingToGroup
                 })},
-            {(XPCommandToolbarId)51, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.UmSendFaxDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)331
+                    ATCommandId.UmSendFaxDropDownSet
                 })},
-            {(XPCommandToolbarId)52, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardMediaButtons, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)326, (ATCommandId)327, (ATCommandId)328
+                    ATCommandId.ContactCardMediaButtonDial, ATCommandId.ContactCardMediaButtonOpenChat, ATCommandId.ContactCardMediaButtonOpenVideo
                 })},
-            {(XPCommandToolbarId)53, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardDetailsDial, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)112
+                    ATCommandId.Dial
                 })},
-            {(XPCommandToolbarId)54, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardDetailsSendFax, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)329
+                    ATCommandId.UmSendFax
                 })},
-            {(XPCommandToolbarId)55, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardDetailsSendSms, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)332
+                    ATCommandId.UmSendSms
                 })},
-            {(XPCommandToolbarId)56, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardDetailsSendMail, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)196
+                    ATCommandId.Email
                 })},
-            {(XPCommandToolbarId)57, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactCardDetailsOpenUrl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)291
+                    ATCommandId.OpenUrl
                 })},
-            {(XPCommandToolbarId)41, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.MainWindow, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)335
+                    ATCommandId.MainWindowDropDown
                 })},
-            {(XPCommandToolbarId)42, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.MainWindowDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168, (ATCommandId)344, (ATCommandId)345, (ATCommandId)346, (ATCommandId)167, (ATCommandId)341, (ATCommandId)340, (ATCommandId)370, (ATCommandId)(-1), (ATCommandId)342, (ATCommandId)343, (ATCommandId)(-1), (ATCommandId)336, (ATCommandId)337, (ATCommandId)339, (ATCommandId)338, (ATCommandId)(-1), (ATCommandId)347
+                    ATCommandId.ConversationMeetingNew, ATCommandId.CreateOutlookMeeting, ATCommandId.CreateOffice365Meeting, ATCommandId.CreateNotesMeeting, ATCommandId.ConversationNew, ATCommandId.NewEmptyFax, ATCommandId.NewEmptySms, ATCommandId.ReminderAdd, ATCommandId.Separator, ATCommandId.StartTeamPanel, ATCommandId.OpenAnalyticsWebsite, ATCommandId.Separator, ATCommandId.UserConfiguration, ATCommandId.VideoTutorials, ATCommandId.Help, ATCommandId.Feedback, ATCommandId.Separator, ATCommandId.ApplicationClose
                 })},
-            {(XPCommandToolbarId)64, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.VoicemailFileDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)360, (ATCommandId)361
+                    ATCommandId.UploadVoicemailFileCommand, ATCommandId.DownloadVoicemailFileCommand
                 })},
-            {(XPCommandToolbarId)39, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownAgent, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)148, (ATCommandId)149, (ATCommandId)150, (ATCommandId)151, (ATCommandId)152, (ATCommandId)153
+                    ATCommandId.AgentLogin, ATCommandId.AgentLogoff, ATCommandId.AgentReady, ATCommandId.AgentWorkingAfterCall, ATCommandId.AgentBusy, ATCommandId.AgentNotReady
                 })},
-            {(XPCommandToolbarId)62, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TestDashboardContact, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)292
+                    ATCommandId.DashboardOpenOriginalContact
                 })},
-            {(XPCommandToolbarId)23, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactListMultiselect, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)282
+                    ATCommandId.ContactListMoreDropDownMultiselect
                 })},
-            {(XPCommandToolbarId)24, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactListMultiselectMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168, (ATCommandId)167, (ATCommandId)(-1), (ATCommandId)274, (ATCommandId)275, (ATCommandId)276, (ATCommandId)277
+                    ATCommandId.ConversationMeetingNew, ATCommandId.ConversationNew, ATCommandId.Separator, ATCommandId.ContactAddToGroupDropDownMultiselect, ATCommandId.ContactMoveToGroupDropDownMultiselect, ATCommandId.ContactRemoveFromGroupMultiselect, ATCommandId.ContactRelationshipDropDownMultiselect
                 })},
-            {(XPCommandToolbarId)25, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactListWithHotlineMultiselectMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)274, (ATCommandId)275, (ATCommandId)276, (ATCommandId)277
+                    ATCommandId.ContactAddToGroupDropDownMultiselect, ATCommandId.ContactMoveToGroupDropDownMultiselect, ATCommandId.ContactRemoveFromGroupMultiselect, ATCommandId.ContactRelationshipDropDownMultiselect
                 })},
-            {(XPCommandToolbarId)26, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactAddToGroupDropDownMultiselect, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)278
+                    ATCommandId.ContactAddExistingToGroupMultiselect
                 })},
-            {(XPCommandToolbarId)27, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactMoveToGroupDropDownMultiselect, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)279
+                    ATCommandId.ContactMoveExistingToGroupMultiselect
                 })},
-            {(XPCommandToolbarId)28, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ContactRelationshipDropDownMultiselect, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)280, (ATCommandId)(-1), (ATCommandId)281
+                    ATCommandId.ContactRelationshipSetMultiselect, ATCommandId.Separator, ATCommandId.ContactRelationshipSetDefaultMultiselect
                 })},
-            {(XPCommandToolbarId)29, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalItemMultiselect, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)303
+                    ATCommandId.JournalRemoveEntryMultiselect
                 })},
-            {(XPCommandToolbarId)30, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalItemMultiselectMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)303, (ATCommandId)304, (ATCommandId)305
+                    ATCommandId.JournalRemoveEntryMultiselect, ATCommandId.JournalSetReadMultiselect, ATCommandId.JournalSetUnReadMultiselect
                 })},
-            {(XPCommandToolbarId)31, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.JournalToast, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)308, (ATCommandId)307
+                    ATCommandId.JournalAnswerToastFax, ATCommandId.JournalAnswerToastVoiceMail
                 })},
-            {(XPCommandToolbarId)43, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.WdsViewer, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)(-4), (ATCommandId)203, (ATCommandId)204, (ATCommandId)(-4), (ATCommandId)200, (ATCommandId)(-4)
+                    ATCommandId.Grp, ATCommandId.WdsViewerSmartSizingOn, ATCommandId.WdsViewerSmartSizingOff, ATCommandId.Grp, ATCommandId.WdsViewerClose, ATCommandId.Grp
                 })},
-            {(XPCommandToolbarId)44, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ConversationWdsControl, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)201
+                    ATCommandId.WdsViewerUnhold
                 })},
-            {(XPCommandToolbarId)63, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CommonTextBoxOperations, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)349, (ATCommandId)(-1), (ATCommandId)350, (ATCommandId)351, (ATCommandId)352, (ATCommandId)353, (ATCommandId)354, (ATCommandId)(-1), (ATCommandId)355
+                    ATCommandId.Undo, ATCommandId.Separator, ATCommandId.Cut, ATCommandId.Copy, ATCommandId.Paste, ATCommandId.PasteExecute, ATCommandId.Delete, ATCommandId.Separator, ATCommandId.SelectAll
                 })},
-            {(XPCommandToolbarId)65, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CommonImageOperations, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)356, (ATCommandId)357, (ATCommandId)358, (ATCommandId)359
+                    ATCommandId.CutImage, ATCommandId.CopyImage, ATCommandId.PasteImage, ATCommandId.DeleteImage
                 })},
-            {(XPCommandToolbarId)67, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelLabelContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)394, (ATCommandId)392, (ATCommandId)393
+                    ATCommandId.TeamPanelLabelAdd, ATCommandId.TeamPanelLabelRename, ATCommandId.TeamPanelLabelDelete
                 })},
-            {(XPCommandToolbarId)68, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelFreePositioningContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)227, (ATCommandId)394
+                    ATCommandId.ContactGroupAddNewContact, ATCommandId.TeamPanelLabelAdd
                 })},
-            {(XPCommandToolbarId)66, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)260, (ATCommandId)(-1), (ATCommandId)284, (ATCommandId)104, (ATCommandId)(-1), (ATCommandId)192, (ATCommandId)370, (ATCommandId)285, (ATCommandId)286, (ATCommandId)207, (ATCommandId)179, (ATCommandId)(-1), (ATCommandId)166, (ATCommandId)210, (ATCommandId)211, (ATCommandId)209, (ATCommandId)263
+                    ATCommandId.ContactTeamPhoneOneClickActionSet, ATCommandId.Separator, ATCommandId.ContactDblClickSend, ATCommandId.GroupDialCTI, ATCommandId.Separator, ATCommandId.ChatOpen, ATCommandId.ReminderAdd, ATCommandId.ContactInfoWhenAvailable, ATCommandId.ContactInfoWhenAvailableRemove, ATCommandId.ContactCardOpen, ATCommandId.ConversationCallNotification, ATCommandId.Separator, ATCommandId.SetContactPresence, ATCommandId.ContactAddToGroupDropDown, ATCommandId.ContactMoveToGroupDropDown, ATCommandId.ContactRemoveFromGroup, ATCommandId.ContactRelationshipDropDown
                 })},
-            {(XPCommandToolbarId)69, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactFromSearchResultContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)260, (ATCommandId)(-1), (ATCommandId)284, (ATCommandId)104, (ATCommandId)(-1), (ATCommandId)192, (ATCommandId)370, (ATCommandId)285, (ATCommandId)286, (ATCommandId)207, (ATCommandId)179, (ATCommandId)(-1), (ATCommandId)166, (ATCommandId)210, (ATCommandId)263
+                    ATCommandId.ContactTeamPhoneOneClickActionSet, ATCommandId.Separator, ATCommandId.ContactDblClickSend, ATCommandId.GroupDialCTI, ATCommandId.Separator, ATCommandId.ChatOpen, ATCommandId.ReminderAdd, ATCommandId.ContactInfoWhenAvailable, ATCommandId.ContactInfoWhenAvailableRemove, ATCommandId.ContactCardOpen, ATCommandId.ConversationCallNotification, ATCommandId.Separator, ATCommandId.SetContactPresence, ATCommandId.ContactAddToGroupDropDown, ATCommandId.ContactRelationshipDropDown
                 })},
-            {(XPCommandToolbarId)70, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactMultiSelectContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168, (ATCommandId)167, (ATCommandId)(-1), (ATCommandId)274, (ATCommandId)275, (ATCommandId)276, (ATCommandId)277
+                    ATCommandId.ConversationMeetingNew, ATCommandId.ConversationNew, ATCommandId.Separator, ATCommandId.ContactAddToGroupDropDownMultiselect, ATCommandId.ContactMoveToGroupDropDownMultiselect, ATCommandId.ContactRemoveFromGroupMultiselect, ATCommandId.ContactRelationshipDropDownMultiselect
                 })},
-            {(XPCommandToolbarId)71, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactFromSearchResultMultiSelectContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)168, (ATCommandId)167, (ATCommandId)(-1), (ATCommandId)274, (ATCommandId)277
+                    ATCommandId.ConversationMeetingNew, ATCommandId.ConversationNew, ATCommandId.Separator, ATCommandId.ContactAddToGroupDropDownMultiselect, ATCommandId.ContactRelationshipDropDownMultiselect
                 })},
-            {(XPCommandToolbarId)116, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.FederationContactRequestsMultiSelectToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)391
+                    ATCommandId.FederationContactRequestDeleteMulti
                 })},
-            {(XPCommandToolbarId)72, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactItemMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)260, (ATCommandId)(-1), (ATCommandId)284, (ATCommandId)104
+                    ATCommandId.ContactTeamPhoneOneClickActionSet, ATCommandId.Separator, ATCommandId.ContactDblClickSend, ATCommandId.GroupDialCTI
                 })},
-            {(XPCommandToolbarId)73, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelTabContextMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)231
+                    ATCommandId.ContactTeamPanelTabContextMenuDropDown
                 })},
-            {(XPCommandToolbarId)77, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelTabContextMenuDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)227, (ATCommandId)394, (ATCommandId)(-1), (ATCommandId)255, (ATCommandId)259, (ATCommandId)(-1), (ATCommandId)225, (ATCommandId)230, (ATCommandId)226
+                    ATCommandId.ContactGroupAddNewContact, ATCommandId.TeamPanelLabelAdd, ATCommandId.Separator, ATCommandId.TeamPanelDisplayDropDown, ATCommandId.TeamPanelSortDropDown, ATCommandId.Separator, ATCommandId.ContactGroupRename, ATCommandId.ContactTeamGroupManagement, ATCommandId.ContactGroupRemove
                 })},
-            {(XPCommandToolbarId)74, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelDetailsMenuMain, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)254
+                    ATCommandId.TeamPanelViewDropDown
                 })},
-            {(XPCommandToolbarId)81, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelViewDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)255, (ATCommandId)259
+                    ATCommandId.TeamPanelDisplayDropDown, ATCommandId.TeamPanelSortDropDown
                 })},
-            {(XPCommandToolbarId)76, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelSortDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)237, (ATCommandId)238, (ATCommandId)235
+                    ATCommandId.ContactTeamSortByName, ATCommandId.ContactTeamSortByNumber, ATCommandId.ContactTeamDisplayPositionIsCustomized
                 })},
-            {(XPCommandToolbarId)82, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelDisplayDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)240, (ATCommandId)241, (ATCommandId)247, (ATCommandId)242, (ATCommandId)(-1), (ATCommandId)248, (ATCommandId)249, (ATCommandId)250, (ATCommandId)251, (ATCommandId)252, (ATCommandId)(-1), (ATCommandId)232
+                    ATCommandId.ContactTeamViewLongFirstnameLongLastname, ATCommandId.ContactTeamViewLongLastnameLongFirstname, ATCommandId.ContactTeamViewLongFirstnameShortLastname, ATCommandId.ContactTeamViewShortFirstnameLongLastname, ATCommandId.Separator, ATCommandId.ContactTeamViewTeamDisplayNumber, ATCommandId.ContactTeamViewDepartment, ATCommandId.ContactTeamViewPosition, ATCommandId.ContactTeamViewCity, ATCommandId.ContactTeamViewCompany, ATCommandId.Separator, ATCommandId.ContactTeamDisplayOptionSet
                 })},
-            {(XPCommandToolbarId)75, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelSearchResultsDetailsMenuMain, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)257
+                    ATCommandId.TeamPanelSearchResultsViewDropDown
                 })},
-            {(XPCommandToolbarId)83, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelSearchResultsViewDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)256
+                    ATCommandId.TeamPanelSearchResultsDisplayDropDown
                 })},
-            {(XPCommandToolbarId)84, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelSearchResultsDisplayDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)240, (ATCommandId)242, (ATCommandId)247, (ATCommandId)(-1), (ATCommandId)248, (ATCommandId)249, (ATCommandId)250, (ATCommandId)251, (ATCommandId)252
+                    ATCommandId.ContactTeamViewLongFirstnameLongLastname, ATCommandId.ContactTeamViewShortFirstnameLongLastname, ATCommandId.ContactTeamViewLongFirstnameShortLastname, ATCommandId.Separator, ATCommandId.ContactTeamViewTeamDisplayNumber, ATCommandId.ContactTeamViewDepartment, ATCommandId.ContactTeamViewPosition, ATCommandId.ContactTeamViewCity, ATCommandId.ContactTeamViewCompany
                 })},
-            {(XPCommandToolbarId)78, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelMainToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)261
+                    ATCommandId.ContactTeamPhoneHangUp
                 })},
-            {(XPCommandToolbarId)79, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelMain2Toolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)154
+                    ATCommandId.DropDownAgent
                 })},
-            {(XPCommandToolbarId)80, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelContactRegisterToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)262
+                    ATCommandId.ContactTeamRegisterSet
                 })},
-            {(XPCommandToolbarId)87, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelDropDownPresence, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)165
+                    ATCommandId.PresenceSetProfile
                 })},
-            {(XPCommandToolbarId)85, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelGroupPlusToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)258
+                    ATCommandId.TeamPanelGroupPlusDropDown
                 })},
-            {(XPCommandToolbarId)86, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.TeamPanelGroupPlusDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)223, (ATCommandId)230
+                    ATCommandId.OpenCreateGroup, ATCommandId.ContactTeamGroupManagement
                 })},
-            {(XPCommandToolbarId)88, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DummyToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)202
+                    ATCommandId.WdsViewerHideArea
                 })},
-            {(XPCommandToolbarId)40, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.DropDownSetupTransferOrConference, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)123, (ATCommandId)135
+                    ATCommandId.Consultation, ATCommandId.SetupConference
                 })},
-            {(XPCommandToolbarId)100, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderToastWithContact, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)378, (ATCommandId)(-1), (ATCommandId)373, (ATCommandId)(-1), (ATCommandId)379
+                    ATCommandId.ReminderMakeCall, ATCommandId.Separator, ATCommandId.ReminderSetDone, ATCommandId.Separator, ATCommandId.ReminderToastDropDownWithContact
                 })},
-            {(XPCommandToolbarId)101, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderToastDropDownWithContact, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)372, (ATCommandId)381, (ATCommandId)382, (ATCommandId)383, (ATCommandId)384, (ATCommandId)385, (ATCommandId)(-1), (ATCommandId)386
+                    ATCommandId.ReminderEdit, ATCommandId.ReminderDelayBy15Minutes, ATCommandId.ReminderDelayBy30Minutes, ATCommandId.ReminderDelayBy60Minutes, ATCommandId.ReminderDelayTillTomorrow, ATCommandId.ReminderDelayUntilAvailable, ATCommandId.Separator, ATCommandId.ReminderOpenChat
                 })},
-            {(XPCommandToolbarId)102, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderToastWithoutContact, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)372, (ATCommandId)(-1), (ATCommandId)373, (ATCommandId)(-1), (ATCommandId)380
+                    ATCommandId.ReminderEdit, ATCommandId.Separator, ATCommandId.ReminderSetDone, ATCommandId.Separator, ATCommandId.ReminderToastDropDownWithoutContact
                 })},
-            {(XPCommandToolbarId)103, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderToastDropDownWithoutContact, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)381, (ATCommandId)382, (ATCommandId)383, (ATCommandId)384
+                    ATCommandId.ReminderDelayBy15Minutes, ATCommandId.ReminderDelayBy30Minutes, ATCommandId.ReminderDelayBy60Minutes, ATCommandId.ReminderDelayTillTomorrow
                 })},
-            {(XPCommandToolbarId)105, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderGroupItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)370
+                    ATCommandId.ReminderAdd
                 })},
-            {(XPCommandToolbarId)112, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)370, new List<ATCommandId>
+            {XPCommandToolbarId.ReminderWindow, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.ReminderAdd, new List<ATCommandId>
                 {
-                    (ATCommandId)370, (ATCommandId)371, (ATCommandId)373, (ATCommandId)375, (ATCommandId)374
+                    ATCommandId.ReminderAdd, ATCommandId.ReminderCloseWindow, ATCommandId.ReminderSetDone, ATCommandId.ReminderSetNotDone, ATCommandId.ReminderDelete
                 })},
-            {(XPCommandToolbarId)113, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.ReminderWindowToolbarDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)373, (ATCommandId)375, (ATCommandId)374
+                    ATCommandId.ReminderSetDone, ATCommandId.ReminderSetNotDone, ATCommandId.ReminderDelete
                 })},
-            {(XPCommandToolbarId)115, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
-                ((ATCommandId)389, new List<ATCommandId>
+            {XPCommandToolbarId.FederationContactRequestsToolbar, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+                (ATCommandId.FederationOpenContactRequest, new List<ATCommandId>
                 {
-                    (ATCommandId)389, (ATCommandId)390
+                    ATCommandId.FederationOpenContactRequest, ATCommandId.FederationContactRequestDelete
                 })},
-            {(XPCommandToolbarId)106, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterAgentListItem, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)363, (ATCommandId)364, (ATCommandId)(-1), (ATCommandId)365
+                    ATCommandId.CallCenterAddAgentToQueue, ATCommandId.CallCenterRemoveAgentFromQueue, ATCommandId.Separator, ATCommandId.CallCenterAgentListItemDropDown
                 })},
-            {(XPCommandToolbarId)107, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterAgentListItemDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)104, (ATCommandId)(-1), (ATCommandId)192, (ATCommandId)207, (ATCommandId)325
+                    ATCommandId.GroupDialCTI, ATCommandId.Separator, ATCommandId.ChatOpen, ATCommandId.ContactCardOpen, ATCommandId.SendContactAsVcf
                 })},
-            {(XPCommandToolbarId)108, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterAgentListMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)363, (ATCommandId)364, (ATCommandId)(-1), (ATCommandId)104, (ATCommandId)(-1), (ATCommandId)192, (ATCommandId)207, (ATCommandId)325
+                    ATCommandId.CallCenterAddAgentToQueue, ATCommandId.CallCenterRemoveAgentFromQueue, ATCommandId.Separator, ATCommandId.GroupDialCTI, ATCommandId.Separator, ATCommandId.ChatOpen, ATCommandId.ContactCardOpen, ATCommandId.SendContactAsVcf
                 })},
-            {(XPCommandToolbarId)111, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterQueueCommands, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)367
+                    ATCommandId.CallCenterSetQueueAgents
                 })},
-            {(XPCommandToolbarId)109, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterSupervisorOnlyListMenu, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)366
+                    ATCommandId.CallCenterSupervisorListItemDropDown
                 })},
-            {(XPCommandToolbarId)110, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.CallCenterSupervisorListItemDropDown, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)104, (ATCommandId)(-1), (ATCommandId)192, (ATCommandId)207, (ATCommandId)325
+                    ATCommandId.GroupDialCTI, ATCommandId.Separator, ATCommandId.ChatOpen, ATCommandId.ContactCardOpen, ATCommandId.SendContactAsVcf
                 })},
-            {(XPCommandToolbarId)117, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
+            {XPCommandToolbarId.WebMeetingDropDownHidden, Tuple.Create<ATCommandId, IReadOnlyList<ATCommandId>>
                 (0, new List<ATCommandId>
                 {
-                    (ATCommandId)396
+                    ATCommandId.CreateWebMeetingHidden
                 })}
         };
 
@@ -751,28 +751,28 @@ namespace CALBEREL.XPhone.Model
         /// </summary>
         internal static readonly HashSet<ATCommandId> m_longRunningCommands = new HashSet<ATCommandId>
         {
-            (ATCommandId)276,
-            (ATCommandId)278,
-            (ATCommandId)279,
-            (ATCommandId)209,
-            (ATCommandId)212,
-            (ATCommandId)213,
-            (ATCommandId)214,
-            (ATCommandId)215,
-            (ATCommandId)216,
-            (ATCommandId)217,
-            (ATCommandId)218,
-            (ATCommandId)219,
-            (ATCommandId)225,
-            (ATCommandId)229,
-            (ATCommandId)230,
-            (ATCommandId)226,
-            (ATCommandId)313,
-            (ATCommandId)264,
-            (ATCommandId)265,
-            (ATCommandId)280,
-            (ATCommandId)281,
-            (ATCommandId)273
+            ATCommandId.ContactRemoveFromGroupMultiselect,
+            ATCommandId.ContactAddExistingToGroupMultiselect,
+            ATCommandId.ContactMoveExistingToGroupMultiselect,
+            ATCommandId.ContactRemoveFromGroup,
+            ATCommandId.ContactAddExistingToGroup,
+            ATCommandId.ContactMoveExistingToGroup,
+            ATCommandId.ContactAddExistingToGroupFavourites,
+            ATCommandId.ContactAddExistingToGroupDefault,
+            ATCommandId.ContactAddExistingToGroupOther,
+            ATCommandId.ContactMoveExistingToGroupFavourites,
+            ATCommandId.ContactMoveExistingToGroupDefault,
+            ATCommandId.ContactMoveExistingToGroupOther,
+            ATCommandId.ContactGroupRename,
+            ATCommandId.ContactGroupManagement,
+            ATCommandId.ContactTeamGroupManagement,
+            ATCommandId.ContactGroupRemove,
+            ATCommandId.JournalSearchAgain,
+            ATCommandId.ContactRelationshipSet,
+            ATCommandId.ContactRelationshipSetDefault,
+            ATCommandId.ContactRelationshipSetMultiselect,
+            ATCommandId.ContactRelationshipSetDefaultMultiselect,
+            ATCommandId.ContactRelationshipDiagnostic
         };
     }
 }
