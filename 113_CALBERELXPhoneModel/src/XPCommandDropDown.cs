@@ -154,7 +154,7 @@ namespace CALBEREL.XPhone.Model
 		private readonly Action<TContext, ATCommandDataContainer> m_setToolbarData;
 
 		private static readonly ATCommand m_atCmdDummy = new ATCommand(
-			unchecked((ATCommandId)(-5)),
+			ATCommandId.DropDownDummy,
 			null,
 			null,
 			(a_cd) => false,
