@@ -334,18 +334,18 @@ namespace CALBEREL.XPhone.Model
         private void AddToSearchQueue(IEnumerable<XPJournalEntry> a_journalEntry)
         {
             var items = new List<XPJournalSearchTaskItem>();
-            foreach (XPJournalEntry item2 in a_journalEntry)
+            foreach (XPJournalEntry entry in a_journalEntry)
             {
                 try
                 {
-                    if (ShouldSearch(item2))
+                    if (ShouldSearch(entry))
                     {
-                        XPJournalSearchTaskItem item = new XPJournalSearchTaskItem(item2)
+                        XPJournalSearchTaskItem taskItem = new XPJournalSearchTaskItem(entry)
                         {
-                            SearchUri = XPJournalSearchHelper.GetSearchUri(item2),
+                            SearchUri = XPJournalSearchHelper.GetSearchUri(entry),
                             IncludeVDirServerAdapters = true
                         };
-                        items.Add(item);
+                        items.Add(taskItem);
                     }
                 }
                 catch (Exception ex)
