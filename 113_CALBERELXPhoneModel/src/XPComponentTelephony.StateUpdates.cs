@@ -92,7 +92,7 @@ namespace CALBEREL.XPhone.Model
 			// Flag bit 1 redirects dialling away from a softphone or any-device to the primary CTI
 			// device, but only when an agent number is set. If no CTI device exists, a_device
 			// becomes null and no dial command is found.
-			if ((AgentONDFlags & 1) != 0 && a_device.IsAnyDevice() && !ATTCallNumber.IsNullOrEmpty(AgentONDNumber))
+			if ((AgentONDFlags & (int)enumXPONDFlags.XPONDF_DIAL) != 0 && a_device.IsAnyDevice() && !ATTCallNumber.IsNullOrEmpty(AgentONDNumber))
 			{
 				agentONDTrace = (a_device.IsSoftphoneDevice() ? "Softphone->" : "AnyDevice->");
 				a_device = Devices.FirstOrDefault((IXPDevice d) => d.IsPrimaryCTIDevice());
@@ -105,7 +105,7 @@ namespace CALBEREL.XPhone.Model
 			}
 			// Flag bit 0x10 applies only when the redirect above started from a softphone. The
 			// dial is then wrapped so the softphone is first told to delay its next ringing.
-			if (atCommand != null && (AgentONDFlags & 0x10) != 0 && (agentONDTrace?.StartsWith("Softphone") ?? false))
+			if (atCommand != null && (AgentONDFlags & (int)enumXPONDFlags.XPONDF_DELAYRINGING) != 0 && (agentONDTrace?.StartsWith("Softphone") ?? false))
 			{
 				ATCommand<ATTCallNumber> cmdDial0 = atCommand;
 				atCommand = new ATCommand<ATTCallNumber>(atCommand, a_execute: delegate (ATTCallNumber c, IATCommandData cd)
@@ -130,22 +130,22 @@ namespace CALBEREL.XPhone.Model
 
 		private void UpdateForwarding()
 		{
-			List<XPForwarding> list = GetForwarding(ActiveDevice, true);
-			m_forwarding.Swap(list);
+			List<XPForwarding> forwardings = GetForwarding(ActiveDevice, true);
+			m_forwarding.Swap(forwardings);
 			XPForwarding activeForwarding = null;
-			if (list != null)
+			if (forwardings != null)
 			{
-				activeForwarding = list.FirstOrDefault((XPForwarding f) => f.IsActive);
+				activeForwarding = forwardings.FirstOrDefault((XPForwarding f) => f.IsActive);
 			}
 			ActiveForwarding = activeForwarding;
 			XPLog.Telephony.TRACE(delegate
 			{
-				if (list == null)
+				if (forwardings == null)
 				{
 					return "GetForwarding=<null>";
 				}
 				StringBuilder sb = new StringBuilder();
-				list.ForEach(delegate (XPForwarding f)
+				forwardings.ForEach(delegate (XPForwarding f)
 				{
 					sb.AppendLine(f.ToString());
 				});
@@ -164,14 +164,14 @@ namespace CALBEREL.XPhone.Model
 		{
 			try
 			{
-				List<ATTAuthentication> list = m_userService.Authentications.ToList();
-				foreach (ATTAuthentication item in list)
+				List<ATTAuthentication> authentications = m_userService.Authentications.ToList();
+				foreach (ATTAuthentication authentication in authentications)
 				{
-					if (item.Status == ATTAuthenticationStatus.Unauthenticated)
+					if (authentication.Status == ATTAuthenticationStatus.Unauthenticated)
 					{
 						// Every in-progress sign-in is answered with an empty credential, sent
 						// without waiting for the result.
-						m_userService.ChangeAuthentication(item, string.Empty, null, null).Forget();
+						m_userService.ChangeAuthentication(authentication, string.Empty, null, null).Forget();
 					}
 				}
 			}
@@ -188,7 +188,7 @@ namespace CALBEREL.XPhone.Model
 				// Simulated entries are set aside first because the RemoveAll below would drop
 				// them: they are not part of m_userService.Authentications. They are re-added
 				// afterwards if they are still unauthenticated.
-				List<XPDeviceAuthentication> list = (from x in m_deviceAuthentication
+				List<XPDeviceAuthentication> simulations = (from x in m_deviceAuthentication
 					where x.IsSimulation
 					select x).ToList();
 				// Keeps only entries whose authentication is still known to the user service and
@@ -208,10 +208,10 @@ namespace CALBEREL.XPhone.Model
 					select x).Select((ATTAuthentication x) => new XPDeviceAuthentication(this, x)), XPDeviceAuthentication.CompareAuthenticationByObject);
 				if (a_simulation != null)
 				{
-					list.Add(a_simulation);
+					simulations.Add(a_simulation);
 				}
-				list.RemoveAll((XPDeviceAuthentication x) => !x.Authentication.Status.IsActiveUnauthenticated());
-				m_deviceAuthentication.AddRange(list);
+				simulations.RemoveAll((XPDeviceAuthentication x) => !x.Authentication.Status.IsActiveUnauthenticated());
+				m_deviceAuthentication.AddRange(simulations);
 				UpdateActiveDeviceAuthentication();
 			}
 			catch (Exception error)

@@ -2,7 +2,7 @@ namespace CALBEREL.XPhone.Model
 {
     /// <summary>
     /// Bits of the template setting "Telephony.AgentONDFlags" (agent calls on any device). Dial
-    /// (1) and DelayRinging (0x10) are the bits the dial device code tests by value; the other
+    /// (1) and DelayRinging (0x10) are the bits the dial device code tests; the other
     /// values are not named in the sources and take the free bits.
     /// </summary>
     [System.Flags]
