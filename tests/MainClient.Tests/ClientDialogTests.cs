@@ -48,7 +48,7 @@ namespace MainClient.Tests
             Assert.Equal(type.Name, viewModel.Name.LocalName);
             Assert.NotNull(type.GetConstructor(Type.EmptyTypes));
 
-            // LoginCommand closes the window it is handed, with the agent name in its Tag (TeamPanel.5.xaml.cs).
+            // LoginCommand closes the window it is handed, with the agent name in its Tag (TeamPanel.SearchAndCommandToolbars.xaml.cs).
             XElement login = view.Descendants().Single(a_e => (string)a_e.Attribute(s_xaml + "Name") == "LoginButton");
             Assert.Equal("{Binding LoginCommand}", (string)login.Attribute("Command"));
             Assert.Equal("{Binding RelativeSource={RelativeSource AncestorType=Window}}", (string)login.Attribute("CommandParameter"));

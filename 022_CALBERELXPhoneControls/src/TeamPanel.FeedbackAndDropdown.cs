@@ -100,7 +100,7 @@ namespace CALBEREL.XPhone.Controls
             IsInteractionInProgress = false;
         }
 
-        // Another version of OpenTeamGroupDropdownMenu (opens the first menu entry); TeamPanel.3.xaml.cs holds
+        // A form of OpenTeamGroupDropdownMenu that opens the first menu entry; TeamPanel.ScreenReaderAndTeamTabs.xaml.cs holds
         // the form its caller uses (bool, opens the selected group's menu), so this one stays out of the build.
 #if TEAMPANEL_FIRST_ENTRY_MENU
         private void OpenTeamGroupDropdownMenu()
