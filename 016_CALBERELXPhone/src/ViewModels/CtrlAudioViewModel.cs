@@ -854,7 +854,7 @@ namespace CALBEREL.XPhone.ViewModels
       this.m_observer.AddOrReplaceSource(this.SoftphoneConfig, ATPropertyObserver.SourceReference.Strong);
 
       
-      // #14256 Bei den Audio-Einstellungen die Aufzeichnung für Softphone ein,- bzw. abschaltbar machen
+      // Bei den Audio-Einstellungen die Aufzeichnung für Softphone ein,- bzw. abschaltbar machen
       // If Softphone Stream Dump is true or not
       bool? streamDump = default;
       // activate softphone echo cancellation for xpconfigration (test call / sample call) if configured

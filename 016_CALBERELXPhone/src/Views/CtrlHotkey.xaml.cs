@@ -100,23 +100,23 @@ namespace CALBEREL.XPhone.Views
 
       SubscribeModifierCheckBoxEvents();
 
-      // PS-10619 Barrierefreiheit: Announcer-Peer vorab erstellen, damit später nur noch RaiseAutomationEvent aufgerufen wird
+      // Barrierefreiheit: Announcer-Peer vorab erstellen, damit später nur noch RaiseAutomationEvent aufgerufen wird
       EnsureAnnouncerPeer();
 
-      // PS-10619 Barrierefreiheit: PreviewKeyDown nur einmal registrieren
+      // Barrierefreiheit: PreviewKeyDown nur einmal registrieren
       HotkeyGrid.PreviewKeyDown -= HotkeyGrid_PreviewKeyDown;
       HotkeyGrid.PreviewKeyDown += HotkeyGrid_PreviewKeyDown;
     }
 
     private void OnUnloaded(object a_sender, RoutedEventArgs a_e)
     {
-      // PS-10619 Barrierefreiheit: Event-Handler abmelden, um Memory Leaks zu verhindern
+      // Barrierefreiheit: Event-Handler abmelden, um Memory Leaks zu verhindern
       UnsubscribeModifierCheckBoxEvents();
       // Loaded and Unloaded stay attached, so a control loaded again later gets its
       // accessibility setup and key handling back.
       HotkeyGrid.PreviewKeyDown -= HotkeyGrid_PreviewKeyDown;
 
-      // PS-10619 Barrierefreiheit: AutomationPeer-Referenz freigeben
+      // Barrierefreiheit: AutomationPeer-Referenz freigeben
       m_announcerPeer = null;
 
       if (DataContext is CtrlHotkeyViewModel l_viewModel)
@@ -128,7 +128,7 @@ namespace CALBEREL.XPhone.Views
     }
     #endregion
 
-    #region Accessibility Helper (PS-10619)
+    #region Accessibility Helper
 
     /// <summary>
     /// Liest den aktuellen Text einer CheckBox.
@@ -211,7 +211,7 @@ namespace CALBEREL.XPhone.Views
     {
       SetModifierAndKeyAccessibleNames();
 
-      // PS-10619: Optional – Enhanced Focus Visual für alle Unterelemente anwenden
+      // Optional – Enhanced Focus Visual für alle Unterelemente anwenden
       if (!AccessibilityHelper.IsEnhancedAccessibilityActivated())
         return;
 
@@ -581,10 +581,10 @@ namespace CALBEREL.XPhone.Views
 
     #endregion
 
-    #region Keyboard Navigation (PS-10619 dynamisch bei Wertespalten)
+    #region Keyboard Navigation (dynamisch bei Wertespalten)
 
     /// <summary>
-    /// PS-10619: Handhabt Pfeil-auf/ab global über die gesamte Hotkey-Tabelle.
+    /// Handhabt Pfeil-auf/ab global über die gesamte Hotkey-Tabelle.
     /// Navigiert direkt zur nächsten Auswahlzeile in derselben Spalte.
     /// Header-Labels (Zeile 0/1) und leere Zeilen werden übersprungen.
     /// </summary>

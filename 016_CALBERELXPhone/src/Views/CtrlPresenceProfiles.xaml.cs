@@ -87,7 +87,7 @@ namespace CALBEREL.XPhone.Views
                 }
                 ControlHelper.CreateCommandsContextMenu(textBox, XPConfigModel.Instance.Main.CommandManager);
 
-                // Fix #15508: Context menus do not close on scrolling
+                // Context menus do not close on scrolling
                 if (textBox.ContextMenu != null)
                 {
                     // The handler is attached every time the menu opens, and it removes itself
@@ -111,7 +111,7 @@ namespace CALBEREL.XPhone.Views
             // Check the state of the context menu
             bool isOpen = (bool)a_args.NewValue;
 
-            // Fix #15508: Context menus do not close on scrolling
+            // Context menus do not close on scrolling
             if (a_sender is ContextMenu contextMenu &&
                 contextMenu.Parent is Popup popup)
             {

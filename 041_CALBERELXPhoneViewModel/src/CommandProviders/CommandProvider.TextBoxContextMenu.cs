@@ -21,7 +21,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
     /// </summary>
     public partial class CommandProvider
     {
-        #region IC: UC-5901 Chat: ContextMenu
+        #region IC: Chat: ContextMenu
         #region IC: Commands
 
         #region Undo

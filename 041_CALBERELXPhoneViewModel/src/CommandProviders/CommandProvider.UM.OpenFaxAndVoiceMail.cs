@@ -20,7 +20,7 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
     /// </summary>
     public partial class CommandProvider
     {
-        #region CORE: UC-5704 Chat: VoiceMail
+        #region CORE: Chat: VoiceMail
         
         #region CORE: Comom MicroServices Commands
         

@@ -338,7 +338,7 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
         /// <summary>
         /// Tries to find a matching call number description from our users numbers.
         /// Needed because Atlas doesn't seem to provide description for forwarded calls.
-        /// Seems to very odd and inconsistent behavior (see XP-1396 for details).
+        /// Seems to very odd and inconsistent behavior.
         /// </summary>
         /// <param name="a_forwardNumber">The forward number.</param>
         /// <returns>System.String.</returns>

@@ -373,7 +373,7 @@ namespace CALBEREL.XPhone.View.Views
           }
         }
 
-        // IT-5572 - Prevent visual remnants in WPF 4.5.1
+        // Prevent visual remnants in WPF 4.5.1
         CtrlConversation.DispatchDispose();
       }
       catch (Exception ex)
