@@ -50,18 +50,18 @@ namespace CALBEREL.XPhone.Classes
 		private static bool GetAllowsTransparency()
 		{
 			string AllowsTransparencyValue = string.Empty;
-			object obj = RegistryAccess.GetRegistryValue(RegistryHive.LocalMachine, @"Software\Wow6432Node\CALBEREL\Xphone50\XPhone", "AllowsTransparency");
-			if (obj != null)
+			object registryValue = RegistryAccess.GetRegistryValue(RegistryHive.LocalMachine, @"Software\Wow6432Node\CALBEREL\Xphone50\XPhone", "AllowsTransparency");
+			if (registryValue != null)
 			{
-				AllowsTransparencyValue = obj.ToString();
+				AllowsTransparencyValue = registryValue.ToString();
 			}
 
 			if (string.IsNullOrEmpty(AllowsTransparencyValue))
 			{
-				obj = RegistryAccess.GetRegistryValue(RegistryHive.LocalMachine, @"Software\CALBEREL\Xphone50\XPhone", "AllowsTransparency");
-				if (obj != null)
+				registryValue = RegistryAccess.GetRegistryValue(RegistryHive.LocalMachine, @"Software\CALBEREL\Xphone50\XPhone", "AllowsTransparency");
+				if (registryValue != null)
 				{
-					AllowsTransparencyValue = obj.ToString();
+					AllowsTransparencyValue = registryValue.ToString();
 				}
 			}
 

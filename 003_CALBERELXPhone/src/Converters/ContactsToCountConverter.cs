@@ -29,8 +29,8 @@ namespace CALBEREL.XPhone.Converters
                     var tuple = collectionViewGroup.Items[0] as Tuple<CLSGroup, XPContact>;
                     if (tuple != null)
                     {
-                        var item2 = tuple.Item2;
-                        if(item2 == null)
+                        var contact = tuple.Item2;
+                        if(contact == null)
                             return 0.ToString(CultureInfo.InvariantCulture);
                     }
                 }
