@@ -305,17 +305,17 @@ namespace CALBEREL.XPhone.ViewModels
                     // Names are rebuilt from the resource text every time, so repeated assignments
                     // don't stack numbers. Example: an empty mobile number gives the
                     // transfer-to-mobile text followed by the not-configured text.
-                    var item5 = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 5);
-                    if (item5 != null)
-                        item5.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToHomeofficenumber, _userHomeofficenumber);
+                    var homeOfficeAction = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 5);
+                    if (homeOfficeAction != null)
+                        homeOfficeAction.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToHomeofficenumber, _userHomeofficenumber);
 
-                    var item6 = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 6);
-                    if (item6 != null)
-                        item6.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToMobilenumber, _userMobilenumber);
+                    var mobileAction = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 6);
+                    if (mobileAction != null)
+                        mobileAction.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToMobilenumber, _userMobilenumber);
 
-                    var item7 = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 7);
-                    if (item7 != null)
-                        item7.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToPrivatenumber, _userPrivatenumber);
+                    var privateAction = _announcementActionList.Select(s => s).FirstOrDefault(s => s.Id == 7);
+                    if (privateAction != null)
+                        privateAction.Name = string.Format("{0} {1}", Resource.ConfigurationVoicemail_GreetingEditorTransferToPrivatenumber, _userPrivatenumber);
 
                     if (_config != null)
                     {
