@@ -140,13 +140,13 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 			{
 				// The bitmap is built lazily and cached; HandlerPictureChanged clears the cache so
 				// the next read rebuilds it from the contact.
-				object obj = m_picture;
-				if (obj == null)
+				object picture = m_picture;
+				if (picture == null)
 				{
-					obj = XPContactToImageConverter.ToBitmapImage(m_editor.EditableContact.Picture);
-					m_picture = (BitmapImage)obj;
+					picture = XPContactToImageConverter.ToBitmapImage(m_editor.EditableContact.Picture);
+					m_picture = (BitmapImage)picture;
 				}
-				return (ImageSource)obj;
+				return (ImageSource)picture;
 			}
 		}
 
@@ -240,10 +240,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				}
 				// A null result means the read failed and GetPictureAndSave has already set the
 				// error message.
-				byte[] array = await GetPictureAndSave(filename);
-				if (array != null)
+				byte[] pictureBytes = await GetPictureAndSave(filename);
+				if (pictureBytes != null)
 				{
-					await Editor.SetAndScalePictureAsync(array);
+					await Editor.SetAndScalePictureAsync(pictureBytes);
 				}
 			}
 			catch (Exception ex)
@@ -324,10 +324,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				{
 					using (FileStream fs = File.OpenRead(a_filename))
 					{
-						int num;
-						while ((num = await fs.ReadAsync(buffer, 0, buffer.Length)) != 0)
+						int bytesRead;
+						while ((bytesRead = await fs.ReadAsync(buffer, 0, buffer.Length)) != 0)
 						{
-							await ds.WriteAsync(buffer, 0, num);
+							await ds.WriteAsync(buffer, 0, bytesRead);
 						}
 					}
 					ds.Position = 0L;

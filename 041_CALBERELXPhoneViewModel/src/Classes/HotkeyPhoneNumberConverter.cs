@@ -38,16 +38,16 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             // the run is " 089 / 123-45", which becomes "08912345" after cleanup.
             StringBuilder stringBuilder = CopyRightString(text);
             RemoveUnusedChars(stringBuilder);
-            string text2 = stringBuilder.ToString().Trim();
+            string phoneNumber = stringBuilder.ToString().Trim();
             // The alternative is built from the text with similar characters already replaced, but
             // before line breaks are removed.
-            string text3 = GetAlternativeString(ReplaceSimilarChars(a_baseString));
+            string alternativeString = GetAlternativeString(ReplaceSimilarChars(a_baseString));
             // Length is counted after separators are removed, so "1 2" counts as two characters.
-            if (text2.Length >= a_minLength)
+            if (phoneNumber.Length >= a_minLength)
             {
-                return new Tuple<string, string>(text2, text3);
+                return new Tuple<string, string>(phoneNumber, alternativeString);
             }
-            return new Tuple<string, string>(null, text3);
+            return new Tuple<string, string>(null, alternativeString);
         }
         private static string RemoveTabsAndLineFeed(string a_text)
         {
@@ -60,9 +60,9 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             StringBuilder stringBuilder = new StringBuilder();
             // The scan runs from the end and stops at the first disallowed character, so digits
             // before any letter are ignored.
-            for (int num = a_text.Length - 1; num >= 0; num--)
+            for (int index = a_text.Length - 1; index >= 0; index--)
             {
-                char c = a_text[num];
+                char c = a_text[index];
                 if ("01234567890-+/()*# .".IndexOf(c) < 0)
                 {
                     break;

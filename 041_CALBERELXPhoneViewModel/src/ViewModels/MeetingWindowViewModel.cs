@@ -177,21 +177,21 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
                 if (id.Contains('@'))
                     id = id.Substring(0, id.IndexOf('@'));
 
-                object obj = null;
+                object outlookApplication = null;
                 // Late binding through the ProgID means no compile-time reference to the Outlook
                 // interop is needed; if the ProgID is not registered, nothing is shown.
                 var outlookType = Type.GetTypeFromProgID("Outlook.Application");
                 if (outlookType != null)
                 {
-                    obj = Activator.CreateInstance(outlookType);
+                    outlookApplication = Activator.CreateInstance(outlookType);
                 }
 
-                if (obj == null)
+                if (outlookApplication == null)
                     return;
 
                 // GetItemFromID looks the id up in the MAPI namespace; any COM failure in this
                 // chain ends in the catch and is only logged.
-                var ns = obj.GetType().InvokeMember("GetNamespace", BindingFlags.InvokeMethod, null, obj, new object[] {"MAPI"});
+                var ns = outlookApplication.GetType().InvokeMember("GetNamespace", BindingFlags.InvokeMethod, null, outlookApplication, new object[] {"MAPI"});
                 var appointmentItem = ns.GetType().InvokeMember("GetItemFromID", BindingFlags.InvokeMethod, null, ns, new object[] {id});
                 appointmentItem.GetType().InvokeMember("Display", BindingFlags.InvokeMethod, null, appointmentItem, new object[] { });
             }
