@@ -182,10 +182,10 @@ public partial class CtrlAppointments : UserControl, IComponentConnector
 			{
 				return val;
 			}
-			T val2 = FindVisualChild<T>(child, name);
-			if (val2 != null)
+			T descendant = FindVisualChild<T>(child, name);
+			if (descendant != null)
 			{
-				return val2;
+				return descendant;
 			}
 		}
 		return null;
