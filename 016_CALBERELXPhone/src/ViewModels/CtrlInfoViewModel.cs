@@ -269,8 +269,7 @@ namespace CALBEREL.XPhone.ViewModels
       {
         // This is evaluated again on every read with no caching. The caller blocks until the
         // thread-pool task finishes.
-        var a_info = Task.Run(() => SystemInformationHelper.GetAudioDeviceInfo(XPConfigLog.Main)).Result;
-        return a_info;
+        return Task.Run(() => SystemInformationHelper.GetAudioDeviceInfo(XPConfigLog.Main)).Result;
       }
     }
 
