@@ -359,8 +359,7 @@ namespace CALBEREL.XPhone.ViewModel
                     throw new InvalidOperationException("App not started");
                 }
 
-                var token = tokenManager.GetOrCreateIdentityToken(true);
-                return token;
+                return tokenManager.GetOrCreateIdentityToken(true);
             }
             catch (Exception e)
             {
@@ -380,8 +379,7 @@ namespace CALBEREL.XPhone.ViewModel
                     throw new InvalidOperationException("App not started");
                 }
 
-                var authorizationToken = tokenManager.CreateAuthorizationToken(TimeSpan.FromSeconds(30));
-                return authorizationToken;
+                return tokenManager.CreateAuthorizationToken(TimeSpan.FromSeconds(30));
             }
             catch (Exception e)
             {

@@ -109,8 +109,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             var telString = GetSearchString(a_allArgsAsString, a_telHandlerPrefix);
             // Encoded spaces are dropped before unescaping, so "tel:%2B49%2089%20123" gives
             // "+4989123". Other escapes are decoded.
-            var number = Uri.UnescapeDataString(telString.Replace("%20", ""));
-            return number;
+            return Uri.UnescapeDataString(telString.Replace("%20", ""));
         }
 
         private string GetValidSearchString(string a_allArgsAsString, string a_telHandlerPrefix)
@@ -118,8 +117,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
             var searchString = GetSearchString(a_allArgsAsString, a_telHandlerPrefix);
             // Unlike the number path, encoded spaces stay and decode to real spaces, so multi-word
             // searches keep their word breaks.
-            var search = Uri.UnescapeDataString(searchString);
-            return search;
+            return Uri.UnescapeDataString(searchString);
         }
 
         private string GetSearchString(string a_allArgsAsString, string a_telHandlerPrefix)

@@ -295,14 +295,12 @@ namespace CALBEREL.XPhone.ViewModel.CommandProviders
 
         private static bool CanShowExecuteCreateOffice365Meeting()
         {
-            bool show = false;
-            return show;
+            return false;
         }
 
         private static bool CanShowExecuteCreateNotesMeeting()
         {
-            bool show = false;
-            return show;
+            return false;
         }
 
         /// <summary>
