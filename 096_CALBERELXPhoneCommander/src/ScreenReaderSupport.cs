@@ -190,8 +190,7 @@ namespace CALBEREL.XPhone.Commander
                 {
                     // A missing group name becomes an empty string, so the screen reader hears
                     // nothing rather than the type name from the default ToString().
-                    var text = __instance.Name?.ToString() ?? "";
-                    return text;
+                    return __instance.Name?.ToString() ?? "";
                 }
                 else
                 {
@@ -237,8 +236,7 @@ namespace CALBEREL.XPhone.Commander
             {
                 if (IsCalledFromScreenReader())
                 {
-                    var text = __instance.Name?.ToString() ?? "";
-                    return text;
+                    return __instance.Name?.ToString() ?? "";
                 }
                 else
                 {
@@ -284,8 +282,7 @@ namespace CALBEREL.XPhone.Commander
             {
                 if (IsCalledFromScreenReader())
                 {
-                    var text = __instance.Name?.ToString() ?? "";
-                    return text;
+                    return __instance.Name?.ToString() ?? "";
                 }
                 else
                 {
@@ -408,8 +405,7 @@ namespace CALBEREL.XPhone.Commander
             {
                 if (IsCalledFromScreenReader())
                 {
-                    var text = __instance.Name?.ToString() ?? "";
-                    return text;
+                    return __instance.Name?.ToString() ?? "";
                 }
                 else
                 {
@@ -596,8 +592,7 @@ namespace CALBEREL.XPhone.Commander
                 if (IsCalledFromScreenReader())
                 {
                     // The pattern is announced by its Name only. A null name is returned as is.
-                    var name = __instance.Name?.ToString();
-                    return name;
+                    return __instance.Name?.ToString();
                 }
                 else
                 {
