@@ -559,18 +559,18 @@ namespace CALBEREL.XPhone.ViewModel.DatevIntegration
 							    {
 								    if (baseEntry != null && partnerNumber != null)
 								    {
-                                        var flag = true;
+                                        var skipCall = true;
                                         if (partnerNumber.IsExternal && XPDatevIntegrationSettingsHelper.TransferCallDataExternal)
                                         {
 											MasterViewModel.Instance.Logger.INFO($"_transferCallDataExternal = {XPDatevIntegrationSettingsHelper.TransferCallDataExternal},   Contact {partnerNumber} is external => Send to Datev " );
-                                            flag = false;
+                                            skipCall = false;
                                         }
-                                        if (partnerNumber.IsInternal && XPDatevIntegrationSettingsHelper.TransferCallDataInternal && flag)
+                                        if (partnerNumber.IsInternal && XPDatevIntegrationSettingsHelper.TransferCallDataInternal && skipCall)
                                         {
 											MasterViewModel.Instance.Logger.INFO($"_transferCallDataInternal = {XPDatevIntegrationSettingsHelper.TransferCallDataInternal},   Contact {partnerNumber} is internal => Send to Datev ");
-                                            flag = false;
+                                            skipCall = false;
                                         }
-                                        if (flag)
+                                        if (skipCall)
 									    {
 										    continue;
 									    }
