@@ -22,8 +22,8 @@ namespace CALBEREL.XPhone.Converters
                 return false;
             }
 
-            var temp = a_value as ConsolidatedDevice;
-            return ATTAudioDeviceConfig.DefaultDisabled != temp?.AudioDevice;
+            var device = a_value as ConsolidatedDevice;
+            return ATTAudioDeviceConfig.DefaultDisabled != device?.AudioDevice;
         }
 
         public object ConvertBack(object a_value, Type a_targetType, object a_parameter, CultureInfo a_culture)

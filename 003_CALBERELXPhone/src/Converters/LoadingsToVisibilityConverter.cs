@@ -32,9 +32,9 @@ namespace CALBEREL.XPhone.Converters
                 return null;
 
             XPFederationGroup fedInfo;
-            object tmp = values[1];
-            if (tmp is XPFederationGroup) 
-                fedInfo = (XPFederationGroup)tmp; 
+            object groupValue = values[1];
+            if (groupValue is XPFederationGroup) 
+                fedInfo = (XPFederationGroup)groupValue; 
             else 
                 return null;
 
