@@ -282,9 +282,9 @@ namespace CALBEREL.XPhone.Controls.Behaviors
                 DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is T result)
                     return result;
-                T val = FindVisualChild<T>(child);
-                if (val != null)
-                    return val;
+                T descendant = FindVisualChild<T>(child);
+                if (descendant != null)
+                    return descendant;
             }
             return default(T);
         }
