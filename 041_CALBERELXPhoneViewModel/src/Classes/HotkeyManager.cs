@@ -633,25 +633,25 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                     hotkeyString = a_key.ToString();
                 }
 
-                var tmp = string.Empty;
+                var modifierText = string.Empty;
                 if (a_modifierKeys.HasFlag(ModifierKeys.Control))
                 {
-                    tmp = Resource.ConfigurationHotkey_ControlKey;
+                    modifierText = Resource.ConfigurationHotkey_ControlKey;
                     // Each modifier step rebuilds the whole string from the prefix gathered so
                     // far, so the last flag present decides the final text.
-                    hotkeyString = $"{tmp}{"+"}{a_key}";
+                    hotkeyString = $"{modifierText}{"+"}{a_key}";
                 }
 
                 if (a_modifierKeys.HasFlag(ModifierKeys.Alt))
                 {
-                    tmp = string.IsNullOrEmpty(tmp) ? Resource.ConfigurationHotkey_AltKey : tmp + "+" + Resource.ConfigurationHotkey_AltKey;
-                    hotkeyString = $"{tmp}{"+"}{a_key}";
+                    modifierText = string.IsNullOrEmpty(modifierText) ? Resource.ConfigurationHotkey_AltKey : modifierText + "+" + Resource.ConfigurationHotkey_AltKey;
+                    hotkeyString = $"{modifierText}{"+"}{a_key}";
                 }
 
                 if (a_modifierKeys.HasFlag(ModifierKeys.Shift))
                 {
-                    tmp = string.IsNullOrEmpty(tmp) ? Resource.ConfigurationHotkey_ShiftKey : tmp + "+" + Resource.ConfigurationHotkey_ShiftKey;
-                    hotkeyString = $"{tmp}{"+"}{a_key}";
+                    modifierText = string.IsNullOrEmpty(modifierText) ? Resource.ConfigurationHotkey_ShiftKey : modifierText + "+" + Resource.ConfigurationHotkey_ShiftKey;
+                    hotkeyString = $"{modifierText}{"+"}{a_key}";
                 }
             }
 

@@ -227,10 +227,10 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             if (string.IsNullOrEmpty(url))
                 return null;
 
-            var temp = AppendParameter(new Uri(url), "auth");
-            temp = AppendParameter(temp, $"?t=Meeting&id={MeetingId}&cid={ContextId}");
+            var uri = AppendParameter(new Uri(url), "auth");
+            uri = AppendParameter(uri, $"?t=Meeting&id={MeetingId}&cid={ContextId}");
 
-            return temp;
+            return uri;
         }
 
         private Uri GetCreateWebMeetingUri()
