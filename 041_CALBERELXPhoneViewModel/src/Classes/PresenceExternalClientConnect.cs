@@ -512,20 +512,20 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
                 MasterViewModel.Instance.Logger.TRACE("Update external presence {0} on stopping", new[] { externalUpdate.ToString() });
 
-                var arg1 = string.Empty;
-                var arg2 = string.Empty;
+                var offCommand = string.Empty;
+                var quitCommand = string.Empty;
                 // A non-Unknown value always has one of these flags, so both commands are set.
                 // Each is a separate process start, and neither start waits for the helper to
                 // finish.
                 if (externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightPresence) ||
                     externalUpdate.HasFlag(ExternalClientStatusUpdate.BusylightTelephony))
                 {
-                    arg1 = "BUSYLIGHT=off;";
-                    arg2 = "BUSYLIGHT=quit;";
+                    offCommand = "BUSYLIGHT=off;";
+                    quitCommand = "BUSYLIGHT=quit;";
                 }
 
-                StartExternalProcess(this.m_busylightCtrlExePath, arg1);
-                StartExternalProcess(this.m_busylightCtrlExePath, arg2);
+                StartExternalProcess(this.m_busylightCtrlExePath, offCommand);
+                StartExternalProcess(this.m_busylightCtrlExePath, quitCommand);
             }
             catch (Exception ex)
             {

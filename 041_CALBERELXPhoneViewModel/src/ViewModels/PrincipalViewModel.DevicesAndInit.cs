@@ -42,12 +42,12 @@ namespace CALBEREL.XPhone.ViewModel.ViewModels
             // Debounce: each call bumps the counter and waits 1100 ms, and only the call whose
             // number is still current goes on to rebuild. For example, three calls within 1.1 s
             // lead to a single rebuild, done by the third.
-            int updateConsolidateDeviceCollectionCount1 = Interlocked.Increment(ref m_updateConsolidateDeviceCollectionCount);
+            int ownUpdateCount = Interlocked.Increment(ref m_updateConsolidateDeviceCollectionCount);
             // The async void method resumes here after the delay, so everything below runs after
             // the caller has returned.
             await Task.Delay(1100);
             // if m_updateConsolidateDeviceCollectionCount has changed, we can stop
-            if (updateConsolidateDeviceCollectionCount1 != m_updateConsolidateDeviceCollectionCount)
+            if (ownUpdateCount != m_updateConsolidateDeviceCollectionCount)
             {
                 return;
             }
