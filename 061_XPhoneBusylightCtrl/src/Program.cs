@@ -45,7 +45,7 @@ namespace XPhoneBusylightCtrl
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Form1 form= new Form1(bFirstInstance,cmdLine);
+            BusylightControlForm form= new BusylightControlForm(bFirstInstance,cmdLine);
             try
             {
                 Application.Run(form);

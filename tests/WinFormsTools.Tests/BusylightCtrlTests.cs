@@ -14,10 +14,10 @@ namespace WinFormsTools.Tests
         [StructLayout(LayoutKind.Sequential)]
         private struct COPYDATASTRUCT { public IntPtr dwData; public int cbData; public IntPtr lpData; }
 
-        /// <summary>Hands a command line to the first instance's window the way a later instance does (WM_COPYDATA with Form1.MyStruct).</summary>
-        private static void Forward(Form1 a_form, string a_cmdLine)
+        /// <summary>Hands a command line to the first instance's window the way a later instance does (WM_COPYDATA with BusylightControlForm.MyStruct).</summary>
+        private static void Forward(BusylightControlForm a_form, string a_cmdLine)
         {
-            Type myStructType = typeof(Form1).GetNestedType("MyStruct", BindingFlags.NonPublic);
+            Type myStructType = typeof(BusylightControlForm).GetNestedType("MyStruct", BindingFlags.NonPublic);
             object myStruct = Activator.CreateInstance(myStructType);
             myStructType.GetField("Message").SetValue(myStruct, a_cmdLine);
             int size = Marshal.SizeOf(myStructType);
@@ -28,7 +28,7 @@ namespace WinFormsTools.Tests
                 Marshal.StructureToPtr(myStruct, data, false);
                 Marshal.StructureToPtr(new COPYDATASTRUCT { cbData = size, lpData = data }, cds, false);
                 object[] args = { Message.Create(IntPtr.Zero, 0x004A, IntPtr.Zero, cds) };
-                typeof(Form1).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_form, args);
+                typeof(BusylightControlForm).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(a_form, args);
             }
             finally
             {
@@ -40,7 +40,7 @@ namespace WinFormsTools.Tests
         [Fact]
         public void Forwarded_command_lines_reach_the_light_with_colour_flash_sound_and_volume()
         {
-            using (var form = new Form1(true, "BUSYLIGHT=check;"))
+            using (var form = new BusylightControlForm(true, "BUSYLIGHT=check;"))
             {
                 string Told(string a_cmdLine)
                 {

@@ -1,6 +1,6 @@
 namespace XPhoneBusylightCtrl
 {
-    partial class Form1
+    partial class BusylightControlForm
     {
         /// <summary>
         /// Required designer variable.
@@ -28,7 +28,7 @@ namespace XPhoneBusylightCtrl
         /// </summary>
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BusylightControlForm));
             this.txtBLVersion = new System.Windows.Forms.TextBox();
             this.cbPatterns = new System.Windows.Forms.ComboBox();
             this.textBox3 = new System.Windows.Forms.TextBox();
@@ -66,7 +66,7 @@ namespace XPhoneBusylightCtrl
             this.cbPatterns.Name = "cbPatterns";
             this.cbPatterns.Size = new System.Drawing.Size(236, 21);
             this.cbPatterns.TabIndex = 1;
-            this.cbPatterns.SelectionChangeCommitted += new System.EventHandler(this.Form1_CbPatternChanged);
+            this.cbPatterns.SelectionChangeCommitted += new System.EventHandler(this.BusylightControlForm_CbPatternChanged);
             // 
             // textBox3
             // 
@@ -123,7 +123,7 @@ namespace XPhoneBusylightCtrl
             this.txtSnd.TabIndex = 7;
             this.txtSnd.Text = "Snd & Vol";
             // 
-            // Form1
+            // BusylightControlForm
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -138,11 +138,11 @@ namespace XPhoneBusylightCtrl
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.Name = "Form1";
+            this.Name = "BusylightControlForm";
             this.ShowInTaskbar = false;
             this.Text = "Form1";
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.BusylightControlForm_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 

@@ -9,7 +9,7 @@ using System.Drawing;
 
 namespace XPhoneBusylightCtrl
 {
-    public partial class Form1 : Form
+    public partial class BusylightControlForm : Form
     {
         private bool _bIsFirstInstance;
         private string _cmdLine=string.Empty;
@@ -24,7 +24,7 @@ namespace XPhoneBusylightCtrl
         public const string _OtherInstancesWindowName = "XPhoneBusylight Control (2)";
         internal const int WM_COPYDATA = 0x004A;
 
-        public Form1(bool bIsFirstInstance,string cmdLine)
+        public BusylightControlForm(bool bIsFirstInstance,string cmdLine)
         {
             ShowInTaskbar = false;
 
@@ -51,7 +51,7 @@ namespace XPhoneBusylightCtrl
             ShowInTaskbar = false;
             Hide();
         }
-        private void Form1_Load(object sender, EventArgs e)
+        private void BusylightControlForm_Load(object sender, EventArgs e)
         {
             // Quit is matched anywhere in the command line and wins over every other command in
             // it.
@@ -82,8 +82,8 @@ namespace XPhoneBusylightCtrl
             cbVol.Select();
             cbPatterns.SelectedIndex = 0;
             cbPatterns.Select();
-        } // Form1_Load
-        private void Form1_CbPatternChanged(object sender, EventArgs e)
+        } // BusylightControlForm_Load
+        private void BusylightControlForm_CbPatternChanged(object sender, EventArgs e)
         {
             // "unchanged" is the first entry and sends nothing.
             if (cbPatterns.SelectedItem.ToString() != "unchanged")
@@ -95,7 +95,7 @@ namespace XPhoneBusylightCtrl
                 BusylightVolume volume = GetVolume(cbVol.SelectedItem.ToString());
                 BusylightUpdatePresence(cbPatterns.SelectedItem.ToString(), soundClip, volume);
             }
-        } // Form1_CbPatternChanged
+        } // BusylightControlForm_CbPatternChanged
 
         /// <summary>
         /// This layout is the data passed between instances, and the receiver checks cbData against
@@ -411,5 +411,5 @@ namespace XPhoneBusylightCtrl
             }
             return BusylightVolume.Off;
         }
-    } // class Form1
+    } // class BusylightControlForm
 }
