@@ -9,7 +9,7 @@ using System.Threading;
 using msclr;
 using System.Security.Permissions;
 
-internal partial class Module1 {
+internal partial class CppCliModule {
     [FixedAddressValueType]
     internal static b.Progress vtablesProgress;
     [FixedAddressValueType]
