@@ -26,7 +26,7 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             }
 
             // a) get Outlook Version from Registry
-            string version = "14.0";
+            string version = OutlookVersions.V2010;
             if (!OutlookVersion.Try_Get((string x) => { version = x; return; }, (string x) => { Fire_Out_Log_Debug(string.Format("{0} {1}", LogPrefix, x)); return; }, (string x) => { Fire_Out_Log_Error(string.Format("{0} {1}", LogPrefix, x)); return; }))
             {
                 Fire_Out_Log_Error(string.Format("{0} Failed to get Outlook Version from Registry - use Version '{1}'", LogPrefix, version));

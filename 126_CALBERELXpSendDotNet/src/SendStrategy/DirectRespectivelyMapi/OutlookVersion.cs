@@ -35,19 +35,19 @@ namespace CALBEREL.XpSendDotNet.SendStrategy.DirectRespectivelyMapi
             try
             {
                 // Newest version is checked first, so when several are installed the highest wins.
-                if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2016, "16.0", out_DbgMsg, out_ErrMsg))
+                if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2016, OutlookVersions.V2016, out_DbgMsg, out_ErrMsg))
                 {
-                    out_Version("16.0");
+                    out_Version(OutlookVersions.V2016);
                     success = true;
                 }
-                else if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2013, "15.0", out_DbgMsg, out_ErrMsg))
+                else if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2013, OutlookVersions.V2013, out_DbgMsg, out_ErrMsg))
                 {
-                    out_Version("15.0");
+                    out_Version(OutlookVersions.V2013);
                     success = true;
                 }
-                else if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2010, "14.0", out_DbgMsg, out_ErrMsg))
+                else if (Try_Check_Subkey_Exists(RegPaths_2_Outlook.V2010, OutlookVersions.V2010, out_DbgMsg, out_ErrMsg))
                 {
-                    out_Version("14.0");
+                    out_Version(OutlookVersions.V2010);
                     success = true;
                 }
             }
