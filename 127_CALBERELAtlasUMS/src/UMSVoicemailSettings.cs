@@ -157,9 +157,7 @@ namespace CALBEREL.Atlas.UMS
 
             // Builds the id by putting the digit in front: 4 gives
             // "40000000-0000-0000-0000-000000000000", the same as Greeting_4.
-            string _Id = a_number + "0000000-0000-0000-0000-000000000000";
-
-            return _Id;
+            return a_number + "0000000-0000-0000-0000-000000000000";
         }
         public static int NumberFromId(string a_Id)
         {
@@ -167,8 +165,7 @@ namespace CALBEREL.Atlas.UMS
             // greetings.
             if (!IsValidPersonalId(a_Id)) return 0;
 
-            int _Ret = Int32.Parse (a_Id[0].ToString());
-            return _Ret;
+            return Int32.Parse (a_Id[0].ToString());
         }
         #endregion Id
 
