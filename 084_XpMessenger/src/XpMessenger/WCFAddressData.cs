@@ -99,31 +99,31 @@ namespace XpMessenger
         /// </summary>
         public String ToDisplayString()
         {
-            StringBuilder ss = new StringBuilder();
-            String ss1;
+            StringBuilder text = new StringBuilder();
+            String line;
 
             // The text starts with an empty line, so it can be appended after a label.
-            ss.AppendLine();
+            text.AppendLine();
 
             // Only null gets the "nullptr" marker; an empty string prints as "XmppAddress()",
             // unlike IsValid, which treats both alike.
-            string s1 = (null != xmppAddress) ? xmppAddress : "nullptr";
-            ss1 = String.Format("XmppAddress({0})", s1);
-            ss.AppendLine(ss1);
+            string xmppAddressText = (null != xmppAddress) ? xmppAddress : "nullptr";
+            line = String.Format("XmppAddress({0})", xmppAddressText);
+            text.AppendLine(line);
 
-            string t1 = (null != dn) ? dn : "nullptr";
-            ss1 = String.Format("DN({0})", t1);
-            ss.AppendLine(ss1);
+            string dnText = (null != dn) ? dn : "nullptr";
+            line = String.Format("DN({0})", dnText);
+            text.AppendLine(line);
 
-            string u1 = (null != email) ? email : "nullptr";
-            ss1 = String.Format("Email({0})", u1);
-            ss.AppendLine(ss1);
+            string emailText = (null != email) ? email : "nullptr";
+            line = String.Format("Email({0})", emailText);
+            text.AppendLine(line);
 
             // Example: only DN "x" set gives a blank line, then XmppAddress(nullptr), DN(x),
             // Email(nullptr), each ending in a newline.
-            string rr = ss.ToString();
+            string displayString = text.ToString();
             GC.KeepAlive(this);
-            return rr;
+            return displayString;
         }
     }
 }
