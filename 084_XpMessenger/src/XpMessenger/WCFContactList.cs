@@ -215,7 +215,7 @@ namespace XpMessenger
       int iNumEntries;
       List<WCFContact> contactList;
       EventWaitHandle signal = null;
-      WCFContact obj = null;
+      WCFContact contact = null;
 
 
 
@@ -244,7 +244,7 @@ namespace XpMessenger
         }
 
 
-        obj = m_contacts[0];
+        contact = m_contacts[0];
         m_contacts.RemoveAt(0);
       }
 
@@ -257,7 +257,7 @@ namespace XpMessenger
 
       GC.KeepAlive(this);
 
-      return obj;
+      return contact;
 
     }
 
@@ -272,7 +272,7 @@ namespace XpMessenger
         return null;
       }
 
-      List<WCFContact> obj;
+      List<WCFContact> contacts;
 
 
 
@@ -284,12 +284,12 @@ namespace XpMessenger
           return null;
         }
 
-        obj = m_contacts;
+        contacts = m_contacts;
 
         m_contacts = null;
       }
 
-      return obj;
+      return contacts;
     }
 
   }
