@@ -1209,23 +1209,23 @@ namespace XpMessenger
             {
                 return;
             }
-        CommanderFeatureFlags ff = CommanderFeatureFlags.None;
+        CommanderFeatureFlags featureFlags = CommanderFeatureFlags.None;
             try
             {
-                ff = tsk.Result;
+                featureFlags = tsk.Result;
             }
             catch (AggregateException)
             {
-                ff = CommanderFeatureFlags.None;
+                featureFlags = CommanderFeatureFlags.None;
             }
             catch (Exception)
             {
-                ff = CommanderFeatureFlags.None;
+                featureFlags = CommanderFeatureFlags.None;
             }
             // The connection is treated as usable only while the XphonePresence bit is set. A
             // failed or faulted query yields Undefined, which lacks the bit, so any failure here
             // also reports a connection shutdown to the session.
-            CommanderFeatureFlags bitAlign = ff & CommanderFeatureFlags.OfficePresenceIntegration;
+            CommanderFeatureFlags bitAlign = featureFlags & CommanderFeatureFlags.OfficePresenceIntegration;
             if (CommanderFeatureFlags.OfficePresenceIntegration == bitAlign)
             {
             GC.KeepAlive(this);
@@ -2001,8 +2001,8 @@ namespace XpMessenger
                 GC.KeepAlive(this);
                 return (retS);
             }
-            string s;
-            WCFAddressData idA;
+            string addressText;
+            WCFAddressData addressData;
             {
                 List<WCFAddressData>.Enumerator it;
                 {
@@ -2011,15 +2011,15 @@ namespace XpMessenger
                         do {
                             {
                                 {
-                                    idA = it.Current;
-                                    if (null == idA) {
+                                    addressData = it.Current;
+                                    if (null == addressData) {
                                         continue;
                                     }
-                                    s = idA.ToDisplayString();
-                                    if (String.IsNullOrEmpty(s)) {
+                                    addressText = addressData.ToDisplayString();
+                                    if (String.IsNullOrEmpty(addressText)) {
                                         sb.AppendLine();
                                     } else {
-                                        sb.AppendLine(s);
+                                        sb.AppendLine(addressText);
                                     }
                                 }
                             }
