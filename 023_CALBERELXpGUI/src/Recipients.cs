@@ -426,25 +426,25 @@ namespace CALBEREL.XpGUI
 		private void AddEntry(int index, RecipientInfo recipientInfo, TextBox textBox, bool focusTextBox)
 		{
 			this.focusTextBox = focusTextBox;
-			string text = String.Empty;
+			string displayText = String.Empty;
 			if (null != recipientInfo)
 			{
-				text = String.IsNullOrEmpty(recipientInfo.DisplayText) ? "?" : recipientInfo.DisplayText;
+				displayText = String.IsNullOrEmpty(recipientInfo.DisplayText) ? "?" : recipientInfo.DisplayText;
 			}
 			else if (null != textBox)
 			{
-				text = textBox.Text.Trim();
+				displayText = textBox.Text.Trim();
 			}
-			if (false == text.Equals(String.Empty))
+			if (false == displayText.Equals(String.Empty))
 			{
 				Control.ControlCollection controlsCollection = this.flowLayoutPanel.Controls;
 				RecipientLabel recipientLabel = NewRecipientLabel;
-				recipientLabel.Text = text;
+				recipientLabel.Text = displayText;
 				if (null != recipientInfo)
 				{
 					recipientLabel.RecipientInfo.Data = recipientInfo.Data;
 				}
-				recipientLabel.RecipientInfo.DisplayText = text;
+				recipientLabel.RecipientInfo.DisplayText = displayText;
 				if (null != this.RecipientAdding)
 				{
 					recipientLabel.RecipientInfo.Valid = recipientLabel.Valid;
