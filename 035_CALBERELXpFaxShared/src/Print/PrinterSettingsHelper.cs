@@ -104,7 +104,7 @@ namespace CALBEREL.XpFaxShared.Print
                 Int32 cbNeeded = 0;
                 // The first call only reports the size needed; its return value is expected to be
                 // false.
-                Boolean flag = GetPrinter(pPrinter, 9, IntPtr.Zero, 0, out cbNeeded);
+                GetPrinter(pPrinter, 9, IntPtr.Zero, 0, out cbNeeded);
 
                 // A size of zero means no level-9 data could be sized, and the method stops here.
                 if (cbNeeded <= 0)
@@ -168,7 +168,7 @@ namespace CALBEREL.XpFaxShared.Print
                 if (OpenPrinter(printerName, out pDevMode, ref pd))
                 {
                     Int32 cbNeeded = 0;
-                    Boolean flag = GetPrinter(pDevMode, 9, IntPtr.Zero, 0, out cbNeeded);
+                    GetPrinter(pDevMode, 9, IntPtr.Zero, 0, out cbNeeded);
                     if (cbNeeded > 0)
                     {
                         pPrinterInfo = Marshal.AllocHGlobal(cbNeeded);
