@@ -96,26 +96,26 @@ namespace CALBEREL.XpFaxViewDotNet
 			get
 			{
 				// Both values read the clock separately; dtNow is the reference for the
-				// five-minute check, res is rounded.
+				// five-minute check, slot is rounded.
 				DateTime dtNow = DateTime.Now;
-				DateTime res = DateTime.Now;
+				DateTime slot = DateTime.Now;
 				// Rounds up to the next quarter hour, always strictly later: at 10:07 the result
 				// is 10:15; at 10:00 it is also 10:15, because Floor(0/15)+1 gives one step.
-				int minutes = ((int)(Math.Floor(res.Minute / 15.0) + 1)) * 15;
+				int minutes = ((int)(Math.Floor(slot.Minute / 15.0) + 1)) * 15;
 				// A result of 60 minutes cannot be passed to the DateTime constructor, so it wraps
 				// to minute 0 of the next hour; e.g. 10:50 becomes 11:00.
 				if (minutes.Equals(60))
 				{
 					minutes = 0;
-					res = res.AddHours(+1);
+					slot = slot.AddHours(+1);
 				}
-				res = new DateTime(res.Year, res.Month, res.Day, res.Hour, minutes, 0);
+				slot = new DateTime(slot.Year, slot.Month, slot.Day, slot.Hour, minutes, 0);
 				// Keeps at least five minutes of lead time: at 10:12 the slot 10:15 is only 3
 				// minutes away, so 10:30 is used instead. The seconds of the current time count
 				// too.
-				if (((TimeSpan)res.Subtract(dtNow)).TotalMinutes < 5)
-					res = res.AddMinutes(15);
-				return res;
+				if (slot.Subtract(dtNow).TotalMinutes < 5)
+					slot = slot.AddMinutes(15);
+				return slot;
 			}
 		}
 
@@ -656,14 +656,13 @@ namespace CALBEREL.XpFaxViewDotNet
 		/// </returns>
 		private bool BiPrnDrvCancelled(string fileName)
 		{
-			bool res = faxPrinterFiles.Exists(delegate(FaxPrinterFile f)
+			return faxPrinterFiles.Exists(delegate(FaxPrinterFile f)
 			{
 				// Compares names without directory or extension, so the group file and the TIF
 				// produced from it match.
 				return Path.GetFileNameWithoutExtension(f.FileName).Equals(Path.GetFileNameWithoutExtension(fileName.ToLower()))
 					&& f.PrintingFinished;
 			});
-			return res;
 		}
 
 		/// <summary>

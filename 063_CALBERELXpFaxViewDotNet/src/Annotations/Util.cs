@@ -79,9 +79,9 @@ namespace CALBEREL.XpFaxViewDotNet.Annotations
 						XmlSerializer dm = new XmlSerializer(typeof(StandardStampAnnotationRoot));
 						// A missing file, a read or parse error, or a different root type all end
 						// in the catch below, and an empty list is returned.
-						StandardStampAnnotationRoot obj = (dm.Deserialize(f) as StandardStampAnnotationRoot);
+						StandardStampAnnotationRoot root = (dm.Deserialize(f) as StandardStampAnnotationRoot);
 						f.Close();
-						return obj.StandardStampAnnotations;
+						return root.StandardStampAnnotations;
 					}
 				}
 			}
@@ -109,7 +109,7 @@ namespace CALBEREL.XpFaxViewDotNet.Annotations
 
 				// Items are saved in list view order, and every Tag must be a
 				// StandardStampAnnotation.
-				StandardStampAnnotationRoot obj = new StandardStampAnnotationRoot(
+				StandardStampAnnotationRoot root = new StandardStampAnnotationRoot(
 					new StandardStampAnnotations((from ListViewItem i in listView.Items
 												  orderby i.Index
 												  select (StandardStampAnnotation)i.Tag).ToArray()));
@@ -119,7 +119,7 @@ namespace CALBEREL.XpFaxViewDotNet.Annotations
 					using(XmlWriter writer = XmlWriter.Create(f, settings))
 					{
 						XmlSerializer ser = new XmlSerializer(typeof(StandardStampAnnotationRoot));
-						ser.Serialize(writer, obj);
+						ser.Serialize(writer, root);
 						writer.Close();
 					}
 					f.Close();
