@@ -59,12 +59,12 @@ namespace CALBEREL.XpUmsShared.Log
 
                 // When the calling method is unknown, the message's first letter is capitalised;
                 // "x" becomes "X" and "abc" becomes "Abc".
-                string str = (methodName != null ? $"{methodName}: " : string.Empty) + (methodName == null ? message.Substring(0, 1).ToUpper() + (message.Length < 2 ? string.Empty : message.Substring(1)) : message);
+                string logLine = (methodName != null ? $"{methodName}: " : string.Empty) + (methodName == null ? message.Substring(0, 1).ToUpper() + (message.Length < 2 ? string.Empty : message.Substring(1)) : message);
                 // Debug messages are written at INFO level.
                 if (level.Equals("Debug"))
-                    logger.INFO(str);
+                    logger.INFO(logLine);
                 else
-                    logger.ERROR(str);
+                    logger.ERROR(logLine);
             }
         }
 
