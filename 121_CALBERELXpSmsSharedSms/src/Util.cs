@@ -24,58 +24,58 @@ namespace CALBEREL.XpSmsShared.Sms {
         }
 
         static private CALBEREL.XpUmsShared.ControlWords.ControlWords ExtractControlWords(string text, Dictionary<string, int> list) {
-            CALBEREL.XpUmsShared.ControlWords.ControlWords l = new CALBEREL.XpUmsShared.ControlWords.ControlWords();
+            CALBEREL.XpUmsShared.ControlWords.ControlWords extractedWords = new CALBEREL.XpUmsShared.ControlWords.ControlWords();
             foreach (string cw in list.Keys) {
-                string s = cw.Trim(new char[] { '[', ']', '<', '>' });
+                string name = cw.Trim(new char[] { '[', ']', '<', '>' });
 
-                Regex r = new Regex(@"("
-                    + @"^" + @"[ \t]*" + s + @"[ \t]*=[ \t]*" + @"(.+)" + @"$"
+                Regex regex = new Regex(@"("
+                    + @"^" + @"[ \t]*" + name + @"[ \t]*=[ \t]*" + @"(.+)" + @"$"
                     + @")"
                     +@"|"
                     + @"("
                     + @"(?<start>[@#]{1})" + @"(\s*\k<start>\s*)" + @"(?<margin>[~\*]{1})" + @"(\s*\k<margin>\s*)"
                     + "("
-                    + String.Join(@"\s*", s.ToCharArray().Select(c => c.ToString()).ToArray())
+                    + String.Join(@"\s*", name.ToCharArray().Select(c => c.ToString()).ToArray())
                     + @"\s*="
                     + @")"
                     + @"((.|\n)+?)" + @"(\k<margin>\s*\k<margin>)"
                     + @")"
                     , RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
-                MatchCollection m = r.Matches(text);
-                if (m != null && m.Count > 0) {
-                    foreach (Match x in m) {
-                        string w = String.Empty;
-                        if (!x.Groups[2].Value.Equals(String.Empty)) {
+                MatchCollection matches = regex.Matches(text);
+                if (matches != null && matches.Count > 0) {
+                    foreach (Match match in matches) {
+                        string value = String.Empty;
+                        if (!match.Groups[2].Value.Equals(String.Empty)) {
                             // Group 2 is the value of the plain "name = value" form. In multiline
                             // mode "$" stops before "\n" but not "\r", so the trim also removes a
                             // trailing "\r" from CRLF files.
-                            w = x.Groups[2].Value.Trim(new char[] { ' ', '\f', '\n', '\r', '\t', '\v' });
+                            value = match.Groups[2].Value.Trim(new char[] { ' ', '\f', '\n', '\r', '\t', '\v' });
                         }
-                        else if (!x.Groups[7].Value.Equals(String.Empty)) {
+                        else if (!match.Groups[7].Value.Equals(String.Empty)) {
                             // In .NET, named groups are numbered after all unnamed ones, so group
                             // 7 is the lazy value of the inline form. The inline form is a doubled
                             // '@' or '#', then a doubled '~' or '*', the name with optional
                             // whitespace between letters, '=', and the value up to the doubled
                             // margin character. The value may span lines.
-                            w = x.Groups[7].Value.Trim(new char[] { ' ', '\f', '\n', '\r', '\t', '\v' });
+                            value = match.Groups[7].Value.Trim(new char[] { ' ', '\f', '\n', '\r', '\t', '\v' });
                         }
                         // Empty values are dropped. Every match is kept, so a setting written
                         // twice yields two entries.
-                        if (!w.Equals(String.Empty)) {
-                            l.Add(new CALBEREL.XpUmsShared.ControlWords.ControlWord(list[cw], w));
+                        if (!value.Equals(String.Empty)) {
+                            extractedWords.Add(new CALBEREL.XpUmsShared.ControlWords.ControlWord(list[cw], value));
                         }
                     }
                 }
             }
 
-            return l;
+            return extractedWords;
         }
 
         static private Logging logging = new Logging();
 
         static public CALBEREL.XpUmsShared.ControlWords.ControlWords ExtractControlWords(string path) {
-            CALBEREL.XpUmsShared.ControlWords.ControlWords l = new CALBEREL.XpUmsShared.ControlWords.ControlWords();
+            CALBEREL.XpUmsShared.ControlWords.ControlWords extractedWords = new CALBEREL.XpUmsShared.ControlWords.ControlWords();
 
             try {
                 if (File.Exists(path)) {
@@ -83,7 +83,7 @@ namespace CALBEREL.XpSmsShared.Sms {
                     string text = File.ReadAllText(path, Encoding.Default);
                     // Results are added only after the whole text has been scanned, so a failure
                     // leaves the list empty.
-                    l.AddRange(ExtractControlWords(text, controlWords));
+                    extractedWords.AddRange(ExtractControlWords(text, controlWords));
                 }
             }
             catch (Exception ex) {
@@ -91,7 +91,7 @@ namespace CALBEREL.XpSmsShared.Sms {
                 logging.LogError(ex.Message);
             }
 
-            return l;
+            return extractedWords;
         }
         static public string GetFullName(string firstname, string surname, string phone, string emptyValue) {
             firstname = firstname ?? String.Empty;
