@@ -48,8 +48,8 @@ namespace CALBEREL.XpFaxDialog
       if (recipientInfos.Count > 0)
       {
         logging.LogDebug($"adding recipient(s)...");
-        List<RecipientInfo> list = formMain.FaxRecipients.RecipientInfos.ToList();
-        List<RecipientInfo> rs = new List<RecipientInfo>();
+        List<RecipientInfo> formRecipients = formMain.FaxRecipients.RecipientInfos.ToList();
+        List<RecipientInfo> addedRecipients = new List<RecipientInfo>();
         foreach (RecipientInfo ri in recipientInfos)
         {
           try
@@ -66,11 +66,11 @@ namespace CALBEREL.XpFaxDialog
             {
               // Duplicates are detected on digits only. For example, "0711-123 45" and "(0711)
               // 12345" both reduce to "071112345" and count as the same number. Only recipients
-              // new to the form are counted in rs.
-              if (!list.Exists((RecipientInfo r) => regexNonDigits.Replace(((Recipient.Recipient)r.Data).Fax, string.Empty).Equals(regexNonDigits.Replace(recipient.Fax, string.Empty))))
+              // new to the form are counted in addedRecipients.
+              if (!formRecipients.Exists((RecipientInfo r) => regexNonDigits.Replace(((Recipient.Recipient)r.Data).Fax, string.Empty).Equals(regexNonDigits.Replace(recipient.Fax, string.Empty))))
               {
                 formMain.FaxRecipients.AddEntry(ri);
-                rs.Add(ri);
+                addedRecipients.Add(ri);
               }
             }
           }
@@ -79,13 +79,13 @@ namespace CALBEREL.XpFaxDialog
             logging.LogError(exception.Message);
           }
         }
-        if (rs.Count.Equals(0))
+        if (addedRecipients.Count.Equals(0))
         {
           logging.LogDebug($"added 0 new of {recipientInfos.Count} recipient(s).");
         }
         else
         {
-          logging.LogDebug($"added {rs.Count} new of {recipientInfos.Count} recipient(s). Fax number(s) = {string.Join(", ", rs.Select((RecipientInfo r) => ((Recipient.Recipient)r.Data).Fax)
+          logging.LogDebug($"added {addedRecipients.Count} new of {recipientInfos.Count} recipient(s). Fax number(s) = {string.Join(", ", addedRecipients.Select((RecipientInfo r) => ((Recipient.Recipient)r.Data).Fax)
                                                                                                                                .ToArray())}");
         }
       }
@@ -128,36 +128,36 @@ namespace CALBEREL.XpFaxDialog
       try
       {
         logging.LogDebug($"Applying control word with id {controlWordId}...");
-        List<ControlWord> l = null;
+        List<ControlWord> occurrences = null;
         // A control word may occur several times across the group, merge and text files.
         // Single-valued words use the last occurrence, so later files override earlier ones.
-        if ((l = controlWords.FindControlWords(controlWordId)).Count > 0)
+        if ((occurrences = controlWords.FindControlWords(controlWordId)).Count > 0)
         {
           switch (controlWordId)
           {
-            case 22: // XPINF_Message
-              logging.LogDebug($"{"XPINF_Message"}. Value = {l[l.Count - 1].Value}");
-              formMain.XpFaxView.FaxBody = l[l.Count - 1].Value;
+            case (int)Util.ControlWordIds.XPINF_Message:
+              logging.LogDebug($"{"XPINF_Message"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              formMain.XpFaxView.FaxBody = occurrences[occurrences.Count - 1].Value;
               break;
-            case 23: // XPINF_Subject
-              logging.LogDebug($"{"XPINF_Subject"}. Value = {l[l.Count - 1].Value}");
-              formMain.FaxSubject = l[l.Count - 1].Value;
+            case (int)Util.ControlWordIds.XPINF_Subject:
+              logging.LogDebug($"{"XPINF_Subject"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              formMain.FaxSubject = occurrences[occurrences.Count - 1].Value;
               break;
-            case 15: // XPRCP_Fax
-              logging.LogDebug($"{"XPRCP_Fax"}. # = {l.Count}");
-              List<ControlWord> xprcpCompany = controlWords.FindControlWords(12);
-              List<ControlWord> xprcpDepartment = controlWords.FindControlWords(13);
-              List<ControlWord> xprcpFirstname = controlWords.FindControlWords(16);
-              List<ControlWord> xprcpFn = controlWords.FindControlWords(17);
-              List<ControlWord> xprcpSalutation = controlWords.FindControlWords(14);
-              List<ControlWord> xprcpSurname = controlWords.FindControlWords(18);
-              List<ControlWord> xprcpPhone = controlWords.FindControlWords(19);
+            case (int)Util.ControlWordIds.XPRCP_Fax:
+              logging.LogDebug($"{"XPRCP_Fax"}. # = {occurrences.Count}");
+              List<ControlWord> xprcpCompany = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Company);
+              List<ControlWord> xprcpDepartment = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Department);
+              List<ControlWord> xprcpFirstname = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Firstname);
+              List<ControlWord> xprcpFn = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Fn);
+              List<ControlWord> xprcpSalutation = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Salutation);
+              List<ControlWord> xprcpSurname = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Surname);
+              List<ControlWord> xprcpPhone = controlWords.FindControlWords((int)Util.ControlWordIds.XPRCP_Phone);
               // The recipient fields are paired by position. The i-th fax number takes the i-th
               // name, company and so on. A list shorter than the fax list leaves that field unset
               // for the remaining recipients.
-              for (int i = 0; i < l.Count; i++)
+              for (int i = 0; i < occurrences.Count; i++)
               {
-                ControlWord controlWord = l[i];
+                ControlWord controlWord = occurrences[i];
                 Recipient.Recipient recipient = null;
                 if (i < xprcpFn.Count)
                 {
@@ -194,23 +194,23 @@ namespace CALBEREL.XpFaxDialog
                 AddReceipientInfo(recipient);
               }
               break;
-            case 100:
-              logging.LogDebug($"{"AttachmentName"}. Value = {l[l.Count - 1].Value}");
-              if (File.Exists(l[l.Count - 1].Value))
+            case (int)Util.ControlWordIds.AttachmentName:
+              logging.LogDebug($"{"AttachmentName"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              if (File.Exists(occurrences[occurrences.Count - 1].Value))
               {
                 // This is reset before the file is queued, so a silent send waits until the view
                 // reports it appended.
                 signaledAppendedFiles.Reset();
-                fileNames.Add(l[l.Count - 1].Value);
+                fileNames.Add(occurrences[occurrences.Count - 1].Value);
               }
               break;
-            case 101:
-              logging.LogDebug($"{"CoverPage"}. Value = {l[l.Count - 1].Value}");
-              coverPageGuid = l[l.Count - 1].Value;
+            case (int)Util.ControlWordIds.CoverPage:
+              logging.LogDebug($"{"CoverPage"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              coverPageGuid = occurrences[occurrences.Count - 1].Value;
               break;
-            case 108:
-              logging.LogDebug($"{"Importance"}. Value = {l[l.Count - 1].Value}");
-              switch (l[l.Count - 1].Value.ToLower())
+            case (int)Util.ControlWordIds.Importance:
+              logging.LogDebug($"{"Importance"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              switch (occurrences[occurrences.Count - 1].Value.ToLower())
               {
                 case "high":
                   formMain.XpFaxView.FaxTransmissionPriority = XsDnImportance.High;
@@ -225,9 +225,9 @@ namespace CALBEREL.XpFaxDialog
                   break;
               }
               break;
-            case 109:
-              logging.LogDebug($"{"Mode"}. Value = {l[l.Count - 1].Value}");
-              if (l[l.Count - 1].Value.ToLower().Equals("silent"))
+            case (int)Util.ControlWordIds.Mode:
+              logging.LogDebug($"{"Mode"}. Value = {occurrences[occurrences.Count - 1].Value}");
+              if (occurrences[occurrences.Count - 1].Value.ToLower().Equals("silent"))
               {
                 // Silent mode is honoured only when at least one recipient has a fax number.
                 // Without one, an active silent fax mode is switched off so the user can complete
@@ -274,13 +274,13 @@ namespace CALBEREL.XpFaxDialog
                 }
               }
               break;
-            case 110:
-              logging.LogDebug($"{"SendDateTime"}. Value = {l[l.Count - 1].Value}");
+            case (int)Util.ControlWordIds.SendDateTime:
+              logging.LogDebug($"{"SendDateTime"}. Value = {occurrences[occurrences.Count - 1].Value}");
               // The accepted values are "immediate", "lowcost" and "retain", which map to
               // MinValue, MaxValue and null. Otherwise the value is a time today as HHmmss (6
               // chars, e.g. "143000" is 14:30:00), or a full yyyyMMddHHmmss (14 chars). Any other
               // length leaves the time unchanged.
-              string controlWordValue = l[l.Count - 1].Value.ToLower();
+              string controlWordValue = occurrences[occurrences.Count - 1].Value.ToLower();
               switch (controlWordValue)
               {
                 case "immediate":
@@ -386,14 +386,14 @@ namespace CALBEREL.XpFaxDialog
         // The order matters. Recipients (15) must be collected before Mode (109), because silent
         // mode is only honoured when at least one recipient has a fax number. Mode is applied last
         // so it sees every recipient from this pass.
-        ApplyControlWord(22);
-        ApplyControlWord(23);
-        ApplyControlWord(15);
-        ApplyControlWord(100);
-        ApplyControlWord(101);
-        ApplyControlWord(108);
-        ApplyControlWord(110);
-        ApplyControlWord(109);
+        ApplyControlWord((int)Util.ControlWordIds.XPINF_Message);
+        ApplyControlWord((int)Util.ControlWordIds.XPINF_Subject);
+        ApplyControlWord((int)Util.ControlWordIds.XPRCP_Fax);
+        ApplyControlWord((int)Util.ControlWordIds.AttachmentName);
+        ApplyControlWord((int)Util.ControlWordIds.CoverPage);
+        ApplyControlWord((int)Util.ControlWordIds.Importance);
+        ApplyControlWord((int)Util.ControlWordIds.SendDateTime);
+        ApplyControlWord((int)Util.ControlWordIds.Mode);
         // This runs after all control words are applied, so recipients gathered here and from the
         // contacts search reach the form together.
         AddRecipients();
