@@ -291,12 +291,12 @@ namespace XPhoneBusylightCtrl
                 var devices =_busylight.GetAttachedBusylightDeviceList();
                 if (string.IsNullOrEmpty(txtBLVersion.Text))
                 {
-                    string str = string.Format("{0} BusylightDevice(s):\r\n", devices.Length);
+                    string deviceListText = string.Format("{0} BusylightDevice(s):\r\n", devices.Length);
                     foreach(var dev in devices)
                     {
-                        str += dev.ProductID + "  " + dev.USBID + " " + dev.FirmwareRelease;
+                        deviceListText += dev.ProductID + "  " + dev.USBID + " " + dev.FirmwareRelease;
                     }
-                    txtBLVersion.Text = str;
+                    txtBLVersion.Text = deviceListText;
                 }
                 switch (a_cmd)
                 {
