@@ -461,9 +461,9 @@ namespace CALBEREL.XpSmsDialog
       private void FormMain_Shown(object sender,
                                   EventArgs e)
       {
-         var s = Screen.FromControl(this);
-         int top = (s.WorkingArea.Height - Height)/2;
-         int left = (s.WorkingArea.Width - Width)/2;
+         var screen = Screen.FromControl(this);
+         int top = (screen.WorkingArea.Height - Height)/2;
+         int left = (screen.WorkingArea.Width - Width)/2;
          // The position is clamped to 0 so that a form larger than the working area keeps its
          // top-left corner on screen. Example: working height 1000 and form height 427 give top
          // 286.
@@ -475,8 +475,8 @@ namespace CALBEREL.XpSmsDialog
          {
             left = 0;
          }
-         this.Top = s.WorkingArea.Top + top;
-         this.Left = s.WorkingArea.Left + left;
+         this.Top = screen.WorkingArea.Top + top;
+         this.Left = screen.WorkingArea.Left + left;
          // VisibleChanged fires only on a change, so panelSend is sized to the initially visible
          // Send button by hand.
          buttonSendAbort_VisibleChanged(null, null);
@@ -596,14 +596,14 @@ namespace CALBEREL.XpSmsDialog
          var recipient = e.Data as Recipient.Recipient;
          if (recipient == null)
          {
-            Match m = regexCallNumber.Match(e.DisplayText);
-            if (m.Success)
+            Match match = regexCallNumber.Match(e.DisplayText);
+            if (match.Success)
             {
                // Removing the whole match also drops the brackets, and double spaces are
                // collapsed, so "Office <+49 30 1234>" becomes "Office". When only a number was
                // typed, displayText is empty and the typed text stays as the display text.
-               string displayText = e.DisplayText.Replace(m.Value, string.Empty).Replace("  ", " ").Trim();
-               string callNumber = m.Groups[2].Value;
+               string displayText = e.DisplayText.Replace(match.Value, string.Empty).Replace("  ", " ").Trim();
+               string callNumber = match.Groups[2].Value;
                e.Data = new Recipient.Recipient(displayText, callNumber);
                if (!displayText.Equals(string.Empty))
                {
