@@ -311,7 +311,7 @@ namespace CALBEREL.XpGUI
 				recipientLabel.ForeColorSelectedInvalid = this.ENTRY_FORECOLOR_SELECTED_INVALID;
 
 				recipientLabel.Margin = new Padding(PADDING);
-				recipientLabel.Padding = new Padding((int) (recipientLabel.Height / 2), 0, recipientLabel.Height, 0);
+				recipientLabel.Padding = new Padding(recipientLabel.Height / 2, 0, recipientLabel.Height, 0);
 				recipientLabel.TextAlign = ContentAlignment.MiddleCenter;
 
 				return (recipientLabel);
