@@ -283,7 +283,7 @@ namespace CALBEREL.Atlas.ContactList
 		#endregion
 
 
-#if false // another version of InitFlag; CLSContactList.cs holds the one built
+#if false // second copy of InitFlag; CLSContactList.cs holds the one built
 		/// <summary>
 		/// CLSContactList class 使用時的選項
 		/// </summary>
