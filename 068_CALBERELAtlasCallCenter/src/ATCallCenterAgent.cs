@@ -152,7 +152,7 @@ namespace CALBEREL.Atlas.CallCenter
         /// </summary>
         public void UpdateCause(ATCallCenterAgentChangeStateCause a_cause)
         {
-            // Aktualisiere nur wenn Login gelöscht #3839
+            // Aktualisiere nur wenn Login gelöscht
             if (State == ATCallCenterAgentSimpleState.LoggedOut && a_cause == ATCallCenterAgentChangeStateCause.NoAnyDeviceLine)
             {
                 Cause = a_cause;

@@ -57,7 +57,7 @@ namespace CALBEREL.Atlas.CallCenter
         /// Only used for telephone queues.
         /// </summary>
         [DataMember]
-        // #4073 Diese Eigenschaft wird nur bei Telephone-Queues benutzt.
+        // Diese Eigenschaft wird nur bei Telephone-Queues benutzt.
         public ATCallCenterAgentDTO Agent { get; set; }
     }
 
