@@ -122,7 +122,7 @@ namespace CALBEREL.Atlas.Conference
 		public TimeSpan ConversationMediaLockTimeout { get; set; }
 
 		/// <summary>
-		/// Time after server will send meeting invitation mail. (CT-638)
+		/// Time after server will send meeting invitation mail.
 		/// </summary>
 		[DataMember]
 		public TimeSpan AdHocMeetingEMailDelay { get; set; }
