@@ -898,9 +898,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarSync
         /// </summary>
         protected static bool IsAppointmentCancelled(int nAppointmentFlags)
         {
-            int flag = 0x4; // appointment cancelled
-            bool result = ((nAppointmentFlags & flag) != 0) ? true : false;
-            return result;
+            return (nAppointmentFlags & (int)eAppointmentStateFlags.asfCancelled) != 0;
         }
 
         /// <summary>
