@@ -79,7 +79,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 					{
 						throw;
 					}
-				}, (object)null, m_jobTimeout,TimeSpan.Zero);
+				}, null, m_jobTimeout,TimeSpan.Zero);
 
 				JobCompletionSource jobCompletion = new JobCompletionSource();
 				// If the id is already pending, TryAdd keeps the existing entry and the returned
@@ -117,7 +117,7 @@ namespace CALBEREL.Atlas.CallCenter.API
 					{
 						throw;
 					}
-				}, (object)null, m_jobTimeout, TimeSpan.Zero);
+				}, null, m_jobTimeout, TimeSpan.Zero);
 				m_jobs.TryAdd(a_jobId, new Tuple<Timer, Action<ATCallCenterResultEventArgs>>(timer, a_jobCallback));
 			}
 		}
