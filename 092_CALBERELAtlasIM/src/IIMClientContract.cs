@@ -11,7 +11,7 @@ namespace CALBEREL.Atlas.IM
    /// Service interface class
    /// </summary>
    [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IIMClientCallbackContract))]
-   [ATContract(typeof(IIMClientContract), (string)null, CallbackContract = typeof(IIMClientCallbackContract))]
+   [ATContract(typeof(IIMClientContract), null, CallbackContract = typeof(IIMClientCallbackContract))]
    #region ServiceKnownType
    [ServiceKnownType(typeof(ATUri))]
    [ServiceKnownType(typeof(IMRegistration))]
