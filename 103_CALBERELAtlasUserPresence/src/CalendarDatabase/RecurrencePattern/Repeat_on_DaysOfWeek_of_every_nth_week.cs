@@ -48,13 +48,13 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern
                 //Previous hit is in the range of DOWs in mask
                 //There is a next day of interest in this week
                 DayOfWeek dowNext = DaysOfWeek[Array.IndexOf(DaysOfWeek, dowPrevious) + 1];
-                return cal.AddDays(previousRecurrence, ((int)dowNext - (int)dowPrevious + 7) % 7).Date;
+                return cal.AddDays(previousRecurrence, ((int)dowNext - (int)dowPrevious + DAYS_PER_WEEK) % DAYS_PER_WEEK).Date;
             }
             else
             {
                 //Full n-th weeks are added
                 //The recurrence may be in a next Nth week, but the DOW is not modified, because this can be the first DOW after skipping the right amount of full weeks
-                return cal.AddDays(previousRecurrence, 7 * n - ((((int)dowPrevious - (int)((DaysOfWeek.First())) + 7) % 7))).Date;
+                return cal.AddDays(previousRecurrence, DAYS_PER_WEEK * n - ((((int)dowPrevious - (int)((DaysOfWeek.First())) + DAYS_PER_WEEK) % DAYS_PER_WEEK))).Date;
             }
         }
 

@@ -56,7 +56,7 @@ namespace CALBEREL.Atlas.UserPresence.CalendarDatabase.RecurrencePattern
             int hitCount = 0;
             for (int d = 1; d <= a_numberOfDaysInThisMonth; d++)
             {
-                DayOfWeek dow = (DayOfWeek)(((int)a_dowOfFirstDayOfThisMonth + d - 1) % 7);
+                DayOfWeek dow = (DayOfWeek)(((int)a_dowOfFirstDayOfThisMonth + d - 1) % DAYS_PER_WEEK);
                 if (a_dayOfWeekMask.Contains(dow))
                 {
                     // day is updated on every hit. An occurrence that is never reached therefore
