@@ -493,9 +493,9 @@ namespace CALBEREL.Atlas.ContactList
             {
                 // Servers below client version 51 have no relationship listing, so callers get
                 // null instead of an exception and must handle a null result.
-                if (ClientVersion < (ATClientVersionInfo)51)
+                if (ClientVersion < ATClientVersionInfo.Version_51)
                 {
-                    CltLog.TRACE("Wrong server version < {0}, a_userid={1}", (ATClientVersionInfo)51, a_userid);
+                    CltLog.TRACE("Wrong server version < {0}, a_userid={1}", ATClientVersionInfo.Version_51, a_userid);
 
                     // This returns before the connection check, so with an old version the result
                     // is null even when disconnected.
