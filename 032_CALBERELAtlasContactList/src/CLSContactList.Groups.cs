@@ -245,11 +245,11 @@ namespace CALBEREL.Atlas.ContactList
                 }
                 else
                 {
-                    var result1 = await ServerAccess.Interface.AddGroup(a_group, a_index).ContinueWithThreadPool();
-                    addedGroup = result1.Item3;
+                    var tupleResult = await ServerAccess.Interface.AddGroup(a_group, a_index).ContinueWithThreadPool();
+                    addedGroup = tupleResult.Item3;
                     // The older tuple result is wrapped in CLSAddGroupResult so both paths share
                     // one local update routine.
-                    await DoAddGroup(new CLSAddGroupResult(result1)).ContinueWithThreadPool();
+                    await DoAddGroup(new CLSAddGroupResult(tupleResult)).ContinueWithThreadPool();
                 }
             }
             catch (Exception ex)
