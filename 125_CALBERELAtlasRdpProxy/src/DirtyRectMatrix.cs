@@ -238,7 +238,7 @@ namespace CALBEREL.Atlas.RdpProxy
 
             if (IsFullFrameDirty)
             {                
-                var now1 = DateTime.Now;
+                var startTime = DateTime.Now;
 
                 int frameWidth;
                 int frameHeight;
@@ -297,12 +297,12 @@ namespace CALBEREL.Atlas.RdpProxy
 
                 if (snapshot.Images.Count == 0)
                 {
-                    CounterServicesWebMeeting.Instance.SnapshotEmpty_SetValue(a_perfCountInstanceName, true, DateTime.Now.Ticks - now1.Ticks,
+                    CounterServicesWebMeeting.Instance.SnapshotEmpty_SetValue(a_perfCountInstanceName, true, DateTime.Now.Ticks - startTime.Ticks,
                         snapshot.FreeRdpDirtyRectCount, snapshot.DirtyTileTotalCount, snapshot.AverageBandwidth);
                     return null;
                 }
                 
-                snapshot.ElapsedTicks = DateTime.Now.Ticks - now1.Ticks;
+                snapshot.ElapsedTicks = DateTime.Now.Ticks - startTime.Ticks;
                 // Ids are given only to snapshots that are returned, so a skipped empty snapshot
                 // leaves no gap in the sequence.
                 int newId = Interlocked.Increment(ref m_snapshotId);
@@ -325,7 +325,7 @@ namespace CALBEREL.Atlas.RdpProxy
             int dirtyTileTotalCount = 0;
             string dirtyTileIds;
             List<Snapshot.DirtyRectImage> dirtyCollectedRects = null;
-            var now1 = DateTime.Now;
+            var startTime = DateTime.Now;
 
             SnapshotQuality.EnQuality doFastJpegQuality;
 
@@ -411,7 +411,7 @@ namespace CALBEREL.Atlas.RdpProxy
 
             if (snapshot.Images.Count == 0)
             {
-                CounterServicesWebMeeting.Instance.SnapshotEmpty_SetValue(a_perfCountInstanceName, false, DateTime.Now.Ticks - now1.Ticks,
+                CounterServicesWebMeeting.Instance.SnapshotEmpty_SetValue(a_perfCountInstanceName, false, DateTime.Now.Ticks - startTime.Ticks,
                     snapshot.FreeRdpDirtyRectCount, snapshot.DirtyTileTotalCount, snapshot.AverageBandwidth);
                 return null;
             }
@@ -419,7 +419,7 @@ namespace CALBEREL.Atlas.RdpProxy
             // Tile ids are attached only after the empty check, so an empty snapshot never carries
             // them.
             snapshot.DirtyTileIds = dirtyTileIds;
-            snapshot.ElapsedTicks = DateTime.Now.Ticks - now1.Ticks;
+            snapshot.ElapsedTicks = DateTime.Now.Ticks - startTime.Ticks;
             int newId = Interlocked.Increment(ref m_snapshotId);
             snapshot.Id = newId;
             CounterServicesWebMeeting.Instance.Snapshot_SetValue(a_perfCountInstanceName, snapshot);
@@ -434,7 +434,7 @@ namespace CALBEREL.Atlas.RdpProxy
         private List<Snapshot.DirtyRectImage> CollectDirtyTiles(out string a_dirtyTileIds)
         {
             a_dirtyTileIds = String.Empty;
-            List<Snapshot.DirtyRectImage> dirtyCollectedRects1 = new List<Snapshot.DirtyRectImage>();
+            List<Snapshot.DirtyRectImage> dirtyCollectedRects = new List<Snapshot.DirtyRectImage>();
 
             int rectId = -1;
 
@@ -460,7 +460,7 @@ namespace CALBEREL.Atlas.RdpProxy
                     {
                         if (firstTile != null)
                         {
-                            EndOfRow(firstTile, lastTile, ref dirtyCollectedRects1, ref rectId, ref a_dirtyTileIds);
+                            EndOfRow(firstTile, lastTile, ref dirtyCollectedRects, ref rectId, ref a_dirtyTileIds);
 
                             firstTile = null;
                             lastTile = null;
@@ -469,7 +469,7 @@ namespace CALBEREL.Atlas.RdpProxy
                 }
                 if (firstTile != null)
                 {
-                    EndOfRow(firstTile, lastTile, ref dirtyCollectedRects1, ref rectId, ref a_dirtyTileIds);
+                    EndOfRow(firstTile, lastTile, ref dirtyCollectedRects, ref rectId, ref a_dirtyTileIds);
 
                     firstTile = null;
                     lastTile = null;
@@ -479,7 +479,7 @@ namespace CALBEREL.Atlas.RdpProxy
             // Sorting by Left, then Top, puts horizontal runs that share a left edge next to each
             // other in top-to-bottom order. The vertical merge below relies on this order and only
             // joins neighbours in it.
-            dirtyCollectedRects1.Sort((x, y) =>
+            dirtyCollectedRects.Sort((x, y) =>
             {
                 if (x.Rect.Left == y.Rect.Left)
                     return x.Rect.Top.CompareTo(y.Rect.Top);
@@ -493,7 +493,7 @@ namespace CALBEREL.Atlas.RdpProxy
             Snapshot.DirtyRectImage rowBegin = null;
             Snapshot.DirtyRectImage rowEnd = null;
 
-            foreach (var rt in dirtyCollectedRects1)
+            foreach (var rt in dirtyCollectedRects)
             {
                 if (rowBegin == null)
                 {
