@@ -389,10 +389,10 @@ namespace CALBEREL.Atlas.ContactList {
                 // comes back null or empty, so a server that keeps signalling 'more' without data
                 // cannot keep it running forever.
                 while(isSynchronizedPartialy) {
-                    Tuple<List<KeyValuePair<Guid, CLSContact>>, bool> res2 = await ServerAccess.Interface.Synchronize2More(synchronizeId).ContinueWithThreadPool(false);
-                    List<KeyValuePair<Guid, CLSContact>> contacts = res2.Item1;
+                    Tuple<List<KeyValuePair<Guid, CLSContact>>, bool> moreChunk = await ServerAccess.Interface.Synchronize2More(synchronizeId).ContinueWithThreadPool(false);
+                    List<KeyValuePair<Guid, CLSContact>> contacts = moreChunk.Item1;
                     // Do we still have more, if so fetch them, else remove partial flag
-                    isSynchronizedPartialy = res2.Item2 && contacts != null && contacts.Count > 0;
+                    isSynchronizedPartialy = moreChunk.Item2 && contacts != null && contacts.Count > 0;
                     if(contacts != null) {
                         foreach(KeyValuePair<Guid, CLSContact> kvp in contacts) {
                             // TryAdd keeps the first contact seen for a Guid; a duplicate key in a
