@@ -1437,21 +1437,21 @@ namespace CALBEREL.Atlas.IM
                 return;
             long? lastMsgId = null;
             DateTime? lastTimestamp = null;
-            bool ord1 = false;
-            bool ord2 = false;
+            bool timestampsOutOfOrder = false;
+            bool messageIdsOutOfOrder = false;
 
             foreach (var m in m_messages)
             {
-                if (!ord2 && (m.MessageId != 0))
+                if (!messageIdsOutOfOrder && (m.MessageId != 0))
                 {
                     if (lastMsgId != null)
-                        ord2 = lastMsgId.Value >= m.MessageId;
+                        messageIdsOutOfOrder = lastMsgId.Value >= m.MessageId;
                     lastMsgId = m.MessageId;
                 }
-                if (!ord1)
+                if (!timestampsOutOfOrder)
                 {
                     if (lastTimestamp != null)
-                        ord1 = lastTimestamp.Value >= m.TimeStamp;
+                        timestampsOutOfOrder = lastTimestamp.Value >= m.TimeStamp;
                     lastTimestamp = m.TimeStamp;
                 }
             }
