@@ -488,8 +488,7 @@ namespace CALBEREL.Atlas.UserService.Reminder
 			// report whether more is pending.
 			if( ServerAccess.ClientVersion < ATClientVersionInfo.Version_8 )
 			{
-				var data = await ServerAccess.Interface.SynchronizeAsync(a_clientTimestamp).ContinueWithThreadPool();
-				fullSyncData = data;
+				fullSyncData = await ServerAccess.Interface.SynchronizeAsync(a_clientTimestamp).ContinueWithThreadPool();
 			}
 			else
 			{
@@ -503,12 +502,12 @@ namespace CALBEREL.Atlas.UserService.Reminder
 				while (pending)
 				{
 					// server recognizes by access name that this client is still requesting the data
-					var tupel2 = await ServerAccess.Interface.Synchronize2More(id).ContinueWithThreadPool();
-					var more = tupel2.Item1;
+					var nextPage = await ServerAccess.Interface.Synchronize2More(id).ContinueWithThreadPool();
+					var more = nextPage.Item1;
 
 					// Paging stops when the server reports nothing pending, or when a page comes
 					// back null or empty, so an empty page cannot loop forever.
-					pending = tupel2.Item2 && more != null && more.Any();
+					pending = nextPage.Item2 && more != null && more.Any();
 					// TryAdd keeps the first copy of an Id; an entry repeated on a later page is
 					// ignored.
 					more?.ForEach(a_r => fullSyncData.ReminderCollection.TryAdd(a_r.Key, a_r.Value));
