@@ -655,11 +655,11 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					CltLog.TRACE(() => a_source + ". Cache is null") ;
 					return;
 				}
-				string text = a_data.ToString();
-				a_log = text;
+				string cacheLog = a_data.ToString();
+				a_log = cacheLog;
 				if (CltLog.IsLogEnabled(ATLogLevel.Debug))
 				{
-					CltLog.TRACE(() => a_source + ". " + text) ;
+					CltLog.TRACE(() => a_source + ". " + cacheLog) ;
 				}
 			}
 			catch
@@ -672,7 +672,6 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		/// </summary>
 		private string Serialize(USMAppointmentFullSyncData a_offlineCache)
 		{
-			string result = null;
 			try
 			{
 				DataContractSerializer dataContractSerializer = CreateSerializer();
@@ -686,7 +685,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			catch (Exception ex)
 			{
 				CltLog.ERROR(() => ex) ;
-				return result;
+				return null;
 			}
 		}
 
@@ -702,11 +701,11 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			}
 			try
 			{
-				byte[] array = ATCompressionService.DecompressStringAsBytes(a_serializedData);
-				if (array != null && array.Length != 0)
+				byte[] buffer = ATCompressionService.DecompressStringAsBytes(a_serializedData);
+				if (buffer != null && buffer.Length != 0)
 				{
 					DataContractSerializer dataContractSerializer = CreateSerializer();
-					using (MemoryStream memoryStream = new MemoryStream(array))
+					using (MemoryStream memoryStream = new MemoryStream(buffer))
 					{
 						memoryStream.Position = 0L;
 						usmAppointmentFullSyncData = (dataContractSerializer.ReadObject(memoryStream) as USMAppointmentFullSyncData);
@@ -727,8 +726,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		/// </summary>
 		private DataContractSerializer CreateSerializer()
 		{
-			Type type = typeof(USMAppointmentFullSyncData);
-			return new DataContractSerializer(type, new DataContractSerializerSettings
+			return new DataContractSerializer(typeof(USMAppointmentFullSyncData), new DataContractSerializerSettings
 			{
 				PreserveObjectReferences = false,
 				KnownTypes = new Type[1]
