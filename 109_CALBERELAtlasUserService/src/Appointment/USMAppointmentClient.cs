@@ -491,23 +491,23 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				CltLog.TRACE(() => "On server connected for " + UserId + " / " + ServerId) ;
 				global::System.Diagnostics.Stopwatch watch = new global::System.Diagnostics.Stopwatch();
 				watch.Start();
-				string a_userId;
-				string a_serverId;
-				if (!TryGetUserAndServer(out a_userId, out a_serverId))
+				string userId;
+				string serverId;
+				if (!TryGetUserAndServer(out userId, out serverId))
 				{
 					throw new Exception("Could not get user/serverInfo from ServerAccess");
 				}
 				// Another user or server on reconnect: the cache is cleared first. Cache.Timestamp
 				// is then empty, so the following sync requests the full list.
-				if (a_userId != UserId || a_serverId != ServerId)
+				if (userId != UserId || serverId != ServerId)
 				{
-					CltLog.TRACE(() => "On server connected: User / Server changed to " + a_userId + " / " + a_serverId + ", clear cache") ;
+					CltLog.TRACE(() => "On server connected: User / Server changed to " + userId + " / " + serverId + ", clear cache") ;
 					using (base.SuspendPropertyChanged())
 					{
 						lock (m_syncRoot)
 						{
-							UserId = a_userId;
-							ServerId = a_serverId;
+							UserId = userId;
+							ServerId = serverId;
 						}
 					}
 					UpdateCache_FullSync(null);
@@ -565,14 +565,14 @@ namespace CALBEREL.Atlas.UserService.Appointment
 						CltLog.TRACE(() => "Appointment list not read! Last read from same user/server => Must not override current cache!") ;
 						return;
 					}
-					string a_serializedData = a_localSection.OfflineCache;
+					string serializedData = a_localSection.OfflineCache;
 					// A null result, from empty, corrupt or undecodable data, makes
 					// UpdateCache_FullSync clear the cache.
-					USMAppointmentFullSyncData a_cache = Deserialize(a_serializedData);
+					USMAppointmentFullSyncData cache = Deserialize(serializedData);
 					string log;
-					TraceCacheToCltLog(a_cache, "From 'ReadLocalConfigFile'", out log);
+					TraceCacheToCltLog(cache, "From 'ReadLocalConfigFile'", out log);
 					m_readFromConfigFileLastRead = currentUserServer;
-					UpdateCache_FullSync(a_cache);
+					UpdateCache_FullSync(cache);
 				}
 				else
 				{
@@ -610,19 +610,19 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				}
 				else
 				{
-					string a_log;
-					string a_serializedOfflineCache;
+					string log;
+					string serializedOfflineCache;
 					lock (m_syncRoot)
 					{
 						// Serialized under the lock so that the text and the log describe one
 						// consistent state of Cache.
-						TraceCacheToCltLog(Cache, "From 'SaveToConfigFile'", out a_log);
-						a_serializedOfflineCache = Serialize(Cache);
+						TraceCacheToCltLog(Cache, "From 'SaveToConfigFile'", out log);
+						serializedOfflineCache = Serialize(Cache);
 					}
-					SaveConfigSection(a_localSection, a_serializedOfflineCache, a_log);
+					SaveConfigSection(a_localSection, serializedOfflineCache, log);
 					if (CltLog.IsLogEnabled(ATLogLevel.Debug))
 					{
-						CltLog.TRACE(() => "Appointment list successfully saved. " + a_log) ;
+						CltLog.TRACE(() => "Appointment list successfully saved. " + log) ;
 					}
 				}
 			}
