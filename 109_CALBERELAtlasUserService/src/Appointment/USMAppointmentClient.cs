@@ -797,8 +797,8 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					DateTime now = DateTime.Now;
 					// Cut-off is the start of the next local minute, in UTC. At 10:37:42 local,
 					// entries ending before 10:38:00 are dropped.
-					DateTime a_until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
-					dtNext = RemoveExpiredAppointments(a_until);
+					DateTime until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
+					dtNext = RemoveExpiredAppointments(until);
 					sClientTimestampPrev = Cache.Timestamp;
 					requestIsInvalid = (a_syncData.PreviousTimestamp != sClientTimestampPrev);
 					if (!string.IsNullOrEmpty(a_syncData.CurrentTimestamp) && !requestIsInvalid)
@@ -862,8 +862,8 @@ namespace CALBEREL.Atlas.UserService.Appointment
 							Cache.AppointmentCollection.TryRemove(removedKey, out var _);
 						}
 						DateTime now = DateTime.Now;
-						DateTime a_until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
-						dtNext = RemoveExpiredAppointments(a_until);
+						DateTime until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
+						dtNext = RemoveExpiredAppointments(until);
 						nEntries = Cache.AppointmentCollection.Count;
 						// Timestamp is taken from a_cache even when it is null or empty.
 						Cache.Timestamp = a_cache.Timestamp;
@@ -945,8 +945,8 @@ namespace CALBEREL.Atlas.UserService.Appointment
 				{
 					m_timerAppointmentExpired.Stop();
 					DateTime now = DateTime.Now;
-					DateTime a_until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
-					dtNext = RemoveExpiredAppointments(a_until);
+					DateTime until = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0).ToUniversalTime() + new TimeSpan(0, 0, 1, 0);
+					dtNext = RemoveExpiredAppointments(until);
 					nEntries = Cache.AppointmentCollection.Count;
 				}
 				CltLog.TRACE(() => global::System.String.Format("UpdateCache_FullSync: Fire FireOnAppointmentCacheChanged for {0} / {1}, {2} appointments in cache", UserId, ServerId, nEntries)) ;
