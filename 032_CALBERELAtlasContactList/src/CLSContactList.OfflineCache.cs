@@ -76,10 +76,10 @@ namespace CALBEREL.Atlas.ContactList
                     {
                         foreach (var group in this.Cache.Groups.Values)
                         {
-                            CLSGroup a_cacheGroup;
-                            if (a_cache.Groups.TryGetValue(group.Id, out a_cacheGroup))
+                            CLSGroup cacheGroup;
+                            if (a_cache.Groups.TryGetValue(group.Id, out cacheGroup))
                             {
-                                a_cacheGroup.IsExpanded = group.IsExpanded;
+                                cacheGroup.IsExpanded = group.IsExpanded;
                             }
                         }
                     }
