@@ -225,16 +225,16 @@ namespace CALBEREL.Atlas.UserService.Appointment
 			a_serverId = string.Empty;
 			try
 			{
-				IATClientConnectionStateInfo iATClientConnectionStateInfo = a_unityContainer.Resolve<IATClientConnectionStateInfo>();
-				if (iATClientConnectionStateInfo != null)
+				IATClientConnectionStateInfo connectionStateInfo = a_unityContainer.Resolve<IATClientConnectionStateInfo>();
+				if (connectionStateInfo != null)
 				{
-					if (!string.IsNullOrEmpty(iATClientConnectionStateInfo.UserInfo.UcUsername))
+					if (!string.IsNullOrEmpty(connectionStateInfo.UserInfo.UcUsername))
 					{
-						a_userId = iATClientConnectionStateInfo.UserInfo.UcUsername;
+						a_userId = connectionStateInfo.UserInfo.UcUsername;
 					}
-					if (!string.IsNullOrEmpty(iATClientConnectionStateInfo.ServerInfo.ServerAddress))
+					if (!string.IsNullOrEmpty(connectionStateInfo.ServerInfo.ServerAddress))
 					{
-						a_serverId = iATClientConnectionStateInfo.ServerInfo.ServerAddress;
+						a_serverId = connectionStateInfo.ServerInfo.ServerAddress;
 					}
 					result = true;
 				}
@@ -333,8 +333,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					CltLog.TRACE(() => global::System.String.Format("Wrong server version < {0} -> appointment list disabled", ATClientVersionInfo.Version_92)) ;
 					throw new USMException(ResX.Ids_ServerVersionCheck_ServerIsTooOldObj);
 				}
-				USMAppointmentFullSyncData usmAppointmentFullSyncData = await ServerAccess.Interface.GetAppointmentListAsync().ContinueWithThreadPool();
-				ApplyDataFromServer(usmAppointmentFullSyncData);
+				ApplyDataFromServer(await ServerAccess.Interface.GetAppointmentListAsync().ContinueWithThreadPool());
 			}
 			catch (Exception ex)
 			{
@@ -694,7 +693,7 @@ namespace CALBEREL.Atlas.UserService.Appointment
 		/// </summary>
 		private USMAppointmentFullSyncData Deserialize(string a_serializedData)
 		{
-			USMAppointmentFullSyncData usmAppointmentFullSyncData = null;
+			USMAppointmentFullSyncData cache = null;
 			if (string.IsNullOrEmpty(a_serializedData))
 			{
 				return null;
@@ -708,10 +707,10 @@ namespace CALBEREL.Atlas.UserService.Appointment
 					using (MemoryStream memoryStream = new MemoryStream(buffer))
 					{
 						memoryStream.Position = 0L;
-						usmAppointmentFullSyncData = (dataContractSerializer.ReadObject(memoryStream) as USMAppointmentFullSyncData);
+						cache = (dataContractSerializer.ReadObject(memoryStream) as USMAppointmentFullSyncData);
 					}
 				}
-				return usmAppointmentFullSyncData;
+				return cache;
 			}
 			catch (Exception ex)
 			{
