@@ -382,8 +382,7 @@ namespace AddInOutlookApp.Conference
                 // Start is local time; the DateTimeOffset uses the local offset, so the result is
                 // UTC milliseconds, e.g. 1970-01-01 00:00:01 UTC gives 1000. Null or failure
                 // returns 0.
-                var result = new DateTimeOffset(a_olAppointment.Start).ToUnixTimeMilliseconds();
-                return result;
+                return new DateTimeOffset(a_olAppointment.Start).ToUnixTimeMilliseconds();
             }
             catch(Exception e)
             {

@@ -18,11 +18,9 @@ namespace AddInOutlookApp.UM.Extensions
       {
           if (a_type == UMType.Fax)
           {
-              string temp = AddinOutlookApp.AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain;
-              return temp;
+              return AddinOutlookApp.AddinModule.CurrentInstance.UserUMSettings.FaxSettings.FaxDomain;
           }
-          string temp2 = AddinOutlookApp.AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain;
-          return temp2;
+          return AddinOutlookApp.AddinModule.CurrentInstance.UserUMSettings.SmsSettings.SMSDomain;
       }
    }
 }
