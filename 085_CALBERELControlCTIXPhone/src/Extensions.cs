@@ -27,8 +27,7 @@ namespace CALBEREL.ControlCTI.XPhone
                     doc.Add(cnt.ToXElement());
                 }
             });
-            var ret = doc.ToString();
-            return ret;
+            return doc.ToString();
         }
 
         /// <summary>
