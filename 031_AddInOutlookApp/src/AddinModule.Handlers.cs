@@ -160,7 +160,7 @@ namespace AddinOutlookApp {
         MailItemWrapperFax wrp = null;
         // The fax settings form runs only when the active inspector holds a fax mail wrapper;
         // otherwise the click does nothing.
-        bool b = UmModule.Try_GetMailItemWrapper<MailItemWrapperFax>(ins, x => wrp = x); if (b) UmModule.GetFaxSettingsFromOlForm.In_Execute(wrp);
+        bool isFaxMail = UmModule.Try_GetMailItemWrapper<MailItemWrapperFax>(ins, x => wrp = x); if (isFaxMail) UmModule.GetFaxSettingsFromOlForm.In_Execute(wrp);
       }
       finally
       {

@@ -55,9 +55,9 @@ namespace CALBEREL.ControlCTI.XPhone.ResolveContact
                 }
                 Int32 count = Int32.Parse(countObj.ToString());
                 for (Int32 r = 1; r <= count; ++r) {
-                    object obj = regkey.GetValue(r.ToString());
-                    if (obj != null) {
-                        string ser = obj.ToString();
+                    object jobValue = regkey.GetValue(r.ToString());
+                    if (jobValue != null) {
+                        string ser = jobValue.ToString();
                         if (!string.IsNullOrEmpty(ser)) {
                             out_serialized(ser);
                         }

@@ -50,12 +50,12 @@ namespace AddInOutlookApp.UM.MailItems
             public void Init(Outlook.MailItem a_mailItem)
             {
                 _subject = a_mailItem.Subject ?? string.Empty;
-                var b2 = a_mailItem.Body;
-                if (b2 != null)
-                    b2 = b2.TrimEnd(Environment.NewLine.ToCharArray());
-                _body = b2 == null || b2.Trim().Length == 0
+                var body = a_mailItem.Body;
+                if (body != null)
+                    body = body.TrimEnd(Environment.NewLine.ToCharArray());
+                _body = body == null || body.Trim().Length == 0
                     ? string.Empty
-                    : b2;
+                    : body;
                 _to = a_mailItem.To ?? string.Empty;
                 _cc = a_mailItem.CC ?? string.Empty;
             }

@@ -115,7 +115,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
         private bool Try_Find_MailItem(string a_entryId, Action<MailItem> out_olMailItem)
         {
             NameSpace olNameSpace = null;
-            object obj = null;
+            object olItem = null;
             bool sResult = false;
 
             try
@@ -123,9 +123,9 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                 if (string.IsNullOrEmpty(a_entryId)) return sResult;
 
                 olNameSpace = AddinModule.CurrentInstance.OutlookApp.GetNamespace("MAPI");
-                obj = olNameSpace.GetItemFromID(a_entryId);
+                olItem = olNameSpace.GetItemFromID(a_entryId);
                 
-                if (obj is MailItem olMailItem)
+                if (olItem is MailItem olMailItem)
                 {
                     out_olMailItem(olMailItem);
                     sResult = true;
@@ -133,7 +133,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                 else
                 {
                     Fire_Out_Log_Debug($"SaveFaxChangesInExplorer - MailItem not found by entryID '{a_entryId}'");
-                    ATMarshalHelper.ReleaseComObjectSafe(obj);
+                    ATMarshalHelper.ReleaseComObjectSafe(olItem);
                 }
             }
             catch (System.Exception e)
