@@ -466,10 +466,10 @@ namespace CALBEREL.Dashboard.Client
             a_trace.AppendLine("OK.");
 
             // ggf. Fenster nach Hause holen:
-            var tmp = mainWindow.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
+            var offscreen = mainWindow.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
             // Elements of a minimized window report themselves as offscreen, so the window is
             // restored first.
-            if ((bool)tmp)
+            if ((bool)offscreen)
             {
                 a_trace.Append("Getting WindowPattern...");
                 if (mainWindow.TryGetCurrentPattern(WindowPattern.Pattern, out object windowPattern))
@@ -477,8 +477,8 @@ namespace CALBEREL.Dashboard.Client
                     a_trace.AppendLine("OK.");
                     a_trace.Append("SetWindowVisualState...");
                     ((WindowPattern)windowPattern).SetWindowVisualState(WindowVisualState.Normal);
-                    tmp = mainWindow.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
-                    if ((bool)tmp)
+                    offscreen = mainWindow.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
+                    if ((bool)offscreen)
                     {
                         a_trace.AppendLine("ERROR: IsOffscreenProperty still true");
                         throw new ApplicationException("Automate: After SetWindowVisualState(Normal) IsOffscreenProperty still true");
@@ -503,7 +503,7 @@ namespace CALBEREL.Dashboard.Client
             searchTextBox = mainWindow.FindFirst(TreeScope.Descendants, findCondition);
             // A missing text box is treated like a hidden one, so both lead to invoking the
             // contacts tab to show it.
-            tmp = true;
+            offscreen = true;
             if (searchTextBox == null)
             {
                 a_trace.AppendLine("ERROR: NetUITextbox not found");
@@ -511,9 +511,9 @@ namespace CALBEREL.Dashboard.Client
             else
             {
                 a_trace.AppendLine("OK.");
-                tmp = searchTextBox.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
+                offscreen = searchTextBox.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
             }
-            if ((bool)tmp)
+            if ((bool)offscreen)
             {
                 a_trace.Append("Searching for idBuddyListTab control...");
                 Condition tabCondition = new PropertyCondition(AutomationElement.AutomationIdProperty, "idBuddyListTab");
@@ -543,8 +543,8 @@ namespace CALBEREL.Dashboard.Client
                         a_trace.AppendLine("ERROR: NetUITextbox still missing");
                         throw new ApplicationException("Automate: Failed finding NetUITextbox");
                     }
-                    tmp = searchTextBox.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
-                    if ((bool)tmp)
+                    offscreen = searchTextBox.GetCurrentPropertyValue(AutomationElement.IsOffscreenProperty);
+                    if ((bool)offscreen)
                     {
                         a_trace.AppendLine("ERROR: IsOffscreenProperty still true");
                         throw new ApplicationException("Automate: NetUITextbox.IsOffscreenProperty ist true");
