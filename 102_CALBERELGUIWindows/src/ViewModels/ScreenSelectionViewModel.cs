@@ -53,7 +53,7 @@ namespace CALBEREL.GUI.Windows.ViewModels
             PlacementTarget = null;
             ResolutionLimit = 0;
             // Read as a percentage: 10 widens the accepted aspect ratio by 10% either way.
-            ResolutionLimitAllowedVariance = 10;
+            ResolutionLimitAllowedVariance = ScreenSelectionControl.DEFAULT_RESOLUTION_LIMIT_ALLOWED_VARIANCE;
 
             Screens = new List<ScreenSelectionItem>();
             ScreensReady = false;
