@@ -38,7 +38,7 @@ namespace CALBEREL.XPhone.Commander.Api
                 {
                     m_key = Registry.CurrentUser.CreateSubKey(@"Software\CALBEREL\XPhone50\Instance");
                     m_firstInstanceProcess = Process.GetCurrentProcess();
-                    m_key.SetValue("UpAndRunning", (int)1, RegistryValueKind.DWord);
+                    m_key.SetValue("UpAndRunning", 1, RegistryValueKind.DWord);
                     // FirstInstance returns the current process here, because IsFirstInstance is
                     // already true.
                     m_key.SetValue("ProcessId", FirstInstance.Id, RegistryValueKind.DWord);
