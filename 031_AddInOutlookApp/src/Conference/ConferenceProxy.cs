@@ -151,42 +151,42 @@ namespace AddinOutlookApp.Conference
 					ATUri.UriKind.XMPP);
 				// The signed-in user joins as Myself. The server can choose to call from mobile,
 				// phone, home or home-office numbers, added in that order.
-				ATTSetupConferenceMember member1 = new ATTSetupConferenceMember(null, member_userId, ATTSetupConferenceUser.XPhoneOwner);
-				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.MobileNumber));
-				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.PhoneNumber));
-				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeNumber));
-				member1.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeOfficeNumber));
+				ATTSetupConferenceMember ownerMember = new ATTSetupConferenceMember(null, member_userId, ATTSetupConferenceUser.XPhoneOwner);
+				ownerMember.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.MobileNumber));
+				ownerMember.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.PhoneNumber));
+				ownerMember.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeNumber));
+				ownerMember.PossibleFromNumbers.Add(new ATTCallNumber(AddinModule.CurrentInstance.UserUMSettings.PersonalSettings.HomeOfficeNumber));
 
-				ATTSetupConference conference1 = new ATTSetupConference(null, null);
-				conference1.Sender = ATTSetupConferenceSender.EmailClient;
-				conference1.SendMailFlags = ATTSetupConferenceSendMail.Owner;
-				conference1.StartTime = conference.Data.StartTime;
-				conference1.ExpectedEndTime = conference.Data.ExpectedEndTime;
-				conference1.Culture = conference.Data.Culture;
-				conference1.Subject = conference.Data.Subject;
-				conference1.EntryID = conference.Data.EntryId;
-				conference1.Members.Add(member1);
+				ATTSetupConference setupConference = new ATTSetupConference(null, null);
+				setupConference.Sender = ATTSetupConferenceSender.EmailClient;
+				setupConference.SendMailFlags = ATTSetupConferenceSendMail.Owner;
+				setupConference.StartTime = conference.Data.StartTime;
+				setupConference.ExpectedEndTime = conference.Data.ExpectedEndTime;
+				setupConference.Culture = conference.Data.Culture;
+				setupConference.Subject = conference.Data.Subject;
+				setupConference.EntryID = conference.Data.EntryId;
+				setupConference.Members.Add(ownerMember);
 
 				// A null or empty moderator address adds no second member.
 				if (!string.IsNullOrEmpty(a_principalModerator))
 				{
 					ATUri moderator_userId = new ATUri(a_principalModerator, ATUri.UriKind.Mailto);
-					ATTSetupConferenceMember member2 = new ATTSetupConferenceMember(null, moderator_userId, ATTSetupConferenceUser.XPhoneModerator);
-					conference1.Members.Add(member2);
+					ATTSetupConferenceMember moderatorMember = new ATTSetupConferenceMember(null, moderator_userId, ATTSetupConferenceUser.XPhoneModerator);
+					setupConference.Members.Add(moderatorMember);
 				}
 
 				// The Recurring bit is set or cleared explicitly, so only this flag changes and
 				// any other flag bits stay as they are.
 				if (conference.Data.IsRecurring)
 				{
-					conference1.Flags = conference1.Flags | ATTSetupConferenceFlags.Recurring;
+					setupConference.Flags = setupConference.Flags | ATTSetupConferenceFlags.Recurring;
 				}
 				else
 				{ 
-					conference1.Flags = conference1.Flags & ~ATTSetupConferenceFlags.Recurring;
+					setupConference.Flags = setupConference.Flags & ~ATTSetupConferenceFlags.Recurring;
 				}
 
-				var result = await conferenceModule.SetConferenceAsync(conference1).ContinueWithThreadPool();
+				var result = await conferenceModule.SetConferenceAsync(setupConference).ContinueWithThreadPool();
 				// A null ATTSetupConference in the result means the server refused the request.
 				// ErrorMessage carries the reason.
 				if (result.ATTSetupConference == null)
