@@ -13,7 +13,7 @@ namespace AddInOutlookApp.Conference
     {
         public const string LogPrefix = "AddinOutlookApp.Conference.ConferenceHelper";
         /// <summary>
-        /// AC-38706: Custom key for Web Add-in custom properties, enhanced mode
+        /// Custom key for Web Add-in custom properties, enhanced mode
         /// </summary>
         const string WebAddinCustomPropsKey = "cecp-a1b2c3d4-e5f6-7890-abcd-ef1234567890";
         #region -> Public Methods <-
@@ -183,7 +183,7 @@ namespace AddInOutlookApp.Conference
                 // Save string value to avoid exceptions when JContext runspace releases original object context that this object is associated with.
                 var value = comValue?.ToString() ?? string.Empty;
 
-                // AC-38706: Fallback to PropertyAccessor for Web Add-in (enhanced mode)
+                // Fallback to PropertyAccessor for Web Add-in (enhanced mode)
                 if (string.IsNullOrEmpty(value))
                 {
                     try
@@ -205,7 +205,7 @@ namespace AddInOutlookApp.Conference
         }
 
         /// <summary>
-        /// AC-38706: Reads from Web Add-in custom properties stored by PropertyAccessor.
+        /// Reads from Web Add-in custom properties stored by PropertyAccessor.
         /// In enhanced mode (App.manifest), only the PropertyAccessor API is used to store custom props.
         /// Fallback for compatibility with Web Add-in of GetConferenceId, GetOriginalEntryId, GetOwnerGuid, GetLanguage and IsConferenceValidAndActive.
         /// </summary>
@@ -224,7 +224,7 @@ namespace AddInOutlookApp.Conference
                 if (string.IsNullOrEmpty(jsonRaw))
                     return string.Empty;
 
-                // AC-38706: Skip any prefix before the JSON payload
+                // Skip any prefix before the JSON payload
                 var jsonStart = jsonRaw.IndexOf('{');
                 if (jsonStart < 0)
                     return string.Empty;
@@ -313,7 +313,7 @@ namespace AddInOutlookApp.Conference
         /// <returns></returns>
         internal static bool IsConference(AppointmentItem a_olAppointment)
         {
-            // AC-32967: When reply/forward email items are opened, GetConference() method is
+            // When reply/forward email items are opened, GetConference() method is
             // called even for normal emails and it shouldn't because it would slow things down.
             if (a_olAppointment == null)
                 return false;

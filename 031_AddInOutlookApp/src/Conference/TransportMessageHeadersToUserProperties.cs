@@ -8,7 +8,6 @@ using System.Linq;
 namespace AddInOutlookApp.Conference
 {
     /// <summary>
-    /// AC-33115
     /// 1. In case an attendee has stored a meeting/appointment with conference in calendar, there are two events configured for this meeting/appointment:
     /// OlkMeetingInvite (user A)
     /// OlkMeetingUpdateAccepted (user B)

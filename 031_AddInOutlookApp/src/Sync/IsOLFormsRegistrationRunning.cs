@@ -50,8 +50,6 @@ namespace AddinOutlookApp.Sync
                   In that case Outlook forms registration would take very long.
                   
                   So on a second check we set the RegisterForms value to 0 and allow outlook to synchronize calendar items.
-                  
-                  AST-14922, AST-14932, AST-14946, AST-14948, AST-14950
               */
 
                 regKeyHKCUOutlook = Registry.CurrentUser.OpenSubKey(Reg_Key);
