@@ -470,7 +470,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 					{
 						object o = key.GetValue(valName);
 						if (null != o)
-							out_name_2_val((string)valName, (T)o);
+							out_name_2_val(valName, (T)o);
 					});
 					succeeded = true;
 				}, out_errMsg);
