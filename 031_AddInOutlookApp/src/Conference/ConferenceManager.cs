@@ -697,9 +697,7 @@ namespace AddinOutlookApp.Conference
                    throw new Exception("a_conferenceMeetingData is null");
                 }
 
-                var cmd = await MeetingService.GetMeetingWithConferenceMeetingDataAsync(a_conferenceMeetingDataFromAppointentItem);
-                
-                return cmd;
+                return await MeetingService.GetMeetingWithConferenceMeetingDataAsync(a_conferenceMeetingDataFromAppointentItem);
             }
             catch (Exception ex)
             {

@@ -290,9 +290,7 @@ namespace AddinOutlookApp.Conference
 
         internal async System.Threading.Tasks.Task<bool> UpdateConferenceAppointment(AppointmentItem appointmentItem, ConferenceMeetingData a_conferenceMeetingData, bool a_languageChanged)
         {
-            var success = await m_conferenceManager.UpdateExistingConferenceAppointment(appointmentItem, a_conferenceMeetingData, a_languageChanged);
-
-            return success;
+            return await m_conferenceManager.UpdateExistingConferenceAppointment(appointmentItem, a_conferenceMeetingData, a_languageChanged);
         }
 
         private AppointmentItem GetAppointmentFromExplorerSelection()

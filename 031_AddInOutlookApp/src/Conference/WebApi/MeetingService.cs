@@ -268,9 +268,7 @@ namespace AddInOutlookApp.Conference.WebApi
                 throw new Exception("xphoneSettingsData is null");
             }
 
-            var l_conferenceMeetingData = ConferenceMeetingDataHelper.CreateFromMeeting(l_plannedMeetingData, l_xphoneSettingsData, a_conferenceMeetingData);
-
-            return l_conferenceMeetingData;
+            return ConferenceMeetingDataHelper.CreateFromMeeting(l_plannedMeetingData, l_xphoneSettingsData, a_conferenceMeetingData);
         }
 
         /// <summary>
