@@ -55,14 +55,12 @@ namespace CALBEREL.Dashboard.Actions.Msnav
 
         private static string GetBookmarkDataByWebservice(ActionString actionString)
         {
-            GetBookmarkSvc cls = new GetBookmarkSvc();
+            GetBookmarkSvc bookmarkSvc = new GetBookmarkSvc();
             // Authenticates to the web service as the current Windows identity.
-            cls.UseDefaultCredentials = true;
-            cls.Url = actionString.WebServiceUrl;
+            bookmarkSvc.UseDefaultCredentials = true;
+            bookmarkSvc.Url = actionString.WebServiceUrl;
 
-            string bookMarkData = cls.CallGetBookmarkSvc(actionString.GetArgumentToInvokeGetBookmarcSvc());
-
-            return bookMarkData;
+            return bookmarkSvc.CallGetBookmarkSvc(actionString.GetArgumentToInvokeGetBookmarcSvc());
         }
 
         private static bool TryParseBookMark(string bookMarkData, out string bookMark)
