@@ -745,15 +745,15 @@ namespace AddInOutlookApp.UM.MailItems
             a_height = int.MinValue;
             a_width = int.MinValue;
             var ok = false;
-            var dummy = a_val.Split(';');
-            if (dummy.Count() == 2 &&
-                !string.IsNullOrEmpty(dummy[0]) &&
-                !string.IsNullOrEmpty(dummy[1]))
+            var sizeParts = a_val.Split(';');
+            if (sizeParts.Count() == 2 &&
+                !string.IsNullOrEmpty(sizeParts[0]) &&
+                !string.IsNullOrEmpty(sizeParts[1]))
             {
                 int height = int.MaxValue;
                 int width = int.MaxValue;
-                if (int.TryParse(dummy[1], out height) &&
-                    int.TryParse(dummy[0], out width))
+                if (int.TryParse(sizeParts[1], out height) &&
+                    int.TryParse(sizeParts[0], out width))
                 {
                     a_height = height;
                     a_width = width;
