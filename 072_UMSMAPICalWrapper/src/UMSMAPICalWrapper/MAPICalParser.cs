@@ -22,7 +22,7 @@ namespace UMSMAPICalWrapper
         {
             DateTime t = new System.DateTime();
 
-            t = Module1.GetSystemTime();
+            t = CppCliModule.GetSystemTime();
 
             return t;
         }

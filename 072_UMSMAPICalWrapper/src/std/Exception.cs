@@ -31,7 +31,7 @@ namespace std
         {
             // Native release of the pointed-to object; calling it twice on the same instance would
             // release it twice.
-            Module1.__ExceptionPtrDestroy((void*)@__that);
+            CppCliModule.__ExceptionPtrDestroy((void*)@__that);
         }
     }
 }

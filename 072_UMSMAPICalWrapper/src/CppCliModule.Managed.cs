@@ -3,10 +3,10 @@ using System.Runtime.InteropServices;
 using System.Security;
 
 /// <summary>
-/// The members of Module1 that the compiled files call. Module1.cs, the native runtime and STL half
+/// The members of CppCliModule that the compiled files call. CppCliModule.cs, the native runtime and STL half
 /// of the C++ module, stays out of the build; each member here stands once in the assembly.
 /// </summary>
-internal partial class Module1
+internal partial class CppCliModule
 {
 	/// <summary>
 	/// The current system time, in UTC like the native GetSystemTime.

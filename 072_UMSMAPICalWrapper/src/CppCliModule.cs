@@ -16,7 +16,7 @@ using e;
 using m;
 using std;
 
-internal partial class Module1
+internal partial class CppCliModule
 {
 	[FixedAddressValueType]
 	internal static int ExitCallbackRan;
