@@ -404,7 +404,7 @@ namespace CALBEREL.Atlas.VDir
             Canceled,
             /// <summary>
             /// The directory's administrative limit ended the search, not the size limit the
-            /// search asked for (named by other versions; the next value).
+            /// search asked for.
             /// </summary>
             AsyncSearchAdminLimitExceeded
         }

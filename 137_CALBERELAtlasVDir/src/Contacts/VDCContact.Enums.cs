@@ -46,10 +46,10 @@ namespace CALBEREL.Atlas.VDir.Contacts
         ImmediateProgress = 8192,
         [EnumMember]
         SearchFulltext = 16384,
-        // Ranks fuzzy matches first (named by other client versions; the next free bit).
+        // Ranks fuzzy matches first.
         [EnumMember]
         PrioFuzzy = 32768,
-        // Ranks exact matches first (named by other client versions; the next free bit).
+        // Ranks exact matches first.
         [EnumMember]
         PrioExact = 65536
     }

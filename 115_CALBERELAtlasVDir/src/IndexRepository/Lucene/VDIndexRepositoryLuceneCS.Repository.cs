@@ -27,8 +27,7 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         public void AddContact(RfcSearchResultEntry a_entry)
         {
             // The document carries the search columns of SetMapping (the search workers query
-            // "<attr>_FTS", "<attr>_Cno2Hashcode", ...); the transfer into attribute-named fields
-            // only, of the other version, left those columns empty.
+            // "<attr>_FTS", "<attr>_Cno2Hashcode", ...).
             FillLuceneIndex(CreateDocument(a_entry));
         }
     }
