@@ -10,10 +10,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 	{
 		public virtual int Initialize(VDConfigSchema a_schema, VDMapping a_mapping)
 		{
-			bool flag = true;
+			bool allAdded = true;
 			// The && chain short-circuits: once any entry reports false, every later entry in the
-			// chain is skipped. The flag result is never returned; Initialize always yields 0.
-			flag &= addMappingEntry(a_schema, a_mapping, "entryID", 268370178u, VDMappingEntryFlags.HashPrimaryKeyCandidate) && addMappingEntry(a_schema, a_mapping, "company", 974520350u) && addMappingEntry(a_schema, a_mapping, "displayName", 805371934u) && addMappingEntry(a_schema, a_mapping, "l", 975634462u) && addMappingEntry(a_schema, a_mapping, "co", 975568926u) && addMappingEntry(a_schema, a_mapping, "st", 975699998u) && addMappingEntry(a_schema, a_mapping, "streetAddress", 975765534u) && addMappingEntry(a_schema, a_mapping, "facsimileTelephoneNumber", 975372318u) && addMappingEntry(a_schema, a_mapping, "postalCode", 975831070u) && addMappingEntry(a_schema, a_mapping, "givenName", 973471774u) && addMappingEntry(a_schema, a_mapping, "sn", 974192670u) && addMappingEntry(a_schema, a_mapping, "title", 974585886u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber", 973602846u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber3", 974848030u) && addMappingEntry(a_schema, a_mapping, "mobile", 974913566u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber2", 975110174u) && addMappingEntry(a_schema, a_mapping, "homePhone", 973668382u) && addMappingEntry(a_schema, a_mapping, "salutation", 977600542u) && addMappingEntry(a_schema, a_mapping, "url", 978386974u) && addMappingEntry(a_schema, a_mapping, "customerID", 977928223u) && addMappingEntry(a_schema, a_mapping, "vendorID", 973078558u) && addMappingEntry(a_schema, a_mapping, "birthdate", 977403968u) && addMappingEntry(a_schema, a_mapping, "department", 974651422u) && addMappingEntry(a_schema, a_mapping, "privateAddressState", 979107870u) && addMappingEntry(a_schema, a_mapping, "privateAddressCountry", 978976798u) && addMappingEntry(a_schema, a_mapping, "privateAddressCity", 978911262u) && addMappingEntry(a_schema, a_mapping, "privateAddressStreet", 979173406u) && addMappingEntry(a_schema, a_mapping, "privateAddressPostalCode", 979042334u) && addMappingEntry(a_schema, a_mapping, "initials", 973733918u) && addPidLidEntry(a_schema, a_mapping, "mail", "00062004-0000-0000-c000-000000000046", 32899u, 30u) && addPidLidEntry(a_schema, a_mapping, "mail2", "00062004-0000-0000-c000-000000000046", 32915u, 30u) && addPidLidEntry(a_schema, a_mapping, "mail3", "00062004-0000-0000-c000-000000000046", 32931u, 30u) && addMappingEntry(a_schema, a_mapping, "hasPhoto", VDMappingEntryFlags.PrimaryKeyCandidate, createHasPictureColumn());
+			// chain is skipped. The allAdded result is never returned; Initialize always yields 0.
+			allAdded &= addMappingEntry(a_schema, a_mapping, "entryID", 268370178u, VDMappingEntryFlags.HashPrimaryKeyCandidate) && addMappingEntry(a_schema, a_mapping, "company", 974520350u) && addMappingEntry(a_schema, a_mapping, "displayName", 805371934u) && addMappingEntry(a_schema, a_mapping, "l", 975634462u) && addMappingEntry(a_schema, a_mapping, "co", 975568926u) && addMappingEntry(a_schema, a_mapping, "st", 975699998u) && addMappingEntry(a_schema, a_mapping, "streetAddress", 975765534u) && addMappingEntry(a_schema, a_mapping, "facsimileTelephoneNumber", 975372318u) && addMappingEntry(a_schema, a_mapping, "postalCode", 975831070u) && addMappingEntry(a_schema, a_mapping, "givenName", 973471774u) && addMappingEntry(a_schema, a_mapping, "sn", 974192670u) && addMappingEntry(a_schema, a_mapping, "title", 974585886u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber", 973602846u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber3", 974848030u) && addMappingEntry(a_schema, a_mapping, "mobile", 974913566u) && addMappingEntry(a_schema, a_mapping, "telephoneNumber2", 975110174u) && addMappingEntry(a_schema, a_mapping, "homePhone", 973668382u) && addMappingEntry(a_schema, a_mapping, "salutation", 977600542u) && addMappingEntry(a_schema, a_mapping, "url", 978386974u) && addMappingEntry(a_schema, a_mapping, "customerID", 977928223u) && addMappingEntry(a_schema, a_mapping, "vendorID", 973078558u) && addMappingEntry(a_schema, a_mapping, "birthdate", 977403968u) && addMappingEntry(a_schema, a_mapping, "department", 974651422u) && addMappingEntry(a_schema, a_mapping, "privateAddressState", 979107870u) && addMappingEntry(a_schema, a_mapping, "privateAddressCountry", 978976798u) && addMappingEntry(a_schema, a_mapping, "privateAddressCity", 978911262u) && addMappingEntry(a_schema, a_mapping, "privateAddressStreet", 979173406u) && addMappingEntry(a_schema, a_mapping, "privateAddressPostalCode", 979042334u) && addMappingEntry(a_schema, a_mapping, "initials", 973733918u) && addPidLidEntry(a_schema, a_mapping, "mail", "00062004-0000-0000-c000-000000000046", 32899u, 30u) && addPidLidEntry(a_schema, a_mapping, "mail2", "00062004-0000-0000-c000-000000000046", 32915u, 30u) && addPidLidEntry(a_schema, a_mapping, "mail3", "00062004-0000-0000-c000-000000000046", 32931u, 30u) && addMappingEntry(a_schema, a_mapping, "hasPhoto", VDMappingEntryFlags.PrimaryKeyCandidate, createHasPictureColumn());
 			// Added outside the chain, so the photo data entry is attempted even when an earlier
 			// entry failed; it alone uses the image transfer strategy instead of append.
 			addMappingEntry(a_schema, a_mapping, "jpegPhoto", VDMappingEntryFlags.TreatAsLongValue, createPictureDataColumn(), new VDImageTransferStrategySettings(true));
@@ -47,19 +47,19 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		protected static bool addMappingEntry(VDConfigSchema a_schema, VDMapping a_mapping, string a_attributeName, VDMappingEntryFlags a_flags, IVDColumn a_col, IVDTransferStrategySettings a_transferSettings)
 		{
-			VDMappingEntry vDMappingEntry = new VDMappingEntry();
+			VDMappingEntry entry = new VDMappingEntry();
 			// Attributes the schema does not define are skipped silently, and the method still
 			// returns true, so a missing attribute never stops the chain.
-			vDMappingEntry.Destination = a_schema.GetAttribute(a_attributeName);
-			if (vDMappingEntry.Destination != null)
+			entry.Destination = a_schema.GetAttribute(a_attributeName);
+			if (entry.Destination != null)
 			{
-				vDMappingEntry.Source = new IVDColumn[1]
+				entry.Source = new IVDColumn[1]
 				{
 					a_col
 				};
-				vDMappingEntry.TransferStrategySettings = a_transferSettings;
-				vDMappingEntry.Flags = a_flags;
-				addMappingEntry(a_mapping, vDMappingEntry);
+				entry.TransferStrategySettings = a_transferSettings;
+				entry.Flags = a_flags;
+				addMappingEntry(a_mapping, entry);
 			}
 			// Returns true even when the entry was not added, so only the helper's result can
 			// signal a failure, and that result is discarded here.
@@ -126,17 +126,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 		/// </summary>
 		public static bool IsValid(VDMapping a_mapping)
 		{
-			bool flag = false;
+			bool valid = false;
 			if (a_mapping == null)
 			{
-				return flag;
+				return valid;
 			}
 			try
 			{
 				// An empty mapping is invalid.
 				if (a_mapping.Count < 1)
 				{
-					return flag;
+					return valid;
 				}
 				IVDMappingEnumerator enumerator = a_mapping.GetEnumerator();
 				try
@@ -207,17 +207,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		private static bool addMappingEntry(VDConfigSchema a_schema, VDMapping a_mapping, string a_attributeName, VDMappingEntryFlags a_flags, IVDColumn a_col, IVDTransferStrategySettings a_transferSettings)
 		{
-			VDMappingEntry vDMappingEntry = new VDMappingEntry();
-			vDMappingEntry.Destination = a_schema.GetAttribute(a_attributeName);
-			if (vDMappingEntry.Destination != null)
+			VDMappingEntry entry = new VDMappingEntry();
+			entry.Destination = a_schema.GetAttribute(a_attributeName);
+			if (entry.Destination != null)
 			{
-				vDMappingEntry.Source = new IVDColumn[1]
+				entry.Source = new IVDColumn[1]
 				{
 					a_col
 				};
-				vDMappingEntry.TransferStrategySettings = a_transferSettings;
-				vDMappingEntry.Flags = a_flags;
-				addMappingEntry(a_mapping, vDMappingEntry);
+				entry.TransferStrategySettings = a_transferSettings;
+				entry.Flags = a_flags;
+				addMappingEntry(a_mapping, entry);
 			}
 			return true;
 		}
@@ -240,18 +240,18 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 		}
 
 		/// <summary>
-		/// num never changes from 1, so this always returns 0 whatever the initializer or default
+		/// status never changes from 1, so this always returns 0 whatever the initializer or default
 		/// columns report.
 		/// </summary>
 		private static int initMapping(VDConfigSchema a_schema, VDMapping a_mapping)
 		{
-			int num = 1;
-			TInitializer val = new TInitializer();
-			val.Initialize(a_schema, a_mapping);
+			int status = 1;
+			TInitializer initializer = new TInitializer();
+			initializer.Initialize(a_schema, a_mapping);
 			// Default columns are added after the initializer's entries, so the contact fields
 			// come first in the mapping.
 			addDefaultColumns(a_mapping);
-			if (num != 0)
+			if (status != 0)
 			{
 				return 0;
 			}
@@ -260,19 +260,19 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		private static int addDefaultColumns(VDMapping a_mapping)
 		{
-			bool flag = true;
+			bool allAdded = true;
 			VDConfigSchema defaultSchema = VDConfigSchema.DefaultSchema;
 			VDMappingEntryFlags flags = VDMappingEntryFlags.PrimaryKeyCandidate | VDMappingEntryFlags.ConfirmGuidCreation | VDMappingEntryFlags.HashPrimaryKeyCandidate | VDMappingEntryFlags.HashImplicitPrimaryKeyCandidate;
 			// Bookkeeping attributes resolve against the default schema, not the caller's schema.
 			// The chain stops at the first entry whose add throws.
-			flag = (flag && addMappingEntry(defaultSchema, a_mapping, "vdir", flags, new VDConstColumnVDir()) && addMappingEntry(defaultSchema, a_mapping, "adapter", flags, new VDConstColumnAdapter()) && addMappingEntry(defaultSchema, a_mapping, "distinguishedName", flags, new VDConstColumnDistinguishedName()) && addMappingEntry(defaultSchema, a_mapping, "docref", flags, new VDConstColumnDocRef()) && addMappingEntry(defaultSchema, a_mapping, "objectClass", flags, new VDConstColumnObjectClass()) && addMappingEntry(defaultSchema, a_mapping, "adapterDisplayName", flags, new VDConstColumnAdapterDisplayName()) && addMappingEntry(defaultSchema, a_mapping, "adapterType", flags, new VDConstColumnAdapterType()) && addMappingEntry(defaultSchema, a_mapping, "adapterId", flags, new VDConstColumnAdapterId()) && addMappingEntry(defaultSchema, a_mapping, "recordInfo", flags, new VDConstColumnRecordInfo(), new VDMAPIRecordInfoTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "editInfo", flags, new VDConstColumnEditInfo(), new VDMAPIEditInfoTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbAppVersion", flags, new VDConstColumnDbAppVersion(), new VDMAPIDbAppVersionTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbDataBase", flags, new VDConstColumnDbDataBase(), new VDMAPIDbDataBaseTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbEntityType", flags, new VDConstColumnDbEntityType(), new VDMAPIDbEntityTypeTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbInstance", flags, new VDConstColumnDbInstance(), new VDMAPIDbInstanceTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbNativeId", flags, new VDConstColumnDbNativeId(), new VDMAPIDbNativeIdTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbParentId", flags, new VDConstColumnDbParentId(), new VDMAPIDbParentIdTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbServer", flags, new VDConstColumnDbServer(), new VDMAPIDbServerTransferStrategySettings()));
+			allAdded = (allAdded && addMappingEntry(defaultSchema, a_mapping, "vdir", flags, new VDConstColumnVDir()) && addMappingEntry(defaultSchema, a_mapping, "adapter", flags, new VDConstColumnAdapter()) && addMappingEntry(defaultSchema, a_mapping, "distinguishedName", flags, new VDConstColumnDistinguishedName()) && addMappingEntry(defaultSchema, a_mapping, "docref", flags, new VDConstColumnDocRef()) && addMappingEntry(defaultSchema, a_mapping, "objectClass", flags, new VDConstColumnObjectClass()) && addMappingEntry(defaultSchema, a_mapping, "adapterDisplayName", flags, new VDConstColumnAdapterDisplayName()) && addMappingEntry(defaultSchema, a_mapping, "adapterType", flags, new VDConstColumnAdapterType()) && addMappingEntry(defaultSchema, a_mapping, "adapterId", flags, new VDConstColumnAdapterId()) && addMappingEntry(defaultSchema, a_mapping, "recordInfo", flags, new VDConstColumnRecordInfo(), new VDMAPIRecordInfoTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "editInfo", flags, new VDConstColumnEditInfo(), new VDMAPIEditInfoTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbAppVersion", flags, new VDConstColumnDbAppVersion(), new VDMAPIDbAppVersionTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbDataBase", flags, new VDConstColumnDbDataBase(), new VDMAPIDbDataBaseTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbEntityType", flags, new VDConstColumnDbEntityType(), new VDMAPIDbEntityTypeTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbInstance", flags, new VDConstColumnDbInstance(), new VDMAPIDbInstanceTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbNativeId", flags, new VDConstColumnDbNativeId(), new VDMAPIDbNativeIdTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbParentId", flags, new VDConstColumnDbParentId(), new VDMAPIDbParentIdTransferStrategySettings()) && addMappingEntry(defaultSchema, a_mapping, "dbServer", flags, new VDConstColumnDbServer(), new VDMAPIDbServerTransferStrategySettings()));
 			// Added directly, outside any try, so an exception here propagates to the caller,
 			// unlike every other entry.
 			VDMappingEntry mappingEntry = VDMappingDashboardHelper.CreateDefaultApplicationIdMappingEntry("MSOUTLOOK");
 			a_mapping.AddMappingEntry(mappingEntry);
-			// Short-circuits on flag: if the first group failed, none of these columns are added
+			// Short-circuits on allAdded: if the first group failed, none of these columns are added
 			// and -1 is returned.
-			if (flag && addMappingEntry(defaultSchema, a_mapping, "adapterClassification", flags, new VDColumn("adapterClassification")) && addMappingEntry(defaultSchema, a_mapping, "priority", flags, new VDColumn("priority")) && addMappingEntry(defaultSchema, a_mapping, "fuzzyMatch", flags, new VDColumn("fuzzyMatch")) && addMappingEntry(defaultSchema, a_mapping, "aggregatedMatch", flags, new VDColumn("aggregatedMatch")) && addMappingEntry(defaultSchema, a_mapping, "iconIndex", flags, new VDColumn("iconIndex")) && addMappingEntry(defaultSchema, a_mapping, "jpegPhotoSource", flags, new VDConstColumnJpgPhotoSource()))
+			if (allAdded && addMappingEntry(defaultSchema, a_mapping, "adapterClassification", flags, new VDColumn("adapterClassification")) && addMappingEntry(defaultSchema, a_mapping, "priority", flags, new VDColumn("priority")) && addMappingEntry(defaultSchema, a_mapping, "fuzzyMatch", flags, new VDColumn("fuzzyMatch")) && addMappingEntry(defaultSchema, a_mapping, "aggregatedMatch", flags, new VDColumn("aggregatedMatch")) && addMappingEntry(defaultSchema, a_mapping, "iconIndex", flags, new VDColumn("iconIndex")) && addMappingEntry(defaultSchema, a_mapping, "jpegPhotoSource", flags, new VDConstColumnJpgPhotoSource()))
 			{
 				return 0;
 			}
@@ -295,10 +295,10 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					{
 						for (int i = 0; i < length; i++)
 						{
-							if (source[i] != null && source[i].ID is uint num && !a_target.ContainsKey(num))
+							if (source[i] != null && source[i].ID is uint tag && !a_target.ContainsKey(tag))
 							{
 								// Assumes Destination is non-null whenever Source is set.
-								a_target.Add(num, a_source.Destination.ID.ToString());
+								a_target.Add(tag, a_source.Destination.ID.ToString());
 							}
 						}
 					}
@@ -330,29 +330,29 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public static VDMAPIException CreateException(MAPIError a_instance)
 		{
-			string text = null;
+			string resultName = null;
 			// A null description becomes "Unknown Error".
-			string text2 = ((a_instance.Description != null) ? a_instance.Description : "Unknown Error");
+			string description = ((a_instance.Description != null) ? a_instance.Description : "Unknown Error");
 			string errorInformation = getErrorInformation(a_instance.Result);
 			// Only FailOneProvider has extra information; it is appended on a new line after the
 			// description.
 			if (errorInformation != null)
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				stringBuilder.Append(text2);
+				stringBuilder.Append(description);
 				stringBuilder.Append("\r\n");
 				stringBuilder.Append(errorInformation);
-				text2 = stringBuilder.ToString();
+				description = stringBuilder.ToString();
 			}
 			// The enum name is passed along as a separate string; for an undefined value ToString
 			// yields the number in decimal.
-			string text3 = a_instance.Result.ToString();
-			if (text3 != null)
+			string enumName = a_instance.Result.ToString();
+			if (enumName != null)
 			{
-				text = string.Copy(text3);
+				resultName = string.Copy(enumName);
 			}
 			// The numeric code is the raw enum value reinterpreted as uint.
-			return new VDMAPIException((uint)a_instance.Result, ResXCltExport.Log_GenericExceptionObj(text2), text);
+			return new VDMAPIException((uint)a_instance.Result, ResXCltExport.Log_GenericExceptionObj(description), resultName);
 		}
 
 		/// <summary>
@@ -361,19 +361,19 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 		/// </summary>
 		public static VDMAPIException CreateSpecialException(MAPIError a_instance, bool bWarn)
 		{
-			uint num = (uint)a_instance.Result;
-			string text = null;
-			string str = ((a_instance.Description != null) ? a_instance.Description : "Unknown Error");
-			string text2 = a_instance.Result.ToString();
-			if (text2 != null)
+			uint code = (uint)a_instance.Result;
+			string resultName = null;
+			string description = ((a_instance.Description != null) ? a_instance.Description : "Unknown Error");
+			string enumName = a_instance.Result.ToString();
+			if (enumName != null)
 			{
-				text = string.Copy(text2);
+				resultName = string.Copy(enumName);
 			}
 			if (bWarn)
 			{
-				return new VDMAPIException(num, ResXCltExport.Log_GenericWarningObj(str), text);
+				return new VDMAPIException(code, ResXCltExport.Log_GenericWarningObj(description), resultName);
 			}
-			return new VDMAPIException(num, ResXCltExport.Log_GenericErrorObj(str), text);
+			return new VDMAPIException(code, ResXCltExport.Log_GenericErrorObj(description), resultName);
 		}
 
 		public VDMAPIException ToException()
@@ -413,17 +413,17 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		protected string toDisplayString()
 		{
-			uint num = (uint)Result;
+			uint code = (uint)Result;
 			// A zero code is reported as success and the description is ignored.
-			if (num == 0)
+			if (code == 0)
 			{
 				return "ErrorSuccess";
 			}
 			// Code in upper-case hex without leading zeros, e.g. 2147746565 becomes "Error
 			// 0x80040105, ..." followed by the description, or nothing when it is null.
-			string text = num.ToString("X");
-			string text2 = Description ?? "";
-			return string.Format("Error 0x{0}, {1}", text, text2);
+			string hexCode = code.ToString("X");
+			string description = Description ?? "";
+			return string.Format("Error 0x{0}, {1}", hexCode, description);
 		}
 	}
 	public class MAPIFieldMapping
@@ -458,21 +458,21 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 		/// </summary>
 		public bool GetColumnName(string a_attrName, ref uint a_colTag)
 		{
-			if (!m_mapping.TryGetMappingEntry(a_attrName, out var a_entry))
+			if (!m_mapping.TryGetMappingEntry(a_attrName, out var entry))
 			{
 				return false;
 			}
-			if (a_entry.Source == null || a_entry.Source.Length < 1)
+			if (entry.Source == null || entry.Source.Length < 1)
 			{
 				return false;
 			}
-			if (!(a_entry.Source[0] is IMAPIColumn iMAPIColumn))
+			if (!(entry.Source[0] is IMAPIColumn column))
 			{
 				return false;
 			}
 			// Assumes an IMAPIColumn's ID is a boxed uint; any other type throws an
 			// InvalidCastException.
-			a_colTag = (uint)iMAPIColumn.ID;
+			a_colTag = (uint)column.ID;
 			return true;
 		}
 
@@ -552,16 +552,16 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public static bool IsValid(VDMapping a_mapping)
 		{
-			bool flag = false;
+			bool valid = false;
 			if (a_mapping == null)
 			{
-				return flag;
+				return valid;
 			}
 			try
 			{
 				if (a_mapping.Count < 1)
 				{
-					return flag;
+					return valid;
 				}
 				IVDMappingEnumerator enumerator = a_mapping.GetEnumerator();
 				try
@@ -606,9 +606,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					{
 						for (int i = 0; i < length; i++)
 						{
-							if (source[i] != null && source[i].ID is uint num && !a_target.ContainsKey(num))
+							if (source[i] != null && source[i].ID is uint tag && !a_target.ContainsKey(tag))
 							{
-								a_target.Add(num, a_source.Destination.ID.ToString());
+								a_target.Add(tag, a_source.Destination.ID.ToString());
 							}
 						}
 					}
@@ -628,14 +628,14 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 					{
 						for (int i = 0; i < length; i++)
 						{
-							if (source[i] != null && source[i] is IMAPIColumn iMAPIColumn)
+							if (source[i] != null && source[i] is IMAPIColumn column)
 							{
 								// Keyed by GetName(), not by ID, so the keys may differ from those
 								// produced by the string overload.
-								uint key = iMAPIColumn.GetName();
+								uint key = column.GetName();
 								if (!a_target.ContainsKey(key))
 								{
-									a_target.Add(key, iMAPIColumn);
+									a_target.Add(key, column);
 								}
 							}
 						}
