@@ -33,14 +33,14 @@ namespace CALBEREL.Atlas.VDir
             {
                 // The mediator proxy is resolved on every call, so a proxy that appears or
                 // disappears at runtime is picked up without restarting this service.
-                IVDEndpointXPS vDEndpointXPSMediatorProxy = GetEndpointXPSMediatorProxy();
-                if (vDEndpointXPSMediatorProxy == null)
+                IVDEndpointXPS mediatorProxy = GetEndpointXPSMediatorProxy();
+                if (mediatorProxy == null)
                 {
                     // A missing proxy is turned into an exception so it takes the same path as a
                     // failed query: logged, empty table, result 1.
                     throw new OperationCanceledException();
                 }
-                return vDEndpointXPSMediatorProxy.SyncQuery(a_endpointName, a_query, out a_table);
+                return mediatorProxy.SyncQuery(a_endpointName, a_query, out a_table);
             }
             catch (Exception ex)
             {
@@ -62,14 +62,14 @@ namespace CALBEREL.Atlas.VDir
         {
             try
             {
-                IVDEndpointXPS vDEndpointXPSMediatorProxy = GetEndpointXPSMediatorProxy();
-                if (vDEndpointXPSMediatorProxy == null)
+                IVDEndpointXPS mediatorProxy = GetEndpointXPSMediatorProxy();
+                if (mediatorProxy == null)
                 {
                     // A missing proxy is treated like any other failure so the caller always
                     // receives a list and result 1.
                     throw new OperationCanceledException();
                 }
-                return vDEndpointXPSMediatorProxy.SyncQuery(a_endpointName, a_query, out a_results);
+                return mediatorProxy.SyncQuery(a_endpointName, a_query, out a_results);
             }
             catch (Exception ex)
             {
@@ -288,8 +288,8 @@ namespace CALBEREL.Atlas.VDir
                 return null;
             }
 
-            string text = "VDir";
-            ATGuid vDirGuid = config.GetVDirGuid(text);
+            string vdirName = "VDir";
+            ATGuid vDirGuid = config.GetVDirGuid(vdirName);
             // Without a VDir GUID there are no endpoints to enumerate.
             if (vDirGuid.IsEmptyGuid)
             {
@@ -318,15 +318,15 @@ namespace CALBEREL.Atlas.VDir
                     // parameters copied. Every other type gets a bare info object.
                     if (endpointType == "WEBCLIENT")
                     {
-                        result = new VDEndpointInfo(current, name, endpointType, text);
-                        if (endpoint.GetEndpointConfig() is IVDEndpointAdminConfigXPS iVDEndpointAdminConfigXPS)
+                        result = new VDEndpointInfo(current, name, endpointType, vdirName);
+                        if (endpoint.GetEndpointConfig() is IVDEndpointAdminConfigXPS xpsConfig)
                         {
-                            IDictionaryEnumerator enumerator2 = iVDEndpointAdminConfigXPS.ConfigParameters.GetEnumerator();
+                            IDictionaryEnumerator parameterEnumerator = xpsConfig.ConfigParameters.GetEnumerator();
                             try
                             {
-                                while (enumerator2.MoveNext())
+                                while (parameterEnumerator.MoveNext())
                                 {
-                                    DictionaryEntry dictionaryEntry = (DictionaryEntry)enumerator2.Current;
+                                    DictionaryEntry dictionaryEntry = (DictionaryEntry)parameterEnumerator.Current;
                                     // Keys and values are stringified; a null value throws here
                                     // and aborts the whole lookup.
                                     result.SetConfigValue(dictionaryEntry.Key.ToString(), dictionaryEntry.Value.ToString());
@@ -334,13 +334,13 @@ namespace CALBEREL.Atlas.VDir
                             }
                             finally
                             {
-                                (enumerator2 as IDisposable)?.Dispose();
+                                (parameterEnumerator as IDisposable)?.Dispose();
                             }
                         }
                     }
                     else
                     {
-                        result = new VDEndpointInfo(current, name, endpointType, text);
+                        result = new VDEndpointInfo(current, name, endpointType, vdirName);
                     }
                 }
             }
@@ -443,14 +443,14 @@ namespace CALBEREL.Atlas.VDir
             // Same pattern as SyncQuery: a missing proxy is logged and reported as result 1.
             try
             {
-                IVDEndpointXPS vDEndpointXPSMediatorProxy = GetEndpointXPSMediatorProxy();
-                if (vDEndpointXPSMediatorProxy == null)
+                IVDEndpointXPS mediatorProxy = GetEndpointXPSMediatorProxy();
+                if (mediatorProxy == null)
                 {
                     throw new OperationCanceledException();
                 }
                 // Found contacts and the finish event are reported through the callbacks, not
                 // through the return value.
-                return vDEndpointXPSMediatorProxy.QueryForAsynchronousSearch("XPS", a_queryKey, a_query, a_callbackContactsFound, a_callbackSearchFinished);
+                return mediatorProxy.QueryForAsynchronousSearch("XPS", a_queryKey, a_query, a_callbackContactsFound, a_callbackSearchFinished);
             }
             catch (Exception ex)
             {
