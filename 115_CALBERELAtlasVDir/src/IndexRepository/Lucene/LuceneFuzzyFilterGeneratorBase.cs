@@ -88,10 +88,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
         /// </summary>
         public LuceneFuzzyFilterGeneratorDefault(IVDVirtualDirectory a_vd)
         {
-            VDDirectorySerial vDDirectorySerial = a_vd.GetConfiguration();
-            FNSExtNrMin = vDDirectorySerial.FNSExtNrMin;
-            FNSExtNrMax = vDDirectorySerial.FNSExtNrMax;
-            FNSExtSwitchBoard = vDDirectorySerial.FNSExtSwitchBoard;
+            VDDirectorySerial directoryConfig = a_vd.GetConfiguration();
+            FNSExtNrMin = directoryConfig.FNSExtNrMin;
+            FNSExtNrMax = directoryConfig.FNSExtNrMax;
+            FNSExtSwitchBoard = directoryConfig.FNSExtSwitchBoard;
         }
 
         /// <summary>
