@@ -50,8 +50,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 		public override string ToString()
 		{
 			// bool formats as "True"/"False", which Convert.ToBoolean reads back.
-			String ret = String.Format("{0};{1}",m_nameOfDay, m_active);
-			return ret;
+			return String.Format("{0};{1}",m_nameOfDay, m_active);
 		}
 
 		/// <summary>

@@ -340,8 +340,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
         {
             // A name containing ';' or ':' does not survive being parsed back. The boolean is
             // written as "True" or "False".
-            string s=String.Format("{0};{1};{2}",m_nameOfLag,m_active,m_minutesOfLag);
-            return s;
+            return String.Format("{0};{1};{2}",m_nameOfLag,m_active,m_minutesOfLag);
         }
         #endregion
 

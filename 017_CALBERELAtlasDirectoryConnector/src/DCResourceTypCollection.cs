@@ -104,8 +104,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 		{
 			// The number is cast straight to the enum, so unknown bit values are kept as they are.
 			int fl_value = Convert.ToInt32(a_flags);
-			DCResource.DCResourceFlags ret = (DCResource.DCResourceFlags)fl_value;
-			return ret;
+			return (DCResource.DCResourceFlags)fl_value;
 		}
 
 		/// <summary>

@@ -96,8 +96,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 					{
 						throw new ArgumentException("minute invalid invalid: " + minute.ToString() + " should be between 0 and 59");
 					}
-					DateTime ret = new DateTime(2004,1,1,hour, minute, 0, 0, DateTimeKind.Utc);
-					return ret;
+					return new DateTime(2004,1,1,hour, minute, 0, 0, DateTimeKind.Utc);
 				} catch (Exception e) {
 					throw new ArgumentException("Time format invalid: " + a_time + " should be hh:mm : " + e.Message);
 				}
