@@ -177,8 +177,7 @@ namespace CALBEREL.XPGraphAPILibrary.Graph
 			if ( null == subs )
 				return null;
 
-			var id = subs.Id;
-			return id;
+			return subs.Id;
 		}
 		#endregion
 

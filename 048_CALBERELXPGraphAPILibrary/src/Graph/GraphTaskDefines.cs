@@ -83,8 +83,7 @@ namespace CALBEREL.XPGraphAPILibrary.Graph
             }
 
 			// Wraps the filter for use as an $expand value on extended properties.
-			string query = "singleValueExtendedProperties($filter=" + a_expansionFilter + ")";
-			return query;
+			return "singleValueExtendedProperties($filter=" + a_expansionFilter + ")";
 		}
 
 		public static string GenerateSingleValuePropertyFilterId( string a_propertyType, Guid a_guid, string a_nameType, string a_name, IATLog a_log = null )
