@@ -153,8 +153,7 @@ namespace CALBEREL.ClientSync.EWS.Output
                     processUser = typeof(CalendarAppointmentListData).FullName;
 
                 var ts = DateTime.UtcNow;
-                var filename = string.Format("client.ews.usr.{0}.ts{1}{2}.count{3}", processUser, ts.ToString("yyyy-MM-dd-HH-mm-ss"), ts.Millisecond, a_counter);
-                return filename;
+                return string.Format("client.ews.usr.{0}.ts{1}{2}.count{3}", processUser, ts.ToString("yyyy-MM-dd-HH-mm-ss"), ts.Millisecond, a_counter);
             }
             catch
             {
