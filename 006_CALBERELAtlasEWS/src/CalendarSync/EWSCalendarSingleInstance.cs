@@ -108,8 +108,7 @@ namespace CALBEREL.Atlas.EWS.CalendarSync
             }
             var logger = ATLogVerifier.Verify(a_log);
 
-            var calendarAppointment = EWSAppointmentConverter.ConvertAppointment(appointment, logger);
-            return calendarAppointment;
+            return EWSAppointmentConverter.ConvertAppointment(appointment, logger);
         }
 
         protected static CalendarSourceAppointment ConvertEx(Appointment appointment, Appointment occurrence, IATLog a_log = null)
