@@ -175,8 +175,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
 
                         // A value that is not a string, such as a DWORD, yields null rather than
                         // an exception.
-                        string value = oValue as string;
-                        return value;
+                        return oValue as string;
                     }
                 }
             }
@@ -212,8 +211,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
                     return null;
                 }
 
-                string value = oValue as string;
-                return value;
+                return oValue as string;
             }
             catch (Exception x)
             {
