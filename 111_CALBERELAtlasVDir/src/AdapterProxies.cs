@@ -91,8 +91,7 @@ namespace CALBEREL.Atlas.VDir
             // described, comes back as an AdapterStateInfo with no state and no index info added.
             Func<AdapterStateInfo> getAdapterDummy = () =>
             {
-                var dummyInfo = new AdapterStateInfo(_vdirId, adapterId);
-                return dummyInfo;
+                return new AdapterStateInfo(_vdirId, adapterId);
             };
 
             IVDAdapterAdmin adapterAdmin;
