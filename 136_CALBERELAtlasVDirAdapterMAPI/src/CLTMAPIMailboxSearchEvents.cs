@@ -19,12 +19,12 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         /// Returned to the result source to tell it to stop delivering; also returned once this
         /// object is disposed.
         /// </summary>
-        public const uint ErrorUserCancel = (uint)0x80040113;
+        public const uint ErrorUserCancel = 0x80040113;
         /// <summary>
         /// Result code of a set that ends the enumeration; it is answered with ErrorUserCancel so
         /// the source stops.
         /// </summary>
-        public const uint ErrorNoMoreData = (uint)0x8004010F;
+        public const uint ErrorNoMoreData = 0x8004010F;
 
         private bool m_disposed;
         private readonly object m_lock = new object();

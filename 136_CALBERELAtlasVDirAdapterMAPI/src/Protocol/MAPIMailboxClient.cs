@@ -27,9 +27,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI.Protocol
         /// not test for failure with the HRESULT sign bit.
         /// </summary>
         public const uint ErrorDisposed = 19;
-        public const uint ErrorNotInitialized = ((uint)0x80040605);
-        public const uint ErrorInvalidParameter = ((uint)0x80070057);
-        internal const uint ErrorUnknown = ((uint)0x80004005);
+        public const uint ErrorNotInitialized = 0x80040605;
+        public const uint ErrorInvalidParameter = 0x80070057;
+        internal const uint ErrorUnknown = 0x80004005;
 
         public const string ProgIdMAPIMailboxClass = "VDirMAPIProcess.MAPIMailbox";
 
