@@ -419,7 +419,7 @@ namespace CALBEREL.Atlas.VDir
             m_indexCache.Clear();
             m_cache.Clear();
 
-            //XHAC-3001: don't block shutdown, check remaining adapters / endpoints in check shutdown worker
+            //don't block shutdown, check remaining adapters / endpoints in check shutdown worker
             ThreadPool.QueueUserWorkItem(new WaitCallback(EndShutdown));
         }
 
@@ -985,7 +985,7 @@ namespace CALBEREL.Atlas.VDir
                     // Runs under the write lock taken by the ActiveTask setter. The waiting
                     // happens on a thread-pool worker, so the caller is not blocked.
                     BeginShutdown(false);
-                    //XHAC-3001: don't block shutdown, check remaining adapters / endpoints in check shutdown worker
+                    //don't block shutdown, check remaining adapters / endpoints in check shutdown worker
                     break;
                 }
                 case VDTask.Remove:
@@ -993,7 +993,7 @@ namespace CALBEREL.Atlas.VDir
                     Log.Common.LOG_DEBUGHIGH("CALBEREL.Atlas.VDir.VirtualDirectory.ActiveTask", (ATFormatString)ResXEngine.Ids_VDDirectoryDeleteStartedObj(Name));
 
                     BeginShutdown(true);
-                    //XHAC-3001: don't block shutdown, check remaining adapters / endpoints in check shutdown worker
+                    //don't block shutdown, check remaining adapters / endpoints in check shutdown worker
                     break;
                 }
             }

@@ -155,7 +155,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
     /// The profile type tells the service how to read the string. The single-argument SetProfile
     /// takes a profile object instead.
     /// </summary>
-    [OperationContract(Name = "IVDAdapterAdminConfigMAPIMBF.SetProfileEx")] bool SetProfileEx ( string a_profileName, ATMAPIProfileType profileType ); // BS-1743
+    [OperationContract(Name = "IVDAdapterAdminConfigMAPIMBF.SetProfileEx")] bool SetProfileEx ( string a_profileName, ATMAPIProfileType profileType );
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIMBF.SetMailboxAccount")] bool SetMailboxAccount ( string a_account, string a_sid ); // V3.5
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIMBF.ClearMailboxAccount")] bool ClearMailboxAccount (); // V3.5
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIMBF.GetMailboxAccountSid")] string GetMailboxAccountSid ( string a_account ); // V3.5
@@ -217,7 +217,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
     string ContainerClass { [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.ContainerClass.get")] get; [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.ContainerClass.set")] set; } // V3.5.1
     // operation
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.SetProfile")] bool SetProfile ( string a_serverName );
-    [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.SetProfileEx")] bool SetProfileEx ( string a_profileOrServerName, ATMAPIProfileType profileType ); // BS-1743
+    [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.SetProfileEx")] bool SetProfileEx ( string a_profileOrServerName, ATMAPIProfileType profileType );
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.GetPublicFolders")] MAPIFolders GetPublicFolders ();
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.GetSubFolders")] MAPIFolders GetSubFolders ( MAPIFolders a_parentFolder ); // V3.5.1
     [OperationContract(Name = "IVDAdapterAdminConfigMAPIPF.ClearPublicFolders")] void ClearPublicFolders (); // V3.5.2
@@ -240,7 +240,7 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
   }
   
   //----------------------------------------------------------------------------
-  // BS-1167: new mapi adapter type: private folder
+  // new mapi adapter type: private folder
   public enum MAPIAdapterType
   {
     None,
@@ -260,7 +260,6 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
   }
   
   //----------------------------------------------------------------------------
-  // BS-903
   public enum MAPIColumnType
   {
     /// <summary>

@@ -19,7 +19,7 @@ namespace XpClientSyncOutlook
             Console.WriteLine(a_text);
         }
 
-        // XPUC-59636 Add error output to calendar sync tool
+        // Add error output to calendar sync tool
         public static void WriteErrorLine(string a_text)
         {
             ATLog.Write.ERROR(a_text);

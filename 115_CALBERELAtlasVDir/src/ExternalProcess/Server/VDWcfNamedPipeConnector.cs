@@ -250,7 +250,7 @@ namespace CALBEREL.Atlas.VDir.ExternalProcess.Server
 
                 succeeded = false;
 
-                // Wait a bit, before retrying (SKY-1254: lower user feedback)
+                // Wait a bit, before retrying (lower user feedback)
                 Thread.Sleep(TimeBetweenRetriesInMs);
             }
 
