@@ -31,7 +31,7 @@ namespace CALBEREL.Atlas.VDir
 		public const string distinguishedName = "distinguishedName";
 		public const string objectClass = "objectClass";
 		public const string objectType = "objectType";
-		// note: just the vdlookup provider sets this attribute, aggregating providers may expect it to be set (L6B-56511).
+		// note: just the vdlookup provider sets this attribute, aggregating providers may expect it to be set.
 		public const string recordInfo = "recordInfo";
 		public const string editInfo = "editInfo";
 		public const string dataSource = "dataSource";
@@ -605,11 +605,11 @@ namespace CALBEREL.Atlas.VDir
 			// GetOne2OneMapping.
 			CreateAttribute(VDConfigSchema.jpegPhoto, VDirCltResX.Ids_SchemaJpegPhotoObj, AttributeType.Image);
 			CreateAttribute(VDConfigSchema.jpegPhotoSource, VDirCltResX.Ids_SchemaJpegPhotoSourceObj, AttributeType.Other);
-			CreateAttribute(VDConfigSchema.adapterClassification, VDirCltResX.Ids_SchemaAdapterClassificationObj, AttributeType.Other); // X500-20692
-			CreateAttribute(VDConfigSchema.priority, VDirCltResX.Ids_SchemaPriorityObj, AttributeType.Other); // X500-20692
-			CreateAttribute(VDConfigSchema.fuzzyMatch, VDirCltResX.Ids_SchemaFuzzyMatchObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped); // X500-20231
-			CreateAttribute(VDConfigSchema.aggregatedMatch, VDirCltResX.Ids_SchemaAggregatedMatchObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped); // X500-20231
-			CreateAttribute(VDConfigSchema.iconIndex, VDirCltResX.Ids_SchemaIconIndexObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped); // X500-20231
+			CreateAttribute(VDConfigSchema.adapterClassification, VDirCltResX.Ids_SchemaAdapterClassificationObj, AttributeType.Other);
+			CreateAttribute(VDConfigSchema.priority, VDirCltResX.Ids_SchemaPriorityObj, AttributeType.Other);
+			CreateAttribute(VDConfigSchema.fuzzyMatch, VDirCltResX.Ids_SchemaFuzzyMatchObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped);
+			CreateAttribute(VDConfigSchema.aggregatedMatch, VDirCltResX.Ids_SchemaAggregatedMatchObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped);
+			CreateAttribute(VDConfigSchema.iconIndex, VDirCltResX.Ids_SchemaIconIndexObj, AttributeType.Other, AttributeFlags.HideInAdapterMappingIfNotMapped);
 		}
 
 		/// <summary>
