@@ -530,7 +530,7 @@ namespace CALBEREL.Atlas.Connection
                     // Ist wichtig, wenn man von einem zum anderen Server umstellt, auf welchem es unter dem selben DNS dort weitere Instanzen gibt.
                     m_connectingHandler.CurrentServerData.AutoServerDiscovery = false;
 
-                    // #14358 Automatisch eingestelltes, aber nie verwendetes Windows-Login, wird bei erneutem Aufbruch der Verbindung wieder verwendet.
+                    // Automatisch eingestelltes, aber nie verwendetes Windows-Login, wird bei erneutem Aufbruch der Verbindung wieder verwendet.
                     if (m_connectingHandler.CurrentLoginData.LoginMode == ATClientLoginMode.WindowsIntegrated)
                     {
                         // An automatic Windows login is stored with auto authentication off once
@@ -692,7 +692,7 @@ namespace CALBEREL.Atlas.Connection
             // exactly one more try, and the caller gets zero or a negative value when it still
             // fails.
             var lockId = SingleSignOn.Lock();
-            // #11825: Die Verbindungsanforderung wird mehrfach ausgeführt.
+            // Die Verbindungsanforderung wird mehrfach ausgeführt.
             // Problem ist: Wenn der Client die letzte Verbindungsanforderung
             // gesehen hat, ist der Lock noch nicht freigeben. Meldung ist dann 'keine Verbindung'
             // dabei sollte aber die Verbindung stehen.
@@ -765,7 +765,7 @@ namespace CALBEREL.Atlas.Connection
         {
             try
             {
-                // (Issue #367) Der Anwendername wird jetzt mitübergeben.
+                // Der Anwendername wird jetzt mitübergeben.
                 // Daher wird eine Registrierung erst möglich, wenn die
                 // Verbindungsprüfung erfolgreich war.
                 var userInfo = LoggedInUserInfo;
