@@ -509,7 +509,7 @@ namespace CALBEREL.Atlas.ClientConfig
           if (!aFlag.HasFlag(InitFlag.SaveOnlyOnServer))
           {
             // 25.11.2014 - Grund des Hinweises
-            // Crash eines Kunden CR-Id-00294 auge Ticket-ID-TK-288488
+            // Crash eines Kunden
             // Hinweis, um herauszufinden, welche USER.CONFIG verwandt wird.
             // Bzw. wo der Pfad auf dem angegebenen Rechner ist und ob alle bechtigt sind.
 
