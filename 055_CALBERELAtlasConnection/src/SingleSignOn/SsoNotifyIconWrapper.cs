@@ -392,7 +392,7 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
                     // session time to drop before the new settings are saved again.
                     ATClientConnectorUcSsoConfigManager.Instance.IsConnectionAllowedByUserTemp = false;
                     await Task.Delay(5000);
-                    //Ticket#648942 - Disconnect alte Session, obwohl WindowsAuthentication aktiv ist
+                    //Disconnect alte Session, obwohl WindowsAuthentication aktiv ist
                     if (!(a_result.LoginData.AutoAuthentication))
                     {
                         // Without automatic authentication, directory logins have the UC username
@@ -402,7 +402,6 @@ namespace CALBEREL.Atlas.Connection.SingleSignOn
                             a_result.LoginData.UcUsername = String.Empty;
                         }
                     }
-                    //End Ticket#648942
                     ATClientConnectorUcSsoConfigManager.Instance.SaveLastLoginData(a_result.LoginData, a_result.ServerAddress, a_result.UserHasPasswordChanged);
                     ATClientConnectorUcSsoConfigManager.Instance.WasConnectedBeforeOnThisMachine = false;
                     // null removes the temporary override so the user's own connection choice
