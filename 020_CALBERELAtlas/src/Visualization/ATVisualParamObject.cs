@@ -465,7 +465,7 @@ namespace CALBEREL.Atlas.Visualization
         // bad input never throws here.
         if (result != null && bool.TryParse(result.ToString(), out temp))
         {
-          result = (bool)temp;
+          result = temp;
         }
         else
         {
@@ -477,7 +477,7 @@ namespace CALBEREL.Atlas.Visualization
         byte temp = 0;
         if (result != null && byte.TryParse(result.ToString(), out temp))
         {
-          result = (byte)temp;
+          result = temp;
         }
         else
         {
@@ -502,7 +502,7 @@ namespace CALBEREL.Atlas.Visualization
         int temp = 0;
         if (result != null && int.TryParse(result.ToString(), out temp))
         {
-          result = (int)temp;
+          result = temp;
         }
         else
         {
