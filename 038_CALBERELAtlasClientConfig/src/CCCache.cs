@@ -108,10 +108,10 @@ namespace CALBEREL.Atlas.ClientConfig
       foreach (var k in Keys.ToArray())
       {
         string otherV;
-        var result2 = other.TryGetValue(k, out otherV);
+        var otherHasKey = other.TryGetValue(k, out otherV);
         string v;
-        bool result1 = this.TryGetValue(k, out v);
-        if (result1 != result2)
+        bool hasKey = this.TryGetValue(k, out v);
+        if (hasKey != otherHasKey)
         {
           return false;
         }
