@@ -20,9 +20,7 @@ namespace CALBEREL.Atlas.Connection
         public static FaultReason DeserializeFromBinaryString(string a_faultReasonString, StreamingContext a_context)
         {
             var __deserializedDict = (Dictionary<string, string>)ATSerialisationServices.FromBinaryString(a_faultReasonString, a_context);
-            FaultReason __fault = CreateFault(__deserializedDict);
-
-            return __fault;
+            return CreateFault(__deserializedDict);
         }
 
         // --------------------------------------------------------------------
@@ -35,9 +33,7 @@ namespace CALBEREL.Atlas.Connection
         public static FaultReason DeserializeFromByteArray(byte[] a_serializedReason)
         {
             var __deserializedDict = ATSerialisationServices.FromByteArray<Dictionary<string, string>>(a_serializedReason, false);
-            FaultReason __fault = CreateFault(__deserializedDict);
-
-            return __fault;
+            return CreateFault(__deserializedDict);
         }
 
         #region Private Functions
@@ -45,17 +41,15 @@ namespace CALBEREL.Atlas.Connection
         // --------------------------------------------------------------------
         private static Dictionary<string, string> CreateDict(FaultReason a_reason)
         {
-            var __dict = a_reason.Translations.ToDictionary(
+            return a_reason.Translations.ToDictionary(
                 a_reasonTextKey => a_reasonTextKey.XmlLang,
                 a_reasonTextValue => a_reasonTextValue.Text);
-            return __dict;
         }
 
         // --------------------------------------------------------------------
         private static FaultReason CreateFault(Dictionary<string, string> a_dict)
         {
-            var __fault = new FaultReason(a_dict.Select(a_kv => new FaultReasonText(a_kv.Value, a_kv.Key)));
-            return __fault;
+            return new FaultReason(a_dict.Select(a_kv => new FaultReasonText(a_kv.Value, a_kv.Key)));
         }
         #endregion
     }
