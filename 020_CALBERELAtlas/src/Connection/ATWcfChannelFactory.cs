@@ -60,18 +60,14 @@ namespace CALBEREL.Atlas.Connection
         private static DuplexChannelFactory<TContract> CreateDuplexChannelByConfigFile<TContract>(string a_file, string a_endpointName, Uri a_endpointUri, object a_callbackObject)
         {
             Configuration __configuration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = a_file }, ConfigurationUserLevel.None);
-            var __retVal = ATWcfConfigurationGenerator.CreateDuplexChannelFactory<TContract>(__configuration, a_endpointName, a_endpointUri, a_callbackObject);
-
-            return __retVal;
+            return ATWcfConfigurationGenerator.CreateDuplexChannelFactory<TContract>(__configuration, a_endpointName, a_endpointUri, a_callbackObject);
         }
 
         // ------------------------------------------------------------------------------------------------
         private static ChannelFactory<TContract> CreateChannelByConfigFile<TContract>(string a_file, string a_endpointName, Uri a_endpointUri)
         {
             Configuration __configuration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = a_file }, ConfigurationUserLevel.None);
-            var __retVal = ATWcfConfigurationGenerator.CreateChannelFactory<TContract>(__configuration, a_endpointName, a_endpointUri);
-
-            return __retVal;
+            return ATWcfConfigurationGenerator.CreateChannelFactory<TContract>(__configuration, a_endpointName, a_endpointUri);
         }
 
         // ------------------------------------------------------------------------------------------------
@@ -80,9 +76,7 @@ namespace CALBEREL.Atlas.Connection
             Binding __binding = CreateBinding(a_endpointName, a_param);
             var __endpointIdentity = CreateEndpointIdentity(a_endpointName, a_endpointUri);
 
-            var __factory = new DuplexChannelFactory<TContract>(a_callbackObject, __binding, new EndpointAddress(a_endpointUri, __endpointIdentity));
-
-            return __factory;
+            return new DuplexChannelFactory<TContract>(a_callbackObject, __binding, new EndpointAddress(a_endpointUri, __endpointIdentity));
         }
 
         // ------------------------------------------------------------------------------------------------
@@ -117,9 +111,7 @@ namespace CALBEREL.Atlas.Connection
             Binding __binding = CreateBinding(a_endpointName, a_param);
             var __endpointIdentity = CreateEndpointIdentity(a_endpointName, a_endpointUri);
 
-            var __factory = new ChannelFactory<TContract>(__binding, new EndpointAddress(a_endpointUri, __endpointIdentity));
-
-            return __factory;
+            return new ChannelFactory<TContract>(__binding, new EndpointAddress(a_endpointUri, __endpointIdentity));
         }
 
         // ------------------------------------------------------------------------------------------------
