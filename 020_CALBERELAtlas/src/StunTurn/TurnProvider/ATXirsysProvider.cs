@@ -34,8 +34,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
             // also throws when "iceServers" is an array, so both cases end up as null.
             try
             {
-                var jobjDetails = (JObject)a_jobjResponse["v"]["iceServers"];
-                return jobjDetails;
+                return (JObject)a_jobjResponse["v"]["iceServers"];
             }
             catch { }
 
@@ -88,8 +87,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
             {
                 // The cast throws when "v" is an array, as in the statistics reply, so this
                 // returns null for that shape.
-                var jobjDetails = (JObject)a_jobjResponse["v"];
-                return jobjDetails;
+                return (JObject)a_jobjResponse["v"];
             }
             catch { }
 
@@ -116,8 +114,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
             {
                 // Accepts "v" as either an object or an array, since both derive from JContainer;
                 // the summary reply has an array and the hourly breakdown has an object.
-                var jobjDetailed = (JContainer)a_jobjResponse["v"];
-                return jobjDetailed;
+                return (JContainer)a_jobjResponse["v"];
             }
             catch { }
 
@@ -253,8 +250,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
                 int hour = 0;
                 if (iLength > 3) { hour = toIntSafe(parts[3]); }
 
-                var dt = new DateTime(year, month, day, hour, 0, 0);
-                return dt;
+                return new DateTime(year, month, day, hour, 0, 0);
             }
             catch { }
 
@@ -270,8 +266,7 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
             {
                 // Convert.ToInt32 gives 0 for null and throws on text like "1.5", which the catch
                 // also turns into 0.
-                int inum = Convert.ToInt32(a_snum);
-                return inum;
+                return Convert.ToInt32(a_snum);
             }
             catch { }
 
@@ -282,16 +277,14 @@ namespace CALBEREL.Atlas.StunTurn.TurnProvider
         // Removes Hours Minutes Seconds
         protected static DateTime NormalizeToDays(DateTime a_dt)
         {
-            var dtNormal = new DateTime(a_dt.Year, a_dt.Month, a_dt.Day);
-            return dtNormal;
+            return new DateTime(a_dt.Year, a_dt.Month, a_dt.Day);
         }
 
 
         // Removes Minutes and Seconds
         protected static DateTime NormalizeToHours(DateTime a_dt)
         {
-            var dtNormal = new DateTime(a_dt.Year, a_dt.Month, a_dt.Day, a_dt.Hour, 0, 0);
-            return dtNormal;
+            return new DateTime(a_dt.Year, a_dt.Month, a_dt.Day, a_dt.Hour, 0, 0);
         }
 
 
