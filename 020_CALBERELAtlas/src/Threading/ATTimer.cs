@@ -453,8 +453,7 @@ namespace CALBEREL.Atlas.Threading
         {
             try
             {
-                var ts = TimeSpan.FromMilliseconds(a_milliseconds);
-                return ts;
+                return TimeSpan.FromMilliseconds(a_milliseconds);
             }
             catch
             {
@@ -468,8 +467,7 @@ namespace CALBEREL.Atlas.Threading
 
         private static TimerArgs createBackup(TimerCallback a_callback, object a_state, long a_dueTime, long a_period)
         {
-            var args = new TimerArgs(a_callback, a_state, a_dueTime, a_period);
-            return args;
+            return new TimerArgs(a_callback, a_state, a_dueTime, a_period);
         }
 
 
@@ -586,8 +584,7 @@ namespace CALBEREL.Atlas.Threading
 
             public ChangeTimerCallbackArgs Clone()
             {
-                var clone = new ChangeTimerCallbackArgs(Callback, CallbackArgs, DueTime, Period);
-                return clone;
+                return new ChangeTimerCallbackArgs(Callback, CallbackArgs, DueTime, Period);
             }
             
 
@@ -730,8 +727,7 @@ namespace CALBEREL.Atlas.Threading
             
             public TimerArgs Clone()
             {
-                var clone = new TimerArgs(Callback, CallbackArgs, DueTime, Period);
-                return clone;
+                return new TimerArgs(Callback, CallbackArgs, DueTime, Period);
             }
         }
 
