@@ -758,7 +758,6 @@ namespace CALBEREL.Atlas.ClientConfig
       // Username/UserSettings immer in Kleinbuchstaben
       // ansonsten haengt es z.B. in CCWebApi von zufaellig gepoolten Instanzen ab ob ein Username mit Inhalt gefunden wird,
       // wenn mal gross, mal klein geschrieben wird
-      // -> s. CR 00233
       var retval = aUserId.ToLower();
 
       // Example: user "JDoe" on "Srv01" gives "jdoe[srv01]". With an empty server it gives just
