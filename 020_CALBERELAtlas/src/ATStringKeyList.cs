@@ -249,8 +249,8 @@ namespace CALBEREL.Atlas
 					return -1;
 				for (int i = 0; i < a_list.Count; i++)
 				{
-					object thislist = (object)a_list[i];
-					object otherlist = (object)a_other[i];
+					object thislist = a_list[i];
+					object otherlist = a_other[i];
 					if (! thislist.Equals(otherlist))
 						return -1;
 				}

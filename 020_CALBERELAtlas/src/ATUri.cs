@@ -1578,7 +1578,7 @@ namespace CALBEREL.Atlas
 			if (obj == null) return -1;
 
 			if (!(obj is ATUri)) throw new InvalidCastException();
-			return String.Compare(((ATUri)this).Uri, ((ATUri)obj).Uri, true, System.Globalization.CultureInfo.InvariantCulture);
+			return String.Compare(this.Uri, ((ATUri)obj).Uri, true, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

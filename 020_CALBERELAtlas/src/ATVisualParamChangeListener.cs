@@ -253,7 +253,7 @@ namespace CALBEREL.Atlas
                 System.Data.DataColumn[] dataColumnArray = new System.Data.DataColumn[keys.Count];
                 System.Data.DataColumn[] dataColumnArray1 = new System.Data.DataColumn[keys.Count];
 
-                for (int i = 0; i < (int)dataColumnArray.Length; i++)
+                for (int i = 0; i < dataColumnArray.Length; i++)
                 {
                     // Key columns are looked up by name in both copies; the original copy got the
                     // missing ones above.

@@ -314,7 +314,7 @@ namespace CALBEREL.Atlas
 				string[] arStrings = new string[references.Length];
 				for(int i=0; i<references.Length; i++)
 				{
-					ATGuid guid = (ATGuid)references[i];
+					ATGuid guid = references[i];
 					arStrings[i] = guid.ToString();
 				}
 				return arStrings;

@@ -439,7 +439,7 @@ namespace CALBEREL.Atlas.Mapi
 
         public static ATExchangeConnectConfiguration Create(ATExchangeConnectType a_type, Int32 a_exchangeVersion)
         {
-            return Create((IATLoggingEx)null, a_type, a_exchangeVersion);
+            return Create(null, a_type, a_exchangeVersion);
         }
 
         public static ATExchangeConnectConfiguration Load(IATLoggingEx logger, string a_emailAddress, string a_xmlFile)

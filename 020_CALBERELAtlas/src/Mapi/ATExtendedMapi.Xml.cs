@@ -365,7 +365,7 @@ namespace CALBEREL.Atlas.Mapi
 
         protected static void writeLog( IATLoggingEx a_logger, string a_msg)
         {
-            writeLog(a_logger, (string)null, a_msg);
+            writeLog(a_logger, null, a_msg);
         }
 
         protected static void writeLog( IATLoggingEx a_logger, string a_source, TextWriter tw)

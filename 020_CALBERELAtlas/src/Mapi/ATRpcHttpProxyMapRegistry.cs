@@ -390,7 +390,7 @@ namespace CALBEREL.Atlas.Mapi
             {
                 // A missing value yields the default empty string and still counts as a successful
                 // read, so callers must check the content.
-                sval = Registry.GetValue((string)RegKey, a_regValue, (object)"") as string;
+                sval = Registry.GetValue(RegKey, a_regValue, (object)"") as string;
                 a_value = sval;
                 ok = true;
             }

@@ -797,8 +797,8 @@ namespace CALBEREL.Atlas.Resource
                         if ( !( dict.Value is string ) )
                             return cur;
 
-                        DictionaryEntry d = new DictionaryEntry( ((DictionaryEntry)dict).Key,
-                            ATResourceServices.ReplaceProductCode( (string)((DictionaryEntry)dict).Value ) );
+                        DictionaryEntry d = new DictionaryEntry( dict.Key,
+                            ATResourceServices.ReplaceProductCode( (string)dict.Value ) );
 
                         return d;
                     }

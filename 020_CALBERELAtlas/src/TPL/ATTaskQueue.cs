@@ -105,7 +105,7 @@ namespace CALBEREL.Atlas.TPL
                 // the inner task starts. The next item therefore has to unwrap it, which
                 // ExecuteMethod does.
                 var task_queue = m_lastTask.ContinueWith(t => ExecuteMethod(t, a_action),
-                     CancellationToken.None, TaskContinuationOptions.DenyChildAttach, m_taskScheduler) as Task<Task>;
+                     CancellationToken.None, TaskContinuationOptions.DenyChildAttach, m_taskScheduler);
                 m_lastTask = task_queue;
 
                 // The returned task is the outer Task<Task>. Awaiting it only waits until the item

@@ -145,7 +145,7 @@ namespace CALBEREL.Atlas.Visualization
         {
             // This throws NullReferenceException if action infos were never added. The lookup
             // ignores case and returns null when there is no match.
-            return (ATVisualActionInfo)m_actionInfos[a_name];
+            return m_actionInfos[a_name];
         }
 
         public ATVisualActionInfo GetActionInfoByMenuID(int menuSystemID)

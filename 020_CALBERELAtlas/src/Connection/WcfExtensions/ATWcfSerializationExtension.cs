@@ -291,7 +291,7 @@ namespace CALBEREL.Atlas.Connection.WcfExtensions
         {
           a_log?.TRACE(() => string.Format("Define Surrogate: Endpoint: {0} Operation {1}", a_endpoint.Address, operation.Name));
 
-          DataContractSerializerOperationBehavior dataContractSerializerOperationBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>() as DataContractSerializerOperationBehavior;
+          DataContractSerializerOperationBehavior dataContractSerializerOperationBehavior = operation.Behaviors.Find<DataContractSerializerOperationBehavior>();
 
           // With the flag off, existing behaviors are left unchanged, and operations without a
           // DataContract serializer behavior are skipped.
