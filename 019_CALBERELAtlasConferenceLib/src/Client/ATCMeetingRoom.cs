@@ -100,7 +100,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Client {
             {
                 // Forwards container settings changes only while the room uses the container
                 // settings, which is when Settings carries the meeting id.
-                if (this.Settings?.Id == ((ATCMeetingContainer)s).MeetingId)
+                if (this.Settings?.Id == s.MeetingId)
                 {
                     var rCSettings = c.OfType<ATCMeetingSettings>();
                     RaisePropertyChanged(SettingsProperty, rCSettings?.NewValue == Settings ? rCSettings?.OldValue : null, Settings);
