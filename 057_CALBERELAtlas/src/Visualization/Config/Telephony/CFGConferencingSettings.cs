@@ -159,7 +159,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             {
                 // A null value is replaced by a freshly created default set, so after a set
                 // through the property the value is never null.
-                _extendedSettings = value ?? ATExtendedSettingsFactory.CreateDefaultExtendedSettings((DataTable)null);
+                _extendedSettings = value ?? ATExtendedSettingsFactory.CreateDefaultExtendedSettings(null);
             }
         }
 

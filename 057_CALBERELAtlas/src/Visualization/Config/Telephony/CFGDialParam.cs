@@ -61,7 +61,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Telephony
             m_officePreDialNumberPrivate = a_officePreDialNumberPrivate;
             m_incomingEleminateOfficePreDialNumber = a_incomingEleminateOfficePreDialNumber;
             m_outcomingEleminateOfficePreDialNumber = a_outcomingEleminateOfficePreDialNumber;
-            ExtendedSettings = (DataSet) a_parameters;
+            ExtendedSettings = a_parameters;
         }
 
         public string Name
