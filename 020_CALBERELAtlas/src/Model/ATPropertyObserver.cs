@@ -983,7 +983,7 @@ namespace CALBEREL.Atlas.Model
             // Using the method without explicit cast results in _method_ is ambiguous ... strange!
             // The registration is only available for classes that implement INotifyPropertyChanged
             // It's intended to accept models without the INotifyPropertyChanged interface preparation also.
-            method = method.MakeGenericMethod(new Type[] { a_propertySource });
+            method = method.MakeGenericMethod(new Type[] { (Type)a_propertySource });
             if (method == null) return null;
             m_RegisterHandlerGenericMethod.TryAdd(a_propertySource, method); // Cache the method
 
@@ -1004,7 +1004,7 @@ namespace CALBEREL.Atlas.Model
             // Using the method without explicit cast results in _method_ is ambiguous ... strange!
             // The registration is only available for classes that implement INotifyPropertyChanged
             // It's intended to accept models without the INotifyPropertyChanged interface preparation also.
-            method = method.MakeGenericMethod(new Type[] { a_propertySource });
+            method = method.MakeGenericMethod(new Type[] { (Type)a_propertySource });
             if (method == null) return null;
             m_RegisterPropertiesHandlerGenericMethod.TryAdd(a_propertySource, method); // Cache the method
 

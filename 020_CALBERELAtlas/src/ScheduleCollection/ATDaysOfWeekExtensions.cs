@@ -55,7 +55,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
         /// </summary>
         public static void RemoveFrom(this ATDaysOfWeek a_flags, ref ATDaysOfWeek a_days)
         {
-            a_days = a_days = a_days & ~a_flags;
+            a_days = a_days & ~a_flags;
         }
 
         /// <summary>
