@@ -173,16 +173,16 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
 
 		public static MAPIFieldMapping GetMapping(VDConfigSchema a_schema)
 		{
-			VDMapping vDMapping = new VDMapping();
-			initMapping(a_schema, vDMapping);
-			return new MAPIFieldMapping(vDMapping);
+			VDMapping mapping = new VDMapping();
+			initMapping(a_schema, mapping);
+			return new MAPIFieldMapping(mapping);
 		}
 
 		public static VDMapping GetVDMapping(VDConfigSchema a_schema)
 		{
-			VDMapping vDMapping = new VDMapping();
-			initMapping(a_schema, vDMapping);
-			return vDMapping;
+			VDMapping mapping = new VDMapping();
+			initMapping(a_schema, mapping);
+			return mapping;
 		}
 
 		public static int AddDefaultColumns(VDMapping a_mapping)
