@@ -340,13 +340,13 @@ namespace CALBEREL.XPhone.ViewModels
                 {
                     // The LRU is taken from the live data, changed, and assigned to the snapshot, so
                     // the commit writes out the list with the new number added.
-                    var cCServerSectionClientData = clientData.GetSnapshot() as CCServerSectionClientData;
+                    var clientDataSnapshot = clientData.GetSnapshot() as CCServerSectionClientData;
                     var lruList = clientData.VmcalledLru;
 
                     lruList.Add(a_number);
-                    cCServerSectionClientData.VmcalledLru = lruList;
+                    clientDataSnapshot.VmcalledLru = lruList;
 
-                    await cCServerSectionClientData.CommitChangesAsync(true).ContinueWithThreadPool();
+                    await clientDataSnapshot.CommitChangesAsync(true).ContinueWithThreadPool();
 
                     // The view list is rebuilt only after the commit, so PhoneNumber and the
                     // selectable numbers show the saved order.
