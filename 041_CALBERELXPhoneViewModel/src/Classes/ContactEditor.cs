@@ -182,10 +182,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			// First throws when the list has no favourite group, so a non-null Groups must contain
 			// one; a null list leaves the selection unchanged.
-			CLSGroup cLSGroup = m_groups?.First((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroup.Feature.IsFavourites));
-			if (cLSGroup != null)
+			CLSGroup favourites = m_groups?.First((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroup.Feature.IsFavourites));
+			if (favourites != null)
 			{
-				SelectedGroup = cLSGroup;
+				SelectedGroup = favourites;
 			}
 		}
 

@@ -136,10 +136,10 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 		{
 			try
 			{
-				UMFileStore uMFileStore = new UMFileStore(MasterViewModel.Instance.Model);
+				UMFileStore fileStore = new UMFileStore(MasterViewModel.Instance.Model);
 				if (m_journalEntry.BaseEntry.ImapId.HasValue)
 				{
-					string fullname = uMFileStore.GetFullFilename(m_journalEntry.BaseEntry.Guid.ToString(), m_journalEntry.BaseEntry.ImapId.Value, FileExtensionWav);
+					string fullname = fileStore.GetFullFilename(m_journalEntry.BaseEntry.Guid.ToString(), m_journalEntry.BaseEntry.ImapId.Value, FileExtensionWav);
 					// A zero-length cache file is treated as a failed earlier download and removed
 					// so it is fetched again.
 					if (File.Exists(fullname) && new FileInfo(fullname).Length == 0L)
@@ -156,7 +156,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 						// The data is written to a temporary file and then moved into place, so a
 						// cancelled or broken download never leaves a partial file under the final
 						// name.
-						string tmpFullname = uMFileStore.GetFullFilename(m_journalEntry.BaseEntry.Guid.ToString(), m_journalEntry.BaseEntry.ImapId.Value, FileExtensionTmp);
+						string tmpFullname = fileStore.GetFullFilename(m_journalEntry.BaseEntry.Guid.ToString(), m_journalEntry.BaseEntry.ImapId.Value, FileExtensionTmp);
 						using (Stream input = MasterViewModel.Instance.Journal.GetUmMessageStream(m_journalEntry))
 						{
 							await ATStreamHelper.SaveStreamToFileAsync(input, tmpFullname, m_cancelTokenSource.Token);
