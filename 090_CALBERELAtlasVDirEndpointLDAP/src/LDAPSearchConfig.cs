@@ -110,19 +110,19 @@ namespace CALBEREL.Atlas.VDir.Endpoint.LDAP
 		/// <returns>TRUE, if this is equal to the object passed in parameter 'obj' otherwise FALSE</returns>
 		public override bool Equals(object obj)
 		{
-			LDAPSearchConfig lDAPConfigCompare = obj as LDAPSearchConfig;
+			LDAPSearchConfig other = obj as LDAPSearchConfig;
 
-			if (lDAPConfigCompare == null)
+			if (other == null)
 			{
 				return false;
 			}
 
 			// All three settings must match; ClassVersion does not take part in equality.
-			if (IncludePriority.Equals(lDAPConfigCompare.IncludePriority))
+			if (IncludePriority.Equals(other.IncludePriority))
 			{
-				if (PublicAdapterContactSearchType.Equals(lDAPConfigCompare.PublicAdapterContactSearchType))
+				if (PublicAdapterContactSearchType.Equals(other.PublicAdapterContactSearchType))
 				{
-					return PublicAdapterUseForCallNumberSearch.Equals(lDAPConfigCompare.PublicAdapterUseForCallNumberSearch);
+					return PublicAdapterUseForCallNumberSearch.Equals(other.PublicAdapterUseForCallNumberSearch);
 				}
 
 				return false;
