@@ -629,7 +629,7 @@ namespace AddinOutlookApp.Conference
         {
             MAPIFolder currentFolder = null;
             MAPIFolder outboxFolder = null;
-            NameSpace mAPINamespace = null;
+            NameSpace mapiNamespace = null;
             // Starts as true so that a failed lookup reports the folder as Outbox and the caller
             // skips it.
             bool isOutbox = true;
@@ -637,8 +637,8 @@ namespace AddinOutlookApp.Conference
             try
             {
                 currentFolder = a_olExplorer.CurrentFolder;
-                mAPINamespace = AddinModule.CurrentInstance.OutlookApp.Session;
-                outboxFolder = mAPINamespace.GetDefaultFolder(OlDefaultFolders.olFolderOutbox);
+                mapiNamespace = AddinModule.CurrentInstance.OutlookApp.Session;
+                outboxFolder = mapiNamespace.GetDefaultFolder(OlDefaultFolders.olFolderOutbox);
 
                 isOutbox = currentFolder.EntryID == outboxFolder.EntryID;
             }
@@ -648,7 +648,7 @@ namespace AddinOutlookApp.Conference
             }
             finally
             {
-                ReleaseComObjectSafe.Execute(new object[] { currentFolder, outboxFolder, mAPINamespace });
+                ReleaseComObjectSafe.Execute(new object[] { currentFolder, outboxFolder, mapiNamespace });
             }
 
             return isOutbox;
@@ -658,7 +658,7 @@ namespace AddinOutlookApp.Conference
         {
             MAPIFolder currentFolder = null;
             MAPIFolder SentFolder = null;
-            NameSpace mAPINamespace = null;
+            NameSpace mapiNamespace = null;
             // Starts as true, so any failure counts as the Sent folder and the caller returns no
             // items.
             bool is_DeleteItems_Folder = true;
@@ -666,8 +666,8 @@ namespace AddinOutlookApp.Conference
             try
             {
                 currentFolder = a_olExplorer.CurrentFolder;
-                mAPINamespace = AddinModule.CurrentInstance.OutlookApp.Session;
-                SentFolder = mAPINamespace.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
+                mapiNamespace = AddinModule.CurrentInstance.OutlookApp.Session;
+                SentFolder = mapiNamespace.GetDefaultFolder(OlDefaultFolders.olFolderSentMail);
 
                 is_DeleteItems_Folder = currentFolder.EntryID == SentFolder.EntryID;
             }
@@ -677,7 +677,7 @@ namespace AddinOutlookApp.Conference
             }
             finally
             {
-                ReleaseComObjectSafe.Execute(new object[] { currentFolder, SentFolder, mAPINamespace });
+                ReleaseComObjectSafe.Execute(new object[] { currentFolder, SentFolder, mapiNamespace });
             }
 
             return is_DeleteItems_Folder;
@@ -687,7 +687,7 @@ namespace AddinOutlookApp.Conference
         {
             MAPIFolder currentFolder = null;
             MAPIFolder DeletedItemsFolder = null;
-            NameSpace mAPINamespace = null;
+            NameSpace mapiNamespace = null;
             // Starts as true, so any failure counts as Deleted Items and the caller returns no
             // items.
             bool is_DeleteItems_Folder = true;
@@ -695,8 +695,8 @@ namespace AddinOutlookApp.Conference
             try
             {
                 currentFolder = a_olExplorer.CurrentFolder;
-                mAPINamespace = AddinModule.CurrentInstance.OutlookApp.Session;
-                DeletedItemsFolder = mAPINamespace.GetDefaultFolder(OlDefaultFolders.olFolderDeletedItems);
+                mapiNamespace = AddinModule.CurrentInstance.OutlookApp.Session;
+                DeletedItemsFolder = mapiNamespace.GetDefaultFolder(OlDefaultFolders.olFolderDeletedItems);
 
                 is_DeleteItems_Folder = currentFolder.EntryID == DeletedItemsFolder.EntryID;
             }
@@ -706,7 +706,7 @@ namespace AddinOutlookApp.Conference
             }
             finally
             {
-                ReleaseComObjectSafe.Execute(new object[] { currentFolder, DeletedItemsFolder, mAPINamespace });
+                ReleaseComObjectSafe.Execute(new object[] { currentFolder, DeletedItemsFolder, mapiNamespace });
             }
 
             return is_DeleteItems_Folder;
