@@ -518,7 +518,6 @@ namespace CALBEREL.Atlas.Resource
             return System.IO.Path.GetDirectoryName( u.LocalPath );
         }
 
-        // EDDI-39901
         public static string ReplaceProductCode( string a_value )
         {
             // Fast exit. Strings without "$$" skip the product lookup and the regex.
@@ -916,7 +915,6 @@ namespace CALBEREL.Atlas.Resource
             }
         }
 
-        // EDDI-39901
         public static void SetProductInfo( IATProductInfoCALBEREL a_productInfo )
         {
             if ( a_productInfo == null )
@@ -925,7 +923,6 @@ namespace CALBEREL.Atlas.Resource
         }
 
         /// <summary>
-        /// EDDI-39901
         /// Liefert die ProductInfo
         /// </summary>
         /// <returns></returns>
