@@ -979,7 +979,7 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 				}
 				case ATCommandId.ReminderAdd:
 				{
-					DateTime? createReminderParam = null;	//Bug 2621: Reminder calendar create at clicked time
+					DateTime? createReminderParam = null;	//Reminder calendar create at clicked time
 					// The group toolbar stores the group value under this key; a date is read only
 					// if the stored value is a DateTime, otherwise the dialog opens with no preset
 					// time.
