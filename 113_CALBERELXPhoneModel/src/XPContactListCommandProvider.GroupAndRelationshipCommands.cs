@@ -288,7 +288,7 @@ namespace CALBEREL.XPhone.Model
                     // The default and favourites groups get their localized names and their own
                     // command ids in place of the stored group name; all other groups use the
                     // custom id.
-                    l_strName = ResX.Ids_GroupName_Default;  // SSP-533 rename default group
+                    l_strName = ResX.Ids_GroupName_Default;  // rename default group
                     l_cmdId = ATCommandId.ContactAddExistingToGroupDefault;
                 }
                 else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsFavourites))
@@ -344,7 +344,7 @@ namespace CALBEREL.XPhone.Model
                 ATCommandId l_cmdId = ATCommandId.ContactMoveExistingToGroupOther;
                 if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsDefault))
                 {
-                    l_strName = ResX.Ids_GroupName_Default;  // SSP-533 rename default group
+                    l_strName = ResX.Ids_GroupName_Default;  // rename default group
                     l_cmdId = ATCommandId.ContactMoveExistingToGroupDefault;
                 }
                 else if (l_cref_group.Features.HasFlag(ContactList.CLSGroup.Feature.IsFavourites))
