@@ -112,10 +112,14 @@ namespace FaxSms.Tests
                 return result;
             }
 
+            /// <summary>Null while the program's thread changes its open forms under the lookup; the caller reads again.</summary>
             public object Read(Delegate a_read)
             {
-                Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => !f.IsDisposed && f.IsHandleCreated);
-                try { return form == null ? null : form.Invoke(a_read, form); }
+                try
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => !f.IsDisposed && f.IsHandleCreated);
+                    return form == null ? null : form.Invoke(a_read, form);
+                }
                 catch (Exception) { return null; }
             }
 
