@@ -313,9 +313,9 @@ namespace CALBEREL.Atlas
                     sortedlist.Sort(a_sort);
                     if (doinsert)
                     {
-                        // The item is found by reference after the sort, so for value types or
-                        // equal copies the match may not hit the inserted instance.
-                        index = sortedlist.FindIndex(x => ReferenceEquals(x, item));
+                        // The item is found by reference after the sort, so an equal copy is not
+                        // taken for it; a value type has no reference and is found by its value.
+                        index = sortedlist.FindIndex(x => typeof(T).IsValueType ? EqualityComparer<T>.Default.Equals(x, item) : ReferenceEquals(x, item));
                         sortedlist.RemoveAt(index);
                     }
                     // If the rest of the list was already in order, only the single item is

@@ -257,6 +257,14 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void Sorted_add_places_a_new_number_by_the_comparer()
+        {
+            var list = new ATThreadSafeList<int> { 1, 3 };
+            Assert.True(list.TryAddSorted(2, Comparer<int>.Default));
+            Assert.Equal(new[] { 1, 2, 3 }, list);
+        }
+
+        [Fact]
         public void Xml_trace_listener_writes_plain_messages_and_log_entries()
         {
             var file = Path.Combine(Path.GetTempPath(), "trace-" + Guid.NewGuid().ToString("N") + ".svclog");
