@@ -53,9 +53,19 @@ namespace CALBEREL.Atlas
         /// </summary>
         public static bool RemoveCurrentUserValue(string a_key, string a_valueName, RegistryView a_view = RegistryView.Default)
         {
+            return Remove(RegistryHive.CurrentUser, a_key, a_valueName, a_view);
+        }
+
+        public static bool RemoveLocalMachineValue(string a_key, string a_valueName, RegistryView a_view = RegistryView.Default)
+        {
+            return Remove(RegistryHive.LocalMachine, a_key, a_valueName, a_view);
+        }
+
+        private static bool Remove(RegistryHive a_hive, string a_key, string a_valueName, RegistryView a_view)
+        {
             try
             {
-                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, a_view))
+                using (RegistryKey baseKey = RegistryKey.OpenBaseKey(a_hive, a_view))
                 using (RegistryKey key = baseKey.OpenSubKey(a_key, true))
                 {
                     if (key == null || key.GetValue(a_valueName) == null)

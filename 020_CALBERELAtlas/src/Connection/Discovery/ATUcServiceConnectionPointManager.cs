@@ -248,7 +248,7 @@ namespace CALBEREL.Atlas.Connection.Discovery
             }
         }
 
-        private bool RemoveFromRegistry() => ATRegistryHelper.RemoveCurrentUserValue(GetRegistryPath(), "GUIDBindingString", ATClientConnectionDefines.RegistryView);
+        private bool RemoveFromRegistry() => ATRegistryHelper.RemoveLocalMachineValue(GetRegistryPath(), "GUIDBindingString", ATClientConnectionDefines.RegistryView);
 
         private bool AddRight(ATServiceConnectionPoint a_serviceConnectionPoint, IdentityReference a_identity)
         {
