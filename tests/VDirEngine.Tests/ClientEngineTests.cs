@@ -7,6 +7,8 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.VDir;
 using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.DirectorySearchClient;
+using CALBEREL.Atlas.VDir.Endpoint;
+using CALBEREL.Atlas.VDir.Endpoint.Commander;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
 using CALBEREL.Atlas.VDir.VDSearchService;
 using Unity;
@@ -109,6 +111,27 @@ namespace VDirEngine.Tests
             var job = new SearchJobAdapter(vdir, new RfcSearchRequest(vdir.DN, 1, 3, 0, 30, false, new RfcFilter("(objectClass=*)"), new[] { "1.1" }, null, ATGuid.Empty), VDCProvider.VDir);
             Assert.ThrowsAny<Exception>(() => vdir.AddJob(job));
             Assert.True(System.Threading.Tasks.Task.Run(() => job.Cancel()).Wait(5000));
+        }
+
+        /// <summary>
+        /// A full request also asks for the attributes the engine itself needs, such as editInfo, where
+        /// the endpoint's mapping has no entry for them.
+        /// </summary>
+        [Fact]
+        public void FullRequestAsksForTheInternalAttributesTheMappingLacks()
+        {
+            TestEnvironment.UseTestModeClientModule();
+            VDTelephonyServices.Init(TestEnvironment.CreateClientConfig());
+            var configuration = new Configuration(VDConfigSchema.DefaultSchema);
+            configuration.Mapping.RemoveMappingEntry("editInfo");
+            var endpoint = new VDEndpointCommander(new VirtualDirectory(new VDDirectorySerial("LOCAL")));
+            endpoint.SetConfiguration(configuration.Serialize());
+            Assert.Contains("editInfo", new JobFactory().Attributes(new SearchRequest { RequestMode = VDCRequestMode.Full }, endpoint));
+        }
+
+        private sealed class JobFactory : JobFactoryBase
+        {
+            public List<string> Attributes(VDCRequest a_request, VDEndpointBase a_endpoint) => GetRequestedVDirAttributes(a_request, a_endpoint);
         }
 
         private sealed class QueueItem : IATWorkRequest

@@ -76,14 +76,14 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
         /// <returns>A list of LDAP attribute names which should actually be requested via LDAP.</returns>
         protected List<string> GetRequestedVDirAttributes(VDCRequest a_request, VDEndpointBase a_endPoint)
         {
-            // Every branch except All falls through to add the internally required attributes; All
-            // returns early and skips that step.
+            // Every branch falls through to add the internally required attributes.
             List<string> vdirAttributes;
 
             switch (a_request.RequestMode)
             {
                 case VDCRequestMode.Full:
-                    return GetVDirAttributesAllMapped(a_endPoint);
+                    vdirAttributes = GetVDirAttributesAllMapped(a_endPoint);
+                    break;
 
                 // Same as Specific but drops "jpegPhoto", so a mapped picture is never fetched in
                 // this mode.
