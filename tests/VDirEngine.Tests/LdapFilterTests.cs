@@ -1,6 +1,9 @@
 using System.Collections.Generic;
+using CALBEREL.Atlas;
+using CALBEREL.Atlas.VDir.Contacts;
 using CALBEREL.Atlas.VDir.Filter;
 using CALBEREL.Atlas.VDir.LDAP.Rfc2251;
+using CALBEREL.Atlas.VDir.VDSearchService;
 using Novell.Directory.Ldap.Asn1;
 using Xunit;
 
@@ -30,6 +33,20 @@ namespace VDirEngine.Tests
             Assert.Equal("BestPrio5", received.GetExtensibleMatch("1.3.6.1.4.1.453.33.335")[0].AssertionValue);
             Assert.True(new RfcFilter("").IsFilterEmpty());
             Assert.Throws<System.FormatException>(() => new RfcFilter("(&(cn=a)"));
+        }
+
+        /// <summary>
+        /// Several URIs searched with the or-condition give an OR group of their filters.
+        /// </summary>
+        [Fact]
+        public void UrisSearchedWithTheOrConditionGiveAnOrGroup()
+        {
+            ATGuid first = ATGuid.NewGuid(), second = ATGuid.NewGuid();
+            var request = new SearchRequest { MatchMode = VDCMatchMode.OrUriCombination | VDCMatchMode.IgnoreDataSourcePriority };
+
+            RfcFilter filter = new RfcFilterBuilder().CreateFilterForUris(new[] { ATUri.FromUserGuid(first), ATUri.FromUserGuid(second) }, null, request);
+
+            Assert.Equal("(|(entryID=" + first + ")(entryID=" + second + "))", filter.filterToString());
         }
 
         [Fact]

@@ -26,15 +26,15 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
         public RfcFilter CreateFilterForUris(ATUri[] a_uris, VDEndpointBase a_endpoint, VDCRequest a_request)
         {
-            // UseOrCondition selects the AndRule for the outer nested filter, and its absence
-            // selects the OrRule.
-            var useOrCondition = (a_request.MatchMode & VDCMatchMode.OrUriCombination) == VDCMatchMode.OrUriCombination;
+            // The and-condition selects the AndRule for the outer nested filter; the or-condition, and
+            // as VDCRequest's default no condition, selects the OrRule.
+            var useOrCondition = (a_request.MatchMode & VDCMatchMode.AndUriCombination) != VDCMatchMode.AndUriCombination;
             var multiValueSearch = a_uris.Length > 1;
             var filter = new RfcFilter();
             // Only several URIs get an outer nested group; a single URI's filter is appended bare.
             if (multiValueSearch)
             {
-                filter.startNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_AND : Rfc2251AssertionType.LDAP_FILTER_OR);
+                filter.startNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_OR : Rfc2251AssertionType.LDAP_FILTER_AND);
             }
 
             // A DN URI alone leaves this false, so "(objectClass=*)" gets no best-match clause.
@@ -89,7 +89,7 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
             if (multiValueSearch)
             {
-                filter.endNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_AND : Rfc2251AssertionType.LDAP_FILTER_OR);
+                filter.endNestedFilter(useOrCondition ? Rfc2251AssertionType.LDAP_FILTER_OR : Rfc2251AssertionType.LDAP_FILTER_AND);
             }
 
             if (ruleFound)
