@@ -9,8 +9,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 {
 	/// <summary>
 	/// DownSyncCycle is 0, so HasFlag(DownSyncCycle) is true for every value and it cannot be
-	/// tested as a bit of its own. UpSnycEvents is 0b11, the same bits as DownSyncEvents |
-	/// UpSyncCycle. So a value that carries both of those also matches UpSnycEvents.
+	/// tested as a bit of its own. Each other capability has a bit of its own.
 	/// </summary>
 	[System.Flags]
 	public enum ConnectorCapability
@@ -34,7 +33,7 @@ namespace CALBEREL.Atlas.DirectoryConnector
 		/// <summary>
 		/// This connector can nitiate up sync changes independant from any down sync cycle or event.
 		/// </summary>
-		UpSnycEvents = 0b11
+		UpSnycEvents = 0b100
 	}
 
 	/// <summary>

@@ -116,5 +116,12 @@ namespace Settings.Tests
             Assert.Throws<ArgumentException>(() => new DCTimeProperties(timeProperties.Replace("\\7:0\\", "\\24:0\\")));
             Assert.Throws<ArgumentException>(() => new DCTimeProperties(timeProperties.Replace("\\17:0\\", "\\17:60\\")));
         }
+
+        [Fact]
+        public void CapabilityOfDownSyncEventsAndUpSyncCycleLacksUpSyncEvents()
+        {
+            var capability = ConnectorCapability.DownSyncEvents | ConnectorCapability.UpSyncCycle;
+            Assert.False(capability.HasFlag(ConnectorCapability.UpSnycEvents));
+        }
     }
 }
