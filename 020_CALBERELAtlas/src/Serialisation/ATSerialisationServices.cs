@@ -201,9 +201,10 @@ namespace CALBEREL.Atlas.Serialisation
         /// <summary>
         /// Param: 
         /// a_binaryString: binary serialized data in a base64  format.
+        /// a_binder: binds the types the data may hold; ATVersionSetterBinder when null.
         /// Returns: Deserialized object.
         /// </summary>
-        public static object FromBinaryString(string a_binaryString, StreamingContext a_ctx = default(StreamingContext))
+        public static object FromBinaryString(string a_binaryString, StreamingContext a_ctx = default(StreamingContext), SerializationBinder a_binder = null)
         {
             // ------------------- D E K L A R A T I O N S - P A R T -------------------
             // ------------------------- C O D E - P A R T -----------------------------
@@ -219,7 +220,7 @@ namespace CALBEREL.Atlas.Serialisation
                 BinaryFormatter l_formatter = new BinaryFormatter();
                 l_formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
                 l_formatter.Context = a_ctx;
-                l_formatter.Binder = new ATVersionSetterBinder();
+                l_formatter.Binder = a_binder ?? new ATVersionSetterBinder();
                 object l_serializedObject = l_formatter.Deserialize(l_sourceStream);
 
                 return l_serializedObject;

@@ -21,6 +21,7 @@ using System.Collections.Specialized;
 using System.Data;
 using System.DirectoryServices.AccountManagement;
 using System.DirectoryServices.ActiveDirectory;
+using System.Runtime.Serialization;
 using System.Text;
 
 namespace CALBEREL.Atlas.Visualization.VDir
@@ -540,7 +541,7 @@ namespace CALBEREL.Atlas.Visualization.VDir
                     {
                         try
                         {
-                            serializedQuery = ATSerialisationServices.FromBinaryString(serializedATQuery) as ATQuery;
+                            serializedQuery = ATSerialisationServices.FromBinaryString(serializedATQuery, default(StreamingContext), new ATQueryBinder()) as ATQuery;
                             // the user prevails, not the user of Dashboard
                             sid = serializedQuery.UserSID;
                             userGuid = serializedQuery.UserGuid;
@@ -680,6 +681,21 @@ namespace CALBEREL.Atlas.Visualization.VDir
             catch (Exception ex)
             {
                 throw new Exception(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Binds only the types a serialized ATQuery is made of: those of its own assembly, the list
+        /// behind its collections and the Guid inside its ATGuid.
+        /// </summary>
+        private sealed class ATQueryBinder : ATVersionSetterBinder
+        {
+            public override Type BindToType(string a_assemblyName, string a_typeName)
+            {
+                Type type = base.BindToType(a_assemblyName, a_typeName);
+                if (type != null && (type.Assembly == typeof(ATQuery).Assembly || type == typeof(ArrayList) || type == typeof(Guid)))
+                    return type;
+                throw new SerializationException("Type not permitted: " + a_typeName);
             }
         }
 
