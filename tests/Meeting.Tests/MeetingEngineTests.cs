@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ConferenceLib.Client;
 using CALBEREL.Atlas.ConferenceLib.Connection;
+using CALBEREL.Atlas.ConferenceLib.Services;
 using CALBEREL.Atlas.Connection;
 using Unity;
 using Xunit;
@@ -198,6 +200,47 @@ namespace Meeting.Tests
             // a reset of the room's settings is sent as the reset, not as the old settings
             await room.SetSettingsAsync(ATCMeetingSettings.Reset);
             Assert.True(server.AppointmentsSent.Single().Settings.IsReset);
+        }
+
+        /// <summary>Counts the media changes the server's meeting engine asks for; nothing else is called.</summary>
+        class FakeMeetingServices : IATCMeetingServices
+        {
+            public int MemberMediaSets;
+            public Uri WebMeetingUrl => null;
+            public event EventHandler OnWebMeetingUrlChanged { add { } remove { } }
+            public ATCMeetingAccess GetAccess(ATGuid meetingId) => throw new NotSupportedException();
+            public ATCMeetingMemberAccess AddMemberAccess(ATGuid meetingId) => throw new NotSupportedException();
+            public void ReleaseAccess(ATGuid meetingId) { }
+            public (TimeSpan, TimeSpan)? GetMediaAvailability() => null;
+            public int? GetMeetingLanguage(ATUri organizerUserId, int? requestedLcid) => null;
+            public Task<(object, object[])> StartRoomMediaAsync(ATGuid roomId, (ATCMeetingMediaType mediaType, object id)[] roomMediaIds, ATCMeetingMediaType media,
+                ATCMeetingContainerDto container, ATUri organizerUserId, ATUri calledFromUserId, ATCMeetingMemberDto[] members, ATCMeetingRoomDto room, ATCMeetingOptionsDto option) => throw new NotSupportedException();
+            public Task StopRoomMediaAsync(ATGuid roomId, (ATCMeetingMediaType mediaType, object id)[] roomMediaIds, ATCMeetingMediaType media, ATUri calledFromUserId) => throw new NotSupportedException();
+            public Task SetMemberMediaAsync(ATGuid roomId, (ATCMeetingMediaType mediaType, object id)[] roomMediaIds,
+                (ATCMeetingMediaType mediaType, object id, ATCMeetingMediaState state)[] memberMedia, ATCMeetingMediaSetReason reason, ATUri calledFromUserId, ATCMeetingRoomDto room = null)
+            {
+                MemberMediaSets++;
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task ANonModeratorIsRefusedEveryPromotionItAsksFor()
+        {
+            var services = new FakeMeetingServices();
+            var type = typeof(IATCMeetingServices).Assembly.GetType("CALBEREL.Atlas.ConferenceLib.Server.MediaRoleHandler");
+            var handler = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { services, ATGuid.NewGuid(), (ATGuid?)ATGuid.NewGuid(), null, (ATGuid?)ATGuid.NewGuid(), null, null }, null);
+            Func<ATGuid, bool?, ATCMeetingMemberRole?> roleOf = (id, _) => ATCMeetingMemberRole.Internal;
+
+            // the caller is an internal member: the first and the second promotion are refused, and none is sent
+            for (var i = 0; i < 2; i++)
+            {
+                var result = (ATCMeetingDataResult?)type.GetMethod("SetMemberRoleModerator").Invoke(handler, new object[] { ATGuid.NewGuid(), (ATGuid?)ATGuid.NewGuid(), null, roleOf });
+                Assert.Equal(ATCMeetingDataResultState.AccessDenied, result?.State);
+            }
+            await (Task)type.GetMethod("Execute").Invoke(handler, null);
+            Assert.Equal(0, services.MemberMediaSets);
         }
     }
 }

@@ -70,8 +70,9 @@ namespace CALBEREL.Atlas.ConferenceLib.Server
 				// verify role is non null and moderator
 				if (!_calledFromMemberRole.IsModerator(true))
 				{
-					// The caller's role is looked up only once per handler. After a refusal the
-					// cached role stays set, so later calls skip the check.
+					// A moderator role is looked up only once per handler. A refused role is not
+					// kept, so later calls check it again.
+					_calledFromMemberRole = null;
 					return ATCMeetingDataResult.AccessDenied;
 				}
 			}
