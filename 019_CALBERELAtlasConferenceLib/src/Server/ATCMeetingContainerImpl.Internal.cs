@@ -160,6 +160,7 @@ namespace CALBEREL.Atlas.ConferenceLib.Server {
               Server.ConferenceLibMetrics.IncrementMeetingMemberPlanned(1);
             }
           }
+          dbRoomMembersChanges.AddRange(roomMembers.Select(m => new ATCMeetingRoomMemberStorageDto(m.Id, Room.Id, roomMembersAdded.Contains(m) ? ATCMeetingStorageDataOperation.Create : ATCMeetingStorageDataOperation.Update) { RoomMember = RoomMembers[m.Id], Filter = ATCMeetingStorageDataFilter.RoomMember }));
           ATCMeetingStorageDto update = new ATCMeetingStorageDto(Id, ATCMeetingStorageDataOperation.Update) {
             RoomMembers = dbRoomMembersChanges,
             Filter = ATCMeetingStorageDataFilter.ContainerId | ATCMeetingStorageDataFilter.RoomMemberId | ATCMeetingStorageDataFilter.RoomMemberData
