@@ -1,11 +1,16 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows;
 using CALBEREL.Atlas;
+using CALBEREL.Atlas.CallCenter.API;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.UserPresence;
+using CALBEREL.XPhone.Classes;
 using CALBEREL.XPhone.Converters;
+using CALBEREL.XPhone.Model;
 using Xunit;
 
 namespace Views.Tests
@@ -43,6 +48,21 @@ namespace Views.Tests
 
             Assert.Equal(AUPStatusIcon.Offline, list[1].Icon);
             Assert.Equal(false, new DuplicateAppointmentStatusToBoolConverter().Convert(new object[] { list[1], list }, typeof(bool), null, CultureInfo.InvariantCulture));
+        }
+
+        // The queue is still the placeholder whose state has not come in: an available, online agent is not reachable yet.
+        [Fact]
+        public void An_available_agent_of_a_queue_that_is_not_open_reads_as_present()
+        {
+            var queue = (XPContact)FormatterServices.GetUninitializedObject(typeof(XPContact));
+            typeof(XPContactCallCenterInfo).GetProperty("Queue").SetValue(queue.CallCenterInfo,
+                ATCallCenterQueue.CreateTemporary(new ATUri("xmpp:hotline@example.test"), System.Guid.NewGuid(), "Hotline"));
+            var agent = FormatterServices.GetUninitializedObject(typeof(ATCallCenterAgent));
+            typeof(ATCallCenterObservableBase).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(agent, new object[] { ATCallCenterObjectState.Online, null, false });
+            typeof(ATCallCenterAgent).GetProperty("State").SetValue(agent, ATCallCenterAgentSimpleState.Available);
+
+            Assert.Equal(ConsolidatedTeamDeskState.Present, new ConsolidatedTeamDeskStateConverter().Convert(
+                new object[] { FormatterServices.GetUninitializedObject(typeof(XPContact)), agent, null, queue }, typeof(object), null, CultureInfo.InvariantCulture));
         }
     }
 }

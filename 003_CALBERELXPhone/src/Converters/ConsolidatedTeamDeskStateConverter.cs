@@ -111,8 +111,8 @@ namespace CALBEREL.XPhone.Converters
         }
 
         /// <summary>
-        /// Maps agent states to the reason the agent is not reachable. ATASAvailable is not listed
-        /// here, so an available agent in a closed queue falls to "-1".
+        /// Maps agent states to the reason the agent is not reachable. An available agent reaches
+        /// this only when the queue or an object state is not, and reads as Present.
         /// </summary>
         private object ProcessState(ATCallCenterAgentSimpleState a_state)
         {
@@ -128,6 +128,8 @@ namespace CALBEREL.XPhone.Converters
                     return ConsolidatedTeamDeskState.NotReachableAgentReceiving;
                 case ATCallCenterAgentSimpleState.WrapUp:
                     return ConsolidatedTeamDeskState.NotReachableAgentOnWrapUp;
+                case ATCallCenterAgentSimpleState.Available:
+                    return ConsolidatedTeamDeskState.Present;
                 default:
                     Log.Common.ERROR($"ConsolidatedTeamDeskStateConverter returns -1:  ProcessState = {a_state}");
                     return "-1";
