@@ -279,10 +279,7 @@ namespace CALBEREL.XPhone.Classes
 					maxIntersection = intersectedRect.Width;
 				}
 
-				if (!intersectedRect.IsEmpty)
-				{
-					monitor.Intersection = intersectedRect;
-				}
+				monitor.Intersection = intersectedRect;
 			}
 			return maxIntersection;
 		}
