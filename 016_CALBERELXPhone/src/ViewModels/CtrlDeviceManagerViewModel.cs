@@ -1283,7 +1283,7 @@ namespace CALBEREL.XPhone.ViewModels
 
                     // Null when initialization found no voicemail configuration; the empty checks
                     // below then keep any rule from being read as Mailbox.
-                    var currentVoicemailNumber = CurrentVoicemailNumbers.FirstOrDefault();
+                    var currentVoicemailNumber = CurrentVoicemailNumbers?.FirstOrDefault();
 
                     if (forwardingRules != null && forwardingRules.Any())
                     {
