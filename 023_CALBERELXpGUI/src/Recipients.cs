@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
@@ -740,7 +741,7 @@ namespace CALBEREL.XpGUI
 				if (Clipboard.ContainsData("CALBEREL.XpFaxDotNet.RecipientInfos"))
 				{
 					byte[] convertedBytes = Convert.FromBase64String((string) Clipboard.GetData("CALBEREL.XpFaxDotNet.RecipientInfos"));
-					BinaryFormatter deserializeFormatter = new BinaryFormatter();
+					BinaryFormatter deserializeFormatter = new BinaryFormatter() { Binder = new RecipientInfosBinder() };
 					using (MemoryStream ms = new MemoryStream(convertedBytes))
 					{
 						List<RecipientInfo> recipientInfos = (deserializeFormatter.Deserialize(ms) as List<RecipientInfo>);
@@ -1798,5 +1799,21 @@ namespace CALBEREL.XpGUI
 		/// <returns>Win32 API result: the value of the requested capability.</returns>
 		[DllImport("gdi32.dll")]
 		private static extern int GetDeviceCaps(IntPtr hdc, int nIndex);
+
+		/// <summary>
+		/// Lets pasted clipboard data bring only the recipient list and the suite's own types (the recipients' data).
+		/// </summary>
+		private sealed class RecipientInfosBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, false);
+				if (type == typeof(List<RecipientInfo>) || (null != type && type.FullName.StartsWith("CALBEREL.")))
+				{
+					return type;
+				}
+				throw new SerializationException(typeName);
+			}
+		}
 	}
 }

@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using CALBEREL.XpGUI;
@@ -64,6 +68,33 @@ namespace WinFormsTools.Tests
 
                 Assert.Equal("Anna Berg", recipients.RecipientInfos.Single().DisplayText);
                 Assert.Equal("Anna Berg", ((FlowLayoutPanel)recipients.Controls[0]).Controls.OfType<Label>().Single().Text);
+            }
+        }
+
+        [Fact]
+        public void Recipients_pastes_copied_recipients_but_no_other_types_from_the_clipboard()
+        {
+            using (var form = new Form())
+            {
+                var recipients = new Recipients();
+                recipients.RecipientAdding += (s, e) => e.DisplayText = e.Data.ToString();
+                form.Controls.Add(recipients);
+                form.Show();
+                recipients.AddEntry(new RecipientInfo("040 5678"));
+                void Call(string a_method) =>
+                    typeof(Recipients).GetMethod(a_method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(recipients, null);
+                Call("SelectAllEntries");
+                Call("CopyToClipboard");
+                Call("InsertFromClipboard");
+                Assert.Equal(new[] { "040 5678" }, recipients.RecipientInfos.Select(i => i.DisplayText));
+
+                using (var ms = new MemoryStream())
+                {
+                    new BinaryFormatter().Serialize(ms, new List<RecipientInfo> { new RecipientInfo(new Version(1, 2)) });
+                    Clipboard.SetData("CALBEREL.XpFaxDotNet.RecipientInfos", Convert.ToBase64String(ms.ToArray()));
+                }
+                Call("InsertFromClipboard");
+                Assert.Equal(new[] { "040 5678" }, recipients.RecipientInfos.Select(i => i.DisplayText));
             }
         }
 
