@@ -26,8 +26,8 @@ namespace CALBEREL.Atlas.VDir.VDSearchService
 
         public RfcFilter CreateFilterForUris(ATUri[] a_uris, VDEndpointBase a_endpoint, VDCRequest a_request)
         {
-            // The and-condition selects the AndRule for the outer nested filter; the or-condition, and
-            // as VDCRequest's default no condition, selects the OrRule.
+            // The and-condition selects the AndRule for the outer nested filter; the or-condition, or
+            // no condition (VDCRequest's default), selects the OrRule.
             var useOrCondition = (a_request.MatchMode & VDCMatchMode.AndUriCombination) != VDCMatchMode.AndUriCombination;
             var multiValueSearch = a_uris.Length > 1;
             var filter = new RfcFilter();
