@@ -107,13 +107,12 @@ namespace CALBEREL.Atlas.ContactList
 					Cache.GroupOrder = groupOrder;
 					Cache.TeamGroupOrder = teamGroupOrder;
 
+					// Duplicates are removed before the rebuild, so a repeated id lists its group once.
+					Cache.RemoveGroupOrderDuplicates();
+
 					// Always refresh from cache
 					Groups.Clear();
 					AddToInternalGroupsFromCache();
-
-					// Duplicates are removed after the rebuild, so the application list is built
-					// from the order exactly as the server sent it.
-					Cache.RemoveGroupOrderDuplicates();
 
 					currentTimestamp = Cache.Timestamp;
 
@@ -229,11 +228,11 @@ namespace CALBEREL.Atlas.ContactList
 					else
 						Cache.TeamGroupOrder = groupOrder;
 
+					Cache.RemoveGroupOrderDuplicates();
+
 					// Always refresh from cache
 					Groups.Clear();
 					AddToInternalGroupsFromCache();
-
-					Cache.RemoveGroupOrderDuplicates();
 
 					currentTimestamp = Cache.Timestamp;
 

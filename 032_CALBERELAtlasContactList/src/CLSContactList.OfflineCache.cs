@@ -100,16 +100,13 @@ namespace CALBEREL.Atlas.ContactList
                     #region populate internal groups
 
                     // Groups is rebuilt from scratch after Cache.Groups is swapped, so it never
-                    // holds group objects from the previous cache.
+                    // holds group objects from the previous cache. Duplicates are removed from the
+                    // orders first, so a repeated id places its group once, at its first position.
+                    this.Cache.RemoveGroupOrderDuplicates();
                     this.Groups.Clear();
                     this.AddToInternalGroupsFromCache();
 
                     #endregion
-
-                    // Duplicates are removed after the positions are assigned. A repeated id has
-                    // already matched once in the position loop, and each later match gives the
-                    // same group a higher position and adds it to Groups again.
-                    this.Cache.RemoveGroupOrderDuplicates();
 
                     #region statistics
 

@@ -120,6 +120,24 @@ namespace Sdk.Tests
             }
         }
 
+        [Fact]
+        public async Task AGroupRepeatedInTheOrderIsListedOnce()
+        {
+            var server = SyncServer();
+            var data = Server("T1", new CLSGroup(Team, "Team"), new CLSGroup(Friends, "Friends"));
+            data.GroupOrder.Add(Team);
+            server.Handlers["Synchronize2Start"] = a => Task.FromResult(Tuple.Create(data, true));
+            using (var list = await Synced(TestConnectionState.Container<ICLContactListManagerContract, ICLContactListManagerCallbackContract>(server), new CCUserSettings()))
+            {
+                Assert.Equal(new[] { "Team", "Friends" }, Names(list));
+                ICLContactListManagerCallbackContract callback = list;
+                callback.OnMoveGroup(Tuple.Create("T2", "T1", new List<Guid> { Friends, Team, Friends }));
+                Assert.Equal(new[] { "Friends", "Team" }, Names(list));
+                callback.OnAddGroup2(TestConnectionState.Wire(new CLSAddGroupResult("T3", "T2", new CLSGroup(Shared, "Shared"), new List<Guid> { Shared, Friends, Shared, Team }, new List<Guid> { Team, Friends, Shared })));
+                Assert.Equal(new[] { "Shared", "Friends", "Team" }, Names(list));
+            }
+        }
+
         class RosterConfig : VDCConfig
         {
             public RosterConfig() : base(VDCProvider.Roster, ATGuid.NewGuid(), "Roster") { }
