@@ -141,11 +141,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
                 var contactPresenceCtrl = listBoxItem?.FindVisualChild<ContactPresence>();
                 if (contactPresenceCtrl != null && contactPresenceCtrl.IsHovered)
                 {
-                    // The items are cleared rather than replaced while the presence control is
-                    // hovered. The method returns false so callers know the new commands were not
-                    // applied.
-                    commandMenu.Initialize();
-                    commandMenu.ItemsSource = null;
+                    // The items are left as they are while the presence control is hovered. The
+                    // method returns false so callers know the new commands were not applied.
                     return false;
                 }
 
