@@ -141,6 +141,17 @@ namespace MainClient.Tests
             }
         }
 
+        [Fact]
+        public void Offering_the_contact_editor_groups_without_a_favourites_group_leaves_its_group_unselected()
+        {
+            var contact = XPContact.CreateFromUri(Master().Model, ATUri.Parse("tel:+49 711 4711"), "Anna Meier");
+            object extensions = typeof(VDCContact).GetProperty("Extensions").GetValue(contact.BaseContact);
+            extensions.GetType().GetMethod("Add").Invoke(extensions, new object[] { new VDCContactEditExtension(null) });
+            var editor = new CALBEREL.XPhone.ViewModel.Classes.ContactEditor(new XPContactEditor(contact, null));
+            editor.Groups = new[] { new CALBEREL.Atlas.ContactList.CLSGroup(Guid.NewGuid(), "Team") };
+            Assert.Null(editor.SelectedGroup);
+        }
+
         private static object CardData(XPContact a_contact)
         {
             Type type = typeof(XPContactCard).Assembly.GetType("CALBEREL.XPhone.Model.XPContactCardInitData", true);

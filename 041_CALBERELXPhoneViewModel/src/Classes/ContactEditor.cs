@@ -180,9 +180,8 @@ namespace CALBEREL.XPhone.ViewModel.Classes
 
 		private void SelectFavouriteGroup()
 		{
-			// First throws when the list has no favourite group, so a non-null Groups must contain
-			// one; a null list leaves the selection unchanged.
-			CLSGroup favourites = m_groups?.First((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroup.Feature.IsFavourites));
+			// A null list, or one without a favourite group, leaves the selection unchanged.
+			CLSGroup favourites = m_groups?.FirstOrDefault((CLSGroup a_g) => a_g.Features.HasFlag(CLSGroup.Feature.IsFavourites));
 			if (favourites != null)
 			{
 				SelectedGroup = favourites;
