@@ -127,8 +127,8 @@ namespace CALBEREL.ClientSync.EWS
         }
 
         /// <summary>
-        /// Values are not XML-escaped, so an Email or UserName containing '&lt;' or '&amp;' makes
-        /// FromXml fail on read-back.
+        /// Values are XML-escaped, so an Email or UserName containing '&lt;' or '&amp;' reads back
+        /// unchanged through FromXml.
         /// </summary>
         public string ToXml()
         {
@@ -317,7 +317,7 @@ namespace CALBEREL.ClientSync.EWS
         protected static void AddNode(StringBuilder sb, string a_name, string a_value)
         {
             // A null value is written as an empty element, which reads back as null.
-            string value = a_value ?? "";
+            string value = System.Security.SecurityElement.Escape(a_value ?? "");
             sb.AppendLine("<" + a_name + ">" + value + "</" + a_name + ">");
         }
 

@@ -123,6 +123,16 @@ namespace EwsSync.Tests
         }
 
         [Fact]
+        public void SavedUserDataKeepsANameWithAnAmpersand()
+        {
+            var data = new EWSCalendarUserData { Email = "r&d@example.test", UserName = "Smith & Jones" };
+            Assert.True(EWSCalendarUserDataFunctions.WriteCalendarUserData(Dir, "user.xml", data, null));
+            EWSCalendarUserData read = EWSCalendarUserDataFunctions.ReadCalendarUserData(Dir, "user.xml", null);
+            Assert.Equal("Smith & Jones", read?.UserName);
+            Assert.Equal("r&d@example.test", read.Email);
+        }
+
+        [Fact]
         public void ServiceProviderFollowsTheAuthTypeOfTheUserData()
         {
             Assert.True(File.Exists(CalendarFile));

@@ -89,6 +89,13 @@ namespace M365Sync.Tests
             Assert.Equal(requests, s_standIn.Requests.Count);
         }
 
+        [Fact]
+        public void UserDataXmlKeepsAnAddressWithAnAmpersand()
+        {
+            var data = new CALBEREL.XPhone.ClientSync.Calendar.ClientSyncCalendarUserData { Email = "r&d@example.test" };
+            Assert.Equal("r&d@example.test", CALBEREL.XPhone.ClientSync.Calendar.ClientSyncCalendarUserData.FromXml(data.ToXml())?.Email);
+        }
+
         class Pushes : ICalendarSynchronizerCallback
         {
             public readonly List<CalendarAppointmentListData> Lists = new List<CalendarAppointmentListData>();

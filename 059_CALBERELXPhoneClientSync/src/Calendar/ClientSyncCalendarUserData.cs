@@ -181,8 +181,8 @@ namespace CALBEREL.XPhone.ClientSync.Calendar
 
 
         /// <summary>
-        /// Values are added as raw text, so a TenantId or Email that contains markup characters
-        /// produces XML that FromXml cannot read.
+        /// Values are XML-escaped, so a TenantId or Email that contains markup characters reads
+        /// back unchanged through FromXml.
         /// </summary>
         public String ToXml()
         {
@@ -349,7 +349,7 @@ namespace CALBEREL.XPhone.ClientSync.Calendar
 
         protected static void AddNode(StringBuilder sb, string a_name, string a_value)
         {
-            string t_strValue = a_value ?? "";
+            string t_strValue = System.Security.SecurityElement.Escape(a_value ?? "");
             sb.AppendLine("<" + a_name + ">" + t_strValue + "</" + a_name + ">");
         }
 
