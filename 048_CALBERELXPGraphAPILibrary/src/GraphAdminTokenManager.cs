@@ -38,6 +38,7 @@ namespace CALBEREL.XPGraphAPILibrary
 
         GraphPermissionsScope m_graphAppPermissionsScope;
 
+        GraphCredentials m_graphAppCredentials;
         GraphCredentials m_currAppInfo;
         GraphAdminAccessToken m_currentToken;
 
@@ -109,6 +110,7 @@ namespace CALBEREL.XPGraphAPILibrary
         {
             Guid = ATGuid.NewGuid();
 
+            m_graphAppCredentials = a_graphAppCredentials;
             m_currAppInfo = a_graphAppCredentials;
             m_graphAppPermissionsScope = a_requiredPermissions;
             DoReactOnAppPoolEvents = a_DoReactOnAppPoolEvents;
@@ -218,16 +220,17 @@ namespace CALBEREL.XPGraphAPILibrary
                 // dispose temporarily the app info
                 m_currAppInfo = null;
                 m_currentToken = null;
+                m_currAppInfo = m_graphAppCredentials;
 
                 if (m_currAppInfo is null)
                 {
-                    Log.GraphAPI.TRACE(() => $"GraphAdminTokenManager.AcquireAppCredentials {ResX.Ids_Log_GraphAdminTokenManager_acquiring_AppCredentials_successObj(Guid, a_domain)}");
+                    Log.GraphAPI.TRACE(() => $"GraphAdminTokenManager.AcquireAppCredentials {ResX.Ids_Log_GraphAdminTokenManager_acquiring_AppCredentials_failedObj(Guid, a_domain)}");
 
                     return false;
                 }
                 else
                 {
-                    Log.GraphAPI.TRACE(() => $"GraphAdminTokenManager.AcquireAppCredentials  {ResX.Ids_Log_GraphAdminTokenManager_acquiring_AppCredentials_failed(Guid, a_domain)}");
+                    Log.GraphAPI.TRACE(() => $"GraphAdminTokenManager.AcquireAppCredentials  {ResX.Ids_Log_GraphAdminTokenManager_acquiring_AppCredentials_success(Guid, a_domain)}");
                 }
 
                 return true;

@@ -21,5 +21,15 @@ namespace M365Sync.Tests
             var ex = Assert.Throws<CALBEREL.XPGraphAPILibrary.AppPoolNotInitializedException>(() => manager.ForceChangeApp("contoso.example"));
             Assert.Equal("ids_ex_GraphAdminTokenManager_not_initialized " + manager.Guid, ex.Message);
         }
+
+        // A forced change of app keeps the credentials the manager was given, so a token can be fetched again.
+        [Fact]
+        public void Forced_app_change_keeps_the_given_credentials()
+        {
+            var app = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CALBEREL.XPGraphAPILibrary.Access.GraphCredentials));
+            var manager = new CALBEREL.XPGraphAPILibrary.GraphAdminTokenManager((CALBEREL.XPGraphAPILibrary.Access.GraphCredentials)app, null);
+            manager.Initialize();
+            Assert.True(manager.ForceChangeApp("contoso.example"));
+        }
     }
 }
