@@ -374,6 +374,7 @@ namespace CALBEREL.Atlas.Visualization.Config.Server
                                                              ParamPublishServer,
                                                              ParamUrlDocumentation,
                                                              ParamUrlMobile,
+                                                             ParamUrlWebClientApi,
                                                              ParamUrlUMSettings,
                                                              ParamUrlReverseProxy,
                                                              ParamUrlWebMeeting,
