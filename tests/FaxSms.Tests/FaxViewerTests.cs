@@ -68,6 +68,19 @@ namespace FaxSms.Tests
         }
 
         [Fact]
+        public void DitherLeavesOnlyBlackAndWhite()
+        {
+            var page = new Bitmap(2, 2);
+            page.SetResolution(204, 196);
+            for (int i = 0; i < 4; i++)
+                page.SetPixel(i % 2, i / 2, Color.FromArgb(100, 100, 100));
+            var render = typeof(XpFaxView).Assembly.GetType("CALBEREL.XpFaxViewDotNet.Imaging.FloydSteinberg").GetMethod("Render");
+            var dithered = (Bitmap)render.Invoke(null, new object[] { page, (byte)127 });
+            for (int i = 0; i < 4; i++)
+                Assert.Contains(dithered.GetPixel(i % 2, i / 2).R, new byte[] { 0, 255 });
+        }
+
+        [Fact]
         public void ExitsWithoutUsableArgument()
         {
             // In a process of its own: Application.Exit() ends every message loop of the process that calls it.

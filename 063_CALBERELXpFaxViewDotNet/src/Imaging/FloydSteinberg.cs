@@ -65,9 +65,9 @@ namespace CALBEREL.XpFaxViewDotNet.Imaging
 						}
 					}
 
-					for (x = 0; x < width; x++)
+					for (y = 0; y < height; y++)
 					{
-						for (y = 0; y < height; y++)
+						for (x = 0; x < width; x++)
 						{
 							pos = (x * 4) + (y * pixelSizeOriginal);
 
