@@ -306,19 +306,19 @@ namespace CALBEREL.Atlas.MsTeams
 
         public async Task StopAsync()
         {
-            try
+            lock (m_startStopLock)
             {
-                lock (m_startStopLock)
+                if (m_stopPending)
                 {
-                    if (m_stopPending)
-                    {
-                        return;
-                    }
-
-                    m_stopPending = true;
-                    m_stopTokenSource.Cancel();
+                    return;
                 }
 
+                m_stopPending = true;
+                m_stopTokenSource.Cancel();
+            }
+
+            try
+            {
                 ConnectionState = ATConnectionState.Disconnecting;
 
                 // Holding the authentication lock keeps any authentication from running during

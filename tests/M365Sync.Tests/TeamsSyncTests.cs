@@ -91,6 +91,28 @@ namespace M365Sync.Tests
         }
 
         [Fact]
+        public void SecondStopDuringAStopLeavesTheFirstToFinish()
+        {
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\CALBEREL\xp4teams")) key.SetValue("EnableProxy", 0);
+            try
+            {
+                var teams = new TeamsConnection(new TeamsLog(XP4TeamsLogEntry.Sources.TeamsConnection));
+                teams.Start(IntPtr.Zero, TeamsUserToken());
+                for (int i = 0; i < 300 && teams.ConnectionState != ATConnectionState.Connected; i++)
+                    Thread.Sleep(100);
+                Assert.True(teams.SetEndpointPresenceAsync((TeamsConnection.Availabilities.Available, TeamsConnection.Activities.Available)).Result);
+
+                // the first stop removes the endpoint at the service while the second comes in
+                System.Threading.Tasks.Task.WaitAll(teams.StopAsync(), teams.StopAsync());
+                Assert.Equal(ATConnectionState.NotConnected, teams.ConnectionState);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\CALBEREL\xp4teams", false);
+            }
+        }
+
+        [Fact]
         public void XPhoneDndIsSentAsTeamsPresence()
         {
             Func<string[]> reports = () => s_standIn.Reports.ToArray();
