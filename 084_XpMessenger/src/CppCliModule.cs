@@ -1529,9 +1529,8 @@ internal partial class CppCliModule {
                         }
                         catch (OutOfMemoryException) {
                             // If the doubling reallocation fails, it retries with a small growth
-                            // of 8 bytes. That is only two slots, yet the count is raised by 4.
-                            // The list size then no longer matches the bytes allocated.
-                            IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)*__pexit_list_size * 4 + 8));
+                            // of 16 bytes, four slots, matching the count raised by 4 below.
+                            IntPtr grown = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)*__pexit_list_size * 4 + 16));
                             // The end pointer is rebased using the old begin and end, both read
                             // before begin is overwritten. Swapping these two lines would compute
                             // the offset against the new block.
