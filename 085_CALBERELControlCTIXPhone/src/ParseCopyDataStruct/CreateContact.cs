@@ -26,7 +26,7 @@ namespace CALBEREL.ControlCTI.XPhone.ParseCopyDataStruct
 				XPDB_EMail_Weitere = a_vdcContact.EMail3?.GetValueOrDefault().ToString() ?? "", // EMail3
 				XPDB_Fax = a_vdcContact.CnoFax?.GetValueOrDefault().ToString().Replace("tel:", "") ?? "", // FaxNumber
 				XPDB_Fax_Privat = a_vdcContact.CnoFax2?.GetValueOrDefault().ToString() ?? "", // FaxNumber2
-				XPDB_Firma = a_vdcContact.CnoCompany?.GetValueOrDefault().ToString() ?? "", // Company
+				XPDB_Firma = a_vdcContact.Company?.GetValueOrDefault() ?? "", // Company
 				XPDB_Geburtstag = a_vdcContact.Birthday?.GetValueOrDefault().ToString() ?? "", // Birthday
 				XPDB_Land = a_vdcContact.Country?.GetValueOrDefault() ?? "", // Country
 				XPDB_Name = a_vdcContact.Name?.GetValueOrDefault() ?? "", // Name
