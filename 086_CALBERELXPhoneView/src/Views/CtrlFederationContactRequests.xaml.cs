@@ -336,11 +336,18 @@ public class CtrlFederationContactRequestsAutomationPeer : UserControlAutomation
     }
 
     /// <summary>
-    /// This mirrors UpdateAccessibilityProperties, so the default name and the name restored after
+    /// The name set on the control comes first, so an announcement is read. Without one this
+    /// mirrors UpdateAccessibilityProperties, so the default name and the name restored after
     /// an announcement use the same text.
     /// </summary>
     protected override string GetNameCore()
     {
+        string name = AutomationProperties.GetName(_owner);
+        if( !string.IsNullOrEmpty(name) )
+        {
+            return name;
+        }
+
         int count = _owner.UnProccessedListbox?.Items?.Count ?? 0;
         
         if( count == 0 )
