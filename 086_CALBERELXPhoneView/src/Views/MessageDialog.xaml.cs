@@ -429,12 +429,12 @@ namespace CALBEREL.XPhone.View.Views
                         Keyboard.Focus(FirstButton);
                     }
                 }
-                else if (focusedElement == FirstButton)
+                else if (focusedElement == SecondButton)
                 {
-                    if (this.SecondButton.Visibility == Visibility.Visible)
+                    if (this.FirstButton.Visibility == Visibility.Visible)
                     {
-                        this.SecondButton.Focus();
-                        Keyboard.Focus(SecondButton);
+                        this.FirstButton.Focus();
+                        Keyboard.Focus(FirstButton);
                     }
                     else
                     {
@@ -442,7 +442,7 @@ namespace CALBEREL.XPhone.View.Views
                         Keyboard.Focus(MessageText);
                     }
                 }
-                else if (focusedElement == SecondButton)
+                else if (focusedElement == FirstButton)
                 {
                     MessageText?.Focus();
                     Keyboard.Focus(MessageText);
