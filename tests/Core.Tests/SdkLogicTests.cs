@@ -379,5 +379,15 @@ namespace Core.Tests
             source.Add(3);
             Assert.Equal(new[] { "#1", "#2", "#3" }, view.ToList());
         }
+
+        [Fact]
+        public void Auto_dispatcher_registered_again_for_a_type_replaces_the_first()
+        {
+            var second = new SynchronizationContext();
+            ATModelServices.EnableAutoDispatcher<SdkLogicTests>(new SynchronizationContext());
+            ATModelServices.EnableAutoDispatcher<SdkLogicTests>(second);
+            Assert.True(ATModelServices.UseDispatcher<SdkLogicTests>(out var used));
+            Assert.Same(second, used);
+        }
     }
 }

@@ -78,7 +78,7 @@ namespace CALBEREL.Atlas.Model
 			// Storing null is allowed and means "use UIDispatcher at lookup time"; a later call
 			// for the same type overwrites the earlier entry.
 			m_dispatcher.AddOrUpdate(typeof(TPropertySource), a_dispatcher,
-				(t1, d) => { return d; });
+				(t1, d) => { return a_dispatcher; });
 		}
 
 		/// <summary>
