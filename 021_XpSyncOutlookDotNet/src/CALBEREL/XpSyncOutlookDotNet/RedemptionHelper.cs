@@ -89,12 +89,12 @@ namespace CALBEREL.XpSyncOutlookDotNet
                     {
                         if (Marshal.IsComObject(r))
                         {
-                            Marshal.ReleaseComObject(r);
+                            ATMarshalHelper.ReleaseComObjectSafe(r);
                         }
 
                         if (Marshal.IsComObject(returnval))
                         {
-                            Marshal.ReleaseComObject(returnval);
+                            ATMarshalHelper.ReleaseComObjectSafe(returnval);
                         }
 
                         Dispose();
