@@ -53,5 +53,19 @@ namespace AddIns.Tests
             Assert.Equal(eSendTimeOption.AtSpecificTime, result.Settings.SendTimeOptions);
             Assert.Equal(sendTime, result.Settings.SendTime);
         }
+
+        [Fact]
+        public void Settings_round_trip_through_the_binary_formatter_with_their_cover_page()
+        {
+            var settings = new WordFaxSettings { Subject = "Offer" };
+            settings.CoverPage.FieldNames.Add(CoverPageSettings.FIELD_COMPANY, "Firma");
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            var stream = new System.IO.MemoryStream();
+            formatter.Serialize(stream, settings);
+            stream.Position = 0;
+            var copy = (WordFaxSettings)formatter.Deserialize(stream);
+            Assert.Equal("Offer", copy.Subject);
+            Assert.Equal("Firma", copy.CoverPage.FieldNames[CoverPageSettings.FIELD_COMPANY]);
+        }
     }
 }

@@ -6,6 +6,7 @@ namespace CALBEREL.Component.contracts.Fax
     /// <summary>
     /// Cover page choice for a fax: a message, the cover page document and a map of field names.
     /// </summary>
+    [Serializable]
     public class CoverPageSettings : ICloneable
     {
         #region public fields
