@@ -217,10 +217,9 @@ namespace CALBEREL.XPGraphAPILibrary
         {
             lock (m_tokenLock)
             {
-                // dispose temporarily the app info
-                m_currAppInfo = null;
-                m_currentToken = null;
+                // take the given app info again, without its token
                 m_currAppInfo = m_graphAppCredentials;
+                m_currentToken = null;
 
                 if (m_currAppInfo is null)
                 {
