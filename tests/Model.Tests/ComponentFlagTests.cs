@@ -68,6 +68,14 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void TheFaxKeywordForNumbersCountsTheFaxNumbers()
+        {
+            var numbers = new[] { new XPCallNumber("+49 7031 1", XPCallNumberType.Fax), new XPCallNumber("+49 7031 2", XPCallNumberType.Office) };
+
+            Assert.Equal(1, new XPCallNumbersFilterConverter().Convert(numbers, typeof(int), "faxAsNumber", null));
+        }
+
+        [Fact]
         public void OnlyMissedAndOutgoingCallsShowTheirDuration()
         {
             string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(

@@ -74,9 +74,8 @@ namespace CALBEREL.XPhone.Model.Converter
                      lazyList.Value.Add(new XPCallNumber(ResX.Ids_ContactFinder_NoFaxNumbers , XPCallNumberType.Fax , XPCallNumberDisplayFormat.Default , null , null));
                   }
 
-                  // Returns the filtered list despite the name, unlike the callable variant, which
-                  // returns a count.
-                  return numbers.Where(p => p.IsFax);
+                  // Counts again after the possible placeholder, as the callable variant does.
+                  return numbers.Count(p => p.IsFax);
 
                case "voicemail":
                   return numbers.Where(p => p.IsVoicemail);
