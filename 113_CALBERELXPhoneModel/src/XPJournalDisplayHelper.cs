@@ -713,8 +713,8 @@ namespace CALBEREL.XPhone.Model
     private static void InitComStateToDescriptionDictionary()
     {
       // When filters share states, later calls overwrite earlier ones, so the order of calls
-      // decides which description wins. The Fax filter is applied twice, and its second pass
-      // overrides both FaxOut descriptions for any states they share.
+      // decides which description wins. All fax states first take the received-fax text, the
+      // sent and failed faxes then take their own, and the incoming fax filter comes after them.
       var dict = new Dictionary<ATComStateEnum, ATResourceString>();
       AddDescriptionToDict(dict,
         JournalEnumConverter.InitComStatesByFilter(JournalFilterType.VoiceMissed),
@@ -741,7 +741,7 @@ namespace CALBEREL.XPhone.Model
         ResX.Ids_Journal_SendedFaxDescrObj);
 
       AddDescriptionToDict(dict,
-        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.GroupFax),
+        JournalEnumConverter.InitComStatesByFilter(JournalFilterType.FaxIncoming),
         ResX.Ids_Journal_ReceivedFaxDescrObj);
 
       AddDescriptionToDict(dict,

@@ -85,5 +85,16 @@ namespace Model.Tests
             Assert.Contains("ids_Duration", Line(ATComStateEnum.Outcall_Connect));
             Assert.Contains("ids_Duration", Line(ATComStateEnum.Incall_NoConnect));
         }
+
+        [Fact]
+        public void ASentOrFailedFaxIsNotDescribedAsReceived()
+        {
+            string Line(ATComStateEnum a_state) => XPJournalDateTimeAndDurationToDisplayStringConverter.GetDisplayString(
+                new JournalEntry { ComState = a_state, TimeStarted = DateTime.UtcNow });
+
+            Assert.StartsWith("ids_Journal_SendedFaxDescr,", Line(ATComStateEnum.OutFax_Success));
+            Assert.StartsWith("ids_Journal_SendedFaxErrorDescr,", Line(ATComStateEnum.OutFax_Error));
+            Assert.StartsWith("ids_Journal_ReceivedFaxDescr,", Line(ATComStateEnum.InFax_Success));
+        }
     }
 }
