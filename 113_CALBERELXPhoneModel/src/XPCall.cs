@@ -749,9 +749,10 @@ namespace CALBEREL.XPhone.Model
 
                 State                  =  a_call.State;
                 Flags                  =  a_call.Flags;
-                // HasFlag with a combined mask is true only if all three flags are set, not any
-                // one of them.
-                IsAssisted             =  a_call.Flags.HasFlag(enumCallStateFlags.CSA_ASSISTED | enumCallStateFlags.CSA_REDIRECTED | enumCallStateFlags.CSA_PICKUPED);
+                // Any one of the three assistance reasons makes the call assisted; the reason is a
+                // counted field, so it is masked and compared, not tested bit by bit.
+                var reason             =  a_call.Flags & enumCallStateFlags.CSA_REASON_MASK;
+                IsAssisted             =  reason == enumCallStateFlags.CSA_ASSISTED || reason == enumCallStateFlags.CSA_REDIRECTED || reason == enumCallStateFlags.CSA_PICKUPED;
                 // AssistedState is non-zero only for assisted calls; otherwise it is forced to 0.
                 AssistedState          =  IsAssisted ? EvaluateAssistedState(a_call.State, a_call.Flags2) : 0;
 

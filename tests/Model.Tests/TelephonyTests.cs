@@ -88,6 +88,23 @@ namespace Model.Tests
         }
 
         [Fact]
+        public void ARerouteCallKeepsItsAssistanceState()
+        {
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var telephony = Model.Create(XPComponentType.Telephony).GetComponent<XPComponentTelephony>();
+            var baseCall = new Mock<IATTCall>();
+            baseCall.SetupGet(c => c.State).Returns(enumCallStates.CS_CONNECTED);
+            baseCall.SetupGet(c => c.Flags).Returns(enumCallStateFlags.CSA_REDIRECTED);
+            baseCall.SetupGet(c => c.Flags2).Returns(enumCallStateFlags2.CSA2_ASSISTED_PENDING);
+            var call = (XPCall)Activator.CreateInstance(typeof(XPCall), flags, null, new object[] { telephony, baseCall.Object, null }, null);
+
+            typeof(XPCall).GetMethod("Update", flags).Invoke(call, new object[] { null });
+
+            Assert.True(call.IsAssisted);
+            Assert.Equal(enumCallStateFlags2.CSA2_LOCAL_CONNECT_PENDING, call.AssistedState);
+        }
+
+        [Fact]
         public async Task NoCallOnALineOutOfService()
         {
             var line = Line();
