@@ -17,5 +17,17 @@ namespace Telephony.Tests
 
             Assert.Equal(0.4, call.AnalyseSamples().Value.averages.avgLossRate, 6);
         }
+
+        [Fact]
+        public void AReadonlyAudioDeviceConfigTakesItsDefaultValues()
+        {
+            var defaults = new ATTAudioDeviceConfig("Headset", "mic-1", "Mic", "spk-1", "Speaker") { SpeakerVolume = 0.5f, EnableRingSignal = true };
+
+            var config = new ATTAudioDeviceConfig("Headset", "mic-1", "Mic", "spk-1", "Speaker", a_isReadonly: true, a_defaultValues: defaults);
+
+            Assert.True(config.IsReadonly);
+            Assert.Equal(0.5f, config.SpeakerVolume);
+            Assert.Equal(true, config.EnableRingSignal);
+        }
     }
 }

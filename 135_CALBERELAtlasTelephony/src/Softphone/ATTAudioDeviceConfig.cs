@@ -176,11 +176,11 @@ namespace CALBEREL.Atlas.Telephony.Softphone
                 this.Key = this.IsCustom ? CustomConfigKey : string.Format("{0}-{1}", this.CaptureID, this.RenderID);
             }
 
-            // Set before the settings are copied, because the settings setters check this flag.
-            this.IsReadonly = a_isReadonly;
-
             // With null defaults this does nothing, so the settings keep their getter defaults.
             DoResetOverrides(a_defaultValues);
+
+            // Set after the settings are copied, because the settings setters check this flag.
+            this.IsReadonly = a_isReadonly;
         }
 
 
