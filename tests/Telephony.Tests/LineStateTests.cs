@@ -6,6 +6,7 @@ using CALBEREL.Atlas.TPL;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony;
 using CALBEREL.Atlas.Telephony.APM;
+using CALBEREL.Atlas.Telephony.Authentication;
 using CALBEREL.Atlas.Telephony.Fmc;
 using CALBEREL.Atlas.Telephony.Softphone;
 using Unity;
@@ -97,6 +98,14 @@ namespace Telephony.Tests
 
             Assert.True(compare.Compare(first, second) < 0);
             Assert.Equal(Math.Sign(compare.Compare(first, other)), Math.Sign(compare.Compare(second, other)));
+        }
+
+        [Fact]
+        public void AnUnusedOrSkippedAuthenticationIsInactive()
+        {
+            Assert.True(ATTAuthenticationStatus.Unused.IsInactive());
+            Assert.True(ATTAuthenticationStatus.Skipped.IsInactive());
+            Assert.False(ATTAuthenticationStatus.Locked.IsInactive());
         }
     }
 }

@@ -44,7 +44,7 @@ namespace CALBEREL.Atlas.Telephony.Authentication
         /// <returns></returns>
         public static bool IsInactive(this ATTAuthenticationStatus a_status)
         {
-            return a_status == ATTAuthenticationStatus.Skipped || a_status == ATTAuthenticationStatus.Skipped;
+            return a_status == ATTAuthenticationStatus.Unused || a_status == ATTAuthenticationStatus.Skipped;
         }
     }
 }
