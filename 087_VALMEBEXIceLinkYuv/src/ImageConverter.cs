@@ -150,12 +150,12 @@ namespace VALMEBEX.IceLink.Yuv
 			// The result is forced to planar layout before the transformation attributes are
 			// cleared.
 			VideoBuffer outputBuffer = this.DoConvertToOutputFormat(workingBuffer).ToPlanar();
-			outputBuffer.ResetTransformationAttributes();
 
 			if (outputBuffer == null)
 			{
 				return;
 			}
+			outputBuffer.ResetTransformationAttributes();
 			
 			frame.AddBuffer(outputBuffer);
 			
