@@ -762,6 +762,9 @@ namespace CALBEREL.Atlas.Telephony.Softphone.IceLinkV3
                 try { wasapi.StopRecording(); wasapi.Dispose(); }
                 catch { }
             }
+
+            // The next capture sets up buffers and conversion anew for its own wave format.
+            WasapiInBuffer = null;
         }
         #endregion
     }

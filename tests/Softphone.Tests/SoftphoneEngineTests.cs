@@ -222,6 +222,36 @@ namespace Softphone.Tests
             }
         }
 
+        /// <summary>
+        /// A capture device that takes over from one of another wave format is set up for its own format: after a
+        /// 32-bit float microphone, one that gives the output format itself passes its data on as it is.
+        /// </summary>
+        [Fact]
+        public void ANewCaptureDeviceIsSetUpForItsOwnWaveFormat()
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var generator = typeof(NASource).Assembly.GetType("CALBEREL.Atlas.Telephony.Softphone.IceLinkV3.NASignalGenerator");
+            var output = new NAudio.Wave.WaveFormat(48000, 16, 2);
+            using (var engine = new SoftphoneIceLink(null, true))
+            {
+                var source = new NASource(engine, new VALMEBEX.IceLink.AudioConfig(48000, 2)) { IsEnabled = true };
+                typeof(NASource).GetField("OutputWaveFormat", flags).SetValue(source, output); // as StartWasapi sets it
+                var raised = new List<byte[]>();
+                source.OnRaiseFrame += f => raised.Add(f.Buffer.DataBuffer.Data);
+                var data = new byte[1920];
+                foreach (var format in new[] { NAudio.Wave.WaveFormat.CreateIeeeFloatWaveFormat(48000, 2), output })
+                {
+                    // a device change stops the capture before the next device's capture reports its format
+                    typeof(NASource).GetMethod("StopWasapi", flags).Invoke(source, null);
+                    var device = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(generator);
+                    generator.GetField("m_waveFormat", flags).SetValue(device, format);
+                    typeof(NASource).GetField("WasapiIn", flags).SetValue(source, device);
+                    typeof(NASource).GetMethod("WasapiIn_DataAvailable", flags).Invoke(source, new object[] { device, new NAudio.Wave.WaveInEventArgs(data, data.Length) });
+                }
+                Assert.Same(data, raised.LastOrDefault());
+            }
+        }
+
         [Fact]
         public async Task OutgoingCallOffersAnswerConnectsAndHangUpEnds()
         {
