@@ -665,9 +665,11 @@ namespace CALBEREL.GetUMSettings.Atlas
 
 		public event Action<string> Out_Log_Error;
 		public event Action<string> Out_Log_Debug;
+		public event Action<bool> Out_Result;
 
 		public async void In_Execute(bool a_on)
 		{
+			var result = false;
 			try
 			{
 				var useExtraConnection = false;
@@ -698,9 +700,9 @@ namespace CALBEREL.GetUMSettings.Atlas
 					if (null != uCOutlook.Interface)
 						m_outlookClient = uCOutlook.Interface;
 
-				// If no interface was obtained, the indicator is left unchanged and nothing is
-				// logged.
-				m_outlookClient?.SetMWI(a_on);
+				// If no interface was obtained, the indicator is left unchanged, nothing is
+				// logged and the result is false.
+				result = m_outlookClient?.SetMWI(a_on) == true;
 
 
 				if (useExtraConnection)
@@ -710,6 +712,7 @@ namespace CALBEREL.GetUMSettings.Atlas
 			{
 				Out_Log_Error?.Invoke($@"{LogPrefix}.{System.Reflection.MethodBase.GetCurrentMethod().Name} {x}");
 			}
+			Out_Result?.Invoke(result);
 		}
 
 

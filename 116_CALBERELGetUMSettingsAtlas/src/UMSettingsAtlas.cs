@@ -38,6 +38,7 @@ namespace CALBEREL.GetUMSettings.Atlas
             _setMwi = new SetMWI();
             _setMwi.Out_Log_Debug += x => Fire_Out_Log_Debug(x);
             _setMwi.Out_Log_Error += x => Fire_Out_Log_Error(x);
+            _setMwi.Out_Result += x => Fire_Out_SetMWI_Result(x);
             _userSettings.Out_Log_Debug += x => Fire_Out_Log_Debug(x);
             _userSettings.Out_Log_Error += x => Fire_Out_Log_Error(x);
             ClientConnection.Out_Log_Debug += x => Fire_Out_Log_Debug(x);
