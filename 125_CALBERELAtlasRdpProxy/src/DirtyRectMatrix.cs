@@ -353,6 +353,11 @@ namespace CALBEREL.Atlas.RdpProxy
                 }
                 
                 dirtyCollectedRects = CollectDirtyTiles(out dirtyTileIds);
+
+                // Passing false keeps the tile bitmap caches valid between incremental snapshots.
+                // The reset runs under the same lock as the collection, so rects and full-frame
+                // requests that arrive while the tiles are encoded stay for the next snapshot.
+                Reset(false);
             }
 
             if(dirtyCollectedRects == null)
@@ -405,9 +410,6 @@ namespace CALBEREL.Atlas.RdpProxy
             {
                 a_dispatcher.DestroyJpegTurboCompressor(turboCompressor);
             }
-
-            // Passing false keeps the tile bitmap caches valid between incremental snapshots.
-            Reset(false);
 
             if (snapshot.Images.Count == 0)
             {
