@@ -467,7 +467,7 @@ namespace CALBEREL.Atlas.VDir.Contacts
                 {
                     task = ExecuteGetAdaptersInternalAsync().ContinueWith(t =>
                     {
-                        Log.INFO("Caching adapters: res={0}, task active={1}, status={2}", t.Result.Item2, m_adapterCache == task, t.Status);
+                        Log.INFO("Caching adapters: res={0}, task active={1}, status={2}", t.Status == TaskStatus.RanToCompletion && t.Result.Item2, m_adapterCache == task, t.Status);
 
                         using (new ATAutoLock(m_cacheLock))
                         {

@@ -89,6 +89,37 @@ namespace VDir.Tests
             public BranchConfig() : base(VDCProvider.VDir, ATGuid.NewGuid(), "Branch") { }
         }
 
+        private class OutlookConfig : VDCConfig
+        {
+            public OutlookConfig() : base(VDCProvider.Outlook, ATGuid.NewGuid(), "Outlook") { }
+        }
+
+        /// <summary>
+        /// An Outlook source whose store is not ready at the first question for its address books:
+        /// it throws then, and answers with one book afterwards.
+        /// </summary>
+        private class StoreNotReadySearch : IVDCSearch, IVDCFactory
+        {
+            private int m_calls;
+            public event EventHandler<EventArgs> OnAdaptersChanged { add { } remove { } }
+            public VDCProvider Provider => VDCProvider.Outlook;
+            public int Priority => 0;
+            public bool IsInService => true;
+            public VDCEditCaps EditCapabilities => VDCEditCaps.Empty;
+            public Task<List<IVDCAdapter>> GetAdaptersAsync() =>
+                ++m_calls == 1 ? throw new InvalidOperationException("store not ready") : Task.FromResult(new List<IVDCAdapter> { Book("Contacts", 0) });
+            public Task<VDCSearchResponse> SearchAsync(ATUri a_searchValue, VDCRequest a_request, VDCCategory a_category, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<VDCSearchResponse> SearchAsync(ATUri a_searchValue, VDCRequest a_request, IReadOnlyList<IVDCAdapter> a_adaptersToSearch = null, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<VDCSearchResponse> SearchAsync(ATUri[] a_searchValue, VDCRequest a_request, VDCCategory a_category, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<VDCSearchResponse> SearchAsync(ATUri[] a_searchValue, VDCRequest a_request, IReadOnlyList<IVDCAdapter> a_adaptersToSearch = null, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<VDCSearchResponse> SearchFulltextAsync(string a_text, VDCRequest a_request, IReadOnlyList<IVDCAdapter> a_adaptersToSearch = null, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<VDCSearchResponse> SearchFulltextAsync(string a_text, VDCRequest a_request, VDCCategory a_category, System.Threading.CancellationToken? a_cancellationToken = null, IProgress<IReadOnlyList<VDCContact>> a_progress = null) => throw new NotSupportedException();
+            public Task<IVDCEdit> CreateEditAsync() => Task.FromResult<IVDCEdit>(null);
+            public IVDCSearch CreateSearch(VDCConfig a_config, IUnityContainer a_unity) => this;
+            public IVDCEdit CreateEdit(VDCConfig a_config, IUnityContainer a_unity) => null;
+            public void Dispose() { }
+        }
+
         private static VDSAdapterInfo Book(string a_name, int a_priority) =>
             new VDSAdapterInfo(ATGuid.NewGuid(), VDCCategory.Common, a_name, a_name, 1, "ODBC", VDCProvider.VDir, "VDir", a_priority, string.Empty, string.Empty);
 
@@ -139,6 +170,20 @@ namespace VDir.Tests
                 Assert.Same(VDCSearchResponse.Empty, await search.SearchFulltextAsync(null));
                 Assert.Equal(VDCSearchState.Error, (await search.SearchFulltextAsync("meier", null, new IVDCAdapter[0])).State);
                 Assert.Equal(searches, DirectoryServerStandIn.Searches);
+            }
+        }
+
+        [Fact]
+        public async Task AddressBooksAreAskedAgainAfterASourceFailedToListThem()
+        {
+            var outlook = new StoreNotReadySearch();
+            using (var search = new ContactSearch())
+            {
+                Assert.True(search.Init(new List<VDCConfig> { new OutlookConfig() }, new UnityContainer(), new IVDCFactory[] { outlook }));
+
+                // The failed first answer is not kept: the next question reaches the source again.
+                Assert.Empty(await search.GetAdaptersAsync());
+                Assert.Equal(new[] { "Contacts" }, (await search.GetAdaptersAsync()).Select(a => a.Name));
             }
         }
     }
