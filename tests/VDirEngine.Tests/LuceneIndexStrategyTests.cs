@@ -103,6 +103,60 @@ namespace VDirEngine.Tests
             adapter.Strategy.Deactivate();
         }
 
+        /// <summary>
+        /// An index update that ends while a search hands out its hits does not cut that search
+        /// short: it still reads every hit of the index it started on.
+        /// </summary>
+        [Fact]
+        public void SearchReadsAllHitsWhileAnUpdateRefreshesTheIndex()
+        {
+            TestEnvironment.UseTempLocalData();
+            VDTelephonyServices.Init(TestEnvironment.CreateClientConfig());
+            TestContacts.Data = SampleContacts();
+
+            var vdir = new VirtualDirectory(new VDDirectorySerial("LOCAL"));
+            var adapter = new TestLocalAdapter(vdir);
+            var serial = new TestLocalAdapterConfig(vdir).GetConfiguration();
+            serial.Name = "Local";
+            adapter.SetConfiguration(serial);
+            adapter.BeginInitialize();
+            adapter.Strategy.Activate();
+
+            var watch = Stopwatch.StartNew();
+            while (adapter.Strategy.LastIndexUpdate == null && watch.Elapsed < TimeSpan.FromSeconds(30))
+            {
+                Thread.Sleep(100);
+            }
+            Assert.NotNull(adapter.Strategy.LastIndexUpdate);
+
+            var worker = adapter.IndexStrategy.GetSearchWorker();
+            int hits = 0;
+            worker.OnNewResult += (w, entry) =>
+            {
+                if (Interlocked.Increment(ref hits) > 1) return;
+                // A new scan of the source ends and refreshes the index before the next hit is read.
+                var lastUpdate = adapter.Strategy.LastIndexUpdate;
+                adapter.Strategy.UpdateIndex();
+                var scan = Stopwatch.StartNew();
+                while (adapter.Strategy.LastIndexUpdate == lastUpdate && scan.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    Thread.Sleep(20);
+                }
+            };
+            worker.Execute(new List<RfcSearchRequest> { new RfcSearchRequest(adapter.DN, LdapConnection.SCOPE_SUB, LdapSearchConstraints.DEREF_ALWAYS, 0, 30, false,
+                                                                             new RfcFilter("(sn=*)"), new[] { "sn" }, VDPrincipal.Anonymous, adapter.DialParamGuid) });
+            watch.Restart();
+            while (worker.State == VDSearchWorker_State.Working && watch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(20);
+            }
+            Assert.Equal(3, hits);
+            Assert.Equal(string.Empty, worker.GetErrorMsg());
+
+            adapter.Strategy.Deactivate();
+            adapter.BeginDeinitialize();
+        }
+
         internal static List<RfcSearchResultEntry> Search(VDAdapterBase a_adapter, string a_filter)
         {
             var results = new List<RfcSearchResultEntry>();

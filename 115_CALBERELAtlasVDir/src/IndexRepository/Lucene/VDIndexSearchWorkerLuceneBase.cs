@@ -218,40 +218,39 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.Lucene
                     // A size limit of 0 means unlimited, so every hit is requested.
                     docs = indexSearcher.Search(query, a_sizeLimit != 0 ? a_sizeLimit : int.MaxValue);
                     m_durationIndex.Stop();
+
+                    foreach (var document in docs.ScoreDocs)
+                    {
+                        // A cancel request is checked before each hit, so the remaining hits are
+                        // dropped and false is returned without a fuzzy retry.
+                        if (State == VDSearchWorker_State.Canceled) { return false; }
+                        if (resultCounter >= a_sizeLimit && a_sizeLimit != 0) { break; }
+
+                        // get the lucene document out of the index 
+                        Document luceneDocument = indexSearcher.Doc(document.Doc);
+
+                        // get the entry id to translate back to vd store format
+
+                        string entryId = luceneDocument.Get(m_columnEntryId);
+                        // Hits without an entry id cannot become a DN, so they are skipped and not
+                        // counted toward the limit.
+                        if (!string.IsNullOrEmpty(entryId))
+                        {
+                            var entry = CreateResultEntry(a_request, a_attributesToReturn, luceneDocument, entryId, a_setFuzzyMatchFlag);
+
+                            // raise the event for attribute returning
+                            if (OnNewResult != null) { OnNewResult(this, entry); }
+
+                            resultCounter++;
+                        }
+                    }
                 }
                 finally
                 {
                     if (indexSearcher != null)
                     {
-                        // The searcher goes back to the repository before the hits are read, yet
-                        // indexSearcher.Doc is still called on it below.
+                        // The searcher goes back to the repository only after its hits are read.
                         m_repository.ReleaseIndexSearcher(indexSearcher);
-                    }
-                }
-
-                foreach (var document in docs.ScoreDocs)
-                {
-                    // A cancel request is checked before each hit, so the remaining hits are
-                    // dropped and false is returned without a fuzzy retry.
-                    if (State == VDSearchWorker_State.Canceled) { return false; }
-                    if (resultCounter >= a_sizeLimit && a_sizeLimit != 0) { break; }
-
-                    // get the lucene document out of the index 
-                    Document luceneDocument = indexSearcher.Doc(document.Doc);
-
-                    // get the entry id to translate back to vd store format
-
-                    string entryId = luceneDocument.Get(m_columnEntryId);
-                    // Hits without an entry id cannot become a DN, so they are skipped and not
-                    // counted toward the limit.
-                    if (!string.IsNullOrEmpty(entryId))
-                    {
-                        var entry = CreateResultEntry(a_request, a_attributesToReturn, luceneDocument, entryId, a_setFuzzyMatchFlag);
-
-                        // raise the event for attribute returning
-                        if (OnNewResult != null) { OnNewResult(this, entry); }
-
-                        resultCounter++;
                     }
                 }
             }
