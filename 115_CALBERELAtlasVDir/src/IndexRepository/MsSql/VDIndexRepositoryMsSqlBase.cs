@@ -516,10 +516,10 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                 }
             }
             
-            return CheckTableStructure(a_dbConn, a_tableName, a_tableColumnInfos.ToList());
+            return CheckTableStructure(a_dbConn, a_tableName, a_tableColumnInfos.ToList(), a_tableIndexInfos != null ? m_columnNamesForIndex : null);
         }
 
-        protected static List<string> CheckTableStructure(SqlConnection a_connection, string a_tableName, List<ATMSSQLColumnInfo> a_columns)
+        protected static List<string> CheckTableStructure(SqlConnection a_connection, string a_tableName, List<ATMSSQLColumnInfo> a_columns, List<string> a_indexColumns = null)
         {
             try
             {
@@ -533,15 +533,18 @@ namespace CALBEREL.Atlas.VDir.IndexRepository.MsSql
                     {
                         if (!ds.Tables[0].Columns.Contains(column.m_name))
                         {
-                            // Each missing column is added and then given a nonclustered index on
-                            // itself that includes entryID, the same index GetTableIndexInfos
-                            // defines for new tables. Nothing is ever dropped, so columns removed
-                            // from the schema stay in the table.
+                            // Each missing column is added. A column that GetTableIndexInfos
+                            // indexes in new tables is then given the same nonclustered index on
+                            // itself that includes entryID. Nothing is ever dropped, so columns
+                            // removed from the schema stay in the table.
                             using (SqlCommand command = new SqlCommand("Alter Table " + a_tableName + " ADD " + column.m_name + " " + column.m_type, a_connection))
                                 command.ExecuteNonQuery();
 
-                            using (SqlCommand command = new SqlCommand(new ATMSSQLIndexInfo("IX_" + column.m_name, a_tableName, new ATMSSQLIndexInfo.ATMSSQLIndexInfoElement[] { new ATMSSQLIndexInfo.ATMSSQLIndexInfoElement(column.m_name, true) }, new string[] { "entryID" }, false).GetCreateIndexSQLString(), a_connection))
-                                command.ExecuteNonQuery();
+                            if (a_indexColumns != null && a_indexColumns.Contains(column.m_name))
+                            {
+                                using (SqlCommand command = new SqlCommand(new ATMSSQLIndexInfo("IX_" + column.m_name, a_tableName, new ATMSSQLIndexInfo.ATMSSQLIndexInfoElement[] { new ATMSSQLIndexInfo.ATMSSQLIndexInfoElement(column.m_name, true) }, new string[] { "entryID" }, false).GetCreateIndexSQLString(), a_connection))
+                                    command.ExecuteNonQuery();
+                            }
 
                             newColumns.Value.Add(column.m_name);
                         }
