@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
 using CALBEREL.Atlas.Log;
 using CALBEREL.Office365.CalendarSync;
 using CALBEREL.Office365.CalendarSync.Config;
@@ -34,6 +38,26 @@ namespace M365Sync.Tests
             // a run without a Graph client fails; the next run with one reads the calendar again
             Assert.False(new CalendarTaskSynchronizeDelta(offline, user).Execute(offline, subscriptions, pushes));
             Assert.True(new CalendarTaskSynchronizeDelta(factory, user).Execute(factory, subscriptions, pushes));
+        }
+
+        [Fact]
+        public void SubscriptionTaskRecreatesAnExpiredHeldSubscription()
+        {
+            var factory = SignedInFactory();
+            GraphUser user = Office365Functions.Convert(CALBEREL.XPhone.ClientSync.ClientSyncCalendarExtensions.Deserialize(null, CalendarData.UserData()));
+            Assembly part = typeof(CalendarSubscriptionCollection).Assembly;
+            Type resultType = part.GetType("CALBEREL.Office365.CalendarSync.Webhook.SubscriptionResult");
+            Type taskType = part.GetType("CALBEREL.Office365.CalendarSync.Webhook.SubscriptionTask");
+            var map = (IDictionary)Activator.CreateInstance(typeof(ConcurrentDictionary<,>).MakeGenericType(typeof(string), resultType));
+            var task = (CalendarTaskBase)Activator.CreateInstance(taskType, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { factory, user, map, new ConcurrentDictionary<CALBEREL.Atlas.ATGuid, Tuple<string, DateTime>>() }, null);
+            var expired = new Microsoft.Graph.Subscription { Id = "expired-1", ExpirationDateTime = DateTimeOffset.UtcNow.AddHours(-1) };
+            taskType.GetProperty("Result", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(task, Activator.CreateInstance(resultType, expired, user));
+
+            // the held subscription expired an hour ago: it is made anew, not renewed by id
+            Assert.True(task.Execute(factory, new CalendarSubscriptionCollection(), new Pushes()));
+            string id = Assert.Single(map.Keys.Cast<string>());
+            Assert.NotEqual("expired-1", id);
         }
 
         [Fact]

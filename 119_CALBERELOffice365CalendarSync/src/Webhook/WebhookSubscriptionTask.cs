@@ -91,9 +91,10 @@ namespace CALBEREL.Office365.CalendarSync.Webhook
                 return;
             }
 
-            // Renewal is checked before expiry, so a subscription that is both due and already
-            // expired is renewed by id rather than recreated.
+            // Only a subscription that has not expired yet can be renewed by id; an expired one
+            // is recreated below.
             if (Result.Subscription.ExpirationDateTime != null &&
+                Result.Subscription.ExpirationDateTime.Value.DateTime > DateTime.UtcNow &&
                 IsUpdateRequired(Result.Subscription.ExpirationDateTime.Value.DateTime))
             {
                 Result = UpdateSubscription(Result.Subscription.Id);
