@@ -7,7 +7,7 @@
 // Graph (under /v1.0/me/ or /v1.0/users/{id}/): user, mailboxSettings, calendarView (events that overlap the asked
 // window; series masters are not listed, as Graph does), calendarView/delta (first call: the window; later calls
 // with the delta token: what SetEvents changed since, deleted events as "@removed"), calendar/events/{id},
-// outlook/masterCategories (GET, POST, DELETE), subscriptions (GET: none; POST: the new one, with an id; others: 404). Sign-in: user realm, instance discovery and the v2.0 token endpoint
+// outlook/masterCategories (GET, POST, DELETE), subscriptions (GET: none; POST: the new one, with an id). Sign-in: user realm, instance discovery and the v2.0 token endpoint
 // hand out tokens for any user/password (unsigned JWTs; nothing is verified). Teams: getpresence answers the given
 // presence; forceavailability and the endpoint presence reports are recorded in Reports.
 using System;
