@@ -73,13 +73,14 @@ namespace Core.Tests
                 Assert.Equal(IPAddress.Loopback, result.PublicEndpoint.Address);
             }
 
-            // Nothing listens on the port: UDP counts as blocked.
-            int closedPort;
-            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-                closedPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            var blocked = (ATStunResult)ATStunServices.QueryAsync("127.0.0.1", closedPort).Result;
-            Assert.Equal(ATStunNetType.UdpBlocked, blocked.NetType);
-            Assert.Null(blocked.PublicEndpoint);
+            // Nothing answers on the port: UDP counts as blocked. The silent socket holds the port, so the
+            // query's own socket can't be given it and read back its own request.
+            using (var silent = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                var blocked = (ATStunResult)ATStunServices.QueryAsync("127.0.0.1", ((IPEndPoint)silent.Client.LocalEndPoint).Port).Result;
+                Assert.Equal(ATStunNetType.UdpBlocked, blocked.NetType);
+                Assert.Null(blocked.PublicEndpoint);
+            }
         }
 
         private static Task Serve(UdpClient a_server, IPEndPoint a_changedAddress, CancellationToken a_stop)
