@@ -347,6 +347,23 @@ namespace AddIns.Tests
             Assert.Empty(Mwi_after_deleting((voicemail, mail) => mail));
         }
 
+        [Fact]
+        public void Setting_the_waiting_indicator_reports_the_servers_result()
+        {
+            var mwi = Dependency<CALBEREL.Component.contracts.GetUMSettings.IControlMWI>(m_addin, "GetControlMWI");
+            var results = new System.Collections.Concurrent.BlockingCollection<bool>();
+            mwi.Out_SetMWI_Result += results.Add;
+            try
+            {
+                mwi.In_SetMWI(CALBEREL.Component.contracts.GetUMSettings.MWIStates.On);
+                Assert.True(results.TryTake(out var result, 5000) && result);
+            }
+            finally
+            {
+                mwi.Out_SetMWI_Result -= results.Add;
+            }
+        }
+
         /// <summary>The meeting server (REST API) can't be had: the test answers the conference manager's server calls.</summary>
         private class MeetingServer : IConferenceManager
         {

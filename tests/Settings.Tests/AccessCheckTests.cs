@@ -75,25 +75,5 @@ namespace Settings.Tests
                 Assert.False(AccessCheck.AllowCalendarSyncUsage());
             }
         }
-
-        [Fact]
-        public void SettingTheWaitingIndicatorReportsTheServersResult()
-        {
-            var unity = new UnityContainer();
-            unity.RegisterInstance<ATContractWrapper<IUMSOutlookClient, object>>(new TestUmsServer());
-            ClientConnection.ClientConnector = new ATClientConnector(typeof(IUMSServicesContract), new TestConnectedServer(), unity);
-            try
-            {
-                var results = new System.Collections.Concurrent.BlockingCollection<bool>();
-                var mwi = new UMSettingsAtlas();
-                mwi.Out_SetMWI_Result += results.Add;
-                mwi.In_SetMWI(MWIStates.On);
-                Assert.True(results.TryTake(out var result, 5000) && result);
-            }
-            finally
-            {
-                ClientConnection.ClientConnector = null;
-            }
-        }
     }
 }

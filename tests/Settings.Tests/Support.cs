@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.ClientConfig.Wcf;
 using CALBEREL.Atlas.Connection;
 using CALBEREL.Atlas.TPL;
-using CALBEREL.Atlas.UMS;
 using Microsoft.Win32;
 using Unity;
 using Xunit;
@@ -91,37 +89,6 @@ namespace Settings.Tests
             unity.RegisterInstance<ATContractWrapper<ICCConfigManagerContract, ICCConfigManagerCallbackContract>>(this);
             return unity;
         }
-    }
-
-    /// <summary>Plays a connection to the server that is up (so no connection is opened).</summary>
-    internal class TestConnectedServer : IATClientConnector
-    {
-        public IATServiceBaseContract Connection => null;
-        public ATClientConnectorInfoFlags ConnectorInfo => ATClientConnectorInfoFlags.None;
-        public bool? WasConnectedBeforeOnThisMachine => true;
-        public string UcUsername => "JDoe";
-        public ATServerAddressData ServerInfo => new ATServerAddressData { ServerAddress = "Srv01" };
-        public ATConnectionState ConnectionState => ATConnectionState.Connected;
-        public ATClientVersionInfo ClientVersion => ATClientVersionInfo.Version_Current;
-        public ATClientUserInfo LoggedInUserInfo => new ATClientUserInfo(ATGuid.NewGuid(), "JDoe", "JDoe", CultureInfo.InvariantCulture);
-        public bool IsOnlineMode => true;
-        public event EventHandler<ATConnectionStateChangedEventArgs> ConnectionStateChanged { add { } remove { } }
-        public OpenConnectionResult Open() => throw new NotSupportedException();
-        public void Close(string a_disconnectReason = "", bool a_sendDeinitializeToServer = true) { }
-        public void SwitchToOnlineOrOffline(bool a_isOnline) { }
-        public void SetClientInfo(ATClientInfo a_clientInfo) { }
-        public void Dispose() { }
-    }
-
-    /// <summary>Plays the server's UM Outlook client contract: it sets the message-waiting indicator.</summary>
-    internal class TestUmsServer : ATContractWrapper<IUMSOutlookClient, object>, IUMSOutlookClient
-    {
-        public override IUMSOutlookClient Interface => this;
-        public override ATClientUserInfo UserInfo => new ATClientUserInfo(ATGuid.NewGuid(), "JDoe", "JDoe", CultureInfo.InvariantCulture);
-        public override ATServerAddressData ServerInfo => new ATServerAddressData { ServerAddress = "Srv01" };
-        protected override void Release() { }
-        public int QueryVersion(int[] a_clientVersions) => a_clientVersions.Max();
-        public bool SetMWI(bool a_on) => true;
     }
 
     /// <summary>Removes the keys below HKCU that a test created (the first one that was missing takes the later ones with it).</summary>
