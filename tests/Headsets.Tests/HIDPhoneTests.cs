@@ -133,6 +133,8 @@ namespace Headsets.Tests
                 Assert.True(await hid.OpenAsync(m_line.Object, Device("047F", "AC27", 2)));
                 var sent = COMSessionManager.LastSession.CallCommand.Sent;
                 Eventually(() => Assert.Equal("IncomingCall", sent[0].Command));
+                // the user answers a ringing headset, not one whose plug-in is still recording the call it announced
+                Thread.Sleep(200);
                 COMSessionManager.LastSession.RaiseCallStateChanged(new COMCallEventArgs { call = sent[0].Call, CallState = CallState.CallState_AcceptCall });
                 Eventually(() => m_call.Verify(c => c.PickupAsync(), Times.Once()));
 
