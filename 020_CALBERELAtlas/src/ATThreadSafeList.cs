@@ -413,8 +413,7 @@ namespace CALBEREL.Atlas
         }
 
         /// <summary>
-        /// With a comparer, null from FirstOrDefault counts as "not found", so for value types a
-        /// default-valued match looks like a hit.
+        /// With a comparer, the item is added only when no element matches it.
         /// </summary>
         public bool TryAdd(T item, IEqualityComparer<T> a_comparer = null)
         {
@@ -426,8 +425,8 @@ namespace CALBEREL.Atlas
                 SyncRoot.EnterUpgradeableReadLock();
                 try
                 {
-                    var oldItem = this._list.FirstOrDefault(x => a_comparer.Equals(x, item));
-                    if (oldItem != null)
+                    var found = this._list.Any(x => a_comparer.Equals(x, item));
+                    if (found)
                     {
                         return false;
                     }
@@ -453,8 +452,8 @@ namespace CALBEREL.Atlas
                 SyncRoot.EnterUpgradeableReadLock();
                 try
                 {
-                    var old = this._list.FirstOrDefault(a_predicate);
-                    if (old != null)
+                    var found = this._list.Any(a_predicate);
+                    if (found)
                     {
                         return false;
                     }
@@ -479,8 +478,8 @@ namespace CALBEREL.Atlas
                 SyncRoot.EnterUpgradeableReadLock();
                 try
                 {
-                    var old = this._list.FirstOrDefault(x => a_comparer.Equals(x, item));
-                    if (old != null)
+                    var found = this._list.Any(x => a_comparer.Equals(x, item));
+                    if (found)
                     {
                         return false;
                     }
@@ -504,8 +503,8 @@ namespace CALBEREL.Atlas
             SyncRoot.EnterUpgradeableReadLock();
                 try
                 {
-                    var old = this._list.FirstOrDefault(a_predicate);
-                    if (old != null)
+                    var found = this._list.Any(a_predicate);
+                    if (found)
                     {
                         return false;
                     }

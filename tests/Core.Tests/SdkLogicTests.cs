@@ -265,6 +265,16 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void Try_add_with_a_comparer_or_a_predicate_adds_a_missing_number()
+        {
+            var list = new ATThreadSafeList<int> { 1, 3 };
+            Assert.True(list.TryAdd(2, EqualityComparer<int>.Default));
+            Assert.False(list.TryAdd(3, EqualityComparer<int>.Default));
+            Assert.True(list.TryAdd(4, x => x == 4));
+            Assert.Equal(new[] { 1, 3, 2, 4 }, list);
+        }
+
+        [Fact]
         public void Xml_trace_listener_writes_plain_messages_and_log_entries()
         {
             var file = Path.Combine(Path.GetTempPath(), "trace-" + Guid.NewGuid().ToString("N") + ".svclog");
