@@ -389,9 +389,7 @@ namespace CALBEREL.Atlas
             try
             {
                 var oldItem = this._list.FirstOrDefault(a_predicate);
-                // IndexOf on default(T) is -1 unless the list holds a default element, so "not
-                // found" depends on that.
-                var oldIndex = this._list.IndexOf(oldItem);
+                var oldIndex = this._list.FindIndex(x => a_predicate(x));
                 if (oldIndex >= 0)
                 {
                     // Replacing an item with the same instance is skipped.
@@ -532,7 +530,7 @@ namespace CALBEREL.Atlas
             try
             {
                 T a_item = this._list.FirstOrDefault(a_predicate);
-                int a_index = this._list.IndexOf(a_item);
+                int a_index = this._list.FindIndex(x => a_predicate(x));
                 if (a_index >= 0)
                 {
                     RemoveItem(ref a_index, ref a_item);

@@ -275,6 +275,15 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void Replace_or_remove_by_a_predicate_that_matches_nothing_keeps_a_zero()
+        {
+            var list = new ATThreadSafeList<int> { 0, 1 };
+            list.TryRemove(x => x == 9);
+            list.AddOrReplace(5, x => x == 9);
+            Assert.Equal(new[] { 0, 1, 5 }, list);
+        }
+
+        [Fact]
         public void Xml_trace_listener_writes_plain_messages_and_log_entries()
         {
             var file = Path.Combine(Path.GetTempPath(), "trace-" + Guid.NewGuid().ToString("N") + ".svclog");
