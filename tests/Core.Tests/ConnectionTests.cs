@@ -154,5 +154,13 @@ namespace Core.Tests
             Assert.True(typeof(ITopContract).IsAssignableFrom(type));
             Assert.Equal(3, type.GetMethods().Count(m => m.DeclaringType == type));
         }
+
+        [Fact]
+        public void Child_container_gives_the_container_that_created_it_as_its_parent()
+        {
+            var unity = ATThreadSafeUnityContainer.Create();
+            var child = unity.CreateChildContainer();
+            Assert.Same(unity, child.Parent);
+        }
     }
 }

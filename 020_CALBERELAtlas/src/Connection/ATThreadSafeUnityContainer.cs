@@ -31,6 +31,7 @@ namespace CALBEREL.Atlas.Connection
 		readonly ReaderWriterLockSlim m_lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 		static readonly TimeSpan m_timeout = TimeSpan.FromSeconds(10);
 		readonly CachedRegistrationsUnityExtension m_cachedRegistrationsUnityExtension = new CachedRegistrationsUnityExtension();
+		ATThreadSafeUnityContainer m_parent;
 
 		/// <summary>
 		/// If the call context carries deserialized infos, the container takes over their culture
@@ -220,6 +221,7 @@ namespace CALBEREL.Atlas.Connection
 				// The child gets its own wrapper, lock and self-registration, and does not share
 				// this lock.
 				var threadsafeContainer = new ATThreadSafeUnityContainer(childContainer);
+				threadsafeContainer.m_parent = this;
 				threadsafeContainer.UpdateSelfRegistration();
 
 				return threadsafeContainer;
@@ -253,10 +255,9 @@ namespace CALBEREL.Atlas.Connection
 
 				try
 				{
-					// Each access builds a new wrapper, so its constructor runs again against the
-					// parent container.
+					// The wrapper that created this child is returned, not a new one.
 					var parent = Container.Parent;
-					return parent == null ? null : new ATThreadSafeUnityContainer(parent);
+					return parent == null ? null : m_parent;
 				}
 				finally
 				{
