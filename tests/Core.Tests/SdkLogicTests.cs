@@ -221,6 +221,21 @@ namespace Core.Tests
         }
 
         [Fact]
+        public void Week_converted_to_utc_reads_its_times_in_the_schedule_zone()
+        {
+            var zone = TimeZoneInfo.CreateCustomTimeZone("Plus3", TimeSpan.FromHours(3), "Plus3", "Plus3");
+            var days = new[] { new ATScheduledDays(ATDaysOfWeek.Monday, new[] { new ATScheduledTime(new DateTime(2024, 1, 1, 8, 0, 0), new DateTime(2024, 1, 1, 12, 0, 0)) }) };
+            // An overnight maintenance window next year.
+            var start = new DateTime(DateTime.UtcNow.Year + 1, 1, 10, 22, 0, 0);
+            var week = new ATScheduledWeek(days, new[] { new ATScheduledExclusion(Guid.NewGuid(), "Wartung", "", false, start, start.AddHours(8)) }, false, zone);
+
+            var utc = week.ConvertToTimeZoneInfo(TimeZoneInfo.Utc);
+            Assert.Equal(TimeSpan.FromHours(5), utc.Days[0].Times.Values[0].Start.TimeOfDay);
+            Assert.Equal(start.AddHours(-3), utc.Exclusions[0].Start);
+            Assert.Equal(start.AddHours(5), utc.Exclusions[0].End);
+        }
+
+        [Fact]
         public void Worker_reports_in_schedule_when_the_week_has_no_change()
         {
             using (var worker = new ATScheduledWeekWorker(new ATScheduledWeek()))

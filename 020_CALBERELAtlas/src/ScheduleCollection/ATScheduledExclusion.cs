@@ -289,9 +289,9 @@ namespace CALBEREL.Atlas.ScheduleCollection
                 startTime = startTime.AddMinutes(a_correctionFactorInMin);
                 endTime = endTime.AddMinutes(a_correctionFactorInMin);
             }
-            // Three paths: to UTC using the value's own Kind, from a UTC value into the target
-            // zone, or otherwise from the schedule zone into the target zone.
-            if (a_timeZoneInfo.Equals(TimeZoneInfo.Utc))
+            // Three paths: to UTC for a Utc or Local value by its own Kind, from a UTC value into
+            // the target zone, or otherwise from the schedule zone into the target zone.
+            if (a_timeZoneInfo.Equals(TimeZoneInfo.Utc) && startTime.Kind != DateTimeKind.Unspecified)
             {
                 // changing the TimeZone to UTC
                 startTime = TimeZoneInfo.ConvertTimeToUtc(startTime);

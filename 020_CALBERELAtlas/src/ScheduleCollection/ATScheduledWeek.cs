@@ -931,7 +931,7 @@ namespace CALBEREL.Atlas.ScheduleCollection
 
 						DateTime convertedStart;
 						DateTime convertedEnd;
-						if (a_timeZoneInfo.Equals(TimeZoneInfo.Utc))
+						if (a_timeZoneInfo.Equals(TimeZoneInfo.Utc) && start.Kind != DateTimeKind.Unspecified)
 						{
 							convertedStart = TimeZoneInfo.ConvertTimeToUtc(start);
 							convertedEnd = TimeZoneInfo.ConvertTimeToUtc(end);
