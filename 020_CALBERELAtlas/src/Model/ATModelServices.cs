@@ -144,7 +144,8 @@ namespace CALBEREL.Atlas.Model
 					// Double-checked creation makes all threads get the same container instance.
 					lock (m_lockUnity) {
 						if (m_unity == null) {
-							m_unity = new global::Unity.UnityContainer();
+							// Published only once configured, so no other thread sees it half loaded.
+							var unity = new global::Unity.UnityContainer();
 							// A config load failure is swallowed, so the container may be returned
 							// empty or only partly configured.
 							try {
@@ -153,11 +154,12 @@ namespace CALBEREL.Atlas.Model
 								// section.
 								if (System.Configuration.ConfigurationManager.GetSection("unity") != null) {
 									// aus der App.config-Datei die 'unity'-Section lesen, wenn eine da ist
-									m_unity.LoadConfiguration();
+									unity.LoadConfiguration();
 								}
 							} catch {
 								// nichts, dh. Container-Erzeugung auf keinen Fall gefährden!
 							}
+							m_unity = unity;
 						}
 					}
 				}
