@@ -32,9 +32,9 @@ namespace CALBEREL.Atlas
         private static extern uint DnsQuery([MarshalAs(UnmanagedType.LPStr)] string lpstrName,
                                              [MarshalAs(UnmanagedType.U2)] ushort wType,
                                              [MarshalAs(UnmanagedType.U4)] uint options,
-                                             [MarshalAs(UnmanagedType.U4)] uint aipServers,
-                                             ref uint queryResultsSet,
-                                             [MarshalAs(UnmanagedType.U4)] uint pReserved);
+                                             IntPtr aipServers,
+                                             ref IntPtr queryResultsSet,
+                                             IntPtr pReserved);
 
         /// <summary>
         /// dnsapi.DLL
@@ -434,7 +434,7 @@ namespace CALBEREL.Atlas
 
             DNS_RECORD dnrec;
             DNS_WRAPPER dnswp;
-            uint queryResultSet = 0;
+            IntPtr queryResultSet = IntPtr.Zero;
             object data = new object();
             ArrayList list = new ArrayList();
 
@@ -443,12 +443,12 @@ namespace CALBEREL.Atlas
                 // Status 0 means success, and queryResultSet then holds the address of the first
                 // DNS_RECORD. Zero is passed for both the server list and the reserved argument,
                 // so the resolver uses its own configured servers.
-                uint results = DnsQuery(strDomain, dnstype, querytype, 0, ref queryResultSet, 0);
+                uint results = DnsQuery(strDomain, dnstype, querytype, IntPtr.Zero, ref queryResultSet, IntPtr.Zero);
                 // On any nonzero status the list comes back empty. No status code is reported, so
                 // a caller cannot tell a failed lookup from a name with no records.
                 if (results == 0)
                 {
-                    IntPtr pointer = new IntPtr(queryResultSet);
+                    IntPtr pointer = queryResultSet;
 
                     // A do-while is used because a success status is taken to mean at least one
                     // record is present. The walk follows pNext until it reads zero.
@@ -458,7 +458,7 @@ namespace CALBEREL.Atlas
                         // GetData replaces data with a new boxed struct, or with null, on each
                         // pass. Each wrapper therefore holds its own value even though the
                         // variable is reused.
-                        GetData(pointer.ToInt32(), ref dnrec, ref data);
+                        GetData(pointer.ToInt64(), ref dnrec, ref data);
                         dnswp = new DNS_WRAPPER();
                         dnswp.dnsType = dnrec.wType;
                         dnswp.dnsData = data;
@@ -467,7 +467,7 @@ namespace CALBEREL.Atlas
                         // structs, since both the header and the payload are read from the current
                         // address.
                         pointer = dnrec.pNext;
-                    } while (pointer.ToInt32() != 0);
+                    } while (pointer != IntPtr.Zero);
                 }
             }
             catch (Exception ex)
@@ -479,9 +479,9 @@ namespace CALBEREL.Atlas
             }
             finally
             {
-                if (queryResultSet != 0)
+                if (queryResultSet != IntPtr.Zero)
                 {
-                    DnsRecordListFree(new IntPtr(queryResultSet), 1);
+                    DnsRecordListFree(queryResultSet, 1);
                 }
             }
 
@@ -506,7 +506,7 @@ namespace CALBEREL.Atlas
         /// Picks the payload struct from the record type and marshals it from the address right
         /// after the header. ptr is the header's own address.
         /// </summary>
-        private void GetData(int ptr, ref DNS_RECORD dnsrec, ref object Data)
+        private void GetData(long ptr, ref DNS_RECORD dnsrec, ref object Data)
         {
             // The type-specific payload starts directly after the fixed DNS_RECORD header. Any
             // field added to DNS_RECORD shifts this offset, and every payload read below would
