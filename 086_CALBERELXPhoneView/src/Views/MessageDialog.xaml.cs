@@ -464,12 +464,12 @@ namespace CALBEREL.XPhone.View.Views
                         Keyboard.Focus(SecondButton);
                     }
                 }
-                else if (focusedElement == SecondButton)
+                else if (focusedElement == FirstButton)
                 {
-                    if (FirstButton.Visibility == Visibility.Visible)
+                    if (SecondButton.Visibility == Visibility.Visible)
                     {
-                        FirstButton.Focus();
-                        Keyboard.Focus(FirstButton);
+                        SecondButton.Focus();
+                        Keyboard.Focus(SecondButton);
                     }
                     else
                     {
@@ -477,7 +477,7 @@ namespace CALBEREL.XPhone.View.Views
                         Keyboard.Focus(MessageText);
                     }
                 }
-                else if (focusedElement == FirstButton)
+                else if (focusedElement == SecondButton)
                 {
                     MessageText?.Focus();
                     Keyboard.Focus(MessageText);
