@@ -698,10 +698,9 @@ namespace CALBEREL.XPhone.Controls
 					}
 
 					// Enter or Space on a focused device item sends the same messages as a mouse
-					// click. The difference is that a device that is not a softphone is reported
-					// directly as DeviceSelected, because the key is marked handled and the
-					// ComboBox does not change the selection itself. In that case m_activeDevice
-					// is not updated.
+					// click. Because the key is marked handled and the ComboBox does not change the
+					// selection itself, a device that is not a softphone is selected here, and
+					// SelectionChanged updates m_activeDevice and reports it.
 					if (Keyboard.FocusedElement is ComboBoxItem item)
 					{
 						for (int index = 0; index < Items.Count; index++)
@@ -725,7 +724,7 @@ namespace CALBEREL.XPhone.Controls
 									}
 									else
 									{
-										Messenger.Default.Send(consolidatedDevice, ApplicationControllerState.SetActiveConsolidateDevice);
+										SelectedItem = consolidatedDevice;
 									}
 
 									a_args.Handled = true;
