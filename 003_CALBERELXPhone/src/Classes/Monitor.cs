@@ -291,13 +291,13 @@ namespace CALBEREL.XPhone.Classes
 			if (a_window.IsVisible)
 			{
 				// For a visible window, the screen position of its origin is used, and the size is
-				// divided by the monitor scale; e.g. 800 wide at 1.25 becomes 640.
+				// multiplied by the monitor scale; e.g. 800 wide at 1.25 becomes 1000.
 				System.Windows.Point controlTopLeft = a_window.PointToScreen(new System.Windows.Point(0, 0));
 				windowRect = new Rect(
 				controlTopLeft.X,
 				controlTopLeft.Y,
-				a_window.Width / a_monitor.DpiScale.DpiScaleX,
-				a_window.Height / a_monitor.DpiScale.DpiScaleY);
+				a_window.Width * a_monitor.DpiScale.DpiScaleX,
+				a_window.Height * a_monitor.DpiScale.DpiScaleY);
 			}
 			else
 			{
