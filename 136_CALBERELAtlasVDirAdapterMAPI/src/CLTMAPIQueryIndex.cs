@@ -197,10 +197,9 @@ namespace CALBEREL.Atlas.VDir.Adapter.MAPI
         #region ICLTMAPIQuery
         public bool AddRequest(MAPIQueryRequest a_request, object a_param)
         {
-            // The exchange works on a local boxed copy, so m_continueTransfer itself stays true;
-            // only the result code 2 reaches the caller.
-            object isTransfer = this.m_continueTransfer;
-            System.Threading.Interlocked.Exchange(ref isTransfer, false);
+            // Stops the transfer: later result entries are no longer handed to the index, and the
+            // result code 2 reaches the caller.
+            System.Threading.Volatile.Write(ref this.m_continueTransfer, false);
             this.m_result = 2;
 
             return true;

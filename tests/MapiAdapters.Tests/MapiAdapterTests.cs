@@ -123,6 +123,20 @@ namespace MapiAdapters.Tests
             Assert.Equal(VDHealthState.ErrorOutlookMissing, ((IVDClientProcessAdapter)adapter).CheckOperability().Kind);
         }
 
+        /// <summary>An index query whose transfer was stopped (the thread's cancel) hands no later entry to the index.</summary>
+        [Fact]
+        public void StoppedIndexQueryAddsNoMoreEntries()
+        {
+            VDAdapterSerial serial = null;
+            IndexAndSearch("CLTMAPICONTACTS", new List<Dictionary<int, string>> { Contact("0001AB", "Meier", "Hans", "+49 89 1234567") }, adapter =>
+            {
+                var query = new CLTMAPIQueryIndex((CLTMAPIAdapterBase)adapter, new MAPIFieldMapping(serial.Mapping.Values.Single()));
+                query.AddRequest(MAPIQueryRequest.UserCancel, null);
+                Assert.Equal(2, query.AddResult(new RfcSearchResultEntry(new RfcLdapDN("entryID=0002AB")), VDSearchWorker_State.Working));
+                Assert.Equal(0, query.m_count);
+            }, a_serial => serial = a_serial);
+        }
+
         /// <summary>A new mail folder adapter configuration names the user's default Outlook profile on its first call.</summary>
         [Fact]
         public void NewAdapterConfigNamesTheDefaultProfile()
