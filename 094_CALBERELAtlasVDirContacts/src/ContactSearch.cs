@@ -1244,8 +1244,8 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     // For full-text searches the task stays in the list, and each Ordered entry
                     // takes only the contacts of its own adapters. For example, with [S1:{A1,A2}],
                     // [S2:{B1}], [S1:{A3}] the result is the S1 contacts of A1 and A2, then B1,
-                    // then the S1 contacts of A3.
-                    if ((a_request.MatchMode & VDCMatchMode.SearchFulltext) != VDCMatchMode.Default)
+                    // then the S1 contacts of A3. A null list (no selection) takes all contacts below.
+                    if ((a_request.MatchMode & VDCMatchMode.SearchFulltext) != VDCMatchMode.Default && o.Value != null)
                     {
                         // Providermatching (hier ist kein Serverseitige umsetzung möglich ohne aufwendige Filter)
                         var adapterids = o.Value.Select(a => a.Id);
@@ -1255,9 +1255,9 @@ namespace CALBEREL.Atlas.VDir.Contacts
                     else
                     {
                         contacts.AddRange(task.Value.Result.Contacts);
-                        // Outside full-text searches, all contacts of a search are added at its
-                        // first entry. The task is then removed, so a later entry for the same
-                        // provider does not add them a second time.
+                        // Outside full-text searches, or without an adapter selection, all contacts
+                        // of a search are added at its first entry. The task is then removed, so a
+                        // later entry for the same provider does not add them a second time.
                         a_tasks.Remove(task);
                     }
                 }

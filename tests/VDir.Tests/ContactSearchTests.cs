@@ -173,6 +173,27 @@ namespace VDir.Tests
             }
         }
 
+        /// <summary>A search in full-text match mode without an adapter selection returns the contacts of every source.</summary>
+        [Fact]
+        public async Task FulltextMatchModeWithoutSelectionFindsTheContactsOfEverySource()
+        {
+            var phonebook = Book("Phonebook", 0);
+            var branch = Book("Branch", 1);
+            DirectoryServerStandIn.Directories["VDir"] = new List<Tuple<VDSAdapterInfo, Dictionary<string, object>>> { Record(phonebook, "1", "Meier", "tel:+4971112345") };
+            DirectoryServerStandIn.Directories["Branch"] = new List<Tuple<VDSAdapterInfo, Dictionary<string, object>>> { Record(branch, "4", "Meier", "tel:+4930555") };
+            var unity = new UnityContainer();
+            unity.RegisterType<ATContractWrapper<IVDSearchServiceContract, IVDSearchServiceCallbackContract>, DirectoryServerStandIn>();
+
+            using (var search = new ContactSearch())
+            {
+                Assert.True(search.Init(new List<VDCConfig> { VDCConfig.CreateDefault(VDCProvider.VDir), new BranchConfig() }, unity,
+                    new IVDCFactory[] { new VDServerSearchFactory(), new VDSearchFactory() }));
+                var found = await search.SearchFulltextAsync("meier", new SearchRequest { MatchMode = VDCMatchMode.SearchFulltext });
+                Assert.Equal(VDCSearchState.Success, found.State);
+                Assert.Equal(new[] { phonebook.Id, branch.Id }, found.Contacts.Select(c => c.AdapterRef.Id));
+            }
+        }
+
         [Fact]
         public async Task AddressBooksAreAskedAgainAfterASourceFailedToListThem()
         {
