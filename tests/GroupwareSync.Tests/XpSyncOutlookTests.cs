@@ -81,5 +81,21 @@ namespace GroupwareSync.Tests
                 Registry.CurrentUser.DeleteSubKeyTree(XpSyncKey, false);
             }
         }
+
+        [Fact]
+        public void WaitForTheConnectionEndsWhenTheServerCannotBeReached()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using (var connector = CALBEREL.Atlas.Connection.ATClientConnector.CreateWithCustomLogin<CALBEREL.Atlas.Connection.IATServiceBaseContract>("127.0.0.1", "user", "secret", false, a_serverPort: closedPort))
+            {
+                Assert.Equal(CALBEREL.Atlas.Connection.ATConnectionState.NotConnected, connector.Open().State);
+                var wait = typeof(CAppSync).Assembly.GetType("CALBEREL.XpSyncOutlookDotNet.ModSync")
+                    .GetMethod("WaitForConnectionStateConnected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                Assert.True(System.Threading.Tasks.Task.Run(() => wait.Invoke(null, new object[] { connector })).Wait(TimeSpan.FromSeconds(30)));
+            }
+        }
 }
 }

@@ -512,7 +512,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
       try
       {
         // Reset before connecting so the later wait can only be released by this connection
-        // reaching Connected.
+        // finishing its connecting.
         s_connectedEvent.Reset();
         AUPConnection conn = new AUPConnection();
 
@@ -530,7 +530,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
 
         WaitForConnectionStateConnected(clientConnector);
         // WaitForConnectionStateConnected only returns after setting the event, so this wait adds
-        // nothing on its own; both block until the connector reports Connected, with no timeout.
+        // nothing on its own; both block while the connector is still connecting, with no timeout.
         s_connectedEvent.WaitOne();
         Log.Write.INFO(string.Format("{0}.{1} Connection State = {2}", s_moduleName, MethodBase.GetCurrentMethod().Name, clientConnector.State));
         // The user language comes from the server, so captions set below use the server-side
@@ -578,12 +578,12 @@ namespace CALBEREL.XpSyncOutlookDotNet
       return false;
     }
 
-    // Wait until connection is usable
+    // Wait until connection is usable or has failed
     private static void WaitForConnectionStateConnected(ATClientConnector a_connection)
     {
-      // Polls every 500 ms and blocks the calling thread; a connection that never reaches
-      // Connected keeps this loop running indefinitely.
-      while (a_connection.State != ATConnectionState.Connected)
+      // Polls every 500 ms and blocks the calling thread while the connection is pending; a
+      // connection that failed or was closed ends the wait without being Connected.
+      while (a_connection.State == ATConnectionState.ConnectionPending)
       {
         Thread.Sleep(500);
       }
