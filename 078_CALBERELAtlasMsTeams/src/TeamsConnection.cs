@@ -448,11 +448,13 @@ namespace CALBEREL.Atlas.MsTeams
 
         private async Task<bool> AuthenticateAsync(bool a_calledInsideAuthenticationLock = false)
         {
+            var lockTaken = false;
             try
             {
                 if (!a_calledInsideAuthenticationLock) 
                 {
                     await m_authenticationLock.WaitAsync(m_stopTokenSource.Token);
+                    lockTaken = true;
                 }
 
                 if (m_publicClientApplication == null)
@@ -613,7 +615,7 @@ namespace CALBEREL.Atlas.MsTeams
             }
             finally
             {
-                if (!a_calledInsideAuthenticationLock)
+                if (lockTaken)
                 {
                     m_authenticationLock.Release();
                 }

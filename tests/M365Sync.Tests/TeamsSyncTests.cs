@@ -113,6 +113,17 @@ namespace M365Sync.Tests
         }
 
         [Fact]
+        public void StopWhileTheStartWaitsToSignInEndsClosed()
+        {
+            var teams = new TeamsConnection(new TeamsLog(XP4TeamsLogEntry.Sources.TeamsConnection));
+            teams.Start(IntPtr.Zero, null);
+
+            // the stop cancels the start's sign-in while that waits for the lock the stop holds
+            teams.StopAsync().Wait();
+            Assert.Equal(ATConnectionState.NotConnected, teams.ConnectionState);
+        }
+
+        [Fact]
         public void XPhoneDndIsSentAsTeamsPresence()
         {
             Func<string[]> reports = () => s_standIn.Reports.ToArray();
