@@ -31,6 +31,17 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void SyncCreatesAnOutputDirectoryThatIsNotThereYet()
+        {
+            ComRelease.Enable();
+            OutlookCalendar.Fill();
+            string outDir = Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"), "out");
+            typeof(XpClientSyncOutlook.XpSyncOptions).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-sd=7", "-of", "-od=" + outDir } });
+
+            Assert.Contains("SyncDays: 7", File.ReadAllText(Assert.Single(Directory.GetFiles(outDir))));
+        }
+
+        [Fact]
         public void ProgramStartedWithAProfileFileWritesItsAppointments()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"))).FullName;

@@ -35,6 +35,18 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void FileOutputCreatesAnOutputDirectoryThatIsNotThereYet()
+        {
+            TestSupport.ComActivation.Enable();
+            ComRelease.Enable();
+            OutlookCalendar.Fill();
+            string outDir = Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"), "out");
+            typeof(CALBEREL.XpSyncOutlookOM.CAppSync).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-sd=7", "-of", "-od=" + outDir } });
+
+            Assert.Contains("3. Appointments received.", File.ReadAllText(Assert.Single(Directory.GetFiles(outDir))));
+        }
+
+        [Fact]
         public void HelpOptionKeepsTheOptionDescriptionsForTheHelpMessage()
         {
             var options = CALBEREL.XpSyncOutlookOM.XpSyncOptions.Match(new[] { "-h" });

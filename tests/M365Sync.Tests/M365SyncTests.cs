@@ -73,6 +73,15 @@ namespace M365Sync.Tests
         }
 
         [Fact]
+        public void SyncModeCreatesAnOutputDirectoryThatIsNotThereYet()
+        {
+            string dir = Path.Combine(NewDir(), "out");
+            RunSyncProgram($"/sm /sd=7 /ud={CalendarData.UserData()} /of /od={dir}");
+
+            Assert.Contains("3. Appointments received.", File.ReadAllText(Directory.GetFiles(dir).Single()));
+        }
+
+        [Fact]
         public void HelpIsOfferedAndSyncWithoutUserDataStops()
         {
             O365SyncOptions options = O365SyncOptions.Match(new[] { "/h" });

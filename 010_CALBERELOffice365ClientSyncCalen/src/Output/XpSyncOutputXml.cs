@@ -28,12 +28,9 @@ namespace CALBEREL.Office365.ClientSync.Calendar.Output
             }
 
             m_ouputDir = a_outputDir;
-            // The directory is resolved to the default trace folder only when none was given; a
-            // given one is not created here.
-            if (string.IsNullOrWhiteSpace(m_ouputDir))
-            {
-                CreateOutdirIfNecessary();
-            }
+            // A given directory is created when it is missing; the default trace folder is used
+            // when none was given.
+            CreateOutdirIfNecessary();
 
             _fnConvertAppointmentList = a_fnConvertAppointmentList;
         }

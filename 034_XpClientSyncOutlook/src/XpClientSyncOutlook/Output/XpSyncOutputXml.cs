@@ -47,10 +47,9 @@ namespace XpClientSyncOutlook.Output
 			_verbose = verbose;
 
 			m_ouputDir = a_outputDir;
-			// Only an empty directory argument triggers setup here, and that setup selects the
-			// default trace folder.
-			if (string.IsNullOrWhiteSpace(m_ouputDir))
-				CreateOutdirIfNecessary();
+			// Creates the given directory when it is missing; an empty directory argument selects
+			// the default trace folder.
+			CreateOutdirIfNecessary();
 		}
 
 		#endregion

@@ -29,10 +29,7 @@ namespace CALBEREL.XpSyncOutlookOM.Output
                 m_logger = Log.Write;
 
             m_ouputDir = a_outputDir;
-            if (string.IsNullOrWhiteSpace(m_ouputDir))
-            {
-                CreateOutdirIfNecessary();
-            }
+            CreateOutdirIfNecessary();
         }
 
         /// <summary>
