@@ -42,6 +42,19 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void AppointmentWhoseStartZoneCannotBeReadHasNoZone()
+        {
+            var profile = new Microsoft.Office.Interop.Outlook.Application().Session;
+            var item = (Microsoft.Office.Interop.Outlook.AppointmentItem)profile.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderDrafts).Items.Add(Microsoft.Office.Interop.Outlook.OlItemType.olAppointmentItem);
+            item.Subject = "Review";
+            item.StartTimeZone = null;
+            item.Save();
+            var session = new Redemption64CALBEREL.RDOSession { MAPIOBJECT = profile };
+
+            Assert.Null(XpClientSyncOutlook.Redemption.SyncExtensions.GetStartTimeZoneId((Redemption64CALBEREL.IRDOAppointmentItem)session.GetMessageFromID(item.EntryID)));
+        }
+
+        [Fact]
         public void ProgramStartedWithAProfileFileWritesItsAppointments()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "GroupwareSync.Tests", Guid.NewGuid().ToString("N"))).FullName;

@@ -83,6 +83,19 @@ namespace GroupwareSync.Tests
         }
 
         [Fact]
+        public void AppointmentWhoseStartZoneCannotBeReadHasNoZone()
+        {
+            var profile = new Microsoft.Office.Interop.Outlook.Application().Session;
+            var item = (Microsoft.Office.Interop.Outlook.AppointmentItem)profile.GetDefaultFolder(Microsoft.Office.Interop.Outlook.OlDefaultFolders.olFolderDrafts).Items.Add(Microsoft.Office.Interop.Outlook.OlItemType.olAppointmentItem);
+            item.Subject = "Review";
+            item.StartTimeZone = null;
+            item.Save();
+            var session = new RedemptionCALBEREL.RDOSession { MAPIOBJECT = profile };
+
+            Assert.Null(RedemptionConversion.GetStartTimeZoneId((RedemptionCALBEREL.IRDOAppointmentItem)session.GetMessageFromID(item.EntryID)));
+        }
+
+        [Fact]
         public void WaitForTheConnectionEndsWhenTheServerCannotBeReached()
         {
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

@@ -711,7 +711,7 @@ namespace CALBEREL.XpSyncOutlookDotNet
             }
             catch (Exception ex)
             {
-                Log.Write.ERROR($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: StartTimeZone = {a_Appointment.StartTimeZone}, StartTimeZone.ID = {a_Appointment.StartTimeZone?.ID}" + ex, null, CALBEREL.Atlas.Log.ATLogLevel.Error);
+                Log.Write.ERROR($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: " + ex, null, CALBEREL.Atlas.Log.ATLogLevel.Error);
                 return null;
             }
         }

@@ -39,7 +39,7 @@ namespace XpClientSyncOutlook.Redemption
             {
                 // Failures are logged and reported as null, which looks the same as a missing
                 // zone.
-                Log.WriteErrorLine($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: StartTimeZone = {a_Appointment.StartTimeZone}, StartTimeZone.ID = {a_Appointment.StartTimeZone?.ID}" + exc);
+                Log.WriteErrorLine($"Exception on GetStartTimeZoneId from appointment {a_Appointment.Subject}: " + exc);
                 return null;
             }
         }
