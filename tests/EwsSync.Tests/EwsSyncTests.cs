@@ -67,6 +67,15 @@ namespace EwsSync.Tests
         }
 
         [Fact]
+        public void SyncCreatesAnOutputDirectoryThatIsNotThereYet()
+        {
+            Assert.True(File.Exists(CalendarFile));
+            string outDir = Path.Combine(Dir, Guid.NewGuid().ToString("N"), "out");
+            typeof(XpSyncOptions).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "-sd=7", "-of", "-od=" + outDir } });
+            Assert.Contains("SyncDays: 7", File.ReadAllText(Assert.Single(Directory.GetFiles(outDir))));
+        }
+
+        [Fact]
         public void SeriesOfAnotherZoneComesOutAsSinglesWithItsMovedAndDeletedOccurrences()
         {
             string written = RunSync("-sd=7", "-vb", "-c2s");

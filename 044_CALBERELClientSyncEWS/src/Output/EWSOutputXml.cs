@@ -32,10 +32,9 @@ namespace CALBEREL.ClientSync.EWS.Output
 
             _verbose = verbose;
             m_ouputDir = a_outputDir;
-            // Only a blank directory is resolved at construction, to the default trace directory.
-            // A given directory is used as is and not created.
-            if (string.IsNullOrWhiteSpace(m_ouputDir))
-                CreateOutdirIfNecessary();
+            // A given directory is created when it is missing; a blank one is resolved to the
+            // default trace directory.
+            CreateOutdirIfNecessary();
         }
 
         #endregion // Constructor/Destructors
