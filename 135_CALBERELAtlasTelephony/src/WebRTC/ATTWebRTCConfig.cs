@@ -13,7 +13,7 @@ namespace CALBEREL.Atlas.Telephony.WebRTC
         /// <summary>
         /// Represents an empty instance of <see cref="ATTWebRTCConfig"/>.
         /// </summary>
-        public static ATTWebRTCConfig Empty = new ATTWebRTCConfig(null, ATTWebRTCConfigFlags.Empty);
+        public static ATTWebRTCConfig Empty = new ATTWebRTCConfig(new ATUri[0], ATTWebRTCConfigFlags.Empty);
         
         /// <summary>
         /// One shared empty array stands in for a null server list, so StunTurnServers is not null
