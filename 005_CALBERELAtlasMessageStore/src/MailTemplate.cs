@@ -187,8 +187,7 @@ namespace CALBEREL.Atlas.MessageStore
         // Erstelle Mailmessage anhand der Templateparameter
         MailItem mailMessage = new MailItem();
 
-        // With a null dictionary, Subject and Body are not copied at all, so the returned item has
-        // an empty subject and body, not the unfilled template text.
+        // With a null dictionary, Subject and Body are copied unfilled.
         if (a_placeholderDict != null)
         {
           var sbSubject = new StringBuilder(Subject);
@@ -204,6 +203,11 @@ namespace CALBEREL.Atlas.MessageStore
 
           mailMessage.Subject = sbSubject.ToString();
           mailMessage.Body = sbBody.ToString();
+        }
+        else
+        {
+          mailMessage.Subject = Subject;
+          mailMessage.Body = Body;
         }
 
         return mailMessage;

@@ -48,6 +48,14 @@ namespace Ums.Tests
         }
 
         [Fact]
+        public void Template_without_placeholder_values_gives_its_text_unfilled()
+        {
+            var loader = new MailTemplateLoader(CallNotificationDefines.TemplateFilenameHTML);
+            loader.Reload();
+            Assert.Equal("Call from [XPCALL_Name]", loader.GetTemplate("EN").CreateMailItem(null).Subject);
+        }
+
+        [Fact]
         public void Placeholder_replaced_by_text_that_contains_it_in_other_case_ends()
         {
             var text = new StringBuilder("Hello NAME, call NAME back");
