@@ -200,8 +200,9 @@ namespace CALBEREL.Dashboard.Actions.Batch
                 foreach (var item in jObject)
                 {
                     // All top-level members share one counter. Arrays reset it, so nested elements
-                    // under one property are numbered consecutively.
-                    ParseData(item.Value, addNameAndValue, ref arrayItemCounter);
+                    // under one property are numbered consecutively. A plain value is passed as its
+                    // property, as a value alone yields nothing to enumerate.
+                    ParseData(item.Value is JValue ? new[] { item.Value.Parent } : (IEnumerable)item.Value, addNameAndValue, ref arrayItemCounter);
                 }
             }
             catch (Exception ex)

@@ -67,5 +67,15 @@ namespace Dashboard.Tests
             DashboardActionExecutorResult result = AppLink.Factory().GetActionExecutor("BATCH", "RUN").Execute("name=tags.bat", "{\"XP.Contact\":{\"TAGS\":[\"a\",\"b\"],\"NAME\":\"Bob\"}}", 10000);
             Assert.Equal(new[] { "a", "b", "Bob" }, result.Response.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
         }
+
+        [Fact]
+        public void BatchGetsTopLevelValuesOfTheContextDataAsVariables()
+        {
+            File.WriteAllText(Path.Combine(AppLink.Folder, "caller.bat"), "#!/bin/bash\nprintenv XP.Caller\nprintenv XP.Line\n");
+            Process.Start("chmod", "+x " + Path.Combine(AppLink.Folder, "caller.bat")).WaitForExit();
+
+            DashboardActionExecutorResult result = AppLink.Factory().GetActionExecutor("BATCH", "RUN").Execute("name=caller.bat", "{\"XP.Caller\":\"Bob\",\"XP.Line\":12}", 10000);
+            Assert.Equal(new[] { "Bob", "12" }, result.Response.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
     }
 }
