@@ -484,9 +484,9 @@ namespace CALBEREL.Dashboard.Client.SkypeClientSync
     {
       SkypeSyncSettings currentSyncSettings = CurrentSkypeSyncSettings;
 
-      bool hasSkypeToXPhoneFlag = a_transitionState.PhoneTS != PhoneTransitionState.None
+      bool hasSkypeToXPhoneFlag = (a_transitionState.PhoneTS == PhoneTransitionState.None || a_transitionState.PhoneTS == PhoneTransitionState.QuitCall)
                                   && currentSyncSettings.HasFlag(SkypeSyncSettings.ClientToServer);
-      bool hasTelephonyXPhoneFlag = (a_transitionState.PhoneTS == PhoneTransitionState.None || a_transitionState.PhoneTS == PhoneTransitionState.QuitCall)
+      bool hasTelephonyXPhoneFlag = a_transitionState.PhoneTS != PhoneTransitionState.None
                                     && currentSyncSettings.HasFlag(SkypeSyncSettings.TelephonyStateToXPhone);
 
       bool isUpdateAllowedBasedOnSyncFlag = hasSkypeToXPhoneFlag || hasTelephonyXPhoneFlag;
