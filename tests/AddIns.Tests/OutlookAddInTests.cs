@@ -307,8 +307,9 @@ namespace AddIns.Tests
             Until(() => Field<object>(m_addin, "m_xphoneModel") == null);
         }
 
-        /// <summary>A voicemail selected in an explorer of its own folder, then the given item deleted (by the user).</summary>
-        private List<bool> Mwi_after_deleting(Func<Ol.MailItem, Ol.MailItem, Ol.MailItem> a_which)
+        /// <summary>A voicemail (with a_twoVoicemails, it and a second one) selected in an explorer of its own folder, then
+        /// the given item deleted (by the user).</summary>
+        private List<bool> Mwi_after_deleting(Func<Ol.MailItem, Ol.MailItem, Ol.MailItem> a_which, bool a_twoVoicemails = false)
         {
             var folder = m_outlook.Session.GetDefaultFolder(Ol.OlDefaultFolders.olFolderInbox).Folders.Add("Voicemail " + Guid.NewGuid());
             var voicemail = (Ol.MailItem)folder.Items.Add(Ol.OlItemType.olMailItem);
@@ -321,7 +322,20 @@ namespace AddIns.Tests
 
             // The user opens the folder and selects the voicemail.
             var explorer = m_outlook.Explorers.Add(folder);
-            explorer.AddToSelection(voicemail);
+            if (a_twoVoicemails)
+            {
+                // The user selects the mail, adds both voicemails to the selection, then unselects the mail: the add-in
+                // looks at a selection again when its first item changes.
+                var second = (Ol.MailItem)folder.Items.Add(Ol.OlItemType.olMailItem);
+                second.MessageClass = voicemail.MessageClass;
+                second.Save();
+                explorer.AddToSelection(mail);
+                explorer.AddToSelection(voicemail);
+                explorer.AddToSelection(second);
+                explorer.RemoveFromSelection(mail);
+            }
+            else
+                explorer.AddToSelection(voicemail);
             // Selecting a voicemail in the preview sets the indicator (HasMailsPreselected) on a task of its own.
             Until(() => { lock (OutlookHost.Mwi) return OutlookHost.Mwi.Count > 0; });
             lock (OutlookHost.Mwi)
@@ -345,6 +359,12 @@ namespace AddIns.Tests
         public void Deleting_another_item_leaves_the_waiting_indicator_alone()
         {
             Assert.Empty(Mwi_after_deleting((voicemail, mail) => mail));
+        }
+
+        [Fact]
+        public void Deleting_one_of_two_selected_voicemails_leaves_the_waiting_indicator_alone()
+        {
+            Assert.Empty(Mwi_after_deleting((voicemail, mail) => voicemail, true));
         }
 
         [Fact]

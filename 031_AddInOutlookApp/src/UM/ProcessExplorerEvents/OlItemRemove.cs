@@ -35,6 +35,7 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
             object mapiUtil = null;
             object existingMailItem = null;
             Microsoft.Office.Interop.Outlook.NameSpace olSession = null;
+            int deletedCount = 0;
 
             try
             {
@@ -72,9 +73,9 @@ namespace AddInOutlookApp.UM.ProcessExplorerEvents
                         errOccured = true;
                     }
 
-                    // The light is switched off at most once per call, and the loop stops at the
-                    // first ID that matches.
-                    if (errOccured)
+                    // The light is switched off at most once per call, once every selected ID
+                    // is found deleted.
+                    if (errOccured && ++deletedCount == a_selectedVoiceMails.Count)
                     {
                         Out_Log_Debug?.Invoke($"{LogPrefix} Voicemail deleted => SetMWI = Off");
                         AddinOutlookApp.AddinModule.CurrentInstance.DI.GetControlMWI().In_SetMWI(CALBEREL.Component.contracts.GetUMSettings.MWIStates.Off);
