@@ -11,6 +11,7 @@ using CALBEREL.Atlas;
 using CALBEREL.Atlas.ClientConfig;
 using CALBEREL.Atlas.ClientConfig.Wcf;
 using CALBEREL.Atlas.Connection;
+using CALBEREL.Atlas.Telephony.Conference;
 using CALBEREL.Atlas.UMS;
 using CALBEREL.GetUMSettings.Atlas;
 using Microsoft.Win32;
@@ -457,6 +458,41 @@ namespace AddIns.Tests
             conferences.ForEach(x => x.Dispose());
             lock (server.Activated)
                 Assert.Equal(new[] { "M-2" }, server.Activated);
+        }
+
+        /// <summary>The server's conference service: the stored conference has another owner and the user (JDoe) as moderator.</summary>
+        private sealed class ConferenceServer : ATContractWrapper<CALBEREL.Atlas.Conference.IConferenceContract, object>
+        {
+            public override CALBEREL.Atlas.Conference.IConferenceContract Interface => (CALBEREL.Atlas.Conference.IConferenceContract)new Contract().GetTransparentProxy();
+            protected override void Release() { }
+
+            private sealed class Contract : System.Runtime.Remoting.Proxies.RealProxy
+            {
+                public Contract() : base(typeof(CALBEREL.Atlas.Conference.IConferenceContract)) { }
+
+                public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage a_message)
+                {
+                    var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)a_message;
+                    if (call.MethodName != nameof(CALBEREL.Atlas.Conference.IConferenceContract.GetConferenceAsync))
+                        throw new NotSupportedException(call.MethodName);
+                    var conference = new ATTSetupConference(null, new List<ATTSetupConferenceMember>
+                    {
+                        new ATTSetupConferenceMember(null, new ATUri("owner@example.com", ATUri.UriKind.Mailto), ATTSetupConferenceUser.XPhoneOwner) { XpXmppAddress = "owner@example.com" },
+                        new ATTSetupConferenceMember(null, new ATUri("jdoe@example.com", ATUri.UriKind.Mailto), ATTSetupConferenceUser.XPhoneModerator) { XpXmppAddress = "JDoe" },
+                    });
+                    return new System.Runtime.Remoting.Messaging.ReturnMessage(Task.FromResult(conference), null, 0, call.LogicalCallContext, call);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task A_conference_the_user_moderates_reads_back_as_moderated_by_the_user()
+        {
+            ClientConnection.ClientConnector.Unity.RegisterInstance<ATContractWrapper<CALBEREL.Atlas.Conference.IConferenceContract, object>>(new ConferenceServer());
+
+            var result = await new ConferenceProxy().GetConferenceAsync(new CALBEREL.Component.contracts.Conference.ConferenceData { MeetingId = ATGuid.NewGuid() });
+
+            Assert.True(result.Data.IsModerator, result.StateMessage);
         }
 
         [Fact]

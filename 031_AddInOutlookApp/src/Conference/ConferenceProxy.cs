@@ -550,9 +550,9 @@ namespace AddinOutlookApp.Conference
 					conference.Data.IsOrganizer = false;
 				}
 
-				// After this line, only Myself entries remain, so the moderator check below looks
-				// only at the user's own entries.
-				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.User != ATTSetupConferenceUser.XPhoneOwner);
+				// After this line, only Myself and ExternalModer entries remain, so the moderator
+				// check below looks only at those.
+				result.ATTSetupConference.Members.RemoveAll((a_x) => a_x.User != ATTSetupConferenceUser.XPhoneOwner && a_x.User != ATTSetupConferenceUser.XPhoneModerator);
 
 				//Check if I am moderator
 				foreach (var thisMember in result.ATTSetupConference.Members) {
