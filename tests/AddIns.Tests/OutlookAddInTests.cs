@@ -321,7 +321,9 @@ namespace AddIns.Tests
             mail.Subject = "Mail";
             mail.Save();
 
-            // The user opens the folder and selects the voicemail.
+            // The record starts empty, whatever an earlier test left in it. The user opens the folder and selects the voicemail.
+            lock (OutlookHost.Mwi)
+                OutlookHost.Mwi.Clear();
             var explorer = m_outlook.Explorers.Add(folder);
             if (a_twoVoicemails)
             {
