@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using CALBEREL.Atlas;
 using CALBEREL.Atlas.Telephony.Config;
+using CALBEREL.Atlas.Telephony.WebRTC;
 using Xunit;
 
 namespace Telephony.Tests
@@ -37,6 +38,12 @@ namespace Telephony.Tests
             var freeSwitch = new ATTConfigPBX.FreeSwitch(Container(), new Dictionary<string, string> { { "XccLocalACLs", "" } });
             freeSwitch.XccLocalAclEntries = new List<ATTConfigPBX.FreeSwitch.XccAclEntry>();
             Assert.Empty(freeSwitch.XccLocalAclEntries);
+        }
+
+        [Fact]
+        public void EmptyWebRTCConfigListsNoStunTurnServers()
+        {
+            Assert.Empty(ATTWebRTCConfig.Empty.StunTurnServers);
         }
     }
 }

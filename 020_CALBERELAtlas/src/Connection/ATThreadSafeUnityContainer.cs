@@ -256,8 +256,7 @@ namespace CALBEREL.Atlas.Connection
 				try
 				{
 					// The wrapper that created this child is returned, not a new one.
-					var parent = Container.Parent;
-					return parent == null ? null : m_parent;
+					return m_parent;
 				}
 				finally
 				{
